@@ -1,0 +1,78 @@
+namespace Valraria.Model
+{
+    /// <summary>
+    /// Values are not contiguous: built-in kinds run from 1 to 20 and 50 to 67, custom tables are
+    /// 100 and 101, setup kinds start at 1000, and RecurringPattern is 10001.
+    /// </summary>
+    public enum EntityType
+    {
+        Unknown = 0,
+        AddressBook = 1,
+        Opportunity = 2,
+        Campaign = 3,
+        User = 4,
+        CustomerService = 5,
+        KnowledgeBase = 6,
+        Order = 7,
+        OrderItem = 8,
+        DefaultEntry = 9,
+        Appointment = 10,
+        ActionPlan = 11,
+        EmailTemplate = 12,
+        ProductSetup = 13,
+        Product = 14,
+        Task = 15,
+        Import = 16,
+        ImportTemplate = 17,
+        EmailMessage = 18,
+        Lead = 19,
+        PhoneLog = 20,
+        CustomTable = 100,
+        CustomChildTable = 101,
+        Udf = 1000,
+        CompanyLibFolder = 1001,
+        KeyFieldList = 1002,
+        ColumnSetup = 1003,
+        KeyFieldDefinition = 1004,
+        AuditLog = 50,
+        Territory = 51,
+        EmailProfile = 52,
+        Folder = 53,
+        SearchCatalog = 54,
+        Location = 55,
+        Resource = 56,
+        Event = 57,
+        NotificationSetup = 58,
+        NotificationMessage = 59,
+        NotificationTarget = 60,
+        ConfigurationSetting = 61,
+        /// <summary>
+        /// 62 is not used between ConfigurationSetting and Address.
+        /// </summary>
+        Address = 63,
+        FavoriteList = 64,
+        Customization = 65,
+        CurrencyExchange = 66,
+        CampaignTemplate = 67,
+        Note = 1005,
+        Document = 1006,
+        SalesProcess = 1007,
+        SalesStage = 1008,
+        SalesTeam = 1009,
+        WidgetConfig = 1010,
+        WidgetLayout = 1011,
+        RecentEntry = 1012,
+        Attachment = 1013,
+        RelatedEntry = 1014,
+        ProcessSetup = 1015,
+        ProcessStageSetup = 1016,
+        Process = 1017,
+        ProcessStage = 1018,
+        FieldMapping = 1019,
+        Link = 1020,
+        CustomizationString = 1021,
+        CustomizationLink = 1022,
+        SAML2Config = 1023,
+        RecurringPattern = 10001
+    }
+}

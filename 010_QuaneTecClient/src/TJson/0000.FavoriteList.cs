@@ -1,0 +1,34 @@
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace QuaneTec.Client.TJson
+{
+/// <summary>
+/// Entity transformer for favorite lists, keyed by the "Key" property.
+/// </summary>
+public class FavoriteListTransformer : MxEntityTransformer<Web.Data.Client.Object.FavoriteListSchema, Web.Data.Client.Object.FavoriteList>
+{
+    public FavoriteListTransformer(Web.Data.Client.Object.FavoriteListSchema schema) : base(schema, "Key")
+    {
+    }
+
+    public override MxTransformer GetTransformer(string scode, Web.Data.Client.Object.MxObject fld)
+    {
+        // The memberKeys property is a list of entity keys, so it gets an enum transformer that
+        // wraps an entity-key transformer for each item.
+        if (MX.CaselessSysEqual(scode, "memberKeys"))
+        {
+            var s = Schema.Property<Web.Data.Client.Object.MxEnumSchema<Web.Data.Client.Object.MxEntityKeySchema, Web.Data.Client.Object.MxEntityKey>>(scode);
+            return new MxEnumTransformer<Web.Data.Client.Object.MxEntityKeySchema, Web.Data.Client.Object.MxEntityKey>(s, new MxEntityKeyTransformer(s.Item));
+        }
+        return base.GetTransformer(scode, fld);
+    }
+
+    public override ClauseTransformer CreateClauseTransformer()
+    {
+        return new FavoriteListClauseTransformer(Schema);
+    }
+
+}
+
+}//namespace TJson

@@ -1,0 +1,18 @@
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace QuaneTec.Client.TJson
+{
+/// <summary>
+/// Enum of string items. Each item is converted by an MxStringItemTransformer built from the
+/// schema's item schema.
+/// </summary>
+public class MxStringEnumTransformer : MxEnumTransformer<Web.Data.Client.Object.MxStringItemSchema, Web.Data.Client.Object.MxStringItem>
+{
+    public MxStringEnumTransformer(Web.Data.Client.Object.MxStringEnumSchema sch) : base(sch)
+    {
+        T = new MxStringItemTransformer(sch.Item);
+    }
+}
+
+}//namespace TJson

@@ -1,0 +1,24 @@
+using Newtonsoft.Json.Linq;
+using QuaneTec.Client.Object;
+using QuaneTec.Client.Query;
+
+namespace QuaneTec.Client.TJson {
+  /// <summary>
+  /// Import query clauses, converted by the multi-value rules against the import schema.
+  /// </summary>
+  internal class ImportClauseTransformer : MxMultiValueClauseTransformer {
+    public ImportSchema Schema { get; protected set; }
+
+    public ImportClauseTransformer(ImportSchema sch) {
+      Schema = sch;
+    }
+    
+    public override bool Serialize(Clause from, ref JToken to) {
+      return Serialize(Schema, from, ref to);
+    }
+    
+    public override bool Deserialize(JToken from, ref Clause to) {
+      return Deserialize(Schema, from, ref to);
+    }
+  }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Forms;
+
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+
+namespace BrivoRia
+{
+    class InitTestSyncButton : BaseButton
+    {
+        /// <summary>
+        /// Errors from the auto-save run are caught and ignored, so a failure never reaches the
+        /// toolbar click.
+        /// </summary>
+        void m_Button_Click_Explorer(
+            Microsoft.Office.Core.CommandBarButton Ctrl,
+            ref bool CancelDefault)
+        {
+            try
+            {
+                EmailAutoSave autoSave = new EmailAutoSave(m_Application);
+                autoSave.Run();
+            }
+            catch (System.Exception)
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,58 @@
+namespace BrivoRia
+{
+	/// <summary>
+	/// One wrapper pairs an inspector window with its button and the owning BaseButton. m_sId is
+	/// the key used in that BaseButton's table.
+	/// </summary>
+	public class InspectorWrapper
+	{
+		static InspectorWrapper(){
+		}
+
+		// some of these can be null depending on the Inspector
+		public Microsoft.Office.Interop.Outlook.Inspector m_Inspector;
+		private Microsoft.Office.Core.CommandBarButton m_Inspector_Button;
+
+		private BaseButton m_MommaButton;
+
+		/// <summary>
+		/// This counter is shared across all wrappers, so ids are unique for the life of the
+		/// process. It is not thread-safe.
+		/// </summary>
+		private static int m_nIdBase = 0;
+		private string m_sToolbarName;
+
+		public string m_EntryIdToMaybeDelete = "";
+		public string m_sId = "";
+
+		public InspectorWrapper()
+		{
+			m_nIdBase++;
+			m_sId = System.Convert.ToString(m_nIdBase);
+		}
+		~InspectorWrapper(){
+		}
+
+		private void InspectorWrapper_Close()
+		{
+			try
+			{
+				// can happen if this was a Button by itself in the UI, i.e. the ContactSave
+				if(m_MommaButton != null)
+				{
+					// hide the toolbar
+					Utilities.HideValrariaToolbar(m_Inspector, m_sToolbarName);
+					// only necessary if Inspector is being used
+					m_MommaButton.Inspector_Close(this);
+					m_Inspector = null;
+					m_Inspector_Button = null;
+					m_MommaButton = null;
+				}
+			}
+			catch(System.Exception e)
+			{
+				UtilitiesShowException.ShowException(e);
+			}
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using Microsoft.Office.Core;
+
+namespace BrivoRia
+{
+    class OptionsButton: BaseButton
+    {
+        private Connect m_Host;
+
+        #region button_events
+        private void m_Button_Click_Explorer(CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            ButtonClickHandler(m_Host);
+        }
+        #endregion
+
+        public static void ButtonClickHandler(Connect host)
+        {
+            if (Options.ShowDialog(host.Application))
+            {
+                host.EnableSyncButton( Options.m_bEnableSyncButton );
+                host.SyncManager.ScheduleNextSync();
+                host.SyncManager.ScheduleNextAutosave(true); // update date settings
+            }
+        }     
+    }
+}

@@ -1,0 +1,703 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Resources;
+using System.Runtime.InteropServices;
+using Valraria.SharedUtilities.Calculation;
+using Valraria.SharedUtilities;
+
+namespace Valraria.Data
+{
+    public partial class AbEntryAccess : MxAbAccess
+    {
+        private ConfigSettingAccess m_cfgSettingAccess;
+        private EntityRightsAccess m_entityRightsAccess;
+        private ColumnSetupAccess m_csAccess;
+        private BridaTix.IAccount m_MaAcctObject;
+        private BridaTix.IRowLevelRights m_MaRowLevelRightsObject;
+
+        /// <summary>
+        /// If any setup step throws, the base dispose runs so objects already created are released
+        /// before the exception propagates.
+        /// </summary>
+        public AbEntryAccess(BridaTix.IMaHost pMaHost, string sLoginString)
+        {
+            bool flag = false;
+            try
+            {
+                InitAbFields(ref pMaHost, sLoginString);
+                this.m_MaAcctObject = pMaHost.CreateObject(Resources.AccountOfAddressBook, sLoginString) as BridaTix.IAccount;
+                this.m_MaRowLevelRightsObject = nr.CreateObject(Resources.RowLevelRights, this.pn) as BridaTix.IRowLevelRights;
+                m_cfgSettingAccess = (ConfigSettingAccess)null;
+                m_entityRightsAccess = (EntityRightsAccess)null;
+                this.m_csAccess = (ColumnSetupAccess)null;
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The select state is cleared before the COM references are released.
+        /// </summary>
+        private void ClearMaAccessObjects()
+        {
+            this.m_MaAcctObject.Clear();
+            this.m_MaRowLevelRightsObject.Clear();
+            MxAccess.nv(this.m_MaAcctObject);
+            MxAccess.nv(this.m_MaRowLevelRightsObject);
+        }
+
+        public AbEntryList ReadList(string sSearchString, int iMaxRecords)
+        {
+            ArrayList pUdfTypeIdList = new ArrayList();
+            return this.ReadListFull(sSearchString, pUdfTypeIdList, iMaxRecords);
+        }
+
+        public AbEntryList ReadList(string sSearchString)
+        {
+            return this.ReadList(sSearchString, 0);
+        }
+
+        public AbEntryList ReadList()
+        {
+            return this.ReadList("", 0);
+        }
+
+        public ArrayList ReadKeyList(string sSearchString)
+        {
+            return this.ReadKeyList(sSearchString, 0);
+        }
+
+        public ArrayList ReadKeyList(string sSearchString, int iMaxRecords)
+        {
+            ArrayList arrayList = new ArrayList();
+            try
+            {
+                // Clear current selects.
+                this.m_MaAcctObject.Clear();
+
+                bool isAllRecords = false;
+                bool isFavoriteOnly = false;
+                // A search string that starts with the all-records marker (either form) selects
+                // through a saved result list, and one that starts with the favourite marker
+                // selects from a favourite list; any other string, including an empty one, runs a
+                // filtered select. If both markers match, the favourite branch wins.
+                if (0 == sSearchString.IndexOf(Resources.SearchType_AllRecords) || 0 == sSearchString.IndexOf(Resources.SearchType_AllRecords_sl))
+                {
+                    isAllRecords = true;
+                }
+                if (0 == sSearchString.IndexOf(Resources.SearchType_FavoriteOnly))
+                {
+                    isFavoriteOnly = true;
+                }
+
+                bool flag1 = false;
+                if (isFavoriteOnly)
+                {
+                    AbEntrySearchString asc = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    asc.SetFilters(ref this.m_MaAcctObject);
+                    flag1 = this.m_MaAcctObject.SelectFromFavoriteList(asc.FavoriteId);
+                    if (asc != null)
+                        asc.Dispose();
+                }
+                else if (isAllRecords)
+                {
+                    AbEntrySearchString asc = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    asc.SetFilters(ref this.m_MaAcctObject);
+                    flag1 = this.m_MaAcctObject.SelectWithList((object)asc.ResultListCode);
+                    if (asc != null)
+                        asc.Dispose();
+                }
+                else
+                {
+                    // The outer filter group is opened first and a nested group second; the nested
+                    // one holds the four entry-type LIKE filters and is closed at the first
+                    // EndSelectFilter, while the outer one stays open so the search-string filters
+                    // join it before the second EndSelectFilter.
+                    this.m_MaAcctObject.BeginSelectFilter(true);
+                    this.m_MaAcctObject.BeginSelectFilter(false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Company, false, false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Individual, false, false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Contact, false, false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Inactive_Contact, false, false);
+                    this.m_MaAcctObject.EndSelectFilter();
+
+                    AbEntrySearchString asc = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    // An empty search string adds no filters, so only the entry-type filters
+                    // apply. The search-string object is still read below for a partner file name,
+                    // so it must stay alive until then.
+                    if (sSearchString != null && 0 < sSearchString.Length)
+                    {
+                        asc.SetFilters(ref this.m_MaAcctObject);
+                        if (asc != null)
+                            asc.Dispose();
+                    }
+                    this.m_MaAcctObject.EndSelectFilter();
+                    this.m_MaAcctObject.SetSortOrder(Resources.Sort_AbEntry_Common);
+
+                    // When the search string names a partner file, the select is delegated to the
+                    // partner and the record limit is not passed on.
+                    if (string.IsNullOrEmpty(asc.PartnerFileName))
+                    {
+                        flag1 = this.m_MaAcctObject.Select(iMaxRecords);
+                    }
+                    else
+                    {
+                        flag1 = this.m_MaAcctObject.SelectByPartner(asc.PartnerFileName, asc.PartnerCommandLine);
+                    }
+                }
+
+                // A failed select with event code 2007 is treated as an empty result and returns
+                // an empty list; any other failure code is raised with the layer's own
+                // description.
+                if (flag1)
+                {
+                    MxKey mxKey = new MxKey();
+                    // The same key object is reused for every row; only its string form is stored,
+                    // so each list item is a separate string. A row whose record type matches none
+                    // of the branches keeps the previous row's key values.
+                    do
+                    {
+                        if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Company))
+                        {
+                            mxKey.ObjectName = Resources.EntityName_Company;
+                            // Keys take the form "client id, delimiter, contact number", for
+                            // example client 42 and contact 7 give "42" + delimiter + "7".
+                            mxKey.Value = this.m_MaAcctObject.Client_Id.ToString() + Resources.FirstLevelDelim + Convert.ToString(this.m_MaAcctObject.Contact_Number);
+                        }
+                        else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Individual))
+                        {
+                            mxKey.ObjectName = Resources.EntityName_Individual;
+                            mxKey.Value = this.m_MaAcctObject.Client_Id.ToString() + Resources.FirstLevelDelim + Convert.ToString(this.m_MaAcctObject.Contact_Number);
+                        }
+                        else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Contact) || 0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Inactive_Contact))
+                        {
+                            mxKey.ObjectName = Resources.EntityName_Contact;
+                            mxKey.Value = this.m_MaAcctObject.Client_Id.ToString() + Resources.FirstLevelDelim + Convert.ToString(this.m_MaAcctObject.Contact_Number);
+                        }
+                        arrayList.Add((object)mxKey.ToString());
+                    }
+                    while (this.m_MaAcctObject.GetNext());
+                    this.m_MaAcctObject.EndSelect();
+                }
+                else if (2007 != this.m_MaAcctObject.GetLastEventCode())
+                    throw new MxMaAccessReadException(this.m_MaAcctObject.GetLastEventDesc());
+            }
+            catch (COMException ex)
+            {
+                // COM failures are rewrapped with the full exception text, so callers only need to
+                // handle the access layer's own exception types.
+                throw new MxMaAccessComException(ex.ToString());
+            }
+            return arrayList;
+        }
+
+        /// <summary>
+        /// Reads full entry objects for a search string. Custom fields are loaded only when type
+        /// ids are given, and full-read rights only when requested. A non-empty sort field replaces
+        /// the common sort, and the extra condition applies only to a plain filtered search.
+        /// </summary>
+        public AbEntryList ReadListFull(string sSearchString, string sExtraCondition, ArrayList pUdfTypeIdList, bool readFullReadAccessValues, string sSortField, int iMaxRecords)
+        {
+            bool flag2 = true;
+            AbEntryList abEntryList = new AbEntryList();
+            User loggedInUserLight = this.GetLoggedInUserLight(this.pn);
+            // The rights helper is created on first use and kept for later calls on this instance.
+            if (this.m_entityRightsAccess == null)
+            {
+                this.m_entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
+            }
+
+            try
+            {
+                this.m_MaAcctObject.Clear();
+
+                bool isAllRecords = false;
+                bool isFavoriteOnly = false;
+                if (0 == sSearchString.IndexOf(Resources.SearchType_AllRecords) || 0 == sSearchString.IndexOf(Resources.SearchType_AllRecords_sl))
+                {
+                    isAllRecords = true;
+                }
+                if (0 == sSearchString.IndexOf(Resources.SearchType_FavoriteOnly))
+                {
+                    isFavoriteOnly = true;
+                }
+
+                bool flag = false;
+                if (isFavoriteOnly)
+                {
+                    // Only favourite-list reads are capped here, since that select takes no record
+                    // limit. A limit of -1 or less means no cap, and every other branch leaves the
+                    // flag true and relies on the select's own limit.
+                    flag2 = iMaxRecords <= -1;
+                    AbEntrySearchString absEntrySearchString3 = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    absEntrySearchString3.SetFilters(ref this.m_MaAcctObject);
+                    flag = this.m_MaAcctObject.SelectFromFavoriteList(absEntrySearchString3.FavoriteId);
+                    if (absEntrySearchString3 != null)
+                        absEntrySearchString3.Dispose();
+                }
+                else if (isAllRecords)
+                {
+                    AbEntrySearchString absEntrySearchString5 = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    absEntrySearchString5.SetFilters(ref this.m_MaAcctObject);
+                    flag = this.m_MaAcctObject.SelectWithList((object)absEntrySearchString5.ResultListCode);
+                    if (absEntrySearchString5 != null)
+                        absEntrySearchString5.Dispose();
+                }
+                else
+                {
+                    this.m_MaAcctObject.BeginSelectFilter(true);
+                    this.m_MaAcctObject.BeginSelectFilter(false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Company, false, false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Individual, false, false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Contact, false, false);
+                    this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Inactive_Contact, false, false);
+                    this.m_MaAcctObject.EndSelectFilter();
+
+                    AbEntrySearchString absEntrySearchString = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    if (sSearchString != null && 0 < sSearchString.Length)
+                    {
+                        absEntrySearchString.SetFilters(ref this.m_MaAcctObject);
+                        if (absEntrySearchString != null)
+                            absEntrySearchString.Dispose();
+                    }
+
+                    this.m_MaAcctObject.EndSelectFilter();
+
+                    if (!string.IsNullOrEmpty(sExtraCondition))
+                    {
+                        this.m_MaAcctObject.AddExtraCondition(sExtraCondition);
+                    }
+                    if (!string.IsNullOrEmpty(sSortField))
+                    {
+                        this.m_MaAcctObject.SetSortOrder(sSortField);
+                    }
+                    else
+                    {
+                        this.m_MaAcctObject.SetSortOrder(Resources.Sort_AbEntry_Common);
+                    }
+
+                    if (string.IsNullOrEmpty(absEntrySearchString.PartnerFileName))
+                    {
+                        flag = this.m_MaAcctObject.Select(iMaxRecords);
+                    }
+                    else
+                    {
+                        flag = this.m_MaAcctObject.SelectByPartner(absEntrySearchString.PartnerFileName, absEntrySearchString.PartnerCommandLine);
+                    }
+                }
+
+                if (flag)
+                {
+                    Dictionary<string, MxFieldList> dictionary = (Dictionary<string, MxFieldList>)null;
+                    Dictionary<string, List<EntityRightsRecord>> dictionary2 = (Dictionary<string, List<EntityRightsRecord>>)null;
+                    Dictionary<int, string> dictionary3 = new Dictionary<int, string>();
+                    Dictionary<int, UdfDefinition> dictionary4 = new Dictionary<int, UdfDefinition>();
+                    // The current time is cut down to midnight, so date-based custom field values
+                    // are worked out against the whole day: 14:35 on a given day becomes 00:00 of
+                    // that day.
+                    DateTime now = this.ps();
+                    now = new DateTime(now.Year, now.Month, now.Day);
+                    // Custom field values for the whole result set are read in one pass before the
+                    // row loop and looked up for each entry, rather than queried row by row.
+                    if (0 < pUdfTypeIdList.Count)
+                    {
+                        List<int> iFieldMasks = new List<int>();
+                        UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
+                        udfAccess.fieldNamesResource = this.fieldNamesResource;
+                        udfAccess.alternateFieldNamesResource = this.alternateFieldNamesResource;
+                        udfAccess.nq = this.nq;
+                        udfAccess.nu = false;
+                        this.qn(udfAccess, new AbEntry().Key, TableID.AbEntry, pUdfTypeIdList, iFieldMasks, dictionary4, dictionary3);
+                        dictionary = udfAccess.avl(this.m_MaAcctObject, iFieldMasks);
+                    }
+                    // Rights records for the whole result are fetched in one batch and then
+                    // matched to rows by their machine id and sequence number key.
+                    if (readFullReadAccessValues)
+                    {
+                        dictionary2 = this.m_entityRightsAccess.btp(this.m_MaAcctObject);
+                    }
+                    int num = 0;
+                    string localDataPath = MxAbObject.iu(this.nr, this.pn);
+                    do
+                    {
+                        // With a cap, the counter is checked before the row is read, so at most
+                        // iMaxRecords rows are built. A cap of 0 still stops at the first row
+                        // because the check comes first.
+                        if (!flag2)
+                        {
+                            if (num >= iMaxRecords)
+                                break;
+                            else
+                                ++num;
+                        }
+                        AbEntry abEntry = (AbEntry)null;
+                        if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Company))
+                        {
+                            Company company2 = new Company(this.nu);
+                            company2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
+                            if (company2.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
+                            {
+                                this.bkf((AbEntry)company2, false);
+                                this.bkm((AbEntry)company2, dictionary, dictionary3, dictionary4, now);
+                                bool flag4 = this.bkt(loggedInUserLight, (AbEntry)company2);
+                                // The account manager stays editable when the user passes the
+                                // check above or when no manager is set yet; otherwise a user who
+                                // fails it cannot change an existing manager.
+                                int num2;
+                                if (!flag4 && !string.IsNullOrEmpty(company2.AccountManager.m_sValue))
+                                    num2 = 0;
+                                else
+                                    num2 = 1;
+                                company2.AccountManager.m_bModifiable = num2 != 0;
+                                // The territory can be changed only by a user who passes the same
+                                // check.
+                                company2.Territory.m_bModifiable = flag4;
+                                abEntryList.Add(company2);
+                                abEntry = company2;
+                            }
+                        }
+                        else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Individual))
+                        {
+                            Individual individual3 = new Individual(this.nu);
+                            individual3.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
+                            if (individual3.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
+                            {
+                                this.bkf((AbEntry)individual3, false);
+                                this.bkm((AbEntry)individual3, dictionary, dictionary3, dictionary4, now);
+                                bool flag4 = this.bkt(loggedInUserLight, (AbEntry)individual3);
+                                int num2;
+                                if (!flag4 && !string.IsNullOrEmpty(individual3.AccountManager.m_sValue))
+                                    num2 = 0;
+                                else
+                                    num2 = 1;
+                                individual3.AccountManager.m_bModifiable = num2 != 0;
+                                individual3.Territory.m_bModifiable = flag4;
+                                abEntryList.Add(individual3);
+                                abEntry = individual3;
+                            }
+                        }
+                        else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Contact) || 0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Inactive_Contact))
+                        {
+                            Contact contact2 = new Contact(this.nu);
+                            contact2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
+                            if (contact2.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
+                            {
+                                this.bkf((AbEntry)contact2, false);
+                                this.bkm((AbEntry)contact2, dictionary, dictionary3, dictionary4, now);
+                                int num2;
+                                // Contacts use the user's sales-manager right rather than the
+                                // per-entry check, and their territory flag is left unchanged.
+                                if (!loggedInUserLight.Rights.SalesManager.Value && !string.IsNullOrEmpty(contact2.AccountManager.m_sValue))
+                                    num2 = 0;
+                                else
+                                    num2 = 1;
+                                contact2.AccountManager.m_bModifiable = num2 != 0;
+                                abEntryList.Add(contact2);
+                                abEntry = contact2;
+                            }
+                        }
+                        // Rights are only attached to entries that were built, so rows that fail
+                        // to load or have an unknown record type get no rights and are not in the
+                        // list.
+                        if (readFullReadAccessValues && abEntry != null)
+                        {
+                            List<EntityRightsRecord> rightsRecordsList = (List<EntityRightsRecord>)null;
+                            // The rights key uses the data machine id and sequence number, which
+                            // differ from the client id and contact number used in entry keys.
+                            string key = string.Concat((object)this.m_MaAcctObject.Data_Machine_Id, (object)Resources.FirstLevelDelim, (object)Convert.ToString(this.m_MaAcctObject.Sequence_Number));
+                            if (dictionary2.ContainsKey(key))
+                                rightsRecordsList = dictionary2[key];
+                            abEntry.m_FullReadAccessRights = this.m_entityRightsAccess.btq(rightsRecordsList, 1, this.m_MaAcctObject.Data_Machine_Id, this.m_MaAcctObject.Sequence_Number, this.m_MaAcctObject.ReadPriv, this.m_MaAcctObject.ReadOnly_Id, this.m_MaAcctObject.Private, this.m_MaAcctObject.Owner_Id);
+                        }
+                    }
+                    while (this.m_MaAcctObject.GetNext());
+                    this.m_MaAcctObject.EndSelect();
+                }
+                else if (2007 != this.m_MaAcctObject.GetLastEventCode())
+                    throw new MxMaAccessReadException(this.m_MaAcctObject.GetLastEventDesc());
+            }
+            catch (COMException ex)
+            {
+                throw new MxMaAccessComException(ex.ToString());
+            }
+            return abEntryList;
+        }
+
+        public AbEntryList ReadListFull(string sSearchString, string sExtraCondition, ArrayList pUdfTypeIdList, bool readFullReadAccessValues, int iMaxRecords)
+        {
+            return this.ReadListFull(sSearchString, sExtraCondition, pUdfTypeIdList, readFullReadAccessValues, "", iMaxRecords);
+        }
+
+        public AbEntryList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, bool readFullReadAccessValues, int iMaxRecords)
+        {
+            return this.ReadListFull(sSearchString, (string)null, pUdfTypeIdList, readFullReadAccessValues, iMaxRecords);
+        }
+
+        public AbEntryList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, int iMaxRecords)
+        {
+            return this.ReadListFull(sSearchString, pUdfTypeIdList, false, iMaxRecords);
+        }
+
+        public CompanyList ReadCompanyOnlyList(string sSearchString, int iMaxRecords)
+        {
+            CompanyList companyList = new CompanyList();
+            // The entity name is folded into the search string, so the typed cast only expects
+            // entries of that type; any other entry would be added as null by the "as" cast.
+            foreach (object entry in (IEnumerable)this.ReadList(this.bks(sSearchString, Resources.EntityName_Company), iMaxRecords))
+                companyList.Add(entry as Company);
+            return companyList;
+        }
+
+        public IndividualList ReadIndividualOnlyList(string sSearchString, int iMaxRecords)
+        {
+            IndividualList individualList = new IndividualList();
+            foreach (object entry in (IEnumerable)this.ReadList(this.bks(sSearchString, Resources.EntityName_Individual), iMaxRecords))
+                individualList.Add(entry as Individual);
+            return individualList;
+        }
+
+        public ContactList ReadContactOnlyList(string sSearchString, int iMaxRecords)
+        {
+            ContactList contactList = new ContactList();
+            foreach (object entry in (IEnumerable)this.ReadList(this.bks(sSearchString, Resources.EntityName_Contact), iMaxRecords))
+                contactList.Add(entry as Contact);
+            return contactList;
+        }
+
+        public NoteList ReadNoteList(string sAbEntryKey)
+        {
+            MxKey mxKey = new MxKey(sAbEntryKey);
+            // Note keys are accepted besides entry keys; any other key type is rejected before a
+            // child access object is created. The same check is repeated in each child list reader
+            // below.
+            if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
+                throw new MxKeyTypeException(sAbEntryKey);
+
+            NoteAccess noteAccess = new NoteAccess(this.nr, this.pn);
+            noteAccess.nu = this.nu;
+            // The child reader is given a key-based search string with no record limit, so every
+            // linked item is returned.
+            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
+            NoteList noteList = noteAccess.ReadList(str1, 0);
+            noteAccess.Dispose();
+            mxKey.Dispose();
+            return noteList;
+        }
+
+        public NoteList ReadNoteList(AbEntry pAbEntry)
+        {
+            string sAbEntryKey = pAbEntry.m_key.ToString();
+            return this.ReadNoteList(sAbEntryKey);
+        }
+
+        public AddressList ReadAddressList(string sAbEntryKey)
+        {
+            MxKey mxKey = new MxKey(sAbEntryKey);
+            if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
+                throw new MxKeyTypeException(sAbEntryKey);
+
+            AddressAccess addressAccess = new AddressAccess(this.nr, this.pn);
+            addressAccess.nu = this.nu;
+            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
+            AddressList addressList = addressAccess.ReadList(str1, 0);
+            addressAccess.Dispose();
+            mxKey.Dispose();
+            return addressList;
+        }
+
+        public AddressList ReadAddressList(AbEntry pAbEntry)
+        {
+            string sAbEntryKey = pAbEntry.m_key.ToString();
+            return this.ReadAddressList(sAbEntryKey);
+        }
+
+        public OpportunityList ReadOpportunityList(string sAbEntryKey)
+        {
+            MxKey mxKey = new MxKey(sAbEntryKey);
+            if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
+                throw new MxKeyTypeException(sAbEntryKey);
+
+            OpportunityAccess opportunityAccess = new OpportunityAccess(this.nr, this.pn);
+            opportunityAccess.nu = this.nu;
+            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
+            OpportunityList opportunityList = opportunityAccess.ReadList(str1, 0);
+            opportunityAccess.Dispose();
+            mxKey.Dispose();
+            return opportunityList;
+        }
+
+        public OpportunityList ReadOpportunityList(AbEntry pAbEntry)
+        {
+            string sAbEntryKey = pAbEntry.m_key.ToString();
+            return this.ReadOpportunityList(sAbEntryKey);
+        }
+
+        public TaskList ReadTaskList(string sAbEntryKey)
+        {
+            MxKey mxKey = new MxKey(sAbEntryKey);
+            if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
+                throw new MxKeyTypeException(sAbEntryKey);
+
+            TaskAccess taskAccess = new TaskAccess(this.nr, this.pn);
+            taskAccess.nu = this.nu;
+            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
+            TaskList taskList = taskAccess.ReadList(str1, 0);
+            taskAccess.Dispose();
+            mxKey.Dispose();
+            return taskList;
+        }
+
+        public TaskList ReadTaskList(AbEntry pAbEntry)
+        {
+            string sAbEntryKey = pAbEntry.m_key.ToString();
+            return this.ReadTaskList(sAbEntryKey);
+        }
+
+        public DocumentList ReadDocumentList(string sAbEntryKey)
+        {
+            MxKey mxKey = new MxKey(sAbEntryKey);
+            if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
+                throw new MxKeyTypeException(sAbEntryKey);
+
+            DocumentAccess documentAccess = new DocumentAccess(this.nr, this.pn);
+            documentAccess.nu = this.nu;
+            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
+            DocumentList documentList = documentAccess.ReadList(str1, 0);
+            documentAccess.Dispose();
+            mxKey.Dispose();
+            return documentList;
+        }
+
+        public DocumentList ReadDocumentList(AbEntry pAbEntry)
+        {
+            string sAbEntryKey = pAbEntry.m_key.ToString();
+            return this.ReadDocumentList(sAbEntryKey);
+        }
+
+        public CSCaseList ReadCSCaseList(string sAbEntryKey)
+        {
+            MxKey mxKey = new MxKey(sAbEntryKey);
+            if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
+                throw new MxKeyTypeException(sAbEntryKey);
+
+            CSCaseAccess csCaseAccess = new CSCaseAccess(this.nr, this.pn);
+            csCaseAccess.nu = this.nu;
+            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
+            CSCaseList csCaseList = csCaseAccess.ReadList(str1, 0);
+            csCaseAccess.Dispose();
+            mxKey.Dispose();
+            return csCaseList;
+        }
+
+        public CSCaseList ReadCSCaseList(AbEntry pAbEntry)
+        {
+            string sAbEntryKey = pAbEntry.m_key.ToString();
+            return this.ReadCSCaseList(sAbEntryKey);
+        }
+
+        public void RefreshMandatoryFieldProperty(AbEntry pAbEntry)
+        {
+            pAbEntry.CheckMandatoryFields();
+        }
+
+        /// <summary>
+        /// Only full access is reported; an entry that grants read access alone returns false here.
+        /// </summary>
+        public bool IsFullAccessGranted(string sAbEntryKey)
+        {
+            if (this.m_entityRightsAccess == null)
+            {
+                this.m_entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
+            }
+
+            bool fullAccess = false;
+
+            string loginUserId = this.qm();
+
+            bool hasReadAccess = false;
+            this.m_entityRightsAccess.CheckUserAccessRights(sAbEntryKey, User.ks(loginUserId), ref fullAccess, ref hasReadAccess);
+
+            return fullAccess;
+        }
+
+        public bool IsReadAccessGranted(string sAbEntryKey)
+        {
+            if (this.m_entityRightsAccess == null)
+            {
+                this.m_entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
+            }
+
+            bool ret = false;
+
+            string loginUserId = this.qm();
+
+            bool fullAccess = false;
+            bool hasReadAccess = false;
+            this.m_entityRightsAccess.CheckUserAccessRights(sAbEntryKey, User.ks(loginUserId), ref fullAccess, ref hasReadAccess);
+
+            // Either full access or read access is enough; full access implies read access here.
+            if (fullAccess)
+            {
+                ret = true;
+            }
+            else if (hasReadAccess)
+            {
+                ret = true;
+            }
+            else
+            {
+                ret = false;
+            }
+
+            return ret;
+        }
+
+        public string GetAbEntryCustomString(string strID, string OwnerAddressBookKey, string OwnerAddressBookUserId)
+        {
+            ResourceManager resourceManager = new ResourceManager(Resources.AbEntryCustomStringsBaseName, this.GetType().Assembly);
+            NameValueCollection customStrings = MxAbObject.ji(OwnerAddressBookKey, OwnerAddressBookUserId);
+            string customString;
+            // A custom string defined for the owning address book takes precedence over the
+            // built-in resource. An id found in neither gives null.
+            if (customStrings[strID] != null)
+            {
+                customString = customStrings[strID];
+            }
+            else
+            {
+                customString = resourceManager.GetString(strID);
+            }
+            return customString;
+        }
+
+        /// <summary>
+        /// The fixed argument 1 selects the partner mode of the shared reader; descriptions come
+        /// back through the hashtable passed by reference.
+        /// </summary>
+        public AbEntryList ReadPartnerList(string sParentKey, ref Hashtable arrDescriptions)
+        {
+            return this.bls(sParentKey, 1, ref arrDescriptions);
+        }
+
+        public AbEntryList ReadPartnerList(Opportunity pOpportunity, ref Hashtable arrDescriptions)
+        {
+            string sParentKey = pOpportunity.m_key.ToString();
+            return this.ReadPartnerList(sParentKey, ref arrDescriptions);
+        }
+
+        public AbEntryList ReadPartnerList(AbEntry pAbEntry, ref Hashtable arrDescriptions)
+        {
+            string sParentKey = pAbEntry.m_key.ToString();
+            return this.ReadPartnerList(sParentKey, ref arrDescriptions);
+        }
+    }
+}

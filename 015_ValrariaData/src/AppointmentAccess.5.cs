@@ -1,0 +1,830 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Web;
+using Dart.PowerTCP.Mail;
+using BridaTix;
+using MimeKit;
+using OpenMcdf;
+
+namespace Valraria.Data
+{
+	public partial class AppointmentAccess : MxAbAccessFiscal
+	{
+		private void _GetSchedulingInfo(string _sScheduleKey, ref string _rsScheduleName, ref string _rsScheduleAssistant)
+		{
+			_rsScheduleName = "";
+			_rsScheduleAssistant = "";
+			MxKey sm_Key = new MxKey(_sScheduleKey);
+			if(!sm_Key.IsForObject(ar.coe(23077)))
+			{
+				throw new MxKeyTypeException(_sScheduleKey);
+			}
+			IEnumerator enumerator = new DetailFieldAccess(m_mxResourceManager, m_app).ReadUdfDefinitionAndUdfList(_sScheduleKey, false).GetEnumerator();
+			while(enumerator.MoveNext())
+			{
+				UdfDefinition udfDefinition = enumerator.Current as UdfDefinition;
+				int num = udfDefinition.m_iTypeId;
+				if(num == 60028)
+				{
+					MxField field = udfDefinition.m_Field;
+					if(field != null)
+					{
+						_rsScheduleName = field.ToFriendlyString(m_cultureInfo);
+					}
+				}
+				else if(num == 60025)
+				{
+					MxField field2 = udfDefinition.m_Field;
+					if(field2 != null)
+					{
+						_rsScheduleAssistant = field2.ToFriendlyString(m_cultureInfo);
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Builds two texts: stringBuilder3 becomes the note body, stringBuilder4 the message
+		/// stored in su, prefixed by the comma-trimmed address list. Any exception is swallowed, so
+		/// a failure leaves su partly built and notes possibly half inserted.
+		/// </summary>
+		private void getPersonalMessage(int _iOpCode, Appointment _pAppointment, string _strUsername, string _strPassword, string _strPort, bool _isSuntimeTimeZone, Appointment _pOldAppt, bool _sendUpdates)
+		{
+			ResourceManager resourceManager = new ResourceManager(ar.coe(30809), GetType().Assembly);
+			_pAppointment.OwnerAddressBook = AddressBookMaster.AddressBook(m_mxResourceManager, m_app);
+			_pAppointment.OwnerAddressBookUserId = GetCurrentLoggedInUserId();
+			su = "";
+			bool bLogEntries = true;
+			// A new appointment (op code 0) that carries a plan id is not logged as notes or
+			// journal entries.
+			if(_iOpCode == 0 && 0 < _pAppointment.PlanId.m_sValue.Length)
+			{
+				bLogEntries = false;
+			}
+			StringBuilder stringBuilder3 = new StringBuilder();
+			StringBuilder stringBuilder4 = new StringBuilder();
+			bool flag = false;
+			bool flag2 = false;
+			bool flag3 = false;
+			bool flag4 = false;
+			// While the appointment is not completed, a "complete" request (op code 3) is reported
+			// as a modification (op code 1).
+			if(_pAppointment.Completed.m_iValue == 0)
+			{
+				int iOpCode;
+				if(_iOpCode == 3)
+				{
+					iOpCode = 1;
+				}
+				else
+				{
+					iOpCode = _iOpCode;
+				}
+				_iOpCode = iOpCode;
+			}
+			switch(_iOpCode)
+			{
+				case 0:
+					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5889)));
+					flag = true;
+					break;
+				case 1:
+					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5906)));
+					flag2 = true;
+					break;
+				case 2:
+					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5924)));
+					flag3 = true;
+					break;
+				case 3:
+					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5941)));
+					flag4 = true;
+					break;
+			}
+			stringBuilder3.Append(ar.coe(5832));
+			stringBuilder4.Append(stringBuilder3.ToString());
+			try
+			{
+				string text = "";
+				string message = text;
+				string prStrEmail = text;
+				ArrayList list = new ArrayList();
+				Note note = new Note();
+				note.DateTime.Value = ConvertToUserTimeZone().ToString(MxDateTime.MxDateTimePattern);
+				NoteAccess noteAccess = new NoteAccess(m_mxResourceManager, m_app);
+				noteAccess.m_cultureInfo = m_cultureInfo;
+				UserAccess userAccess = new UserAccess(m_mxResourceManager, m_app);
+				userAccess.m_cultureInfo = m_cultureInfo;
+				User loggedInUser = GetLoggedInUser(m_app);
+				TimeZoneInfo timeZone = null;
+				bool flag5 = false;
+				userAccess.GetUserTimeZoneInfo(loggedInUser.Key, ref timeZone, ref flag5);
+				string value = "";
+				// A preset time zone label in sw wins; otherwise the label uses the user's
+				// daylight name only when the appointment falls in daylight time and the user's
+				// flag allows it.
+				if(sw != null)
+				{
+					value = sw;
+				}
+				else if(timeZone != null)
+				{
+					DateTime time = DateTime.Parse(_pAppointment.DateTime.ToString());
+					if(timeZone.IsDaylightSavingTime(time) && flag5)
+					{
+						value = ar.coe(5835) + timeZone.DaylightName + ar.coe(29781);
+					}
+					else
+					{
+						value = ar.coe(5835) + timeZone.StandardName + ar.coe(29781);
+					}
+				}
+				stringBuilder3.Append(_pAppointment.Text);
+				AppendNewLineString(ref stringBuilder3);
+				if(!string.IsNullOrEmpty(_strPort))
+				{
+					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5838)) + ar.coe(31526));
+					stringBuilder3.Append(_strPort);
+					AppendNewLineString(ref stringBuilder3);
+				}
+				stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5852)));
+				stringBuilder3.Append(ar.coe(31526));
+				stringBuilder3.Append(FormatAppointmentDesc(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
+				stringBuilder3.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
+				stringBuilder3.Append(ar.coe(31526));
+				stringBuilder3.Append(FormatOwnerDesc(resourceManager, _pAppointment));
+				stringBuilder3.Append(ar.coe(31526));
+				stringBuilder3.Append(FormatParentDesc(resourceManager, _pAppointment));
+				stringBuilder3.Append(ar.coe(31526));
+				stringBuilder3.Append(FormatUsersDesc(resourceManager, _pAppointment, ref prStrEmail, false, ref list));
+				stringBuilder3.Append(ar.coe(31526));
+				stringBuilder3.Append(FormatResourceDesc(resourceManager, _pAppointment, _pOldAppt, ref message, false, ref list, _isSuntimeTimeZone, true));
+				stringBuilder3.Append(ar.coe(31526));
+				stringBuilder3.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
+				// The address accumulators are reset so the second text collects addresses afresh,
+				// with the email flag set to true.
+				string text2 = "";
+				prStrEmail = text2;
+				message = text2;
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(ar.coe(5869));
+				stringBuilder4.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5852)));
+				stringBuilder4.Append(ar.coe(31526));
+				stringBuilder4.Append(FormatAppointmentDesc(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
+				stringBuilder4.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(FormatOwnerDesc(resourceManager, _pAppointment));
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(FormatParentDesc(resourceManager, _pAppointment));
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(FormatTaskId(resourceManager, _pAppointment, true));
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(FormatUsersDesc(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
+				stringBuilder4.Append(FormatNewEmailUsersDesc(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(FormatResourceDesc(resourceManager, _pAppointment, _pOldAppt, ref message, true, ref list, _isSuntimeTimeZone, false));
+				AppendNewLineString(ref stringBuilder4);
+				stringBuilder4.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
+				AppendHtmlLineBreak(ref stringBuilder4);
+				stringBuilder4.Append(FormatDetails(resourceManager, _pAppointment, list));
+				// Joins both address lists with the separator and trims separator characters from
+				// the ends, so an empty part leaves no dangling separator.
+				string text3 = (prStrEmail + ar.coe(5768) + message).Trim(ar.coe(5768).ToCharArray());
+				su = text3 + ar.coe(5771) + stringBuilder4.ToString();
+				note.Type.m_iValue = 5;
+				note.Text.m_sValue = stringBuilder3.ToString();
+				if(bLogEntries)
+				{
+					// Each op code is logged only when its own setting is on: schedule for 0,
+					// modified for 1 and 2, complete for 3.
+					if(flag && loggedInUser.Logging.ScheduleTaskToNote.Value || ((flag2 || flag3) && loggedInUser.Logging.ModifiedTaskToNote.Value || flag4 && loggedInUser.Logging.CompleteTaskToNote.Value))
+					{
+						// A linked master contact takes precedence; otherwise one note is written
+						// per lead key (parent type 19), and failing that one per address-book key
+						// (parent type 1).
+						if(0 < _pAppointment.MasterId.m_sValue.Length)
+						{
+							note.ClientId.m_sValue = _pAppointment.MasterId.m_sValue;
+							note.ContactNumber.m_iValue = _pAppointment.MasterNumber.m_iValue;
+							note.ParentType.m_iValue = MxAbObject.GetEntityTypeFromKey(_pAppointment.ParentKey.m_sValue, false);
+							noteAccess.Insert(note);
+						}
+						else if(0 < _pAppointment.m_pLeadKeys.Count)
+						{
+							IEnumerator enumerator = _pAppointment.m_pLeadKeys.GetEnumerator();
+							while(enumerator.MoveNext())
+							{
+								MxKey key = new MxKey(enumerator.Current.ToString());
+								note.ClientId.m_sValue = key.Value1;
+								// Key.Value2 must parse as an integer, otherwise int.Parse throws
+								// and the catch below ends all logging.
+								note.ContactNumber.m_iValue = int.Parse(key.Value2);
+								note.ParentType.m_iValue = 19;
+								noteAccess.Insert(note);
+							}
+						}
+						else
+						{
+							IEnumerator enumerator2 = _pAppointment.m_pAbEntryKeys.GetEnumerator();
+							while(enumerator2.MoveNext())
+							{
+								MxKey key2 = new MxKey(enumerator2.Current.ToString());
+								note.ClientId.m_sValue = key2.Value1;
+								note.ContactNumber.m_iValue = int.Parse(key2.Value2);
+								note.ParentType.m_iValue = 1;
+								noteAccess.Insert(note);
+							}
+						}
+					}
+					// The journal entry reuses the same note object, re-pointed at the logged-in
+					// user with contact number 0.
+					if(flag && loggedInUser.Logging.ScheduleTaskToJournal.Value || ((flag2 || flag3) && loggedInUser.Logging.ModifiedTaskToJournal.Value || flag4 && loggedInUser.Logging.CompleteTaskToJournal.Value))
+					{
+						note.ClientId.m_sValue = loggedInUser.UserId.ToString();
+						note.ContactNumber.m_iValue = 0;
+						note.ParentType.m_iValue = MxAbObject.GetEntityTypeFromKey(loggedInUser.Key, false);
+						noteAccess.Insert(note);
+					}
+				}
+			}
+			catch(Exception)
+			{
+			}
+		}
+		private void _GetSingleUserResourceSchedulingInfo(int _iOpCode, Appointment _pAppointment, string _strUsername, string _strPassword)
+		{
+			getPersonalMessage(_iOpCode, _pAppointment, _strUsername, _strPassword, "", true, null, true);
+		}
+		private void _GetPersonalMessage(int _iOpCode, Appointment _pAppointment)
+		{
+			string str = "";
+			getPersonalMessage(_iOpCode, _pAppointment, str, str, str, true, null, false);
+		}
+		/// <summary>
+		/// Adds a lead-entity relation for each linked address-book entry; keys whose first value
+		/// is empty are skipped.
+		/// </summary>
+		private void MaybeAddLeadandorEntityRelations(Appointment _pAppointment)
+		{
+			ArrayList m_pAbEntryKeys = _pAppointment.m_pAbEntryKeys;
+			if(m_pAbEntryKeys.Count <= 0)
+			{
+				return;
+			}
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_mxResourceManager, m_app);
+			IEnumerator enumerator = _pAppointment.m_pAbEntryKeys.GetEnumerator();
+			while(enumerator.MoveNext())
+			{
+				MxKey key = new MxKey(enumerator.Current.ToString());
+				string message = key.Value1;
+				int value = int.Parse(key.Value2);
+				if(0 < message.Length)
+				{
+					abEntryAccess.AddLeadEntityRelation(message, value);
+				}
+			}
+			((IDisposable)abEntryAccess).Dispose();
+		}
+		/// <summary>
+		/// Collects distinct, non-empty member key values, keeping first-seen order.
+		/// </summary>
+		private ArrayList GetUserArray(AppMemberList _pAppMemberList)
+		{
+			ArrayList arrayList = new ArrayList();
+			IEnumerator enumerator = _pAppMemberList.GetEnumerator();
+			while(enumerator.MoveNext())
+			{
+				string prStrEmail = (enumerator.Current as AppMember).m_key.Value;
+				if(!arrayList.Contains(prStrEmail) && 0 < prStrEmail.Length)
+				{
+					arrayList.Add(prStrEmail);
+				}
+			}
+			return arrayList;
+		}
+		/// <summary>
+		/// Plain string entries are added as they are (duplicates allowed) and set the text flag;
+		/// other entries are treated as members and deduplicated, and any that fail the cast are
+		/// ignored.
+		/// </summary>
+		private ArrayList GetLocationList(LocationList _gLocationList, ref bool _gbTextObtained)
+		{
+			_gbTextObtained = false;
+			ArrayList arrayList = new ArrayList();
+			IEnumerator enumerator = _gLocationList.GetEnumerator();
+			while(enumerator.MoveNext())
+			{
+				if(enumerator.Current.GetType().Equals(typeof(string)))
+				{
+					arrayList.Add(enumerator.Current.ToString());
+					_gbTextObtained = true;
+					continue;
+				}
+				try
+				{
+					string prStrEmail = (enumerator.Current as AppMember).m_key.Value;
+					if(!arrayList.Contains(prStrEmail) && 0 < prStrEmail.Length)
+					{
+						arrayList.Add(prStrEmail);
+					}
+				}
+				catch(Exception)
+				{
+				}
+			}
+			return arrayList;
+		}
+		private void UpdateDataEntityTable(string _sAppointmentKey, string _sOldMasterId, int _iOldMasterNumber, string _sMasterId, int _iMasterNumber, int _iEntityType, bool _bAvoidNonFollowerModification)
+		{
+			// Returns at once whenever any old master id or number is set, so rows are only
+			// rewritten when the previous master was empty.
+			if(0 < _sOldMasterId.Length || 0 < _iOldMasterNumber)
+			{
+				return;
+			}
+			// With nothing changed there is no work, unless recurring rows must be filtered, which
+			// still runs the update.
+			if(_sOldMasterId.CompareTo(_sMasterId) == 0 && _iOldMasterNumber == _iMasterNumber && !_bAvoidNonFollowerModification)
+			{
+				return;
+			}
+			sy.Clear();
+			MxKey key = new MxKey(_sAppointmentKey);
+			if(!key.IsForObject(ar.coe(23077)))
+			{
+				throw new MxKeyTypeException(_sAppointmentKey);
+			}
+			sy.Appointment_Id = key.Value1;
+			if(!_bAvoidNonFollowerModification)
+			{
+				sy.Appointment_Number = int.Parse(key.Value2);
+			}
+			else
+			{
+				// The filter limits the select to incomplete rows of this appointment number dated
+				// from now on (the date format comes from a resource string).
+				sy.SubFilterStart(false, false);
+				sy.Completed = 0;
+				sy.Appointment_Number = int.Parse(key.Value2);
+				DateTime now = DateTime.Now;
+				sy.SetMinValue(ar.coe(7653), now.ToString(ar.coe(19272)), true);
+				sy.SubFilterEnd();
+			}
+			if(sy.Select(0))
+			{
+				do
+				{
+					// In the filtered mode only rows that belong to a recurrence (Recurring_Id not
+					// 0) are touched.
+					if(_bAvoidNonFollowerModification && sy.Recurring_Id == 0)
+					{
+						continue;
+					}
+					bool flag = false;
+					if(0 != sy.Master_Id.CompareTo(_sMasterId))
+					{
+						sy.Master_Id = _sMasterId;
+						flag = true;
+					}
+					if(sy.Master_Number != _iMasterNumber)
+					{
+						sy.Master_Number = _iMasterNumber;
+						flag = true;
+					}
+					// An entity type change alone is enough to write the row; otherwise the row is
+					// skipped unless the master id or number changed.
+					if(sy.Entity_Type != _iEntityType)
+					{
+						sy.Entity_Type = _iEntityType;
+					}
+					else if(!flag)
+					{
+						continue;
+					}
+					sy.Update();
+				}
+				while(sy.GetNext());
+				sy.EndSelect();
+			}
+			sy.Clear();
+		}
+		/// <summary>
+		/// Returns true when the owner is the current user or one of the users whose calendars the
+		/// current user may modify; that list is loaded once and cached in tk.
+		/// </summary>
+		private bool IsThereIsAmbiguousOwnerIdentity(string _sOwnerId)
+		{
+			string valueN = GetCurrentLoggedInUserId();
+			if(User.ParseUserId(valueN) == _sOwnerId)
+			{
+				return true;
+			}
+			if(tk == null)
+			{
+				tk = new HashSet<string>();
+				ta.Clear();
+				ta.User_Id = valueN;
+				if(ta.SelectCalendarUserModifyList())
+				{
+					do
+					{
+						string message = User.ParseUserId(ta.User_Id);
+						if(!tk.Contains(message))
+						{
+							tk.Add(message);
+						}
+					}
+					while(ta.GetNext());
+					ta.EndSelect();
+				}
+			}
+			return tk.Contains(_sOwnerId);
+		}
+		/// <summary>
+		/// Case-insensitive count of rows owned by key; true as soon as a second match is seen.
+		/// </summary>
+		private bool HasDuplicateOwnerKeys(AppointmentNativeRecordList sum, string key)
+		{
+			int matches = 0;
+			for(int i = 0; i < sum.Count; i++)
+			{
+				AppointmentNativeRecord appointmentNativeRecord = sum[i] as AppointmentNativeRecord;
+				if(key.ToUpper() == appointmentNativeRecord.Owner_Id.ToUpper())
+				{
+					matches++;
+					if(matches > 1)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+		/// <summary>
+		/// Returns the row to treat as the owner's row, or null when the appointment has no record
+		/// id; it may also reset or reassign pAppt.RecordId as a side effect.
+		/// </summary>
+		private AppointmentNativeRecord UpdateAppointmentNativeRecordTable(Appointment pAppt)
+		{
+			AppointmentNativeRecord ownerRecord = null;
+			if(pAppt.RecordId.m_iValue == 0)
+			{
+				return ownerRecord;
+			}
+			AppointmentNativeRecordList records = new AppointmentNativeRecordList();
+			sy.Clear();
+			sy.Record_Id = pAppt.RecordId.m_iValue;
+			if(sy.SelectAllRelated(false))
+			{
+				do
+				{
+					AppointmentNativeRecord appointmentNativeRecord2 = GetEngage(sy);
+					if(pAppt.ContainsOwnerOf(appointmentNativeRecord2))
+					{
+						// An owner-type row (Owner_Type 0) is kept as the owner record if none was
+						// found yet, or replaces an earlier one when its owner id matches the
+						// appointment owner ignoring case.
+						if(appointmentNativeRecord2.Owner_Type == 0 && (ownerRecord == null || pAppt.OwnerId.m_sValue.ToUpper() == appointmentNativeRecord2.Owner_Id.ToUpper()))
+						{
+							ownerRecord = appointmentNativeRecord2;
+						}
+						records.Add(appointmentNativeRecord2);
+					}
+					else
+					{
+						// Rows whose owner is no longer part of the appointment are deleted; if
+						// the deleted row was the one the appointment points at, the record id is
+						// cleared so a surviving row can be chosen below.
+						sy.Delete();
+						MxInteger recordId2 = pAppt.RecordId;
+						if(appointmentNativeRecord2.Record_Id == recordId2.m_iValue)
+						{
+							recordId2.m_iValue = 0;
+						}
+					}
+				}
+				while(sy.GetNext());
+				sy.EndSelect();
+			}
+			MxInteger recordId = pAppt.RecordId;
+			if(recordId.m_iValue == 0 && ownerRecord != null)
+			{
+				recordId.m_iValue = ownerRecord.Record_Id;
+			}
+			AppointmentNativeRecord message = null;
+			int num = 0;
+			if(0 < records.Count)
+			{
+				// The index is decremented after RemoveAt so the next pass looks at the element
+				// that moved into this slot; the do/while re-checks Count each time, so removal of
+				// the last element ends the loop.
+				do
+				{
+					AppointmentNativeRecord prStrEmail = records[num] as AppointmentNativeRecord;
+					if(!pAppt.ContainsAbEntry(prStrEmail.Client_Id, prStrEmail.Contact_Number))
+					{
+						sy.Clear();
+						sy.Record_Id = prStrEmail.Record_Id;
+						if(sy.Select(1))
+						{
+							// An owner row is only deleted when another row in the list shares its
+							// owner id; otherwise the single remaining row is kept and just
+							// detached from its contact.
+							if(prStrEmail.Owner_Type == 0 && HasDuplicateOwnerKeys(records, prStrEmail.Owner_Id))
+							{
+								sy.Delete();
+								int record_Id = prStrEmail.Record_Id;
+								if(record_Id == pAppt.RecordId.m_iValue)
+								{
+									// When the deleted row was the owner record, the previous row
+									// in the list becomes the fallback; num > 0 keeps records[num
+									// - 1] in range.
+									if(message == null && ownerRecord != null && ownerRecord.Record_Id == record_Id && prStrEmail.Owner_Type == 0 && num > 0)
+									{
+										message = records[num - 1] as AppointmentNativeRecord;
+									}
+									pAppt.RecordId.m_iValue = 0;
+								}
+								records.RemoveAt(num);
+								num--;
+							}
+							else
+							{
+								prStrEmail.Client_Id = "";
+								prStrEmail.Contact_Number = 0;
+								sy.Client_Id = "";
+								sy.Contact_Number = 0;
+								sy.Update();
+								if(prStrEmail.Owner_Type == 0 && (message == null || pAppt.OwnerId.m_sValue.ToUpper() == prStrEmail.Owner_Id.ToUpper()))
+								{
+									message = prStrEmail;
+								}
+							}
+							sy.EndSelect();
+						}
+						else
+						{
+							// The row disappeared between the two selects; drop it from the list
+							// and clear the record id if the appointment pointed at it.
+							MxInteger recordId3 = pAppt.RecordId;
+							if(prStrEmail.Record_Id == recordId3.m_iValue)
+							{
+								recordId3.m_iValue = 0;
+							}
+							records.RemoveAt(num);
+							num--;
+						}
+					}
+					num++;
+				}
+				while(num < records.Count);
+			}
+			// Only when every earlier candidate was removed does the fallback row become both the
+			// returned owner record and the appointment's record id.
+			recordId = pAppt.RecordId;
+			if(recordId.m_iValue == 0 && message != null)
+			{
+				ownerRecord = message;
+				recordId.m_iValue = message.Record_Id;
+			}
+			return ownerRecord;
+		}
+		/// <summary>
+		/// Counts users, locations and resources; with exactly one participant but several linked
+		/// contacts or leads the appointment is still treated as shared. For example, 1 user and 2
+		/// address-book keys gives 2.
+		/// </summary>
+		private void SetOwnerAsMember(Appointment _pAppt)
+		{
+			AppMemberList pAppMemberList = _pAppt.m_pUsers;
+			LocationList pLocationList = _pAppt.m_pLocations;
+			AppMemberList pDataInputMasterList = _pAppt.m_pResources;
+			int num14 = pLocationList.Count + pDataInputMasterList.Count;
+			int num15 = pAppMemberList.Count + num14;
+			if(num15 == 1)
+			{
+				if(_pAppt.m_pAbEntryKeys.Count > 1)
+				{
+					num15 = 2;
+				}
+				else if(_pAppt.m_pLeadKeys.Count > 1)
+				{
+					num15 = 2;
+				}
+			}
+			MxInteger type = _pAppt.Type;
+			int nTypeOfGrid = type.m_iValue;
+			// A shared appointment with Type 0 gets a random non-zero group value; a
+			// single-participant appointment with a non-zero value is reset to 0.
+			if(nTypeOfGrid == 0 && num15 > 1)
+			{
+				_pAppt.Type.m_iValue = MxObject.GetRandomNumber(1, int.MaxValue);
+			}
+			else if(nTypeOfGrid != 0 && num15 == 1)
+			{
+				type.m_iValue = 0;
+			}
+		}
+		/// <summary>
+		/// Copies the appointment onto every related row, fills empty client or lead links from the
+		/// first linked key, then re-reads and returns all related rows.
+		/// </summary>
+		private AppointmentNativeRecordList RemoveAndMaybeAddAppointmentNativeRecord(Appointment appt, bool setOwnerAsModifier, AppointmentNativeRecord keepOwnerKey, bool avoidReparenting, int appointmentNumber)
+		{
+			AppointmentNativeRecordList appointmentNativeRecordList = new AppointmentNativeRecordList();
+			if(appt.RecordId.m_iValue == 0)
+			{
+				return appointmentNativeRecordList;
+			}
+			sy.Clear();
+			sy.Record_Id = appt.RecordId.m_iValue;
+			if(sy.SelectAllRelated(false))
+			{
+				string m_sValue = "";
+				int contactNumber = 0;
+				IEnumerator enumerator = appt.m_pAbEntryKeys.GetEnumerator();
+				if(enumerator.MoveNext())
+				{
+					MxKey m_Key = new MxKey(enumerator.Current.ToString());
+					m_sValue = m_Key.Value1;
+					contactNumber = int.Parse(m_Key.Value2);
+				}
+				string _sLeadKeyUUID = "";
+				int _iLeadKeyNumber = 0;
+				IEnumerator enumerator2 = appt.m_pLeadKeys.GetEnumerator();
+				if(enumerator2.MoveNext())
+				{
+					MxKey m_Key2 = new MxKey(enumerator2.Current.ToString());
+					_sLeadKeyUUID = m_Key2.Value1;
+					_iLeadKeyNumber = int.Parse(m_Key2.Value2);
+				}
+				do
+				{
+					bool status = false;
+					// When setOwnerAsModifier is set, only the owner's own row takes the
+					// appointment's fields.
+					if(setOwnerAsModifier)
+					{
+						if(sy.Owner_Type == 0 && appt.OwnerId.m_sValue.ToUpper() == sy.Owner_Id.ToUpper())
+						{
+							status = appt.CopyToTable(sy, false, null);
+						}
+					}
+					else
+					{
+						status = appt.CopyToTable(sy, false, keepOwnerKey);
+					}
+					if(appt.Type.m_iValue != sy.Type)
+					{
+						int type = appt.Type.m_iValue;
+						sy.Type = type;
+						status = true;
+					}
+					if(sy.Client_Id == "" && m_sValue != "")
+					{
+						sy.Client_Id = m_sValue;
+						sy.Contact_Number = contactNumber;
+						status = true;
+					}
+					if(sy.Lead_Id == "" && _sLeadKeyUUID != "")
+					{
+						sy.Lead_Id = _sLeadKeyUUID;
+						sy.Lead_Number = _iLeadKeyNumber;
+						status = true;
+					}
+					// For other participants' rows of the same appointment number, the RSVP is
+					// cleared and Alert_Flag set to 2.
+					if(avoidReparenting && appt.OwnerId.m_sValue.ToUpper() != sy.Owner_Id.ToUpper())
+					{
+						int appointmentNumber2 = appt.AppointmentNumber.m_iValue;
+						if(appointmentNumber == appointmentNumber2)
+						{
+							sy.Rsvp = 0;
+							sy.Alert_Flag = 2;
+							status = true;
+						}
+					}
+					// A failed update stops the whole pass with an exception; rows updated earlier
+					// stay changed.
+					if(status && !sy.Update())
+					{
+						throw new MxMaAccessInsertException(sy.GetLastEventDesc());
+					}
+				}
+				while(sy.GetNext());
+				sy.EndSelect();
+			}
+			sy.Clear();
+			sy.Record_Id = appt.RecordId.m_iValue;
+			if(sy.SelectAllRelated(false))
+			{
+				do
+				{
+					appointmentNativeRecordList.Add(GetEngage(sy));
+				}
+				while(sy.GetNext());
+				sy.EndSelect();
+			}
+			return appointmentNativeRecordList;
+		}
+		/// <summary>
+		/// Inserts a participant row unless an equivalent one exists: type 101 matches on type
+		/// alone, other non-zero types on owner and type, and type 0 additionally needs the same
+		/// client and lead links.
+		/// </summary>
+		private void AddAppointmentOwner(Appointment _pAppt, AppointmentNativeRecordList sum, string _sOwnerId, int _iType, string _sClientKey, int _iContactNumber, string _sLeadKeyUUID, int _iLeadKeyNumber, bool _bSendUpdates)
+		{
+			bool flag = false;
+			for(int num2 = 0; num2 < sum.Count; num2++)
+			{
+				AppointmentNativeRecord engage2 = sum[num2] as AppointmentNativeRecord;
+				if(engage2.Owner_Type == _iType && _iType == 101 || engage2.Owner_Id.ToUpper() == _sOwnerId.ToUpper() && engage2.Owner_Type == _iType && _iType != 0 || engage2.Owner_Id.ToUpper() == _sOwnerId.ToUpper() && engage2.Owner_Type == _iType && _iType == 0 && engage2.Client_Id.ToUpper() == _sClientKey.ToUpper() && engage2.Contact_Number == _iContactNumber && engage2.Lead_Id.ToUpper() == _sLeadKeyUUID.ToUpper() && engage2.Lead_Number == _iLeadKeyNumber)
+				{
+					return;
+				}
+				if(engage2.Owner_Id.ToUpper() == _sOwnerId.ToUpper())
+				{
+					flag = true;
+				}
+			}
+			// An owner already present with different links gets a copy of their existing row with
+			// new links; zeroing the machine id and sequence number lets Insert create a new row.
+			if(flag && _iType == 0)
+			{
+				AppointmentNativeRecord engage = null;
+				for(int num = 0; num < sum.Count; num++)
+				{
+					AppointmentNativeRecord candidate = sum[num] as AppointmentNativeRecord;
+					if(candidate.Owner_Id.ToUpper() == _sOwnerId.ToUpper())
+					{
+						engage = candidate;
+						break;
+					}
+				}
+				if(engage == null)
+				{
+					return;
+				}
+				sy.Clear();
+				sy.Record_Id = engage.Record_Id;
+				if(!sy.Select(1))
+				{
+					return;
+				}
+				sy.Data_Machine_Id = 0;
+				sy.Sequence_Number = 0;
+				sy.Client_Id = _sClientKey;
+				sy.Contact_Number = _iContactNumber;
+				sy.Lead_Id = _sLeadKeyUUID;
+				sy.Lead_Number = _iLeadKeyNumber;
+				if(!sy.Insert())
+				{
+					throw new MxMaAccessInsertException(sy.GetLastEventDesc());
+				}
+				return;
+			}
+			sy.Clear();
+			_pAppt.CopyToTable(sy, true, null);
+			// For type 101 the owner id is a fixed resource value and the given id is kept in
+			// Text.
+			if(_iType == 101)
+			{
+				sy.Owner_Id = ar.coe(5983);
+				sy.Text = _sOwnerId;
+			}
+			else
+			{
+				sy.Owner_Id = _sOwnerId;
+				string value = _pAppt.OwnerId.m_sValue;
+				// The appointment owner's row carries the appointment's RSVP; other participants
+				// get Alert_Flag 2 only when updates are sent.
+				if(0 == value.CompareTo(_sOwnerId))
+				{
+					int rsvp = _pAppt.Rsvp.m_iValue;
+					sy.Rsvp = rsvp;
+				}
+				else if(_bSendUpdates)
+				{
+					sy.Alert_Flag = 2;
+				}
+			}
+			sy.Owner_Type = _iType;
+			sy.Client_Id = _sClientKey;
+			sy.Contact_Number = _iContactNumber;
+			sy.Lead_Id = _sLeadKeyUUID;
+			sy.Lead_Number = _iLeadKeyNumber;
+			int type = _pAppt.Type.m_iValue;
+			sy.Type = type;
+			int recurringId = _pAppt.RecurringId.m_iValue;
+			sy.Recurring_Id = recurringId;
+			if(!sy.Insert())
+			{
+				throw new MxMaAccessInsertException(sy.GetLastEventDesc());
+			}
+		}
+	}
+}

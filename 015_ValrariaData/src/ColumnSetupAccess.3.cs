@@ -1,0 +1,684 @@
+using BridaTix;
+using MaConfigLib;
+using Valraria.SharedUtilities;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+
+namespace Valraria.Data{
+	public partial class ColumnSetupAccess : MxAbAccessFiscal{
+		/// <summary>
+		/// Builds the opportunity view from a column setup. It returns an empty table with no
+		/// columns when the setup has no columns. A null users-and-groups hash is replaced by a
+		/// fresh lookup. forceCorporateCurrency is passed on to every row.
+		/// </summary>
+		public DataTable ReadOpportunityView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegatebool, bool forceCorporateCurrency){
+			Hashtable oParentHash = null;
+			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			bool bIsMaxRecordsExceeded;
+			int counter = 0;
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(mxApp, sDatabaseName), GetCultureInfo());
+			bHandlingUnknownField = false;
+			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
+			// With no columns there is nothing to select or display, so no records are read.
+			if(columnList.Count == 0){
+				return new DataTable();
+			}
+			ArrayList fieldList = GetColumnFieldList(columnList);
+			AddRequiredColumns(ref columnList, fieldList);
+			DataTable opportunityView = CreateViewTable(columnList);
+			Hashtable inputUserHash = pUsersAndGroupsHash;
+			if(null == pUsersAndGroupsHash){
+				inputUserHash = GetUsersAndGroupsHash();
+			}
+			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
+			Hashtable oTerritoryHash = GetTerritoryHash();
+			OpportunityAccess oppAccess = new OpportunityAccess(mxApp, sDatabaseName);
+			oppAccess.currentCultureInfo = currentCultureInfo;
+			oppAccess.bHandlingUnknownField = false;
+			// The limit is raised by one so that one extra record is fetched to show whether the
+			// caller's limit was passed. For example, a caller limit of 50 reads up to 51 records.
+			// Zero or a negative limit means no limit and is left unchanged.
+			if(iMaxRecords > 0){
+				iMaxRecords++;
+			}
+			OpportunityList opportunities = oppAccess.ReadListFull(sSearchString, fieldList, iMaxRecords);
+			//This check must be before the for loop because we may remove the last item from the list
+			if(iMaxRecords < 1){
+				bIsMaxRecordsExceeded = false;
+			} else{
+				// Here iMaxRecords already includes the extra record, so reaching it means at
+				// least one record more than the caller asked for. With a limit of 50, getting 51
+				// back sets the flag.
+				if(((opportunities != null) && (opportunities.Count > 0)) && (opportunities.Count > (iMaxRecords - 1))){
+					bIsMaxRecordsExceeded = true;
+				} else{
+					bIsMaxRecordsExceeded = false;
+				}
+			}
+			// The extra record exists only to set the flag. It is removed so the view holds at
+			// most the caller's limit, while the flag still tells the callback that more records
+			// exist.
+			if(bIsMaxRecordsExceeded){
+				opportunities.Remove(opportunities.Count - 1);
+			}
+			var resultSet = new ValueDataSet();
+			bool mentionsEntryPartner = false;
+			bool containsStatusWords = false;
+			HashSet<String> linkedObjects = new HashSet<String>();
+			// This pass over the columns records whether any column mentions the entry partner or
+			// the status placeholders. It also collects the distinct names that follow them, for
+			// the lookups built after the read.
+			for(int columnsCounter = 0; columnsCounter < columnList.Count; columnsCounter++){
+				var column = columnList.GetByIndex(columnsCounter) as Column;
+				column.UpdateInfo();
+				var text = column.Text.m_sValue;
+				mentionsEntryPartner |= text.IndexOf("@@EntrPartCentNo[Client_entry_number]", StringComparison.Ordinal) > -1;
+				containsStatusWords |= text.Contains("@@StatusWords.") || text.Contains("@@StatusChange.");
+				if(text.Contains("@@StatusChange.")){
+					var remainingText = text;
+					do{
+						var startIndex = remainingText.IndexOf("@@StatusChange.");
+						var closeParenthesisIndex = remainingText.IndexOf("”", startIndex);
+						if(closeParenthesisIndex < 0){
+							remainingText = "";
+						} else{
+							var name = remainingText.Substring(startIndex + 9, closeParenthesisIndex - startIndex - 9);
+							remainingText = remainingText.Substring(closeParenthesisIndex + 1);
+							bool testBool = linkedObjects.Contains(name);
+							if(!testBool)
+								linkedObjects.Add(name);
+						}
+					} while(remainingText.IndexOf("@@StatusChange.") >= 0);
+				}
+				if(text.Contains("@@StatusWords.")){
+					var remainingText = text;
+					do{
+						var startIndex = remainingText.IndexOf("@@StatusWords.");
+						var closeParenthesisIndex = remainingText.IndexOf("”", startIndex);
+						if(closeParenthesisIndex < 0){
+							remainingText = "";
+						} else{
+							var name = remainingText.Substring(startIndex + 9, closeParenthesisIndex - startIndex - 9);
+							remainingText = remainingText.Substring(closeParenthesisIndex + 1);
+							bool testBool = linkedObjects.Contains(name);
+							if(!testBool)
+								linkedObjects.Add(name);
+						}
+					} while(remainingText.IndexOf("@@StatusWords.") >= 0);
+				}
+				if(text.Contains("@@StatusWordsTime.")){
+					var remainingText = text;
+					do{
+						var startIndex = remainingText.IndexOf("@@StatusWordsTime.");
+						var closeParenthesisIndex = remainingText.IndexOf("”", startIndex);
+						if(closeParenthesisIndex < 0){
+							remainingText = "";
+						} else{
+							var name = remainingText.Substring(startIndex + 9, closeParenthesisIndex - startIndex - 9);
+							remainingText = remainingText.Substring(closeParenthesisIndex + 1);
+							bool testBool = linkedObjects.Contains(name);
+							if(!testBool)
+								linkedObjects.Add(name);
+						}
+					} while(remainingText.IndexOf("@@StatusWordsTime.") >= 0);
+				}
+			}
+			// oParentHash is filled through ref by this call. The parent lookups below depend on
+			// it, so this call must come before them.
+			resultSet = GetValueFromSqlDataSet(opportunities, fieldList, oppAccess, ref oParentHash, mentionsEntryPartner);
+			// The access object is passed into the data set read above, so it is disposed only
+			// after that read.
+			if(oppAccess != null){
+				oppAccess.Dispose();
+			}
+			// The stage table uses linkedObjects and containsStatusWords, so the column scan above
+			// must finish first.
+			resultSet.AddTwoLevelDictionary("StepNames", GetStageTable(opportunities, containsStatusWords, linkedObjects));
+			var entries = new AbEntryList();
+			foreach(string key in oParentHash.Keys){
+				if(oParentHash[key] != null)
+					entries.Add(oParentHash[key] as AbEntry);
+			}
+			resultSet.AddSingleRowDictionary("AccAbEntryCountryName", GetAbEntryAccountManagerTable(entries));
+			resultSet.AddSingleValueDictionary("OppEntryLostToCompetitor", GetOppEntryLostToTable(opportunities));
+			IEnumerator oppEnumerator = opportunities.GetEnumerator();
+			while(oppEnumerator.MoveNext()){
+				//Get the parent object (e.g. the AbEntry parent object of our Opportunity)
+				var oOpportunity = oppEnumerator.Current as Opportunity;
+				AbEntry oAbEntryItem;
+				if(oParentHash.Contains(oOpportunity.ParentKey.ToString()))
+					oAbEntryItem = oParentHash[oOpportunity.ParentKey.ToString()] as AbEntry;
+				else
+					oAbEntryItem = null;
+				// The security type is the type name without the namespace prefix, then a
+				// separator, then the status name. That separator character is stripped from the
+				// status name so the two parts stay distinct.
+				string rowSecurityType = oOpportunity.GetType().ToString().Replace("Valraria.", "") + "â" + oOpportunity.StatusName.ToString().Replace("”", "");
+
+				string rowKey = oOpportunity.m_key.ToString();
+
+				AddTheDataRow(opportunityView, oOpportunity, oAbEntryItem, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, currentCultureInfo, resultSet, forceCorporateCurrency);
+				// The callback runs once per added row. It gets the running row count, the table
+				// built so far and the over-limit flag.
+				if(onReadViewDelegatebool != null){
+					counter++;
+					onReadViewDelegatebool(counter, opportunityView, bIsMaxRecordsExceeded);
+				}
+			}
+			// Case sensitivity is set only after all rows are added.
+			opportunityView.CaseSensitive = true;
+			return opportunityView;
+		}
+		public DataTable ReadOpportunityView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash){
+			return ReadOpportunityView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null, false);
+		}
+		public DataTable ReadOpportunityView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString){
+			var myres = ReadOpportunityView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null, false);
+			return myres;
+		}
+		public DataTable ReadQuotaView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, int iRecordMode, Hashtable pUsersAndGroupsHash){
+			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			FiscalYearStartMonth fiscalYearStartMonth = ReadFiscalYearStartMonth();
+			QuotaList quotas = null;
+			DataTable quotaView = CreateQuotaViewTable(8);
+			if(null == pUsersAndGroupsHash)
+				GetUsersAndGroupsHash();
+			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
+			IQuotaView quotaObj;
+			Hashtable quotaHash;
+			double quota;
+			double closedSales;
+			List<double> quotas2 = null;
+			List<double> forecastWeightedList = null;
+			List<double> forecastUnweightedList = null;
+			List<double> closedSalesList = null;
+			List<double> lostSalesList = null;
+			int locationValue;
+			QuotaAccess ysAccess;
+			StringBuilder oKeyList;
+			int quNoOfMonth;
+			double quForecastVal;
+			double quProbVal;
+			double quForecastWtVal;
+			double quClosedVal;
+			double quCloseProbVal;
+			string rowKey;
+			string description;
+			string fiscalYear;
+			int integerValue;
+			string fiscalMonth;
+			ysAccess = new QuotaAccess(mxApp, sDatabaseName);
+			ysAccess.bHandlingUnknownField = false;
+			quotas = ysAccess.ReadList(sSearchString, iMaxRecords);
+			if(ysAccess != null){
+				ysAccess.Dispose();
+			}
+			quotaHash = new Hashtable();
+			oKeyList = new StringBuilder();
+			foreach(Quota item in quotas){
+				quotaHash[item.SortString.ToString()] = item.Key.ToString();
+				oKeyList.Append(item.SortString.ToString());
+				oKeyList.Append("|");
+			}
+			quotaObj = mxApp.CreateObject("MaQuotaView", sDatabaseName) as IQuotaView;
+			quotaObj.Clear();
+			// The quota sort strings are joined with '|' and the trailing separator is trimmed.
+			// For example, "A|B|" becomes "A|B".
+			quotaObj.SetEnumValue("SortString", oKeyList.ToString().TrimEnd("|".ToCharArray()));
+			// The quarter and year grouping below expect rows grouped per quota and in month
+			// order.
+			quotaObj.SetSortOrder("SortString");
+			quotaObj.SetSortOrder("MonthNumber");
+			if(quotaObj.Select(0)){
+				quForecastVal = 0;
+				quForecastWtVal = 0;
+				quProbVal = 0;
+				quCloseProbVal = 0;
+				quClosedVal = 0;
+				// This is the month number at which the fiscal year starts. It is used as the zero
+				// offset when placing months into the quarter lists.
+				quNoOfMonth = (int) fiscalYearStartMonth + 1;
+				quotas2 = new List<double>();
+				forecastWeightedList = new List<double>();
+				forecastUnweightedList = new List<double>();
+				closedSalesList = new List<double>();
+				lostSalesList = new List<double>();
+				do{
+					// Only records belonging to quotas returned by the search are used. Rows for
+					// other quotas are skipped without affecting the totals.
+					if(quotaHash.ContainsKey(Convert.ToString(quotaObj.Record_Id))){
+						if(0 == iRecordMode){
+							// Monthly row key: "Mth", the two-digit month, then the quota key.
+							// Month 3 gives "Mth03" followed by the key.
+							rowKey = ("Mth" + (System.Convert.ToString(quotaObj.MonthNumber).PadLeft(2, '0')) + quotaHash[Convert.ToString(quotaObj.Record_Id)].ToString());
+							description = GetFiscalMonthYearDisplayValue(0, quotaObj);
+							fiscalYear = System.Convert.ToString(quotaObj.FiscalYear) + System.Convert.ToString(GetFiscalMonthPosition(fiscalYearStartMonth, quotaObj.MonthNumber)).PadLeft(2, '0');
+							quota = quotaObj.Quota;
+							closedSales = quotaObj.ClosedSales;
+							double progressBar = 0;
+							// A zero or negative quota leaves progress at 0 rather than dividing.
+							// For example, 7500 closed against a 10000 quota gives 75, shown as
+							// "75%".
+							if(quota > 0){
+								progressBar = (closedSales / quota) * 100;
+							}
+							integerValue = (int) Math.Round(progressBar, 0);
+							AddQuotaViewRow(quotaView,
+								rowKey,
+								"Quota",
+								quotaObj.Name,
+								quotaObj.Name,
+								description,
+								fiscalYear,
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.Quota),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.Quota),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.ForecastWeighted),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.ForecastWeighted),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.ForecastUnweighted),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.ForecastUnweighted),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.ClosedSales),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.ClosedSales),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.LostSales),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.LostSales),
+								System.Convert.ToString(integerValue) + "%",
+								System.Convert.ToString(integerValue));
+						} else if(1 == iRecordMode){
+							//Fiscal Month is Quarterly
+							locationValue = quotaObj.MonthNumber - quNoOfMonth; //Number of month started from zero & fiscal Year Start
+							// Months from the fiscal start onward go in at their offset. Earlier
+							// months are appended after them. With a start value of 4, month 4
+							// lands at 0 and month 12 at 8, while month 1 is appended. List.Insert
+							// throws when the index is past Count, so rows must arrive in month
+							// order.
+							if(locationValue >= 0){
+								quotas2.Insert(locationValue, quotaObj.Quota);
+								forecastWeightedList.Insert(locationValue, quotaObj.ForecastWeighted);
+								forecastUnweightedList.Insert(locationValue, quotaObj.ForecastUnweighted);
+								closedSalesList.Insert(locationValue, quotaObj.ClosedSales);
+								lostSalesList.Insert(locationValue, quotaObj.LostSales);
+							} else{
+								quotas2.Add(quotaObj.Quota);
+								forecastWeightedList.Add(quotaObj.ForecastWeighted);
+								forecastUnweightedList.Add(quotaObj.ForecastUnweighted);
+								closedSalesList.Add(quotaObj.ClosedSales);
+								lostSalesList.Add(quotaObj.LostSales);
+							}
+							// Once twelve months are collected, four quarter rows are written at
+							// list positions 2, 5, 8 and 11. Position 2 gives quarter 1 and
+							// position 11 gives quarter 4. The totals reset after each quarter.
+							if(quotas2.Count > 11){
+								for(int i = 0; i < quotas2.Count; i++){
+									quForecastVal = quotas2[i] + quForecastVal;
+									quForecastWtVal = forecastWeightedList[i] + quForecastWtVal;
+									quProbVal = forecastUnweightedList[i] + quProbVal;
+									quClosedVal = closedSalesList[i] + quClosedVal;
+									quCloseProbVal = lostSalesList[i] + quCloseProbVal;
+									if(2 == i || 5 == i || 8 == i || 11 == i){
+										var qtrNumber = (i + 1) / 3; //i is a row index based on zero, and qtr is a count (which starts at 1)
+										rowKey = ("Qtr" + (System.Convert.ToString(qtrNumber).PadLeft(2, '0')) + quotaHash[Convert.ToString(quotaObj.Record_Id)].ToString());
+										description = String.Format("{0}Q{1}", System.Convert.ToString(quotaObj.FiscalYear), System.Convert.ToString(qtrNumber));
+										fiscalMonth = System.Convert.ToString(quotaObj.FiscalYear) + System.Convert.ToString(qtrNumber).PadLeft(2, '0');
+										integerValue = 0;
+										// A zero quarter quota leaves the percentage at 0. The
+										// percentage is closed sales over quota, rounded.
+										if(quForecastVal != 0){
+											integerValue = (int) Math.Round(quClosedVal / quForecastVal * 100, 0);
+										}
+										AddQuotaViewRow(quotaView,
+											rowKey,
+											"Quota",
+											quotaObj.Name,
+											quotaObj.Name,
+											description,
+											fiscalMonth,
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastWtVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastWtVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quProbVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quProbVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quClosedVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quClosedVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quCloseProbVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quCloseProbVal),
+											System.Convert.ToString(integerValue) + "%",
+											System.Convert.ToString(integerValue));
+										quForecastVal = 0;
+										quForecastWtVal = 0;
+										quProbVal = 0;
+										quClosedVal = 0;
+										quCloseProbVal = 0;
+									}
+								}
+								//Clearing out the value after the fiscal Year End.
+								quotas2.Clear();
+								forecastWeightedList.Clear();
+								forecastUnweightedList.Clear();
+								closedSalesList.Clear();
+								lostSalesList.Clear();
+							}
+						} else if(2 == iRecordMode){
+							//Fiscal Year
+							quForecastVal = quotaObj.Quota + quForecastVal;
+							quForecastWtVal = quotaObj.ForecastWeighted + quForecastWtVal;
+							quProbVal = quotaObj.ForecastUnweighted + quProbVal;
+							quClosedVal = quotaObj.ClosedSales + quClosedVal;
+							quCloseProbVal = quotaObj.LostSales + quCloseProbVal;
+							// Month 12 closes the year. All months read since the last year row
+							// are summed into one row, and then the totals reset.
+							if(12 == quotaObj.MonthNumber){
+								rowKey = string.Concat("Year", quotaHash[Convert.ToString(quotaObj.Record_Id)].ToString());
+								description = String.Format("{0}", Convert.ToString(quotaObj.FiscalYear));
+								fiscalMonth = Convert.ToString(quotaObj.FiscalYear);
+								integerValue = 0;
+								if(quForecastVal != 0){
+									integerValue = (int) Math.Round(quClosedVal / quForecastVal * 100, 0);
+								}
+								AddQuotaViewRow(quotaView,
+									rowKey,
+									"Quota",
+									quotaObj.Name,
+									quotaObj.Name,
+									description,
+									fiscalMonth,
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastWtVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastWtVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quProbVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quProbVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quClosedVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quClosedVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quCloseProbVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quCloseProbVal),
+									System.Convert.ToString(integerValue) + "%",
+									System.Convert.ToString(integerValue));
+								quForecastVal = 0;
+								quForecastWtVal = 0;
+								quProbVal = 0;
+								quClosedVal = 0;
+								quCloseProbVal = 0;
+							}
+						}
+					}
+				} while(quotaObj.GetNext());
+				// EndSelect runs only when Select succeeded. Clear and the COM release always run,
+				// so the object is freed even when nothing was selected.
+				quotaObj.EndSelect();
+			}
+			quotaObj.Clear();
+			MxAccess.ReleaseComObject(quotaObj);
+			quotaView.CaseSensitive = true;
+			return quotaView;
+		}
+		public DataTable ReadQuotaView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, int iRecordMode){
+			return ReadQuotaView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, iRecordMode, null);
+		}
+		public ValueDataSet GetCsEntryPartnerDataSet(CSCaseList csEntryList){
+			List<EntryIdentity> entries = new List<EntryIdentity>();
+			ArrayList parentList = new ArrayList();
+			foreach(CSCase csEntry in csEntryList){
+				// Only one entry per parent key is added, so each parent is looked up once.
+				if(!parentList.Contains(csEntry.ParentKey.ToString())){
+					var clientNumber = csEntry.ClientNumber.m_iValue;
+					string clientId = csEntry.ClientId.m_sValue;
+					entries.Add(new EntryIdentity(clientId, clientNumber));
+					parentList.Add(csEntry.ParentKey.ToString());
+				}
+			}
+			return AbEntryAccess.GetValueFromSqlDataSet(entries, mxApp, sDatabaseName);
+		}
+		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash){
+			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
+		}
+		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
+			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(mxApp, sDatabaseName), GetCultureInfo());
+			bHandlingUnknownField = false;
+			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
+			if(columnList.Count == 0){
+				return new DataTable();
+			}
+			bool bIsMaxRecordsExceeded;
+			int counter = 0;
+			ArrayList fieldList = GetColumnFieldList(columnList);
+			AddRequiredColumns(ref columnList, fieldList);
+			DataTable csCaseView = CreateViewTable(columnList);
+			Hashtable inputUserHash = pUsersAndGroupsHash;
+			if(null == pUsersAndGroupsHash){
+				inputUserHash = GetUsersAndGroupsHash();
+			}
+			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
+			Hashtable oTerritoryHash = GetTerritoryHash();
+			CSCaseAccess csEntryAccess = new CSCaseAccess(mxApp, sDatabaseName);
+			csEntryAccess.bHandlingUnknownField = false;
+			csEntryAccess.currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			if(iMaxRecords > 0){
+				++iMaxRecords;
+			}
+			CSCaseList csEntries = csEntryAccess.ReadListFull(sSearchString, fieldList, iMaxRecords);
+			//This check must be before the for loop because we may remove the last item from the list
+			if(iMaxRecords < 1){
+				bIsMaxRecordsExceeded = false;
+			} else{
+				if(((csEntries != null) && (csEntries.Count > 0)) && (csEntries.Count > (iMaxRecords - 1))){
+					bIsMaxRecordsExceeded = true;
+				} else{
+					bIsMaxRecordsExceeded = false;
+				}
+			}
+			if(bIsMaxRecordsExceeded){
+				csEntries.Remove(csEntries.Count - 1);
+			}
+			// The current time is read once, so every case in this call is judged against the same
+			// moment.
+			DateTime currentDateTime = GetCurrentDateTime();
+			var parentKeys = new HashSet<string>();
+			foreach(CSCase csEntry in csEntries){
+				string parentKey = csEntry.ParentKey;
+				if(!parentKeys.Contains(parentKey)){
+					parentKeys.Add(parentKey);
+				}
+			}
+			AbEntryList abEntries = new AbEntryList();
+			AbEntryAccess abEntryAccess = new AbEntryAccess(mxApp, sDatabaseName);
+			abEntryAccess.bHandlingUnknownField = false;
+			Hashtable entryHash = new Hashtable();
+			if(parentKeys.Count > 0){
+				int countof_parentKeys = parentKeys.Count;
+				string[] parentKeysArr = parentKeys.ToArray<string>();
+				// loop through abentries in sets of 1000 abentries
+				int index = 0;
+				// Parent keys are queried in batches of at most 1000, joined with '|'. For
+				// example, 2500 keys give three queries of 1000, 1000 and 500.
+				while(index < countof_parentKeys){
+					var whereClause = new StringBuilder();
+					whereClause.Append("@@SE_SerialKey IN (");
+					int index2 = index;
+					while(index2 < index + 1000){
+						whereClause.Append(parentKeysArr[index2]);
+						index2 = index2 + 1;
+						whereClause.Append("|");
+						if(index2 >= countof_parentKeys){
+							break;
+						}
+					}
+					whereClause.Append(")");
+					abEntries = abEntryAccess.ReadListFull(whereClause.ToString(), fieldList, true, 0);
+					foreach(AbEntry abEntry in abEntries){
+						int contactNo = abEntry.ContactNumber.m_iValue;
+						string clientId = AbEntry.GetEntryIdInternalRep(abEntry.ClientId.ToString(), contactNo);
+						// Hashtable.Add throws if the same key is added twice.
+						entryHash.Add(clientId, abEntry);
+					}
+					index = index + 1000;
+				}
+			}
+			OptionList statusOptionList = csEntryAccess.ReadStatusOptionListForResolve();
+			ValueDataSet csEntryResultSet = new ValueDataSet();
+			bool bMatching = false;
+			bool bEntryPartnerMatching = false;
+			int columnSize = 0;
+			if(0 < columnList.Count){
+				do{
+					var column = columnList.GetByIndex(columnSize) as Column;
+					column.UpdateInfo();
+					string text = column.Text.m_sValue;
+					// The entry partner data set is built at most once, however many columns
+					// mention the partner.
+					if(!bEntryPartnerMatching && text.IndexOf("@@EntrPartCentNo[Client_entry_number]", StringComparison.Ordinal) > -1){
+						csEntryResultSet = GetCsEntryPartnerDataSet(csEntries);
+						bEntryPartnerMatching = true;
+					}
+					bool flag = bMatching;
+					int texty = text.IndexOf("@@AccountManager", StringComparison.Ordinal);
+					bMatching = (texty > -1) || flag;
+					columnSize = columnSize + 1;
+				}
+				while(columnSize < columnList.Count);
+				if(bMatching){
+					csEntryResultSet.AddSingleRowDictionary("AccAbEntryCountryName", GetAbEntryAccountManagerTable(abEntries));
+				}
+			}
+			foreach(CSCase csEntry in csEntries){
+				AbEntry abEntry;
+				if(entryHash.Contains(csEntry.ParentKey.ToString()))
+					abEntry = entryHash[csEntry.ParentKey.ToString()] as AbEntry;
+				else
+					abEntry = null;
+				StringBuilder rowSecurityTypeBuilder = new StringBuilder();
+				rowSecurityTypeBuilder.Append(csEntry.GetType().ToString().Replace("Valraria.", ""));
+				rowSecurityTypeBuilder.Append("â");
+				var strToReplace = "";
+				// Both separator characters are removed from the status name so they cannot appear
+				// inside it.
+				rowSecurityTypeBuilder.Append(csEntry.StatusName.ToString().Replace("”", strToReplace).Replace("â", strToReplace));
+				rowSecurityTypeBuilder.Append("â");
+				string deadlineDate = csEntry.DeadlineDate.Value;
+				// An empty deadline, or one stored as a tick value, is never compared, so such a
+				// case is never marked late.
+				var bCompareDate = (!deadlineDate.StartsWith("MachineAgnosticTimeStampTickValue:") && deadlineDate.Length != 0);
+				bool bIsLate = false;
+				if(bCompareDate){
+					bool bIsResolved = false;
+					foreach(Option option in statusOptionList){
+						var statusOptionValue = option.m_sFieldVal;
+						// A status that matches a resolving option means the case is not late,
+						// whatever its deadline.
+						if(0 == statusOptionValue.ToString().CompareTo(csEntry.Status.ToString())) {
+							bIsResolved = true;
+							break;
+						}
+					}
+					if(!bIsResolved){
+						// DateTime.Parse uses the current thread culture and throws on text it
+						// cannot read.
+						DateTime deadlineTime = DateTime.Parse(deadlineDate);
+						// The case is late only when the current time is strictly after the
+						// deadline. A deadline equal to now counts as on time.
+						bIsLate = currentDateTime.Ticks > deadlineTime.Ticks;
+					}
+				}
+				if(bIsLate){
+					rowSecurityTypeBuilder.Append("Running Late RC");
+				} else{
+					rowSecurityTypeBuilder.Append("Normal");
+				}
+				var rowSecurityType = rowSecurityTypeBuilder.ToString();
+				var rowKey = csEntry.m_key.ToString();
+				AddTheDataRow(csCaseView, csEntry, abEntry, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, currentCultureInfo, csEntryResultSet, false);
+				if(onReadViewDelegate != null){
+					counter++;
+					onReadViewDelegate(counter, csCaseView, bIsMaxRecordsExceeded);
+				}
+			}
+			csCaseView.CaseSensitive = true;
+			return csCaseView;
+		}
+		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString){
+			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null);
+		}
+		public DataTable ReadCampaignView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
+			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			bHandlingUnknownField = false;
+			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
+			if(columnList.Count == 0){
+				return new DataTable();
+			}
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(mxApp, sDatabaseName), GetCultureInfo());
+			ArrayList fieldList = GetColumnFieldList(columnList);
+			AddRequiredColumns(ref columnList, fieldList);
+			DataTable campaignView2 = CreateViewTable(columnList);
+			Hashtable inputUserHash = pUsersAndGroupsHash;
+			if(null == pUsersAndGroupsHash) {
+				inputUserHash = GetUsersAndGroupsHash();
+			}
+			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
+			// Campaign rows get an empty territory lookup, so no territory is resolved for them.
+			Hashtable oTerritoryHash = new Hashtable();
+			var campaignAccess = new CampaignAccess(mxApp, sDatabaseName);
+			campaignAccess.bHandlingUnknownField = false;
+			bool bIsMaxRecordsExceeded;
+			if(iMaxRecords > 0){
+				++iMaxRecords;
+			}
+			var campaigns = campaignAccess.ReadListFull(sSearchString, fieldList, iMaxRecords);
+			// The over-limit check and removal follow the same extra-record rule as the
+			// opportunity view.
+			if(iMaxRecords < 1){
+				bIsMaxRecordsExceeded = false;
+			} else{
+				if((null != campaigns) && (campaigns.Count > 0) && (campaigns.Count > (iMaxRecords - 1))){
+					bIsMaxRecordsExceeded = true;
+				} else{
+					bIsMaxRecordsExceeded = false;
+				}
+			}
+			if(bIsMaxRecordsExceeded){
+				campaigns.Remove(campaigns.Count - 1);
+			}
+			if(campaignAccess != null){
+				campaignAccess.Dispose();
+			}
+			IEnumerator campaignEnumerator = campaigns.GetEnumerator();
+			int counter = 0;
+			try{
+				// Rows added before an exception stay in the returned table.
+				while(campaignEnumerator.MoveNext()){
+					var campaign2 = campaignEnumerator.Current as Campaign;
+					string rowSecurityType = campaign2.GetType().ToString().Replace("Valraria.", "") + "â" + campaign2.StatusName.m_sValue.Replace("”", "");
+					string rowKey = campaign2.Key;
+					AddTheDataRow(campaignView2, campaign2, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, currentCultureInfo, null, false);
+					if(onReadViewDelegate != null){
+						counter++;
+						onReadViewDelegate(counter, campaignView2, bIsMaxRecordsExceeded);
+					}
+				}
+			} catch(Exception){
+			}
+			campaignView2.CaseSensitive = true;
+			return campaignView2;
+		}
+		public DataTable ReadCampaignView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash){
+			return ReadCampaignView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
+		}
+		public DataTable ReadCampaignView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString){
+			return ReadCampaignView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null);
+		}
+		public DataTable ReadTaskView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, bool bCarryForward){
+			string sTaskRecordId;
+			string sOrgSearchString;
+			TaskList taskList;
+			AppointmentList appointmentList = new AppointmentList();
+			taskList = new TaskList();
+			string sAppointmentRecordId = String.Empty;
+			sTaskRecordId = sAppointmentRecordId;
+			sOrgSearchString = sAppointmentRecordId;
+			return ReadTaskView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, bCarryForward, true, ref taskList, ref appointmentList, false, false, false, sOrgSearchString, null, sTaskRecordId);
+		}
+	}
+}

@@ -1,0 +1,461 @@
+using BridaTix;
+using Valraria.SharedUtilities;
+using System;
+using System.Collections;
+using System.Data;
+using System.Runtime.InteropServices;
+
+namespace Valraria.Data
+{
+  public partial class ColumnSetupAccess : MxAbAccessFiscal
+  {
+    public DataTable ReadTaskView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, bool bCarryForward, ref TaskList pTaskList, ref AppointmentList pApptList, bool bIncludeAppointment, string sApptSearchString, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate, string OwnerKey)
+    {
+      return ReadTaskView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, bCarryForward, true, ref pTaskList, ref pApptList, bIncludeAppointment, false, false, sApptSearchString, onReadViewDelegate, OwnerKey);
+    }
+
+
+    public DataTable ReadTaskView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, bool bCarryForward, ref TaskList pTaskList, ref AppointmentList pApptList, bool bIncludeAppointment, string sApptSearchString)
+    {
+      // An empty owner key and no progress callback are passed to the full overload.
+      string OwnerKey = "";
+      return ReadTaskView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, bCarryForward, true, ref pTaskList, ref pApptList, bIncludeAppointment, false, false, sApptSearchString, null, OwnerKey);
+    }
+
+    public DataTable ReadTaskView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, bool bCarryForward, ref TaskList pTaskList, ref AppointmentList pApptList, bool bIncludeAppointment, string sApptSearchString, string OwnerKey)
+    {
+      return ReadTaskView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, bCarryForward, true, ref pTaskList, ref pApptList, bIncludeAppointment, false, false, sApptSearchString, null, OwnerKey);
+    }
+
+
+    public DataTable ReadTaskView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString)
+    {
+      return ReadTaskView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, false);
+    }
+
+    public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, string sExtraCondition, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate, ArrayList PhoneNumbers)
+    {
+      _cultureInfo = MxField.GetCultureInfoFromCode(sCultureString);
+      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(_pValrariaObject, _sCompanyKey), GetCalendarStartDateFormat());
+      bue.Clear();
+      _bReadViewCancelled = false;
+      ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
+      // A column setup with no columns yields an empty table with no schema rather than an error.
+      if (columnList.Count == 0)
+      {
+        return new DataTable();
+      }
+      ArrayList columnNameList = ReadViewColumnToAbEntryColumnContent(columnList);
+      ReadViewSetColumnToReadOnly(ref columnList, columnNameList);
+      bool bIncludeEmailType = ReadViewHasEmailTypeColumn(ref columnNameList);
+      DataTable dataTable = CreateAbEntryDataTable(columnList);
+      // Callers may pass a prebuilt users-and-groups table to skip the lookup; null means it is
+      // built here for this call.
+      Hashtable userAndGroupHash = pUsersAndGroupsHash;
+      if (pUsersAndGroupsHash == null)
+        userAndGroupHash = GetUsersAndGroupsHash();
+
+      Hashtable currencyHash = new Hashtable();
+      string sCorporateCurrencyKey = ReadCorporateCurrencyKey();
+      // The currency table gets an entry only when a corporate currency key exists; otherwise
+      // currency columns are filled with an empty table.
+      if (0 < sCorporateCurrencyKey.Length)
+      {
+        string sPrefix = ReadCurrencyPrefix(sCorporateCurrencyKey);
+        string sText1 = StringResource.Get(17518);
+        string sText2 = StringResource.Get(23521);
+        // The empty-string key holds the default currency text, built from the two resource
+        // strings and the corporate prefix.
+        currencyHash.Add("", sText2 + sText1 + sText2 + sText1 + sPrefix);
+      }
+      Hashtable territoryHash = GetTerritoryHash();
+
+      AbEntryAccess abEntryAccess = new AbEntryAccess(_pValrariaObject, _sCompanyKey);
+      abEntryAccess._bReadViewCancelled = false;
+      AbEntryList abEntryList;
+      bool bMoreRows = false;
+      // A search string holding this marker takes a separate path: the marker is swapped out, rows
+      // are sorted by entry name and capped at a fixed 200, and iMaxRecords and the more-rows
+      // check are ignored.
+      if (0 <= sSearchString.IndexOf(StringResource.Get(81291)))
+      {
+        sSearchString = sSearchString.Replace(StringResource.Get(81291), StringResource.Get(53245));
+        abEntryList = abEntryAccess.ReadListFull(sSearchString, sExtraCondition, columnNameList, true, "EntryAll.Entry_EntryName", 200);
+      }
+      else
+      {
+        // Zero or a negative limit is passed through unchanged, so no extra row is asked for and
+        // bMoreRows stays false.
+        if (iMaxRecords > 0)
+          iMaxRecords++;
+        abEntryList = abEntryAccess.ReadListFull(sSearchString, sExtraCondition, columnNameList, true, iMaxRecords);
+
+        // iMaxRecords was raised by one before the read, so getting more than the caller's limit
+        // means at least one extra row exists. Example: caller limit 50, read limit 51; 51 rows
+        // back sets bMoreRows and the last row is dropped, leaving 50.
+        if (iMaxRecords >= 1 && abEntryList != null && abEntryList.Count > 0 && abEntryList.Count > iMaxRecords - 1)
+          bMoreRows = true;
+        else
+          bMoreRows = false;
+
+        if (bMoreRows)
+          abEntryList.Remove(abEntryList.Count - 1);
+      }
+      if (abEntryAccess != null)
+        abEntryAccess.Dispose();
+
+      ValueDataSet valueDataSet = new ValueDataSet();
+      bool bSetValue = false;
+      bool bSetValue2 = false;
+      bool bSetValue3 = false;
+      bool bSetValue4 = false;
+      int index = 0;
+
+      // Only the related-name data that some column actually shows is loaded, so a setup without
+      // those columns costs no extra lookups.
+      if (0 < columnList.Count)
+      {
+        // columnList holds at least one column here, so reading index 0 before checking the bound
+        // is valid.
+        for (; ; )
+        {
+          Column column = columnList.GetByIndex(index) as Column;
+          column.PopulateDotNetObject();
+          string sAbType = column.Text.m_sValue;
+          if (sAbType.IndexOf("PartnerOf", StringComparison.Ordinal) > -1)
+            bSetValue = true;
+          if (sAbType.IndexOf("EntryAll.ManagerKey", StringComparison.Ordinal) > -1)
+            bSetValue2 = true;
+          if (sAbType.IndexOf("EntryAll.ClientKey", StringComparison.Ordinal) > -1)
+            bSetValue3 = true;
+          if (sAbType.IndexOf("EntryAll.ParentKey", StringComparison.Ordinal) > -1)
+            bSetValue4 = true;
+          index++;
+          if (index >= columnList.Count)
+          {
+              break;
+          }
+        }
+        // The partner lookup replaces valueDataSet, so it must run before the other dictionaries
+        // are added; otherwise they would be lost.
+        if (bSetValue)
+          valueDataSet = GetAbEntryPartnerDataSet(abEntryList);
+        if (bSetValue2)
+          valueDataSet.AddSingleRowDictionary("AccountManagerName", GetAbEntryAccountManagerTable(abEntryList));
+        if (bSetValue3)
+          valueDataSet.AddSingleValueDictionary("ClientName", GetAbEntryCientNameTable(abEntryList, columnNameList));
+        if (bSetValue4)
+          valueDataSet.AddSingleValueDictionary("ParentCompanyName", GetAbEntryReportsToTable(abEntryList));
+      }
+
+      if (bIncludeEmailType)
+        valueDataSet.AddSingleValueDictionary("EmailTypeContent", GetAbEntryEmailTypeTable(abEntryList));
+      IEnumerator enumerator = abEntryList.GetEnumerator();
+      int num = 0;
+
+      while (enumerator.MoveNext())
+      {
+        AbEntry abEntry = enumerator.Current as AbEntry;
+        // The row type is the class name without its namespace, with "|Lead" appended for leads,
+        // e.g. "Contact|Lead".
+        string text = abEntry.GetType().ToString().Replace("Valraria.Data.", "");
+
+        if (1 == abEntry.LeadStatus.m_iValue)
+          text += "|Lead";
+
+        string pRecordKey = abEntry.m_key.ToString();
+
+        SetAbEntryTable(dataTable, abEntry, null, userAndGroupHash, currencyHash, territoryHash, columnList, durationNames, pRecordKey, text, _cultureInfo, valueDataSet, false);
+
+        // The row counter only advances when a callback is set; it is the 1-based number of rows
+        // added so far, passed with the more-rows flag.
+        if (onReadViewDelegate != null)
+        {
+          num++;
+          onReadViewDelegate(num, dataTable, bMoreRows);
+        }
+
+        // Phone numbers are gathered in the same order as the rows, one per entry.
+        if (PhoneNumbers != null)
+        {
+          PhoneNumbers.Add(abEntry.GetAvailablePhone());
+        }
+      }
+      dataTable.CaseSensitive = true;
+      // The parent key set by ReadAbEntryRelatedView applies to a single read and is cleared once
+      // the table is built.
+      bug = null;
+      return dataTable;
+    }
+
+    public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, string sExtraCondition, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ArrayList PhoneNumbers)
+    {
+      return this.ReadAbEntryView(sColumnSetupKey, sSearchString, sExtraCondition, iMaxRecords, sCultureString, pUsersAndGroupsHash, null, PhoneNumbers);
+    }
+
+
+    public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, string sExtraCondition, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate)
+    {
+      return this.ReadAbEntryView(sColumnSetupKey, sSearchString, sExtraCondition, iMaxRecords, sCultureString, pUsersAndGroupsHash, onReadViewDelegate, null);
+    }
+
+
+    public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate)
+    {
+      return this.ReadAbEntryView(sColumnSetupKey, sSearchString, null, iMaxRecords, sCultureString, pUsersAndGroupsHash, onReadViewDelegate, null);
+    }
+
+    public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash)
+    {
+      return this.ReadAbEntryView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
+    }
+
+    public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString)
+    {
+      return this.ReadAbEntryView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null);
+    }
+
+    public DataTable ReadAbEntryRelatedView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, string ParentKey, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate)
+    {
+      // The parent key is stored on the instance before the shared read, which uses it and clears
+      // it afterwards.
+      this.bug = ParentKey;
+      return this.ReadAbEntryView(sColumnSetupKey, sSearchString, null, iMaxRecords, sCultureString, null, onReadViewDelegate, null);
+    }
+
+    public DataTable ReadAbEntryRelatedView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, string ParentKey)
+    {
+      return this.ReadAbEntryRelatedView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, ParentKey, null);
+    }
+
+
+    /// <summary>
+    /// Builds a user table with a fixed layout; each display column has a matching _Sort column
+    /// holding the same value.
+    /// </summary>
+    public DataTable ReadUserView(string columnSetupKey, string sSearchString, int maxRecords, string cultureString)
+    {
+      _cultureInfo = MxField.GetCultureInfoFromCode(cultureString);
+      DataTable dataTable = new DataTable("o_user");
+      dataTable.Columns.Add("UserId", typeof(string));
+      dataTable.Columns.Add("DataTable", typeof(string));
+      dataTable.Columns.Add("User_Id", typeof(string));
+      dataTable.Columns.Add("RecordKey", typeof(string));
+      dataTable.Columns.Add("User_Name", typeof(string));
+      dataTable.Columns.Add("User_Name_Sort", typeof(string));
+      dataTable.Columns.Add("User_FirstName", typeof(string));
+      dataTable.Columns.Add("User_FirstName_Sort", typeof(string));
+      dataTable.Columns.Add("User_LastName", typeof(string));
+      dataTable.Columns.Add("User_LastName_Sort", typeof(string));
+      dataTable.Columns.Add("Department", typeof(string));
+      dataTable.Columns.Add("Department_Sort", typeof(string));
+      dataTable.Columns.Add("User_Phone_1", typeof(string));
+      dataTable.Columns.Add("User_Phone_1_Sort", typeof(string));
+      dataTable.Columns.Add("Extension", typeof(string));
+      dataTable.Columns.Add("Extension_Sort", typeof(string));
+      dataTable.Columns.Add("User_Email_Address", typeof(string));
+      dataTable.Columns.Add("User_Email_Address_Sort", typeof(string));
+      dataTable.Columns.Add("Valraria75DisableAuthentication", typeof(string));
+      dataTable.Columns.Add("Valraria75DisableAuthentication_Sort", typeof(string));
+      dataTable.Columns.Add("Valraria75AuthenticationDisabledMySite", typeof(string));
+      dataTable.Columns.Add("Valraria75AuthenticationDisabledMySite_Sort", typeof(string));
+      // UserId holds the record key made from the user id, so a repeated user would make Rows.Add
+      // throw.
+      DataColumn[] primaryKey = new DataColumn[1]
+      {
+        dataTable.Columns["UserId"]
+      };
+      dataTable.PrimaryKey = primaryKey;
+      try
+      {
+        ResourceAccess resourceAccess = new ResourceAccess(_pValrariaObject, _sCompanyKey);
+        IUsers iUsers = null;
+        iUsers = _pValrariaObject.CreateObject("MaUsers", _sCompanyKey) as IUsers;
+        iUsers.Clear();
+        // Select returns false when no users match; then the loop and EndSelect are skipped and
+        // the table stays empty.
+        if (iUsers.Select(maxRecords))
+        {
+          do
+          {
+            string text = null;
+            DataRow dataRow = dataTable.NewRow();
+            dataRow["UserId"] = User.CreateRecordKey(iUsers.User_Id);
+            dataRow["DataTable"] = "o_user";
+            dataRow["User_Id"] = iUsers.User_Id;
+            dataRow["RecordKey"] = iUsers.User_Id;
+            text = resourceAccess.GetUserDisplayName(dataRow["UserId"].ToString());
+            dataRow["User_Name"] = text;
+            dataRow["User_Name_Sort"] = text;
+            dataRow["User_FirstName"] = iUsers.User_FirstName;
+            dataRow["User_FirstName_Sort"] = iUsers.User_FirstName;
+            dataRow["User_LastName"] = iUsers.User_Name;
+            dataRow["User_LastName_Sort"] = iUsers.User_Name;
+            dataRow["Department"] = iUsers.Department;
+            dataRow["Department_Sort"] = iUsers.Department;
+            dataRow["User_Phone_1"] = iUsers.User_Phone_1;
+            dataRow["User_Phone_1_Sort"] = iUsers.User_Phone_1;
+            dataRow["Extension"] = iUsers.User_Phone_1_Extension;
+            dataRow["Extension_Sort"] = iUsers.User_Phone_1_Extension;
+            dataRow["User_Email_Address"] = iUsers.User_Email_Address;
+            dataRow["User_Email_Address_Sort"] = iUsers.User_Email_Address;
+            string text2;
+            // Bit 1 of Disabled drives the first authentication column, bit 2 the second; each bit
+            // is read on its own.
+            if ((iUsers.Disabled & 1) != 0)
+            {
+              text2 = "Yes";
+            }
+            else
+            {
+              text2 = "No";
+            }
+            dataRow["Valraria75DisableAuthentication"] = text2;
+            string text3;
+            if ((iUsers.Disabled & 1) != 0)
+            {
+              text3 = "Yes";
+            }
+            else
+            {
+              text3 = "No";
+            }
+            dataRow["Valraria75DisableAuthentication_Sort"] = text3;
+            string text4;
+            if ((iUsers.Disabled & 2) != 0)
+            {
+              text4 = "Yes";
+            }
+            else
+            {
+              text4 = "No";
+            }
+            dataRow["Valraria75AuthenticationDisabledMySite"] = text4;
+            string text5;
+            if ((iUsers.Disabled & 2) != 0)
+            {
+              text5 = "Yes";
+            }
+            else
+            {
+              text5 = "No";
+            }
+            dataRow["Valraria75AuthenticationDisabledMySite_Sort"] = text5;
+            dataTable.Rows.Add(dataRow);
+          }
+          while (iUsers.GetNext());
+          iUsers.EndSelect();
+        }
+        MxAccess.ReleaseIDispatch(iUsers);
+      }
+      catch (COMException ex)
+      {
+        // COM failures are wrapped so callers only handle the library's own exception type.
+        throw new MxMaAccessComException(ex.ToString());
+      }
+      dataTable.CaseSensitive = true;
+      return dataTable;
+    }
+
+    public void Insert(Valraria.Data.ColumnSetup pColumnSetup)
+    {
+      try
+      {
+        bub.Clear();
+        bool bSetValue = false;
+        // The third argument reports whether any property changed; Insert does not use it.
+        if (!pColumnSetup.PopulateMaObject(bub, true, ref bSetValue))
+        {
+          throw new MxSaveObjectPropsException();
+        }
+        if (!bub.Insert())
+        {
+          throw new MxMaAccessInsertException(bub.GetLastEventDesc());
+        }
+        pColumnSetup.Set(bub);
+      }
+      catch (COMException ex)
+      {
+        throw new MxMaAccessComException(ex.ToString());
+      }
+    }
+
+    public void Update(Valraria.Data.ColumnSetup pColumnSetup)
+    {
+      try
+      {
+        bub.Clear();
+        string text = pColumnSetup.m_key.ToString();
+        // The filter on the setup key combined with Select(1) fetches at most one record.
+        ColumnSetup.SetObjectFilter(ref bub, text);
+        bool flag = bub.Select(1);
+        if (!flag)
+        {
+          throw new MxFindObjectException();
+        }
+        bool bSetPassword = false;
+        // Update writes only when PopulateMaObject reports a change, so an unchanged setup is
+        // neither written nor refreshed.
+        if (!pColumnSetup.PopulateMaObject(bub, false, ref bSetPassword))
+        {
+          throw new MxSaveObjectPropsException();
+        }
+        if (bSetPassword)
+        {
+          if (!bub.Update())
+          {
+            throw new MxMaAccessUpdateException(bub.GetLastEventDesc());
+          }
+          pColumnSetup.Set(bub);
+        }
+        bub.EndSelect();
+      }
+      catch (COMException ex)
+      {
+        throw new MxMaAccessComException(ex.ToString());
+      }
+    }
+
+    public void Delete(string key)
+    {
+      try
+      {
+        MxKey mxKey = new MxKey(key);
+        // The key type is checked before touching the store, so a key for another object type
+        // throws before anything is deleted.
+        bool flag = mxKey.IsForObject("maColumns");
+        if (mxKey != null)
+          mxKey.Dispose();
+        if (!flag)
+        {
+          throw new MxKeyTypeException(key);
+        }
+        bub.Clear();
+        ColumnSetup.SetObjectFilter(ref bub, key);
+        if (!bub.Select(1))
+        {
+          throw new MxFindObjectException();
+        }
+        if (!bub.Delete())
+        {
+          throw new MxMaAccessDeleteException();
+        }
+        bub.EndSelect();
+        // Stored sort settings for the setup are removed only once its record is deleted.
+        new ConfigSettingAccess(_pValrariaObject, _sCompanyKey).DeleteColumnSetupSortSettings(key);
+      }
+      catch (COMException ex)
+      {
+        throw new MxMaAccessComException(ex.ToString());
+      }
+    }
+
+    /// <summary>
+    /// Deletes by the setup's key, with the same key-type check.
+    /// </summary>
+    public void Delete(Valraria.Data.ColumnSetup pColumnSetup)
+    {
+      Delete(pColumnSetup.m_key.ToString());
+    }
+  }
+}

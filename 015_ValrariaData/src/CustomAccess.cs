@@ -1,0 +1,786 @@
+using System;
+using BridaTix;
+using System.Runtime.InteropServices;              // needed by COMException
+using System.Runtime.ExceptionServices;            // needed for HandleProcessCorruptedStateExceptions
+using System.Collections;
+
+namespace Valraria.Data
+{
+    /// <summary>
+    ///      Class that represents the CustomChildList. The implementation is pretty much the same as
+    ///      a regular CollectionBase with the addition of two 'Retrieve' methods.
+    /// </summary>
+    public class CustomChildList : CollectionBase, IDisposable
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public CustomChildList()
+            : base()
+        {
+        }
+
+        /// <summary>
+        /// Dispose() calls Dispose(true)
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+
+            // take yourself off the Finalization queue 
+            // to prevent finalization code for this object
+            // from executing a second time.
+            GC.SuppressFinalize(this);
+        } // Dispose()
+
+        /// <summary>
+        /// Clear garbage
+        /// </summary>
+        /// <param name="disposing"></param>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                // Release the managed resources you added in this derived class here.
+            }
+        } // Dispose(bool disposing)
+
+        /// <summary>
+        /// Add an item to the list.
+        /// </summary>
+        /// <param name="pCustomChild">A CustomChild object.</param>
+        /// <returns>The index of the new item.</returns>
+        public int Add(CustomChild pCustomChild)
+        {
+            return List.Add(pCustomChild);
+        } // Add()    
+
+        /// <summary>
+        /// Removes a CustomChild object from the list at a given index.
+        /// </summary>
+        /// <param name="iIndex">The index to remove the object from.</param>
+        public void Remove(int iIndex)
+        {
+            // The loop only checks that iIndex is within 0..Count-1. An index outside that range
+            // throws OverflowException, not the usual ArgumentOutOfRangeException.
+            for (int i = 0; i <= Count - 1; i++)
+            {
+                if (iIndex == i)
+                {
+                    List.RemoveAt(iIndex);
+                    return;
+                }
+            }
+            throw new OverflowException("A CustomChildList item with that index does not exist.");
+        } // Remove()
+
+        /// <summary>
+        /// Insert a CustomChild object at a given index position in the array.
+        /// </summary>
+        /// <param name="index">The index position of where to insert the new CustomChild object.</param>
+        /// <param name="value">The CustomChild object to be inserted into the array. </param>
+        public void Insert(Int32 index, CustomChild value)
+        {
+            List.Insert(index, value);
+        } // Insert()
+
+        /// <summary>
+        ///  Set an item by index with the new value.
+        /// </summary>
+        /// <param name="index">The index of which item to change. Zero relative.</param>
+        /// <param name="value">The new value for the CustomChild object at the given index into the array.</param>
+        public void SetItem(Int32 index, CustomChild value)
+        {
+            List[index] = value;
+        } // SetItem()
+
+        /// <summary>
+        /// Get an item by its key value. (Key is defined below.)
+        /// </summary>
+        /// <param name="sKey">The key of the CustomChild</param>
+        public CustomChild GetItem(String sKey)
+        {
+            CustomChild key = null;
+            for (int i = 0, loopTo = List.Count; i < loopTo; i++)
+            {
+                key = List[i] as CustomChild;
+                // Keys are compared with the culture-sensitive CompareTo and the first match wins.
+                // Any item that is not a CustomChild becomes null through the "as" cast and throws
+                // here.
+                if (0 == key.m_key.ToString().CompareTo(sKey))
+                {
+                    return key;
+                }
+            }
+            // A key that matches no item throws MxFindObjectException instead of returning null.
+            throw new MxFindObjectException(sKey);
+        } // GetItem()
+
+        /// <summary>
+        /// Indexer property to retrieve CustomChild objects. You can get a CustomChild by providing its key.
+        /// Key is the Child number plus the Independent number separated by a dash.
+        /// </summary>
+        public CustomChild this[string sKey]
+        {
+            get
+            {
+                CustomChild key = null;
+                for (int i = 0, loopTo = List.Count; i < loopTo; i++)
+                {
+                    key = List[i] as CustomChild;
+                    // Only the first matching item is returned, so a duplicate key later in the
+                    // list can never be reached through this indexer.
+                    if (0 == key.m_key.ToString().CompareTo(sKey)) // In a SE all records are unique (not true for an IE, though. "John Doe" could be in the list twice.)
+                    {
+                        return key;
+                    }
+                }
+                throw new MxFindObjectException(sKey);
+            }
+        } // indexer
+
+        /// <summary>
+        /// Indexer property to retrieve and set CustomChild objects in the array item by item.
+        /// </summary>
+        public CustomChild this[Int32 index]
+        {
+            get
+            {
+                // An item that is not a CustomChild comes back as null instead of throwing.
+                return List[index] as CustomChild;
+            }
+            set
+            {
+                List[index] = value;
+            }
+        } // indexer()
+    }  // CustomChildList
+
+    public class CustomAccess : MxAbAccess
+    {
+        /// <summary>
+        /// Regardless whether its a child or an independent, the Data layer should take care of clearing the cache.
+        /// </summary>
+        /// <param name="pCustom"></param>
+        private void ClearEntryFromCache(CustomChild pCustom)
+        {
+            string sAbPrefix = "";
+            int iNumber = 0;
+            try
+            {
+                // Value1 of the parent key is the address-book prefix and Value2 must parse as an
+                // int. If either step throws, nothing is cleared.
+                var parentKey = new MxKey(pCustom.ParentKey.m_sValue);
+                sAbPrefix = parentKey.Value1;
+                iNumber = int.Parse(parentKey.Value2);
+            }
+            catch (Exception)
+            {
+                sAbPrefix = ""; // this will keep us from going into the block below
+                iNumber = 0;
+            }
+            // An empty prefix means there is no parent entry to refresh, either because parsing
+            // failed or because the key had no prefix.
+            if (0 < sAbPrefix.Length) // make sure it is a legit VK parent
+            { 
+                // A short-lived AbEntryAccess is created on the same nr and pn, and the using
+                // block disposes it as soon as the entry has been cleared.
+                using (var pEntry = new AbEntryAccess(nr, pn))
+                {
+                    pEntry.ClearEntryFromCache(sAbPrefix, iNumber);
+                } // dispose of pEntry
+            }
+        } // ClearEntryFromCache()
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="pMaHost">host</param>
+        /// <param name="sLoginString">MaConfig login string</param>
+        public CustomAccess(IMaHost pMaHost, string sLoginString)
+        {
+            // If InitAbFields or either CreateObject throws, constructed stays false and the base
+            // resources are released in the finally block. The exception still propagates, so a
+            // half-built instance is never returned.
+            bool constructed = false;
+            try
+            {
+                InitAbFields(ref pMaHost,sLoginString);
+                // The "as" casts give null if the host returns an object of another type. A null
+                // field would then fail at its first use, not here.
+                this.pICustomIndependent = pMaHost.CreateObject("COMAB.CustomIndependent",sLoginString) as ICustomIndependent;
+                this.pICustomChild = pMaHost.CreateObject("COMAB.CustomChild",sLoginString) as ICustomChild;
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        private ICustomIndependent pICustomIndependent = null;
+        private ICustomChild pICustomChild = null;
+
+        #region Misc Methods
+
+        /// <summary>
+        /// Release Maestro objects
+        /// </summary>
+        private void ReleaseMaestroObjects()
+        {
+            // Both COM objects are cleared before they are released. If Clear throws, the Release
+            // calls that follow are not reached.
+            this.pICustomIndependent.Clear();
+            this.pICustomChild.Clear();
+            MxAccess.Release(this.pICustomIndependent);
+            MxAccess.Release(this.pICustomChild);
+        } // ReleaseMaestroObjects()
+	#endregion // misc methods
+
+    #region Read Methods
+        /// <summary>
+            /// Read from the CustomIndependent table. If you want all the records to to be returned then pass in an empty string
+            /// or null as the first parameter. That will read all records.
+            /// </summary>
+            /// <param name="sSearchString">The search argument.</param>
+            /// <param name="iMaxRecords">The number of records to select. 0 (zero) returns all records.</param>
+            /// <returns>A CustomIndependentList object.</returns>
+        public CustomIndependentList ReadIndependentList(string sSearchString,int iMaxRecords)
+        {
+            var pCust = new CustomIndependentList();
+
+            try
+            {
+                {
+                    var withBlock = this.pICustomIndependent;
+                    // The shared COM object is reused by every call on this instance. Clear drops
+                    // filters and values left over from the previous operation, so it must come
+                    // before any filter is set.
+                    withBlock.Clear();
+                    // A null or empty search string sets no filters, so every record is read.
+                    if (sSearchString!=null && sSearchString.Length > 0)
+                    {
+                        var pSearchString = new CustomIndependentSearchString(nr,pn,sSearchString);
+                        pSearchString.SetFilters(ref pICustomIndependent);
+                    }
+
+                    // iMaxRecords of 0 selects every matching record. When Select succeeds the
+                    // first row is already current, so the do/while reads it before GetNext is
+                    // ever called.
+                    if (this.pICustomIndependent.Select(iMaxRecords)) // start the select
+                    {
+                        // A row whose ReadProperties returns false is skipped, not reported. The
+                        // list can therefore hold fewer items than the engine returned.
+                        do
+                        {
+                            var pCustomIndependent = new CustomIndependent();
+                            pCustomIndependent.Init(nr,pn,fieldNamesResource); // documentation tells us to initialize the object after creating it
+                            if (pCustomIndependent.ReadProperties(this.pICustomIndependent))
+                            {
+                                pCust.Add(pCustomIndependent);
+                            }
+                        } while (this.pICustomIndependent.GetNext());
+                        // EndSelect is reached only after GetNext returns false. If an exception
+                        // is thrown inside the loop, the select is left open.
+                        this.pICustomIndependent.EndSelect();
+                    }
+                    else
+                    {
+                        // Any event code other than 2007 means the select failed rather than found
+                        // nothing. The engine's own description is passed on in the exception.
+                        if (this.pICustomIndependent.GetLastEventCode() != 2007)
+                        {
+                            throw new MxMaAccessReadException(this.pICustomIndependent.GetLastEventDesc());
+                        }
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+
+            return pCust;
+        } // ReadIndependentList
+
+        /// <summary>
+        /// Read from the CustomIndependent table. If you want all the records to to be returned then pass in an empty string
+        /// or null as the first parameter.
+        /// </summary>
+        /// <param name="sSearchString">The search argument.</param>
+        /// <returns>A CustomIndependentList object.</returns>
+        public CustomIndependentList ReadIndependentList(string sSearchString)
+        {
+            return this.ReadIndependentList(sSearchString, 0);
+        } // ReadIndependentList()
+
+        /// <summary>
+        /// Select everything from the CustomIndependent table.
+        /// </summary>
+        /// <returns>A CustomIndependentList object.</returns>
+        public CustomIndependentList ReadIndependentList()
+        {
+            return this.ReadIndependentList("", 0);
+        } // ReadIndepdentList
+
+        /// <summary>
+        /// Read from the CustomChild table. If you want all the records to to be returned then pass in an empty string
+        /// or null as the first parameter. That will read all records.
+        /// </summary>
+        /// <param name="sSearchString">The search argument.</param>
+        /// <param name="iMaxRecords">Number of records to read.</param>
+        /// <returns>A CustomChildList object.</returns>
+        public CustomChildList ReadChildList(string sSearchString,int iMaxRecords)
+        {
+            var pCust = new CustomChildList();
+
+            try
+            {
+                var withBlock = this.pICustomChild;
+                withBlock.Clear();
+                if (sSearchString!=null && sSearchString.Length > 0)
+                {
+                    var pSearchString = new CustomChildSearchString(nr,pn,sSearchString);
+                    pSearchString.SetFilters(ref pICustomChild);
+                }
+                // As in ReadIndependentList, 0 means no limit and event code 2007 from a failed
+                // Select means an empty result.
+                if (this.pICustomChild.Select(iMaxRecords)) // start the select
+                {
+                    do
+                    {
+                        var pCustomChild = new CustomChild();
+						pCustomChild.Init(nr,pn,fieldNamesResource); // documentation tells us to initialize the object after creating it
+						if (pCustomChild.ReadProperties(this.pICustomChild))
+						{
+							pCust.Add(pCustomChild);
+						}			 
+					} while (this.pICustomChild.GetNext());
+                    this.pICustomChild.EndSelect();
+                }
+                else
+                {
+                    // Only event code 2007 ("nothing found") is tolerated; any other code is
+                    // raised as a read exception.
+                    if (this.pICustomChild.GetLastEventCode() != 2007)
+                    {
+                        throw new MxMaAccessReadException(this.pICustomChild.GetLastEventDesc());
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+
+            return pCust;
+        } // ReadChildList()
+
+        /// <summary>
+        /// Read from the CustomChild table. If you want all the records to to be returned then pass in an empty string
+        /// or null as the first parameter. That will read all records.
+        /// </summary>
+        /// <param name="sSearchString">The search argument.</param>
+        /// <returns>A CustomChildList object.</returns>
+        public CustomChildList ReadChildList(string sSearchString)
+        {
+            return this.ReadChildList(sSearchString, 0);
+        } // ReadChildList()
+
+        /// <summary>
+        /// Reads everything from the CustomChild class.
+        /// </summary>
+        /// <returns>A CustomChildList object.</returns>
+        public CustomChildList ReadChildList()
+        {
+            return this.ReadChildList("", 0);
+        } // ReadChildList()
+	#endregion // Read Methods
+
+    #region Insert Methods
+        /// <summary>
+        /// Insert a CustomChild object into the CustomChild table.
+        /// </summary>
+        /// <param name="pCustomChild">The CustomChild object to insert.</param>
+        public void Insert(CustomChild pCustomChild)
+        {
+            try
+            {
+                {
+                    var withBlock = this.pICustomChild;
+                    withBlock.Clear();
+                    var bPostProps = default(bool);
+                    // The second argument is true for an insert and false for an update. The
+                    // returned bPostProps is not checked here, so Insert runs whenever
+                    // SaveProperties succeeds.
+                    if (pCustomChild.SaveProperties(this.pICustomChild, true, ref bPostProps))
+                    {
+                        if (this.pICustomChild.Insert())
+                        {
+                            // The object is re-read from the engine after the insert so it picks
+                            // up the values the engine assigned, such as its key. The cache is
+                            // cleared only once that succeeds.
+                            pCustomChild.ReadProperties(this.pICustomChild);
+                            ClearEntryFromCache(pCustomChild);
+                        }
+                        else
+                        {
+                            throw new MxMaAccessInsertException(this.pICustomChild.GetLastEventDesc());
+                        }
+                    }
+                    else
+                    {
+                        throw new MxSaveObjectPropsException();
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Insert(pCustomChild)
+
+        /// <summary>
+        /// Insert a CustomIndependnet object into the CustomIndependent table.
+        /// </summary>
+        /// <param name="pCustomIndependent">The CustomIndependent object to insert.</param>
+        public void Insert(CustomIndependent pCustomIndependent)
+        {
+
+            try
+            {
+                {
+                    var withBlock = this.pICustomIndependent;
+                    withBlock.Clear();
+                    var bPostProps = default(bool);
+                    // SaveProperties returning false means the object could not be copied into the
+                    // COM record, and nothing is inserted.
+                    if (pCustomIndependent.SaveProperties(this.pICustomIndependent, true, ref bPostProps))
+                    {
+                        if (this.pICustomIndependent.Insert())
+                        {
+                            pCustomIndependent.ReadProperties(this.pICustomIndependent);
+                        }
+                        else
+                        {
+                            throw new MxMaAccessInsertException(this.pICustomIndependent.GetLastEventDesc());
+                        }
+                    }
+                    else
+                    {
+                        throw new MxSaveObjectPropsException();
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Insert(pCustomIndependent)
+	#endregion // Insert Methods
+
+    #region Save Methods
+        /// <summary>
+        /// Save the CustomChild object.
+        /// </summary>
+        /// <param name="pCustomChild">The CustomChild object to save.</param>
+        public void Update(CustomChild pCustomChild)
+        {
+            try
+            {
+                {
+                    var withBlock = this.pICustomChild;
+                    withBlock.Clear();
+                    string sKey = pCustomChild.m_key.ToString();
+                    CustomChild.SetKeyFilter(ref this.pICustomChild,sKey);
+                    // The key filter narrows the select to the one record being saved. Select(1)
+                    // returning false means the key matched no record, which is reported as a find
+                    // failure.
+                    if (this.pICustomChild.Select(1)) // if record exists then do updates, otherwise invalid input
+                    {
+                        var bPostProps = false;
+                        if (pCustomChild.SaveProperties(this.pICustomChild, false, ref bPostProps))
+                        {
+                            // SaveProperties sets bPostProps only when some property differs from
+                            // the stored record. If it stays false, Update is skipped, so the
+                            // record's timestamp does not move and the cache is left alone.
+                            if (bPostProps) // if there were any properties that actually changed we don't want the datetimestamp to change if nothing changed
+                            {
+                                if (this.pICustomChild.Update())
+                                {
+                                    // The object is re-read after a successful Update so it
+                                    // carries any values the engine set on the write.
+                                    pCustomChild.ReadProperties(this.pICustomChild);
+                                    // The cache is cleared only after a successful write. If it
+                                    // were cleared earlier, a failed update could be followed by a
+                                    // reload of stale data.
+                                    ClearEntryFromCache(pCustomChild);
+                                }
+                                else
+                                {
+                                    throw new MxMaAccessUpdateException(this.pICustomChild.GetLastEventDesc());
+                                }
+                            }
+                        }
+                        else
+                        {
+                            throw new MxSaveObjectPropsException();
+                        }
+                    }
+                    else
+                    {
+                        throw new MxFindObjectException();
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Update(pCustomChild)
+
+        /// <summary>
+        /// Save the CustomIndependent object.
+        /// </summary>
+        /// <param name="pCustomIndependent">The CustomIndependent object to save.</param>
+        public void Update(CustomIndependent pCustomIndependent)
+        {
+
+            try
+            {
+                {
+                    var withBlock = this.pICustomIndependent;
+                    withBlock.Clear();
+                    string sKey = pCustomIndependent.m_key.ToString();
+                    CustomIndependent.SetKeyFilter(ref this.pICustomIndependent,sKey);
+                    // The single-record select confirms the key exists before any property is
+                    // written. A missing record raises MxFindObjectException instead of an update
+                    // failure.
+                    if (this.pICustomIndependent.Select(1)) // if record exists then do updates, otherwise invalid input
+                    {
+                        var bPostProps = false;
+                        if (pCustomIndependent.SaveProperties(this.pICustomIndependent, false, ref bPostProps))
+                        {
+                            // Update runs only when bPostProps reports a real change, so an
+                            // unchanged save leaves the stored timestamp as it was.
+                            if (bPostProps) // if there were any properties that actually changed we don't want the datetimestamp to change if nothing changed
+                            {
+                                if (this.pICustomIndependent.Update())
+                                {
+                                    pCustomIndependent.ReadProperties(this.pICustomIndependent);
+                                }
+                                else
+                                {
+                                    throw new MxMaAccessUpdateException(this.pICustomIndependent.GetLastEventDesc());
+                                }
+                            }
+                        }
+                        else
+                        {
+                            throw new MxSaveObjectPropsException();
+                        }
+                    }
+                    else
+                    {
+                        throw new MxFindObjectException();
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Update(pCustomIndependent)
+	#endregion // Save Methods
+
+    #region Delete Methods
+        /// <summary>
+        /// Delete a CustomChild and CustomIndependent by its key. Key is defined as independent number plus child number. (e.x. 1_1)
+        /// </summary>
+        /// <param name="sKey">The key of the CustomChild object to delete.</param>
+        public void Delete(string sKey)
+        {
+
+            try
+            {
+                var pKey = new MxKey(sKey);
+                bool bValidKey = false;
+                bool bDeleteChild = false;
+                // The key's object type decides which table is used. A key that is neither
+                // CustomIndependent nor CustomChild is rejected before any COM call is made.
+                if (pKey.IsForObject("COMAB.CustomIndependent"))
+                {
+                    bValidKey = true;
+                }
+                else if (pKey.IsForObject("COMAB.CustomChild"))
+                {
+                    bValidKey = true;
+                    bDeleteChild = true;
+                }
+
+                ((IDisposable)pKey).Dispose();
+
+                // pKey has already been disposed at this point, so only the two flags carry its
+                // result forward.
+                if (!bValidKey)
+                {
+                    throw new MxKeyTypeException(sKey);
+                }
+
+                if (bDeleteChild)
+                {
+                    {
+                        var withBlock1 = this.pICustomChild;
+                        withBlock1.Clear();
+                        CustomChild.SetKeyFilter(ref this.pICustomChild,sKey);
+                        // The record must be found by Select(1) before Delete is called. A missing
+                        // key raises MxFindObjectException, and a refused delete raises
+                        // MxMaAccessDeleteException.
+                        if (this.pICustomChild.Select(1))
+                        {
+                            if (this.pICustomChild.Delete())
+                            {
+                                // Delete was success!
+                            }
+                            else
+                            {
+                                throw new MxMaAccessDeleteException();
+                            }
+                        }
+                        else
+                        {
+                            throw new MxFindObjectException();
+                        }
+                    }
+                }
+                else
+                {
+                    {
+                        var withBlock2 = this.pICustomIndependent;
+                        withBlock2.Clear();
+                        // A CustomIndependent key selects the independent record. Deleting through
+                        // this path does not clear any cached address-book entry.
+                        CustomIndependent.SetKeyFilter(ref this.pICustomIndependent,sKey);
+
+                        if (this.pICustomIndependent.Select(1))
+                        {
+                            if (this.pICustomIndependent.Delete())
+                            {
+                                // Delete was success!
+                            }
+                            else
+                            {
+                                throw new MxMaAccessDeleteException();
+                            }
+                        }
+                        else
+                        {
+                            throw new MxFindObjectException();
+                        }
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Delete(key)
+
+        /// <summary>
+        /// Delete a CustomChild object.
+        /// </summary>
+        /// <param name="pCustomChild">The CustomChild object to delete.</param>
+        public void Delete(CustomChild pCustomChild)
+        {
+            try
+            {
+                {
+                    var withBlock = this.pICustomChild;
+                    withBlock.Clear();
+                    string sKey = pCustomChild.m_key.ToString();
+                    CustomChild.SetKeyFilter(ref this.pICustomChild,sKey);
+                    // Unlike Update and Insert on a child, this delete does not clear the
+                    // address-book cache.
+                    if (this.pICustomChild.Select(1))
+                    {
+                        if (!this.pICustomChild.Delete())
+                        {
+                            throw new MxMaAccessDeleteException();
+                        }
+                    }
+                    else
+                    {
+                        throw new MxFindObjectException();
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Delete(pCustomChild)
+
+        /// <summary>
+        /// Delete a CustomIndependent object.
+        /// </summary>
+        /// <param name="pCustomIndependent">The CustomIndependent object to delete.</param>
+        public void Delete(CustomIndependent pCustomIndependent)
+        {
+            try
+            {
+                {
+                    var withBlock = this.pICustomIndependent;
+                    withBlock.Clear();
+                    string sKey = pCustomIndependent.m_key.ToString();
+                    CustomIndependent.SetKeyFilter(ref this.pICustomIndependent,sKey);
+                    if (this.pICustomIndependent.Select(1))
+                    {
+                        if (!this.pICustomIndependent.Delete())
+                        {
+                            throw new MxMaAccessDeleteException();
+                        }
+                    }
+                    else
+                    {
+                        throw new MxFindObjectException();
+                    }
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+        } // Delete(pCustomIndependent)
+	#endregion // Delete Methods
+
+       /// <summary>
+       /// The attribute lets the catch and finally blocks here see corrupted-state exceptions
+       /// raised during the COM release. The finally block runs base.Dispose(true) even if
+       /// ReleaseMaestroObjects throws.
+       /// </summary>
+       [HandleProcessCorruptedStateExceptions()]
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    ReleaseMaestroObjects();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                // On the finalizer path the COM objects are not touched; only the base class
+                // cleans up.
+                base.Dispose(false);
+            }
+        }
+    } // CustomAccess
+} // namespace Valraria.Data

@@ -1,0 +1,353 @@
+using System;
+using System.Collections;
+
+namespace Valraria.Data
+{
+	public partial class OpportunityAccess : MxAbAccessFiscal
+	{
+		/// <summary>
+		/// Maps one field name to display text. A null fieldValue means the stored record (bdl)
+		/// supplies the value, and an unknown field name returns an empty string.
+		/// </summary>
+		public string GetOpportunityFieldValue(Opportunity opportunity, string fieldName, object fieldValue)
+		{
+			string result = "";
+
+			if (fieldName == ar.coe(12696))
+			{
+				opportunity.CloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Last_Modify_Date);
+				return qe(opportunity.CloseDate);
+			}
+			if (fieldName == ar.coe(11438))
+			{
+				opportunity.ParentName.m_sValue = Convert.ToString(fieldValue ?? bdl.AccName);
+				return qe(opportunity.ParentName);
+			}
+			if (fieldName == ar.coe(13261))
+			{
+				opportunity.CompletionComment.m_sValue = Convert.ToString(fieldValue ?? bdl.Completion_Comment);
+				return qe(opportunity.CompletionComment);
+			}
+			if (fieldName == ar.coe(8975))
+			{
+				opportunity.ContactName.m_sValue = Convert.ToString(fieldValue ?? bdl.Contact_Name);
+				return qe(opportunity.ContactName);
+			}
+			if (fieldName == ar.coe(13088))
+			{
+				MxDouble cost = opportunity.Cost;
+				cost.m_dValue = Convert.ToDouble(fieldValue ?? bdl.Cost);
+				return qe(cost);
+			}
+			if (fieldName == ar.coe(25930))
+			{
+				opportunity.CreationDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Create_Date);
+				return qe(opportunity.CreationDate);
+			}
+			if (fieldName == ar.coe(25896))
+			{
+				// Uses an explicit null test, so the stored id is passed on as is. Either id is
+				// then resolved through User.ks before it is shown.
+				string creatorId = fieldValue == null ? bdl.Creator_Id : Convert.ToString(fieldValue);
+				opportunity.Creator.m_sValue = User.ks(creatorId);
+				return qe(opportunity.Creator);
+			}
+			if (fieldName == ar.coe(13992))
+			{
+				string currencyKeyText = "";
+				// The currency key is built only when the stored record has a currency id.
+				// Otherwise the field is set to an empty string, even when fieldValue is supplied.
+				if (0 < bdl.Revenue_Currency_Id.Length)
+				{
+					MxKey currencyKey = new MxKey();
+					currencyKey.ObjectName = ar.coe(7869);
+					currencyKey.Value = Convert.ToString(fieldValue ?? bdl.Revenue_Currency_Id.ToString());
+					currencyKeyText = currencyKey.ToString();
+					((IDisposable)currencyKey).Dispose();
+				}
+				opportunity.RevenueCurrencyKey.m_sValue = currencyKeyText;
+				return qe(opportunity.RevenueCurrencyKey);
+			}
+			if (fieldName == ar.coe(15504))
+			{
+				opportunity.Comment.m_sValue = Convert.ToString(fieldValue ?? bdl.Comment);
+				return qe(opportunity.Comment);
+			}
+			if (fieldName == ar.coe(15755))
+			{
+				opportunity.OpportunityId.m_sValue = Convert.ToString(fieldValue ?? bdl.Opp_Id);
+				return qe(opportunity.OpportunityId);
+			}
+			if (fieldName == ar.coe(26080))
+			{
+				opportunity.LastModifyDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Last_Update_Date);
+				return qe(opportunity.LastModifyDate);
+			}
+			if (fieldName == ar.coe(25826))
+			{
+				string modifiedById = fieldValue == null ? bdl.Updated_By_Id : Convert.ToString(fieldValue);
+				opportunity.ModifiedBy.m_sValue = User.ks(modifiedById);
+				return qe(opportunity.ModifiedBy);
+			}
+			if (fieldName == ar.coe(14173))
+			{
+				opportunity.NextAction.m_sValue = Convert.ToString(fieldValue ?? bdl.NextAction);
+				return qe(opportunity.NextAction);
+			}
+			if (fieldName == ar.coe(15567))
+			{
+				opportunity.Objective.m_sValue = Convert.ToString(fieldValue ?? bdl.Objective);
+				return qe(opportunity.Objective);
+			}
+			if (fieldName == ar.coe(12328))
+			{
+				string leaderKeyText = "";
+				if (0 < bdl.Leader_Name.Length)
+				{
+					MxKey leaderKey = new MxKey();
+					leaderKey.ObjectName = ar.coe(23504);
+					leaderKey.Value = Convert.ToString(fieldValue ?? bdl.Leader_Name);
+					leaderKeyText = leaderKey.ToString();
+				}
+				opportunity.TeamLeader.m_sValue = leaderKeyText;
+				return qe(opportunity.TeamLeader);
+			}
+			if (fieldName == ar.coe(12808))
+			{
+				opportunity.ProbabilityClosing.m_iValue = Convert.ToInt32(fieldValue ?? bdl.Probability_Closing);
+				// This result comes from Convert.ToString on the field object, not from qe.
+				return Convert.ToString((object)opportunity.ProbabilityClosing);
+			}
+			if (fieldName == ar.coe(12645))
+			{
+				opportunity.EstimatedCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Close_Date);
+				return qe(opportunity.EstimatedCloseDate);
+			}
+			if (fieldName == ar.coe(11862))
+			{
+				opportunity.Reason.m_iValue = Convert.ToInt32(fieldValue ?? bdl.Reason_Id);
+				opportunity.Status.m_iValue = bdl.Status;
+				// Only statuses 3 to 6 select an option list for the reason. Any other status
+				// leaves m_iOptionListVariable as it was.
+				switch (opportunity.Status.m_iValue)
+				{
+					case 3:
+						opportunity.Reason.m_iOptionListVariable = 10;
+						break;
+					case 4:
+						opportunity.Reason.m_iOptionListVariable = 11;
+						break;
+					case 5:
+						opportunity.Reason.m_iOptionListVariable = 12;
+						break;
+					case 6:
+						opportunity.Reason.m_iOptionListVariable = 16;
+						break;
+				}
+				return qe(opportunity.Reason);
+			}
+			if (fieldName == ar.coe(52983))
+			{
+				// The currency key always comes from the stored record. A supplied fieldValue only
+				// replaces the revenue amount.
+				string currencyKeyText = "";
+				if (0 < bdl.Revenue_Currency_Id.Length)
+				{
+					MxKey currencyKey = new MxKey();
+					currencyKey.ObjectName = ar.coe(7869);
+					currencyKey.Value = bdl.Revenue_Currency_Id.ToString();
+					currencyKeyText = currencyKey.ToString();
+					((IDisposable)currencyKey).Dispose();
+				}
+				double revenue;
+				if (bdl.Status == 3)
+				{
+					// Status 3 converts the actual revenue at the last modify date. Every other
+					// status converts the forecast revenue using the default date of
+					// CalculateCorporateCurrencyEquivalent.
+					revenue = CalculateCorporateCurrencyEquivalent(currencyKeyText, Convert.ToDouble(fieldValue ?? bdl.Actual_Revenue), bdl.Last_Modify_Date);
+				}
+				else
+				{
+					revenue = CalculateCorporateCurrencyEquivalent(currencyKeyText, Convert.ToDouble(fieldValue ?? bdl.Forecast_Revenue));
+				}
+				// Rounds to two decimals with halves away from zero, so 0.125 becomes 0.13 and
+				// -0.125 becomes -0.13.
+				revenue = Math.Round(revenue, 2, MidpointRounding.AwayFromZero);
+				return string.Format(ar.coe(29783), revenue);
+			}
+			if (fieldName == ar.coe(12294))
+			{
+				string processId = bdl.Process_Id;
+				int processNumber = bdl.Process_Number;
+				string stageId = bdl.Current_Stage_Id;
+				int stageNumber = bdl.Current_Stage_Number;
+				// Without a process id there is no stage to look up, so the method returns an
+				// empty string before the table object is created.
+				if (string.IsNullOrEmpty(processId))
+				{
+					return result;
+				}
+				BridaTix.ISalesProcessStageTbl stageTable = nr.CreateObject(ar.coe(66259), pn) as BridaTix.ISalesProcessStageTbl;
+				stageTable.Clear();
+				stageTable.Process_Id = processId;
+				stageTable.Process_Number = processNumber;
+				stageTable.Stage_Id = stageId;
+				stageTable.Stage_Number = stageNumber;
+				// The description is taken only when a matching stage row is selected. The table
+				// is released through MxAccess.nv whether or not a row was found.
+				if (stageTable.Select(1))
+				{
+					result = stageTable.Description;
+				}
+				MxAccess.nv(stageTable);
+				return result;
+			}
+			if (fieldName == ar.coe(85918))
+			{
+				opportunity.SalesProcessName.m_sValue = Convert.ToString(fieldValue ?? bdl.Process_Name);
+				return qe(opportunity.SalesProcessName);
+			}
+			if (fieldName == ar.coe(2730))
+			{
+				opportunity.StartDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Start_Date);
+				return qe(opportunity.StartDate);
+			}
+			if (fieldName == ar.coe(5266))
+			{
+				opportunity.Status.m_iValue = Convert.ToInt32(fieldValue ?? bdl.Status);
+				return qe(opportunity.Status);
+			}
+			if (fieldName == ar.coe(85950))
+			{
+				int strategyId;
+				if (fieldValue == null)
+				{
+					// A stored strategy id of 0 counts as "no strategy" and becomes -1. A supplied
+					// fieldValue of 0 is not remapped.
+					strategyId = bdl.Strategy_Id == 0 ? -1 : bdl.Strategy_Id;
+				}
+				else
+				{
+					strategyId = Convert.ToInt32(fieldValue);
+				}
+				// A strategy id of -1 or below yields an empty string and reads nothing.
+				if (-1 >= strategyId)
+				{
+					return result;
+				}
+				OpportunityAccess strategyAccess = new OpportunityAccess(nr, pn);
+				string opportunityKey = opportunity.m_key.ToString();
+				return strategyAccess.ReadOpportunityStrategy(opportunityKey).Name.m_sValue;
+			}
+			if (fieldName == ar.coe(14314))
+			{
+				// A stored Team_Id of ushort.MaxValue (65535) means no team, so the field is set
+				// to an empty string even when fieldValue is supplied.
+				if (ushort.MaxValue != bdl.Team_Id)
+				{
+					MxKey teamKey = new MxKey();
+					teamKey.ObjectName = ar.coe(51691);
+					teamKey.Value = Convert.ToString(fieldValue ?? bdl.Team_Id);
+					opportunity.Team.m_sValue = teamKey.ToString();
+				}
+				else
+				{
+					opportunity.Team.m_sValue = "";
+				}
+				return qe(opportunity.Team);
+			}
+			if (fieldName == ar.coe(52906))
+			{
+				// The display close date prefers the stored last modify date when it is non-empty
+				// and falls back to the close date. A supplied fieldValue overrides both.
+				if (bdl.Last_Modify_Date.Length > 0)
+				{
+					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Last_Modify_Date);
+				}
+				else
+				{
+					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Close_Date);
+				}
+				return qe(opportunity.DisplayCloseDate);
+			}
+			return result;
+		}
+		public string GetOpportunityFieldValue(Opportunity opportunity, string fieldName)
+		{
+			return GetOpportunityFieldValue(opportunity, fieldName, (object)null);
+		}
+		private AbEntryList ReadPartnerEntries(string entryKey, int partnerType, ref Hashtable descriptions)
+		{
+			AbEntryAccess entryAccess = new AbEntryAccess(nr, pn);
+			bdo.Clear();
+			MxKey key = new MxKey(entryKey);
+			// The key must name the expected object type. Otherwise an exception is thrown before
+			// bdo is filled.
+			if (!key.IsForObject(ar.coe(19326)))
+			{
+				throw new MxKeyTypeException(entryKey);
+			}
+			AbEntryList partners = new AbEntryList();
+			bdo.Entry_Id = key.Value1;
+			bdo.Entry_Number = Convert.ToInt32(key.Value2);
+			bdo.Type = partnerType;
+			// The caller's table is emptied, so afterwards it holds only this call's descriptions,
+			// keyed by the partner key text.
+			descriptions.Clear();
+			if (bdo.Select(0))
+			{
+				do
+				{
+					MxKey partnerKey = new MxKey();
+					partnerKey.ObjectName = ar.coe(19318);
+					partnerKey.Value = string.Concat(bdo.Partner_Id, ar.coe(17518), Convert.ToString(bdo.Partner_Number));
+					string searchKey = MxSearchString.MakeKEY(partnerKey.ToString());
+					AbEntryList found = entryAccess.ReadList(searchKey, 0);
+					AbEntry partner;
+					// When the partner lookup finds nothing, a stand-alone entry is built from the
+					// link row's key and partner name, so the link still appears in the list.
+					if (found != null && found.Count > 0)
+					{
+						partner = found[0];
+					}
+					else
+					{
+						partner = new AbEntry();
+						partner.m_key = partnerKey;
+						partner.FullName.m_sValue = bdo.PartnerName;
+					}
+					// Duplicate partner keys keep the first entry and its description. Later rows
+					// with the same key are skipped.
+					if (!descriptions.ContainsKey(partner.m_key.ToString()))
+					{
+						descriptions.Add(partner.m_key.ToString(), bdo.Description);
+						partners.Add(partner);
+					}
+				}
+				while (bdo.GetNext());
+				bdo.EndSelect();
+			}
+			return partners;
+		}
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				// The finally block runs base.Dispose(true) even if bha throws.
+				try
+				{
+					bha();
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+	}
+}

@@ -1,0 +1,1486 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Valraria.Data
+{
+    /// <summary>
+    ///     Data layer access object to manipulate the rights table.
+    /// </summary>
+    public partial class RightAccess : MxAbAccess
+    {
+        private BridaTix.IRightsTbl m_rightsTable;
+
+        /// <summary>
+        ///     Initializes a new instance of the <see cref="RightAccess" /> class.
+        ///     @param maHost Valraria host instance from SCP layer.
+        ///     @param loginString Valraria login connection string.
+        /// </summary>
+        public RightAccess(BridaTix.IMaHost maHost, string loginString)
+        {
+            // If setup throws part way, the base is disposed so the resources set up by
+            // InitAbFields are released before the exception leaves the constructor.
+            var succeeded = false;
+
+            try
+            {
+                InitAbFields(ref maHost, loginString);
+                m_rightsTable = maHost.CreateObject(ar.coe(57289), loginString) as BridaTix.IRightsTbl;
+
+                succeeded = true;
+            }
+            finally
+            {
+                if (!succeeded) base.Dispose(true);
+            }
+        }
+
+        private void ReleaseRightsTable()
+        {
+            MxAccess.nv(m_rightsTable);
+        }
+
+        /// <summary>
+        ///     Inserts the specified Atoll right.
+        /// </summary>
+        /// <param name="ownerKey">The owner key (user login name).</param>
+        /// <param name="right">The right.</param>
+        /// <exception cref="MxMaAccessUpdateException">Raised when there is a MaAccess specific error during database update.</exception>
+        /// <exception cref="MxMaAccessInsertException">Raised when there is a MaAccess specific error during insertion.</exception>
+        /// <exception cref="MxSaveObjectPropsException">Raised when there is a MaAccess specific error during saving of object properties.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        public void Insert(string ownerKey, Right right)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+                bool flag = false;
+                bool flag3 = false;
+
+                right.jy(ref m_rightsTable, ownerKey);
+
+                // Select(1) looks for an existing row for this owner and right. When one exists
+                // the row is updated instead of inserted, so calling Insert twice does not produce
+                // a duplicate.
+                if (m_rightsTable.Select(1))
+                {
+                    flag = true;
+                }
+                else
+                {
+                    flag = false;
+                    // The keys are set again after the failed Select, likely because the miss left
+                    // the table's current fields unset. The reason is not visible here, so this
+                    // step stays in place.
+                    right.jy(ref m_rightsTable, ownerKey);
+                }
+
+                bool saved;
+
+                // If property saving fails the exception is thrown before EndSelect, so an open
+                // selection is left behind until the next Clear.
+                if (right.__n0c9f7be7687e1dd140a43c90(m_rightsTable, ownerKey, true, ref flag3))
+                {
+                    if (flag)
+                    {
+                        saved = m_rightsTable.Update();
+                    }
+                    else
+                    {
+                        saved = m_rightsTable.Insert();
+                    }
+
+                    if (saved)
+                    {
+                        // After a successful save the right reloads its state from the table row,
+                        // picking up any values the store assigned.
+                        right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                    }
+                    else
+                    {
+                        // The exception type reports which operation failed: an update of an
+                        // existing row or an insertion of a new one.
+                        if (flag) throw new MxMaAccessUpdateException(m_rightsTable.GetLastEventDesc());
+                        throw new MxMaAccessInsertException(m_rightsTable.GetLastEventDesc());
+                    }
+                }
+                else
+                    throw new MxSaveObjectPropsException();
+
+                m_rightsTable.EndSelect();
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Updates the specified Atoll right.
+        /// </summary>
+        /// <param name="ownerKey">The owner key (user login name).</param>
+        /// <param name="right">The right.</param>
+        /// <exception cref="MxMaAccessUpdateException">Raised when there is a MaAccess specific error during database update.</exception>
+        /// <exception cref="MxMaAccessInsertException">Raised when there is a MaAccess specific error during insertion.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        public void Update(string ownerKey, Right right)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+                right.jy(ref m_rightsTable, ownerKey);
+                bool saved = true;
+                bool flag2 = false;
+
+                // For an existing row, Update is called only when flag2 shows a property actually
+                // changed, so an unchanged right costs no write.
+                if (m_rightsTable.Select(1))
+                {
+                    right.__n0c9f7be7687e1dd140a43c90(m_rightsTable, ownerKey, false, ref flag2);
+
+                    if (flag2)
+                    {
+                        saved = m_rightsTable.Update();
+
+                        if (!saved)
+                            throw new MxMaAccessUpdateException(m_rightsTable.GetLastEventDesc());
+                    }
+                }
+                else
+                {
+                    // When no row exists yet, Update falls back to inserting one, so it works for
+                    // rights never saved before.
+                    right.jy(ref m_rightsTable, ownerKey);
+                    right.__n0c9f7be7687e1dd140a43c90(m_rightsTable, ownerKey, true, ref flag2);
+                    saved = m_rightsTable.Insert();
+                }
+
+                if (!saved) throw new MxMaAccessInsertException(m_rightsTable.GetLastEventDesc());
+
+                right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                m_rightsTable.EndSelect();
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Deletes the specified Atoll right by owner and right keys.
+        /// </summary>
+        /// <param name="ownerKey">The owner key (user login name).</param>
+        /// <param name="rightKey">The right key.</param>
+        /// <exception cref="MxMaAccessDeleteException">Raised when there is a MaAccess specific error during database deletion.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        public void Delete(string ownerKey, string rightKey)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+                Right.jz(ref m_rightsTable, ownerKey, rightKey);
+
+                // Deleting a right that does not exist is a silent no-op; only a failed delete of
+                // an existing row throws.
+                if (m_rightsTable.Select(1))
+                {
+                    if (!m_rightsTable.Delete()) throw new MxMaAccessDeleteException();
+                }
+
+                m_rightsTable.EndSelect();
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Deletes the specified Atoll right by owner key and right value.
+        /// </summary>
+        /// <param name="ownerKey">The owner key (user login name).</param>
+        /// <param name="right">The right method reference.</param>
+
+        public void Delete(string ownerKey, Right right)
+        {
+            Delete(ownerKey, right.m_key.ToString());
+        }
+
+        /// <summary>
+        /// Builds the typed right list for one owner, or for all owners when masterId is empty.
+        /// rightListType filters the kinds returned, and aep returns every kind.
+        /// </summary>
+        private RightList LoadRightList(string masterId, Right.g rightListType)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+
+                // With a null or empty masterId no owner filter is set, so Select(0) reads rows
+                // for every owner.
+                if (!(masterId == null))
+                    if (masterId.Length != 0)
+                        m_rightsTable.Owner_Id = User.kt(masterId);
+
+                RightList rightlist = new RightList();
+
+                if (m_rightsTable.Select(0))
+                {
+                    while (true)
+                    {
+                        // Each role and printing row fans out into one object for each known code,
+                        // all loaded from the same row, so a single stored row yields six roles or
+                        // seven printing rights.
+                        if (m_rightsTable.Right_Code.CompareTo(ar.coe(55818)) == 0)
+                        {
+                            if ((rightListType == Right.g.aep) || (rightListType == Right.g.aeps))
+                            {
+                                SecurityRole item1 = null;
+
+                                item1 = new SecurityRole();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodeUserRoles.aettUser;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityRole();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityRole();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityRole();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityRole();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodeUserRoles.aettLimitedUser;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityRole();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodeUserRoles.aettWebUser;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                            }
+                        }
+                        else if (m_rightsTable.Right_Code.CompareTo(ar.coe(55941)) == 0)
+                        {
+                            if ((rightListType == Right.g.aep) || (rightListType == Right.g.aept))
+                            {
+                                SecurityPrinting item1 = null;
+
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpByLabel;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpByReport;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpMergeModule;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpDesignerModule;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrinting();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrintings.aetpReportsModule;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                            }
+                        }
+                        else if (m_rightsTable.Right_Code.CompareTo(ar.coe(55682)) == 0)
+                        {
+                            // The privilege rows and the separate password-policy row both feed
+                            // the privilege list; only list types aepp and aep include them.
+                            if ((rightListType == Right.g.aepp) || (rightListType == Right.g.aep))
+                            {
+                                SecurityPrivilege item1 = null;
+
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprArchive;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                                item1 = new SecurityPrivilege();
+                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
+                                item1.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item1);
+                            }
+                        }
+                        else if (m_rightsTable.Right_Code.CompareTo(ar.coe(55697)) == 0)
+                        {
+                            if ((rightListType == Right.g.aepp) || (rightListType == Right.g.aep))
+                            {
+                                SecurityPrivilege item3 = null;
+
+                                item3 = new SecurityPrivilege();
+                                item3.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item3.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
+                                item3.__nac604c3ff41ee254e6d5d064();
+                                rightlist.Add(item3);
+                            }
+                        }
+                        else if (m_rightsTable.Right_Code.CompareTo(ar.coe(57299)) != 0)
+                            if ((rightListType == Right.g.aepm) || (rightListType == Right.g.aep))
+                            {
+                                SecurityPermissions item10 = new SecurityPermissions();
+
+                                item10.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item10.aee(m_rightsTable.Right_Code);
+                                rightlist.Add(item10);
+                            }
+
+                        // The loop ends when GetNext reports no further row. EndSelect is called
+                        // only when the first Select found rows.
+                        if (!m_rightsTable.GetNext()) break;
+                    }
+
+                    m_rightsTable.EndSelect();
+                }
+
+                return rightlist;
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Gets the list of available Atoll rights by owner key with rights of all types loaded.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @return Returns a right list instance.
+        /// </summary>
+        public RightList GetRightListByOwner(string ownerKey)
+        {
+            return LoadRightList(ownerKey, Right.g.aep);
+        }
+
+        /// <summary>
+        ///     Gets the list of available Atoll rights by owner key with permission rights type loaded.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @return Returns a right list instance.
+        /// </summary>
+        public RightList GetSecurityPermissionListByOwner(string ownerKey)
+        {
+            return LoadRightList(ownerKey, Right.g.aepm);
+        }
+
+        /// <summary>
+        ///     Gets the list of available Atoll rights by owner key with privilege rights type loaded.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @return Returns a right list instance.
+        /// </summary>
+        public RightList GetSecurityPrivilegeListByOwner(string ownerKey)
+        {
+            return LoadRightList(ownerKey, Right.g.aepp);
+        }
+
+        /// <summary>
+        ///     Gets the list of available Atoll rights by owner key with user role rights type loaded.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @return Returns a right list instance.
+        /// </summary>
+        public RightList GetSecurityRoleListByOwner(string ownerKey)
+        {
+            return LoadRightList(ownerKey, Right.g.aeps);
+        }
+
+        /// <summary>
+        ///     Gets the list of available Atoll rights by owner key with printing rights type loaded.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @return Returns a right list instance.
+        /// </summary>
+        public RightList GetSecurityPrintingListByOwner(string ownerKey)
+        {
+            return LoadRightList(ownerKey, Right.g.aept);
+        }
+
+        /// <summary>
+        ///     Gets an Atoll privilege right instance given an owner key and a right code.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightCode The right code.
+        ///     @return Returns a privilege right instance.
+        /// </summary>
+
+        public SecurityPrivilege GetRightPrivilege(string ownerKey, RightCodePrivileges rightCode)
+        {
+            return (SecurityPrivilege) LoadRight(ownerKey, Right.g.aepp, (int) rightCode);
+        }
+
+        /// <summary>
+        ///     Gets an Atoll permission right instance given an owner key and a right code.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightCode The right code.
+        ///     @return Returns a permission right instance.
+        /// </summary>
+
+        public SecurityPermissions GetRightPermission(string ownerKey, RightCodePermissions rightCode)
+        {
+            return (SecurityPermissions) LoadRight(ownerKey, Right.g.aepm, (int) rightCode);
+        }
+
+        /// <summary>
+        ///     Gets an Atoll user role right instance given an owner key and a right code.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightCode The right code.
+        ///     @return Returns a user role right instance.
+        /// </summary>
+
+        public SecurityRole GetRightUserRole(string ownerKey, RightCodeUserRoles rightCode)
+        {
+            return (SecurityRole) LoadRight(ownerKey, Right.g.aeps, (int) rightCode);
+        }
+
+        /// <summary>
+        ///     Gets an Atoll printing right instance given an owner key and a right code.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightCode The right code.
+        ///     @return Returns a printing right instance.
+        /// </summary>
+
+        public SecurityPrinting GetRightPrinting(string ownerKey, RightCodePrintings rightCode)
+        {
+            return (SecurityPrinting) LoadRight(ownerKey, Right.g.aept, (int) rightCode);
+        }
+
+        /// <summary>
+        ///     Clones a right list by owner key.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @return Returns a right list instance.
+        /// </summary>
+        /// <returns></returns>
+        public RightList CloneRightList(string ownerKey)
+        {
+            // A non-empty owner key returns that owner's stored rights. Only a null or empty key
+            // builds a fresh default set.
+            if (!(ownerKey == null))
+                if (ownerKey.Length != 0)
+                    return GetRightListByOwner(ownerKey);
+
+            // The default set holds one entry for every permission, privilege, role and printing
+            // code, with no values loaded from the table. It is the starting rights for a new
+            // user.
+            RightList rightlist = new RightList();
+            SecurityPermissions item;
+            SecurityPrivilege item1;
+
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemTransaction;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemContact;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemCompany;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemGroup;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemPhoneCall;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemUser;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemFax;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemEmail;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemEmailTemplate;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemProspect;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemMail;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemTransactionArchive;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemContactArchive;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemIncident;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemExtendedField;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemExtendedFieldOption;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemMassMailer;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemMailingProspect;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+            item = new SecurityPermissions();
+            item.m_RightCode = RightCodePermissions.aemSnailMailer;
+            item.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item);
+
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprArchive;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+            item1 = new SecurityPrivilege();
+            item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
+            item1.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item1);
+
+            SecurityPrinting item3;
+            SecurityRole item2 = new SecurityRole();
+
+            item2.m_RightCode = RightCodeUserRoles.aettUser;
+            item2.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item2);
+            item2 = new SecurityRole();
+            item2.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
+            item2.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item2);
+            item2 = new SecurityRole();
+            item2.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
+            item2.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item2);
+            item2 = new SecurityRole();
+            item2.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
+            item2.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item2);
+            item2 = new SecurityRole();
+            item2.m_RightCode = RightCodeUserRoles.aettLimitedUser;
+            item2.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item2);
+            item2 = new SecurityRole();
+            item2.m_RightCode = RightCodeUserRoles.aettWebUser;
+            item2.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item2);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpByLabel;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpByReport;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpMergeModule;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpDesignerModule;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+            item3 = new SecurityPrinting();
+            item3.m_RightCode = RightCodePrintings.aetpReportsModule;
+            item3.__nac604c3ff41ee254e6d5d064();
+            rightlist.Add(item3);
+
+            return rightlist;
+        }
+
+        /// <summary>
+        ///     Creates rights by owner.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightList The right list to create.
+        /// </summary>
+        /// <exception cref="MxMaAccessUpdateException">Raised when there is a MaAccess specific error during database update.</exception>
+        /// <exception cref="MxMaAccessInsertException">Raised when there is a MaAccess specific error during insertion.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        public void CreateRightsByOwner(string ownerKey, RightList rightList)
+        {
+            int index;
+
+            // Rights are written one at a time with no transaction. A failure part way leaves the
+            // earlier rights saved.
+            for (index = 0; index < rightList.Count; index++)
+            {
+                Right right = rightList[index];
+
+                Insert(ownerKey, right);
+            }
+        }
+
+        /// <summary>
+        ///     Updates rights by owner.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightList The right list to update.
+        /// </summary>
+        /// <exception cref="MxMaAccessUpdateException">Raised when there is a MaAccess specific error during database update.</exception>
+        /// <exception cref="MxMaAccessInsertException">Raised when there is a MaAccess specific error during insertion.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        public void UpdateRightsByOwner(string ownerKey, RightList rightList)
+        {
+            int index;
+
+            for (index = 0; index < rightList.Count; index++)
+            {
+                Right right = rightList[index];
+
+                Update(ownerKey, right);
+            }
+        }
+
+        /// <summary>
+        ///     Removes rights by owner.
+        ///     @param ownerKey The owner key (user login name).
+        /// </summary>
+        /// <exception cref="MxMaAccessDeleteException">Raised when there is a MaAccess specific error during database deletion.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        public void RemoveRightsByOwner(string ownerKey)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+                // Select(0) with only the owner set walks every row of that owner and deletes each
+                // in turn. An owner with no rows does nothing.
+                m_rightsTable.Owner_Id = User.kt(ownerKey);
+
+                if (m_rightsTable.Select(0))
+                {
+                    while (true)
+                    {
+                        if (!m_rightsTable.Delete()) throw new MxMaAccessDeleteException();
+
+                        if (!m_rightsTable.GetNext()) break;
+                    }
+
+                    m_rightsTable.EndSelect();
+                }
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Regenerates the effective rights of a specified Atoll user.
+        ///     @param userKey The user key (user keyname).
+        ///     @exception MxMaAccessUpdateException Raised when there is a MaAccess specific error
+        ///     during database update.
+        /// </summary>
+
+        public void RebuildUserEffectiveRights(string userKey)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+
+                // Rebuild fails by a false return, not an exception. The table's last event text
+                // goes into the thrown exception.
+                if (m_rightsTable.RebuildEffectiveRights(User.kt(userKey), null))
+                    return;
+                else
+                    throw new MxMaAccessUpdateException(m_rightsTable.GetLastEventDesc());
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Asks the table to create the stored rights rows for this owner. Its boolean result is
+        /// not checked.
+        /// </summary>
+        internal void aew(string ownerKey)
+        {
+            try
+            {
+                m_rightsTable.Clear();
+                m_rightsTable.CreateUserRights(User.kt(ownerKey), null);
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Gets an Atoll right by owner key, right type and right code.
+        ///     @param ownerKey The owner key (user login name).
+        ///     @param rightList_Type The right list type.
+        ///     @param rightCode The right code.
+        ///     @return Returns a right instance.
+        /// </summary>
+        /// <exception cref="MxMaAccessInsertException">Raised when there is a MaAccess specific error during insertion.</exception>
+        /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
+
+        private Right LoadRight(string ownerKey, Right.g rightList_Type, int rightCode)
+        {
+            try
+            {
+                Right right = null;
+
+                if (rightList_Type == Right.g.aepm)
+                {
+                    SecurityPermissions item = null;
+                    item = new SecurityPermissions();
+
+                    // Permissions are set through the RightCode property, while the other kinds
+                    // set the field and then call the follow-up method.
+                    item.RightCode = (RightCodePermissions) rightCode;
+                    right = item;
+                }
+                else if (rightList_Type == Right.g.aepp)
+                {
+                    SecurityPrivilege item = null;
+
+                    item = new SecurityPrivilege();
+                    item.m_RightCode = (RightCodePrivileges) rightCode;
+                    item.__nac604c3ff41ee254e6d5d064();
+                    right = item;
+                }
+                else if (rightList_Type == Right.g.aeps)
+                {
+                    SecurityRole item = null;
+
+                    item = new SecurityRole();
+                    item.m_RightCode = (RightCodeUserRoles) rightCode;
+                    item.__nac604c3ff41ee254e6d5d064();
+                    right = item;
+                }
+                else if (rightList_Type == Right.g.aept)
+                {
+                    SecurityPrinting item = null;
+
+                    item = new SecurityPrinting();
+                    item.m_RightCode = (RightCodePrintings) rightCode;
+                    item.__nac604c3ff41ee254e6d5d064();
+                    right = item;
+                }
+                else
+                    throw new MxException(ar.coe(57312));
+
+                m_rightsTable.Clear();
+                m_rightsTable.Owner_Id = User.kt(ownerKey);
+                m_rightsTable.Right_Code = right.__n3750e03a0135a49769112a84((int) rightCode);
+
+                if (m_rightsTable.Select(1))
+                {
+                    right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                    m_rightsTable.EndSelect();
+                }
+                else if (m_rightsTable.Insert())
+                    right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                else
+                    throw new MxMaAccessInsertException(m_rightsTable.GetLastEventDesc());
+
+                return right;
+            }
+            catch (COMException xc)
+            {
+                // A COM failure here surfaces as MxException with only the message, unlike the
+                // other methods, which wrap the full text in MxMaAccessComException.
+                throw new MxException(xc.Message);
+            }
+        }
+
+        /// <summary>
+        ///     Gets the right value.
+        ///     @param grantedRights The granted rights mask.
+        ///     @param deniedRights The denied rights mask.
+        ///     @param rightCodeValue The right code value.
+        ///     @result Returns a right value enumeration member.
+        /// </summary>
+
+        private RightValues GetRightValue(int grantedRights, int deniedRights, int rightCodeValue)
+        {
+            // Deny is tested first, so a bit set in both masks resolves to Deny. A bit set in
+            // neither mask gives Default. Example: granted 5, denied 4, bit 4 gives Deny; bit 1
+            // gives Grant; bit 2 gives Default.
+            if ((deniedRights & rightCodeValue) != 0)
+                return RightValues.Deny;
+            else
+            {
+                if ((grantedRights & rightCodeValue) != 0)
+                    return RightValues.Grant;
+                else
+                    return RightValues.Default;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the invariant that a right's bit is never set in both halves at once. Grant sets
+        /// the granted bit and clears the denied bit, Deny does the reverse, and any other value
+        /// clears both. relativeIdx must be 0-24 or the +25 index goes out of range.
+        /// </summary>
+        private void SetRightValue(int[] rights, int relativeIdx, int rightCodeValue, RightValues value)
+        {
+            switch (value)
+            {
+                default:
+                    // Any value other than Grant or Deny, including Default, ends up here and
+                    // leaves the right unset in both masks.
+                    rights[relativeIdx] = rights[relativeIdx] & (~rightCodeValue);
+                    rights[relativeIdx + 25] = rights[relativeIdx + 25] & (~rightCodeValue);
+                    break;
+                case RightValues.Grant:
+                    rights[relativeIdx] = rights[relativeIdx] | rightCodeValue;
+                    rights[relativeIdx + 25] = rights[relativeIdx + 25] & (~rightCodeValue);
+                    break;
+                case RightValues.Deny:
+                    rights[relativeIdx] = rights[relativeIdx] & (~rightCodeValue);
+                    rights[relativeIdx + 25] = rights[relativeIdx + 25] | rightCodeValue;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Turns the raw effective-rights buffer into a full typed right list covering permissions,
+        /// privileges, roles and printing rights. The fixed slot positions are the contract with
+        /// the table's byte layout.
+        /// </summary>
+        private RightList ParseEffectiveRights(object v)
+        {
+            RightList rightlist = new RightList();
+
+            // A null result yields an empty list instead of a list of all-Default entries.
+            if (v != null)
+            {
+                byte[] array = (byte[]) v;
+                // The 50 values form two parallel halves. Slots 0-24 hold granted masks and slots
+                // 25-49 hold denied masks, so slot i and slot i+25 describe the same right.
+                // SetRightValue relies on the same +25 offset.
+                int[] _array = new int[50];
+
+                if (0 < _array.Length)
+                {
+                    int index;
+
+                    index = 0;
+
+                    // Each 32-bit value is built from four bytes with the lowest address least
+                    // significant (little-endian). With index0 = 2 + 4*index, value k reads bytes
+                    // 4k..4k+3, so the 50 values need at least 200 bytes; a shorter array throws
+                    // IndexOutOfRangeException. Example: bytes 01 00 00 00 give 1, bytes 00 10 00
+                    // 00 give 4096.
+                    for (int index0 = 2; index < _array.Length; index0 = index0 + 4)
+                    {
+                        _array[index] =
+                            ((array[index0 + 1] * 256 + array[index0]) * 256 + array[index0 - 1]) * 256 +
+                            array[index0 - 2];
+                        index = index + 1;
+                    }
+                }
+
+                SecurityPermissions item = new SecurityPermissions();
+
+                item.m_RightCode = RightCodePermissions.aemTransaction;
+                item.__nac604c3ff41ee254e6d5d064();
+                // Bits 1, 2, 4 and 8 of a permission slot stand for Read, Insert, Modify and
+                // Delete in that order.
+                item.Read = GetRightValue(_array[0], _array[25], 1);
+                item.Insert = GetRightValue(_array[0], _array[25], 2);
+                item.Modify = GetRightValue(_array[0], _array[25], 4);
+                item.Delete = GetRightValue(_array[0], _array[25], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemContact;
+                item.__nac604c3ff41ee254e6d5d064();
+                // Slot 1 and its denied partner 26 are never read, so permissions jump from slot 0
+                // to slot 2.
+                item.Read = GetRightValue(_array[2], _array[27], 1);
+                item.Insert = GetRightValue(_array[2], _array[27], 2);
+                item.Modify = GetRightValue(_array[2], _array[27], 4);
+                item.Delete = GetRightValue(_array[2], _array[27], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemCompany;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[3], _array[28], 1);
+                item.Insert = GetRightValue(_array[3], _array[28], 2);
+                item.Modify = GetRightValue(_array[3], _array[28], 4);
+                item.Delete = GetRightValue(_array[3], _array[28], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemGroup;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[4], _array[29], 1);
+                item.Insert = GetRightValue(_array[4], _array[29], 2);
+                item.Modify = GetRightValue(_array[4], _array[29], 4);
+                item.Delete = GetRightValue(_array[4], _array[29], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemPhoneCall;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[5], _array[30], 1);
+                item.Insert = GetRightValue(_array[5], _array[30], 2);
+                item.Modify = GetRightValue(_array[5], _array[30], 4);
+                item.Delete = GetRightValue(_array[5], _array[30], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemUser;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[6], _array[31], 1);
+                item.Insert = GetRightValue(_array[6], _array[31], 2);
+                item.Modify = GetRightValue(_array[6], _array[31], 4);
+                item.Delete = GetRightValue(_array[6], _array[31], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemFax;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[7], _array[32], 1);
+                item.Insert = GetRightValue(_array[7], _array[32], 2);
+                item.Modify = GetRightValue(_array[7], _array[32], 4);
+                item.Delete = GetRightValue(_array[7], _array[32], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemEmail;
+                item.__nac604c3ff41ee254e6d5d064();
+                // The email, email template, snail mailer and activity entries read slots 21-24
+                // and their denied partners 46-49, out of step with the listing order. Each
+                // pairing is fixed by the slot layout, not by where the entry sits in the list.
+                item.Read = GetRightValue(_array[21], _array[46], 1);
+                item.Insert = GetRightValue(_array[21], _array[46], 2);
+                item.Modify = GetRightValue(_array[21], _array[46], 4);
+                item.Delete = GetRightValue(_array[21], _array[46], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemEmailTemplate;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[22], _array[47], 1);
+                item.Insert = GetRightValue(_array[22], _array[47], 2);
+                item.Modify = GetRightValue(_array[22], _array[47], 4);
+                item.Delete = GetRightValue(_array[22], _array[47], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemProspect;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[8], _array[33], 1);
+                item.Insert = GetRightValue(_array[8], _array[33], 2);
+                item.Modify = GetRightValue(_array[8], _array[33], 4);
+                item.Delete = GetRightValue(_array[8], _array[33], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemMail;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[9], _array[34], 1);
+                item.Insert = GetRightValue(_array[9], _array[34], 2);
+                item.Modify = GetRightValue(_array[9], _array[34], 4);
+                item.Delete = GetRightValue(_array[9], _array[34], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemTransactionArchive;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[10], _array[35], 1);
+                item.Insert = GetRightValue(_array[10], _array[35], 2);
+                item.Modify = GetRightValue(_array[10], _array[35], 4);
+                item.Delete = GetRightValue(_array[10], _array[35], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemContactArchive;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[11], _array[36], 1);
+                item.Insert = GetRightValue(_array[11], _array[36], 2);
+                item.Modify = GetRightValue(_array[11], _array[36], 4);
+                item.Delete = GetRightValue(_array[11], _array[36], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemIncident;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[12], _array[37], 1);
+                item.Insert = GetRightValue(_array[12], _array[37], 2);
+                item.Modify = GetRightValue(_array[12], _array[37], 4);
+                item.Delete = GetRightValue(_array[12], _array[37], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemExtendedField;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[13], _array[38], 1);
+                item.Insert = GetRightValue(_array[13], _array[38], 2);
+                item.Modify = GetRightValue(_array[13], _array[38], 4);
+                item.Delete = GetRightValue(_array[13], _array[38], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemExtendedFieldOption;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[14], _array[39], 1);
+                item.Insert = GetRightValue(_array[14], _array[39], 2);
+                item.Modify = GetRightValue(_array[14], _array[39], 4);
+                item.Delete = GetRightValue(_array[14], _array[39], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemMassMailer;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[15], _array[40], 1);
+                item.Insert = GetRightValue(_array[15], _array[40], 2);
+                item.Modify = GetRightValue(_array[15], _array[40], 4);
+                item.Delete = GetRightValue(_array[15], _array[40], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemMailingProspect;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[16], _array[41], 1);
+                item.Insert = GetRightValue(_array[16], _array[41], 2);
+                item.Modify = GetRightValue(_array[16], _array[41], 4);
+                item.Delete = GetRightValue(_array[16], _array[41], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemSnailMailer;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[23], _array[48], 1);
+                item.Insert = GetRightValue(_array[23], _array[48], 2);
+                item.Modify = GetRightValue(_array[23], _array[48], 4);
+                item.Delete = GetRightValue(_array[23], _array[48], 8);
+                rightlist.Add(item);
+                item = new SecurityPermissions();
+                item.m_RightCode = RightCodePermissions.aemActivity;
+                item.__nac604c3ff41ee254e6d5d064();
+                item.Read = GetRightValue(_array[24], _array[49], 1);
+                item.Insert = GetRightValue(_array[24], _array[49], 2);
+                item.Modify = GetRightValue(_array[24], _array[49], 4);
+                item.Delete = GetRightValue(_array[24], _array[49], 8);
+                rightlist.Add(item);
+
+                SecurityPrivilege item1 = new SecurityPrivilege();
+
+                item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
+                item1.__nac604c3ff41ee254e6d5d064();
+                // All privileges except password policy share slot 18 (denied 43), one bit each.
+                // The bits used are 1, 2, 8, 16, 32, 64, 128, 256, 512, 1024, 2048, 4096, 8192,
+                // 16384, 32768 and 65536, so a new privilege needs a bit not already on this list.
+                item1.Access = GetRightValue(_array[18], _array[43], 1);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 4096);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 2);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 8192);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 32);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 512);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 1024);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 2048);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 8);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 256);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprArchive;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 16384);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 32768);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 65536);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
+                item1.__nac604c3ff41ee254e6d5d064();
+
+                // Password policy is read as a whole slot rather than as one bit: any nonzero
+                // denied value (slot 42) wins over any nonzero granted value (slot 17).
+                if (_array[42] != 0)
+                {
+                    item1.Access = RightValues.Deny;
+                }
+                else if (_array[17] != 0)
+                {
+                    item1.Access = RightValues.Grant;
+                }
+                else
+                {
+                    item1.Access = RightValues.Default;
+                }
+
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 16);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 64);
+                rightlist.Add(item1);
+                item1 = new SecurityPrivilege();
+                item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
+                item1.__nac604c3ff41ee254e6d5d064();
+                item1.Access = GetRightValue(_array[18], _array[43], 128);
+                rightlist.Add(item1);
+
+                SecurityPrinting item2 = null;
+                SecurityRole item3 = new SecurityRole();
+
+                item3.m_RightCode = RightCodeUserRoles.aettUser;
+                item3.__nac604c3ff41ee254e6d5d064();
+                // Roles share slot 19 (denied 44). The first role uses bit 32 while the others use
+                // 1-16, so the bit order does not follow the list order.
+                item3.Access = GetRightValue(_array[19], _array[44], 32);
+                rightlist.Add(item3);
+                item3 = new SecurityRole();
+                item3.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
+                item3.__nac604c3ff41ee254e6d5d064();
+                item3.Access = GetRightValue(_array[19], _array[44], 1);
+                rightlist.Add(item3);
+                item3 = new SecurityRole();
+                item3.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
+                item3.__nac604c3ff41ee254e6d5d064();
+                item3.Access = GetRightValue(_array[19], _array[44], 2);
+                rightlist.Add(item3);
+                item3 = new SecurityRole();
+                item3.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
+                item3.__nac604c3ff41ee254e6d5d064();
+                item3.Access = GetRightValue(_array[19], _array[44], 4);
+                rightlist.Add(item3);
+                item3 = new SecurityRole();
+                item3.m_RightCode = RightCodeUserRoles.aettLimitedUser;
+                item3.__nac604c3ff41ee254e6d5d064();
+                item3.Access = GetRightValue(_array[19], _array[44], 8);
+                rightlist.Add(item3);
+                item3 = new SecurityRole();
+                item3.m_RightCode = RightCodeUserRoles.aettWebUser;
+                item3.__nac604c3ff41ee254e6d5d064();
+                item3.Access = GetRightValue(_array[19], _array[44], 16);
+                rightlist.Add(item3);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpByLabel;
+                item2.__nac604c3ff41ee254e6d5d064();
+                // Printing rights share slot 20 (denied 45) with bits 1 to 64 in list order.
+                item2.Access = GetRightValue(_array[20], _array[45], 1);
+                rightlist.Add(item2);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpByReport;
+                item2.__nac604c3ff41ee254e6d5d064();
+                item2.Access = GetRightValue(_array[20], _array[45], 2);
+                rightlist.Add(item2);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
+                item2.__nac604c3ff41ee254e6d5d064();
+                item2.Access = GetRightValue(_array[20], _array[45], 4);
+                rightlist.Add(item2);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
+                item2.__nac604c3ff41ee254e6d5d064();
+                item2.Access = GetRightValue(_array[20], _array[45], 8);
+                rightlist.Add(item2);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpMergeModule;
+                item2.__nac604c3ff41ee254e6d5d064();
+                item2.Access = GetRightValue(_array[20], _array[45], 16);
+                rightlist.Add(item2);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpDesignerModule;
+                item2.__nac604c3ff41ee254e6d5d064();
+                item2.Access = GetRightValue(_array[20], _array[45], 32);
+                rightlist.Add(item2);
+                item2 = new SecurityPrinting();
+                item2.m_RightCode = RightCodePrintings.aetpReportsModule;
+                item2.__nac604c3ff41ee254e6d5d064();
+                item2.Access = GetRightValue(_array[20], _array[45], 64);
+                rightlist.Add(item2);
+            }
+
+            return rightlist;
+        }
+
+        /// <summary>
+        ///     Gets an effective compound Atoll right list using its user right list and a group list.
+        ///     @param userRightList The Atoll user right list.
+        ///     @param groupList The Atoll group list.
+        ///     @return Returns a compound right list instance.
+        /// </summary>
+
+        public RightList GetCompoundUserRightList(RightList userRightList, GroupList groupList)
+        {
+            object v = null;
+            string groupIdList = null;
+            System.Collections.IEnumerator enumerator = groupList.GetEnumerator();
+
+            try
+            {
+                while (enumerator.MoveNext())
+                {
+                    Group group = (Group) enumerator.Current;
+
+                    // The first group id goes in with no separator in front, and each later id is
+                    // prefixed by the separator string. With no groups, groupIdList stays null and
+                    // that null is passed to the estimate call.
+                    if (groupIdList == null)
+                        groupIdList = User.kt(group.Key);
+                    else
+                        groupIdList = groupIdList + ar.coe(23065) + User.kt(group.Key);
+                }
+            }
+            finally
+            {
+                // foreach-style cleanup: the group enumerator is disposed only when it implements
+                // IDisposable.
+                System.IDisposable disposable = enumerator as System.IDisposable;
+
+                if (disposable != null)
+                    disposable.Dispose();
+            }
+
+            try
+            {
+                v = null;
+
+                object preferences = null;
+
+                preferences = afb(userRightList);
+
+                // The estimate is computed from the user's unsaved right list plus the group ids,
+                // not from stored effective rights, so callers can preview changes before saving.
+                m_rightsTable.EstimateEffectiveRightsEx(preferences, groupIdList, out v);
+                return ParseEffectiveRights(v);
+            }
+            catch (COMException xc)
+            {
+                throw new MxMaAccessComException(xc.ToString());
+            }
+        }
+
+        /// <summary>
+        ///     Attempts to free released managed resources.
+        ///     @param releaseManagedResources A boolean value that indicates if managed resources should be released.
+        /// </summary>
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool releaseManagedResources)
+        {
+            // The rights table is released only on explicit disposal. finally makes sure base
+            // disposal still runs if the release throws.
+            if (releaseManagedResources)
+                try
+                {
+                    ReleaseRightsTable();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            else
+                base.Dispose(false);
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Runtime.ExceptionServices;
+using BridaTix;
+
+namespace Valraria.Data
+{
+    /// <summary>
+    /// Applies catalog key, sub-group and equality filters straight to the catalog search object
+    /// instead of building records.
+    /// </summary>
+    public class SearchCatalogSearchString : MxSearchString
+    {
+        protected ISearchCatalog maAccessObj;
+
+        public SearchCatalogSearchString(IMaHost pMaHost, string sLoginString, string s)
+        {
+            bool flag = false;
+            try
+            {
+                maHost = pMaHost;
+                loginString = sLoginString;
+                InitString(s);
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        public SearchCatalogSearchString()
+        {
+            bool flag = false;
+            try
+            {
+                InitString("");
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        public void SetFilters(ref ISearchCatalog pMaAccessObj)
+        {
+            maAccessObj = pMaAccessObj;
+            SetFiltersGeneric();
+        }
+
+        protected override void DoKeyFilter(string sKeyValue)
+        {
+            SearchCatalog.SetCatalogKey(ref maAccessObj, sKeyValue);
+        }
+
+        /// <summary>
+        /// Only iType 1 opens the sub filter with true; every other value passes false.
+        /// </summary>
+        protected override void DoStartFilter(int iType)
+        {
+            byte num = (byte) (1 == iType ? 1 : 0);
+            maAccessObj.SubFilterStart(num != 0, false);
+        }
+
+        protected override void DoEndFilter()
+        {
+            maAccessObj.SubFilterEnd();
+        }
+
+        protected override string VerifyField(string sField, int iOpCode, ref MxFieldInfo fldInfo)
+        {
+            fldInfo = null;
+            return sField;
+        }
+
+        /// <summary>
+        /// Negation is not supported and throws; only catalog id, description and tag are accepted,
+        /// and a catalog id that is not numeric makes Convert.ToInt32 throw.
+        /// </summary>
+        protected override void DoEqualFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
+        {
+            if (bNeg)
+                throw new MxVerifyFieldSearchStringException("NOT not implemented for Catalog equal filter " + sField);
+            if (0 == sFriendlyField.CompareTo("$CTLG.CTLGID"))
+                maAccessObj.Catalog_Id = Convert.ToInt32(sSearch);
+            else if (0 == sFriendlyField.CompareTo("$CTLG.DESC"))
+                maAccessObj.Description = sSearch;
+            else if (0 == sFriendlyField.CompareTo("$CTLG.TAG"))
+                maAccessObj.Tag = sSearch;
+            else
+                throw new MxVerifyFieldSearchStringException("Unknown field in CTLG table. " + sField);
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool A_0)
+        {
+            if (A_0)
+                base.Dispose(true);
+            else
+                base.Dispose(false);
+        }
+    }
+}

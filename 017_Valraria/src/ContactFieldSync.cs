@@ -1,0 +1,1713 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using BridaTix;
+using Valraria.SharedUtilities.Calculation;
+
+internal class ContactFieldSync
+{
+	private List<FormulaProgram.ColumnInstruction> fieldColumns;
+
+	private List<FormulaProgram.ColumnInstruction> detailColumns;
+
+	private FormulaProgram program;
+
+	private int clientType;
+
+	private int typeId;
+
+	private int styleId;
+
+	private ReturnType returnType;
+
+	/// <summary>
+	/// Removes bit 4096 when it is set and leaves other values alone. For example, 4097 gives 1 and
+	/// 1 gives 1.
+	/// </summary>
+	public static int StripFlag4096(int s)
+	{
+		bool flag = (s & 4096) == 4096;
+		int result;
+		if (flag)
+		{
+			result = s - 4096;
+		}
+		else
+		{
+			result = s;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Reads the target field's definition by its two keys. If no definition is found, clientType
+	/// stays 0, typeId stays 0 and returnType keeps its default.
+	/// </summary>
+	public ContactFieldSync(FormulaProgram program, string database, IMaHost host)
+	{
+		this.program = program;
+		this.program.SplitReferences(out this.fieldColumns, out this.detailColumns);
+		IDetailDefs detailDefs = (IDetailDefs)host.CreateObject(ResourceStringDecoder.LookupString(26285), database);
+		detailDefs.Clear();
+		detailDefs.Data_Machine_Id = (int)program.PrimaryKey;
+		detailDefs.Sequence_Number = (int)program.SecondaryKey;
+		this.clientType = 0;
+		bool flag = detailDefs.Select(1);
+		if (flag)
+		{
+			this.clientType = ContactFieldSync.StripFlag4096(detailDefs.Client_Type);
+			this.typeId = detailDefs.Type_Id;
+			int style = detailDefs.Style_Id;
+			this.returnType = ReturnType.TYPE_UNKNOWN;
+			// Test 768 before 256 and 512, because 768 contains both of those bits. A style with
+			// both bits set is a string, not a date.
+			bool flag2 = (style & 768) == 768;
+			if (flag2)
+			{
+				this.returnType = ReturnType.TYPE_STRING;
+			}
+			else
+			{
+				bool flag3 = (style & 256) == 256;
+				if (flag3)
+				{
+					this.returnType = ReturnType.TYPE_DATE;
+				}
+				else
+				{
+					bool flag4 = (style & 512) == 512;
+					if (flag4)
+					{
+						this.returnType = ReturnType.TYPE_NUMERIC;
+					}
+				}
+			}
+			this.styleId = style;
+		}
+		detailDefs.EndSelect();
+		Marshal.ReleaseComObject(detailDefs);
+	}
+
+	/// <summary>
+	/// Builds the sync from an already resolved field token instead of reading the definition.
+	/// </summary>
+	public ContactFieldSync(FormulaProgram program, string database, IMaHost host, MetadataToken token)
+	{
+		this.program = program;
+		this.program.SplitReferences(out this.fieldColumns, out this.detailColumns);
+		this.clientType = token.Index;
+		this.typeId = token.Ordinal;
+		this.styleId = (int)token.Flags;
+		this.returnType = ReturnType.TYPE_UNKNOWN;
+		bool flag = token.TokenKind == TokenType.FIELD_DATE;
+		if (flag)
+		{
+			this.returnType = ReturnType.TYPE_DATE;
+		}
+		else
+		{
+			bool flag2 = token.TokenKind == TokenType.FIELD_NUM;
+			if (flag2)
+			{
+				this.returnType = ReturnType.TYPE_NUMERIC;
+			}
+			else
+			{
+				bool flag3 = token.TokenKind == TokenType.FIELD_STR;
+				if (flag3)
+				{
+					this.returnType = ReturnType.TYPE_STRING;
+				}
+			}
+		}
+	}
+
+	private void NormalizeValue(ref object value)
+	{
+		bool flag = this.returnType == ReturnType.TYPE_DATE;
+		if (!flag)
+		{
+			bool flag2 = this.returnType == ReturnType.TYPE_NUMERIC;
+			if (flag2)
+			{
+				bool flag3 = value == null;
+				if (!flag3)
+				{
+					// The low byte of the style gives the number of decimals. For example, style
+					// 514 is numeric and rounds to 2 places. Math.Round accepts only 0 to 15
+					// digits and throws otherwise.
+					int digits = this.styleId & 255;
+					value = Math.Round((double)value, digits);
+				}
+			}
+			else
+			{
+				bool flag5 = this.returnType == ReturnType.TYPE_STRING;
+				if (flag5)
+				{
+					bool flag6 = value == null;
+					if (flag6)
+					{
+						return;
+					}
+					// An empty string becomes null, so the stored value is deleted rather than
+					// saved empty.
+					bool flag7 = ((string)value).Length == 0;
+					if (flag7)
+					{
+						value = null;
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Calculates and stores the field for one record. Returns true when a row was deleted, updated
+	/// or inserted.
+	/// </summary>
+	public bool SyncContactLink(ContactFieldSync.ContactTarget target, ref AccessRecord access, string database, IMaHost host, string key)
+	{
+		bool result = false;
+		access.Details.Clear();
+		access.Details.Client_Id = access.ClientId;
+		access.Details.Contact_Number = access.ContactNumber;
+		access.Details.Type_Id = this.typeId;
+		bool remove = false;
+		object value = null;
+		// Fewer gathered values than detail columns means the inputs are incomplete, so any stored
+		// value is removed.
+		bool flag = target.Values.Count < this.detailColumns.Count;
+		if (flag)
+		{
+			remove = true;
+		}
+		else
+		{
+			value = this.program.Evaluate(target);
+			this.NormalizeValue(ref value);
+			bool flag2 = value == null;
+			if (flag2)
+			{
+				remove = true;
+			}
+		}
+		bool flag3 = access.Details.Select(1);
+		if (flag3)
+		{
+			if (remove)
+			{
+				access.Details.Delete();
+				result = true;
+			}
+			else
+			{
+				object existing = ContactFieldSync.ReadDetailValue(access.Details);
+				bool flag4 = !existing.Equals(value);
+				if (flag4)
+				{
+					this.WriteDetailValue(access.Details, value);
+					access.Details.Update();
+					result = true;
+				}
+			}
+			access.Details.EndSelect();
+		}
+		else
+		{
+			// With nothing stored and nothing to store, no row is written.
+			bool flag5 = !remove;
+			if (flag5)
+			{
+				// Clear discarded the key fields set for the select, so they are set again before
+				// the insert.
+				access.Details.Clear();
+				access.Details.Client_Id = access.ClientId;
+				access.Details.Contact_Number = access.ContactNumber;
+				access.Details.Type_Id = this.typeId;
+				this.WriteDetailValue(access.Details, value);
+				access.Details.Insert();
+				result = true;
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Wraps one target in a batch dictionary so it uses the same lookup path as a full batch.
+	/// </summary>
+	public static bool LoadClientsFor(ContactFieldSync.ContactTarget target, string database, IMaHost host, IClients clients)
+	{
+		Dictionary<string, ContactFieldSync.ContactTarget> dictionary = new Dictionary<string, ContactFieldSync.ContactTarget>();
+		string key = target.ClientId + ResourceStringDecoder.LookupString(26328) + target.ContactNumber.ToString();
+		dictionary.Add(key, target);
+		return ContactFieldSync.LoadClientDetails(dictionary, database, host, clients);
+	}
+
+	/// <summary>
+	/// Fills contact names and territory names for a batch. Returns true when any target had a
+	/// linked contact or a territory to look up.
+	/// </summary>
+	public static bool LoadClientDetails(Dictionary<string, ContactFieldSync.ContactTarget> targets, string database, IMaHost host, IClients clients)
+	{
+		bool flag = false;
+		clients.Clear();
+		clients.SubFilterStart(false, false);
+		bool flag2 = false;
+		foreach (ContactFieldSync.ContactTarget f in targets.Values)
+		{
+			// Each linked contact adds its own client and contact-number pair as an alternative in
+			// the filter.
+			bool flag4 = f.LinkedContactNumber > 0;
+			if (flag4)
+			{
+				flag = true;
+				flag2 = true;
+				clients.SubFilterStart(true, false);
+				clients.Client_Id = f.ClientId;
+				clients.Contact_Number = f.LinkedContactNumber;
+				clients.SubFilterEnd();
+			}
+		}
+		clients.SubFilterEnd();
+		bool flag5 = flag2;
+		if (flag5)
+		{
+			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			bool flag6 = clients.Select(0);
+			if (flag6)
+			{
+				do
+				{
+					string key = clients.Client_Id + ResourceStringDecoder.LookupString(26328) + clients.Contact_Number.ToString();
+					string text = clients.Name;
+					string text2 = clients.First_Name;
+					// A one-character first name or initial gets a suffix before it is joined into
+					// the display name.
+					bool flag7 = text2.Length == 1;
+					if (flag7)
+					{
+						text2 += ResourceStringDecoder.LookupString(26334);
+					}
+					string text3 = clients.Initial;
+					bool flag8 = text3.Length == 1;
+					if (flag8)
+					{
+						text3 += ResourceStringDecoder.LookupString(26334);
+					}
+					bool flag9 = text2.Length > 0 || text3.Length > 0;
+					if (flag9)
+					{
+						text = text + ResourceStringDecoder.LookupString(26332) + text2;
+						bool flag10 = text3.Length > 0;
+						if (flag10)
+						{
+							bool flag11 = text2.Length == 0;
+							if (flag11)
+							{
+								text += text3;
+							}
+							else
+							{
+								text = text + ResourceStringDecoder.LookupString(25424) + text3;
+							}
+						}
+					}
+					// Add throws if two rows share a client and contact pair.
+					dictionary.Add(key, text);
+				}
+				while (clients.GetNext());
+			}
+			clients.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
+			{
+				bool flag12 = f2.LinkedContactNumber > 0;
+				if (flag12)
+				{
+					string key2 = f2.ClientId + ResourceStringDecoder.LookupString(26328) + f2.LinkedContactNumber.ToString();
+					bool flag13 = dictionary.ContainsKey(key2);
+					if (flag13)
+					{
+						f2.ContactName = dictionary[key2];
+					}
+				}
+			}
+		}
+		flag2 = false;
+		ITerritory territory = (ITerritory)host.CreateObject(ResourceStringDecoder.LookupString(26307), database);
+		territory.Clear();
+		territory.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget value in targets.Values)
+		{
+			bool flag14 = value.TerritoryId > 0;
+			if (flag14)
+			{
+				flag = true;
+				flag2 = true;
+				territory.Territory_Id = value.TerritoryId;
+			}
+		}
+		territory.SubFilterEnd();
+		bool flag15 = flag2;
+		if (flag15)
+		{
+			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
+			bool flag16 = territory.Select(0);
+			if (flag16)
+			{
+				do
+				{
+					int territory_Id = territory.Territory_Id;
+					string text4 = territory.Name;
+					dictionary2.Add(territory_Id, text4);
+				}
+				while (territory.GetNext());
+			}
+			territory.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
+			{
+				bool flag17 = f3.TerritoryId > 0;
+				if (flag17)
+				{
+					bool flag18 = dictionary2.ContainsKey(f3.TerritoryId);
+					if (flag18)
+					{
+						f3.TerritoryName = dictionary2[f3.TerritoryId];
+					}
+				}
+			}
+		}
+		Marshal.ReleaseComObject(territory);
+		return flag;
+	}
+
+	/// <summary>
+	/// Single-target wrapper. The key is built differently from contact keys, but only the
+	/// dictionary values are used.
+	/// </summary>
+	public static bool LoadOpportunitiesFor(ContactFieldSync.ContactTarget target, string database, IMaHost host, IOpportunity opportunity)
+	{
+		Dictionary<string, ContactFieldSync.ContactTarget> dictionary = new Dictionary<string, ContactFieldSync.ContactTarget>();
+		string key = target.ClientId + ResourceStringDecoder.LookupString(26313);
+		dictionary.Add(key, target);
+		return ContactFieldSync.LoadOpportunityDetails(dictionary, database, host, opportunity);
+	}
+
+	/// <summary>
+	/// Fills step, team, strategy, linked client and currency details for opportunities. Returns
+	/// true if any of them was present on a target.
+	/// </summary>
+	public static bool LoadOpportunityDetails(Dictionary<string, ContactFieldSync.ContactTarget> targets, string database, IMaHost host, IOpportunity opportunity)
+	{
+		bool flag = false;
+		bool flag2 = false;
+		IOMSObject iomsobject = (IOMSObject)host.CreateObject(ResourceStringDecoder.LookupString(26316), database);
+		iomsobject.Clear();
+		// The outer group combines the type alternatives with the step ids listed under it.
+		iomsobject.SubFilterStart(true, false);
+		iomsobject.SubFilterStart(false, false);
+		iomsobject.Type = 10;
+		iomsobject.Type = 11;
+		iomsobject.Type = 12;
+		iomsobject.Type = 16;
+		iomsobject.SubFilterEnd();
+		iomsobject.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f in targets.Values)
+		{
+			bool flag7 = f.StepId > 0;
+			if (flag7)
+			{
+				flag = true;
+				flag2 = true;
+				iomsobject.Step_Id = f.StepId;
+			}
+		}
+		iomsobject.SubFilterEnd();
+		iomsobject.SubFilterEnd();
+		bool flag8 = flag2;
+		if (flag8)
+		{
+			Dictionary<int, string> dictionary = new Dictionary<int, string>();
+			bool flag9 = iomsobject.Select(0);
+			if (flag9)
+			{
+				do
+				{
+					int step_Id = iomsobject.Step_Id;
+					string text2 = iomsobject.Name;
+					dictionary.Add(step_Id, text2);
+				}
+				while (iomsobject.GetNext());
+			}
+			iomsobject.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
+			{
+				bool flag10 = f2.StepId > 0;
+				if (flag10)
+				{
+					bool flag11 = dictionary.ContainsKey(f2.StepId);
+					if (flag11)
+					{
+						f2.StepName = dictionary[f2.StepId];
+					}
+				}
+			}
+		}
+		flag2 = false;
+		ITeam team = (ITeam)host.CreateObject(ResourceStringDecoder.LookupString(26362), database);
+		team.Clear();
+		team.Team_Type = 0;
+		team.Rec_Id = 1;
+		team.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
+		{
+			bool flag12 = f3.TeamId > 0;
+			if (flag12)
+			{
+				flag = true;
+				// Team id 65535 counts toward the result but is never looked up, so its TeamName
+				// stays empty.
+				bool flag13 = f3.TeamId != 65535;
+				if (flag13)
+				{
+					flag2 = true;
+					team.Team_Id = f3.TeamId;
+				}
+			}
+		}
+		team.SubFilterEnd();
+		bool flag14 = flag2;
+		if (flag14)
+		{
+			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
+			bool flag15 = team.Select(0);
+			if (flag15)
+			{
+				do
+				{
+					int team_Id = team.Team_Id;
+					string text3 = team.Name;
+					dictionary2.Add(team_Id, text3);
+				}
+				while (team.GetNext());
+			}
+			team.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f4 in targets.Values)
+			{
+				bool flag16 = f4.TeamId > 0 && f4.TeamId != 65535;
+				if (flag16)
+				{
+					bool flag17 = dictionary2.ContainsKey(f4.TeamId);
+					if (flag17)
+					{
+						f4.TeamName = dictionary2[f4.TeamId];
+					}
+				}
+			}
+		}
+		flag2 = false;
+		IStrategy strategy = (IStrategy)host.CreateObject(ResourceStringDecoder.LookupString(26367), database);
+		strategy.Clear();
+		strategy.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f5 in targets.Values)
+		{
+			bool flag18 = f5.StrategyId > 0;
+			if (flag18)
+			{
+				flag = true;
+				flag2 = true;
+				strategy.Strategy_Id = f5.StrategyId;
+			}
+		}
+		strategy.SubFilterEnd();
+		bool flag19 = flag2;
+		if (flag19)
+		{
+			Dictionary<int, string> dictionary3 = new Dictionary<int, string>();
+			bool flag20 = strategy.Select(0);
+			if (flag20)
+			{
+				do
+				{
+					int strategy_Id = strategy.Strategy_Id;
+					string text4 = strategy.Name;
+					dictionary3.Add(strategy_Id, text4);
+				}
+				while (strategy.GetNext());
+			}
+			strategy.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f6 in targets.Values)
+			{
+				bool flag21 = f6.StrategyId > 0;
+				if (flag21)
+				{
+					bool flag22 = dictionary3.ContainsKey(f6.StrategyId);
+					if (flag22)
+					{
+						f6.StrategyName = dictionary3[f6.StrategyId];
+					}
+				}
+			}
+		}
+		flag2 = false;
+		IClients clients = (IClients)host.CreateObject(ResourceStringDecoder.LookupString(26242), database);
+		clients.Clear();
+		clients.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f7 in targets.Values)
+		{
+			bool flag23 = f7.LinkClientId.Length > 0;
+			if (flag23)
+			{
+				flag = true;
+				flag2 = true;
+				clients.SubFilterStart(true, false);
+				clients.Client_Id = f7.LinkClientId;
+				clients.Contact_Number = f7.LinkContactNumber;
+				clients.SubFilterEnd();
+			}
+		}
+		clients.SubFilterEnd();
+		bool flag24 = flag2;
+		if (flag24)
+		{
+			Dictionary<string, string> dictionary4 = new Dictionary<string, string>();
+			bool flag25 = clients.Select(0);
+			if (flag25)
+			{
+				do
+				{
+					string key = clients.Client_Id + ResourceStringDecoder.LookupString(26328) + clients.Contact_Number.ToString();
+					string text5 = clients.Name;
+					bool flag26 = clients.First_Name.Length > 0;
+					if (flag26)
+					{
+						text5 = clients.First_Name + ResourceStringDecoder.LookupString(25424) + text5;
+					}
+					dictionary4.Add(key, text5);
+				}
+				while (clients.GetNext());
+			}
+			clients.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f8 in targets.Values)
+			{
+				bool flag27 = f8.LinkClientId.Length > 0;
+				if (flag27)
+				{
+					string key2 = f8.LinkClientId + ResourceStringDecoder.LookupString(26328) + f8.LinkContactNumber.ToString();
+					bool flag28 = dictionary4.ContainsKey(key2);
+					if (flag28)
+					{
+						f8.LinkName = dictionary4[key2];
+					}
+				}
+			}
+		}
+		flag2 = false;
+		bool flag29 = false;
+		bool flag30 = false;
+		string currency_Id = null;
+		ICurrencyRate currencyRate = (ICurrencyRate)host.CreateObject(ResourceStringDecoder.LookupString(26340), database);
+		currencyRate.Clear();
+		currencyRate.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f9 in targets.Values)
+		{
+			// Targets with no currency or a zero amount take no part in conversion, and their
+			// Amount stays as it is.
+			bool flag31 = f9.CurrencyId.Length > 0 && f9.Amount != 0.0;
+			if (flag31)
+			{
+				flag = true;
+				flag2 = true;
+				bool flag32 = f9.RateDate.Length > 0;
+				if (flag32)
+				{
+					flag29 = true;
+				}
+				bool flag33 = currency_Id == null;
+				if (flag33)
+				{
+					currency_Id = f9.CurrencyId;
+				}
+				else
+				{
+					bool flag34 = !flag30 && currency_Id != f9.CurrencyId;
+					if (flag34)
+					{
+						flag30 = true;
+					}
+				}
+				currencyRate.Currency_Id = f9.CurrencyId;
+			}
+		}
+		currencyRate.SubFilterEnd();
+		bool flag35 = flag2;
+		if (flag35)
+		{
+			int num = 0;
+			// With one currency and no rate dates, only the newest rate is needed. A sort order is
+			// set and Select(1) fetches a single row.
+			bool flag36 = !flag29 && !flag30;
+			if (flag36)
+			{
+				currencyRate.SetSortOrder(ResourceStringDecoder.LookupString(26129));
+				num = 1;
+			}
+			Dictionary<string, SortedList<string, double>> dictionary5 = new Dictionary<string, SortedList<string, double>>();
+			bool flag37 = currencyRate.Select(num);
+			if (flag37)
+			{
+				do
+				{
+					string currency_Id2 = currencyRate.Currency_Id;
+					double rate = currencyRate.Rate;
+					string effective_Date = currencyRate.Effective_Date;
+					// Keys are the first 10 characters of the effective date, so they sort as
+					// text. Each effective date must be at least that long. A currency may hold
+					// each key only once, since SortedList.Add throws on a duplicate.
+					effective_Date = effective_Date.Substring(0, 10);
+					SortedList<string, double> sortedList = null;
+					bool flag38 = dictionary5.ContainsKey(currency_Id2);
+					if (flag38)
+					{
+						sortedList = dictionary5[currency_Id2];
+					}
+					else
+					{
+						sortedList = new SortedList<string, double>();
+						dictionary5.Add(currency_Id2, sortedList);
+					}
+					sortedList.Add(effective_Date, rate);
+				}
+				while (currencyRate.GetNext());
+			}
+			currencyRate.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f10 in targets.Values)
+			{
+				bool flag39 = f10.CurrencyId.Length > 0 && f10.Amount != 0.0 && dictionary5.ContainsKey(f10.CurrencyId);
+				if (flag39)
+				{
+					SortedList<string, double> sortedList2 = dictionary5[f10.CurrencyId];
+					int num2 = 0;
+					int num3 = sortedList2.Keys.Count - 1;
+					int num4 = num3;
+					double num5 = 1.0;
+					bool flag40 = f10.RateDate.Length > 0;
+					if (flag40)
+					{
+						// Binary search over the sorted rate keys. hi ends on the last key that is
+						// not later than RateDate, or on index 0 if RateDate comes before every
+						// key. Without a RateDate, hi stays on the newest key. For keys A<B<C and
+						// a RateDate between B and C, the result is B.
+						while (num2 < num3)
+						{
+							// With only two candidates left, the midpoint would equal lo and the
+							// loop would not end. The upper key is tested directly instead.
+							bool flag41 = num2 == num3 - 1;
+							if (flag41)
+							{
+								string text6 = sortedList2.Keys[num3];
+								bool flag42 = f10.RateDate.CompareTo(text6) < 0;
+								if (flag42)
+								{
+									num3 = num2;
+								}
+								else
+								{
+									num2 = num3;
+								}
+							}
+							else
+							{
+								num4 = (num2 + num3) / 2;
+								string text7 = sortedList2.Keys[num4];
+								bool flag43 = f10.RateDate.CompareTo(text7) < 0;
+								if (flag43)
+								{
+									num3 = num4;
+								}
+								else
+								{
+									num2 = num4;
+								}
+							}
+						}
+					}
+					num5 = sortedList2[sortedList2.Keys[num3]];
+					// The amount is divided by the chosen rate. For example, 100 at a rate of 1.25
+					// gives 80.
+					f10.Amount = f10.Amount / num5;
+				}
+			}
+		}
+		bool flag44 = iomsobject != null;
+		if (flag44)
+		{
+			Marshal.ReleaseComObject(iomsobject);
+		}
+		bool flag45 = team != null;
+		if (flag45)
+		{
+			Marshal.ReleaseComObject(team);
+		}
+		bool flag46 = strategy != null;
+		if (flag46)
+		{
+			Marshal.ReleaseComObject(strategy);
+		}
+		bool flag47 = clients != null;
+		if (flag47)
+		{
+			Marshal.ReleaseComObject(clients);
+		}
+		bool flag48 = currencyRate != null;
+		if (flag48)
+		{
+			Marshal.ReleaseComObject(currencyRate);
+		}
+		return flag;
+	}
+
+	/// <summary>
+	/// Single-target wrapper for campaigns, following the same pattern as the opportunity wrapper.
+	/// </summary>
+	public static bool LoadCampaignsFor(ContactFieldSync.ContactTarget target, string database, IMaHost host, ICampaignData campaignData)
+	{
+		Dictionary<string, ContactFieldSync.ContactTarget> dictionary = new Dictionary<string, ContactFieldSync.ContactTarget>();
+		string key = target.ClientId + ResourceStringDecoder.LookupString(26313);
+		dictionary.Add(key, target);
+		return ContactFieldSync.LoadCampaignDetails(dictionary, database, host, campaignData);
+	}
+
+	/// <summary>
+	/// Fills step and team names for campaigns. The pattern matches opportunities, with team type 1
+	/// instead of 0.
+	/// </summary>
+	public static bool LoadCampaignDetails(Dictionary<string, ContactFieldSync.ContactTarget> targets, string database, IMaHost host, ICampaignData campaignData)
+	{
+		bool flag = false;
+		bool flag2 = false;
+		IOMSObject iomsobject = (IOMSObject)host.CreateObject(ResourceStringDecoder.LookupString(26316), database);
+		iomsobject.Clear();
+		iomsobject.SubFilterStart(true, false);
+		iomsobject.SubFilterStart(false, false);
+		iomsobject.Type = 17;
+		iomsobject.Type = 18;
+		iomsobject.Type = 19;
+		iomsobject.SubFilterEnd();
+		iomsobject.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f in targets.Values)
+		{
+			bool flag4 = f.StepId > 0;
+			if (flag4)
+			{
+				flag = true;
+				flag2 = true;
+				iomsobject.Step_Id = f.StepId;
+			}
+		}
+		iomsobject.SubFilterEnd();
+		iomsobject.SubFilterEnd();
+		bool flag5 = flag2;
+		if (flag5)
+		{
+			Dictionary<int, string> dictionary = new Dictionary<int, string>();
+			bool flag6 = iomsobject.Select(0);
+			if (flag6)
+			{
+				do
+				{
+					int step_Id = iomsobject.Step_Id;
+					string text = iomsobject.Name;
+					dictionary.Add(step_Id, text);
+				}
+				while (iomsobject.GetNext());
+			}
+			iomsobject.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
+			{
+				bool flag7 = f2.StepId > 0;
+				if (flag7)
+				{
+					bool flag8 = dictionary.ContainsKey(f2.StepId);
+					if (flag8)
+					{
+						f2.StepName = dictionary[f2.StepId];
+					}
+				}
+			}
+		}
+		flag2 = false;
+		ITeam team = (ITeam)host.CreateObject(ResourceStringDecoder.LookupString(26362), database);
+		team.Clear();
+		team.Team_Type = 1;
+		team.Rec_Id = 1;
+		team.SubFilterStart(false, false);
+		foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
+		{
+			bool flag9 = f3.TeamId > 0;
+			if (flag9)
+			{
+				flag = true;
+				bool flag10 = f3.TeamId != 65535;
+				if (flag10)
+				{
+					flag2 = true;
+					team.Team_Id = f3.TeamId;
+				}
+			}
+		}
+		team.SubFilterEnd();
+		bool flag11 = flag2;
+		if (flag11)
+		{
+			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
+			bool flag12 = team.Select(0);
+			if (flag12)
+			{
+				do
+				{
+					int team_Id = team.Team_Id;
+					string text2 = team.Name;
+					dictionary2.Add(team_Id, text2);
+				}
+				while (team.GetNext());
+			}
+			team.EndSelect();
+			foreach (ContactFieldSync.ContactTarget f4 in targets.Values)
+			{
+				bool flag13 = f4.TeamId > 0 && f4.TeamId != 65535;
+				if (flag13)
+				{
+					bool flag14 = dictionary2.ContainsKey(f4.TeamId);
+					if (flag14)
+					{
+						f4.TeamName = dictionary2[f4.TeamId];
+					}
+				}
+			}
+		}
+		if (iomsobject != null)
+		{
+			Marshal.ReleaseComObject(iomsobject);
+		}
+		if (team != null)
+		{
+			Marshal.ReleaseComObject(team);
+		}
+		return flag;
+	}
+
+	/// <summary>
+	/// Turns gathered string lists into one sorted, separator-joined string. Empty slots get
+	/// defaults: "" for text and 0.0 for numeric columns, and each default counts as filled. Other
+	/// column kinds stay null, which leaves the record counted as incomplete.
+	/// </summary>
+	private void JoinListValues(ContactFieldSync.ContactTarget target, Type listType)
+	{
+		int i = 0;
+		while (i < target.Values.Count)
+		{
+			object obj = target.Values[i];
+			bool flag = obj != null && target.Values[i].GetType().Equals(listType);
+			if (flag)
+			{
+				List<string> list = (List<string>)target.Values[i];
+				StringBuilder stringBuilder = new StringBuilder();
+				list.Sort();
+				foreach (string text in list)
+				{
+					bool flag4 = stringBuilder.Length > 0;
+					if (flag4)
+					{
+						stringBuilder.Append(ResourceStringDecoder.LookupString(26332));
+					}
+					stringBuilder.Append(text);
+				}
+				target.Values[i] = stringBuilder.ToString();
+			}
+			else
+			{
+				bool flag5 = target.Values[i] == null;
+				if (flag5)
+				{
+					bool flag6 = this.detailColumns[i].ColumnKind == FormulaProgram.ColumnKind.Text;
+					if (flag6)
+					{
+						target.Values[i] = "";
+						target.FilledCount++;
+					}
+					else
+					{
+						bool flag7 = this.detailColumns[i].ColumnKind == FormulaProgram.ColumnKind.Numeric;
+						if (flag7)
+						{
+							target.Values[i] = 0.0;
+							target.FilledCount++;
+						}
+					}
+				}
+			}
+			i++;
+		}
+	}
+
+	/// <summary>
+	/// Runs the whole sync in batches of records. Each batch loads the formula's input columns,
+	/// then inserts, updates or deletes the stored value for every record in it. Record type comes
+	/// from clientType: values up to 7 are contact bit flags, 32 means cases, 256 campaigns and
+	/// 32768 opportunities. Any other value returns before any object is created.
+	/// </summary>
+	public void RunSync(string database, IMaHost host, uint batchSize, uint delay, IntPtr progressCallback)
+	{
+		// Every uint and int operation in here is checked. An overflow, such as batchSize growing
+		// past uint.MaxValue, throws OverflowException instead of wrapping.
+		checked
+		{
+			IClients clients = null;
+			ICSCase iCSCase = null;
+			IOpportunity opportunity = null;
+			ICampaignData campaignData = null;
+			IDetail detail = null;
+			Dictionary<string, ContactFieldSync.ContactTarget> dictionary = new Dictionary<string, ContactFieldSync.ContactTarget>();
+			bool flag = this.clientType <= 7;
+			if (flag)
+			{
+				clients = (IClients)host.CreateObject(ResourceStringDecoder.LookupString(26242), database);
+			}
+			else
+			{
+				bool flag2 = this.clientType == 32768;
+				if (flag2)
+				{
+					opportunity = (IOpportunity)host.CreateObject(ResourceStringDecoder.LookupString(26250), database);
+				}
+				else
+				{
+					bool flag3 = this.clientType == 32;
+					if (flag3)
+					{
+						iCSCase = (ICSCase)host.CreateObject(ResourceStringDecoder.LookupString(26294), database);
+					}
+					else
+					{
+						bool flag4 = this.clientType != 256;
+						if (flag4)
+						{
+							return;
+						}
+						campaignData = (ICampaignData)host.CreateObject(ResourceStringDecoder.LookupString(26297), database);
+					}
+				}
+			}
+			detail = (IDetail)host.CreateObject(ResourceStringDecoder.LookupString(26282), database);
+			string text = LookupCache.GetConnectionKey(database, host);
+			Type type = new List<string>().GetType();
+			Dictionary<int, int> dictionary2 = this.program.MapRangeIndexes(text);
+			string text2 = "";
+			string text3 = "";
+			uint num = 0U;
+			ContactFieldSync.ContactTarget f = null;
+			List<ContactFieldSync.ContactTarget> list = new List<ContactFieldSync.ContactTarget>();
+			int num2 = 0;
+			bool flag5 = true;
+			while (flag5)
+			{
+				dictionary.Clear();
+				ContactFieldSync.ContactTarget f2 = null;
+				text2 = text3;
+				flag5 = false;
+				uint num3 = 0U;
+				uint num4 = 0U;
+				uint num5 = batchSize;
+				bool flag8 = this.clientType <= 7;
+				if (flag8)
+				{
+					clients.Clear();
+					clients.SubFilterStart(false, false);
+					bool flag9 = (this.clientType & 4) == 4;
+					if (flag9)
+					{
+						clients.Record_Type = ResourceStringDecoder.LookupString(26117);
+						clients.Record_Type = ResourceStringDecoder.LookupString(26120);
+					}
+					bool flag10 = (this.clientType & 1) == 1;
+					if (flag10)
+					{
+						clients.Record_Type = ResourceStringDecoder.LookupString(26127);
+					}
+					bool flag11 = (this.clientType & 2) == 2;
+					if (flag11)
+					{
+						clients.Record_Type = ResourceStringDecoder.LookupString(26125);
+					}
+					clients.Record_Type = ResourceStringDecoder.LookupString(26163);
+					clients.SubFilterEnd();
+					clients.SetSortOrder(ResourceStringDecoder.LookupString(26166));
+					clients.SetSortOrder(ResourceStringDecoder.LookupString(26172));
+					clients.SetMinValue(ResourceStringDecoder.LookupString(26166), text2, true);
+					bool flag13 = clients.Select((int)batchSize);
+					if (flag13)
+					{
+						flag5 = true;
+						do
+						{
+							// Paging resumes at the last batch's client id, so rows up to the last
+							// contact already handled come back again. These rows are skipped and
+							// counted in num3, not num4.
+							bool flag14 = clients.Client_Id.Equals(text2) && clients.Contact_Number <= (int)num;
+							if (flag14)
+							{
+								num3 += 1U;
+								// When half the batch are repeats, one client has more contacts
+								// than the batch can move past. The batch size grows tenfold, e.g.
+								// 100 becomes 1000, so later selects get beyond that client.
+								bool flag15 = num3 == batchSize / 2U;
+								if (flag15)
+								{
+									batchSize *= 10U;
+								}
+							}
+							else
+							{
+								// Contacts that carry an address id wait in list until their
+								// address row is seen. When the client id changes, that client's
+								// rows are complete, so the waiting contacts are moved into the
+								// batch.
+								bool flag16 = f2 != null && f2.ClientId != clients.Client_Id;
+								if (flag16)
+								{
+									foreach (ContactFieldSync.ContactTarget current in list)
+									{
+										dictionary.Add(current.ClientId + ResourceStringDecoder.LookupString(26328) + current.ContactNumber.ToString(), current);
+									}
+									list.Clear();
+								}
+								ContactFieldSync.ContactTarget f3 = new ContactFieldSync.ContactTarget(clients.Client_Id, (uint)clients.Contact_Number);
+								bool flag17 = clients.Record_Type == ResourceStringDecoder.LookupString(26163);
+								if (flag17)
+								{
+									bool flag18 = this.fieldColumns.Count > 0;
+									if (flag18)
+									{
+										LookupCache.FillContactColumns(f3, clients, this.fieldColumns, text);
+									}
+									// Links each waiting contact to the address record whose
+									// contact number matches its AddressId, then copies the
+									// address columns into it.
+									foreach (ContactFieldSync.ContactTarget current2 in list)
+									{
+										bool flag19 = current2.AddressId == clients.Contact_Number;
+										if (flag19)
+										{
+											current2.Parent = f3;
+											bool flag20 = this.fieldColumns.Count > 0;
+											if (flag20)
+											{
+												LookupCache.CopyAddressColumns(current2, this.fieldColumns);
+											}
+										}
+									}
+								}
+								else
+								{
+									// A contact with no address of its own falls back to the
+									// client's contact 0 record, kept in f, as its parent.
+									bool flag21 = clients.Contact_Number > 0 && clients.Address_Id == 0;
+									if (flag21)
+									{
+										f3.Parent = f;
+									}
+									bool flag22 = this.fieldColumns.Count > 0;
+									if (flag22)
+									{
+										LookupCache.FillContactColumns(f3, clients, this.fieldColumns, text);
+									}
+									bool flag23 = clients.Address_Id > 0;
+									if (flag23)
+									{
+										f3.AddressId = clients.Address_Id;
+										list.Add(f3);
+									}
+									else
+									{
+										dictionary.Add(f3.ClientId + ResourceStringDecoder.LookupString(26328) + f3.ContactNumber.ToString(), f3);
+									}
+									bool flag24 = f3.ContactNumber == 0U;
+									if (flag24)
+									{
+										f = f3;
+									}
+								}
+								num4 += 1U;
+								f2 = f3;
+							}
+						}
+						while (clients.GetNext());
+						// num5 keeps the batch size from before any growth. A batch with fewer
+						// distinct plus repeated rows than that is taken as the last one.
+						bool flag25 = num4 + num3 < num5;
+						if (flag25)
+						{
+							flag5 = false;
+						}
+					}
+					clients.EndSelect();
+					bool flag26 = f2 != null;
+					if (flag26)
+					{
+						text3 = f2.ClientId;
+						num = f2.ContactNumber;
+					}
+					// On the last batch no later row will flush the waiting contacts, so they are
+					// added here. Otherwise they carry over to the next batch through list.
+					bool flag27 = !flag5;
+					if (flag27)
+					{
+						foreach (ContactFieldSync.ContactTarget current3 in list)
+						{
+							dictionary.Add(current3.ClientId + ResourceStringDecoder.LookupString(26328) + current3.ContactNumber.ToString(), current3);
+						}
+						list.Clear();
+					}
+					// Name lookups run only for the current batch. Report flags are filled only
+					// when at least one lookup key was present.
+					bool flag28 = ContactFieldSync.LoadClientDetails(dictionary, database, host, clients);
+					if (flag28)
+					{
+						foreach (ContactFieldSync.ContactTarget current4 in dictionary.Values)
+						{
+							LookupCache.FillReportFlags(current4, this.fieldColumns);
+						}
+					}
+				}
+				bool flag29 = this.clientType == 32;
+				if (flag29)
+				{
+					iCSCase.Clear();
+					iCSCase.SetMinValue(ResourceStringDecoder.LookupString(26158), text2, false);
+					iCSCase.SetSortOrder(ResourceStringDecoder.LookupString(26158));
+					bool flag30 = iCSCase.Select((int)batchSize);
+					if (flag30)
+					{
+						flag5 = true;
+						do
+						{
+							ContactFieldSync.ContactTarget caseTarget = new ContactFieldSync.ContactTarget(iCSCase.Case_Id, 0U);
+							bool flag31 = this.fieldColumns.Count > 0;
+							if (flag31)
+							{
+								LookupCache.FillCaseColumns(caseTarget, iCSCase, this.fieldColumns, text);
+							}
+							dictionary.Add(caseTarget.ClientId + ResourceStringDecoder.LookupString(26313), caseTarget);
+							f2 = caseTarget;
+							num3 += 1U;
+						}
+						while (iCSCase.GetNext());
+						bool flag32 = num3 < batchSize;
+						if (flag32)
+						{
+							flag5 = false;
+						}
+					}
+					iCSCase.EndSelect();
+					bool flag33 = dictionary.Count > 0;
+					if (flag33)
+					{
+						text3 = f2.ClientId;
+					}
+				}
+				bool flag34 = this.clientType == 32768;
+				if (flag34)
+				{
+					opportunity.Clear();
+					opportunity.SetMinValue(ResourceStringDecoder.LookupString(26198), text2, false);
+					opportunity.SetSortOrder(ResourceStringDecoder.LookupString(26198));
+					bool flag35 = opportunity.Select((int)batchSize);
+					if (flag35)
+					{
+						flag5 = true;
+						do
+						{
+							ContactFieldSync.ContactTarget opportunityTarget = new ContactFieldSync.ContactTarget(opportunity.Opp_Id, 0U);
+							bool flag36 = this.fieldColumns.Count > 0;
+							if (flag36)
+							{
+								LookupCache.FillOpportunityColumns(opportunityTarget, opportunity, this.fieldColumns, text);
+							}
+							dictionary.Add(opportunityTarget.ClientId + ResourceStringDecoder.LookupString(26313), opportunityTarget);
+							f2 = opportunityTarget;
+							num3 += 1U;
+						}
+						while (opportunity.GetNext());
+						bool flag37 = num3 < batchSize;
+						if (flag37)
+						{
+							flag5 = false;
+						}
+					}
+					opportunity.EndSelect();
+					bool flag38 = dictionary.Count > 0;
+					if (flag38)
+					{
+						text3 = f2.ClientId;
+					}
+					bool flag39 = ContactFieldSync.LoadOpportunityDetails(dictionary, database, host, opportunity);
+					if (flag39)
+					{
+						foreach (ContactFieldSync.ContactTarget current5 in dictionary.Values)
+						{
+							LookupCache.FillNumericColumns(current5, this.fieldColumns);
+						}
+					}
+				}
+				bool flag40 = this.clientType == 256;
+				if (flag40)
+				{
+					campaignData.Clear();
+					campaignData.SetMinValue(ResourceStringDecoder.LookupString(26201), text2, false);
+					campaignData.SetSortOrder(ResourceStringDecoder.LookupString(26201));
+					bool flag41 = campaignData.Select((int)batchSize);
+					if (flag41)
+					{
+						flag5 = true;
+						do
+						{
+							ContactFieldSync.ContactTarget campaignTarget = new ContactFieldSync.ContactTarget(campaignData.CampID, 0U);
+							bool flag42 = this.fieldColumns.Count > 0;
+							if (flag42)
+							{
+								LookupCache.FillCampaignColumns(campaignTarget, campaignData, this.fieldColumns, text);
+							}
+							dictionary.Add(campaignTarget.ClientId + ResourceStringDecoder.LookupString(26313), campaignTarget);
+							f2 = campaignTarget;
+							num3 += 1U;
+						}
+						while (campaignData.GetNext());
+						bool flag43 = num3 < batchSize;
+						if (flag43)
+						{
+							flag5 = false;
+						}
+					}
+					campaignData.EndSelect();
+					bool flag44 = dictionary.Count > 0;
+					if (flag44)
+					{
+						text3 = f2.ClientId;
+					}
+					bool flag45 = ContactFieldSync.LoadCampaignDetails(dictionary, database, host, campaignData);
+					if (flag45)
+					{
+						foreach (ContactFieldSync.ContactTarget current6 in dictionary.Values)
+						{
+							LookupCache.FillNameColumns(current6, this.fieldColumns);
+						}
+					}
+				}
+				// Reads the stored detail values that the formula uses, for every record in the
+				// batch. The range runs from the previous batch's last id to this batch's last id.
+				bool flag46 = this.detailColumns.Count > 0;
+				if (flag46)
+				{
+					detail.Clear();
+					detail.SubFilterStart(false, false);
+					foreach (FormulaProgram.ColumnInstruction current7 in this.detailColumns)
+					{
+						detail.SubFilterStart(true, false);
+						string text4 = current7.FirstOffset.ToString() + ResourceStringDecoder.LookupString(25424) + current7.SecondOffset.ToString();
+						// The lookup key is the two column offsets joined by a separator. The
+						// matching field's ordinal becomes one Type_Id alternative in the filter.
+						MetadataToken token = LookupCache.FindFieldByName(text4, text);
+						detail.Type_Id = token.Ordinal;
+						detail.SubFilterEnd();
+					}
+					detail.SubFilterEnd();
+					detail.SetRange(ResourceStringDecoder.LookupString(26166), text2, text3);
+					detail.SetSortOrder(ResourceStringDecoder.LookupString(26166));
+					detail.SetSortOrder(ResourceStringDecoder.LookupString(26176));
+					bool flag47 = this.clientType <= 7L;
+					if (flag47)
+					{
+						// Contact type 4 reads all contact numbers from 0 upward. Types below 4
+						// read only contact 0, the client-level record.
+						bool flag48 = this.clientType == 4L;
+						if (flag48)
+						{
+							detail.SetMinValue(ResourceStringDecoder.LookupString(26176), 0, false);
+						}
+						else
+						{
+							bool flag49 = this.clientType < 4L;
+							if (flag49)
+							{
+								detail.Contact_Number = 0;
+							}
+						}
+					}
+					bool flag50 = detail.Select(0);
+					if (flag50)
+					{
+						ContactFieldSync.ContactTarget f4 = null;
+						do
+						{
+							// Detail rows come sorted by client and contact. A change in either
+							// means the previous target is complete, so its lists are joined
+							// before moving on.
+							bool flag51 = f4 == null || !f4.ClientId.Equals(detail.Client_Id) || unchecked((long)f4.ContactNumber) != (long)detail.Contact_Number;
+							if (flag51)
+							{
+								bool flag52 = f4 != null;
+								if (flag52)
+								{
+									this.JoinListValues(f4, type);
+								}
+								string key = detail.Client_Id + ResourceStringDecoder.LookupString(26328) + detail.Contact_Number.ToString();
+								bool flag53 = dictionary.ContainsKey(key);
+								if (flag53)
+								{
+									f4 = dictionary[key];
+									// Values is rebuilt with one null slot per detail column. A
+									// slot index is the column position taken from dictionary2.
+									f4.Values = new List<object>(this.detailColumns.Count);
+									for (int num6 = 0; num6 < this.detailColumns.Count; num6++)
+									{
+										f4.Values.Add(null);
+									}
+								}
+								else
+								{
+									f4 = null;
+								}
+							}
+							// Type_Id is reduced to its low 16 bits before the lookup. For
+							// example, 0x10005 is looked up as 5.
+							bool flag54 = f4 != null && dictionary2.ContainsKey((int)((ushort)detail.Type_Id));
+							if (flag54)
+							{
+								object obj = ContactFieldSync.ReadDetailValue(detail);
+								bool flag55 = obj != null;
+								if (flag55)
+								{
+									// An index or cast failure on one detail row is ignored, so
+									// the row is skipped and the rest of the batch continues.
+									try
+									{
+										int num7 = dictionary2[(int)((ushort)detail.Type_Id)];
+										// A second string for the same column turns the slot into
+										// a List<string>. That list is later sorted and joined. A
+										// repeated string does not raise FilledCount again, so
+										// each column counts once.
+										bool flag56 = f4.Values[num7] != null && obj is string;
+										if (flag56)
+										{
+											bool flag57 = f4.Values[num7].GetType().Equals(type);
+											if (flag57)
+											{
+												List<string> list2 = (List<string>)f4.Values[num7];
+												list2.Add((string)obj);
+											}
+											else
+											{
+												List<string> list3 = new List<string>();
+												list3.Add((string)f4.Values[num7]);
+												list3.Add((string)obj);
+												f4.Values[num7] = list3;
+											}
+										}
+										else
+										{
+											f4.Values[num7] = obj;
+											f4.FilledCount++;
+										}
+									}
+									catch
+									{
+									}
+								}
+							}
+						}
+						while (detail.GetNext());
+						bool flag58 = f4 != null;
+						if (flag58)
+						{
+							this.JoinListValues(f4, type);
+						}
+					}
+					detail.EndSelect();
+				}
+				foreach (ContactFieldSync.ContactTarget current8 in dictionary.Values)
+				{
+					int num8 = this.detailColumns.Count;
+					// Targets without detail rows still get a full set of null slots. The defaults
+					// from JoinListValues then decide whether they count as filled.
+					bool flag59 = current8.Values == null;
+					if (flag59)
+					{
+						current8.Values = new List<object>(num8);
+						for (int num9 = 0; num9 < num8; num9++)
+						{
+							current8.Values.Add(null);
+						}
+						this.JoinListValues(current8, type);
+					}
+					detail.Clear();
+					detail.Client_Id = current8.ClientId;
+					detail.Contact_Number = unchecked((int)current8.ContactNumber);
+					detail.Type_Id = this.typeId;
+					bool flag60 = false;
+					object obj2 = null;
+					// If any column is still unfilled, the stored value is removed rather than
+					// calculated.
+					bool flag61 = current8.FilledCount < num8;
+					if (flag61)
+					{
+						flag60 = true;
+					}
+					else
+					{
+						obj2 = this.program.Evaluate(current8);
+						this.NormalizeValue(ref obj2);
+						bool flag62 = obj2 == null;
+						if (flag62)
+						{
+							flag60 = true;
+						}
+					}
+					bool flag63 = detail.Select(1);
+					if (flag63)
+					{
+						bool flag64 = flag60;
+						if (flag64)
+						{
+							detail.Delete();
+						}
+						else
+						{
+							object obj3 = ContactFieldSync.ReadDetailValue(detail);
+							// The stored value is written only when it differs from the new one.
+							// Unchanged records are left alone.
+							bool flag65 = !obj3.Equals(obj2);
+							if (flag65)
+							{
+								this.WriteDetailValue(detail, obj2);
+								detail.Update();
+							}
+						}
+						detail.EndSelect();
+					}
+					else
+					{
+						bool flag66 = !flag60;
+						if (flag66)
+						{
+							detail.Clear();
+							detail.Client_Id = current8.ClientId;
+							detail.Contact_Number = unchecked((int)current8.ContactNumber);
+							detail.Type_Id = this.typeId;
+							this.WriteDetailValue(detail, obj2);
+							detail.Insert();
+						}
+					}
+					num2 += 1;
+				}
+				// The pause happens only while more batches remain, to slow the load on the
+				// database.
+				bool flag67 = flag5;
+				if (flag67)
+				{
+					Thread.Sleep((int)delay);
+				}
+				// A zero pointer means no callback. Otherwise the callback gets the running total
+				// of records handled so far, not the count for this batch.
+				bool flag68 = progressCallback.ToInt64() != 0L;
+				if (flag68)
+				{
+					UdfCalculation.ProgressCallback callback = (UdfCalculation.ProgressCallback)Marshal.GetDelegateForFunctionPointer(progressCallback, typeof(UdfCalculation.ProgressCallback));
+					callback(num2);
+				}
+			}
+			bool flag69 = clients != null;
+			if (flag69)
+			{
+				Marshal.ReleaseComObject(clients);
+			}
+			bool flag70 = opportunity != null;
+			if (flag70)
+			{
+				Marshal.ReleaseComObject(opportunity);
+			}
+			bool flag71 = iCSCase != null;
+			if (flag71)
+			{
+				Marshal.ReleaseComObject(iCSCase);
+			}
+			bool flag72 = campaignData != null;
+			if (flag72)
+			{
+				Marshal.ReleaseComObject(campaignData);
+			}
+			bool flag73 = detail != null;
+			if (flag73)
+			{
+				Marshal.ReleaseComObject(detail);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The value type comes from style bits in the same order as the constructor uses. A style of
+	/// 256 or more that matches none of them gives null. Styles below 256 read Table_Item.
+	/// </summary>
+	public static object ReadDetailValue(IDetail detail)
+	{
+		int style_Id = detail.Style_Id;
+		bool flag = (style_Id & 768) == 768;
+		object result;
+		if (flag)
+		{
+			result = detail.AlphaNumericCol;
+		}
+		else
+		{
+			bool flag2 = (style_Id & 256) == 256;
+			if (flag2)
+			{
+				result = LookupCache.ParseDateOrDefault(detail.DateCol);
+			}
+			else
+			{
+				bool flag3 = (style_Id & 512) == 512;
+				if (flag3)
+				{
+					result = (double)detail.NumericCol;
+				}
+				else
+				{
+					bool flag4 = style_Id >= 256;
+					if (flag4)
+					{
+						result = null;
+					}
+					else
+					{
+						result = detail.Table_Item;
+					}
+				}
+			}
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// A date is written as year, month and day joined by a separator, without zero padding. For
+	/// example, month 7 is written as 7, not 07.
+	/// </summary>
+	private void WriteDetailValue(IDetail detail, object value)
+	{
+		bool flag = this.returnType == ReturnType.TYPE_STRING;
+		if (flag)
+		{
+			detail.AlphaNumericCol = (string)value;
+		}
+		else
+		{
+			bool flag2 = this.returnType == ReturnType.TYPE_DATE;
+			if (flag2)
+			{
+				DateTime dateTime = (DateTime)value;
+				detail.DateCol = dateTime.Year.ToString() + ResourceStringDecoder.LookupString(26227) + dateTime.Month.ToString() + ResourceStringDecoder.LookupString(26227) + dateTime.Day.ToString();
+			}
+			else
+			{
+				bool flag3 = this.returnType == ReturnType.TYPE_NUMERIC;
+				if (flag3)
+				{
+					detail.NumericCol = (double)value;
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// One record in a batch. It is keyed by client id and contact number, or by case, opportunity
+	/// or campaign id with contact 0. Values holds one slot per detail column, and FilledCount
+	/// counts the slots that hold a value.
+	/// </summary>
+	public class ContactTarget
+	{
+		public ContactTarget(string clientId, uint contactNumber)
+		{
+			this.ClientId = clientId;
+			this.ContactNumber = contactNumber;
+			this.ValueList = new List<object>();
+			this.Values = null;
+			this.FilledCount = 0;
+			this.Parent = null;
+			this.AddressId = 0;
+			this.ContactName = "";
+			this.LinkedContactNumber = 0;
+			this.TerritoryName = "";
+			this.TerritoryId = 0;
+			this.StrategyName = "";
+			this.StrategyId = 0;
+			this.TeamName = "";
+			this.TeamId = 0;
+			this.StepName = "";
+			this.StepId = 0;
+			this.LinkClientId = "";
+			this.LinkContactNumber = 0;
+			this.LinkName = "";
+			this.Amount = 0.0;
+			this.CurrencyId = "";
+			this.RateDate = "";
+		}
+
+		public string ClientId;
+
+		public uint ContactNumber;
+
+		public List<object> ValueList;
+
+		public List<object> Values;
+
+		public int FilledCount;
+
+		public ContactFieldSync.ContactTarget Parent;
+
+		public int AddressId;
+
+		public string ContactName;
+
+		public int LinkedContactNumber;
+
+		public string TerritoryName;
+
+		public int TerritoryId;
+
+		public int StrategyId;
+
+		public string StrategyName;
+
+		public int TeamId;
+
+		public string TeamName;
+
+		public int StepId;
+
+		public string StepName;
+
+		public string LinkClientId;
+
+		public int LinkContactNumber;
+
+		public string LinkName;
+
+		public double Amount;
+
+		public string CurrencyId;
+
+		public string RateDate;
+	}
+}

@@ -1,0 +1,5 @@
+internal sealed class HuffmanTrees
+{
+    internal HuffmanNode LiteralTree;
+    internal HuffmanNode DistanceTree;
+}

@@ -1,0 +1,15 @@
+namespace Valraria.SharedUtilities.Calculation
+{
+    /// <summary>
+    /// Result type a formula expression evaluates to; TYPE_UNKNOWN covers cases where the type
+    /// cannot be determined.
+    /// </summary>
+    public enum ReturnType
+    {
+        TYPE_DATE,
+        TYPE_STRING,
+        TYPE_NUMERIC,
+        TYPE_BOOLEAN,
+        TYPE_UNKNOWN
+    };
+}
