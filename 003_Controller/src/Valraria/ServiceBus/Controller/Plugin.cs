@@ -19,14 +19,10 @@ namespace Valraria.ServiceBus.Controller
         /// <returns></returns>
         public static IMicroservice LoadMicroservice(string Path, string ClassName)
         {
-            string path = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
-            if (path.StartsWith(@"file:\"))
-            {
-                path = path.Substring(@"file:\".Length);
-            }
+            string path = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             // Path is joined to the controller's own folder, so it does not depend on the working
             // directory of the process.
-            Assembly a = Assembly.LoadFrom(path + "\\" + Path);
+            Assembly a = Assembly.LoadFrom(System.IO.Path.Combine(path, Path));
             if (a == null)
             {
                 throw new Exception("Unable to load assembly " + Path);
