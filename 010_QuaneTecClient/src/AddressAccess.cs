@@ -42,11 +42,11 @@ namespace QuaneTec.Client
         /// </summary>
         public Address Read( Scope scope, AddressKey key, Action<AddressReadOperation> fn = null )
         {
-            var op = new AddressReadOperation( Transformer, Schema, scope, new MxEntityInt32KeyClause("Key", "$EQ", key));
+            var op = new AddressReadOperation( Transformer, Schema, scope, new MxEntityKeyClause("Key", "$EQ", key));
             fn?.Invoke(op);
             var result = client.Execute(client.Read, op);
             // On a non-zero result code the caller gets null rather than partial data.
-            return result.Code == 0 ? ReturnWith( op.GetData(), result.Msg) : ReturnWith( (Address) null, result.Msg);
+            return result.Code == 0 ? ReturnWith1( op.GetData(), result.Msg) : ReturnWith1<Address>( null, result.Msg);
         }
         public IEnumerable< Address > Read( Scope scope, Query.Clause query, Action<AddressReadOperation> fn = null )
         {

@@ -73,7 +73,7 @@ namespace QuaneTec.Client
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // On any error the read data is not touched and null is passed on with the service
             // message.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith1<Appointment>(null, r.Msg);
             }
@@ -105,7 +105,7 @@ namespace QuaneTec.Client
             }
             // Same execution path as the key read; only the clause and the return shape differ.
             var r = client.Execute(client.Read, new Operation[] { readOperation });
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 // On error null goes to ReturnWith with the message instead of the partially read
                 // data.

@@ -48,20 +48,19 @@ namespace QuaneTec.Client
         // Read from Key
         public Case Read(Scope scope, CaseKey key, Action<CaseReadOperation> fn = null)
         {
-            // Case keys use an Int32 key clause, unlike the other entities, which use
-            // MxEntityKeyClause.
+            // Case keys are entity keys, so they are matched by an MxEntityKeyClause.
             var readOperation = new CaseReadOperation(
                 this.Transformer,
                 this.Schema,
                scope,
-               new MxEntityInt32KeyClause("Key", "$EQ", key));
+               new MxEntityKeyClause("Key", "$EQ", key));
             if (fn != null)
             {
                 fn(readOperation);
             }
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // On error null is returned with the message and the operation data is ignored.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith1<Case>(null, r.Msg);
             }
@@ -90,7 +89,7 @@ namespace QuaneTec.Client
                 fn(readOperation);
             }
             var r = client.Execute(client.Read, new Operation[] { readOperation });
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith<Case>(null, r.Msg);
             }
@@ -129,7 +128,7 @@ namespace QuaneTec.Client
             // The last two arguments are always null and false for case field options.
             var readOperation = new ReadFieldOptionOperation("Case", this.Transformer, this.Schema, scope, null, false);
             var op = client.Execute(client.CaseGetFieldOptions, new Operation[] { readOperation });
-            if (op.Code == ErrorCode.NoError)
+            if (op.Code == (int)ErrorCode.NoError)
             {
                 foreach (var s in scope.GetScope())
                 {

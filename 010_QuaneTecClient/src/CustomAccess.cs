@@ -68,7 +68,7 @@ namespace QuaneTec.Client
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // Data is read from the operation only when the service reports NoError; otherwise
             // null is returned with the message.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith1<Custom>(null, r.Msg);
             }
@@ -98,7 +98,7 @@ namespace QuaneTec.Client
             }
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // On error null is passed on instead of whatever the operation holds.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith<Custom>(null, r.Msg);
             }

@@ -67,7 +67,7 @@ namespace QuaneTec.Client
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // Data is taken from the operation only on NoError; otherwise null is returned with
             // the message.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith1<EmailMessage>(null, r.Msg);
             }
@@ -97,7 +97,7 @@ namespace QuaneTec.Client
             }
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // On error null is passed on instead of partial data.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith<EmailMessage>(null, r.Msg);
             }

@@ -10,6 +10,16 @@ namespace QuaneTec.Client
         /// </summary>
         Unknown = 0,
 
+        /// <summary>
+        /// Success: the Code of a result that carries no error.
+        /// </summary>
+        NoError = 0,
+
+        /// <summary>
+        /// The token is missing, unknown or expired, or the sign-in was refused.
+        /// </summary>
+        Authentication = -2,
+
         /* Query */
 
         NotSupportedFieldQuery = -40000,

@@ -91,12 +91,12 @@ namespace QuaneTec.Client
         }
         public FavoriteList Read( Scope scope, FavoriteListKey key, Action<FavoriteListReadOperation> fn = null )
         {
-            var op = new FavoriteListReadOperation( Transformer, Schema, scope, new MxEntityInt32KeyClause("Key", "$EQ", key));
+            var op = new FavoriteListReadOperation( Transformer, Schema, scope, new MxInt32KeyClause("Key", "$EQ", key));
             fn?.Invoke(op);
             var result = client.Execute(client.Read, op);
             // On a non-zero result code the caller gets null, and the message goes through
             // ReturnWith.
-            return result.Code == 0 ? ReturnWith( op.GetData(), result.Msg) : ReturnWith( (FavoriteList) null, result.Msg);
+            return result.Code == 0 ? ReturnWith1( op.GetData(), result.Msg) : ReturnWith1<FavoriteList>( null, result.Msg);
         }
         public IEnumerable< FavoriteList > Read( Scope scope, Query.Clause query, Action<FavoriteListReadOperation> fn = null )
         {

@@ -71,7 +71,7 @@ namespace QuaneTec.Client
         {
             // Import keys use the Int32 key clause on "Key". Only the first returned record is
             // kept.
-            var x = new ImportReadOperation(this.Transformer, this.Schema, scope, new MxEntityInt32KeyClause("Key", "$EQ", key));
+            var x = new ImportReadOperation(this.Transformer, this.Schema, scope, new MxEntityKeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }
             QuaneTecClient.Result res = this.client.Execute(this.client.Read, x);
             if (res.Code != 0) { ReturnWith1<Import>(null, res.Msg); }

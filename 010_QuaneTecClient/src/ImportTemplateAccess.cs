@@ -71,7 +71,7 @@ namespace QuaneTec.Client
         {
             // Template keys are matched with an Int32 key clause on "Key". The result is the first
             // match, or null.
-            var x = new ImportTemplateReadOperation(this.Transformer, this.Schema, scope, new MxEntityInt32KeyClause("Key", "$EQ", key));
+            var x = new ImportTemplateReadOperation(this.Transformer, this.Schema, scope, new MxInt32KeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }
             QuaneTecClient.Result res = this.client.Execute(this.client.Read, x);
             if (res.Code != 0) { ReturnWith1<ImportTemplate>(null, res.Msg); }

@@ -61,7 +61,7 @@ namespace QuaneTec.Client
             }
             var r = client.Execute(client.Read, new Operation[] { readOperation });
             // Only on NoError is the read data taken from the operation.
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith1<Lead>(null, r.Msg);
             }
@@ -90,7 +90,7 @@ namespace QuaneTec.Client
                 fn(readOperation);
             }
             var r = client.Execute(client.Read, new Operation[] { readOperation });
-            if (r.Code != ErrorCode.NoError)
+            if (r.Code != (int)ErrorCode.NoError)
             {
                 return this.ReturnWith<Lead>(null, r.Msg);
             }
@@ -129,7 +129,7 @@ namespace QuaneTec.Client
             // The last two arguments are always null and false for lead field options.
             var readOperation = new ReadFieldOptionOperation("Lead", this.Transformer, this.Schema, scope, null, false);
             var op = client.Execute(client.LeadGetFieldOptions, new Operation[] { readOperation });
-            if (op.Code == ErrorCode.NoError)
+            if (op.Code == (int)ErrorCode.NoError)
             {
                 // scope must not be null here, since GetScope is called on it after a successful
                 // request.

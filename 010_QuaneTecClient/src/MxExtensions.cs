@@ -5,6 +5,11 @@ namespace QuaneTec.Client
 {
 	public static class MxExtensions
 	{
+		public static bool CaselessSysEqual(this string s1, string s2)
+		{
+			return MX.CaselessSysEqual(s1, s2);
+		}
+
 		public static IEnumerable<T> AsEnumerable<T>(this T o)
 		{
 			yield return o;

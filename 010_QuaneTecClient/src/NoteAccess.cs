@@ -42,11 +42,11 @@ namespace QuaneTec.Client
         /// </summary>
         public Note Read( Scope scope, NoteKey key, Action<NoteReadOperation> fn = null )
         {
-            var op = new NoteReadOperation( Transformer, Schema, scope, new MxEntityInt32KeyClause("Key", "$EQ", key));
+            var op = new NoteReadOperation( Transformer, Schema, scope, new MxInt32KeyClause("Key", "$EQ", key));
             fn?.Invoke(op);
             var result = client.Execute(client.Read, op);
             // On a non-zero result code the caller gets null rather than partial data.
-            return result.Code == 0 ? ReturnWith( op.GetData(), result.Msg) : ReturnWith( (Note) null, result.Msg);
+            return result.Code == 0 ? ReturnWith1( op.GetData(), result.Msg) : ReturnWith1<Note>( null, result.Msg);
         }
         public IEnumerable< Note > Read( Scope scope, Query.Clause query, Action<NoteReadOperation> fn = null )
         {

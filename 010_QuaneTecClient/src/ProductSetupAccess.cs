@@ -48,7 +48,7 @@ namespace QuaneTec.Client
             fn?.Invoke(op);
             var result = client.Execute(client.Read, op);
             // On a non-zero result code the caller gets null rather than partial data.
-            return result.Code == 0 ? ReturnWith( op.GetData(), result.Msg) : ReturnWith( (ProductSetup) null, result.Msg);
+            return result.Code == 0 ? ReturnWith1( op.GetData(), result.Msg) : ReturnWith1<ProductSetup>( null, result.Msg);
         }
         public IEnumerable< ProductSetup > Read( Scope scope, Query.Clause query, Action<ProductSetupReadOperation> fn = null )
         {

@@ -475,6 +475,12 @@ namespace QuaneTec.Client
 
     public static class MX
     {
+        /// <summary> The levels as files of another client version name them. </summary>
+        public static class CompatibilityLevel
+        {
+            public const Compatibility L2P9 = Compatibility.L2P9;
+        }
+
 		public class CaselessSysComparer : IEqualityComparer<string>
         {
             public bool Equals(string x, string y)

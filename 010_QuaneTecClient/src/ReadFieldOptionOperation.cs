@@ -21,7 +21,7 @@ namespace QuaneTec.Client
 
         public bool Generic { get; protected set; }
 
-        public ReadFieldOptionOperation(string opName, MxMultiValueTransformer transformer, MxEntitySchema schema, Scope scope, MxKey key, bool generic = false)
+        public ReadFieldOptionOperation(string opName, MxMultiValueTransformer transformer, MxEntitySchema schema, Scope scope, MxKey key = null, bool generic = false)
             : base(opName)
         {
             T = transformer;

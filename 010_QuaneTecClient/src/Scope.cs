@@ -166,9 +166,10 @@ namespace QuaneTec.Client
 			return pscope;
 		}
 
-		public void Add(string fcode)
+		public Scope Add(string fcode)
 		{
 			Parse(fcode);
+			return this;
 		}
 
 		public void Add(string scode, Scope scope)

@@ -208,27 +208,27 @@ class AccessRecord
 
         if (Clients != null)
         {
-            int result = Marshal.ReleaseComObject(Clients);
+            int result = Marshal.IsComObject(Clients) ? Marshal.ReleaseComObject(Clients) : 0;
         }
 
         if (Cases != null)
         {
-            Marshal.ReleaseComObject(Cases);
+            if (Marshal.IsComObject(Cases)) Marshal.ReleaseComObject(Cases);
         }
 
         if (Opportunities != null)
         {
-            Marshal.ReleaseComObject(Opportunities);
+            if (Marshal.IsComObject(Opportunities)) Marshal.ReleaseComObject(Opportunities);
         }
 
         if (CampaignData != null)
         {
-            Marshal.ReleaseComObject(CampaignData);
+            if (Marshal.IsComObject(CampaignData)) Marshal.ReleaseComObject(CampaignData);
         }
 
         if (Details != null)
         {
-            Marshal.ReleaseComObject(Details);
+            if (Marshal.IsComObject(Details)) Marshal.ReleaseComObject(Details);
         }
 
     }

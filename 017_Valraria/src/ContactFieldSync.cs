@@ -87,7 +87,7 @@ internal class ContactFieldSync
 			this.styleId = style;
 		}
 		detailDefs.EndSelect();
-		Marshal.ReleaseComObject(detailDefs);
+		if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
 	}
 
 	/// <summary>
@@ -379,7 +379,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		Marshal.ReleaseComObject(territory);
+		if (Marshal.IsComObject(territory)) Marshal.ReleaseComObject(territory);
 		return flag;
 	}
 
@@ -744,27 +744,27 @@ internal class ContactFieldSync
 		bool flag44 = iomsobject != null;
 		if (flag44)
 		{
-			Marshal.ReleaseComObject(iomsobject);
+			if (Marshal.IsComObject(iomsobject)) Marshal.ReleaseComObject(iomsobject);
 		}
 		bool flag45 = team != null;
 		if (flag45)
 		{
-			Marshal.ReleaseComObject(team);
+			if (Marshal.IsComObject(team)) Marshal.ReleaseComObject(team);
 		}
 		bool flag46 = strategy != null;
 		if (flag46)
 		{
-			Marshal.ReleaseComObject(strategy);
+			if (Marshal.IsComObject(strategy)) Marshal.ReleaseComObject(strategy);
 		}
 		bool flag47 = clients != null;
 		if (flag47)
 		{
-			Marshal.ReleaseComObject(clients);
+			if (Marshal.IsComObject(clients)) Marshal.ReleaseComObject(clients);
 		}
 		bool flag48 = currencyRate != null;
 		if (flag48)
 		{
-			Marshal.ReleaseComObject(currencyRate);
+			if (Marshal.IsComObject(currencyRate)) Marshal.ReleaseComObject(currencyRate);
 		}
 		return flag;
 	}
@@ -890,11 +890,11 @@ internal class ContactFieldSync
 		}
 		if (iomsobject != null)
 		{
-			Marshal.ReleaseComObject(iomsobject);
+			if (Marshal.IsComObject(iomsobject)) Marshal.ReleaseComObject(iomsobject);
 		}
 		if (team != null)
 		{
-			Marshal.ReleaseComObject(team);
+			if (Marshal.IsComObject(team)) Marshal.ReleaseComObject(team);
 		}
 		return flag;
 	}
@@ -1531,27 +1531,27 @@ internal class ContactFieldSync
 			bool flag69 = clients != null;
 			if (flag69)
 			{
-				Marshal.ReleaseComObject(clients);
+				if (Marshal.IsComObject(clients)) Marshal.ReleaseComObject(clients);
 			}
 			bool flag70 = opportunity != null;
 			if (flag70)
 			{
-				Marshal.ReleaseComObject(opportunity);
+				if (Marshal.IsComObject(opportunity)) Marshal.ReleaseComObject(opportunity);
 			}
 			bool flag71 = iCSCase != null;
 			if (flag71)
 			{
-				Marshal.ReleaseComObject(iCSCase);
+				if (Marshal.IsComObject(iCSCase)) Marshal.ReleaseComObject(iCSCase);
 			}
 			bool flag72 = campaignData != null;
 			if (flag72)
 			{
-				Marshal.ReleaseComObject(campaignData);
+				if (Marshal.IsComObject(campaignData)) Marshal.ReleaseComObject(campaignData);
 			}
 			bool flag73 = detail != null;
 			if (flag73)
 			{
-				Marshal.ReleaseComObject(detail);
+				if (Marshal.IsComObject(detail)) Marshal.ReleaseComObject(detail);
 			}
 		}
 	}

@@ -1,6 +1,6 @@
 using BridaTix;
 using Valraria.SharedUtilities.Calculation;
-using Valraria.SharedUtilities.Calculation.UdfCalculation;
+using static Valraria.SharedUtilities.Calculation.UdfCalculation;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -262,7 +262,7 @@ static class FormulaCache
             } while (formulaTbl.GetNext());
         }
         formulaTbl.EndSelect();
-        Marshal.ReleaseComObject(formulaTbl);
+        if (Marshal.IsComObject(formulaTbl)) Marshal.ReleaseComObject(formulaTbl);
 
         IDetailDefs detailDefs = (IDetailDefs)host.CreateObject(ResourceStringDecoder.LookupString(26285), sToken);
         detailDefs.Clear();
@@ -328,7 +328,7 @@ static class FormulaCache
             } while (detailDefs.GetNext());
         }
         detailDefs.EndSelect();
-        Marshal.ReleaseComObject(detailDefs);
+        if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
 
         // Indexes stored in the lookups are positions in valuedUdfs / conditions. Those lists must
         // not be reordered after Load, or SelectUdfs returns the wrong programs.

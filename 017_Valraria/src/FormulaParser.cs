@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using BridaTix;
 
 using Valraria.SharedUtilities.Calculation;
-using Valraria.SharedUtilities.Calculation.UdfCalculation;
+using static Valraria.SharedUtilities.Calculation.UdfCalculation;
 
 /// <summary>
 /// Parses formula expressions made of constants, fields, operators and functions

@@ -67,5 +67,8 @@ internal partial class FormulaProgram
 		}
 	}
 
-	public enum ColumnKind : int { NumericColumn = 0, NumericRange = 1, TextColumn = 2, TextRange = 3, DateColumn = 4, DateRange = 5 }
+	public enum ColumnKind : int { NumericColumn = 0, NumericRange = 1, TextColumn = 2, TextRange = 3, DateColumn = 4, DateRange = 5,
+		// Names the callers use: REF_* are the record's own columns, FIELD_* (Text, Numeric) the UDF detail ranges.
+		REF_NUMERIC = NumericColumn, REF_CHAR = TextColumn, REF_DATE = DateColumn,
+		FIELD_NUMERIC = NumericRange, FIELD_CHAR = TextRange, FIELD_DATE = DateRange, Numeric = NumericRange, Text = TextRange }
 }

@@ -263,13 +263,3 @@ public interface IUdfCalculation
     bool DurationGetNeededFieldsForUDFChange(int UDFTypeID, TableID recordType, out string neededFields, string loginString, IMaHost MaHost);
     #endregion
 }
-
-/// <summary>
-/// Internal value pair. Struct fields are laid out in declaration order, so keep FirstValue before
-/// SecondValue if the struct is ever marshalled.
-/// </summary>
-internal struct IntPair
-{
-    public Int32 FirstValue;
-    public Int32 SecondValue;
-}

@@ -495,7 +495,7 @@ internal static class LookupCache
         detailDefs.EndSelect();
         // The COM object is released explicitly so the host row set is not held until
         // finalization; it must not be used after this.
-        Marshal.ReleaseComObject(detailDefs);
+        if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
 
         return result;
 
@@ -537,7 +537,7 @@ internal static class LookupCache
             while (resources.GetNext());
 
         // EndSelect is not called for this query, unlike the detail queries.
-        Marshal.ReleaseComObject(resources);
+        if (Marshal.IsComObject(resources)) Marshal.ReleaseComObject(resources);
 
 
     }
@@ -834,12 +834,12 @@ internal static class LookupCache
         // leaves them to the finalizer.
         if (customStrings != null)
         {
-            Marshal.ReleaseComObject(customStrings);
+            if (Marshal.IsComObject(customStrings)) Marshal.ReleaseComObject(customStrings);
         }
 
         if (detailDefs != null)
         {
-            Marshal.ReleaseComObject(detailDefs);
+            if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
         }
     }
 

@@ -100,7 +100,7 @@ internal class MetadataToken
     // rights.
     if (this.Principal[0] == '.')
     {
-      groupMembers = (IGroupMembers) host.CreateObject(ResourceStringDecoder.LookupString(26699), (object) database);
+      groupMembers = (IGroupMembers) host.CreateObject(ResourceStringDecoder.LookupString(26699), database);
       groupMembers.Clear();
       groupMembers.Group_Id = this.Principal;
       groupMembers.User_Id = userId;
@@ -108,10 +108,10 @@ internal class MetadataToken
       groupMembers.EndSelect();
       // Each COM object is released before returning so the host object is not held until
       // finalization.
-      System.Runtime.InteropServices.Marshal.ReleaseComObject((object) groupMembers);
+      if (System.Runtime.InteropServices.Marshal.IsComObject((object) groupMembers)) System.Runtime.InteropServices.Marshal.ReleaseComObject((object) groupMembers);
       return result;
     }
-    IUsers users = (IUsers) host.CreateObject(ResourceStringDecoder.LookupString(26503), (object) database);
+    IUsers users = (IUsers) host.CreateObject(ResourceStringDecoder.LookupString(26503), database);
     users.Clear();
     users.User_Id = userId;
     result = false;
@@ -119,7 +119,7 @@ internal class MetadataToken
     if (users.Select(1) && (users.Rights_Client & 512) == 512)
       result = true;
     users.EndSelect();
-    System.Runtime.InteropServices.Marshal.ReleaseComObject((object) users);
+    if (System.Runtime.InteropServices.Marshal.IsComObject((object) users)) System.Runtime.InteropServices.Marshal.ReleaseComObject((object) users);
     return result;
   }
 }

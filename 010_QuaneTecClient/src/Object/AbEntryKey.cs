@@ -3,7 +3,7 @@ namespace QuaneTec.Client.Object
 	using System;
 	using System.Diagnostics.CodeAnalysis;
 
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// Represents an AbEntry record's unique key value and provides methods 

@@ -49,7 +49,7 @@ namespace QuaneTec.Client.Object
 		/// </summary>
 		public override bool AddProperty(SchemaEntry o)
 		{
-			if (Environment.CompatibilityLevel >= Valraria.CompatibilityLevel.L2_Patch_9)
+			if (Environment.CompatibilityLevel >= CompatibilityLevel.L2_Patch_9)
 			{
 				return base.AddProperty(o);
 			}

@@ -25,7 +25,7 @@ namespace QuaneTec.Client.Object
         /// </summary>
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);
@@ -159,7 +159,7 @@ namespace QuaneTec.Client.Object
 
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);
@@ -230,7 +230,7 @@ namespace QuaneTec.Client.Object
 
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);
@@ -360,7 +360,7 @@ namespace QuaneTec.Client.Object
 
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);
@@ -441,7 +441,7 @@ namespace QuaneTec.Client.Object
 
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);
@@ -495,7 +495,7 @@ namespace QuaneTec.Client.Object
 
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);

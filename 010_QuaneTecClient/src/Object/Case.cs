@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.Object
 {
 	using System;
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// Object constructed as a result of a Case request.

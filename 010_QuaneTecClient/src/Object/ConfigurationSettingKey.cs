@@ -2,7 +2,7 @@ namespace QuaneTec.Client.Object
 {
 	using System;
 	using System.Linq;
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// Represents the unique key of CfgSettings.

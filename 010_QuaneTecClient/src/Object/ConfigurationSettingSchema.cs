@@ -2,7 +2,7 @@ namespace QuaneTec.Client.Object
 {
 	using System;
 
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// ConfigurationSettingSchema

@@ -20,7 +20,7 @@ namespace QuaneTec.Client.Object
 
         public override bool AddProperty(SchemaEntry o)
         {
-            if (Environment.CompatibilityLevel >= 209)
+            if (Environment.CompatibilityLevel >= Compatibility.L2P9)
                 return base.AddProperty(o);
             else
                 return AddProperty_L2P8(o);

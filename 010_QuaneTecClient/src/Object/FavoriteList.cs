@@ -55,6 +55,9 @@ namespace QuaneTec.Client.Object
 	// The favorite list details 
 	public class FavoriteListKey : MxInt32Key
 	{
+		/// <summary> The list's revision: 1 or 2, where 1 is not packed into the key. </summary>
+		public int Revision { get; protected set; } = 1;
+
 		public FavoriteListKey() : base("FavoriteList")
 		{
 		}

@@ -2,7 +2,7 @@ namespace QuaneTec.Client.Object
 {
 	using System;
 
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// Represents the unique ID of a User Group and provides methods to manipulate the key values.

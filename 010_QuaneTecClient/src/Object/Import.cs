@@ -3,6 +3,7 @@ using QuaneTec.Client.Rest;
 
 namespace QuaneTec.Client.Object
 {
+#if false // a second ImportSchema: the one built is in ImportSchema.cs, which also adds the declared fields
 	// Defines the fields and properties of an Import list
 	public class ImportSchema : MxEntrySchema
 	{
@@ -29,6 +30,7 @@ namespace QuaneTec.Client.Object
 			return true;
 		}
 	}
+#endif
 
 	// The details of an import 
 	public class ImportKey : MxEntityKeyBase

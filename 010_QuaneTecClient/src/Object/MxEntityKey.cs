@@ -323,7 +323,7 @@ namespace QuaneTec.Client.Object {
 		/// </summary>
 		/// <param name="skey">The key value</param>
 		/// <remarks>Use  TryParse(string key) if the value is normally a key xvalue and may not be an old-style [id]:[number] value</remarks>
-		public virtual bool Assign(string skey) {
+		public override bool Assign(string skey) {
 			// Stores the string without parsing and clears the parts.
 			Value = skey;
 			EntityType = MX.EntityType.Unknown;

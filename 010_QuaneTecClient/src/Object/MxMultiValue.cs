@@ -6,6 +6,8 @@ namespace QuaneTec.Client.Object
     public abstract class MxMultiValue : MxObject
     {
         public string DefaultPropertyName { get; protected set; }
+        /// <summary> The "Key" property (created when absent); entries hide it with their typed key. </summary>
+        public MxKey Key { get { return Property("Key") as MxKey; } }
         /// <summary>
         /// True when at least one property holds a value; an entity whose properties are all empty
         /// counts as having no value.

@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.Object
 {
     using System;
-    using QuaneTec.Client.TJson;
+    using global::QuaneTec.Client.TJson;
 
     /// <summary>
     /// Schema whose objects can take one of several registered shapes, each with its own schema and

@@ -33,6 +33,14 @@ namespace QuaneTec.Client.Object
 			Uids.Clear();
 		}
 
+		/// <summary> Fills an empty target with these uids; a target with uids keeps them. </summary>
+		public override void CloneTo(MxObject v)
+		{
+			MxSecAccess v2 = v as MxSecAccess;
+			if (v2 == null) throw new InvalidCastException();
+			if (!v2.HasValue) v2.Uids.AddRange(Uids);
+		}
+
 		/// <summary> Add accessible uids. If the public uid is being added...the the list will be cleared first to keep a consistent state.
 		/// Returns false if an entry already exists for the specified uid.
 		/// </summary>

@@ -63,6 +63,14 @@ namespace QuaneTec.Client.Object
 			Write.Clear();
 		}
 
+		public override void CloneTo(MxObject v)
+		{
+			MxSecAccess2Lvl v2 = v as MxSecAccess2Lvl;
+			if (v2 == null) throw new InvalidCastException();
+			Read.CloneTo(v2.Read);
+			Write.CloneTo(v2.Write);
+		}
+
 		public override string ToString()
 		{
 			StringBuilder sb = new StringBuilder();

@@ -64,6 +64,15 @@ namespace QuaneTec.Client.Object
 			}
 		}
 		
+		protected override object GetValue() { return Value; }
+
+		public override bool Assign(string value)
+		{
+			Value = value;
+			DisplayValue = value;
+			return true;
+		}
+
 		public override  void  Clear()	
 		{
 			Value = null;

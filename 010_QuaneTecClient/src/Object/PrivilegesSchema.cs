@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.Object
 {
 	using System;
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// Schema for a Privilege Set PropertyBag.

@@ -3,6 +3,7 @@ using QuaneTec.Client.Rest;
 
 namespace QuaneTec.Client.Object
 {
+#if false // a second ProductSchema: the one built is in ProductSchema.cs (it keys products by MxEntityInt32KeySchema, as ProductKey needs)
 	// Defines the fields and properties of a Product
 	public class ProductSchema : MxEntrySchema
 	{
@@ -48,6 +49,7 @@ namespace QuaneTec.Client.Object
 			return handled;
 		}
 	}
+#endif
 
 	// Defines the fields and properties of a Product
 	public class ProductKey : MxEntityInt32Key

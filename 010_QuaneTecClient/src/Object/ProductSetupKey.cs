@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.Object
 {
 	using System;
-	using MX = QuaneTec.Client.MX;
+	using MX = global::QuaneTec.Client.MX;
 
 	/// <summary>
 	/// Key for the Products.setup property - need product number, primary key for a product

@@ -9,32 +9,32 @@ namespace QuaneTec.Client.TJson
 /// </summary>
 public class EmailAddressTransformer : MxValueTransformer
 {
-    public QuaneTec.Client.Object.EmailAddressSchema Schema { get; protected set; }
+    public global::QuaneTec.Client.Object.EmailAddressSchema Schema { get; protected set; }
 
-    public EmailAddressTransformer(QuaneTec.Client.Object.EmailAddressSchema sch)
+    public EmailAddressTransformer(global::QuaneTec.Client.Object.EmailAddressSchema sch)
     {
         Schema = sch;
     }
 
-    public override bool Deserialize(string fcode, JToken from, ref Web.Data.Client.Object.MxObject to)
+    public override bool Deserialize(string fcode, JToken from, ref global::QuaneTec.Client.Object.MxObject to)
     {
-        Web.Data.Client.Object.EmailAddress t = null;
+        global::QuaneTec.Client.Object.EmailAddress t = null;
         // A null target is replaced by a new object from the schema, and the caller sees it
         // through the ref parameter.
         if (to == null)
-            to = t = (Web.Data.Client.Object.EmailAddress)Schema.CreateObject();
+            to = t = (global::QuaneTec.Client.Object.EmailAddress)Schema.CreateObject();
         else
         {
-            t = to as Web.Data.Client.Object.EmailAddress;
+            t = to as global::QuaneTec.Client.Object.EmailAddress;
             if (t == null)
                 throw new MxException("ERROR: invalid cast EmailAddressTransformer::Deserialize");
         }
         return TransformJson(fcode, from, ref t);
     }
 
-    public override bool Serialize(Scope scope, Web.Data.Client.Object.MxObject from, ref JToken to)
+    public override bool Serialize(Scope scope, global::QuaneTec.Client.Object.MxObject from, ref JToken to)
     {
-        Web.Data.Client.Object.EmailAddress f = from as Web.Data.Client.Object.EmailAddress;
+        global::QuaneTec.Client.Object.EmailAddress f = from as global::QuaneTec.Client.Object.EmailAddress;
         if (f == null)
         {
             throw new MxException("ERROR: invalid cast EmailAddressTransformer::Serialize");
@@ -46,7 +46,7 @@ public class EmailAddressTransformer : MxValueTransformer
     /// Returns false without touching the target when the token shape does not match the field
     /// code, so a rejected input leaves the old value in place.
     /// </summary>
-    public bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.EmailAddress to)
+    public bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.EmailAddress to)
     {
         bool ok = true;
         string address = null;
@@ -110,7 +110,7 @@ public class EmailAddressTransformer : MxValueTransformer
     /// With a valid scope this writes an object holding only the requested parts, in scope order.
     /// Otherwise it writes the plain Value string, and an address with no value becomes null.
     /// </summary>
-    public bool TransformValue(Scope scope, Web.Data.Client.Object.EmailAddress from, ref JToken to)
+    public bool TransformValue(Scope scope, global::QuaneTec.Client.Object.EmailAddress from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

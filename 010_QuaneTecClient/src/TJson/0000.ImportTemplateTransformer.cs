@@ -7,13 +7,13 @@ namespace QuaneTec.Client.TJson
 /// Entity transformer for import templates, keyed by the "Key" property. It adds no special
 /// per-property handling.
 /// </summary>
-public class ImportTemplateTransformer : MxEntityTransformer<Web.Data.Client.Object.ImportTemplateSchema, Web.Data.Client.Object.ImportTemplate>
+public class ImportTemplateTransformer : MxEntityTransformer<global::QuaneTec.Client.Object.ImportTemplateSchema, global::QuaneTec.Client.Object.ImportTemplate>
 {
-    public ImportTemplateTransformer(Web.Data.Client.Object.ImportTemplateSchema schema) : base(schema, "Key")
+    public ImportTemplateTransformer(global::QuaneTec.Client.Object.ImportTemplateSchema schema) : base(schema, "Key")
     {
     }
 
-    public override MxTransformer GetTransformer(string scode, Web.Data.Client.Object.MxObject fld)
+    public override MxTransformer GetTransformer(string scode, global::QuaneTec.Client.Object.MxObject fld)
     {
         return base.GetTransformer(scode, fld);
     }

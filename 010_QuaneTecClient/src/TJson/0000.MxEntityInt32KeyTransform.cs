@@ -8,30 +8,30 @@ namespace QuaneTec.Client.TJson
 /// </summary>
 public class MxEntityInt32KeyTransformer : MxValueTransformer
 {
-    public QuaneTec.Client.Object.MxEntityInt32KeySchema Schema { get; protected set; }
+    public global::QuaneTec.Client.Object.MxEntityInt32KeySchema Schema { get; protected set; }
 
-    public MxEntityInt32KeyTransformer(QuaneTec.Client.Object.MxEntityInt32KeySchema sch)
+    public MxEntityInt32KeyTransformer(global::QuaneTec.Client.Object.MxEntityInt32KeySchema sch)
     {
         Schema = sch;
     }
 
-    public override bool Deserialize(string code, JToken from, ref Web.Data.Client.Object.MxObject to)
+    public override bool Deserialize(string code, JToken from, ref global::QuaneTec.Client.Object.MxObject to)
     {
-        Web.Data.Client.Object.MxEntityInt32Key t = null;
+        global::QuaneTec.Client.Object.MxEntityInt32Key t = null;
         if (to != null)
         {
-            t = to as Web.Data.Client.Object.MxEntityInt32Key;
+            t = to as global::QuaneTec.Client.Object.MxEntityInt32Key;
             if (t == null)
                 throw new MxException("ERROR: invalid cast MxEntityInt32KeyTransformer::Deserialize");
         }
         else
-            to = t = (Web.Data.Client.Object.MxEntityInt32Key)Schema.CreateObject();
+            to = t = (global::QuaneTec.Client.Object.MxEntityInt32Key)Schema.CreateObject();
         return TransformJson(code, from, ref t);
     }
 
-    public override bool Serialize(Scope scope, Web.Data.Client.Object.MxObject from, ref JToken to)
+    public override bool Serialize(Scope scope, global::QuaneTec.Client.Object.MxObject from, ref JToken to)
     {
-        Web.Data.Client.Object.MxEntityInt32Key f = from as Web.Data.Client.Object.MxEntityInt32Key;
+        global::QuaneTec.Client.Object.MxEntityInt32Key f = from as global::QuaneTec.Client.Object.MxEntityInt32Key;
         if (f == null)
             throw new MxException("ERROR: invalid cast MxEntityInt32KeyTransformer::Serialize");
         return TransformValue(scope, f, ref to);
@@ -41,7 +41,7 @@ public class MxEntityInt32KeyTransformer : MxValueTransformer
     /// Any unknown object property throws instead of being skipped, so clients must send only
     /// Value, RecordId, Id or Number.
     /// </summary>
-    public bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.MxEntityInt32Key to)
+    public bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.MxEntityInt32Key to)
     {
         bool ok = true;
         string value = null;
@@ -115,7 +115,7 @@ public class MxEntityInt32KeyTransformer : MxValueTransformer
         return ok;
     }
 
-    public bool TransformValue(Scope scope, Web.Data.Client.Object.MxEntityInt32Key from, ref JToken to)
+    public bool TransformValue(Scope scope, global::QuaneTec.Client.Object.MxEntityInt32Key from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

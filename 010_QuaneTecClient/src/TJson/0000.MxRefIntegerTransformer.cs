@@ -9,36 +9,36 @@ namespace QuaneTec.Client.TJson
 /// </summary>
 public class MxRefIntegerTransformer : MxValueTransformer
 {
-    public Web.Data.Client.Object.MxRefIntegerSchema Schema { get; protected set; }
+    public global::QuaneTec.Client.Object.MxRefIntegerSchema Schema { get; protected set; }
 
-    public MxRefIntegerTransformer(Web.Data.Client.Object.MxRefIntegerSchema sch)
+    public MxRefIntegerTransformer(global::QuaneTec.Client.Object.MxRefIntegerSchema sch)
     {
         Schema = sch;
     }
 
-    public override bool Deserialize(string code, JToken from, ref Web.Data.Client.Object.MxObject to)
+    public override bool Deserialize(string code, JToken from, ref global::QuaneTec.Client.Object.MxObject to)
     {
-        Web.Data.Client.Object.MxRefInteger t = null;
+        global::QuaneTec.Client.Object.MxRefInteger t = null;
         if (to != null)
         {
-            t = to as Web.Data.Client.Object.MxRefInteger;
+            t = to as global::QuaneTec.Client.Object.MxRefInteger;
             if (t == null)
                 throw new MxException("ERROR: invalid cast MxRefIntegerTransformer::Deserialize");
         }
         else
-            to = t = (Web.Data.Client.Object.MxRefInteger)Schema.CreateObject();
+            to = t = (global::QuaneTec.Client.Object.MxRefInteger)Schema.CreateObject();
         return TransformJson(code, from, ref t);
     }
 
-    public override bool Serialize(Scope scope, Web.Data.Client.Object.MxObject from, ref JToken to)
+    public override bool Serialize(Scope scope, global::QuaneTec.Client.Object.MxObject from, ref JToken to)
     {
-        Web.Data.Client.Object.MxRefInteger f = from as Web.Data.Client.Object.MxRefInteger;
+        global::QuaneTec.Client.Object.MxRefInteger f = from as global::QuaneTec.Client.Object.MxRefInteger;
         if (f == null)
             throw new MxException("ERROR: invalid cast MxRefIntegerTransformer::Serialize");
         return TransformValue(scope, f, ref to);
     }
 
-    public bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.MxRefInteger to)
+    public bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.MxRefInteger to)
     {
         bool ok = true;
         Int32? v = null;
@@ -113,7 +113,7 @@ public class MxRefIntegerTransformer : MxValueTransformer
         return true;
     }
 
-    public bool TransformValue(Scope scope, Web.Data.Client.Object.MxRefInteger from, ref JToken to)
+    public bool TransformValue(Scope scope, global::QuaneTec.Client.Object.MxRefInteger from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

@@ -8,36 +8,36 @@ namespace QuaneTec.Client.TJson
 /// </summary>
 public class MxRefStringTransformer : MxValueTransformer
 {
-    public Web.Data.Client.Object.MxRefStringSchema Schema { get; protected set; }
+    public global::QuaneTec.Client.Object.MxRefStringSchema Schema { get; protected set; }
 
-    public MxRefStringTransformer(Web.Data.Client.Object.MxRefStringSchema sch)
+    public MxRefStringTransformer(global::QuaneTec.Client.Object.MxRefStringSchema sch)
     {
         Schema = sch;
     }
 
-    public override bool Deserialize(string code, JToken from, ref Web.Data.Client.Object.MxObject to)
+    public override bool Deserialize(string code, JToken from, ref global::QuaneTec.Client.Object.MxObject to)
     {
-        Web.Data.Client.Object.MxRefString t = null;
+        global::QuaneTec.Client.Object.MxRefString t = null;
         if (to != null)
         {
-            t = to as Web.Data.Client.Object.MxRefString;
+            t = to as global::QuaneTec.Client.Object.MxRefString;
             if (t == null)
                 throw new MxException("ERROR: invalid cast MxRefStringTransformer::Deserialize");
         }
         else
-            to = t = (Web.Data.Client.Object.MxRefString)Schema.CreateObject();
+            to = t = (global::QuaneTec.Client.Object.MxRefString)Schema.CreateObject();
         return TransformJson(code, from, ref t);
     }
 
-    public override bool Serialize(Scope scope, Web.Data.Client.Object.MxObject from, ref JToken to)
+    public override bool Serialize(Scope scope, global::QuaneTec.Client.Object.MxObject from, ref JToken to)
     {
-        Web.Data.Client.Object.MxRefString f = from as Web.Data.Client.Object.MxRefString;
+        global::QuaneTec.Client.Object.MxRefString f = from as global::QuaneTec.Client.Object.MxRefString;
         if (f == null)
             throw new MxException("ERROR: invalid cast MxRefStringTransformer::Serialize");
         return TransformValue(scope, f, ref to);
     }
 
-    public bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.MxRefString to)
+    public bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.MxRefString to)
     {
         bool ok = true;
         string id = null;
@@ -97,7 +97,7 @@ public class MxRefStringTransformer : MxValueTransformer
         return true;
     }
 
-    public bool TransformValue(Scope scope, Web.Data.Client.Object.MxRefString from, ref JToken to)
+    public bool TransformValue(Scope scope, global::QuaneTec.Client.Object.MxRefString from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

@@ -7,9 +7,9 @@ namespace QuaneTec.Client.TJson
 /// Enum of string items. Each item is converted by an MxStringItemTransformer built from the
 /// schema's item schema.
 /// </summary>
-public class MxStringEnumTransformer : MxEnumTransformer<Web.Data.Client.Object.MxStringItemSchema, Web.Data.Client.Object.MxStringItem>
+public class MxStringEnumTransformer : MxEnumTransformer<global::QuaneTec.Client.Object.MxStringItemSchema, global::QuaneTec.Client.Object.MxStringItem>
 {
-    public MxStringEnumTransformer(Web.Data.Client.Object.MxStringEnumSchema sch) : base(sch)
+    public MxStringEnumTransformer(global::QuaneTec.Client.Object.MxStringEnumSchema sch) : base(sch)
     {
         T = new MxStringItemTransformer(sch.Item);
     }

@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.TJson
 {
 
-using QuaneTec.Client.Object;
+using global::QuaneTec.Client.Object;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 public class AuditLogKeyTransformer : MxValueTransformer 
 {
     //## CONSTRUCTOR
-    public AuditLogKeyTransformer(MxKeySchema sch) : base()
+    public AuditLogKeyTransformer(MxKeySchema sch = null) : base()
     {
         Schema = sch;
     }

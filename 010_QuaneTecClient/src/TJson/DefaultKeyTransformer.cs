@@ -10,12 +10,12 @@ public class DefaultKeyTransformer : MxEntityKeyTransformer
 {
     protected string uid;
 
-    public DefaultKeyTransformer(QuaneTec.Client.Object.MxEntityKeySchema sch) : base(sch)
+    public DefaultKeyTransformer(global::QuaneTec.Client.Object.MxEntityKeySchema sch = null) : base(sch)
     {
         uid = null;
     }
 
-    public override bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.MxEntityKey to)
+    public override bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.MxEntityKey to)
     {
         bool ok = true;
         string value = null;
@@ -85,7 +85,7 @@ public class DefaultKeyTransformer : MxEntityKeyTransformer
         return ok;
     }
 
-    public override bool TransformValue(Scope scope, Web.Data.Client.Object.MxEntityKey from, ref JToken to)
+    public override bool TransformValue(Scope scope, global::QuaneTec.Client.Object.MxEntityKey from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

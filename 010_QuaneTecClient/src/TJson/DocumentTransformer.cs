@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.TJson
 {
 
-using QuaneTec.Client.Object;
+using global::QuaneTec.Client.Object;
 
 
 /// <summary>

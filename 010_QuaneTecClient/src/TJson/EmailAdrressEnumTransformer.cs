@@ -1,6 +1,6 @@
 namespace QuaneTec.Client.TJson
 {
-using QuaneTec.Client.Object;
+using global::QuaneTec.Client.Object;
 
 /// <summary>
 /// Enum of email addresses; each item uses EmailAddressTransformer built from the enum's item

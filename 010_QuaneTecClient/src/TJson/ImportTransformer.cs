@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.TJson
 {
 
-using QuaneTec.Client.Object;
+using global::QuaneTec.Client.Object;
 
 /// <summary>
 /// Import entities, keyed by "Key"; field lookup is the base behaviour.

@@ -11,7 +11,7 @@ namespace QuaneTec.Client.TJson
  {
   public MxEntityKeySchema Schema { get; protected set; }
 
-  public MxEntityKeyTransformer(MxEntityKeySchema sch)
+  public MxEntityKeyTransformer(MxEntityKeySchema sch = null)
   { Schema = sch; }
 
   public override bool Deserialize(string code, JToken from, ref MxObject to)

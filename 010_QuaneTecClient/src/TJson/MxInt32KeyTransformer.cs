@@ -14,7 +14,7 @@ namespace QuaneTec.Client.TJson
     {
         public new MxInt32KeySchema Schema { get; protected set; }
 
-        public MxInt32KeyTransformer(MxInt32KeySchema sch)
+        public MxInt32KeyTransformer(MxInt32KeySchema sch = null)
         {
             Schema = sch;
         }

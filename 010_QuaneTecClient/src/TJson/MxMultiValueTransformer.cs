@@ -14,9 +14,10 @@ namespace QuaneTec.Client.TJson
     {
         public string DefaultProperty { get; protected set; }
         /// <summary>
-        /// Subclasses supply the clause transformer and the key-splitting rule.
+        /// Subclasses supply the clause transformer and the key-splitting rule; records that are only
+        /// read inside another (phones, roles, targets...) have no clause transformer.
         /// </summary>
-        public abstract ClauseTransformer CreateClauseTransformer();
+        public virtual ClauseTransformer CreateClauseTransformer() { throw new System.NotSupportedException(GetType().Name); }
         protected abstract string ParseScode(ref string fcode);
 
         public MxMultiValueTransformer(string defaultProperty)

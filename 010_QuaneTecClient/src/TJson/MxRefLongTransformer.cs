@@ -8,36 +8,36 @@ namespace QuaneTec.Client.TJson
 /// </summary>
 public class MxRefLongTransformer : MxValueTransformer
 {
-    public Web.Data.Client.Object.MxRefLongSchema Schema { get; protected set; }
+    public global::QuaneTec.Client.Object.MxRefLongSchema Schema { get; protected set; }
 
-    public MxRefLongTransformer(Web.Data.Client.Object.MxRefLongSchema sch)
+    public MxRefLongTransformer(global::QuaneTec.Client.Object.MxRefLongSchema sch)
     {
         Schema = sch;
     }
 
-    public override bool Deserialize(string code, JToken from, ref Web.Data.Client.Object.MxObject to)
+    public override bool Deserialize(string code, JToken from, ref global::QuaneTec.Client.Object.MxObject to)
     {
-        Web.Data.Client.Object.MxRefLong t = null;
+        global::QuaneTec.Client.Object.MxRefLong t = null;
         if (to != null)
         {
-            t = to as Web.Data.Client.Object.MxRefLong;
+            t = to as global::QuaneTec.Client.Object.MxRefLong;
             if (t == null)
                 throw new MxException("ERROR: invalid cast MxRefLongTransformer::Deserialize");
         }
         else
-            to = t = (Web.Data.Client.Object.MxRefLong)Schema.CreateObject();
+            to = t = (global::QuaneTec.Client.Object.MxRefLong)Schema.CreateObject();
         return TransformJson(code, from, ref t);
     }
 
-    public override bool Serialize(Scope scope, Web.Data.Client.Object.MxObject from, ref JToken to)
+    public override bool Serialize(Scope scope, global::QuaneTec.Client.Object.MxObject from, ref JToken to)
     {
-        Web.Data.Client.Object.MxRefLong f = from as Web.Data.Client.Object.MxRefLong;
+        global::QuaneTec.Client.Object.MxRefLong f = from as global::QuaneTec.Client.Object.MxRefLong;
         if (f == null)
             throw new MxException("ERROR: invalid cast MxRefLongTransformer::Serialize");
         return TransformValue(scope, f, ref to);
     }
 
-    public bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.MxRefLong to)
+    public bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.MxRefLong to)
     {
         bool ok = true;
         Int64? v = null;
@@ -116,7 +116,7 @@ public class MxRefLongTransformer : MxValueTransformer
         return true;
     }
 
-    public bool TransformValue(Scope scope, Web.Data.Client.Object.MxRefLong from, ref JToken to)
+    public bool TransformValue(Scope scope, global::QuaneTec.Client.Object.MxRefLong from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

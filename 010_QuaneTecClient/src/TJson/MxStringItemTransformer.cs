@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.TJson
 {
 
-using QuaneTec.Client.Object;
+using global::QuaneTec.Client.Object;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -8,30 +8,30 @@ namespace QuaneTec.Client.TJson
 /// </summary>
 public class UdfItemKeyTransformer : MxValueTransformer
 {
-    public QuaneTec.Client.Object.MxKeySchema Schema { get; protected set; }
+    public global::QuaneTec.Client.Object.MxKeySchema Schema { get; protected set; }
 
-    public UdfItemKeyTransformer(QuaneTec.Client.Object.MxKeySchema sch)
+    public UdfItemKeyTransformer(global::QuaneTec.Client.Object.MxKeySchema sch)
     {
         Schema = sch;
     }
 
-    public override bool Deserialize(string code, JToken from, ref Web.Data.Client.Object.MxObject to)
+    public override bool Deserialize(string code, JToken from, ref global::QuaneTec.Client.Object.MxObject to)
     {
-        Web.Data.Client.Object.UdfItemKey t = null;
+        global::QuaneTec.Client.Object.UdfItemKey t = null;
         if (to != null)
         {
-            t = to as Web.Data.Client.Object.UdfItemKey;
+            t = to as global::QuaneTec.Client.Object.UdfItemKey;
             if (t == null)
                 throw new MxException("ERROR: invalid cast UdfItemKeyTransformer::Deserialize");
         }
         else
-            to = t = (Web.Data.Client.Object.UdfItemKey)Schema.CreateObject();
+            to = t = (global::QuaneTec.Client.Object.UdfItemKey)Schema.CreateObject();
         return TransformJson(code, from, ref t);
     }
 
-    public override bool Serialize(Scope scope, Web.Data.Client.Object.MxObject from, ref JToken to)
+    public override bool Serialize(Scope scope, global::QuaneTec.Client.Object.MxObject from, ref JToken to)
     {
-        Web.Data.Client.Object.UdfItemKey f = from as Web.Data.Client.Object.UdfItemKey;
+        global::QuaneTec.Client.Object.UdfItemKey f = from as global::QuaneTec.Client.Object.UdfItemKey;
         if (f == null)
             throw new MxException("ERROR: invalid cast UdfItemKeyTransformer::Serialize");
         return TransformValue(scope, f, ref to);
@@ -40,7 +40,7 @@ public class UdfItemKeyTransformer : MxValueTransformer
     /// <summary>
     /// Unknown object properties are ignored here, unlike in the entity-key transformers.
     /// </summary>
-    public bool TransformJson(string code, JToken from, ref Web.Data.Client.Object.UdfItemKey to)
+    public bool TransformJson(string code, JToken from, ref global::QuaneTec.Client.Object.UdfItemKey to)
     {
         bool ok = true;
         string value = null;
@@ -98,7 +98,7 @@ public class UdfItemKeyTransformer : MxValueTransformer
     /// Without a valid scope only Value is written, so the ID reaches the client only when it asks
     /// for it.
     /// </summary>
-    public bool TransformValue(Scope scope, Web.Data.Client.Object.UdfItemKey from, ref JToken to)
+    public bool TransformValue(Scope scope, global::QuaneTec.Client.Object.UdfItemKey from, ref JToken to)
     {
         bool ok = true;
         if (from.HasValue)

@@ -1,7 +1,7 @@
 namespace QuaneTec.Client.TJson
 {
 
-using QuaneTec.Client.Object;
+using global::QuaneTec.Client.Object;
 
 /// <summary>
 /// User entities. Field transformers are chosen by the runtime type of the field, not by its code.

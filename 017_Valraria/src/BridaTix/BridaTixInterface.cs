@@ -5,11 +5,11 @@ namespace BridaTix
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// TypeIdentifier together with this Guid lets the runtime treat this interface as equivalent
-    /// to any other declaration that carries the same Guid, so the Guid must stay exactly as the
-    /// COM server registers it.
+    /// The Guid must stay exactly as the COM server registers it. These interfaces carry no
+    /// TypeIdentifier: the other assemblies compile against this declaration, and the compiler
+    /// hides TypeIdentifier (embedded) types from them.
     /// </summary>
-    [ComImport, Guid("500CDB5A-EA2B-11D3-905C-0080C8E65DBE"), TypeIdentifier]
+    [ComImport, Guid("500CDB5A-EA2B-11D3-905C-0080C8E65DBE")]
     public interface IDetail
     {
         /// <summary>
@@ -65,13 +65,31 @@ namespace BridaTix
         int Style_Id { get; }
         [DispId(0x7e)]
         string Table_Item { [return: MarshalAs(UnmanagedType.BStr)] get; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int Code_Id { get; set; }
+        string CustomSort { get; set; }
+        int DataType { get; set; }
+        string Description { get; set; }
+        string Detail_Name { get; set; }
+        void EndSearch();
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        string Owner_Id { get; set; }
+        int Priv { get; set; }
+        string ReadOnly_Id { get; set; }
+        int ReadPriv { get; set; }
+        bool SelectWithAccountCondition(object condition);
+        bool SelectWithCSCaseCondition(BridaTix.ICSCase condition);
+        bool SelectWithCampaignCondition(object condition);
+        bool SelectWithOppCondition(object condition);
+        void SetMaxValue(object p0, int p1, bool p2);
     }
 
     /// <summary>
-    /// This interface also uses the TypeIdentifier type-equivalence pattern, so its Guid must match
-    /// the server's interface.
+    /// Its Guid must match the server's interface.
     /// </summary>
-    [ComImport, Guid("13314964-617B-11D4-ADF7-0050BAD2E914"), TypeIdentifier]
+    [ComImport, Guid("13314964-617B-11D4-ADF7-0050BAD2E914")]
     public interface IDetailDefs
     {
         [DispId(3)]
@@ -109,12 +127,27 @@ namespace BridaTix
         string Owner_Id { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
         [DispId(0x76)]
         string Description { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int CustomSort { get; set; }
+        void EndSearch();
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        int Hotlist { get; set; }
+        int Inactive { get; set; }
+        int Mandatory { get; set; }
+        string ReadOnly_Id { get; set; }
+        int ReadPriv { get; set; }
+        void SetEnumValue(string p0, string s);
+        void SetMaxValue(object p0, string p1, bool p2);
+        bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
+        bool SetSortOrder(string SortOrder);
     }
 
     /// <summary>
     /// Here the record methods start at DispId 1, and Clear is 6 rather than 10 as in IDetail.
     /// </summary>
-    [ComImport, Guid("52FAD507-B73E-44A0-AFD4-07F4257D5898"), TypeIdentifier]
+    [ComImport, Guid("52FAD507-B73E-44A0-AFD4-07F4257D5898")]
     public interface IFavorites
     {
         [DispId(1)]
@@ -142,13 +175,33 @@ namespace BridaTix
         int ReadPriv { get; [param: In] set; }
         [DispId(0x72)]
         string ReadOnly_Id { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        string Creator_Id { get; set; }
+        bool Delete();
+        void EndSelect();
+        bool GetDescription(out object oDescription);
+        bool GetKeyFieldsListDescription(out object vRet);
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool GetNext();
+        int Process_Id { get; set; }
+        int Ref_Setup_Id { get; set; }
+        string Requestor_Id { get; set; }
+        void SetDescription(string sDescription);
+        void SetKeyFieldsListDescription(string sDescription);
+        bool SetSortOrder(string SortOrder);
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        string Tag { get; set; }
+        bool Update();
     }
 
     /// <summary>
     /// The DispIds run 1 to 7 for the record methods and 0x12 and 0x13 for the sub-filter pair.
     /// These differ from IDetail and IDetailDefs.
     /// </summary>
-    [ComImport, Guid("F86F6AA8-D842-4414-8A80-A90732585666"), TypeIdentifier]
+    [ComImport, Guid("F86F6AA8-D842-4414-8A80-A90732585666")]
     public interface IFormulaTbl
     {
         [DispId(1)]
@@ -182,7 +235,7 @@ namespace BridaTix
         string Formula_Postfix { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
     }
 
-    [ComImport, Guid("1D30A994-1A3E-4B71-90F2-42D805B5FBD8"), TypeIdentifier]
+    [ComImport, Guid("1D30A994-1A3E-4B71-90F2-42D805B5FBD8")]
     public interface IGroupMembers
     {
         [DispId(1)]
@@ -196,13 +249,21 @@ namespace BridaTix
         string Group_Id { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
         [DispId(0x65)]
         string User_Id { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        bool Delete();
+        bool GetNext();
+        bool Insert();
+        string Original_Group_Id { get; set; }
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
     }
 
     /// <summary>
     /// The numeric flags such as Personal and Enabled are declared as int rather than bool.
     /// Whatever convention the server uses for them applies unchanged.
     /// </summary>
-    [ComImport, Guid("2AC4D061-26ED-4E37-B34A-3F9F8E6B4033"), TypeIdentifier]
+    [ComImport, Guid("2AC4D061-26ED-4E37-B34A-3F9F8E6B4033")]
     public interface IMECISyncScheduleTbl
     {
         [DispId(1)]
@@ -245,13 +306,22 @@ namespace BridaTix
         string MaxExtraInfo { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
         [DispId(0x75)]
         string ExtExtraInfo { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        void EndSelect();
+        bool GetNext();
+        int Record_Id { get; set; }
+        bool SetSortOrder(string SortOrder);
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        bool Update();
     }
 
     /// <summary>
     /// This interface has the same Guid prefix and suffix as IDetail. Only the first segment
     /// distinguishes the two, so a typo here would silently bind to a different interface.
     /// </summary>
-    [ComImport, Guid("500CDB65-EA2B-11D3-905C-0080C8E65DBE"), TypeIdentifier]
+    [ComImport, Guid("500CDB65-EA2B-11D3-905C-0080C8E65DBE")]
     public interface IMaHost
     {
         /// <summary>
@@ -272,13 +342,19 @@ namespace BridaTix
         bool GetConnectionDbServer([In, MarshalAs(UnmanagedType.BStr)] string sLoginStr, [MarshalAs(UnmanagedType.Struct)] out object pDbServer);
         [DispId(50)]
         bool GetConnectionDatabase([In, MarshalAs(UnmanagedType.BStr)] string sLoginStr, [MarshalAs(UnmanagedType.Struct)] out object pDatabase);
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        bool CheckFulltextIndexSupport(string p0, string szFieldList);
+        bool DBLoginCheck(string p0, string p1, string sNewPassword, out object pvtReason);
+        void GetDatabaseEntitySize(string p0, string p1, out int nSize);
+        void RefreshConnection(string p0);
     }
 
     /// <summary>
     /// The ids again start at 1 here. Name is at DispId 110, the same number Style_Id uses in
     /// IDetail, which only works because each id is scoped to its own interface.
     /// </summary>
-    [ComImport, Guid("E970A813-B6E3-4B99-BDD3-DC65605EBB0E"), TypeIdentifier]
+    [ComImport, Guid("E970A813-B6E3-4B99-BDD3-DC65605EBB0E")]
     public interface IOMSObject
     {
         /// <summary>
@@ -304,5 +380,29 @@ namespace BridaTix
         int Type { get; [param: In] set; }
         [DispId(110)]
         string Name { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int Activity_Cnt { get; set; }
+        double Cost { get; set; }
+        string Create_Date { get; set; }
+        string Creator_Id { get; set; }
+        bool Delete();
+        string Description { get; set; }
+        int Duration { get; set; }
+        int Dynamic_Strat { get; set; }
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool Insert();
+        int Interval { get; set; }
+        int Orig_Step_Id { get; set; }
+        int Rec_Type { get; set; }
+        void SetEnumValue(string p0, string roleIds);
+        bool SetSortOrder(string SortOrder);
+        int Sub_Type { get; set; }
+        bool Update();
+        int iDummy1 { get; set; }
+        int lDummy1 { get; set; }
+        int lDummy2 { get; set; }
+        string szDummy1 { get; set; }
     }
 }

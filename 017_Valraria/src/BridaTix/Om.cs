@@ -311,6 +311,22 @@ namespace BridaTix
             [param: In]
             set;
         }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        string Client_Id { get; set; }
+        string Comp_Client_Id { get; set; }
+        int Comp_Cont_No { get; set; }
+        int Contact_Number { get; set; }
+        string GetLastEventDesc();
+        string Last_Modify_Date { get; set; }
+        int Notify_Flag { get; set; }
+        string Opp_Campaign_Id { get; set; }
+        string Opp_Campaign_Name { get; set; }
+        int Opportunity_Age { get; set; }
+        string Process_Id { get; set; }
+        string Process_Number { get; set; }
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        bool Update();
     }
 
     /// <summary>
@@ -357,6 +373,13 @@ namespace BridaTix
             [param: In]
             set;
         }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        bool Delete();
+        void EndSelect();
+        string GetLastEventDesc();
+        bool Insert();
+        bool Update();
     }
 
 
@@ -403,6 +426,21 @@ namespace BridaTix
             [param: MarshalAs(UnmanagedType.BStr)] [param: In]
             set;
         }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        double Cost { get; set; }
+        bool Delete();
+        string Description { get; set; }
+        int Duration { get; set; }
+        int Dynamic_Strat { get; set; }
+        int Effort { get; set; }
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool Insert();
+        int Orig_Strat_Id { get; set; }
+        int Step_Count { get; set; }
+        int Strat_Type { get; set; }
+        bool Update();
     }
 
 
@@ -424,6 +462,17 @@ namespace BridaTix
         /// </summary>
         [DispId(100)]
         int Data_Machine_Id { get; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        string AllowedToOverride_Id { get; set; }
+        string Corporate_Currency_Id { get; set; }
+        int DupKeyCheck1 { get; set; }
+        int DupKeyCheck2 { get; set; }
+        int DupKeyCheck3 { get; set; }
+        int EnableDuplicateChecking { get; set; }
+        void EndSelect();
+        int Security { get; set; }
+        bool Update();
     }
 
     [ComImport]
@@ -480,6 +529,17 @@ namespace BridaTix
             [param: In]
             set;
         }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        bool Delete();
+        int Dynamic_Team { get; set; }
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool Insert();
+        void SetEnumValue(object p0, string teamIds);
+        bool SetSortOrder(string SortOrder);
+        int Team_Code { get; set; }
+        bool Update();
     }
 
     /// <summary>
@@ -523,6 +583,23 @@ namespace BridaTix
             [param: MarshalAs(UnmanagedType.BStr)] [param: In]
             set;
         }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int Catalog_Id { get; set; }
+        string Create_Date { get; set; }
+        string Creator_Id { get; set; }
+        bool Delete();
+        bool GetDescription(out object p0);
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool Insert();
+        string LastApplied_Date { get; set; }
+        string Last_Modify_Date { get; set; }
+        string Modified_By_Id { get; set; }
+        void SetDescription(string description);
+        bool SetSortOrder(string SortOrder);
+        int SortOrder { get; set; }
+        bool Update();
     }
 
     /// <summary>
@@ -608,5 +685,273 @@ namespace BridaTix
             [param: MarshalAs(UnmanagedType.BStr)] [param: In]
             set;
         }
+
+        // Joined from 008's copy of this interface (same Guid).
+        [DispId(366)]
+        int Rights_Dashboard
+        {
+            get;
+            [param: In]
+            set;
+        }
+
+        // Read by the MaxMobile deployment; its DispId is not in the tree.
+        string Password
+        {
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+            [param: MarshalAs(UnmanagedType.BStr)] [param: In]
+            set;
+        }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int Active_Prefix { get; set; }
+        int Active_Suffix { get; set; }
+        int Alarm_Lead_Time { get; set; }
+        int Alarm_Lead_Units { get; set; }
+        int Alarm_On { get; set; }
+        int Alt_Addr_Merge_Rights { get; set; }
+        int AppEmail_Flag { get; set; }
+        int AppointmentEmailNotification { get; set; }
+        int Appt_Rights { get; set; }
+        int Auto_Minimize_Dial { get; set; }
+        int Auto_Result_Dial { get; set; }
+        int Baud { get; set; }
+        string CS_Column_Code { get; set; }
+        string CS_Following_Column_Code { get; set; }
+        string CalendarUserBusy { get; set; }
+        string CalendarUserModify { get; set; }
+        int Calendar_FirstWeek { get; set; }
+        int Call_Time { get; set; }
+        string Campaign_Clients_Code { get; set; }
+        string Campaign_Roles_Code { get; set; }
+        bool ChangePassword(string sOldPassword, string sNewPassword, out object pvtReason);
+        int Client_CMerge_Rights { get; set; }
+        string Client_Col_Code { get; set; }
+        int Client_IMerge_Rights { get; set; }
+        int Client_List_Create_Id { get; set; }
+        int Com_Port { get; set; }
+        string Contact_Col_Code { get; set; }
+        int Contact_Merge_Rights { get; set; }
+        int CurrencyManagment { get; set; }
+        string Current_Area_Code { get; set; }
+        int Data_Bits { get; set; }
+        int Date_Format { get; set; }
+        int Def_Client_List_Id { get; set; }
+        int Default_Cal_Interval { get; set; }
+        int Default_Calendar { get; set; }
+        bool Delete();
+        string Department { get; set; }
+        int Dialing { get; set; }
+        int Disabled { get; set; }
+        string Division { get; set; }
+        int Email_Auto_Save { get; set; }
+        int Email_Auto_Save_Minutes { get; set; }
+        string Email_Auto_Signature { get; set; }
+        int Email_Default_Compose { get; set; }
+        int Email_Default_Edit { get; set; }
+        int Email_Del_After_Save { get; set; }
+        int Email_No_Auto_Signature { get; set; }
+        int Email_Simple_Mapi { get; set; }
+        int Email_Suppress_Notification { get; set; }
+        int Email_Unread_Blue { get; set; }
+        int Forward_Unfinished { get; set; }
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool GetNext();
+        int Group_Appt_Rights { get; set; }
+        string Hang_Up_Str { get; set; }
+        string HotlistUserBusy { get; set; }
+        string HotlistUserModify { get; set; }
+        int Ignore_Alarm_Conflict { get; set; }
+        int Ignore_All_Alarms { get; set; }
+        int Ignore_Holidays { get; set; }
+        int Inch_Cm { get; set; }
+        bool Insert();
+        int Label_Gap { get; set; }
+        int Label_Height { get; set; }
+        int Label_Width { get; set; }
+        string Local_Area_Code { get; set; }
+        int LogOpportunityToClient { get; set; }
+        int Log_CSCases { get; set; }
+        int Log_Campaign_To_Client { get; set; }
+        int Log_Documents { get; set; }
+        int Log_Emails { get; set; }
+        int Log_Envelopes { get; set; }
+        int Log_Labels { get; set; }
+        int Log_Letters { get; set; }
+        int Log_Modified_Tasks { get; set; }
+        int Log_Scheduled_Tasks { get; set; }
+        int Log_Tasks { get; set; }
+        int Log_Time { get; set; }
+        int Logging_Max_Merge { get; set; }
+        string Long_Distance_Prefix { get; set; }
+        int Max_Merge_Check_Out { get; set; }
+        int Max_Merge_Message { get; set; }
+        System.Array Max_UD_Rights { get; set; }
+        string Modem_Init_1 { get; set; }
+        string Modem_Init_2 { get; set; }
+        int New_Email_Action { get; set; }
+        int New_Preferences { get; set; }
+        string New_Prt_Ports0 { get; set; }
+        string New_Prt_Ports1 { get; set; }
+        string New_Prt_Ports2 { get; set; }
+        int No_Follow_Up { get; set; }
+        int No_Update_Other_Notes { get; set; }
+        int Non_Work_Days_1 { get; set; }
+        int Non_Work_Days_2 { get; set; }
+        int Non_Work_Days_3 { get; set; }
+        int Non_Work_Days_4 { get; set; }
+        int Non_Work_Days_5 { get; set; }
+        int Non_Work_Days_6 { get; set; }
+        int Non_Work_Days_7 { get; set; }
+        int Num_Across { get; set; }
+        int Num_Down { get; set; }
+        string OMS_Column_Code { get; set; }
+        string Opp_Following_Column_Code { get; set; }
+        int Parity { get; set; }
+        int PegBoard_Out_Override { get; set; }
+        string PegBoard_Text { get; set; }
+        string Prefix_1 { get; set; }
+        string Prefix_2 { get; set; }
+        int Prt1_1st_Bin { get; set; }
+        int Prt1_2nd_Bin { get; set; }
+        int Prt1_Bottom_Margin { get; set; }
+        int Prt1_Duplex { get; set; }
+        int Prt1_Inch_Cm { get; set; }
+        int Prt1_Lab_Env_Type { get; set; }
+        int Prt1_Left_Margin { get; set; }
+        string Prt1_Name { get; set; }
+        int Prt1_Orientation { get; set; }
+        int Prt1_Paper_Height { get; set; }
+        int Prt1_Paper_Width { get; set; }
+        string Prt1_Port { get; set; }
+        int Prt1_Right_Margin { get; set; }
+        int Prt1_Size { get; set; }
+        int Prt1_Top_Margin { get; set; }
+        int Prt1_Type { get; set; }
+        string Prt1_Type_Face { get; set; }
+        int Prt1_Type_Size { get; set; }
+        int Prt2_1st_Bin { get; set; }
+        int Prt2_2nd_Bin { get; set; }
+        int Prt2_Bottom_Margin { get; set; }
+        int Prt2_Duplex { get; set; }
+        int Prt2_Inch_Cm { get; set; }
+        int Prt2_Lab_Env_Type { get; set; }
+        int Prt2_Left_Margin { get; set; }
+        string Prt2_Name { get; set; }
+        int Prt2_Orientation { get; set; }
+        int Prt2_Paper_Height { get; set; }
+        int Prt2_Paper_Width { get; set; }
+        string Prt2_Port { get; set; }
+        int Prt2_Right_Margin { get; set; }
+        int Prt2_Size { get; set; }
+        int Prt2_Top_Margin { get; set; }
+        int Prt2_Type { get; set; }
+        string Prt2_Type_Face { get; set; }
+        int Prt2_Type_Size { get; set; }
+        int Prt3_1st_Bin { get; set; }
+        int Prt3_2nd_Bin { get; set; }
+        int Prt3_Bottom_Margin { get; set; }
+        int Prt3_Duplex { get; set; }
+        int Prt3_Inch_Cm { get; set; }
+        int Prt3_Lab_Env_Type { get; set; }
+        int Prt3_Left_Margin { get; set; }
+        string Prt3_Name { get; set; }
+        int Prt3_Orientation { get; set; }
+        int Prt3_Paper_Height { get; set; }
+        int Prt3_Paper_Width { get; set; }
+        string Prt3_Port { get; set; }
+        int Prt3_Right_Margin { get; set; }
+        int Prt3_Size { get; set; }
+        int Prt3_Top_Margin { get; set; }
+        int Prt3_Type { get; set; }
+        string Prt3_Type_Face { get; set; }
+        int Prt3_Type_Size { get; set; }
+        int Prt4_1st_Bin { get; set; }
+        int Prt4_2nd_Bin { get; set; }
+        int Prt4_Bottom_Margin { get; set; }
+        int Prt4_Duplex { get; set; }
+        int Prt4_Inch_Cm { get; set; }
+        int Prt4_Lab_Env_Type { get; set; }
+        int Prt4_Left_Margin { get; set; }
+        string Prt4_Name { get; set; }
+        int Prt4_Orientation { get; set; }
+        int Prt4_Paper_Height { get; set; }
+        int Prt4_Paper_Width { get; set; }
+        string Prt4_Port { get; set; }
+        int Prt4_Right_Margin { get; set; }
+        int Prt4_Size { get; set; }
+        int Prt4_Top_Margin { get; set; }
+        int Prt4_Type { get; set; }
+        string Prt4_Type_Face { get; set; }
+        int Prt4_Type_Size { get; set; }
+        string Related_Entries_Code { get; set; }
+        int Reset_Modify_Flags { get; set; }
+        int Restrict_Group_Edit { get; set; }
+        int RightsMarketingLib { get; set; }
+        int Rights_Accounting { get; set; }
+        int Rights_Action_Plan { get; set; }
+        int Rights_Alt_Addr { get; set; }
+        int Rights_Campaigns { get; set; }
+        int Rights_Contact { get; set; }
+        int Rights_Dates { get; set; }
+        int Rights_Desc { get; set; }
+        int Rights_Desc_Set { get; set; }
+        int Rights_KnowledgeBase { get; set; }
+        int Rights_Lead { get; set; }
+        int Rights_Letters { get; set; }
+        int Rights_Notes { get; set; }
+        int Rights_OrderDesk { get; set; }
+        int Rights_Printing { get; set; }
+        int Rights_ProductCatalog { get; set; }
+        int Rights_Quota { get; set; }
+        int Rights_Strategy_Lib { get; set; }
+        int Rights_Transfer_Export { get; set; }
+        int Rights_Users { get; set; }
+        int Roadie_Over_Ride { get; set; }
+        int Save_Email_To_Documents { get; set; }
+        bool SelectCalendarUserModifyList();
+        bool SelectCalendarUserReadList();
+        bool SelectHotlistUserModifyList();
+        bool SelectHotlistUserReadList();
+        bool SetLikeValue(string FieldName, string LikeValue);
+        int Sheet_Left_Margin { get; set; }
+        int Sheet_Top_Margin { get; set; }
+        int Show_Non_Work_Days { get; set; }
+        int Start_Of_Week_Day { get; set; }
+        int Stop_Bits { get; set; }
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        string Suffix_1 { get; set; }
+        string Suffix_2 { get; set; }
+        int Tapi_Device_Id { get; set; }
+        int Tapi_Monitor { get; set; }
+        bool Update();
+        bool UpdatePwdInDbList(string sAbFileNameList, string p1, string sNewPassword);
+        int Use_Modify_Flags { get; set; }
+        int Use_Tap1 { get; set; }
+        string User_Address_Line1 { get; set; }
+        string User_Address_Line2 { get; set; }
+        string User_City { get; set; }
+        string User_Country { get; set; }
+        string User_Firm { get; set; }
+        string User_FirstName { get; set; }
+        string User_Init { get; set; }
+        string User_MrMs { get; set; }
+        string User_Phone_1 { get; set; }
+        string User_Phone_1_Extension { get; set; }
+        string User_Phone_2 { get; set; }
+        string User_Phone_2_Extension { get; set; }
+        string User_Phone_3 { get; set; }
+        string User_Phone_3_Extension { get; set; }
+        string User_Phone_4 { get; set; }
+        string User_Phone_4_Extension { get; set; }
+        int User_ReadAccess { get; set; }
+        string User_Salutation { get; set; }
+        string User_State_Province { get; set; }
+        string User_Title { get; set; }
+        string User_WebSite { get; set; }
+        string User_Zip_Code { get; set; }
     }
 }

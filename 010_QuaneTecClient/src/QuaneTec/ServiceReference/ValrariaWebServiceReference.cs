@@ -219,7 +219,7 @@ public interface IData
 	int CheckCompatibility(out string xmlResult, string xmlManifest);
 	
 	[System.ServiceModel.OperationContractAttribute(Action="http://Valraria.Data.Web/Database/TemplateImport", ReplyAction="http://Valraria.Data.Web/Database/TemplateImportResponse")]
-	QuaneTec.Client.QuaneTec.ServiceReference.ImportResults DatabaseTemplateImport(string token, string[] ImportFileNames, byte[][] ImportFilesData);
+	global::QuaneTec.Client.QuaneTec.ServiceReference.ImportResults DatabaseTemplateImport(string token, string[] ImportFileNames, byte[][] ImportFilesData);
 	
 	[System.ServiceModel.OperationContractAttribute(Action="http://QuaneTec/Create", ReplyAction="http://QuaneTec/CreateResponse")]
 	System.IO.Stream Create(System.IO.Stream request);
@@ -763,7 +763,7 @@ public class DataClient : System.ServiceModel.ClientBase<IData>, IData {
 		return base.Channel.CheckCompatibility(out xmlResult, xmlManifest);
 	}
 	
-	public QuaneTec.Client.QuaneTec.ServiceReference.ImportResults DatabaseTemplateImport(string token, string[] ImportFileNames, byte[][] ImportFilesData) {
+	public global::QuaneTec.Client.QuaneTec.ServiceReference.ImportResults DatabaseTemplateImport(string token, string[] ImportFileNames, byte[][] ImportFilesData) {
 		return base.Channel.DatabaseTemplateImport(token, ImportFileNames, ImportFilesData);
 	}
 	

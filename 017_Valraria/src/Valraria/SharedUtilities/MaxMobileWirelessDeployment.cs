@@ -25,19 +25,19 @@ namespace Valraria.SharedUtilities
         private string m_BaseUrl;
         private string m_WorkspaceName;
         private string m_LoginString;
-        private BridaTix.MaHost              m_MaHost;
-        private BridaTix.MECISyncScheduleTbl m_MaMeciSyncTbl;
-        private BridaTix.Favorites           m_MaFavorites;
-        private BridaTix.Config              m_MaConfig;
-        private BridaTix.System              m_MaSystem;
-        private BridaTix.Email               m_MaEmail;
-        private BridaTix.Users               m_MaUsers;
+        private BridaTix.IMaHost              m_MaHost;
+        private BridaTix.IMECISyncScheduleTbl m_MaMeciSyncTbl;
+        private BridaTix.IFavorites           m_MaFavorites;
+        private BridaTix.IConfig              m_MaConfig;
+        private BridaTix.ISystem              m_MaSystem;
+        private BridaTix.IEmail               m_MaEmail;
+        private BridaTix.IUsers               m_MaUsers;
         
         private string m_strPwd;
 
         public MaxMobileWirelessDeployment(string url, 
                                            string loginString, 
-                                           BridaTix.MaHost maHost) 
+                                           BridaTix.IMaHost maHost) 
         {
             Init(url, loginString, maHost, "", "");
         }
@@ -45,7 +45,7 @@ namespace Valraria.SharedUtilities
 
         public MaxMobileWirelessDeployment(string url, 
                                            string loginString, 
-                                           BridaTix.MaHost maHost,
+                                           BridaTix.IMaHost maHost,
                                            string workspaceName,
                                            string pwd) 
         {
@@ -54,7 +54,7 @@ namespace Valraria.SharedUtilities
 
         private void Init(string url, 
                           string loginString, 
-                          BridaTix.MaHost maHost,
+                          BridaTix.IMaHost maHost,
                           string workspaceName,
                           string pwd) 
         {
@@ -63,12 +63,12 @@ namespace Valraria.SharedUtilities
             m_strPwd = pwd;
 
             m_MaHost = maHost;
-            m_MaMeciSyncTbl = (BridaTix.MECISyncScheduleTbl)m_MaHost.CreateObject("MECISyncScheduleTbl", m_LoginString);
-            m_MaFavorites = (BridaTix.Favorites)m_MaHost.CreateObject("Favorites", m_LoginString);
-            m_MaConfig = (BridaTix.Config)m_MaHost.CreateObject("Config", m_LoginString);
-            m_MaSystem = (BridaTix.System)m_MaHost.CreateObject("System", m_LoginString);
-            m_MaEmail = (BridaTix.Email)m_MaHost.CreateObject("Email", m_LoginString);
-            m_MaUsers = (BridaTix.Users)m_MaHost.CreateObject("Users", m_LoginString);
+            m_MaMeciSyncTbl = (BridaTix.IMECISyncScheduleTbl)m_MaHost.CreateObject("MECISyncScheduleTbl", m_LoginString);
+            m_MaFavorites = (BridaTix.IFavorites)m_MaHost.CreateObject("Favorites", m_LoginString);
+            m_MaConfig = (BridaTix.IConfig)m_MaHost.CreateObject("Config", m_LoginString);
+            m_MaSystem = (BridaTix.ISystem)m_MaHost.CreateObject("System", m_LoginString);
+            m_MaEmail = (BridaTix.IEmail)m_MaHost.CreateObject("Email", m_LoginString);
+            m_MaUsers = (BridaTix.IUsers)m_MaHost.CreateObject("Users", m_LoginString);
 
             object Id;
             m_MaHost.GetConnectionUserId(loginString, out Id);

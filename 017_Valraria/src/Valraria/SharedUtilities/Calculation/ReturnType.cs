@@ -10,6 +10,9 @@ namespace Valraria.SharedUtilities.Calculation
         TYPE_STRING,
         TYPE_NUMERIC,
         TYPE_BOOLEAN,
-        TYPE_UNKNOWN
+        TYPE_UNKNOWN,
+
+        // The same types under the names the data layer (015) uses.
+        DATE = TYPE_DATE, STRING = TYPE_STRING, NUMERIC = TYPE_NUMERIC, BOOLEAN = TYPE_BOOLEAN, UNKNOWN = TYPE_UNKNOWN
     };
 }

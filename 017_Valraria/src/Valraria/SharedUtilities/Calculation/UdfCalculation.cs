@@ -133,6 +133,76 @@ namespace Valraria.SharedUtilities.Calculation
 			ERROR_EXPRESSION_NOT_CONDITION_TYPE				= 26,
 		};
 
+		/// <summary>
+		/// The ErrorConstant codes under the names the data layer (015) reads them by: a ParseFormula
+		/// result cast to this enum.
+		/// </summary>
+		public enum UDFFormulaError
+		{
+			UdfFormulaNoError = ErrorConstant.NO_ERROR,
+			UdfFormulaEmptyExpression = ErrorConstant.ERROR_EMPTY_EXPRESSION,
+			UdfFormulaMatchedParentheses = ErrorConstant.ERROR_UNMATCHED_PARENTHESIS,
+			UdfFormulaMatchedFieldBraces = ErrorConstant.ERROR_UNMATCHED_FIELDBRACE,
+			UdfFormulaMatchedDoubleQuotes = ErrorConstant.ERROR_UNMATCHED_DOUBLE_QUOTES,
+			UdfFormulaRecognizedField = ErrorConstant.ERROR_FIELD_NOT_RECOGNIZED,
+			UdfFormulaRecognizedSymbol = ErrorConstant.ERROR_SYMBOL_NOT_RECOGNIZED,
+			UdfFormulaRecognizedKeyword = ErrorConstant.ERROR_KEYWORD_NOT_RECOGNIZED,
+			UdfFormulaExpectedLeftParenthesis = ErrorConstant.ERROR_LPAREN_EXPECTED,
+			UdfFormulaExpectedComma = ErrorConstant.ERROR_COMMA_EXPECTED,
+			UdfFormulaCheckForStringOrNumericOrDate = ErrorConstant.ERROR_STRING_OR_NUMERIC_OR_DATE_EXPECTED,
+			UdfFormulaCheckForDateOrNumeric = ErrorConstant.ERROR_DATE_OR_NUMERIC_EXPECTED,
+			UdfFormulaCheckForStrOrNumeric = ErrorConstant.ERROR_STRING_OR_NUMERIC_EXPECTED,
+			UdfFormulaCheckCondition = ErrorConstant.ERROR_CONDITION_EXPECTED,
+			UdfFormulaCheckForDate = ErrorConstant.ERROR_DATE_EXPECTED,
+			UdfFormulaCheckForStr = ErrorConstant.ERROR_STRING_EXPECTED,
+			UdfFormulaCheckForNumeric = ErrorConstant.ERROR_NUMERIC_EXPECTED,
+			UdfFormulaUnaryOperator = ErrorConstant.ERROR_FUNCTION_OR_VALUE_OR_UNARY_OPERATOR_EXPECTED,
+			UdfFormulaCheckForOperator = ErrorConstant.ERROR_OPERATOR_EXPECTED,
+			UdfFormulaNumericLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_NUMERIC,
+			UdfFormulaStringLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_STRING_NUMERIC,
+			UdfFormulaDateLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_DATE_NUMERIC,
+			UdfFormulaStringNumericDateLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_STRING_NUMERIC_DATE,
+			UdfFormulaConditionLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_CONDITION,
+			UdfFormulaExpressionForProperUdfType = ErrorConstant.ERROR_EXPRESSION_DOES_NOT_MATCH_UDF_TYPE,
+			UdfFormulaNoFullAccess = ErrorConstant.ERROR_NEED_FULL_ACCESS_TO_FIELD,
+			UDFFormulaExpressionNotConditionType = ErrorConstant.ERROR_EXPRESSION_NOT_CONDITION_TYPE,
+		};
+
+		/// <summary>
+		/// The ErrorConstant codes under the names the data layer (015) reads a ParseMandatoryFormula
+		/// result by.
+		/// </summary>
+		public enum ParseError
+		{
+			No_Error = ErrorConstant.NO_ERROR,
+			Error_EmptyExpression = ErrorConstant.ERROR_EMPTY_EXPRESSION,
+			Error_MatchedParentheses = ErrorConstant.ERROR_UNMATCHED_PARENTHESIS,
+			Error_MatchedFieldBrace = ErrorConstant.ERROR_UNMATCHED_FIELDBRACE,
+			Error_MatchedDoubleQuotes = ErrorConstant.ERROR_UNMATCHED_DOUBLE_QUOTES,
+			Error_RecognizedField = ErrorConstant.ERROR_FIELD_NOT_RECOGNIZED,
+			Error_RecognizedSymbol = ErrorConstant.ERROR_SYMBOL_NOT_RECOGNIZED,
+			Error_RecognizedKeyword = ErrorConstant.ERROR_KEYWORD_NOT_RECOGNIZED,
+			Error_ExpectedLeftParenthesis = ErrorConstant.ERROR_LPAREN_EXPECTED,
+			Error_ExpectedComma = ErrorConstant.ERROR_COMMA_EXPECTED,
+			Error_CheckForStringOrNumericOrDate = ErrorConstant.ERROR_STRING_OR_NUMERIC_OR_DATE_EXPECTED,
+			Error_CheckForDateOrNumeric = ErrorConstant.ERROR_DATE_OR_NUMERIC_EXPECTED,
+			Error_CheckForStringOrNumeric = ErrorConstant.ERROR_STRING_OR_NUMERIC_EXPECTED,
+			Error_CheckCondition = ErrorConstant.ERROR_CONDITION_EXPECTED,
+			Error_CheckForDate = ErrorConstant.ERROR_DATE_EXPECTED,
+			Error_CheckForString = ErrorConstant.ERROR_STRING_EXPECTED,
+			Error_CheckForNumeric = ErrorConstant.ERROR_NUMERIC_EXPECTED,
+			Error_UnaryOperator = ErrorConstant.ERROR_FUNCTION_OR_VALUE_OR_UNARY_OPERATOR_EXPECTED,
+			Error_CheckForOperator = ErrorConstant.ERROR_OPERATOR_EXPECTED,
+			Error_NumericLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_NUMERIC,
+			Error_StringLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_STRING_NUMERIC,
+			Error_DateLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_DATE_NUMERIC,
+			Error_StringNumericDateLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_STRING_NUMERIC_DATE,
+			Error_ConditionLeftOperand = ErrorConstant.ERROR_LEFT_OPERAND_NOT_CONDITION,
+			Error_Expression_ForProperUdfType = ErrorConstant.ERROR_EXPRESSION_DOES_NOT_MATCH_UDF_TYPE,
+			Error_NoFullAccess = ErrorConstant.ERROR_NEED_FULL_ACCESS_TO_FIELD,
+			Error_Expression_NotConditionType = ErrorConstant.ERROR_EXPRESSION_NOT_CONDITION_TYPE,
+		};
+
 		public UdfCalculation()
 		{				
 		}
@@ -532,7 +602,7 @@ namespace Valraria.SharedUtilities.Calculation
 				postfixFormula = forTbl.Formula_Text;
 			}
 			forTbl.EndSelect();
-			Marshal.ReleaseComObject(forTbl);
+			if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
 
 			// Both a missing row and a row with empty text give false.
 			if (postfixFormula.Length <= 0)
@@ -599,7 +669,7 @@ namespace Valraria.SharedUtilities.Calculation
 					modified = true;
 				}
 				forTbl.EndSelect();
-				Marshal.ReleaseComObject(forTbl);
+				if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
 			}
 			else if (errorCode == UdfCalculation.ErrorConstant.NO_ERROR)
 			{
@@ -662,7 +732,7 @@ namespace Valraria.SharedUtilities.Calculation
 					modified = true;
 				}
 				forTbl.EndSelect();
-				Marshal.ReleaseComObject(forTbl);
+				if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
 			}
 
 			//	only bump if we have actually modified
@@ -718,7 +788,7 @@ namespace Valraria.SharedUtilities.Calculation
 				deleted = forTbl.Delete();
 			}
 			forTbl.EndSelect();
-			Marshal.ReleaseComObject(forTbl);
+			if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
 
 			if (modified)
 			{
@@ -841,8 +911,8 @@ namespace Valraria.SharedUtilities.Calculation
 					recordType = TableID.OPP_TABLE;
 			}
 			udfTbl.EndSelect();
-			Marshal.ReleaseComObject(forTbl);
-			Marshal.ReleaseComObject(udfTbl);
+			if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
+			if (Marshal.IsComObject(udfTbl)) Marshal.ReleaseComObject(udfTbl);
 
 			LookupCache.EnsureCacheLoaded(loginString, MaHost);
 
