@@ -158,7 +158,7 @@ namespace Valraria.Import.CSVImport
                     {
                         Note n = new Note(schema);
                         var notepropertyVal = n.Property(fieldName);
-                        string objValue = ((row.Columns[col.Column - 1]) == null) ? "" : ((row.Columns[col.Column - 1]));
+                        string objValue = ((row.Columns[col.Column - 1]) == null) ? "" : ((row.Columns[col.Column - 1])).ToString();
 
                         if ((notepropertyVal as MxString) != null)
                         {

@@ -1,7 +1,5 @@
 using QuaneTec.Client;
-using QuaneTec.Client.Interface;
 using QuaneTec.Client.Object;
-using QuaneTec.Client.Other;
 using QuaneTec.Client.Query;
 using System.Collections.Generic;
 namespace Valraria.Import.CSVImport

@@ -1,7 +1,6 @@
 using Valraria.Import.CSVImport.JSON;
 using QuaneTec.Client;
 using QuaneTec.Client.Object;
-using QuaneTec.Client.Other;
 using QuaneTec.Client.Query;
 using Newtonsoft.Json;
 using System.Security.Cryptography;

@@ -6,6 +6,7 @@ using Valraria.Import.CSVImport.JSON;
 using QuaneTec.Client;
 using QuaneTec.Client.Object;
 using QuaneTec.Client.Query;
+using QuaneTec.Client.TJson;
 
 namespace Valraria.Import.CSVImport
 {    
@@ -278,6 +279,62 @@ namespace Valraria.Import.CSVImport
                         itemCache.Add(fieldMapEntry, itemList);
                     }
                 }
+            }
+        }
+
+        // read the options of the mapped table fields of the schema's entity from the service and cache them
+        // for GetFieldItems
+        public void InitializeTableFieldItems(MxEntrySchema schema, List<string> map)
+        {
+            var tableFields = new List<string>();
+            foreach (string f in map)
+            {
+                MxSchema itemSchema;
+                if (schema != null && schema.TryGetProperty(f, out itemSchema) &&
+                    (itemSchema is MxStringEnumSchema || itemSchema is MxRefIntegerSchema || itemSchema is MxRefLongSchema ||
+                     itemSchema is MxRefStringSchema || itemSchema is MxUidKeyEnumSchema || itemSchema is MxUidKeySchema ||
+                     itemSchema is SalesTeamSchema || itemSchema is LeadStatusSchema))
+                {
+                    tableFields.Add(f);
+                }
+            }
+            if (tableFields.Count == 0)
+            {
+                return;
+            }
+
+            var scope = new Scope(tableFields);
+            ReadFieldOptionOperation op = null;
+            QuaneTecClient.Result r = null;
+            Dictionary<string, List<object>> itemCache = null;
+            if (schema is AbEntrySchema)
+            {
+                op = new ReadFieldOptionOperation("AbEntry", new AbEntryTransformer((AbEntrySchema)schema), schema, scope, null, false);
+                r = m_client.Execute(m_client.AbEntryGetFieldOptions, op);
+                itemCache = m_ItemListsAb;
+            }
+            else if (schema is OpportunitySchema)
+            {
+                op = new ReadFieldOptionOperation("Opportunity", new OpportunityTransformer((OpportunitySchema)schema), schema, scope, null, false);
+                r = m_client.Execute(m_client.OpportunityGetFieldOptions, op);
+                itemCache = m_ItemListsOpp;
+            }
+            else if (schema is CaseSchema)
+            {
+                op = new ReadFieldOptionOperation("Case", new CaseTransformer((CaseSchema)schema), schema, scope, null, false);
+                r = m_client.Execute(m_client.CaseGetFieldOptions, op);
+                itemCache = m_ItemListsCase;
+            }
+            else if (schema is LeadSchema)
+            {
+                op = new ReadFieldOptionOperation("Lead", new LeadTransformer((LeadSchema)schema), schema, scope, null, false);
+                r = m_client.Execute(m_client.LeadGetFieldOptions, op);
+                itemCache = m_ItemListsLead;
+            }
+
+            if (r != null && r.Code == 0)
+            {
+                FillItems(schema, tableFields, itemCache, op);
             }
         }
 

@@ -57,7 +57,7 @@ namespace Valraria.Import.CSVImport
             }
 
 
-            Uri baseAddress = new Uri("net.tcp://localhost:" + portNumber);
+            Uri baseAddress = new Uri("net.tcp://127.0.0.1:" + portNumber);
 
             System.ServiceModel.NetTcpBinding binding = new System.ServiceModel.NetTcpBinding();
             if (security.ToLowerInvariant() == "windows")

@@ -1,4 +1,3 @@
-using QuaneTec.Client.Http;
 using QuaneTec.Client.Object;
 using Newtonsoft.Json.Linq;
 using System;

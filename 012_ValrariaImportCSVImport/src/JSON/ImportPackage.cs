@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Valraria.Web.Services.Interface.Message.Controller;
 using QuaneTec.Client.Object;
 
 namespace Valraria.Import.CSVImport.JSON
