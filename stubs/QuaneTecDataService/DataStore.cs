@@ -191,7 +191,8 @@ namespace QuaneTecDataService
                 records.Add(rec);
                 var id = (int)db["NextId"] + 1;
                 db["NextId"] = id;
-                rec["Key"] = NewKey(db, entity, data, id);
+                // A key that the client builds itself (e.g. a configuration setting's) is kept.
+                rec["Key"] = key ?? NewKey(db, entity, data, id);
             }
             foreach (var p in data.Properties().Where(p => !Same(p.Name, "Key")))
             {

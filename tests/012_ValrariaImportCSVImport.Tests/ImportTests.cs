@@ -105,7 +105,8 @@ namespace Valraria.Import.CSVImport.Tests
             var package = "{\"Fields\":[{\"MaxFieldKey\":\"/AbEntry/Company\",\"MaxFieldRule\":\"Replace\",\"MaxFieldValue\":\"Acme Ltd\"}],\"Note\":\"Renamed\"}";
             plugin.GlobalEdit("Edit", package, new System.Collections.Generic.List<string> { acme });
 
-            Plugin.WaitFor(() => plugin.Records("Edit", "Note").FirstOrDefault());
+            // The edit ends by clearing its progress record (0 of "0").
+            Plugin.WaitFor(() => plugin.Records("Edit", "ConfigurationSetting").FirstOrDefault(p => (string)p["TextValue"] == "0"));
             Assert.Equal("Acme Ltd", (string)plugin.Records("Edit", "AbEntry").Single()["Company"]);
             Assert.Equal(acme, (string)plugin.Records("Edit", "Note").Single()["ParentKey"]);
             var progress = plugin.Records("Edit", "ConfigurationSetting").Single();
