@@ -312,4 +312,125 @@ namespace CyteDor
             prc.Start();
         }
    }
+
+    /// <summary>
+    /// The add-in that Word loads: it keeps Word's Application for the rest of the add-in and hands the ribbon's
+    /// (or, in Word 2003, the toolbar's) commands to the DataManager jobs.
+    /// </summary>
+    [ComVisible(true), Guid("4C2D8E1A-7B3F-4A96-9E05-6D1B2F8C3A70"), ProgId("CyteDor.Connect")]
+    public class Connect : IDTExtensibility2, IRibbonExtensibility
+    {
+        public static Microsoft.Office.Interop.Word.Application m_Application;
+        private IToolbarInterface m_Toolbar;
+        private IRibbonUI m_Ribbon;
+        private bool m_MergeAndSave;
+
+        private static readonly string[] Commands = { "InsertMerge", "Preview", "PrevEntry", "NextEntry", "SendTo",
+            "SelectTemplate", "SaveDocument", "CreateTemplate", "UpdateTemplate", "PrintCurrent", "PrintSelected",
+            "PrintEnvelops", "PrintLabels" };
+
+        public void OnConnection(object Application, ext_ConnectMode ConnectMode, object AddInInst, ref Array custom)
+        {
+            m_Application = (Microsoft.Office.Interop.Word.Application)Application;
+            // Word 2003 (the same test as the print dialog's) has no ribbon: it gets the toolbar.
+            if (m_Application.ProductCode().Split('-')[3][0] == '1')
+                m_Toolbar = new ToolbarButtonProvider();
+            else
+                m_Toolbar = new RibbonButtonProvider();
+            m_Toolbar.Init(m_Application, Data.DataManager.Instance.ResString("SESSION_EXPIRED"));
+        }
+
+        public void OnStartupComplete(ref Array custom)
+        {
+            if (m_Toolbar is ToolbarButtonProvider)
+                foreach (string id in Commands)
+                    m_Toolbar.CreateButton(id, id, id, "Valraria", OnToolbarClick);
+        }
+
+        public void OnDisconnection(ext_DisconnectMode RemoveMode, ref Array custom)
+        {
+            m_Toolbar.HideToolbar();
+            m_Application = null;
+        }
+
+        public void OnAddInsUpdate(ref Array custom)
+        {
+        }
+
+        public void OnBeginShutdown(ref Array custom)
+        {
+        }
+
+        /// <summary>The fuller ribbon, with saving and templates, unless the Windows client was used last.</summary>
+        public string GetCustomUI(string RibbonID)
+        {
+            return m_Toolbar.GetCustomUI(RibbonID, Data.DataManager.ReadClientLastSession() != TalkToBrowser.CLIENT.WIN);
+        }
+
+        public void Ribbon_Load(IRibbonUI ribbon)
+        {
+            m_Ribbon = ribbon;
+        }
+
+        public stdole.IPictureDisp GetImage(string imageName)
+        {
+            return m_Toolbar.GetImage(imageName);
+        }
+
+        public void OnMergeAndSave(IRibbonControl control, bool pressed)
+        {
+            m_MergeAndSave = pressed;
+        }
+
+        public bool GetMergeAndSave(IRibbonControl control)
+        {
+            return m_MergeAndSave;
+        }
+
+        public void OnAction(IRibbonControl control)
+        {
+            Run(control.Id, control.Tag);
+        }
+
+        private void OnToolbarClick(CommandBarButton Ctrl, ref bool CancelDefault)
+        {
+            Run(Ctrl.Tag, Ctrl.Caption);
+        }
+
+        /// <summary>Runs a command once a Valraria client answers; a field button (id "C.*", "UC.*") inserts its field.</summary>
+        public void Run(string id, string tag)
+        {
+            Data.DataManager data = Data.DataManager.Instance;
+            try
+            {
+                if (!data.ClientIsRunning(true))
+                    return;
+                switch (id)
+                {
+                    case "InsertMerge": data.InsertField(); break;
+                    case "Preview": data.Preview(); break;
+                    case "PrevEntry": data.MovePreviousNext(true); break;
+                    case "NextEntry": data.MovePreviousNext(false); break;
+                    case "SendTo": data.LinkDocument(); break;
+                    case "SelectTemplate": data.OpenTemplateDoc(); break;
+                    case "SaveDocument":
+                    case "SaveToValraria": data.SaveDocument(); break;
+                    case "CreateTemplate": data.CreateNewTemplate(); break;
+                    case "UpdateTemplate": data.UpdateTemplate(); break;
+                    case "PrintCurrent": data.PrintMergedDocument(false, m_MergeAndSave); break;
+                    case "PrintSelected": data.PrintMergedDocument(true, m_MergeAndSave); break;
+                    case "PrintEnvelops": data.PrintEnvelopes(); break;
+                    case "PrintLabels": data.PrintLabels(); break;
+                    default:
+                        if (data.LoadAllFields())
+                            data.InsertField(id, tag);
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Utilities.ShowException(ex);
+            }
+        }
+    }
 }

@@ -12,7 +12,7 @@ using Microsoft.Office.Interop.Word;
 
 
 [assembly: System.Resources.NeutralResourcesLanguageAttribute("en-US")]
-namespace CyteDor
+namespace CyteDor.Data
 {
 	/// <summary>
 	/// Summary description for DataManager.
@@ -63,6 +63,20 @@ namespace CyteDor
 		private static DataManager m_instance = null;
 		private DataManager()
 		{
+			m_arClientFields = new ArrayList();
+			m_arUserFields = new ArrayList();
+			m_arOppFields = new ArrayList();
+			m_arCaseFields = new ArrayList();
+			m_arClientFieldsDisp = new ArrayList();
+			m_arUserFieldsDisp = new ArrayList();
+			m_arOppFieldsDisp = new ArrayList();
+			m_arCaseFieldsDisp = new ArrayList();
+			m_FieldNames = new ArrayList();
+			m_EmptyMergeFields = new Dictionary<string, string>();
+			m_AddressMergeFields = new Dictionary<string, string>();
+			m_SkipMergeFields = new Dictionary<string, string>();
+			m_TalkToServer = new TalkToServer();
+			m_TalkToBrowser = new TalkToBrowser();
 		}
 
 		public static DataManager Instance
@@ -278,6 +292,9 @@ namespace CyteDor
 				{
 					return false;
 				}
+				string addressFormat = m_TalkToServer.GetEnvelopeLabelFormat();
+				if (addressFormat.Length > 0)
+					CreateAddressMergerFields(addressFormat);
 			}
 			switch (Table)
 			{
@@ -2094,7 +2111,7 @@ namespace CyteDor
 						{
 							String pathToSave = System.IO.Path.GetTempPath();
 							String tempFileName = System.IO.Path.GetTempFileName();
-							String fileName = tempFileName.Substring(tempFileName.LastIndexOf("\\") + 1);
+							String fileName = tempFileName.Substring(tempFileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 							if (fileName.IndexOf(".") > 0)
 							{
 								fileName = fileName.Substring(0, fileName.IndexOf("."));
@@ -3284,7 +3301,7 @@ namespace CyteDor
 					if (System.IO.File.Exists(templateTempName + FileExtension))
 					{
 						string tempName = System.IO.Path.GetTempFileName();
-						string fileName = tempName.Substring(tempName.LastIndexOf("\\") + 1);
+						string fileName = tempName.Substring(tempName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 						if (fileName.IndexOf(".") > 0)
 						{
 							fileName = fileName.Substring(0, fileName.IndexOf("."));
@@ -3361,9 +3378,9 @@ namespace CyteDor
 			{
 				tempDocName = tempDocName.Substring(tempDocName.LastIndexOf("/") + 1);
 			}
-			else if (tempDocName.LastIndexOf("\\") >= 0)
+			else if (tempDocName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) >= 0)
 			{
-				tempDocName = tempDocName.Substring(tempDocName.LastIndexOf("\\") + 1);
+				tempDocName = tempDocName.Substring(tempDocName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 			}
 			//end.
 
@@ -3372,7 +3389,7 @@ namespace CyteDor
 
 			//Temp file name.
 			string tempFileName = System.IO.Path.GetTempFileName();
-			string fileName = tempFileName.Substring(tempFileName.LastIndexOf("\\") + 1);
+			string fileName = tempFileName.Substring(tempFileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 			if (fileName.IndexOf(".") > 0)
 			{
 				fileName = fileName.Substring(0, fileName.IndexOf("."));
@@ -3428,9 +3445,9 @@ namespace CyteDor
 			{
 				tempDocName = tempDocName.Substring(tempDocName.LastIndexOf("/") + 1);
 			}
-			else if (tempDocName.LastIndexOf("\\") >= 0)
+			else if (tempDocName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) >= 0)
 			{
-				tempDocName = tempDocName.Substring(tempDocName.LastIndexOf("\\") + 1);
+				tempDocName = tempDocName.Substring(tempDocName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 			}
 			//end.
 			//Original temp file path.
@@ -3438,7 +3455,7 @@ namespace CyteDor
 
 			//Temp file name.
 			string tempFileName = System.IO.Path.GetTempFileName();
-			string fileName = tempFileName.Substring(tempFileName.LastIndexOf("\\") + 1);
+			string fileName = tempFileName.Substring(tempFileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 			if (fileName.IndexOf(".") > 0)
 			{
 				fileName = fileName.Substring(0, fileName.IndexOf("."));

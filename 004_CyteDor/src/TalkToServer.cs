@@ -11,6 +11,7 @@ using Microsoft.Win32;
 using System.Xml;
 using System.Security.Cryptography;
 using System.Web;
+using CyteDor.Data;
 
 namespace CyteDor
 {
@@ -484,14 +485,14 @@ namespace CyteDor
 								bytes = utf8.GetBytes(desctriptionData);
 								desctriptionData = sysDefault.GetString(bytes);
 
-								TemplateData data = new TemplateData(HttpUtility.HtmlDecode(name), recID, HttpUtility.HtmlDecode(desctriptionData));
+								TemplateData template = new TemplateData(HttpUtility.HtmlDecode(name), recID, HttpUtility.HtmlDecode(desctriptionData));
 								
 
 								if ((null != recID) && (null != name))
 								{
 									if (!TemplateList.ContainsKey(recID))
 									{
-										TemplateList.Add(recID, data);
+										TemplateList.Add(recID, template);
 									}
 								}
 							}

@@ -808,7 +808,7 @@ internal class AbEntryAuditChange : AuditEntry
         mutable.Object = null;
     }
 
-    public override void ApplyObject(IObject obj, MxObjectSchema schema, IScope scope)
+    public override void Populate(IObject obj, MxObjectSchema schema, IScope scope)
     {
         obj.GetKey().TryParse((MxKey)Key);
         ApplyScope(OperationType == StringTableLoader.GetString(36342), schema, scope, obj);
@@ -824,7 +824,7 @@ internal class AbEntryAuditChange : AuditEntry
         ApplyEntryTarget(mutable, scope, false);
     }
 
-    public override void ApplyRemoved(Mutable mutable, IScope scope)
+    public override void Populate(Mutable mutable, IScope scope)
     {
         // An entry of this operation type adds nothing to the removed state.
         if (OperationType == StringTableLoader.GetString(24716))

@@ -1317,14 +1317,14 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             Handlers.Add( StringTableLoader.GetString( 119796 ), HandleIdListTerm );
             Handlers.Add( StringTableLoader.GetString( 119795 ), HandleNumberListTerm );
             Handlers.Add( StringTableLoader.GetString( 119684 ), HandleKeyListTerm );
-            Handlers.Add( StringTableLoader.GetString( 85946 ), HandleDefaultTerm );
+            Handlers.Add( StringTableLoader.GetString( 85946 ), AppendSqlWhere );
         }
 
         /// <summary>
         /// Each word becomes one filter. Every word gets a word condition; hyphenated words also
         /// get a prefix condition and digit words a contains condition.
         /// </summary>
-        protected override void HandleDefaultTerm( PhraseClause.Term t ) {
+        protected override void AppendSqlWhere( PhraseClause.Term t ) {
             Action<List<string>, string> gb = ( bq, qp ) => {
                 // Null conditions are dropped so that only real alternatives are joined.
                 if ( qp != null ) bq.Add( qp );
@@ -1877,7 +1877,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             return null;
         }
 
-        protected override string BuildEmptyComparison( string jlt, StringClause xk ) {
+        protected override string GetEmptyClause( string jlt, StringClause xk ) {
             if ( jlt == StringTableLoader.GetString( 18245 ) || jlt == StringTableLoader.GetString( 18253 ) )
                 return string.Format( StringTableLoader.GetString( 118332 ), ColumnName, FirmColumnName, CompanyColumnName );
             if ( jlt == StringTableLoader.GetString( 18241 ) || jlt == StringTableLoader.GetString( 18249 ) )
@@ -1974,7 +1974,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             return null;
         }
 
-        protected override string BuildEmptyComparison( string jlt, StringClause xk ) {
+        protected override string GetEmptyClause( string jlt, StringClause xk ) {
             if ( jlt == StringTableLoader.GetString( 18245 ) || jlt == StringTableLoader.GetString( 18253 ) )
                 return string.Format( StringTableLoader.GetString( 115568 ), ColumnRType, ColumnName );
             if ( jlt == StringTableLoader.GetString( 18241 ) || jlt == StringTableLoader.GetString( 18249 ) )

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 using Valraria.Model;
-using Valraria.Model.Access.ReadOption;
+using static Valraria.Model.Access.ReadOption;
 using Valraria.Model.Access.Sql;
 using Valraria.Model.Query;
 

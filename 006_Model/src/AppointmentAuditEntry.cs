@@ -41,7 +41,7 @@ internal class AppointmentAuditEntry : AuditEntry {
     mutable.Anchor = Key;
     mutable.Object = null;
   }
-  public override void LoadObject(IObject @object, MxObjectSchema schema, IScope scope)
+  public override void Populate(IObject @object, MxObjectSchema schema, IScope scope)
   {
     @object.GetKey().TryParse(Key);
     // Field values are applied as New only when the operation type matches that string-table
@@ -73,7 +73,7 @@ internal class AppointmentAuditEntry : AuditEntry {
       mutable.SetObject(object_);
     }
   }
-  public override void Undo(Mutable mutable, IScope scope)
+  public override void Populate(Mutable mutable, IScope scope)
   {
     if (OperationType == StringTableLoader.GetString(24716))
       return;

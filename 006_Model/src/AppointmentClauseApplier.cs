@@ -20,7 +20,7 @@ internal class AppointmentClauseApplier : FieldClauseHandlerBase
     /// <summary>
     /// Only begin time and assigned-to can be mapped; any other name returns null.
     /// </summary>
-    protected override string GetQProperty(string name)
+    protected override string ResolveFieldNameOrReference(string name)
     {
         switch (name)
         {
@@ -53,7 +53,7 @@ internal class AppointmentClauseApplier : FieldClauseHandlerBase
         return result;
     }
 
-    protected override bool ApplyRange(string field, object bottom, object top)
+    protected override bool NewFieldQueryInRange(string field, object bottom, object top)
     {
         return Table.SetRange(field, bottom, top);
     }

@@ -113,7 +113,7 @@ class RecordList : List<ActivityStore.ActivityRecord>
 	public IApptSecDescriptor CreateApptSecDescriptor(ActivityStore.ActivityRecord item)
 	{
 		// The item counts as private only when its private column equals exactly 1.
-		return new Valraria.Model.Access.Sql.AppointmentData.SecDescriptor(Valraria.Model.Extensions.AsEnumerable<string>(string.Empty), OwnerIds(), SecureRecordBase.DataColumn.ToInt32Value(item.Private, null) == 1);
+		return new Valraria.Model.Access.Sql.AppointmentData.ApptSecDescriptor(Valraria.Model.Extensions.AsEnumerable<string>(string.Empty), OwnerIds(), SecureRecordBase.DataColumn.ToInt32Value(item.Private, null) == 1);
 	}
 }
 

@@ -111,7 +111,7 @@ internal class AttachmentSqlBuilder : SqlClauseBuilder
     /// These schema codes are checked before the generic lookup because their IDs are not among the
     /// codes matched there.
     /// </summary>
-    protected override string ResolveColumnName(MxFieldSchema fs)
+    protected override string FormatValue(MxFieldSchema fs)
     {
         if (fs.Code.Equals((object)StringTableLoader.GetString(17705)))
         {

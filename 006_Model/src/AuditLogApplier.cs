@@ -380,7 +380,7 @@ class AuditLogApplier : AuditEntry
         mutable.Object = null;
     }
 
-    public override void ApplyObject(IObject mxObject, MxObjectSchema mxObjectSchema, IScope scope)
+    public override void Populate(IObject mxObject, MxObjectSchema mxObjectSchema, IScope scope)
     {
         mxObject.GetKey().TryParse(Key);
  
@@ -420,7 +420,7 @@ class AuditLogApplier : AuditEntry
     /// <summary>
     /// No new state is built for this operation type.
     /// </summary>
-    public override void ApplyNewState(Mutable mutable, IScope scope)
+    public override void Populate(Mutable mutable, IScope scope)
     {
         if (OperationType == StringTableLoader.GetString(24716))
             return;

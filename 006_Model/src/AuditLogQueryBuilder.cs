@@ -73,7 +73,7 @@ class AuditLogQueryBuilder : FieldClauseHandlerBase
             Apply(new LogicalClause("Or", clauses_temp));
     }
 
-    protected override string GetFieldName( string key )
+    protected override string ResolveFieldNameOrReference( string key )
     {
         if( key == StringTableLoader.GetString(16529) )
             return "Entity.Key";
@@ -175,7 +175,7 @@ class AuditLogQueryBuilder : FieldClauseHandlerBase
         return true;
     }
 
-    protected override bool AddRangeCondition(string key, object lower, object upper)
+    protected override bool NewFieldQueryInRange(string key, object lower, object upper)
     {
         switch( key )
         {

@@ -99,7 +99,7 @@ internal class CampaignAccess : CampaignSearchBase, ICampaignAccess, IAccess, ID
 			{
 				// Read-back clears the object and reloads it by key, so unsaved in-memory values
 				// are replaced by what the database returned.
-				if (!Scope.HasLessOrAll(o, StringTableLoader.GetString(16879)))
+				if (!Valraria.Model.Scope.HasLessOrAll(o, StringTableLoader.GetString(16879)))
 				{
 					var k = o.Schema[StringTableLoader.GetString(16533)].CreateObject<CampaignKey>(key => key.Assign(o.Key));
 					// The key is copied into k before Clear, because Clear would otherwise lose
@@ -164,7 +164,7 @@ internal class CampaignAccess : CampaignSearchBase, ICampaignAccess, IAccess, ID
 		{
 			if (opt.ReadAfterSave)
 			{
-				if (!Scope.HasLessOrAll(o, StringTableLoader.GetString(16879)))
+				if (!Valraria.Model.Scope.HasLessOrAll(o, StringTableLoader.GetString(16879)))
 				{
 					var k = o.Schema[StringTableLoader.GetString(16533)].CreateObject<CampaignKey>(key => key.Assign(o.Key));
 					o.Clear();

@@ -261,7 +261,7 @@ internal class CampaignFieldBuilder : SchemaFieldBuilder
         public PhraseTermHandler(CampaignFieldBuilder builder) : base(builder, ClientType.Campaign)
         {
             // Every listed term code except the first goes to the phrase search runner, as do
-            // unknown codes through HandleUnknownTerm.
+            // unknown codes through AppendSqlWhere.
             Handlers.Add(StringTableLoader.GetString(85937), FormatTermWords);
             Handlers.Add(StringTableLoader.GetString(85946), AddTerm);
             Handlers.Add(StringTableLoader.GetString(49495), AddTerm);
@@ -292,7 +292,7 @@ internal class CampaignFieldBuilder : SchemaFieldBuilder
             return null;
         }
 
-        protected override void HandleUnknownTerm(PhraseClause.Term term)
+        protected override void AppendSqlWhere(PhraseClause.Term term)
         {
             AddTerm(term);
         }

@@ -671,7 +671,7 @@ internal class CaseQueryWriter : UdfFieldQueryBase
         /// other word is present, the whole term, including the id words, is also kept for phrase
         /// search.
         /// </summary>
-        protected override void ConfirmTerm(PhraseClause.Term term)
+        protected override void AppendSqlWhere(PhraseClause.Term term)
         {
             int countOr = 0;
             foreach (PhraseClause.Word word in term.Words)

@@ -79,7 +79,7 @@ internal class ColumnSchemaBuilder : SqlClauseBuilder
     /// Five schema codes map straight to columns; any other schema is resolved by its code ID
     /// through the string overload.
     /// </summary>
-    protected override string ResolveColumnName(MxFieldSchema c)
+    protected override string FormatValue(MxFieldSchema c)
     {
         if (c.Code.Equals(StringTableLoader.GetString(89425)))
             return StringTableLoader.GetString(78286);

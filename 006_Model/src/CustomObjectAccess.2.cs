@@ -147,7 +147,7 @@ internal class CustomObjectAccess : RecordMapper, ICustomAccess, IAccess, IDispo
 		{
 			// Reload only when the scope is not limited by this entry; the result of Read is
 			// ignored and LastErrorCode stays Ok.
-			if (!Scope.HasLessOrAll(scope, new string[] { StringTableLoader.GetString(16879) }))
+			if (!Valraria.Model.Scope.HasLessOrAll(scope, new string[] { StringTableLoader.GetString(16879) }))
 			{
 				Read(o, scope, o.Key);
 			}

@@ -172,7 +172,7 @@ internal class EmailProfileQuery :
 		}
 	}
 
-	protected override string GetInternalFieldName(string extFieldName)
+	protected override string ResolveFieldNameOrReference(string extFieldName)
 	{
 		if (extFieldName == StringTableLoader.GetString(57074))
 		{
@@ -230,7 +230,7 @@ internal class EmailProfileQuery :
 	/// <summary>
 	/// To add clause to the filter
 	/// </summary>
-	protected override bool AssignApplyingValue(
+	protected override bool NewFieldQueryInRange(
 		string fName,
 		object valueLow,
         object valueHigh)

@@ -243,7 +243,7 @@ internal class EmailQueryBuilder : SqlClauseBuilder
         {
         }
 
-        protected override string Parse_Not(string q, StringClause c)
+        protected override string GetEmptyClause(string q, StringClause c)
         {
             string sql;
             if (q == "Eq" || q == "¹")
@@ -251,7 +251,7 @@ internal class EmailQueryBuilder : SqlClauseBuilder
             else if (q == "Like" || q == "Ne")
                 sql = string.Format(StringTableLoader.GetString(98727), ColumnName);
             else
-                sql = base.Parse_Not(q, c);
+                sql = base.GetEmptyClause(q, c);
             return sql;
         }
 
@@ -309,13 +309,13 @@ internal class EmailQueryBuilder : SqlClauseBuilder
             return base.ValidateClause(c);
         }
 
-        protected override string Parse_Not(string q, StringClause c)
+        protected override string GetEmptyClause(string q, StringClause c)
         {
             string sql = null;
             // TypeId 0 falls back to ordinary string matching. Unsupported operators return null
             // and set QueryInvalidSyntax.
             if (TypeId == 0)
-                sql = base.Parse_Not(q, c);
+                sql = base.GetEmptyClause(q, c);
             else if (q == "Eq" || q == StringTableLoader.GetString(18253))
                 sql = string.Format(StringTableLoader.GetString(98656),
                     ColumnIdName, SqlValueFormatter.AddTypedParameter(SqlDbType.Int, TypeId, null));

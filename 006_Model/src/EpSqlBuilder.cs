@@ -20,7 +20,7 @@ internal class EpSqlBuilder : SqlClauseBuilder
     /// <summary>
     /// Special schema codes are checked first. Anything else falls back to the string lookup by ID.
     /// </summary>
-    protected override string ResolveColumnName(MxFieldSchema fs)
+    protected override string FormatValue(MxFieldSchema fs)
     {
         if (fs.Code.Equals((object)StringTableLoader.GetString(17713)))
             return StringTableLoader.GetString(33707);

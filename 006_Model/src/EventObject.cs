@@ -1,3 +1,4 @@
+using Valraria.Model.Properties;
 using System.Collections.Generic;
 
 using Valraria.Model;

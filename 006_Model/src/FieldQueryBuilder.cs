@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Xml.Linq;
 using Valraria.Model;
-using Valraria.Model.KeyFieldDefinitionObject;
+using static Valraria.Model.KeyFieldDefinitionObject;
 using Access = Valraria.Model.Access;
 using Query = Valraria.Model.Query;
 

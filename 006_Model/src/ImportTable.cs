@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Text;
 using Valraria.Model;
-using Valraria.Model.Access.ReadOption;
+using static Valraria.Model.Access.ReadOption;
 using Valraria.Model.Query;
 
 internal class ImportTable : SqlClauseBuilder

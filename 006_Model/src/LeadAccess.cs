@@ -78,7 +78,7 @@ internal class LeadAccess : LeadReaderBase, Valraria.Model.Access.ILeadAccess
         }
         // The re-read happens only when asked for and when the scope requests more than the key
         // alone. The key is copied before Clear, because Clear would wipe o.Key.
-        if (option != null && option.ReadAfterSave && !Scope.HasLessOrAll(scope, LeadSchema.Scope_Key))
+        if (option != null && option.ReadAfterSave && !Valraria.Model.Scope.HasLessOrAll(scope, LeadSchema.Scope_Key))
         {
             Valraria.Model.LeadKey key = o.Schema[LeadSchema.Scope_Key].CreateObject<Valraria.Model.LeadKey>(c => c.Assign(o.Key));
             o.Clear();
@@ -154,7 +154,7 @@ internal class LeadAccess : LeadReaderBase, Valraria.Model.Access.ILeadAccess
                 transaction.Commit();
             }
         }
-        if (option != null && option.ReadAfterSave && !Scope.HasLessOrAll(scope, LeadSchema.Scope_Key))
+        if (option != null && option.ReadAfterSave && !Valraria.Model.Scope.HasLessOrAll(scope, LeadSchema.Scope_Key))
         {
             Valraria.Model.LeadKey key = o.Schema[LeadSchema.Scope_Key].CreateObject<Valraria.Model.LeadKey>(c => c.Assign(o.Key));
             o.Clear();

@@ -1461,7 +1461,7 @@ internal class LeadQueryBuilder : UdfFieldQueryBase
             Handlers.Add(StringTableLoader.GetString(54564), new PhraseClauseHandler.TermHandler(ApplyEachWord));
         }
 
-        protected override void ApplyDefaultTerm(PhraseClause.Term term)
+        protected override void AppendSqlWhere(PhraseClause.Term term)
         {
             Action<List<string>, string> addCriteria = (criteria, condition) =>
             {

@@ -137,7 +137,7 @@ class NoteAuditLogEntry : AuditEntry
 		data.Object = null;
 	}
 
-	public override void ApplyObject( IObject c, MxObjectSchema d, IScope e )
+	public override void Populate( IObject c, MxObjectSchema d, IScope e )
 	{
 		c.GetKey().TryParse(Key);
 		if( e.Contains("Target") )
@@ -171,7 +171,7 @@ class NoteAuditLogEntry : AuditEntry
 		}
 	}
 
-	public override void ApplyCurrent(Mutable data, IScope scope)
+	public override void Populate(Mutable data, IScope scope)
 	{
 		if( OperationType == "U" )
 			return;

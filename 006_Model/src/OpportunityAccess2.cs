@@ -93,7 +93,7 @@ internal class OpportunityAccess2 : OpportunityAccess3, IOpportunityAccess, IAcc
 
     // Read-back happens outside the lock and transaction, and o is cleared first so only stored
     // values remain.
-    if (option != null && option.ReadAfterSave && !Scope.HasLessOrAll(o, "opp")) {
+    if (option != null && option.ReadAfterSave && !Valraria.Model.Scope.HasLessOrAll(o, "opp")) {
       var key = o.Schema["Key"].CreateObject<OpportunityKey>(_ => _.Assign(o.Key));
       o.Clear();
       LoadByKey(o, key);
@@ -151,7 +151,7 @@ internal class OpportunityAccess2 : OpportunityAccess3, IOpportunityAccess, IAcc
       }
     }
 
-    if (opt != null && opt.ReadAfterSave && !Scope.HasLessOrAll(o, "opp")) {
+    if (opt != null && opt.ReadAfterSave && !Valraria.Model.Scope.HasLessOrAll(o, "opp")) {
       var key = o.Schema["Key"].CreateObject<OpportunityKey>(_ => _.Assign(o.Key));
       o.Clear();
       LoadByKey(o, key);

@@ -693,7 +693,7 @@ internal class OpportunityAuditProcessor : AuditEntry
 		instance.Object = null;
 	}
 
-	public override void ConfigureNodes(IObject auditObject, MxObjectSchema auditSchema, IScope auditScope)
+	public override void Populate(IObject auditObject, MxObjectSchema auditSchema, IScope auditScope)
 	{
 		auditObject.GetKey().TryParse(Key);
 		ApplyScope(OperationType == StringTableLoader.GetString(36342), auditSchema, auditScope, auditObject);
@@ -730,7 +730,7 @@ internal class OpportunityAuditProcessor : AuditEntry
 	/// Delete operations have no new state, so they are skipped. Otherwise this mirrors
 	/// ApplyModified but applies the new-side values.
 	/// </summary>
-	public override void AuditPrimaryData(Mutable instance, IScope scope)
+	public override void Populate(Mutable instance, IScope scope)
 	{
 		if (OperationType == StringTableLoader.GetString(24716)) return;
 

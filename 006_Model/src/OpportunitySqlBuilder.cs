@@ -931,7 +931,7 @@ internal class OpportunitySqlBuilder : SchemaFieldBuilder
 
         /// <summary>
         /// Handlers are keyed by term name. Add throws on a duplicate key, so the same name cannot
-        /// be registered twice. Names not listed go to SearchPhraseDefault.
+        /// be registered twice. Names not listed go to AppendSqlWhere.
         /// </summary>
         public PhraseQueryHandler(OpportunitySqlBuilder owner)
             : base(owner, ClientType.Opportunity)
@@ -967,7 +967,7 @@ internal class OpportunitySqlBuilder : SchemaFieldBuilder
             return null;
         }
 
-        protected override void SearchPhraseDefault(PhraseClause.Term term)
+        protected override void AppendSqlWhere(PhraseClause.Term term)
         {
             HandleTerm(term);
         }

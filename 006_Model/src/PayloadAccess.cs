@@ -1,6 +1,6 @@
 using Valraria.Model;
 using Valraria.Model.Access;
-using Valraria.Model.FieldMappingObject;
+using static Valraria.Model.FieldMappingObject;
 using Valraria.Model.Query;
 using Valraria.Model.Security;
 using System;

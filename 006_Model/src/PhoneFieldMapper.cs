@@ -489,7 +489,7 @@ internal class PhoneFieldMapper : SqlClauseBuilder
             // empty-value comparison instead, so no parameter holding an empty pattern is added.
             if (string.IsNullOrEmpty(GetKeyValue(value)?.ToString()))
             {
-                sql = BuildEmptyValueComparison(op, clause);
+                sql = GetEmptyClause(op, clause);
             }
             else
             {
@@ -528,7 +528,7 @@ internal class PhoneFieldMapper : SqlClauseBuilder
         /// Only two operators get special SQL for an empty value, written against the number column
         /// alone. The rest fall back to the base class.
         /// </summary>
-        protected override string BuildEmptyValueComparison(string op, StringClause clause)
+        protected override string GetEmptyClause(string op, StringClause clause)
         {
             string sql;
 
@@ -542,7 +542,7 @@ internal class PhoneFieldMapper : SqlClauseBuilder
             }
             else
             {
-                sql = base.BuildEmptyValueComparison(op, clause);
+                sql = base.GetEmptyClause(op, clause);
             }
 
             return sql;

@@ -246,7 +246,7 @@ internal class ProductDefinitionAccess : SqlClauseBuilder
 			Handlers.Add(StringTableLoader.GetString(196036), FormatDetailTerm);
 		}
 
-		protected override void FormatDefaultTerm(PhraseClause.Term c) { AddTermFilter(c, o => String.Format(StringTableLoader.GetString(196087), o)); }
+		protected override void AppendSqlWhere(PhraseClause.Term c) { AddTermFilter(c, o => String.Format(StringTableLoader.GetString(196087), o)); }
 
 		protected void FormatDetailTerm(PhraseClause.Term c) { AddTermFilter(c, o => String.Format(StringTableLoader.GetString(195904), o)); }
 	}

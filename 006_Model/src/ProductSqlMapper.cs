@@ -99,7 +99,7 @@ internal class ProductSqlMapper : SqlClauseBuilder
 	/// These schema codes are checked before the lookup by ID, so they map to a column even where
 	/// their ID alone would not.
 	/// </summary>
-	protected override string ResolveColumnName(MxFieldSchema fieldSchema)
+	protected override string FormatValue(MxFieldSchema fieldSchema)
 	{
 		if (fieldSchema.Code.Equals(FieldCode.HybridSecurity))
 			return IE_PRODUCT.READ;
@@ -222,7 +222,7 @@ internal class ProductSqlMapper : SqlClauseBuilder
 			: base(access, IE_PRODUCT.COLUMN)
 		{ }
 
-		protected override void AppendStringWithWildcard(PhraseClause.Term term)
+		protected override void AppendSqlWhere(PhraseClause.Term term)
 		{
 			// Single quotes are doubled so the term stays inside the SQL string literal. A null
 			// term becomes an empty string, and the pattern '%%' then matches any non-null

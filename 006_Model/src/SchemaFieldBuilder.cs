@@ -1,5 +1,5 @@
 using Valraria.Model;
-using Valraria.Model.Access.ReadOption;
+using static Valraria.Model.Access.ReadOption;
 using Valraria.Model.Query;
 using Valraria.Model.Security;
 using System;

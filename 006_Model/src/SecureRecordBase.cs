@@ -1026,7 +1026,7 @@ internal abstract class SecureRecordBase : MxDisposable
             ReadInto(Getter, field);
         }
 
-        public abstract void ReadInto(Func<RecordHolderType, object> Getter, IValue value);
+        public virtual void ReadInto(Func<RecordHolderType, object> Getter, IValue value) { throw new NotImplementedException(StringTableLoader.GetString(9074)); }
         #endregion
 
 
@@ -1036,7 +1036,7 @@ internal abstract class SecureRecordBase : MxDisposable
             WriteFrom(Setter, value);
         }
 
-        public abstract void WriteFrom(Action<RecordHolderType, object> Setter, IValue value);
+        public virtual void WriteFrom(Action<RecordHolderType, object> Setter, IValue value) { throw new NotImplementedException(StringTableLoader.GetString(9074)); }
 
         public virtual void WriteFromSource(Action<RecordHolderType, object> Setter, Func<RecordHolderType, object> Getter, IValue value)
         {
@@ -1067,7 +1067,7 @@ internal abstract class SecureRecordBase : MxDisposable
         #endregion
 
 
-        public abstract void Remap(SqlClauseBuilder Builder, NamedSource Owner, Func<string, string> ModifyColumnName = null);
+        public virtual void Remap(SqlClauseBuilder Builder, NamedSource Owner, Func<string, string> ModifyColumnName = null) { }
 
 
         public ColumnBinding(string id)

@@ -26,7 +26,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 			return value.Id;
 		}
 
-		protected override string GetOperate(string op, MxInt32KeyClause clause)
+		protected override string GetEmptyClause(string op, MxInt32KeyClause clause)
 		{
 			string syntax = null;
 			if (op == StringTableLoader.GetString(18245) || op == StringTableLoader.GetString(18253))
@@ -228,14 +228,14 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 			return value.Value + StringTableLoader.GetString(142335);
 		}
 
-		protected override string GetOperate(string op, StringClause clause)
+		protected override string GetEmptyClause(string op, StringClause clause)
 		{
 			string syntax = null;
 			// Only a TypeId of 0 gets its own null and empty handling here; any other type uses
 			// the base rules.
 			if (TypeId != 0)
 			{
-				syntax = base.GetOperate(op, clause);
+				syntax = base.GetEmptyClause(op, clause);
 			}
 			else if (op == StringTableLoader.GetString(18245) || op == StringTableLoader.GetString(18253))
 			{
@@ -325,7 +325,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 			TableAlias = StringTableLoader.GetString(43816);
 		}
 
-		protected override string GetOperate(string op, UidKeyClause clause)
+		protected override string GetEmptyClause(string op, UidKeyClause clause)
 		{
 			string syntax = null;
 			if (op == StringTableLoader.GetString(18245) || op == StringTableLoader.GetString(18253))

@@ -335,7 +335,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
         /// least one item. Any other operator needs exactly one value that is set. Every rejected
         /// shape sets QueryInvalidSyntax and returns null.
         /// </summary>
-        public override string BuildClause(Valraria.Model.Query.CaseStatusGroupKeyClause clause)
+        public override string GetClause(Valraria.Model.Query.CaseStatusGroupKeyClause clause)
         {
             string query = null;
             if (ModelHelpers.SysString.Equals(clause.OP, new string[] { StringTableLoader.GetString(18245), StringTableLoader.GetString(18241) }))
@@ -345,10 +345,10 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                     if (HasValue(clause.Value))
                         query = BuildComparison(clause.OP, clause.Value, clause);
                     else
-                        query = BuildDefaultComparison(clause.OP, clause);
+                        query = GetEmptyClause(clause.OP, clause);
                 }
                 else if (clause.Count == 0)
-                    query = BuildDefaultComparison(clause.OP, clause);
+                    query = GetEmptyClause(clause.OP, clause);
                 else
                     LastErrorCode = ErrorCode.QueryInvalidSyntax;
             }
@@ -400,9 +400,9 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
         protected override string BuildComparison(string OP, CaseStatusGroupKey clauseValueOrDefaultValue, Valraria.Model.Query.CaseStatusGroupKeyClause clause)
         {
             return ModelHelpers.HasValue(clauseValueOrDefaultValue) ?
-                BuildInList(OP, Valraria.Model.Extensions.AsEnumerable(clauseValueOrDefaultValue), clause) : BuildDefaultComparison(OP, clause);
+                BuildInList(OP, Valraria.Model.Extensions.AsEnumerable(clauseValueOrDefaultValue), clause) : GetEmptyClause(OP, clause);
         }
-        protected override string BuildDefaultComparison(string OP, Valraria.Model.Query.CaseStatusGroupKeyClause clause)
+        protected override string GetEmptyClause(string OP, Valraria.Model.Query.CaseStatusGroupKeyClause clause)
         {
             // The default comparison uses a newly created key from the schema's item, whose value
             // then selects which group's statuses are listed.

@@ -82,7 +82,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
             return c.Id;
         }
 
-        protected override string BuildNullComparison(string c, UdfItemKeyClause d)
+        protected override string GetEmptyClause(string c, UdfItemKeyClause d)
         {
             // Any other operator yields null and sets QueryInvalidSyntax, so callers must check
             // for null.
@@ -175,7 +175,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
             ColumnDbType = column.DbType;
         }
 
-        public override string BuildClauseSql(UidKeyClause c)
+        public override string GetClause(UidKeyClause c)
         {
             var result = (string)null;
             if (Valraria.Model.ModelHelpers.SysString.Equals(c.OP, new string[] { StringTableLoader.GetString(18245), StringTableLoader.GetString(18241) })) {
@@ -242,7 +242,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
             return result;
         }
 
-        protected override string BuildNullComparison(string c, UidKeyClause d)
+        protected override string GetEmptyClause(string c, UidKeyClause d)
         {
             return BuildSingleOperatorSql(c);
         }
@@ -457,7 +457,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
         public int TypeId { get => typeId; set => typeId = value; }
 
         /// <summary>
-        /// TypeId 0 marks a plain column. ValidateClause and BuildNullComparison then defer fully
+        /// TypeId 0 marks a plain column. ValidateClause and GetEmptyClause then defer fully
         /// to the base behaviour.
         /// </summary>
         protected UdfValueClauseBuilder(SqlClauseBuilder c) : base(c)
@@ -513,11 +513,11 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
             return base.ValidateClause(c);
         }
 
-        protected override string BuildNullComparison(string c, T0 d)
+        protected override string GetEmptyClause(string c, T0 d)
         {
             var result = (string)null;
             if (TypeId == 0) {
-                result = base.BuildNullComparison(c, d);
+                result = base.GetEmptyClause(c, d);
             }
             else if (c == StringTableLoader.GetString(18245) || c == StringTableLoader.GetString(18253)) {
                 // The type id goes in as an Int parameter, never as literal text, together with

@@ -22,7 +22,6 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 
     protected abstract string ResolveColumnName(string value);
     protected abstract string FormatValue(MxFieldSchema value);
-    protected abstract SecureRecordBase.DataColumn CreateField(string entity, int ID);
 
     public CustomSortClause BuildCustomSort(CustomSortSchema c, string d)
     {

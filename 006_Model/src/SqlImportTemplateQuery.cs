@@ -67,7 +67,7 @@ internal class SqlImportTemplateQuery : SqlClauseBuilder
 		return null;
 	}
 
-	protected override string ResolveColumnName(MxFieldSchema schema)
+	protected override string FormatValue(MxFieldSchema schema)
 	{
 		if (schema.Code.Equals(StringTableLoader.GetString(16879)))
 			return StringTableLoader.GetString(33363);

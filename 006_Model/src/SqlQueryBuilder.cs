@@ -555,10 +555,10 @@ internal class SqlQueryBuilder : SqlClauseBuilder {
 
 	internal class PhraseTermHandler : PhraseQueryBuilder<SqlClauseBuilder> {
 		public PhraseTermHandler(SqlClauseBuilder com) : base(com, StringTableLoader.GetString(28546)) {
-			Handlers.Add(StringTableLoader.GetString(73411), HandleWordTerm);
+			Handlers.Add(StringTableLoader.GetString(73411), AppendSqlWhere);
 		}
 
-		protected override void HandleWordTerm(PhraseClause.Term term) {
+		protected override void AppendSqlWhere(PhraseClause.Term term) {
 			foreach (var wd in term.Words) {
 				var qs = FormatWord(wd);
 
@@ -577,7 +577,7 @@ internal class SqlQueryBuilder : SqlClauseBuilder {
 				w = PhraseClauseHandler.FormatSearchTerm(word.Value);
 			}
 
-			// A null from the formatters drops the word, and HandleWordTerm skips it, so such
+			// A null from the formatters drops the word, and AppendSqlWhere skips it, so such
 			// words add no filter at all.
 			if (w == null) {
 				return null;

@@ -105,7 +105,7 @@ partial class SqlSchemaMapper
     /// Two field codes are matched on the code itself before falling back to the numeric id. Those
     /// two do not go through the id lookup.
     /// </summary>
-    protected override string ResolveColumnName(Valraria.Model.MxFieldSchema field)
+    protected override string FormatValue(Valraria.Model.MxFieldSchema field)
     {
         if (field.Code.Equals(StringTableLoader.GetString(31882)))
             return StringTableLoader.GetString(89526);

@@ -4,7 +4,7 @@ using Valraria.Data;
 using Valraria.Model;
 using Valraria.Model.Access;
 using Valraria.Model.Security;
-using Valraria.Model.MetadataSchema;
+using static Valraria.Model.MetadataSchema;
 
 /// <summary>
 /// Maps custom field definitions (UdfSetup records) to metadata schema objects and back. The UDF

@@ -7,7 +7,7 @@ using Valraria.Model;
 using Valraria.Model.Access;
 using Valraria.Model.Query;
 using Valraria.Model.Security;
-using Valraria.Model.MetadataSchema;
+using static Valraria.Model.MetadataSchema;
 using AppliesToEnum = Valraria.Model.MetadataSchema.AppliesToEnumSchema.AppliesToEnum;
 
 #region SchemaSearcher2

@@ -1,5 +1,5 @@
 using Valraria.Data;
-using Valraria.Model.MetadataSchema;
+using static Valraria.Model.MetadataSchema;
 using System;
 using Valraria.Model;
 using Valraria.Model.Access;

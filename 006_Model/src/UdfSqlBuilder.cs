@@ -58,7 +58,7 @@ internal class UdfSqlBuilder : SqlClauseBuilder {
 	/// Only these schema kinds map to a value column, and several share one column. Any other kind
 	/// returns null.
 	/// </summary>
-	protected override string ResolveColumnName(MxFieldSchema schema) {
+	protected override string FormatValue(MxFieldSchema schema) {
 		switch (schema) {
 			case StringEnumSchema _:	return StringTableLoader.GetString(98920);
 			case StringSchema _:		return StringTableLoader.GetString(166746);

@@ -35,7 +35,7 @@ internal class WidgetConfigAccess2 : SqlClauseBuilder
 	/// Known field codes resolve straight to a column; anything else falls back to the name lookup
 	/// by code ID.
 	/// </summary>
-	protected override string ResolveColumnName(MxFieldSchema schema)
+	protected override string FormatValue(MxFieldSchema schema)
 	{
 		if (schema.Code.Equals(StringTableLoader.GetString(16879)))
 			return StringTableLoader.GetString(177107);

@@ -43,7 +43,7 @@ internal class WidgetLayoutAccess2 : SqlClauseBuilder
 	/// <summary>
 	/// The code checked second maps to the same XML column as the two name aliases below.
 	/// </summary>
-	protected override string ResolveColumnName(MxFieldSchema schema)
+	protected override string FormatValue(MxFieldSchema schema)
 	{
 		if (schema.Code.Equals(StringTableLoader.GetString(16879)))
 			return StringTableLoader.GetString(177043);

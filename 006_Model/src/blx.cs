@@ -100,7 +100,7 @@ internal abstract class ExchangeFieldMapper : SqlClauseBuilder
         return null;
     }
 
-    protected override string ResolveColumnName(MxFieldSchema field)
+    protected override string FormatValue(MxFieldSchema field)
     {
         // These field codes are matched before the name lookup, so they win even when their ID
         // would resolve differently.
@@ -229,7 +229,7 @@ internal class SecGroupFieldMapper : SqlClauseBuilder
         return null;
     }
 
-    protected override string ResolveColumnName(MxFieldSchema field)
+    protected override string FormatValue(MxFieldSchema field)
     {
         if (field.Code.Equals((object)StringTableLoader.GetString(16879)))
             return StringTableLoader.GetString(67858);

@@ -106,7 +106,12 @@ namespace BrivoRia
 			private ImageConverter() : base(null) {
 			}
 			public static stdole.IPictureDisp Convert(System.Drawing.Image image) {
-				return (stdole.IPictureDisp)AxHost.GetIPictureDispFromPicture(image);
+				try {
+					return (stdole.IPictureDisp)AxHost.GetIPictureDispFromPicture(image);
+				} catch(System.NotImplementedException) {
+					// Mono has no OLE pictures: the host takes the image itself.
+					return new stdole.StdPicture(image);
+				}
 			}
 		}
 
@@ -174,6 +179,23 @@ namespace BrivoRia
 			m_version = version;
 
 			m_Wrappers = new System.Collections.Hashtable();
+		}
+
+		/// <summary>
+		/// The explorer's toolbar button of this command (Outlook versions without the ribbon): added to the
+		/// add-in's toolbar with its click handler, and re-enabled on each selection change when given one.
+		/// </summary>
+		protected void AddExplorerButton(ButtonType type, Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler clickHandler,
+			Microsoft.Office.Interop.Outlook.ExplorerEvents_10_SelectionChangeEventHandler selectionChange)
+		{
+			bool bNewOne = false;
+			m_ValrariaBar = UtilitiesGetValrariaToolbar.GetValrariaToolbar(m_Explorer);
+			AddButton(m_ValrariaBar, type, null, ref bNewOne, clickHandler);
+			if(selectionChange != null && m_Button != null)
+			{
+				((Microsoft.Office.Interop.Outlook.ExplorerEvents_10_Event)m_Explorer).SelectionChange += selectionChange;
+				selectionChange();
+			}
 		}
 
 		/// <summary>
@@ -436,6 +458,7 @@ namespace BrivoRia
 					}
 
 					// with the event info, we can add and remove event handlers
+					try {
 					var eventInfo = new System.Runtime.InteropServices.ComAwareEventInfo (
 						typeof (Microsoft.Office.Core._CommandBarButtonEvents_Event),
 						"Click"
@@ -443,6 +466,10 @@ namespace BrivoRia
 					// The handler is attached through ComAwareEventInfo on the COM Click event
 					// interface.
 					eventInfo.AddEventHandler (Button, clickHandler);
+					} catch(System.NotImplementedException) {
+						// Mono lacks ComAwareEventInfo: a plain subscription to the same event.
+						Button.Click += clickHandler;
+					}
 
 					Button.TooltipText = sText;
 					Button.Tag = sTag;

@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Core;
 using System.Windows.Forms;
-using LanbeTra;
 using Newtonsoft.Json;
 using System.Reflection;
 using System.IO;
@@ -130,6 +129,89 @@ namespace BrivoRia
         private CreateTaskButton m_CreateTaskButton;
         private MaxSyncSyncButton m_MaxSyncButton;
         private OptionsButton m_OptionsButton;
+
+        /// <summary>
+        /// Wires the add-in into Outlook: sending mail (ItemSend), new inspector windows and the explorer's
+        /// selection, which decides what the ribbon buttons enable. Outlook versions without the ribbon get
+        /// the command bar buttons instead.
+        /// </summary>
+        internal ButtonManager(Connect host, Outlook._Application application, bool bRibbon, double version)
+        {
+            m_Host = host;
+            m_bRibbon = bRibbon;
+            m_Version = version;
+            m_Explorer = application.ActiveExplorer();
+            if (m_Explorer == null)
+            {
+                throw new BaseButton_NoExplorer_Exception();
+            }
+            m_Inspectors = application.Inspectors;
+            m_bSyncRibbonEnabled = Options.m_bEnableSyncButton;
+
+            ((Outlook.ApplicationEvents_11_Event)application).ItemSend += Application_ItemSend;
+            ((Outlook.InspectorsEvents_Event)m_Inspectors).NewInspector += Inspectors_NewInspector;
+            ((Outlook.ExplorerEvents_10_Event)m_Explorer).SelectionChange += Explorer_SelectionChange;
+
+            if (!m_bRibbon)
+            {
+                m_SaveEmailButton = new SaveEmailButton(host, false, false);
+                m_SaveAndTrackEmailButton = new SaveEmailButton(host, true, false);
+                m_SaveAndTrackByEmailAddButton = new SaveEmailButton(host, false, true);
+                m_ViewTrackingButton = new ViewTrackingButton(application);
+                m_StopTrackingButton = new StopTrackingButton(application);
+                m_SaveEmail2OppButton = new SaveEmail2OppButton(application);
+                m_SaveEmail2CSCaseButton = new SaveEmail2CSCaseButton(application);
+                m_SaveEmail2LeadButton = new SaveEmail2LeadButton(application);
+                m_SaveClientButton = new SaveClientButton(application);
+                m_GetValrariaAddressButton = new GetValrariaAddressButton(application);
+                m_ViewContactInValrariaButton = new ViewContactInValrariaButton(application);
+                m_CreateCSCaseButton = new CreateCSCaseButton(application);
+                m_CreateLeadButton = new CreateLeadButton(application);
+                m_CreateTaskButton = new CreateTaskButton(application);
+                m_MaxSyncButton = new MaxSyncSyncButton(host);
+                m_OptionsButton = new OptionsButton(host);
+                EnableSyncButton(Options.m_bEnableSyncButton);
+            }
+            Explorer_SelectionChange();
+        }
+
+        /// <summary>
+        /// The ribbon buttons of the explorer follow the selection; the ribbon asks for their state again.
+        /// </summary>
+        private void Explorer_SelectionChange()
+        {
+            m_bSave2ABEntryRibbonEnabled = SaveEmailButton.IsEnabled(m_Explorer, false);
+            m_bSaveAndTrackRibbonEnabled = SaveEmailButton.IsEnabled(m_Explorer, true);
+            m_bSaveTrackByEmailRibbonEnabled = m_bSaveAndTrackRibbonEnabled;
+            m_bViewTrackingRibbonEnabled = ViewTrackingButton.IsEnabled(m_Explorer);
+            m_bStopTrackingRibbonEnabled = StopTrackingButton.IsEnabled(m_Explorer);
+            m_bViewContactRibbonEnabled = ViewContactInValrariaButton.IsEnabled(m_Explorer);
+            m_bSaveContactRibbonEnabled = SaveClientButton.IsEnabled(m_Explorer);
+            m_bSave2OpportunityRibbonEnabled = SaveEmail2OppButton.IsEnabled(m_Explorer);
+            m_bSave2CaseRibbonEnabled = SaveEmail2CSCaseButton.IsEnabled(m_Explorer);
+            m_bSave2LeadRibbonEnabled = SaveEmail2LeadButton.IsEnabled(m_Explorer);
+            m_bCreateCaseRibbonEnabled = CreateTaskButton.IsEnabled(m_Explorer);
+            m_bCreateTaskRibbonEnabled = CreateTaskButton.IsEnabled(m_Explorer);
+            m_bCreateLeadRibbonEnabled = CreateLeadButton.IsEnabled(m_Explorer);
+            if (m_Ribbon != null)
+            {
+                m_Ribbon.Invalidate();
+            }
+        }
+
+        /// <summary>
+        /// A new window: a mail being written counts as a compose item until its window closes.
+        /// </summary>
+        private void Inspectors_NewInspector(Outlook.Inspector inspector)
+        {
+            m_Inspector = inspector;
+            Outlook.MailItem mail = inspector.CurrentItem as Outlook.MailItem;
+            if (mail != null && !mail.Sent)
+            {
+                StaticCondition.Conditions.IncreaseCount();
+                ((Outlook.InspectorEvents_10_Event)inspector).Close += () => StaticCondition.Conditions.DecreaseCount();
+            }
+        }
 
 
 
@@ -1319,7 +1401,15 @@ namespace BrivoRia
 
             public static stdole.IPictureDisp Convert(System.Drawing.Image image)
             {
-                return (System.Windows.Forms.AxHost.GetIPictureDispFromPicture(image) as stdole.IPictureDisp);
+                try
+                {
+                    return (System.Windows.Forms.AxHost.GetIPictureDispFromPicture(image) as stdole.IPictureDisp);
+                }
+                catch (NotImplementedException)
+                {
+                    // Mono has no OLE pictures: the host takes the image itself.
+                    return new stdole.StdPicture(image);
+                }
             }
         }
         #endregion

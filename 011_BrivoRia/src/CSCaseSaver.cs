@@ -3,6 +3,7 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Globalization;
 using Microsoft.Office.Interop.Outlook;
+using Interop.MaOutlAddinMAPIHelperLib;
 
 namespace BrivoRia
 {

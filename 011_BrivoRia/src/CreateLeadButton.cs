@@ -7,6 +7,10 @@ namespace BrivoRia
 {
 	internal class CreateLeadButton : BaseButton
 	{
+		public CreateLeadButton(Outlook._Application Application) : base(Application)
+		{
+		}
+
 		CommandBarButton m_tmpAddButton;
 		private void Explorer_FolderSwitch()
 		{

@@ -8,6 +8,11 @@ namespace BrivoRia
 {
 	internal class CreateTaskButton : BaseButton
 	{
+		public CreateTaskButton(Outlook._Application Application) : base(Application)
+		{
+			AddExplorerButton(ButtonType.TaskCreate, Button_Click_Explorer, Explorer_SelectionChange);
+		}
+
 		private void Explorer_FolderSwitch()
 		{
 		}
@@ -86,7 +91,7 @@ namespace BrivoRia
 				// The save mode is read once and applies to the whole selection; Nothing ends the
 				// operation.
 				sh = tasksvr.GetSaveMode();
-				if (sh != TaskSaver.SaveHow.Nothing)
+				if (sh != TaskSaver.SaveHow.None)
 				{
 
 					foreach (object c in Explorer.Selection)
@@ -176,7 +181,7 @@ namespace BrivoRia
 
 
 				sh = tasksvr.GetSaveMode();
-				if (sh != TaskSaver.SaveHow.Nothing)
+				if (sh != TaskSaver.SaveHow.None)
 				{
 
 					bool fSyntainfVV = false;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using Microsoft.Office.Interop.Outlook;
+using Interop.MaOutlAddinMAPIHelperLib;
 using System.Runtime.InteropServices;
 using System.Globalization;
 #endregion
@@ -124,7 +125,7 @@ namespace BrivoRia
 			{
 				// Each queued mail holds a COM reference that is released here; the list is then
 				// emptied.
-				Marshal.ReleaseComObject(emailItemInstance.MailItem);
+				if (Marshal.IsComObject(emailItemInstance.MailItem)) Marshal.ReleaseComObject(emailItemInstance.MailItem);
 			}
 			m_ProcessingItems.Clear();
 		}
@@ -236,7 +237,7 @@ namespace BrivoRia
 				}
 				else
 				{
-					Marshal.ReleaseComObject(itemObj);
+					if (Marshal.IsComObject(itemObj)) Marshal.ReleaseComObject(itemObj);
 				}
 			}
 

@@ -669,7 +669,7 @@ namespace BrivoRia
 
                     if (string.IsNullOrEmpty(ColumnSetupID))
                     {
-                        if (loTalkToServer.SearchClientOpportunities(chkIgnoreLeads.Checked, IgnoreContacts, searchClientBy, searchPara, false, ref arrList))
+                        if (loTalkToServer.SearchClientOpportunities(chkIgnoreLeads.Checked, IgnoreContacts, searchClientBy, searchPara, false, ref arrList, null, "0"))
                         {
                             for (int iLoop = 0; iLoop < arrList.Count; iLoop++)
                             {

@@ -8,6 +8,11 @@ namespace BrivoRia
 {
     class InitTestSyncButton : BaseButton
     {
+        public InitTestSyncButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.InitTestSync, m_Button_Click_Explorer, null);
+        }
+
         /// <summary>
         /// Errors from the auto-save run are caught and ignored, so a failure never reaches the
         /// toolbar click.

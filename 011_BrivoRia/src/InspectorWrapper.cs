@@ -33,6 +33,26 @@ namespace BrivoRia
 		~InspectorWrapper(){
 		}
 
+		/// <summary>
+		/// Pairs the inspector with its button: the wrapper id goes at the end of the button's tag
+		/// ("==id", read back by BaseButton.FindInspectorWrapper), and the inspector's closing is
+		/// handed to InspectorWrapper_Close.
+		/// </summary>
+		public bool Remember(Microsoft.Office.Interop.Outlook.Inspector Inspector, Microsoft.Office.Core.CommandBarButton Button, BaseButton MommaButton)
+		{
+			if(Inspector == null || Button == null)
+			{
+				return false;
+			}
+			m_Inspector = Inspector;
+			m_Inspector_Button = Button;
+			m_MommaButton = MommaButton;
+			m_sToolbarName = Utilities.BarName_Valraria;
+			Button.Tag = Button.Tag + "==" + m_sId;
+			((Microsoft.Office.Interop.Outlook.InspectorEvents_10_Event)Inspector).Close += InspectorWrapper_Close;
+			return true;
+		}
+
 		private void InspectorWrapper_Close()
 		{
 			try

@@ -3,7 +3,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Microsoft.Win32;
-using UtilitiesCS;
 using System.Web;
 #if !USE_OAUTH_HTTP_HANDLER
 using BrivoRia.ValrariaSyncService;
@@ -549,7 +548,7 @@ namespace BrivoRia
                     finally
                     {
                         // this is hack. Some bigg wigg in .Net keeps these objects alive, but in the contact store they cause problems
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(apptEnum);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(apptEnum)) System.Runtime.InteropServices.Marshal.ReleaseComObject(apptEnum);
                     }
                 }
                 Logger.Log("End reading Appointment.");
@@ -599,7 +598,7 @@ namespace BrivoRia
                     finally
                     {
                         // this is hack. Some bigg wigg in .Net keeps these objects alive, but in the contact store they cause problems
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(taskEnum);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(taskEnum)) System.Runtime.InteropServices.Marshal.ReleaseComObject(taskEnum);
                     }
                 }
 
@@ -636,7 +635,7 @@ namespace BrivoRia
                         finally
                         {
                             // this is hack. Some bigg wigg in .Net keeps these objects alive, but in the contact store they cause problems
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(taskEnum);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(taskEnum)) System.Runtime.InteropServices.Marshal.ReleaseComObject(taskEnum);
                         }
                     }
                 }
@@ -679,7 +678,7 @@ namespace BrivoRia
                         finally
                         {
                             // this is hack. Some bigg wigg in .Net keeps these objects alive, but in the contact store they cause problems
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(contactEnum);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(contactEnum)) System.Runtime.InteropServices.Marshal.ReleaseComObject(contactEnum);
                         }
                     }
                     

@@ -6,7 +6,6 @@ using System.Xml;
 using System.IO;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
-using MaAddinBackend_CS;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace BrivoRia
@@ -45,7 +44,7 @@ namespace BrivoRia
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(app);
+                    if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
                 }
             }
 

@@ -177,7 +177,7 @@ namespace BrivoRia
                 {
                     // Released in finally so the COM reference does not leak if a pattern property
                     // throws.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rp);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(rp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(rp);
                 }
             }
         }
@@ -299,13 +299,13 @@ namespace BrivoRia
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(exception);
+                        if (Marshal.IsComObject(exception)) Marshal.ReleaseComObject(exception);
                     }
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(recurPattern.Exceptions);
+                if (Marshal.IsComObject(recurPattern.Exceptions)) Marshal.ReleaseComObject(recurPattern.Exceptions);
             }
             // Open-ended series, and any count driven below zero, are sent as 0 occurrences.
             if (this.Occurrences < 0 || recurPattern.NoEndDate)
@@ -546,7 +546,7 @@ namespace BrivoRia
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(recurPattern);
+                        if (Marshal.IsComObject(recurPattern)) Marshal.ReleaseComObject(recurPattern);
                     }
                 }
                 else if (this.IsRecurring)
@@ -604,7 +604,7 @@ namespace BrivoRia
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(recurPattern);
+                        if (Marshal.IsComObject(recurPattern)) Marshal.ReleaseComObject(recurPattern);
                     }
                 }
 
@@ -633,7 +633,7 @@ namespace BrivoRia
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(recurPattern);
+                        if (Marshal.IsComObject(recurPattern)) Marshal.ReleaseComObject(recurPattern);
                     }
                 }
 
@@ -643,7 +643,7 @@ namespace BrivoRia
             }
             finally
             {
-                Marshal.ReleaseComObject(app);
+                if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
             }
         }
 
@@ -702,7 +702,7 @@ namespace BrivoRia
             }
             finally
             {
-                Marshal.ReleaseComObject(app);
+                if (Marshal.IsComObject(app)) Marshal.ReleaseComObject(app);
             }
         }
     }

@@ -410,7 +410,7 @@ namespace BrivoRia
             {
                 // Runs on every path after the item is found, including deletion, so the COM
                 // reference is not left held by Outlook.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(outCont);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(outCont)) System.Runtime.InteropServices.Marshal.ReleaseComObject(outCont);
             }
         }
         #endregion

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using MaAddinBackend_CS;
 using Microsoft.Office.Interop.Outlook;
 using System.Xml;
 using System.Windows.Forms;
-using MaUserActionFilterService;
 using System.Security.Cryptography;
 using System.Resources;
 

@@ -158,7 +158,7 @@ namespace BrivoRia
             int iMinutes = 0;
             if (maxSync.SyncFrequency != MaxSync.AutoSyncFrecuency.Never)
             {
-                if (maxSync.SyncFrequency == MaxSync.AutoSyncFrecuency.Interval)
+                if (maxSync.SyncFrequency == MaxSync.AutoSyncFrecuency.Regular)
                 {
                     iMinutes = maxSync.SyncInterval;
                     // The sync interval is stored in its own units; everything below works in

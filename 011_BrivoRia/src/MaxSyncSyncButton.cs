@@ -10,6 +10,12 @@ namespace BrivoRia
 	{
 		private Connect m_Host;
 		
+		public MaxSyncSyncButton(Connect Host) : base(Host.Application)
+		{
+			m_Host = Host;
+			AddExplorerButton(ButtonType.MaxSync, m_Button_Click_Explorer, null);
+		}
+		
 		// this is the explorer button clicked handler
 		private void m_Button_Click_Explorer(Microsoft.Office.Core.CommandBarButton Ctrl, ref bool CancelDefault)
 		{

@@ -263,7 +263,7 @@ namespace BrivoRia
             finally
             {
                 // Runs on every path after a task was found, including delete and a failed save.
-                Marshal.ReleaseComObject(Task);
+                if (Marshal.IsComObject(Task)) Marshal.ReleaseComObject(Task);
             }
         }
     }

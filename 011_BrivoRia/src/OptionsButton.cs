@@ -6,6 +6,12 @@ namespace BrivoRia
     {
         private Connect m_Host;
 
+        public OptionsButton(Connect Host) : base(Host.Application)
+        {
+            m_Host = Host;
+            AddExplorerButton(ButtonType.Options, m_Button_Click_Explorer, null);
+        }
+
         #region button_events
         private void m_Button_Click_Explorer(CommandBarButton Ctrl, ref bool CancelDefault)
         {

@@ -5,8 +5,6 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using CustomHelper;
-using MaOutlIntegrWsdl;
 using BrivoRia.QuaneTec;
 using Newtonsoft.Json.Linq;
 

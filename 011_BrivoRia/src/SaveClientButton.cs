@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Collections;
@@ -13,6 +14,11 @@ namespace BrivoRia
 	/// </summary>
 	public class SaveClientButton : BaseButton
 	{
+        public SaveClientButton(_Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.ContactSave, Button_Click_Explorer, Explorer_SelectionChange);
+        }
+
         private CommandBarButton m_tmpAddButton;
 
         private void Items_ItemAdd(object Item)
@@ -92,7 +98,7 @@ namespace BrivoRia
                 // The wait cursor is created but never disposed here, so it is not reset by this
                 // method.
                 WaitCursor busy = new WaitCursor();
-                Interop.TellaZaMAPIHelperLib.MAPIHelper mapihelper = null;
+                Interop.MaOutlAddinMAPIHelperLib.MAPIHelper mapihelper = null;
                 ValrariaContact outValrariaContact = null;     
      
                 UtilitiesSaveExplorerToolbarPosition.SaveExplorerToolbarPosition(Application);
@@ -166,7 +172,7 @@ namespace BrivoRia
             {																				
                 WaitCursor busy = new WaitCursor();
                 ContactSaver saver = new ContactSaver();     
-                Interop.TellaZaMAPIHelperLib.MAPIHelper mapihelper = null;
+                Interop.MaOutlAddinMAPIHelperLib.MAPIHelper mapihelper = null;
                 ValrariaContact outValrariaContact = null;     
                 Inspector inspector = Application.ActiveInspector();                												
                 ContactItem contactItem = inspector.CurrentItem as ContactItem;									
@@ -219,6 +225,11 @@ namespace BrivoRia
 
 	internal class SaveEmail2CSCaseButton : BaseButton
 	{
+        public SaveEmail2CSCaseButton(_Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.EmailSave2Case, Button_Click_Explorer, Explorer_SelectionChange);
+        }
+
         private void Explorer_SelectionChange()
         {
             m_Button.Enabled = IsEnabled(m_Explorer);
@@ -285,7 +296,7 @@ namespace BrivoRia
                 // selected email.
                 if (explorer.Selection.Count > 1)
                 {
-                    Interop.TellaZaMAPIHelperLib.MAPIHelper mapihelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
+                    Interop.MaOutlAddinMAPIHelperLib.MAPIHelper mapihelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
                 
                     foreach (Object obj in explorer.Selection)
                     {
@@ -647,7 +658,7 @@ namespace BrivoRia
                                 // If the object model Send throws, the message is sent through the
                                 // MAPI helper by EntryID; resolving recipients first is best
                                 // effort, and its failure does not stop the send attempt.
-                                Interop.TellaZaMAPIHelperLib.MAPIHelper mapihelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
+                                Interop.MaOutlAddinMAPIHelperLib.MAPIHelper mapihelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
                                 try
                                 {
                                     mapihelper.ResolveRecipients(item.EntryID);

@@ -20,6 +20,11 @@ namespace BrivoRia
 {
     class SaveEmail2LeadButton : BaseButton
     {
+        public SaveEmail2LeadButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.EmailSave2Lead, Button_Click_Explorer, Explorer_SelectionChange);
+        }
+
         private bool inlinResponse;
         private void Explorer_SelectionChange()
         {

@@ -13,6 +13,11 @@ namespace BrivoRia
 {
     class SaveEmail2OppButton : BaseButton
     {
+        public SaveEmail2OppButton(_Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.EmailSave2Opp, Button_Click_Explorer, Explorer_SelectionChange);
+        }
+
         private void Explorer_SelectionChange()
         {
             // Re-evaluated on every selection change, so the button is enabled exactly when at

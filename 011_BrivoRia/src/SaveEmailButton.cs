@@ -3,7 +3,7 @@ using System.Collections;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Core;
 using System.Reflection;
-using Interop.ValleTro;
+using Interop.MaOutlAddinMAPIHelperLib;
 using System.Runtime.InteropServices;
 #region Files for SSO Integration
 using System.Security.Cryptography;
@@ -31,6 +31,15 @@ namespace BrivoRia
         private bool m_bSaveAndTrack;
         private bool m_bSaveAndTrackByEmail;
         private Connect m_Host;
+
+        public SaveEmailButton(Connect Host, bool bSaveAndTrack, bool bSaveAndTrackByEmail) : base(Host.Application)
+        {
+            m_Host = Host;
+            m_bSaveAndTrack = bSaveAndTrack;
+            m_bSaveAndTrackByEmail = bSaveAndTrackByEmail;
+            AddExplorerButton(bSaveAndTrackByEmail ? ButtonType.EmailSaveTrackByEmail : (bSaveAndTrack ? ButtonType.EmailSaveAndTrack : ButtonType.EmailSave),
+                ButtonSave_Click_Explorer, Explorer_SelectionChange);
+        }
 
         /// <summary>
         /// Event Handler for the Item_Send event for the new email item.
@@ -476,7 +485,7 @@ namespace BrivoRia
                                     }
                                 }
                                 //Prevent leak resource
-                                Marshal.ReleaseComObject(item);
+                                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                                 // Only the first mail item is used to build the shared key list;
                                 // the loop stops after it.
                                 break;

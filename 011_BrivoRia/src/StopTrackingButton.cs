@@ -8,6 +8,11 @@ namespace BrivoRia
 {
     class StopTrackingButton : BaseButton
     {
+        public StopTrackingButton(Outlook._Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.EmailStopTracking, Button_Click_Explorer, Explorer_SelectionChange);
+        }
+
         /// <summary>
         /// Tracking can be stopped only for mail whose status is eNone or eSavedByUser.
         /// </summary>
@@ -73,7 +78,7 @@ namespace BrivoRia
             if (server.ValidateInterfaceVersion() == false)
                 return;
 
-            Interop.SelneLioAddinMAPIHelperLib.MAPIHelper MAPIHelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
+            Interop.MaOutlAddinMAPIHelperLib.MAPIHelper MAPIHelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
             if (MAPIHelper == null)
                 return;
 

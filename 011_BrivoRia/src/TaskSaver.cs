@@ -131,7 +131,7 @@ namespace BrivoRia
 
             if (bIncludeSender == false)
             {
-                EmailSaver.ParseNameAddress(sToAddresses, out sName, out sAddress);
+                EmailSaver.ParseNameAddress(sToAddresses, ref sName, ref sAddress);
             }
 
             ArrayList aMatchingEntries = new ArrayList();
@@ -142,7 +142,7 @@ namespace BrivoRia
             string sFROMAddress = "";
             if (bIncludeSender)
             {
-                EmailSaver.ParseNameAddress(sFromAddress, out sFROMName, out sFROMAddress);
+                EmailSaver.ParseNameAddress(sFromAddress, ref sFROMName, ref sFROMAddress);
                 araTO.Add(sFROMAddress);
                 araFROM.Add(sFROMName);
             }
@@ -281,7 +281,7 @@ namespace BrivoRia
                 string dlgresult = "";
                 bool saveResult = talker.SaveEmailAsDocument(arrMatchingKeys, bIsSent, SentAt,
                     sFrom, sTo, sCc, sBcc, sSubject, sBox, bSyncable, arrAttach, false /*bSync*/, false, false, emailToForward,
-                    dlgcaption, dlgtitle, dlgresult, out bMExchangeRec);
+                    dlgcaption, dlgtitle, dlgresult, ref bMExchangeRec);
                 if (saveResult)
                 {
                     if (bMExchangeRec)
@@ -388,7 +388,7 @@ namespace BrivoRia
                 {
                     // On success the new access and refresh tokens are written straight into
                     // Options.
-                    if (!talker.VerifyOAuthToken(Options.m_sOAuthClientID, null, null, out errorType, out Options.m_sAccessToken, out Options.m_sRefreshToken))
+                    if (!talker.VerifyOAuthToken(Options.m_sOAuthClientID, null, null, ref errorType, ref Options.m_sAccessToken, ref Options.m_sRefreshToken))
                     {
                         string sMsg = "";
                         switch (errorType)
@@ -416,7 +416,7 @@ namespace BrivoRia
                 }
                 else
                 {
-                    if (!talker.VerifyUser(talker.ServerAddressBook, Options.m_sUserID, Options.m_sPassword, out errorType))
+                    if (!talker.VerifyUser(talker.ServerAddressBook, Options.m_sUserID, Options.m_sPassword, ref errorType))
                     {
                         string sMsg = "";
                         switch (errorType)
@@ -502,7 +502,7 @@ namespace BrivoRia
                 int deliveryType = 0;
                 String assignedUserEmail = "";
 
-                if (!talker.SaveTask(sTaskDue, isAllDay, frm.ckBoxAlarm.Checked, iAlarmDefer, sTaskKey, priority, taskAssignKey, arSelectedKeys, out karTaskKeys, out deliveryType, out assignedUserEmail))
+                if (!talker.SaveTask(sTaskDue, isAllDay, frm.ckBoxAlarm.Checked, iAlarmDefer, sTaskKey, priority, taskAssignKey, arSelectedKeys, ref karTaskKeys, ref deliveryType, ref assignedUserEmail))
                 {
                     talker.DiagnoseFailedCall();
                 }
@@ -588,10 +588,10 @@ namespace BrivoRia
                 ArrayList arrClient = new ArrayList();
 
                 arrKeyCmp1.Add(c.Key);
-                bOk = talker.GetParentKeys(arrKeyCmp1, out arrKeyCmp2);
+                bOk = talker.GetParentKeys(arrKeyCmp1, ref arrKeyCmp2);
                 if (bOk && arrKeyCmp2.Count > 0)
                 {
-                    bOk = talker.SearchClients(false, false, TalkToServer.SearchClientsHow.ByKey, arrKeyCmp2, out arrClient);
+                    bOk = talker.SearchClients(false, false, TalkToServer.SearchClientsHow.ByKey, arrKeyCmp2, ref arrClient);
 
                     if (bOk)
                     {

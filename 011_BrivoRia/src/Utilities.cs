@@ -398,7 +398,7 @@ namespace BrivoRia
         {
             Logger.Enter("GetClientID");
 
-            string ClientID = "YOUR_OAUTH_CLIENT_ID";
+            string ClientID = null;
             string KeyFile = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles) + @"\Valraria\OAuthClient.txt";
             string KeyFile32 = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86) + @"\Valraria\OAuthClient.txt";
 

@@ -38,7 +38,7 @@ namespace BrivoRia
         {
             if (m_MAPIHelper != null)
             {
-                Marshal.ReleaseComObject(m_MAPIHelper);
+                if (Marshal.IsComObject(m_MAPIHelper)) Marshal.ReleaseComObject(m_MAPIHelper);
                 m_MAPIHelper = null;
             }
         }

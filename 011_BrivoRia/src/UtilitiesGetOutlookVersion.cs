@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.Outlook;
 
 using System;
+using Exception = System.Exception;
 
 namespace BrivoRia
 {

@@ -1,4 +1,5 @@
 using System;
+using Exception = System.Exception;
 using System.Windows.Forms;
 #if WIN_64
 using Microsoft.Office.Interop.Outlook;

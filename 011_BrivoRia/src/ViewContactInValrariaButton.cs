@@ -11,6 +11,11 @@ namespace BrivoRia
     /// </summary>
     public class ViewContactInValrariaButton : BaseButton
     {
+        public ViewContactInValrariaButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
+        {
+            AddExplorerButton(ButtonType.ViewContactInValraria, Button_Click_Explorer, Explorer_SelectionChange);
+        }
+
         #region member
         CommandBarButton m_tmpViewButton = null; //if the button is initial disable, display it right away when the folder have new email
         #endregion
@@ -115,7 +120,7 @@ namespace BrivoRia
                 ViewContactInValraria viewContact = new ViewContactInValraria();
                 ArrayList list = new ArrayList();
 
-                Interop.TellaZaMAPIHelperLib.MAPIHelper m_MAPIHelper = null;
+                Interop.MaOutlAddinMAPIHelperLib.MAPIHelper m_MAPIHelper = null;
 
                 // One MAPI helper is fetched per click and shared by every selected item. It
                 // decides whether a message counts as sent, which chooses the sender or the
@@ -207,7 +212,7 @@ namespace BrivoRia
                 ViewContactInValraria viewContact = new ViewContactInValraria();
                 ArrayList list = new ArrayList();
 
-                Interop.TellaZaMAPIHelperLib.MAPIHelper m_MAPIHelper = null;
+                Interop.MaOutlAddinMAPIHelperLib.MAPIHelper m_MAPIHelper = null;
 
                 m_MAPIHelper = UtilitiesGetMAPIHelper.GetMAPIHelper();
 

@@ -9,6 +9,10 @@ namespace BrivoRia
 	/// </summary>
 	class ViewTrackingButton : BaseButton
 	{   
+		public ViewTrackingButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
+		{
+			AddExplorerButton(ButtonType.EmailViewTracking, Button_Click_Explorer, Explorer_SelectionChange);
+		}
 
 		#region Methods - Override Abstract
         /// <summary>

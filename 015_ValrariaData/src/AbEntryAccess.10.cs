@@ -113,11 +113,11 @@ namespace Valraria.Data
 			{
 				// Any failure while reading the notification setting, or the setting being off,
 				// ends the method without sending.
-				if (m_pConfigSettingAccess == null)
+				if (m_cfgSettingAccess == null)
 				{
-					m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaxConfig, m_pServicesLookUp);
+					m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 				}
-				if (!m_pConfigSettingAccess.GetPartnerNotificationOnBool())
+				if (!m_cfgSettingAccess.GetPartnerNotificationOnBool())
 					return;
 			}
 			catch (System.Exception)
@@ -154,7 +154,7 @@ namespace Valraria.Data
 			string sCustomerKeyValue1 = mxCustomerKey.Value1;
 			int iCustomerKeyValue2 = Convert.ToInt32(mxCustomerKey.Value2);
 
-			loggedInUser = GetLoggedInUser(m_pServicesLookUp);
+			loggedInUser = GetLoggedInUser(m_sLoginString);
 
 			// Without a sender e-mail address for the logged-in user, no notification is built.
 			if (0 >= loggedInUser.Details.EmailAddress.ToString().Length)
@@ -168,7 +168,7 @@ namespace Valraria.Data
 			if (0 < oPartnerEntryList.Count)
 			{
 				AbEntry partnerEntry = oPartnerEntryList[0] as AbEntry;
-				UdfAccess partnerEntryUdfAccess = new UdfAccess(m_pMaxConfig, m_pServicesLookUp);
+				UdfAccess partnerEntryUdfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
 				partnerEntryUdfAccess.CultureInfo = CultureInfo;
 				string partnerEmailaddress = partnerEntryUdfAccess.GetBestEmailAddress(xPartnerString, true, false);
 				// No notification is sent when the partner has no usable e-mail address; when the
@@ -249,7 +249,7 @@ namespace Valraria.Data
 				partnerAlertEmail.ReferenceId.m_sValue = sCustomerKeyValue1;
 				partnerAlertEmail.ReferenceNumber.m_iValue = iCustomerKeyValue2;
 
-				EmailAccess partnerAlerEmailAccess = new EmailAccess(m_pMaxConfig, m_pServicesLookUp);
+				EmailAccess partnerAlerEmailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 				partnerAlerEmailAccess.Insert(partnerAlertEmail);
 			}
 			catch (System.Exception)
@@ -289,7 +289,7 @@ namespace Valraria.Data
 			xbAllowDupIds = false;
 			xsAllowedToOverrideID = "";
 
-			ISystem loConfig = m_pMaxConfig.CreateObject(MxAccess.OBSYSTEM, m_pServicesLookUp) as ISystem;
+			ISystem loConfig = m_pMaHost.CreateObject(MxAccess.OBSYSTEM, m_sLoginString) as ISystem;
 
 			loConfig.Clear();
 			// EndSelect is called only after a successful Select, while the object is freed on
@@ -304,22 +304,22 @@ namespace Valraria.Data
 				loConfig.EndSelect();
 			}
 
-			MxAccess.FreeObject(loConfig);
+			MxAccess.ReleaseComObject(loConfig);
 		}
 		private void ReadNotificationConfigSettings(ref string xsSubject, ref string xsBody, ref string xsCriteria)
 		{
 			xsSubject = "";
 			xsBody = "";
 			xsCriteria = "";
-			if (m_pConfigSettingAccess == null)
+			if (m_cfgSettingAccess == null)
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaxConfig, m_pServicesLookUp);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			string sCriteria = "";
 			// Only settings whose condition is AbEntryMatch and whose Settings text contains an
 			// enabled flag are read, so disabled match rules leave their outputs empty.
 			string sMatchesWhere = MxSearchString.MakeAND(MxSearchString.MakeEQ("Condition", "AbEntryMatch"), MxSearchString.MakeLIKE("Settings", "<Enable>yes"));
-			AbstractList<ConfigSetting> matchesWhere = m_pConfigSettingAccess.ReadList(sMatchesWhere, 0);
+			AbstractList<ConfigSetting> matchesWhere = m_cfgSettingAccess.ReadList(sMatchesWhere, 0);
 			foreach (ConfigSetting oSetting in matchesWhere)
 			{
 				// Criteria are rebuilt from scratch for each setting so that one setting's fields

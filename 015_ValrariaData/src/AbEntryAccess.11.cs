@@ -88,7 +88,7 @@ namespace Valraria.Data
             // This test is reached only when the stored account manager is the key built from
             // lookup 25254. It looks up the logged-in user for m_vUSR in the entry's own list of
             // account managers.
-            return accountManagers.Contains(GetLoggedInUser(this.m_vUSR).m_key.ToString());
+            return accountManagers.Contains(GetLoggedInUser(this.m_sLoginString).m_key.ToString());
         }
 
         // Reads the current user's setting values; the integer setting is passed back in nValue.
@@ -99,18 +99,18 @@ namespace Valraria.Data
             string[] values = new string[0];
             string sUserKey = GetCurrentUserKey();
             // The ConfigSettingAccess in bit is created once and reused on later calls.
-            if (bit == null)
+            if (m_cfgSettingAccess == null)
             {
-                bit = new ConfigSettingAccess(this.m_vAPP, this.m_vUSR);
+                m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
             }
             // Caching is off for this read only, so the settings come from the database. It is
             // switched back on right after.
-            bit.UseCache = false;
+            m_cfgSettingAccess.UseCache = false;
             string sSQL = MxSearchString.MakeAND(
                               MxSearchString.MakeEQ(StringLookup.GetString(7704), StringLookup.GetString(46093)),
                               MxSearchString.MakeEQ(StringLookup.GetString(57111), sUserKey));
-            ConfigSettingList cSettings = bit.ReadList(sSQL, 0);
-            bit.UseCache = true;
+            ConfigSettingList cSettings = m_cfgSettingAccess.ReadList(sSQL, 0);
+            m_cfgSettingAccess.UseCache = true;
             IEnumerator enmCFGS = cSettings.GetEnumerator();
             while (enmCFGS.MoveNext())
             {
@@ -151,7 +151,7 @@ namespace Valraria.Data
         {
             try
             {
-                MixedSearchString cMSS = new MixedSearchString(this.m_vAPP, this.m_vUSR, compoundSearchString);
+                MixedSearchString cMSS = new MixedSearchString(this.m_pMaHost, this.m_sLoginString, compoundSearchString);
                 cMSS.addressBookUdfTypeIds = ReadUdfTypeIdsFromAllMappedAddressBooks();
                 using (cMSS)
                 {
@@ -162,7 +162,7 @@ namespace Valraria.Data
                         cMSS.InitializeSearchStrings();
                         // SetFilters receives this.account by reference and may replace the shared
                         // account object.
-                        cMSS.SetFilters(ref this.account);
+                        cMSS.SetFilters(ref this.m_MaAcctObject);
                         addressBookSearchString = cMSS.AddressBookSearchString;
                         otherObjectSearchString = cMSS.OtherObjectSearchString;
                     }
@@ -187,7 +187,7 @@ namespace Valraria.Data
             ConfigSettingAccess cCFGS;
             AbDuplicateCheckingRule cRule = new AbDuplicateCheckingRule();
 
-            ISystem vSYS = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.SYSTEM_ACCE, this.m_vUSR) as ISystem;
+            ISystem vSYS = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.SYSTEM_ACCE, this.m_sLoginString) as ISystem;
             vSYS.Clear();
             if (vSYS.Select(1))
             {
@@ -209,9 +209,9 @@ namespace Valraria.Data
                 }
                 vSYS.EndSelect();
             }
-            MxAccess.ReleaseObject(vSYS);
+            MxAccess.ReleaseComObject(vSYS);
 
-            cCFGS = new ConfigSettingAccess(this.m_vAPP, this.m_vUSR);
+            cCFGS = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
             string sSQL = MxSearchString.MakeAND(
                               MxSearchString.MakeEQ(StringLookup.GetString(57196), mx.DATA_LIB_ID),
                               MxSearchString.MakeLIKE(StringLookup.GetString(7704), StringLookup.GetString(72864)));
@@ -253,7 +253,7 @@ namespace Valraria.Data
         /// <param name="rule">The duplicate checking rule to be written to the database.</param>
         public void UpdateDuplicateCheckingRule(AbDuplicateCheckingRule rule)
         {
-            ISystem vSYS = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.SYSTEM_ACCE, this.m_vUSR) as ISystem;
+            ISystem vSYS = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.SYSTEM_ACCE, this.m_sLoginString) as ISystem;
             vSYS.Clear();
             if (vSYS.Select(1))
             {
@@ -274,14 +274,14 @@ namespace Valraria.Data
                 vSYS.Update();
                 vSYS.EndSelect();
             }
-            MxAccess.ReleaseObject(vSYS);
+            MxAccess.ReleaseComObject(vSYS);
 
             if (rule.Enabled) // when disabled, won't delete settings but will just ignore them.
             {
                 ConfigSetting cCFG;
                 ConfigSettingAccess cCFGA;
                 int i;
-                cCFGA = new ConfigSettingAccess(this.m_vAPP, this.m_vUSR);
+                cCFGA = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
                 string sSQL = MxSearchString.MakeAND(
                                   MxSearchString.MakeEQ(StringLookup.GetString(57196), mx.DATA_LIB_ID),
                                   MxSearchString.MakeLIKE(StringLookup.GetString(7704), StringLookup.GetString(72864)));
@@ -351,7 +351,7 @@ namespace Valraria.Data
             {
                 throw new MxKeyTypeException(abEntryKey);
             }
-            BridaTix.ILetters vLET = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_vUSR) as BridaTix.ILetters;
+            BridaTix.ILetters vLET = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_sLoginString) as BridaTix.ILetters;
             try
             {
                 vLET.Clear();
@@ -374,7 +374,7 @@ namespace Valraria.Data
                 // Other exceptions pass through unchanged.
                 throw new MxMaAccessComException(e.ToString());
             }
-            MxAccess.ReleaseObject(vLET);
+            MxAccess.ReleaseComObject(vLET);
             return hasPhoto;
         }
 
@@ -389,7 +389,7 @@ namespace Valraria.Data
             {
                 throw new MxKeyTypeException(abEntryKey);
             }
-            BridaTix.ILetters vLET = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_vUSR) as BridaTix.ILetters;
+            BridaTix.ILetters vLET = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_sLoginString) as BridaTix.ILetters;
             System.Drawing.Image photo = null;
             try
             {
@@ -412,7 +412,7 @@ namespace Valraria.Data
             {
                 throw new MxMaAccessComException(e.ToString());
             }
-            MxAccess.ReleaseObject(vLET);
+            MxAccess.ReleaseComObject(vLET);
             return photo;
         }
 
@@ -427,7 +427,7 @@ namespace Valraria.Data
                 {
                     throw new MxKeyTypeException(abEntryKey);
                 }
-                BridaTix.ILetters vLET = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_vUSR) as BridaTix.ILetters;
+                BridaTix.ILetters vLET = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_sLoginString) as BridaTix.ILetters;
                 try
                 {
                     System.IO.MemoryStream ms = new MemoryStream();
@@ -469,7 +469,7 @@ namespace Valraria.Data
                 {
                     throw new MxMaAccessComException(e.ToString());
                 }
-                MxAccess.ReleaseObject(vLET);
+                MxAccess.ReleaseComObject(vLET);
             }
             else
             {
@@ -485,7 +485,7 @@ namespace Valraria.Data
             {
                 throw new MxKeyTypeException(abEntryKey);
             }
-            BridaTix.ILetters vLET = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_vUSR) as BridaTix.ILetters;
+            BridaTix.ILetters vLET = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.LETTERS_ACCE, this.m_sLoginString) as BridaTix.ILetters;
             try
             {
                 vLET.Clear();
@@ -508,13 +508,13 @@ namespace Valraria.Data
             {
                 throw new MxMaAccessComException(e.ToString());
             }
-            MxAccess.ReleaseObject(vLET);
+            MxAccess.ReleaseComObject(vLET);
         }
         #endregion
 
         public void UpdateLastContactDate(string abEntryKey, bool bUpdateParent, string sDate)
         {
-            DetailFieldAccess vDET = new DetailFieldAccess(this.m_vAPP, this.m_vUSR);
+            DetailFieldAccess vDET = new DetailFieldAccess(this.m_pMaHost, this.m_sLoginString);
             // false replaces the stored date only when sDate is later, so an older date never
             // moves the last contact back.
             SetContactDateField(abEntryKey, bUpdateParent, vDET, sDate, false);
@@ -536,7 +536,7 @@ namespace Valraria.Data
             System.DateTime dt = new System.DateTime(dtCurrent.Year, dtCurrent.Month, dtCurrent.Day);
             string sDate = dt.ToString(MxDateTime.MxDatePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
 
-            DetailFieldAccess vDET = new DetailFieldAccess(this.m_vAPP, this.m_vUSR);
+            DetailFieldAccess vDET = new DetailFieldAccess(this.m_pMaHost, this.m_sLoginString);
             // true forces the write even when the stored date is later than today.
             SetContactDateField(abEntryKey, bUpdateParent, vDET, sDate, true);
         }
@@ -620,103 +620,103 @@ namespace Valraria.Data
             double dLongitude = 0.0, dLatitude = 0.0;
 
             // ... first read from aux info out of the original contact
-            this.account.Clear();
-            this.account.Client_Id = cntId;
-            this.account.Contact_Number = cntNumber;
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = cntId;
+            this.m_MaAcctObject.Contact_Number = cntNumber;
 
-            if (this.account.Select(1))
+            if (this.m_MaAcctObject.Select(1))
             {
                 // The firm is the contact's Name on a company-type row and its Firm on an
                 // individual-type row. For any other record type it stays null.
-                if (String.Compare(this.account.Record_Type, mx.RECORD_TYPE_COMPANY) == 0)
+                if (String.Compare(this.m_MaAcctObject.Record_Type, mx.RECORD_TYPE_COMPANY) == 0)
                 {
-                    sFirm = this.account.Name;
+                    sFirm = this.m_MaAcctObject.Name;
                 }
-                else if (String.Compare(this.account.Record_Type, mx.RECORD_TYPE_INDIVIDUAL) == 0)
+                else if (String.Compare(this.m_MaAcctObject.Record_Type, mx.RECORD_TYPE_INDIVIDUAL) == 0)
                 {
-                    sFirm = this.account.Firm;
+                    sFirm = this.m_MaAcctObject.Firm;
                 }
                 if (usingAddr)
                 {
-                    sLine1 = this.account.Address_Line_1;
-                    sLine2 = this.account.Address_Line_2;
-                    sCity = this.account.City;
-                    sState = this.account.State_Province;
-                    sCountry = this.account.Country;
-                    sZip = this.account.Zip_Code;
-                    dLatitude = this.account.Latitude;
-                    dLongitude = this.account.Longitude;
-                    this.account.Clear();
-                    this.account.Client_Id = cntId;
-                    this.account.Contact_Number = cntNumber;
-                    account.Select(1);
+                    sLine1 = this.m_MaAcctObject.Address_Line_1;
+                    sLine2 = this.m_MaAcctObject.Address_Line_2;
+                    sCity = this.m_MaAcctObject.City;
+                    sState = this.m_MaAcctObject.State_Province;
+                    sCountry = this.m_MaAcctObject.Country;
+                    sZip = this.m_MaAcctObject.Zip_Code;
+                    dLatitude = this.m_MaAcctObject.Latitude;
+                    dLongitude = this.m_MaAcctObject.Longitude;
+                    this.m_MaAcctObject.Clear();
+                    this.m_MaAcctObject.Client_Id = cntId;
+                    this.m_MaAcctObject.Contact_Number = cntNumber;
+                    m_MaAcctObject.Select(1);
                     // A nonzero Address_Id names another row of the same client whose contact
                     // number is that id. Its address replaces the contact's own.
-                    if (account.Address_Id != 0)
+                    if (m_MaAcctObject.Address_Id != 0)
                     {
-                        int assignedAddress = account.Address_Id;
-                        this.account.Clear();
-                        this.account.Client_Id = cntId;
-                        this.account.Contact_Number = assignedAddress;
-                        this.account.Select(1);
-                        sLine1 = this.account.Address_Line_1;
-                        sLine2 = this.account.Address_Line_2;
-                        sCity = this.account.City;
-                        sState = this.account.State_Province;
-                        sCountry = this.account.Country;
-                        sZip = this.account.Zip_Code;
-                        dLatitude = this.account.Latitude;
-                        dLongitude = this.account.Longitude;
+                        int assignedAddress = m_MaAcctObject.Address_Id;
+                        this.m_MaAcctObject.Clear();
+                        this.m_MaAcctObject.Client_Id = cntId;
+                        this.m_MaAcctObject.Contact_Number = assignedAddress;
+                        this.m_MaAcctObject.Select(1);
+                        sLine1 = this.m_MaAcctObject.Address_Line_1;
+                        sLine2 = this.m_MaAcctObject.Address_Line_2;
+                        sCity = this.m_MaAcctObject.City;
+                        sState = this.m_MaAcctObject.State_Province;
+                        sCountry = this.m_MaAcctObject.Country;
+                        sZip = this.m_MaAcctObject.Zip_Code;
+                        dLatitude = this.m_MaAcctObject.Latitude;
+                        dLongitude = this.m_MaAcctObject.Longitude;
                     }
                 }
             }
 
             // The contact is read again, so every field not reset below is copied from it into the
             // new individual.
-            this.account.Clear();
-            this.account.Client_Id = cntId;
-            this.account.Contact_Number = cntNumber;
-            if (this.account.Select(1))
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = cntId;
+            this.m_MaAcctObject.Contact_Number = cntNumber;
+            if (this.m_MaAcctObject.Select(1))
             {
                 // The contact's group id and sequence are kept before being reset. They are the
                 // source of the row-level rights copied below.
-                int parentCompanyGrpId = this.account.Data_Machine_Id;
-                int parentCompanyGrpSeq = this.account.Sequence_Number;
+                int parentCompanyGrpId = this.m_MaAcctObject.Data_Machine_Id;
+                int parentCompanyGrpSeq = this.m_MaAcctObject.Sequence_Number;
 
                 // insert the new individual record
-                this.account.Client_Id = "";
+                this.m_MaAcctObject.Client_Id = "";
                 // An empty client id and contact number 0 let Insert assign a new individual key.
-                this.account.Contact_Number = 0;
-                this.account.Name_Type = mx.NAME_TYPE_UNKNOWN;
-                this.account.Record_Type = mx.RECORD_TYPE_INDIVIDUAL;
-                this.account.Firm = sFirm;
-                this.account.Address_Id = 0;
-                this.account.Address_Line_1 = sLine1;
-                this.account.Address_Line_2 = sLine2;
-                this.account.City = sCity;
-                this.account.State_Province = sState;
-                this.account.Country = sCountry;
-                this.account.Zip_Code = sZip;
-                this.account.Latitude = dLatitude;
-                this.account.Longitude = dLongitude;
+                this.m_MaAcctObject.Contact_Number = 0;
+                this.m_MaAcctObject.Name_Type = mx.NAME_TYPE_UNKNOWN;
+                this.m_MaAcctObject.Record_Type = mx.RECORD_TYPE_INDIVIDUAL;
+                this.m_MaAcctObject.Firm = sFirm;
+                this.m_MaAcctObject.Address_Id = 0;
+                this.m_MaAcctObject.Address_Line_1 = sLine1;
+                this.m_MaAcctObject.Address_Line_2 = sLine2;
+                this.m_MaAcctObject.City = sCity;
+                this.m_MaAcctObject.State_Province = sState;
+                this.m_MaAcctObject.Country = sCountry;
+                this.m_MaAcctObject.Zip_Code = sZip;
+                this.m_MaAcctObject.Latitude = dLatitude;
+                this.m_MaAcctObject.Longitude = dLongitude;
 
                 // Territory and assignment are not carried over.
-                this.account.Territory_Status = 0;
-                this.account.Territory_Id = 0;
-                this.account.Assigned_To = "";
-                this.account.Data_Machine_Id = 0; // reset "foreign keys" so we don't violate any integrity constraints
-                this.account.Sequence_Number = 0;
+                this.m_MaAcctObject.Territory_Status = 0;
+                this.m_MaAcctObject.Territory_Id = 0;
+                this.m_MaAcctObject.Assigned_To = "";
+                this.m_MaAcctObject.Data_Machine_Id = 0; // reset "foreign keys" so we don't violate any integrity constraints
+                this.m_MaAcctObject.Sequence_Number = 0;
 
-                if (this.account.Insert())
+                if (this.m_MaAcctObject.Insert())
                 {
                     // After Insert, the account holds the new row's client id, data machine id and
                     // sequence number.
-                    indId = this.account.Client_Id;
-                    int childGroupId = this.account.Data_Machine_Id;
-                    int childGroupSeq = this.account.Sequence_Number;
-                    IRowLevelRights vRower = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_vUSR) as IRowLevelRights;
+                    indId = this.m_MaAcctObject.Client_Id;
+                    int childGroupId = this.m_MaAcctObject.Data_Machine_Id;
+                    int childGroupSeq = this.m_MaAcctObject.Sequence_Number;
+                    IRowLevelRights vRower = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_sLoginString) as IRowLevelRights;
                     ConvertFromContactToIndividual(parentCompanyGrpId, parentCompanyGrpSeq, childGroupId, childGroupSeq, vRower, false);
-                    MxAccess.ReleaseObject(vRower);
+                    MxAccess.ReleaseComObject(vRower);
                     return true; // individual record created
                 }
             }
@@ -730,50 +730,50 @@ namespace Valraria.Data
         {
             bool isSuccessful = false;
 
-            IRowLevelRights vPuggy = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_vUSR) as IRowLevelRights;
+            IRowLevelRights vPuggy = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_sLoginString) as IRowLevelRights;
             int parentIndividualGrpId = 0;
             int parentIndividualGrpSeq = 0;
 
             // read from aux info out of the original individual
-            this.account.Clear();
-            this.account.Client_Id = indId;
-            this.account.Contact_Number = 0;
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = indId;
+            this.m_MaAcctObject.Contact_Number = 0;
 
-            if (this.account.Select(1))
+            if (this.m_MaAcctObject.Select(1))
             {
-                parentIndividualGrpId = this.account.Data_Machine_Id;    // ... get the data machine id and seq number
-                parentIndividualGrpSeq = this.account.Sequence_Number;
+                parentIndividualGrpId = this.m_MaAcctObject.Data_Machine_Id;    // ... get the data machine id and seq number
+                parentIndividualGrpSeq = this.m_MaAcctObject.Sequence_Number;
 
-                string firmName = this.account.Firm;
+                string firmName = this.m_MaAcctObject.Firm;
                 // With no firm, the company is named after the person: first name A and last name
                 // B give "A B". Trim drops the space when either part is empty.
                 if (string.IsNullOrEmpty(firmName))
-                    firmName = (this.account.First_Name + " " + this.account.Name).Trim();
+                    firmName = (this.m_MaAcctObject.First_Name + " " + this.m_MaAcctObject.Name).Trim();
 
                 // ... create a company record for this individual's firm
-                this.account.Client_Id = "";     // do not specify, so it auto-gens
-                this.account.Record_Type = mx.RECORD_TYPE_COMPANY;
-                this.account.Name_Type = mx.NAME_TYPE_COMPANY;
+                this.m_MaAcctObject.Client_Id = "";     // do not specify, so it auto-gens
+                this.m_MaAcctObject.Record_Type = mx.RECORD_TYPE_COMPANY;
+                this.m_MaAcctObject.Name_Type = mx.NAME_TYPE_COMPANY;
                 // ... put the firm name in the name field and clear the other name fields.
-                this.account.Mr_Ms = "";    // salut
-                this.account.First_Name = ""; // fst_name
-                this.account.Name = firmName; // last_name
-                this.account.Initial = ""; // ini
-                this.account.Title = ""; // title
-                this.account.Department = ""; // department
-                this.account.Division = ""; // division
-                this.account.Salutation = ""; // Salutation
-                this.account.Firm = ""; // FIRM
-                if (this.account.Insert())
+                this.m_MaAcctObject.Mr_Ms = "";    // salut
+                this.m_MaAcctObject.First_Name = ""; // fst_name
+                this.m_MaAcctObject.Name = firmName; // last_name
+                this.m_MaAcctObject.Initial = ""; // ini
+                this.m_MaAcctObject.Title = ""; // title
+                this.m_MaAcctObject.Department = ""; // department
+                this.m_MaAcctObject.Division = ""; // division
+                this.m_MaAcctObject.Salutation = ""; // Salutation
+                this.m_MaAcctObject.Firm = ""; // FIRM
+                if (this.m_MaAcctObject.Insert())
                 {
-                    newEntryId = this.account.Client_Id;
-                    int childGroupId = this.account.Data_Machine_Id;
-                    int childGroupSeq = this.account.Sequence_Number;
+                    newEntryId = this.m_MaAcctObject.Client_Id;
+                    int childGroupId = this.m_MaAcctObject.Data_Machine_Id;
+                    int childGroupSeq = this.m_MaAcctObject.Sequence_Number;
                     // The individual's rights are copied to the new company.
                     ConvertFromContactToIndividual(parentIndividualGrpId, parentIndividualGrpSeq, childGroupId, childGroupSeq, vPuggy, false);
 
                     // copy the individual's addresses to the new company
-                    BridaTix.IAddress vADR = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.ADDRESS_ACCE, this.m_vUSR) as BridaTix.IAddress;
+                    BridaTix.IAddress vADR = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.ADDRESS_ACCE, this.m_sLoginString) as BridaTix.IAddress;
                     vADR.Clear();
                     vADR.Client_Id = indId;
                     // Only address rows that pass the minimum of 6000 on the sequence field are
@@ -793,27 +793,27 @@ namespace Valraria.Data
 
                         vADR.EndSelect();
                     }
-                    MxAccess.ReleaseObject(vADR);
+                    MxAccess.ReleaseComObject(vADR);
                     // re-read the aux info out of the original individual
-                    this.account.Clear();
-                    this.account.Client_Id = indId;
-                    this.account.Contact_Number = 0;
-                    this.account.Select(1);
+                    this.m_MaAcctObject.Clear();
+                    this.m_MaAcctObject.Client_Id = indId;
+                    this.m_MaAcctObject.Contact_Number = 0;
+                    this.m_MaAcctObject.Select(1);
                     // ... create a contact under the new company
-                    this.account.Client_Id = newEntryId;
-                    this.account.Record_Type = mx.RECORD_TYPE_CONTACT;
-                    this.account.Name_Type = mx.NAME_TYPE_UNKNOWN;
-                    this.account.Territory_Status = 0;
-                    this.account.Territory_Id = 0;
-                    this.account.Data_Machine_Id = 0;                     // reset "foreign keys" so we don't violate any integrity constraints
-                    this.account.Sequence_Number = 0;
-                    this.account.Firm = "";              // also reset the "firm" text value
-                    if (this.account.Insert())
+                    this.m_MaAcctObject.Client_Id = newEntryId;
+                    this.m_MaAcctObject.Record_Type = mx.RECORD_TYPE_CONTACT;
+                    this.m_MaAcctObject.Name_Type = mx.NAME_TYPE_UNKNOWN;
+                    this.m_MaAcctObject.Territory_Status = 0;
+                    this.m_MaAcctObject.Territory_Id = 0;
+                    this.m_MaAcctObject.Data_Machine_Id = 0;                     // reset "foreign keys" so we don't violate any integrity constraints
+                    this.m_MaAcctObject.Sequence_Number = 0;
+                    this.m_MaAcctObject.Firm = "";              // also reset the "firm" text value
+                    if (this.m_MaAcctObject.Insert())
                     {
                         isSuccessful = true;
-                        newCntNumber = this.account.Contact_Number;
-                        int childContactGroupDataMachnId = this.account.Data_Machine_Id;
-                        int childContactGroupSeqNumber = this.account.Sequence_Number;
+                        newCntNumber = this.m_MaAcctObject.Contact_Number;
+                        int childContactGroupDataMachnId = this.m_MaAcctObject.Data_Machine_Id;
+                        int childContactGroupSeqNumber = this.m_MaAcctObject.Sequence_Number;
 
                         ConvertFromContactToIndividual(parentIndividualGrpId,
                                                         parentIndividualGrpSeq,
@@ -828,7 +828,7 @@ namespace Valraria.Data
             } // end if( this.account.Select(1) )
             // If the contact insert fails, newEntryId already holds the new company's id, because
             // it is set before that insert.
-            MxAccess.ReleaseObject(vPuggy);
+            MxAccess.ReleaseComObject(vPuggy);
 
             return isSuccessful;
         }
@@ -837,24 +837,24 @@ namespace Valraria.Data
         {
             bool isSuccessful = false;
 
-            IRowLevelRights vPuggy = this.m_vAPP.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_vUSR) as IRowLevelRights;
+            IRowLevelRights vPuggy = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_sLoginString) as IRowLevelRights;
             // These are passed on only when the individual was found.
             int parentIndividualGrpId = -1;
             int parentIndividualGrpSeq = -1;
 
 
             // read from aux info out of the original individual
-            this.account.Clear();
-            this.account.Client_Id = indId;
-            this.account.Contact_Number = 0;
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = indId;
+            this.m_MaAcctObject.Contact_Number = 0;
 
             string firmName = "";
             bool queryRec = true;
-            if (account.Select(1))
+            if (m_MaAcctObject.Select(1))
             {
-                parentIndividualGrpId = account.Data_Machine_Id;    // ... get the data machine id and seq number
-                parentIndividualGrpSeq = account.Sequence_Number;
-                firmName = account.Firm;
+                parentIndividualGrpId = m_MaAcctObject.Data_Machine_Id;    // ... get the data machine id and seq number
+                parentIndividualGrpSeq = m_MaAcctObject.Sequence_Number;
+                firmName = m_MaAcctObject.Firm;
             }
             else
             {
@@ -864,24 +864,24 @@ namespace Valraria.Data
             }
 
             // ... create a copy of that individual as a contact of this company
-            account.Clear();
-            account.Client_Id = indId;
-            account.Contact_Number = 0;
-            account.Select(1);
-            account.Client_Id = compId;      // set that value now.
-            account.Record_Type = mx.RECORD_TYPE_CONTACT;
-            account.Name_Type = mx.NAME_TYPE_UNKNOWN;
-            account.Territory_Status = 0;
-            account.Territory_Id = 0;
-            account.Data_Machine_Id = 0;     // reset "foreign keys" so we don't violate any integrity constraints
-            account.Sequence_Number = 0;
+            m_MaAcctObject.Clear();
+            m_MaAcctObject.Client_Id = indId;
+            m_MaAcctObject.Contact_Number = 0;
+            m_MaAcctObject.Select(1);
+            m_MaAcctObject.Client_Id = compId;      // set that value now.
+            m_MaAcctObject.Record_Type = mx.RECORD_TYPE_CONTACT;
+            m_MaAcctObject.Name_Type = mx.NAME_TYPE_UNKNOWN;
+            m_MaAcctObject.Territory_Status = 0;
+            m_MaAcctObject.Territory_Id = 0;
+            m_MaAcctObject.Data_Machine_Id = 0;     // reset "foreign keys" so we don't violate any integrity constraints
+            m_MaAcctObject.Sequence_Number = 0;
             // Firm is the individual's firm, or "" if the individual was not found.
-            account.Firm = firmName;         // set firm
-            if (this.account.Insert())
+            m_MaAcctObject.Firm = firmName;         // set firm
+            if (this.m_MaAcctObject.Insert())
             {
-                newCntNumber = account.Contact_Number;
-                int childGroupId = this.account.Data_Machine_Id;
-                int childGroupSeq = this.account.Sequence_Number;
+                newCntNumber = m_MaAcctObject.Contact_Number;
+                int childGroupId = this.m_MaAcctObject.Data_Machine_Id;
+                int childGroupSeq = this.m_MaAcctObject.Sequence_Number;
 
                 if (queryRec)
                     ConvertFromContactToIndividual(parentIndividualGrpId,
@@ -893,7 +893,7 @@ namespace Valraria.Data
                 isSuccessful = queryRec;
             }
             else isSuccessful = false;
-            MxAccess.ReleaseObject(vPuggy);
+            MxAccess.ReleaseComObject(vPuggy);
 
             return isSuccessful;
         }

@@ -18,7 +18,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordHppData(int spHppType, string oldId, int oldNumber, string newId, int newNumber, BridaTix.IDetail hppdet, bool deleteOldRow)
         {
             if (hppdet == null)
-                hppdet = nr.CreateObject(ar.coe(82899), pn) as BridaTix.IDetail;
+                hppdet = m_pMaHost.CreateObject(ar.coe(82899), m_sLoginString) as BridaTix.IDetail;
             hppdet.Clear();
             hppdet.Client_Id = oldId;
             hppdet.Contact_Number = oldNumber;
@@ -56,7 +56,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordHpkData(string oldId, int oldNumber, string newId, int newNumber, BridaTix.IDetail hppdet, bool deleteOldRow)
         {
             if (hppdet == null)
-                hppdet = nr.CreateObject(ar.coe(82899), pn) as BridaTix.IDetail;
+                hppdet = m_pMaHost.CreateObject(ar.coe(82899), m_sLoginString) as BridaTix.IDetail;
             hppdet.Clear();
             hppdet.Client_Id = oldId;
             hppdet.Contact_Number = oldNumber;
@@ -97,7 +97,7 @@ namespace Valraria.Data
                 return;
 
             if (RowLevelRights == null)
-                RowLevelRights = nr.CreateObject(ar.coe(72025), pn) as BridaTix.IRowLevelRights;
+                RowLevelRights = m_pMaHost.CreateObject(ar.coe(72025), m_sLoginString) as BridaTix.IRowLevelRights;
 
             RowLevelRights.Clear();
             // Rights rows are matched on master table 1 plus the old machine id and sequence
@@ -137,7 +137,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordOppLink(int spOlkType, string oldId, int oldNumber, string newId, int newNumber, BridaTix.IOppLink ol, bool deleteOldRow)
         {
             if (ol == null)
-                ol = nr.CreateObject(ar.coe(82891), pn) as BridaTix.IOppLink;
+                ol = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as BridaTix.IOppLink;
             ol.Clear();
             ol.Opp_Id = oldId;
             ol.Opp_Number = oldNumber;
@@ -185,7 +185,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordOpportunityOppLink(string oldId, int oldNumber, string newId, int newNumber, BridaTix.IOppLink ol, bool deleteOldRow)
         {
             if (ol == null)
-                ol = nr.CreateObject(ar.coe(82891), pn) as BridaTix.IOppLink;
+                ol = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as BridaTix.IOppLink;
             ol.Clear();
             ol.Opp_Id = oldId;
             ol.Opp_Number = oldNumber;
@@ -251,10 +251,10 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordNotes(string oldId, int oldNumber, string newId, int newNumber, BridaTix.INotes nt, bool deleteOldRow)
         {
             if (nt == null)
-                nt = nr.CreateObject(ar.coe(5781), pn) as BridaTix.INotes;
+                nt = m_pMaHost.CreateObject(ar.coe(5781), m_sLoginString) as BridaTix.INotes;
             // A second notes object holds the copy, so the source cursor is never moved. Each old
             // note is deleted right after its copy is inserted, but only when deleteOldRow is set.
-            INotes newNote = nr.CreateObject(ar.coe(5781), pn) as BridaTix.INotes;
+            INotes newNote = m_pMaHost.CreateObject(ar.coe(5781), m_sLoginString) as BridaTix.INotes;
             nt.Clear();
             nt.Client_Id = oldId;
             nt.Contact_Number = oldNumber;
@@ -293,15 +293,15 @@ namespace Valraria.Data
                 nt.EndSelect();
             }
             // The helper note object is released here. The caller's nt is not released.
-            MxAccess.nv(newNote);
+            MxAccess.ReleaseComObject(newNote);
         }
         internal void CopyOfSpecialRecordLetters(string oldId, int oldNumber, string newId, int newNumber, BridaTix.ILetters lt, bool deleteOldRow)
         {
             if (lt == null)
-                lt = nr.CreateObject(ar.coe(51175), pn) as BridaTix.ILetters;
+                lt = m_pMaHost.CreateObject(ar.coe(51175), m_sLoginString) as BridaTix.ILetters;
             // This works like the notes copy: a separate letters object is used for inserts, and
             // each old letter is deleted right after its copy.
-            ILetters rml = nr.CreateObject(ar.coe(51175), pn) as BridaTix.ILetters;
+            ILetters rml = m_pMaHost.CreateObject(ar.coe(51175), m_sLoginString) as BridaTix.ILetters;
             lt.Clear();
             lt.Client_Id = oldId;
             lt.Contact_Number = oldNumber;
@@ -336,7 +336,7 @@ namespace Valraria.Data
                 //cleanup
                 lt.EndSelect();
             }
-            MxAccess.nv(rml);
+            MxAccess.ReleaseComObject(rml);
         }
         /// <summary>
         /// Copies the custom child rows of one parent key to a new parent, then their detail rows
@@ -493,7 +493,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordAppointments(string oldId, int oldNumber, string newId, int newNumber, string planid, BridaTix.IAppointments appts, bool deleteOldRow)
         {
             if (appts == null)
-                appts = nr.CreateObject(ar.coe(7736), pn) as BridaTix.IAppointments;
+                appts = m_pMaHost.CreateObject(ar.coe(7736), m_sLoginString) as BridaTix.IAppointments;
             appts.Clear();
             appts.Client_Id = oldId;
             appts.Contact_Number = oldNumber;
@@ -544,7 +544,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordCopyOfSpecialRecordHotList(string oldId, int oldNumber, string newId, int newNumber, string opptyId, string newOpptyId, BridaTix.IHotList hl)
         {
             if (hl == null)
-                hl = nr.CreateObject(ar.coe(85493), pn) as BridaTix.IHotList;
+                hl = m_pMaHost.CreateObject(ar.coe(85493), m_sLoginString) as BridaTix.IHotList;
             hl.Clear();
             hl.Client_Id = oldId;
             hl.Contact_Number = oldNumber;
@@ -569,7 +569,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordHotList(string oldId, int oldNumber, string newId, int newNumber, BridaTix.IHotList hl)
         {
             if (hl == null)
-                hl = nr.CreateObject(ar.coe(85493), pn) as BridaTix.IHotList;
+                hl = m_pMaHost.CreateObject(ar.coe(85493), m_sLoginString) as BridaTix.IHotList;
             hl.Clear();
             hl.Client_Id = oldId;
             hl.Contact_Number = oldNumber;
@@ -593,7 +593,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordOpportunityTbl(string oldId, int oldNumber, string newId, int newNumber, BridaTix.IOpportunityTbl opportunityTable)
         {
             if (opportunityTable == null)
-                opportunityTable = nr.CreateObject(ar.coe(65662), pn) as BridaTix.IOpportunityTbl;
+                opportunityTable = m_pMaHost.CreateObject(ar.coe(65662), m_sLoginString) as BridaTix.IOpportunityTbl;
             opportunityTable.Clear();
             opportunityTable.Cont_Client_Id = oldId;
             opportunityTable.Cont_Cont_No = oldNumber;
@@ -616,7 +616,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordCSCase(string oldId, int oldNumber, string newId, int newNumber, BridaTix.ICSCase CSCase)
         {
             if (CSCase == null)
-                CSCase = nr.CreateObject(ar.coe(19219), pn) as BridaTix.ICSCase;
+                CSCase = m_pMaHost.CreateObject(ar.coe(19219), m_sLoginString) as BridaTix.ICSCase;
             CSCase.Clear();
             CSCase.Contact_Id = oldId;
             CSCase.Contact_Number = oldNumber;
@@ -642,7 +642,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordOpportunities(string oldId, int oldNumber, string newId, string newNumber, int newIndex, BridaTix.IOpportunityTbl opportunityTable, BridaTix.IOppLink ol, BridaTix.IDetail hppdet, BridaTix.INotes nt, BridaTix.ILetters lt, BridaTix.IAppointments appts, BridaTix.IHotList hl, BridaTix.ICustomChild ec, BridaTix.ICustomChild customChildEx, bool deleteOldRow)
         {
             if (opportunityTable == null)
-                opportunityTable = nr.CreateObject(ar.coe(65662), pn) as BridaTix.IOpportunityTbl;
+                opportunityTable = m_pMaHost.CreateObject(ar.coe(65662), m_sLoginString) as BridaTix.IOpportunityTbl;
             opportunityTable.Clear();
             opportunityTable.Client_Id = oldId;
             if (opportunityTable.Select(0))
@@ -732,7 +732,7 @@ namespace Valraria.Data
         internal void CopyOfSpecialRecordCases(string oldId, int oldNumber, string newId, string newNumber, int newIndex, BridaTix.ICSCase CSCase, BridaTix.IOppLink ol, BridaTix.IDetail hppdet, BridaTix.INotes nt, BridaTix.ILetters lt, BridaTix.IAppointments appts, BridaTix.IHotList hl, BridaTix.ICustomChild ec, BridaTix.ICustomChild customChildEx, bool deleteOldRow)
         {
             if (CSCase == null)
-                CSCase = nr.CreateObject(ar.coe(19219), pn) as BridaTix.ICSCase;
+                CSCase = m_pMaHost.CreateObject(ar.coe(19219), m_sLoginString) as BridaTix.ICSCase;
             CSCase.Clear();
             CSCase.Client_Id = oldId;
             if (CSCase.Select(0))
@@ -804,15 +804,15 @@ namespace Valraria.Data
         public bool GetRecordLock(string key, ref string lockingUserId)
         {
             object lockingUserIdObj = null;
-            biw.Clear();
-            AbEntry.mx(ref biw, key);
+            m_MaAcctObject.Clear();
+            AbEntry.mx(ref m_MaAcctObject, key);
             bool lockSuccessful = true;
-            if (biw.Select(1))
+            if (m_MaAcctObject.Select(1))
             {
-                lockSuccessful = biw.LockRecord(out lockingUserIdObj);
+                lockSuccessful = m_MaAcctObject.LockRecord(out lockingUserIdObj);
             }
             // EndSelect runs even when Select found nothing.
-            biw.EndSelect();
+            m_MaAcctObject.EndSelect();
             if (!lockSuccessful && lockingUserIdObj != null)
                 lockingUserId = lockingUserIdObj as string;
             return lockSuccessful;

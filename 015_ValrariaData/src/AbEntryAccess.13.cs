@@ -47,16 +47,16 @@ namespace Valraria.Data
     /// </summary>
     public void UnlockRecord( string key )
     {
-      this.biw.Clear();
-      AbEntry.mx( ref this.biw,  // IAccount
+      this.m_MaAcctObject.Clear();
+      AbEntry.mx( ref this.m_MaAcctObject,  // IAccount
                   key );         // string
       // The record is unlocked only if it was found. EndSelect runs either way to close the
       // selection.
-      if ( this.biw.Select( 1 ) )
+      if ( this.m_MaAcctObject.Select( 1 ) )
       {
-        this.biw.UnlockRecord();
+        this.m_MaAcctObject.UnlockRecord();
       }
-      this.biw.EndSelect();
+      this.m_MaAcctObject.EndSelect();
     }
 
     /// <summary>
@@ -66,8 +66,8 @@ namespace Valraria.Data
     {
       ArrayList retList = new ArrayList();
 
-      IDetailDefs details = this.nr.CreateObject( ar.coe( 30201 ),
-                                                  this.pn ) as
+      IDetailDefs details = this.m_pMaHost.CreateObject( ar.coe( 30201 ),
+                                                  this.m_sLoginString ) as
                                                   IDetailDefs;
       details.Clear();
       details.Table_Id = 1;
@@ -107,7 +107,7 @@ namespace Valraria.Data
       details.Clear();
       // Each library object is cleared and released once used, and the same pattern is kept
       // throughout this class.
-      MxAccess.nv( details );
+      MxAccess.ReleaseComObject( details );
 
       return retList;
     }
@@ -138,8 +138,8 @@ namespace Valraria.Data
       // Look up session ID.
       try
       {
-        IMECISyncSessionTbl syncSession = this.nr.CreateObject( ar.coe( 72708 ),
-                                                                this.pn )
+        IMECISyncSessionTbl syncSession = this.m_pMaHost.CreateObject( ar.coe( 72708 ),
+                                                                this.m_sLoginString )
                                                                 as IMECISyncSessionTbl;
 
         syncSession.Clear();
@@ -155,7 +155,7 @@ namespace Valraria.Data
 
         syncSession.Clear();
 
-        MxAccess.nv( syncSession );
+        MxAccess.ReleaseComObject( syncSession );
       }
       catch ( Exception )
       {
@@ -170,8 +170,8 @@ namespace Valraria.Data
       // Look up sync rec key identifiers.
       try
       {
-        IMECISyncRecTbl syncRec = this.nr.CreateObject( ar.coe( 72764 ),
-                                                        this.pn )
+        IMECISyncRecTbl syncRec = this.m_pMaHost.CreateObject( ar.coe( 72764 ),
+                                                        this.m_sLoginString )
                                                         as IMECISyncRecTbl;
 
         syncRec.Clear();
@@ -198,7 +198,7 @@ namespace Valraria.Data
 
         syncRec.Clear();
 
-        MxAccess.nv( syncRec );
+        MxAccess.ReleaseComObject( syncRec );
       }
       catch ( Exception )
       {
@@ -243,8 +243,8 @@ namespace Valraria.Data
 
       // If logic update the client's last modify date.
       //
-      IAccount client = this.nr.CreateObject( ar.coe( 52448 ),
-                                              this.pn )
+      IAccount client = this.m_pMaHost.CreateObject( ar.coe( 52448 ),
+                                              this.m_sLoginString )
                                               as IAccount;
 
       client.Clear();
@@ -271,7 +271,7 @@ namespace Valraria.Data
       }
 
       client.Clear();
-      MxAccess.nv( client );
+      MxAccess.ReleaseComObject( client );
 
       if ( lookupSucceeded )
       {
@@ -280,8 +280,8 @@ namespace Valraria.Data
 
       // If logic update the opp's last modify date.
       //
-      IOpportunity opp = this.nr.CreateObject( ar.coe( 19326 ),
-                                               this.pn )
+      IOpportunity opp = this.m_pMaHost.CreateObject( ar.coe( 19326 ),
+                                               this.m_sLoginString )
                                                as IOpportunity;
 
       opp.Clear();
@@ -303,7 +303,7 @@ namespace Valraria.Data
       }
 
       opp.Clear();
-      MxAccess.nv( opp );
+      MxAccess.ReleaseComObject( opp );
 
       if ( lookupSucceeded )
       {
@@ -312,8 +312,8 @@ namespace Valraria.Data
 
       // If logic update the case's last modify date.
       //
-      ICSCase casee = this.nr.CreateObject( ar.coe( 19219 ),
-                                            this.pn )
+      ICSCase casee = this.m_pMaHost.CreateObject( ar.coe( 19219 ),
+                                            this.m_sLoginString )
                                             as ICSCase;
 
       casee.Clear();
@@ -335,7 +335,7 @@ namespace Valraria.Data
       }
 
       casee.Clear();
-      MxAccess.nv( casee );
+      MxAccess.ReleaseComObject( casee );
 
       if ( lookupSucceeded )
       {
@@ -344,8 +344,8 @@ namespace Valraria.Data
 
       // If logic update the doc header's last modify date.
       //
-      IDocuments doc = this.nr.CreateObject( ar.coe( 84485 ),
-                                             this.pn )
+      IDocuments doc = this.m_pMaHost.CreateObject( ar.coe( 84485 ),
+                                             this.m_sLoginString )
                                              as IDocuments;
       doc.Clear();
       doc.Document_Id = accountId;
@@ -367,7 +367,7 @@ namespace Valraria.Data
       }
 
       doc.Clear();
-      MxAccess.nv( doc );
+      MxAccess.ReleaseComObject( doc );
     }
 
     //------------------------------------------------------------------------
@@ -395,8 +395,8 @@ namespace Valraria.Data
         case 1:
           {
             IAccount client;
-            client = this.nr.CreateObject( ar.coe( 52448 ),
-                                           this.pn )
+            client = this.m_pMaHost.CreateObject( ar.coe( 52448 ),
+                                           this.m_sLoginString )
                                            as IAccount;
             // Modes 1 and 2 call Update without a Select first, writing the date and user straight
             // to the keyed record. Mode 5 selects the case first, like the lookup chain.
@@ -408,7 +408,7 @@ namespace Valraria.Data
             client.Updated_By_Id = userId;
             client.Update();
             client.Clear();
-            MxAccess.nv( client );
+            MxAccess.ReleaseComObject( client );
 
             break;
           }
@@ -416,8 +416,8 @@ namespace Valraria.Data
         case 2:
           {
             IOpportunity opp;
-            opp = this.nr.CreateObject( ar.coe( 19326 ),
-                                        this.pn )
+            opp = this.m_pMaHost.CreateObject( ar.coe( 19326 ),
+                                        this.m_sLoginString )
                                         as IOpportunity;
             opp.Clear();
             opp.Opp_Id = accountId;
@@ -427,7 +427,7 @@ namespace Valraria.Data
             opp.Updated_By_Id = userId;
             opp.Update();
             opp.Clear();
-            MxAccess.nv( opp );
+            MxAccess.ReleaseComObject( opp );
 
             break;
           }
@@ -435,8 +435,8 @@ namespace Valraria.Data
         case 5:
           {
             ICSCase casee;
-            casee = this.nr.CreateObject( ar.coe( 19219 ),
-                                          this.pn )
+            casee = this.m_pMaHost.CreateObject( ar.coe( 19219 ),
+                                          this.m_sLoginString )
                                           as ICSCase;
 
             casee.Clear();
@@ -456,7 +456,7 @@ namespace Valraria.Data
             }
 
             casee.Clear();
-            MxAccess.nv( casee );
+            MxAccess.ReleaseComObject( casee );
 
             break;
           }
@@ -478,8 +478,8 @@ namespace Valraria.Data
       //   document
 
       bool lookupSucceeded = false;
-      IAccount client = this.nr.CreateObject( ar.coe( 52448 ),
-                                              this.pn )
+      IAccount client = this.m_pMaHost.CreateObject( ar.coe( 52448 ),
+                                              this.m_sLoginString )
                                               as IAccount;
       client.Clear();
       client.Client_Id = accountId;
@@ -508,15 +508,15 @@ namespace Valraria.Data
         client.EndSelect();
       }
       client.Clear();
-      MxAccess.nv( client );
+      MxAccess.ReleaseComObject( client );
 
       if ( lookupSucceeded )
       {
         return returnType;
       }
 
-      IOpportunity opp = this.nr.CreateObject( ar.coe( 19326 ),
-                                               this.pn )
+      IOpportunity opp = this.m_pMaHost.CreateObject( ar.coe( 19326 ),
+                                               this.m_sLoginString )
                                                as IOpportunity;
       opp.Clear();
       opp.Opp_Id = accountId;
@@ -528,15 +528,15 @@ namespace Valraria.Data
         opp.EndSelect();
       }
       opp.Clear();
-      MxAccess.nv( opp );
+      MxAccess.ReleaseComObject( opp );
 
       if ( lookupSucceeded )
       {
         return returnType;
       }
 
-      ICSCase casee = this.nr.CreateObject( ar.coe( 19219 ),
-                                            this.pn )
+      ICSCase casee = this.m_pMaHost.CreateObject( ar.coe( 19219 ),
+                                            this.m_sLoginString )
                                             as ICSCase;
       casee.Clear();
       casee.Case_Id = accountId;
@@ -547,15 +547,15 @@ namespace Valraria.Data
         casee.EndSelect();
       }
       casee.Clear();
-      MxAccess.nv( casee );
+      MxAccess.ReleaseComObject( casee );
 
       if ( lookupSucceeded )
       {
         return returnType;
       }
 
-      IDocuments doc = this.nr.CreateObject( ar.coe( 84485 ),
-                                             this.pn )
+      IDocuments doc = this.m_pMaHost.CreateObject( ar.coe( 84485 ),
+                                             this.m_sLoginString )
                                              as IDocuments;
       doc.Clear();
       doc.Document_Id = accountId;
@@ -566,7 +566,7 @@ namespace Valraria.Data
         doc.EndSelect();
       }
       doc.Clear();
-      MxAccess.nv( doc );
+      MxAccess.ReleaseComObject( doc );
 
       return returnType;
     }
@@ -594,8 +594,8 @@ namespace Valraria.Data
         throw new MxKeyTypeException( accountID );
       }
 
-      IOppLink linkView = this.nr.CreateObject( ar.coe( 82891 ),
-                                                this.pn )
+      IOppLink linkView = this.m_pMaHost.CreateObject( ar.coe( 82891 ),
+                                                this.m_sLoginString )
                                                 as IOppLink;
 
       linkView.Clear();
@@ -655,7 +655,7 @@ namespace Valraria.Data
         while ( linkView.GetNext() );
         linkView.EndSelect();
       }
-      MxAccess.nv( linkView );
+      MxAccess.ReleaseComObject( linkView );
 
       // No links means an empty list is returned and ReadList is never called.
       if ( 0 == idList.Count )
@@ -778,8 +778,8 @@ namespace Valraria.Data
           }
       }
 
-      IOppLink opplink = this.nr.CreateObject( ar.coe( 82891 ),
-                                               this.pn )
+      IOppLink opplink = this.m_pMaHost.CreateObject( ar.coe( 82891 ),
+                                               this.m_sLoginString )
                                                as IOppLink;
 
       bool anyLinkFound = false;
@@ -879,10 +879,10 @@ namespace Valraria.Data
             UpdateParentModifyDate( opportunityIds );
           }
         }
-        MxAccess.nv( opplink );
+        MxAccess.ReleaseComObject( opplink );
         return addedLink;
       }
-      MxAccess.nv( opplink );
+      MxAccess.ReleaseComObject( opplink );
 
       if ( anyLinkFound )
       {
@@ -957,8 +957,8 @@ namespace Valraria.Data
           }
       }
 
-      IOppLink opplink = this.nr.CreateObject( ar.coe( 82891 ),
-                                               this.pn )
+      IOppLink opplink = this.m_pMaHost.CreateObject( ar.coe( 82891 ),
+                                               this.m_sLoginString )
                                                as IOppLink;
       opplink.Clear();
       opplink.Opp_Id = opportunityID;
@@ -977,7 +977,7 @@ namespace Valraria.Data
         UpdateParentModifyDate( opportunityIds );
         opplink.EndSelect();
       }
-      MxAccess.nv( opplink );
+      MxAccess.ReleaseComObject( opplink );
     }
 
     //------------------------------------------------------------------------
@@ -1138,8 +1138,8 @@ namespace Valraria.Data
       }
       // The shared link and account objects are released only after every buffer has been
       // processed.
-      MxAccess.nv( oppLinkPart );
-      MxAccess.nv( accountPart );
+      MxAccess.ReleaseComObject( oppLinkPart );
+      MxAccess.ReleaseComObject( accountPart );
 
       ValueDataSet retSet = new ValueDataSet();
       retSet.AddSingleRowDictionary( ar.coe( 19318 ),

@@ -18,7 +18,7 @@ namespace Valraria.Data
 
 			// The link object is created per call, so it must be released on every path, including
 			// the throw path below.
-			IOppLink oppLink = maHost.CreateObject("Valraria.Oppcust", loginName) as IOppLink;
+			IOppLink oppLink = m_pMaHost.CreateObject("Valraria.Oppcust", m_sLoginString) as IOppLink;
 			oppLink.Clear();
 			// The outer sub-filter wraps one inner sub-filter per parent key, so the select
 			// matches any of the parents.
@@ -43,7 +43,7 @@ namespace Valraria.Data
 				else
 				{
 					oppLink.EndSelect();
-					MxAccess.ReleaseObj(oppLink);
+					MxAccess.ReleaseComObject(oppLink);
 					throw new MxKeyTypeException(sParentKey);
 				}
 			}
@@ -60,7 +60,7 @@ namespace Valraria.Data
 				} while (oppLink.GetNext());
 				oppLink.EndSelect();
 			}
-			MxAccess.ReleaseObj(oppLink);
+			MxAccess.ReleaseComObject(oppLink);
 			queryString.TrimEnd(MxSearchString.ORIT.ToCharArray());
 			// No linked rows gives an empty list without running a query.
 			if (0 == patentKeys.Count)
@@ -182,18 +182,18 @@ namespace Valraria.Data
 			var contactKeysArray = new ArrayList();
 			try
 			{
-				biw.Clear();
+				m_MaAcctObject.Clear();
 				// One filter group holds both record-type "like" filters, so contacts of either
 				// record type match.
-				biw.BeginSelectFilter(true);
-				biw.BeginSelectFilter(false);
-				biw.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_CON, false, false);
-				biw.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_IC, false, false);
-				biw.EndSelectFilter();
-				biw.SetSortOrder(MxSort.KEYWORDS);
+				m_MaAcctObject.BeginSelectFilter(true);
+				m_MaAcctObject.BeginSelectFilter(false);
+				m_MaAcctObject.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_CON, false, false);
+				m_MaAcctObject.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_IC, false, false);
+				m_MaAcctObject.EndSelectFilter();
+				m_MaAcctObject.SetSortOrder(MxSort.KEYWORDS);
 				// The selection is driven by the packed keyword buffer, and rows come back sorted
 				// by keyword.
-				if (biw.SelectContactsWithList(byteArray))
+				if (m_MaAcctObject.SelectContactsWithList(byteArray))
 				{
 					// One MxKey instance is reused; only its string form is stored each time, so
 					// reuse does not alias the entries.
@@ -201,15 +201,15 @@ namespace Valraria.Data
 					do
 					{
 						key.ObjectName = MxKey.IND_KEY;
-						key.Value = biw.Client_Id + MxKey.DELIM + Convert.ToString(biw.Contact_Number);
+						key.Value = m_MaAcctObject.Client_Id + MxKey.DELIM + Convert.ToString(m_MaAcctObject.Contact_Number);
 						contactKeysArray.Add(key.ToString());
-					} while (biw.GetNext());
-					biw.EndSelect();
+					} while (m_MaAcctObject.GetNext());
+					m_MaAcctObject.EndSelect();
 				}
 				// COM error 2007 means record set return was empty, so don't throw.
-				else if (biw.GetLastEventCode() != 2007)
+				else if (m_MaAcctObject.GetLastEventCode() != 2007)
 				{
-					throw new MxMaAccessReadException(biw.GetLastEventDesc());
+					throw new MxMaAccessReadException(m_MaAcctObject.GetLastEventDesc());
 				}
 			}
 			catch (System.Runtime.InteropServices.COMException comex)
@@ -266,39 +266,39 @@ namespace Valraria.Data
 			var parentKeysArray = new ArrayList();
 			try
 			{
-				biw.Clear();
-				biw.BeginSelectFilter(true);
-				biw.BeginSelectFilter(false);
-				biw.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_ACC, false, false);
-				biw.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_COM, false, false);
-				biw.EndSelectFilter();
-				biw.SetSortOrder(MxSort.KEYWORDS);
-				if (biw.SelectParentsWithList(byteArray))
+				m_MaAcctObject.Clear();
+				m_MaAcctObject.BeginSelectFilter(true);
+				m_MaAcctObject.BeginSelectFilter(false);
+				m_MaAcctObject.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_ACC, false, false);
+				m_MaAcctObject.SetFilterLike(MxSort.RECORD_TYPE, MxMa.MX_RECTYPE_COM, false, false);
+				m_MaAcctObject.EndSelectFilter();
+				m_MaAcctObject.SetSortOrder(MxSort.KEYWORDS);
+				if (m_MaAcctObject.SelectParentsWithList(byteArray))
 				{
 					MxKey key = new MxKey();
 					do
 					{
 						// Only account and company rows become keys. A row of any other record
 						// type is skipped without error.
-						if (0 == biw.Record_Type.CompareTo(MxMa.MX_RECTYPE_ACC))
+						if (0 == m_MaAcctObject.Record_Type.CompareTo(MxMa.MX_RECTYPE_ACC))
 						{
 							key.ObjectName = MxKey.ACC_KEY;
-							key.Value = biw.Client_Id + MxKey.DELIM + System.Convert.ToString(biw.Contact_Number);
+							key.Value = m_MaAcctObject.Client_Id + MxKey.DELIM + System.Convert.ToString(m_MaAcctObject.Contact_Number);
 							parentKeysArray.Add(key.ToString());
 						}
-						else if (0 == biw.Record_Type.CompareTo(MxMa.MX_RECTYPE_COM))
+						else if (0 == m_MaAcctObject.Record_Type.CompareTo(MxMa.MX_RECTYPE_COM))
 						{
 							key.ObjectName = MxKey.COM_KEY;
-							key.Value = biw.Client_Id + MxKey.DELIM + System.Convert.ToString(biw.Contact_Number);
+							key.Value = m_MaAcctObject.Client_Id + MxKey.DELIM + System.Convert.ToString(m_MaAcctObject.Contact_Number);
 							parentKeysArray.Add(key.ToString());
 						}
-					} while (biw.GetNext());
-					biw.EndSelect();
+					} while (m_MaAcctObject.GetNext());
+					m_MaAcctObject.EndSelect();
 				}
 				// COM error 2007 means record set return was empty, so don't throw.
-				else if (biw.GetLastEventCode() != 2007)
+				else if (m_MaAcctObject.GetLastEventCode() != 2007)
 				{
-					throw new MxMaAccessReadException(biw.GetLastEventDesc());
+					throw new MxMaAccessReadException(m_MaAcctObject.GetLastEventDesc());
 				}
 			}
 			catch (System.Runtime.InteropServices.COMException comex)
@@ -329,21 +329,21 @@ namespace Valraria.Data
 						// which is the parent record itself.
 						if (clientId.Length > 0 && 0 == number)
 						{
-							biw.Clear();
-							biw.Client_Id = clientId;
-							biw.BeginSelectFilter(false);
+							m_MaAcctObject.Clear();
+							m_MaAcctObject.Client_Id = clientId;
+							m_MaAcctObject.BeginSelectFilter(false);
 							// Record_Type is assigned twice inside one filter block, so the select
 							// covers both contact record types.
-							biw.Record_Type = MxMa.MX_RECTYPE_CON;
-							biw.Record_Type = MxMa.MX_RECTYPE_IC;
-							biw.EndSelectFilter();
-							if (biw.Select(0))
+							m_MaAcctObject.Record_Type = MxMa.MX_RECTYPE_CON;
+							m_MaAcctObject.Record_Type = MxMa.MX_RECTYPE_IC;
+							m_MaAcctObject.EndSelectFilter();
+							if (m_MaAcctObject.Select(0))
 							{
 								do
 								{
 									++count;
-								} while (biw.GetNext());
-								biw.EndSelect();
+								} while (m_MaAcctObject.GetNext());
+								m_MaAcctObject.EndSelect();
 							}
 						}
 					}
@@ -357,7 +357,7 @@ namespace Valraria.Data
 
 			// biw is shared by every method in this class, so its filter state is reset before
 			// returning.
-			biw.Clear();
+			m_MaAcctObject.Clear();
 			return count;
 		}
 
@@ -381,8 +381,8 @@ namespace Valraria.Data
 			var list = new CampaignList();
 			try
 			{
-				ICampaignAccounts accounts = maHost.CreateObject("Valraria.CampLinks", loginName) as ICampaignAccounts;
-				ICampaignData data = maHost.CreateObject("Valraria.CampData", loginName) as ICampaignData;
+				ICampaignAccounts accounts = m_pMaHost.CreateObject("Valraria.CampLinks", m_sLoginString) as ICampaignAccounts;
+				ICampaignData data = m_pMaHost.CreateObject("Valraria.CampData", m_sLoginString) as ICampaignData;
 				accounts.Clear();
 				accounts.ClientID = key.Value1;
 				accounts.ContactNo = System.Convert.ToInt32(key.Value2);
@@ -420,7 +420,7 @@ namespace Valraria.Data
                             Campaign campaign = new AutomatedCampaign();
                             // The host context is set before the row data, because setData(data)
                             // runs on an already initialised campaign.
-                            campaign.setData(maHost, loginName, fieldNamesResource);
+                            campaign.setData(m_pMaHost, m_sLoginString, fieldNamesResource);
                             if (campaign.setData(data))
                                 list.Add(campaign);
                         } while (data.GetNext());
@@ -429,8 +429,8 @@ namespace Valraria.Data
                 }
 				// Objects are released only on the success path. The catch rethrows without
 				// releasing them.
-				MxAccess.ReleaseObj(accounts);
-				MxAccess.ReleaseObj(data);
+				MxAccess.ReleaseComObject(accounts);
+				MxAccess.ReleaseComObject(data);
 			}
 			catch (System.Runtime.InteropServices.COMException comex)
 			{
@@ -448,7 +448,7 @@ namespace Valraria.Data
 				throw new MxKeyTypeException(sUserKey);
 			}
 			var defaultEntry = new DefaultEntry();
-			defaultEntry.setData(maHost, loginName, fieldNamesResource);
+			defaultEntry.setData(m_pMaHost, m_sLoginString, fieldNamesResource);
 			// The phone and email labels come from resources. They are set before the user row is
 			// read, so they remain when no row is found.
 			var resourceManager = new System.Resources.ResourceManager("Valraria.Data.Resource.Strings", GetType().Assembly);
@@ -467,25 +467,25 @@ namespace Valraria.Data
 
 			try 
 			{
-				biw.Clear();
-				biw.Record_Type = MxMa.MX_RECTYPE_USR;
+				m_MaAcctObject.Clear();
+				m_MaAcctObject.Record_Type = MxMa.MX_RECTYPE_USR;
 				// User rows are found by prefixed client id with contact number 0.
-				biw.Client_Id = MxMa.CLIENT_ID_PREFIX + key.Value;
-				biw.Contact_Number = 0;
-				biw.SetSortOrder(MxSort.KEYWORDS);
-				if (biw.Select(0))
+				m_MaAcctObject.Client_Id = MxMa.CLIENT_ID_PREFIX + key.Value;
+				m_MaAcctObject.Contact_Number = 0;
+				m_MaAcctObject.SetSortOrder(MxSort.KEYWORDS);
+				if (m_MaAcctObject.Select(0))
 				{
 					// setPhoneEmailData runs only when the row loaded into the entry.
-					if (((Individual)defaultEntry).setData(biw, true))
+					if (((Individual)defaultEntry).setData(m_MaAcctObject, true))
 					{
 						setPhoneEmailData(defaultEntry);
 					}
-					biw.EndSelect();
+					m_MaAcctObject.EndSelect();
 				}
 				// COM error 2007 means record set return was empty, so don't throw.
-				else if (biw.GetLastEventCode() != 2007)
+				else if (m_MaAcctObject.GetLastEventCode() != 2007)
 				{
-					throw new MxMaAccessReadException(biw.GetLastEventDesc());
+					throw new MxMaAccessReadException(m_MaAcctObject.GetLastEventDesc());
 				}
 			}
 			catch (System.Runtime.InteropServices.COMException comex)
@@ -508,7 +508,7 @@ namespace Valraria.Data
 			var managers = new List<string>();
 			try
 			{
-				account = maHost.CreateObject("Valraria.TempResult", loginName) as IAccount;
+				account = m_pMaHost.CreateObject("Valraria.TempResult", m_sLoginString) as IAccount;
 				account.Clear();
 				AbEntry.setMaAccount(ref account, abEntryKey);
 				if (account.Select(1))
@@ -522,24 +522,24 @@ namespace Valraria.Data
 					}
 					else
 					{
-						bix.Clear();
+						m_MaRowLevelRightsObject.Clear();
 						// Owner rows are linked to the account by master table id 1001 plus the
 						// account's machine id and sequence number.
-						bix.Master_Table_Id = 1001;
-						bix.Master_Data_Machine_Id = account.Data_Machine_Id;
-						bix.Master_Sequence_Number = account.Sequence_Number;
-						if (bix.Select(0))
+						m_MaRowLevelRightsObject.Master_Table_Id = 1001;
+						m_MaRowLevelRightsObject.Master_Data_Machine_Id = account.Data_Machine_Id;
+						m_MaRowLevelRightsObject.Master_Sequence_Number = account.Sequence_Number;
+						if (m_MaRowLevelRightsObject.Select(0))
 						{
 							do
 							{
-								managers.Add(User.ToUserKey(bix.Owner_Id));
-							} while (bix.GetNext());
-							bix.EndSelect();
+								managers.Add(User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id));
+							} while (m_MaRowLevelRightsObject.GetNext());
+							m_MaRowLevelRightsObject.EndSelect();
 						}
 					}
 					account.EndSelect();
 				}
-				MxAccess.ReleaseObj(account);
+				MxAccess.ReleaseComObject(account);
 			}
 			catch (System.Runtime.InteropServices.COMException comex)
 			{
@@ -570,14 +570,14 @@ namespace Valraria.Data
 		{
 			try
 			{
-				biw.Clear();
-				AbEntry.setMaAccount(ref biw, abEntryKey);
-				if (biw.Select(1))
+				m_MaAcctObject.Clear();
+				AbEntry.setMaAccount(ref m_MaAcctObject, abEntryKey);
+				if (m_MaAcctObject.Select(1))
 				{
-					bix.Clear();
-					bix.Master_Table_Id = 1001;
-					bix.Master_Data_Machine_Id = biw.Data_Machine_Id;
-					bix.Master_Sequence_Number = biw.Sequence_Number;
+					m_MaRowLevelRightsObject.Clear();
+					m_MaRowLevelRightsObject.Master_Table_Id = 1001;
+					m_MaRowLevelRightsObject.Master_Data_Machine_Id = m_MaAcctObject.Data_Machine_Id;
+					m_MaRowLevelRightsObject.Master_Sequence_Number = m_MaAcctObject.Sequence_Number;
 					// With two or more managers, existing owner rows are reconciled. Rows not in
 					// the list are deleted, and any names still left in the list are inserted
 					// afterwards.
@@ -587,41 +587,41 @@ namespace Valraria.Data
 						// list.
 						var accountManagersList = new List<string>();
 						accountManagersList.AddRange(accountManagers);
-						if (bix.Select(0))
+						if (m_MaRowLevelRightsObject.Select(0))
 						{
 							do
 							{
-								if (accountManagersList.Contains(User.ToUserKey(bix.Owner_Id)))
+								if (accountManagersList.Contains(User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id)))
 								{
-									accountManagersList.Remove(User.ToUserKey(bix.Owner_Id));
+									accountManagersList.Remove(User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id));
 								}
 								else
 								{
-									bix.Delete();
+									m_MaRowLevelRightsObject.Delete();
 								}
-							} while (bix.GetNext());
-							bix.EndSelect();
+							} while (m_MaRowLevelRightsObject.GetNext());
+							m_MaRowLevelRightsObject.EndSelect();
 						}
 						foreach (var am in accountManagersList)
 						{
-							bix.Clear();
-							bix.Master_Table_Id = 1001;
-							bix.Master_Data_Machine_Id = biw.Data_Machine_Id;
-							bix.Master_Sequence_Number = biw.Sequence_Number;
-							bix.Owner_Id = User.ToUserId(am);
-							bix.Rights = 0;
-							bix.Insert();
+							m_MaRowLevelRightsObject.Clear();
+							m_MaRowLevelRightsObject.Master_Table_Id = 1001;
+							m_MaRowLevelRightsObject.Master_Data_Machine_Id = m_MaAcctObject.Data_Machine_Id;
+							m_MaRowLevelRightsObject.Master_Sequence_Number = m_MaAcctObject.Sequence_Number;
+							m_MaRowLevelRightsObject.Owner_Id = User.ToUserId(am);
+							m_MaRowLevelRightsObject.Rights = 0;
+							m_MaRowLevelRightsObject.Insert();
 						}
 					}
-					else if (bix.Select(0))
+					else if (m_MaRowLevelRightsObject.Select(0))
 					{
 						do
 						{
-							bix.Delete();
-						} while (bix.GetNext());
-						bix.EndSelect();
+							m_MaRowLevelRightsObject.Delete();
+						} while (m_MaRowLevelRightsObject.GetNext());
+						m_MaRowLevelRightsObject.EndSelect();
 					}
-					biw.EndSelect();
+					m_MaAcctObject.EndSelect();
 				}
 			}
 			catch (System.Runtime.InteropServices.COMException comex)
@@ -735,19 +735,19 @@ namespace Valraria.Data
 				entryPromptType += MxKey.LEAD_KEY;
 			string userId = getOurUserId();
 			ConfigSettingList configSettingList;
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(maHost, loginName);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			// The override is turned off only for this query and turned back on afterwards.
-			bit.bOverride = false;
+			m_cfgSettingAccess.bOverride = false;
 			string query = MxSearchString.MakeAND(
 				MxSearchString.MakeEQ("Config_Key", entryPromptType),
 				MxSearchString.MakeEQ("Data_Type", MxMa.MX_CONFIG_DATATYPE_INT),
 				MxSearchString.MakeEQ("Sort_Order", userId)
 				);
-			configSettingList = bit.ReadList(query, 0);
-			bit.bOverride = true;
+			configSettingList = m_cfgSettingAccess.ReadList(query, 0);
+			m_cfgSettingAccess.bOverride = true;
 			var enumerator = configSettingList.GetEnumerator();
 			// Only the first matching setting is used. A missing setting or a value of 0 gives an
 			// empty string; otherwise the value is wrapped as a relation key.

@@ -40,16 +40,16 @@ namespace Valraria.Data
 				sLSCondition += Enums.g_sEnumerator_LeadPrefix; 	
 
 			// get list of settings for this user
-			if (bit == null)
-				bit = new ConfigSettingAccess(m_AccessManager, m_strExLogFilePath);
+			if (m_cfgSettingAccess == null)
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			// Write-level checks are turned off only for this read and turned back on before any
 			// Update or Insert.
-			bit.IsCheckWriteLevel = false; // read bypasses write level check
+			m_cfgSettingAccess.IsCheckWriteLevel = false; // read bypasses write level check
 			string sWhere = MxSearchString.MakeAND(MxSearchString.MakeEQ(ConfigSetting.m_sFLD_KEYCODE, sLSCondition), 
 																					   MxSearchString.MakeEQ(ConfigSetting.m_sFLD_SUBKEYCODE, ConfigSetting.m_sSUBKEYCODE_AB_KEY_FIELD), 
 																					   MxSearchString.MakeEQ(ConfigSetting.m_sFLD_TASKCODE, sTaskCode));
-			ConfigSettingList cslAcctMgrKeyFieldSetSettings = bit.ReadList(sWhere, 0);
-			bit.IsCheckWriteLevel = true; // reset
+			ConfigSettingList cslAcctMgrKeyFieldSetSettings = m_cfgSettingAccess.ReadList(sWhere, 0);
+			m_cfgSettingAccess.IsCheckWriteLevel = true; // reset
 			MxKey keyFieldListMxKey = new MxKey(sKeyFieldListKey);
 			IEnumerator cslIterator = cslAcctMgrKeyFieldSetSettings.GetEnumerator();
 			// Only the first matching setting is updated; any further duplicates are left as they
@@ -61,7 +61,7 @@ namespace Valraria.Data
 				// throws before anything is saved.
 				int iFirstID = System.Convert.ToInt32(keyFieldListMxKey.Value);
 				csAcctMgrKeyFieldSet.IntegerValue.m_iValue = iFirstID;
-				bit.Update(csAcctMgrKeyFieldSet);
+				m_cfgSettingAccess.Update(csAcctMgrKeyFieldSet);
 			}
 			else // new ConfigSetting
 			{
@@ -71,7 +71,7 @@ namespace Valraria.Data
 				csAcctMgrKeyFieldSet.TaskCode.Value			= sTaskCode; 
 				int iFirstID = System.Convert.ToInt32(keyFieldListMxKey.Value);
 				csAcctMgrKeyFieldSet.IntegerValue.m_iValue	= iFirstID;
-				bit.Insert(csAcctMgrKeyFieldSet);
+				m_cfgSettingAccess.Insert(csAcctMgrKeyFieldSet);
 			}
 		}
 
@@ -218,8 +218,8 @@ namespace Valraria.Data
 				int iEntryNumber = Convert.ToInt32(mxkRecent.Value2.ToString());
 				int iSelectSize = 50;
 				string sTaskCode = GetLoginId(); 
-				if (bit == null)
-					bit = new ConfigSettingAccess(m_AccessManager, m_strExLogFilePath);
+				if (m_cfgSettingAccess == null)
+					m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 				ArrayList slNewRecentEntries = new ArrayList();
 				// Entries are stored as task and entry number joined by the entry enumerator, the
 				// same form ReadRecentEntryList later rebuilds from ClientId and ContactNumber to
@@ -245,7 +245,7 @@ namespace Valraria.Data
 						iRemaining--;
 					}
 				}
-				bit.SaveRecentEntryList(sTaskCode, slNewRecentEntries);
+				m_cfgSettingAccess.SaveRecentEntryList(sTaskCode, slNewRecentEntries);
 			}
 			else
 				throw new MxKeyTypeException(sKey);
@@ -335,14 +335,14 @@ namespace Valraria.Data
 		{
 			// Two nested filter groups are opened: record types are filtered in the inner one, the
 			// detail-value filters in a second inner group, and both ends close the outer group.
-			biw.Clear();
-			biw.BeginSelectFilter(true);
-			biw.BeginSelectFilter(false);
-			biw.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_CONTACT, false, false/*ISO*/);
-			biw.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_HOMEPAGE, false, false/*ISO*/);
-			biw.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_ANSWERINGMACHINE, false, false/*ISO*/);
-			biw.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_WEBPAGE, false, false/*ISO*/);
-			biw.EndSelectFilter();
+			m_MaAcctObject.Clear();
+			m_MaAcctObject.BeginSelectFilter(true);
+			m_MaAcctObject.BeginSelectFilter(false);
+			m_MaAcctObject.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_CONTACT, false, false/*ISO*/);
+			m_MaAcctObject.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_HOMEPAGE, false, false/*ISO*/);
+			m_MaAcctObject.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_ANSWERINGMACHINE, false, false/*ISO*/);
+			m_MaAcctObject.SetFilterLike(Individual.m_iFLD_RECORD_TYPE, Enums.g_sRECORDTYPE_WEBPAGE, false, false/*ISO*/);
+			m_MaAcctObject.EndSelectFilter();
 			IDetail iDetail;
 			StringBuilder sbKeyListSQL = new StringBuilder();
 			IEnumerator keysEnum = mapAbEntry.Keys.GetEnumerator();
@@ -360,14 +360,14 @@ namespace Valraria.Data
 					sbKeyListSQL.Append(Enums.g_sPUNCTUATION_SINGLEQUOTE);
 				} while (keysEnum.MoveNext());
 			}
-			biw.BeginSelectFilter(false);
-			biw.SetDetailIn(58850, 3, sbKeyListSQL.ToString(), false);
-			biw.SetDetailIn(58852, 3, sbKeyListSQL.ToString(), false);
-			biw.SetDetailIn(58853, 3, sbKeyListSQL.ToString(), false);
-			biw.EndSelectFilter();
-			biw.EndSelectFilter();
-			biw.SetSortOrder(AbEntry.m_sFLD_CLIENTID);
-			if (biw.Select(0/*forward*/))
+			m_MaAcctObject.BeginSelectFilter(false);
+			m_MaAcctObject.SetDetailIn(58850, 3, sbKeyListSQL.ToString(), false);
+			m_MaAcctObject.SetDetailIn(58852, 3, sbKeyListSQL.ToString(), false);
+			m_MaAcctObject.SetDetailIn(58853, 3, sbKeyListSQL.ToString(), false);
+			m_MaAcctObject.EndSelectFilter();
+			m_MaAcctObject.EndSelectFilter();
+			m_MaAcctObject.SetSortOrder(AbEntry.m_sFLD_CLIENTID);
+			if (m_MaAcctObject.Select(0/*forward*/))
 			{
 				string sEntryOut;
 				// Keys are wrapped in commas and upper-cased so each detail value can be tested as
@@ -378,7 +378,7 @@ namespace Valraria.Data
 				// records are still walked, and unmatched ones write under the empty-string key.
 				try
 				{
-					iDetail = m_AccessManager.CreateObject(Enums.g_sAccServerDetail, m_strExLogFilePath) as IDetail;
+					iDetail = m_pMaHost.CreateObject(Enums.g_sAccServerDetail, m_sLoginString) as IDetail;
 					iDetail.Clear();
 					iDetail.SubFilterStart(false, false);
 					iDetail.Type_Id = 58850;
@@ -388,7 +388,7 @@ namespace Valraria.Data
 					iDetail.SetSortOrder(AbEntry.m_sFLD_ALPHANUMERICCOL);
 					iDetail.SetSortOrder(AbEntry.m_sFLD_DETAIL_CLIENTID);
 					iDetail.SetSortOrder(AbEntry.m_sFLD_CONTACTNUMBER);
-					if (iDetail.SelectWithAccountCondition(biw))
+					if (iDetail.SelectWithAccountCondition(m_MaAcctObject))
 					{
 						string up;
 						do 
@@ -422,14 +422,14 @@ namespace Valraria.Data
 					try
 					{
 						sEntryOut = "";
-						string sWhere = biw.Client_Id + Enums.g_sPUNCTUATION_SLASH + Convert.ToString(biw.Contact_Number);
+						string sWhere = m_MaAcctObject.Client_Id + Enums.g_sPUNCTUATION_SLASH + Convert.ToString(m_MaAcctObject.Contact_Number);
 						if (mapKeyToIDetail.ContainsKey(sWhere))
 							sEntryOut = mapKeyToIDetail[sWhere].ToString().ToUpper();
-						string sName = biw.Name;
+						string sName = m_MaAcctObject.Name;
 						// For record types other than the contact type, a non-empty first name is
 						// appended after a comma and space.
-						if (biw.Record_Type.CompareTo(Enums.g_sRECORDTYPE_CONTACT) != 0  && biw.First_Name.Length > 0)
-							sName += Enums.g_sPUNCTUATION_COMMA_SPACE + biw.First_Name;
+						if (m_MaAcctObject.Record_Type.CompareTo(Enums.g_sRECORDTYPE_CONTACT) != 0  && m_MaAcctObject.First_Name.Length > 0)
+							sName += Enums.g_sPUNCTUATION_COMMA_SPACE + m_MaAcctObject.First_Name;
 
 						// first one wins
 						if (mapAbEntry[sEntryOut]==null || mapAbEntry[sEntryOut].ToString().CompareTo("") == 0) // 0 = they are equal
@@ -438,10 +438,10 @@ namespace Valraria.Data
 					catch(Exception) 
 					{
 					}
-				} while (biw.GetNext());
-				biw.EndSelect();
+				} while (m_MaAcctObject.GetNext());
+				m_MaAcctObject.EndSelect();
 			}
-			biw.Clear();
+			m_MaAcctObject.Clear();
 		}
 
 		/// <summary>Add an AbEntry - being Company, Contact or Journal - completely while associating records by key and foreign keys</summary>
@@ -464,12 +464,12 @@ namespace Valraria.Data
 					// Client_Id and contact number 0; other types are inserted without this check.
 					if (pAbEntry.GetType().Equals(typeof(Company)) || pAbEntry.GetType().Equals(typeof(Individual)))
 					{
-						biw.Clear();
-						biw.Client_Id = pAbEntry.ClientId.m_sValue;
-						biw.Contact_Number = 0;
-						if (biw.Select(0/*forward*/))
+						m_MaAcctObject.Clear();
+						m_MaAcctObject.Client_Id = pAbEntry.ClientId.m_sValue;
+						m_MaAcctObject.Contact_Number = 0;
+						if (m_MaAcctObject.Select(0/*forward*/))
 						{
-							biw.EndSelect();
+							m_MaAcctObject.EndSelect();
 							throw new MxDupKeyInsertException(pAbEntry.ClientId.Value);
 						}
 					}
@@ -487,7 +487,7 @@ namespace Valraria.Data
 				}
 
 				// begin account manager table inserts:
-				biw.Clear();
+				m_MaAcctObject.Clear();
 
 				bool bIgnoreAddressInformation = false;
 				int iObjectAddressContactNumber = 0;
@@ -503,30 +503,30 @@ namespace Valraria.Data
 				double dLat = addrTemp.Latitude.m_dValue;
 				double dLon = addrTemp.Longitude.m_dValue;
 				
-				if (pAbEntry.UpdateUserSym(biw, true/*new*/, ref bIgnoreAddressInformation, ref iObjectAddressContactNumber))
+				if (pAbEntry.UpdateUserSym(m_MaAcctObject, true/*new*/, ref bIgnoreAddressInformation, ref iObjectAddressContactNumber))
 				{
 					// BEGIN defaults handling
 					if (iCurrentAddressContactNumber > -1
-						&& biw.Address_Id != iCurrentAddressContactNumber)
+						&& m_MaAcctObject.Address_Id != iCurrentAddressContactNumber)
 					{
-						biw.Address_Id = iCurrentAddressContactNumber;
+						m_MaAcctObject.Address_Id = iCurrentAddressContactNumber;
 					}
-					if (!biw.Insert())
-						throw new MxMaAccessInsertException(biw.GetLastEventDesc());
+					if (!m_MaAcctObject.Insert())
+						throw new MxMaAccessInsertException(m_MaAcctObject.GetLastEventDesc());
 					// Rights are stored against the new row's machine id and sequence number, so
 					// this must follow a successful Insert.
 					if (entityRights != null)
 					{
-						IRowLevelRights rlr = (IRowLevelRights)m_AccessManager.CreateObject(Enums.g_sAccServerRLS, m_strExLogFilePath);
+						IRowLevelRights rlr = (IRowLevelRights)m_pMaHost.CreateObject(Enums.g_sAccServerRLS, m_sLoginString);
 						StringCollection arReadAccess = entityRights.m_ReadAccessList;
 						StringCollection arFullAccess = entityRights.m_FullAccessList;
-						EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, biw.Data_Machine_Id, biw.Sequence_Number, arFullAccess, arReadAccess);
+						EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, m_MaAcctObject.Data_Machine_Id, m_MaAcctObject.Sequence_Number, arFullAccess, arReadAccess);
 						MxAccess.ReleaseComObject(rlr);
 					}
 					// Address Dtls mgmt
-					AddressAccess dtlsAAcc = new AddressAccess(m_AccessManager, m_strExLogFilePath);
+					AddressAccess dtlsAAcc = new AddressAccess(m_pMaHost, m_sLoginString);
 
-					pAbEntry.InsertObjectProps(biw, false);
+					pAbEntry.InsertObjectProps(m_MaAcctObject, false);
 					SetLocalDatasetDuplicationState(iObjectAddressContactNumber, true/*inserting, not overwriting any existing Address Dtls record*/, pAbEntry);
 
 					string sNewDtlsClientId = pAbEntry.CurrentAddress.ClientId.m_sValue;
@@ -536,7 +536,7 @@ namespace Valraria.Data
 					{
 						if (iCurrentAddressContactNumber > -1)
 						{
-							string sNewLDCKey = biw.Client_Id;
+							string sNewLDCKey = m_MaAcctObject.Client_Id;
 							pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 							pAbEntry.CurrentAddress.ContactNumber.m_iValue = iCurrentAddressContactNumber;
 							pAbEntry.CurrentAddress.me();
@@ -559,7 +559,7 @@ namespace Valraria.Data
 						}
 						else // default case
 						{
-							string sNewLDCKey = biw.Client_Id;
+							string sNewLDCKey = m_MaAcctObject.Client_Id;
 							// default contact number
 							pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 							pAbEntry.CurrentAddress.ContactNumber.m_iValue = 0;
@@ -604,7 +604,7 @@ namespace Valraria.Data
 			// Formula fields run after the try block, so they are skipped when any insert step
 			// throws.
 			string sRecordKey = pAbEntry.m_key.ToString();
-			UdfAccess FormulaAccess = new UdfAccess(m_AccessManager, m_strExLogFilePath);
+			UdfAccess FormulaAccess = new UdfAccess(m_pMaHost, m_sLoginString);
 			FormulaAccess.CalculateAffectedFormulaUDFs(sRecordKey, new ArrayList() /*no udfs*/);
 		}
 
@@ -645,7 +645,7 @@ namespace Valraria.Data
 			try
 			{
 				string sLoginId = GetLoginId();
-				AddressAccess dtlsAAcc = new AddressAccess(m_AccessManager, m_strExLogFilePath);
+				AddressAccess dtlsAAcc = new AddressAccess(m_pMaHost, m_sLoginString);
 				// Unlike Insert, there is no overwrite choice here; any non-empty key must be an
 				// address key or MxKeyTypeException is thrown.
 				if (0 < sNewSelectedAddressKey.Length)
@@ -656,20 +656,20 @@ namespace Valraria.Data
 					else
 						throw new MxKeyTypeException(sNewSelectedAddressKey);
 				}
-				biw.Clear();
+				m_MaAcctObject.Clear();
 
-				pAbEntry.UpdateUserSym(ref biw);
+				pAbEntry.UpdateUserSym(ref m_MaAcctObject);
 				// The first select only switches Address_Id; the record is cleared and selected
 				// again so UpdateUserSym compares against the saved row.
-				if (biw.Select(1/*current*/))
+				if (m_MaAcctObject.Select(1/*current*/))
 				{
 					// change the current address to the desired one
-					if (iCurrentAddressContactNumber > -1 && biw.Address_Id != iCurrentAddressContactNumber)
+					if (iCurrentAddressContactNumber > -1 && m_MaAcctObject.Address_Id != iCurrentAddressContactNumber)
 					{
-						biw.Address_Id = iCurrentAddressContactNumber; 
-						biw.Updated_By_Id = sLoginId;
-						if (!biw.Update())
-							throw new MxMaAccessUpdateException(biw.GetLastEventDesc());
+						m_MaAcctObject.Address_Id = iCurrentAddressContactNumber; 
+						m_MaAcctObject.Updated_By_Id = sLoginId;
+						if (!m_MaAcctObject.Update())
+							throw new MxMaAccessUpdateException(m_MaAcctObject.GetLastEventDesc());
 						// bDatasetModified records that the row was already written, so the
 						// separate last-modify update below is not also needed.
 						bDatasetModified = true;
@@ -687,26 +687,26 @@ namespace Valraria.Data
 								}
 							}
 						}
-					    string sNewLDCKey = biw.Client_Id;
+					    string sNewLDCKey = m_MaAcctObject.Client_Id;
 						pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 						pAbEntry.CurrentAddress.ContactNumber.m_iValue = iCurrentAddressContactNumber;
 						pAbEntry.CurrentAddress.me();
 					}
-					biw.EndSelect();
+					m_MaAcctObject.EndSelect();
 
 					int iObjectCurrentAddressContactNumber = 0;
-					biw.Clear();
-					pAbEntry.UpdateUserSym(ref biw);
-					if (biw.Select(1/*current*/))
+					m_MaAcctObject.Clear();
+					pAbEntry.UpdateUserSym(ref m_MaAcctObject);
+					if (m_MaAcctObject.Select(1/*current*/))
 					{
 						bool bModifiedProp = false;
-						if (pAbEntry.UpdateUserSym(biw, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
+						if (pAbEntry.UpdateUserSym(m_MaAcctObject, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
 						{
 							if (bModifiedProp)
 							{
-								biw.Updated_By_Id = sLoginId;
-								if (!biw.Update())
-									throw new MxMaAccessUpdateException(biw.GetLastEventDesc());
+								m_MaAcctObject.Updated_By_Id = sLoginId;
+								if (!m_MaAcctObject.Update())
+									throw new MxMaAccessUpdateException(m_MaAcctObject.GetLastEventDesc());
 								bDatasetModified = true;
 							}
 
@@ -715,13 +715,13 @@ namespace Valraria.Data
 							string sNewDtlsClientId = pAbEntry.CurrentAddress.ClientId.m_sValue;
 							if (0 == sNewDtlsClientId.Length)
 							{
-								string sNewLDCKey = biw.Client_Id;
+								string sNewLDCKey = m_MaAcctObject.Client_Id;
 								pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 								pAbEntry.CurrentAddress.ContactNumber.m_iValue = 0;
 								pAbEntry.CurrentAddress.me();
 							}
 
-							biw.Updated_By_Id = sLoginId;
+							m_MaAcctObject.Updated_By_Id = sLoginId;
 
 							if (iCurrentAddressContactNumber > -1)
 							{
@@ -764,23 +764,23 @@ namespace Valraria.Data
 							if (!bDatasetModified && (bAddressDifferent || pAbEntry.LastModifyDateUpdated))
 								UpdateLastModifyDate(pAbEntry.Key);
 
-							pAbEntry.InsertObjectProps(biw, false);
+							pAbEntry.InsertObjectProps(m_MaAcctObject, false);
 							((IDisposable)dtlsAAcc).Dispose();
 
 							if (entityRights != null)
 							{
-								IRowLevelRights rlr = (IRowLevelRights)m_AccessManager.CreateObject(Enums.g_sAccServerRLS, m_strExLogFilePath);
+								IRowLevelRights rlr = (IRowLevelRights)m_pMaHost.CreateObject(Enums.g_sAccServerRLS, m_sLoginString);
 								StringCollection arReadAccess = entityRights.m_ReadAccessList;
 								StringCollection arFullAccess = entityRights.m_FullAccessList;
-								EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, biw.Data_Machine_Id, biw.Sequence_Number, arFullAccess, arReadAccess);
+								EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, m_MaAcctObject.Data_Machine_Id, m_MaAcctObject.Sequence_Number, arFullAccess, arReadAccess);
 								MxAccess.ReleaseComObject(rlr);
 							}
 							// Rights use biw's machine id and sequence number, so they are stored
 							// before EndSelect.
-							biw.EndSelect();
+							m_MaAcctObject.EndSelect();
 
 							string sRecordKey = pAbEntry.Key;
-							UdfAccess FormulaAccess = new UdfAccess(m_AccessManager, m_strExLogFilePath);
+							UdfAccess FormulaAccess = new UdfAccess(m_pMaHost, m_sLoginString);
 							FormulaAccess.CalculateAffectedFormulaUDFs(sRecordKey, new ArrayList() /*no udfs*/);
 						}
 						else
@@ -830,7 +830,7 @@ namespace Valraria.Data
 			try 
 			{
 				Address addr;
-				AddressAccess dtlsAAcc = new AddressAccess(m_AccessManager, m_strExLogFilePath);
+				AddressAccess dtlsAAcc = new AddressAccess(m_pMaHost, m_sLoginString);
 				string sOwnerUserKey="";
 				// An empty user key, a non-individual key or an empty key value each throws
 				// MxKeyTypeException before any write.
@@ -842,23 +842,23 @@ namespace Valraria.Data
 						if (0 < pKey.Value.Length)
 						{
 							sOwnerUserKey = pKey.Value;
-							biw.Clear();
+							m_MaAcctObject.Clear();
 							// The individual's record id is the prefix plus the user key value, at
 							// contact number 0; the same id is set again after UpdateUserSym on
 							// insert, since that call may overwrite it.
-							biw.Client_Id = Enums.g_sLDC_INVIDUALS_RECORD_PREFIX + sOwnerUserKey;
-							biw.Contact_Number = 0;
-							biw.Record_Type = Enums.g_sRECORDTYPE_INDIVIDUAL;
+							m_MaAcctObject.Client_Id = Enums.g_sLDC_INVIDUALS_RECORD_PREFIX + sOwnerUserKey;
+							m_MaAcctObject.Contact_Number = 0;
+							m_MaAcctObject.Record_Type = Enums.g_sRECORDTYPE_INDIVIDUAL;
 							int iObjectCurrentAddressContactNumber = 0;
-							if (biw.Select(1/*current*/))
+							if (m_MaAcctObject.Select(1/*current*/))
 							{
 								bool bModifiedProp = false;
-								if (((Individual)pDefaultEntry).UpdateUserSym(biw, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
+								if (((Individual)pDefaultEntry).UpdateUserSym(m_MaAcctObject, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
 								{
 									if (bModifiedProp)
 									{
-										if (!biw.Update())
-											throw new MxMaAccessUpdateException(biw.GetLastEventDesc());
+										if (!m_MaAcctObject.Update())
+											throw new MxMaAccessUpdateException(m_MaAcctObject.GetLastEventDesc());
 									}
 
 									SetLocalDatasetDuplicationState(iObjectCurrentAddressContactNumber, false/*existing address*/, pDefaultEntry);
@@ -866,22 +866,22 @@ namespace Valraria.Data
 									string sNewDtlsClientId = pDefaultEntry.CurrentAddress.ClientId.m_sValue;
 									if (0 == sNewDtlsClientId.Length)
 									{
-										string sNewLDCKey = biw.Client_Id;
+										string sNewLDCKey = m_MaAcctObject.Client_Id;
 										pDefaultEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 										pDefaultEntry.CurrentAddress.ContactNumber.m_iValue = 0;
 										pDefaultEntry.CurrentAddress.me();
 									}
 									// END defaults handling
 									dtlsAAcc.Update(pDefaultEntry.CurrentAddress);
-									((Individual)pDefaultEntry).InsertObjectProps(biw, false/*insert*/);
-									biw.EndSelect();
+									((Individual)pDefaultEntry).InsertObjectProps(m_MaAcctObject, false/*insert*/);
+									m_MaAcctObject.EndSelect();
 								}
 								else
 									throw new MxSaveObjectPropsException(); // API code error    
 							}
 							else
 							{
-								biw.Clear();
+								m_MaAcctObject.Clear();
 								bool bIgnoreAddressInformation = false;
 								int iCurrentAddressContactNumber = 0;
 								addr = pDefaultEntry.CurrentAddress;
@@ -891,19 +891,19 @@ namespace Valraria.Data
 								string sState = addr.StateProvince.m_sValue;
 								string sZip = addr.ZipCode.m_sValue;
 								string sCountry = addr.Country.m_sValue;
-								if (((Individual)pDefaultEntry).UpdateUserSym(biw, true/*new*/, ref bIgnoreAddressInformation, ref iCurrentAddressContactNumber))
+								if (((Individual)pDefaultEntry).UpdateUserSym(m_MaAcctObject, true/*new*/, ref bIgnoreAddressInformation, ref iCurrentAddressContactNumber))
 								{
-									biw.Client_Id = Enums.g_sLDC_INVIDUALS_RECORD_PREFIX + sOwnerUserKey;
-									biw.Contact_Number = 0;
-									biw.Record_Type = Enums.g_sRECORDTYPE_INDIVIDUAL;
-									if (!biw.Insert())
-										throw new MxMaAccessInsertException(biw.GetLastEventDesc());
-									((Individual)pDefaultEntry).InsertObjectProps(biw, false/*insert*/);
+									m_MaAcctObject.Client_Id = Enums.g_sLDC_INVIDUALS_RECORD_PREFIX + sOwnerUserKey;
+									m_MaAcctObject.Contact_Number = 0;
+									m_MaAcctObject.Record_Type = Enums.g_sRECORDTYPE_INDIVIDUAL;
+									if (!m_MaAcctObject.Insert())
+										throw new MxMaAccessInsertException(m_MaAcctObject.GetLastEventDesc());
+									((Individual)pDefaultEntry).InsertObjectProps(m_MaAcctObject, false/*insert*/);
 									SetLocalDatasetDuplicationState(iCurrentAddressContactNumber, true/*inserting, not overwriting any existing Address Dtls record*/, pDefaultEntry);
 									string sNewDtlsClientId = pDefaultEntry.CurrentAddress.ClientId.m_sValue;
 									if (0 == sNewDtlsClientId.Length)
 									{
-										string sNewLDCKey = biw.Client_Id;
+										string sNewLDCKey = m_MaAcctObject.Client_Id;
 										pDefaultEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 										pDefaultEntry.CurrentAddress.ContactNumber.m_iValue = 0;
 										pDefaultEntry.CurrentAddress.me();
@@ -931,12 +931,12 @@ namespace Valraria.Data
 					throw new MxKeyTypeException(sUserKey);
 				// Rights use whichever row biw last selected or inserted; with null rights the COM
 				// object is still created and released.
-				IRowLevelRights rlr = (IRowLevelRights)m_AccessManager.CreateObject(Enums.g_sAccServerRLS, m_strExLogFilePath);
+				IRowLevelRights rlr = (IRowLevelRights)m_pMaHost.CreateObject(Enums.g_sAccServerRLS, m_sLoginString);
 				if (fullReadRights != null)
 				{
 					StringCollection arReadAccess = fullReadRights.m_ReadAccessList;
 					StringCollection arFullAccess = fullReadRights.m_FullAccessList;
-					EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, biw.Data_Machine_Id, biw.Sequence_Number, arFullAccess, arReadAccess);
+					EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, m_MaAcctObject.Data_Machine_Id, m_MaAcctObject.Sequence_Number, arFullAccess, arReadAccess);
 				}
 				MxAccess.ReleaseComObject(rlr);
 			}

@@ -39,28 +39,28 @@ namespace Valraria.Data {
             MxKey pKey;
             string key = "";
             try {
-                this.biw.Clear();
-                this.biw.Data_Machine_Id = (int)Convert.ToUInt32(dataMachineId);
-                this.biw.Sequence_Number = (int)Convert.ToUInt32(sequenceNumber);
-                if (this.biw.Select(1)) {
+                this.m_MaAcctObject.Clear();
+                this.m_MaAcctObject.Data_Machine_Id = (int)Convert.ToUInt32(dataMachineId);
+                this.m_MaAcctObject.Sequence_Number = (int)Convert.ToUInt32(sequenceNumber);
+                if (this.m_MaAcctObject.Select(1)) {
                     pKey = new MxKey();
-                    if (this.biw.Record_Type.CompareTo(MXTAGINDIVIDUALENTRY) != 0) {
+                    if (this.m_MaAcctObject.Record_Type.CompareTo(MXTAGINDIVIDUALENTRY) != 0) {
                         pKey.ObjectName = TABLECOMPANY;
                     }
-                    else if (this.biw.Record_Type.CompareTo(MXTAGCONTACT) != 0) {
+                    else if (this.m_MaAcctObject.Record_Type.CompareTo(MXTAGCONTACT) != 0) {
                         pKey.ObjectName = TABLEINDIVIDUAL;
                     }
-                    else if ((this.biw.Record_Type.CompareTo(TYPEEVENTCONTACT) == 0) &&
-                             (this.biw.Record_Type.CompareTo(TYPEEVENTSPONSOR) == 0)) {
+                    else if ((this.m_MaAcctObject.Record_Type.CompareTo(TYPEEVENTCONTACT) == 0) &&
+                             (this.m_MaAcctObject.Record_Type.CompareTo(TYPEEVENTSPONSOR) == 0)) {
                         pKey.ObjectName = TABLEEXTERNALACCTENTRY;
                     }
                     else {
                         pKey.ObjectName = TABLECONTACT;
                     }
-                    pKey.Value = this.biw.Client_Id + MxKey.SEPARATOR_KEY +
-                                 System.Convert.ToString(this.biw.Contact_Number);
+                    pKey.Value = this.m_MaAcctObject.Client_Id + MxKey.SEPARATOR_KEY +
+                                 System.Convert.ToString(this.m_MaAcctObject.Contact_Number);
                     key = pKey.ToString();
-                    this.biw.EndSelect();
+                    this.m_MaAcctObject.EndSelect();
                 }
                 else {
                     key = "";
@@ -96,7 +96,7 @@ namespace Valraria.Data {
             string sClientId = pAbEntryKey.Value1;
             int iContactNumber = Convert.ToInt32(pAbEntryKey.Value2);
 
-            mPDetail = this.m_mgrlink.CreateObject(MaxTable.ipDetails, this.m_managerlink) as IDetail;
+            mPDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
             mPDetail.Clear();
             mPDetail.Type_Id = 60035;
             mPDetail.Code_Id = 0;
@@ -146,7 +146,7 @@ namespace Valraria.Data {
             }
 
             mPDetail.Clear();
-            MxAccess.nv(mPDetail);
+            MxAccess.ReleaseComObject(mPDetail);
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Valraria.Data {
                                                                 sEmail3, sPhoneDest);
             if (lSearchStringList.Count > 0) {
                 hHashMapToEliminateDuplicateInSearchStrings = new HashSet<string>();
-                this.biw.RetrievePrivateEntries(true);
+                this.m_MaAcctObject.RetrievePrivateEntries(true);
                 foreach (string sSearchString in lSearchStringList) {
                     foreach (AbEntry pAbEntry1 in this.ReadList(sSearchString, 0)) {
                         if (!hHashMapToEliminateDuplicateInSearchStrings.Contains(pAbEntry1.Key)) {
@@ -204,7 +204,7 @@ namespace Valraria.Data {
                         }
                     }
                 }
-                this.biw.RetrievePrivateEntries(false);
+                this.m_MaAcctObject.RetrievePrivateEntries(false);
             }
 
             if ((0 == pAbEntryList.Count) && bFuzzyTryMore) {
@@ -214,7 +214,7 @@ namespace Valraria.Data {
                 if (0 == pListWithStringValueOfMatches.Count) return pAbEntryList;
 
                 hHashMapToEliminateDuplicateInSearchStrings = new HashSet<string>();
-                this.biw.RetrievePrivateEntries(true);
+                this.m_MaAcctObject.RetrievePrivateEntries(true);
                 foreach (string sFuzzyMatch in pListWithStringValueOfMatches) {
                     foreach (AbEntry pAbEntry2 in this.ReadList(sFuzzyMatch, 0)) {
                         if (!hHashMapToEliminateDuplicateInSearchStrings.Contains(pAbEntry2.Key)) {
@@ -223,7 +223,7 @@ namespace Valraria.Data {
                         }
                     }
                 }
-                this.biw.RetrievePrivateEntries(false);
+                this.m_MaAcctObject.RetrievePrivateEntries(false);
 
                 if (0 < pAbEntryList.Count) {
                     sIsResultSetBasedOnPartialMatchesOnly = bool.TrueString;
@@ -247,7 +247,7 @@ namespace Valraria.Data {
             String sNoGroupId = "0";
             if (!bDuplicateCheckingEnabled || sEntityGroupId.CompareTo(sNoGroupId) == 0) return true;
 
-            GroupList pUserGroupsList = this.GetGroupListForLoggedInUser(this.m_managerlink);
+            GroupList pUserGroupsList = this.GetGroupListForLoggedInUser(this.m_sLoginString);
             if (sEntityGroupId.CompareTo(sLoggedInUser) == 0) return true;
 
             IEnumerator pEnumerator = pUserGroupsList.GetEnumerator();
@@ -285,7 +285,7 @@ namespace Valraria.Data {
             }
 
             IDetail pIDetail;
-            pIDetail = this.m_mgrlink.CreateObject(MaxTable.ipDetails, this.m_managerlink) as IDetail;
+            pIDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
 
             this.ReassignRecordsToNewClientIdContactNumber(58850,
                                                            sClientId,
@@ -360,7 +360,7 @@ namespace Valraria.Data {
             IOppLink pIOppLink;
             INotes pINotes;
             ILetters pILetters;
-            pIOppLink = this.m_mgrlink.CreateObject(MaxTable.ipOppLinks, this.m_managerlink) as IOppLink;
+            pIOppLink = this.m_pMaHost.CreateObject(MaxTable.ipOppLinks, this.m_sLoginString) as IOppLink;
 
             this.ReassignOppLinksByClientIdContactNo(sClientId,
                                                      iContactNumber,
@@ -374,14 +374,14 @@ namespace Valraria.Data {
                                        0,
                                        pIOppLink, true);
 
-            pINotes = this.m_mgrlink.CreateObject(MaxTable.ipNotes, this.m_managerlink) as INotes;
+            pINotes = this.m_pMaHost.CreateObject(MaxTable.ipNotes, this.m_sLoginString) as INotes;
             this.ReassignNotesClientIdContactNo(sClientId,
                                                 iContactNumber,
                                                 sNewIndividualsClientId,
                                                 0,
                                                 pINotes, true);
 
-            pILetters = this.m_mgrlink.CreateObject(MaxTable.ipLetters, this.m_managerlink) as ILetters;
+            pILetters = this.m_pMaHost.CreateObject(MaxTable.ipLetters, this.m_sLoginString) as ILetters;
             this.ReassignLettersClientIdContactNo(sClientId,
                                                   iContactNumber,
                                                   sNewIndividualsClientId,
@@ -394,7 +394,7 @@ namespace Valraria.Data {
             int iNewContactNumber = Convert.ToInt32(pNewContactKey.Value2);
             IAppointments pIAppointments;
             IHotList pIHotList;
-            pIAppointments = this.m_mgrlink.CreateObject(MaxTable.ipAppointments, this.m_managerlink) as IAppointments;
+            pIAppointments = this.m_pMaHost.CreateObject(MaxTable.ipAppointments, this.m_sLoginString) as IAppointments;
 
             this.ReassignAppointmentsClientIdContactNo(sClientId,
                                                        iContactNumber,
@@ -402,7 +402,7 @@ namespace Valraria.Data {
                                                        0,
                                                        pNewContactKey.ToString(), pIAppointments, false);
 
-            pIHotList = this.m_mgrlink.CreateObject(MaxTable.ipHotList, this.m_managerlink) as IHotList;
+            pIHotList = this.m_pMaHost.CreateObject(MaxTable.ipHotList, this.m_sLoginString) as IHotList;
             this.ReassignHotListByClientIdContactNo(sClientId,
                                                     iContactNumber,
                                                     sNewIndividualsClientId,
@@ -417,8 +417,8 @@ namespace Valraria.Data {
 
             ICustomChild pCustomChildOfIndividualRecordsOnly;
             ICustomChild pCustomChildOfCompanyRecordOnly;
-            pCustomChildOfIndividualRecordsOnly = this.m_mgrlink.CreateObject(MaxTable.ipCustomChild, this.m_managerlink) as ICustomChild;
-            pCustomChildOfCompanyRecordOnly = this.m_mgrlink.CreateObject(MaxTable.ipCustomChild, this.m_managerlink) as ICustomChild;
+            pCustomChildOfIndividualRecordsOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
+            pCustomChildOfCompanyRecordOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
             this.ReassignCustomChildsByParentChildKeys(sClientId, iContactNumber, sNewIndividualsClientId, 0,
                                                        pCustomChildOfIndividualRecordsOnly,
@@ -427,25 +427,25 @@ namespace Valraria.Data {
 
             this.RemoveRecordFromSynchData(pKey.ToString(), pNewContactKey.ToString(), true);
 
-            this.biw.Clear();
-            this.biw.Client_Id = sClientId;
-            this.biw.Contact_Number = iContactNumber;
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = sClientId;
+            this.m_MaAcctObject.Contact_Number = iContactNumber;
 
-            if (this.biw.Select(1)) {
-                this.biw.Delete();
+            if (this.m_MaAcctObject.Select(1)) {
+                this.m_MaAcctObject.Delete();
             }
 
-            MxAccess.nv(pIDetail);
-            MxAccess.nv(pIOppLink);
-            MxAccess.nv(pINotes);
-            MxAccess.nv(pILetters);
-            MxAccess.nv(pIAppointments);
-            MxAccess.nv(pIHotList);
-            MxAccess.nv(pCustomChildOfIndividualRecordsOnly);
-            MxAccess.nv(pCustomChildOfCompanyRecordOnly);
+            MxAccess.ReleaseComObject(pIDetail);
+            MxAccess.ReleaseComObject(pIOppLink);
+            MxAccess.ReleaseComObject(pINotes);
+            MxAccess.ReleaseComObject(pILetters);
+            MxAccess.ReleaseComObject(pIAppointments);
+            MxAccess.ReleaseComObject(pIHotList);
+            MxAccess.ReleaseComObject(pCustomChildOfIndividualRecordsOnly);
+            MxAccess.ReleaseComObject(pCustomChildOfCompanyRecordOnly);
 
             // update formula udf values
-            UdfAccess pUdfAccess = new UdfAccess(this.m_mgrlink, this.m_managerlink);
+            UdfAccess pUdfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
             pUdfAccess.CalculateAffectedFormulaUDFs(pNewContactKey.ToString(), new ArrayList());
 
             return pNewContactKey.ToString();
@@ -472,7 +472,7 @@ namespace Valraria.Data {
                 return null;
             }
             IDetail pIDetail;
-            pIDetail = this.m_mgrlink.CreateObject(MaxTable.ipDetails, this.m_managerlink) as IDetail;
+            pIDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
 
             this.ReassignRecordsToNewClientIdContactNumber(58850,
                                                            pKey.Value1,
@@ -553,7 +553,7 @@ namespace Valraria.Data {
             IOppLink pIOppLink;
             INotes pINotes;
             ILetters pILetters;
-            pIOppLink = this.m_mgrlink.CreateObject(MaxTable.ipOppLinks, this.m_managerlink) as IOppLink;
+            pIOppLink = this.m_pMaHost.CreateObject(MaxTable.ipOppLinks, this.m_sLoginString) as IOppLink;
 
             this.ReassignOppLinksByClientIdContactNo(pKey.Value1,
                                                      0,
@@ -566,23 +566,23 @@ namespace Valraria.Data {
                                        iContactNumber,
                                        pIOppLink, true);
 
-            pINotes = this.m_mgrlink.CreateObject(MaxTable.ipNotes, this.m_managerlink) as INotes;
+            pINotes = this.m_pMaHost.CreateObject(MaxTable.ipNotes, this.m_sLoginString) as INotes;
             this.ReassignNotesClientIdContactNo(pKey.Value1,
                                                 0,
                                                 sClientId,
                                                 iContactNumber,
                                                 pINotes, true);
 
-            pILetters = this.m_mgrlink.CreateObject(MaxTable.ipLetters, this.m_managerlink) as ILetters;
+            pILetters = this.m_pMaHost.CreateObject(MaxTable.ipLetters, this.m_sLoginString) as ILetters;
             this.ReassignLettersClientIdContactNo(pKey.Value1,
                                                   0,
                                                   sClientId,
                                                   iContactNumber,
                                                   pILetters, true);
 
-            var pCustomChildOfIndividualRecordsOnly = this.m_mgrlink.CreateObject(MaxTable.ipCustomChild, this.m_managerlink) as ICustomChild;
+            var pCustomChildOfIndividualRecordsOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
-            var pCustomChildOfCompanyRecordOnly = this.m_mgrlink.CreateObject(MaxTable.ipCustomChild, this.m_managerlink) as ICustomChild;
+            var pCustomChildOfCompanyRecordOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
             this.ReassignCustomChildsByParentChildKeys(pKey.Value1, 0, sClientId, iContactNumber,
                                                        pCustomChildOfIndividualRecordsOnly,
@@ -602,15 +602,15 @@ namespace Valraria.Data {
             pNewContactKey.ObjectName = TABLECONTACT;
             pNewContactKey.Value = sClientId + MxKey.SEPARATOR_KEY + Convert.ToString(iContactNumber);
 
-            pIAppointments = this.m_mgrlink.CreateObject(MaxTable.ipAppointments, this.m_managerlink) as IAppointments;
-            pIHotList = this.m_mgrlink.CreateObject(MaxTable.ipHotList, this.m_managerlink) as IHotList;
+            pIAppointments = this.m_pMaHost.CreateObject(MaxTable.ipAppointments, this.m_sLoginString) as IAppointments;
+            pIHotList = this.m_pMaHost.CreateObject(MaxTable.ipHotList, this.m_sLoginString) as IHotList;
 
             this.AddNewRecordToSynchData(individualEntryKey,
                                          pNewCompanyKey.ToString(),
                                          pNewCompanyKey.Value1,
                                          iContactNumber, false, true);
 
-            pIOpportunityTblWithNoParentRecord = this.m_mgrlink.CreateObject(MaxTable.ipOpportunityTbl, this.m_managerlink) as IOpportunityTbl;
+            pIOpportunityTblWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipOpportunityTbl, this.m_sLoginString) as IOpportunityTbl;
 
             this.ReassignOpportunitiesByClientIdContactNo(pKey.Value1,
                                                           0,
@@ -627,7 +627,7 @@ namespace Valraria.Data {
                                                           pCustomChildOfIndividualRecordsOnly,
                                                           pCustomChildOfCompanyRecordOnly, true);
 
-            pISCaseWithNoParentRecord = this.m_mgrlink.CreateObject(MaxTable.ipSCase, this.m_managerlink) as ICSCase;
+            pISCaseWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipSCase, this.m_sLoginString) as ICSCase;
 
             this.ReassignTechSupportCaseByClientIdContactNo(pKey.Value1,
                                                             0,
@@ -660,7 +660,7 @@ namespace Valraria.Data {
                                                     pIHotList);
 
             IAccount pIAccount;
-            pIAccount = this.m_mgrlink.CreateObject(MaxTable.ipAccount, this.m_managerlink) as IAccount;
+            pIAccount = this.m_pMaHost.CreateObject(MaxTable.ipAccount, this.m_sLoginString) as IAccount;
             pIAccount.Clear();
             pIAccount.Client_Id = pKey.Value1;
             pIAccount.SubFilterStart(true, true);
@@ -679,7 +679,7 @@ namespace Valraria.Data {
                                                                            sClientId,
                                                                            ref newContactNumber,
                                                                            pIDetail,
-                                                                           this.bix,
+                                                                           this.m_MaRowLevelRightsObject,
                                                                            pIOppLink,
                                                                            pINotes,
                                                                            pILetters,
@@ -694,29 +694,29 @@ namespace Valraria.Data {
                 pIAccount.EndSelect();
             }
 
-            MxAccess.nv(pIAccount);
+            MxAccess.ReleaseComObject(pIAccount);
 
-            this.biw.Clear();
-            this.biw.Client_Id = pKey.Value1;
-            this.biw.Contact_Number = 0;
-            if (this.biw.Select(1)) {
-                this.biw.Delete();
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = pKey.Value1;
+            this.m_MaAcctObject.Contact_Number = 0;
+            if (this.m_MaAcctObject.Select(1)) {
+                this.m_MaAcctObject.Delete();
             }
 
-            MxAccess.nv(pIDetail);
-            MxAccess.nv(pIOppLink);
-            MxAccess.nv(pINotes);
-            MxAccess.nv(pILetters);
-            MxAccess.nv(pIAppointments);
-            MxAccess.nv(pIHotList);
-            MxAccess.nv(pIOpportunityTblWithNoParentRecord);
-            MxAccess.nv(pISCaseWithNoParentRecord);
-            MxAccess.nv(this.bix);
-            MxAccess.nv(pCustomChildOfIndividualRecordsOnly);
-            MxAccess.nv(pCustomChildOfCompanyRecordOnly);
+            MxAccess.ReleaseComObject(pIDetail);
+            MxAccess.ReleaseComObject(pIOppLink);
+            MxAccess.ReleaseComObject(pINotes);
+            MxAccess.ReleaseComObject(pILetters);
+            MxAccess.ReleaseComObject(pIAppointments);
+            MxAccess.ReleaseComObject(pIHotList);
+            MxAccess.ReleaseComObject(pIOpportunityTblWithNoParentRecord);
+            MxAccess.ReleaseComObject(pISCaseWithNoParentRecord);
+            MxAccess.ReleaseComObject(this.m_MaRowLevelRightsObject);
+            MxAccess.ReleaseComObject(pCustomChildOfIndividualRecordsOnly);
+            MxAccess.ReleaseComObject(pCustomChildOfCompanyRecordOnly);
 
             // update formula udf values
-            UdfAccess pUdfAccess = new UdfAccess(this.m_mgrlink, this.m_managerlink);
+            UdfAccess pUdfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
 
             pUdfAccess.CalculateAffectedFormulaUDFs(pNewCompanyKey.ToString(), new ArrayList());
 
@@ -759,7 +759,7 @@ namespace Valraria.Data {
             string sClientId = pCompanyKey.Value1;
 
             IDetail pIDetail;
-            pIDetail = this.m_mgrlink.CreateObject(MaxTable.ipDetails, this.m_managerlink) as IDetail;
+            pIDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
 
             this.ReassignRecordsToNewClientIdContactNumber(58850,
                                                            pKey.Value1,
@@ -841,7 +841,7 @@ namespace Valraria.Data {
             IOppLink pIOppLink;
             INotes pINotes;
             ILetters pILetters;
-            pIOppLink = this.m_mgrlink.CreateObject(MaxTable.ipOppLinks, this.m_managerlink) as IOppLink;
+            pIOppLink = this.m_pMaHost.CreateObject(MaxTable.ipOppLinks, this.m_sLoginString) as IOppLink;
 
             this.ReassignOppLinksByClientIdContactNo(pKey.Value1,
                                                      0,
@@ -855,14 +855,14 @@ namespace Valraria.Data {
                                        iContactNumber,
                                        pIOppLink, true);
 
-            pINotes = this.m_mgrlink.CreateObject(MaxTable.ipNotes, this.m_managerlink) as INotes;
+            pINotes = this.m_pMaHost.CreateObject(MaxTable.ipNotes, this.m_sLoginString) as INotes;
             this.ReassignNotesClientIdContactNo(pKey.Value1,
                                                 0,
                                                 sClientId,
                                                 iContactNumber,
                                                 pINotes, true);
 
-            pILetters = this.m_mgrlink.CreateObject(MaxTable.ipLetters, this.m_managerlink) as ILetters;
+            pILetters = this.m_pMaHost.CreateObject(MaxTable.ipLetters, this.m_sLoginString) as ILetters;
             this.ReassignLettersClientIdContactNo(pKey.Value1,
                                                   0,
                                                   sClientId,
@@ -871,13 +871,13 @@ namespace Valraria.Data {
 
             IAppointments pIAppointments;
             IHotList pIHotList;
-            pIAppointments = this.m_mgrlink.CreateObject(MaxTable.ipAppointments, this.m_managerlink) as IAppointments;
-            pIHotList = this.m_mgrlink.CreateObject(MaxTable.ipHotList, this.m_managerlink) as IHotList;
+            pIAppointments = this.m_pMaHost.CreateObject(MaxTable.ipAppointments, this.m_sLoginString) as IAppointments;
+            pIHotList = this.m_pMaHost.CreateObject(MaxTable.ipHotList, this.m_sLoginString) as IHotList;
 
             ICustomChild pCustomChildOfIndividualRecordsOnly;
             ICustomChild pCustomChildOfCompanyRecordOnly;
-            pCustomChildOfIndividualRecordsOnly = this.m_mgrlink.CreateObject(MaxTable.ipCustomChild, this.m_managerlink) as ICustomChild;
-            pCustomChildOfCompanyRecordOnly = this.m_mgrlink.CreateObject(MaxTable.ipCustomChild, this.m_managerlink) as ICustomChild;
+            pCustomChildOfIndividualRecordsOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
+            pCustomChildOfCompanyRecordOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
             this.ReassignCustomChildsByParentChildKeys(pKey.Value1, 0, sClientId, iContactNumber,
                                                        pCustomChildOfIndividualRecordsOnly,
@@ -886,7 +886,7 @@ namespace Valraria.Data {
 
             ICSCase pISCaseWithNoParentRecord;
             IOpportunityTbl pIOpportunityTblWithNoParentRecord;
-            pIOpportunityTblWithNoParentRecord = this.m_mgrlink.CreateObject(MaxTable.ipOpportunityTbl, this.m_managerlink) as IOpportunityTbl;
+            pIOpportunityTblWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipOpportunityTbl, this.m_sLoginString) as IOpportunityTbl;
             this.ReassignOpportunitiesByClientIdContactNo(pKey.Value1,
                                                           0,
                                                           sClientId,
@@ -902,7 +902,7 @@ namespace Valraria.Data {
                                                           pCustomChildOfIndividualRecordsOnly,
                                                           pCustomChildOfCompanyRecordOnly, true);
 
-            pISCaseWithNoParentRecord = this.m_mgrlink.CreateObject(MaxTable.ipSCase, this.m_managerlink) as ICSCase;
+            pISCaseWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipSCase, this.m_sLoginString) as ICSCase;
 
             this.ReassignTechSupportCaseByClientIdContactNo(pKey.Value1,
                                                             0,
@@ -921,10 +921,10 @@ namespace Valraria.Data {
                                                             true);
 
             IRowLevelRights pIRowLevelRights;
-            pIRowLevelRights = this.m_mgrlink.CreateObject(MaxTable.ipRowLevelRights, this.m_managerlink) as IRowLevelRights;
+            pIRowLevelRights = this.m_pMaHost.CreateObject(MaxTable.ipRowLevelRights, this.m_sLoginString) as IRowLevelRights;
 
             IAccount pIAccount;
-            pIAccount = this.m_mgrlink.CreateObject(MaxTable.ipAccount, this.m_managerlink) as IAccount;
+            pIAccount = this.m_pMaHost.CreateObject(MaxTable.ipAccount, this.m_sLoginString) as IAccount;
             pIAccount.Clear();
             pIAccount.Client_Id = pKey.Value1;
             pIAccount.SubFilterStart(true, true);
@@ -957,7 +957,7 @@ namespace Valraria.Data {
                 pIAccount.EndSelect();
             }
 
-            MxAccess.nv(pIAccount);
+            MxAccess.ReleaseComObject(pIAccount);
 
             MxKey pNewContactKey = new MxKey();
             pNewContactKey.ObjectName = TABLECONTACT;
@@ -991,27 +991,27 @@ namespace Valraria.Data {
                 }
             }
 
-            this.biw.Clear();
-            this.biw.Client_Id = pKey.Value1;
-            this.biw.Contact_Number = 0;
-            if (this.biw.Select(1)) {
-                this.biw.Delete();
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = pKey.Value1;
+            this.m_MaAcctObject.Contact_Number = 0;
+            if (this.m_MaAcctObject.Select(1)) {
+                this.m_MaAcctObject.Delete();
             }
 
-            MxAccess.nv(pIDetail);
-            MxAccess.nv(pIOppLink);
-            MxAccess.nv(pINotes);
-            MxAccess.nv(pILetters);
-            MxAccess.nv(pIAppointments);
-            MxAccess.nv(pIHotList);
-            MxAccess.nv(pIOpportunityTblWithNoParentRecord);
-            MxAccess.nv(pISCaseWithNoParentRecord);
-            MxAccess.nv(pIRowLevelRights);
-            MxAccess.nv(pCustomChildOfIndividualRecordsOnly);
-            MxAccess.nv(pCustomChildOfCompanyRecordOnly);
+            MxAccess.ReleaseComObject(pIDetail);
+            MxAccess.ReleaseComObject(pIOppLink);
+            MxAccess.ReleaseComObject(pINotes);
+            MxAccess.ReleaseComObject(pILetters);
+            MxAccess.ReleaseComObject(pIAppointments);
+            MxAccess.ReleaseComObject(pIHotList);
+            MxAccess.ReleaseComObject(pIOpportunityTblWithNoParentRecord);
+            MxAccess.ReleaseComObject(pISCaseWithNoParentRecord);
+            MxAccess.ReleaseComObject(pIRowLevelRights);
+            MxAccess.ReleaseComObject(pCustomChildOfIndividualRecordsOnly);
+            MxAccess.ReleaseComObject(pCustomChildOfCompanyRecordOnly);
 
             // update formula UDF
-            UdfAccess pUdfAccess = new UdfAccess(this.m_mgrlink, this.m_managerlink);
+            UdfAccess pUdfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
             pUdfAccess.CalculateAffectedFormulaUDFs(pNewContactKey.ToString(), new ArrayList());
 
             return pNewContactKey.ToString();
@@ -1025,13 +1025,13 @@ namespace Valraria.Data {
         [return: MarshalAs(UnmanagedType.U1)]
         public bool CheckMaxExchangeDistributionEnabled() {
             IDetailDefs pIDetailDefs;
-            pIDetailDefs = this.m_mgrlink.CreateObject(MaxTable.ipDetailDefs, this.m_managerlink) as IDetailDefs;
+            pIDetailDefs = this.m_pMaHost.CreateObject(MaxTable.ipDetailDefs, this.m_sLoginString) as IDetailDefs;
             pIDetailDefs.Clear();
             pIDetailDefs.SetEnumValue(MxForDetailDefs.s_DetailDefType, MxForDetailDefsOption.s_RCContact);
             pIDetailDefs.Type_Id = 59900;
             bool _exists = (pIDetailDefs.Select(0)) ? true : false;
             pIDetailDefs.Clear();
-            MxAccess.nv(pIDetailDefs);
+            MxAccess.ReleaseComObject(pIDetailDefs);
             return _exists;
         }
 
@@ -1066,29 +1066,29 @@ namespace Valraria.Data {
                 // remove related link in session data
                 this.RemoveRelatedLinkInSession(sKey);
 
-                this.biw.Clear();
-                AbEntry.SetAddressBookKeyFields(ref this.biw, sKey);
-                if (this.biw.Select(1)) {
-                    if (!this.biw.Delete()) {
+                this.m_MaAcctObject.Clear();
+                AbEntry.SetAddressBookKeyFields(ref this.m_MaAcctObject, sKey);
+                if (this.m_MaAcctObject.Select(1)) {
+                    if (!this.m_MaAcctObject.Delete()) {
                         throw new MxMaAccessDeleteException();
                     }
 
-                    this.bix.Clear();
-                    this.bix.Master_Table_Id = 1001;
-                    this.bix.Master_Data_Machine_Id = this.biw.Data_Machine_Id;
-                    this.bix.Master_Sequence_Number = this.biw.Sequence_Number;
-                    if (this.bix.Select(0)) {
+                    this.m_MaRowLevelRightsObject.Clear();
+                    this.m_MaRowLevelRightsObject.Master_Table_Id = 1001;
+                    this.m_MaRowLevelRightsObject.Master_Data_Machine_Id = this.m_MaAcctObject.Data_Machine_Id;
+                    this.m_MaRowLevelRightsObject.Master_Sequence_Number = this.m_MaAcctObject.Sequence_Number;
+                    if (this.m_MaRowLevelRightsObject.Select(0)) {
                         do {
-                            this.bix.Delete();
+                            this.m_MaRowLevelRightsObject.Delete();
                         }
-                        while (this.bix.GetNext());
-                        this.bix.EndSelect();
+                        while (this.m_MaRowLevelRightsObject.GetNext());
+                        this.m_MaRowLevelRightsObject.EndSelect();
                     }
                     this.DeleteAbEntryPhoto(sKey);
                 } else {
                     throw new MxFindObjectException();
                 }
-                this.biw.EndSelect();
+                this.m_MaAcctObject.EndSelect();
             } catch (COMException e1) {
                 throw new MxMaAccessComException(e1.ToString());
             }
@@ -1111,19 +1111,19 @@ namespace Valraria.Data {
             string default_StartupView = "";
 
             string sUserName = this.ReadLoggedInUser();
-            if (this.bit == null)
-                this.bit = new ConfigSettingAccess(this.m_mgrlink, this.m_managerlink);
+            if (this.m_cfgSettingAccess == null)
+                this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
 
             ConfigSettingList pReturnedConfigSettings = new ConfigSettingList();
             ConfigSetting pConfigSettingOption = new ConfigSetting();
             try {
-                this.bit.bProtectedCall = false;
-                pReturnedConfigSettings = this.bit.ReadList(
+                this.m_cfgSettingAccess.bProtectedCall = false;
+                pReturnedConfigSettings = this.m_cfgSettingAccess.ReadList(
                     MxSearchString.MakeAND(
                         MxSearchString.MakeEQ(MxForConfigSetting.s_ApplicationCode, ""),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_TaskCode, sUserName),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_KeyCode, MxForDefaultStartupView.s_CONTENT)));
-                this.bit.bProtectedCall = true;
+                this.m_cfgSettingAccess.bProtectedCall = true;
                 pConfigSettingOption = pReturnedConfigSettings[0];
             }
             catch (Exception) {
@@ -1145,19 +1145,19 @@ namespace Valraria.Data {
         /// </param>
         public void SetDefaultStartupViewOption(string option) {
             string sUserName = this.ReadLoggedInUser();
-            if (this.bit == null)
-                this.bit = new ConfigSettingAccess(this.m_mgrlink, this.m_managerlink);
+            if (this.m_cfgSettingAccess == null)
+                this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
 
             ConfigSettingList pReturnedConfigSettings = new ConfigSettingList();
             ConfigSetting pConfigSettingOption = new ConfigSetting();
             try {
-                this.bit.bProtectedCall = false;
-                pReturnedConfigSettings = this.bit.ReadList(
+                this.m_cfgSettingAccess.bProtectedCall = false;
+                pReturnedConfigSettings = this.m_cfgSettingAccess.ReadList(
                     MxSearchString.MakeAND(
                         MxSearchString.MakeEQ(MxForConfigSetting.s_ApplicationCode, ""),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_TaskCode, sUserName),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_KeyCode, MxForDefaultStartupView.s_CONTENT)));
-                this.bit.bProtectedCall = true;
+                this.m_cfgSettingAccess.bProtectedCall = true;
                 pConfigSettingOption = pReturnedConfigSettings[0];
             }
             catch (Exception) {
@@ -1171,13 +1171,13 @@ namespace Valraria.Data {
             try {
                 int iLocalSearchId = pConfigSettingOption.RecordId.m_iValue;
                 if (iLocalSearchId > 0) {
-                    this.bit.Update(pConfigSettingOption);
+                    this.m_cfgSettingAccess.Update(pConfigSettingOption);
                 } else {
-                    this.bit.Insert(pConfigSettingOption);
+                    this.m_cfgSettingAccess.Insert(pConfigSettingOption);
                 }
             }
             catch (Exception) {
-                this.bit.Insert(pConfigSettingOption);
+                this.m_cfgSettingAccess.Insert(pConfigSettingOption);
             }
         }
 
@@ -1186,19 +1186,19 @@ namespace Valraria.Data {
         /// </summary>
         public void SetDefaultStartupViewEmptyList() {
             string sUserName = this.ReadLoggedInUser();
-            if (this.bit == null)
-                this.bit = new ConfigSettingAccess(this.m_mgrlink, this.m_managerlink);
+            if (this.m_cfgSettingAccess == null)
+                this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
 
             ConfigSettingList pReturnedConfigSettings = new ConfigSettingList();
             ConfigSetting pConfigSettingOption = new ConfigSetting();
             try {
-                this.bit.bProtectedCall = false;
-                pReturnedConfigSettings = this.bit.ReadList(
+                this.m_cfgSettingAccess.bProtectedCall = false;
+                pReturnedConfigSettings = this.m_cfgSettingAccess.ReadList(
                     MxSearchString.MakeAND(
                         MxSearchString.MakeEQ(MxForConfigSetting.s_ApplicationCode, ""),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_TaskCode, sUserName),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_KeyCode, MxForDefaultStartupView.s_REQUESTTYPE)));
-                this.bit.bProtectedCall = true;
+                this.m_cfgSettingAccess.bProtectedCall = true;
                 pConfigSettingOption = pReturnedConfigSettings[0];
             }
             catch (Exception) {
@@ -1214,13 +1214,13 @@ namespace Valraria.Data {
             try {
                 int iLocalSearchId = pConfigSettingOption.RecordId.m_iValue;
                 if (iLocalSearchId > 0) {
-                    this.bit.Update(pConfigSettingOption);
+                    this.m_cfgSettingAccess.Update(pConfigSettingOption);
                 } else {
-                    this.bit.Insert(pConfigSettingOption);
+                    this.m_cfgSettingAccess.Insert(pConfigSettingOption);
                 }
             }
             catch (Exception) {
-                this.bit.Insert(pConfigSettingOption);
+                this.m_cfgSettingAccess.Insert(pConfigSettingOption);
             }
         }
     }

@@ -16,8 +16,8 @@ namespace Valraria.Data
 		/// </summary>
 		public void SaveDefaultStartupViewListFromThisSession(ArrayList listOfKeys)
 		{
-			BridaTix.IFavorites favoriteObject = paDataEngine.CreateObject("BridaTix.Favorites", paActivationContext) as IFavorites;
-			FavoriteListAccess newFavoriteListAccess = new FavoriteListAccess(paDataEngine, paActivationContext);
+			BridaTix.IFavorites favoriteObject = m_pMaHost.CreateObject("BridaTix.Favorites", m_sLoginString) as IFavorites;
+			FavoriteListAccess newFavoriteListAccess = new FavoriteListAccess(m_pMaHost, m_sLoginString);
 
 			string userId = ReadCurrentUserId();
 
@@ -49,7 +49,7 @@ namespace Valraria.Data
 				// Create the Favorite
 
 				FavoriteList newFavoriteList = new FavoriteList(new AbEntry().Key); //We have to use an AbEntry entry as the placeholder.
-				newFavoriteList.Initialize(paDataEngine, paActivationContext, fieldNamesResource);
+				newFavoriteList.Initialize(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 				newFavoriteList.Name.Value = "";
 				string currentUserId = User.ConstructKey(ReadCurrentUserId());
@@ -67,7 +67,7 @@ namespace Valraria.Data
 
 				// Save the last list in the Users table so we can recall it later
 				IUsers userdata = null;
-				userdata = paDataEngine.CreateObject("BridaTix.Users", paActivationContext) as IUsers;
+				userdata = m_pMaHost.CreateObject("BridaTix.Users", m_sLoginString) as IUsers;
 				try
 				{
 					userdata.Clear();
@@ -90,13 +90,13 @@ namespace Valraria.Data
 					// the caught exception.
 					throw new MxMaAccessReadException(userdata.GetLastEventDesc());
 				}
-				MxAccess.ReleaseObject(userdata);
+				MxAccess.ReleaseComObject(userdata);
 			}
 			catch (Exception ex)
 			{
 				throw new MxMaAccessReadException(favoriteObject.GetLastEventDesc());
 			}
-			MxAccess.ReleaseObject(favoriteObject);
+			MxAccess.ReleaseComObject(favoriteObject);
 		}
 
 		/// <summary>
@@ -108,7 +108,7 @@ namespace Valraria.Data
 			
 			// Read the key for the last fav that was used
 			IUsers userdata = null;
-			userdata = paDataEngine.CreateObject("BridaTix.Users", paActivationContext) as IUsers;
+			userdata = m_pMaHost.CreateObject("BridaTix.Users", m_sLoginString) as IUsers;
 
 			try
 			{
@@ -130,7 +130,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessReadException(userdata.GetLastEventDesc());
 			}
-			MxAccess.ReleaseObject(userdata);
+			MxAccess.ReleaseComObject(userdata);
 
 			return favListKey;
 		}
@@ -159,7 +159,7 @@ namespace Valraria.Data
 		{
 			string key = "";
 
-			SearchCatalogAccess sca = new SearchCatalogAccess(paDataEngine, paActivationContext);
+			SearchCatalogAccess sca = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 			sca.IgnoreDeletes = false;
 
 			int relatedTo;
@@ -203,9 +203,9 @@ namespace Valraria.Data
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -213,15 +213,15 @@ namespace Valraria.Data
 
 			try
 			{
-				bit.IgnoreDeletes = false;
+				m_cfgSettingAccess.IgnoreDeletes = false;
 
-				configItems = bit.ReadList(
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				// Indexing an empty result throws, and the catch then returns an empty key. "No
 				// row" and "read failure" therefore look the same to callers.
@@ -265,9 +265,9 @@ namespace Valraria.Data
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -276,14 +276,14 @@ namespace Valraria.Data
 			// Try to get any existing generic config object for side views.
 			try
 			{
-				bit.IgnoreDeletes = false;
+				m_cfgSettingAccess.IgnoreDeletes = false;
 
-				configItems = bit.ReadList(
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				// If no row exists, the catch starts a new setting with no record id, so the write
 				// below becomes an Insert.
@@ -313,11 +313,11 @@ namespace Valraria.Data
 				// place. Zero means it is new and gets inserted.
 				if (currentSettingsRecordId > 0)
 				{
-					bit.Update(defStartupView);
+					m_cfgSettingAccess.Update(defStartupView);
 				}
 				else
 				{
-					bit.Insert(defStartupView);
+					m_cfgSettingAccess.Insert(defStartupView);
 				}
 
 			}
@@ -325,7 +325,7 @@ namespace Valraria.Data
 			{
 				// If the Update or Insert throws, an Insert is attempted again. A second failure
 				// propagates to the caller.
-				bit.Insert(defStartupView);
+				m_cfgSettingAccess.Insert(defStartupView);
 			}
 		}
 
@@ -338,9 +338,9 @@ namespace Valraria.Data
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -348,14 +348,14 @@ namespace Valraria.Data
 
 			try
 			{
-				bit.IgnoreDeletes = false;
+				m_cfgSettingAccess.IgnoreDeletes = false;
 
-				configItems = bit.ReadList(
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				defStartupView = configItems[0];
 			}
@@ -395,9 +395,9 @@ namespace Valraria.Data
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -406,14 +406,14 @@ namespace Valraria.Data
 			// Try to get any existing config object for default search catalog.
 			try
 			{
-				bit.IgnoreDeletes = false;
+				m_cfgSettingAccess.IgnoreDeletes = false;
 
-				configItems = bit.ReadList(
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				defStartupView = configItems[0];
 			}
@@ -441,17 +441,17 @@ namespace Valraria.Data
 				int currentSettingsRecordId = defStartupView.RecordId.m_iValue;
 				if (currentSettingsRecordId > 0)
 				{
-					bit.Update(defStartupView);
+					m_cfgSettingAccess.Update(defStartupView);
 				}
 				else
 				{
-					bit.Insert(defStartupView);
+					m_cfgSettingAccess.Insert(defStartupView);
 				}
 
 			}
 			catch
 			{
-				bit.Insert(defStartupView);
+				m_cfgSettingAccess.Insert(defStartupView);
 			}
 		}
 
@@ -468,9 +468,9 @@ namespace Valraria.Data
 			bool defaultStartupViewExists = false;
 			bool defaultStartupViewCached = false;
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -478,8 +478,8 @@ namespace Valraria.Data
 
 			try
 			{
-				bit.IgnoreDeletes = false;
-				configItems = bit.ReadList(
+				m_cfgSettingAccess.IgnoreDeletes = false;
+				configItems = m_cfgSettingAccess.ReadList(
 								MxSearchString.MakeAND(
 										MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 										//We must limit our search by username because this isn't cached on a per-user
@@ -488,7 +488,7 @@ namespace Valraria.Data
 										//isn't the user whose astartup preferences are cached.
 										MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 										MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				defStartupView = configItems[0];
 			}
@@ -517,11 +517,11 @@ namespace Valraria.Data
 				//in.
 				try
 				{
-					bit.IgnoreDeletes = false;
+					m_cfgSettingAccess.IgnoreDeletes = false;
 					// This runs the same filter, but with ENHANCED_STARTUP_VIEW_OPTION_LASTLIST as
 					// the key code. If no row matches, indexing throws and the empty catch keeps
 					// the earlier defStartupView.
-					configItems = bit.ReadList(
+					configItems = m_cfgSettingAccess.ReadList(
 									MxSearchString.MakeAND(
 											MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 											//First, let's ensure that we do indeed have settings for the user we ARE
@@ -531,7 +531,7 @@ namespace Valraria.Data
 											//which is the only reason we would need to run any of this code in the first
 											//place. If we are using '-' and there are things cached, do not continue!
 											MxSearchString.MakeEQ(VERB_KEY, ENHANCED_STARTUP_VIEW_OPTION_LASTLIST)));
-					bit.IgnoreDeletes = true;
+					m_cfgSettingAccess.IgnoreDeletes = true;
 
 					defStartupView = configItems[0];
 				}
@@ -550,7 +550,7 @@ namespace Valraria.Data
 				else
 				{
 					AbEntry abEntry = new AbEntry();
-					FavoriteListAccess fla = new FavoriteListAccess(paDataEngine, paActivationContext);
+					FavoriteListAccess fla = new FavoriteListAccess(m_pMaHost, m_sLoginString);
 					
 					// With the parameterless overload this is null, so the favourite lists are
 					// read in whatever user context the access object uses by default.
@@ -584,7 +584,7 @@ namespace Valraria.Data
 				searchCatalogKey.Value = System.Convert.ToString(currentSearchCatalogID) + "," + MxPartialKeys.CONTACT_2;
 				string defaultStartupViewKey = searchCatalogKey.ToString();
 
-				SearchCatalogAccess sca = new SearchCatalogAccess(paDataEngine, paActivationContext);
+				SearchCatalogAccess sca = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 				foreach (SearchCatalog sc in sca.ReadList("", 0))
 					if (sc.m_key.ToString() == defaultStartupViewKey)
 					{
@@ -636,9 +636,9 @@ namespace Valraria.Data
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -646,14 +646,14 @@ namespace Valraria.Data
 
 			try
 			{
-				bit.IgnoreDeletes = false;
+				m_cfgSettingAccess.IgnoreDeletes = false;
 
-				configItems = bit.ReadList(
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				defStartupView = configItems[0];
 			}
@@ -683,7 +683,7 @@ namespace Valraria.Data
 				}
 				else if (defStartupView.StringValue.m_sValue.CompareTo(ENHANCED_STARTUP_VIEW_OPTION_LASTSEARCH) == 0)
 				{
-					SearchCatalogAccess sca = new SearchCatalogAccess(paDataEngine, paActivationContext);
+					SearchCatalogAccess sca = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 
 					int currentSearchCatalogKeyID = defStartupView.IntegerValue.m_iValue;
 					MxKey searchCatalogKey = new MxKey();
@@ -716,9 +716,9 @@ namespace Valraria.Data
 			string defaultSearchCatalogKey = "";
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -727,13 +727,13 @@ namespace Valraria.Data
 			// Try to get any existing generic config object for side views.
 			try
 			{
-				bit.IgnoreDeletes = false;
-				configItems = bit.ReadList(
+				m_cfgSettingAccess.IgnoreDeletes = false;
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				// Unlike ReadDefaultStartupView, this returns a key only in last-search mode.
 				// Favourite mode gives an empty string here.
@@ -770,24 +770,24 @@ namespace Valraria.Data
 		public void ClearDefaultStartupView()
 		{
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			// Try to get any existing config objects and soak them up into our collection.
 			ConfigSettingList configItems = new ConfigSettingList();
 			try
 			{
-				bit.IgnoreDeletes = false;
+				m_cfgSettingAccess.IgnoreDeletes = false;
 				// This reads every "com" row for the user. A read failure leaves the list empty,
 				// so nothing is deleted.
-				configItems = bit.ReadList(
+				configItems = m_cfgSettingAccess.ReadList(
 					MxSearchString.MakeAND(
 						MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 						MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 						MxSearchString.MakeEQ(VERB_KEY, "com")));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 			}
 			catch
 			{
@@ -799,7 +799,7 @@ namespace Valraria.Data
 				string defaultSearchCatalogKey = cs.m_key.ToString();
 				// Only the setting rows are deleted. The favourite lists and search catalogs they
 				// point to are kept.
-				bit.Delete(defaultSearchCatalogKey);
+				m_cfgSettingAccess.Delete(defaultSearchCatalogKey);
 			}
 		}
 		#endregion
@@ -816,7 +816,7 @@ namespace Valraria.Data
 
 			// Read the key for the last fav that was used
 			IUsers userdata = null;
-			userdata = paDataEngine.CreateObject("BridaTix.Users", paActivationContext) as IUsers;
+			userdata = m_pMaHost.CreateObject("BridaTix.Users", m_sLoginString) as IUsers;
 
 			try
 			{
@@ -838,7 +838,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessReadException(userdata.GetLastEventDesc());
 			}
-			MxAccess.ReleaseObject(userdata);
+			MxAccess.ReleaseComObject(userdata);
 
 			return favListKey;
 		}
@@ -854,7 +854,7 @@ namespace Valraria.Data
 
 			// Get the current Favorite List key
 			IUsers userdata = null;
-			userdata = paDataEngine.CreateObject("BridaTix.Users", paActivationContext) as IUsers;
+			userdata = m_pMaHost.CreateObject("BridaTix.Users", m_sLoginString) as IUsers;
 
 			try
 			{
@@ -878,7 +878,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessReadException(userdata.GetLastEventDesc());
 			}
-			MxAccess.ReleaseObject(userdata);
+			MxAccess.ReleaseComObject(userdata);
 		}
 
 		/// <summary>
@@ -888,7 +888,7 @@ namespace Valraria.Data
 		public void ClearDefaultStartupFavoriteList()
 		{
 			// Get the current Favorite List key
-			IUsers users = paDataEngine.CreateObject("BridaTix.Users", paActivationContext) as IUsers;
+			IUsers users = m_pMaHost.CreateObject("BridaTix.Users", m_sLoginString) as IUsers;
 
 			string userId = ReadCurrentUserId();
 
@@ -914,7 +914,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessReadException(users.GetLastEventDesc());
 			}
-			MxAccess.ReleaseObject(users);
+			MxAccess.ReleaseComObject(users);
 		}
 		#endregion
 
@@ -928,9 +928,9 @@ namespace Valraria.Data
 		{
 			string scKey = "";
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -939,13 +939,13 @@ namespace Valraria.Data
 			// Try to get any existing generic config object for side views.
 			try
 			{
-				bit.IgnoreDeletes = false;
-				configItems = bit.ReadList(
+				m_cfgSettingAccess.IgnoreDeletes = false;
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, VALUE_KEYCODE_CONFIG_DEF_SCAT_ID_4)));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				defSC = configItems[0];
 			}
@@ -979,9 +979,9 @@ namespace Valraria.Data
 				return;
 
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			ConfigSettingList configItems = new ConfigSettingList();
@@ -990,13 +990,13 @@ namespace Valraria.Data
 			// Try to get any existing generic config object for side views.
 			try
 			{
-				bit.IgnoreDeletes = false;
-				configItems = bit.ReadList(
+				m_cfgSettingAccess.IgnoreDeletes = false;
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, VALUE_KEYCODE_CONFIG_DEF_SCAT_ID_4)));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 
 				defSC = configItems[0];
 			}
@@ -1020,17 +1020,17 @@ namespace Valraria.Data
 				int currentSettingsRecordId = defSC.RecordId.m_iValue;
 				if (currentSettingsRecordId > 0)
 				{
-					bit.Update(defSC);
+					m_cfgSettingAccess.Update(defSC);
 				}
 				else
 				{
-					bit.Insert(defSC);
+					m_cfgSettingAccess.Insert(defSC);
 				}
 
 			}
 			catch
 			{
-				bit.Insert(defSC);
+				m_cfgSettingAccess.Insert(defSC);
 			}
 
 			// Save it in the generic config object.
@@ -1049,22 +1049,22 @@ namespace Valraria.Data
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
 			string userKey = ReadCurrentUserId();
 
-			if (bit == null)
+			if (m_cfgSettingAccess == null)
 			{
-				bit = new ConfigSettingAccess(paDataEngine, paActivationContext);
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			// Try to get any existing config objects and soak them up into our collection.
 			ConfigSettingList configItems = new ConfigSettingList();
 			try
 			{
-				bit.IgnoreDeletes = false;
-				configItems = bit.ReadList(
+				m_cfgSettingAccess.IgnoreDeletes = false;
+				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 												MxSearchString.MakeEQ(VERB_TASKCODE, userKey),
 												MxSearchString.MakeEQ(VERB_KEY, VALUE_KEYCODE_CONFIG_DEF_SCAT_ID_4)));
-				bit.IgnoreDeletes = true;
+				m_cfgSettingAccess.IgnoreDeletes = true;
 			}
 			catch
 			{
@@ -1074,7 +1074,7 @@ namespace Valraria.Data
 			foreach (ConfigSetting cs in configItems)
 			{
 				string defaultSearchCatalogKey = cs.m_key.ToString();
-				bit.Delete(defaultSearchCatalogKey);
+				m_cfgSettingAccess.Delete(defaultSearchCatalogKey);
 
 				// This is checked once per deleted row. After the first clear, later iterations
 				// may find the option gone and do nothing.

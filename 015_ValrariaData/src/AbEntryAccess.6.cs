@@ -229,7 +229,7 @@ namespace Valraria.Data
 			{
 				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					(abEntry1 as global::Valraria.Data.Company).CompanyName.m_sValue = (abEntry2 as global::Valraria.Data.Company).FieldViewValue("Title", this.nq).ToString();
+					(abEntry1 as global::Valraria.Data.Company).CompanyName.m_sValue = (abEntry2 as global::Valraria.Data.Company).FieldViewValue("Title", this.m_oObjectCulture).ToString();
 				}
 				else if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
@@ -405,8 +405,8 @@ namespace Valraria.Data
 		/// </summary>
 		internal void MergeAddresses(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doCopy, [MarshalAs(UnmanagedType.U1)] bool isDuplicate)
 		{
-			AddressAccess addressAccess = new AddressAccess(this.nr, this.pn);
-			addressAccess.nq = this.nq;
+			AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
+			addressAccess.m_oObjectCulture = this.m_oObjectCulture;
 			AddressList sourceAddresses = addressAccess.ReadList(MxSearchString.MakeKEY(abEntry2.m_key.ToString()), 0);
 			AddressList targetAddresses = addressAccess.ReadList(MxSearchString.MakeKEY(abEntry1.m_key.ToString()), 0);
 			if (sourceAddresses.Count > 0)
@@ -518,9 +518,9 @@ namespace Valraria.Data
 		/// </summary>
 		internal void MergeEmailUdfs(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doCopy)
 		{
-			UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
-			CultureInfo nq = this.nq;
-			udfAccess.nq = nq;
+			UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+			CultureInfo nq = this.m_oObjectCulture;
+			udfAccess.m_oObjectCulture = nq;
 			global::Valraria.Data.UdfDefinition udfDefinition = new global::Valraria.Data.UdfDefinition();
 			global::Valraria.Data.UdfDefinition udfDefinition2 = new global::Valraria.Data.UdfDefinition();
 			string text2 = abEntry2.m_key.ToString();

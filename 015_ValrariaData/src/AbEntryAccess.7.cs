@@ -14,10 +14,10 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyUdfFields(string sourceKey, string targetKey, string fieldType, bool includeAll, bool deleteSource)
         {
-          UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
-          udfAccess.nq = this.nq;
-          DetailFieldAccess detailFieldAccess = new DetailFieldAccess(this.nr, this.pn);
-          detailFieldAccess.nq = this.nq;
+          UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+          udfAccess.m_oObjectCulture = this.m_oObjectCulture;
+          DetailFieldAccess detailFieldAccess = new DetailFieldAccess(this.m_pMaHost, this.m_sLoginString);
+          detailFieldAccess.m_oObjectCulture = this.m_oObjectCulture;
           new UdfDefinitionList();
           new UdfDefinition();
           UdfDefinitionList udfDefinitionList = !(fieldType.ToUpper() == StringLookup.coe(30054)) ? detailFieldAccess.ReadUdfDefinitionAndUdfList(sourceKey, includeAll) : udfAccess.ReadUdfDefinitionAndUdfList(sourceKey, includeAll);
@@ -122,8 +122,8 @@ namespace Valraria.Data
 
         internal void CopyAppointments(string sourceKey, string targetKey, string clientId, int contactNumber, bool copyAll, bool deleteSource)
         {
-          AppointmentAccess appointmentAccess = new AppointmentAccess(this.nr, this.pn);
-          appointmentAccess.nq = this.nq;
+          AppointmentAccess appointmentAccess = new AppointmentAccess(this.m_pMaHost, this.m_sLoginString);
+          appointmentAccess.m_oObjectCulture = this.m_oObjectCulture;
           string str = "";
           AppointmentList appointmentList1 = appointmentAccess.ReadListSpecial(str, str, sourceKey, str, str, false, 0);
           new Appointment();
@@ -184,7 +184,7 @@ namespace Valraria.Data
 
         internal void CopyOppLinks(string sourceKey, string targetKey, int linkType)
         {
-          maca.IOppLink oppLink = this.nr.CreateObject(StringLookup.coe(82891), this.pn) as maca.IOppLink;
+          maca.IOppLink oppLink = this.m_pMaHost.CreateObject(StringLookup.coe(82891), this.m_sLoginString) as maca.IOppLink;
           MxKey mxKey1 = new MxKey(sourceKey);
           string opp_id = mxKey1.Value1;
           // Value2 must be numeric. This conversion sits outside the try, so a bad source key
@@ -232,7 +232,7 @@ namespace Valraria.Data
               while (oppLink.GetNext());
               oppLink.EndSelect();
             }
-            MxAccess.nv(oppLink);
+            MxAccess.ReleaseComObject(oppLink);
           }
           catch (Exception)
           {
@@ -241,8 +241,8 @@ namespace Valraria.Data
 
         internal void CopyTasks(string sourceKey, string targetKey, string clientId, int contactNumber, bool copyAll, bool deleteSource)
         {
-          TaskAccess taskAccess = new TaskAccess(this.nr, this.pn);
-          taskAccess.nq = this.nq;
+          TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
+          taskAccess.m_oObjectCulture = this.m_oObjectCulture;
           string mkey = MxSearchString.MakeKEY(sourceKey);
           TaskList taskList = taskAccess.ReadList(mkey, 0);
           new Task();
@@ -288,10 +288,10 @@ namespace Valraria.Data
 
         internal void CopyActionPlanAppointments(string sourceKey, string targetKey, string clientId, int contactNumber, bool copyAll, bool deleteSource)
         {
-          AppointmentAccess appointmentAccess = new AppointmentAccess(this.nr, this.pn);
-          appointmentAccess.nq = this.nq;
-          ActionPlanAccess actionPlanAccess = new ActionPlanAccess(this.nr, this.pn);
-          actionPlanAccess.nq = this.nq;
+          AppointmentAccess appointmentAccess = new AppointmentAccess(this.m_pMaHost, this.m_sLoginString);
+          appointmentAccess.m_oObjectCulture = this.m_oObjectCulture;
+          ActionPlanAccess actionPlanAccess = new ActionPlanAccess(this.m_pMaHost, this.m_sLoginString);
+          actionPlanAccess.m_oObjectCulture = this.m_oObjectCulture;
           ActionPlanList actionPlanList = actionPlanAccess.ReadList(sourceKey);
           TaskList taskList = new TaskList();
           ArrayList arrayList1 = new ArrayList();
@@ -394,32 +394,32 @@ namespace Valraria.Data
 
         internal void CopyContactRecords(string sourceClientId, int sourceContactNumber, string targetClientId, ref int targetContactNumber, maca.IDetail detail, maca.IRowLevelRights rowLevelRights, maca.IOppLink oppLink, maca.INotes notes, maca.ILetters letters, maca.IAppointments appointments, maca.IHotList hotList, maca.IOpportunityTbl opportunityTbl, maca.ICSCase csCase, maca.ICustomChild customChild1, maca.ICustomChild customChild2, bool isMove)
         {
-          UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
-          this.account.Clear();
-          this.account.Client_Id = sourceClientId;
-          this.account.Contact_Number = sourceContactNumber;
-          if (this.account.Select(1))
+          UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+          this.m_MaAcctObject.Clear();
+          this.m_MaAcctObject.Client_Id = sourceClientId;
+          this.m_MaAcctObject.Contact_Number = sourceContactNumber;
+          if (this.m_MaAcctObject.Select(1))
           {
-            int dataMachineId = this.account.Data_Machine_Id;
-            int sequenceNumber = this.account.Sequence_Number;
-            this.account.Client_Id = targetClientId;
+            int dataMachineId = this.m_MaAcctObject.Data_Machine_Id;
+            int sequenceNumber = this.m_MaAcctObject.Sequence_Number;
+            this.m_MaAcctObject.Client_Id = targetClientId;
             int newNumber = targetContactNumber;
             // A requested number of zero or less is sent as 0. The number read back after Insert
             // is returned through the ref parameter, so the caller gets the number actually
             // stored.
             if (newNumber <= 0)
-              this.account.Contact_Number = 0;
+              this.m_MaAcctObject.Contact_Number = 0;
             else
-              this.account.Contact_Number = newNumber;
+              this.m_MaAcctObject.Contact_Number = newNumber;
             // The old machine and sequence ids are saved before these are zeroed, and the new ones
             // are read after Insert. bky receives both pairs.
-            this.account.Data_Machine_Id = 0;
-            this.account.Sequence_Number = 0;
-            if (this.account.Insert())
+            this.m_MaAcctObject.Data_Machine_Id = 0;
+            this.m_MaAcctObject.Sequence_Number = 0;
+            if (this.m_MaAcctObject.Insert())
             {
-              targetContactNumber = this.account.Contact_Number;
-              int num1 = this.account.Data_Machine_Id;
-              int num2 = this.account.Sequence_Number;
+              targetContactNumber = this.m_MaAcctObject.Contact_Number;
+              int num1 = this.m_MaAcctObject.Data_Machine_Id;
+              int num2 = this.m_MaAcctObject.Sequence_Number;
               // The order of these calls is kept as written. The new contact's number is only
               // known after the insert above.
               this.bkw(58850, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
@@ -454,11 +454,11 @@ namespace Valraria.Data
           // runs whether or not the insert above succeeded.
           if (isMove)
           {
-            this.account.Clear();
-            this.account.Client_Id = sourceClientId;
-            this.account.Contact_Number = sourceContactNumber;
-            if (this.account.Select(1))
-              this.account.Delete();
+            this.m_MaAcctObject.Clear();
+            this.m_MaAcctObject.Client_Id = sourceClientId;
+            this.m_MaAcctObject.Contact_Number = sourceContactNumber;
+            if (this.m_MaAcctObject.Select(1))
+              this.m_MaAcctObject.Delete();
           }
         }
 
@@ -526,7 +526,7 @@ namespace Valraria.Data
               contact2.ReadAccess.m_sValue = individual.ReadAccess.m_sValue;
             }
           }
-          User loggedInUser = this.GetLoggedInUser(this.pn);
+          User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
           // Users without public-entry rights become owner and reader of the new contact,
           // overriding the values inherited from the target.
           if (!loggedInUser.Rights.AllowPublicEntries.Value)
@@ -544,9 +544,9 @@ namespace Valraria.Data
           }
           else
           {
-            if (this.entityRightsAccess == null)
-              this.entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
-            this.Insert((AbEntry) contact1, StringLookup.coe(73405), this.entityRightsAccess.Read(targetKey));
+            if (this.m_entityRightsAccess == null)
+              this.m_entityRightsAccess = new EntityRightsAccess(this.m_pMaHost, this.m_sLoginString);
+            this.Insert((AbEntry) contact1, StringLookup.coe(73405), this.m_entityRightsAccess.Read(targetKey));
           }
           string sNewClientId = contact1.m_key.ToString();
           // UDFs are copied twice, once for each field type.
@@ -567,8 +567,8 @@ namespace Valraria.Data
             string sNewParentKey = contact1.m_key.ToString();
             strAdrKey = this.bjp(sourceKey, sNewParentKey, 0, false);
           }
-          AddressAccess addressAccess = new AddressAccess(this.nr, this.pn);
-          addressAccess.nq = this.nq;
+          AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
+          addressAccess.m_oObjectCulture = this.m_oObjectCulture;
           string mkey3 = MxSearchString.MakeKEY(sourceKey);
           AddressList addressList = addressAccess.ReadList(mkey3, 0);
           if (addressList.Count > 0)
@@ -639,10 +639,10 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyUdfValues(string sourceKey, string targetKey, string fieldType, bool includeAll, bool deleteSource)
         {
-          UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
-          udfAccess.nq = this.nq;
-          DetailFieldAccess detailFieldAccess = new DetailFieldAccess(this.nr, this.pn);
-          detailFieldAccess.nq = this.nq;
+          UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+          udfAccess.m_oObjectCulture = this.m_oObjectCulture;
+          DetailFieldAccess detailFieldAccess = new DetailFieldAccess(this.m_pMaHost, this.m_sLoginString);
+          detailFieldAccess.m_oObjectCulture = this.m_oObjectCulture;
           new UdfDefinitionList();
           new UdfDefinition();
           UdfDefinitionList udfDefinitionList = !(fieldType.ToUpper() == StringLookup.coe(30054)) ? detailFieldAccess.ReadUdfDefinitionAndUdfList(sourceKey, includeAll) : udfAccess.ReadUdfDefinitionAndUdfList(sourceKey, includeAll);
@@ -685,8 +685,8 @@ namespace Valraria.Data
         /// </summary>
         internal void ReplaceAppointmentEntryKey(string oldKey, string newKey)
         {
-          AppointmentAccess appointmentAccess = new AppointmentAccess(this.nr, this.pn);
-          appointmentAccess.nq = this.nq;
+          AppointmentAccess appointmentAccess = new AppointmentAccess(this.m_pMaHost, this.m_sLoginString);
+          appointmentAccess.m_oObjectCulture = this.m_oObjectCulture;
           string str1 = "";
           AppointmentList appointmentList1 = appointmentAccess.ReadListSpecial(str1, str1, oldKey, str1, str1, false, 0);
           new Appointment();
@@ -721,8 +721,8 @@ namespace Valraria.Data
         /// </summary>
         internal void UpdateTaskParentKeys(string sourceKey, string newParentKey, string clientId, int contactNumber)
         {
-          TaskAccess taskAccess = new TaskAccess(this.nr, this.pn);
-          taskAccess.nq = this.nq;
+          TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
+          taskAccess.m_oObjectCulture = this.m_oObjectCulture;
           string mkey = MxSearchString.MakeKEY(sourceKey);
           TaskList taskList = taskAccess.ReadList(mkey, 0);
           new Task();

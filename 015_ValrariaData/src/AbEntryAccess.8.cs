@@ -23,13 +23,13 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyActivity( string fromKey,string toKey,bool bDeleteSource)
         {
-            User loggedInUser = this.GetLoggedInUser(this.m_sSPID);
+            User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
             
             // Without the DocumentInsert right, the method returns before creating the COM object,
             // so there is nothing to release.
             if(!loggedInUser.Rights.DocumentInsert.Value)
                 return;
-            BridaTix.ILetters ActivityObj = this.m_MaConnection.CreateObject("ILetters", this.m_sSPID) as BridaTix.ILetters;
+            BridaTix.ILetters ActivityObj = this.m_pMaHost.CreateObject("ILetters", this.m_sLoginString) as BridaTix.ILetters;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -110,7 +110,7 @@ namespace Valraria.Data
                     ActivityObj.EndSelect();
                 }
                 // The release sits inside the try, so an exception skips it.
-                MxAccess.ReleaseMaObject(ActivityObj);
+                MxAccess.ReleaseComObject(ActivityObj);
             }
             catch (Exception ex)
             {
@@ -123,7 +123,7 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyProjects(string fromKey, string toKey)
         {
-            BridaTix.IActionPlanTbl actionPlanTblObj = this.m_MaConnection.CreateObject("IActionPlanTbl", this.m_sSPID) as BridaTix.IActionPlanTbl;
+            BridaTix.IActionPlanTbl actionPlanTblObj = this.m_pMaHost.CreateObject("IActionPlanTbl", this.m_sLoginString) as BridaTix.IActionPlanTbl;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -165,7 +165,7 @@ namespace Valraria.Data
             {
                 //Note: Don't want to fail the main operation if there is an exception here
             }
-            MxAccess.ReleaseMaObject(actionPlanTblObj);
+            MxAccess.ReleaseComObject(actionPlanTblObj);
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Valraria.Data
         /// <param name="toKey"></param>
         internal void CopySavedQuotes(string fromKey, string toKey)
         {
-            BridaTix.IOrderInfo orderInfo = this.m_MaConnection.CreateObject("IOrderInfo", this.m_sSPID) as BridaTix.IOrderInfo;
+            BridaTix.IOrderInfo orderInfo = this.m_pMaHost.CreateObject("IOrderInfo", this.m_sLoginString) as BridaTix.IOrderInfo;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -216,7 +216,7 @@ namespace Valraria.Data
             {
                 //Note: Don't want to fail the main operation if there is an exception here
             }
-            MxAccess.ReleaseMaObject(orderInfo);
+            MxAccess.ReleaseComObject(orderInfo);
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace Valraria.Data
         {
             string strNewAddressKey = "";
 
-            AddressAccess addressAccessLogic = new AddressAccess(this.m_MaConnection, this.m_sSPID);
+            AddressAccess addressAccessLogic = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
             addressAccessLogic.h_CultureInfo = this.h_CultureInfo;
 
             AddressList addressList = addressAccessLogic.ReadList(MxSearchString.MakeKEY(fromKey), 0);
@@ -303,12 +303,12 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyNote(string fromKey, string toKey, string notePrefix, bool bDeleteSource)
         {
-            User loggedInUser = this.GetLoggedInUser(this.m_sSPID);
+            User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
             // Without the NoteInsert right, nothing is copied or deleted. The method returns
             // before any object is created.
             if (!loggedInUser.Rights.NoteInsert.Value) return;
 
-            BridaTix.INotes externalNotesObj = this.m_MaConnection.CreateObject("INotes", this.m_sSPID) as BridaTix.INotes;
+            BridaTix.INotes externalNotesObj = this.m_pMaHost.CreateObject("INotes", this.m_sLoginString) as BridaTix.INotes;
             BridaTix.INotes noteObj = externalNotesObj;
 
             MxKey fromMxKey = new MxKey(fromKey);
@@ -402,7 +402,7 @@ namespace Valraria.Data
                 } while(noteObj.GetNext());
                 noteObj.EndSelect();
             }
-            MxAccess.ReleaseMaObject(noteObj);
+            MxAccess.ReleaseComObject(noteObj);
         }
         internal void CopyOpportunity(string fromKey, string toKey, bool bDeleteSource)
         {
@@ -410,7 +410,7 @@ namespace Valraria.Data
 
             MxKey fromMxKey = new MxKey(fromKey);
             MxKey toMxKey = new MxKey(toKey);
-            BridaTix.IOppLink oppLinkObj = this.m_MaConnection.CreateObject("IOppLink", this.m_sSPID) as BridaTix.IOppLink;
+            BridaTix.IOppLink oppLinkObj = this.m_pMaHost.CreateObject("IOppLink", this.m_sLoginString) as BridaTix.IOppLink;
             // The keys are parsed with Int32.Parse outside any try, so a malformed key number
             // throws to the caller.
             OppLinkCopy(fromMxKey.Value1, Int32.Parse(fromMxKey.Value2), toMxKey.Value1, Int32.Parse(toMxKey.Value2), oppLinkObj, bDeleteSource);
@@ -421,7 +421,7 @@ namespace Valraria.Data
         /// </summary>
         public string CopyCSCases(string sourceKey, string targetKey, bool deleteSource, ArrayList options, bool isFromAB, bool isDuplicate)
         {
-            CSCaseAccess CSCaseLogic = new CSCaseAccess(this.m_MaConnection, this.m_sSPID);
+            CSCaseAccess CSCaseLogic = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
             CSCaseLogic.h_CultureInfo = this.h_CultureInfo;
             string Sourcekey = MxSearchString.MakeKEY(sourceKey);
             CSCaseList csList = CSCaseLogic.ReadList(Sourcekey, 0);
@@ -489,7 +489,7 @@ namespace Valraria.Data
                     CSCaseLogic.Insert(toCs);
 
                     //Update the Contact Monitoring User list
-                    UserAccess userAccessLogic = new UserAccess(this.m_MaConnection, this.m_sSPID);
+                    UserAccess userAccessLogic = new UserAccess(this.m_pMaHost, this.m_sLoginString);
                     userAccessLogic.h_CultureInfo = this.h_CultureInfo;
                     UserList monitoringUserList = userAccessLogic.ReadCaseMonitoringUserList(fromKeyCs);
 
@@ -561,7 +561,7 @@ namespace Valraria.Data
         /// </summary>
         public string CopyOpportunities(string sourceKey, string targetKey, bool deleteSource, ArrayList options, bool resetStatusToNew, bool isDuplicate)
         {
-            OpportunityAccess opportunityLogic = new OpportunityAccess(this.m_MaConnection, this.m_sSPID);
+            OpportunityAccess opportunityLogic = new OpportunityAccess(this.m_pMaHost, this.m_sLoginString);
             opportunityLogic.h_CultureInfo = this.h_CultureInfo;
             string Sourcekey = MxSearchString.MakeKEY(sourceKey);
             OpportunityList oppList = opportunityLogic.ReadList(Sourcekey, 0);
@@ -587,7 +587,7 @@ namespace Valraria.Data
                 }
             }
 
-            UserAccess userAccessLogic = new UserAccess(this.m_MaConnection, this.m_sSPID);
+            UserAccess userAccessLogic = new UserAccess(this.m_pMaHost, this.m_sLoginString);
             userAccessLogic.h_CultureInfo = this.h_CultureInfo;
 
             Opportunity fromKeyOpportunity = new Opportunity();
@@ -689,8 +689,8 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyCustomChildren(string fromKey, string toKey, bool bDeleteSource)
         {
-            BridaTix.ICustomChild sourceChildObj = this.m_MaConnection.CreateObject("ICustomChild", this.m_sSPID) as BridaTix.ICustomChild;
-            BridaTix.ICustomChild targetChildObj = this.m_MaConnection.CreateObject("ICustomChild", this.m_sSPID) as BridaTix.ICustomChild;
+            BridaTix.ICustomChild sourceChildObj = this.m_pMaHost.CreateObject("ICustomChild", this.m_sLoginString) as BridaTix.ICustomChild;
+            BridaTix.ICustomChild targetChildObj = this.m_pMaHost.CreateObject("ICustomChild", this.m_sLoginString) as BridaTix.ICustomChild;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromClientId = fromMxKey.Value1;
             int fromClientNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -834,8 +834,8 @@ namespace Valraria.Data
 
                 sourceChildObj.EndSelect();
             }
-            MxAccess.ReleaseMaObject(sourceChildObj);
-            MxAccess.ReleaseMaObject(targetChildObj);
+            MxAccess.ReleaseComObject(sourceChildObj);
+            MxAccess.ReleaseComObject(targetChildObj);
 
             // Links, notes and activities are copied only after both cursors are released. Each of
             // these calls opens its own objects, and the key lists already hold everything they
@@ -856,7 +856,7 @@ namespace Valraria.Data
         internal void CopyContactLinks(string fromKey, string toKey)
         {
 
-            BridaTix.ICSCase csCaseObj = this.m_MaConnection.CreateObject("ICSCase", this.m_sSPID) as BridaTix.ICSCase;
+            BridaTix.ICSCase csCaseObj = this.m_pMaHost.CreateObject("ICSCase", this.m_sLoginString) as BridaTix.ICSCase;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -894,7 +894,7 @@ namespace Valraria.Data
 
                     csCaseObj.EndSelect();
                 }
-                MxAccess.ReleaseMaObject(csCaseObj);
+                MxAccess.ReleaseComObject(csCaseObj);
             }
             catch (Exception ex)
             {
@@ -908,7 +908,7 @@ namespace Valraria.Data
         internal void CopyContactOpportunity(string fromKey, string toKey)
         {
 
-            BridaTix.IOpportunity oppObj = this.m_MaConnection.CreateObject("IOpportunity", this.m_sSPID) as BridaTix.IOpportunity;
+            BridaTix.IOpportunity oppObj = this.m_pMaHost.CreateObject("IOpportunity", this.m_sLoginString) as BridaTix.IOpportunity;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -946,7 +946,7 @@ namespace Valraria.Data
 
                     oppObj.EndSelect();
                 }
-                MxAccess.ReleaseMaObject(oppObj);
+                MxAccess.ReleaseComObject(oppObj);
             }
             catch (Exception ex)
             {
@@ -959,7 +959,7 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyContactOppLink(string fromKey, string toKey)
         {
-            BridaTix.IOppLink oppLinkObj = this.m_MaConnection.CreateObject("IOppLink", this.m_sSPID) as BridaTix.IOppLink;
+            BridaTix.IOppLink oppLinkObj = this.m_pMaHost.CreateObject("IOppLink", this.m_sLoginString) as BridaTix.IOppLink;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -1018,7 +1018,7 @@ namespace Valraria.Data
 
                     oppLinkObj.EndSelect();
                 }
-                MxAccess.ReleaseMaObject(oppLinkObj);
+                MxAccess.ReleaseComObject(oppLinkObj);
             }
             catch (Exception ex)
             {
@@ -1031,7 +1031,7 @@ namespace Valraria.Data
         /// </summary>
         internal void CopyContactOppLinkAddress(string fromKey, string toKey, bool bDeleteSource)
         {
-            BridaTix.IOppLink oppLinkObj = this.m_MaConnection.CreateObject("IOppLink", this.m_sSPID) as BridaTix.IOppLink;
+            BridaTix.IOppLink oppLinkObj = this.m_pMaHost.CreateObject("IOppLink", this.m_sLoginString) as BridaTix.IOppLink;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -1091,7 +1091,7 @@ namespace Valraria.Data
 
                     oppLinkObj.EndSelect();
                 }
-                MxAccess.ReleaseMaObject(oppLinkObj);
+                MxAccess.ReleaseComObject(oppLinkObj);
             }
             catch (Exception ex)
             {

@@ -30,43 +30,43 @@ namespace Valraria.Data
 					// Unless Assigned_To equals lookup string 25254 (case-insensitive), the
 					// account manager is shown instead of a shared-user list; the rights table is
 					// read only on a match.
-					if (0 != String.Compare(account.Assigned_To, StringLookup.GetString(25254), true))
+					if (0 != String.Compare(m_MaAcctObject.Assigned_To, StringLookup.GetString(25254), true))
 					{
-						entry.AccountManager.m_sValue  = User.ToUserKey(account.Assigned_To);
+						entry.AccountManager.m_sValue  = User.ToUserKey(m_MaAcctObject.Assigned_To);
 						return GetFieldDisplayValue( entry.AccountManager);
 					}
 
 					// columnAccess is created once and kept on the instance, so later calls reuse
 					// it.
-					if(null == columnAccess)
+					if(null == m_csAccess)
 					{
-						columnAccess = new ColumnSetupAccess(m_ApplicationHost, m_LoggedOnProgramName);
+						m_csAccess = new ColumnSetupAccess(m_pMaHost, m_sLoginString);
 					}
-					Hashtable UsersAndGroups = columnAccess.GetUsersAndGroupsHash();
+					Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 				
 					System.Text.StringBuilder sb = new System.Text.StringBuilder();
 					List<String>  sharedUserList = new List<string>();
 					// rowRights is an instance member shared with other queries, so it is cleared
 					// before the filter is set. Otherwise earlier criteria would still apply to
 					// this Select.
-					rowRights.Clear();
-					rowRights.Master_Table_Id = 1001;
-					rowRights.Master_Data_Machine_Id = account.Data_Machine_Id;
-					rowRights.Master_Sequence_Number = account.Sequence_Number;
+					m_MaRowLevelRightsObject.Clear();
+					m_MaRowLevelRightsObject.Master_Table_Id = 1001;
+					m_MaRowLevelRightsObject.Master_Data_Machine_Id = m_MaAcctObject.Data_Machine_Id;
+					m_MaRowLevelRightsObject.Master_Sequence_Number = m_MaAcctObject.Sequence_Number;
 
 					// EndSelect is reached only when Select returned true. Owner ids missing from
 					// UsersAndGroups are skipped, so the list may be empty.
-					if(rowRights.Select(0))
+					if(m_MaRowLevelRightsObject.Select(0))
 					{
 						do
 						{
-							String owner_id = User.ToUserKey(rowRights.Owner_Id);
+							String owner_id = User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id);
 							if(UsersAndGroups.ContainsKey(owner_id))
 							{
 								sharedUserList.Add(UsersAndGroups[owner_id].ToString());
 							}
-						} while(rowRights.GetNext());
-						rowRights.EndSelect();
+						} while(m_MaRowLevelRightsObject.GetNext());
+						m_MaRowLevelRightsObject.EndSelect();
 					}
 
 					// Names are sorted before joining, so the text does not depend on row order;
@@ -85,11 +85,11 @@ namespace Valraria.Data
 				}
 				else
 				{
-					if(null == columnAccess)
+					if(null == m_csAccess)
 					{
-						columnAccess = new ColumnSetupAccess(m_ApplicationHost, m_LoggedOnProgramName);
+						m_csAccess = new ColumnSetupAccess(m_pMaHost, m_sLoginString);
 					}
-					Hashtable UsersAndGroups = columnAccess.GetUsersAndGroupsHash();
+					Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 
 					// fieldValue is split on every character of lookup string 23065, and empty
 					// pieces are dropped. Ids not found in UsersAndGroups are left out, and input
@@ -117,33 +117,33 @@ namespace Valraria.Data
 				{
 					// Owner is empty for a non-private record (Private == 0); otherwise it holds
 					// the owner's user key.
-					if(0 == account.Private)
+					if(0 == m_MaAcctObject.Private)
 					{
 						entry.Owner.m_sValue = "";
 					}
 					else
 					{
-						entry.Owner.m_sValue = User.ToUserKey(account.Owner_Id);
+						entry.Owner.m_sValue = User.ToUserKey(m_MaAcctObject.Owner_Id);
 					}
 				
-					if(null == entityRightsAccess)
+					if(null == m_entityRightsAccess)
 					{
-						entityRightsAccess = new EntityRightsAccess(m_ApplicationHost, m_LoggedOnProgramName);
+						m_entityRightsAccess = new EntityRightsAccess(m_pMaHost, m_sLoginString);
 					}
 
 					// The full-read-access result is stored on entry before GetPrivateItemValue,
 					// because that call reads it.
-					entry.m_FullReadAccessRights = entityRightsAccess.HasFullReadAccess_Specified(
+					entry.m_FullReadAccessRights = m_entityRightsAccess.HasFullReadAccess_Specified(
               1, 
-						account.Data_Machine_Id, account.Sequence_Number, account.ReadPriv, 
-						account.ReadOnly_Id, account.Private, account.Owner_Id);
+						m_MaAcctObject.Data_Machine_Id, m_MaAcctObject.Sequence_Number, m_MaAcctObject.ReadPriv, 
+						m_MaAcctObject.ReadOnly_Id, m_MaAcctObject.Private, m_MaAcctObject.Owner_Id);
 
-					if(null == columnAccess)
+					if(null == m_csAccess)
 					{
-						columnAccess = new ColumnSetupAccess(m_ApplicationHost, m_LoggedOnProgramName);
+						m_csAccess = new ColumnSetupAccess(m_pMaHost, m_sLoginString);
 					}
 
-					Hashtable UsersAndGroups = columnAccess.GetUsersAndGroupsHash();
+					Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 					
 					Column columnProc = new Column();
 					String ownerStr = columnProc.GetPrivateItemValue(
@@ -156,12 +156,12 @@ namespace Valraria.Data
 				}
 				else
 				{
-					if(null == columnAccess)
+					if(null == m_csAccess)
 					{
-						columnAccess = new ColumnSetupAccess(m_ApplicationHost, m_LoggedOnProgramName);
+						m_csAccess = new ColumnSetupAccess(m_pMaHost, m_sLoginString);
 					}
 
-					Hashtable UsersAndGroups = columnAccess.GetUsersAndGroupsHash();
+					Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 
 					String[] users = Convert.ToString(fieldValue).Split(StringLookup.GetString(23065).ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
 
@@ -186,44 +186,44 @@ namespace Valraria.Data
 				{
 					// ReadAccess holds a user key only when both Private and ReadPriv are
 					// non-zero.
-					if(0 == account.Private)
+					if(0 == m_MaAcctObject.Private)
 					{
 						entry.ReadAccess.m_sValue = "";
 					}
-					else if(0 == account.ReadPriv)
+					else if(0 == m_MaAcctObject.ReadPriv)
 					{
 						entry.ReadAccess.m_sValue = "";
 					}	
 					else
 					{
-						entry.ReadAccess.m_sValue = User.ToUserKey(account.ReadOnly_Id);
+						entry.ReadAccess.m_sValue = User.ToUserKey(m_MaAcctObject.ReadOnly_Id);
 					}
 
             // This test uses account.ReadOnly_Id, not the value set above. Only when it equals
             // lookup string 25254 (case-insensitive) is the rights path used, and a null result
             // from it becomes "".
-            if(0 != String.Compare(account.ReadOnly_Id,StringLookup.GetString(25254),true))
+            if(0 != String.Compare(m_MaAcctObject.ReadOnly_Id,StringLookup.GetString(25254),true))
 					{
 						returnString = GetFieldDisplayValue( entry.ReadAccess);
 					}
 					else
 					{
-						if(null == entityRightsAccess)
+						if(null == m_entityRightsAccess)
 						{
-							entityRightsAccess = new EntityRightsAccess(m_ApplicationHost, m_LoggedOnProgramName);
+							m_entityRightsAccess = new EntityRightsAccess(m_pMaHost, m_sLoginString);
 						}
 
-						entry.m_FullReadAccessRights = entityRightsAccess.HasFullReadAccess_Specified(
+						entry.m_FullReadAccessRights = m_entityRightsAccess.HasFullReadAccess_Specified(
 							1, 
-							account.Data_Machine_Id, account.Sequence_Number, account.ReadPriv, 
-							account.ReadOnly_Id, account.Private, account.Owner_Id);
+							m_MaAcctObject.Data_Machine_Id, m_MaAcctObject.Sequence_Number, m_MaAcctObject.ReadPriv, 
+							m_MaAcctObject.ReadOnly_Id, m_MaAcctObject.Private, m_MaAcctObject.Owner_Id);
 
-						if(null == columnAccess)
+						if(null == m_csAccess)
 						{
-							columnAccess = new ColumnSetupAccess(m_ApplicationHost, m_LoggedOnProgramName);
+							m_csAccess = new ColumnSetupAccess(m_pMaHost, m_sLoginString);
 						}
 
-						Hashtable UsersAndGroups = columnAccess.GetUsersAndGroupsHash();
+						Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 	
 						Column columnProc = new Column();
 						String ownerStr = columnProc.GetSelectypeItemValue(
@@ -237,12 +237,12 @@ namespace Valraria.Data
 				else
 				{
 					// Same split and lookup as the shared-user branch; the result is not sorted.
-					if(null == columnAccess)
+					if(null == m_csAccess)
 					{
-						columnAccess = new ColumnSetupAccess(m_ApplicationHost, m_LoggedOnProgramName);
+						m_csAccess = new ColumnSetupAccess(m_pMaHost, m_sLoginString);
 					}
 
-					Hashtable UsersAndGroups = columnAccess.GetUsersAndGroupsHash();
+					Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 
 					String[] users = Convert.ToString(fieldValue).Split(StringLookup.GetString(23065).ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
 
@@ -282,27 +282,27 @@ namespace Valraria.Data
 				// Each of the four record types takes the company name from a different column:
 				// Name, Firm, Company_Name or Individual_Firm. Any other type leaves the result
 				// "".
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
-					String sCompanyName = account.Name;
+					String sCompanyName = m_MaAcctObject.Name;
 					(entry as Company).CompanyName.m_sValue = sCompanyName;
 					returnString = GetFieldDisplayValue( (entry as Company).CompanyName) ;
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String sCompanyName = account.Firm;
+					String sCompanyName = m_MaAcctObject.Firm;
 					(entry as Individual).CompanyName.m_sValue = sCompanyName;
 					returnString = GetFieldDisplayValue( (entry as Individual).CompanyName) ;
 				} 
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361)))
 				{
-					String sCompanyName = account.Company_Name;
+					String sCompanyName = m_MaAcctObject.Company_Name;
 					(entry as Contact).CompanyName.m_sValue = sCompanyName;
 					returnString = GetFieldDisplayValue( (entry as Contact).CompanyName) ;
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32364)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364)))
 				{
-					String sCompanyName = account.Individual_Firm;
+					String sCompanyName = m_MaAcctObject.Individual_Firm;
 					(entry as Contact).CompanyName.m_sValue = sCompanyName;
 					returnString = GetFieldDisplayValue( (entry as Contact).CompanyName) ;
 				}
@@ -313,30 +313,30 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "CreationDate")
 			{
-				entry.CreationDate.ValueNoCheck = account.Create_Date;
+				entry.CreationDate.ValueNoCheck = m_MaAcctObject.Create_Date;
 				returnString =GetFieldDisplayValue( entry.CreationDate);
 			}
 			else if (fieldName == "Creator")
 			{
-				String creatorId = User.ToUserKey(account.Creator_Id);
+				String creatorId = User.ToUserKey(m_MaAcctObject.Creator_Id);
 				entry.Creator.m_sValue = creatorId;
 				returnString = GetFieldDisplayValue( entry.Creator);
 			}
 			else if (fieldName == "Department")
 			{
-				String sDepartment = account.Department;
+				String sDepartment = m_MaAcctObject.Department;
 				entry.Department.m_sValue = sDepartment;
 				returnString = GetFieldDisplayValue( entry.Department);
 			}
 			else if (fieldName == "Division")
 			{
-				String sDivision = account.Division;
+				String sDivision = m_MaAcctObject.Division;
 				entry.Division.m_sValue = sDivision;
 				returnString = GetFieldDisplayValue( entry.Division);
 			}
 			else if (fieldName == "xx_Email1_Address")
 			{
-				String s = account.Email1;
+				String s = m_MaAcctObject.Email1;
 				entry.EmailAddress1.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.EmailAddress1);
 			}
@@ -350,19 +350,19 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "xx_Email1_Description")
 			{
-				String s = account.Email_1_Desc;
+				String s = m_MaAcctObject.Email_1_Desc;
 				entry.EmailAddress1Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.EmailAddress1Description);
 			}
 			else if (fieldName == "xx_Email2_Description")
 			{
-				String s = account.Email_2_Desc;
+				String s = m_MaAcctObject.Email_2_Desc;
 				entry.EmailAddress2Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.EmailAddress2Description);
 			}
 			else if (fieldName == "xx_Email3_Description")
 			{
-				String s = account.Email_3_Desc;
+				String s = m_MaAcctObject.Email_3_Desc;
 				entry.EmailAddress3Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.EmailAddress3Description);
 			}
@@ -370,193 +370,193 @@ namespace Valraria.Data
 			{
 				// The company record type (17502) has no first name, so "" is returned without
 				// touching entry.
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					returnString = "";
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String s = account.First_Name;
+					String s = m_MaAcctObject.First_Name;
 					(entry as Individual).FirstName.m_sValue = s;
 					returnString = GetFieldDisplayValue( (entry as Individual).FirstName);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361)) ||
-						0 == account.Record_Type.CompareTo(StringLookup.GetString(32364)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361)) ||
+						0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364)))
 				{
-					String s = account.First_Name;
+					String s = m_MaAcctObject.First_Name;
 					(entry as Contact).FirstName.m_sValue = s;
 					returnString = GetFieldDisplayValue( (entry as Contact).FirstName);
 				}
 			}
 			else if (fieldName == "xx_ClientId")
 			{
-				String s = account.Client_Id;
+				String s = m_MaAcctObject.Client_Id;
 				entry.ClientId.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.ClientId);
 			}
 			else if (fieldName == "LastModifyDate")
 			{
-				entry.LastModifyDate.ValueNoCheck = account.Last_Modify_Date;
+				entry.LastModifyDate.ValueNoCheck = m_MaAcctObject.Last_Modify_Date;
 				returnString =GetFieldDisplayValue( entry.LastModifyDate);
 			}
 			else if (fieldName == "Last")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					returnString = "";
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String s = account.Name;
+					String s = m_MaAcctObject.Name;
 					(entry as Individual).LastName.m_sValue = s;
 					returnString = GetFieldDisplayValue( (entry as Individual).LastName);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361))
-					|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361))
+					|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364)))
 				{
-					String s = account.Name;
+					String s = m_MaAcctObject.Name;
 					(entry as Contact).LastName.m_sValue = s;
 					returnString = GetFieldDisplayValue( (entry as Contact).LastName);
 				}
 			}
 			else if (fieldName == "ModifiedBy")
 			{
-				String updatedById = User.ToUserKey(account.Updated_By_Id);
+				String updatedById = User.ToUserKey(m_MaAcctObject.Updated_By_Id);
 				entry.ModifiedBy.m_sValue = updatedById;
 				returnString = GetFieldDisplayValue( entry.ModifiedBy);
 			}
 			else if (fieldName == "xx_Client_Suffix")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					returnString = "";
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String sSuffix = account.Mr_Ms;
+					String sSuffix = m_MaAcctObject.Mr_Ms;
 					(entry as Individual).MrMs.m_sValue = sSuffix;
 					returnString = GetFieldDisplayValue( (entry as Individual).MrMs);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361))
-					|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361))
+					|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364)))
 				{
-					String sSuffix = account.Mr_Ms;
+					String sSuffix = m_MaAcctObject.Mr_Ms;
 					(entry as Contact).MrMs.m_sValue = sSuffix;
 					returnString = GetFieldDisplayValue( (entry as Contact).MrMs);
 				}
 			}
 			else if (fieldName == "xx_Phone1_Number")
 			{
-				String s = account.Phone_1;
+				String s = m_MaAcctObject.Phone_1;
 				entry.Phone1.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone1);
 			}
 			else if (fieldName == "xx_Phone1_TypeId")
 			{
-				String s = account.Phone_1_Desc;
+				String s = m_MaAcctObject.Phone_1_Desc;
 				entry.Phone1Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone1Description);
 			}
 			else if (fieldName == "xx_Phone1_Ext")
 			{
-				String s = account.Phone_1_Extension;
+				String s = m_MaAcctObject.Phone_1_Extension;
 				entry.Phone1Extension.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone1Extension);
 			}
 			else if (fieldName == "xx_Phone2_Number")
 			{
-				String s = account.Phone_2;
+				String s = m_MaAcctObject.Phone_2;
 				entry.Phone2.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone2);
 			}
 			else if (fieldName == "xx_Phone2_TypeId")
 			{
-				String s = account.Phone_2_Desc;
+				String s = m_MaAcctObject.Phone_2_Desc;
 				entry.Phone2Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone2Description);
 			}
 			else if (fieldName == "xx_Phone2_Ext")
 			{
-				String s = account.Phone_2_Extension;
+				String s = m_MaAcctObject.Phone_2_Extension;
 				entry.Phone2Extension.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone2Extension);
 			}
 			else if (fieldName == "xx_Phone3_Number")
 			{
-				String s = account.Phone_3;
+				String s = m_MaAcctObject.Phone_3;
 				entry.Phone3.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone3);
 			}
 			else if (fieldName == "xx_Phone3_TypeId")
 			{
-				String s = account.Phone_3_Desc;
+				String s = m_MaAcctObject.Phone_3_Desc;
 				entry.Phone3Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone3Description);
 			}
 			else if (fieldName == "xx_Phone3_Ext")
 			{
-				String s = account.Phone_3_Extension;
+				String s = m_MaAcctObject.Phone_3_Extension;
 				entry.Phone3Extension.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone3Extension);
 			}
 			else if (fieldName == "xx_Phone4_Number")
 			{
-				String s = account.Phone_4;
+				String s = m_MaAcctObject.Phone_4;
 				entry.Phone4.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone4);
 			}
 			else if (fieldName == "xx_Phone4_TypeId")
 			{
-				String s = account.Phone_4_Desc;
+				String s = m_MaAcctObject.Phone_4_Desc;
 				entry.Phone4Description.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone4Description);
 			}
 			else if (fieldName == "xx_Phone4_Ext")
 			{
-				String s = account.Phone_4_Extension;
+				String s = m_MaAcctObject.Phone_4_Extension;
 				entry.Phone4Extension.m_sValue = s;
 				returnString = GetFieldDisplayValue( entry.Phone4Extension);
 			}
 			else if (fieldName == "xx_Client_Title")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					returnString = "";
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String title = account.Title;
+					String title = m_MaAcctObject.Title;
 					(entry as Individual).Position.m_sValue = title;
 					returnString = GetFieldDisplayValue( (entry as Individual).Position);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361))
-					|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364))) 
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361))
+					|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364))) 
 				{
-					String title = account.Title;
+					String title = m_MaAcctObject.Title;
 					(entry as Contact).Position.m_sValue = title;
 					returnString = GetFieldDisplayValue((entry as Contact).Position);
 				}
 			}
 			else if(fieldName == "xx_ReportsTo")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					returnString = "";
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
 					returnString = "";
 				}
-				else if ((0 == account.Record_Type.CompareTo(StringLookup.GetString(32361)) 
-								|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364))) 
-							   && account.Reports_To_Contact_Number > 0)
+				else if ((0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361)) 
+								|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364))) 
+							   && m_MaAcctObject.Reports_To_Contact_Number > 0)
 				{
 					// A ReportsTo key is built only when Reports_To_Contact_Number is above 0;
 					// otherwise the result stays "". Example: Client_Id "C1" with number 3 gives
 					// the value "C1" + MxKey.SEPARATOR + "3" under the contact object name.
 					MxKey thekey = new MxKey();
 					thekey.ObjectName = MxKey.OBJECT_AB_CONTACT;
-					thekey.Value = account.Client_Id + MxKey.SEPARATOR + (account.Reports_To_Contact_Number).ToString();
+					thekey.Value = m_MaAcctObject.Client_Id + MxKey.SEPARATOR + (m_MaAcctObject.Reports_To_Contact_Number).ToString();
 					String key = thekey.ToString();
 					(entry as Contact).ReportsTo.m_sValue = key;
 					returnString = GetFieldDisplayValue((entry as Contact).ReportsTo);
@@ -564,20 +564,20 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "xx_Salutation")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					returnString = "";
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String sSalutation = account.Salutation;
+					String sSalutation = m_MaAcctObject.Salutation;
 					(entry as Individual).Salutation.m_sValue = sSalutation;
 					returnString = GetFieldDisplayValue( (entry as Individual).Salutation);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361))
-					|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361))
+					|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364)))
 				{
-					String sSalutation = account.Salutation;
+					String sSalutation = m_MaAcctObject.Salutation;
 					(entry as Contact).Salutation.m_sValue = sSalutation;
 					returnString = GetFieldDisplayValue( (entry as Contact).Salutation);
 				}
@@ -588,21 +588,21 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "xx_Client_Territory")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
 					// The raw Territory_Id is converted to a territory key before display.
-					String s = Territory.ConvertToTerritoryKey(account.Territory_Id);
+					String s = Territory.ConvertToTerritoryKey(m_MaAcctObject.Territory_Id);
 					(entry as Company).Territory.m_sValue = s;
 					returnString = GetFieldDisplayValue((entry as Company).Territory);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					String s = Territory.ConvertToTerritoryKey(account.Territory_Id);
+					String s = Territory.ConvertToTerritoryKey(m_MaAcctObject.Territory_Id);
 					(entry as Individual).Territory.m_sValue = s;
 					returnString = GetFieldDisplayValue((entry as Individual).Territory);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361))
-					|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361))
+					|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364)))
 				{
 					// The contact record types have no territory, so they return "".
 					returnString = "";
@@ -610,20 +610,20 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "xx_Client_TerritoryStatus")
 			{
-				if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17502)))
+				if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17502)))
 				{
-					int iStatus = account.Territory_Status;
+					int iStatus = m_MaAcctObject.Territory_Status;
 					(entry as Company).TerritoryStatus.m_iValue = iStatus;
 					returnString = GetFieldDisplayValue((entry as Company).TerritoryStatus);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(17504)))
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(17504)))
 				{
-					int iStatus = account.Territory_Status;
+					int iStatus = m_MaAcctObject.Territory_Status;
 					(entry as Individual).TerritoryStatus.m_iValue = iStatus;
 					returnString = GetFieldDisplayValue((entry as Individual).TerritoryStatus);
 				}
-				else if(0 == account.Record_Type.CompareTo(StringLookup.GetString(32361))
-					|| 0 == account.Record_Type.CompareTo(StringLookup.GetString(32364))) 
+				else if(0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32361))
+					|| 0 == m_MaAcctObject.Record_Type.CompareTo(StringLookup.GetString(32364))) 
 				{
 					returnString ="";
 				}
@@ -648,7 +648,7 @@ namespace Valraria.Data
     }
     public void SetConfigSettingAccess(ConfigSettingAccess cfgAccess)
     {
-      bit = cfgAccess;
+      m_cfgSettingAccess = cfgAccess;
     }
 
 		/// <summary>
@@ -668,11 +668,11 @@ namespace Valraria.Data
       // again, so the object is never null where it is used.
       if (0 == sEntityType.CompareTo(MaConstants.TABLE_OPP))
       {
-        opportunity = new OpportunityAccess(m_ApplicationHost, m_LoggedOnProgramName);
+        opportunity = new OpportunityAccess(m_pMaHost, m_sLoginString);
       }
       else if (0 == sEntityType.CompareTo(MaConstants.TABLE_INQUIRY))
       {
-        inquiry = new CSCaseAccess(m_ApplicationHost, m_LoggedOnProgramName);
+        inquiry = new CSCaseAccess(m_pMaHost, m_sLoginString);
       }
 
 			foreach(Object objId in entityIdArray)
@@ -759,8 +759,8 @@ namespace Valraria.Data
 			{
 				try
 				{
-					BridaTix.INotes notes = m_ApplicationHost.CreateObject(BridaTix.MaModuleNames.NOTES, 
-						m_LoggedOnProgramName) as BridaTix.INotes;
+					BridaTix.INotes notes = m_pMaHost.CreateObject(BridaTix.MaModuleNames.NOTES, 
+						m_sLoginString) as BridaTix.INotes;
 
 					notes.Clear();
 					// SkipBlobs is turned off before Select, so each row is read with its blob
@@ -781,7 +781,7 @@ namespace Valraria.Data
 					}
 
 					notes.Clear();
-          MxAccess.ReleaseObjectDynamic(notes);
+          MxAccess.ReleaseComObject(notes);
 				}
 				catch(Exception)
 				{
@@ -791,8 +791,8 @@ namespace Valraria.Data
 				// being updated.
 				try
 				{
-					BridaTix.ILetters letters = m_ApplicationHost.CreateObject(BridaTix.MaModuleNames.LETTERS, 
-						m_LoggedOnProgramName) as BridaTix.ILetters;
+					BridaTix.ILetters letters = m_pMaHost.CreateObject(BridaTix.MaModuleNames.LETTERS, 
+						m_sLoginString) as BridaTix.ILetters;
 
 					letters.Clear();
 					letters.SkipBlobs = false;
@@ -809,7 +809,7 @@ namespace Valraria.Data
 					}
 
 					letters.Clear();
-          MxAccess.ReleaseObjectDynamic(letters);
+          MxAccess.ReleaseComObject(letters);
 				}
 				catch(Exception)
 				{
@@ -823,12 +823,12 @@ namespace Valraria.Data
 		/// </summary>
 		private void CopyAddressFields(AbEntry aMxEntry, bool cleanMode)
 		{
-			aMxEntry.CurrentAddress.IsDefaultValue(account);
+			aMxEntry.CurrentAddress.IsDefaultValue(m_MaAcctObject);
 
         // In clean mode, defaults are filled in after the default check and before the fields are
         // copied, so the copied fields carry the defaults.
         if (cleanMode)
-          aMxEntry.PopulateDefaultsMax61(m_ApplicationHost, m_LoggedOnProgramName, fieldNamesResource);
+          aMxEntry.PopulateDefaultsMax61(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 			foreach(Object tempField in (aMxEntry.CurrentAddress.FieldList))
 			{	
@@ -849,9 +849,9 @@ namespace Valraria.Data
 			if(0 == indec)
 				return;
 
-			BridaTix.IDetail aMxDetail = m_ApplicationHost.CreateObject(
+			BridaTix.IDetail aMxDetail = m_pMaHost.CreateObject(
 				BridaTix.MaModuleNames.DETAIL, 
-				m_LoggedOnProgramName) as BridaTix.IDetail;
+				m_sLoginString) as BridaTix.IDetail;
 
 			int temp = indec & 1;
 			if (1 == temp)
@@ -866,7 +866,7 @@ namespace Valraria.Data
 				if(!aMxDetail.Update())
 					aMxDetail.Insert();
 			}
-      MxAccess.ReleaseObjectDynamic(aMxDetail);
+      MxAccess.ReleaseComObject(aMxDetail);
 		}
 
 		/// <summary>
@@ -892,7 +892,7 @@ namespace Valraria.Data
 			String dateTimeStr = now.ToString(MxDateTime.MxDateTimePattern, 
 				System.Globalization.DateTimeFormatInfo.InvariantInfo);
 
-			NoteAccess noteAccess = new NoteAccess(m_ApplicationHost, m_LoggedOnProgramName);
+			NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
 			noteAccess.ProgramCulture = ProgramCulture;	
 			
 			try

@@ -29,7 +29,7 @@ namespace Valraria.Data
             {
                 InitAbFields(ref pMaHost, sLoginString);
                 this.m_MaAcctObject = pMaHost.CreateObject(Resources.AccountOfAddressBook, sLoginString) as BridaTix.IAccount;
-                this.m_MaRowLevelRightsObject = nr.CreateObject(Resources.RowLevelRights, this.pn) as BridaTix.IRowLevelRights;
+                this.m_MaRowLevelRightsObject = m_pMaHost.CreateObject(Resources.RowLevelRights, this.m_sLoginString) as BridaTix.IRowLevelRights;
                 m_cfgSettingAccess = (ConfigSettingAccess)null;
                 m_entityRightsAccess = (EntityRightsAccess)null;
                 this.m_csAccess = (ColumnSetupAccess)null;
@@ -51,8 +51,8 @@ namespace Valraria.Data
         {
             this.m_MaAcctObject.Clear();
             this.m_MaRowLevelRightsObject.Clear();
-            MxAccess.nv(this.m_MaAcctObject);
-            MxAccess.nv(this.m_MaRowLevelRightsObject);
+            MxAccess.ReleaseComObject(this.m_MaAcctObject);
+            MxAccess.ReleaseComObject(this.m_MaRowLevelRightsObject);
         }
 
         public AbEntryList ReadList(string sSearchString, int iMaxRecords)
@@ -102,7 +102,7 @@ namespace Valraria.Data
                 bool flag1 = false;
                 if (isFavoriteOnly)
                 {
-                    AbEntrySearchString asc = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     asc.SetFilters(ref this.m_MaAcctObject);
                     flag1 = this.m_MaAcctObject.SelectFromFavoriteList(asc.FavoriteId);
                     if (asc != null)
@@ -110,7 +110,7 @@ namespace Valraria.Data
                 }
                 else if (isAllRecords)
                 {
-                    AbEntrySearchString asc = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     asc.SetFilters(ref this.m_MaAcctObject);
                     flag1 = this.m_MaAcctObject.SelectWithList((object)asc.ResultListCode);
                     if (asc != null)
@@ -130,7 +130,7 @@ namespace Valraria.Data
                     this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Inactive_Contact, false, false);
                     this.m_MaAcctObject.EndSelectFilter();
 
-                    AbEntrySearchString asc = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     // An empty search string adds no filters, so only the entry-type filters
                     // apply. The search-string object is still read below for a partner file name,
                     // so it must stay alive until then.
@@ -209,11 +209,11 @@ namespace Valraria.Data
         {
             bool flag2 = true;
             AbEntryList abEntryList = new AbEntryList();
-            User loggedInUserLight = this.GetLoggedInUserLight(this.pn);
+            User loggedInUserLight = this.GetLoggedInUserLight(this.m_sLoginString);
             // The rights helper is created on first use and kept for later calls on this instance.
             if (this.m_entityRightsAccess == null)
             {
-                this.m_entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
+                this.m_entityRightsAccess = new EntityRightsAccess(this.m_pMaHost, this.m_sLoginString);
             }
 
             try
@@ -238,7 +238,7 @@ namespace Valraria.Data
                     // limit. A limit of -1 or less means no cap, and every other branch leaves the
                     // flag true and relies on the select's own limit.
                     flag2 = iMaxRecords <= -1;
-                    AbEntrySearchString absEntrySearchString3 = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    AbEntrySearchString absEntrySearchString3 = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     absEntrySearchString3.SetFilters(ref this.m_MaAcctObject);
                     flag = this.m_MaAcctObject.SelectFromFavoriteList(absEntrySearchString3.FavoriteId);
                     if (absEntrySearchString3 != null)
@@ -246,7 +246,7 @@ namespace Valraria.Data
                 }
                 else if (isAllRecords)
                 {
-                    AbEntrySearchString absEntrySearchString5 = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    AbEntrySearchString absEntrySearchString5 = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     absEntrySearchString5.SetFilters(ref this.m_MaAcctObject);
                     flag = this.m_MaAcctObject.SelectWithList((object)absEntrySearchString5.ResultListCode);
                     if (absEntrySearchString5 != null)
@@ -262,7 +262,7 @@ namespace Valraria.Data
                     this.m_MaAcctObject.SetFilterLike(Resources.Account_FieldName_EntryType, Resources.EntryType_Inactive_Contact, false, false);
                     this.m_MaAcctObject.EndSelectFilter();
 
-                    AbEntrySearchString absEntrySearchString = new AbEntrySearchString(this.nr, this.pn, sSearchString);
+                    AbEntrySearchString absEntrySearchString = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     if (sSearchString != null && 0 < sSearchString.Length)
                     {
                         absEntrySearchString.SetFilters(ref this.m_MaAcctObject);
@@ -311,11 +311,11 @@ namespace Valraria.Data
                     if (0 < pUdfTypeIdList.Count)
                     {
                         List<int> iFieldMasks = new List<int>();
-                        UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
+                        UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
                         udfAccess.fieldNamesResource = this.fieldNamesResource;
                         udfAccess.alternateFieldNamesResource = this.alternateFieldNamesResource;
-                        udfAccess.nq = this.nq;
-                        udfAccess.nu = false;
+                        udfAccess.m_oObjectCulture = this.m_oObjectCulture;
+                        udfAccess.m_bPopulateFieldLabels = false;
                         this.qn(udfAccess, new AbEntry().Key, TableID.AbEntry, pUdfTypeIdList, iFieldMasks, dictionary4, dictionary3);
                         dictionary = udfAccess.avl(this.m_MaAcctObject, iFieldMasks);
                     }
@@ -326,7 +326,7 @@ namespace Valraria.Data
                         dictionary2 = this.m_entityRightsAccess.btp(this.m_MaAcctObject);
                     }
                     int num = 0;
-                    string localDataPath = MxAbObject.iu(this.nr, this.pn);
+                    string localDataPath = MxAbObject.iu(this.m_pMaHost, this.m_sLoginString);
                     do
                     {
                         // With a cap, the counter is checked before the row is read, so at most
@@ -342,7 +342,7 @@ namespace Valraria.Data
                         AbEntry abEntry = (AbEntry)null;
                         if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Company))
                         {
-                            Company company2 = new Company(this.nu);
+                            Company company2 = new Company(this.m_bPopulateFieldLabels);
                             company2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
                             if (company2.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
                             {
@@ -367,7 +367,7 @@ namespace Valraria.Data
                         }
                         else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Individual))
                         {
-                            Individual individual3 = new Individual(this.nu);
+                            Individual individual3 = new Individual(this.m_bPopulateFieldLabels);
                             individual3.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
                             if (individual3.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
                             {
@@ -387,7 +387,7 @@ namespace Valraria.Data
                         }
                         else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Contact) || 0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Inactive_Contact))
                         {
-                            Contact contact2 = new Contact(this.nu);
+                            Contact contact2 = new Contact(this.m_bPopulateFieldLabels);
                             contact2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
                             if (contact2.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
                             {
@@ -482,8 +482,8 @@ namespace Valraria.Data
             if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
                 throw new MxKeyTypeException(sAbEntryKey);
 
-            NoteAccess noteAccess = new NoteAccess(this.nr, this.pn);
-            noteAccess.nu = this.nu;
+            NoteAccess noteAccess = new NoteAccess(this.m_pMaHost, this.m_sLoginString);
+            noteAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             // The child reader is given a key-based search string with no record limit, so every
             // linked item is returned.
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
@@ -505,8 +505,8 @@ namespace Valraria.Data
             if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
                 throw new MxKeyTypeException(sAbEntryKey);
 
-            AddressAccess addressAccess = new AddressAccess(this.nr, this.pn);
-            addressAccess.nu = this.nu;
+            AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
+            addressAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
             AddressList addressList = addressAccess.ReadList(str1, 0);
             addressAccess.Dispose();
@@ -526,8 +526,8 @@ namespace Valraria.Data
             if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
                 throw new MxKeyTypeException(sAbEntryKey);
 
-            OpportunityAccess opportunityAccess = new OpportunityAccess(this.nr, this.pn);
-            opportunityAccess.nu = this.nu;
+            OpportunityAccess opportunityAccess = new OpportunityAccess(this.m_pMaHost, this.m_sLoginString);
+            opportunityAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
             OpportunityList opportunityList = opportunityAccess.ReadList(str1, 0);
             opportunityAccess.Dispose();
@@ -547,8 +547,8 @@ namespace Valraria.Data
             if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
                 throw new MxKeyTypeException(sAbEntryKey);
 
-            TaskAccess taskAccess = new TaskAccess(this.nr, this.pn);
-            taskAccess.nu = this.nu;
+            TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
+            taskAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
             TaskList taskList = taskAccess.ReadList(str1, 0);
             taskAccess.Dispose();
@@ -568,8 +568,8 @@ namespace Valraria.Data
             if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
                 throw new MxKeyTypeException(sAbEntryKey);
 
-            DocumentAccess documentAccess = new DocumentAccess(this.nr, this.pn);
-            documentAccess.nu = this.nu;
+            DocumentAccess documentAccess = new DocumentAccess(this.m_pMaHost, this.m_sLoginString);
+            documentAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
             DocumentList documentList = documentAccess.ReadList(str1, 0);
             documentAccess.Dispose();
@@ -589,8 +589,8 @@ namespace Valraria.Data
             if (!mxKey.IsForObject(Resources.EntityName_Company) && !mxKey.IsForObject(Resources.EntityName_Individual) && !mxKey.IsForObject(Resources.EntityName_Contact) && !mxKey.IsForObject(Resources.EntityName_Note))
                 throw new MxKeyTypeException(sAbEntryKey);
 
-            CSCaseAccess csCaseAccess = new CSCaseAccess(this.nr, this.pn);
-            csCaseAccess.nu = this.nu;
+            CSCaseAccess csCaseAccess = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
+            csCaseAccess.nu = this.m_bPopulateFieldLabels;
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
             CSCaseList csCaseList = csCaseAccess.ReadList(str1, 0);
             csCaseAccess.Dispose();
@@ -616,7 +616,7 @@ namespace Valraria.Data
         {
             if (this.m_entityRightsAccess == null)
             {
-                this.m_entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
+                this.m_entityRightsAccess = new EntityRightsAccess(this.m_pMaHost, this.m_sLoginString);
             }
 
             bool fullAccess = false;
@@ -633,7 +633,7 @@ namespace Valraria.Data
         {
             if (this.m_entityRightsAccess == null)
             {
-                this.m_entityRightsAccess = new EntityRightsAccess(this.nr, this.pn);
+                this.m_entityRightsAccess = new EntityRightsAccess(this.m_pMaHost, this.m_sLoginString);
             }
 
             bool ret = false;

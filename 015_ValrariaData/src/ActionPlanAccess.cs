@@ -55,8 +55,8 @@ namespace Valraria.Data
         m_pAppointments = pMaHost.CreateObject(MaOmViewClsid.omAppointments, sLoginString) as IAppointments;
         // These two use the m_Host and m_sLoginString fields, which InitAbFields is expected to
         // have set from the arguments.
-        m_pUDFValuesTbl = m_Host.CreateObject(MaOmDirectAccessClsid.omUDFValuesTbl, m_sLoginString) as IUDFValuesTbl;
-        m_pNotesTbl = m_Host.CreateObject(MaOmDirectAccessClsid.omNotesTbl, m_sLoginString) as INotes;
+        m_pUDFValuesTbl = m_pMaHost.CreateObject(MaOmDirectAccessClsid.omUDFValuesTbl, m_sLoginString) as IUDFValuesTbl;
+        m_pNotesTbl = m_pMaHost.CreateObject(MaOmDirectAccessClsid.omNotesTbl, m_sLoginString) as INotes;
         
         bSucceeded = true;
       }
@@ -312,7 +312,7 @@ namespace Valraria.Data
       //appointment ID
       Appointment         pAppointment = null;
       int                iAppointmentPlanNumber = -1;
-      AppointmentAccess  pAppointmentUtility = new AppointmentAccess(m_Host,m_sLoginString);      
+      AppointmentAccess  pAppointmentUtility = new AppointmentAccess(m_pMaHost,m_sLoginString);      
       string sUsers = "";
       
       //clear key
@@ -1021,9 +1021,9 @@ namespace Valraria.Data
       }
 
       AppointmentAccess pAppointmentUtility = 
-        new AppointmentAccess(m_Host,m_sLoginString);
+        new AppointmentAccess(m_pMaHost,m_sLoginString);
       TaskAccess pTaskUtility = 
-        new TaskAccess(m_Host,m_sLoginString);
+        new TaskAccess(m_pMaHost,m_sLoginString);
       AppointmentList pTheAppointmentArchives = new AppointmentList();
       TaskList pTheTaskArchives = new TaskList();
       //get the plan of this specific activity
@@ -1259,7 +1259,7 @@ namespace Valraria.Data
              );
 
       AppointmentAccess pAppointmentDb = new AppointmentAccess(
-        m_Host,m_sLoginString);
+        m_pMaHost,m_sLoginString);
       int successfulAppointments = 0;
       int iType;
       // iType is the direction sign. delay * iType is the absolute day count, so a delay of 0
@@ -1323,7 +1323,7 @@ namespace Valraria.Data
 
       int successfulTasks = 0;
       //update each task
-      TaskAccess pTaskDb = new TaskAccess(m_Host,m_sLoginString);
+      TaskAccess pTaskDb = new TaskAccess(m_pMaHost,m_sLoginString);
       foreach (Task dependantTask in pTaskArchives)
       {
         DateTime tmpDateTime = 
@@ -1752,7 +1752,7 @@ namespace Valraria.Data
     {
       ActionPlanList pReturn = new ActionPlanList();
       
-      OptionAccess pOptionAccess = new OptionAccess(m_Host,m_sLoginString);
+      OptionAccess pOptionAccess = new OptionAccess(m_pMaHost,m_sLoginString);
       pOptionAccess.m_pLoggedInUser = m_pLoggedInUser;
       pOptionAccess.SetSortedUserList(m_pSortedUserList);
       // The visible-user lists are built once per read and shared across all plans in the result.
@@ -1931,13 +1931,13 @@ namespace Valraria.Data
     {
       m_pAppointments.Clear();
       m_pActionPlanTbl.Clear();
-      MxAccess.nv(m_pAppointments);
-      MxAccess.nv(m_pHotList);
-      MxAccess.nv(m_pActionPlanTbl);
-      MxAccess.nv(m_pActionPlanTemplateTbl);
-      MxAccess.nv(m_pActionTemplateTbl);
-      MxAccess.nv(m_pNotesTbl);
-      MxAccess.nv(m_pUDFValuesTbl);
+      MxAccess.ReleaseComObject(m_pAppointments);
+      MxAccess.ReleaseComObject(m_pHotList);
+      MxAccess.ReleaseComObject(m_pActionPlanTbl);
+      MxAccess.ReleaseComObject(m_pActionPlanTemplateTbl);
+      MxAccess.ReleaseComObject(m_pActionTemplateTbl);
+      MxAccess.ReleaseComObject(m_pNotesTbl);
+      MxAccess.ReleaseComObject(m_pUDFValuesTbl);
     }
     #endregion
   }

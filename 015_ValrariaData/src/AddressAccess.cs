@@ -32,7 +32,7 @@ namespace Valraria.Data
 		private void ReleaseAddress()
 		{
 			m_address.Clear();
-			MxAccess.nv(m_address);
+			MxAccess.ReleaseComObject(m_address);
 		}
 		/// <summary>
 		/// An empty or null search string throws instead of reading everything, so the
@@ -51,7 +51,7 @@ namespace Valraria.Data
 				maAddress.Clear();
 
 				if ((null != sSearchString) && (0 < (sSearchString.Length))) {
-					AddressSearchString pAddressSearch = new AddressSearchString(nr, m_sLoginString, sSearchString);
+					AddressSearchString pAddressSearch = new AddressSearchString(m_pMaHost, m_sLoginString, sSearchString);
 					pAddressSearch.SetFilters(ref this.m_address);
 					if (true == m_address.Select(iMaxRecords)) {
 						do {
@@ -59,7 +59,7 @@ namespace Valraria.Data
 							// are returned. Other numbers are skipped.
 							if ((0 >= m_address.Contact_Number) || (60000 <= m_address.Contact_Number)) {
 								addr = new Address();
-								addr.iv(this.nr, this.m_sLoginString, fieldNamesResource);
+								addr.iv(this.m_pMaHost, this.m_sLoginString, fieldNamesResource);
 								if (addr.mb(m_address)) {
 									list.Add(addr);
 								}

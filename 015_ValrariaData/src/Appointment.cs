@@ -1477,55 +1477,55 @@ namespace Valraria.Data {
                 this.Text.hj();
             }
             bDiff = false;
-            if (jp(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
             {
                 pATable.Plan_Id = this.PlanId.m_sValue;
             }
-            if (jq(pATable.Plan_Number, this.PlanNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Plan_Number, this.PlanNumber.m_iValue, ref bDiff))
             {
                 pATable.Plan_Number = this.PlanNumber.m_iValue;
             }
             // Template rows written from this class always carry Action_Type 1.
-            if (jq(pATable.Action_Type, 1, ref bDiff))
+            if (FieldPublicEqual(pATable.Action_Type, 1, ref bDiff))
             {
                 pATable.Action_Type = 1;
             }
-            if (jq(pATable.Date_Offset, this.DateOffset.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Date_Offset, this.DateOffset.m_iValue, ref bDiff))
             {
                 pATable.Date_Offset = this.DateOffset.m_iValue;
             }
-            if (jq(pATable.Date_Offset_Unit, this.DateOffsetUnit.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Date_Offset_Unit, this.DateOffsetUnit.m_iValue, ref bDiff))
             {
                 pATable.Date_Offset_Unit = this.DateOffsetUnit.m_iValue;
             }
-            if (jp(pATable.Start_Time, this.ScheduledStartTime.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Start_Time, this.ScheduledStartTime.m_sValue, ref bDiff))
             {
                 pATable.Start_Time = this.ScheduledStartTime.m_sValue;
             }
-            if (jp(pATable.End_Time, this.ScheduledEndTime.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.End_Time, this.ScheduledEndTime.m_sValue, ref bDiff))
             {
                 pATable.End_Time = this.ScheduledEndTime.m_sValue;
             }
             // Alarm and email times are stored as absolute offsets from the scheduled start.
             // Example: with a start of T09:00 and 30 lead minutes, the alarm time is 30 minutes
             // earlier.
-            if (jp(pATable.Alarm_Time, MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Alarm_Time, MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue), ref bDiff))
             {
                 pATable.Alarm_Time = MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue);
             }
-            if (jp(pATable.Email_Time, MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Email_Time, MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue), ref bDiff))
             {
                 pATable.Email_Time = MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue);
             }
-            if (jp(pATable.Activity, this.Text.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Activity, this.Text.m_sValue, ref bDiff))
             {
                 pATable.Activity = this.Text.m_sValue;
             }
-            if (jq(pATable.Icon_Type, this.IconType.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Icon_Type, this.IconType.m_iValue, ref bDiff))
             {
                 pATable.Icon_Type = this.IconType.m_iValue;
             }
-            if (jp(pATable.Priority, this.Priority.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Priority, this.Priority.m_sValue, ref bDiff))
             {
                 pATable.Priority = this.Priority.m_sValue;
             }
@@ -1556,7 +1556,7 @@ namespace Valraria.Data {
             {
                 num5 |= 0x40;
             }
-            if (jq(pATable.Flags, num5, ref bDiff))
+            if (FieldPublicEqual(pATable.Flags, num5, ref bDiff))
             {
                 pATable.Flags = num5;
             }
@@ -1588,7 +1588,7 @@ namespace Valraria.Data {
             {
                 newVal = 1;
             }
-            if (jq(pATable.Appt_Flags, newVal, ref bDiff))
+            if (FieldPublicEqual(pATable.Appt_Flags, newVal, ref bDiff))
             {
                 pATable.Appt_Flags = newVal;
             }
@@ -1596,59 +1596,59 @@ namespace Valraria.Data {
             // update. Recurrence columns are also skipped unless a recurring start date exists.
             if (bForceUpdate)
             {
-                if (jp(pATable.Appointment_Id, this.AppointmentId.m_sValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Appointment_Id, this.AppointmentId.m_sValue, ref bDiff))
                 {
                     pATable.Appointment_Id = this.AppointmentId.m_sValue;
                 }
-                if (jq(pATable.Appointment_Number, this.AppointmentNumber.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Appointment_Number, this.AppointmentNumber.m_iValue, ref bDiff))
                 {
                     pATable.Appointment_Number = this.AppointmentNumber.m_iValue;
                 }
-                if (jp(pATable.App_Date, this.DateTime.Value, ref bDiff))
+                if (FieldPublicEqual(pATable.App_Date, this.DateTime.Value, ref bDiff))
                 {
                     pATable.App_Date = this.DateTime.Value;
                 }
-                if (jp(pATable.Organizer_Id, User.kt(this.Organizer.m_sValue), ref bDiff))
+                if (FieldPublicEqual(pATable.Organizer_Id, User.kt(this.Organizer.m_sValue), ref bDiff))
                 {
                     pATable.Organizer_Id = User.kt(this.Organizer.m_sValue);
                 }
                 if (0 < this.RecurringStartDate.Value.Length)
                 {
-                    if (jq(pATable.Appt_Rec_Freq, this.RecurringFrequency.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Appt_Rec_Freq, this.RecurringFrequency.m_iValue, ref bDiff))
                     {
                         pATable.Appt_Rec_Freq = this.RecurringFrequency.m_iValue;
                     }
-                    if (jq(pATable.Appt_Num_Occur, this.RecurringOccurrences.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Appt_Num_Occur, this.RecurringOccurrences.m_iValue, ref bDiff))
                     {
                         pATable.Appt_Num_Occur = this.RecurringOccurrences.m_iValue;
                     }
-                    if (jq(pATable.Appt_Day_Of_Week, this.RecurringDayOfWeek.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Appt_Day_Of_Week, this.RecurringDayOfWeek.m_iValue, ref bDiff))
                     {
                         pATable.Appt_Day_Of_Week = this.RecurringDayOfWeek.m_iValue;
                     }
-                    if (jq(pATable.Skip_Weekend, this.RecurringSkipWeekend.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Skip_Weekend, this.RecurringSkipWeekend.m_iValue, ref bDiff))
                     {
                         pATable.Skip_Weekend = this.RecurringSkipWeekend.m_iValue;
                     }
-                    if (jq(pATable.Move_To_Weekday, this.RecurringMoveToWeekday.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Move_To_Weekday, this.RecurringMoveToWeekday.m_iValue, ref bDiff))
                     {
                         pATable.Move_To_Weekday = this.RecurringMoveToWeekday.m_iValue;
                     }
-                    if (jp(pATable.Rec_Start_Date, this.RecurringStartDate.Value, ref bDiff))
+                    if (FieldPublicEqual(pATable.Rec_Start_Date, this.RecurringStartDate.Value, ref bDiff))
                     {
                         pATable.Rec_Start_Date = this.RecurringStartDate.Value;
                     }
-                    if (jp(pATable.Rec_End_Date, this.RecurringEndDate.Value, ref bDiff))
+                    if (FieldPublicEqual(pATable.Rec_End_Date, this.RecurringEndDate.Value, ref bDiff))
                     {
                         pATable.Rec_End_Date = this.RecurringEndDate.Value;
                     }
                 }
             }
-            if (jp(pATable.Client_Id, this.ClientId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Client_Id, this.ClientId.m_sValue, ref bDiff))
             {
                 pATable.Client_Id = this.ClientId.m_sValue;
             }
-            if (jq(pATable.Contact_Number, this.ContactNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Contact_Number, this.ContactNumber.m_iValue, ref bDiff))
             {
                 pATable.Contact_Number = this.ContactNumber.m_iValue;
             }
@@ -1675,56 +1675,56 @@ namespace Valraria.Data {
                 this.LeadId.m_sValue = "";
                 this.LeadNumber.m_iValue = 0;
             }
-            if (jp(pATable.Master_Id, this.MasterId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Master_Id, this.MasterId.m_sValue, ref bDiff))
             {
                 pATable.Master_Id = this.MasterId.m_sValue;
             }
-            if (jq(pATable.Master_Number, this.MasterNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Master_Number, this.MasterNumber.m_iValue, ref bDiff))
             {
                 pATable.Master_Number = this.MasterNumber.m_iValue;
             }
-            if (jp(pATable.Lead_Id, this.LeadId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Lead_Id, this.LeadId.m_sValue, ref bDiff))
             {
                 pATable.Lead_Id = this.LeadId.m_sValue;
             }
-            if (jq(pATable.Lead_Number, this.LeadNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Lead_Number, this.LeadNumber.m_iValue, ref bDiff))
             {
                 pATable.Lead_Number = this.LeadNumber.m_iValue;
             }
-            if (jp(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
             {
                 pATable.Plan_Id = this.PlanId.m_sValue;
             }
-            if (jq(pATable.Plan_Number, this.PlanNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Plan_Number, this.PlanNumber.m_iValue, ref bDiff))
             {
                 pATable.Plan_Number = this.PlanNumber.m_iValue;
             }
-            if (jp(pATable.Snooze_End_Date, this.SnoozeEndDateTime.Value, ref bDiff))
+            if (FieldPublicEqual(pATable.Snooze_End_Date, this.SnoozeEndDateTime.Value, ref bDiff))
             {
                 pATable.Snooze_End_Date = this.SnoozeEndDateTime.Value;
             }
             // Entity type has to be recomputed after the master refresh above, because it depends
             // on MasterId and PlanId.
             this.UpdateEntityType();
-            if (jq(pATable.Entity_Type, this.EntityType.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Entity_Type, this.EntityType.m_iValue, ref bDiff))
             {
                 pATable.Entity_Type = this.EntityType.m_iValue;
             }
             // End, alert and email dates are always derived from the start plus DurationMinutes or
             // minus the lead minutes, rather than taken from the stored date fields.
-            if (jp(pATable.End_Date, MxDateTime.hx(this.DateTime.Value, this.DurationMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.End_Date, MxDateTime.hx(this.DateTime.Value, this.DurationMinutes.m_iValue), ref bDiff))
             {
                 pATable.End_Date = MxDateTime.hx(this.DateTime.Value, this.DurationMinutes.m_iValue);
             }
-            if (jp(pATable.Lead_Date, MxDateTime.hx(this.DateTime.Value, -this.LeadMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Lead_Date, MxDateTime.hx(this.DateTime.Value, -this.LeadMinutes.m_iValue), ref bDiff))
             {
                 pATable.Lead_Date = MxDateTime.hx(this.DateTime.Value, -this.LeadMinutes.m_iValue);
             }
-            if (jp(pATable.Email_Date, MxDateTime.hx(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Email_Date, MxDateTime.hx(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue), ref bDiff))
             {
                 pATable.Email_Date = MxDateTime.hx(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue);
             }
-            if (jp(pATable.Priority, this.Priority.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Priority, this.Priority.m_sValue, ref bDiff))
             {
                 pATable.Priority = this.Priority.m_sValue;
             }
@@ -1732,22 +1732,22 @@ namespace Valraria.Data {
             // whatever this object holds.
             if (2 != this.Rsvp.m_iValue)
             {
-                if (jq(pATable.Alert_Flag, this.Alarm.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Alert_Flag, this.Alarm.m_iValue, ref bDiff))
                 {
                     pATable.Alert_Flag = this.Alarm.m_iValue;
                 }
-                if (jq(pATable.Email_Flag, this.Email.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Email_Flag, this.Email.m_iValue, ref bDiff))
                 {
                     pATable.Email_Flag = this.Email.m_iValue;
                 }
             }
             else
             {
-                if (jq(pATable.Alert_Flag, 0, ref bDiff))
+                if (FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
                 {
                     pATable.Alert_Flag = 0;
                 }
-                if (jq(pATable.Email_Flag, 0, ref bDiff))
+                if (FieldPublicEqual(pATable.Email_Flag, 0, ref bDiff))
                 {
                     pATable.Email_Flag = 0;
                 }
@@ -1755,23 +1755,23 @@ namespace Valraria.Data {
             // The old Completed value is kept so that the alert is cleared only on a transition to
             // completed, not every time an already completed row is saved.
             int num17 = pATable.Completed;
-            if (jq(pATable.Completed, this.Completed.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Completed, this.Completed.m_iValue, ref bDiff))
             {
                 pATable.Completed = this.Completed.m_iValue;
             }
-            if ((1 == this.Completed.m_iValue) && (num17 != 1) && jq(pATable.Alert_Flag, 0, ref bDiff))
+            if ((1 == this.Completed.m_iValue) && (num17 != 1) && FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
             {
                 pATable.Alert_Flag = 0;
             }
-            if (jq(pATable.Icon_Type, this.IconType.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Icon_Type, this.IconType.m_iValue, ref bDiff))
             {
                 pATable.Icon_Type = this.IconType.m_iValue;
             }
-            if (jp(pATable.Text, this.Text.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Text, this.Text.m_sValue, ref bDiff))
             {
                 pATable.Text = this.Text.m_sValue;
             }
-            if (jq(pATable.Rsvp, this.Rsvp.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Rsvp, this.Rsvp.m_iValue, ref bDiff))
             {
                 pATable.Rsvp = this.Rsvp.m_iValue;
             }
@@ -1779,16 +1779,16 @@ namespace Valraria.Data {
             // repositioned.
             if (0 == this.PegboardState.m_iValue)
             {
-                if (jq(pATable.PegBoardState, 1, ref bDiff))
+                if (FieldPublicEqual(pATable.PegBoardState, 1, ref bDiff))
                 {
                     pATable.PegBoardState = 1;
                 }
             }
-            else if (jq(pATable.PegBoardState, 2, ref bDiff))
+            else if (FieldPublicEqual(pATable.PegBoardState, 2, ref bDiff))
             {
                 pATable.PegBoardState = 2;
             }
-            if (jq(pATable.Private, this.Private.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Private, this.Private.m_iValue, ref bDiff))
             {
                 pATable.Private = this.Private.m_iValue;
             }
@@ -2316,11 +2316,11 @@ namespace Valraria.Data {
         [return: MarshalAs(UnmanagedType.U1)]
         internal bool UpdateClientContact(IAppointments pATable, [MarshalAs(UnmanagedType.U1)] bool bForceUpdate, ref bool bDiff)
         {
-            if (jp(pATable.Client_Id, this.ClientId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Client_Id, this.ClientId.m_sValue, ref bDiff))
             {
                 pATable.Client_Id = this.ClientId.m_sValue;
             }
-            if (jq(pATable.Contact_Number, this.ContactNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Contact_Number, this.ContactNumber.m_iValue, ref bDiff))
             {
                 pATable.Contact_Number = this.ContactNumber.m_iValue;
             }
@@ -2459,74 +2459,74 @@ namespace Valraria.Data {
             {
                 allDay = 1;
             }
-            if (jq(pATable.Appt_Flags, allDay, ref bDiff))
+            if (FieldPublicEqual(pATable.Appt_Flags, allDay, ref bDiff))
             {
                 pATable.Appt_Flags = allDay;
             }
             if (bForceUpdate)
             {
-                if (jp(pATable.Appointment_Id, this.AppointmentId.m_sValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Appointment_Id, this.AppointmentId.m_sValue, ref bDiff))
                 {
                     pATable.Appointment_Id = this.AppointmentId.m_sValue;
                 }
-                if (jq(pATable.Appointment_Number, this.AppointmentNumber.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Appointment_Number, this.AppointmentNumber.m_iValue, ref bDiff))
                 {
                     pATable.Appointment_Number = this.AppointmentNumber.m_iValue;
                 }
-                if (jp(pATable.App_Date, appDate, ref bDiff))
+                if (FieldPublicEqual(pATable.App_Date, appDate, ref bDiff))
                 {
                     pATable.App_Date = appDate;
                 }
-                if (jp(pATable.Organizer_Id, User.kt(this.Organizer.m_sValue), ref bDiff))
+                if (FieldPublicEqual(pATable.Organizer_Id, User.kt(this.Organizer.m_sValue), ref bDiff))
                 {
                     pATable.Organizer_Id = User.kt(this.Organizer.m_sValue);
                 }
                 if (0 < this.RecurringStartDate.Value.Length)
                 {
-                    if (jq(pATable.Appt_Rec_Freq, this.RecurringFrequency.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Appt_Rec_Freq, this.RecurringFrequency.m_iValue, ref bDiff))
                     {
                         pATable.Appt_Rec_Freq = this.RecurringFrequency.m_iValue;
                     }
-                    if (jq(pATable.Appt_Num_Occur, this.RecurringOccurrences.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Appt_Num_Occur, this.RecurringOccurrences.m_iValue, ref bDiff))
                     {
                         pATable.Appt_Num_Occur = this.RecurringOccurrences.m_iValue;
                     }
-                    if (jq(pATable.Appt_Day_Of_Week, this.RecurringDayOfWeek.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Appt_Day_Of_Week, this.RecurringDayOfWeek.m_iValue, ref bDiff))
                     {
                         pATable.Appt_Day_Of_Week = this.RecurringDayOfWeek.m_iValue;
                     }
-                    if (jq(pATable.Skip_Weekend, this.RecurringSkipWeekend.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Skip_Weekend, this.RecurringSkipWeekend.m_iValue, ref bDiff))
                     {
                         pATable.Skip_Weekend = this.RecurringSkipWeekend.m_iValue;
                     }
-                    if (jq(pATable.Move_To_Weekday, this.RecurringMoveToWeekday.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Move_To_Weekday, this.RecurringMoveToWeekday.m_iValue, ref bDiff))
                     {
                         pATable.Move_To_Weekday = this.RecurringMoveToWeekday.m_iValue;
                     }
-                    if (jp(pATable.Rec_Start_Date, this.RecurringStartDate.Value, ref bDiff))
+                    if (FieldPublicEqual(pATable.Rec_Start_Date, this.RecurringStartDate.Value, ref bDiff))
                     {
                         pATable.Rec_Start_Date = this.RecurringStartDate.Value;
                     }
-                    if (jp(pATable.Rec_End_Date, this.RecurringEndDate.Value, ref bDiff))
+                    if (FieldPublicEqual(pATable.Rec_End_Date, this.RecurringEndDate.Value, ref bDiff))
                     {
                         pATable.Rec_End_Date = this.RecurringEndDate.Value;
                     }
                 }
             }
             this.UpdateMasterFromParentKey();
-            if (jp(pATable.Master_Id, this.MasterId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Master_Id, this.MasterId.m_sValue, ref bDiff))
             {
                 pATable.Master_Id = this.MasterId.m_sValue;
             }
-            if (jq(pATable.Master_Number, this.MasterNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Master_Number, this.MasterNumber.m_iValue, ref bDiff))
             {
                 pATable.Master_Number = this.MasterNumber.m_iValue;
             }
-            if (jp(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
             {
                 pATable.Plan_Id = this.PlanId.m_sValue;
             }
-            if (jq(pATable.Plan_Number, this.PlanNumber.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Plan_Number, this.PlanNumber.m_iValue, ref bDiff))
             {
                 pATable.Plan_Number = this.PlanNumber.m_iValue;
             }
@@ -2534,54 +2534,54 @@ namespace Valraria.Data {
             // OwnerId, compared without regard to case.
             if (pATable.Owner_Id.ToUpper() == this.OwnerId.m_sValue.ToUpper())
             {
-                if (jp(pATable.Snooze_End_Date, this.SnoozeEndDateTime.Value, ref bDiff))
+                if (FieldPublicEqual(pATable.Snooze_End_Date, this.SnoozeEndDateTime.Value, ref bDiff))
                 {
                     pATable.Snooze_End_Date = this.SnoozeEndDateTime.Value;
                 }
-                if (jq(pATable.Rsvp, this.Rsvp.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Rsvp, this.Rsvp.m_iValue, ref bDiff))
                 {
                     pATable.Rsvp = this.Rsvp.m_iValue;
                 }
             }
             this.UpdateEntityType();
-            if (jq(pATable.Entity_Type, this.EntityType.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Entity_Type, this.EntityType.m_iValue, ref bDiff))
             {
                 pATable.Entity_Type = this.EntityType.m_iValue;
             }
             if (!bForceUpdate && (pNativeRecord != null) && (pATable.Owner_Id.ToUpper() != this.OwnerId.m_sValue.ToUpper()))
             {
-                if (jp(pNativeRecord.App_Date, appDate, ref bDiff))
+                if (FieldPublicEqual(pNativeRecord.App_Date, appDate, ref bDiff))
                 {
-                    if (jp(pATable.App_Date, appDate, ref bDiff))
+                    if (FieldPublicEqual(pATable.App_Date, appDate, ref bDiff))
                     {
                         pATable.App_Date = appDate;
                     }
                     // The email date follows the start date only when the start actually moved
                     // compared with pNativeRecord.
                     string emailDate = MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue);
-                    if (jp(pATable.Email_Date, emailDate, ref bDiff))
+                    if (FieldPublicEqual(pATable.Email_Date, emailDate, ref bDiff))
                     {
                         pATable.Email_Date = emailDate;
                     }
                 }
                 int privateValue = this.Private.m_iValue;
-                if ((pNativeRecord.Private != privateValue) && jq(pATable.Private, privateValue, ref bDiff))
+                if ((pNativeRecord.Private != privateValue) && FieldPublicEqual(pATable.Private, privateValue, ref bDiff))
                 {
                     pATable.Private = this.Private.m_iValue;
                 }
                 int alarmValue = this.Alarm.m_iValue;
-                if ((pNativeRecord.Alert_Flag != alarmValue) && (2 != this.Rsvp.m_iValue) && jq(pATable.Alert_Flag, alarmValue, ref bDiff))
+                if ((pNativeRecord.Alert_Flag != alarmValue) && (2 != this.Rsvp.m_iValue) && FieldPublicEqual(pATable.Alert_Flag, alarmValue, ref bDiff))
                 {
                     pATable.Alert_Flag = this.Alarm.m_iValue;
                 }
                 if ((pNativeRecord.Email_Flag != this.Email.m_iValue) && (2 != this.Rsvp.m_iValue))
                 {
                     string emailDate = MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue);
-                    if (jp(pATable.Email_Date, emailDate, ref bDiff))
+                    if (FieldPublicEqual(pATable.Email_Date, emailDate, ref bDiff))
                     {
                         pATable.Email_Date = emailDate;
                     }
-                    if (jq(pATable.Email_Flag, this.Email.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Email_Flag, this.Email.m_iValue, ref bDiff))
                     {
                         pATable.Email_Flag = this.Email.m_iValue;
                     }
@@ -2590,32 +2590,32 @@ namespace Valraria.Data {
                 // attendee who answered tentative keeps the alert and email flags off.
                 if (2 == pATable.Rsvp)
                 {
-                    if (jq(pATable.Email_Flag, 0, ref bDiff))
+                    if (FieldPublicEqual(pATable.Email_Flag, 0, ref bDiff))
                     {
                         pATable.Email_Flag = 0;
                     }
-                    if (jq(pATable.Alert_Flag, 0, ref bDiff))
+                    if (FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
                     {
                         pATable.Alert_Flag = 0;
                     }
                 }
                 // Free-text location rows (0x65) keep the location in Text, so the subject must
                 // not overwrite it. The location is written to that column further down.
-                if ((pNativeRecord.Text != this.Text.m_sValue) && (pATable.Owner_Type != 0x65) && jp(pATable.Text, this.Text.m_sValue, ref bDiff))
+                if ((pNativeRecord.Text != this.Text.m_sValue) && (pATable.Owner_Type != 0x65) && FieldPublicEqual(pATable.Text, this.Text.m_sValue, ref bDiff))
                 {
                     pATable.Text = this.Text.m_sValue;
                 }
-                if ((pNativeRecord.Priority != this.Priority.m_sValue) && jp(pATable.Priority, this.Priority.m_sValue, ref bDiff))
+                if ((pNativeRecord.Priority != this.Priority.m_sValue) && FieldPublicEqual(pATable.Priority, this.Priority.m_sValue, ref bDiff))
                 {
                     pATable.Priority = this.Priority.m_sValue;
                 }
                 if (pNativeRecord.Completed != this.Completed.m_iValue)
                 {
-                    if (jq(pATable.Completed, this.Completed.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Completed, this.Completed.m_iValue, ref bDiff))
                     {
                         pATable.Completed = this.Completed.m_iValue;
                     }
-                    if ((1 == this.Completed.m_iValue) && jq(pATable.Alert_Flag, 0, ref bDiff))
+                    if ((1 == this.Completed.m_iValue) && FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
                     {
                         pATable.Alert_Flag = 0;
                     }
@@ -2623,69 +2623,69 @@ namespace Valraria.Data {
             }
             else
             {
-                if (jp(pATable.App_Date, appDate, ref bDiff))
+                if (FieldPublicEqual(pATable.App_Date, appDate, ref bDiff))
                 {
                     pATable.App_Date = appDate;
                 }
-                if (jq(pATable.Private, this.Private.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Private, this.Private.m_iValue, ref bDiff))
                 {
                     pATable.Private = this.Private.m_iValue;
                 }
-                if (jp(pATable.Email_Date, MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue), ref bDiff))
+                if (FieldPublicEqual(pATable.Email_Date, MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue), ref bDiff))
                 {
                     pATable.Email_Date = MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue);
                 }
                 if (2 != pATable.Rsvp)
                 {
-                    if (jq(pATable.Email_Flag, this.Email.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Email_Flag, this.Email.m_iValue, ref bDiff))
                     {
                         pATable.Email_Flag = this.Email.m_iValue;
                     }
-                    if (jq(pATable.Alert_Flag, this.Alarm.m_iValue, ref bDiff))
+                    if (FieldPublicEqual(pATable.Alert_Flag, this.Alarm.m_iValue, ref bDiff))
                     {
                         pATable.Alert_Flag = this.Alarm.m_iValue;
                     }
                 }
                 else
                 {
-                    if (jq(pATable.Email_Flag, 0, ref bDiff))
+                    if (FieldPublicEqual(pATable.Email_Flag, 0, ref bDiff))
                     {
                         pATable.Email_Flag = 0;
                     }
-                    if (jq(pATable.Alert_Flag, 0, ref bDiff))
+                    if (FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
                     {
                         pATable.Alert_Flag = 0;
                     }
                 }
-                if (jp(pATable.Text, this.Text.m_sValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Text, this.Text.m_sValue, ref bDiff))
                 {
                     pATable.Text = this.Text.m_sValue;
                 }
-                if (jp(pATable.Priority, this.Priority.m_sValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Priority, this.Priority.m_sValue, ref bDiff))
                 {
                     pATable.Priority = this.Priority.m_sValue;
                 }
-                if (jq(pATable.Completed, this.Completed.m_iValue, ref bDiff))
+                if (FieldPublicEqual(pATable.Completed, this.Completed.m_iValue, ref bDiff))
                 {
                     pATable.Completed = this.Completed.m_iValue;
                 }
-                if ((1 == this.Completed.m_iValue) && jq(pATable.Alert_Flag, 0, ref bDiff))
+                if ((1 == this.Completed.m_iValue) && FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
                 {
                     pATable.Alert_Flag = 0;
                 }
             }
             // End and lead dates are recomputed for every row from the shared start date.
             string endDate = MxDateTime.hx(appDate, this.DurationMinutes.m_iValue);
-            if (jp(pATable.End_Date, endDate, ref bDiff))
+            if (FieldPublicEqual(pATable.End_Date, endDate, ref bDiff))
             {
                 pATable.End_Date = endDate;
             }
             string leadDate = MxDateTime.hx(appDate, -this.LeadMinutes.m_iValue);
-            if (jp(pATable.Lead_Date, leadDate, ref bDiff))
+            if (FieldPublicEqual(pATable.Lead_Date, leadDate, ref bDiff))
             {
                 pATable.Lead_Date = leadDate;
             }
-            if (jq(pATable.Icon_Type, this.IconType.m_iValue, ref bDiff))
+            if (FieldPublicEqual(pATable.Icon_Type, this.IconType.m_iValue, ref bDiff))
             {
                 pATable.Icon_Type = this.IconType.m_iValue;
             }
@@ -2693,19 +2693,19 @@ namespace Valraria.Data {
             // on a forced update.
             if (!bForceUpdate && (pATable.Owner_Type == 0x65) && (this.m_pLocations.Count > 0))
             {
-                if (jp(pATable.Text, this.m_pLocations[0].ToString(), ref bDiff))
+                if (FieldPublicEqual(pATable.Text, this.m_pLocations[0].ToString(), ref bDiff))
                 {
                     pATable.Text = this.m_pLocations[0].ToString();
                 }
             }
             if (0 == this.PegboardState.m_iValue)
             {
-                if (jq(pATable.PegBoardState, 1, ref bDiff))
+                if (FieldPublicEqual(pATable.PegBoardState, 1, ref bDiff))
                 {
                     pATable.PegBoardState = 1;
                 }
             }
-            else if (jq(pATable.PegBoardState, 2, ref bDiff))
+            else if (FieldPublicEqual(pATable.PegBoardState, 2, ref bDiff))
             {
                 pATable.PegBoardState = 2;
             }

@@ -259,7 +259,7 @@ namespace Valraria.Data
             else if (activities == "Tasks Only")
             {
                 TaskAccess tskAccess;
-                tskAccess = new TaskAccess(m_nHost,m_sCompanyGroupPath);
+                tskAccess = new TaskAccess(m_pMaHost,m_sLoginString);
                 tskAccess.fieldNamesResource = this.fieldNamesResource;
 
                  apptTable = tskAccess.GetSearchMetricValue(completionStatus, user, subjectActivities, priority, dateRange, primaryField, groupBy, sortBy, sortOrder, true);
@@ -268,7 +268,7 @@ namespace Valraria.Data
             {
                 DataTable apptMetricResult = ApptSearchToDataTable(GetApptSearchMetricValueQueryString(completionStatus, user, subjectActivities, productsServices, categories, priority, location, resources, dateRange, primaryField, groupBy, string.Empty));
                 TaskAccess tskAccess;
-                tskAccess = new TaskAccess(m_nHost,m_sCompanyGroupPath);
+                tskAccess = new TaskAccess(m_pMaHost,m_sLoginString);
                 tskAccess.fieldNamesResource = this.fieldNamesResource;
                 //the rows of the combined dt are not in the right order, so it is sorted afterwards.
 
@@ -279,7 +279,7 @@ namespace Valraria.Data
             if (!string.IsNullOrEmpty(sortBy) && activities != "Tasks Only")
             {
                 Appointment tempItem = new Appointment();
-                tempItem.InitializeData(m_nHost, m_sCompanyGroupPath, fieldNamesResource);
+                tempItem.InitializeData(m_pMaHost, m_sLoginString, fieldNamesResource);
                 string fieldName = GetDataBaseFieldName(tempItem, sortBy);
                 string strsortDirection;
                 if (sortOrder == 0)
@@ -315,13 +315,13 @@ namespace Valraria.Data
 
 
             DataTable tempTable = new DataTable();
-            TaskAccess tempTaskAccess = new TaskAccess(m_nHost, m_sCompanyGroupPath);
+            TaskAccess tempTaskAccess = new TaskAccess(m_pMaHost, m_sLoginString);
             tempTaskAccess.fieldNamesResource = this.fieldNamesResource;
 
             apptTemp = new Appointment();
-            apptTemp.InitializeData(m_nHost, m_sCompanyGroupPath, fieldNamesResource);
+            apptTemp.InitializeData(m_pMaHost, m_sLoginString, fieldNamesResource);
             Task taskTemp = new Task();
-            taskTemp.InitializeData(m_nHost, m_sCompanyGroupPath, fieldNamesResource);
+            taskTemp.InitializeData(m_pMaHost, m_sLoginString, fieldNamesResource);
             bool bTasksOnly = false;
 
             string strsortDirection;
@@ -464,10 +464,10 @@ namespace Valraria.Data
             DateTime endDateRange = DateTime.MinValue;
 
             object userIDValue;
-            m_nHost.GetConnectionUserId(m_sCompanyGroupPath, out userIDValue);
+            m_pMaHost.GetConnectionUserId(m_sLoginString, out userIDValue);
 
             string sFullUserId = userIDValue.ToString().ToUpper();
-            UserAccess userAccess = new UserAccess(m_nHost, m_sCompanyGroupPath);
+            UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
             TimeZoneInfo objTimeZoneInfo = null;
             bool bValue = true;
             userAccess.GetUserTimeZoneInfo(User.GetUserNumber(sFullUserId), ref objTimeZoneInfo, ref bValue);

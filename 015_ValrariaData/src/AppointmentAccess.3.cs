@@ -682,8 +682,8 @@ namespace Valraria.Data
 			pText.Append(pApp.jh(pResource, "UsersText:"));
 			pText.Append("<br />");
 			AppMemberList pInvitees = pApp.m_pUsers;
-			UserAccess pAccess = new UserAccess(m_pConfig, m_pDB);
-			User pOurs = GetLoggedInUser(m_pDB);
+			UserAccess pAccess = new UserAccess(m_pMaHost, m_sLoginString);
+			User pOurs = GetLoggedInUser(m_sLoginString);
 			if (false == bRecurring)
 			{
 				bool bMeInInvites = false;

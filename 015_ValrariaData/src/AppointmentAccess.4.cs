@@ -37,7 +37,7 @@ namespace Valraria.Data
 
 			if (app.m_pAbEntryKeys.Count > 0)
 			{
-				AbEntryAccess abEntry = new AbEntryAccess(MxInterface, m_sResourceFile);
+				AbEntryAccess abEntry = new AbEntryAccess(m_pMaHost, m_sLoginString);
 				strBuild.Append(app.GetLabel(rm, "parti"));
 				strBuild.Append("\r\n");
 				sKeySet = new string[app.m_pAbEntryKeys.Count];
@@ -124,7 +124,7 @@ namespace Valraria.Data
 
 			if (app.m_pLeadKeys.Count > 0)
 			{
-				LeadAccess lAccessss = new LeadAccess(MxInterface, m_sResourceFile);
+				LeadAccess lAccessss = new LeadAccess(m_pMaHost, m_sLoginString);
 				strBuild.Append(app.GetLabel(rm, "parti"));
 				strBuild.Append("\r\n");
 				string[]	sKeySet = new string[app.m_pLeadKeys.Count];
@@ -281,7 +281,7 @@ namespace Valraria.Data
             // lookup fails or finds no user is silently skipped, so the result can be shorter than
             // a_members.
             string sOwners = "";
-            UserAccess uAccess = new UserAccess(MxInterface, m_sResourceFile);
+            UserAccess uAccess = new UserAccess(m_pMaHost, m_sLoginString);
 
             for (int i = 0; i < a_members.Count; i++)
             {
@@ -870,7 +870,7 @@ namespace Valraria.Data
 					Hashtable hashPasswd = new Hashtable();
 
 					// Open Master resources
-					resources = MxInterface.CreateObject(Constants.RESOURCES_RESOURCE,m_sResourceFile) as BridaTix.IResources;
+					resources = m_pMaHost.CreateObject(Constants.RESOURCES_RESOURCE,m_sLoginString) as BridaTix.IResources;
 
 					// Get the internal valraria resource list, there are passwords associated
 					resources.Clear();
@@ -891,7 +891,7 @@ namespace Valraria.Data
 
 					// Wrap up resource object
 					resources.Clear();
-					MxAccess.EnsureRelease( resources );
+					MxAccess.ReleaseComObject( resources );
 
 					// OPTION LIST USERS
 					if( null != ti )
@@ -913,7 +913,7 @@ namespace Valraria.Data
 					else	// otherwise the userlist comes from the users table
 					{
 						// Open Users
-						users = MxInterface.CreateObject(Constants.USERS_RESOURCE,m_sResourceFile) as BridaTix.IUsers;
+						users = m_pMaHost.CreateObject(Constants.USERS_RESOURCE,m_sLoginString) as BridaTix.IUsers;
             
 						// Clear and set up Select
 						users.Clear();
@@ -946,7 +946,7 @@ namespace Valraria.Data
 						}
 
 						// Wrap up user object
-						MxAccess.EnsureRelease( users );
+						MxAccess.ReleaseComObject( users );
 					}
 
 					// Add Master values to hashtable for a contains check later
@@ -978,7 +978,7 @@ namespace Valraria.Data
 			if( 0 == tg.Length )
 			{
 				// Create new config object
-				BridaTix.IConfig itemRead = MxInterface.CreateObject("Valraria.Config", m_sResourceFile) as BridaTix.IConfig;
+				BridaTix.IConfig itemRead = m_pMaHost.CreateObject("Valraria.Config", m_sLoginString) as BridaTix.IConfig;
 				try
 				{
 					// Locate calendar key name if possible
@@ -1000,7 +1000,7 @@ namespace Valraria.Data
 
 				// Release is skipped when the COM call throws, because it is not in a finally
 				// block.
-				MxAccess.EnsureRelease( itemRead );
+				MxAccess.ReleaseComObject( itemRead );
 			}
 		}
 
@@ -1010,7 +1010,7 @@ namespace Valraria.Data
 		/// </summary>
 		private void UpdateDefaultCalendarName()
 		{
-			BridaTix.IConfig itemUpdate = MxInterface.CreateObject(Constants.CONFIG_RESOURCE, m_sResourceFile) as BridaTix.IConfig;
+			BridaTix.IConfig itemUpdate = m_pMaHost.CreateObject(Constants.CONFIG_RESOURCE, m_sLoginString) as BridaTix.IConfig;
 			try
 			{
 				itemUpdate.Clear();
@@ -1038,7 +1038,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessComException( e.ToString() );
 			}
-			MxAccess.EnsureRelease( itemUpdate );
+			MxAccess.ReleaseComObject( itemUpdate );
 		}
 
         private void AddExtraUserInfo(AppMember appmember, string Email)

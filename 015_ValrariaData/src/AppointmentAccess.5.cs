@@ -24,7 +24,7 @@ namespace Valraria.Data
 			{
 				throw new MxKeyTypeException(_sScheduleKey);
 			}
-			IEnumerator enumerator = new DetailFieldAccess(m_mxResourceManager, m_app).ReadUdfDefinitionAndUdfList(_sScheduleKey, false).GetEnumerator();
+			IEnumerator enumerator = new DetailFieldAccess(m_pMaHost, m_sLoginString).ReadUdfDefinitionAndUdfList(_sScheduleKey, false).GetEnumerator();
 			while(enumerator.MoveNext())
 			{
 				UdfDefinition udfDefinition = enumerator.Current as UdfDefinition;
@@ -55,7 +55,7 @@ namespace Valraria.Data
 		private void getPersonalMessage(int _iOpCode, Appointment _pAppointment, string _strUsername, string _strPassword, string _strPort, bool _isSuntimeTimeZone, Appointment _pOldAppt, bool _sendUpdates)
 		{
 			ResourceManager resourceManager = new ResourceManager(ar.coe(30809), GetType().Assembly);
-			_pAppointment.OwnerAddressBook = AddressBookMaster.AddressBook(m_mxResourceManager, m_app);
+			_pAppointment.OwnerAddressBook = AddressBookMaster.AddressBook(m_pMaHost, m_sLoginString);
 			_pAppointment.OwnerAddressBookUserId = GetCurrentLoggedInUserId();
 			su = "";
 			bool bLogEntries = true;
@@ -115,11 +115,11 @@ namespace Valraria.Data
 				ArrayList list = new ArrayList();
 				Note note = new Note();
 				note.DateTime.Value = ConvertToUserTimeZone().ToString(MxDateTime.MxDateTimePattern);
-				NoteAccess noteAccess = new NoteAccess(m_mxResourceManager, m_app);
+				NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
 				noteAccess.m_cultureInfo = m_cultureInfo;
-				UserAccess userAccess = new UserAccess(m_mxResourceManager, m_app);
+				UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
 				userAccess.m_cultureInfo = m_cultureInfo;
-				User loggedInUser = GetLoggedInUser(m_app);
+				User loggedInUser = GetLoggedInUser(m_sLoginString);
 				TimeZoneInfo timeZone = null;
 				bool flag5 = false;
 				userAccess.GetUserTimeZoneInfo(loggedInUser.Key, ref timeZone, ref flag5);
@@ -275,7 +275,7 @@ namespace Valraria.Data
 			{
 				return;
 			}
-			AbEntryAccess abEntryAccess = new AbEntryAccess(m_mxResourceManager, m_app);
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 			IEnumerator enumerator = _pAppointment.m_pAbEntryKeys.GetEnumerator();
 			while(enumerator.MoveNext())
 			{

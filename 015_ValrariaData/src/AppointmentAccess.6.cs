@@ -298,8 +298,8 @@ namespace Valraria.Data
 			}
 			finally
 			{
-				MxAccess.ReleaseInterfaceObj(pAppNotes);
-				MxAccess.ReleaseInterfaceObj(pAppUdfValues);
+				MxAccess.ReleaseComObject(pAppNotes);
+				MxAccess.ReleaseComObject(pAppUdfValues);
 			}
 		}
 
@@ -356,8 +356,8 @@ namespace Valraria.Data
 			}      
 			finally
 			{
-				MxAccess.ReleaseInterfaceObj(notesConnection);
-				MxAccess.ReleaseInterfaceObj(udfValuesConnection);
+				MxAccess.ReleaseComObject(notesConnection);
+				MxAccess.ReleaseComObject(udfValuesConnection);
 			}
 		}
 

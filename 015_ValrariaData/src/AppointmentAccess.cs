@@ -90,10 +90,10 @@ namespace Valraria.Data {
 			IAppointmentsTbl pAppointmentsTbl = m_pAppointmentsTbl;
 			pAppointmentsTbl.Clear();
 
-			MxAccess.nv(m_pAppointments);
-			MxAccess.nv(m_pAppointmentsTbl);
-			MxAccess.nv(m_pResources);
-			MxAccess.nv(m_pUsers);
+			MxAccess.ReleaseComObject(m_pAppointments);
+			MxAccess.ReleaseComObject(m_pAppointmentsTbl);
+			MxAccess.ReleaseComObject(m_pResources);
+			MxAccess.ReleaseComObject(m_pUsers);
 		}
 
     //
@@ -194,7 +194,7 @@ namespace Valraria.Data {
 
       // The visible users are fetched once and kept in m_pVisibleUsers for the life of this
       // object, so later calls reuse the first list.
-      OptionAccess optionAccess = new OptionAccess(nr, pn);
+      OptionAccess optionAccess = new OptionAccess(m_pMaHost, m_sLoginString);
       optionAccess.SetSortedUserList(this.m_pSortedUserList);
       if (this.m_pVisibleUsers == null)
         this.m_pVisibleUsers = optionAccess.GetArrayListOfUsersLoggedInUserCanSeeOrModifyCalendarOf(true);
@@ -403,9 +403,9 @@ namespace Valraria.Data {
             else
             {
               appointment = new Appointment();
-              if (0 != sAppointmentKey.Length && nu)
+              if (0 != sAppointmentKey.Length && m_bPopulateFieldLabels)
               {
-                appointment.iv(nr, pn, fieldNamesResource);
+                appointment.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
               }
               appointment.rl(this.m_pAppointments, this, true, canView);
               // Modifiability is worked out afresh below for each new appointment.

@@ -75,7 +75,7 @@ namespace Valraria.Data
 		{
 			if (bDisposing)
 			{
-				MxAccess.FinalDisposeCOMInterface(maAccessObj_);
+				MxAccess.ReleaseComObject(maAccessObj_);
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace Valraria.Data
 
 			try
 			{
-				if (null != GetLoggedInUser(m_loginString).Rights.KnowledgeBaseRead)
+				if (null != GetLoggedInUser(m_sLoginString).Rights.KnowledgeBaseRead)
 				{
 					// SkipBlobs keeps the list query from loading file data. Data for ZIP articles
 					// is fetched afterwards in GetBinaryDataOut.
@@ -102,7 +102,7 @@ namespace Valraria.Data
 
 					if (null != sSearchString && 0 < sSearchString.Length)
 					{
-						var oSearch = new ArticleSearchString(maHost, m_loginString, sSearchString);
+						var oSearch = new ArticleSearchString(m_pMaHost, m_sLoginString, sSearchString);
 
 						oSearch.SetFilters(ref maAccessObj_);
 					}
@@ -115,7 +115,7 @@ namespace Valraria.Data
 						{
 							var article = new Article();
 
-							article.Setup(maHost, m_loginString, fieldNamesResource);
+							article.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 							// Only records that Initialize accepts are added to the list.
 							if (article.Initialize(maAccessObj_, this))
 							{
@@ -227,7 +227,7 @@ namespace Valraria.Data
 					{
 						if (bNewKey)
 						{
-							string sSalespersonID = GetLoggedInUser(m_loginString).m_key.ToString();
+							string sSalespersonID = GetLoggedInUser(m_sLoginString).m_key.ToString();
 							
 							// Modified_By_Id is assigned only when it differs from the current
 							// user's key.
@@ -463,7 +463,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal void SetOwnerAndPrivacyFilters(Article pArticle, ref bool hasOwnerFilters, ref bool isKnowledgeApprover)
 		{
-			var current = GetLoggedInUser(m_loginString);
+			var current = GetLoggedInUser(m_sLoginString);
 
 			isKnowledgeApprover = current.Rights.KnowledgeBaseApprover.Value;
 

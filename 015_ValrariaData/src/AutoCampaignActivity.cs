@@ -1015,75 +1015,75 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 				return false;
 			}
 		}
-		if (jq(lActEmail.ActID, this.m_activityId, ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.ActID, this.m_activityId, ref rbUpdatedBefore))
 		{
 			lActEmail.ActID = this.m_activityId;
 		}
-		if (jq(lActEmail.ProgID, this.m_templateId, ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.ProgID, this.m_templateId, ref rbUpdatedBefore))
 		{
 			lActEmail.ProgID = this.m_templateId;
 		}
-		if (jp(lActEmail.Subject, (this.m_subject.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.Subject, (this.m_subject.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.Subject = this.m_subject.m_sValue;
 		}
-		if (jp(lActEmail.SenderName, (this.m_senderName.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.SenderName, (this.m_senderName.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.SenderName = this.m_senderName.m_sValue;
 		}
-		if (jp(lActEmail.SenderAddress, (this.m_senderAddress.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.SenderAddress, (this.m_senderAddress.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.SenderAddress = this.m_senderAddress.m_sValue;
 		}
-		if (jp(lActEmail.CCName, (this.m_ccName.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.CCName, (this.m_ccName.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.CCName = this.m_ccName.m_sValue;
 		}
-		if (jp(lActEmail.CCAddress, (this.m_ccAddress.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.CCAddress, (this.m_ccAddress.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.CCAddress = this.m_ccAddress.m_sValue;
 		}
-		if (jp(lActEmail.BCCAddress, (this.m_bccAddress.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.BCCAddress, (this.m_bccAddress.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.BCCAddress = this.m_bccAddress.m_sValue;
 		}
-		if (jp(lActEmail.ReplyToName, (this.m_replyToName.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.ReplyToName, (this.m_replyToName.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.ReplyToName = this.m_replyToName.m_sValue;
 		}
-		if (jp(lActEmail.ReplyToAddress, (this.m_replyToAddress.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.ReplyToAddress, (this.m_replyToAddress.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.ReplyToAddress = this.m_replyToAddress.m_sValue;
 		}
-		if (jp(lActEmail.SmtpServer, (this.m_smtpServer.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.SmtpServer, (this.m_smtpServer.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.SmtpServer = this.m_smtpServer.m_sValue;
 		}
-		if (jp(lActEmail.TemplateName, (this.TemplateName.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.TemplateName, (this.TemplateName.m_sValue), ref rbUpdatedBefore))
 		{
 			lActEmail.TemplateName = this.TemplateName.m_sValue;
 		}
-		if (jp(lActEmail.TemplateId, (this.m_messageTemplateId), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.TemplateId, (this.m_messageTemplateId), ref rbUpdatedBefore))
 		{
 			lActEmail.TemplateId = this.m_messageTemplateId;
 		}
-		if (jq(lActEmail.TemplateNumber, (this.m_messageTemplateNumber), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.TemplateNumber, (this.m_messageTemplateNumber), ref rbUpdatedBefore))
 		{
 			lActEmail.TemplateNumber = this.m_messageTemplateNumber;
 		}
-		if (jp(lActEmail.TextTemplateId, (this.m_textTemplateId), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.TextTemplateId, (this.m_textTemplateId), ref rbUpdatedBefore))
 		{
 			lActEmail.TextTemplateId = this.m_textTemplateId;
 		}
-		if (jq(lActEmail.TextTemplateNumber, (this.m_textTemplateNumber), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.TextTemplateNumber, (this.m_textTemplateNumber), ref rbUpdatedBefore))
 		{
 			lActEmail.TextTemplateNumber = this.m_textTemplateNumber;
 		}
-		if (jq(lActEmail.BitFlags, (this.m_bitFlags.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.BitFlags, (this.m_bitFlags.m_iValue), ref rbUpdatedBefore))
 		{
 			lActEmail.BitFlags = this.m_bitFlags.m_iValue;
 		}
-		if (jq(lActEmail.Email_Type, (this.m_emailType.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActEmail.Email_Type, (this.m_emailType.m_iValue), ref rbUpdatedBefore))
 		{
 			lActEmail.Email_Type = this.m_emailType.m_iValue;
 		}
@@ -1106,111 +1106,111 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 			{
 				return false;
 			}
-			if (jq(lActTemplate.ActID, this.m_activityId, ref rbUpdatedBefore))
+			if (FieldPublicEqual(lActTemplate.ActID, this.m_activityId, ref rbUpdatedBefore))
 			{
 				lActTemplate.ActID = this.m_activityId;
 			}
 		}
-		if (jq(lActTemplate.ProgID, this.m_templateId, ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.ProgID, this.m_templateId, ref rbUpdatedBefore))
 		{
 			lActTemplate.ProgID = this.m_templateId;
 		}
 		// The status and type are written as their integer values, which is the form LoadFrom
 		// casts them back from.
-		if (jq(lActTemplate.Status, (int)(this.m_status), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.Status, (int)(this.m_status), ref rbUpdatedBefore))
 		{
 			lActTemplate.Status = (int)(this.m_status);
 		}
-		if (jq(lActTemplate.TypeID, (int)(this.m_typeId), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.TypeID, (int)(this.m_typeId), ref rbUpdatedBefore))
 		{
 			lActTemplate.TypeID = (int)(this.m_typeId);
 		}
-		if (jp(lActTemplate.ActName, (Name.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.ActName, (Name.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.ActName = Name.m_sValue;
 		}
-		if (jp(lActTemplate.Description, (Description.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.Description, (Description.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.Description = Description.m_sValue;
 		}
-		if (jq(lActTemplate.DelayStartDay, (NumberOfDaysToDelayStart.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.DelayStartDay, (NumberOfDaysToDelayStart.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.DelayStartDay = NumberOfDaysToDelayStart.m_iValue;
 		}
 		// The times are written through Value, while LoadFrom reads them with ValueNoCheck.
-		if (jp(lActTemplate.StartTime, (StartTime.Value), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.StartTime, (StartTime.Value), ref rbUpdatedBefore))
 		{
 			lActTemplate.StartTime = StartTime.Value;
 		}
-		if (jp(lActTemplate.FinishTime, (FinishTime.Value), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.FinishTime, (FinishTime.Value), ref rbUpdatedBefore))
 		{
 			lActTemplate.FinishTime = FinishTime.Value;
 		}
-		if (jp(lActTemplate.RedirectionURL, (m_redirectionUrl.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.RedirectionURL, (m_redirectionUrl.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.RedirectionURL = m_redirectionUrl.m_sValue;
 		}
-		if (jp(lActTemplate.RedirectionURL1, (m_redirectionUrl1.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.RedirectionURL1, (m_redirectionUrl1.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.RedirectionURL1 = m_redirectionUrl1.m_sValue;
 		}
-		if (jp(lActTemplate.RedirectionURL2, (m_redirectionUrl2.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.RedirectionURL2, (m_redirectionUrl2.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.RedirectionURL2 = m_redirectionUrl2.m_sValue;
 		}
-		if (jp(lActTemplate.RedirectionURL3, (m_redirectionUrl3.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.RedirectionURL3, (m_redirectionUrl3.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.RedirectionURL3 = m_redirectionUrl3.m_sValue;
 		}
-		if (jp(lActTemplate.RedirectionURL4, (m_redirectionUrl4.m_sValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.RedirectionURL4, (m_redirectionUrl4.m_sValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.RedirectionURL4 = m_redirectionUrl4.m_sValue;
 		}
-		if (jq(lActTemplate.CountSentSuccess, (NumberOfSucceededSent.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountSentSuccess, (NumberOfSucceededSent.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountSentSuccess = NumberOfSucceededSent.m_iValue;
 		}
-		if (jq(lActTemplate.CountSentFail, (NumberOfFailedSent.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountSentFail, (NumberOfFailedSent.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountSentFail = NumberOfFailedSent.m_iValue;
 		}
-		if (jq(lActTemplate.CountSendPending, (NumberOfPendingSent.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountSendPending, (NumberOfPendingSent.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountSendPending = NumberOfPendingSent.m_iValue;
 		}
-		if (jq(lActTemplate.CountEmailOpened, (NumberOfEmailOpened.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountEmailOpened, (NumberOfEmailOpened.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountEmailOpened = NumberOfEmailOpened.m_iValue;
 		}
-		if (jq(lActTemplate.CountEmailURLClicked, (NumberOfEmailUrlClicked.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountEmailURLClicked, (NumberOfEmailUrlClicked.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountEmailURLClicked = NumberOfEmailUrlClicked.m_iValue;
 		}
-		if (jq(lActTemplate.CountEmailURLClicked1, (NumberOfEmailUrlClicked1.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountEmailURLClicked1, (NumberOfEmailUrlClicked1.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountEmailURLClicked1 = NumberOfEmailUrlClicked1.m_iValue;
 		}
-		if (jq(lActTemplate.CountEmailURLClicked2, (NumberOfEmailUrlClicked2.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountEmailURLClicked2, (NumberOfEmailUrlClicked2.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountEmailURLClicked2 = NumberOfEmailUrlClicked2.m_iValue;
 		}
-		if (jq(lActTemplate.CountEmailURLClicked3, (NumberOfEmailUrlClicked3.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountEmailURLClicked3, (NumberOfEmailUrlClicked3.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountEmailURLClicked3 = NumberOfEmailUrlClicked3.m_iValue;
 		}
-		if (jq(lActTemplate.CountEmailURLClicked4, (NumberOfEmailUrlClicked4.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountEmailURLClicked4, (NumberOfEmailUrlClicked4.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountEmailURLClicked4 = NumberOfEmailUrlClicked4.m_iValue;
 		}
-		if (jq(lActTemplate.CountUnsubsribedClicked, (NumberOfUnsubscribedClicked.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountUnsubsribedClicked, (NumberOfUnsubscribedClicked.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountUnsubsribedClicked = NumberOfUnsubscribedClicked.m_iValue;
 		}
-		if (jq(lActTemplate.CountReplied, (NumberOfReplied.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountReplied, (NumberOfReplied.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountReplied = NumberOfReplied.m_iValue;
 		}
-		if (jq(lActTemplate.CountBounced, (NumberOfBounced.m_iValue), ref rbUpdatedBefore))
+		if (FieldPublicEqual(lActTemplate.CountBounced, (NumberOfBounced.m_iValue), ref rbUpdatedBefore))
 		{
 			lActTemplate.CountBounced = NumberOfBounced.m_iValue;
 		}

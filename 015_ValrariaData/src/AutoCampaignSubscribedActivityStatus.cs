@@ -388,37 +388,37 @@ namespace Valraria.Data
         {
             // Each value is written back only when the preceding call returns true, and bChanged
             // is passed by reference to that call.
-            if (jp(pCampaignAccStatus.CampID, campaignId, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.CampID, campaignId, ref bChanged))
                 pCampaignAccStatus.CampID = campaignId;
-            if (jq(pCampaignAccStatus.ProgID, programId, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ProgID, programId, ref bChanged))
                 pCampaignAccStatus.ProgID = programId;
-            if (jq(pCampaignAccStatus.ActID, activityId, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ActID, activityId, ref bChanged))
                 pCampaignAccStatus.ActID = activityId;
-            if (jp(pCampaignAccStatus.ClientID, clientId, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ClientID, clientId, ref bChanged))
                 pCampaignAccStatus.ClientID = clientId;
-            if (jq(pCampaignAccStatus.ContactNo, contactNumber, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ContactNo, contactNumber, ref bChanged))
                 pCampaignAccStatus.ContactNo = contactNumber;
 
-            if (jq(pCampaignAccStatus.Status, activitySubscriberStatus.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.Status, activitySubscriberStatus.m_iValue, ref bChanged))
                 pCampaignAccStatus.Status = activitySubscriberStatus.m_iValue;
-            if (jq(pCampaignAccStatus.ActType, activityType.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ActType, activityType.m_iValue, ref bChanged))
                 pCampaignAccStatus.ActType = activityType.m_iValue;
 
-            if (jq(pCampaignAccStatus.OpenedEmail, NumberOfOpenedEmail.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.OpenedEmail, NumberOfOpenedEmail.m_iValue, ref bChanged))
                 pCampaignAccStatus.OpenedEmail = NumberOfOpenedEmail.m_iValue;
-            if (jq(pCampaignAccStatus.ClickedLink, NumberOfClickedLink.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ClickedLink, NumberOfClickedLink.m_iValue, ref bChanged))
                 pCampaignAccStatus.ClickedLink = NumberOfClickedLink.m_iValue;
-            if (jq(pCampaignAccStatus.ClickedLink1, NumberOfClickedLink1.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ClickedLink1, NumberOfClickedLink1.m_iValue, ref bChanged))
                 pCampaignAccStatus.ClickedLink1 = NumberOfClickedLink1.m_iValue;
-            if (jq(pCampaignAccStatus.ClickedLink2, NumberOfClickedLink2.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ClickedLink2, NumberOfClickedLink2.m_iValue, ref bChanged))
                 pCampaignAccStatus.ClickedLink2 = NumberOfClickedLink2.m_iValue;
-            if (jq(pCampaignAccStatus.ClickedLink3, NumberOfClickedLink3.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ClickedLink3, NumberOfClickedLink3.m_iValue, ref bChanged))
                 pCampaignAccStatus.ClickedLink3 = NumberOfClickedLink3.m_iValue;
-            if (jq(pCampaignAccStatus.ClickedLink4, NumberOfClickedLink4.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ClickedLink4, NumberOfClickedLink4.m_iValue, ref bChanged))
                 pCampaignAccStatus.ClickedLink4 = NumberOfClickedLink4.m_iValue;
-            if (jq(pCampaignAccStatus.UnsubsribeClicked, NumberOfUnsubscribedClicked.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.UnsubsribeClicked, NumberOfUnsubscribedClicked.m_iValue, ref bChanged))
                 pCampaignAccStatus.UnsubsribeClicked = NumberOfUnsubscribedClicked.m_iValue;
-            if (jq(pCampaignAccStatus.ReplyStatus, ReplyStatus.m_iValue, ref bChanged))
+            if (FieldPublicEqual(pCampaignAccStatus.ReplyStatus, ReplyStatus.m_iValue, ref bChanged))
                 pCampaignAccStatus.ReplyStatus = ReplyStatus.m_iValue;
 
             // Always returns true.

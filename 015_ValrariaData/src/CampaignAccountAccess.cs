@@ -51,7 +51,7 @@ namespace Valraria.Data
 
 		private void maReleaseRelease()
 		{
-			MxAccess.ReleaseMxObject(maAccessObj);
+			MxAccess.ReleaseComObject(maAccessObj);
 		}
 
 
@@ -79,7 +79,7 @@ namespace Valraria.Data
 				if ((null != sSearchString) && (0 != sSearchString.Length))
 					{
 						CampaignAccountSearchString pCampaignAccountSearchString = new CampaignAccountSearchString(
-						   maHost, loginString, sSearchString);
+						   m_pMaHost, m_sLoginString, sSearchString);
 						pCampaignAccountSearchString.SetFilters(ref maAccessObj);
 					}
 
@@ -94,7 +94,7 @@ namespace Valraria.Data
 						pCampaignAccount = new CampaignAccount();
 						// Copies host, login and field-label resources into the new item before
 						// ReadProps fills its values.
-						pCampaignAccount.SetPropsFromMxData(maHost, loginString, fieldNamesResource);
+						pCampaignAccount.SetPropsFromMxData(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						// Records whose ReadProps returns false are skipped rather than failing
 						// the whole read.

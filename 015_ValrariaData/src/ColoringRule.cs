@@ -266,7 +266,7 @@ namespace Valraria.Data
 				{
 					return false;
 				}
-				if (jq(rule.Record_Id, recordId, ref changed))
+				if (FieldPublicEqual(rule.Record_Id, recordId, ref changed))
 				{
 					rule.Record_Id = m_recordId.m_iValue;
 				}
@@ -276,13 +276,13 @@ namespace Valraria.Data
 				// WindowNumber is written only for new rules, so an existing rule's object type
 				// never changes here.
 				int objectType = ObjectType.m_iValue;
-				if (jq(rule.WindowNumber, objectType, ref changed))
+				if (FieldPublicEqual(rule.WindowNumber, objectType, ref changed))
 				{
 					rule.WindowNumber = ObjectType.m_iValue;
 				}
 			}
 			string sValue2 = Name.m_sValue;
-			if (jp(rule.Name, sValue2, ref changed))
+			if (FieldPublicEqual(rule.Name, sValue2, ref changed))
 			{
 				rule.Name = Name.m_sValue;
 			}
@@ -292,11 +292,11 @@ namespace Valraria.Data
 			if (0 != text.Length)
 			{
 				string sValue = User.kt(Owner.m_sValue);
-				if (jq(rule.Private, 1, ref changed))
+				if (FieldPublicEqual(rule.Private, 1, ref changed))
 				{
 					rule.Private = 1;
 				}
-				if (jp(rule.Owner_Id, sValue, ref changed))
+				if (FieldPublicEqual(rule.Owner_Id, sValue, ref changed))
 				{
 					rule.Owner_Id = sValue;
 				}
@@ -304,27 +304,27 @@ namespace Valraria.Data
 				if (0 != text2.Length)
 				{
 					string sValue3 = User.kt(ReadAccess.m_sValue);
-					if (jq(rule.ReadPriv, 1, ref changed))
+					if (FieldPublicEqual(rule.ReadPriv, 1, ref changed))
 					{
 						rule.ReadPriv = 1;
 					}
-					if (jp(rule.ReadOnly_Id, sValue3, ref changed))
+					if (FieldPublicEqual(rule.ReadOnly_Id, sValue3, ref changed))
 					{
 						rule.ReadOnly_Id = sValue3;
 					}
 				}
-				else if (jq(rule.ReadPriv, 0, ref changed))
+				else if (FieldPublicEqual(rule.ReadPriv, 0, ref changed))
 				{
 					rule.ReadPriv = 0;
 				}
 			}
 			else
 			{
-				if (jq(rule.Private, 0, ref changed))
+				if (FieldPublicEqual(rule.Private, 0, ref changed))
 				{
 					rule.Private = 0;
 				}
-				if (jq(rule.ReadPriv, 0, ref changed))
+				if (FieldPublicEqual(rule.ReadPriv, 0, ref changed))
 				{
 					rule.ReadPriv = 0;
 				}

@@ -101,7 +101,7 @@ namespace Valraria.Data {
 			MxKey key;
 			SearchCatalogAccess catalogAccess;
 
-			catalogAccess = new SearchCatalogAccess(maHost, loginString);
+			catalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 
 			if(0 != Catalog_Id)
 			{
@@ -239,7 +239,7 @@ namespace Valraria.Data {
 					int j = sSearchString.Length;
 					if(i < j)
 					{
-						ColoringRuleSearchString srch = new ColoringRuleSearchString(maHost, loginString, sSearchString);
+						ColoringRuleSearchString srch = new ColoringRuleSearchString(m_pMaHost, m_sLoginString, sSearchString);
 						srch.SetFilters(ref maAccessObj);
 					}
 				}
@@ -252,7 +252,7 @@ namespace Valraria.Data {
 				//		even when we don't have a search string.
 				//
 				string sAction = GetRuleAction();
-				User user = GetLoggedInUser(loginString);
+				User user = GetLoggedInUser(m_sLoginString);
 				//
 				// Can the user modify other people's private entries?
 				//
@@ -263,7 +263,7 @@ namespace Valraria.Data {
 					//
 					ArrayList owners = new ArrayList();
 					owners.Add(user.UserId.ToString());
-					IEnumerator groups = GetGroupListForLoggedInUser(loginString).GetEnumerator();
+					IEnumerator groups = GetGroupListForLoggedInUser(m_sLoginString).GetEnumerator();
 					while(groups.MoveNext())
 					{
 						Group group = groups.Current as Group;
@@ -301,7 +301,7 @@ namespace Valraria.Data {
 					{
 						ArrayList owners = new ArrayList();
 						owners.Add(user.UserId.ToString());
-						IEnumerator groups = GetGroupListForLoggedInUser(loginString).GetEnumerator();
+						IEnumerator groups = GetGroupListForLoggedInUser(m_sLoginString).GetEnumerator();
 						while(groups.MoveNext())
 						{
 							Group group = groups.Current as Group;
@@ -341,7 +341,7 @@ namespace Valraria.Data {
 					{
 						Rule = new ColoringRule();
 						Rule.populateFieldLabels = populateFieldLabels;
-						Rule.InitializeFieldNames(maHost, loginString, fieldNamesResource);
+						Rule.InitializeFieldNames(m_pMaHost, m_sLoginString, fieldNamesResource);
 						// Rules whose properties fail to read are skipped rather than failing the
 						// whole list.
 						if (Rule.ReadProperties(maAccessObj))
@@ -730,7 +730,7 @@ namespace Valraria.Data {
 				key.Value = Convert.ToString(iSearchCatalog) + ar.coe(17518) + ar.coe(70724);
 
 
-				SearchCatalogAccess catalogAccess = new SearchCatalogAccess(maHost, loginString);
+				SearchCatalogAccess catalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 				catalogAccess.bAppendWildCards = false;
 				sSearchString = catalogAccess.ReadSearchStringForObjectType(key.ToString(), MapRuleDataType(RuleData.RuleDataType));
 
@@ -759,7 +759,7 @@ namespace Valraria.Data {
 			if(ReadColoringRuleDataSearchString(RuleData).CompareTo(SearchString) == 0)
 				return;
 			
-			SearchCatalogAccess catalogAccess = new SearchCatalogAccess(maHost, loginString);
+			SearchCatalogAccess catalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 
 			// Get the CatalogId.
 			int iSearchCatalog = RuleData.CatalogId.m_iValue;

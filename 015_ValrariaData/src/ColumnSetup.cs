@@ -197,16 +197,16 @@ namespace Valraria.Data {
     /// bChangeMade, so an unchanged record stays unmodified.
     /// </summary>
     internal virtual bool SaveToMxAccess(BridaTix.IColumns pdbSetup, bool bOverrideUserRights, ref bool bChangeMade) {
-      if (jq(pdbSetup.Setup_Id, ColumnSetupId.m_iValue, ref bChangeMade)) {
+      if (FieldPublicEqual(pdbSetup.Setup_Id, ColumnSetupId.m_iValue, ref bChangeMade)) {
         pdbSetup.Setup_Id = ColumnSetupId.m_iValue;
       }
-      if (jp(pdbSetup.Description, Name.m_sValue, ref bChangeMade)) { 
+      if (FieldPublicEqual(pdbSetup.Description, Name.m_sValue, ref bChangeMade)) { 
         pdbSetup.Description = Name.m_sValue;
       }			  
-      if (jq(pdbSetup.Entry_Type, ObjectType.m_iValue, ref bChangeMade)) { 
+      if (FieldPublicEqual(pdbSetup.Entry_Type, ObjectType.m_iValue, ref bChangeMade)) { 
         pdbSetup.Entry_Type = ObjectType.m_iValue;
       }
-      if (jp(pdbSetup.Creator_Id, User.kt(Creator.m_sValue), ref bChangeMade)) {
+      if (FieldPublicEqual(pdbSetup.Creator_Id, User.kt(Creator.m_sValue), ref bChangeMade)) {
         pdbSetup.Creator_Id = User.kt(Creator.m_sValue);
       }
 
@@ -214,36 +214,36 @@ namespace Valraria.Data {
       // ReadPriv, dropping any read access value.
       if (0 != Owner.m_sValue.Length) {        
         string sTemp = User.kt(Owner.m_sValue);
-        if (jq(pdbSetup.Private, 1, ref bChangeMade)) {
+        if (FieldPublicEqual(pdbSetup.Private, 1, ref bChangeMade)) {
           pdbSetup.Private = 1;
         }           
-        if (jp(pdbSetup.Owner_Id, sTemp, ref bChangeMade)) {
+        if (FieldPublicEqual(pdbSetup.Owner_Id, sTemp, ref bChangeMade)) {
           pdbSetup.Owner_Id = sTemp;
         }        
         if (0 != ReadAccess.m_sValue.Length) {
           string sTemp2 = User.kt(ReadAccess.m_sValue);
-          if (jq(pdbSetup.ReadPriv, 1, ref bChangeMade)) {
+          if (FieldPublicEqual(pdbSetup.ReadPriv, 1, ref bChangeMade)) {
             pdbSetup.ReadPriv = 1;
           }  	          
-          if (jp(pdbSetup.ReadOnly_Id, sTemp2, ref bChangeMade)) {
+          if (FieldPublicEqual(pdbSetup.ReadOnly_Id, sTemp2, ref bChangeMade)) {
             pdbSetup.ReadOnly_Id = sTemp2;
           }
         } else {
           // ReadOnly_Id is left as is when ReadPriv is turned off; it is ignored on load because
           // ReadPriv is 0.
-          if (jq(pdbSetup.ReadPriv, 0, ref bChangeMade)) {
+          if (FieldPublicEqual(pdbSetup.ReadPriv, 0, ref bChangeMade)) {
             pdbSetup.ReadPriv = 0;
           }
         }
       } else {
-        if (jq(pdbSetup.Private, 0, ref bChangeMade)) {
+        if (FieldPublicEqual(pdbSetup.Private, 0, ref bChangeMade)) {
           pdbSetup.Private = 0;
         } 
-        if (jq(pdbSetup.ReadPriv, 0, ref bChangeMade)) {
+        if (FieldPublicEqual(pdbSetup.ReadPriv, 0, ref bChangeMade)) {
           pdbSetup.ReadPriv = 0;
         } 
       }   
-      if (jp(pdbSetup.Tag, Tag.m_sValue, ref bChangeMade)) { 
+      if (FieldPublicEqual(pdbSetup.Tag, Tag.m_sValue, ref bChangeMade)) { 
         pdbSetup.Tag = Tag.m_sValue;
       }
       return true;

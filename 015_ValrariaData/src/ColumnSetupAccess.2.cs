@@ -46,7 +46,7 @@ namespace Valraria.Data
             if ( 0 < contactNumberList.Length )
             {
                 string   abEntrySqlClause      = "contact_number in ("+contactNumberList.ToString()+")";
-                AbEntryList abEntryWithClientIdList = new AbEntryAccess(this.nr, this.pn).ReadListFull( abEntrySqlClause, rArrayListColumnTypes, true, 0 );
+                AbEntryList abEntryWithClientIdList = new AbEntryAccess(this.m_pMaHost, this.m_sLoginString).ReadListFull( abEntrySqlClause, rArrayListColumnTypes, true, 0 );
                 foreach( AbEntry nextAbEntry in abEntryWithClientIdList )
                 {
                     int contactNumber1     = nextAbEntry.ContactNumber.m_iValue;
@@ -72,7 +72,7 @@ namespace Valraria.Data
                 // When rReadForEntryIdentityList is false, the identity list is built but not
                 // used, and abEntryValueDataSet stays empty.
                 if ( rReadForEntryIdentityList )
-                    abEntryValueDataSet = AbEntryAccess.GetAbEntryValues(abEntryWithClientIdAndContNumList, this.nr, this.pn );
+                    abEntryValueDataSet = AbEntryAccess.GetAbEntryValues(abEntryWithClientIdAndContNumList, this.m_pMaHost, this.m_sLoginString );
             }
 
             //now merge abentry value data set with the opportunity value set
@@ -105,7 +105,7 @@ namespace Valraria.Data
         internal ColumnList ReadTestDataColumns()
 		{
             ColumnList list = new ColumnList();
-            string userId = MxAbObject.GetLoggedInUserUserID(this.nr, this.pn );
+            string userId = MxAbObject.GetLoggedInUserUserID(this.m_pMaHost, this.m_sLoginString );
             string hackUserId = this.getUserId();
 
             Column nextColumn1 = new Column();
@@ -168,7 +168,7 @@ namespace Valraria.Data
         /// </summary>
         internal void UpdateRecentColumnSetupList( int rObjectType, string rSelectedColumnSetupKey, bool rAdd )
         {
-            IConfig configObj = this.nr.CreateObject( "MaConfig.Config", this.pn ) as IConfig;
+            IConfig configObj = this.m_pMaHost.CreateObject( "MaConfig.Config", this.m_sLoginString ) as IConfig;
             if ( rObjectType == 1 || rObjectType == 2 || rObjectType == 3 || rObjectType == 4 || rObjectType == 9 )
             {
                 int selectedColumnSetupId = ColumnSetup.ConvertToId( rSelectedColumnSetupKey );
@@ -269,7 +269,7 @@ namespace Valraria.Data
                 }
             }
             // The COM object is released on every path, including unsupported object types.
-            MxAccess.ReleaseObject( configObj );
+            MxAccess.ReleaseComObject( configObj );
         }
 
         /// <summary>
@@ -280,7 +280,7 @@ namespace Valraria.Data
         {
             ColumnSetupList recentColumnSetupList = new ColumnSetupList();
 
-            IConfig configObj = this.nr.CreateObject( "MaConfig.Config", this.pn ) as IConfig;
+            IConfig configObj = this.m_pMaHost.CreateObject( "MaConfig.Config", this.m_sLoginString ) as IConfig;
             if ( objectType == 1 || objectType == 2 || objectType == 3 || objectType == 4 || objectType == 9 )
             {
                 configObj.Clear();
@@ -369,7 +369,7 @@ namespace Valraria.Data
                     }
                 }
             }
-            MxAccess.ReleaseObject( configObj );
+            MxAccess.ReleaseComObject( configObj );
             return recentColumnSetupList;
         }
         
@@ -389,7 +389,7 @@ namespace Valraria.Data
         /// </summary>
         public void ClearRecentColumnSetup( int objectType )
         {
-            IConfig configObj = this.nr.CreateObject( "MaConfig.Config", this.pn ) as IConfig;
+            IConfig configObj = this.m_pMaHost.CreateObject( "MaConfig.Config", this.m_sLoginString ) as IConfig;
             if ( objectType == 1 || objectType == 2 || objectType == 3 || objectType == 4 || objectType == 9 )
             {
                 configObj.Clear();
@@ -422,7 +422,7 @@ namespace Valraria.Data
                     configObj.EndSelect();
                 }
             }
-            MxAccess.ReleaseObject( configObj );
+            MxAccess.ReleaseComObject( configObj );
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace Valraria.Data
 			Hashtable columnUsersList = new Hashtable();
             try
             {
-                OptionAccess optionObj = new OptionAccess(this.nr, this.pn);
+                OptionAccess optionObj = new OptionAccess(this.m_pMaHost, this.m_sLoginString);
 
                 // A user list set earlier through SetSortedUserList is handed to the option
                 // object. The option object's sorted list is then kept in bud for later calls.
@@ -485,7 +485,7 @@ namespace Valraria.Data
             columnTerrHash.Add( "", "" ); //all territory
             try
             {
-                ITerritory iTerr = this.nr.CreateObject( "MaConfig.Territory", this.pn ) as ITerritory;
+                ITerritory iTerr = this.m_pMaHost.CreateObject( "MaConfig.Territory", this.m_sLoginString ) as ITerritory;
                 iTerr.Clear();
                 if ( iTerr.Select( 0 ) )
                 {
@@ -504,7 +504,7 @@ namespace Valraria.Data
                     iTerr.EndSelect();
                 }
                 iTerr.Clear();
-                MxAccess.ReleaseObject(iTerr);
+                MxAccess.ReleaseComObject(iTerr);
             }
 			catch (System.Exception)
             {
@@ -526,7 +526,7 @@ namespace Valraria.Data
             {
                 try
                 {
-                    ICurrency iCurr = this.nr.CreateObject( "MaConfig.Currency", this.pn ) as ICurrency;
+                    ICurrency iCurr = this.m_pMaHost.CreateObject( "MaConfig.Currency", this.m_sLoginString ) as ICurrency;
                     iCurr.Clear();
                     // Status 0 limits the select to currencies with that status, ordered by name.
                     iCurr.Status = 0;
@@ -559,7 +559,7 @@ namespace Valraria.Data
                         iCurr.EndSelect();
                     }
                     iCurr.Clear();
-                    MxAccess.ReleaseObject(iCurr);
+                    MxAccess.ReleaseComObject(iCurr);
                 }
                 catch (System.Exception)
                 {
@@ -602,7 +602,7 @@ namespace Valraria.Data
         {
             bub.Clear();
 
-            MxAccess.ReleaseObject( bub );
+            MxAccess.ReleaseComObject( bub );
 
             return;
         }
@@ -653,7 +653,7 @@ namespace Valraria.Data
             }
             try
             {
-                columnDataObj = this.nr.CreateObject( "MaConfig.ColumnData", this.pn ) as IColumnData;
+                columnDataObj = this.m_pMaHost.CreateObject( "MaConfig.ColumnData", this.m_sLoginString ) as IColumnData;
                 columnDataObj.Clear();
                 columnDataObj.Setup_Id = SetupId;
                 if ( columnDataObj.Select( 0 ) )
@@ -663,7 +663,7 @@ namespace Valraria.Data
                     {
                         readColumn = new Column();
                         readColumn.populateFieldLabels = this.populateFieldLabels;
-                        readColumn.SetAbFields( this.nr, this.pn, fieldNamesResource );
+                        readColumn.SetAbFields( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
                         // ReadColumnData reports whether another record follows, so the loop
                         // advances through the selection via the column itself. It also sets
                         // lastNeedFieldLabels.
@@ -677,7 +677,7 @@ namespace Valraria.Data
                     throw new MxMaAccessReadException( columnDataObj.GetLastEventDesc() );
                 }
                 columnDataObj.Clear();
-                MxAccess.ReleaseObject(columnDataObj);
+                MxAccess.ReleaseComObject(columnDataObj);
             }
             catch (System.Runtime.InteropServices.COMException comf)
             {
@@ -753,7 +753,7 @@ namespace Valraria.Data
             try
             {
                 bool changed = false;
-                IColumnData columnDataObj = this.nr.CreateObject( "MaConfig.ColumnData", this.pn ) as IColumnData;
+                IColumnData columnDataObj = this.m_pMaHost.CreateObject( "MaConfig.ColumnData", this.m_sLoginString ) as IColumnData;
                 columnDataObj.Clear();
                 columnDataObj.Setup_Id = SetupId;
                 if ( columnDataObj.Select( 0 ) )
@@ -833,7 +833,7 @@ namespace Valraria.Data
                     changed = true;
                 }
                 columnDataObj.Clear();
-                MxAccess.ReleaseObject(columnDataObj);
+                MxAccess.ReleaseComObject(columnDataObj);
                 // The record count is refreshed only if some row was deleted or inserted. An empty
                 // setup saved with an empty list leaves it unchanged.
                 if ( changed )
@@ -867,13 +867,13 @@ namespace Valraria.Data
             try
             {
                 string userId = this.getUserId();
-                User loggedInUser = this.GetLoggedInUser(this.pn);
+                User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
                 bool loggedInUserAllowedToModifyOtherUsers = loggedInUser.Rights.AllowModifyOtherUsersPrivateEntries.Value;
                 this.bub.Clear();
                 this.bub.SubFilterStart( true, false );
                 if ( sSearchString != null && 0 < sSearchString.Length )
                 {
-                    new ColumnSetupSearchString( this.nr, this.pn, sSearchString ).SetFilters( ref this.bub );
+                    new ColumnSetupSearchString( this.m_pMaHost, this.m_sLoginString, sSearchString ).SetFilters( ref this.bub );
                 }
                 // Users without the right to modify others' private entries, other than "Admin",
                 // see only setups that are not private. They also see setups whose read-only or
@@ -885,7 +885,7 @@ namespace Valraria.Data
                 {
                     ArrayList userLoginAndGroupList = new ArrayList();
                     userLoginAndGroupList.Add( loggedInUser.UserId.ToString() );
-                    IEnumerator groupIdsMyEnum = this.GetGroupListForLoggedInUser( this.pn ).GetEnumerator();
+                    IEnumerator groupIdsMyEnum = this.GetGroupListForLoggedInUser( this.m_sLoginString ).GetEnumerator();
                     while ( groupIdsMyEnum.MoveNext() )
                     {
                         Group myGroup = groupIdsMyEnum.Current as Group;
@@ -908,7 +908,7 @@ namespace Valraria.Data
                     {
                         ArrayList userLoginAndGroupList = new ArrayList();
                         userLoginAndGroupList.Add( loggedInUser.UserId.ToString() );
-                        IEnumerator groupIdsMyEnum = this.GetGroupListForLoggedInUser( this.pn ).GetEnumerator();
+                        IEnumerator groupIdsMyEnum = this.GetGroupListForLoggedInUser( this.m_sLoginString ).GetEnumerator();
                         while ( groupIdsMyEnum.MoveNext() )
                         {
                             Group myGroup = groupIdsMyEnum.Current as Group;
@@ -948,7 +948,7 @@ namespace Valraria.Data
                         ColumnSetup nextColumnSetupRecord = new ColumnSetup();
                         if ( !skipSetFieldLabels )
                         {
-                            nextColumnSetupRecord.SetAbFields( this.nr, this.pn, fieldNamesResource );
+                            nextColumnSetupRecord.SetAbFields( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
                         }
                         if ( nextColumnSetupRecord.ReadColumnSetup( this.bub ) )
                         {

@@ -20,7 +20,7 @@ namespace Valraria.Data{
 			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
 			bool bIsMaxRecordsExceeded;
 			int counter = 0;
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(mxApp, sDatabaseName), GetCultureInfo());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			// With no columns there is nothing to select or display, so no records are read.
@@ -36,7 +36,7 @@ namespace Valraria.Data{
 			}
 			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
 			Hashtable oTerritoryHash = GetTerritoryHash();
-			OpportunityAccess oppAccess = new OpportunityAccess(mxApp, sDatabaseName);
+			OpportunityAccess oppAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
 			oppAccess.currentCultureInfo = currentCultureInfo;
 			oppAccess.bHandlingUnknownField = false;
 			// The limit is raised by one so that one extra record is fetched to show whether the
@@ -211,7 +211,7 @@ namespace Valraria.Data{
 			string fiscalYear;
 			int integerValue;
 			string fiscalMonth;
-			ysAccess = new QuotaAccess(mxApp, sDatabaseName);
+			ysAccess = new QuotaAccess(m_pMaHost, m_sLoginString);
 			ysAccess.bHandlingUnknownField = false;
 			quotas = ysAccess.ReadList(sSearchString, iMaxRecords);
 			if(ysAccess != null){
@@ -224,7 +224,7 @@ namespace Valraria.Data{
 				oKeyList.Append(item.SortString.ToString());
 				oKeyList.Append("|");
 			}
-			quotaObj = mxApp.CreateObject("MaQuotaView", sDatabaseName) as IQuotaView;
+			quotaObj = m_pMaHost.CreateObject("MaQuotaView", m_sLoginString) as IQuotaView;
 			quotaObj.Clear();
 			// The quota sort strings are joined with '|' and the trailing separator is trimmed.
 			// For example, "A|B|" becomes "A|B".
@@ -430,14 +430,14 @@ namespace Valraria.Data{
 					parentList.Add(csEntry.ParentKey.ToString());
 				}
 			}
-			return AbEntryAccess.GetValueFromSqlDataSet(entries, mxApp, sDatabaseName);
+			return AbEntryAccess.GetValueFromSqlDataSet(entries, m_pMaHost, m_sLoginString);
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash){
 			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
 			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(mxApp, sDatabaseName), GetCultureInfo());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			if(columnList.Count == 0){
@@ -454,7 +454,7 @@ namespace Valraria.Data{
 			}
 			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
 			Hashtable oTerritoryHash = GetTerritoryHash();
-			CSCaseAccess csEntryAccess = new CSCaseAccess(mxApp, sDatabaseName);
+			CSCaseAccess csEntryAccess = new CSCaseAccess(m_pMaHost, m_sLoginString);
 			csEntryAccess.bHandlingUnknownField = false;
 			csEntryAccess.currentCultureInfo = MxField.GetCultureInfo(sCultureString);
 			if(iMaxRecords > 0){
@@ -485,7 +485,7 @@ namespace Valraria.Data{
 				}
 			}
 			AbEntryList abEntries = new AbEntryList();
-			AbEntryAccess abEntryAccess = new AbEntryAccess(mxApp, sDatabaseName);
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 			abEntryAccess.bHandlingUnknownField = false;
 			Hashtable entryHash = new Hashtable();
 			if(parentKeys.Count > 0){
@@ -609,7 +609,7 @@ namespace Valraria.Data{
 			if(columnList.Count == 0){
 				return new DataTable();
 			}
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(mxApp, sDatabaseName), GetCultureInfo());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
 			ArrayList fieldList = GetColumnFieldList(columnList);
 			AddRequiredColumns(ref columnList, fieldList);
 			DataTable campaignView2 = CreateViewTable(columnList);
@@ -620,7 +620,7 @@ namespace Valraria.Data{
 			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
 			// Campaign rows get an empty territory lookup, so no territory is resolved for them.
 			Hashtable oTerritoryHash = new Hashtable();
-			var campaignAccess = new CampaignAccess(mxApp, sDatabaseName);
+			var campaignAccess = new CampaignAccess(m_pMaHost, m_sLoginString);
 			campaignAccess.bHandlingUnknownField = false;
 			bool bIsMaxRecordsExceeded;
 			if(iMaxRecords > 0){

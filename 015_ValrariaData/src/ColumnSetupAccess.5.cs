@@ -36,7 +36,7 @@ namespace Valraria.Data
     public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, string sExtraCondition, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate, ArrayList PhoneNumbers)
     {
       _cultureInfo = MxField.GetCultureInfoFromCode(sCultureString);
-      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(_pValrariaObject, _sCompanyKey), GetCalendarStartDateFormat());
+      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(m_pMaHost, m_sLoginString), GetCalendarStartDateFormat());
       bue.Clear();
       _bReadViewCancelled = false;
       ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
@@ -70,7 +70,7 @@ namespace Valraria.Data
       }
       Hashtable territoryHash = GetTerritoryHash();
 
-      AbEntryAccess abEntryAccess = new AbEntryAccess(_pValrariaObject, _sCompanyKey);
+      AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
       abEntryAccess._bReadViewCancelled = false;
       AbEntryList abEntryList;
       bool bMoreRows = false;
@@ -268,9 +268,9 @@ namespace Valraria.Data
       dataTable.PrimaryKey = primaryKey;
       try
       {
-        ResourceAccess resourceAccess = new ResourceAccess(_pValrariaObject, _sCompanyKey);
+        ResourceAccess resourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
         IUsers iUsers = null;
-        iUsers = _pValrariaObject.CreateObject("MaUsers", _sCompanyKey) as IUsers;
+        iUsers = m_pMaHost.CreateObject("MaUsers", m_sLoginString) as IUsers;
         iUsers.Clear();
         // Select returns false when no users match; then the loop and EndSelect are skipped and
         // the table stays empty.
@@ -346,7 +346,7 @@ namespace Valraria.Data
           while (iUsers.GetNext());
           iUsers.EndSelect();
         }
-        MxAccess.ReleaseIDispatch(iUsers);
+        MxAccess.ReleaseComObject(iUsers);
       }
       catch (COMException ex)
       {
@@ -442,7 +442,7 @@ namespace Valraria.Data
         }
         bub.EndSelect();
         // Stored sort settings for the setup are removed only once its record is deleted.
-        new ConfigSettingAccess(_pValrariaObject, _sCompanyKey).DeleteColumnSetupSortSettings(key);
+        new ConfigSettingAccess(m_pMaHost, m_sLoginString).DeleteColumnSetupSortSettings(key);
       }
       catch (COMException ex)
       {

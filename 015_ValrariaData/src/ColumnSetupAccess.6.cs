@@ -28,13 +28,13 @@ namespace Valraria.Data
 		/// </summary>
 		private DataTable bvh(string keyString, string reserved, System.Data.DataTable table, Hashtable lookup1, Hashtable lookup2, Hashtable lookup3, ColumnList columns, System.Globalization.CultureInfo culture, System.Collections.ArrayList fields, int maxCount, ref AppointmentList appointments, [MarshalAs(UnmanagedType.U1)] bool carryForward, [MarshalAs(UnmanagedType.U1)] bool specialFlag, ColumnSetupAccess.OnReadViewDelegate onReadView, [MarshalAs(UnmanagedType.U1)] bool includePlans, [MarshalAs(UnmanagedType.U1)] bool includeAccountManagers, HashSet<string> shownKeys)
 		{
-			AppointmentAccess appointmentAccess = new AppointmentAccess(nr, pn);
-			ResourceAccess resourceAccess = new ResourceAccess(nr, pn);
-			AbEntryAccess abEntryAccess = new AbEntryAccess(nr, pn);
-			CSCaseAccess caseAccess = new CSCaseAccess(nr, pn);
-			OpportunityAccess opportunityAccess = new OpportunityAccess(nr, pn);
-			CampaignAccess campaignAccess = new CampaignAccess(nr, pn);
-			LeadAccess leadAccess = new LeadAccess(nr, pn);
+			AppointmentAccess appointmentAccess = new AppointmentAccess(m_pMaHost, m_sLoginString);
+			ResourceAccess resourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
+			CSCaseAccess caseAccess = new CSCaseAccess(m_pMaHost, m_sLoginString);
+			OpportunityAccess opportunityAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
+			CampaignAccess campaignAccess = new CampaignAccess(m_pMaHost, m_sLoginString);
+			LeadAccess leadAccess = new LeadAccess(m_pMaHost, m_sLoginString);
 			ArrayList abEntryKeys = new ArrayList();
 			ArrayList caseKeys = new ArrayList();
 			ArrayList opportunityKeys = new ArrayList();
@@ -46,7 +46,7 @@ namespace Valraria.Data
 			User.ks(userId);
 
 			string[] parts = keyString.Split(new char[] { '|' });
-			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.iu(nr, pn), userId);
+			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.iu(m_pMaHost, m_sLoginString), userId);
 			appointmentAccess.SetSortedUserList(bud);
 
 			if (parts.Length == 3)
@@ -137,7 +137,7 @@ namespace Valraria.Data
 
 			if (abEntrySearch.Length > 0)
 			{
-				abEntryAccess.nu = false;
+				abEntryAccess.m_bPopulateFieldLabels = false;
 				abEntries = abEntryAccess.ReadListFull(MxSearchString.MakeOR(abEntrySearch), fields, true, 0);
 			}
 
@@ -172,7 +172,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					opportunityAccess.nu = false;
+					opportunityAccess.m_bPopulateFieldLabels = false;
 					opportunities = opportunityAccess.ReadListFull(MxSearchString.MakeOR(opportunitySearch), fields, 0);
 				}
 				catch (Exception)
@@ -206,7 +206,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					leadAccess.nu = false;
+					leadAccess.m_bPopulateFieldLabels = false;
 					leads = leadAccess.ReadListFull(MxSearchString.MakeOR(leadSearch), fields, 0);
 				}
 				catch (Exception)
@@ -219,8 +219,8 @@ namespace Valraria.Data
 			{
 				try
 				{
-					ActionPlanAccess planAccess = new ActionPlanAccess(nr, pn);
-					planAccess.nu = false;
+					ActionPlanAccess planAccess = new ActionPlanAccess(m_pMaHost, m_sLoginString);
+					planAccess.m_bPopulateFieldLabels = false;
 					plans = planAccess.bti(planKeys);
 				}
 				catch (Exception)
@@ -297,7 +297,7 @@ namespace Valraria.Data
 			AbEntryList parents = null;
 			if (parentSearch.Length > 0)
 			{
-				abEntryAccess.nu = false;
+				abEntryAccess.m_bPopulateFieldLabels = false;
 				parents = abEntryAccess.ReadListFull(MxSearchString.MakeOR(parentSearch), fields, true, 0);
 			}
 
@@ -499,7 +499,7 @@ namespace Valraria.Data
 				{
 					if (appointmentLead != null)
 					{
-						buk(table, appointment, appointmentLead, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, nq, multipleAbEntries, multipleLeads, false, resourceAccess, accountManagers);
+						buk(table, appointment, appointmentLead, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, multipleLeads, false, resourceAccess, accountManagers);
 					}
 					else
 					{
@@ -542,7 +542,7 @@ namespace Valraria.Data
 							company = (AbEntry) abEntryTable[companyKey];
 						}
 
-						buk(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, nq, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						buk(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 					else if (parent.IsForObject(ar.coe(19326)))
 					{
@@ -552,7 +552,7 @@ namespace Valraria.Data
 							opportunity = (Opportunity) opportunityTable[parentKey];
 						}
 
-						buk(table, appointment, opportunity, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, nq, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						buk(table, appointment, opportunity, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 					else if (parent.IsForObject(ar.coe(19210)))
 					{
@@ -562,7 +562,7 @@ namespace Valraria.Data
 							campaign = (Campaign) campaignTable[parentKey];
 						}
 
-						buk(table, appointment, campaign, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, nq, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						buk(table, appointment, campaign, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 					else if (parent.IsForObject(ar.coe(19219)))
 					{
@@ -572,7 +572,7 @@ namespace Valraria.Data
 							csCase = (CSCase) caseTable[parentKey];
 						}
 
-						buk(table, appointment, csCase, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, nq, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						buk(table, appointment, csCase, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 				}
 

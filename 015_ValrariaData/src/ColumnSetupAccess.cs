@@ -192,7 +192,7 @@ namespace Valraria.Data
          // relationship adds an empty value instead of failing.
          if (m_sColumnType != null)
          {
-            AbEntryRelationshipAccess entryRelationshipAccess = new AbEntryRelationshipAccess(nr, pn);
+            AbEntryRelationshipAccess entryRelationshipAccess = new AbEntryRelationshipAccess(m_pMaHost, m_sLoginString);
             MxString mxString = new MxString(TraceTable.TRACE_NOTIFICATION_COLUMN, ConstColumnText.kWITH_STRING, 0, 255, false);
             try
             {
@@ -226,7 +226,7 @@ namespace Valraria.Data
          mergeParameters.csAccess = this;
          mergeParameters.ds = ds;
          mergeParameters.pEntry = entry;
-         mergeParameters.bUseShortDateFormat = GetLoggedInUser(pn).Calendar.UseShortDateFormat.Value;
+         mergeParameters.bUseShortDateFormat = GetLoggedInUser(m_sLoginString).Calendar.UseShortDateFormat.Value;
 
          while (enumerator.MoveNext())
          {
@@ -313,13 +313,13 @@ namespace Valraria.Data
 
          ArrayList accessibleTypeIds = new ArrayList();
 
-         BridaTix.IDetailDefs pDetailDefs = this.nr.CreateObject(MxTableNames.DETAIL_DEFS, this.pn) as BridaTix.IDetailDefs;
+         BridaTix.IDetailDefs pDetailDefs = this.m_pMaHost.CreateObject(MxTableNames.DETAIL_DEFS, this.m_sLoginString) as BridaTix.IDetailDefs;
 
          pDetailDefs.Clear();
          pDetailDefs.SetEnumValue(DataAccess.TYPE_ID, typeListString);
          pDetailDefs.Table_Id = (int)EntryGroup.ENTRY;
 
-         User user = GetLoggedInUser(pn);
+         User user = GetLoggedInUser(m_sLoginString);
 
          // Users without the right to modify other users' private entries only see detail
          // definitions that are public (ReadPriv and Priv 0) or owned or shared read-only by
@@ -330,7 +330,7 @@ namespace Valraria.Data
             ArrayList ownerIds = new ArrayList();
             ownerIds.Add(user.UserId.ToString());
 
-            foreach (object item in GetGroupListForLoggedInUser(pn))
+            foreach (object item in GetGroupListForLoggedInUser(m_sLoginString))
             {
                Group group = item as Group;
                ownerIds.Add(group.InternalGroupId.ToString());
@@ -360,7 +360,7 @@ namespace Valraria.Data
             pDetailDefs.EndSelect();
          }
 
-         MxAccess.nv(pDetailDefs);
+         MxAccess.ReleaseComObject(pDetailDefs);
 
          // Any type id that is not returned by the query is not viewable, so its placeholder is
          // removed from both the display text and the sort text of every column. Both must change
@@ -594,7 +594,7 @@ namespace Valraria.Data
             }
             temp = val;
          }
-         return MxDouble.ToCurrencyString(amount, nq, temp);
+         return MxDouble.ToCurrencyString(amount, m_oObjectCulture, temp);
       }
 
       private string formatCurrencySymbolHashValue(Hashtable table, string key, CultureInfo cultureInfo, double amount)
@@ -789,7 +789,7 @@ namespace Valraria.Data
 
          if (0 < typeListString.Length)
          {            
-            pDetailDefs = this.nr.CreateObject(MxTableNames.DETAIL_DEFS, this.pn) as BridaTix.IDetailDefs;
+            pDetailDefs = this.m_pMaHost.CreateObject(MxTableNames.DETAIL_DEFS, this.m_sLoginString) as BridaTix.IDetailDefs;
 
             pDetailDefs.Clear();
             pDetailDefs.SetEnumValue(DataAccess.TYPE_ID, typeListString);
@@ -827,7 +827,7 @@ namespace Valraria.Data
             }
 
             pDetailDefs.Clear();
-            MxAccess.nv(pDetailDefs);
+            MxAccess.ReleaseComObject(pDetailDefs);
          }
 
          return typeIdHashTable;
@@ -841,7 +841,7 @@ namespace Valraria.Data
          Hashtable pPartnerTerritoryHasTerritoryHash = null;
          pPartnerTerritoryHasTerritoryHash = new Hashtable();
 
-         OpportunityAccess oppAccess = new OpportunityAccess(nr, pn);
+         OpportunityAccess oppAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
          oppAccess.shouldFillTotals = false;
 
          return PopulatePartnerCompetitorColumnDataSet(oppEntryList, new System.Collections.ArrayList(), oppAccess, ref pPartnerTerritoryHasTerritoryHash, true);

@@ -30,7 +30,7 @@ namespace Valraria.Data
 		#region Private Support Methods
 		private void deleteLibObject(string key)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryDelete.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryDelete.Value)
 			{
 				throw new MxDeleteRightException();
 			}
@@ -221,7 +221,7 @@ namespace Valraria.Data
 		#region Class Methods
 		private void validateAndInsert(CompanyLibDocInfo libDoc, bool updateOppLink)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryInsert.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryInsert.Value)
 			{
 				throw new MxInsertRightException();
 			}
@@ -404,7 +404,7 @@ namespace Valraria.Data
 
 		public void Insert(CompanyLibFolderInfo libFolder)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryInsert.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryInsert.Value)
 			{
 				throw new MxInsertRightException();
 			}
@@ -441,12 +441,12 @@ namespace Valraria.Data
 		#region Delete Methods
 		public void DeleteFolder(string libFolderKey, bool recursive)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryDelete.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryDelete.Value)
 			{
 				throw new MxDeleteRightException();
 			}
 
-			IOppLink oppLink = m_maHost.CreateObject(MaHost.MaxOppLink, loginString) as IOppLink;
+			IOppLink oppLink = m_pMaHost.CreateObject(MaHost.MaxOppLink, m_sLoginString) as IOppLink;
 
 			oppLink.Clear();
 
@@ -532,7 +532,7 @@ namespace Valraria.Data
 		#region Update Methods
 		public void Update(CompanyLibDocInfo libDoc)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryModify.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryModify.Value)
 			{
 				throw new MxModifyRightException();
 			}
@@ -616,7 +616,7 @@ namespace Valraria.Data
 
 		public void Update(CompanyLibFolderInfo libFolder)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryModify.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryModify.Value)
 			{
 				throw new MxModifyRightException();
 			}
@@ -666,7 +666,7 @@ namespace Valraria.Data
 
 		public void Move(string currentItemKey, string parentFolderKey)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryModify.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryModify.Value)
 			{
 				throw new MxModifyRightException();
 			}
@@ -726,7 +726,7 @@ namespace Valraria.Data
 		#region Read Methods
 		public void DeleteDocument(string libDocKey)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryDelete.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryDelete.Value)
 			{
 				throw new MxDeleteRightException();
 			}
@@ -787,7 +787,7 @@ namespace Valraria.Data
 
 		public CompanyLibInfoList ReadList(string searchString)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryRead.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryRead.Value)
 			{
 				throw new MxReadRightException();
 			}
@@ -796,8 +796,8 @@ namespace Valraria.Data
 
 			try
 			{
-				User loggedInUser = GetLoggedInUser(loginString);
-				GroupList groupList = GetGroupListForLoggedInUser(loginString);
+				User loggedInUser = GetLoggedInUser(m_sLoginString);
+				GroupList groupList = GetGroupListForLoggedInUser(m_sLoginString);
 
 				// Search
 				m_maOppLink.Clear();
@@ -842,7 +842,7 @@ namespace Valraria.Data
 							libInfo = new CompanyLibDocInfo(LibraryDataType.EmbededDocument);
 						}
 
-						libInfo.initFromObject(m_maHost, loginString, fieldNamesResource);
+						libInfo.initFromObject(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if (libInfo.GetPropertiesFromCOM(m_maOppLink))
 						{
@@ -1042,7 +1042,7 @@ namespace Valraria.Data
 
 		public string GetParentFolder(string itemKey)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryRead.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryRead.Value)
 			{
 				throw new MxReadRightException();
 			}
@@ -1074,7 +1074,7 @@ namespace Valraria.Data
 
 		public CompanyLibDocInfo ReadDocument(string libDocKey)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryRead.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryRead.Value)
 			{
 				throw new MxReadRightException();
 			}
@@ -1099,7 +1099,7 @@ namespace Valraria.Data
 		//just reads general information about the document (attachment)
 		public CompanyLibDocInfo ReadDocumentInfo(string libDocKey)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryRead.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryRead.Value)
 			{
 				throw new MxReadRightException();
 			}
@@ -1135,7 +1135,7 @@ namespace Valraria.Data
 
 		public string ReadDocumentNote(string libDocKey)
 		{
-			if (!GetLoggedInUser(loginString).Rights.CompanyLibraryRead.Value)
+			if (!GetLoggedInUser(m_sLoginString).Rights.CompanyLibraryRead.Value)
 			{
 				throw new MxReadRightException();
 			}
@@ -1172,7 +1172,7 @@ namespace Valraria.Data
 		#region Update Methods
 		private void saveNote(string libDocKey, string note, bool create)
 		{
-			User loggedInUser = GetLoggedInUser(loginString);
+			User loggedInUser = GetLoggedInUser(m_sLoginString);
 
 			if (!create)
 			{

@@ -292,7 +292,7 @@ namespace Valraria.Data
             // currency.
             if (bRequireAll)
             {
-                if (jp(pCurrency.Currency_Id, ShortName.m_sValue, ref bDoneEvenOne))
+                if (FieldPublicEqual(pCurrency.Currency_Id, ShortName.m_sValue, ref bDoneEvenOne))
                 {
                     pCurrency.Currency_Id = ShortName.m_sValue;
                 }
@@ -306,29 +306,29 @@ namespace Valraria.Data
                     return false;
                 }
 
-                if (jq(pCurrency.Record_Id, m_TMPRecordID.m_iValue, ref bDoneEvenOne))
+                if (FieldPublicEqual(pCurrency.Record_Id, m_TMPRecordID.m_iValue, ref bDoneEvenOne))
                 {
                     pCurrency.Record_Id = m_TMPRecordID.m_iValue;
                 }
-                if (jp(pCurrency.Modified_By_Id, ModifiedBy.m_sValue, ref bDoneEvenOne))
+                if (FieldPublicEqual(pCurrency.Modified_By_Id, ModifiedBy.m_sValue, ref bDoneEvenOne))
                 {
                     pCurrency.Modified_By_Id = ModifiedBy.m_sValue;
                 }
-                if (jp(pCurrency.Last_Modify_Date, LastModifyDate.Value, ref bDoneEvenOne))
+                if (FieldPublicEqual(pCurrency.Last_Modify_Date, LastModifyDate.Value, ref bDoneEvenOne))
                 {
                     pCurrency.Last_Modify_Date = LastModifyDate.Value;
                 }
             }
 
-            if (jp(pCurrency.Name, Name.m_sValue, ref bDoneEvenOne))
+            if (FieldPublicEqual(pCurrency.Name, Name.m_sValue, ref bDoneEvenOne))
             {
                 pCurrency.Name = Name.m_sValue;
             }
-            if (jp(pCurrency.Format_String, Prefix.m_sValue, ref bDoneEvenOne))
+            if (FieldPublicEqual(pCurrency.Format_String, Prefix.m_sValue, ref bDoneEvenOne))
             {
                 pCurrency.Format_String = Prefix.m_sValue;
             }
-            if (jp(pCurrency.Requestor_Id, User.kt(Requestor.m_sValue), ref bDoneEvenOne))
+            if (FieldPublicEqual(pCurrency.Requestor_Id, User.kt(Requestor.m_sValue), ref bDoneEvenOne))
             {
                 pCurrency.Requestor_Id = User.kt(Requestor.m_sValue);
             }

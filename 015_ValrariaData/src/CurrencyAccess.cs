@@ -71,8 +71,8 @@ namespace Valraria.Data
 			// and then the currency interface.
 			m_pCurrencyRateInterface.Clear();
 			m_pCurrencyInterface.Clear();
-			MxAccess.nv(m_pCurrencyRateInterface);
-			MxAccess.nv(m_pCurrencyInterface);
+			MxAccess.ReleaseComObject(m_pCurrencyRateInterface);
+			MxAccess.ReleaseComObject(m_pCurrencyInterface);
 		}
 		#endregion
 
@@ -350,7 +350,7 @@ namespace Valraria.Data
 			{
 				// If Select(1) finds no system row, the corporate currency id is not changed, but
 				// the currency row below is still updated or inserted.
-				var systemInterface = nr.CreateObject(StringLookup.coe(7787), pn) as BridaTix.ISystem;
+				var systemInterface = m_pMaHost.CreateObject(StringLookup.coe(7787), m_sLoginString) as BridaTix.ISystem;
 
 				systemInterface.Clear();
 				if (systemInterface.Select(1))
@@ -367,7 +367,7 @@ namespace Valraria.Data
 					}
 					systemInterface.Update();
 				}
-				MxAccess.nv(systemInterface);
+				MxAccess.ReleaseComObject(systemInterface);
 
 				// Ensures the new corporate currency has a row. An existing row only gets the new
 				// prefix, and name is used only when a row has to be inserted.

@@ -185,7 +185,7 @@ namespace Valraria.Data
             { 
                 // A short-lived AbEntryAccess is created on the same nr and pn, and the using
                 // block disposes it as soon as the entry has been cleared.
-                using (var pEntry = new AbEntryAccess(nr, pn))
+                using (var pEntry = new AbEntryAccess(m_pMaHost, m_sLoginString))
                 {
                     pEntry.ClearEntryFromCache(sAbPrefix, iNumber);
                 } // dispose of pEntry
@@ -235,8 +235,8 @@ namespace Valraria.Data
             // calls that follow are not reached.
             this.pICustomIndependent.Clear();
             this.pICustomChild.Clear();
-            MxAccess.Release(this.pICustomIndependent);
-            MxAccess.Release(this.pICustomChild);
+            MxAccess.ReleaseComObject(this.pICustomIndependent);
+            MxAccess.ReleaseComObject(this.pICustomChild);
         } // ReleaseMaestroObjects()
 	#endregion // misc methods
 
@@ -263,7 +263,7 @@ namespace Valraria.Data
                     // A null or empty search string sets no filters, so every record is read.
                     if (sSearchString!=null && sSearchString.Length > 0)
                     {
-                        var pSearchString = new CustomIndependentSearchString(nr,pn,sSearchString);
+                        var pSearchString = new CustomIndependentSearchString(m_pMaHost,m_sLoginString,sSearchString);
                         pSearchString.SetFilters(ref pICustomIndependent);
                     }
 
@@ -277,7 +277,7 @@ namespace Valraria.Data
                         do
                         {
                             var pCustomIndependent = new CustomIndependent();
-                            pCustomIndependent.Init(nr,pn,fieldNamesResource); // documentation tells us to initialize the object after creating it
+                            pCustomIndependent.Init(m_pMaHost,m_sLoginString,fieldNamesResource); // documentation tells us to initialize the object after creating it
                             if (pCustomIndependent.ReadProperties(this.pICustomIndependent))
                             {
                                 pCust.Add(pCustomIndependent);
@@ -343,7 +343,7 @@ namespace Valraria.Data
                 withBlock.Clear();
                 if (sSearchString!=null && sSearchString.Length > 0)
                 {
-                    var pSearchString = new CustomChildSearchString(nr,pn,sSearchString);
+                    var pSearchString = new CustomChildSearchString(m_pMaHost,m_sLoginString,sSearchString);
                     pSearchString.SetFilters(ref pICustomChild);
                 }
                 // As in ReadIndependentList, 0 means no limit and event code 2007 from a failed
@@ -353,7 +353,7 @@ namespace Valraria.Data
                     do
                     {
                         var pCustomChild = new CustomChild();
-						pCustomChild.Init(nr,pn,fieldNamesResource); // documentation tells us to initialize the object after creating it
+						pCustomChild.Init(m_pMaHost,m_sLoginString,fieldNamesResource); // documentation tells us to initialize the object after creating it
 						if (pCustomChild.ReadProperties(this.pICustomChild))
 						{
 							pCust.Add(pCustomChild);

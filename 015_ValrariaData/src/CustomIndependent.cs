@@ -609,109 +609,109 @@ namespace Valraria.Data
 				iValue = RecordId.m_iValue;
 				if (0 == iValue)
 					return false;
-				if (jq(pAccessObject.Record_Id, iValue, ref bModified))
+				if (FieldPublicEqual(pAccessObject.Record_Id, iValue, ref bModified))
 				{
 					pAccessObject.Record_Id = RecordId.m_iValue;
 				}
 			}
 			sValue = CustomId.m_sValue;
-			if (jp(pAccessObject.Custom_Id, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Custom_Id, sValue, ref bModified))
 			{
 				pAccessObject.Custom_Id = CustomId.m_sValue;
 			}
 			iValue = CustomNumber.m_iValue;
-			if (jq(pAccessObject.Custom_Number, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Custom_Number, iValue, ref bModified))
 			{
 				pAccessObject.Custom_Number = CustomNumber.m_iValue;
 			}
 			sValue = ApplicationId.m_sValue;
-			if (jp(pAccessObject.App_Id, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.App_Id, sValue, ref bModified))
 			{
 				pAccessObject.App_Id = ApplicationId.m_sValue;
 			}
 			sValue = Name.m_sValue;
-			if (jp(pAccessObject.Name, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Name, sValue, ref bModified))
 			{
 				pAccessObject.Name = Name.m_sValue;
 			}
 			sValue = Description.m_sValue;
-			if (jp(pAccessObject.Description, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Description, sValue, ref bModified))
 			{
 				pAccessObject.Description = Description.m_sValue;
 			}
 			sValue = Text1.m_sValue;
-			if (jp(pAccessObject.Text1, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Text1, sValue, ref bModified))
 			{
 				pAccessObject.Text1 = Text1.m_sValue;
 			}
 			sValue = Text2.m_sValue;
-			if (jp(pAccessObject.Text2, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Text2, sValue, ref bModified))
 			{
 				pAccessObject.Text2 = Text2.m_sValue;
 			}
 			sValue = Text3.m_sValue;
-			if (jp(pAccessObject.Text3, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Text3, sValue, ref bModified))
 			{
 				pAccessObject.Text3 = Text3.m_sValue;
 			}
 			sValue = Text4.m_sValue;
-			if (jp(pAccessObject.Text4, sValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Text4, sValue, ref bModified))
 			{
 				pAccessObject.Text4 = Text4.m_sValue;
 			}
 			iValue = Number1.m_iValue;
-			if (jq(pAccessObject.Number1, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number1, iValue, ref bModified))
 			{
 				pAccessObject.Number1 = Number1.m_iValue;
 			}
 			iValue = Number2.m_iValue;
-			if (jq(pAccessObject.Number2, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number2, iValue, ref bModified))
 			{
 				pAccessObject.Number2 = Number2.m_iValue;
 			}
 			iValue = Number3.m_iValue;
-			if (jq(pAccessObject.Number3, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number3, iValue, ref bModified))
 			{
 				pAccessObject.Number3 = Number3.m_iValue;
 			}
 			iValue = Number4.m_iValue;
-			if (jq(pAccessObject.Number4, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number4, iValue, ref bModified))
 			{
 				pAccessObject.Number4 = Number4.m_iValue;
 			}
 			iValue = Number5.m_iValue;
-			if (jq(pAccessObject.Number5, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number5, iValue, ref bModified))
 			{
 				pAccessObject.Number5 = Number5.m_iValue;
 			}
 			iValue = Number6.m_iValue;
-			if (jq(pAccessObject.Number6, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number6, iValue, ref bModified))
 			{
 				pAccessObject.Number6 = Number6.m_iValue;
 			}
 			iValue = Number7.m_iValue;
-			if (jq(pAccessObject.Number7, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number7, iValue, ref bModified))
 			{
 				pAccessObject.Number7 = Number7.m_iValue;
 			}
 			iValue = Number8.m_iValue;
-			if (jq(pAccessObject.Number8, iValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Number8, iValue, ref bModified))
 			{
 				pAccessObject.Number8 = Number8.m_iValue;
 			}
-			if (jp(pAccessObject.Date1, Date1.Value, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Date1, Date1.Value, ref bModified))
 			{
 				pAccessObject.Date1 = Date1.Value;
 			}
-			if (jp(pAccessObject.Date2, Date2.Value, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Date2, Date2.Value, ref bModified))
 			{
 				pAccessObject.Date2 = Date2.Value;
 			}
-			if (jp(pAccessObject.Date3, Date3.Value, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Date3, Date3.Value, ref bModified))
 			{
 				pAccessObject.Date3 = Date3.Value;
 			}
-			if (jp(pAccessObject.Date4, Date4.Value, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Date4, Date4.Value, ref bModified))
 			{
 				pAccessObject.Date4 = Date4.Value;
 			}
@@ -735,7 +735,7 @@ namespace Valraria.Data
 			{
 				pAccessObject.Currency4 = Currency4.m_dValue;
 			}
-			if (jp(pAccessObject.Last_Modify_Date, LastModifyDate.Value, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Last_Modify_Date, LastModifyDate.Value, ref bModified))
 			{
 				pAccessObject.Last_Modify_Date = LastModifyDate.Value;
 			}
@@ -746,11 +746,11 @@ namespace Valraria.Data
 			if (0 != sValue.Length)
 			{
 				string sOwnerId = User.kt(Owner.m_sValue);
-				if (jq(pAccessObject.Private, 1, ref bModified))
+				if (FieldPublicEqual(pAccessObject.Private, 1, ref bModified))
 				{
 					pAccessObject.Private = 1;
 				}
-				if (jp(pAccessObject.Owner_Id, sOwnerId, ref bModified))
+				if (FieldPublicEqual(pAccessObject.Owner_Id, sOwnerId, ref bModified))
 				{
 					pAccessObject.Owner_Id = sOwnerId;
 				}
@@ -758,27 +758,27 @@ namespace Valraria.Data
 				if (0 != sValue.Length)
 				{
 					string sReadId = User.kt(ReadAccess.m_sValue);
-					if (jq(pAccessObject.ReadPriv, 1, ref bModified))
+					if (FieldPublicEqual(pAccessObject.ReadPriv, 1, ref bModified))
 					{
 						pAccessObject.ReadPriv = 1;
 					}
-					if (jp(pAccessObject.ReadOnly_Id, sReadId, ref bModified))
+					if (FieldPublicEqual(pAccessObject.ReadOnly_Id, sReadId, ref bModified))
 					{
 						pAccessObject.ReadOnly_Id = sReadId;
 					}
 				}
-				else if (jq(pAccessObject.ReadPriv, 0, ref bModified))
+				else if (FieldPublicEqual(pAccessObject.ReadPriv, 0, ref bModified))
 				{
 					pAccessObject.ReadPriv = 0;
 				}
 			}
 			else
 			{
-				if (jq(pAccessObject.Private, 0, ref bModified))
+				if (FieldPublicEqual(pAccessObject.Private, 0, ref bModified))
 				{
 					pAccessObject.Private = 0;
 				}
-				if (jq(pAccessObject.ReadPriv, 0, ref bModified))
+				if (FieldPublicEqual(pAccessObject.ReadPriv, 0, ref bModified))
 				{
 					pAccessObject.ReadPriv = 0;
 				}

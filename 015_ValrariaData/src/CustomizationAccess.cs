@@ -62,9 +62,9 @@ namespace Valraria.Data
 			m_pCustomization.Clear();
 			m_pCustomizationStr.Clear();
 			m_pCustomizationLink.Clear();
-			MxAccess.ReleaseObject(m_pCustomization);
-			MxAccess.ReleaseObject(m_pCustomizationStr);	
-			MxAccess.ReleaseObject(m_pCustomizationLink);
+			MxAccess.ReleaseComObject(m_pCustomization);
+			MxAccess.ReleaseComObject(m_pCustomizationStr);	
+			MxAccess.ReleaseComObject(m_pCustomizationLink);
 		}
 	
 	

@@ -87,7 +87,7 @@ namespace Valraria.Data
 		// Reads the documents held in a folder
 		private OptionList ReadDocumentOrFolderList(string sFolderKey, bool bReadingFolders)
 		{
-			BridaTix.IOppLink mailAccess = m_MxSession.CreateObject(ar.coe(82891), m_lSessionId) as BridaTix.IOppLink;
+			BridaTix.IOppLink mailAccess = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as BridaTix.IOppLink;
 			OptionList parts = new OptionList();
 			MxKey folderKey = new MxKey(sFolderKey);
 			// Only folder keys and the empty key are accepted. The empty key selects the root
@@ -116,7 +116,7 @@ namespace Valraria.Data
 					mailAccess.SetEnumValue(ar.coe(82087), strFolderEnum);
 				}
 
-				User loggedInUser = GetLoggedInUser(m_lSessionId);
+				User loggedInUser = GetLoggedInUser(m_sLoginString);
 				// Users who may not change other users' private entries are limited to entries
 				// whose client id is their own user id, the shared value, or one of their group
 				// ids. The repeated Client_Id assignments inside the subfilter each add an
@@ -130,7 +130,7 @@ namespace Valraria.Data
 					string strUserId = loggedInUser.UserId.m_sValue;
 					mailAccess.Client_Id = strUserId;
 					mailAccess.Client_Id = ar.coe(32287);
-					IEnumerator groupEnum = GetGroupListForLoggedInUser(m_lSessionId).GetEnumerator();
+					IEnumerator groupEnum = GetGroupListForLoggedInUser(m_sLoginString).GetEnumerator();
 					while(groupEnum.MoveNext())
 					{
 						mailAccess.Client_Id = (groupEnum.Current as Group).InternalGroupId.ToString();
@@ -202,7 +202,7 @@ namespace Valraria.Data
 			}
 			// The COM object is released only on the normal path. When an exception is thrown
 			// above, it is left for the runtime to reclaim.
-			MxAccess.MxReleaseCOM(mailAccess);
+			MxAccess.ReleaseComObject(mailAccess);
 			return(parts);
 		}
 
@@ -218,7 +218,7 @@ namespace Valraria.Data
 			{
 				m_SecGroups = new ArrayList();
 
-				BridaTix.ISecurityGroup secAccess = m_MxSession.CreateObject(ar.coe(57226), m_lSessionId) as BridaTix.ISecurityGroup;
+				BridaTix.ISecurityGroup secAccess = m_pMaHost.CreateObject(ar.coe(57226), m_sLoginString) as BridaTix.ISecurityGroup;
 				try
 				{
 					secAccess.Clear();
@@ -241,7 +241,7 @@ namespace Valraria.Data
 				{
 					throw new MxMaAccessComException(e.ToString());
 				}
-				MxAccess.MxReleaseCOM(secAccess);
+				MxAccess.ReleaseComObject(secAccess);
 			}
 
 			IEnumerator secEnum = m_SecGroups.GetEnumerator();
@@ -746,7 +746,7 @@ namespace Valraria.Data
 					}
 					else
 					{
-						AbEntryAccess pWork = new AbEntryAccess(m_MxSession, m_lSessionId);
+						AbEntryAccess pWork = new AbEntryAccess(m_pMaHost, m_sLoginString);
 						string sType = pWork.GetEntryType(sSearchKey, iContactNbr);
 
 						if(sType.CompareTo(ar.coe(19318)) == 0 ||
@@ -818,7 +818,7 @@ namespace Valraria.Data
 		{
 			// Walks from a folder up to the root, adding each folder before its parent. The result
 			// lists the starting folder first.
-			IOppLink mailAccess = m_MxSession.CreateObject(ar.coe(82891), m_lSessionId) as IOppLink;
+			IOppLink mailAccess = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as IOppLink;
 			MxKey folderKey = new MxKey(sFolderKey);
 			if(!folderKey.IsForObject(ar.coe(82077)) && !folderKey.IsForObject(""))
 				throw new MxKeyTypeException(sFolderKey);
@@ -883,7 +883,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessComException(e.ToString());
 			}
-			MxAccess.MxReleaseCOM(mailAccess);
+			MxAccess.ReleaseComObject(mailAccess);
 			return(pList);
 		}
 
@@ -894,7 +894,7 @@ namespace Valraria.Data
 				throw new MxKeyTypeException(sUserKey);
 			DefaultDocument pDoc = new DefaultDocument();
 			pDoc.ParentEntityType.m_iValue = iEntityType;
-			pDoc.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+			pDoc.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 			// The per-user default document is stored as a letter record whose client id is a
 			// fixed prefix, the user id and a per-entity suffix, with contact number 0.
 			string sWork = ar.coe(17431) + userKey.Value + sKey;
@@ -1012,7 +1012,7 @@ namespace Valraria.Data
 			AbEntry dummyAbEntryTemplates2 = new AbEntry();
 			CSCase dummyCSCaseTemplates2 = new CSCase();
 			Opportunity dummyOpportunityTemplates2 = new Opportunity();
-			UdfAccess pUdf = new UdfAccess(m_MxSession, m_lSessionId);
+			UdfAccess pUdf = new UdfAccess(m_pMaHost, m_sLoginString);
 			UdfDefinitionList abEntryUdfDefs = pUdf.ReadUdfDefinitionAndUdfList(dummyAbEntryTemplates2.m_key.ToString(), true);
 			UdfDefinitionList caseUdfDefs = pUdf.ReadUdfDefinitionAndUdfList(dummyCSCaseTemplates2.m_key.ToString(), true);
 			UdfDefinitionList oppoUdfDefs = pUdf.ReadUdfDefinitionAndUdfList(dummyOpportunityTemplates2.m_key.ToString(), true);
@@ -1034,7 +1034,7 @@ namespace Valraria.Data
 				Option curOption = pList[i];
 				if(0 == curOption.m_sFieldVal.CompareTo(ar.coe(53587)))
 				{
-					DetailFieldAccess pDetail = new DetailFieldAccess(m_MxSession, m_lSessionId);
+					DetailFieldAccess pDetail = new DetailFieldAccess(m_pMaHost, m_sLoginString);
 					pDetail.m_SessionContext = m_SessionContext;
 					Option newOption = new Option(curOption.OptionListId, pDetail.ReadMaxExchangeDistributionFieldName(), ar.coe(53587), ar.coe(38057));
 					pList.RemoveAt(i);
@@ -1170,7 +1170,7 @@ namespace Valraria.Data
 		private void DisposeWork()
 		{
 			m_ILetters.Clear();
-			MxAccess.MxReleaseCOM(m_ILetters);
+			MxAccess.ReleaseComObject(m_ILetters);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -1210,7 +1210,7 @@ namespace Valraria.Data
 				m_ILetters.SubFilterEnd();
 				if(sSearchString != null && 0 < sSearchString.Length)
 				{
-					new DocumentSearchString(m_MxSession, m_lSessionId, sSearchString).SetFilters(ref m_ILetters);
+					new DocumentSearchString(m_pMaHost, m_sLoginString, sSearchString).SetFilters(ref m_ILetters);
 				}
 				else
 				{
@@ -1226,7 +1226,7 @@ namespace Valraria.Data
 						int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
 
 						Document pDocument = new Document();
-						pDocument.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pDocument.LoadFromLetters(m_ILetters))
 						{
 							pDocument.Category.m_iOptionListVariable = iView;
@@ -1367,7 +1367,7 @@ namespace Valraria.Data
 						int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
 
 						Document pDocument = new Document();
-						pDocument.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pDocument.LoadFromLetters(m_ILetters))
 						{
 							pDocument.Category.m_iOptionListVariable = iView;
@@ -1522,7 +1522,7 @@ namespace Valraria.Data
 					pDocument.LoadFromLetters(m_ILetters);
 					pDocument.Category.m_iOptionListVariable = iView;
 					if(null == m_abEntryAccess)
-						m_abEntryAccess = new AbEntryAccess(m_MxSession, m_lSessionId);
+						m_abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 					MxInteger iType = pDocument.ParentEntityType;
 					MxInteger iItem = pDocument.ParentContactNumber;
 					MxString sKey = pDocument.ParentClientId;
@@ -1572,7 +1572,7 @@ namespace Valraria.Data
 					pDocument.LoadFromLetters(m_ILetters);
 					pDocument.Category.m_iOptionListVariable = iView;
 					if(null == m_abEntryAccess)
-						m_abEntryAccess = new AbEntryAccess(m_MxSession, m_lSessionId);
+						m_abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 					MxInteger iType = pDocument.ParentEntityType;
 					MxInteger iItem = pDocument.ParentContactNumber;
 					MxString sKey = pDocument.ParentClientId;
@@ -1637,7 +1637,7 @@ namespace Valraria.Data
 							pDocument.LoadFromLetters(m_ILetters);
 							pDocument.Category.m_iOptionListVariable = iView;
 							if(null == m_abEntryAccess)
-								m_abEntryAccess = new AbEntryAccess(m_MxSession, m_lSessionId);
+								m_abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 							MxInteger iType = pDocument.ParentEntityType;
 							MxInteger iItem = pDocument.ParentContactNumber;
 							MxString sKey = pDocument.ParentClientId;
@@ -1684,7 +1684,7 @@ namespace Valraria.Data
 						if((m_ILetters.Table_Id != 1) && 
 							(m_ILetters.Table_Id != 9) &&
 							(m_ILetters.Table_Id != 13) && 
-							(GetLoggedInUser(m_lSessionId).Rights.DocumentRead.Value == false))
+							(GetLoggedInUser(m_sLoginString).Rights.DocumentRead.Value == false))
 						{
 							sRetVal = "";
 						}
@@ -1750,7 +1750,7 @@ namespace Valraria.Data
 						// Table 5 is readable without the right. Without it, other tables return 0
 						// and leave binaryData unchanged.
 						if((m_ILetters.Table_Id == 5) || 
-							(GetLoggedInUser(m_lSessionId).Rights.DocumentRead.Value == true))
+							(GetLoggedInUser(m_sLoginString).Rights.DocumentRead.Value == true))
 						{
 							objWork = m_ILetters.TextCol;
 							if(objWork.GetType().Equals(typeof(byte[])))
@@ -1786,7 +1786,7 @@ namespace Valraria.Data
 			sText = "";
 			sDate = "";
 			sTextType = "";
-			if(GetLoggedInUser(m_lSessionId).Rights.DocumentRead.Value == false)
+			if(GetLoggedInUser(m_sLoginString).Rights.DocumentRead.Value == false)
 			{
 				throw new MxReadRightException(ar.coe(49953));
 			}
@@ -1966,7 +1966,7 @@ namespace Valraria.Data
 					m_ILetters.EndSelect();
 					if(bCheck)
 					{
-						IReportTemplates repTemplates = m_MxSession.CreateObject(ar.coe(83026), m_lSessionId) as IReportTemplates;
+						IReportTemplates repTemplates = m_pMaHost.CreateObject(ar.coe(83026), m_sLoginString) as IReportTemplates;
 						repTemplates.Clear();
 						repTemplates.Ref_Data_Machine_Id = (int) iMachine;
 						repTemplates.Ref_Sequence_Number = (int) iSequence;
@@ -1980,7 +1980,7 @@ namespace Valraria.Data
 						{
 							throw new MxFindObjectException();
 						}
-						MxAccess.MxReleaseCOM(repTemplates);
+						MxAccess.ReleaseComObject(repTemplates);
 					}
 				}
 				else
@@ -2008,7 +2008,7 @@ namespace Valraria.Data
 		//
 		public OptionList GetSubFolderList(string sFolderKey)
 		{
-			IOppLink mailAccess = m_MxSession.CreateObject(ar.coe(82891), m_lSessionId) as IOppLink;
+			IOppLink mailAccess = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as IOppLink;
 			Option curOption;
 			OptionList parts = new OptionList();
 			MxKey folderKey = new MxKey(sFolderKey);
@@ -2068,7 +2068,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessComException(e.ToString());
 			}
-			MxAccess.MxReleaseCOM(mailAccess);
+			MxAccess.ReleaseComObject(mailAccess);
 			return(parts);
 		}
 
@@ -2150,7 +2150,7 @@ namespace Valraria.Data
 			// begins with the empty-key token.
 			LoadFolders(ref keyArray, sBaseKey);
 			sFolders = ConvertVirtualFolderId(keyArray);
-			mailAccess = m_MxSession.CreateObject(ar.coe(82891), m_lSessionId) as IOppLink;
+			mailAccess = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as IOppLink;
 			try
 			{
 				mailAccess.Clear();
@@ -2162,7 +2162,7 @@ namespace Valraria.Data
 
 				if(sSearchString != null && 0 < sSearchString.Length)
 				{
-					new CompanyLibrarySearchString(m_MxSession, m_lSessionId, sSearchString).SetFilters(ref mailAccess);
+					new CompanyLibrarySearchString(m_pMaHost, m_sLoginString, sSearchString).SetFilters(ref mailAccess);
 				}
 
 				if(mailAccess.Select(0))
@@ -2188,7 +2188,7 @@ namespace Valraria.Data
 					if(mailAccess.GetLastEventCode() != 2007)
 						throw new MxMaAccessReadException(mailAccess.GetLastEventDesc());
 				}
-				MxAccess.MxReleaseCOM(mailAccess);
+				MxAccess.ReleaseComObject(mailAccess);
 			}
 			catch(System.Runtime.InteropServices.COMException e)
 			{
@@ -2320,7 +2320,7 @@ namespace Valraria.Data
 					AbEntry dummyAbEntryTemplates = new AbEntry();
 					CSCase dummyCSCaseTemplates = new CSCase();
 					Opportunity dummyOpportunityTemplates = new Opportunity();
-					pUdf = new UdfAccess(m_MxSession, m_lSessionId);
+					pUdf = new UdfAccess(m_pMaHost, m_sLoginString);
 					// The field definitions are read only once a matching record exists, and are
 					// reused for every row.
 					udfDef = pUdf.ReadUdfDefinitionAndUdfList(dummyAbEntryTemplates.Key, true);
@@ -2330,7 +2330,7 @@ namespace Valraria.Data
 					{
 						pTemplateDocument = new TemplateDocument();
 						pTemplateDocument.populateFieldLabels = populateFieldLabels;
-						pTemplateDocument.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pTemplateDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pTemplateDocument.LoadTemplateFromLetters(m_ILetters))
 						{
 							objWork = new object();
@@ -2423,10 +2423,10 @@ namespace Valraria.Data
 					m_ILetters.Ole_Doc_Type = ar.coe(84415);
 				else
 					m_ILetters.Ole_Doc_Type = ar.coe(14435);
-				User loggedInUser = GetLoggedInUserLight(m_lSessionId);
+				User loggedInUser = GetLoggedInUserLight(m_sLoginString);
 				securityIds = new System.Collections.ArrayList();
 				securityIds.Add(loggedInUser.UserId.ToString());
-				usersEnum = GetGroupListForLoggedInUser(m_lSessionId).GetEnumerator();
+				usersEnum = GetGroupListForLoggedInUser(m_sLoginString).GetEnumerator();
 				while(usersEnum.MoveNext())
 				{
 					Group group = usersEnum.Current as Group;
@@ -2441,7 +2441,7 @@ namespace Valraria.Data
 						dummyAbEntryTemplates = new AbEntry();
 						dummyCSCaseTemplates = new CSCase();
 						dummyOpportunityTemplates = new Opportunity();
-						pUdf = new UdfAccess(m_MxSession, m_lSessionId);
+						pUdf = new UdfAccess(m_pMaHost, m_sLoginString);
 						udfDef = pUdf.ReadUdfDefinitionAndUdfList(dummyAbEntryTemplates.Key, true);
 						udfCase = pUdf.ReadUdfDefinitionAndUdfList(dummyCSCaseTemplates.Key, true);
 						udfOppo = pUdf.ReadUdfDefinitionAndUdfList(dummyOpportunityTemplates.Key, true);
@@ -2450,7 +2450,7 @@ namespace Valraria.Data
 					{
 						pTemplateDocument = new TemplateDocument();
 						pTemplateDocument.populateFieldLabels = populateFieldLabels;
-						pTemplateDocument.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pTemplateDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						pTemplateDocument.mergeFields = mergeFields;
 						if(pTemplateDocument.LoadTemplateFromLetters(m_ILetters))
 						{
@@ -2500,7 +2500,7 @@ namespace Valraria.Data
 			{
 				m_ILetters.Clear();
 				bool bIsNew = false;
-				EmailAccess pEmailAccess = new EmailAccess(m_MxSession, m_lSessionId);
+				EmailAccess pEmailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 				string sInitialHTML = pTemplateDocument.TemplateText.m_sValue;
 				// Merge fields are converted to storage form before the graphics upload, so the
 				// uploaded HTML is the version that gets stored.
@@ -2553,7 +2553,7 @@ namespace Valraria.Data
 			{
 				m_ILetters.Clear();
 				bool bIsNew = false;
-				EmailAccess pEmailAccess = new EmailAccess(m_MxSession, m_lSessionId);
+				EmailAccess pEmailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 				string sInitialHTML = pTemplateDocument.TemplateText.m_sValue;
 				string sMergeHTML = ReplaceMaxMergeFields(sInitialHTML, false, false);
 				pTemplateDocument.TemplateText.Value = pEmailAccess.ModifyTemplateHTMLToUploadSelectedAttachments(sMergeHTML, applicationFolderPath, true);
@@ -2606,7 +2606,7 @@ namespace Valraria.Data
 				if(m_ILetters.Select(1))
 				{
 					bool bDoUpdate = false;
-					EmailAccess pEmailAccess = new EmailAccess(m_MxSession, m_lSessionId);
+					EmailAccess pEmailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 					if(!updatePropertiesOnly)
 					{
 						string sInitialHTML = pTemplateDocument.TemplateText.m_sValue;
@@ -2703,7 +2703,7 @@ namespace Valraria.Data
 				{
 					bDoUpdate = false;
 					TemplateDocument pTemplateDocumentTmp;
-					EmailAccess pEmailAccess = new EmailAccess(m_MxSession, m_lSessionId);
+					EmailAccess pEmailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 					string sInitialHTML = pTemplateDocument.TemplateText.m_sValue;
 					string sMergeHTML = ReplaceMaxMergeFields(sInitialHTML, false, false);
 					string sHtmlText = 
@@ -2792,7 +2792,7 @@ namespace Valraria.Data
 					TemplateDocument pTempDocument = new TemplateDocument();
 					pTempDocument.LoadTemplateFromLetters(m_ILetters);
 					string sUserId = User.GetUserIdFromKey(GetSessionUserKey());
-					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_MxSession, m_lSessionId);
+					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 					string sType = pTempDocument.TemplateType.m_sValue;
 					TemplateDocument pDefaultTemplate = configAccess.GetDefaultEmailTemplate(sUserId, sType);
 					// If the template is the user's default for its type, that default is cleared
@@ -2805,7 +2805,7 @@ namespace Valraria.Data
 					if(!m_ILetters.Delete())
 						throw new MxMaAccessDeleteException();
 					m_ILetters.EndSelect();
-					EmailAccess pMail = new EmailAccess(m_MxSession, m_lSessionId);
+					EmailAccess pMail = new EmailAccess(m_pMaHost, m_sLoginString);
 					string sHTML = pTempDocument.TemplateText.m_sValue;
 					// Graphics are cleaned up after the delete, using HTML loaded before it.
 					pMail.DeleteUnusedEmailTemplateGraphics(sHTML, "");
@@ -2838,7 +2838,7 @@ namespace Valraria.Data
 				if(m_ILetters.Select(1))
 				{
 					string sUserId = User.GetUserIdFromKey(GetSessionUserKey());
-					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_MxSession, m_lSessionId);
+					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 					string sType = pTemplateDocument.TemplateType.m_sValue;
 					TemplateDocument pDefaultTemplate = configAccess.GetDefaultEmailTemplate(sUserId, sType);
 					if(pDefaultTemplate != null && (pTemplateDocument.Key == pDefaultTemplate.Key))
@@ -2849,7 +2849,7 @@ namespace Valraria.Data
 					if(!m_ILetters.Delete())
 						throw new MxMaAccessDeleteException();
 					m_ILetters.EndSelect();
-					EmailAccess pMail = new EmailAccess(m_MxSession, m_lSessionId);
+					EmailAccess pMail = new EmailAccess(m_pMaHost, m_sLoginString);
 					string sHTML = pTemplateDocument.TemplateText.m_sValue;
 					pMail.DeleteUnusedEmailTemplateGraphics(sHTML, "");
 				}
@@ -2895,7 +2895,7 @@ namespace Valraria.Data
 						int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
 
 						Document pDocument = new Document();
-						pDocument.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pDocument.LoadFromLetters(m_ILetters))
 						{
 							pDocument.Category.m_iOptionListVariable = iView;
@@ -2955,7 +2955,7 @@ namespace Valraria.Data
 					if(tableId == 16)
 					{
 						templatesDict = new Dictionary<string, TemplateLibExcel>();
-						pRepTemplates = m_MxSession.CreateObject(ar.coe(83026), m_lSessionId) as IReportTemplates;
+						pRepTemplates = m_pMaHost.CreateObject(ar.coe(83026), m_sLoginString) as IReportTemplates;
 						pRepTemplates.Clear();
 						// The report-template rows for all listed Excel templates are fetched in
 						// one select, with one OR branch per template, and matched by machine id
@@ -2982,7 +2982,7 @@ namespace Valraria.Data
 						{
 							pTemplateLibrary = new TemplateLib();
 						}
-						pTemplateLibrary.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pTemplateLibrary.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pTemplateLibrary.LoadTemplateLibFromLetters(m_ILetters))
 						{
 							pTemplateLibrary.Category.m_iOptionListVariable = iView;
@@ -3006,7 +3006,7 @@ namespace Valraria.Data
 							}
 							while(pRepTemplates.GetNext());
 						}
-						MxAccess.MxReleaseCOM(pRepTemplates);
+						MxAccess.ReleaseComObject(pRepTemplates);
 					}
 				}
 				else
@@ -3059,7 +3059,7 @@ namespace Valraria.Data
 						{
 							pTemplateLibrary = new TemplateLib();
 						}
-						pTemplateLibrary.Setup(m_MxSession, m_lSessionId, fieldNamesResource);
+						pTemplateLibrary.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pTemplateLibrary.LoadTemplateLibFromLetters(m_ILetters))
 						{
 							pTemplateLibrary.Category.m_iOptionListVariable = iView;
@@ -3073,14 +3073,14 @@ namespace Valraria.Data
 					if(pKey.IsForObject(ar.coe(82116)) == true && pTemplateLibList.Count > 0)
 					{
 						TemplateLibExcel pTempLib = pTemplateLibList[0] as TemplateLibExcel;
-						pRepTemplates = m_MxSession.CreateObject(ar.coe(83026), m_lSessionId) as IReportTemplates;
+						pRepTemplates = m_pMaHost.CreateObject(ar.coe(83026), m_sLoginString) as IReportTemplates;
 						pRepTemplates.Ref_Data_Machine_Id = (int) uiMachine;
 						pRepTemplates.Ref_Sequence_Number = (int) uiSequence;
 						if(pRepTemplates.Select(1))
 						{
 							pTempLib.LoadFromReportTemplates(pRepTemplates);
 						}
-						MxAccess.MxReleaseCOM(pRepTemplates);
+						MxAccess.ReleaseComObject(pRepTemplates);
 					}
 				}
 				else
@@ -3181,7 +3181,7 @@ namespace Valraria.Data
 					if(tableId == 16)
 					{
 						TemplateLibExcel pTempLib = pTemplate as TemplateLibExcel;
-						IReportTemplates pRepTemplates = m_MxSession.CreateObject(ar.coe(83026), m_lSessionId) as IReportTemplates;
+						IReportTemplates pRepTemplates = m_pMaHost.CreateObject(ar.coe(83026), m_sLoginString) as IReportTemplates;
 						pRepTemplates.Clear();
 						pRepTemplates.Ref_Data_Machine_Id = m_ILetters.Data_Machine_Id;
 						pRepTemplates.Ref_Sequence_Number = m_ILetters.Sequence_Number;
@@ -3190,7 +3190,7 @@ namespace Valraria.Data
 							if(!pRepTemplates.Insert())
 								throw new MxMaAccessInsertException(pRepTemplates.GetLastEventDesc());
 							pTempLib.LoadFromReportTemplates(pRepTemplates);
-							MxAccess.MxReleaseCOM(pRepTemplates);
+							MxAccess.ReleaseComObject(pRepTemplates);
 						}
 						else
 						{
@@ -3354,7 +3354,7 @@ namespace Valraria.Data
 						if(tableId == 16)
 						{
 							TemplateLibExcel pTempLib = TemplateLib as TemplateLibExcel;
-							IReportTemplates pRepTemplates = m_MxSession.CreateObject(ar.coe(83026), m_lSessionId) as IReportTemplates;
+							IReportTemplates pRepTemplates = m_pMaHost.CreateObject(ar.coe(83026), m_sLoginString) as IReportTemplates;
 							pRepTemplates.Clear();
 							pRepTemplates.Ref_Data_Machine_Id = m_ILetters.Data_Machine_Id;
 							pRepTemplates.Ref_Sequence_Number = m_ILetters.Sequence_Number;
@@ -3373,7 +3373,7 @@ namespace Valraria.Data
 									throw new MxSaveObjectPropsException();
 								}
 							}
-							MxAccess.MxReleaseCOM(pRepTemplates);
+							MxAccess.ReleaseComObject(pRepTemplates);
 						}
 						if(bDoUpdate)
 						{
@@ -3426,7 +3426,7 @@ namespace Valraria.Data
 					pDocument.LoadFromLetters(m_ILetters);
 					pDocument.Category.m_iOptionListVariable = iView;
 					if(null == m_abEntryAccess)
-						m_abEntryAccess = new AbEntryAccess(m_MxSession, m_lSessionId);
+						m_abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 					MxInteger iType = pDocument.ParentEntityType;
 					MxInteger iItem = pDocument.ParentContactNumber;
 					MxString sKey = pDocument.ParentClientId;
@@ -3500,7 +3500,7 @@ namespace Valraria.Data
 							pDocument.LoadFromLetters(m_ILetters);
 							pDocument.Category.m_iOptionListVariable = iView;
 							if(null == m_abEntryAccess)
-								m_abEntryAccess = new AbEntryAccess(m_MxSession, m_lSessionId);
+								m_abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 							MxInteger iType = pDocument.ParentEntityType;
 							MxInteger iItem = pDocument.ParentContactNumber;
 							MxString sKey = pDocument.ParentClientId;

@@ -247,7 +247,7 @@ namespace Valraria.Data
 		/// </summary>
 		/// <param name="pIEmail"></param>
 		/// <returns></returns>
-		internal bool GetFields(IEMail pIEmail)
+		internal bool GetFields(IEmail pIEmail)
 		{
 			// make sure that the string values are all trimmed and lowered before validation
 			// if they need to be
@@ -256,7 +256,7 @@ namespace Valraria.Data
 			return true;
 		}
 
-		internal void GetAttachmentFields(ref IEMail pIEmail)
+		internal void GetAttachmentFields(ref IEmail pIEmail)
 		{
 		}
 
@@ -280,7 +280,7 @@ namespace Valraria.Data
 		/// <param name="bValidate"></param>
 		/// <param name="bUnequal"></param>
 		/// <returns></returns>
-		internal virtual bool Object2Interface(IEMail pIEmail, bool bValidate, ref bool bUnequal)
+		internal virtual bool Object2Interface(IEmail pIEmail, bool bValidate, ref bool bUnequal)
 		{
 			// bUnequal is cleared first; each Compare call can only set it, so it ends true if any
 			// single field differed.
@@ -337,7 +337,7 @@ namespace Valraria.Data
 		{
 		}
 
-		internal static void PopulateInterface(ref IEMail pIEmail, String sKey)
+		internal static void PopulateInterface(ref IEmail pIEmail, String sKey)
 		{
 		}
 

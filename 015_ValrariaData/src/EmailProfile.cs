@@ -199,11 +199,11 @@ namespace Valraria.Data
 
 			if(bFromInsertMethod)
 			{
-				if (false!=jp(pMaEmailProfileTbl.Email_Address, EmailAddress.m_sValue, ref bSaved))
+				if (false!=FieldPublicEqual(pMaEmailProfileTbl.Email_Address, EmailAddress.m_sValue, ref bSaved))
 				{
 					pMaEmailProfileTbl.Email_Address = EmailAddress.m_sValue;
 				}
-				if (false!=jq(pMaEmailProfileTbl.Email_Type, EmailType.m_iValue, ref bSaved))
+				if (false!=FieldPublicEqual(pMaEmailProfileTbl.Email_Type, EmailType.m_iValue, ref bSaved))
 				{
 					pMaEmailProfileTbl.Email_Type = EmailType.m_iValue;
 				}
@@ -218,16 +218,16 @@ namespace Valraria.Data
 					return false;
 				}
 			}
-			if (false!=jq(pMaEmailProfileTbl.Method, Method.m_iValue, ref bSaved))
+			if (false!=FieldPublicEqual(pMaEmailProfileTbl.Method, Method.m_iValue, ref bSaved))
 			{
 				pMaEmailProfileTbl.Method = Method.m_iValue;
 			}
 			// A null or empty date is sent as an empty string, so the table always gets a string.
-			if (false!=jp(pMaEmailProfileTbl.Enroll_Date, (string.IsNullOrEmpty(EnrollDate.Value) ? "" : EnrollDate.Value), ref bSaved))
+			if (false!=FieldPublicEqual(pMaEmailProfileTbl.Enroll_Date, (string.IsNullOrEmpty(EnrollDate.Value) ? "" : EnrollDate.Value), ref bSaved))
 			{
 				pMaEmailProfileTbl.Enroll_Date = (string.IsNullOrEmpty(EnrollDate.Value) ? "" : EnrollDate.Value);
 			}
-			if (false!=jp(pMaEmailProfileTbl.Expiry_Date, (string.IsNullOrEmpty(ExpiryDate.Value) ? "" : ExpiryDate.Value), ref bSaved))
+			if (false!=FieldPublicEqual(pMaEmailProfileTbl.Expiry_Date, (string.IsNullOrEmpty(ExpiryDate.Value) ? "" : ExpiryDate.Value), ref bSaved))
 			{
 				pMaEmailProfileTbl.Expiry_Date = (string.IsNullOrEmpty(ExpiryDate.Value) ? "" : ExpiryDate.Value);
 			}

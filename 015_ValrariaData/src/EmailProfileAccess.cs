@@ -170,7 +170,7 @@ namespace Valraria.Data
 		void CleanUp()
 		{
 			m_pMaEmailProfile.Clear();
-			MxAccess.nv(m_pMaEmailProfile);
+			MxAccess.ReleaseComObject(m_pMaEmailProfile);
 		} // CleanUp
 
 		#endregion // Constructors
@@ -333,7 +333,7 @@ namespace Valraria.Data
             System.Collections.Generic.List<string> ret= new System.Collections.Generic.List<string>();
             System.Collections.Generic.HashSet<string> retdupes = new System.Collections.Generic.HashSet<string>();
 
-            IDetailDefs detaildefObj = nr.CreateObject(Resources.GetString(30201), pn) as IDetailDefs;
+            IDetailDefs detaildefObj = m_pMaHost.CreateObject(Resources.GetString(30201), m_sLoginString) as IDetailDefs;
             detaildefObj.Clear();
 
             // Determine if email type has unsubscribe option
@@ -353,7 +353,7 @@ namespace Valraria.Data
                 detaildefObj.EndSelect();
             }
 
-            MxAccess.nv(detaildefObj);
+            MxAccess.ReleaseComObject(detaildefObj);
 
             if (bOptUnsubscribe)
             {
@@ -446,7 +446,7 @@ namespace Valraria.Data
                 {
                     if (sSearchString.Length > 0)
                     {
-                        EmailProfileSearchString pSearchString = new EmailProfileSearchString(nr, pn, sSearchString);
+                        EmailProfileSearchString pSearchString = new EmailProfileSearchString(m_pMaHost, m_sLoginString, sSearchString);
                         pSearchString.SetFilters(ref m_pMaEmailProfile);
                     }
                 }
@@ -458,7 +458,7 @@ namespace Valraria.Data
                         EmailProfile pEmailProfile = new EmailProfile();
                         // Each new object must be bound to the host, login and field-name resource
                         // before Read fills it.
-                        pEmailProfile.iv(nr, pn, fieldNamesResource);
+                        pEmailProfile.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
                         if (pEmailProfile.Read(m_pMaEmailProfile))
                         {
                             pEmailProfileList.Add(pEmailProfile);

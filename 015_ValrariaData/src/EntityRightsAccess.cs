@@ -243,7 +243,7 @@ namespace Valraria.Data
 			if ((entityRights = Read(entityKey)) != null)
 			{
 				string userId = User.ConvertUserKeyToUserId(userKey);
-				IGroupMembers oGmTemp = nr.CreateObject("MaGroupMembers.GroupMembers", pn) as IGroupMembers;
+				IGroupMembers oGmTemp = m_pMaHost.CreateObject("MaGroupMembers.GroupMembers", m_sLoginString) as IGroupMembers;
 				if (_UserOrGroupExists(userId, entityRights.m_FullAccessList, oGmTemp))
 				{
 					readPermission = true;
@@ -272,7 +272,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal EntityRights ReadEntityRightsRecords(string entityPrefixSeqNoMachId, int entityNumber)
 		{
-			IAccount account = nr.CreateObject("MaObjAccess.Account", pn) as IAccount;
+			IAccount account = m_pMaHost.CreateObject("MaObjAccess.Account", m_sLoginString) as IAccount;
 			account.RetrievePrivateEntries(true);
 			IAccount account2 = account;
 			account2.Clear();

@@ -32,7 +32,7 @@ namespace Valraria.Data
         /// </summary>
         internal void UpdateRecentEntryList(int paramType, string lastUsedFavoritListKey, bool addOrDelete)
         {
-            IConfig pConfig = nr.CreateObject("MaUtilServer.WinConfig", pn) as IConfig;
+            IConfig pConfig = m_pMaHost.CreateObject("MaUtilServer.WinConfig", m_sLoginString) as IConfig;
 
             switch (paramType)
             {
@@ -142,7 +142,7 @@ namespace Valraria.Data
                     }
             }
 
-            MxAccess.nv(pConfig);
+            MxAccess.ReleaseComObject(pConfig);
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace Valraria.Data
 
         private void ReleaseComObjects()
         {
-            MxAccess.nv(m_pFavorites); 
+            MxAccess.ReleaseComObject(m_pFavorites); 
         }
 
         #endregion constructor & destructor
@@ -227,12 +227,12 @@ namespace Valraria.Data
                     m_pFavorites.Related_To = 27362;
                 if(sSearchString != null && 0 < sSearchString.Length)
                 {
-                    FavoriteListSearchString s = new FavoriteListSearchString(nr, pn, sSearchString);
+                    FavoriteListSearchString s = new FavoriteListSearchString(m_pMaHost, m_sLoginString, sSearchString);
                     s.SetFilters(ref m_pFavorites);
                 }
 
                 // find user rights
-                User loggedInUser = GetLoggedInUserLight(pn);
+                User loggedInUser = GetLoggedInUserLight(m_sLoginString);
 
                 // create users and group ids array
                 ArrayList userAndGroupIds = new ArrayList();
@@ -240,7 +240,7 @@ namespace Valraria.Data
                 // with any of those groups also count as visible.
                 userAndGroupIds.Add(loggedInUser.UserId.ToString());
                 // get all groups user belongs to
-			    foreach(Group group in GetGroupListForLoggedInUser(pn))
+			    foreach(Group group in GetGroupListForLoggedInUser(m_sLoginString))
                     userAndGroupIds.Add(group.InternalGroupId.ToString());
 
                 // filter for private entries for this user
@@ -269,8 +269,8 @@ namespace Valraria.Data
                 // close outer filter
                 m_pFavorites.SubFilterEnd();                
 
-                IColumns pColumns = nr.CreateObject("MaUtilServer.WinColumns", pn) as IColumns;
-                IGroupMembers pGrpMemb  = nr.CreateObject("MaWinData.WinGroupMembers", pn) as IGroupMembers;
+                IColumns pColumns = m_pMaHost.CreateObject("MaUtilServer.WinColumns", m_sLoginString) as IColumns;
+                IGroupMembers pGrpMemb  = m_pMaHost.CreateObject("MaWinData.WinGroupMembers", m_sLoginString) as IGroupMembers;
                 ArrayList alUserGroupList = UserAccess.amv(qm(), pGrpMemb);
 
                 // The column-setup helpers must exist before the loop, because each returned list
@@ -292,8 +292,8 @@ namespace Valraria.Data
                             }
 
                             // from AbsAccess
-                            fillFavoriteList.populateFieldLabels = nu;
-                            fillFavoriteList.iv(nr, pn, fieldNamesResource);
+                            fillFavoriteList.populateFieldLabels = m_bPopulateFieldLabels;
+                            fillFavoriteList.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                             eventList.Add(fillFavoriteList);
                         }
@@ -305,8 +305,8 @@ namespace Valraria.Data
                 {
                     throw new MxMaAccessReadException(rFavorites.GetLastEventDesc());
                 }
-                MxAccess.nv(pColumns);          // get rid of the COM pointer right now
-                MxAccess.nv(pGrpMemb);          // get rid of the COM pointer right now
+                MxAccess.ReleaseComObject(pColumns);          // get rid of the COM pointer right now
+                MxAccess.ReleaseComObject(pGrpMemb);          // get rid of the COM pointer right now
 			}
 			catch(COMException e)
             {
@@ -354,7 +354,7 @@ namespace Valraria.Data
                 // write list to disk
                 if (0 < iIdOfFavoriteList)
                 {
-                    IFavoritesData pFavoritesData = nr.CreateObject("MaUtilServer.WinFavoritesData", pn) as IFavoritesData;
+                    IFavoritesData pFavoritesData = m_pMaHost.CreateObject("MaUtilServer.WinFavoritesData", m_sLoginString) as IFavoritesData;
 
                     try
                     {
@@ -416,7 +416,7 @@ namespace Valraria.Data
                         throw new MxMaAccessComException(e.ToString());
                     }
 
-                    MxAccess.nv(pFavoritesData);
+                    MxAccess.ReleaseComObject(pFavoritesData);
                 }
             }
         }
@@ -462,7 +462,7 @@ namespace Valraria.Data
                 if (0 < iIdOfFavoriteList)
                 {
                     // build a list of keys or search string
-                    IFavoritesData pFavoritesData = nr.CreateObject("MaUtilServer.WinFavoritesData", pn) as IFavoritesData;
+                    IFavoritesData pFavoritesData = m_pMaHost.CreateObject("MaUtilServer.WinFavoritesData", m_sLoginString) as IFavoritesData;
 
                     try
                     {
@@ -530,7 +530,7 @@ namespace Valraria.Data
                         throw e;
                     }
 
-                    MxAccess.nv(pFavoritesData);
+                    MxAccess.ReleaseComObject(pFavoritesData);
                 }
             }
         }
@@ -574,7 +574,7 @@ namespace Valraria.Data
             if (0 < iIdOfFavoriteList)
             {
                 // write list to database
-                IFavoritesData pFavoritesData = nr.CreateObject("MaUtilServer.WinFavoritesData", pn) as IFavoritesData;
+                IFavoritesData pFavoritesData = m_pMaHost.CreateObject("MaUtilServer.WinFavoritesData", m_sLoginString) as IFavoritesData;
 
                 try
                 {
@@ -589,7 +589,7 @@ namespace Valraria.Data
                     throw e;
                 }
 
-                MxAccess.nv(pFavoritesData);
+                MxAccess.ReleaseComObject(pFavoritesData);
             }
         }
 
@@ -616,7 +616,7 @@ namespace Valraria.Data
                 // create the search string
                 iFavoriteList = Int32.Parse(new MxKey(sFavoriteListKey).Value);
 
-                pAccess = nr.CreateObject("MaUtilServer.WinAccount", pn) as IAccount;
+                pAccess = m_pMaHost.CreateObject("MaUtilServer.WinAccount", m_sLoginString) as IAccount;
 
                 // clear any filters
                 pAccess.Clear();
@@ -633,7 +633,7 @@ namespace Valraria.Data
                 }
 
                 pAccess.Clear();
-                MxAccess.nv(pAccess);
+                MxAccess.ReleaseComObject(pAccess);
             }
             catch (Exception e)
             {
@@ -656,7 +656,7 @@ namespace Valraria.Data
                 // create the search string
                 iFavoriteList = Int32.Parse(new MxKey(sFavoriteListKey).Value);
 
-                pAccess = nr.CreateObject("MaUtilServer.WinOpps", pn) as IOppSearcher;
+                pAccess = m_pMaHost.CreateObject("MaUtilServer.WinOpps", m_sLoginString) as IOppSearcher;
 
                 // clear any filters
                 pAccess.Clear();
@@ -673,7 +673,7 @@ namespace Valraria.Data
                 }
 
                 pAccess.Clear();
-                MxAccess.nv(pAccess);
+                MxAccess.ReleaseComObject(pAccess);
             }
             catch (Exception e)
             {
@@ -696,7 +696,7 @@ namespace Valraria.Data
                 // create the search string
                 iFavoriteList = Int32.Parse(new MxKey(sFavoriteListKey).Value);
 
-                pAccess = nr.CreateObject("MaUtilServer.WinCSCase", pn) as ICSCase;
+                pAccess = m_pMaHost.CreateObject("MaUtilServer.WinCSCase", m_sLoginString) as ICSCase;
 
                 // clear any filters
                 pAccess.Clear();
@@ -714,7 +714,7 @@ namespace Valraria.Data
 
                 pAccess.Clear();
 
-                MxAccess.nv(pAccess);
+                MxAccess.ReleaseComObject(pAccess);
             }
             catch (Exception e)
             {
@@ -959,7 +959,7 @@ namespace Valraria.Data
         {
             var entryList = new FavoriteListList();
 
-            IConfig pConfig = nr.CreateObject("MaUtilServer.WinConfig", pn) as IConfig;
+            IConfig pConfig = m_pMaHost.CreateObject("MaUtilServer.WinConfig", m_sLoginString) as IConfig;
             switch (objectType)
             {
                 case 1:
@@ -1044,7 +1044,7 @@ namespace Valraria.Data
                         break;
                     }
             }
-            MxAccess.nv(pConfig);
+            MxAccess.ReleaseComObject(pConfig);
 
             return entryList;
         }
@@ -1069,7 +1069,7 @@ namespace Valraria.Data
             int iFounItems = 0;
 
             string sTaskCode = qm();
-            ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(nr, pn);
+            ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
             string sSearchString = MxSearchString.MakeAND(
                     MxSearchString.MakeEQ(ConfigSetting.KEY_CODE, "LAST_USED_ENTRY_LIST")
                     , MxSearchString.MakeEQ(ConfigSetting.TASK_CODE, sTaskCode));
@@ -1195,7 +1195,7 @@ namespace Valraria.Data
                 // add id to list of recently used item id's
                 string sTaskCode;
                 sTaskCode = qm();
-                ConfigSettingAccess pConfig = new ConfigSettingAccess(nr, pn);
+                ConfigSettingAccess pConfig = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 
                 // build new list
                 int iEntry;
@@ -1275,7 +1275,7 @@ namespace Valraria.Data
             // Clears every recent-list setting of this task code through akh, whatever its object
             // type.
             string sTaskCode = qm();
-            ConfigSettingAccess pConfig = new ConfigSettingAccess(nr, pn);
+            ConfigSettingAccess pConfig = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 
             pConfig.akh(sTaskCode);
             
@@ -1285,7 +1285,7 @@ namespace Valraria.Data
         /// <summary>Write a description of ClearRecentEntryList(int) here.</summary>    
         public void ClearRecentEntryList(int objectType)
         {
-            IConfig pConfig = nr.CreateObject("MaUtilServer.WinConfig", pn) as IConfig;
+            IConfig pConfig = m_pMaHost.CreateObject("MaUtilServer.WinConfig", m_sLoginString) as IConfig;
 
             switch (objectType)
             {
@@ -1328,14 +1328,14 @@ namespace Valraria.Data
                 }
             }                
 
-            MxAccess.nv(pConfig);
+            MxAccess.ReleaseComObject(pConfig);
             
         }
 
         /// <summary>Write a description of AddIn_AddEntry(int, int, int) here.</summary>    
         public void AddIn_AddEntry(int list, int dbid, int seqnum)
         {
-            IFavoritesData pFavoritesData = nr.CreateObject("MaUtilServer.WinFavoritesData", pn) as IFavoritesData;
+            IFavoritesData pFavoritesData = m_pMaHost.CreateObject("MaUtilServer.WinFavoritesData", m_sLoginString) as IFavoritesData;
 
             pFavoritesData.Clear();
             pFavoritesData.Type_Id = list;
@@ -1345,7 +1345,7 @@ namespace Valraria.Data
 
             pFavoritesData.Insert();
 
-            MxAccess.nv(pFavoritesData);
+            MxAccess.ReleaseComObject(pFavoritesData);
         }
 
         /// <summary>Write a description of ReadListOfDbIdSeqNo(ArrayList) here.</summary>    
@@ -1373,7 +1373,7 @@ namespace Valraria.Data
 
 		        if (FirstKey.IsForObject("CSCASE"))
                 {
-			        pCsCase = nr.CreateObject("MaUtilServer.WinCSCase", pn) as ICSCase;
+			        pCsCase = m_pMaHost.CreateObject("MaUtilServer.WinCSCase", m_sLoginString) as ICSCase;
 			        pCsCase.Clear();
 
 			        // set filter
@@ -1417,11 +1417,11 @@ namespace Valraria.Data
 			        // clear all criteria
 			        pCsCase.Clear();
 
-			        MxAccess.nv(pCsCase);
+			        MxAccess.ReleaseComObject(pCsCase);
 		        }
                 else if (FirstKey.IsForObject("OPPORTUNITY"))
                 {
-			        pOpportunity = nr.CreateObject("MaUtilServer.WinOpps", pn) as IOppSearcher;
+			        pOpportunity = m_pMaHost.CreateObject("MaUtilServer.WinOpps", m_sLoginString) as IOppSearcher;
 			        pOpportunity.Clear();
 
 			        // set filter
@@ -1466,7 +1466,7 @@ namespace Valraria.Data
 			        // clear all criteria
 			        pOpportunity.Clear();
 
-			        MxAccess.nv(pOpportunity);
+			        MxAccess.ReleaseComObject(pOpportunity);
 		        }
                 else if (FirstKey.IsForObject("TL_CAMPAIGN"))
                 {
@@ -1474,7 +1474,7 @@ namespace Valraria.Data
 		        }
 		        else
 		        {
-			        pAccount = nr.CreateObject("MaUtilServer.WinAccount", pn) as IAccount;
+			        pAccount = m_pMaHost.CreateObject("MaUtilServer.WinAccount", m_sLoginString) as IAccount;
 			        pAccount.Clear();
 			
 			        // set filter
@@ -1528,7 +1528,7 @@ namespace Valraria.Data
 			        // clear all criteria
 			        pAccount.Clear();
 
-			        MxAccess.nv(pAccount);
+			        MxAccess.ReleaseComObject(pAccount);
 		        }
 	        }
 

@@ -87,7 +87,7 @@ namespace Valraria.Data
 						bool bPopulate = m_PopulateFieldLabels;
 						aGroup.populateFieldLabels = bPopulate;
 						
-						aGroup.LoadFieldLabels( m_MaHost, m_LoginString, fieldNamesResource );
+						aGroup.LoadFieldLabels( m_pMaHost, m_sLoginString, fieldNamesResource );
 						
 					// Rows that readFromMaAccessObj rejects are skipped without error, so the list
 					// can be shorter than the number of rows selected.
@@ -136,7 +136,7 @@ namespace Valraria.Data
 				// apply filters from search string
 				if ( null != sSearchString && 0 < sSearchString.Length )
 				{
-					GroupSearchString aS = new GroupSearchString( m_MaHost, m_LoginString, sSearchString );
+					GroupSearchString aS = new GroupSearchString( m_pMaHost, m_sLoginString, sSearchString );
 					aS.SetFilters( ref m_GroupDbObj );
 				}
 
@@ -151,7 +151,7 @@ namespace Valraria.Data
 						aGroup.populateFieldLabels = bPopulate;
 						
 						if( bPopulate )
-							aGroup.LoadFieldLabels( m_MaHost, m_LoginString, fieldNamesResource );
+							aGroup.LoadFieldLabels( m_pMaHost, m_sLoginString, fieldNamesResource );
 						
 					if ( aGroup.readFromMaAccessObj( m_GroupDbObj ) )
 							aGroupList.Add( aGroup );
@@ -297,7 +297,7 @@ namespace Valraria.Data
 					Group.setSysGroupKeysFromMxKey(ref m_SysGroupsDbObj, groupKey);
 
 					//remove all members of the group
-					IGroupMembers magMembers = this.m_MaHost.CreateObject("MaMultMembers", this.m_LoginString) as IGroupMembers;
+					IGroupMembers magMembers = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 					magMembers.Clear ();
 					// Original_Group_Id is filled by setSysGroupKeysFromMxKey above, so that call
 					// must stay before this one.
@@ -432,7 +432,7 @@ namespace Valraria.Data
 		/// </summary>
 		public GroupMember AddGroupMember(string groupKey, string userKey)
 		{
-			IGroupMembers membersDbObj = this.m_MaHost.CreateObject("MaMultMembers", this.m_LoginString) as IGroupMembers;
+			IGroupMembers membersDbObj = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 
 			GroupMember ret = null;
 			try
@@ -446,12 +446,12 @@ namespace Valraria.Data
 					throw new MxSaveObjectPropsException();
 				}
 
-				RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+				RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 				// Membership changes what a user may do, so that user's effective rights are
 				// rebuilt right after the insert.
 				rightAccess.RebuildUserEffectiveRights(User.PadKeyString(membersDbObj.User_Id));
 
-				ResourceAccess resourceAccess = new ResourceAccess(this.m_MaHost, this.m_LoginString);
+				ResourceAccess resourceAccess = new ResourceAccess(this.m_pMaHost, this.m_sLoginString);
 				ret = new GroupMember(membersDbObj.Group_Id, membersDbObj.User_Id, resourceAccess.GetUserDisplayName (User.PadKeyString(membersDbObj.User_Id)));
 				
 			}
@@ -468,7 +468,7 @@ namespace Valraria.Data
 
 		public void RemoveGroupMember(string groupKey, string userKey)
 		{
-			IGroupMembers membersDbObj = this.m_MaHost.CreateObject("MaMultMembers", this.m_LoginString) as IGroupMembers;
+			IGroupMembers membersDbObj = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 
 			try
 			{
@@ -484,7 +484,7 @@ namespace Valraria.Data
 					if (!membersDbObj.Delete ())
 						throw new MxMaAccessDeleteException();
 
-					RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+					RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 					rightAccess.RebuildUserEffectiveRights(User.PadKeyString(membersDbObj.User_Id));
 				}
 				else
@@ -503,8 +503,8 @@ namespace Valraria.Data
 		{
 			GroupMemberList groupMemberList = new GroupMemberList();
 
-			UserAccess userAccess = new UserAccess(this.m_MaHost, this.m_LoginString);
-			IGroupMembers membersDbObj = this.m_MaHost.CreateObject("MaMultMembers", this.m_LoginString) as IGroupMembers;
+			UserAccess userAccess = new UserAccess(this.m_pMaHost, this.m_sLoginString);
+			IGroupMembers membersDbObj = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 			    
 			try
 			{
@@ -535,8 +535,8 @@ namespace Valraria.Data
 		public Hashtable GetAllGroupsWithMembers()
 		{
 			Hashtable GroupMemberHash = new Hashtable ();
-			UserAccess userAccess = new UserAccess(this.m_MaHost, this.m_LoginString);
-			OptionAccess optionAccess = new OptionAccess (this.m_MaHost, this.m_LoginString);
+			UserAccess userAccess = new UserAccess(this.m_pMaHost, this.m_sLoginString);
+			OptionAccess optionAccess = new OptionAccess (this.m_pMaHost, this.m_sLoginString);
             System.Collections.ArrayList visibleUsers;
             bool isUserAndGroupsRestricted = optionAccess.IsUserAndGroupUniverseRestricted();
             
@@ -546,7 +546,7 @@ namespace Valraria.Data
                 visibleUsers = null;
             }
             
-		    IGroupMembers membersDbObj = this.m_MaHost.CreateObject("MaMultMembers", this.m_LoginString) as IGroupMembers;
+		    IGroupMembers membersDbObj = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 
 			try
 			{
@@ -584,7 +584,7 @@ namespace Valraria.Data
 		/// </summary>
 		public ResourceList GetGroupAvailableUserList(string groupKey)
 		{
-			ResourceAccess resourceAccess = new ResourceAccess(this.m_MaHost, this.m_LoginString);
+			ResourceAccess resourceAccess = new ResourceAccess(this.m_pMaHost, this.m_sLoginString);
 			ResourceList userList = resourceAccess.ReadAllResourcesList();
 
 			//remove members already in the group
@@ -604,7 +604,7 @@ namespace Valraria.Data
 			IGroupMembers aTable;
 			try
 			{
-				aTable = this.m_MaHost.CreateObject("MaMultMembers", this.m_LoginString) as IGroupMembers;
+				aTable = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 
 			    aTable.Clear();
 				// This filter uses Original_Group_Id, while insert and remove use Group_Id.
@@ -670,7 +670,7 @@ namespace Valraria.Data
 
 		public GroupMemberList AddMembersFromTeam (string groupKey, string teamKey)
 		{
-			TeamAccess teamAccess = new TeamAccess (this.m_MaHost, this.m_LoginString);
+			TeamAccess teamAccess = new TeamAccess (this.m_pMaHost, this.m_sLoginString);
 			GroupMemberList retMemberList = new GroupMemberList ();
 			TeamMemberList teamMemberList = teamAccess.GetTeamMemberList (teamKey);
 			for (int i = 0, length=teamMemberList.Count ; i < length && i < teamMemberList.Count ; i++)
@@ -690,7 +690,7 @@ namespace Valraria.Data
 
 		public GroupMemberList RemoveMembersInTeam (string groupKey, string teamKey)
 		{
-			TeamAccess teamAccess = new TeamAccess (this.m_MaHost, this.m_LoginString);
+			TeamAccess teamAccess = new TeamAccess (this.m_pMaHost, this.m_sLoginString);
 			GroupMemberList retMemberList = new GroupMemberList ();
 			TeamMemberList teamMemberList = teamAccess.GetTeamMemberList (teamKey);
 			for (int i = 0, length=teamMemberList.Count ; i < length && i < teamMemberList.Count ; i++)
@@ -712,34 +712,34 @@ namespace Valraria.Data
 
 		public RightList GetGroupRights(string groupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			return rightAccess.GetRightListByOwner(groupKey);
 		}
 
 		public RightList GetGroupPermissionRights(string groupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			return rightAccess.GetSecurityPermissionListByOwner(groupKey);
 		}
 		public RightList GetGroupPrivilegeRights(string groupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			return rightAccess.GetSecurityPrivilegeListByOwner(groupKey);
 		}
 		public RightList GetGroupUserRoleRights(string groupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			return rightAccess.GetSecurityRoleListByOwner(groupKey);
 		}
 		public RightList GetGroupPrintingRights(string groupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			return rightAccess.GetSecurityPrintingListByOwner(groupKey);
 		}
 
 		public RightList CloneGroupRights(string fromGroupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			return rightAccess.CloneRightList(fromGroupKey);
 		}
 
@@ -751,7 +751,7 @@ namespace Valraria.Data
 		{
 
 
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 
 			rightAccess.CreateRightsByOwner(groupKey, rightList);
 
@@ -765,7 +765,7 @@ namespace Valraria.Data
 
 		public void UpdateGroupRights(string groupKey, RightList rightList)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			rightAccess.UpdateRightsByOwner(groupKey, rightList);
 
 			GroupMemberList memberList = this.GetGroupMemberList(groupKey);
@@ -778,7 +778,7 @@ namespace Valraria.Data
 
 		public void RemoveGroupRights(string groupKey)
 		{
-			RightAccess rightAccess = new RightAccess(this.m_MaHost, this.m_LoginString);
+			RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 			rightAccess.RemoveRightsByOwner(groupKey);
 
 			GroupMemberList memberList = this.GetGroupMemberList(groupKey);

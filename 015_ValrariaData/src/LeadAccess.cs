@@ -91,7 +91,7 @@ namespace Valraria.Data
                 // up to the limit.
                 if (sSearchString != null && 0 < sSearchString.Length)
                 {
-                    pLeadSearchString = new Valraria.Data.LeadSearchString(maHost, loginString, sSearchString);
+                    pLeadSearchString = new Valraria.Data.LeadSearchString(m_pMaHost, m_sLoginString, sSearchString);
 
                     pLeadSearchString.SetFilters(ref maLead);
                 }

@@ -25,8 +25,8 @@ namespace Valraria.Data {
         public MECISyncScheduleAccess(IMaHost pMaHost, string sLoginString) {
             bool bDisposeOfObject = false;
             try {
-                this.MaHost = pMaHost;
-                this.Database = sLoginString;
+                this.m_pMaHost = pMaHost;
+                this.m_sLoginString = sLoginString;
                 this.m_mECISyncScheduleTbl = pMaHost.CreateObject("MaECISync.MECISyncScheduleTbl", sLoginString) as IMECISyncScheduleTbl;
 
                 bDisposeOfObject = true;
@@ -45,7 +45,7 @@ namespace Valraria.Data {
         /// </summary>
         private void Clear() {
             this.m_mECISyncScheduleTbl.Clear();
-            MxAccess.Free(this.m_mECISyncScheduleTbl);
+            MxAccess.ReleaseComObject(this.m_mECISyncScheduleTbl);
         }
 
         /// <summary>
@@ -62,13 +62,13 @@ namespace Valraria.Data {
                     this.m_mECISyncScheduleTbl.Clear();
                     if (sSearchString != null) {
                         // An empty search string sets no filter, so every row is read.
-                        if (0 < sSearchString.Length) new MECISyncScheduleSearchString(MaHost, this.Database, sSearchString).SetFilters(ref this.m_mECISyncScheduleTbl);
+                        if (0 < sSearchString.Length) new MECISyncScheduleSearchString(m_pMaHost, this.m_sLoginString, sSearchString).SetFilters(ref this.m_mECISyncScheduleTbl);
                     }
                     this.m_mECISyncScheduleTbl.SetSortOrder("Personal, Record_Id ASC");	// Get records in ID order because we happen to need that for backwards-compatible processing.
                     if (! this.m_mECISyncScheduleTbl.Select(iMaxRecords)) break;
                     do {
                         MECISyncSchedule pMECISyncSchedule = new MECISyncSchedule();
-                        pMECISyncSchedule.SetFieldNamesResource(this.MaHost, this.Database, this.fieldNamesResource);
+                        pMECISyncSchedule.SetFieldNamesResource(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
                         // continue in a do/while still evaluates GetNext, so a failed load moves
                         // on to the next row.
                         if (! pMECISyncSchedule.Load(this.m_mECISyncScheduleTbl)) continue;
@@ -147,7 +147,7 @@ namespace Valraria.Data {
             try {
                 string sSearch = MxSearchString.MakeAND(MxSearchString.MakeEQ("MaxUserId", sUserId), MxSearchString.MakeEQ("Personal", "0")); //Find only non-personal sync schudules for this user if the Mobile Edition user already has schudules setup
                 this.m_mECISyncScheduleTbl.Clear();
-                if (0 < sSearch.Length) new MECISyncScheduleSearchString(this.MaHost, this.Database, sSearch).SetFilters(ref this.m_mECISyncScheduleTbl);
+                if (0 < sSearch.Length) new MECISyncScheduleSearchString(this.m_pMaHost, this.m_sLoginString, sSearch).SetFilters(ref this.m_mECISyncScheduleTbl);
                 this.m_mECISyncScheduleTbl.SetSortOrder("Personal, Record_Id ASC");    // Get records in ID order because we happen to need that for backwards-compatible processing.
                 MobileSyncSettingNativeRecordList pRecords = new MobileSyncSettingNativeRecordList();
                 // Read-in the records for this MaxUserId.
@@ -531,7 +531,7 @@ namespace Valraria.Data {
 
                 UdfSetupTable pUdfSetupTable;
 
-                DetailFieldAccess pDetailFieldAccess = new DetailFieldAccess(this.MaHost, this.Database);
+                DetailFieldAccess pDetailFieldAccess = new DetailFieldAccess(this.m_pMaHost, this.m_sLoginString);
             
                 char[] charSeparator = new char[] { ',' };
 
@@ -588,7 +588,7 @@ namespace Valraria.Data {
 
                 UdfSetupList pUdfSetupList;
 
-                UdfAccess pUdfAccess = new UdfAccess(this.MaHost, this.Database);
+                UdfAccess pUdfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
 
                 char[] charSeparator = new char[] { ',' };
 

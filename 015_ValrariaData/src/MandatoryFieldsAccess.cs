@@ -43,7 +43,7 @@ namespace Valraria.Data
 
         public List<MandatoryFields> ReadList()
         {
-            IDetailDefs details = base.maHost.CreateObject(MaTableConstants.DetailDefTable, base.loginString) as IDetailDefs;
+            IDetailDefs details = base.m_pMaHost.CreateObject(MaTableConstants.DetailDefTable, base.m_sLoginString) as IDetailDefs;
             IDetailDefs cached = details;
             cached.Clear();
             cached.SetEnumValue("GROUP", "MANDATORY");
@@ -79,7 +79,7 @@ namespace Valraria.Data
 
         public MandatoryFields Read(MandatoryFieldsOwner ownerType)
         {
-            MandatoryFields mandatory = new MandatoryFields(ownerType, MxAbObject.GetMainObjectTypeId(base.maHost, base.loginString), base.GetLanguageId(), this.fieldNamesResource);
+            MandatoryFields mandatory = new MandatoryFields(ownerType, MxAbObject.GetMainObjectTypeId(base.m_pMaHost, base.m_sLoginString), base.GetLanguageId(), this.fieldNamesResource);
             try
             {
                 string key = ownerType.ToString();

@@ -310,7 +310,7 @@ namespace Valraria.Data
             // Catalog_Id but leaves Type alone.
             if (checkDuplicates)
             {
-                if (jq(iSearchCatalog.Type, m_type, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.Type, m_type, ref rehash))
                 {
                     iSearchCatalog.Type = m_type;
                 }
@@ -323,12 +323,12 @@ namespace Valraria.Data
             // through jq. The user's Description field is therefore not what gets stored.
             iSearchCatalog.Description = GetCatalogDescription();
             int rowLimit = MaximumNumberOfRecords.m_iValue;
-            if (jq(iSearchCatalog.RowLimit, rowLimit, ref rehash))
+            if (FieldPublicEqual(iSearchCatalog.RowLimit, rowLimit, ref rehash))
             {
                 iSearchCatalog.RowLimit = MaximumNumberOfRecords.m_iValue;
             }
             int listOption = m_notificationOptions.m_iValue;
-            if (jq(iSearchCatalog.ListOption, listOption, ref rehash))
+            if (FieldPublicEqual(iSearchCatalog.ListOption, listOption, ref rehash))
             {
                 iSearchCatalog.ListOption = m_notificationOptions.m_iValue;
             }
@@ -338,22 +338,22 @@ namespace Valraria.Data
             if (0 != value.Length)
             {
                 string owner_Id = User.kt(Owner.m_sValue);
-                if (jq(iSearchCatalog.Private, 1, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.Private, 1, ref rehash))
                 {
                     iSearchCatalog.Private = 1;
                 }
-                if (jp(iSearchCatalog.Owner_Id, owner_Id, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.Owner_Id, owner_Id, ref rehash))
                 {
                     iSearchCatalog.Owner_Id = owner_Id;
                 }
             }
             else
             {
-                if (jq(iSearchCatalog.Private, 0, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.Private, 0, ref rehash))
                 {
                     iSearchCatalog.Private = 0;
                 }
-                if (jp(iSearchCatalog.Owner_Id, ar.coe(25247), ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.Owner_Id, ar.coe(25247), ref rehash))
                 {
                     iSearchCatalog.Owner_Id = ar.coe(25247);
                 }
@@ -364,22 +364,22 @@ namespace Valraria.Data
             if (0 != value2.Length)
             {
                 string readOnly_Id = User.kt(ReadAccess.m_sValue);
-                if (jq(iSearchCatalog.ReadPriv, 1, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.ReadPriv, 1, ref rehash))
                 {
                     iSearchCatalog.ReadPriv = 1;
                 }
-                if (jp(iSearchCatalog.ReadOnly_Id, readOnly_Id, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.ReadOnly_Id, readOnly_Id, ref rehash))
                 {
                     iSearchCatalog.ReadOnly_Id = readOnly_Id;
                 }
             }
             else
             {
-                if (jq(iSearchCatalog.ReadPriv, 0, ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.ReadPriv, 0, ref rehash))
                 {
                     iSearchCatalog.ReadPriv = 0;
                 }
-                if (jp(iSearchCatalog.ReadOnly_Id, ar.coe(25247), ref rehash))
+                if (FieldPublicEqual(iSearchCatalog.ReadOnly_Id, ar.coe(25247), ref rehash))
                 {
                     iSearchCatalog.ReadOnly_Id = ar.coe(25247);
                 }

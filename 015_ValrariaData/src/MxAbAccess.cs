@@ -41,7 +41,7 @@ namespace Valraria.Data
           String strLogInUserName;
           bool useDefault = false;
           strLogInUserName = User.ks(this.GetLoggedInUserId());
-          ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(this.nr, this.m_sLoginString);
+          ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
           configSettingAccess.GetUserTimeZoneInfo(strLogInUserName, ref this.m_userTimeZone, ref useDefault);
         }
         if (this.m_userTimeZone != null) {
@@ -194,8 +194,8 @@ namespace Valraria.Data
           if (m_optionListCache == null) {
             m_optionListCache = new Hashtable(); // no other option list has been read before
           }
-          OptionAccess optionAccess = new OptionAccess(this.nr, this.m_sLoginString);
-          optionAccess.nq = this.nq;
+          OptionAccess optionAccess = new OptionAccess(this.m_pMaHost, this.m_sLoginString);
+          optionAccess.m_oObjectCulture = this.m_oObjectCulture;
           optionList = optionAccess.ReadList(fld);
           // Hashtable.Add throws on a duplicate key. That cannot happen here, because this branch
           // only runs when the id is missing.
@@ -215,7 +215,7 @@ namespace Valraria.Data
           // and cached, like the option lists.
           if (key.IsForObject("USERS")) {
             if (m_userList == null) {
-              UserAccess userAccess = new UserAccess(this.nr, this.m_sLoginString);
+              UserAccess userAccess = new UserAccess(this.m_pMaHost, this.m_sLoginString);
               m_userList = userAccess.ReadListLight("", 0);
             }
             foreach (User user in m_userList) {
@@ -238,7 +238,7 @@ namespace Valraria.Data
           }
           else if (key.IsForObject("GROUPS")) {
             if (m_groupList == null) {
-              GroupAccess groupAccess = new GroupAccess(this.nr, this.m_sLoginString);
+              GroupAccess groupAccess = new GroupAccess(this.m_pMaHost, this.m_sLoginString);
               m_groupList = groupAccess.ReadList("", 0);
             }
             foreach (Group group in m_groupList) {
@@ -319,8 +319,8 @@ namespace Valraria.Data
       // -- match the udf fieldname to the field associated with the udf type.
       String labelName = "";
       bool found = false;
-      UdfAccess udfCoAccess = new UdfAccess(this.nr, this.m_sLoginString);
-      udfCoAccess.nq = this.nq;
+      UdfAccess udfCoAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+      udfCoAccess.m_oObjectCulture = this.m_oObjectCulture;
       // First try the contact accessor.
       foreach (UdfDefinition udfDef in udfCoAccess.ReadUdfDefinitionList(ownerKey)) {
         if (udfDef.m_iTypeId == udfType) {
@@ -344,8 +344,8 @@ namespace Valraria.Data
       if (!found) {
         // If the contact udf accessor didn't work...then maybe it's a detail udf?
         // Detail fields are found through the details accessor.
-        DetailFieldAccess detailsAccess = new DetailFieldAccess(this.nr, this.m_sLoginString);
-        detailsAccess.nq = this.nq;
+        DetailFieldAccess detailsAccess = new DetailFieldAccess(this.m_pMaHost, this.m_sLoginString);
+        detailsAccess.m_oObjectCulture = this.m_oObjectCulture;
         foreach (UdfDefinition detailDef in detailsAccess.ReadUdfDefinitionList(ownerKey)) {
           if (detailDef.m_iTypeId == udfType) {
             labelName = detailDef.m_sFieldName;
@@ -414,10 +414,10 @@ namespace Valraria.Data
           }
         }
         else if (fldInfo.GetType().Equals(typeof(MxDouble))) {
-          value = fldInfo.ToFriendlyString(this.nq, separator);
+          value = fldInfo.ToFriendlyString(this.m_oObjectCulture, separator);
         }
         else if (fldInfo.GetType().Equals(typeof(MxDuration))) {
-          value = fldInfo.ToFriendlyString(this.nq, separator, period);
+          value = fldInfo.ToFriendlyString(this.m_oObjectCulture, separator, period);
         }
         else {
           value = fldInfo.ToString();
@@ -491,7 +491,7 @@ namespace Valraria.Data
     internal string GetLoggedInUserId()
     {
       object logvalue = null;
-      this.nr.GetConnectionUserId(this.m_sLoginString, out logvalue);
+      this.m_pMaHost.GetConnectionUserId(this.m_sLoginString, out logvalue);
       // Always return upper-case user ids
       return logvalue.ToString().ToUpper();
     }
@@ -508,7 +508,7 @@ namespace Valraria.Data
         typeIdList.Add(value);
       }
       UdfCalculation udfCalc = new UdfCalculation();
-      List<String> lstDurationFields = udfCalc.GetDurationFields(calcTableId, this.m_sLoginString, this.nr, typeIdList);
+      List<String> lstDurationFields = udfCalc.GetDurationFields(calcTableId, this.m_sLoginString, this.m_pMaHost, typeIdList);
 
       int index;
       for (index = 0; index < arrDurationUdfIds.Count; index++) {
@@ -559,10 +559,10 @@ namespace Valraria.Data
     protected virtual void InitAbFields(ref IMaHost pMaHost, String sLoginString)
     {
       this.m_sLoginString = sLoginString;
-      this.nr = pMaHost;
+      this.m_pMaHost = pMaHost;
       // This is the shared setup for derived constructors. It must run before any call that uses
       // nr or m_sLoginString.
-      this.nu = true;
+      this.m_bPopulateFieldLabels = true;
     }
     // Log in user is the one authenticated by Valraria. 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -596,7 +596,7 @@ namespace Valraria.Data
             break;
         }
         if ((0 < szFieldList.Length)) {
-          bResult = nr.CheckFulltextIndexSupport(m_sLoginString, szFieldList);
+          bResult = m_pMaHost.CheckFulltextIndexSupport(m_sLoginString, szFieldList);
         }
       }
       catch (Exception) {
@@ -623,7 +623,7 @@ namespace Valraria.Data
     public string GetLoggedInDbServer()
     {
       object logvalue = null;
-      this.nr.GetConnectionDbServer(this.m_sLoginString, out logvalue);
+      this.m_pMaHost.GetConnectionDbServer(this.m_sLoginString, out logvalue);
       // Always return upper-case server names
       return logvalue.ToString().ToUpper();
     }

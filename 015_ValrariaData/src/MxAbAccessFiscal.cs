@@ -68,9 +68,9 @@ namespace Valraria.Data
 			// seen until this object is re-initialized.
 			if (false == m_bInitializedCurrencies)
 			{
-				BridaTix.ICurrency		oCurrency = nr.CreateObject(ar.coe(7869), pn) as
+				BridaTix.ICurrency		oCurrency = m_pMaHost.CreateObject(ar.coe(7869), m_sLoginString) as
 					BridaTix.ICurrency;
-				BridaTix.ICurrencyRate	oCurrencyRate = nr.CreateObject(ar.coe(7750), pn) as
+				BridaTix.ICurrencyRate	oCurrencyRate = m_pMaHost.CreateObject(ar.coe(7750), m_sLoginString) as
 					BridaTix.ICurrencyRate;
 
 				oCurrency.Clear();
@@ -113,8 +113,8 @@ namespace Valraria.Data
 				}
 				oCurrency.Clear();
 				oCurrencyRate.Clear();
-				MxAccess.nv(oCurrency);
-				MxAccess.nv(oCurrencyRate);
+				MxAccess.ReleaseComObject(oCurrency);
+				MxAccess.ReleaseComObject(oCurrencyRate);
 				// The flag is set only after the whole loop finishes; an exception above leaves it
 				// false and the next call retries into partly filled tables.
 				m_bInitializedCurrencies = true;
@@ -168,7 +168,7 @@ namespace Valraria.Data
 			// cached result stays an empty string and is not read again.
 			if (m_bInitializedCorporateCurrencyKey != true)
 			{
-				BridaTix.ISystem		oCorpyCurrency = nr.CreateObject(ar.coe(7787), pn) as
+				BridaTix.ISystem		oCorpyCurrency = m_pMaHost.CreateObject(ar.coe(7787), m_sLoginString) as
 					BridaTix.ISystem;
 				BridaTix.ISystem		oSystemAccess = oCorpyCurrency;
 
@@ -186,7 +186,7 @@ namespace Valraria.Data
 					}
 					oSystemAccess.EndSelect();
 				}
-				MxAccess.nv(oCorpyCurrency);
+				MxAccess.ReleaseComObject(oCorpyCurrency);
 				m_bInitializedCorporateCurrencyKey = true;
 			}
 			return m_sCorporateCurrencyKey;
@@ -284,7 +284,7 @@ namespace Valraria.Data
 						sTempDate = dt.ToString(ar.coe(7794));
 					}
 
-					oCurrencyRate = nr.CreateObject(ar.coe(7750), pn) as
+					oCurrencyRate = m_pMaHost.CreateObject(ar.coe(7750), m_sLoginString) as
 						BridaTix.ICurrencyRate;
 
 					sCurrencyId = "";
@@ -333,7 +333,7 @@ namespace Valraria.Data
 						}
 						oCurrencyRate.Clear();
 					}
-					MxAccess.nv(oCurrencyRate);
+					MxAccess.ReleaseComObject(oCurrencyRate);
 				}
 				else
 				{
@@ -435,7 +435,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					ConfigSettingAccess isAccess = new ConfigSettingAccess(nr, pn);
+					ConfigSettingAccess isAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 					// Throws when no setting exists, because indexing an empty list fails; the
 					// catch then leaves the month at its current value and the flag unset, so the
 					// read is retried on every call.
@@ -509,7 +509,7 @@ namespace Valraria.Data
 			try
 			{
 
-				ConfigSettingAccess isAccess = new ConfigSettingAccess(nr, pn);
+				ConfigSettingAccess isAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 				ConfigSetting setting;
 				try
 				{

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 
 
 using Valraria.SharedUtilities;
+using BridaTix;
 
 #endregion
 
@@ -41,7 +42,7 @@ namespace Valraria.Data
             {
                 string sAuthenticationToken = MxToken.RemoveCookieWrapper( sLoginString );
                 // The user access object is disposed as soon as the light user record is read.
-                using (UserAccess oUserAccess = new UserAccess( MxConfig, sAuthenticationToken ))
+                using (UserAccess oUserAccess = new UserAccess( m_pMaHost, sAuthenticationToken ))
                 {
                    // Field labels are not needed for the signed-in user, so they are switched off
                    // for this read.
@@ -85,13 +86,13 @@ namespace Valraria.Data
                 object oConnectionUserId = null;
                 // If the out value is left null, the ToString call on the next line throws a
                 // NullReferenceException.
-                MxConfig.GetConnectionUserId(sAuthenticationToken, out oConnectionUserId);
+                m_pMaHost.GetConnectionUserId(sAuthenticationToken, out oConnectionUserId);
                 // The id is upper-cased before conversion, so the group search always sees one
                 // letter case.
                 string sConnectionUserId = User.ConvertMaExporterNullRecToInQItem(oConnectionUserId.ToString().ToUpper());
 
 
-                using (GroupAccess oGroupAccess = new GroupAccess( MxConfig, sAuthenticationToken))
+                using (GroupAccess oGroupAccess = new GroupAccess( m_pMaHost, sAuthenticationToken))
                 {
                     oGroupAccess.PopulateFieldLabels = false;
                     // The group search key is built from the converted connection user id.
@@ -115,6 +116,8 @@ namespace Valraria.Data
         internal User m_CurrentUser;
         internal GroupList m_GroupList;
         internal bool m_bPopulateFieldLabels;
+        // The COM host that creates the data objects.
+        internal IMaHost m_pMaHost;
         #endregion
 
         /// <summary>
@@ -135,11 +138,13 @@ namespace Valraria.Data
 
         /// <summary>
         /// Drops the runtime callable wrapper's reference count on a COM object; the object must
-        /// not be used through this reference afterwards.
+        /// not be used through this reference afterwards. Null (an object never created) and an
+        /// object that is no COM wrapper have nothing to release.
         /// </summary>
         static internal void ReleaseComObject(object o)
         {
-            Marshal.ReleaseComObject(o);
+            if (o != null && Marshal.IsComObject(o))
+                Marshal.ReleaseComObject(o);
         }
 
         #region Destructors for Cleanup

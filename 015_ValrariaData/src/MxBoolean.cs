@@ -135,7 +135,7 @@ namespace Valraria.Data
             }
             set
             {
-                hi();
+                checkModifiable();
                 if (m_bNegativeFlag)
                 {
                     master.m_iValue = ApplyFlag(master.m_iValue, m_iMask, !value);

@@ -292,7 +292,7 @@ namespace Valraria.Data
 			}
 			set {
 				// validate date and time
-				Edit ();
+				checkModifiable ();
 				// The five flags ask for validation, full parsing, date, time and a reset to the
 				// placeholder date before the new value is applied.
 				SetValue (value, true, true, true, true, true);
@@ -311,7 +311,7 @@ namespace Valraria.Data
 			get { return m_sDate; }
 			set {
 				// validate date
-				Edit ();
+				checkModifiable ();
 				// Validates and sets only the date; the time is left unchanged.
 				SetValue (value, true, false, true, false, false);
 			}
@@ -344,7 +344,7 @@ namespace Valraria.Data
 			get { return m_sTime; }
 			set {
 				// validate time
-				Edit ();
+				checkModifiable ();
 				// Only the time part is read and stored; CheckFull is false, so the date part of
 				// the input is not parsed.
 				SetValue (value, true, false, false, true, false);

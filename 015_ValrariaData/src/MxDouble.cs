@@ -27,7 +27,7 @@ namespace Valraria.Data
 
         private void SetCheckedValue(double newValue)
         {
-            hi();
+            checkModifiable();
             // Rounding comes before the range check, so a value just outside a bound can be
             // accepted once rounded. With 2 decimal places, 12.345 becomes Math.Round(1234.5)/100
             // = 12.34, because Math.Round rounds halves to even.

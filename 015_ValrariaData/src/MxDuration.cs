@@ -55,7 +55,7 @@ namespace Valraria.Data
 		
 		internal void SetValue (int newVal) {
 			// make sure a change is allowed
-			Edit ();
+			checkModifiable ();
 			m_iDays = newVal;
 		}
 

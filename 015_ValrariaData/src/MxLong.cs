@@ -36,7 +36,7 @@ namespace Valraria.Data
 
         internal void SetCheckedValue(int newValue)
         {
-            hi();
+            checkModifiable();
             // Both bounds are inclusive; an out-of-range value throws and leaves the stored value
             // unchanged.
             if (m_iMinimumValue <= newValue && m_iMaximumValue >= newValue)

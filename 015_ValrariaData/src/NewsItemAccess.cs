@@ -34,9 +34,9 @@ namespace Valraria.Data
       string sEntryTypeIds = "";
       string sTopicListIds = "";
 
-      OptionAccess opAccess = new OptionAccess(nr, pn);
-      UdfAccess maUdfAccess = new UdfAccess(nr, pn);
-      maUdfAccess.nq = nq;
+      OptionAccess opAccess = new OptionAccess(m_pMaHost, m_sLoginString);
+      UdfAccess maUdfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
+      maUdfAccess.m_oObjectCulture = m_oObjectCulture;
       OptionList optList;
       string sDisplayVal, sFieldVal;
       // Get all topics values in sKeyWords
@@ -96,7 +96,7 @@ namespace Valraria.Data
 
       // The account object is created per call and released by MxAccess.nv at the end, independent
       // of the news item object held by the class.
-      BridaTix.IAccount maccess = nr.CreateObject(ar.coe(52448), pn) as BridaTix.IAccount;
+      BridaTix.IAccount maccess = m_pMaHost.CreateObject(ar.coe(52448), m_sLoginString) as BridaTix.IAccount;
       maccess.Clear();
       maccess.BeginSelectFilter(false);
       maccess.SetFilterLike(ar.coe(52456), ar.coe(17502), false, false);
@@ -145,7 +145,7 @@ namespace Valraria.Data
 
       maccess.Clear();
 
-      MxAccess.nv(maccess);
+      MxAccess.ReleaseComObject(maccess);
 
       return arrayListEmailString;
     }
@@ -185,7 +185,7 @@ namespace Valraria.Data
       maNewsItem.Clear();
       // Releases the COM object after clearing it; after this the news item object must not be
       // used again.
-      MxAccess.nv(maNewsItem);
+      MxAccess.ReleaseComObject(maNewsItem);
     }
 
     /// <summary>
@@ -207,7 +207,7 @@ namespace Valraria.Data
         // iMaxRecords.
         if (null != sSearchString && 0 < sSearchString.Length)
         {
-          NewsItemSearchString pNewsItemSearchString = new NewsItemSearchString(this.nr, this.pn, sSearchString);
+          NewsItemSearchString pNewsItemSearchString = new NewsItemSearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
           pNewsItemSearchString.SetFilters(ref this.maNewsItem);
         }
 
@@ -218,7 +218,7 @@ namespace Valraria.Data
           do
           {
             pNewsItem = new NewsItem();
-            pNewsItem.iv(this.nr, this.pn, this.fieldNamesResource);
+            pNewsItem.iv(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
             // Only records that byk reports as loaded are added to the list; the others are
             // dropped without an error.
             if (true == pNewsItem.byk(this.maNewsItem))
@@ -287,7 +287,7 @@ namespace Valraria.Data
         return;
       }
 
-      EmailAccess emailAccess = new EmailAccess(nr, pn);
+      EmailAccess emailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 
       StringBuilder bodyBuilder = new StringBuilder();
       bodyBuilder.Append(sBodyPrefix);

@@ -542,7 +542,7 @@ namespace Valraria.Data
 				pCase.EndSelect();
 			}
 			pCase.Clear();
-			MxAccess.ReleaseObject(pCase);
+			MxAccess.ReleaseComObject(pCase);
 			if (!flag)
 			{
 				ret = null;
@@ -571,7 +571,7 @@ namespace Valraria.Data
 				pOpp.EndSelect();
 			}
 			pOpp.Clear();
-			MxAccess.ReleaseObject(pOpp);
+			MxAccess.ReleaseComObject(pOpp);
 			if (!flag)
 			{
 				ret = null;
@@ -791,7 +791,7 @@ namespace Valraria.Data
 		private void ReleaseNotes()
 		{
 			this.m_pNotes.Clear();
-			MxAccess.ReleaseObject(this.m_pNotes);
+			MxAccess.ReleaseComObject(this.m_pNotes);
 		}
 
 		/// <summary>

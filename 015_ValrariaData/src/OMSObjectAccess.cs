@@ -38,7 +38,7 @@ namespace Valraria.Data
 		/// </summary>
 		private void ReleaseAccessObject()
 		{
-			MxAccess.Release(m_pomsObject);
+			MxAccess.ReleaseComObject(m_pomsObject);
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace Valraria.Data
 
 			// Builds an id-to-name map from resources of Record_Type 1 whose trimmed name is not
 			// blank, so both branches below can label people by name and fall back to the raw id.
-			resource = (IResources)nr.CreateObject(MxAccess.sm_sResourceClassName, pn);
+			resource = (IResources)m_pMaHost.CreateObject(MxAccess.sm_sResourceClassName, m_sLoginString);
 			resource.Clear();
 			resource.Record_Type = 1;
 			if (resource.Select(0)) {
@@ -51,12 +51,12 @@ namespace Valraria.Data
 			}
 
 			resource.Clear();
-			MxAccess.ReleaseCollection(resource);
+			MxAccess.ReleaseComObject(resource);
 
 			// An empty team key lists every user who may modify all records or is an
 			// administrator, leaving out the two built-in CRM accounts.
 			if (0 == sSalesTeamKey.Length) {
-				user = (IUsers)nr.CreateObject(MxAccess.sm_sUserClassName, pn);
+				user = (IUsers)m_pMaHost.CreateObject(MxAccess.sm_sUserClassName, m_sLoginString);
 				user.Clear();
 
 				if (user.Select(0)) {
@@ -90,7 +90,7 @@ namespace Valraria.Data
 					user.EndSelect();
 				}
 
-				MxAccess.ReleaseCollection(user);
+				MxAccess.ReleaseComObject(user);
 			}
 			else
 			{
@@ -110,7 +110,7 @@ namespace Valraria.Data
 					}
 
 
-					teamMember = (ITeamMember)nr.CreateObject(MxAccess.sm_sTeamClassName, pn);
+					teamMember = (ITeamMember)m_pMaHost.CreateObject(MxAccess.sm_sTeamClassName, m_sLoginString);
 					teamMember.Clear();
 					// With Team_Id set on a cleared record, Select returns only the members of
 					// this one team.
@@ -157,7 +157,7 @@ namespace Valraria.Data
 					}
 
 
-					MxAccess.ReleaseCollection(teamMember);
+					MxAccess.ReleaseComObject(teamMember);
 				}
 				else
 				{
@@ -165,7 +165,7 @@ namespace Valraria.Data
 				}
 			}
 
-			OptionAccess optionAccess = new OptionAccess(this.nr, this.pn);
+			OptionAccess optionAccess = new OptionAccess(this.m_pMaHost, this.m_sLoginString);
 			// Options are sorted after both branches, so callers always get a sorted list whatever
 			// order the records came back in.
 			optionAccess.SortOptionArray(ref l);
@@ -202,7 +202,7 @@ namespace Valraria.Data
 					throw new MxFindObjectException();
 				}
 
-				ITeamMember teamMember = (ITeamMember)nr.CreateObject(MxAccess.sm_sTeamClassName, pn);
+				ITeamMember teamMember = (ITeamMember)m_pMaHost.CreateObject(MxAccess.sm_sTeamClassName, m_sLoginString);
 
 				teamMember.Clear();
 
@@ -231,7 +231,7 @@ namespace Valraria.Data
 					teamMember.EndSelect();
 				}
 
-				MxAccess.ReleaseCollection(teamMember);
+				MxAccess.ReleaseComObject(teamMember);
 
 				if (true == bFoundInSalesTeam) {
 					sProperties = sProperties + MxConstants.MX_STRING_STAR + MxConstants.MX_TOKEN_PLXSALESTEAM;
@@ -288,35 +288,35 @@ namespace Valraria.Data
 
 				string userId = k.Value;
 
-				this.bdj.Clear();
+				this.m_opportunity.Clear();
 				// The default entry is keyed by an internal id built from the user id and fixed
 				// tokens, so each user has at most one such record.
-				this.bdj.Opp_Id = MxConstants.MX_TOKEN_INTERNAL_RECORD_OWNER + userId + MxConstants.MX_TOKEN_INTERNAL_OPPID_SUFFIX;
-				if (this.bdj.Select(1))
+				this.m_opportunity.Opp_Id = MxConstants.MX_TOKEN_INTERNAL_RECORD_OWNER + userId + MxConstants.MX_TOKEN_INTERNAL_OPPID_SUFFIX;
+				if (this.m_opportunity.Select(1))
 				{
 					bool bChanged = false;
 					// Update and notification happen only when WriteMaAccessProps reports a
 					// change. A failed write throws before the selection is ended.
-					if (pDefaultOpportunityEntry.WriteMaAccessProps(this.bdj, false, ref bChanged, this))
+					if (pDefaultOpportunityEntry.WriteMaAccessProps(this.m_opportunity, false, ref bChanged, this))
 					{
 						if (bChanged)
 						{
-							if (!this.bdj.Update())
+							if (!this.m_opportunity.Update())
 							{
-								throw new MxMaAccessUpdateException(this.bdj.GetLastEventDesc());
+								throw new MxMaAccessUpdateException(this.m_opportunity.GetLastEventDesc());
 							}
 
 							// The NotifyFlag value 2 asks for profile activity to be logged for
 							// the monitoring users after a successful save.
 							if (2 == pDefaultOpportunityEntry.NotifyFlag.m_iValue)
 							{
-								UserAccess userAccess = new UserAccess(this.nr, this.pn);
+								UserAccess userAccess = new UserAccess(this.m_pMaHost, this.m_sLoginString);
 								userAccess.LogUserProfileActivity(pDefaultOpportunityEntry.MonitoringUsers, pDefaultOpportunityEntry);
 							}
 						}
 
-						pDefaultOpportunityEntry.ReadMaAccessProps(this.bdj);
-						this.bdj.EndSelect();
+						pDefaultOpportunityEntry.ReadMaAccessProps(this.m_opportunity);
+						this.m_opportunity.EndSelect();
 
 						return;
 					}
@@ -326,28 +326,28 @@ namespace Valraria.Data
 				// Clears again so that values from a failed select do not reach the new record.
 				// Opp_Id is set after WriteMaAccessProps so that the write cannot override the
 				// internal key.
-				this.bdj.Clear();
+				this.m_opportunity.Clear();
 				bool bChanged2 = false;
-				if (!pDefaultOpportunityEntry.WriteMaAccessProps(this.bdj, true, ref bChanged2, this))
+				if (!pDefaultOpportunityEntry.WriteMaAccessProps(this.m_opportunity, true, ref bChanged2, this))
 				{
 					throw new MxSaveObjectPropsException();
 				}
 
-				this.bdj.Opp_Id = MxConstants.MX_TOKEN_INTERNAL_RECORD_OWNER + userId + MxConstants.MX_TOKEN_INTERNAL_OPPID_SUFFIX;
+				this.m_opportunity.Opp_Id = MxConstants.MX_TOKEN_INTERNAL_RECORD_OWNER + userId + MxConstants.MX_TOKEN_INTERNAL_OPPID_SUFFIX;
 				// The inserted record gets a single-space name, not an empty one.
-				this.bdj.Name = MxConstants.MX_STRING_SPACE;
-				if (!this.bdj.Insert())
+				this.m_opportunity.Name = MxConstants.MX_STRING_SPACE;
+				if (!this.m_opportunity.Insert())
 				{
-					throw new MxMaAccessInsertException(this.bdj.GetLastEventDesc());
+					throw new MxMaAccessInsertException(this.m_opportunity.GetLastEventDesc());
 				}
 
 				if (2 == pDefaultOpportunityEntry.NotifyFlag.m_iValue)
 				{
-					UserAccess userAccess = new UserAccess(this.nr, this.pn);
+					UserAccess userAccess = new UserAccess(this.m_pMaHost, this.m_sLoginString);
 					userAccess.LogUserProfileActivity(pDefaultOpportunityEntry.MonitoringUsers, pDefaultOpportunityEntry);
 				}
 
-				pDefaultOpportunityEntry.ReadMaAccessProps(this.bdj);
+				pDefaultOpportunityEntry.ReadMaAccessProps(this.m_opportunity);
 			}
 			catch (COMException e) {
 				throw new MxMaAccessComException(e.ToString());
@@ -366,7 +366,7 @@ namespace Valraria.Data
 			MxKey k = new MxKey (sOpportunityKey);
 
 			if (true == k.IsForObject(MxConstants.MX_OPP_CLASS)) {
-				DetailFieldAccess detailFieldAccess = new DetailFieldAccess (this.nr, this.pn);
+				DetailFieldAccess detailFieldAccess = new DetailFieldAccess (this.m_pMaHost, this.m_sLoginString);
 
 				foreach (object categoryUdfObject in detailFieldAccess.ReadUdfDefinitionAndUdfList (sOpportunityKey, false)) {
 					UdfDefinition categoryUdfDefinition = categoryUdfObject as UdfDefinition;
@@ -378,7 +378,7 @@ namespace Valraria.Data
 							MxField oField = categoryUdfDefinition.m_Field;
 							if (oField != null) {
 								MxField categoryTypeString = oField;
-								sCategory = categoryTypeString.ToFriendlyString (this.nq);
+								sCategory = categoryTypeString.ToFriendlyString (this.m_oObjectCulture);
 							}
 
 							break;
@@ -387,7 +387,7 @@ namespace Valraria.Data
 							MxField oField = categoryUdfDefinition.m_Field;
 							if (oField != null) {
 								MxField categoryTypeList = oField;
-								sProduct = categoryTypeList.ToFriendlyString (this.nq);
+								sProduct = categoryTypeList.ToFriendlyString (this.m_oObjectCulture);
 							}
 
 							break;
@@ -407,11 +407,11 @@ namespace Valraria.Data
 		{
 			bool successful = true;
 
-			this.bdj.Clear();
-			Opportunity.SetDatabaseKey(ref this.bdj, key);
-			if (this.bdj.Select(1)) {
+			this.m_opportunity.Clear();
+			Opportunity.SetDatabaseKey(ref this.m_opportunity, key);
+			if (this.m_opportunity.Select(1)) {
 				object lockingUserIdObject;
-				successful = this.bdj.LockRecord(out lockingUserIdObject);
+				successful = this.m_opportunity.LockRecord(out lockingUserIdObject);
 
 				if (false == successful)
 				{
@@ -426,10 +426,10 @@ namespace Valraria.Data
 
 		public void UnlockRecord(string key)
 		{
-			this.bdj.Clear();
-			Opportunity.SetDatabaseKey(ref this.bdj, key);
-			if (this.bdj.Select(1)) {
-				this.bdj.UnlockRecord();
+			this.m_opportunity.Clear();
+			Opportunity.SetDatabaseKey(ref this.m_opportunity, key);
+			if (this.m_opportunity.Select(1)) {
+				this.m_opportunity.UnlockRecord();
 			}
 		}
 
@@ -442,7 +442,7 @@ namespace Valraria.Data
 		{
 			string returnValue = MxConstants.MX_STRING_EMPTY;
 
-			SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(this.nr, this.pn);
+			SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(this.m_pMaHost, this.m_sLoginString);
 			string savedSearchCatalogKey = searchCatalogAccess.ReadSearchCatalogKey(savedSearchToUse);
 			if (false == string.IsNullOrEmpty(savedSearchCatalogKey))
 			{
@@ -479,10 +479,10 @@ namespace Valraria.Data
 
 					if (! string.IsNullOrEmpty(sortBy))
 					{
-						UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
-						udfAccess.nq = this.nq;
+						UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+						udfAccess.m_oObjectCulture = this.m_oObjectCulture;
 						Opportunity opportunity = new Opportunity();
-						opportunity.OrderFields(this.nr, this.pn, this.fieldNamesResource);
+						opportunity.OrderFields(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
 						string syncKey = udfAccess.ReadUdfDefinitionKey(sortBy);
 						string syncHeading;
 						if (string.IsNullOrEmpty(syncKey))
@@ -530,7 +530,7 @@ namespace Valraria.Data
 		/// </summary>
 		public System.Data.DataTable GetSearchMetricValueForListControl(string savedSearchToUse, string function, string primaryField, string groupBy, int numberOfRows, string fields, string sortBy, int sortOrder)
 		{
-			SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(this.nr, this.pn);
+			SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(this.m_pMaHost, this.m_sLoginString);
 			string savedSearchCatalogKey = searchCatalogAccess.ReadSearchCatalogKey(savedSearchToUse);
 			DataTable returnTable = new DataTable();
 
@@ -538,10 +538,10 @@ namespace Valraria.Data
 			{
 				String strSearchString = searchCatalogAccess.ReadFullSearchString(savedSearchCatalogKey);
 				System.Data.DataTable dtAggregationResults = BuildAndRunSearch(strSearchString, primaryField, groupBy, fields);
-				UdfAccess udfAccess = new UdfAccess(this.nr, this.pn);
-				udfAccess.nq = this.nq;
+				UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+				udfAccess.m_oObjectCulture = this.m_oObjectCulture;
 				Opportunity opportunity = new Opportunity();
-				opportunity.OrderFields(this.nr, this.pn, this.fieldNamesResource);
+				opportunity.OrderFields(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
 
 				string sortBySelectDirection;
 				if (sortOrder == 0)

@@ -15,40 +15,40 @@ namespace Valraria.Data
 
 			if (fieldName == ar.coe(12696))
 			{
-				opportunity.CloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Last_Modify_Date);
+				opportunity.CloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Last_Modify_Date);
 				return qe(opportunity.CloseDate);
 			}
 			if (fieldName == ar.coe(11438))
 			{
-				opportunity.ParentName.m_sValue = Convert.ToString(fieldValue ?? bdl.AccName);
+				opportunity.ParentName.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.AccName);
 				return qe(opportunity.ParentName);
 			}
 			if (fieldName == ar.coe(13261))
 			{
-				opportunity.CompletionComment.m_sValue = Convert.ToString(fieldValue ?? bdl.Completion_Comment);
+				opportunity.CompletionComment.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Completion_Comment);
 				return qe(opportunity.CompletionComment);
 			}
 			if (fieldName == ar.coe(8975))
 			{
-				opportunity.ContactName.m_sValue = Convert.ToString(fieldValue ?? bdl.Contact_Name);
+				opportunity.ContactName.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Contact_Name);
 				return qe(opportunity.ContactName);
 			}
 			if (fieldName == ar.coe(13088))
 			{
 				MxDouble cost = opportunity.Cost;
-				cost.m_dValue = Convert.ToDouble(fieldValue ?? bdl.Cost);
+				cost.m_dValue = Convert.ToDouble(fieldValue ?? m_oppSearcher.Cost);
 				return qe(cost);
 			}
 			if (fieldName == ar.coe(25930))
 			{
-				opportunity.CreationDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Create_Date);
+				opportunity.CreationDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Create_Date);
 				return qe(opportunity.CreationDate);
 			}
 			if (fieldName == ar.coe(25896))
 			{
 				// Uses an explicit null test, so the stored id is passed on as is. Either id is
 				// then resolved through User.ks before it is shown.
-				string creatorId = fieldValue == null ? bdl.Creator_Id : Convert.ToString(fieldValue);
+				string creatorId = fieldValue == null ? m_oppSearcher.Creator_Id : Convert.ToString(fieldValue);
 				opportunity.Creator.m_sValue = User.ks(creatorId);
 				return qe(opportunity.Creator);
 			}
@@ -57,11 +57,11 @@ namespace Valraria.Data
 				string currencyKeyText = "";
 				// The currency key is built only when the stored record has a currency id.
 				// Otherwise the field is set to an empty string, even when fieldValue is supplied.
-				if (0 < bdl.Revenue_Currency_Id.Length)
+				if (0 < m_oppSearcher.Revenue_Currency_Id.Length)
 				{
 					MxKey currencyKey = new MxKey();
 					currencyKey.ObjectName = ar.coe(7869);
-					currencyKey.Value = Convert.ToString(fieldValue ?? bdl.Revenue_Currency_Id.ToString());
+					currencyKey.Value = Convert.ToString(fieldValue ?? m_oppSearcher.Revenue_Currency_Id.ToString());
 					currencyKeyText = currencyKey.ToString();
 					((IDisposable)currencyKey).Dispose();
 				}
@@ -70,43 +70,43 @@ namespace Valraria.Data
 			}
 			if (fieldName == ar.coe(15504))
 			{
-				opportunity.Comment.m_sValue = Convert.ToString(fieldValue ?? bdl.Comment);
+				opportunity.Comment.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Comment);
 				return qe(opportunity.Comment);
 			}
 			if (fieldName == ar.coe(15755))
 			{
-				opportunity.OpportunityId.m_sValue = Convert.ToString(fieldValue ?? bdl.Opp_Id);
+				opportunity.OpportunityId.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Opp_Id);
 				return qe(opportunity.OpportunityId);
 			}
 			if (fieldName == ar.coe(26080))
 			{
-				opportunity.LastModifyDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Last_Update_Date);
+				opportunity.LastModifyDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Last_Update_Date);
 				return qe(opportunity.LastModifyDate);
 			}
 			if (fieldName == ar.coe(25826))
 			{
-				string modifiedById = fieldValue == null ? bdl.Updated_By_Id : Convert.ToString(fieldValue);
+				string modifiedById = fieldValue == null ? m_oppSearcher.Updated_By_Id : Convert.ToString(fieldValue);
 				opportunity.ModifiedBy.m_sValue = User.ks(modifiedById);
 				return qe(opportunity.ModifiedBy);
 			}
 			if (fieldName == ar.coe(14173))
 			{
-				opportunity.NextAction.m_sValue = Convert.ToString(fieldValue ?? bdl.NextAction);
+				opportunity.NextAction.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.NextAction);
 				return qe(opportunity.NextAction);
 			}
 			if (fieldName == ar.coe(15567))
 			{
-				opportunity.Objective.m_sValue = Convert.ToString(fieldValue ?? bdl.Objective);
+				opportunity.Objective.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Objective);
 				return qe(opportunity.Objective);
 			}
 			if (fieldName == ar.coe(12328))
 			{
 				string leaderKeyText = "";
-				if (0 < bdl.Leader_Name.Length)
+				if (0 < m_oppSearcher.Leader_Name.Length)
 				{
 					MxKey leaderKey = new MxKey();
 					leaderKey.ObjectName = ar.coe(23504);
-					leaderKey.Value = Convert.ToString(fieldValue ?? bdl.Leader_Name);
+					leaderKey.Value = Convert.ToString(fieldValue ?? m_oppSearcher.Leader_Name);
 					leaderKeyText = leaderKey.ToString();
 				}
 				opportunity.TeamLeader.m_sValue = leaderKeyText;
@@ -114,19 +114,19 @@ namespace Valraria.Data
 			}
 			if (fieldName == ar.coe(12808))
 			{
-				opportunity.ProbabilityClosing.m_iValue = Convert.ToInt32(fieldValue ?? bdl.Probability_Closing);
+				opportunity.ProbabilityClosing.m_iValue = Convert.ToInt32(fieldValue ?? m_oppSearcher.Probability_Closing);
 				// This result comes from Convert.ToString on the field object, not from qe.
 				return Convert.ToString((object)opportunity.ProbabilityClosing);
 			}
 			if (fieldName == ar.coe(12645))
 			{
-				opportunity.EstimatedCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Close_Date);
+				opportunity.EstimatedCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Close_Date);
 				return qe(opportunity.EstimatedCloseDate);
 			}
 			if (fieldName == ar.coe(11862))
 			{
-				opportunity.Reason.m_iValue = Convert.ToInt32(fieldValue ?? bdl.Reason_Id);
-				opportunity.Status.m_iValue = bdl.Status;
+				opportunity.Reason.m_iValue = Convert.ToInt32(fieldValue ?? m_oppSearcher.Reason_Id);
+				opportunity.Status.m_iValue = m_oppSearcher.Status;
 				// Only statuses 3 to 6 select an option list for the reason. Any other status
 				// leaves m_iOptionListVariable as it was.
 				switch (opportunity.Status.m_iValue)
@@ -151,25 +151,25 @@ namespace Valraria.Data
 				// The currency key always comes from the stored record. A supplied fieldValue only
 				// replaces the revenue amount.
 				string currencyKeyText = "";
-				if (0 < bdl.Revenue_Currency_Id.Length)
+				if (0 < m_oppSearcher.Revenue_Currency_Id.Length)
 				{
 					MxKey currencyKey = new MxKey();
 					currencyKey.ObjectName = ar.coe(7869);
-					currencyKey.Value = bdl.Revenue_Currency_Id.ToString();
+					currencyKey.Value = m_oppSearcher.Revenue_Currency_Id.ToString();
 					currencyKeyText = currencyKey.ToString();
 					((IDisposable)currencyKey).Dispose();
 				}
 				double revenue;
-				if (bdl.Status == 3)
+				if (m_oppSearcher.Status == 3)
 				{
 					// Status 3 converts the actual revenue at the last modify date. Every other
 					// status converts the forecast revenue using the default date of
 					// CalculateCorporateCurrencyEquivalent.
-					revenue = CalculateCorporateCurrencyEquivalent(currencyKeyText, Convert.ToDouble(fieldValue ?? bdl.Actual_Revenue), bdl.Last_Modify_Date);
+					revenue = CalculateCorporateCurrencyEquivalent(currencyKeyText, Convert.ToDouble(fieldValue ?? m_oppSearcher.Actual_Revenue), m_oppSearcher.Last_Modify_Date);
 				}
 				else
 				{
-					revenue = CalculateCorporateCurrencyEquivalent(currencyKeyText, Convert.ToDouble(fieldValue ?? bdl.Forecast_Revenue));
+					revenue = CalculateCorporateCurrencyEquivalent(currencyKeyText, Convert.ToDouble(fieldValue ?? m_oppSearcher.Forecast_Revenue));
 				}
 				// Rounds to two decimals with halves away from zero, so 0.125 becomes 0.13 and
 				// -0.125 becomes -0.13.
@@ -178,17 +178,17 @@ namespace Valraria.Data
 			}
 			if (fieldName == ar.coe(12294))
 			{
-				string processId = bdl.Process_Id;
-				int processNumber = bdl.Process_Number;
-				string stageId = bdl.Current_Stage_Id;
-				int stageNumber = bdl.Current_Stage_Number;
+				string processId = m_oppSearcher.Process_Id;
+				int processNumber = m_oppSearcher.Process_Number;
+				string stageId = m_oppSearcher.Current_Stage_Id;
+				int stageNumber = m_oppSearcher.Current_Stage_Number;
 				// Without a process id there is no stage to look up, so the method returns an
 				// empty string before the table object is created.
 				if (string.IsNullOrEmpty(processId))
 				{
 					return result;
 				}
-				BridaTix.ISalesProcessStageTbl stageTable = nr.CreateObject(ar.coe(66259), pn) as BridaTix.ISalesProcessStageTbl;
+				BridaTix.ISalesProcessStageTbl stageTable = m_pMaHost.CreateObject(ar.coe(66259), m_sLoginString) as BridaTix.ISalesProcessStageTbl;
 				stageTable.Clear();
 				stageTable.Process_Id = processId;
 				stageTable.Process_Number = processNumber;
@@ -200,22 +200,22 @@ namespace Valraria.Data
 				{
 					result = stageTable.Description;
 				}
-				MxAccess.nv(stageTable);
+				MxAccess.ReleaseComObject(stageTable);
 				return result;
 			}
 			if (fieldName == ar.coe(85918))
 			{
-				opportunity.SalesProcessName.m_sValue = Convert.ToString(fieldValue ?? bdl.Process_Name);
+				opportunity.SalesProcessName.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Process_Name);
 				return qe(opportunity.SalesProcessName);
 			}
 			if (fieldName == ar.coe(2730))
 			{
-				opportunity.StartDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Start_Date);
+				opportunity.StartDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Start_Date);
 				return qe(opportunity.StartDate);
 			}
 			if (fieldName == ar.coe(5266))
 			{
-				opportunity.Status.m_iValue = Convert.ToInt32(fieldValue ?? bdl.Status);
+				opportunity.Status.m_iValue = Convert.ToInt32(fieldValue ?? m_oppSearcher.Status);
 				return qe(opportunity.Status);
 			}
 			if (fieldName == ar.coe(85950))
@@ -225,7 +225,7 @@ namespace Valraria.Data
 				{
 					// A stored strategy id of 0 counts as "no strategy" and becomes -1. A supplied
 					// fieldValue of 0 is not remapped.
-					strategyId = bdl.Strategy_Id == 0 ? -1 : bdl.Strategy_Id;
+					strategyId = m_oppSearcher.Strategy_Id == 0 ? -1 : m_oppSearcher.Strategy_Id;
 				}
 				else
 				{
@@ -236,7 +236,7 @@ namespace Valraria.Data
 				{
 					return result;
 				}
-				OpportunityAccess strategyAccess = new OpportunityAccess(nr, pn);
+				OpportunityAccess strategyAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
 				string opportunityKey = opportunity.m_key.ToString();
 				return strategyAccess.ReadOpportunityStrategy(opportunityKey).Name.m_sValue;
 			}
@@ -244,11 +244,11 @@ namespace Valraria.Data
 			{
 				// A stored Team_Id of ushort.MaxValue (65535) means no team, so the field is set
 				// to an empty string even when fieldValue is supplied.
-				if (ushort.MaxValue != bdl.Team_Id)
+				if (ushort.MaxValue != m_oppSearcher.Team_Id)
 				{
 					MxKey teamKey = new MxKey();
 					teamKey.ObjectName = ar.coe(51691);
-					teamKey.Value = Convert.ToString(fieldValue ?? bdl.Team_Id);
+					teamKey.Value = Convert.ToString(fieldValue ?? m_oppSearcher.Team_Id);
 					opportunity.Team.m_sValue = teamKey.ToString();
 				}
 				else
@@ -261,13 +261,13 @@ namespace Valraria.Data
 			{
 				// The display close date prefers the stored last modify date when it is non-empty
 				// and falls back to the close date. A supplied fieldValue overrides both.
-				if (bdl.Last_Modify_Date.Length > 0)
+				if (m_oppSearcher.Last_Modify_Date.Length > 0)
 				{
-					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Last_Modify_Date);
+					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Last_Modify_Date);
 				}
 				else
 				{
-					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? bdl.Close_Date);
+					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Close_Date);
 				}
 				return qe(opportunity.DisplayCloseDate);
 			}
@@ -279,8 +279,8 @@ namespace Valraria.Data
 		}
 		private AbEntryList ReadPartnerEntries(string entryKey, int partnerType, ref Hashtable descriptions)
 		{
-			AbEntryAccess entryAccess = new AbEntryAccess(nr, pn);
-			bdo.Clear();
+			AbEntryAccess entryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
+			m_partnerSearcher.Clear();
 			MxKey key = new MxKey(entryKey);
 			// The key must name the expected object type. Otherwise an exception is thrown before
 			// bdo is filled.
@@ -289,19 +289,19 @@ namespace Valraria.Data
 				throw new MxKeyTypeException(entryKey);
 			}
 			AbEntryList partners = new AbEntryList();
-			bdo.Entry_Id = key.Value1;
-			bdo.Entry_Number = Convert.ToInt32(key.Value2);
-			bdo.Type = partnerType;
+			m_partnerSearcher.Entry_Id = key.Value1;
+			m_partnerSearcher.Entry_Number = Convert.ToInt32(key.Value2);
+			m_partnerSearcher.Type = partnerType;
 			// The caller's table is emptied, so afterwards it holds only this call's descriptions,
 			// keyed by the partner key text.
 			descriptions.Clear();
-			if (bdo.Select(0))
+			if (m_partnerSearcher.Select(0))
 			{
 				do
 				{
 					MxKey partnerKey = new MxKey();
 					partnerKey.ObjectName = ar.coe(19318);
-					partnerKey.Value = string.Concat(bdo.Partner_Id, ar.coe(17518), Convert.ToString(bdo.Partner_Number));
+					partnerKey.Value = string.Concat(m_partnerSearcher.Partner_Id, ar.coe(17518), Convert.ToString(m_partnerSearcher.Partner_Number));
 					string searchKey = MxSearchString.MakeKEY(partnerKey.ToString());
 					AbEntryList found = entryAccess.ReadList(searchKey, 0);
 					AbEntry partner;
@@ -315,18 +315,18 @@ namespace Valraria.Data
 					{
 						partner = new AbEntry();
 						partner.m_key = partnerKey;
-						partner.FullName.m_sValue = bdo.PartnerName;
+						partner.FullName.m_sValue = m_partnerSearcher.PartnerName;
 					}
 					// Duplicate partner keys keep the first entry and its description. Later rows
 					// with the same key are skipped.
 					if (!descriptions.ContainsKey(partner.m_key.ToString()))
 					{
-						descriptions.Add(partner.m_key.ToString(), bdo.Description);
+						descriptions.Add(partner.m_key.ToString(), m_partnerSearcher.Description);
 						partners.Add(partner);
 					}
 				}
-				while (bdo.GetNext());
-				bdo.EndSelect();
+				while (m_partnerSearcher.GetNext());
+				m_partnerSearcher.EndSelect();
 			}
 			return partners;
 		}

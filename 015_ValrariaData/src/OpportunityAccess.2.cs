@@ -15,8 +15,8 @@ namespace Valraria.Data
 
             try
             {
-                TaskAccess taskAccess = new TaskAccess(this.nr, this.pn);
-                taskAccess.nq = this.nq;
+                TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
+                taskAccess.m_oObjectCulture = this.m_oObjectCulture;
                 ArrayList filters = new ArrayList();
                 // The same empty list is passed for both filter arguments.
                 TaskList items = taskAccess.bhx(MxSearchString.MakeKEY(opportunityId), filters, filters, 0, false);
@@ -79,20 +79,20 @@ namespace Valraria.Data
         /// </summary>
         private void bex(ref OpportunityStrategy strategy, string opportunityId)
         {
-            bdm.Clear();
-            bdm.Opp_Id = opportunityId;
-            bdm.Type = 1;
-            if (bdm.Select(0))
+            m_oppLink.Clear();
+            m_oppLink.Opp_Id = opportunityId;
+            m_oppLink.Type = 1;
+            if (m_oppLink.Select(0))
             {
                 do
                 {
-                    if (0 < bdm.With_Role_Id)
+                    if (0 < m_oppLink.With_Role_Id)
                     {
                         IEnumerator roleEnumerator = strategy.Roles.GetEnumerator();
                         while (roleEnumerator.MoveNext())
                         {
                             OpportunityRole opportunityRole = roleEnumerator.Current as OpportunityRole;
-                            if (opportunityRole.OpportunityRoleId.m_iValue != bdm.With_Role_Id)
+                            if (opportunityRole.OpportunityRoleId.m_iValue != m_oppLink.With_Role_Id)
                             {
                                 continue;
                             }
@@ -100,13 +100,13 @@ namespace Valraria.Data
                             while (stepEnumerator.MoveNext())
                             {
                                 OpportunityStep opportunityStep = stepEnumerator.Current as OpportunityStep;
-                                if (opportunityStep.OpportunityStepId.m_iValue == bdm.Step_Id)
+                                if (opportunityStep.OpportunityStepId.m_iValue == m_oppLink.Step_Id)
                                 {
                                     IEnumerator activityEnumerator = opportunityStep.Activities.GetEnumerator();
                                     while (activityEnumerator.MoveNext())
                                     {
                                         OpportunityActivity opportunityActivity = activityEnumerator.Current as OpportunityActivity;
-                                        if (opportunityActivity.OpportunityActivityId.m_iValue == bdm.Activity_Id)
+                                        if (opportunityActivity.OpportunityActivityId.m_iValue == m_oppLink.Activity_Id)
                                         {
                                             // If several links point at the same activity, the
                                             // last one read wins.
@@ -118,8 +118,8 @@ namespace Valraria.Data
                         }
                     }
                 }
-                while (bdm.GetNext());
-                bdm.EndSelect();
+                while (m_oppLink.GetNext());
+                m_oppLink.EndSelect();
             }
         }
         /// <summary>
@@ -235,7 +235,7 @@ namespace Valraria.Data
                 this.bgc(opportunityId);
                 if (0 < strategyId)
                 {
-                    BridaTix.IStrategy strategy = this.nr.CreateObject("Valraria.Strategy", this.pn) as BridaTix.IStrategy;
+                    BridaTix.IStrategy strategy = this.m_pMaHost.CreateObject("Valraria.Strategy", this.m_sLoginString) as BridaTix.IStrategy;
                     strategy.Strat_Type = 0;
                     strategy.Strategy_Id = strategyId;
                     bool isDynamic = false;
@@ -247,7 +247,7 @@ namespace Valraria.Data
                         strategy.EndSelect();
                     }
                     strategy.Clear();
-                    MxAccess.nv(strategy);
+                    MxAccess.ReleaseComObject(strategy);
                     if (isDynamic)
                     {
                         // Keys are the running index padded to 8 digits, such as 00000000 and
@@ -362,7 +362,7 @@ namespace Valraria.Data
                         }
                         // All links of this strategy are deleted before the collected ids are
                         // handed to bdw.
-                        BridaTix.IStrategyLink strategyLink = this.nr.CreateObject(ar.coe(66494), this.pn) as BridaTix.IStrategyLink;
+                        BridaTix.IStrategyLink strategyLink = this.m_pMaHost.CreateObject(ar.coe(66494), this.m_sLoginString) as BridaTix.IStrategyLink;
                         strategyLink.Clear();
                         strategyLink.Strategy_Id = strategyId;
                         if (strategyLink.Select(0))
@@ -374,8 +374,8 @@ namespace Valraria.Data
                             while (strategyLink.GetNext());
                             strategyLink.EndSelect();
                         }
-                        MxAccess.nv(strategyLink);
-                        BridaTix.IHotList hotList = this.nr.CreateObject(ar.coe(85493), this.pn) as BridaTix.IHotList;
+                        MxAccess.ReleaseComObject(strategyLink);
+                        BridaTix.IHotList hotList = this.m_pMaHost.CreateObject(ar.coe(85493), this.m_sLoginString) as BridaTix.IHotList;
                         hotList.Clear();
                         hotList.Related_To = 2;
                         hotList.Completed = 0;
@@ -392,18 +392,18 @@ namespace Valraria.Data
                             while (hotList.GetNext());
                             hotList.EndSelect();
                         }
-                        MxAccess.nv(hotList);
+                        MxAccess.ReleaseComObject(hotList);
                         string text = this.bdw(sortedList);
                         // The blob delete runs only when bdw produced text. An empty result leaves
                         // the stored blobs untouched.
                         if (0 < text.Length)
                         {
-                            BridaTix.IOMSObject blob = this.nr.CreateObject("OMS.Blob", this.pn) as BridaTix.IOMSObject;
+                            BridaTix.IOMSObject blob = this.m_pMaHost.CreateObject("OMS.Blob", this.m_sLoginString) as BridaTix.IOMSObject;
                             this.bfp(blob, text, "OLPStrategy");
                             blob.Clear();
-                            MxAccess.nv(blob);
+                            MxAccess.ReleaseComObject(blob);
                         }
-                        BridaTix.IStrategy dynamicStrategy = this.nr.CreateObject("Valraria.Strategy", this.pn) as BridaTix.IStrategy;
+                        BridaTix.IStrategy dynamicStrategy = this.m_pMaHost.CreateObject("Valraria.Strategy", this.m_sLoginString) as BridaTix.IStrategy;
                         dynamicStrategy.Clear();
                         dynamicStrategy.Strat_Type = 0;
                         dynamicStrategy.Strategy_Id = strategyId;
@@ -420,7 +420,7 @@ namespace Valraria.Data
                             dynamicStrategy.EndSelect();
                         }
                         dynamicStrategy.Clear();
-                        MxAccess.nv(dynamicStrategy);
+                        MxAccess.ReleaseComObject(dynamicStrategy);
                     }
                 }
             }
@@ -506,7 +506,7 @@ namespace Valraria.Data
             int result = 0;
             try
             {
-                BridaTix.IStrategy strategy = this.nr.CreateObject("Valraria.Strategy", this.pn) as BridaTix.IStrategy;
+                BridaTix.IStrategy strategy = this.m_pMaHost.CreateObject("Valraria.Strategy", this.m_sLoginString) as BridaTix.IStrategy;
                 int strategyId;
                 using (MxKey mxKey = new MxKey(opportunityStrategy.Key))
                 {
@@ -563,7 +563,7 @@ namespace Valraria.Data
                     opportunityStrategy.yu(strategy);
                 }
                 strategy.Clear();
-                MxAccess.nv(strategy);
+                MxAccess.ReleaseComObject(strategy);
             }
             catch (COMException ex)
             {
@@ -579,7 +579,7 @@ namespace Valraria.Data
         {
             try
             {
-                BridaTix.IOMSObject blob = this.nr.CreateObject("OMS.Blob", this.pn) as BridaTix.IOMSObject;
+                BridaTix.IOMSObject blob = this.m_pMaHost.CreateObject("OMS.Blob", this.m_sLoginString) as BridaTix.IOMSObject;
                 ArrayList addedIds = new ArrayList();
                 ArrayList removedIds = new ArrayList();
                 ArrayList changedIds = new ArrayList();
@@ -678,7 +678,7 @@ namespace Valraria.Data
                     }
                 }
                 blob.Clear();
-                MxAccess.nv(blob);
+                MxAccess.ReleaseComObject(blob);
             }
             catch (COMException ex)
             {
@@ -692,7 +692,7 @@ namespace Valraria.Data
         {
             try
             {
-                BridaTix.ISuccessFactor successFactor = this.nr.CreateObject("Valraria.SuccessFactor", this.pn) as BridaTix.ISuccessFactor;
+                BridaTix.ISuccessFactor successFactor = this.m_pMaHost.CreateObject("Valraria.SuccessFactor", this.m_sLoginString) as BridaTix.ISuccessFactor;
                 ArrayList addedIds = new ArrayList();
                 ArrayList removedIds = new ArrayList();
                 ArrayList changedIds = new ArrayList();
@@ -793,7 +793,7 @@ namespace Valraria.Data
                     }
                 }
                 successFactor.Clear();
-                MxAccess.nv(successFactor);
+                MxAccess.ReleaseComObject(successFactor);
             }
             catch (COMException ex)
             {
@@ -808,7 +808,7 @@ namespace Valraria.Data
         {
             try
             {
-                BridaTix.IOMSObject blob = this.nr.CreateObject("OMS.Blob", this.pn) as BridaTix.IOMSObject;
+                BridaTix.IOMSObject blob = this.m_pMaHost.CreateObject("OMS.Blob", this.m_sLoginString) as BridaTix.IOMSObject;
                 ArrayList addedIds = new ArrayList();
                 ArrayList removedIds = new ArrayList();
                 ArrayList changedIds = new ArrayList();
@@ -883,7 +883,7 @@ namespace Valraria.Data
                     }
                 }
                 blob.Clear();
-                MxAccess.nv(blob);
+                MxAccess.ReleaseComObject(blob);
             }
             catch (COMException ex)
             {

@@ -29,7 +29,7 @@ namespace Valraria.Data
 			{
 				// RolesAnd DriversStandings
 
-				BridaTix.IOMSObject oms = MaAccess.CreateObject("MaConfig.OmsObject", m_pSess) as BridaTix.IOMSObject;
+				BridaTix.IOMSObject oms = MaAccess.CreateObject("MaConfig.OmsObject", m_sLoginString) as BridaTix.IOMSObject;
 
 				driverStandingIds = new ArrayList();
 				roleStandingIds = new ArrayList();
@@ -152,7 +152,7 @@ namespace Valraria.Data
 					UpdateStanding(ref standing, oms);
 				}
 				oms.Clear();
-				MxAccess.ReleaseDispatch(oms);
+				MxAccess.ReleaseComObject(oms);
 			}
 			catch (System.Runtime.InteropServices.COMException comEx)
 			{
@@ -209,7 +209,7 @@ namespace Valraria.Data
 			ArrayList actsToUpdate;
 			try
 			{
-				BridaTix.IOMSObject oms = MaAccess.CreateObject("MaConfig.OmsObject", m_pSess) as BridaTix.IOMSObject;
+				BridaTix.IOMSObject oms = MaAccess.CreateObject("MaConfig.OmsObject", m_sLoginString) as BridaTix.IOMSObject;
 
 				decideStepIds = new ArrayList();
 				actsToUpdate = new ArrayList();
@@ -297,7 +297,7 @@ namespace Valraria.Data
 					UpdateActivity(ref act, oms);
 				}
 				oms.Clear();
-				MxAccess.ReleaseDispatch(oms);
+				MxAccess.ReleaseComObject(oms);
 			}
 			catch (System.Runtime.InteropServices.COMException comEx)
 			{
@@ -311,14 +311,14 @@ namespace Valraria.Data
 		/// </summary>
 		private void UpdateStrategyLinks(OpportunityStrategy strategy, int deleteAll)
 		{
-			BridaTix.IStrategyLink strategyLink = MaAccess.CreateObject("MaConfig.StrategyLink", m_pSess) as BridaTix.IStrategyLink;
+			BridaTix.IStrategyLink strategyLink = MaAccess.CreateObject("MaConfig.StrategyLink", m_sLoginString) as BridaTix.IStrategyLink;
 			UpdateRoleLinks(strategyLink, strategy, deleteAll);
 			UpdateSuccessFactorLinks(strategyLink, strategy, deleteAll);
 			UpdateStepLinks(strategyLink, strategy, deleteAll);
 			UpdateActivityLinks(strategyLink, strategy, deleteAll);
 			UpdateRemainingLinks(strategyLink, strategy, deleteAll);
 			strategyLink.Clear();
-			MxAccess.ReleaseDispatch(strategyLink);
+			MxAccess.ReleaseComObject(strategyLink);
 		}
 		private void SaveOpportunityStrategyData(Opportunity opp, OpportunityStrategy strategy, int deleteAll)
 		{
@@ -491,51 +491,51 @@ namespace Valraria.Data
 				if (oldestDate.Year == 2500)
 					oldestDate = System.DateTime.Now;
 				dateCriterion = oldestDate.ToString("M-d-yyyy");
-				bdj.Clear();
+				m_opportunity.Clear();
 
-				opp.SetSearchKey(ref bdj);
-				if (bdj.Select(1))
+				opp.SetSearchKey(ref m_opportunity);
+				if (m_opportunity.Select(1))
 				{
 					bool bModified = false;
-					if (bdj.Strategy_Id != strategy.OpportunityStrategyId.m_iValue)
+					if (m_opportunity.Strategy_Id != strategy.OpportunityStrategyId.m_iValue)
 					{
-						bdj.Strategy_Id = strategy.OpportunityStrategyId.m_iValue;
+						m_opportunity.Strategy_Id = strategy.OpportunityStrategyId.m_iValue;
 						bModified = true;
 					}
-					if (bdj.Dynamic_Strat != 1)
+					if (m_opportunity.Dynamic_Strat != 1)
 					{
-						bdj.Dynamic_Strat = 1;
+						m_opportunity.Dynamic_Strat = 1;
 						bModified = true;
 					}
 					// Only status 0 or 1 is raised to 2. Any other status is left as it is.
-					if (0 == bdj.Status || 1 == bdj.Status)
+					if (0 == m_opportunity.Status || 1 == m_opportunity.Status)
 					{
-						bdj.Status = 2;
+						m_opportunity.Status = 2;
 						bModified = true;
 					}
-					if (bdj.Probability_Closing != strategy.DisplayProbabilityOfClose.m_iValue)
+					if (m_opportunity.Probability_Closing != strategy.DisplayProbabilityOfClose.m_iValue)
 					{
-						bdj.Probability_Closing = strategy.DisplayProbabilityOfClose.m_iValue;
+						m_opportunity.Probability_Closing = strategy.DisplayProbabilityOfClose.m_iValue;
 						bModified = true;
 					}
 
 					// Only the date parts are compared, so a differing time of day alone does not
 					// cause an update.
 					DateTime dateCritDate = System.Convert.ToDateTime(dateCriterion).Date;
-					DateTime oppDate = System.Convert.ToDateTime(bdj.Start_Date).Date;
+					DateTime oppDate = System.Convert.ToDateTime(m_opportunity.Start_Date).Date;
 					if (oppDate != dateCritDate)
 					{
-						bdj.Start_Date = dateCriterion;
+						m_opportunity.Start_Date = dateCriterion;
 						bModified = true;
 					}
-					if (bdj.Cost != opp.Cost.m_dValue)
+					if (m_opportunity.Cost != opp.Cost.m_dValue)
 					{
 						double val = opp.Cost.m_dValue;
 						// The change note is recorded with the new cost first and the stored cost
 						// second.
-						opp.AddChangedFieldNote(rm, opp.Cost, System.Convert.ToString(val), System.Convert.ToString(bdj.Cost), this);
+						opp.AddChangedFieldNote(rm, opp.Cost, System.Convert.ToString(val), System.Convert.ToString(m_opportunity.Cost), this);
 						val = opp.Cost.m_dValue;
-						bdj.Cost = val;
+						m_opportunity.Cost = val;
 						bModified = true;
 					}
 					else
@@ -551,26 +551,26 @@ namespace Valraria.Data
 					// The updater and an empty owner are set only when a current user id is known.
 					if (0 < user.Length)
 					{
-						if (0 != bdj.Updated_By_Id.CompareTo(user))
-							bdj.Updated_By_Id = user;
-						if (0 == bdj.Owner_Id.Length)
-							bdj.Owner_Id = user;
+						if (0 != m_opportunity.Updated_By_Id.CompareTo(user))
+							m_opportunity.Updated_By_Id = user;
+						if (0 == m_opportunity.Owner_Id.Length)
+							m_opportunity.Owner_Id = user;
 					}
 
-					if (false == bdj.Update())
-						throw new MxMaAccessUpdateException(bdj.GetLastEventDesc());
+					if (false == m_opportunity.Update())
+						throw new MxMaAccessUpdateException(m_opportunity.GetLastEventDesc());
 
 					// The opportunity is re-read after the update so the in-memory object matches
 					// the database before the strategy is saved with UpdateOpportunityStrategy.
-					bdl.Clear();
-					bdl.Opp_Id = bdj.Opp_Id;
+					m_oppSearcher.Clear();
+					m_oppSearcher.Opp_Id = m_opportunity.Opp_Id;
 
-					if (bdl.Select(1))
+					if (m_oppSearcher.Select(1))
 					{
-						opp.LoadFromSearcher(bdl);
+						opp.LoadFromSearcher(m_oppSearcher);
 						ApplyPermissions(ref opp);
-						bdl.EndSelect();
-						bdl.Clear();
+						m_oppSearcher.EndSelect();
+						m_oppSearcher.Clear();
 						UpdateOpportunityStrategy(opp, 1);
 					}
 					else

@@ -126,33 +126,33 @@ namespace Valraria.Data
         {
             // Type 1 marks a step/activity row. A step row is keyed by opp id, step id and
             // activity id, with Opp_Number fixed at 0.
-            bdm.Clear();
-            bdm.Type = 1;
-            bdm.Opp_Id = sOppId;
-            bdm.Opp_Number = 0;
-            bdm.Step_Id = nStepId;
-            bdm.Activity_Id = nActivityId;
-            if (bdm.Select())
+            m_oppLink.Clear();
+            m_oppLink.Type = 1;
+            m_oppLink.Opp_Id = sOppId;
+            m_oppLink.Opp_Number = 0;
+            m_oppLink.Step_Id = nStepId;
+            m_oppLink.Activity_Id = nActivityId;
+            if (m_oppLink.Select())
             {
                 // Description changes are tracked apart from the other fields, but either kind of
                 // change triggers the same single Update.
                 bool bChanged = false;
                 bool bDescUpdate = false;
 
-                if (bdm.Status != nStatus)
+                if (m_oppLink.Status != nStatus)
                 {
                     bChanged = true;
-                    bdm.Status = nStatus;
+                    m_oppLink.Status = nStatus;
                 }
-                if (bdm.Duration != nDuration)
+                if (m_oppLink.Duration != nDuration)
                 {
                     bChanged = true;
-                    bdm.Duration = nDuration;
+                    m_oppLink.Duration = nDuration;
                 }
-                if (bdm.Cost != dCost)
+                if (m_oppLink.Cost != dCost)
                 {
                     bChanged = true;
-                    bdm.Cost = dCost;
+                    m_oppLink.Cost = dCost;
                 }
 
                 string sNullDate = "";
@@ -163,7 +163,7 @@ namespace Valraria.Data
                 // same instant do not count as a change.
                 try
                 {
-                    DateTime dtCurrent = DateTime.Parse(bdm.Start_Date);
+                    DateTime dtCurrent = DateTime.Parse(m_oppLink.Start_Date);
                     sCurrDateFormatted = dtCurrent.ToString();
                 }
                 catch (Exception)
@@ -187,60 +187,60 @@ namespace Valraria.Data
                 if (0 != sCurrDateFormatted.CompareTo(sNewDateFormatted))
                 {
                     // The raw caller string is stored, not the reformatted one.
-                    bdm.Start_Date = sStartDate;
+                    m_oppLink.Start_Date = sStartDate;
                     bChanged = true;
                 }
 
-                if (bdm.Icon_Type != nIconType)
+                if (m_oppLink.Icon_Type != nIconType)
                 {
-                    bdm.Icon_Type = nIconType;
+                    m_oppLink.Icon_Type = nIconType;
                     bChanged = true;
                 }
-                if (bdm.Alarm != nAlarm)
+                if (m_oppLink.Alarm != nAlarm)
                 {
-                    bdm.Alarm = nAlarm;
+                    m_oppLink.Alarm = nAlarm;
                     bChanged = true;
                 }
-                if (bdm.Alarm_Lead_Min != nAlarmLeadMin)
+                if (m_oppLink.Alarm_Lead_Min != nAlarmLeadMin)
                 {
-                    bdm.Alarm_Lead_Min = nAlarmLeadMin;
+                    m_oppLink.Alarm_Lead_Min = nAlarmLeadMin;
                     bChanged = true;
                 }
-                if (bdm.Resp_Mem_id != nRespMemOId)
+                if (m_oppLink.Resp_Mem_id != nRespMemOId)
                 {
-                    bdm.Resp_Mem_id = nRespMemOId;
+                    m_oppLink.Resp_Mem_id = nRespMemOId;
                     bChanged = true;
                 }
-                if (bdm.With_Role_Id != nWithRoleId)
+                if (m_oppLink.With_Role_Id != nWithRoleId)
                 {
-                    bdm.With_Role_Id = nWithRoleId;
+                    m_oppLink.With_Role_Id = nWithRoleId;
                     bChanged = true;
                 }
                 // A plain string comparison is used, so a difference in letter case counts as a
                 // change.
-                if (0 != bdm.Priority.CompareTo(sPriority))
+                if (0 != m_oppLink.Priority.CompareTo(sPriority))
                 {
-                    bdm.Priority = sPriority;
+                    m_oppLink.Priority = sPriority;
                     bChanged = true;
                 }
-                if (bdm.Standing_Id != nStandingId)
+                if (m_oppLink.Standing_Id != nStandingId)
                 {
-                    bdm.Standing_Id = nStandingId;
+                    m_oppLink.Standing_Id = nStandingId;
                     bChanged = true;
                 }
-                if (bdm.Score != nScore)
+                if (m_oppLink.Score != nScore)
                 {
-                    bdm.Score = nScore;
+                    m_oppLink.Score = nScore;
                     bChanged = true;
                 }
-                if (bdm.Follow_Up_Task != nFollowUpTask)
+                if (m_oppLink.Follow_Up_Task != nFollowUpTask)
                 {
-                    bdm.Follow_Up_Task = nFollowUpTask;
+                    m_oppLink.Follow_Up_Task = nFollowUpTask;
                     bChanged = true;
                 }
-                if (0 != bdm.Description.CompareTo(sDescription))
+                if (0 != m_oppLink.Description.CompareTo(sDescription))
                 {
-                    bdm.Description = sDescription;
+                    m_oppLink.Description = sDescription;
                     bDescUpdate = true;
                 }
 
@@ -248,10 +248,10 @@ namespace Valraria.Data
                 {
                     // The row is written only when at least one field differs, which avoids a
                     // round trip for unchanged steps.
-                    bdm.Update();
+                    m_oppLink.Update();
                 }
 
-                bdm.EndSelect();
+                m_oppLink.EndSelect();
             }
             else
             {
@@ -272,30 +272,30 @@ namespace Valraria.Data
                 sMilestoneDate = DateTime.Now.ToString(MxDateTime.MxDateTimePattern);
             }
 
-            bdm.Clear();
+            m_oppLink.Clear();
             // Type 2 marks a milestone row. It is keyed by step id alone; the activity is not part
             // of the key.
-            bdm.Type = 2;
-            bdm.Opp_Id = sOppId;
-            bdm.Opp_Number = 0;
-            bdm.Step_Id = nStepId;
-            if (bdm.Select())
+            m_oppLink.Type = 2;
+            m_oppLink.Opp_Id = sOppId;
+            m_oppLink.Opp_Number = 0;
+            m_oppLink.Step_Id = nStepId;
+            if (m_oppLink.Select())
             {
                 bool bChanged = false;
 
-                if (bdm.Status != nStatus)
+                if (m_oppLink.Status != nStatus)
                 {
-                    bdm.Status = nStatus;
+                    m_oppLink.Status = nStatus;
                     bChanged = true;
                 }
-                if (bdm.Duration != nDuration)
+                if (m_oppLink.Duration != nDuration)
                 {
-                    bdm.Duration = nDuration;
+                    m_oppLink.Duration = nDuration;
                     bChanged = true;
                 }
-                if (bdm.Cost != dCost)
+                if (m_oppLink.Cost != dCost)
                 {
-                    bdm.Cost = dCost;
+                    m_oppLink.Cost = dCost;
                     bChanged = true;
                 }
 
@@ -307,7 +307,7 @@ namespace Valraria.Data
 
                 try
                 {
-                    DateTime dtCurrent = DateTime.Parse(bdm.Start_Date);
+                    DateTime dtCurrent = DateTime.Parse(m_oppLink.Start_Date);
                     sCurrDateFormatted = dtCurrent.ToString();
                 }
                 catch (Exception)
@@ -327,7 +327,7 @@ namespace Valraria.Data
 
                 try
                 {
-                    DateTime dtCurrent = DateTime.Parse(bdm.End_Date);
+                    DateTime dtCurrent = DateTime.Parse(m_oppLink.End_Date);
                     sCompDateFormatted = dtCurrent.ToString();
                 }
                 catch (Exception)
@@ -349,7 +349,7 @@ namespace Valraria.Data
 
                 if (0 != sCurrDateFormatted.CompareTo(sNewDateFormatted))
                 {
-                    bdm.Start_Date = sMilestoneDate;
+                    m_oppLink.Start_Date = sMilestoneDate;
                     bChanged = true;
                 }
 
@@ -357,17 +357,17 @@ namespace Valraria.Data
                 // early return below is taken only when neither date nor any other field differs.
                 if (0 != sCompDateFormatted.CompareTo(sNewCompDateFormatted))
                 {
-                    bdm.End_Date = sCompDate;
+                    m_oppLink.End_Date = sCompDate;
                 }
                 else if (bChanged == false)
                 {
                     // EndSelect must run before returning so the open selection is released.
-                    bdm.EndSelect();
+                    m_oppLink.EndSelect();
                     return;
                 }
 
-                bdm.Update();
-                bdm.EndSelect();
+                m_oppLink.Update();
+                m_oppLink.EndSelect();
             }
             else
             {
@@ -382,34 +382,34 @@ namespace Valraria.Data
         private void UpdateLinkStepStanding(string sOppId, int nStepId, int nStandingId, int nScore)
         {
             // Find the step in question
-            bdm.Clear();
+            m_oppLink.Clear();
             // Type 3 marks a step standing row, keyed by step id.
-            bdm.Type = 3;
-            bdm.Opp_Id = sOppId;
-            bdm.Opp_Number = 0;
-            bdm.Step_Id = nStepId;
-            if (bdm.Select())
+            m_oppLink.Type = 3;
+            m_oppLink.Opp_Id = sOppId;
+            m_oppLink.Opp_Number = 0;
+            m_oppLink.Step_Id = nStepId;
+            if (m_oppLink.Select())
             {
                 bool bChanged = false;
 
-                if (bdm.Standing_Id != nStandingId)
+                if (m_oppLink.Standing_Id != nStandingId)
                 {
-                    bdm.Standing_Id = nStandingId;
+                    m_oppLink.Standing_Id = nStandingId;
                     bChanged = true;
                 }
 
-                if (bdm.Score != nScore)
+                if (m_oppLink.Score != nScore)
                 {
-                    bdm.Score = nScore;
+                    m_oppLink.Score = nScore;
                     bChanged = true;
                 }
 
                 if (bChanged)
                 {
-                    bdm.Update();
+                    m_oppLink.Update();
                 }
 
-                bdm.EndSelect();
+                m_oppLink.EndSelect();
             }
             else
             {
@@ -426,34 +426,34 @@ namespace Valraria.Data
             string sNullValueString = "";
 
             // Find the factor in question
-            bdm.Clear();
+            m_oppLink.Clear();
             // Type 4 marks a factor standing row. The step id parameter holds the factor id here.
-            bdm.Type = 4;
-            bdm.Opp_Id = sOppId;
-            bdm.Opp_Number = 0;
-            bdm.Step_Id = nStepId;
-            if (bdm.Select())
+            m_oppLink.Type = 4;
+            m_oppLink.Opp_Id = sOppId;
+            m_oppLink.Opp_Number = 0;
+            m_oppLink.Step_Id = nStepId;
+            if (m_oppLink.Select())
             {
                 bool bChanged = false;
 
-                if (bdm.Standing_Id != nStandingId)
+                if (m_oppLink.Standing_Id != nStandingId)
                 {
-                    bdm.Standing_Id = nStandingId;
+                    m_oppLink.Standing_Id = nStandingId;
                     bChanged = true;
                 }
 
-                if (bdm.Score != nScore)
+                if (m_oppLink.Score != nScore)
                 {
-                    bdm.Score = nScore;
+                    m_oppLink.Score = nScore;
                     bChanged = true;
                 }
 
                 if (bChanged)
                 {
-                    bdm.Update();
+                    m_oppLink.Update();
                 }
 
-                bdm.EndSelect();
+                m_oppLink.EndSelect();
             }
             else
             {
@@ -464,27 +464,27 @@ namespace Valraria.Data
         /// <summary> Update the database representation of an opportunity contact </summary>	
         private void UpdateContact(string sOppId, int nStepId, string sClientId, int nContactNumber, string sDescription, ref int nActivityId)
         {
-            bdm.Clear();
+            m_oppLink.Clear();
             // A contact row is keyed by step, client id and contact number together.
-            bdm.Type = 13;				// Contact
-            bdm.Opp_Id = sOppId;
-            bdm.Opp_Number = 0;
-            bdm.Step_Id = nStepId;
-            bdm.Client_Id = sClientId;
-            bdm.Contact_Number = nContactNumber;
-            if (bdm.Select())
+            m_oppLink.Type = 13;				// Contact
+            m_oppLink.Opp_Id = sOppId;
+            m_oppLink.Opp_Number = 0;
+            m_oppLink.Step_Id = nStepId;
+            m_oppLink.Client_Id = sClientId;
+            m_oppLink.Contact_Number = nContactNumber;
+            if (m_oppLink.Select())
             {
                 // For an existing contact the stored activity id is returned through nActivityId
                 // so the caller can keep using it.
-                nActivityId = bdm.Activity_Id;
+                nActivityId = m_oppLink.Activity_Id;
 
-                if (0 != bdm.Description.CompareTo(sDescription))
+                if (0 != m_oppLink.Description.CompareTo(sDescription))
                 {
-                    bdm.Description = sDescription;
-                    bdm.Update();
+                    m_oppLink.Description = sDescription;
+                    m_oppLink.Update();
                 }
 
-                bdm.EndSelect();
+                m_oppLink.EndSelect();
             }
             else
             {
@@ -502,72 +502,72 @@ namespace Valraria.Data
         {
             // This always inserts a row and never updates one. Callers search for a matching row
             // first.
-            bdm.Clear();
-            bdm.Opp_Id = sOppId;
-            bdm.Step_Id = nStepId;
-            bdm.Activity_Id = nActivityId;
+            m_oppLink.Clear();
+            m_oppLink.Opp_Id = sOppId;
+            m_oppLink.Step_Id = nStepId;
+            m_oppLink.Activity_Id = nActivityId;
 
-            bdm.Type = nType;
-            bdm.Client_Id = sClientId;
-            bdm.Contact_Number = nContactNumber;
-            bdm.Status = nStatus;
-            bdm.Duration = nDuration;
-            bdm.Cost = dCost;
-            bdm.Start_Date = sStartDate;
-            bdm.End_Date = sEndDate;
+            m_oppLink.Type = nType;
+            m_oppLink.Client_Id = sClientId;
+            m_oppLink.Contact_Number = nContactNumber;
+            m_oppLink.Status = nStatus;
+            m_oppLink.Duration = nDuration;
+            m_oppLink.Cost = dCost;
+            m_oppLink.Start_Date = sStartDate;
+            m_oppLink.End_Date = sEndDate;
 
-            bdm.Icon_Type = nIconType;
-            bdm.Alarm = nAlarm;
-            bdm.Alarm_Lead_Min = nAlarmLeadMin;
-            bdm.Resp_Mem_id = nRespMemId;
-            bdm.With_Role_Id = nWithRoleId;
-            bdm.Priority = sPriority;
-            bdm.Standing_Id = nStandingId;
-            bdm.Score = nScore;
-            bdm.Follow_Up_Task = nFollowUpTask;
+            m_oppLink.Icon_Type = nIconType;
+            m_oppLink.Alarm = nAlarm;
+            m_oppLink.Alarm_Lead_Min = nAlarmLeadMin;
+            m_oppLink.Resp_Mem_id = nRespMemId;
+            m_oppLink.With_Role_Id = nWithRoleId;
+            m_oppLink.Priority = sPriority;
+            m_oppLink.Standing_Id = nStandingId;
+            m_oppLink.Score = nScore;
+            m_oppLink.Follow_Up_Task = nFollowUpTask;
             // Opp_Type is always 0 for rows written here, and the delete filters below match on
             // that value.
-            bdm.Opp_Type = 0;
+            m_oppLink.Opp_Type = 0;
 
-            bdm.Description = sDescription;
-            bdm.Insert();
+            m_oppLink.Description = sDescription;
+            m_oppLink.Insert();
 
-            bdm.Clear();
+            m_oppLink.Clear();
         }
 
         /// <summary> Delete stale rows in opp link table </summary>	
         private void DeleteOppLinks(string strOppId)
         {
             // Find the steps in question
-            bdm.Clear();
+            m_oppLink.Clear();
             // SubFilterStart groups conditions: the outer group fixes the opportunity and Opp_Type
             // 0, and the inner group lists link types. The repeated Type assignments add
             // alternatives rather than overwrite each other, which is how this filter matches all
             // six types.
-            bdm.SubFilterStart(true, false);
-            bdm.Opp_Id = strOppId;
-            bdm.Opp_Type = 0;
-            bdm.SubFilterStart(false, false);
-            bdm.Type = 1;				// Step
-            bdm.Type = 2;				// Milestone
-            bdm.Type = 3;				// Step Standing
-            bdm.Type = 4;				// Factor Standing
-            bdm.Type = 5;				// Standing 
-            bdm.Type = 13;				// Contact
-            bdm.SubFilterEnd();		// Link type
-            bdm.SubFilterEnd();		// Opp Type
+            m_oppLink.SubFilterStart(true, false);
+            m_oppLink.Opp_Id = strOppId;
+            m_oppLink.Opp_Type = 0;
+            m_oppLink.SubFilterStart(false, false);
+            m_oppLink.Type = 1;				// Step
+            m_oppLink.Type = 2;				// Milestone
+            m_oppLink.Type = 3;				// Step Standing
+            m_oppLink.Type = 4;				// Factor Standing
+            m_oppLink.Type = 5;				// Standing 
+            m_oppLink.Type = 13;				// Contact
+            m_oppLink.SubFilterEnd();		// Link type
+            m_oppLink.SubFilterEnd();		// Opp Type
             // Every matching row is deleted one at a time through the open cursor.
-            if (bdm.Select())
+            if (m_oppLink.Select())
             {
                 do
                 {
-                    bdm.Delete();
-                } while (bdm.GetNext());
-                bdm.EndSelect();
+                    m_oppLink.Delete();
+                } while (m_oppLink.GetNext());
+                m_oppLink.EndSelect();
             }
             // The object is cleared afterwards so the next query starts without these filter
             // groups.
-            bdm.Clear();
+            m_oppLink.Clear();
         }
 
         /// <summary> Update the database representation of an opportunity strategy </summary>
@@ -627,69 +627,69 @@ namespace Valraria.Data
             }
 
             // Remove rows for stale steps and activities in opp link
-            bdm.Clear();
+            m_oppLink.Clear();
 
             // Remove rows for stale steps and activities in opp link
-            bdm.SubFilterStart(true, false);
+            m_oppLink.SubFilterStart(true, false);
             // Only rows for this opportunity with Opp_Type 0 are considered for removal.
-            bdm.Opp_Id = strOppId;
-            bdm.Opp_Type = 0;
+            m_oppLink.Opp_Id = strOppId;
+            m_oppLink.Opp_Type = 0;
 
-            bdm.SubFilterStart(false, false);
+            m_oppLink.SubFilterStart(false, false);
 
-            bdm.SubFilterStart(true, false);
-            bdm.Type = 1;				// Step Activity Link
+            m_oppLink.SubFilterStart(true, false);
+            m_oppLink.Type = 1;				// Step Activity Link
             // The step/activity IN filter is added only when both lists are non-empty. Otherwise
             // the group matches on type 1 alone.
             if (0 < asActivities.Count && 0 < asSteps.Count)
             {
-                bdm.SubFilterStart(true, true);
-                bdm.SetEnumValue("Step_Id", ConvertArrayListTo_In_Operator(asSteps));
-                bdm.SetEnumValue("Activity_Id", ConvertArrayListTo_In_Operator(asActivities));
-                bdm.SubFilterEnd();
+                m_oppLink.SubFilterStart(true, true);
+                m_oppLink.SetEnumValue("Step_Id", ConvertArrayListTo_In_Operator(asSteps));
+                m_oppLink.SetEnumValue("Activity_Id", ConvertArrayListTo_In_Operator(asActivities));
+                m_oppLink.SubFilterEnd();
             }
-            bdm.SubFilterEnd();		// Step Activity Link
+            m_oppLink.SubFilterEnd();		// Step Activity Link
 
-            bdm.SubFilterStart(true, false);
-            bdm.Type = 2;				// Milestone Key
+            m_oppLink.SubFilterStart(true, false);
+            m_oppLink.Type = 2;				// Milestone Key
             foreach (string sStepName in asSteps)
             {
-                bdm.SubFilterStart(true, true);
+                m_oppLink.SubFilterStart(true, true);
                 // Each step id is added as its own sub-group within the type 2 group.
-                bdm.Step_Id = int.Parse(sStepName);
-                bdm.SubFilterEnd();
+                m_oppLink.Step_Id = int.Parse(sStepName);
+                m_oppLink.SubFilterEnd();
             }
-            bdm.SubFilterEnd();		// Milestone Key
+            m_oppLink.SubFilterEnd();		// Milestone Key
 
-            bdm.SubFilterStart(true, false);
-            bdm.Type = 3;				// Step/Standing Key
+            m_oppLink.SubFilterStart(true, false);
+            m_oppLink.Type = 3;				// Step/Standing Key
             foreach (string sFactorName in asSuccessFactors)
             {
-                bdm.SubFilterStart(true, true);
+                m_oppLink.SubFilterStart(true, true);
                 // The type 3 group is built from success factor ids, while the type 4 group below
                 // is built from role ids.
-                bdm.Step_Id = int.Parse(sFactorName);
-                bdm.SubFilterEnd();
+                m_oppLink.Step_Id = int.Parse(sFactorName);
+                m_oppLink.SubFilterEnd();
             }
-            bdm.SubFilterEnd();		// Step/Standing Key
+            m_oppLink.SubFilterEnd();		// Step/Standing Key
 
-            bdm.SubFilterStart(true, false);
-            bdm.Type = 4;				// Factor/Standing Key
+            m_oppLink.SubFilterStart(true, false);
+            m_oppLink.Type = 4;				// Factor/Standing Key
             foreach (string sRoleName in asRoles)
             {
-                bdm.SubFilterStart(true, true);
-                bdm.Step_Id = int.Parse(sRoleName);
-                bdm.SubFilterEnd();
+                m_oppLink.SubFilterStart(true, true);
+                m_oppLink.Step_Id = int.Parse(sRoleName);
+                m_oppLink.SubFilterEnd();
             }
-            bdm.SubFilterEnd();		// Factor/Standing Key
+            m_oppLink.SubFilterEnd();		// Factor/Standing Key
 
-            bdm.SubFilterStart(true, false);
+            m_oppLink.SubFilterStart(true, false);
             // The type 5 group has no further conditions.
-            bdm.Type = 5;				// Standing Key
-            bdm.SubFilterEnd();		// Standing Key
+            m_oppLink.Type = 5;				// Standing Key
+            m_oppLink.SubFilterEnd();		// Standing Key
 
-            bdm.SubFilterStart(true, false);
-            bdm.Type = 13;				// Opp/Role/Contact Link
+            m_oppLink.SubFilterStart(true, false);
+            m_oppLink.Type = 13;				// Opp/Role/Contact Link
             // For every role id, the contacts of every role in the strategy are added. With r
             // roles and c contacts in total this adds r times c sub-groups; for example, 3 roles
             // and 4 contacts give 12.
@@ -699,34 +699,34 @@ namespace Valraria.Data
                 {
                     foreach (AbEntry oContact in oRole.Contacts)
                     {
-                        bdm.SubFilterStart(true, true);
-                        bdm.Step_Id = int.Parse(sRoleName);
-                        bdm.Client_Id = oContact.ClientId.ToString();
+                        m_oppLink.SubFilterStart(true, true);
+                        m_oppLink.Step_Id = int.Parse(sRoleName);
+                        m_oppLink.Client_Id = oContact.ClientId.ToString();
                         // The contact number goes through a string round trip to become an int.
                         // int.Parse throws if its text is not a whole number.
-                        bdm.Contact_Number = int.Parse(oContact.ContactNumber.ToString());
-                        bdm.SubFilterEnd();
+                        m_oppLink.Contact_Number = int.Parse(oContact.ContactNumber.ToString());
+                        m_oppLink.SubFilterEnd();
                     }
                 }
             }
-            bdm.SubFilterEnd();		// Opp/Role/Contact Link
+            m_oppLink.SubFilterEnd();		// Opp/Role/Contact Link
 
             // These two SubFilterEnd calls close the groups opened with the link-type alternatives
             // and with the opp id and type.
-            bdm.SubFilterEnd();		// Opp Type
-            bdm.SubFilterEnd();		// Link Type
+            m_oppLink.SubFilterEnd();		// Opp Type
+            m_oppLink.SubFilterEnd();		// Link Type
 
             // Every row matching the assembled filter is deleted.
-            if (bdm.Select())
+            if (m_oppLink.Select())
             {
                 do
                 {
-                    bdm.Delete();
-                } while (bdm.GetNext());
-                bdm.EndSelect();
+                    m_oppLink.Delete();
+                } while (m_oppLink.GetNext());
+                m_oppLink.EndSelect();
             }
 
-            bdm.Clear();
+            m_oppLink.Clear();
         }
 
         /// <summary> Delete appointments for this opp </summary>	
@@ -736,7 +736,7 @@ namespace Valraria.Data
             try
             {
                 // One hot-list object is created and used for the search.
-                IHotList plsAppts = GetAccess().CreateObject(MxAbHotListMarshaler.CLSID.OBJECT_NAME, m_pPassword) as IHotList;
+                IHotList plsAppts = GetAccess().CreateObject(MxAbHotListMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as IHotList;
 
                 while (true)
                 {
@@ -744,8 +744,8 @@ namespace Valraria.Data
                     IHotList pFindAppts = plsAppts;
                     // The search is for opportunity-related entries (Related_To 2) with Completed
                     // set to 1.
-                    pFindAppts.Opp_Id = bdj.Opp_Id;
-                    pFindAppts.Opp_Number = bdj.Opp_Number;
+                    pFindAppts.Opp_Id = m_opportunity.Opp_Id;
+                    pFindAppts.Opp_Number = m_opportunity.Opp_Number;
                     pFindAppts.Related_To = 2;
                     pFindAppts.Completed = 1;
                     if (pFindAppts.Select())
@@ -771,16 +771,16 @@ namespace Valraria.Data
 
                     // The COM object is released explicitly so the native reference does not wait
                     // for garbage collection.
-                    MxAccess.ReleaseCOMObject(pFindAppts);
+                    MxAccess.ReleaseComObject(pFindAppts);
                     break;
                 }
 
                 while (true)
                 {
                     // Remove appointments for step and milestone links
-                    IAppointmentsTbl pFindAppts = GetAccess().CreateObject(MxAbApptTblMarshaler.CLSID.OBJECT_NAME, m_pPassword) as IAppointmentsTbl;
-                    pFindAppts.Master_Id = bdj.Opp_Id;
-                    pFindAppts.Master_Number = bdj.Opp_Number;
+                    IAppointmentsTbl pFindAppts = GetAccess().CreateObject(MxAbApptTblMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as IAppointmentsTbl;
+                    pFindAppts.Master_Id = m_opportunity.Opp_Id;
+                    pFindAppts.Master_Number = m_opportunity.Opp_Number;
                     pFindAppts.Entity_Type = 2;
                     pFindAppts.Completed = 1;
                     if (pFindAppts.Select())
@@ -809,7 +809,7 @@ namespace Valraria.Data
                         }
                     }
 
-                    MxAccess.ReleaseCOMObject(pFindAppts);
+                    MxAccess.ReleaseComObject(pFindAppts);
                     break;
                 }
             }
@@ -822,27 +822,27 @@ namespace Valraria.Data
         private void UpdateStageAverageAge(Opportunity opportunity)
         {
             // This object is released only on the normal path at the end of the method.
-            ISalesProcessStageTbl pStage = GetAccess().CreateObject(MxAbStageTblMarshaler.CLSID.OBJECT_NAME, m_pPassword) as ISalesProcessStageTbl;
+            ISalesProcessStageTbl pStage = GetAccess().CreateObject(MxAbStageTblMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as ISalesProcessStageTbl;
 
             try
             {
-                bdj.Clear();
+                m_opportunity.Clear();
                 // The opportunity's key fields are copied into bdj so that Select(1) can find its
                 // stored record.
-                opportunity.ReadToAbEntry(ref bdj);
+                opportunity.ReadToAbEntry(ref m_opportunity);
 
                 // A missing opportunity record throws MxFindObjectException.
-                if (bdj.Select(1))
+                if (m_opportunity.Select(1))
                 {
                     // Opportunities without a sales process have no stage to update, so they are
                     // skipped.
-                    if (!string.IsNullOrEmpty(bdj.Process_Id))
+                    if (!string.IsNullOrEmpty(m_opportunity.Process_Id))
                     {
                         pStage.Clear();
-                        pStage.Process_Id = bdj.Process_Id;
-                        pStage.Process_Number = bdj.Process_Number;
-                        pStage.Stage_Id = bdj.Current_Stage_Id;
-                        pStage.Stage_Number = bdj.Current_Stage_Number;
+                        pStage.Process_Id = m_opportunity.Process_Id;
+                        pStage.Process_Number = m_opportunity.Process_Number;
+                        pStage.Stage_Id = m_opportunity.Current_Stage_Id;
+                        pStage.Stage_Number = m_opportunity.Current_Stage_Number;
 
                         if (pStage.Select(1))
                         {
@@ -853,7 +853,7 @@ namespace Valraria.Data
                             DateTime dtToday = this.Now;
 
                             // If the opp is open (not Won, Lost or Abandoned), we adjust the start-in for the current selling-method stage
-                            if (bdj.Status < 3)
+                            if (m_opportunity.Status < 3)
                             {
                                 // The stage's stored elapsed days become the opportunity's days in
                                 // the stage, and the stage value is reset to 0.
@@ -868,8 +868,8 @@ namespace Valraria.Data
 
                                 // The invariant format is used here so the value parses back with
                                 // the invariant culture in the closed branch below.
-                                bdj.Current_Stage_Change_Date = dtChangeDate.ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
-                                bdj.Update();
+                                m_opportunity.Current_Stage_Change_Date = dtChangeDate.ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
+                                m_opportunity.Update();
                             }
                             else
                             {
@@ -880,7 +880,7 @@ namespace Valraria.Data
                                 {
                                     // If the stored date fails to parse, elapsed days stay at 0
                                     // and the stage is updated with 0.
-                                    DateTime dtStart = DateTime.Parse(bdj.Current_Stage_Change_Date, System.Globalization.CultureInfo.InvariantCulture);
+                                    DateTime dtStart = DateTime.Parse(m_opportunity.Current_Stage_Change_Date, System.Globalization.CultureInfo.InvariantCulture);
                                     TimeSpan diff = dtToday - dtStart;
                                     // TotalDays keeps the fraction, so 36 hours gives 1.5.
                                     dElapsedDays = diff.TotalDays;
@@ -904,7 +904,7 @@ namespace Valraria.Data
                 throw new MxMaAccessComException(e.ToString());
             }
 
-            MxAccess.ReleaseCOMObject(pStage);
+            MxAccess.ReleaseComObject(pStage);
         }
 
         #endregion

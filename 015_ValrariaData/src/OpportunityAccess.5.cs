@@ -19,7 +19,7 @@ namespace Valraria.Data
         {
             if (opportunity != null)
             {
-                User current = GetLoggedInUser(pn);
+                User current = GetLoggedInUser(m_sLoginString);
                 // Nothing is logged, not even to the journal, unless the user has opportunity note
                 // logging turned on.
                 if (!current.Logging.OpportunitiesToNote.Value)
@@ -28,7 +28,7 @@ namespace Valraria.Data
                 }
 
                 ResourceManager resourceManager = new ResourceManager(ar.coe(30809), this.GetType().Assembly);
-                opportunity.OwnerAddressBook = AddressBookMaster.cmy(nr, pn);
+                opportunity.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
                 string userId = current.UserId.m_sValue;
                 opportunity.OwnerAddressBookUserId = userId;
                 int length = opportunity.Strategy.m_sValue.Length;
@@ -64,12 +64,12 @@ namespace Valraria.Data
                             // Argument 5 is always an empty string, so the format's fifth
                             // placeholder prints nothing. The argument order must match the
                             // resource format: revenue is argument 2 and cost is argument 7.
-                            object[] objArray = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, nq, revenuePrefix), opportunity.TeamName.m_sValue, User.kt(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, nq, corporatePrefix) };
+                            object[] objArray = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture, revenuePrefix), opportunity.TeamName.m_sValue, User.kt(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture, corporatePrefix) };
                             text = string.Format(opportunity.jh(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), objArray);
                             break;
                         }
 
-                        object[] args = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, nq), opportunity.TeamName.m_sValue, User.kt(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, nq) };
+                        object[] args = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture), opportunity.TeamName.m_sValue, User.kt(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture) };
                         text = string.Format(opportunity.jh(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), args);
                         break;
 
@@ -105,7 +105,7 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    NoteAccess noteAccess = new NoteAccess(nr, pn) { nq = nq };
+                    NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString) { m_oObjectCulture = m_oObjectCulture };
                     // One timestamp is taken so the opportunity note and the client note carry the
                     // same time.
                     string noteDateTime = ps().ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
@@ -158,7 +158,7 @@ namespace Valraria.Data
                     Note journalNote = new Note();
                     DateTime now = ps();
                     journalNote.DateTime.Value = now.ToString(MxDateTime.MxDateTimePattern);
-                    NoteAccess journalAccess = new NoteAccess(nr, pn) { nq = nq };
+                    NoteAccess journalAccess = new NoteAccess(m_pMaHost, m_sLoginString) { m_oObjectCulture = m_oObjectCulture };
                     string journalUserId = current.UserId.ToString();
                     // The journal entry is filed under the logged-in user's id, not under the
                     // opportunity.
@@ -198,7 +198,7 @@ namespace Valraria.Data
             // guards LogContactChangeNote.
             if (position <= 0)
             {
-                AbEntryAccess abEntryAccess = new AbEntryAccess(nr, pn);
+                AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
                 string key = MxSearchString.MakeKEY(contactKey);
                 AbEntryList abEntryList = abEntryAccess.ReadList(key, 0);
                 // Only the first matching address book entry is used. If nothing is found, no note
@@ -218,7 +218,7 @@ namespace Valraria.Data
         /// </summary>
         private void LogContactChangeNote(ResourceManager resourceManager, Opportunity opportunity)
         {
-            string ownerAddressBook = AddressBookMaster.cmy(nr, pn);
+            string ownerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
             opportunity.OwnerAddressBook = ownerAddressBook;
             string ownerUserId = this.qm();
             opportunity.OwnerAddressBookUserId = ownerUserId;
@@ -230,7 +230,7 @@ namespace Valraria.Data
                 // A key that is empty or finds no entry leaves that name as an empty string in the
                 // note.
                 string previousContactName = newContactName;
-                AbEntryAccess abEntryAccess = new AbEntryAccess(nr, pn);
+                AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
                 if (!string.IsNullOrEmpty(opportunity.m_sPrevContactKey))
                 {
                     string key = MxSearchString.MakeKEY(opportunity.m_sPrevContactKey);
@@ -267,8 +267,8 @@ namespace Valraria.Data
         private void NotifyOpportunityChange(int notificationType, Opportunity opportunity, string product, string category, List<string> partnerKeys, string additionalText, CultureInfo culture, [MarshalAs(UnmanagedType.U1)] bool sendEmail)
         {
             ResourceManager resourceManager = new ResourceManager(ar.coe(30809), this.GetType().Assembly);
-            User user = GetLoggedInUser(pn);
-            string ownerAddressBook = AddressBookMaster.cmy(nr, pn);
+            User user = GetLoggedInUser(m_sLoginString);
+            string ownerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
             opportunity.OwnerAddressBook = ownerAddressBook;
             string ownerUserId = user.UserId.m_sValue;
             opportunity.OwnerAddressBookUserId = ownerUserId;
@@ -295,14 +295,14 @@ namespace Valraria.Data
             string subject = string.Empty;
             string body = subject;
             string secondaryBody = subject;
-            AbEntryAccess abEntryAccess = new AbEntryAccess(nr, pn);
+            AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
             string parentName = string.Empty;
             string contactName = parentName;
             string opportunityId = opportunity.OpportunityId.m_sValue;
             string teamLeaderName = parentName;
             string teamName = opportunity.TeamName.m_sValue;
-            UserAccess userAccess = new UserAccess(nr, pn);
-            User loggedInUser = GetLoggedInUser(pn);
+            UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
+            User loggedInUser = GetLoggedInUser(m_sLoginString);
             Company company = null;
             Individual individual = null;
             Contact contact = null;
@@ -477,14 +477,14 @@ namespace Valraria.Data
             bool primaryHtml = false;
             bool secondaryHtml = false;
             bool assignedUserEnabled = false;
-            ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(nr, pn);
+            ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
             configSettingAccess.aks(out teamLeaderEnabled, out accountManagerEnabled, out assignedUserEnabled);
             // Templates override the plain text only when configured with non-empty text. Their
             // HTML flag sets the mail type.
             if (0 < primaryTemplateId || 0 < secondaryTemplateId)
             {
                 string udfText = string.Empty;
-                DetailFieldAccess detailFieldAccess = new DetailFieldAccess(nr, pn);
+                DetailFieldAccess detailFieldAccess = new DetailFieldAccess(m_pMaHost, m_sLoginString);
                 string opportunityKey = opportunity.m_key.ToString();
                 IEnumerator enumerator = detailFieldAccess.ReadUdfDefinitionAndUdfList(opportunityKey, false).GetEnumerator();
                 while (enumerator.MoveNext())
@@ -503,7 +503,7 @@ namespace Valraria.Data
                         continue;
                     }
 
-                    udfText = field.ToFriendlyString(nq);
+                    udfText = field.ToFriendlyString(m_oObjectCulture);
                 }
 
                 if (0 < primaryTemplateId)
@@ -547,7 +547,7 @@ namespace Valraria.Data
                 }
             }
 
-            UdfAccess udfAccess = new UdfAccess(nr, pn);
+            UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
             Hashtable hashtable = new Hashtable();
             AbEntryList partnerList = null;
             // A null partnerKeys means the partners are read from the stored opportunity. An empty
@@ -629,7 +629,7 @@ namespace Valraria.Data
                 {
                     try
                     {
-                        EmailAccess emailAccess = new EmailAccess(nr, pn);
+                        EmailAccess emailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
                         email.From.Value = this.bdp;
                         email.To.Value = to;
                         email.Subject.Value = subject;
@@ -662,7 +662,7 @@ namespace Valraria.Data
                 {
                     try
                     {
-                        EmailAccess emailAccess2 = new EmailAccess(nr, pn);
+                        EmailAccess emailAccess2 = new EmailAccess(m_pMaHost, m_sLoginString);
                         email2.From.Value = this.bdp;
                         email2.To.Value = partnerTo;
                         email2.Cc.Value = accountManagerCc;
@@ -701,19 +701,19 @@ namespace Valraria.Data
         {
             bool result = false;
             string opportunityId = ar.coe(17431) + ownerId + ar.coe(17437);
-            this.bdk.Clear();
-            this.bdk.Opp_Id = opportunityId;
-            if (this.bdk.Select(1))
+            this.m_opportunityTable.Clear();
+            this.m_opportunityTable.Opp_Id = opportunityId;
+            if (this.m_opportunityTable.Select(1))
             {
-                this.bdk.Team_Id = 65535;
-                this.bdk.Owner_Id = ownerId;
-                if (this.bdk.Update())
+                this.m_opportunityTable.Team_Id = 65535;
+                this.m_opportunityTable.Owner_Id = ownerId;
+                if (this.m_opportunityTable.Update())
                 {
                     result = true;
                 }
                 else
                 {
-                    throw new MxMaAccessUpdateException(this.bdk.GetLastEventDesc());
+                    throw new MxMaAccessUpdateException(this.m_opportunityTable.GetLastEventDesc());
                 }
             }
 

@@ -161,7 +161,7 @@ namespace Valraria.Data
                         // With no notification, or an unknown flag, the recipient string is
                         // cleared and the link object is released before returning.
                         bdq = "";
-                        MxAccess.nv(pOppLink);
+                        MxAccess.ReleaseComObject(pOppLink);
                         return;
                 }
                 // Type 25 first takes recipients from the record's own MonitoringUsers list. The
@@ -229,7 +229,7 @@ namespace Valraria.Data
                 throw new MxMaAccessComException(comEx.ToString());
             }
 
-            MxAccess.nv(pOppLink);
+            MxAccess.ReleaseComObject(pOppLink);
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace Valraria.Data
                     pOppLink.EndSelect();
                 }
 
-                MxAccess.nv(pOppLink);
+                MxAccess.ReleaseComObject(pOppLink);
             }
             catch (COMException comEx)
             {
@@ -397,14 +397,14 @@ namespace Valraria.Data
             { 
                 this.InitAbFields(ref pMaHost, sLoginString); 
 			
-                bdj = pMaHost.CreateObject(m_sMOB_Opp, sLoginString) as BridaTix.IOpportunity;
-                bdl = pMaHost.CreateObject(m_sMOB_OppSearcher, sLoginString) as BridaTix.IOppSearcher;
-                bdm = pMaHost.CreateObject(m_sMOB_OppLink, sLoginString) as BridaTix.IOppLink;
-                bdn = pMaHost.CreateObject(m_sMOB_Account, sLoginString) as BridaTix.IAccount;
+                m_opportunity = pMaHost.CreateObject(m_sMOB_Opp, sLoginString) as BridaTix.IOpportunity;
+                m_oppSearcher = pMaHost.CreateObject(m_sMOB_OppSearcher, sLoginString) as BridaTix.IOppSearcher;
+                m_oppLink = pMaHost.CreateObject(m_sMOB_OppLink, sLoginString) as BridaTix.IOppLink;
+                m_account = pMaHost.CreateObject(m_sMOB_Account, sLoginString) as BridaTix.IAccount;
 
-                bdo = pMaHost.CreateObject(m_sMOB_PartnerSearcher, sLoginString) as BridaTix.IPartnerSearcher;
+                m_partnerSearcher = pMaHost.CreateObject(m_sMOB_PartnerSearcher, sLoginString) as BridaTix.IPartnerSearcher;
                 
-                bdk = pMaHost.CreateObject(m_sMOB_OpportunityTbl, sLoginString) as BridaTix.IOpportunityTbl;
+                m_opportunityTable = pMaHost.CreateObject(m_sMOB_OpportunityTbl, sLoginString) as BridaTix.IOpportunityTbl;
 
                 // These must start empty. GetNotificationEmailList fills bdp and bdq only while
                 // both are empty.
@@ -427,14 +427,14 @@ namespace Valraria.Data
         /// </summary>
         private void DisposeMaAccessResources()
         {
-            this.bdj.Clear();
-            this.bdl.Clear();
-            MxAccess.nv(this.bdj);
-            MxAccess.nv(this.bdl);
-            MxAccess.nv(this.bdm);
-            MxAccess.nv(this.bdn);
-            MxAccess.nv(this.bdo);
-            MxAccess.nv(this.bdk);
+            this.m_opportunity.Clear();
+            this.m_oppSearcher.Clear();
+            MxAccess.ReleaseComObject(this.m_opportunity);
+            MxAccess.ReleaseComObject(this.m_oppSearcher);
+            MxAccess.ReleaseComObject(this.m_oppLink);
+            MxAccess.ReleaseComObject(this.m_account);
+            MxAccess.ReleaseComObject(this.m_partnerSearcher);
+            MxAccess.ReleaseComObject(this.m_opportunityTable);
         }
 
 		#endregion
@@ -548,28 +548,28 @@ namespace Valraria.Data
 
 				if (sbOppIds.Length > 0)
 				{
-					bdm.Clear();
-					bdm.SetEnumValue("Opp_Id", sbOppIds.ToString());
-					if (bdm.Select(0))
+					m_oppLink.Clear();
+					m_oppLink.SetEnumValue("Opp_Id", sbOppIds.ToString());
+					if (m_oppLink.Select(0))
 					{
 						do
 						{
 							// Only link types 8 and 20 are kept. Other link rows from the same
 							// select are ignored.
-							if (bdm.Type == 8 || bdm.Type == 20)
+							if (m_oppLink.Type == 8 || m_oppLink.Type == 20)
 							{
-								string sOppKey = string.Format("{0}", bdm.Opp_Id);
+								string sOppKey = string.Format("{0}", m_oppLink.Opp_Id);
 								// Entry key is "client|contact". It groups links per opportunity
 								// and de-duplicates entries across every batch.
-								string sEntryKey = string.Format("{0}|{1}", bdm.Client_Id, bdm.Contact_Number);
-								if (bdm.Type == 8)
+								string sEntryKey = string.Format("{0}|{1}", m_oppLink.Client_Id, m_oppLink.Contact_Number);
+								if (m_oppLink.Type == 8)
 								{
 									if (linksType8.ContainsKey(sOppKey))
 										linksType8[sOppKey].Add(sEntryKey);
 									else
 										linksType8.Add(sOppKey, new List<string> { sEntryKey });
 								}
-								else if (bdm.Type == 20)
+								else if (m_oppLink.Type == 20)
 								{
 									if (linksType20.ContainsKey(sOppKey))
 										linksType20[sOppKey].Add(sEntryKey);
@@ -580,9 +580,9 @@ namespace Valraria.Data
 								// Each entry is fetched once, even when several opportunities link
 								// to it.
 								if (!linkedEntries.ContainsKey(sEntryKey))
-									linkedEntries.Add(sEntryKey, new EntryIdentity(bdm.Client_Id, bdm.Contact_Number));
+									linkedEntries.Add(sEntryKey, new EntryIdentity(m_oppLink.Client_Id, m_oppLink.Contact_Number));
 							}
-						} while (bdm.GetNext());
+						} while (m_oppLink.GetNext());
 					}
 				}
 			}
@@ -632,7 +632,7 @@ namespace Valraria.Data
 			result.AddSingleRowDictionary("OppLinksType8", linksType8);
 			result.AddSingleRowDictionary("OppLinksType20", linksType20);
 
-			MxAccess.nv(pAccount);
+			MxAccess.ReleaseComObject(pAccount);
 
 			return result;
 		}
@@ -712,8 +712,8 @@ namespace Valraria.Data
 				pTeam.EndSelect();
 			}
 
-			MxAccess.nv(pTeam);
-			MxAccess.nv(pTeamMember);
+			MxAccess.ReleaseComObject(pTeam);
+			MxAccess.ReleaseComObject(pTeamMember);
 
 			return pOptionListResult;
 		}
@@ -754,7 +754,7 @@ namespace Valraria.Data
 
 					// An opportunity ID starting with "&&" uses the source process directly. Any
 					// other ID gets its own copy of the process and all of its stages.
-					if (bdj.Opp_Id.StartsWith("&&"))
+					if (m_opportunity.Opp_Id.StartsWith("&&"))
 					{
 						ts = sSourceProcessID;
 						tn = iSourceProcessNumber;
@@ -871,14 +871,14 @@ namespace Valraria.Data
 					}
 
 					// Now init the pointers in the target record to set its new stage:
-					bdj.Process_Id = ts;
+					m_opportunity.Process_Id = ts;
 					// Only the bdj buffer is changed here. targetRecord receives just the change
 					// stamps below.
-					bdj.Process_Number = tn;
-					bdj.Current_Stage_Id = pTargetStageID;
-					bdj.Current_Stage_Number = pTargetStageNumber;
-					bdj.Current_Stage_Change_Date = transactionDateUtc.ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
-					bdj.Probability_Closing = pTargetStageProbability;
+					m_opportunity.Process_Number = tn;
+					m_opportunity.Current_Stage_Id = pTargetStageID;
+					m_opportunity.Current_Stage_Number = pTargetStageNumber;
+					m_opportunity.Current_Stage_Change_Date = transactionDateUtc.ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
+					m_opportunity.Probability_Closing = pTargetStageProbability;
 
 					// Stamps are written only when the process has a description. The stage
 					// description is stamped onto the Rating field.
@@ -906,8 +906,8 @@ namespace Valraria.Data
 					throw new MxFindObjectException();
 				}
 
-				MxAccess.nv(pSalesProcessTbl);
-				MxAccess.nv(pSalesProcessStageTbl);
+				MxAccess.ReleaseComObject(pSalesProcessTbl);
+				MxAccess.ReleaseComObject(pSalesProcessStageTbl);
 			}
 			else
 			{

@@ -34,9 +34,9 @@ namespace Valraria.Data
 
             try
             {
-                pAccount = m_MaAccessVar.CreateObject(SharedConstants.S_CLASS_ACCOUNT, m_MaConfigVar) as IAccount;
+                pAccount = m_pMaHost.CreateObject(SharedConstants.S_CLASS_ACCOUNT, m_sLoginString) as IAccount;
 
-                m_pOppSearcher.Clear();
+                m_oppSearcher.Clear();
 
                 // Alert and favourite modes are detected by a prefix at index 0 of the search
                 // string. A null search string throws NullReferenceException here, before the null
@@ -52,14 +52,14 @@ namespace Valraria.Data
                     // Matches any stored status ending in the sort-append character plus the shown
                     // text for Open, so the sort prefix stored in front of the status does not
                     // matter.
-                    m_pOppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
-                    m_pOppSearcher.Opp_Type = 0; //exclude "Transactions"
+                    m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
+                    m_oppSearcher.Opp_Type = 0; //exclude "Transactions"
 
                     OpportunitySearchString osOpportunitySearchString = null;
 
                     if (null != sSearchString && 0 < sSearchString.Length)
                     {
-                        AbEntryAccess AbEntryAccess = new AbEntryAccess(m_MaAccessVar, m_MaConfigVar);
+                        AbEntryAccess AbEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
                         sLastName = sFirstName = "";
                         // Splits the compound string: the first part becomes an account condition
                         // and the second part becomes opportunity filters.
@@ -68,16 +68,16 @@ namespace Valraria.Data
                         if (null != sFirstName && 0 < sFirstName.Length)
                         {
                             pAccount.Clear();
-                            AbEntrySearchString abOppSearchString = new AbEntrySearchString(m_MaAccessVar, m_MaConfigVar, sFirstName);
+                            AbEntrySearchString abOppSearchString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sFirstName);
                             abOppSearchString.SetFilters(ref pAccount);
-                            m_pOppSearcher.AddAccountCondition(pAccount);
+                            m_oppSearcher.AddAccountCondition(pAccount);
                         }
                         if (null != sLastName && 0 < sLastName.Length)
                         {
-							osOpportunitySearchString = new OpportunitySearchString(m_MaAccessVar, m_MaConfigVar, sLastName);
+							osOpportunitySearchString = new OpportunitySearchString(m_pMaHost, m_sLoginString, sLastName);
 
                             //predefined flags
-                            osOpportunitySearchString.SetFilters(ref m_pOppSearcher);
+                            osOpportunitySearchString.SetFilters(ref m_oppSearcher);
                         }
                     }
 
@@ -87,11 +87,11 @@ namespace Valraria.Data
                     {
                         if (null != osOpportunitySearchString)
                         {
-                            bResult = m_pOppSearcher.SelectWithList(osOpportunitySearchString.m_oOppFilters);
+                            bResult = m_oppSearcher.SelectWithList(osOpportunitySearchString.m_oOppFilters);
                         }
                         else
                         {
-                            bResult = m_pOppSearcher.Select(iMaxRecords);
+                            bResult = m_oppSearcher.Select(iMaxRecords);
                         }
                     }
                     else if (null != osOpportunitySearchString)
@@ -102,31 +102,31 @@ namespace Valraria.Data
                         {
                             if (false == string.IsNullOrEmpty(osOpportunitySearchString.m_sPartnerManager))
                             {
-                                bResult = m_pOppSearcher.SelectByPartner(osOpportunitySearchString.m_sPartnerManager, osOpportunitySearchString.m_bKeyContactFlag);
+                                bResult = m_oppSearcher.SelectByPartner(osOpportunitySearchString.m_sPartnerManager, osOpportunitySearchString.m_bKeyContactFlag);
                             }
                             else
                             {
-                                bResult = m_pOppSearcher.SelectByCompetitor(osOpportunitySearchString.m_sPartnerType, osOpportunitySearchString.m_bKeyCompetitorFlag);
+                                bResult = m_oppSearcher.SelectByCompetitor(osOpportunitySearchString.m_sPartnerType, osOpportunitySearchString.m_bKeyCompetitorFlag);
                             }
                         }
                         else
                         {
-                            bResult = m_pOppSearcher.Select(iMaxRecords);
+                            bResult = m_oppSearcher.Select(iMaxRecords);
                         }
                     }
                     else
                     {
-                        bResult = m_pOppSearcher.Select(iMaxRecords);
+                        bResult = m_oppSearcher.Select(iMaxRecords);
                     }
                 }
                 else
                 {
                     // The whole favourite string is parsed so that m_nFavoriteList identifies
                     // which list to read.
-                    OpportunitySearchString osOpportunitySearchString = new OpportunitySearchString(m_MaAccessVar, m_MaConfigVar, sSearchString);
+                    OpportunitySearchString osOpportunitySearchString = new OpportunitySearchString(m_pMaHost, m_sLoginString, sSearchString);
                     //predefined flags
-                    osOpportunitySearchString.SetFilters(ref m_pOppSearcher);
-                    bResult = m_pOppSearcher.SelectFromFavoriteList(osOpportunitySearchString.m_nFavoriteList);
+                    osOpportunitySearchString.SetFilters(ref m_oppSearcher);
+                    bResult = m_oppSearcher.SelectFromFavoriteList(osOpportunitySearchString.m_nFavoriteList);
                     osOpportunitySearchString.Dispose();
                 }
 
@@ -145,22 +145,22 @@ namespace Valraria.Data
                     {
                         // The key value is the opportunity id followed by the default contact
                         // number, so every key names the opportunity's default contact row.
-                        key.Value = m_pOppSearcher.Opp_Id + SharedConstants.OPPORTUNITY_CONTACT_NUMBER + SharedConstants.DEFAULT_OPPORTUNITY_CONTACT_NUMBER;
+                        key.Value = m_oppSearcher.Opp_Id + SharedConstants.OPPORTUNITY_CONTACT_NUMBER + SharedConstants.DEFAULT_OPPORTUNITY_CONTACT_NUMBER;
                         oOpportunityKeyList.Add(key.ToString());
-                    } while (m_pOppSearcher.GetNext());
-                    m_pOppSearcher.EndSelect();
+                    } while (m_oppSearcher.GetNext());
+                    m_oppSearcher.EndSelect();
                 }
                 else
                 {
-                    if ((uint)MxError.Code.FRCODE_E_TARGET_NOT_FOUND != m_pOppSearcher.GetLastEventCode())
+                    if ((uint)MxError.Code.FRCODE_E_TARGET_NOT_FOUND != m_oppSearcher.GetLastEventCode())
                     {
-                        throw new global::Valraria.Data.MxMaAccessReadException(m_pOppSearcher.GetLastEventDesc());
+                        throw new global::Valraria.Data.MxMaAccessReadException(m_oppSearcher.GetLastEventDesc());
                     }
                 }
 
                 // Released only on the normal path; a COM exception or a read exception skips this
                 // call.
-                MxAccess.ClearObject(pAccount);
+                MxAccess.ReleaseComObject(pAccount);
 
 
                 return oOpportunityKeyList;
@@ -192,23 +192,23 @@ namespace Valraria.Data
             ResourceManager uiResource = new ResourceManager(SharedConstants.SharedConstant_ResourceManager_UI, GetType().Assembly);
             try
             {
-                pAccount = m_MaAccessVar.CreateObject(SharedConstants.S_CLASS_ACCOUNT, m_MaConfigVar) as IAccount;
+                pAccount = m_pMaHost.CreateObject(SharedConstants.S_CLASS_ACCOUNT, m_sLoginString) as IAccount;
 
-                m_pOppSearcher.Clear();
+                m_oppSearcher.Clear();
 
                 bIsAlert = (0 == sSearchString.IndexOf(SharedConstants.S_TEXT_ALERT) || 0 == sSearchString.IndexOf(SharedConstants.S_TEXT_STRATEGY_ALERT)) ? true : false;
                 bIsFavoriteList = (0 == sSearchString.IndexOf(SharedConstants.S_TEXT_FAVORITE)) ? true : false;
 
                 if (false ==bIsFavoriteList)
                 {
-                    m_pOppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
-                    m_pOppSearcher.Opp_Type = 0; //exclude "Transactions"
+                    m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
+                    m_oppSearcher.Opp_Type = 0; //exclude "Transactions"
 
                     OpportunitySearchString osOpportunitySearchString = null;
 
                     if (null != sSearchString && 0 < sSearchString.Length)
                     {
-                        AbEntryAccess AbEntryAccess = new AbEntryAccess(m_MaAccessVar, m_MaConfigVar);
+                        AbEntryAccess AbEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
                         AbEntryAccess.m_pFormatter = m_pFormatter;
                         sLastName = sFirstName = "";
                         AbEntryAccess.SplitAddressBookSearchStringFromCompound(sSearchString, ref sFirstName, ref sLastName);
@@ -216,9 +216,9 @@ namespace Valraria.Data
                         if (null != sFirstName && 0 < sFirstName.Length)
                         {
                             pAccount.Clear();
-                            AbEntrySearchString abOppSearchString = new AbEntrySearchString(m_MaAccessVar, m_MaConfigVar, sFirstName);
+                            AbEntrySearchString abOppSearchString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sFirstName);
                             abOppSearchString.SetFilters(ref pAccount);
-                            m_pOppSearcher.AddAccountCondition(pAccount);
+                            m_oppSearcher.AddAccountCondition(pAccount);
                         }
                         else
                         {
@@ -230,9 +230,9 @@ namespace Valraria.Data
                         }
                         if (null != sLastName && 0 < sLastName.Length)
                         {
-                            osOpportunitySearchString = new OpportunitySearchString(m_MaAccessVar, m_MaConfigVar, sLastName);
+                            osOpportunitySearchString = new OpportunitySearchString(m_pMaHost, m_sLoginString, sLastName);
                             //predefined flags
-                            osOpportunitySearchString.SetFilters(ref m_pOppSearcher);
+                            osOpportunitySearchString.SetFilters(ref m_oppSearcher);
                         }
                     }
 
@@ -240,11 +240,11 @@ namespace Valraria.Data
                     {
                         if (null != osOpportunitySearchString)
                         {
-                            bResult = m_pOppSearcher.SelectWithList(osOpportunitySearchString.m_oOppFilters);
+                            bResult = m_oppSearcher.SelectWithList(osOpportunitySearchString.m_oOppFilters);
                         }
                         else
                         {
-                            bResult = m_pOppSearcher.Select(iMaxRecords);
+                            bResult = m_oppSearcher.Select(iMaxRecords);
                         }
                     }
                     else if (null != osOpportunitySearchString)
@@ -253,29 +253,29 @@ namespace Valraria.Data
                         {
                             if (false == string.IsNullOrEmpty(osOpportunitySearchString.m_sPartnerManager))
                             {
-                                bResult = m_pOppSearcher.SelectByPartner(osOpportunitySearchString.m_sPartnerManager, osOpportunitySearchString.m_bKeyContactFlag);
+                                bResult = m_oppSearcher.SelectByPartner(osOpportunitySearchString.m_sPartnerManager, osOpportunitySearchString.m_bKeyContactFlag);
                             }
                             else
                             {
-                                bResult = m_pOppSearcher.SelectByCompetitor(osOpportunitySearchString.m_sPartnerType, osOpportunitySearchString.m_bKeyCompetitorFlag);
+                                bResult = m_oppSearcher.SelectByCompetitor(osOpportunitySearchString.m_sPartnerType, osOpportunitySearchString.m_bKeyCompetitorFlag);
                             }
                         }
                         else
                         {
-                            bResult = m_pOppSearcher.Select(iMaxRecords);
+                            bResult = m_oppSearcher.Select(iMaxRecords);
                         }
                     }
                     else
                     {
-                        bResult = m_pOppSearcher.Select(iMaxRecords);
+                        bResult = m_oppSearcher.Select(iMaxRecords);
                     }
                 }
                 else
                 {
-                    OpportunitySearchString osOpportunitySearchString = new OpportunitySearchString(m_MaAccessVar, m_MaConfigVar, sSearchString);
+                    OpportunitySearchString osOpportunitySearchString = new OpportunitySearchString(m_pMaHost, m_sLoginString, sSearchString);
                     //predefined flags
-                    osOpportunitySearchString.SetFilters(ref m_pOppSearcher);
-                    bResult = m_pOppSearcher.SelectFromFavoriteList(osOpportunitySearchString.m_nFavoriteList);
+                    osOpportunitySearchString.SetFilters(ref m_oppSearcher);
+                    bResult = m_oppSearcher.SelectFromFavoriteList(osOpportunitySearchString.m_nFavoriteList);
                     osOpportunitySearchString.Dispose();
                 }
 
@@ -292,16 +292,16 @@ namespace Valraria.Data
                     if (0 < pUdfTypeIdList.Count)
                     {
                         List<int> validTypeIds = new List<int>();
-                        var oUdfAccess = new UdfAccess(m_MaAccessVar, m_MaConfigVar);
+                        var oUdfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
                         oUdfAccess.m_pFormatter = m_pFormatter;
                         // Keeps only the valid requested type ids and fills the definition and
                         // label maps that SetExceptions uses for each row.
                         GetAndValidateIncludedUdfList(oUdfAccess, new Opportunity().Key, TableID.MX_ENT_TYPE_OPPORTUNITY, pUdfTypeIdList, validTypeIds, _udfDefnsById, oppKeysAndLabels);
-                        udfDescList = oUdfAccess.GetUdfDescription(m_pOppSearcher, validTypeIds);
+                        udfDescList = oUdfAccess.GetUdfDescription(m_oppSearcher, validTypeIds);
                     }
 
                     Opportunity pOpportunity;
-                    string sOwnerAddressBook = MxAbObject.ISGetDefaultOwnerAddressBook(m_MaAccessVar, m_MaConfigVar);
+                    string sOwnerAddressBook = MxAbObject.ISGetDefaultOwnerAddressBook(m_pMaHost, m_sLoginString);
                     string sOwnerAddressBookId = GetCurrentUserId();
 
                     dtToday = GetCurrentTime();
@@ -319,7 +319,7 @@ namespace Valraria.Data
 
                         // Rows that fail to initialize are skipped rather than failing the whole
                         // list.
-                        if (pOpportunity.InitializeFromSearcher(m_pOppSearcher))
+                        if (pOpportunity.InitializeFromSearcher(m_oppSearcher))
                         {
                             pOpportunity.OpportunityAge.m_today = dtToday;
 
@@ -358,15 +358,15 @@ namespace Valraria.Data
                                 }
                             }
                         }
-                    } while (m_pOppSearcher.GetNext());
-                    m_pOppSearcher.EndSelect();
+                    } while (m_oppSearcher.GetNext());
+                    m_oppSearcher.EndSelect();
 
                     // Runs only after EndSelect on the opportunity searcher, since the link
                     // searcher is a separate object; skipped entirely when no opportunity asked
                     // for e-mail.
                     if (0 < locNotifyOppIdList.Length)
                     {
-                        IOppLink pOppLinkSearcher = m_MaAccessVar.CreateObject(SharedConstants.S_CLASS_OPPLINK_SEARCHER, m_MaConfigVar) as IOppLink;
+                        IOppLink pOppLinkSearcher = m_pMaHost.CreateObject(SharedConstants.S_CLASS_OPPLINK_SEARCHER, m_sLoginString) as IOppLink;
                         pOppLinkSearcher.Clear();
                         // Only contact-type links are read; each contact becomes a monitoring user
                         // of its opportunity.
@@ -411,18 +411,18 @@ namespace Valraria.Data
                                 }
                             }
                         }
-                        MxAccess.ClearObject(pOppLinkSearcher);
+                        MxAccess.ReleaseComObject(pOppLinkSearcher);
                     }
                 }
                 else
                 {
-                    if ((uint)MxError.Code.FRCODE_E_TARGET_NOT_FOUND != m_pOppSearcher.GetLastEventCode())
+                    if ((uint)MxError.Code.FRCODE_E_TARGET_NOT_FOUND != m_oppSearcher.GetLastEventCode())
                     {
-                        throw new Data.MxMaAccessReadException(m_pOppSearcher.GetLastEventDesc());
+                        throw new Data.MxMaAccessReadException(m_oppSearcher.GetLastEventDesc());
                     }
                 }
 
-                MxAccess.ClearObject(pAccount);
+                MxAccess.ReleaseComObject(pAccount);
 
 
                 return oOpportunityList;
@@ -446,30 +446,30 @@ namespace Valraria.Data
 
             try
             {
-                m_pOppSearcher.Clear();
+                m_oppSearcher.Clear();
                 // The lookup is limited to open, non-transaction opportunities, so a closed
                 // opportunity returns null rather than a contact.
-                m_pOppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
-                m_pOppSearcher.Opp_Type = 0; //exclude "Transactions"
+                m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
+                m_oppSearcher.Opp_Type = 0; //exclude "Transactions"
 
 				MxKey pKey = new MxKey(opportunityKey);
 				if (!pKey.IsForObject(SharedConstants.S_OPPORTUNITY_KEY_OBJNAME))
 				{
 					throw new MxKeyTypeException(opportunityKey);
 				}
-				m_pOppSearcher.Opp_Id = pKey.Value1;
+				m_oppSearcher.Opp_Id = pKey.Value1;
 				// Contact number 0 with a select limited to 1 row picks the opportunity root row;
 				// its Client_Id and Contact_Number identify the primary contact.
-				m_pOppSearcher.Opp_Number = 0;
+				m_oppSearcher.Opp_Number = 0;
 
 
-                if (m_pOppSearcher.Select(1))
+                if (m_oppSearcher.Select(1))
                 {
                     k = new MxKey();
                     k.ObjectName = SharedConstants.S_CONTACT_KEY_OBJNAME;
                     // Contact key is the client id, then the contact-number separator, then the
                     // number, e.g. contact number 3 is appended as "3".
-                    k.Value = m_pOppSearcher.Client_Id + SharedConstants.CONTACT_CONTACTNUMBER_LEFT + Convert.ToString(m_pOppSearcher.Contact_Number);
+                    k.Value = m_oppSearcher.Client_Id + SharedConstants.CONTACT_CONTACTNUMBER_LEFT + Convert.ToString(m_oppSearcher.Contact_Number);
                     parentKey = k.ToString();
                 }
                 else
@@ -537,7 +537,7 @@ namespace Valraria.Data
                 throw new global::Valraria.Data.MxKeyTypeException(sOpportunityKey);
             }
 
-            NoteAccess noteAccessor = new NoteAccess(m_MaAccessVar, m_MaConfigVar);
+            NoteAccess noteAccessor = new NoteAccess(m_pMaHost, m_sLoginString);
             noteAccessor.m_sUserId = m_sUserId;
             // Notes are read by the event-record form of the key, with 0 meaning no record limit.
             string sEventRecordKey = MxSearchString.MakeKEY(sOpportunityKey);
@@ -590,7 +590,7 @@ namespace Valraria.Data
                 throw new global::Valraria.Data.MxKeyTypeException(sOpportunityKey);
             }
 
-            DocumentAccess docAccessor = new DocumentAccess(m_MaAccessVar, m_MaConfigVar);
+            DocumentAccess docAccessor = new DocumentAccess(m_pMaHost, m_sLoginString);
             docAccessor.m_sUserId = m_sUserId;
             string sEventRecordKey = MxSearchString.MakeKEY(sOpportunityKey);
             DocumentList entries = docAccessor.ReadList(sEventRecordKey, 0);
@@ -646,11 +646,11 @@ namespace Valraria.Data
                     {
 						// Re-reads the inserted row so the opportunity picks up database-assigned
 						// values such as its id before logging and caching.
-						m_pOppSearcher.Clear();
-						m_pOppSearcher.Opp_Id = m_pOpportunity.Opp_Id;
-                        if (m_pOppSearcher.Select(1))
+						m_oppSearcher.Clear();
+						m_oppSearcher.Opp_Id = m_pOpportunity.Opp_Id;
+                        if (m_oppSearcher.Select(1))
                         {
-                            pOpportunity.InitializeFromSearcher(m_pOppSearcher);
+                            pOpportunity.InitializeFromSearcher(m_oppSearcher);
                             CalculateFormulaUdfs(ref pOpportunity);
                             string oppId = pOpportunity.OpportunityId.m_sValue;
                             // Cache bookkeeping uses the id read back from the database, not the
@@ -658,7 +658,7 @@ namespace Valraria.Data
                             CacheId_OppRoot_OpportunityAddedOrDeleted(oppId, 0);
                             if (pOpportunity.NotifyFlag.m_iValue == (int)Opportunity.NotifyFlagEnum.EMAIL)
                             {
-                                UserAccess pUserAccess = new UserAccess(m_MaAccessVar, m_MaConfigVar);
+                                UserAccess pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
                                 pUserAccess.CacheUserList(pOpportunity.MonitoringUsers, pOpportunity);
                             }
                             // The strategy message is reset before each history write so it is not
@@ -674,8 +674,8 @@ namespace Valraria.Data
                         {
                             throw new global::Valraria.Data.MxFindObjectException();
                         }
-                        m_pOppSearcher.EndSelect();
-                        m_pOppSearcher.Clear();
+                        m_oppSearcher.EndSelect();
+                        m_oppSearcher.Clear();
                     }
                 }
                 else
@@ -685,7 +685,7 @@ namespace Valraria.Data
 
                 // Formula UDFs that depend on this opportunity are recalculated after every
                 // successful insert.
-                new UdfAccess(m_MaAccessVar, m_MaConfigVar).CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
+                new UdfAccess(m_pMaHost, m_sLoginString).CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
             }
             catch (COMException Ex)
             {
@@ -751,7 +751,7 @@ namespace Valraria.Data
                     if (pOpportunity.Status.m_iValue != m_pOpportunity.Status)
                     {
                         ResourceManager oFieldResourceManager = new ResourceManager(SharedConstants.SharedConstant_ResourceManager_UI, GetType().Assembly);
-                        pOpportunity.OwnerAddressBook = AddressBookMaster.GlobalMasterAddressBookUserName(m_MaAccessVar, m_MaConfigVar);
+                        pOpportunity.OwnerAddressBook = AddressBookMaster.GlobalMasterAddressBookUserName(m_pMaHost, m_sLoginString);
                         pOpportunity.OwnerAddressBookUserId = GetCurrentUserId();
                         switch (pOpportunity.Status.m_iValue)
                         {
@@ -848,10 +848,10 @@ namespace Valraria.Data
 							}
 							else
 							{
-								m_pOppSearcher.Clear();
-								m_pOppSearcher.Opp_Id = m_pOpportunity.Opp_Id;
+								m_oppSearcher.Clear();
+								m_oppSearcher.Opp_Id = m_pOpportunity.Opp_Id;
 
-                                if (m_pOppSearcher.Select(1))
+                                if (m_oppSearcher.Select(1))
                                 {
 
 									string sNewStrategyName = pOpportunity.StrategyName.m_sValue;
@@ -859,22 +859,22 @@ namespace Valraria.Data
 									// pOpportunity with the stored record, so the strategy name
 									// sent by the caller can be compared with the one saved; when
 									// it changed, history and link logging are skipped.
-									bool bIsStrategyChanged = m_pOppSearcher.Strategy_Name != sNewStrategyName;
-                                    pOpportunity.InitializeFromSearcher(m_pOppSearcher);
+									bool bIsStrategyChanged = m_oppSearcher.Strategy_Name != sNewStrategyName;
+                                    pOpportunity.InitializeFromSearcher(m_oppSearcher);
                                     CalculateFormulaUdfs(ref pOpportunity);
                                     if (false == bIsStrategyChanged)
                                     {
                                         if ((int)Opportunity.NotifyFlagEnum.EMAIL == pOpportunity.NotifyFlag.m_iValue)
                                         {
-                                            UserAccess pUserAccess = new UserAccess(m_MaAccessVar, m_MaConfigVar);
+                                            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
                                             pUserAccess.CacheUserList(pOpportunity.MonitoringUsers, pOpportunity);
                                         }
                                         m_sStrategyMessage = "";
                                         LogOpportunityHistory(pOpportunity);
                                         LogOpportunityLink(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_pFormatter, bSendNotificationEmail);
                                     }
-                                    m_pOppSearcher.EndSelect();
-                                    m_pOppSearcher.Clear();
+                                    m_oppSearcher.EndSelect();
+                                    m_oppSearcher.Clear();
                                     // Strategy records, identified by the id prefix, never get a
                                     // status-change log.
                                     if (bStatusChangeParam && false == pOpportunity.OpportunityId.m_sValue.StartsWith(SharedConstants.SHARED_CONSTANT_WORD_STRATEGY))
@@ -882,7 +882,7 @@ namespace Valraria.Data
                                         LogOpportunityStatusChange(pOpportunity);
                                     }
 
-                                    new UdfAccess(m_MaAccessVar, m_MaConfigVar).CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
+                                    new UdfAccess(m_pMaHost, m_sLoginString).CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
                                 }
                                 else
                                 {

@@ -34,9 +34,9 @@ namespace Valraria.Data
 
       // pSalesProcessTbl was just set to null, so this test always passes.
       if(pSalesProcessTbl == null)
-        pSalesProcessTbl = m_MxConfigAccess.CreateObject(ConfigCompanyName.SalesProcessTbl, m_sPartitionName) as ISalesProcessTbl;
+        pSalesProcessTbl = m_pMaHost.CreateObject(ConfigCompanyName.SalesProcessTbl, m_sLoginString) as ISalesProcessTbl;
 
-      ISalesProcessStageTbl pSalesProcessStageTbl = m_MxConfigAccess.CreateObject(ConfigCompanyName.SalesProcessStageTbl, m_sPartitionName) as ISalesProcessStageTbl;
+      ISalesProcessStageTbl pSalesProcessStageTbl = m_pMaHost.CreateObject(ConfigCompanyName.SalesProcessStageTbl, m_sLoginString) as ISalesProcessStageTbl;
       ResourceManager pResourceManager = new ResourceManager(ResourceNames.FennoRex, GetType().Assembly);
       // If neither the sales process nor the sales stage has been set,
       // the opportunity's sales process is cleared.
@@ -94,15 +94,15 @@ namespace Valraria.Data
         }
 
         // Reset current sales process information.
-        bdj.Clear();
-        pOpportunity.WriteToDbForPrimaryKeyOnly(ref bdj);
-        if(bdj.Select((int)ESelectType.Exact))
+        m_opportunity.Clear();
+        pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
+        if(m_opportunity.Select((int)ESelectType.Exact))
         {
-          string strOldOpportunitySalesProcessName = bdj.Process_Name;
-          int iOldOpportunitySalesProcessNumber = bdj.Process_Number;
-          string strOldOpportunitySalesProcessId = bdj.Process_Id;
-          strOpportunityCurrentStageId = bdj.Current_Stage_Id;
-          iOpportunityCurrentStageNumber = bdj.Current_Stage_Number;
+          string strOldOpportunitySalesProcessName = m_opportunity.Process_Name;
+          int iOldOpportunitySalesProcessNumber = m_opportunity.Process_Number;
+          string strOldOpportunitySalesProcessId = m_opportunity.Process_Id;
+          strOpportunityCurrentStageId = m_opportunity.Current_Stage_Id;
+          iOpportunityCurrentStageNumber = m_opportunity.Current_Stage_Number;
 
           if(!String.IsNullOrEmpty(strOpportunityCurrentStageId))
           {
@@ -121,7 +121,7 @@ namespace Valraria.Data
 
           // Opportunities whose id starts with "~" point straight at the definition's stages and
           // get no private copy. Only the target stage's fields are looked up here.
-          if(bdj.Opp_Id.StartsWith("~"))      // WIN OPP
+          if(m_opportunity.Opp_Id.StartsWith("~"))      // WIN OPP
           {
             strOriginalSalesProcessId = strOpportunitySalesProcessId;
             iOriginalSalesProcessNumber = iOpportunitySalesProcessNumber;
@@ -149,12 +149,12 @@ namespace Valraria.Data
           {
             // If we are moving this opp from being a won, with no sales process assigned,
             // to a valid sales process, then we have to build it from scratch.
-            if(!String.IsNullOrEmpty(bdj.Process_Id))
+            if(!String.IsNullOrEmpty(m_opportunity.Process_Id))
             {
               // Ensure that no previous sales process definition is left over.
               pSalesProcessTbl.Clear();
-              pSalesProcessTbl.Process_Id = bdj.Process_Id;
-              pSalesProcessTbl.Process_Number = bdj.Process_Number;
+              pSalesProcessTbl.Process_Id = m_opportunity.Process_Id;
+              pSalesProcessTbl.Process_Number = m_opportunity.Process_Number;
               if(pSalesProcessTbl.Select((int)ESelectType.First))
               {
                 do
@@ -166,8 +166,8 @@ namespace Valraria.Data
 
               // Ensure that no previous sales stages are left over.
               pSalesProcessStageTbl.Clear();
-              pSalesProcessStageTbl.Process_Id = bdj.Process_Id;
-              pSalesProcessStageTbl.Process_Number = bdj.Process_Number;
+              pSalesProcessStageTbl.Process_Id = m_opportunity.Process_Id;
+              pSalesProcessStageTbl.Process_Number = m_opportunity.Process_Number;
               if(pSalesProcessStageTbl.Select((int)ESelectType.First))
               {
                 do
@@ -297,24 +297,24 @@ namespace Valraria.Data
             }
 
           }
-          bdj.Process_Id = strOriginalSalesProcessId;
-          bdj.Process_Number = iOriginalSalesProcessNumber;
-          bdj.Current_Stage_Id = strOriginalSalesStageId;
-          bdj.Current_Stage_Number = iOriginalSalesStageNumber;
+          m_opportunity.Process_Id = strOriginalSalesProcessId;
+          m_opportunity.Process_Number = iOriginalSalesProcessNumber;
+          m_opportunity.Current_Stage_Id = strOriginalSalesStageId;
+          m_opportunity.Current_Stage_Number = iOriginalSalesStageNumber;
           // The stage change date is always stamped with the current time, even when the stage did
           // not change.
-          bdj.Current_Stage_Change_Date = dtNow.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
-          bdj.Probability_Closing = iOriginalSalesStageProbabilityClose;
+          m_opportunity.Current_Stage_Change_Date = dtNow.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
+          m_opportunity.Probability_Closing = iOriginalSalesStageProbabilityClose;
 
           // The row is written before the stage-changed interaction is created and before the
           // formula user-defined fields are recalculated, so both of those see the new process and
           // stage.
-          bdj.Update();
+          m_opportunity.Update();
 
           if (bDirty)
             CreateInteractionForStageChanged(pOpportunity, (int)EStatusIntChangeType.Auto);
 
-          UdfAccess udfAccess = new UdfAccess(m_MxConfigAccess, m_sPartitionName);
+          UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
           udfAccess.CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
         }
         else
@@ -338,9 +338,9 @@ namespace Valraria.Data
       ISalesProcessTbl pSalesProcessTbl = null;
 
       if (pSalesProcessTbl == null)
-        pSalesProcessTbl = m_MxConfigAccess.CreateObject(ConfigCompanyName.SalesProcessTbl, m_sPartitionName) as ISalesProcessTbl;
+        pSalesProcessTbl = m_pMaHost.CreateObject(ConfigCompanyName.SalesProcessTbl, m_sLoginString) as ISalesProcessTbl;
 
-      ISalesProcessStageTbl pSalesProcessStageTbl = m_MxConfigAccess.CreateObject(ConfigCompanyName.SalesProcessStageTbl, m_sPartitionName) as ISalesProcessStageTbl;
+      ISalesProcessStageTbl pSalesProcessStageTbl = m_pMaHost.CreateObject(ConfigCompanyName.SalesProcessStageTbl, m_sLoginString) as ISalesProcessStageTbl;
 
       try
       {
@@ -368,16 +368,16 @@ namespace Valraria.Data
           pSalesProcessTbl.EndSelect();
 
           // Reset current sales process information.
-          bdj.Clear();
-          pOpportunity.WriteToDbForPrimaryKeyOnly(ref bdj);
-          if (bdj.Select((int)ESelectType.Exact))
+          m_opportunity.Clear();
+          pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
+          if (m_opportunity.Select((int)ESelectType.Exact))
           {
-            if (!String.IsNullOrEmpty(bdj.Process_Id))
+            if (!String.IsNullOrEmpty(m_opportunity.Process_Id))
             {
               // Ensure that no previous sales process definition is left over.
               pSalesProcessTbl.Clear();
-              pSalesProcessTbl.Process_Id = bdj.Process_Id;
-              pSalesProcessTbl.Process_Number = bdj.Process_Number;
+              pSalesProcessTbl.Process_Id = m_opportunity.Process_Id;
+              pSalesProcessTbl.Process_Number = m_opportunity.Process_Number;
               if (pSalesProcessTbl.Select((int)ESelectType.First))
               {
                 do
@@ -389,8 +389,8 @@ namespace Valraria.Data
 
               // Ensure that no previous sales stages are left over.
               pSalesProcessStageTbl.Clear();
-              pSalesProcessStageTbl.Process_Id = bdj.Process_Id;
-              pSalesProcessStageTbl.Process_Number = bdj.Process_Number;
+              pSalesProcessStageTbl.Process_Id = m_opportunity.Process_Id;
+              pSalesProcessStageTbl.Process_Number = m_opportunity.Process_Number;
               if (pSalesProcessStageTbl.Select((int)ESelectType.First))
               {
                 do
@@ -464,26 +464,26 @@ namespace Valraria.Data
               }
             }
 
-            bdj.Process_Id = strNewSalesProcessId;
-            bdj.Process_Number = iNewSalesProcessNumber;
+            m_opportunity.Process_Id = strNewSalesProcessId;
+            m_opportunity.Process_Number = iNewSalesProcessNumber;
             // Stage id and number are taken over unchanged from the source. They refer to stages,
             // and those stage values are duplicated into the new copy.
-            bdj.Current_Stage_Id = pSourceOpportunity.CurrentStageId;
-            bdj.Current_Stage_Number = pSourceOpportunity.CurrentStageNumber;
+            m_opportunity.Current_Stage_Id = pSourceOpportunity.CurrentStageId;
+            m_opportunity.Current_Stage_Number = pSourceOpportunity.CurrentStageNumber;
             int nProbabilityClosing = pSourceOpportunity.ProbabilityClosing.m_iValue;
-            bdj.Probability_Closing = nProbabilityClosing;
+            m_opportunity.Probability_Closing = nProbabilityClosing;
             // This is local time, unlike the UTC time written by UpdateSalesProcess and
             // UpdateSalesStage. UpdateSalesStage later subtracts it from UTC now.
             DateTime dtNow = DateTime.Now;
-            bdj.Current_Stage_Change_Date = dtNow.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
-            bdj.Update();
+            m_opportunity.Current_Stage_Change_Date = dtNow.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
+            m_opportunity.Update();
           }
           else
           {
             throw new MxFindObjectException();
           }
 
-          UdfAccess udfAccess = new UdfAccess(m_MxConfigAccess, m_sPartitionName);
+          UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
           udfAccess.CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
         }
         else
@@ -502,7 +502,7 @@ namespace Valraria.Data
 
     public void UpdateSalesStage(Opportunity pOpportunity, string sSalesStageKey)
     {
-      ISalesProcessStageTbl pSalesProcessStageTbl = m_MxConfigAccess.CreateObject(ConfigCompanyName.SalesProcessStageTbl, m_sPartitionName) as ISalesProcessStageTbl;
+      ISalesProcessStageTbl pSalesProcessStageTbl = m_pMaHost.CreateObject(ConfigCompanyName.SalesProcessStageTbl, m_sLoginString) as ISalesProcessStageTbl;
       ResourceManager pResourceManager = new ResourceManager(ResourceNames.FennoRex, GetType().Assembly);
       DateTime dtNow = GetCurrentUtcTimeAsDateTime();
       bool bDirty = false;
@@ -515,17 +515,17 @@ namespace Valraria.Data
 
       try
       {
-        bdj.Clear();
-        pOpportunity.WriteToDbForPrimaryKeyOnly(ref bdj);
+        m_opportunity.Clear();
+        pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
 
-        if(bdj.Select((int)ESelectType.Exact))
+        if(m_opportunity.Select((int)ESelectType.Exact))
         {
           // Opportunities whose id starts with "~" skip all elapsed-day tracking below.
-          bool bWinOpp = bdj.Opp_Id.StartsWith("~");
+          bool bWinOpp = m_opportunity.Opp_Id.StartsWith("~");
 
           // An opportunity with no process assigned is left alone without any error, while an
           // unknown stage key on an assigned process throws.
-          if(!String.IsNullOrEmpty(bdj.Process_Id))
+          if(!String.IsNullOrEmpty(m_opportunity.Process_Id))
           {
             string strOpportunityCurrentStageId = null;
             string strOpportunityCurrentStageDescription = null;
@@ -536,12 +536,12 @@ namespace Valraria.Data
             double dElapsed = 0.0;
 
             pSalesProcessStageTbl.Clear();
-            pSalesProcessStageTbl.Process_Id = bdj.Process_Id;
-            pSalesProcessStageTbl.Process_Number = bdj.Process_Number;
+            pSalesProcessStageTbl.Process_Id = m_opportunity.Process_Id;
+            pSalesProcessStageTbl.Process_Number = m_opportunity.Process_Number;
             if(pSalesProcessStageTbl.Select((int)ESelectType.First))
             {
-              strOpportunityCurrentStageId = bdj.Current_Stage_Id;
-              int nCurrentStageNumber = bdj.Current_Stage_Number;
+              strOpportunityCurrentStageId = m_opportunity.Current_Stage_Id;
+              int nCurrentStageNumber = m_opportunity.Current_Stage_Number;
 
               do
               {
@@ -556,7 +556,7 @@ namespace Valraria.Data
                   nOpportunityNewStageProbabilityClose = pSalesProcessStageTbl.Probability_Close;
                   // Elapsed days are only tracked for open opportunities whose id does not start
                   // with "~". Closed ones and "~" ones keep their stage rows unchanged.
-                  if (!bWinOpp && (bdj.Status < (int)EOopportunityStatus.Closed))
+                  if (!bWinOpp && (m_opportunity.Status < (int)EOopportunityStatus.Closed))
                   {
                     // The stage being moved to keeps the days it had already built up. They are
                     // used below to backdate the stage change date, so time spent in a stage
@@ -566,9 +566,9 @@ namespace Valraria.Data
                     pSalesProcessStageTbl.Update();
                   }
                 }
-                else if (pSalesProcessStageTbl.Stage_Id == bdj.Current_Stage_Id && pSalesProcessStageTbl.Stage_Number == bdj.Current_Stage_Number)
+                else if (pSalesProcessStageTbl.Stage_Id == m_opportunity.Current_Stage_Id && pSalesProcessStageTbl.Stage_Number == m_opportunity.Current_Stage_Number)
                 {
-                  if (!bWinOpp && (bdj.Status < (int)EOopportunityStatus.Closed))
+                  if (!bWinOpp && (m_opportunity.Status < (int)EOopportunityStatus.Closed))
                   {
                     double dDays = 0.0;
                     try
@@ -576,7 +576,7 @@ namespace Valraria.Data
                       // If the stored change date cannot be parsed, the exception is swallowed and
                       // dDays stays 0.0. The stage being left then records zero elapsed days
                       // instead of aborting the whole stage change.
-                      DateTime justNow = DateTime.Parse(bdj.Current_Stage_Change_Date, CultureInfo.InvariantCulture);
+                      DateTime justNow = DateTime.Parse(m_opportunity.Current_Stage_Change_Date, CultureInfo.InvariantCulture);
                       // dtNow is UTC, so this difference is only correct if the stored change date
                       // was also written in UTC. The writers in this class use
                       // GetCurrentUtcTimeAsDateTime, except CopySalesProcess, which uses local
@@ -608,24 +608,24 @@ namespace Valraria.Data
                 bDirty = true;
               }
 
-              bdj.Current_Stage_Id = strOpportunityNewStageId;
-              bdj.Current_Stage_Number = nOpportunityNewStageNumber;
-              bdj.Probability_Closing = nOpportunityNewStageProbabilityClose;
+              m_opportunity.Current_Stage_Id = strOpportunityNewStageId;
+              m_opportunity.Current_Stage_Number = nOpportunityNewStageNumber;
+              m_opportunity.Probability_Closing = nOpportunityNewStageProbabilityClose;
 
-              if (!bWinOpp && (bdj.Status < (int)EOopportunityStatus.Closed))
+              if (!bWinOpp && (m_opportunity.Status < (int)EOopportunityStatus.Closed))
               {
                 // Backdating by the saved elapsed days makes the age of the stage continue from
                 // where it left off. For example, with 3.5 saved days and now at 12:00 on day 10,
                 // the change date becomes 00:00 on day 7.
                 DateTime updatedDate = dtNow.AddDays(-dElapsed);
-                bdj.Current_Stage_Change_Date = updatedDate.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
+                m_opportunity.Current_Stage_Change_Date = updatedDate.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
               }
 
-              bdj.Update();
+              m_opportunity.Update();
               if(bDirty)
                 CreateInteractionForStageChanged(pOpportunity, (int)EStatusIntChangeType.Auto);
 
-              UdfAccess udfAccess = new UdfAccess(m_MxConfigAccess, m_sPartitionName);
+              UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
               udfAccess.CalculateAffectedFormulaUDFs(pOpportunity.Key, new ArrayList());
             }
             else
@@ -659,23 +659,23 @@ namespace Valraria.Data
         if(!bIsOpportunityKey)
           throw new MxKeyTypeException(sKey);
 
-        bdj.Clear();
+        m_opportunity.Clear();
         // The key is checked and the row is read before the delete event is written, so a missing
         // opportunity produces neither an event nor a delete.
-        Opportunity.InitPrimaryKeyFields(ref bdj, sKey);
-        if(bdj.Select((int)ESelectType.Exact))
+        Opportunity.InitPrimaryKeyFields(ref m_opportunity, sKey);
+        if(m_opportunity.Select((int)ESelectType.Exact))
         {
           // Both security checks run before the deleted event is written, so a refused delete
           // leaves no event behind.
           DoSecurityForOppKey();
           Opportunity oOpportunity = new Opportunity();
-          oOpportunity.ReadFromDb(bdj);
+          oOpportunity.ReadFromDb(m_opportunity);
           DoSecurityForPreUpdatedOpp(oOpportunity);
           string strEmpty = "";
           // The event is written before the row is deleted. If the delete then fails, the event
           // remains and MxMaAccessDeleteException is thrown.
           WriteDeletedEvent(WriteEventObject.Opportunity, oOpportunity, strEmpty, strEmpty, null, strEmpty, m_eCultureToUseForDbWrites, true);
-          if(!bdj.Delete())
+          if(!m_opportunity.Delete())
             throw new MxMaAccessDeleteException();
         }
         else
@@ -696,16 +696,16 @@ namespace Valraria.Data
       DoSecurityForPreUpdatedOpp(pOpportunity);
       try
       {
-        bdj.Clear();
-        pOpportunity.WriteToDbForPrimaryKeyOnly(ref bdj);
+        m_opportunity.Clear();
+        pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
 
-        if(bdj.Select((int)ESelectType.Exact))
+        if(m_opportunity.Select((int)ESelectType.Exact))
         {
           DoSecurityForOppKey();
           string strEmpty = "";
           WriteDeletedEvent(WriteEventObject.Opportunity, pOpportunity, strEmpty, strEmpty, null, strEmpty, m_eCultureToUseForDbWrites, true);
 
-          if(!bdj.Delete())
+          if(!m_opportunity.Delete())
             throw new MxMaAccessDeleteException();
         }
         else
@@ -742,7 +742,7 @@ namespace Valraria.Data
           if (9215 < sText.Length)
             sText = sText.Substring(0, 9212) + "...";
 
-          NoteAccess noteDataAccess = new NoteAccess(m_MxConfigAccess, m_sPartitionName);
+          NoteAccess noteDataAccess = new NoteAccess(m_pMaHost, m_sLoginString);
           noteDataAccess.m_eCultureToUseForDbWrites = m_eCultureToUseForDbWrites;
 
           string strDate = dtnow.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
@@ -817,7 +817,7 @@ namespace Valraria.Data
         throw new MxKeyTypeException(sUserKey);
 
       DefaultOpportunityEntry oOpportunityEntry = new DefaultOpportunityEntry();
-      oOpportunityEntry.ReadFromDb(m_MxConfigAccess, m_sPartitionName, fieldNamesResource);
+      oOpportunityEntry.ReadFromDb(m_pMaHost, m_sLoginString, fieldNamesResource);
 
       try
       {
@@ -826,9 +826,9 @@ namespace Valraria.Data
         string strOppSearcher = OppUpdId + (userUserKey.Value.ToUpper());     //Add clone indicator to the front
 
         bool bOK;
-        bdl.Clear();
-        bdl.Opp_Id = strOppSearcher;
-        bOK = bdl.Select((int)ESelectType.First);
+        m_oppSearcher.Clear();
+        m_oppSearcher.Opp_Id = strOppSearcher;
+        bOK = m_oppSearcher.Select((int)ESelectType.First);
         if(!bOK)
         {
           // The logged on user may not have a personalized OPP; try for an Update Default / System OPP
@@ -836,14 +836,14 @@ namespace Valraria.Data
           if(bOK)
           {
             // Yes, there is an Update Default OPP in the OPP File...
-            bdl.Clear();
-            bdl.Opp_Id = strOppSearcher;
-            bOK = bdl.Select((int)ESelectType.First);
+            m_oppSearcher.Clear();
+            m_oppSearcher.Opp_Id = strOppSearcher;
+            bOK = m_oppSearcher.Select((int)ESelectType.First);
           }
         }
         if(bOK)
         {
-          oOpportunityEntry.ReadFromDb(bdl, bEditOppDefaultEntry);
+          oOpportunityEntry.ReadFromDb(m_oppSearcher, bEditOppDefaultEntry);
           // The base currency is only filled in when reading for display, not for editing. An
           // editor therefore still sees an empty currency, and saving keeps it empty.
           if(!bEditOppDefaultEntry)
@@ -857,13 +857,13 @@ namespace Valraria.Data
               oOpportunityEntry.RevenueCurrencyKey.m_sValue = sApplicationBaseCurrencyKey;
             }
           }
-          bdl.EndSelect();
+          m_oppSearcher.EndSelect();
 
           // A list of monitoring users is only built for the Others notify flag, and it replaces
           // any previous list.
           if (oOpportunityEntry.NotifyFlag.m_iValue == (int)ENotifyFlag.Others)
           {
-            UserAccess oUserAccess = new UserAccess(m_MxConfigAccess, m_sPartitionName);
+            UserAccess oUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
 
             UserList userList = oUserAccess.ReadOppMonitoringUserList(oOpportunityEntry);
 
@@ -879,10 +879,10 @@ namespace Valraria.Data
         else
         {
           // Not an error if user's clone record doesn't exist yet.
-          int nCode = bdl.GetLastEventCode();
+          int nCode = m_oppSearcher.GetLastEventCode();
           if((int) EEventCode.NotFound != nCode)
           {
-            string strError = bdl.GetLastEventDesc();
+            string strError = m_oppSearcher.GetLastEventDesc();
             throw new MxMaAccessReadException(strError);
           }
         }
@@ -990,17 +990,17 @@ namespace Valraria.Data
       string key = "";
       try
       {
-        bdj.Clear();
+        m_opportunity.Clear();
         // The 64-bit ids are converted as unsigned 32-bit values and then reinterpreted as int.
         // For example, 4294967295 becomes -1. Values outside 0 to 4294967295 throw
         // OverflowException, which is caught below and returns an empty string.
-        bdj.Data_Machine_Id = unchecked((int)Convert.ToUInt32(dataMachineId));
-        bdj.Sequence_Number = unchecked((int)Convert.ToUInt32(sequenceNumber));
-        if (bdj.Select((int)ESelectType.Exact))
+        m_opportunity.Data_Machine_Id = unchecked((int)Convert.ToUInt32(dataMachineId));
+        m_opportunity.Sequence_Number = unchecked((int)Convert.ToUInt32(sequenceNumber));
+        if (m_opportunity.Select((int)ESelectType.Exact))
         {
           MxKey oppKey = new MxKey();
           oppKey.ObjectName = MxObject.Opportunity;
-          oppKey.Value = bdj.Opp_Id + MxKey.DivString + MxKey.OppString;
+          oppKey.Value = m_opportunity.Opp_Id + MxKey.DivString + MxKey.OppString;
           key = oppKey.ToString();
         }
         else
@@ -1017,7 +1017,7 @@ namespace Valraria.Data
 
     public string GetSearchStringForMeciSyncIds(string deviceId, ArrayList deviceRecordIds)
     {
-      AbEntryAccess pExternalRefAccess = new AbEntryAccess(m_MxConfigAccess, m_sPartitionName);
+      AbEntryAccess pExternalRefAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 
       return pExternalRefAccess.GetSearchStringForMeciSyncIds(deviceId, ConfigCompanyName.OpportunityTbl, deviceRecordIds);
     }
@@ -1034,7 +1034,7 @@ namespace Valraria.Data
     /// </remarks>
     public AbEntryList ReadPartnerList(string sParentKey, ref Hashtable arrDescriptions)
     {
-      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_MxConfigAccess, m_sPartitionName);
+      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_pMaHost, m_sLoginString);
       // Passing OpportunityPartnerLinkFlag limits the links to those of opportunities.
       return pAbAccessExternal.ReadPartnerList(sParentKey, OpportunityPartnerLinkFlag, ref arrDescriptions);
     }
@@ -1063,7 +1063,7 @@ namespace Valraria.Data
     /// <param name="bReplace">Whether an existing link is replaced.</param>
     public void AddPartnerLink(string pParentKey, string sPartnerKey, bool bReplace, string sDescription)
     {
-      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_MxConfigAccess, m_sPartitionName); 
+      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_pMaHost, m_sLoginString); 
       pAbAccessExternal.AddPartnerLink(pParentKey, sPartnerKey, bReplace, OpportunityPartnerLinkFlag, sDescription);
     }
 
@@ -1071,11 +1071,11 @@ namespace Valraria.Data
     {
       // Owner address book and owner user are set on the caller's object before linking, even when
       // linking fails.
-      pOpportunity.OwnerAddressBook = AddressBookMaster.GetCurrentAddressBook(m_MxConfigAccess, m_sPartitionName);
+      pOpportunity.OwnerAddressBook = AddressBookMaster.GetCurrentAddressBook(m_pMaHost, m_sLoginString);
 
       pOpportunity.OwnerAddressBookUserId = GetCurrentUserKey();
 
-      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_MxConfigAccess, m_sPartitionName);
+      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_pMaHost, m_sLoginString);
       string sKey = pOpportunity.m_key.ToString();
       // An audit entry is written only if AddPartnerLink reports success.
       if(pAbAccessExternal.AddPartnerLink(sKey, sPartnerKey, bReplace, OpportunityPartnerLinkFlag, sDescription))

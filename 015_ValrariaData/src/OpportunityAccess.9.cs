@@ -31,7 +31,7 @@ namespace Valraria.Data
         // partner identified by the sPartnerKey argument.
         public void DeletePartnerLink(string pParentKey, string sPartnerKey)
         {
-            AbEntryAccess ac = new AbEntryAccess(session, user);
+            AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             ac.DeleteLink(pParentKey, sPartnerKey, (int)OppLinkType.CPASS_LINK_TYPE_PARTNER);
         }
 
@@ -42,10 +42,10 @@ namespace Valraria.Data
             // The owner address book and its user id are set on the opportunity before the event
             // text is built, which suggests the event check uses them.
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
-            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(session, user);
+            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(m_pMaHost, m_sLoginString);
             pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
 
-            AbEntryAccess ac = new AbEntryAccess(session, user);
+            AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             // The event check runs before the link is deleted, so it runs even when the delete
             // then finds no link.
             oppResouceStringCheck(pOpportunity, sPartnerKey, pOpportunity.GetEventDescForOpp(rm, "OppPartnerLinkUnlink"));
@@ -113,18 +113,18 @@ namespace Valraria.Data
             {
                 // The shared bdm object keeps filters from earlier calls, so it is cleared both
                 // before the search is set up and after it ends.
-                bdm.Clear();
+                m_oppLink.Clear();
 
-                bdm.SetEnumValue("opp_link_type", "O2S_LINK_TYPE");
-                bdm.Opp_Id = opportKey.Value1;
+                m_oppLink.SetEnumValue("opp_link_type", "O2S_LINK_TYPE");
+                m_oppLink.Opp_Id = opportKey.Value1;
                 // Finding one matching row is enough, so only the first row is selected and the
                 // cursor is closed at once.
-                if (bdm.Select(0))
+                if (m_oppLink.Select(0))
                 {
                     bRet = true;
-                    bdm.EndSelect();
+                    m_oppLink.EndSelect();
                 }
-                bdm.Clear();
+                m_oppLink.Clear();
             }
             catch (Exception)
             {
@@ -138,7 +138,7 @@ namespace Valraria.Data
         public OptionList ReadLibraryOpportunityStrategyList([MarshalAs(UnmanagedType.U1)] bool bWithSteps, [MarshalAs(UnmanagedType.U1)] bool bWithoutSteps)
         {
             OptionList optList = new OptionList();
-            OptionAccess optAccess = new OptionAccess(session, user);
+            OptionAccess optAccess = new OptionAccess(m_pMaHost, m_sLoginString);
 
             int iStatusType;
             // The two flags map to a status type for the option list: both set gives 0, only
@@ -163,7 +163,7 @@ namespace Valraria.Data
         // of any description contained in the AbEntry objects returned in AbEntryList.
         public AbEntryList ReadCompetitorList(string sParentKey, ref Hashtable arrDescriptions)
         {
-            return ((new AbEntryAccess(session, user)).ReadLinkedList(sParentKey, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, ref arrDescriptions));
+            return ((new AbEntryAccess(m_pMaHost, m_sLoginString)).ReadLinkedList(sParentKey, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, ref arrDescriptions));
         }
 
         // Returns the list of competitors for the the specified opportunity.
@@ -179,7 +179,7 @@ namespace Valraria.Data
         // The competitor is the second argument
         public void AddCompetitorLink(string pParentKey, string sCompetitorKey, [MarshalAs(UnmanagedType.U1)] bool bReplace, string sDescription)
         {
-            AbEntryAccess ac = new AbEntryAccess(session, user);
+            AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             ac.AddLink(pParentKey, sCompetitorKey, bReplace, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, sDescription);
         }
 
@@ -191,10 +191,10 @@ namespace Valraria.Data
             // The owner address book and its user id are set on the opportunity before the event
             // text is built, the same as in the partner delete.
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
-            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(session, user);
+            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(m_pMaHost, m_sLoginString);
             pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
 
-            AbEntryAccess ac = new AbEntryAccess(session, user);
+            AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
 
             // The event check runs only when AddLink returns true, so a failed or unchanged link
             // records nothing.
@@ -221,7 +221,7 @@ namespace Valraria.Data
         // competitor identified by the sCompetitorKey argument.
         public void DeleteCompetitorLink(string pParentKey, string sCompetitorKey)
         {
-            AbEntryAccess ac = new AbEntryAccess(session, user);
+            AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             ac.DeleteLink(pParentKey, sCompetitorKey, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR);
         }
 
@@ -230,10 +230,10 @@ namespace Valraria.Data
         public void DeleteCompetitorLink(Opportunity pOpportunity, string sCompetitorKey)
         {
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
-            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(session, user);
+            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(m_pMaHost, m_sLoginString);
             pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
 
-            AbEntryAccess ac = new AbEntryAccess(session, user);
+            AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             // The event check runs before the delete, so it runs even when the link does not
             // exist.
             oppResouceStringCheck(pOpportunity, sCompetitorKey, pOpportunity.GetEventDescForOpp(rm, "OppCompetitorLinkUnlink"));
@@ -280,7 +280,7 @@ namespace Valraria.Data
         {
             string stageName = null;
 
-            IOppRating pRating = session.CreateObject( "MAOppRating.OppRating", user ) as BridaTix.IOppRating;
+            IOppRating pRating = m_pMaHost.CreateObject( "MAOppRating.OppRating", m_sLoginString ) as BridaTix.IOppRating;
             pRating.Clear();
 
             pRating.Type = ( int )OppRatingType.OPP_RATING;
@@ -300,7 +300,7 @@ namespace Valraria.Data
             }
 
             // The COM object is released on both paths. Null is returned when no stage matches.
-            MxAccess.DisposeCOMObject( pRating );
+            MxAccess.ReleaseComObject( pRating );
 
             return ( stageName );
         }
@@ -310,7 +310,7 @@ namespace Valraria.Data
 
         public string ReadReasonNameFromId( int reasonId )
         {
-            IOppRating pReason = session.CreateObject( "MAOppRating.OppRating", user ) as BridaTix.IOppRating;
+            IOppRating pReason = m_pMaHost.CreateObject( "MAOppRating.OppRating", m_sLoginString ) as BridaTix.IOppRating;
 			string reasonName = null;
  
 			pReason.Clear();
@@ -330,7 +330,7 @@ namespace Valraria.Data
                   pReason.EndSelect();
               }
 
-              MxAccess.DisposeCOMObject( pReason );
+              MxAccess.ReleaseComObject( pReason );
 			  return ( reasonName );
         }
 
@@ -348,16 +348,16 @@ namespace Valraria.Data
 
             // The shared bdl object is cleared before and after the search, so leftover filters
             // neither affect this search nor carry into later calls.
-            this.bdl.Clear();
+            this.m_oppSearcher.Clear();
 
             int iStrategyId = -1;
-            this.bdl.Opp_Id = opportKey.Value1;
-            if (this.bdl.Select(0))
+            this.m_oppSearcher.Opp_Id = opportKey.Value1;
+            if (this.m_oppSearcher.Select(0))
             {
-                iStrategyId = this.bdl.Strategy_Id;
-                this.bdl.EndSelect();
+                iStrategyId = this.m_oppSearcher.Strategy_Id;
+                this.m_oppSearcher.EndSelect();
             }
-            this.bdl.Clear();
+            this.m_oppSearcher.Clear();
 
             // Reaching this point without a strategy id of 1 or more, whether because no row was
             // found or the stored id is below 1, is reported as the opportunity not using a
@@ -365,7 +365,7 @@ namespace Valraria.Data
             if (iStrategyId < 1)
                 throw new MxOpportunityUsingStrategyException();
 
-            IStrategy pStrategyIntf = session.CreateObject( "MAStrategy.Strategy", user) as BridaTix.IStrategy;
+            IStrategy pStrategyIntf = m_pMaHost.CreateObject( "MAStrategy.Strategy", m_sLoginString) as BridaTix.IStrategy;
             pStrategyIntf.Strat_Type = ( int )StrategyType.STRATEGYTYPE_LIBRARY;
             pStrategyIntf.Strategy_Id = iStrategyId;
             if (pStrategyIntf.Select(0))
@@ -375,7 +375,7 @@ namespace Valraria.Data
                 pStrategyIntf.Clear();
                 // The strategy COM object is released here, before the lists are read, and only on
                 // this path. On the failure path it is not released before the throw.
-                MxAccess.DisposeCOMObject( pStrategyIntf );
+                MxAccess.ReleaseComObject( pStrategyIntf );
 
                 pOppStrategy.SuccessFactors = this.ReadOpportunitySuccessFactorList(pOppStrategy.m_key.ToString(), sOpportunityKey);
                 pOppStrategy.Roles = ReadOpportunityRoleList(pOppStrategy.m_key.ToString(), sOpportunityKey);
@@ -416,7 +416,7 @@ namespace Valraria.Data
             if (!strategyKey.IsForObject("strategy"))
                 throw new MxKeyTypeException(sStrategyKey);
 
-            IStrategy pStrategyIntf = session.CreateObject( "MAStrategy.Strategy", user) as BridaTix.IStrategy;
+            IStrategy pStrategyIntf = m_pMaHost.CreateObject( "MAStrategy.Strategy", m_sLoginString) as BridaTix.IStrategy;
             pStrategyIntf.Strat_Type = ( int )StrategyType.STRATEGYTYPE_LIBRARY;
             // A strategy key that is not a decimal integer makes Int32.Parse throw here, before
             // any lookup.
@@ -426,7 +426,7 @@ namespace Valraria.Data
                 pOppStrategy.ReadFromMaAccess(pStrategyIntf);
                 pStrategyIntf.EndSelect();
                 pStrategyIntf.Clear();
-                MxAccess.DisposeCOMObject( pStrategyIntf );
+                MxAccess.ReleaseComObject( pStrategyIntf );
 
                 pOppStrategy.SuccessFactors = this.ReadLibraryOpportunitySuccessFactorList(pOppStrategy.m_key.ToString());
                 pOppStrategy.Roles = ReadLibraryOpportunityRoleList(pOppStrategy.m_key.ToString());
@@ -450,7 +450,7 @@ namespace Valraria.Data
         public OptionList GetReasonListForStatus( int status )
         {
             OptionList reasonList = new OptionList();
-            OptionAccess optAccess = new OptionAccess( session, user );
+            OptionAccess optAccess = new OptionAccess( m_pMaHost, m_sLoginString );
 
             string sVariable = "step_id";
 
@@ -499,7 +499,7 @@ namespace Valraria.Data
             {
                 case 10:   // win
 
-                    pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                    pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
                     pIntf.Clear();
                     pIntf.Type = StatusId;
                     pIntf.SetSortOrder("order_id");
@@ -515,12 +515,12 @@ namespace Valraria.Data
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
                     }
-                    MxAccess.DisposeCOMObject( pIntf );
+                    MxAccess.ReleaseComObject( pIntf );
                     break;
 
                 case 11:   // lose
 
-                    pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                    pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
                     pIntf.Clear();
                     pIntf.Type = StatusId;
                     pIntf.SetSortOrder("order_id");
@@ -534,12 +534,12 @@ namespace Valraria.Data
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
                     }
-                    MxAccess.DisposeCOMObject( pIntf );
+                    MxAccess.ReleaseComObject( pIntf );
                     break;
 
                 case 12:    // inactive
 
-                    pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                    pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
                     pIntf.Clear();
                     pIntf.Type = StatusId;
                     pIntf.SetSortOrder("order_id");
@@ -553,12 +553,12 @@ namespace Valraria.Data
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
                     }
-                    MxAccess.DisposeCOMObject( pIntf );
+                    MxAccess.ReleaseComObject( pIntf );
                     break;
 
                 case 16:   // dormant
 
-                    pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                    pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
                     pIntf.Clear();
                     pIntf.Type = StatusId;
                     pIntf.SetSortOrder("order_id");
@@ -572,7 +572,7 @@ namespace Valraria.Data
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
                     }
-                    MxAccess.DisposeCOMObject( pIntf );
+                    MxAccess.ReleaseComObject( pIntf );
                     break;
 
                 default   :
@@ -591,7 +591,7 @@ namespace Valraria.Data
         {   
             if ( null != pReason )
             {
-                IOMSObject pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                IOMSObject pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
 
                 pIntf.Clear();
                 bool bDummy = false;
@@ -611,7 +611,7 @@ namespace Valraria.Data
                 }
                 pIntf.Clear();
 
-                MxAccess.DisposeCOMObject( pIntf );
+                MxAccess.ReleaseComObject( pIntf );
             }
         }
 
@@ -622,7 +622,7 @@ namespace Valraria.Data
         {
             if ( null != pReason )
             {
-                IOMSObject pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                IOMSObject pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
 
                 // clear the status type and get the value reason id
                 // and try to select it
@@ -655,7 +655,7 @@ namespace Valraria.Data
                 }
                 pIntf.Clear();
 
-                MxAccess.DisposeCOMObject( pIntf );
+                MxAccess.ReleaseComObject( pIntf );
             }
         }
 
@@ -672,7 +672,7 @@ namespace Valraria.Data
                     return;
                 }
 
-                IOMSObject pIntf = session.CreateObject( "MAOMSObject.OMSObject", user) as BridaTix.IOMSObject;
+                IOMSObject pIntf = m_pMaHost.CreateObject( "MAOMSObject.OMSObject", m_sLoginString) as BridaTix.IOMSObject;
 
                 pIntf.Clear();
                 pIntf.Rec_Type = 0;
@@ -703,7 +703,7 @@ namespace Valraria.Data
                 }
                 pIntf.Clear();
 
-                MxAccess.DisposeCOMObject( pIntf );
+                MxAccess.ReleaseComObject( pIntf );
             }
         }
 
@@ -724,17 +724,17 @@ namespace Valraria.Data
 
             // The shared bdj object is cleared before and after the search, so filters do not leak
             // between calls.
-            bdj.Clear();
+            m_opportunity.Clear();
 
-            bdj.Reason_Id = iReasonId;
+            m_opportunity.Reason_Id = iReasonId;
             bRet = false;
-            if ( bdj.Select(0) )
+            if ( m_opportunity.Select(0) )
             {
                 bRet = true;
-                bdj.EndSelect();
+                m_opportunity.EndSelect();
             }
 
-            bdj.Clear();
+            m_opportunity.Clear();
 
             return ( bRet );
         }
@@ -745,20 +745,20 @@ namespace Valraria.Data
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsCompletionReasonActive( OpportunityCompletionReason pReason )
         {
-            bdj.Clear();
+            m_opportunity.Clear();
 
             // pReason is not checked for null here. DeleteOpportunityCompletionReason checks it
             // before calling this method.
             int iReasonId = pReason.OpportunityCompletionReasonId.m_iValue;
-            bdj.Reason_Id = iReasonId;
+            m_opportunity.Reason_Id = iReasonId;
             bool bRet = false;
-            if ( bdj.Select( 0 ) )
+            if ( m_opportunity.Select( 0 ) )
             {
                 bRet = true;
-                bdj.EndSelect();
+                m_opportunity.EndSelect();
             }
 
-            bdj.Clear();
+            m_opportunity.Clear();
 
             return ( bRet );
         }
@@ -770,7 +770,7 @@ namespace Valraria.Data
         {
             OpportunityStageList respList = new OpportunityStageList();
 
-            IOppRating pIntf = session.CreateObject( "MAOppRating.OppRating", user) as BridaTix.IOppRating;
+            IOppRating pIntf = m_pMaHost.CreateObject( "MAOppRating.OppRating", m_sLoginString) as BridaTix.IOppRating;
             pIntf.Clear();
             pIntf.Type = ( int )OppRatingType.OPP_RATING;
             pIntf.SetSortOrder("order_id");
@@ -785,7 +785,7 @@ namespace Valraria.Data
                 } while ( pIntf.GetNext() );
                 pIntf.EndSelect();
             }
-            MxAccess.DisposeCOMObject( pIntf );
+            MxAccess.ReleaseComObject( pIntf );
 
             return respList;
         }
@@ -797,7 +797,7 @@ namespace Valraria.Data
         {   
             if ( null != pStage )
             {
-                IOppRating pIntf = session.CreateObject( "MAOppRating.OppRating", user) as BridaTix.IOppRating;
+                IOppRating pIntf = m_pMaHost.CreateObject( "MAOppRating.OppRating", m_sLoginString) as BridaTix.IOppRating;
 
                 pIntf.Clear();
                 bool bDummy = false;
@@ -813,7 +813,7 @@ namespace Valraria.Data
                 }
                 pIntf.Clear();
 
-                MxAccess.DisposeCOMObject( pIntf );
+                MxAccess.ReleaseComObject( pIntf );
             }
         }
 
@@ -824,7 +824,7 @@ namespace Valraria.Data
         {
             if ( null != pStage )
             {
-                IOppRating pIntf = session.CreateObject( "MAOppRating.OppRating", user) as BridaTix.IOppRating;
+                IOppRating pIntf = m_pMaHost.CreateObject( "MAOppRating.OppRating", m_sLoginString) as BridaTix.IOppRating;
 
                 // clear the status type and get the value stage id
                 // and try to select it
@@ -855,7 +855,7 @@ namespace Valraria.Data
                 }
                 pIntf.Clear();
 
-                MxAccess.DisposeCOMObject( pIntf );
+                MxAccess.ReleaseComObject( pIntf );
             }
         }
 
@@ -866,7 +866,7 @@ namespace Valraria.Data
         {
             if ( null != pStage )
             {
-                IOppRating pIntf = session.CreateObject( "MAOppRating.OppRating", user) as BridaTix.IOppRating;
+                IOppRating pIntf = m_pMaHost.CreateObject( "MAOppRating.OppRating", m_sLoginString) as BridaTix.IOppRating;
 
                 pIntf.Clear();
                 pIntf.Strat_Type = 0;
@@ -895,7 +895,7 @@ namespace Valraria.Data
                 }
                 pIntf.Clear();
 
-                MxAccess.DisposeCOMObject( pIntf );
+                MxAccess.ReleaseComObject( pIntf );
             }
         }
 
@@ -930,7 +930,7 @@ namespace Valraria.Data
                                            MxSearchString.MakeEQ( "config.task_code", 
                                                                    GetAddressBookUserId() ) );
 
-            ConfigSettingAccess aObjSet = new ConfigSettingAccess( session, user );
+            ConfigSettingAccess aObjSet = new ConfigSettingAccess( m_pMaHost, m_sLoginString );
             IEnumerator pListEnum = aObjSet.ReadList( sConfigSearch, 0 ).GetEnumerator();
             if ( pListEnum.MoveNext() )
             {
@@ -971,7 +971,7 @@ namespace Valraria.Data
                                            MxSearchString.MakeEQ( "config.task_code", 
                                                                    GetAddressBookUserId() ) );
 
-                ConfigSettingAccess aObjSet = new ConfigSettingAccess( session, user );
+                ConfigSettingAccess aObjSet = new ConfigSettingAccess( m_pMaHost, m_sLoginString );
                 ConfigSettingList pList = aObjSet.ReadList( sConfigSearch, 0 );
                 // Only the value part of the key is stored, and it must be an integer or
                 // Convert.ToInt32 throws.

@@ -96,8 +96,8 @@ namespace Valraria.Data
 			string defaultEntryKey = DefaultOpportunityEntry.GetDefaultEntryKey(GetLoggedInUserKey());
 			DateTime rightNow = ps();
 			string dateText = rightNow.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
-			NoteAccess noteAccess = new NoteAccess(nr, pn);
-			noteAccess.nq = nq;
+			NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
+			noteAccess.m_oObjectCulture = m_oObjectCulture;
 			try
 			{
 				Note note;
@@ -188,7 +188,7 @@ namespace Valraria.Data
 			)
 		{
 			Hashtable orders = new Hashtable();
-			BridaTix.IStrategyLink strategyLink = nr.CreateObject(ar.coe(66494), pn) as BridaTix.IStrategyLink;
+			BridaTix.IStrategyLink strategyLink = m_pMaHost.CreateObject(ar.coe(66494), m_sLoginString) as BridaTix.IStrategyLink;
 			strategyLink.Clear();
 			strategyLink.Type_Id = 3;
 			strategyLink.Strategy_Id = strategyId;
@@ -210,7 +210,7 @@ namespace Valraria.Data
 				}
 			}
 			strategyLink.Clear();
-			MxAccess.nv(strategyLink);
+			MxAccess.ReleaseComObject(strategyLink);
 			foreach(OpportunitySuccessFactor successFactor in successFactors)
 			{
 				if (orders.Contains(successFactor.OpportunitySuccessFactorId.ToString()))
@@ -237,7 +237,7 @@ namespace Valraria.Data
 			)
 		{
 			Hashtable orders = new Hashtable();
-			BridaTix.IStrategyLink strategyLink = nr.CreateObject(ar.coe(66494), pn) as BridaTix.IStrategyLink;
+			BridaTix.IStrategyLink strategyLink = m_pMaHost.CreateObject(ar.coe(66494), m_sLoginString) as BridaTix.IStrategyLink;
 			strategyLink.Clear();
 			strategyLink.Type_Id = 4;
 			strategyLink.Strategy_Id = strategyId;
@@ -256,7 +256,7 @@ namespace Valraria.Data
 				}
 			}
 			strategyLink.Clear();
-			MxAccess.nv(strategyLink);
+			MxAccess.ReleaseComObject(strategyLink);
 			foreach(OpportunityRole role in roles)
 			{
 				if (orders.Contains(role.OpportunityRoleId.ToString()))
@@ -279,7 +279,7 @@ namespace Valraria.Data
 			)
 		{
 			Hashtable orders = new Hashtable();
-			BridaTix.IStrategyLink strategyLink = nr.CreateObject(ar.coe(66494), pn) as BridaTix.IStrategyLink;
+			BridaTix.IStrategyLink strategyLink = m_pMaHost.CreateObject(ar.coe(66494), m_sLoginString) as BridaTix.IStrategyLink;
 			strategyLink.Clear();
 			strategyLink.Type_Id = 2;
 			strategyLink.Strategy_Id = strategyId;
@@ -298,7 +298,7 @@ namespace Valraria.Data
 				}
 			}
 			strategyLink.Clear();
-			MxAccess.nv(strategyLink);
+			MxAccess.ReleaseComObject(strategyLink);
 			foreach(OpportunityStep step in steps)
 			{
 				if (orders.Contains(step.OpportunityStepId.ToString()))
@@ -385,7 +385,7 @@ namespace Valraria.Data
 			)
 		{
 			SortedList linkedIds = new SortedList();
-			BridaTix.IStrategyLink strategyLink = nr.CreateObject(ar.coe(66494), pn) as BridaTix.IStrategyLink;
+			BridaTix.IStrategyLink strategyLink = m_pMaHost.CreateObject(ar.coe(66494), m_sLoginString) as BridaTix.IStrategyLink;
 			strategyLink.Clear();
 			strategyLink.Type_Id = typeId;
 			strategyLink.Strategy_Id = strategyId;
@@ -412,7 +412,7 @@ namespace Valraria.Data
 				}
 			}
 			strategyLink.Clear();
-			MxAccess.nv(strategyLink);
+			MxAccess.ReleaseComObject(strategyLink);
 			return linkedIds;
 		}
 		#endregion
@@ -438,7 +438,7 @@ namespace Valraria.Data
 			// returned without any weights applied.
 			if (0 < successFactorIds.Length)
 			{
-				successFactorObject = nr.CreateObject(ar.coe(66379), pn) as BridaTix.ISuccessFactor;
+				successFactorObject = m_pMaHost.CreateObject(ar.coe(66379), m_sLoginString) as BridaTix.ISuccessFactor;
 				successFactorObject.Rec_Type = 0;
 				successFactorObject.Type = 3;
 				successFactorObject.SetEnumValue(ar.coe(66393), successFactorIds);
@@ -446,7 +446,7 @@ namespace Valraria.Data
 				{
 					do {
 						OpportunitySuccessFactor successFactor = new OpportunitySuccessFactor();
-						successFactor.iv(nr, pn, fieldNamesResource);
+						successFactor.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 						// Only records that bde accepts are added, so the list can be shorter than
 						// the linked ids.
 						if (successFactor.bde(successFactorObject))
@@ -468,7 +468,7 @@ namespace Valraria.Data
 					}
 				}
 				successFactorObject.Clear();
-				MxAccess.nv(successFactorObject);
+				MxAccess.ReleaseComObject(successFactorObject);
 				ApplySuccessFactorWeights(ref successFactors, strategyId);
 			}
 			return successFactors;
@@ -497,7 +497,7 @@ namespace Valraria.Data
 			string roleIds = JoinValues(ReadRoleIds(strategyId));
 			if (0 < roleIds.Length)
 			{
-				roleObject = nr.CreateObject(ar.coe(89461), pn) as BridaTix.IOMSObject;
+				roleObject = m_pMaHost.CreateObject(ar.coe(89461), m_sLoginString) as BridaTix.IOMSObject;
 				roleObject.Rec_Type = 0;
 				roleObject.Type = 4;
 				roleObject.SetEnumValue(ar.coe(81921), roleIds);
@@ -505,7 +505,7 @@ namespace Valraria.Data
 				{
 					do {
 						OpportunityRole role = new OpportunityRole();
-						role.iv(nr, pn, fieldNamesResource);
+						role.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if (role.bcx(roleObject))
 						{
 							string roleKey = role.m_key.ToString();
@@ -527,7 +527,7 @@ namespace Valraria.Data
 					}
 				}
 				roleObject.Clear();
-				MxAccess.nv(roleObject);
+				MxAccess.ReleaseComObject(roleObject);
 				ApplyRoleWeights(ref roles, strategyId);
 			}
 			return roles;
@@ -556,7 +556,7 @@ namespace Valraria.Data
 			string stepIds = JoinValues(ReadStepIds(strategyId));
 			if (0 < stepIds.Length)
 			{
-				stepObject = nr.CreateObject(ar.coe(89461), pn) as BridaTix.IOMSObject;
+				stepObject = m_pMaHost.CreateObject(ar.coe(89461), m_sLoginString) as BridaTix.IOMSObject;
 				stepObject.Rec_Type = 0;
 				stepObject.Type = 2;
 				stepObject.SetEnumValue(ar.coe(81921), stepIds);
@@ -564,7 +564,7 @@ namespace Valraria.Data
 				{
 					do {
 						OpportunityStep step = new OpportunityStep();
-						step.iv(nr, pn, fieldNamesResource);
+						step.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if (step.bbw(stepObject))
 						{
 							string stepKey = step.m_key.ToString();
@@ -582,7 +582,7 @@ namespace Valraria.Data
 					}
 				}
 				stepObject.Clear();
-				MxAccess.nv(stepObject);
+				MxAccess.ReleaseComObject(stepObject);
 				// The order must run first. ApplyStepOrder sets each step's Order and
 				// ApplyStepStartDates sets its start date, and only then does Reorder sort the
 				// finished list.
@@ -618,7 +618,7 @@ namespace Valraria.Data
 			activityIds = JoinValues(ReadActivityIds(stepId));
 			if (0 < activityIds.Length)
 			{
-				activityObject = nr.CreateObject(ar.coe(89461), pn) as BridaTix.IOMSObject;
+				activityObject = m_pMaHost.CreateObject(ar.coe(89461), m_sLoginString) as BridaTix.IOMSObject;
 				activityObject.Rec_Type = 0;
 				activityObject.Type = 1;
 				activityObject.SetEnumValue(ar.coe(81921), activityIds);
@@ -626,7 +626,7 @@ namespace Valraria.Data
 				{
 					do {
 						activity = new OpportunityActivity();
-						activity.iv(nr, pn, fieldNamesResource);
+						activity.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if (activity.bbq(activityObject))
 						{
 							activities.Add(activity);
@@ -642,7 +642,7 @@ namespace Valraria.Data
 					}
 				}
 				activityObject.Clear();
-				MxAccess.nv(activityObject);
+				MxAccess.ReleaseComObject(activityObject);
 			}
 			return activities;
 		}
@@ -719,7 +719,7 @@ namespace Valraria.Data
 			}
 			if (0 < standingIds.Length)
 			{
-				standingObject = nr.CreateObject(ar.coe(89461), pn) as BridaTix.IOMSObject;
+				standingObject = m_pMaHost.CreateObject(ar.coe(89461), m_sLoginString) as BridaTix.IOMSObject;
 				standingObject.Rec_Type = 0;
 				standingObject.Type = standingType;
 				standingObject.SetEnumValue(ar.coe(81921), standingIds);
@@ -727,7 +727,7 @@ namespace Valraria.Data
 				{
 					do {
 						standing = new OpportunityStanding();
-						standing.iv(nr, pn, fieldNamesResource);
+						standing.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if (standing.bcr(standingObject))
 						{
 							bool isSelected = false;
@@ -750,7 +750,7 @@ namespace Valraria.Data
 					}
 				}
 				standingObject.Clear();
-				MxAccess.nv(standingObject);
+				MxAccess.ReleaseComObject(standingObject);
 			}
 			return standings;
 		}
@@ -857,7 +857,7 @@ namespace Valraria.Data
 					string sKeys = keysBuilder.ToString().TrimStart(ar.coe(23065).ToCharArray());
 					if (0 < sKeys.Length)
 					{
-						AbEntryAccess abEntryAccess = new AbEntryAccess(nr, pn);
+						AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 						string sSearch = ar.coe(30237) + sKeys + ar.coe(18645);
 						contacts = abEntryAccess.ReadList(sSearch, 0);
 						if(abEntryAccess != null) abEntryAccess.Dispose();

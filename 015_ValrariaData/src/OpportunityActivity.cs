@@ -160,7 +160,7 @@ namespace Valraria.Data
                     return false;
                 else
                 {
-                    if ( jq( pObject.Step_Id, OpportunityActivityId.m_iValue, ref bChanged ) )
+                    if ( FieldPublicEqual( pObject.Step_Id, OpportunityActivityId.m_iValue, ref bChanged ) )
                         pObject.Step_Id = OpportunityActivityId.m_iValue;
                 }
             }
@@ -174,13 +174,13 @@ namespace Valraria.Data
 			}
 			// Each setter runs only when the comparer reports a difference, so unchanged fields
 			// are not rewritten and bChanged reflects real changes.
-			if ( jp( pObject.Name, Name.m_sValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Name, Name.m_sValue, ref bChanged ) )
 				pObject.Name = Name.m_sValue;
-			if ( jp( pObject.Description, Description.m_sValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Description, Description.m_sValue, ref bChanged ) )
 				pObject.Description = Description.m_sValue;
 			if ( jn( pObject.Cost, Cost.m_dValue, ref bChanged ) )
 				pObject.Cost = Cost.m_dValue;
-			if ( jq( pObject.Activity_Cnt, IconType.m_iValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Activity_Cnt, IconType.m_iValue, ref bChanged ) )
 				pObject.Activity_Cnt = IconType.m_iValue;
 			// A role key for another object type, or no key, clears Interval to 0, matching
 			// ReadFrom's no-role case.
@@ -190,27 +190,27 @@ namespace Valraria.Data
 				if ( key.IsForObject( otypes.oType.GetString(68108) /* Opportunity Role */ ) )
 				{
 					// int.Parse throws if the key value is not numeric.
-					if ( jq( pObject.Interval, int.Parse( key.Value ), ref bChanged ) )
+					if ( FieldPublicEqual( pObject.Interval, int.Parse( key.Value ), ref bChanged ) )
 						pObject.Interval = int.Parse( key.Value );
 				}
 				else
 				{
-					if ( jq( pObject.Interval, 0, ref bChanged ) )
+					if ( FieldPublicEqual( pObject.Interval, 0, ref bChanged ) )
 						pObject.Interval = 0;
 				}
 			}
 			else
 			{
-				if ( jq( pObject.Interval, 0, ref bChanged ) )
+				if ( FieldPublicEqual( pObject.Interval, 0, ref bChanged ) )
 					pObject.Interval = 0;
 			}
-			if ( jp( pObject.szDummy1, Priority.m_sValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.szDummy1, Priority.m_sValue, ref bChanged ) )
 				pObject.szDummy1 = Priority.m_sValue;
-			if ( jq( pObject.iDummy1, Alarm.m_iValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.iDummy1, Alarm.m_iValue, ref bChanged ) )
 				pObject.iDummy1 = Alarm.m_iValue;
-			if ( jq( pObject.lDummy2, LeadMinutes.m_iValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.lDummy2, LeadMinutes.m_iValue, ref bChanged ) )
 				pObject.lDummy2 = LeadMinutes.m_iValue;
-			if ( jq( pObject.lDummy1, EffortSeconds.m_iValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.lDummy1, EffortSeconds.m_iValue, ref bChanged ) )
 				pObject.lDummy1 = EffortSeconds.m_iValue;
 
 			return true;

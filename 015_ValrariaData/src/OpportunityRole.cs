@@ -264,7 +264,7 @@ namespace Valraria.Data
 				}
 				int iNewValue = iValue;
 
-				if (this.jq(pOMSObject.Step_Id, iNewValue, ref bRecordModified))
+				if (this.FieldPublicEqual(pOMSObject.Step_Id, iNewValue, ref bRecordModified))
 				{
 					pOMSObject.Step_Id = this.OpportunityRoleId.m_iValue;
 				}   
@@ -283,18 +283,18 @@ namespace Valraria.Data
 
 			// The record type is always forced to 4 for roles, which is what separates them from
 			// stage rows in the same table.
-			if (jq(pObj.Type, 4, ref bRecordModified))
+			if (FieldPublicEqual(pObj.Type, 4, ref bRecordModified))
 			{
 				pObj.Type = 4;
 			}
 
 			sValue = this.Name.m_sValue;
-			if (jp(pObj.Name, sValue, ref bRecordModified)) 
+			if (FieldPublicEqual(pObj.Name, sValue, ref bRecordModified)) 
 			{
 				pObj.Name = this.Name.m_sValue;
 			}
 			sValue = this.Description.m_sValue;
-			if (jp(pObj.Description, sValue, ref bRecordModified)) 
+			if (FieldPublicEqual(pObj.Description, sValue, ref bRecordModified)) 
 			{
 				pObj.Description = this.Description.m_sValue;
 			}

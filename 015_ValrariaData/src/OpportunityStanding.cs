@@ -291,7 +291,7 @@ namespace Valraria.Data
 				}
 				int iNewValue = iValue;
 
-				if (this.jq(pOMSObject.Step_Id, iNewValue, ref bRecordModified))
+				if (this.FieldPublicEqual(pOMSObject.Step_Id, iNewValue, ref bRecordModified))
 				{
 					pOMSObject.Step_Id = this.OpportunityStandingId.m_iValue;
 				}
@@ -313,25 +313,25 @@ namespace Valraria.Data
 			sValue = this.Name.m_sValue;
 			// Each jp/jq call compares the stored value with the new one and sets bRecordModified,
 			// so a field is assigned only when it changed.
-			if (jp(pObj.Name, sValue, ref bRecordModified)) 
+			if (FieldPublicEqual(pObj.Name, sValue, ref bRecordModified)) 
 			{
 				pObj.Name = this.Name.m_sValue;
 			}
 
 			iValue = this.Score.m_iValue;
-			if (jq(pObj.Activity_Cnt, iValue, ref bRecordModified)) 
+			if (FieldPublicEqual(pObj.Activity_Cnt, iValue, ref bRecordModified)) 
 			{
 				pObj.Activity_Cnt = this.Score.m_iValue;
 			}
 
 			iValue = this.SpecialType.m_iValue;
-			if (jq(pObj.Sub_Type, iValue, ref bRecordModified)) 
+			if (FieldPublicEqual(pObj.Sub_Type, iValue, ref bRecordModified)) 
 			{
 				pObj.Sub_Type = this.SpecialType.m_iValue;
 			}
 
 			iValue = this.OnScheduleLimit.m_iValue;
-			if (jq(pObj.iDummy1, iValue, ref bRecordModified)) 
+			if (FieldPublicEqual(pObj.iDummy1, iValue, ref bRecordModified)) 
 			{
 				pObj.iDummy1 = this.OnScheduleLimit.m_iValue;
 			}

@@ -120,7 +120,7 @@ namespace Valraria.Data
                     return false;
                 else
                 {
-                    if ( jq( pObject.Step_Id, OpportunityStepId.m_iValue, ref bChanged ) )
+                    if ( FieldPublicEqual( pObject.Step_Id, OpportunityStepId.m_iValue, ref bChanged ) )
                         pObject.Step_Id = OpportunityStepId.m_iValue;
                 }
             }
@@ -132,17 +132,17 @@ namespace Valraria.Data
 					pObject.Orig_Step_Id = OpportunityStepId.m_iValue;
 			}
 			// Type is forced to 2 on every write for steps.
-			if ( jq( pObject.Type, 2, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Type, 2, ref bChanged ) )
 				pObject.Type = 2;
-			if ( jp( pObject.Name, Name.m_sValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Name, Name.m_sValue, ref bChanged ) )
 				pObject.Name = Name.m_sValue;
-			if ( jp( pObject.Description, Description.m_sValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Description, Description.m_sValue, ref bChanged ) )
 				pObject.Description = Description.m_sValue;
 			// EffortSeconds goes to Duration and DurationSeconds to Interval; the crossed names
 			// must stay matched with ReadFrom.
-			if ( jq( pObject.Duration, EffortSeconds.m_iValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Duration, EffortSeconds.m_iValue, ref bChanged ) )
 				pObject.Duration = EffortSeconds.m_iValue;
-			if ( jq( pObject.Interval, DurationSeconds.m_iValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Interval, DurationSeconds.m_iValue, ref bChanged ) )
 				pObject.Interval = DurationSeconds.m_iValue;
 			if ( jn( pObject.Cost, Cost.m_dValue, ref bChanged ) )
 				pObject.Cost = Cost.m_dValue;

@@ -81,7 +81,7 @@ namespace Valraria.Data
          {
             case 82001:
             {
-               User pThisUser = GetLoggedInUser(m_pMaRes);
+               User pThisUser = GetLoggedInUser(m_sLoginString);
                // The order matters. The "everyone" entry comes first, then the record's current
                // value, then the user and groups. AddGroupOptions skips values already present,
                // and the universe filter runs last with sFieldValue so the current owner survives
@@ -139,7 +139,7 @@ namespace Valraria.Data
             case 82011:
             {
                AutomatedCampaign pAutoCampaign = new AutomatedCampaign();
-               pAutoCampaign.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_pMaRes);
+               pAutoCampaign.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
                pAutoCampaign.OwnerAddressBookUserId = GetSelectedUserId();
 
                AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(15), StringLookup.coe(71473));
@@ -223,7 +223,7 @@ namespace Valraria.Data
             case 82028:
             {
                Appointment pAppointment = new Appointment();
-               pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_pMaRes);
+               pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
                pAppointment.OwnerAddressBookUserId = GetSelectedUserId();
 
                AddOptionValue(pList, iOptionListId, pAppointment.GetRSVPName(0), StringLookup.coe(17500));
@@ -236,7 +236,7 @@ namespace Valraria.Data
             case 82029:
             {
                Appointment pAppointment = new Appointment();
-               pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_pMaRes);
+               pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
                pAppointment.OwnerAddressBookUserId = GetSelectedUserId();
 
                AddOptionValue(pList, iOptionListId, pAppointment.rz(0), StringLookup.coe(17500));
@@ -416,7 +416,7 @@ namespace Valraria.Data
                // Labels come from the resources of the assembly that holds Note, overridden by the
                // master settings.
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
 
@@ -436,7 +436,7 @@ namespace Valraria.Data
             case 82062:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71298)), User.UserAllKey);
@@ -449,7 +449,7 @@ namespace Valraria.Data
             case 82063:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71317)), StringLookup.coe(17502));
@@ -608,7 +608,7 @@ namespace Valraria.Data
             {
                // Users who may modify others' private entries get every user and group. Others get
                // themselves and their own groups only when private entries are allowed.
-               User pUser = GetLoggedInUser(m_pMaRes);
+               User pUser = GetLoggedInUser(m_sLoginString);
                AddPublicUserOption(pList, pField.m_iOptionListId);
                if (pUser.Rights.AllowModifyOtherUsersPrivateEntries.Value)
                {
@@ -647,7 +647,7 @@ namespace Valraria.Data
                NameValueCollection pSaveAsDlgSettings;
                string sSelectedUserId = GetSelectedUserId();
 
-               pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), sSelectedUserId);
+               pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
                AddOptionValue(pList, pField.m_iOptionListId, Article.GetStatusName(0, pSaveAsDlgSettings), StringLookup.coe(17500));
                AddOptionValue(pList, pField.m_iOptionListId, Article.GetStatusName(1, pSaveAsDlgSettings), StringLookup.coe(17502));
@@ -795,7 +795,7 @@ namespace Valraria.Data
          // The cache is copied, so filtering and changes by the caller leave the full list intact.
          if (m_pUserListCache == null)
          {
-            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_pMaRes);
+            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
             m_pUserListCache = pUserAccess.ReadListLight("", 0);
          }
 
@@ -905,14 +905,14 @@ namespace Valraria.Data
 
          // The ownership filter is the one in ReadFavoriteRelatedOptions, without ReadPriv and
          // ReadOnly_Id.
-         BridaTix.IFavorites pFavorites = m_pMaHost.CreateObject(StringLookup.coe(90735), m_pMaRes) as BridaTix.IFavorites;
+         BridaTix.IFavorites pFavorites = m_pMaHost.CreateObject(StringLookup.coe(90735), m_sLoginString) as BridaTix.IFavorites;
          try
          {
             pFavorites.Clear();
             pFavorites.SubFilterStart(true, false);
             pFavorites.Data_Type = 1;
 
-            User pThisUser = GetLoggedInUser(m_pMaRes);
+            User pThisUser = GetLoggedInUser(m_sLoginString);
             if (pThisUser.Rights.AllowModifyOtherUsersPrivateEntries.Value == false)
             {
                // Owner - search
@@ -920,7 +920,7 @@ namespace Valraria.Data
                aOwner.Add(pThisUser.UserId.ToString());
 
                // Shared groups - search
-               GroupList pGroupList = GetGroupListForLoggedInUser(m_pMaRes);
+               GroupList pGroupList = GetGroupListForLoggedInUser(m_sLoginString);
                for (int i = 0; i < pGroupList.Count; i++)
                {
                   Group pGroup = pGroupList[i];
@@ -968,17 +968,17 @@ namespace Valraria.Data
                // object is released.
                if (lErrorCode != 2007)
                {
-                  MxAccess.nv(pFavorites);
+                  MxAccess.ReleaseComObject(pFavorites);
                   throw new MxMaAccessReadException(pFavorites.GetLastEventDesc());
                }
             }
          }
          catch (System.Runtime.InteropServices.COMException exMaComException)
          {
-            MxAccess.nv(pFavorites);
+            MxAccess.ReleaseComObject(pFavorites);
             throw new MxMaAccessComException(exMaComException.ToString());
          }
-         MxAccess.nv(pFavorites);
+         MxAccess.ReleaseComObject(pFavorites);
          return pList;
       }
 
@@ -1195,7 +1195,7 @@ namespace Valraria.Data
             if (!m_bHasSelectedUser)
                aRestrictedUserIdList.Add(user.UserId.ToString().ToUpper());
 
-            pGroupMembers = m_pMaHost.CreateObject(StringLookup.coe(57250), m_pMaRes) as BridaTix.IGroupMembers;
+            pGroupMembers = m_pMaHost.CreateObject(StringLookup.coe(57250), m_sLoginString) as BridaTix.IGroupMembers;
             try
             {
                pGroupMembers.Clear();
@@ -1301,7 +1301,7 @@ namespace Valraria.Data
                aUnknowUserIdList.Add(pKey.ToString());
             }
 
-            MxAccess.nv(pGroupMembers);
+            MxAccess.ReleaseComObject(pGroupMembers);
             m_aUniverseKeyList = aUnknowUserIdList;
          }
          return m_aUniverseKeyList;
@@ -1313,7 +1313,7 @@ namespace Valraria.Data
       /// </summary>
       public ArrayList ReadUserAndGroupUniverseKeyList()
       {
-         User pThisUser = GetLoggedInUser(m_pMaRes);
+         User pThisUser = GetLoggedInUser(m_sLoginString);
          return ReadUserAndGroupUniverseKeyList(pThisUser);
       }
 
@@ -1329,7 +1329,7 @@ namespace Valraria.Data
          {
             BridaTix.ISystem pSystem;
             bool bResult = false;
-            pSystem = m_pMaHost.CreateObject(StringLookup.coe(7787), m_pMaRes) as BridaTix.ISystem;
+            pSystem = m_pMaHost.CreateObject(StringLookup.coe(7787), m_sLoginString) as BridaTix.ISystem;
             pSystem.Clear();
             if (pSystem.Select(1))
             {
@@ -1338,7 +1338,7 @@ namespace Valraria.Data
                bResult = ((pSystem.Security & 2) > 0);
                pSystem.EndSelect();
             }
-            MxAccess.nv(pSystem);
+            MxAccess.ReleaseComObject(pSystem);
             m_bUniverseChecked = true;
             m_bUniverseRestricted = bResult;
          }
@@ -1350,7 +1350,7 @@ namespace Valraria.Data
       /// </summary>
       public void SetUserAndGroupUniverseRestricted([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool doRestrict)
       {
-         BridaTix.ISystem pSystem = m_pMaHost.CreateObject(StringLookup.coe(7787), m_pMaRes) as BridaTix.ISystem;
+         BridaTix.ISystem pSystem = m_pMaHost.CreateObject(StringLookup.coe(7787), m_sLoginString) as BridaTix.ISystem;
 
          pSystem.Clear();
 
@@ -1376,7 +1376,7 @@ namespace Valraria.Data
          m_bUniverseChecked = false;
          m_bUniverseRestricted = doRestrict;
 
-         MxAccess.nv(pSystem);
+         MxAccess.ReleaseComObject(pSystem);
       }
 
       /// <summary>
@@ -1388,7 +1388,7 @@ namespace Valraria.Data
       {
          Departments = new ArrayList();
          Divisions = new ArrayList();
-         BridaTix.IUsers pUsers = m_pMaHost.CreateObject(StringLookup.coe(7647), m_pMaRes) as BridaTix.IUsers;
+         BridaTix.IUsers pUsers = m_pMaHost.CreateObject(StringLookup.coe(7647), m_sLoginString) as BridaTix.IUsers;
          if (pUsers.Select(0))
          {
             do
@@ -1406,7 +1406,7 @@ namespace Valraria.Data
             while (pUsers.GetNext());
             pUsers.EndSelect();
          }
-         MxAccess.nv(pUsers);
+         MxAccess.ReleaseComObject(pUsers);
       }
       #endregion ReadList
 
@@ -1430,7 +1430,7 @@ namespace Valraria.Data
          {
             BridaTix.IUsers pMaUser;
 
-            pMaUser = m_pMaHost.CreateObject(StringLookup.coe(7647), m_pMaRes) as BridaTix.IUsers;
+            pMaUser = m_pMaHost.CreateObject(StringLookup.coe(7647), m_sLoginString) as BridaTix.IUsers;
 
             ArrayList aSort = new ArrayList();
             try
@@ -1510,7 +1510,7 @@ namespace Valraria.Data
             {
                throw new MxMaAccessComException(exMaComException.ToString());
             }
-            MxAccess.nv(pMaUser);
+            MxAccess.ReleaseComObject(pMaUser);
             // ArrayList.Sort relies on OptionListUser's comparison. Keys are built after sorting,
             // so their order follows it.
             aSort.Sort();
@@ -1625,7 +1625,7 @@ namespace Valraria.Data
          int iResult = 0;
          MxKey pMxKey = new MxKey(aKeyFieldKey);
          string sKeyFieldId = pMxKey.Value;
-         BridaTix.IFavorites pFavorites = m_pMaHost.CreateObject(StringLookup.coe(90735), m_pMaRes) as BridaTix.IFavorites;
+         BridaTix.IFavorites pFavorites = m_pMaHost.CreateObject(StringLookup.coe(90735), m_sLoginString) as BridaTix.IFavorites;
          try
          {
             pFavorites.Clear();
@@ -1643,17 +1643,17 @@ namespace Valraria.Data
 
                if (lErrorCode != 2007)
                {
-                  MxAccess.nv(pFavorites);
+                  MxAccess.ReleaseComObject(pFavorites);
                   throw new MxMaAccessReadException(pFavorites.GetLastEventDesc());
                }
             }
          }
          catch (System.Runtime.InteropServices.COMException exMaComException)
          {
-            MxAccess.nv(pFavorites);
+            MxAccess.ReleaseComObject(pFavorites);
             throw new MxMaAccessComException(exMaComException.ToString());
          }
-         MxAccess.nv(pFavorites);
+         MxAccess.ReleaseComObject(pFavorites);
          return iResult;
       }
 
@@ -1759,7 +1759,7 @@ namespace Valraria.Data
          if (m_pUdfOptionCache.ContainsKey(iListIndex) == false)
          {
             InitUdfGroupCache(iCacheType);
-            BridaTix.IDetailDefs pDefinition = m_pMaHost.CreateObject(StringLookup.coe(30201), m_pMaRes) as BridaTix.IDetailDefs;
+            BridaTix.IDetailDefs pDefinition = m_pMaHost.CreateObject(StringLookup.coe(30201), m_sLoginString) as BridaTix.IDetailDefs;
             pDefinition.Clear();
             AddUdfGroupTypeFilter(iCacheType, pDefinition);
             pDefinition.Table_Id = 2;
@@ -1812,7 +1812,7 @@ namespace Valraria.Data
                pDefinition.EndSelect();
             }
             pDefinition.Clear();
-            MxAccess.nv(pDefinition);
+            MxAccess.ReleaseComObject(pDefinition);
          }
          if (m_pUdfOptionCache.ContainsKey(iListIndex))
          {
@@ -2094,14 +2094,14 @@ namespace Valraria.Data
          string pUninheritedRelationDesc;
          MxKey pMxKey;
 
-         BridaTix.IFavorites pFavorites = m_pMaHost.CreateObject(StringLookup.coe(90735), m_pMaRes) as BridaTix.IFavorites;
+         BridaTix.IFavorites pFavorites = m_pMaHost.CreateObject(StringLookup.coe(90735), m_sLoginString) as BridaTix.IFavorites;
          try
          {
             pFavorites.Clear();
             pFavorites.SubFilterStart(true, false);
             pFavorites.Data_Type = 1;
 
-            User pThisUser = GetLoggedInUser(m_pMaRes);
+            User pThisUser = GetLoggedInUser(m_sLoginString);
             if (pThisUser.Rights.AllowModifyOtherUsersPrivateEntries.Value == false)
             {
                // Owner - search
@@ -2109,7 +2109,7 @@ namespace Valraria.Data
                aOwner.Add(pThisUser.UserId.ToString());
 
                // Shared groups - search
-               GroupList pGroupList = GetGroupListForLoggedInUser(m_pMaRes);
+               GroupList pGroupList = GetGroupListForLoggedInUser(m_sLoginString);
                for (int i = 0; i < pGroupList.Count; i++)
                {
                   Group pGroup = pGroupList[i];
@@ -2142,7 +2142,7 @@ namespace Valraria.Data
             NameValueCollection pSaveAsDlgSettings;
             string sSelectedUserId = GetSelectedUserId();
 
-            pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), sSelectedUserId);
+            pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
             pUninheritedRelationDesc = LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(70945));
 
@@ -2237,17 +2237,17 @@ namespace Valraria.Data
                // returned. Every other code becomes MxMaAccessReadException.
                if (iErrorCode != 2007)
                {
-                  MxAccess.nv(pFavorites);
+                  MxAccess.ReleaseComObject(pFavorites);
                   throw new MxMaAccessReadException(pFavorites.GetLastEventDesc());
                }
             }
          }
          catch (System.Runtime.InteropServices.COMException exMaComException)
          {
-            MxAccess.nv(pFavorites);
+            MxAccess.ReleaseComObject(pFavorites);
             throw new MxMaAccessComException(exMaComException.ToString());
          }
-         MxAccess.nv(pFavorites);
+         MxAccess.ReleaseComObject(pFavorites);
          return pList;
       }
 
@@ -2267,7 +2267,7 @@ namespace Valraria.Data
 
          // Depth is capped. Calls at indent 0 to 5 run and a call at indent 6 throws, so a cycle
          // in the parent chain ends in an exception rather than endless recursion.
-         BridaTix.IDetailDefs pDetailDef = m_pMaHost.CreateObject(StringLookup.coe(30201), m_pMaRes) as BridaTix.IDetailDefs;
+         BridaTix.IDetailDefs pDetailDef = m_pMaHost.CreateObject(StringLookup.coe(30201), m_sLoginString) as BridaTix.IDetailDefs;
          pDetailDef.Clear();
 
          pDetailDef.Table_Id = 1;
@@ -2367,7 +2367,7 @@ namespace Valraria.Data
 
             pDetailDef.EndSearch();
          }
-         MxAccess.nv(pDetailDef);
+         MxAccess.ReleaseComObject(pDetailDef);
       }
 
       //-----------------------------------------------------------------------------------------
@@ -2459,7 +2459,7 @@ namespace Valraria.Data
             return;
          }
 
-         BridaTix.IDetailDefs pDefinition = m_pMaHost.CreateObject(StringLookup.coe(30201), m_pMaRes) as BridaTix.IDetailDefs;
+         BridaTix.IDetailDefs pDefinition = m_pMaHost.CreateObject(StringLookup.coe(30201), m_sLoginString) as BridaTix.IDetailDefs;
          pDefinition.Clear();
 
          pDefinition.Type_Id = aUdfGroups;
@@ -2535,7 +2535,7 @@ namespace Valraria.Data
          }    // bIgnoreDefaultInUse
 
          pDefinition.Clear();
-         MxAccess.nv(pDefinition);
+         MxAccess.ReleaseComObject(pDefinition);
       }
 
       // Add the "everyone" option where the user is allowed to see it
@@ -2544,9 +2544,9 @@ namespace Valraria.Data
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetSelectedUserId();
 
-         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), sSelectedUserId);
+         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
-         User pThisUser = GetLoggedInUser(m_pMaRes);
+         User pThisUser = GetLoggedInUser(m_sLoginString);
          // A non-empty current value gets the "everyone" entry only for users with
          // AllowPublicEntries. An empty value gets it always on a saved record, so that record
          // still shows its current value. On a new record an empty value needs the right again.
@@ -2599,9 +2599,9 @@ namespace Valraria.Data
       {
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetSelectedUserId();
-         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), sSelectedUserId);
+         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
-         if (GetLoggedInUser(m_pMaRes).Rights.AllowPublicEntries.Value) // Admin access to everyone
+         if (GetLoggedInUser(m_sLoginString).Rights.AllowPublicEntries.Value) // Admin access to everyone
          {
             if (pMasterValue[StringLookup.coe(70825)] != null)
             {
@@ -2654,7 +2654,7 @@ namespace Valraria.Data
          MxKey pMxKey = new MxKey(sCurrentUserIdUseThis);
          if (pMxKey.IsForObject(StringLookup.coe(23504)))
          {
-            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_pMaRes);
+            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
             UserList pUserList = pUserAccess.ReadList(sCurrentLabel, 1);
             // A user key with no matching row gets a deleted-user label, so the record's current
             // value stays visible.
@@ -2680,21 +2680,21 @@ namespace Valraria.Data
          }
          else if (pMxKey.IsForObject(StringLookup.coe(23509)))
          {
-            GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_pMaRes);
+            GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString);
 
             // Callers pass bNewRecord here. When it is true, the group is offered only if the
             // logged-in user is a member of it.
             if (bIncludeOldObjectIfSelected == true)
             {
                // If they don't have appropriate rights to see the group, then don't allow this special case
-               string sOwnerKey = GetLoggedInUser(m_pMaRes).m_key.ToString();
+               string sOwnerKey = GetLoggedInUser(m_sLoginString).m_key.ToString();
                if (pGroupAccess.IsMemberOf(sCurrentUserIdUseThis, sOwnerKey) == false)
                {
                   return;
                }
             }
 
-            pGroupAccess.nu = false;
+            pGroupAccess.m_bPopulateFieldLabels = false;
             GroupList pGroupList = pGroupAccess.ReadList(sCurrentLabel, 1);
             if (pGroupList.Count > 0)
             {
@@ -2713,7 +2713,7 @@ namespace Valraria.Data
       // Add the logged in user and a group list
       internal void AddGroupOptions(OptionList pOptionList, int iOptionListId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bDistilled, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bIncludeInactive)
       {
-         User pThisUser = GetLoggedInUser(m_pMaRes);
+         User pThisUser = GetLoggedInUser(m_sLoginString);
          string sUserLoggedInKey = pThisUser.m_key.ToString();
 
          // The logged-in user comes first, unless the list already holds their key.
@@ -2735,15 +2735,15 @@ namespace Valraria.Data
          // bDistilled reads every group; otherwise only the logged-in user's own groups are used.
          if (bDistilled)
          {
-            using (GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_pMaRes))
+            using (GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString))
             {
-               pGroupAccess.nu = false;
+               pGroupAccess.m_bPopulateFieldLabels = false;
                pGroupList = pGroupAccess.ReadList("", 0);
             }
          }
          else
          {
-            pGroupList = GetGroupListForLoggedInUser(m_pMaRes);
+            pGroupList = GetGroupListForLoggedInUser(m_sLoginString);
          }
 
          SortedList aTreeKeys = new SortedList();
@@ -2811,7 +2811,7 @@ namespace Valraria.Data
          // InternalGroupId of the logged-in user's own groups.
          string sLoggedInUser = GetSelectedUserId();
 
-         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_pMaRes); // not distilled
+         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
          for (int i = 0; i < aCurrentGroups.Count; i++)
          {
@@ -2867,7 +2867,7 @@ namespace Valraria.Data
 
          string sLoggedInUser = GetSelectedUserId();
 
-         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_pMaRes); // not distilled
+         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
          for (int i = 0; i < aCurrentGroups.Count; i++)
          {
@@ -2915,7 +2915,7 @@ namespace Valraria.Data
             GetSortedUserList();
          }
 
-         GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_pMaRes);
+         GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString);
          string sLoggedInUser = GetSelectedUserId();
 
          foreach (OptionListUser pUserInfo in m_aSortedUserList)
@@ -2933,7 +2933,7 @@ namespace Valraria.Data
             {
                // This is the reverse direction. The logged-in user's own calendar grants are
                // compared with each other user's key, and the other users' grants are not read.
-               User pLoggedInUserCopy = GetLoggedInUser(m_pMaRes);
+               User pLoggedInUserCopy = GetLoggedInUser(m_sLoginString);
                if (0 == pLoggedInUserCopy.Calendar.UserModify.m_sValue.CompareTo(sKeyValue))
                {
                   AddOptionValue(aOptionList, optionListId, sUserDisplayName, sKeyValue);
@@ -2953,7 +2953,7 @@ namespace Valraria.Data
                else
                {
                   // Look to see if the calendar is shared through a group of this user
-                  pGroupAccess.nu = false;
+                  pGroupAccess.m_bPopulateFieldLabels = false;
                   // When no direct grant matches, one group query runs per user. On large user
                   // sets this makes the list slow, and the first of that user's groups named in a
                   // grant adds them.
@@ -2996,7 +2996,7 @@ namespace Valraria.Data
 
          string sLoggedInUser = GetSelectedUserId();
 
-         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_pMaRes); // not distilled
+         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
          for (int i = 0; i < aCurrentGroups.Count; i++)
          {
@@ -3045,11 +3045,11 @@ namespace Valraria.Data
          // and AddUsersWhoCanSeeHotlist.
          if (m_pUserListCache == null)
          {
-            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_pMaRes);
+            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
             m_pUserListCache = pUserAccess.ReadListLight("", 0);
          }
 
-         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_pMaRes); // not distilled
+         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
          for (int i = 0; i < aCurrentGroups.Count; i++)
          {
@@ -3096,7 +3096,7 @@ namespace Valraria.Data
 
          string sLoggedInUser = GetSelectedUserId();
 
-         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_pMaRes); // not distilled
+         GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
          for (int i = 0; i < aCurrentGroups.Count; i++)
          {
@@ -3142,15 +3142,15 @@ namespace Valraria.Data
 
       internal void AddUsersWhoCanSeeHotlist(OptionList aOptionList, int optionListId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bHotlistOnlyIfBusyTime)
       {
-         User pThisUser = GetLoggedInUser(m_pMaRes);
+         User pThisUser = GetLoggedInUser(m_sLoginString);
 
          if (m_pUserListCache == null)
          {
-            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_pMaRes);
+            UserAccess pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
             m_pUserListCache = pUserAccess.ReadListLight("", 0);
          }
 
-         GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_pMaRes);
+         GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString);
 
          User pUser;
          string sUserDisplayName;
@@ -3207,7 +3207,7 @@ namespace Valraria.Data
 
             // check the groups of the user
             {
-               pGroupAccess.nu = false; // don't distill
+               pGroupAccess.m_bPopulateFieldLabels = false; // don't distill
                // The group query runs once per user that no direct grant matched.
                string sSqlWhere = StringLookup.coe(30171) + sUserKey.Replace("'", "''") + StringLookup.coe(30251);
                GroupList aGroupList = pGroupAccess.ReadList(sSqlWhere, 0);
@@ -3267,7 +3267,7 @@ namespace Valraria.Data
       internal void AddNoteOptions(OptionList aOptionList, int optionListId, int iOptionFilterType)
       {
          Note pNote = new Note();
-         pNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_pMaRes);
+         pNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
          pNote.OwnerAddressBookUserId = GetSelectedUserId();
 
          AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.TrackingMessageReceivers), StringLookup.coe(17500));
@@ -3301,7 +3301,7 @@ namespace Valraria.Data
       internal void AddOpportunityOptions(OptionList aOptionList, int optionListId)
       {
          Opportunity pOpportunity = new Opportunity();
-         pOpportunity.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_pMaRes);
+         pOpportunity.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
          pOpportunity.OwnerAddressBookUserId = GetSelectedUserId();
 
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
@@ -3327,7 +3327,7 @@ namespace Valraria.Data
 
          // Each accepted call starts with a blank entry whose value is the 17500 lookup.
          AddOptionValue(aOptionList, optionListId, "", StringLookup.coe(17500));
-         BridaTix.IOppRating pOppRating = m_pMaHost.CreateObject(StringLookup.coe(67417), m_pMaRes) as BridaTix.IOppRating;
+         BridaTix.IOppRating pOppRating = m_pMaHost.CreateObject(StringLookup.coe(67417), m_sLoginString) as BridaTix.IOppRating;
          pOppRating.Clear();
          pOppRating.Type = iOptionFilterType;
          pOppRating.SetSortOrder(StringLookup.coe(2801));
@@ -3359,7 +3359,7 @@ namespace Valraria.Data
             while (pOppRating.GetNext());
             pOppRating.EndSelect();
          }
-         MxAccess.nv(pOppRating);
+         MxAccess.ReleaseComObject(pOppRating);
       }  // OpportunityRatings
 
       internal void AddOppRatingOptionGroup(OptionList aOptionList, int optionListId)
@@ -3374,7 +3374,7 @@ namespace Valraria.Data
 
       internal void AddOppRateHighOptions(OptionList aOptionList, int optionListId)
       {
-         BridaTix.IOppRating pOppRating = m_pMaHost.CreateObject(StringLookup.coe(67417), m_pMaRes) as BridaTix.IOppRating;
+         BridaTix.IOppRating pOppRating = m_pMaHost.CreateObject(StringLookup.coe(67417), m_sLoginString) as BridaTix.IOppRating;
 
          pOppRating.Clear();
          // Type 9 rows are listed, and the value is High_Rate rather than the rating id.
@@ -3393,13 +3393,13 @@ namespace Valraria.Data
             pOppRating.EndSelect();
          }
 
-         MxAccess.nv(pOppRating);
+         MxAccess.ReleaseComObject(pOppRating);
       }   // QuoteFrom
 
       internal void AddSalesProcessOptions(OptionList aOptionList, int optionListId)
       {
-         BridaTix.ISalesProcessTbl pProcessTbl = m_pMaHost.CreateObject(StringLookup.coe(65612), m_pMaRes) as BridaTix.ISalesProcessTbl;
-         BridaTix.ISalesProcessStageTbl pStageTbl = m_pMaHost.CreateObject(StringLookup.coe(66259), m_pMaRes) as BridaTix.ISalesProcessStageTbl;
+         BridaTix.ISalesProcessTbl pProcessTbl = m_pMaHost.CreateObject(StringLookup.coe(65612), m_sLoginString) as BridaTix.ISalesProcessTbl;
+         BridaTix.ISalesProcessStageTbl pStageTbl = m_pMaHost.CreateObject(StringLookup.coe(66259), m_sLoginString) as BridaTix.ISalesProcessStageTbl;
 
          pProcessTbl.Clear();
          pProcessTbl.Type = 0;
@@ -3437,14 +3437,14 @@ namespace Valraria.Data
             if (iErrorCode != 2007)
                throw new MxMaAccessReadException(pProcessTbl.GetLastEventDesc());
          }
-         MxAccess.nv(pProcessTbl);
-         MxAccess.nv(pStageTbl);
+         MxAccess.ReleaseComObject(pProcessTbl);
+         MxAccess.ReleaseComObject(pStageTbl);
       }   // SalesProcesses
 
       internal void AddSalesProcessStageOptions(OptionList aOptionList, int optionListId)
       {
-         BridaTix.ISalesProcessTbl pProcessTbl = m_pMaHost.CreateObject(StringLookup.coe(65612), m_pMaRes) as BridaTix.ISalesProcessTbl;
-         BridaTix.ISalesProcessStageTbl pStageTbl = m_pMaHost.CreateObject(StringLookup.coe(66259), m_pMaRes) as BridaTix.ISalesProcessStageTbl;
+         BridaTix.ISalesProcessTbl pProcessTbl = m_pMaHost.CreateObject(StringLookup.coe(65612), m_sLoginString) as BridaTix.ISalesProcessTbl;
+         BridaTix.ISalesProcessStageTbl pStageTbl = m_pMaHost.CreateObject(StringLookup.coe(66259), m_sLoginString) as BridaTix.ISalesProcessStageTbl;
 
          pProcessTbl.Clear();
          pProcessTbl.Type = 0;
@@ -3482,8 +3482,8 @@ namespace Valraria.Data
             if (iErrorCode != 2007)
                throw new MxMaAccessReadException(pProcessTbl.GetLastEventDesc());
          }
-         MxAccess.nv(pProcessTbl);
-         MxAccess.nv(pStageTbl);
+         MxAccess.ReleaseComObject(pProcessTbl);
+         MxAccess.ReleaseComObject(pStageTbl);
       }   // SettingsProcesses
 
       internal void AddStrategyOptions(OptionList aOptionList, int optionListId, int iOptionFilterType)
@@ -3491,7 +3491,7 @@ namespace Valraria.Data
          MxKey pMxKey = new MxKey();
          pMxKey.ObjectName = StringLookup.coe(15948);
 
-         BridaTix.IStrategy pStrategy = m_pMaHost.CreateObject(StringLookup.coe(14284), m_pMaRes) as BridaTix.IStrategy;
+         BridaTix.IStrategy pStrategy = m_pMaHost.CreateObject(StringLookup.coe(14284), m_sLoginString) as BridaTix.IStrategy;
          // Only Strat_Type 0 and Dynamic_Strat 0 are read. Filter type 1 sets Step_Count 0
          // directly, 2 sets it inside a sub-filter, 3 uses 93837, and any other value adds no step
          // filter.
@@ -3534,12 +3534,12 @@ namespace Valraria.Data
                throw new MxMaAccessReadException(pStrategy.GetLastEventDesc());
          }
          pStrategy.Clear();
-         MxAccess.nv(pStrategy);
+         MxAccess.ReleaseComObject(pStrategy);
       }   // SimpleObjectsToAOptionList
 
       internal void AddCurrencyOptions(OptionList aOptionList, int optionListId)
       {
-         BridaTix.ICurrency pCurrency = m_pMaHost.CreateObject(StringLookup.coe(7869), m_pMaRes) as BridaTix.ICurrency;
+         BridaTix.ICurrency pCurrency = m_pMaHost.CreateObject(StringLookup.coe(7869), m_sLoginString) as BridaTix.ICurrency;
          pCurrency.Clear();
          // Only currencies with Status 0 are listed.
          pCurrency.Status = 0;
@@ -3558,7 +3558,7 @@ namespace Valraria.Data
             pCurrency.EndSelect();
          }
          pCurrency.Clear();
-         MxAccess.nv(pCurrency);
+         MxAccess.ReleaseComObject(pCurrency);
       }
 
       internal void AddResourceLabelOptions(OptionList aOptionList, int optionListId)
@@ -3572,7 +3572,7 @@ namespace Valraria.Data
 
       internal void AddTerritoryOptions(OptionList aOptionList, int optionListId)
       {
-         BridaTix.ITerritory pTerritory = m_pMaHost.CreateObject(StringLookup.coe(30946), m_pMaRes) as BridaTix.ITerritory;
+         BridaTix.ITerritory pTerritory = m_pMaHost.CreateObject(StringLookup.coe(30946), m_sLoginString) as BridaTix.ITerritory;
          pTerritory.Clear();
          pTerritory.SetSortOrder(StringLookup.coe(2801));
          if (pTerritory.Select(0))
@@ -3589,7 +3589,7 @@ namespace Valraria.Data
             pTerritory.EndSelect();
          }
          pTerritory.Clear();
-         MxAccess.nv(pTerritory);
+         MxAccess.ReleaseComObject(pTerritory);
       }
 
       internal void AddLocalizedOptions(OptionList aOptionList, int optionListId)
@@ -3598,7 +3598,7 @@ namespace Valraria.Data
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
          string sSelectedUserId = GetSelectedUserId();
 
-         pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), sSelectedUserId);
+         pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          AddOptionValue(aOptionList, optionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(76795)), StringLookup.coe(17500));
          AddOptionValue(aOptionList, optionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(76699)), StringLookup.coe(17502));
@@ -3614,7 +3614,7 @@ namespace Valraria.Data
          if (iResourceId < 0)
          {
             CSCase pCsCase = new CSCase();
-            pCsCase.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_pMaRes);
+            pCsCase.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
             pCsCase.OwnerAddressBookUserId = GetSelectedUserId();
 
             ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
@@ -3637,7 +3637,7 @@ namespace Valraria.Data
 
       internal void AddDocumentExtensionOptions(OptionList aOptionList, int optionListId)
       {
-         BridaTix.IDocuments pDocs = m_pMaHost.CreateObject(StringLookup.coe(84485), m_pMaRes) as BridaTix.IDocuments;
+         BridaTix.IDocuments pDocs = m_pMaHost.CreateObject(StringLookup.coe(84485), m_sLoginString) as BridaTix.IDocuments;
          pDocs.Clear();
          if (pDocs.SelectExtensionList())
          {
@@ -3648,7 +3648,7 @@ namespace Valraria.Data
             while (pDocs.GetNext());
             pDocs.EndSelect();
          }
-         MxAccess.nv(pDocs);
+         MxAccess.ReleaseComObject(pDocs);
       }  // SendMailDropDownReadFileExt
 
       internal void AddNewsItemOptions(OptionList aOptionList, int optionListId)
@@ -3727,7 +3727,7 @@ namespace Valraria.Data
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetSelectedUserId();
 
-         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_pMaRes), sSelectedUserId);
+         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          // The article status constant is used whatever list id made the request.
          int iOptionListId = System.Convert.ToInt32(OptionListID.OPTIONLIST_ART_STATUS);
@@ -3735,7 +3735,7 @@ namespace Valraria.Data
          AddOptionValue(aOptionList, iOptionListId, Article.GetStatusName(2, pMasterValue), StringLookup.coe(17504));
 
          // Only approvers can approve or delete
-         if (GetLoggedInUser(m_pMaRes).Rights.KnowledgeBaseApprover.Value)
+         if (GetLoggedInUser(m_sLoginString).Rights.KnowledgeBaseApprover.Value)
          {
             // Approver statuses are appended after 0 and 2, giving the order 0, 2, 1, 3.
             AddOptionValue(aOptionList, iOptionListId, Article.GetStatusName(1, pMasterValue), StringLookup.coe(17502));
@@ -3787,9 +3787,9 @@ namespace Valraria.Data
             return;
          }
 
-         GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_pMaRes);
+         GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString);
          // Every group is read, not only the logged-in user's.
-         pGroupAccess.nu = false;
+         pGroupAccess.m_bPopulateFieldLabels = false;
          GroupList aGroupList = pGroupAccess.ReadList("", 0);
 
          SortedList aTreeKeys = new SortedList();
@@ -3879,7 +3879,7 @@ namespace Valraria.Data
       internal void AddCampaignStatusOptions(OptionList aOptionList, int optionListId)
       {
          AutomatedCampaign pAutoCampaign = new AutomatedCampaign();
-         pAutoCampaign.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_pMaRes);
+         pAutoCampaign.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
          pAutoCampaign.OwnerAddressBookUserId = GetSelectedUserId();
 
          AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.New), System.Convert.ToInt32(CampaignStatus.New).ToString());
@@ -3899,7 +3899,7 @@ namespace Valraria.Data
 
          AddOptionValue(aOptionList, optionListId, "", StringLookup.coe(17500));
 
-         OMSObjectList pOmsObj = new OmsObjectAccess(m_pMaHost, m_pMaRes).aqw(iResType, 0);
+         OMSObjectList pOmsObj = new OmsObjectAccess(m_pMaHost, m_sLoginString).aqw(iResType, 0);
          if (pOmsObj != null)
          {
             foreach (OMSObject pOmsData in pOmsObj)
@@ -3919,7 +3919,7 @@ namespace Valraria.Data
 
       internal void AddCampaignTemplateOptions(OptionList aOptionList, int optionListId)
       {
-         foreach (AutoCampaignTemplate autoCamp in new CampaignAccess(m_pMaHost, m_pMaRes).ReadAutomatedCampaignTemplateList())
+         foreach (AutoCampaignTemplate autoCamp in new CampaignAccess(m_pMaHost, m_sLoginString).ReadAutomatedCampaignTemplateList())
          {
             string sCampTempName = autoCamp.Name.m_sValue;
             AddOptionValue(aOptionList, optionListId, sCampTempName, autoCamp.Key);
@@ -3935,7 +3935,7 @@ namespace Valraria.Data
          // delimiters.
          string sTrimSql = sQuote + sCodeList + sQuote;
          OptionList result = new OptionList();
-         BridaTix.IDetailDefs pDefinition = m_pMaHost.CreateObject(StringLookup.coe(30201), m_pMaRes) as BridaTix.IDetailDefs;
+         BridaTix.IDetailDefs pDefinition = m_pMaHost.CreateObject(StringLookup.coe(30201), m_sLoginString) as BridaTix.IDetailDefs;
          pDefinition.Clear();
          // Every code of the type is read, and the filtering against sCodeList happens here in the
          // loop.
@@ -3961,13 +3961,13 @@ namespace Valraria.Data
             while (pDefinition.GetNext());
             pDefinition.EndSelect();
          }
-         MxAccess.nv(pDefinition);
+         MxAccess.ReleaseComObject(pDefinition);
          return result;
       }
 
       internal OptionList ReadOpportunityOptions(int iType, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSecurityFilter)
       {
-         OpportunityAccess pOpportunityAccess = new OpportunityAccess(m_pMaHost, m_pMaRes);
+         OpportunityAccess pOpportunityAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
          OptionList pList = new OptionList();
          // Add blank
          MxKey pMxKey = new MxKey();

@@ -881,13 +881,13 @@ namespace Valraria.Data
                 // Each jp/jq/jn call compares the query's current value with this object's value
                 // and may set bUser. A field is assigned only when the call returns true, so
                 // unchanged columns are left untouched.
-                if (jp(Quota.Quota_Id, value, ref bUser))
+                if (FieldPublicEqual(Quota.Quota_Id, value, ref bUser))
                 {
                     string sValue = m_xQuotaId.m_sValue;
                     Quota.Quota_Id = sValue;
                 }
                 int num = m_xQuotaNumber.m_iValue;
-                if (jq(Quota.Quota_Number, num, ref bUser))
+                if (FieldPublicEqual(Quota.Quota_Number, num, ref bUser))
                 {
                     int iValue = m_xQuotaNumber.m_iValue;
                     Quota.Quota_Number = iValue;
@@ -909,21 +909,21 @@ namespace Valraria.Data
                         MxKey key = new MxKey(ParentKey.m_sValue);
                         if (key.IsForObject("Territory"))
                         {
-                            if (jq(Quota.Territory_Id, int.Parse(key.Value), ref bUser))
+                            if (FieldPublicEqual(Quota.Territory_Id, int.Parse(key.Value), ref bUser))
                             {
                                 Quota.Territory_Id = int.Parse(key.Value);
                             }
                         }
                         else if (key.IsForObject("User"))
                         {
-                            if (jp(Quota.SalesLeader_Id, key.Value, ref bUser))
+                            if (FieldPublicEqual(Quota.SalesLeader_Id, key.Value, ref bUser))
                             {
                                 Quota.SalesLeader_Id = key.Value;
                             }
                         }
                         else if (key.IsForObject("Team"))
                         {
-                            if (jq(Quota.Team_Id, int.Parse(key.Value), ref bUser))
+                            if (FieldPublicEqual(Quota.Team_Id, int.Parse(key.Value), ref bUser))
                             {
                                 Quota.Team_Id = int.Parse(key.Value);
                             }
@@ -940,13 +940,13 @@ namespace Valraria.Data
                 }
             }
             string value8 = Name.m_sValue;
-            if (jp(Quota.Name, value8, ref bUser))
+            if (FieldPublicEqual(Quota.Name, value8, ref bUser))
             {
                 string sValue3 = Name.m_sValue;
                 Quota.Name = sValue3;
             }
             int iValue2 = FiscalYear.m_iValue;
-            if (jq(Quota.FiscalYear, iValue2, ref bUser))
+            if (FieldPublicEqual(Quota.FiscalYear, iValue2, ref bUser))
             {
                 int iValue3 = FiscalYear.m_iValue;
                 Quota.FiscalYear = iValue3;
@@ -969,7 +969,7 @@ namespace Valraria.Data
             {
                 text = "";
             }
-            if (jp(Quota.Quota_Currency_Id, text, ref bUser))
+            if (FieldPublicEqual(Quota.Quota_Currency_Id, text, ref bUser))
             {
                 Quota.Quota_Currency_Id = text;
             }
@@ -980,11 +980,11 @@ namespace Valraria.Data
             if (0 != sValue5.Length)
             {
                 string o_sUserId = User.kt(Owner.m_sValue);
-                if (jq(Quota.Private, 1, ref bUser))
+                if (FieldPublicEqual(Quota.Private, 1, ref bUser))
                 {
                     Quota.Private = 1;
                 }
-                if (jp(Quota.Owner_Id, o_sUserId, ref bUser))
+                if (FieldPublicEqual(Quota.Owner_Id, o_sUserId, ref bUser))
                 {
                     Quota.Owner_Id = o_sUserId;
                 }
@@ -992,27 +992,27 @@ namespace Valraria.Data
                 if (0 != sValue6.Length)
                 {
                     string o_sUserId2 = User.kt(ReadAccess.m_sValue);
-                    if (jq(Quota.ReadPriv, 1, ref bUser))
+                    if (FieldPublicEqual(Quota.ReadPriv, 1, ref bUser))
                     {
                         Quota.ReadPriv = 1;
                     }
-                    if (jp(Quota.ReadOnly_Id, o_sUserId2, ref bUser))
+                    if (FieldPublicEqual(Quota.ReadOnly_Id, o_sUserId2, ref bUser))
                     {
                         Quota.ReadOnly_Id = o_sUserId2;
                     }
                 }
-                else if (jq(Quota.ReadPriv, 0, ref bUser))
+                else if (FieldPublicEqual(Quota.ReadPriv, 0, ref bUser))
                 {
                     Quota.ReadPriv = 0;
                 }
             }
             else
             {
-                if (jq(Quota.Private, 0, ref bUser))
+                if (FieldPublicEqual(Quota.Private, 0, ref bUser))
                 {
                     Quota.Private = 0;
                 }
-                if (jq(Quota.ReadPriv, 0, ref bUser))
+                if (FieldPublicEqual(Quota.ReadPriv, 0, ref bUser))
                 {
                     Quota.ReadPriv = 0;
                 }

@@ -196,8 +196,8 @@ namespace Valraria.Data
             m_qta.Clear();
             m_qms.Clear();
 
-            MxAccess.nv(m_qta);
-            MxAccess.nv(m_qms);
+            MxAccess.ReleaseComObject(m_qta);
+            MxAccess.ReleaseComObject(m_qms);
         }
 
         public QuotaList ReadList(string sSearchString, int iMaxRecords)
@@ -261,7 +261,7 @@ namespace Valraria.Data
                 if (sSearchString != null && 0 < sSearchString.Length)
                 {
                     //use the search string
-                    QuotaSearchString search = new QuotaSearchString(m_maHost, m_sLoginString, sSearchString);
+                    QuotaSearchString search = new QuotaSearchString(m_pMaHost, m_sLoginString, sSearchString);
                     search.SetFilters(ref m_qta);
                 }
 
@@ -276,7 +276,7 @@ namespace Valraria.Data
                         htMilestones[Convert.ToString(m_qta.Data_Machine_Id) + MxConstants.Strings.COLLECTION_KEY_DELIMITER + Convert.ToString(m_qta.Sequence_Number)] = new ArrayList();
 
                         Quota qta = new Quota();
-                        qta.InstantiateThis(m_maHost, m_sLoginString, fieldNamesResource);
+                        qta.InstantiateThis(m_pMaHost, m_sLoginString, fieldNamesResource);
                         if (qta.InstantiateProperties(m_qta))
                         {
                             // test security
@@ -550,8 +550,8 @@ namespace Valraria.Data
             StringBuilder sb = new StringBuilder();
             MxKey key;
 
-            objO = m_maHost.CreateObject(MxConstants.Type.TEAM_MEMBER, m_sLoginString) as ITeamMember;
-            objT = m_maHost.CreateObject(MxConstants.Type.TEAM, m_sLoginString) as ITeam;
+            objO = m_pMaHost.CreateObject(MxConstants.Type.TEAM_MEMBER, m_sLoginString) as ITeamMember;
+            objT = m_pMaHost.CreateObject(MxConstants.Type.TEAM, m_sLoginString) as ITeam;
 
             objO.Clear();
 
@@ -626,8 +626,8 @@ namespace Valraria.Data
                 }
             }
 
-            objO.Clear();     MxAccess.nv(objO);
-            objT.Clear();     MxAccess.nv(objT);
+            objO.Clear();     MxAccess.ReleaseComObject(objO);
+            objT.Clear();     MxAccess.ReleaseComObject(objT);
         }
 
         public string GetDescription(string quotaKey)
@@ -922,7 +922,7 @@ namespace Valraria.Data
             bool found = false;
 
             Quota quota = new Quota();
-            quota.InstantiateThis(m_maHost, m_sLoginString, fieldNamesResource);
+            quota.InstantiateThis(m_pMaHost, m_sLoginString, fieldNamesResource);
 
             // Find the label based on the dynamically-passed-in field name
             foreach (MxField field in quota.FieldList)

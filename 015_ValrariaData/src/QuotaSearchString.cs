@@ -276,7 +276,7 @@ namespace Valraria.Data
         /// </summary>
         private List<MxFieldDef> GetMonitoredFields(string monitoringRuleKey, MonitoringRuleType monitoringRuleType)
         {
-            BridaTix.IUDFDefsTbl objUDFDefsTbl = maHost.CreateObject("AbExpressObjName.cMiscDefsTbl", ref loginString) as BridaTix.IUDFDefsTbl;
+            BridaTix.IUDFDefsTbl objUDFDefsTbl = m_pMaHost.CreateObject("AbExpressObjName.cMiscDefsTbl", ref m_sLoginString) as BridaTix.IUDFDefsTbl;
             List<MxFieldDef> fieldDefColl = new List<MxFieldDef>();
 
             try
@@ -291,7 +291,7 @@ namespace Valraria.Data
 
                 if (objMonitoringRuleCatalogItems.Select(0))
                 {
-                    string databaseName = MxAbObject.GetDatabaseName(maHost, loginString);
+                    string databaseName = MxAbObject.GetDatabaseName(m_pMaHost, m_sLoginString);
                     string languageCode = GetLanguageCode();
                     List<MxFieldDef> systemFields = null;
                     if (monitoringRuleType == MonitoringRuleType.CSCase)
@@ -346,7 +346,7 @@ namespace Valraria.Data
                 
                 // The table object is only released when no COM error occurs; an error skips this
                 // call and goes to the catch.
-                MxAccess.ReleaseActiveX(objUDFDefsTbl);
+                MxAccess.ReleaseComObject(objUDFDefsTbl);
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
@@ -369,7 +369,7 @@ namespace Valraria.Data
 
         private void ReleaseCatalog()
         {
-            MxAccess.ReleaseActiveX(objMonitoringRuleCatalog);
+            MxAccess.ReleaseComObject(objMonitoringRuleCatalog);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using Valraria.Exception;
 using Valraria.Structure;
 using BridaTix;
 

@@ -265,7 +265,7 @@ namespace Valraria.Data
         private void Clear()
         {
             m_pResources.Clear();
-            MxAccess.ShutdownAbObject(m_pResources);
+            MxAccess.ReleaseComObject(m_pResources);
         }
 
         /// <summary>
@@ -449,7 +449,7 @@ namespace Valraria.Data
             {
                 if (userId.StartsWith(StringLookup.coe(23067)))
                 {
-                    ISysGroups group = this.m_pHost.CreateObject(StringLookup.coe(57240), m_LoginS) as ISysGroups;
+                    ISysGroups group = this.m_pMaHost.CreateObject(StringLookup.coe(57240), m_sLoginString) as ISysGroups;
                     group.Clear();
                     group.Group_Id = userId;
                     if (group.Select(1))
@@ -459,7 +459,7 @@ namespace Valraria.Data
                     }
                     // The group object is created per call and shut down whether or not a group
                     // matched.
-                    MxAccess.ShutdownAbObject(group);
+                    MxAccess.ReleaseComObject(group);
                 }
                 return userId;
             }
@@ -483,7 +483,7 @@ namespace Valraria.Data
                 userId = userId.ToUpper();
                 if (userId.StartsWith(StringLookup.coe(23067)))
                 {
-                    ISysGroups group = this.m_pHost.CreateObject(StringLookup.coe(57240), m_LoginS) as ISysGroups;
+                    ISysGroups group = this.m_pMaHost.CreateObject(StringLookup.coe(57240), m_sLoginString) as ISysGroups;
                     group.Clear();
                     group.Group_Id = userId;
                     if (group.Select(1))
@@ -491,7 +491,7 @@ namespace Valraria.Data
                         userId = string.Format(StringLookup.coe(51093), group.Name);
                         group.EndSelect();
                     }
-                    MxAccess.ShutdownAbObject(group);
+                    MxAccess.ReleaseComObject(group);
                 }
                 return userId;
             }

@@ -36,7 +36,7 @@ namespace Valraria.Data
 
         private void ReleaseRightsTable()
         {
-            MxAccess.nv(m_rightsTable);
+            MxAccess.ReleaseComObject(m_rightsTable);
         }
 
         /// <summary>

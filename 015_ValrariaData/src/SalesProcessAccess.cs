@@ -673,9 +673,9 @@ namespace Valraria.Data
             {
                 m_pSalesProcessTbl.Clear();
                 m_pSalesProcessStageTbl.Clear();
-                MxAccess.MxReleaseDataAccess(m_pSalesProcessTbl);
+                MxAccess.ReleaseComObject(m_pSalesProcessTbl);
             }
-            MxAccess.MxReleaseDataAccess(m_pSalesProcessStageTbl);
+            MxAccess.ReleaseComObject(m_pSalesProcessStageTbl);
         }
         /// <summary>
         /// Builds one 26-byte record per opportunity, zero-filled. The first 24 bytes hold up to 24

@@ -111,17 +111,17 @@ namespace Valraria.Data
             // m_hotList is assumed to exist. A constructor that failed before creating it never
             // reaches this code, because it disposes only the base.
             m_hotList.Clear();
-            MxAccess.nv( m_hotList );
+            MxAccess.ReleaseComObject( m_hotList );
 
             if( null != m_udfDefinitions )
             {
                 m_udfDefinitions.Clear();
-                MxAccess.nv( m_udfDefinitions );
+                MxAccess.ReleaseComObject( m_udfDefinitions );
             }
             if( null != m_udfValues )
             {
                 m_udfValues.Clear();
-                MxAccess.nv( m_udfValues );
+                MxAccess.ReleaseComObject( m_udfValues );
             }
         }
 
@@ -141,12 +141,12 @@ namespace Valraria.Data
 			// the current user owns it or can see or modify the owner's hotlist.
 			BridaTix.IHotlistTbl r_td = null;
 			TaskList tasks = new TaskList();
-			OptionAccess optionAccess = new OptionAccess( nr, pn );
+			OptionAccess optionAccess = new OptionAccess( m_pMaHost, m_sLoginString );
 			OptionList visibleOwners = null;
 
 			try 
 			{
-				r_td = nr.CreateObject( ar.coe(66867), pn) as BridaTix.IHotlistTbl;
+				r_td = m_pMaHost.CreateObject( ar.coe(66867), m_sLoginString) as BridaTix.IHotlistTbl;
 
 				// The branch chosen here must match every later call: filters, sort, select and
 				// iteration all use the same table.
@@ -165,7 +165,7 @@ namespace Valraria.Data
 				//
 				if( null != p_SearchString && 0 < p_SearchString.Length ) 
 				{
-					TaskSearchString myOwner = new TaskSearchString( nr, pn, p_SearchString);
+					TaskSearchString myOwner = new TaskSearchString( m_pMaHost, m_sLoginString, p_SearchString);
 					var myCallback = new TaskSearchStringHelper();
 					myOwner.OnParamProcessed = new MxSearchString_ProcessHandler( myCallback.OnSearchStringParamProcessed);
 					myOwner.bip = m_carryForward;
@@ -287,9 +287,9 @@ namespace Valraria.Data
                             if (4 != m_hotList.Entry_Type)
                             {
                                 Task task = new Task();
-                                if (nu)
+                                if (m_bPopulateFieldLabels)
                                 {
-                                    task.iv(nr, pn, fieldNamesResource);
+                                    task.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
                                 }
                                 //
                                 // copy column to property items...
@@ -334,9 +334,9 @@ namespace Valraria.Data
 							if( 4 != r_td.Entry_Type)
 							{
 								Task task = new Task();
-								if (nu)
+								if (m_bPopulateFieldLabels)
 								{
-									task.iv(nr, pn, fieldNamesResource);
+									task.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 								}
 								//
 								// copy column to property items...
@@ -401,7 +401,7 @@ namespace Valraria.Data
 				}
 				// r_td is released only on the success path. An exception thrown above leaves it
 				// unreleased.
-				MxAccess.nv (r_td);
+				MxAccess.ReleaseComObject (r_td);
 			}
 			catch( COMException comEx )
 			{
@@ -490,7 +490,7 @@ namespace Valraria.Data
                 //
                 if(sSearchString != null && 0 < sSearchString.Length)
                 {
-                    var  mySearchString = new TaskSearchString( nr, pn, sSearchString);
+                    var  mySearchString = new TaskSearchString( m_pMaHost, m_sLoginString, sSearchString);
                     var myCallback = new TaskSearchStringHelper();
                     mySearchString.OnParamProcessed = new MxSearchString_ProcessHandler( myCallback.OnSearchStringParamProcessed);
                     mySearchString.bip = m_carryForward;
@@ -616,7 +616,7 @@ namespace Valraria.Data
                                 case 5: // case
                                     try
                                     {
-                                        var myCase = nr.CreateObject( ar.coe(19219), pn ) as BridaTix.ICSCase;
+                                        var myCase = m_pMaHost.CreateObject( ar.coe(19219), m_sLoginString ) as BridaTix.ICSCase;
                                     
                                         myCase.Clear();
 
@@ -648,7 +648,7 @@ namespace Valraria.Data
                                             m_hotList.Opp_Number = 0;
                                         }
                                         myCase.Clear();
-                                        MxAccess.nv( myCase );
+                                        MxAccess.ReleaseComObject( myCase );
                                     }
                                     catch( System.Exception )
                                     {
@@ -664,7 +664,7 @@ namespace Valraria.Data
                                 case 2: // opportunity
                                     try
                                     {
-                                        var myOpp = nr.CreateObject( ar.coe(19326), pn ) as BridaTix.IOpportunity;
+                                        var myOpp = m_pMaHost.CreateObject( ar.coe(19326), m_sLoginString ) as BridaTix.IOpportunity;
                                         myOpp.Clear();
 
                                         var a32 = pTask.OpportunityId.m_sValue;
@@ -692,7 +692,7 @@ namespace Valraria.Data
                                             m_hotList.Opp_Number = 0;
                                         }
                                         myOpp.Clear();
-                                        MxAccess.nv( myOpp );
+                                        MxAccess.ReleaseComObject( myOpp );
                                     }
                                     catch( System.Exception )
                                     {
@@ -846,7 +846,7 @@ namespace Valraria.Data
                     bool bReassigned = false;
                     // The update and log happen only when jp reports success. Otherwise the call
                     // returns silently.
-                    if ( pTask.jp(m_hotList.Owner_Id, userKeyReassignTo.Value, ref bReassigned ) )
+                    if ( pTask.FieldPublicEqual(m_hotList.Owner_Id, userKeyReassignTo.Value, ref bReassigned ) )
                     {
                         // The previous owner is kept in the field, so LogTaskToNote can name it as
                         // the reassigning source.
@@ -989,9 +989,9 @@ namespace Valraria.Data
 		/// </summary>
 		public void LogTaskToNote(Task pTask, int action) //No Security Needed
 		{
-			UserAccess userHelper = new UserAccess(nr,pn);
-			userHelper.nq = nq;
-			User user = GetLoggedInUser(pn);
+			UserAccess userHelper = new UserAccess(m_pMaHost,m_sLoginString);
+			userHelper.m_oObjectCulture = m_oObjectCulture;
+			User user = GetLoggedInUser(m_sLoginString);
 
 			// The opportunity and case branches need both an opportunity id and the matching
 			// RelatedTo value (2 or 5).
@@ -999,7 +999,7 @@ namespace Valraria.Data
 			bool isCase = pTask.OpportunityId.m_sValue.Length != 0 && pTask.RelatedTo.m_iValue == 5;
 			string company_name = "";
 			ResourceManager rm = new ResourceManager(ar.coe(30809), GetType().Assembly);
-			pTask.OwnerAddressBook = AddressBookMaster.cmy(nr, pn);
+			pTask.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
 			pTask.OwnerAddressBookUserId = user.UserId.m_sValue;
 
 			if(isOpportunity)
@@ -1009,7 +1009,7 @@ namespace Valraria.Data
 					MxKey oppKey = new MxKey();
 					oppKey.ObjectName = ar.coe(19326);
 					oppKey.Value = string.Concat(pTask.OpportunityId.m_sValue, ar.coe(17518), ar.coe(17500));
-					OpportunityAccess oppAccess = new OpportunityAccess(nr, pn);
+					OpportunityAccess oppAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
 					OpportunityList opportunities = oppAccess.ReadList(MxSearchString.MakeKEY(oppKey.ToString()), 0);
 					if(opportunities.Count > 0)
 					{
@@ -1030,7 +1030,7 @@ namespace Valraria.Data
 					MxKey caseKey = new MxKey();
 					caseKey.ObjectName = ar.coe(19219);
 					caseKey.Value = string.Concat(pTask.OpportunityId.m_sValue, ar.coe(17518), ar.coe(17500));
-					CSCaseAccess caseAccess = new CSCaseAccess(nr, pn);
+					CSCaseAccess caseAccess = new CSCaseAccess(m_pMaHost, m_sLoginString);
 					CSCaseList cases = caseAccess.ReadList(MxSearchString.MakeKEY(caseKey.ToString()), 0);
 					if(cases.Count > 0)
 					{
@@ -1048,7 +1048,7 @@ namespace Valraria.Data
 			{
 				if(pTask.ParentKey.m_sValue.Length > 0)
 				{
-					AbEntryAccess abEntryAccess = new AbEntryAccess(nr, pn);
+					AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 					AbEntryList entries = abEntryAccess.ReadList(MxSearchString.MakeKEY(pTask.ParentKey.m_sValue), 0);
 					if(entries.Count > 0)
 					{
@@ -1057,7 +1057,7 @@ namespace Valraria.Data
 				}
 				else if(pTask.LeadKey.m_sValue.Length > 0)
 				{
-					LeadAccess leadAccess = new LeadAccess(nr, pn);
+					LeadAccess leadAccess = new LeadAccess(m_pMaHost, m_sLoginString);
 					LeadList leads = leadAccess.ReadList(MxSearchString.MakeKEY(pTask.LeadKey.m_sValue), 0);
 					if(leads.Count > 0)
 					{
@@ -1076,17 +1076,17 @@ namespace Valraria.Data
 			String delimiter = "";
 			// The long date pattern is stripped of two pattern tokens and of characters at both
 			// ends. The result is used as a custom format string.
-			string date = nq.DateTimeFormat.LongDatePattern.Replace(ar.coe(23434), delimiter).Replace(ar.coe(23439), delimiter).Trim(ar.coe(23515).ToCharArray());
-			string time = nq.DateTimeFormat.ShortTimePattern;	
+			string date = m_oObjectCulture.DateTimeFormat.LongDatePattern.Replace(ar.coe(23434), delimiter).Replace(ar.coe(23439), delimiter).Trim(ar.coe(23515).ToCharArray());
+			string time = m_oObjectCulture.DateTimeFormat.ShortTimePattern;	
 			// The offset is applied only when a display zone is set. Setting the offset alone has
 			// no effect.
 			if(m_loggingTimeZoneDisplay != null)
 				notedatetime = notedatetime.AddHours(m_loggingTimeZoneOffset);
 			try
 			{
-				date_time = notedatetime.ToString(date, nq) ;
+				date_time = notedatetime.ToString(date, m_oObjectCulture) ;
 				if(pTask.Timeless.Value == false)
-					date_time = date_time + ar.coe(23457) + notedatetime.ToString(time, nq) ;
+					date_time = date_time + ar.coe(23457) + notedatetime.ToString(time, m_oObjectCulture) ;
 			}
 			catch(Exception)
 			{
@@ -1158,9 +1158,9 @@ namespace Valraria.Data
 
 			StringBuilder noteBody = new StringBuilder();
 			string inactive = "";
-			string schedOn = notedatetime.ToString(date, nq);
+			string schedOn = notedatetime.ToString(date, m_oObjectCulture);
 			if(pTask.Timeless.Value == false)			
-				inactive = notedatetime.ToString(time, nq);
+				inactive = notedatetime.ToString(time, m_oObjectCulture);
 			noteBody.Append(ar.coe(5869));
 			noteBody.Append(ar.coe(31526));
 			noteBody.Append(ar.coe(72495) + desc);
@@ -1231,8 +1231,8 @@ namespace Valraria.Data
 				// A note is inserted only when a parent id was resolved.
 				if(note.ClientId.m_sValue.Length > 0)
 				{
-					NoteAccess ha = new NoteAccess(nr, pn);
-					ha.nq = nq;
+					NoteAccess ha = new NoteAccess(m_pMaHost, m_sLoginString);
+					ha.m_oObjectCulture = m_oObjectCulture;
 					note.Type.m_iValue = 5;
 					note.Text.m_sValue = printableEquivalent;
 					ha.Insert(note);
@@ -1300,10 +1300,10 @@ namespace Valraria.Data
                 return table;
             }
 
-            UdfAccess udfAccess = new UdfAccess( nr, pn );
-            udfAccess.nq = nq;
+            UdfAccess udfAccess = new UdfAccess( m_pMaHost, m_sLoginString );
+            udfAccess.m_oObjectCulture = m_oObjectCulture;
             Task task = new Task();
-            task.iv( nr, pn, fieldNamesResource );
+            task.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
             string udfKey = udfAccess.ReadUdfDefinitionKey( sortBy );
             string sortColumn;
             if( string.IsNullOrEmpty( udfKey ) )
@@ -1341,10 +1341,10 @@ namespace Valraria.Data
 
         public DataTable GetSearchMetricValueForListControl( string completionStatus, string user, string subjectActivities, string priority, string dateRange, string primaryField, string groupBy, int numberOfRows, string fields, string sortBy, int sortOrder, [MarshalAs( UnmanagedType.U1 )] bool doSort )
         {
-            UdfAccess udfAccess = new UdfAccess( nr, pn );
-            udfAccess.nq = nq;
+            UdfAccess udfAccess = new UdfAccess( m_pMaHost, m_sLoginString );
+            udfAccess.m_oObjectCulture = m_oObjectCulture;
             Task task = new Task();
-            task.iv( nr, pn, fieldNamesResource );
+            task.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
             string direction;
             if( sortOrder == 0 )
             {
@@ -1542,7 +1542,7 @@ namespace Valraria.Data
         {
             DataTable table = new DataTable();
             Task labelTask = new Task();
-            labelTask.iv( nr, pn, fieldNamesResource );
+            labelTask.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
             ResourceManager rm = new ResourceManager( ar.coe(30809), GetType().Assembly );
             string[] fieldList = null;
 
@@ -1598,7 +1598,7 @@ namespace Valraria.Data
                 m_hotList.Clear();
                 if( null != p_SearchString && 0 < p_SearchString.Length )
                 {
-                    TaskSearchString mySearchString = new TaskSearchString( nr, pn, p_SearchString );
+                    TaskSearchString mySearchString = new TaskSearchString( m_pMaHost, m_sLoginString, p_SearchString );
                     TaskSearchStringHelper myCallback = new TaskSearchStringHelper();
                     mySearchString.OnParamProcessed = new MxSearchString_ProcessHandler( myCallback.OnSearchStringParamProcessed );
                     mySearchString.bip = m_carryForward;
@@ -1616,9 +1616,9 @@ namespace Valraria.Data
                         if( 4 != m_hotList.Entry_Type )
                         {
                             Task task = new Task();
-                            if( nu )
+                            if( m_bPopulateFieldLabels )
                             {
-                                task.iv( nr, pn, fieldNamesResource );
+                                task.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
                             }
                             task.RecordId.m_iValue = m_hotList.Record_Id;
                             task.ClientId.m_sValue = m_hotList.Client_Id;
@@ -1812,7 +1812,7 @@ namespace Valraria.Data
             }
             if( 0 < parentId.Length )
             {
-                AbEntryAccess abEntryAccess = new AbEntryAccess( nr, pn );
+                AbEntryAccess abEntryAccess = new AbEntryAccess( m_pMaHost, m_sLoginString );
                 abEntryAccess.blp( parentId, parentNumber );
                 ((IDisposable)abEntryAccess).Dispose();
             }
@@ -1823,7 +1823,7 @@ namespace Valraria.Data
             // Builds an empty field that carries only the option-list id, so the option list can
             // be read.
             MxInteger field = new MxInteger( "", "", 0, 0, false );
-            OptionAccess optionAccess = new OptionAccess( nr, pn );
+            OptionAccess optionAccess = new OptionAccess( m_pMaHost, m_sLoginString );
             field.m_iOptionListId = optionListId;
             return optionAccess.ReadList( field );
         }
@@ -1851,7 +1851,7 @@ namespace Valraria.Data
             // ReleaseComObjects clears it.
             if( null == m_udfDefinitions )
             {
-                m_udfDefinitions = nr.CreateObject( ar.coe(90439), pn ) as BridaTix.IUDFDefsTbl;
+                m_udfDefinitions = m_pMaHost.CreateObject( ar.coe(90439), m_sLoginString ) as BridaTix.IUDFDefsTbl;
             }
             m_udfDefinitions.Clear();
             m_udfDefinitions.Hotlist = 1;
@@ -1875,7 +1875,7 @@ namespace Valraria.Data
                         && m_userId != m_udfDefinitions.Owner_Id && m_userId != m_udfDefinitions.ReadOnly_Id )
                     {
                         bool inGroup = false;
-                        foreach( Group group in GetGroupListForLoggedInUser( pn ) )
+                        foreach( Group group in GetGroupListForLoggedInUser( m_sLoginString ) )
                         {
                             string groupId = group.InternalGroupId.m_sValue;
                             if( 0 == string.Compare( m_udfDefinitions.ReadOnly_Id, groupId, true )
@@ -1907,7 +1907,7 @@ namespace Valraria.Data
             // method runs.
             if( null == hotList )
             {
-                hotList = nr.CreateObject( ar.coe(85493), pn ) as BridaTix.IHotList;
+                hotList = m_pMaHost.CreateObject( ar.coe(85493), m_sLoginString ) as BridaTix.IHotList;
             }
 
             //
@@ -2044,7 +2044,7 @@ namespace Valraria.Data
             {
                 if( null == m_udfValues )
                 {
-                    m_udfValues = nr.CreateObject( ar.coe(7443), pn ) as BridaTix.IUDFValuesTbl;
+                    m_udfValues = m_pMaHost.CreateObject( ar.coe(7443), m_sLoginString ) as BridaTix.IUDFValuesTbl;
                 }
                 m_udfValues.Clear();
                 m_udfValues.Type_Id = definition.TypeId;
@@ -2124,7 +2124,7 @@ namespace Valraria.Data
                 // by this account select get reminders.
                 if( entryCount > 0 )
                 {
-                    BridaTix.IAccount account = nr.CreateObject( ar.coe(52448), pn ) as BridaTix.IAccount;
+                    BridaTix.IAccount account = m_pMaHost.CreateObject( ar.coe(52448), m_sLoginString ) as BridaTix.IAccount;
                     account.Clear();
                     if( entryCount > 1 )
                     {
@@ -2161,7 +2161,7 @@ namespace Valraria.Data
                             }
                         } while( account.GetNext() );
                     }
-                    MxAccess.nv( account );
+                    MxAccess.ReleaseComObject( account );
                 }
 
                 foreach( UdfDateValue value in values )
@@ -2313,7 +2313,7 @@ namespace Valraria.Data
             // Releases only the local hot list. The cached UDF tables are released on Dispose.
             if( null != hotList )
             {
-                MxAccess.nv( hotList );
+                MxAccess.ReleaseComObject( hotList );
             }
         }
         #endregion

@@ -71,14 +71,14 @@ namespace Valraria.Data
             Int32 v26 = TeamNumber;
             if (v26 == 0)
                return false;
-            if (jq(recip.Team_Id, v26, ref HasChanges))
+            if (FieldPublicEqual(recip.Team_Id, v26, ref HasChanges))
                recip.Team_Id = TeamNumber;
          }
 
          recip.Team_Type = Type;
          recip.Rec_Id = RecordId;
          string v24 = Name.m_sValue;
-         if (jp(recip.Name, v24, ref HasChanges))
+         if (FieldPublicEqual(recip.Name, v24, ref HasChanges))
             recip.Name = Name.m_sValue;
          return true;
       }

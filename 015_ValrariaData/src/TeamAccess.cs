@@ -66,7 +66,7 @@ namespace Valraria.Data
                         {
                             team = new MarketingTeam();
                         }
-                        team.OwnerDatabase(this.nameResource, this.phoneResource, this.fieldNamesResource);
+                        team.OwnerDatabase(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
                         // Records that LoadFromTeam rejects are left out of the list without an
                         // error.
                         if (team.LoadFromTeam(this.teamApi))
@@ -361,7 +361,7 @@ namespace Valraria.Data
                             {
                                 team = new MarketingTeam();
                             }
-                            team.OwnerDatabase(this.nameResource, this.phoneResource, this.fieldNamesResource);
+                            team.OwnerDatabase(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
                             team.LoadFromTeam(this.teamApi);
                             return team;
                         }
@@ -720,7 +720,7 @@ namespace Valraria.Data
         /// <returns>ResourceList object</returns>
         public ResourceList GetTeamAvailableUserList(string teamKey)
         {
-            ResourceList resourceList = new ResourceAccess(this.nameResource, this.phoneResource).GetUserList();
+            ResourceList resourceList = new ResourceAccess(this.m_pMaHost, this.m_sLoginString).GetUserList();
 
             // Walks backwards so Remove(i) only shifts entries that have already been checked.
             // Each user costs one IsMemberOf select, so 50 users means 50 membership queries. Only
@@ -746,7 +746,7 @@ namespace Valraria.Data
         public TeamMemberList AddMembersFromGroup(string teamKey, string groupKey)
         {
             TeamMemberList addedbyGroup = new TeamMemberList();
-            GroupAccess ga = new GroupAccess(this.nameResource, this.phoneResource);
+            GroupAccess ga = new GroupAccess(this.m_pMaHost, this.m_sLoginString);
 
             GroupMemberList groupMemberList = ga.GetGroupMemberList(groupKey);
             for (int i = 0; i < groupMemberList.Count; i++)
@@ -780,7 +780,7 @@ namespace Valraria.Data
         public TeamMemberList RemoveMembersInGroup(string teamKey, string groupKey)
         {
             TeamMemberList removedbyGroup = new TeamMemberList();
-            GroupAccess ga = new GroupAccess(this.nameResource, this.phoneResource);
+            GroupAccess ga = new GroupAccess(this.m_pMaHost, this.m_sLoginString);
 
             GroupMemberList groupMemberList = ga.GetGroupMemberList(groupKey);
             for (int i = 0; i < groupMemberList.Count; i++)

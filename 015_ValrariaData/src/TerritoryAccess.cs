@@ -277,7 +277,7 @@ namespace Valraria.Data
 				{
 					if (bSelectWithList)
 					{
-						using (AbEntrySearchString seachString = new AbEntrySearchString(nr, pn, sSearchString))
+						using (AbEntrySearchString seachString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sSearchString))
 						{
 							seachString.SetFilters(ref m_IAbEntryObj);
 							bSelectStatus = m_IAbEntryObj.SelectWithList(seachString.bme);
@@ -297,7 +297,7 @@ namespace Valraria.Data
 						m_IAbEntryObj.EndSelectFilter();
 						if (null != sSearchString && 0 < sSearchString.Length)
 						{
-							using (AbEntrySearchString seachString = new AbEntrySearchString(nr, pn, sSearchString))
+							using (AbEntrySearchString seachString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sSearchString))
 							{
 								seachString.SetFilters(ref m_IAbEntryObj);
 							}
@@ -308,7 +308,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					using (AbEntrySearchString seachString = new AbEntrySearchString(nr, pn, sSearchString))
+					using (AbEntrySearchString seachString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sSearchString))
 					{
 						seachString.SetFilters(ref m_IAbEntryObj);
 						bSelectStatus = m_IAbEntryObj.SelectFromFavoriteList(seachString.bmf);
@@ -481,7 +481,7 @@ namespace Valraria.Data
 			Hashtable territoryMap = BuildTerritoryNamesMap(TL);
 
 			// write a note to every entry that has been updated
-			INotes note = nr.CreateObject(StringLookup.coe(5781), pn) as BridaTix.INotes;
+			INotes note = m_pMaHost.CreateObject(StringLookup.coe(5781), m_sLoginString) as BridaTix.INotes;
 
 			foreach (object key in records.Keys)
 			{
@@ -496,7 +496,7 @@ namespace Valraria.Data
 
 			// clean up
 			note.Clear();
-			MxAccess.nv(note);
+			MxAccess.ReleaseComObject(note);
 		}
 
 		private void SetCatalogOnAbEntrysToTerritory(Hashtable records, string territoryKey, List<string> changedRecordKList)
@@ -547,7 +547,7 @@ namespace Valraria.Data
 			List<string> oNowMngIDCollection;
 			List<string> oToBeMngIDCollection;
 
-			AbEntryAccess oAbEntryManager = new AbEntryAccess(nr, pn);	// for updating manager values
+			AbEntryAccess oAbEntryManager = new AbEntryAccess(m_pMaHost, m_sLoginString);	// for updating manager values
 
 			// Retrieve existing Territory Info and determine
 			// New Territory based on where this Contact falls
@@ -759,7 +759,7 @@ namespace Valraria.Data
 			ResourceManager rm = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
 
 			Note newNote = new Note();
-			newNote.OwnerAddressBook = AddressBookMaster.cmy(nr, pn);
+			newNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
 			newNote.OwnerAddressBookUserId = qm();
 
 			bool bTerritoryChanged = iToBeTerritoryID != iNowTerritoryID;
@@ -964,9 +964,9 @@ namespace Valraria.Data
 			m_ITerritoryObj.Clear();
 			m_IAbEntryObj.Clear();
 
-			MxAccess.nv(m_ITerritoryObj);
-			MxAccess.nv(m_ITerritoryManagerObj);
-			MxAccess.nv(m_IAbEntryObj);
+			MxAccess.ReleaseComObject(m_ITerritoryObj);
+			MxAccess.ReleaseComObject(m_ITerritoryManagerObj);
+			MxAccess.ReleaseComObject(m_IAbEntryObj);
 		}
 
 		/// <summary>
@@ -1009,7 +1009,7 @@ namespace Valraria.Data
 				m_ITerritoryObj.Clear();
 				if (null != sSearchString && 0 < sSearchString.Length)
 				{
-					new TerritorySearchString(nr, pn, sSearchString).SetFilters(ref m_ITerritoryObj);
+					new TerritorySearchString(m_pMaHost, m_sLoginString, sSearchString).SetFilters(ref m_ITerritoryObj);
 				}
 
 				m_ITerritoryObj.SetSortOrder(StringLookup.coe(121364));
@@ -1018,7 +1018,7 @@ namespace Valraria.Data
 					do
 					{
 						a = new Territory();
-						a.iv(nr, pn, fieldNamesResource);
+						a.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						// A continue inside a do-while jumps to the GetNext condition, so a row
 						// that cannot be loaded is skipped without ending the read.
@@ -1091,7 +1091,7 @@ namespace Valraria.Data
 				new System.Resources.ResourceManager(StringLookup.coe(30809), System.Reflection.Assembly.GetAssembly(typeof(Note))
 			);
 
-			string localName = MxAbObject.iu(nr, pn);
+			string localName = MxAbObject.iu(m_pMaHost, m_sLoginString);
 			string localIP = qm();
 
 			System.Collections.Specialized.NameValueCollection nvcResource =
@@ -1189,7 +1189,7 @@ namespace Valraria.Data
 				key.ObjectName = StringLookup.coe(73710);
 				key.Value = System.Convert.ToString(iCatalogId) + StringLookup.coe(17518) + StringLookup.coe(52522);
 
-				SearchCatalogAccess savedSearchCatalog = new SearchCatalogAccess(nr, pn);
+				SearchCatalogAccess savedSearchCatalog = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 				sSearchString = savedSearchCatalog.ReadSearchString(key.ToString());
 
 				// See if the Search String is saved as MatchAll
@@ -1241,7 +1241,7 @@ namespace Valraria.Data
 			bool bMatchAll = searchString.StartsWith(StringLookup.coe(30254));
 
 			SearchCatalogAccess savedSearchCatalog;
-			savedSearchCatalog = new SearchCatalogAccess(nr, pn);
+			savedSearchCatalog = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 
 			int iCatalogId = GetCatalogIdFromTerritory(territoryKey);
 			if (0 != iCatalogId)
@@ -1474,7 +1474,7 @@ namespace Valraria.Data
 				{
 					SearchCatalogAccess scA;
 
-					scA = new SearchCatalogAccess(nr, pn);
+					scA = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 					// The catalog id is read before the territory row is deleted, because it is
 					// stored on that row.
 					iCatalogId = GetCatalogIdFromTerritory(territoryKey);

@@ -27,8 +27,8 @@ namespace Valraria.Data
 					break;
 				}
 
-				IFavoritesData	favDataCrit = m_pIBase.CreateObject("bca.FavoritesData.3", m_sInstallCode) as IFavoritesData;
-				IFavorites		pfav = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
+				IFavoritesData	favDataCrit = m_pMaHost.CreateObject("bca.FavoritesData.3", m_sLoginString) as IFavoritesData;
+				IFavorites		pfav = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
 				string			sFieldList = "";
 				int				iProcessId = 0;
 
@@ -119,7 +119,7 @@ namespace Valraria.Data
 				return new KeyFieldDefinitionList();
 			}
 
-			IFavorites				favList = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
+			IFavorites				favList = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
 			KeyFieldDefinitionList	keyFieldDefList = new KeyFieldDefinitionList();
 
 			favList.Clear();
@@ -156,7 +156,7 @@ namespace Valraria.Data
 				return "";
 			}
 
-			IFavorites	favList = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
+			IFavorites	favList = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
 
 			// Ids of zero or below read no description, so the result is an empty string.
 			if (0 < iListId)
@@ -208,7 +208,7 @@ namespace Valraria.Data
 				return;
 			}
 
-			IFavorites	favList = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
+			IFavorites	favList = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
 
 			// A negative id means the key did not resolve. The list is then found through its
 			// assignment row (related-to 9999) by process id.
@@ -252,7 +252,7 @@ namespace Valraria.Data
 
 		public void UpdateKeyFieldDefinitionList(KeyFieldDefinitionList KeyFieldDefList)
 		{
-			IFavorites	favList = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
+			IFavorites	favList = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
 			MxString	sTag;
 			int			iProcessId;
 			string		sAssignedFieldsXml;
@@ -337,7 +337,7 @@ namespace Valraria.Data
 
 		public void InsertKeyFieldDefinitionList(KeyFieldDefinitionList KeyFieldDefList)
 		{
-			IFavorites	favList = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
+			IFavorites	favList = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
 
 			favList.Clear();
 
@@ -362,9 +362,9 @@ namespace Valraria.Data
 		// actual Group Title string. If empty, it is not modified
 		public void ModifyKeyFieldDefinitionList(KeyFieldDefinitionList KfDefList, int iEntryType, UdfDefinitionList AssignedUdfList, string grpTitleXml)
 		{
-			IFavorites		favs = m_pIBase.CreateObject("bca.Favorites.10", m_sInstallCode) as IFavorites;
-			IFavoritesData	favDataList = m_pIBase.CreateObject("bca.FavoritesData.3", m_sInstallCode) as IFavoritesData;
-			IDetailDefs		pDetailDefs = m_pIBase.CreateObject("bca.Admin.DetailDefs.15", m_sInstallCode) as IDetailDefs;
+			IFavorites		favs = m_pMaHost.CreateObject("bca.Favorites.10", m_sLoginString) as IFavorites;
+			IFavoritesData	favDataList = m_pMaHost.CreateObject("bca.FavoritesData.3", m_sLoginString) as IFavoritesData;
+			IDetailDefs		pDetailDefs = m_pMaHost.CreateObject("bca.Admin.DetailDefs.15", m_sLoginString) as IDetailDefs;
 			// If no header exists and no fields are assigned, iListId stays at the caller's type
 			// id. Group titles then go to that id.
 			int				iListId = KfDefList.TypeId.m_iValue;
@@ -569,7 +569,7 @@ namespace Valraria.Data
 
 		public void ModifyKeyFieldListGroupTitles(int typeId, string grpTitleXml)
 		{
-			IMisc	mx = m_pIBase.CreateObject("bca.Admin.Misc.15", m_sInstallCode) as IMisc;
+			IMisc	mx = m_pMaHost.CreateObject("bca.Admin.Misc.15", m_sLoginString) as IMisc;
 			int		iId = typeId;
 
 			// Delete any existing titles
@@ -693,7 +693,7 @@ namespace Valraria.Data
 		public string ReadMaxExchangeDistributionFieldName()
 		{
 			string	sDistributionLabel = "Distribution";
-			IDetailDefs	pDefs = m_pIBase.CreateObject("bca.Admin.DetailDefs.15", m_sInstallCode) as IDetailDefs;
+			IDetailDefs	pDefs = m_pMaHost.CreateObject("bca.Admin.DetailDefs.15", m_sLoginString) as IDetailDefs;
 
 			try
 			{
@@ -755,7 +755,7 @@ namespace Valraria.Data
 		public bool GetShowTreeViewSetting()
 		{
 			string sUser = GetLoggedInUserName();
-			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pIBase, m_sInstallCode);
+			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			string sCriteria = MxSearchString.MakeAND((MxSearchString.MakeEQ(MxConsts.SiteSettingFieldKeyCode, MxConsts.MxConfigSettingKeyCodeGlobalUser)),
 															(MxSearchString.MakeEQ(MxConsts.SiteSettingFieldGroupCode, MxConsts.MxConfigSettingGroupCodeShowTreeView)),
 															(MxSearchString.MakeEQ(MxConsts.SiteSettingFieldTaskCode, sUser)));
@@ -779,7 +779,7 @@ namespace Valraria.Data
 				bool bVal)
 		{
 			string sUser = GetLoggedInUserName();
-			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pIBase, m_sInstallCode);
+			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			string sCriteria = MxSearchString.MakeAND((MxSearchString.MakeEQ(MxConsts.SiteSettingFieldKeyCode, MxConsts.MxConfigSettingKeyCodeGlobalUser)),
 															(MxSearchString.MakeEQ(MxConsts.SiteSettingFieldGroupCode, MxConsts.MxConfigSettingGroupCodeShowTreeView)),
 															(MxSearchString.MakeEQ(MxConsts.SiteSettingFieldTaskCode, sUser)));
@@ -817,7 +817,7 @@ namespace Valraria.Data
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public bool GetHideLoggingNotesSetting()
 		{
-			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pIBase, m_sInstallCode);
+			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			// This setting is not filtered by user, so any matching row with value 1 hides logging
 			// notes.
 			string sCriteria = MxSearchString.MakeAND((MxSearchString.MakeEQ(MxConsts.SiteSettingFieldKeyCode, MxConsts.MxConfigSettingKeyCodeGlobalUser)),
@@ -868,7 +868,7 @@ namespace Valraria.Data
 				pOpportunity.m_ChangedFieldIdList.Add(pField.m_iOptionListId);
 				pOpportunity.m_NotesToBeLogged.Append(sNoteText);
 
-				User pUser = GetLoggedInUser(m_sInstallCode);
+				User pUser = GetLoggedInUser(m_sLoginString);
 				// Text goes to the unified log only when the entry uses unified logging and the
 				// user logs opportunities to notes.
 				if (pOpportunity.UnifiedNoteLogging &&
@@ -884,7 +884,7 @@ namespace Valraria.Data
 				pCase.m_ChangedFieldIdList.Add(pField.m_iOptionListId);
 				pCase.m_NotesToBeLogged.Append(sNoteText);
 
-				User pUser = GetLoggedInUser(m_sInstallCode);
+				User pUser = GetLoggedInUser(m_sLoginString);
 				if (pCase.UnifiedNoteLogging &&
 					pUser.Logging.CSCaseToNote.Value &&
 					0 < sNoteText.Length)

@@ -367,7 +367,7 @@ namespace Valraria.Data
             int nClientType = 0;
             // One COM view object is reused for the setup row and both default items, and is
             // released only at the end. Any exception thrown before that leaves it unreleased.
-            IUDFDefsTbl udfSetupView = _maHost.CreateObject(MaxTypes.UdfSetupLib, _pn) as IUDFDefsTbl;
+            IUDFDefsTbl udfSetupView = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
             udfSetupView.Clear();
             try
             {
@@ -488,7 +488,7 @@ namespace Valraria.Data
                 }
             }
 
-            MxAccess.ReleaseObject(udfSetupView);
+            MxAccess.ReleaseComObject(udfSetupView);
         }
         /// <summary>
         /// Create a new UDF setup
@@ -506,7 +506,7 @@ namespace Valraria.Data
         /// <param name="udfSetup">UDF setup that include existing UDF setup value</param>
         public void UdfSetupUpdate(UdfSetup udfSetup)
         {
-            IUDFDefsTbl udfSetupView = _maHost.CreateObject(MaxTypes.UdfSetupLib, _pn) as IUDFDefsTbl;
+            IUDFDefsTbl udfSetupView = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
             udfSetupView.Clear();
 
             try
@@ -571,7 +571,7 @@ namespace Valraria.Data
                 throw (new MxMaAccessComException(ex.ToString()));
             }
 
-            MxAccess.ReleaseObject(udfSetupView);
+            MxAccess.ReleaseComObject(udfSetupView);
         }
 
         /// <summary>
@@ -640,7 +640,7 @@ namespace Valraria.Data
                 {
                     nUdfTypeID = Convert.ToInt32(kdx.Value);
 
-                    IUDFDefsTbl udv = _maHost.CreateObject(MaxTypes.UdfSetupLib, _pn) as IUDFDefsTbl;
+                    IUDFDefsTbl udv = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
                     udv.Clear();
 
                     udv.Type_Id = nUdfTypeID;
@@ -659,7 +659,7 @@ namespace Valraria.Data
 
                     // Released before the type-id check so the COM object is freed on that path
                     // too.
-                    MxAccess.ReleaseObject(udv);
+                    MxAccess.ReleaseComObject(udv);
 
                     if (0 != nUdfTypeID)
                     {
@@ -708,7 +708,7 @@ namespace Valraria.Data
             // The new item inherits the type id and client type of its parent setup.
             int nUdfTypeId = this.GetTypeIdFromUdfSetupKey(udfSetupKey);
             int nClientType = this.GetClientTypeFromUdfSetupKey(udfSetupKey);
-            IUDFDefsTbl udfSetupView = _maHost.CreateObject(MaxTypes.UdfSetupLib, _pn) as IUDFDefsTbl;
+            IUDFDefsTbl udfSetupView = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
             udfSetupView.Clear();
 
             try
@@ -751,7 +751,7 @@ namespace Valraria.Data
                 throw (new MxMaAccessComException(ex.ToString()));
             }
 
-            MxAccess.ReleaseObject(udfSetupView);
+            MxAccess.ReleaseComObject(udfSetupView);
         }
 
         /// <summary>
@@ -761,7 +761,7 @@ namespace Valraria.Data
         /// <param name="item">Table item to update</param>
         public void UdfSetupTableItemUpdate(string udfSetupKey, ref UdfSetupTableItem item)
         {
-            IUDFDefsTbl udfSetupView = _maHost.CreateObject(MaxTypes.UdfSetupLib, _pn) as IUDFDefsTbl;
+            IUDFDefsTbl udfSetupView = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
             udfSetupView.Clear();
 
             // Find whether the UDF is for Yes/No table
@@ -895,7 +895,7 @@ namespace Valraria.Data
 
             udfSetupView.Clear();
 
-            MxAccess.ReleaseObject(udfSetupView);
+            MxAccess.ReleaseComObject(udfSetupView);
         }
 
         /// <summary>
@@ -941,7 +941,7 @@ namespace Valraria.Data
 
             // Stored values that point at this item are deleted first so no record keeps a
             // selection of a missing item.
-            IUDFValuesTbl udv = _maHost.CreateObject(MaxTypes.UdtList, _pn) as IUDFValuesTbl;
+            IUDFValuesTbl udv = m_pMaHost.CreateObject(MaxTypes.UdtList, m_sLoginString) as IUDFValuesTbl;
 
             udv.Clear();
 
@@ -960,12 +960,12 @@ namespace Valraria.Data
 
             udv.Clear();
 
-            MxAccess.ReleaseObject(udv);
+            MxAccess.ReleaseComObject(udv);
 
             // update mandatory values
             this.UdfSetupTableItemResetMandatoryOrder(nUdfTypeId, nItemCodeID);
 
-            IUDFDefsTbl udfSetupView = _maHost.CreateObject(MaxTypes.UdfSetupLib, _pn) as IUDFDefsTbl;
+            IUDFDefsTbl udfSetupView = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
             udfSetupView.Clear();
 
             try
@@ -995,7 +995,7 @@ namespace Valraria.Data
                 throw (new MxMaAccessComException(ex.ToString()));
             }
 
-            MxAccess.ReleaseObject(udfSetupView);
+            MxAccess.ReleaseComObject(udfSetupView);
         }
 
         /// <summary>
@@ -1103,7 +1103,7 @@ namespace Valraria.Data
                     // Three kinds of use are checked in turn: ordinary formulas, the mandatory
                     // variant and task duration. Any non-empty field list means in use and skips
                     // the rest.
-                    aut.GetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, _pn, _maHost);
+                    aut.GetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
 
                     if (fields.Length > 0)
                     {
@@ -1111,7 +1111,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        aut.MandatoryGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, _pn, _maHost);
+                        aut.MandatoryGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
 
                         if (fields.Length > 0)
                         {
@@ -1119,7 +1119,7 @@ namespace Valraria.Data
                         }
                         else
                         {
-                            aut.DurationGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, _pn, _maHost);
+                            aut.DurationGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
                             if (fields.Length > 0)
                             {
                                 bInUse = true;
@@ -1169,7 +1169,7 @@ namespace Valraria.Data
 
             // Each parse error maps to its own exception carrying the formula text; any result not
             // listed here, including success, returns normally.
-            Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError formulaError = new Valraria.SharedUtilities.Calculation.UdfCalculation().ParseFormula(formula, ptableCalcFlag, returnType, _pn, _maHost, auv);
+            Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError formulaError = new Valraria.SharedUtilities.Calculation.UdfCalculation().ParseFormula(formula, ptableCalcFlag, returnType, m_sLoginString, m_pMaHost, auv);
             switch (formulaError)
             {
                 case Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError.UdfFormulaMatchedParentheses:
@@ -1413,7 +1413,7 @@ namespace Valraria.Data
             strTypeIds = strTypeIds.Trim(charsToTrim); // trim off the leading comma
 
             Valraria.SharedUtilities.Calculation.UdfCalculation calc = new Valraria.SharedUtilities.Calculation.UdfCalculation();
-            calc.CalculateForRecordAndUDFModification(ptableCalcFlag, strTypeIds, pobjKey, nTriggeringUDFId, _pn, _maHost);
+            calc.CalculateForRecordAndUDFModification(ptableCalcFlag, strTypeIds, pobjKey, nTriggeringUDFId, m_sLoginString, m_pMaHost);
         }
     }
 }

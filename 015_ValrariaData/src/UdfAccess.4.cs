@@ -94,7 +94,7 @@ namespace Valraria.Data
             {
                 // The host object is passed as IMaHost, so m_00 must implement that interface or
                 // the cast throws InvalidCastException.
-                new UdfCalculation().CalculateForUDFModification(typeIdChanged, tableId, dataValue, objectTypeID, m_MxSession, (IMaHost)m_00);
+                new UdfCalculation().CalculateForUDFModification(typeIdChanged, tableId, dataValue, objectTypeID, m_sLoginString, (IMaHost)m_pMaHost);
             }
         }
 
@@ -192,7 +192,7 @@ namespace Valraria.Data
             }
             if (0 < setupTypeID)
             {
-                udfDefs = m_00.CreateObject(GeneralLib.CONST_UdfDefs, m_MxSession) as IUDFDefsTbl;
+                udfDefs = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDefs, m_sLoginString) as IUDFDefsTbl;
                 try
                 {
                     udfDefs.Clear();
@@ -227,7 +227,7 @@ namespace Valraria.Data
                 udfDefs.Clear();
 
                 // Releases the object created by CreateObject. It runs only on the success path.
-                MxAccess.nv(udfDefs);
+                MxAccess.ReleaseComObject(udfDefs);
             }
             return strc;
         }
@@ -261,7 +261,7 @@ namespace Valraria.Data
             }
             if (0 < setupTypeID)
             {
-                udfDefs = m_00.CreateObject(GeneralLib.CONST_UdfDefs, m_MxSession) as IUDFDefsTbl;
+                udfDefs = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDefs, m_sLoginString) as IUDFDefsTbl;
                 try
                 {
                     udfDefs.Clear();
@@ -294,7 +294,7 @@ namespace Valraria.Data
                 }
                 udfDefs.Clear();
 
-                MxAccess.nv(udfDefs);
+                MxAccess.ReleaseComObject(udfDefs);
             }
         }
 
@@ -319,7 +319,7 @@ namespace Valraria.Data
                 int codeID = int.Parse(mxKey.Value2);
                 if (0 < setupTypeID && 0 < codeID)
                 {
-                    udfDefs = m_00.CreateObject(GeneralLib.CONST_UdfDefs, m_MxSession) as IUDFDefsTbl;
+                    udfDefs = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDefs, m_sLoginString) as IUDFDefsTbl;
                     try
                     {
                         udfDefs.Clear();
@@ -348,7 +348,7 @@ namespace Valraria.Data
                     }
                     udfDefs.Clear();
 
-                    MxAccess.nv(udfDefs);
+                    MxAccess.ReleaseComObject(udfDefs);
                 }
             }
             return strc;
@@ -375,7 +375,7 @@ namespace Valraria.Data
                 int codeID = int.Parse(mxKey.Value2);
                 if (0 < setupTypeID && 0 < codeID)
                 {
-                    udfDefs = m_00.CreateObject(GeneralLib.CONST_UdfDefs, m_MxSession) as IUDFDefsTbl;
+                    udfDefs = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDefs, m_sLoginString) as IUDFDefsTbl;
                     try
                     {
                         udfDefs.Clear();
@@ -395,7 +395,7 @@ namespace Valraria.Data
                     }
                     udfDefs.Clear();
 
-                    MxAccess.nv(udfDefs);
+                    MxAccess.ReleaseComObject(udfDefs);
                 }
             }
         }
@@ -538,7 +538,7 @@ namespace Valraria.Data
             if (mxKey.IsForObject(GeneralLib.CONST_AbEntry) || mxKey.IsForObject(GeneralLib.CONST_CSCase) || mxKey.IsForObject(GeneralLib.CONST_Opportunity) || mxKey.IsForObject(GeneralLib.CONST_AbPhoneNum))
             {
                 strSearchCriteria = "";
-                IDetail detail = m_00.CreateObject(GeneralLib.CONST_MaDetailMaster, m_MxSession) as IDetail;
+                IDetail detail = m_pMaHost.CreateObject(GeneralLib.CONST_MaDetailMaster, m_sLoginString) as IDetail;
                 try
                 {
                     // The first pass uses the specific detail id from Value2 and the first numeric
@@ -588,7 +588,7 @@ namespace Valraria.Data
                 }
                 detail.Clear();
 
-                MxAccess.nv(detail);
+                MxAccess.ReleaseComObject(detail);
             }
             else
             {
@@ -611,7 +611,7 @@ namespace Valraria.Data
         /// </summary>
         public Hashtable GetDependencies(string MasterKey, string SlaveKey)
         {
-            IUDFDependency udfDeps = m_00.CreateObject(GeneralLib.CONST_UdfDependency, m_MxSession) as IUDFDependency;
+            IUDFDependency udfDeps = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDependency, m_sLoginString) as IUDFDependency;
             udfDeps.Clear();
             int masterTypeId = -1, slaveTypeId = -1;
             MxKey mxk;
@@ -698,7 +698,7 @@ namespace Valraria.Data
                     udfDeps.EndSelect();
                 }
                 udfDeps.Clear();
-                MxAccess.nv(udfDeps);
+                MxAccess.ReleaseComObject(udfDeps);
                 return resultList;
             }
             throw new MxFindObjectException("LinktoUdfDependency");
@@ -710,7 +710,7 @@ namespace Valraria.Data
         /// </summary>
         public void SaveDependencies(string MasterItemKey, ArrayList DependentItems)
         {
-            IUDFDependency oUDFDep = m_00.CreateObject(GeneralLib.CONST_UdfDependency, m_MxSession) as IUDFDependency;
+            IUDFDependency oUDFDep = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDependency, m_sLoginString) as IUDFDependency;
             oUDFDep.Clear();
             MxKey mxkMasterUDF = new MxKey(MasterItemKey);
             if (mxkMasterUDF.IsForObject(GeneralLib.CONST_UdfSetupTableItem))
@@ -769,7 +769,7 @@ namespace Valraria.Data
                     while (myEnumerator.MoveNext());
                 }
                 oUDFDep.Clear();
-                MxAccess.nv(oUDFDep);
+                MxAccess.ReleaseComObject(oUDFDep);
             }
             else
             {
@@ -835,7 +835,7 @@ namespace Valraria.Data
         /// </summary>
         public UInt32 GetFieldReferenceFromTypeId(UInt32 iTypeId, ref UInt32 iSequenceNumber)
         {
-            IUDFDefsTbl io_UdfDefs = m_00.CreateObject(GeneralLib.CONST_UdfDefs, m_MxSession) as IUDFDefsTbl;
+            IUDFDefsTbl io_UdfDefs = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDefs, m_sLoginString) as IUDFDefsTbl;
             io_UdfDefs.Clear();
             io_UdfDefs.Type_Id = (int)iTypeId;
             io_UdfDefs.Table_Id = UdfDefinition.SpecialTableId.TableMaMain.GetHashCode();
@@ -845,7 +845,7 @@ namespace Valraria.Data
                 iDataMachineId = (UInt32)io_UdfDefs.Data_Machine_Id;
                 iSequenceNumber = (UInt32)io_UdfDefs.Sequence_Number;
             }
-            MxAccess.nv(io_UdfDefs);
+            MxAccess.ReleaseComObject(io_UdfDefs);
             return iDataMachineId;
         }
 
@@ -855,7 +855,7 @@ namespace Valraria.Data
         /// </summary>
         public UInt32 GetTypeIdFromFieldReference(UInt32 iDataMachineId, UInt32 iSequenceNumber)
         {
-            IUDFDefsTbl io_UdfDefs = m_00.CreateObject(GeneralLib.CONST_UdfDefs, m_MxSession) as IUDFDefsTbl;
+            IUDFDefsTbl io_UdfDefs = m_pMaHost.CreateObject(GeneralLib.CONST_UdfDefs, m_sLoginString) as IUDFDefsTbl;
             io_UdfDefs.Clear();
             io_UdfDefs.Data_Machine_Id = (int)iDataMachineId;
             io_UdfDefs.Sequence_Number = (int)iSequenceNumber;
@@ -865,7 +865,7 @@ namespace Valraria.Data
             {
                 iTypeId = io_UdfDefs.Type_Id;
             }
-            MxAccess.nv(io_UdfDefs);
+            MxAccess.ReleaseComObject(io_UdfDefs);
             return (UInt32)iTypeId;
         }
 
@@ -901,12 +901,12 @@ namespace Valraria.Data
                 {
                     UdfCalculation udfCalculation = new UdfCalculation();
                     oldFormulaValue = "";
-                    udfCalculation.LoadMandatoryFormula(ref oldFormulaValue, iDataMachineId, iSequenceNumber, m_MxSession, (IMaHost)m_00);
+                    udfCalculation.LoadMandatoryFormula(ref oldFormulaValue, iDataMachineId, iSequenceNumber, m_sLoginString, (IMaHost)m_pMaHost);
                     // The formula is written only when it differs from the stored one, compared
                     // with a culture-sensitive CompareTo.
                     if (0 != oldFormulaValue.CompareTo(formulaValue))
                     {
-                        udfCalculation.UpdateMandatoryFormula(formulaValue, iDataMachineId, iSequenceNumber, m_MxSession, (IMaHost)m_00, auv);
+                        udfCalculation.UpdateMandatoryFormula(formulaValue, iDataMachineId, iSequenceNumber, m_sLoginString, (IMaHost)m_pMaHost, auv);
                     }
                 }
                 catch (Exception)
@@ -951,7 +951,7 @@ namespace Valraria.Data
         {
             TableID tableType = Module1.dp(proposedParent);
             UdfCalculation udfCalculation = new UdfCalculation();
-            switch (udfCalculation.ParseMandatoryFormula(formulaValue, tableType, m_MxSession, (IMaHost)m_00, auv))
+            switch (udfCalculation.ParseMandatoryFormula(formulaValue, tableType, m_sLoginString, (IMaHost)m_pMaHost, auv))
             {
                 case UdfCalculation.ParseError.No_Error:
                     break;

@@ -29,7 +29,7 @@ namespace Valraria.Data
 
 			UdfCalculation udfCalc = new UdfCalculation();
 			String typeIdsLst = "";
-			udfCalc.GetDependentUdfTypeIds(tableId, out typeIdsLst, m_pConnection, m_pHost);
+			udfCalc.GetDependentUdfTypeIds(tableId, out typeIdsLst, m_sLoginString, m_pMaHost);
 
 			// Empty entries are dropped, so an empty result gives an empty array rather than a
 			// single blank id.
@@ -46,7 +46,7 @@ namespace Valraria.Data
 
             UdfCalculation udfCalc = new UdfCalculation();
             String typeIdsLst = "";
-            udfCalc.GetNeededFieldsForMandatoryCheck(tableId, out typeIdsLst, m_pConnection, m_pHost);
+            udfCalc.GetNeededFieldsForMandatoryCheck(tableId, out typeIdsLst, m_sLoginString, m_pMaHost);
 
             return typeIdsLst.Split(Constants.UNIT_SEPARATOR.ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
         }
@@ -78,7 +78,7 @@ namespace Valraria.Data
 
 			String typeIdsLst = "";
 			String ifMandLst = "";
-			udfCalc.GetCalculatedMandatoryFields(tableId, lists.ToString(), out typeIdsLst, out ifMandLst, m_pConnection, m_pHost);
+			udfCalc.GetCalculatedMandatoryFields(tableId, lists.ToString(), out typeIdsLst, out ifMandLst, m_sLoginString, m_pMaHost);
 
 			// typeIdsLst and ifMandLst are parallel lists: flag i belongs to type id i. The flag
 			// list must have at least as many entries as the id list, or indexing mandVals throws.
@@ -125,11 +125,11 @@ namespace Valraria.Data
                 {
                     // The casts to uint truncate, so ids that are negative or larger than
                     // uint.MaxValue do not reach the loader unchanged.
-                    udfCalc.LoadMandatoryFormula(ref result, (uint)dbId, (uint)seqNo, m_pConnection, m_pHost);
+                    udfCalc.LoadMandatoryFormula(ref result, (uint)dbId, (uint)seqNo, m_sLoginString, m_pMaHost);
                 }
                 else //LoadFormula
                 {
-                    udfCalc.LoadFormula(ref result, (uint)dbId, (uint)seqNo, m_pConnection, m_pHost);
+                    udfCalc.LoadFormula(ref result, (uint)dbId, (uint)seqNo, m_sLoginString, m_pMaHost);
                 }
 			}
 			catch ( Exception )
@@ -173,7 +173,7 @@ namespace Valraria.Data
 			// An empty type id list returns at once, before any COM object is created.
 			if(typeIdsList.Count == 0) return results;
 
-            IDetail detail = m_pHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_pConnection) as IDetail;
+            IDetail detail = m_pMaHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_sLoginString) as IDetail;
 
 
 			try
@@ -214,7 +214,7 @@ namespace Valraria.Data
 					if (BridaTix.CommonEventCodes.COMMON_READ_NO_RECORDS != detail.GetLastEventCode())
 					{
 						string message = detail.GetLastEventDesc().ToString();
-						MxAccess.ReleaseObject(detail);
+						MxAccess.ReleaseComObject(detail);
 						throw new MxMaAccessReadException( message );
 					}
 				}
@@ -225,11 +225,11 @@ namespace Valraria.Data
 			{
 				// A COM failure releases the detail object and is rethrown wrapped in
 				// MxMaAccessComException.
-				MxAccess.ReleaseObject(detail);
+				MxAccess.ReleaseComObject(detail);
 				throw new MxMaAccessComException(x.ToString());
 			}
 
-			MxAccess.ReleaseObject(detail);
+			MxAccess.ReleaseComObject(detail);
 
 			return results;
 		}
@@ -240,7 +240,7 @@ namespace Valraria.Data
 
             if (typeIdsList.Count == 0) return results;
 
-            IDetail detail = m_pHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_pConnection) as IDetail;
+            IDetail detail = m_pMaHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_sLoginString) as IDetail;
 
 
             try
@@ -273,7 +273,7 @@ namespace Valraria.Data
                     if (BridaTix.CommonEventCodes.COMMON_READ_NO_RECORDS != detail.GetLastEventCode())
                     {
                         string message = detail.GetLastEventDesc().ToString();
-                        MxAccess.ReleaseObject(detail);
+                        MxAccess.ReleaseComObject(detail);
                         throw new MxMaAccessReadException(message);
                     }
                 }
@@ -282,11 +282,11 @@ namespace Valraria.Data
             }
             catch (COMException x)
             {
-                MxAccess.ReleaseObject(detail);
+                MxAccess.ReleaseComObject(detail);
                 throw new MxMaAccessComException(x.ToString());
             }
 
-            MxAccess.ReleaseObject(detail);
+            MxAccess.ReleaseComObject(detail);
 
             return results;
         }
@@ -297,7 +297,7 @@ namespace Valraria.Data
 
             if (typeIdsList.Count == 0) return results;
 
-            IDetail detail = m_pHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_pConnection) as IDetail;
+            IDetail detail = m_pMaHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_sLoginString) as IDetail;
 
 
             try
@@ -330,7 +330,7 @@ namespace Valraria.Data
                     if (BridaTix.CommonEventCodes.COMMON_READ_NO_RECORDS != detail.GetLastEventCode())
                     {
                         string message = detail.GetLastEventDesc().ToString();
-                        MxAccess.ReleaseObject(detail);
+                        MxAccess.ReleaseComObject(detail);
                         throw new MxMaAccessReadException(message);
                     }
                 }
@@ -339,11 +339,11 @@ namespace Valraria.Data
             }
             catch (COMException x)
             {
-                MxAccess.ReleaseObject(detail);
+                MxAccess.ReleaseComObject(detail);
                 throw new MxMaAccessComException(x.ToString());
             }
 
-            MxAccess.ReleaseObject(detail);
+            MxAccess.ReleaseComObject(detail);
 
             return results;
         }
@@ -354,7 +354,7 @@ namespace Valraria.Data
 
             if (typeIdsList.Count == 0) return results;
 
-            IDetail detail = m_pHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_pConnection) as IDetail;
+            IDetail detail = m_pMaHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_sLoginString) as IDetail;
 
 
             try
@@ -387,7 +387,7 @@ namespace Valraria.Data
                     if (BridaTix.CommonEventCodes.COMMON_READ_NO_RECORDS != detail.GetLastEventCode())
                     {
                         string message = detail.GetLastEventDesc().ToString();
-                        MxAccess.ReleaseObject(detail);
+                        MxAccess.ReleaseComObject(detail);
                         throw new MxMaAccessReadException(message);
                     }
                 }
@@ -396,11 +396,11 @@ namespace Valraria.Data
             }
             catch (COMException x)
             {
-                MxAccess.ReleaseObject(detail);
+                MxAccess.ReleaseComObject(detail);
                 throw new MxMaAccessComException(x.ToString());
             }
 
-            MxAccess.ReleaseObject(detail);
+            MxAccess.ReleaseComObject(detail);
 
             return results;
         }
@@ -429,7 +429,7 @@ namespace Valraria.Data
 				return -1;
 			}
 
-			IFavorites search = m_pHost.CreateObject( Constants.MXN_FAVORITE_INTERFACE, m_pConnection) as IFavorites;
+			IFavorites search = m_pMaHost.CreateObject( Constants.MXN_FAVORITE_INTERFACE, m_sLoginString) as IFavorites;
 	
 			// Setup criteria appropriately to locate the Actual Type ID that the given
 			// tab configures for then return it - or "-1" if not able to find it.    
@@ -462,7 +462,7 @@ namespace Valraria.Data
 			// We have to clean up the object ourselves here, since in the case above where we do
 			// not call EndSelect() the object is still needing release, which avoids the memory
 			// leak warning (object's reference count is one higher than zero).
-			MxAccess.ReleaseObject( search );
+			MxAccess.ReleaseComObject( search );
 
 			return typeId;
 		}
@@ -700,7 +700,7 @@ namespace Valraria.Data
 			// fields may still be added below.
 			if ( clientNumber.Length > 0 )
 			{
-                IDetail detail = m_pHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_pConnection) as IDetail;
+                IDetail detail = m_pMaHost.CreateObject(Constants.MXN_DETAIL_OBJECT, m_sLoginString) as IDetail;
 				try
 				{
 					detail.Clear();
@@ -766,7 +766,7 @@ namespace Valraria.Data
 						if ( CommonEventCodes.COMMON_READ_NO_RECORDS != detail.GetLastEventCode() )
 						{
 							string message = detail.GetLastEventDesc().ToString();
-							MxAccess.ReleaseObject( detail );
+							MxAccess.ReleaseComObject( detail );
 							throw new MxMaAccessReadException( message );
 						}
 					}
@@ -802,10 +802,10 @@ namespace Valraria.Data
 				}
 				catch ( COMException x )
 				{
-					MxAccess.ReleaseObject( detail );
+					MxAccess.ReleaseComObject( detail );
 					throw new MxMaAccessComException( x.ToString() );
 				}
-				MxAccess.ReleaseObject( detail );
+				MxAccess.ReleaseComObject( detail );
 			}
 
 			// Durations are worked out only when definitions are supplied and no single type id
@@ -860,7 +860,7 @@ namespace Valraria.Data
 						tempDate = dt;
 						// Get the list of 'type_ids' for the duration objects in this contact.
 						UdfCalculation calc = new UdfCalculation();
-						List<string> dests = calc.GetDurationFields(tableId, m_pConnection,m_pHost,durationTypeIds);
+						List<string> dests = calc.GetDurationFields(tableId, m_sLoginString,m_pMaHost,durationTypeIds);
 
 						// Entry i of dests is read as belonging to durationTypeIds[i], so
 						// GetDurationFields is relied on to return one entry per requested id, in
@@ -884,7 +884,7 @@ namespace Valraria.Data
 									{
 										if(tableId == TableID.Contact)
 										{
-											if(aus==null)	aus = new AbEntryAccess(m_pHost,m_pConnection);
+											if(aus==null)	aus = new AbEntryAccess(m_pMaHost,m_sLoginString);
 											ArrayList fieldIds = new ArrayList();
 											fieldIds.Add(60059);
 											// Only field 60059 is requested when the contact is
@@ -897,7 +897,7 @@ namespace Valraria.Data
 										}
 										else if(tableId == TableID.Case)
 										{
-											CSCaseList cases = new CSCaseAccess(m_pHost,m_pConnection).ReadList("KEY/"+clientId+Constants.KEY_SEARCH_SUFFIX);
+											CSCaseList cases = new CSCaseAccess(m_pMaHost,m_sLoginString).ReadList("KEY/"+clientId+Constants.KEY_SEARCH_SUFFIX);
 											if(cases.Count > 0)
 											{
 												contact2 = cases[0];
@@ -905,7 +905,7 @@ namespace Valraria.Data
 										}
 										else if(tableId == TableID.Opportunity)
 										{
-											OpportunityList opps = new OpportunityAccess(m_pHost,m_pConnection).ReadList("KEY/"+clientId+Constants.KEY_SEARCH_SUFFIX);
+											OpportunityList opps = new OpportunityAccess(m_pMaHost,m_sLoginString).ReadList("KEY/"+clientId+Constants.KEY_SEARCH_SUFFIX);
 											if(opps.Count > 0)
 											{
 												contact2 = opps[0];

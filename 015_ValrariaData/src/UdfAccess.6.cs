@@ -71,18 +71,18 @@ namespace Valraria.Data
                         new Valraria.SharedUtilities.Calculation.
                         UdfCalculation();
                     string cur = "";
-                    calc.LoadFormula(ref cur, id1, id2, MxAbRef,
-                        Host as BridaTix.IMaHost);
+                    calc.LoadFormula(ref cur, id1, id2, m_sLoginString,
+                        m_pMaHost as BridaTix.IMaHost);
                     // The formula is rewritten and recalculated only when the text changed. This
                     // avoids a recalculation on every save. Any failure here is swallowed, so the
                     // save still goes ahead.
                     if (0 != cur.CompareTo(newFormulaText))
                     {
-                        calc.UpdateFormula(newFormulaText, id1, id2, MxAbRef,
-                            Host as BridaTix.IMaHost,
+                        calc.UpdateFormula(newFormulaText, id1, id2, m_sLoginString,
+                            m_pMaHost as BridaTix.IMaHost,
                             auv);
-                        calc.RecalculateFormula(id1, id2, MxAbRef,
-                            Host as BridaTix.IMaHost, 0, 0);
+                        calc.RecalculateFormula(id1, id2, m_sLoginString,
+                            m_pMaHost as BridaTix.IMaHost, 0, 0);
                     }
                 }
                 catch (Exception)
@@ -114,7 +114,7 @@ namespace Valraria.Data
             if (0 < id1 && 0 < id2)
             {
                 BridaTix.IFormulaTbl formulaTbl =
-                    Host.CreateObject(MxClass.FORMULATBL, MxAbRef)
+                    m_pMaHost.CreateObject(MxClass.FORMULATBL, m_sLoginString)
                     as BridaTix.IFormulaTbl;
                 formulaTbl.Clear();
                 formulaTbl.Ref_Data_Machine_Id = (int)id1;
@@ -126,7 +126,7 @@ namespace Valraria.Data
                 {
                     newFormulaText = formulaTbl.Formula_Text;
                 }
-                MxAccess.ReleaseObject(formulaTbl);
+                MxAccess.ReleaseComObject(formulaTbl);
             }
             (udfSetup as UdfSetupAge).FieldRef.Value = newFormulaText;
         }
@@ -153,7 +153,7 @@ namespace Valraria.Data
             if (0 < id1 && 0 < id2)
             {
                 BridaTix.IFormulaTbl formulaTbl =
-                    Host.CreateObject(MxClass.FORMULATBL, MxAbRef)
+                    m_pMaHost.CreateObject(MxClass.FORMULATBL, m_sLoginString)
                     as BridaTix.IFormulaTbl;
                 formulaTbl.Clear();
                 formulaTbl.Ref_Data_Machine_Id = (int)id1;
@@ -195,7 +195,7 @@ namespace Valraria.Data
                         formulaTbl.Insert();
                     }
                 }
-                MxAccess.ReleaseObject(formulaTbl);
+                MxAccess.ReleaseComObject(formulaTbl);
             }
             try
             {
@@ -205,8 +205,8 @@ namespace Valraria.Data
                     UdfCalculation();
                 // The duration refresh runs even when the ids were invalid and nothing was
                 // written. Errors from it are ignored.
-                calc.RefreshForDurationUDFUpdate(MxAbRef,
-                    Host as BridaTix.IMaHost);
+                calc.RefreshForDurationUDFUpdate(m_sLoginString,
+                    m_pMaHost as BridaTix.IMaHost);
             }
             catch (Exception)
             {
@@ -219,8 +219,8 @@ namespace Valraria.Data
             // Type 0 means no UDF, so there is nothing to clear.
             if (0 == type_id)
                 return;
-            BridaTix.IUDFDependency udfDep = Host.CreateObject(
-                MxClass.UDFDEPENDENCY, MxAbRef) as BridaTix.IUDFDependency;
+            BridaTix.IUDFDependency udfDep = m_pMaHost.CreateObject(
+                MxClass.UDFDEPENDENCY, m_sLoginString) as BridaTix.IUDFDependency;
             udfDep.Clear();
             /* Select entry matching criteria */
             udfDep.SubFilterStart(false, false);
@@ -256,7 +256,7 @@ namespace Valraria.Data
                 udfDep.EndSelect();
             }
             udfDep.Clear();
-            MxAccess.ReleaseObject(udfDep);
+            MxAccess.ReleaseComObject(udfDep);
         }
 
         private void InternalModifyFolderCustomSort(
@@ -391,7 +391,7 @@ namespace Valraria.Data
             ref int custom_sort)
         {
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             udfDefTbl.Clear();
             try
@@ -422,7 +422,7 @@ namespace Valraria.Data
             {
                 throw new MxMaAccessComException(e.ToString());
             }
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             // The step is applied only after the row is stored, so the next caller gets the next
             // value down. If any earlier line throws, custom_sort is left unchanged and the COM
             // object is not released.
@@ -448,7 +448,7 @@ namespace Valraria.Data
                 new UdfSetupTableItemList();
             UdfSetupTableItem currUdfSetup = null;
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             try
             {
@@ -474,7 +474,7 @@ namespace Valraria.Data
             // Every read error from the load loop is swallowed above, so the list may be partial
             // or empty. A failed load shows up here only as a key that is never matched.
             udfDefTbl.Clear();
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             IEnumerator enuSetupList =
                 udfSetupTableItemList.GetEnumerator();
             if (enuSetupList.MoveNext())
@@ -592,7 +592,7 @@ namespace Valraria.Data
             int code_id, ref int custom_sort)
         {
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             udfDefTbl.Clear();
             try
@@ -624,7 +624,7 @@ namespace Valraria.Data
             {
                 throw new MxMaAccessComException(e.ToString());
             }
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             // Same stepping rule as the folder variant: the value moves down by 21845 only after a
             // successful store, and each call consumes one slot of the sequence.
             custom_sort += -21845;
@@ -636,7 +636,7 @@ namespace Valraria.Data
         {
             bool retVal = false;
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             try
             {
@@ -784,7 +784,7 @@ namespace Valraria.Data
                 throw new MxMaAccessComException(e.ToString());
             }
             udfDefTbl.Clear();
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             return retVal;
         }
 
@@ -810,7 +810,7 @@ namespace Valraria.Data
         {
             int maxID = 0;
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             try
             {
@@ -833,7 +833,7 @@ namespace Valraria.Data
                 throw new MxMaAccessComException(e.ToString());
             }
             udfDefTbl.Clear();
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             return maxID + 1;
         }
 
@@ -841,7 +841,7 @@ namespace Valraria.Data
         {
             int maxID = 0;
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             try
             {
@@ -864,7 +864,7 @@ namespace Valraria.Data
                 throw new MxMaAccessComException(e.ToString());
             }
             udfDefTbl.Clear();
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             return maxID + 1;
         }
 
@@ -872,7 +872,7 @@ namespace Valraria.Data
         {
             int security = 0;
             BridaTix.IUDFDefsTbl udfDefTbl =
-                Host.CreateObject(MxClass.UDFDEFSTBL, MxAbRef)
+                m_pMaHost.CreateObject(MxClass.UDFDEFSTBL, m_sLoginString)
                 as BridaTix.IUDFDefsTbl;
             udfDefTbl.Clear();
             try
@@ -894,7 +894,7 @@ namespace Valraria.Data
             {
                 throw new MxMaAccessComException(e.ToString());
             }
-            MxAccess.ReleaseObject(udfDefTbl);
+            MxAccess.ReleaseComObject(udfDefTbl);
             return security;
         }
 

@@ -40,7 +40,7 @@ namespace Valraria.Data
 		{
 			BridaTix.IUDFDefsTbl lpUDF = null;
 			UdfSetupList returnedList = new UdfSetupList();
-			BridaTix.IUDFDefsTbl lpUDFDefs =  m_pHost.CreateObject( Consts.UDFDefsTbl_Name, m_pParentApp) as BridaTix.IUDFDefsTbl;
+			BridaTix.IUDFDefsTbl lpUDFDefs =  m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_pMaHost) as BridaTix.IUDFDefsTbl;
 			
 			lpUDF = lpUDFDefs;
 			lpUDF.Clear();
@@ -49,7 +49,7 @@ namespace Valraria.Data
 			{
 				if ( sSearchString != null && 0 < sSearchString.Trim().Length )
 				{
-					UdfSetupSearchString oSearchString = new UdfSetupSearchString( m_pHost, m_pParentApp, sSearchString );
+					UdfSetupSearchString oSearchString = new UdfSetupSearchString( m_pMaHost, m_pMaHost, sSearchString );
 					
 					// search string filtering is handled separately from client type filtering
 					oSearchString.SetFilters( ref lpUDF );
@@ -99,7 +99,7 @@ namespace Valraria.Data
 					ArrayList sUserIDs = new ArrayList();
 					sUserIDs.Add( auv );
 					
-					GroupList sGroupList = GetGroupListForLoggedInUser( m_pParentApp );
+					GroupList sGroupList = GetGroupListForLoggedInUser( m_pMaHost );
 					
 					foreach ( Group mxGroup in sGroupList )
 					{
@@ -255,7 +255,7 @@ namespace Valraria.Data
 								if (lpUDF.Type_Id == nItemID)
 								{
 									UdfSetupTableItem item = new UdfSetupTableItem();
-									item.Init(m_pHost, m_pParentApp, fieldNamesResource);
+									item.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 							
 									if (item.Read(lpUDF))
 									{
@@ -277,7 +277,7 @@ namespace Valraria.Data
 							{
 								// This is a folder
 								UdfSetupFolder sFolder = new UdfSetupFolder();
-								sFolder.Init(m_pHost, m_pParentApp, fieldNamesResource);
+								sFolder.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 								if (sFolder.Read(lpUDF))
 								{
@@ -304,7 +304,7 @@ namespace Valraria.Data
 										{
 											// This is a Yes/No defintion
 											UdfSetupYesNoTable sYesNo = new UdfSetupYesNoTable();
-											sYesNo.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sYesNo.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sYesNo.Read(lpUDF))
 											{
@@ -321,7 +321,7 @@ namespace Valraria.Data
 										{
 											// This is a Lookup definition
 											UdfSetupTable sTable = new UdfSetupTable();
-											sTable.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sTable.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sTable.Read(lpUDF))
 											{
@@ -353,7 +353,7 @@ namespace Valraria.Data
 										if (1 == iInFormula)
 										{
 											UdfSetupDateFormula sDate = new UdfSetupDateFormula();
-											sDate.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sDate.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sDate.Read(lpUDF))
 											{
@@ -365,7 +365,7 @@ namespace Valraria.Data
 										{
 											// This is a date
 											UdfSetupDate sDate = new UdfSetupDate();
-											sDate.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sDate.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sDate.Read(lpUDF))
 												returnedList.Add(sDate);
@@ -387,7 +387,7 @@ namespace Valraria.Data
 										if (1 == iInFormula)
 										{
 											UdfSetupNumericFormula sNumeric = new UdfSetupNumericFormula();
-											sNumeric.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sNumeric.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sNumeric.Read(lpUDF))
 											{
@@ -399,7 +399,7 @@ namespace Valraria.Data
 										{
 											// This is a numeric value
 											UdfSetupNumeric sNumeric = new UdfSetupNumeric();
-											sNumeric.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sNumeric.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sNumeric.Read(lpUDF))
 												returnedList.Add(sNumeric);
@@ -421,7 +421,7 @@ namespace Valraria.Data
 										if (1 == iInFormula)
 										{
 											UdfSetupAlphanumericFormula sAlpha = new UdfSetupAlphanumericFormula();
-											sAlpha.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sAlpha.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sAlpha.Read(lpUDF))
 											{
@@ -433,7 +433,7 @@ namespace Valraria.Data
 										{
 											// This is an alphanumeric value
 											UdfSetupAlphanumeric sAlpha = new UdfSetupAlphanumeric();
-											sAlpha.Init(m_pHost, m_pParentApp, fieldNamesResource);
+											sAlpha.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 											if (sAlpha.Read(lpUDF))
 												returnedList.Add(sAlpha);
@@ -453,7 +453,7 @@ namespace Valraria.Data
 									{
 										// This is an Age
 										UdfSetupAge sAge = new UdfSetupAge();
-										sAge.Init(m_pHost, m_pParentApp, fieldNamesResource);
+										sAge.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
 
 										if (sAge.Read(lpUDF))
 										{
@@ -662,7 +662,7 @@ namespace Valraria.Data
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool ComputerAliasAccess(string pUserId)
 		{
-			GroupList pGroupList = GetGroupListForLoggedInUser( m_pParentApp );
+			GroupList pGroupList = GetGroupListForLoggedInUser( m_pMaHost );
 			
 			// Owner ids are compared ordinally. An empty owner id counts as accessible, and a null
 			// id throws.
@@ -710,7 +710,7 @@ namespace Valraria.Data
 			pAlphaNumericValue = "";
 			pNumericValue = "";
 			pDateValue = "";
-			BridaTix.IDetail lpDetailTbl = m_pHost.CreateObject( Consts.DetailTbl_Name, m_pParentApp) as BridaTix.IDetail;
+			BridaTix.IDetail lpDetailTbl = m_pMaHost.CreateObject( Consts.DetailTbl_Name, m_pMaHost) as BridaTix.IDetail;
 				
 			try
 			{    						
@@ -773,7 +773,7 @@ namespace Valraria.Data
 		private ArrayList GetAlphaFormulaData(string sModuleData, int nClientType, int nUDFType)
 		{
 			ArrayList sAlphaFormulaData = new ArrayList();
-			BridaTix.IDetail lpDetailTbl = m_pHost.CreateObject( Consts.DetailTbl_Name, m_pParentApp) as BridaTix.IDetail;
+			BridaTix.IDetail lpDetailTbl = m_pMaHost.CreateObject( Consts.DetailTbl_Name, m_pMaHost) as BridaTix.IDetail;
 				
 			try
 			{    						
@@ -850,7 +850,7 @@ namespace Valraria.Data
 					if (pDetailTbl.Type_Id == 60031)//address book.
 					{
 						//uses the same set of defined addressbook order
-						sOption.OwnerAddressBook = AddressBookMaster.GetAddressBook(m_pHost, m_pParentApp);
+						sOption.OwnerAddressBook = AddressBookMaster.GetAddressBook(m_pMaHost, m_pMaHost);
 						sOption.OwnerAddressBookUserId = GetLoggedInUserId();
 
 						System.Resources.ResourceManager lpResManager = new System.Resources.ResourceManager( "Valraria.Strings", this.GetType().Assembly );
@@ -1034,7 +1034,7 @@ namespace Valraria.Data
 				return;
 
 			// Delete children objects first
-			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pHost.CreateObject( Consts.UDFDefsTbl_Name, m_pParentApp) as BridaTix.IUDFDefsTbl;			
+			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_pMaHost) as BridaTix.IUDFDefsTbl;			
 			
 			lpUDFDefTbl.Clear();
            
@@ -1055,7 +1055,7 @@ namespace Valraria.Data
 			lpUDFDefTbl.Clear();
             
             // Delete values
-			BridaTix.IUDFValuesTbl lpUDFValuesTbl =  m_pHost.CreateObject( Consts.UDFValsTbl_Name, m_pParentApp) as BridaTix.IUDFValuesTbl;
+			BridaTix.IUDFValuesTbl lpUDFValuesTbl =  m_pMaHost.CreateObject( Consts.UDFValsTbl_Name, m_pMaHost) as BridaTix.IUDFValuesTbl;
 
 			lpUDFValuesTbl.Clear();
 			lpUDFValuesTbl.Type_Id = lDefinition;
@@ -1083,11 +1083,11 @@ namespace Valraria.Data
                 try
                 {
                     UdfCalculation mUdfCalculator = new UdfCalculation();
-                    mUdfCalculator.DeleteFormula(lData_Machine_ID, lSequence_Number, m_pParentApp, (BridaTix.IMaHost)m_pHost);
-                    mUdfCalculator.DeleteMandatoryFormula(lData_Machine_ID, lSequence_Number, m_pParentApp, (BridaTix.IMaHost)m_pHost);
+                    mUdfCalculator.DeleteFormula(lData_Machine_ID, lSequence_Number, m_pMaHost, (BridaTix.IMaHost)m_pMaHost);
+                    mUdfCalculator.DeleteMandatoryFormula(lData_Machine_ID, lSequence_Number, m_pMaHost, (BridaTix.IMaHost)m_pMaHost);
 
                     // Delete Formula...
-                    lpFormulaDefTbl = m_pHost.CreateObject(Consts.FormulaTbl_Name, m_pParentApp) as BridaTix.IFormulaTbl;
+                    lpFormulaDefTbl = m_pMaHost.CreateObject(Consts.FormulaTbl_Name, m_pMaHost) as BridaTix.IFormulaTbl;
                     lpFormulaDefTbl.Clear();
 
                     lpFormulaDefTbl.Ref_Data_Machine_Id = (int)lData_Machine_ID;
@@ -1166,7 +1166,7 @@ namespace Valraria.Data
 			if (lDefinition == 0)
 				return;
 
-			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pHost.CreateObject( Consts.UDFDefsTbl_Name, m_pParentApp) as BridaTix.IUDFDefsTbl;							
+			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_pMaHost) as BridaTix.IUDFDefsTbl;							
 			
 			lpUDFDefTbl.Clear();
 
@@ -1225,7 +1225,7 @@ namespace Valraria.Data
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AllowAccessPrivateUDF()
 		{
-			return GetLoggedInUser( m_pParentApp ).Rights.AllowModifyOtherUsersPrivateEntries.Value;
+			return GetLoggedInUser( m_pMaHost ).Rights.AllowModifyOtherUsersPrivateEntries.Value;
 		}
 
 		/// <summary>

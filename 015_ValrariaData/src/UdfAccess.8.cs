@@ -23,8 +23,8 @@ namespace Valraria.Data
 			// Builds and queues one notification email for a saved support case. Every name lookup
 			// that finds nothing leaves its field as an empty string, and the email is still built
 			// from whatever was found.
-			AbEntryAccess abEntryAccess = new AbEntryAccess( loginString, m_iAddressBookUserID);
-			CSCaseAccess caseAccess = new CSCaseAccess( loginString, m_iAddressBookUserID);
+			AbEntryAccess abEntryAccess = new AbEntryAccess( m_sLoginString, m_sLoginString);
+			CSCaseAccess caseAccess = new CSCaseAccess( m_sLoginString, m_sLoginString);
 
 			string accountName = "", specialInstructions = "", requestor = "", teamleader = "";
 
@@ -34,7 +34,7 @@ namespace Valraria.Data
 
 			// The owner address book and owner user id are set on the case record itself before
 			// any lookup or string building below reads from the record.
-			caseRecord.OwnerAddressBook = AddressBookMaster.GetCreator( loginString, m_iAddressBookUserID);
+			caseRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_sLoginString, m_sLoginString);
 			caseRecord.OwnerAddressBookUserId = CurrentOwnerAddressBookUserId();
 
 			AbEntryList abEntryList;
@@ -153,7 +153,7 @@ namespace Valraria.Data
 				{
 					try
 					{
-						EmailAccess emailAccess = new EmailAccess( loginString, m_iAddressBookUserID);
+						EmailAccess emailAccess = new EmailAccess( m_sLoginString, m_sLoginString);
 						email.From.Value = caseAccess.m_sEmailAddress;
 						email.To.Value = toString;
 						email.Subject.Value = csrSubject;
@@ -180,15 +180,15 @@ namespace Valraria.Data
 		{
 			// This mirrors SendMessageForSupportCase for team opportunities, with the account
 			// looked up by ParentKey and the team leader taken from the team's option list.
-			AbEntryAccess abEntryAccess = new AbEntryAccess( loginString, m_iAddressBookUserID);
-			OpportunityAccess oppAccess = new OpportunityAccess( loginString, m_iAddressBookUserID);
+			AbEntryAccess abEntryAccess = new AbEntryAccess( m_sLoginString, m_sLoginString);
+			OpportunityAccess oppAccess = new OpportunityAccess( m_sLoginString, m_sLoginString);
 
 			string accountName = "", requestor = "", teamName = null, teamLeader = "";
 			string strOppId = oppRecord.OpportunityId.m_sValue;
 
 			ResourceManager resxStrings = new ResourceManager( "MetaValrariaTools.CommonStrings", this.GetType().Assembly);
 
-			oppRecord.OwnerAddressBook = AddressBookMaster.GetCreator( loginString, m_iAddressBookUserID);
+			oppRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_sLoginString, m_sLoginString);
 			oppRecord.OwnerAddressBookUserId = CurrentOwnerAddressBookUserId();
 
 			AbEntryList abEntryList;
@@ -305,7 +305,7 @@ namespace Valraria.Data
 				{
 					try
 					{
-						EmailAccess emailAccess = new EmailAccess( loginString, m_iAddressBookUserID);
+						EmailAccess emailAccess = new EmailAccess( m_sLoginString, m_sLoginString);
 						email.From.Value = oppAccess.m_sEmailAddress;
 						email.To.Value = toString;
 						email.Subject.Value = studentNotesSubject;
@@ -336,7 +336,7 @@ namespace Valraria.Data
 
 			if( aus == null)
 			{
-				aus = new AbEntryAccess( loginString, m_iAddressBookUserID);
+				aus = new AbEntryAccess( m_sLoginString, m_sLoginString);
 			}
 
 			aus.SetOwnerAddressBook( sOwnerAddressBook);

@@ -63,7 +63,7 @@ namespace Valraria.Data
                 m_sUserCode = GetUserCode();
                 m_sUserCodeForAccess = User.GetUserCodeForOwnerComparisonAndChecking(m_sUserCode);
 
-                m_pUserAccess = new UserAccess(MaAccessFactory, CallerLoginString);
+                m_pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
                 
                 m_sRequestedSheetType = null;
 
@@ -172,9 +172,9 @@ namespace Valraria.Data
             }
 
             // Not found in the cache.  Create the list.
-            NameValueCollection pLocalUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(MaAccessFactory, CallerLoginString), m_sUserCode);
+            NameValueCollection pLocalUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(m_pMaHost, m_sLoginString), m_sUserCode);
 
-            GroupList pGroupList = GetGroupListForLoggedInUser(CallerLoginString);
+            GroupList pGroupList = GetGroupListForLoggedInUser(m_sLoginString);
 
             StringBuilder code = new StringBuilder();
             // Builds a delimited list of the user code and then each group id. For example, user
@@ -208,7 +208,7 @@ namespace Valraria.Data
                         doNotReadTypeIds.Add(f);
             }
 
-            IDetailDefs pDetailDefs = (IDetailDefs)MaAccessFactory.CreateObject(MxClass.sxMxcCtDetDef, CallerLoginString);
+            IDetailDefs pDetailDefs = (IDetailDefs)m_pMaHost.CreateObject(MxClass.sxMxcCtDetDef, m_sLoginString);
 
             string typeIdMask = "";
 
@@ -427,7 +427,7 @@ namespace Valraria.Data
                                     // a localized string for code ids 60001 to 60004.
                                     if (iTypeId == 60031)
                                     {
-                                        pOption.OwnerAddressBook = AddressBookMaster.GetInternalInstance(MaAccessFactory, CallerLoginString);
+                                        pOption.OwnerAddressBook = AddressBookMaster.GetInternalInstance(m_pMaHost, m_sLoginString);
                                         pOption.OwnerAddressBookUserId = GetUserCode();
 
                                         ResourceManager resourceManager = new ResourceManager("Dbl.Data.Strings", this.GetType().Assembly);
@@ -553,18 +553,18 @@ namespace Valraria.Data
                 else if (2007 != pDetailDefs.GetLastEventCode())
                 {
                     string sReadError = pDetailDefs.GetLastEventDesc().ToString();
-                    nv(pDetailDefs);
+                    ReleaseComObject(pDetailDefs);
 
                     throw new MxMaAccessReadException(sReadError);
                 }
             }
             catch (COMException pException)
             {
-                nv(pDetailDefs);
+                ReleaseComObject(pDetailDefs);
                 throw new MxMaAccessComException(pException.ToString());
             }
 
-            nv(pDetailDefs);
+            ReleaseComObject(pDetailDefs);
 
             return udfDefinitions;
         }
@@ -660,7 +660,7 @@ namespace Valraria.Data
 
             UdfDefinition pUdfDefinition = null;
 
-            IDetailDefs pIDetailDefs = (IDetailDefs)MaAccessFactory.CreateObject(MxClass.sxMxcCtDetDef, CallerLoginString);
+            IDetailDefs pIDetailDefs = (IDetailDefs)m_pMaHost.CreateObject(MxClass.sxMxcCtDetDef, m_sLoginString);
 
             pIDetailDefs.Clear();
             pIDetailDefs.Type_Id = Convert.ToInt32(pKey.Value1);
@@ -675,7 +675,7 @@ namespace Valraria.Data
                 pIDetailDefs.EndSelect();
             }
 
-            nv(pIDetailDefs);
+            ReleaseComObject(pIDetailDefs);
 
             return pUdfDefinition;
         }
@@ -688,7 +688,7 @@ namespace Valraria.Data
         {
             var sId = "";
 
-            IDetailDefs pIDetailDefs = (IDetailDefs)MaAccessFactory.CreateObject(MxClass.sxMxcCtDetDef, CallerLoginString);
+            IDetailDefs pIDetailDefs = (IDetailDefs)m_pMaHost.CreateObject(MxClass.sxMxcCtDetDef, m_sLoginString);
 
             MxKey pKey = new MxKey(udfDefinitionKey);
 
@@ -711,7 +711,7 @@ namespace Valraria.Data
                 }
                 pIDetailDefs.Clear();
 
-                nv(pIDetailDefs);
+                ReleaseComObject(pIDetailDefs);
 
             }
             catch (Exception ex)
@@ -730,7 +730,7 @@ namespace Valraria.Data
         {
             var sKey = "";
 
-            IDetailDefs pIDetailDefs = (IDetailDefs)MaAccessFactory.CreateObject(MxClass.sxMxcCtDetDef, CallerLoginString);
+            IDetailDefs pIDetailDefs = (IDetailDefs)m_pMaHost.CreateObject(MxClass.sxMxcCtDetDef, m_sLoginString);
 
             // The input must contain exactly one "/" separator. Any other form returns an empty
             // key.
@@ -740,7 +740,7 @@ namespace Valraria.Data
             {
                 try
                 {
-                    NameValueCollection pUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(MaAccessFactory, CallerLoginString), m_sUserCode);
+                    NameValueCollection pUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(m_pMaHost, m_sLoginString), m_sUserCode);
 
                     pIDetailDefs.Clear();
                     try
@@ -774,7 +774,7 @@ namespace Valraria.Data
                 }
             }
 
-            nv(pIDetailDefs);
+            ReleaseComObject(pIDetailDefs);
 
             return sKey;
         }
@@ -787,10 +787,10 @@ namespace Valraria.Data
         public UdfDefinitionList ReadKeyFieldList(string sKeyFieldListKey, bool bDefaultList)
         {
             // Setting owner column
-            NameValueCollection pLocalUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(MaAccessFactory, CallerLoginString), m_sUserCode);
+            NameValueCollection pLocalUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(m_pMaHost, m_sLoginString), m_sUserCode);
             
             // Get query id
-            var pConfigSettingAccess = new ConfigSettingAccess(MaAccessFactory, CallerLoginString);
+            var pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
             ConfigSettingList pConfigSettingList = new ConfigSettingList();
             ConfigSetting pConfigSetting = new ConfigSetting();
 
@@ -804,7 +804,7 @@ namespace Valraria.Data
                 {
                     iFavoritesConfigSettingId = pConfigSettingAccess.ReadList(MxSearchString.MakeEQ(MxField.sxM_IF_SETTING_ID, SYS_CNFG_KEYFIELD_DEFINITION_TYPE_ID.ToString()))[0].IntegerValue.m_iValue;
 
-                    IFavorites pIFavorites = (IFavorites)MaAccessFactory.CreateObject(MxClass.sxMxcFavoritesDef, CallerLoginString);
+                    IFavorites pIFavorites = (IFavorites)m_pMaHost.CreateObject(MxClass.sxMxcFavoritesDef, m_sLoginString);
                     int iQueryTypeId = 0;
 
                     // An empty key gives related-to 0. A non-numeric key throws and produces the
@@ -825,7 +825,7 @@ namespace Valraria.Data
                     }
                     
                     pIFavorites.Clear();
-                    nv(pIFavorites);
+                    ReleaseComObject(pIFavorites);
                 }
                 catch (Exception)
                 {
@@ -851,8 +851,8 @@ namespace Valraria.Data
                 }
             }
 
-            IFavoritesData pIFavoritesData = (IFavoritesData)MaAccessFactory.CreateObject(MxClass.sxMxcFavoritesface, CallerLoginString);
-            IDetailDefs pIDetailDefs = (IDetailDefs)MaAccessFactory.CreateObject(MxClass.sxMxcCtDetDef, CallerLoginString);
+            IFavoritesData pIFavoritesData = (IFavoritesData)m_pMaHost.CreateObject(MxClass.sxMxcFavoritesface, m_sLoginString);
+            IDetailDefs pIDetailDefs = (IDetailDefs)m_pMaHost.CreateObject(MxClass.sxMxcCtDetDef, m_sLoginString);
 
             UdfDefinitionList pColumnKeys = new UdfDefinitionList();
             UdfDefinitionList pListOfFields = new UdfDefinitionList();
@@ -1003,8 +1003,8 @@ namespace Valraria.Data
             pIFavoritesData.Clear();
             pIDetailDefs.Clear();
 
-            nv(pIFavoritesData);
-            nv(pIDetailDefs);
+            ReleaseComObject(pIFavoritesData);
+            ReleaseComObject(pIDetailDefs);
 
             return pListOfFields;
         }
@@ -1024,7 +1024,7 @@ namespace Valraria.Data
         /// <param name="selectedKeyfieldKey">A selected keyfield key</param>        
         public string ReadKeyFieldListGroupTitles(string selectedKeyfieldKey)
         {
-            IMisc pAccessMisc = (IMisc)MaAccessFactory.CreateObject(MxClass.sxMxcMisc, CallerLoginString);
+            IMisc pAccessMisc = (IMisc)m_pMaHost.CreateObject(MxClass.sxMxcMisc, m_sLoginString);
 
             // The loop body always returns on its first pass. An empty key skips the loop and
             // returns an empty string.

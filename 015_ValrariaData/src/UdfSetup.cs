@@ -155,37 +155,37 @@ namespace Valraria.Data
         return false;
       }
       int i = this.ClientType.m_iValue;
-      if (jq(recordset.Client_Type, i, ref dirty))
+      if (FieldPublicEqual(recordset.Client_Type, i, ref dirty))
       {
         i = this.ClientType.m_iValue;
         recordset.Client_Type = i;
       }
       string sName = this.Name.m_sValue;
-      if (jp(recordset.Description, sName, ref dirty))
+      if (FieldPublicEqual(recordset.Description, sName, ref dirty))
       {
         string sName1 = this.Name.m_sValue;
         recordset.Description = sName1;
       }
-      if (jp(recordset.Create_Date, this.CreationDate.Value, ref dirty))
+      if (FieldPublicEqual(recordset.Create_Date, this.CreationDate.Value, ref dirty))
       {
         recordset.Create_Date = this.CreationDate.Value;
       }
       string sRequestedBy = this.RequestedBy.m_sValue;
-      if (jp(recordset.Requestor_Id, User.kt(sRequestedBy), ref dirty))
+      if (FieldPublicEqual(recordset.Requestor_Id, User.kt(sRequestedBy), ref dirty))
       {
         string sRequestedBy1 = this.RequestedBy.m_sValue;
         recordset.Requestor_Id = User.kt(sRequestedBy1);
       }
-      if (jq(recordset.Mandatory, this.MandatoryMaster.m_iValue, ref dirty))
+      if (FieldPublicEqual(recordset.Mandatory, this.MandatoryMaster.m_iValue, ref dirty))
       {
         recordset.Mandatory = this.MandatoryMaster.m_iValue;
       }
-      if (jq(recordset.Inactive, this.InactiveMaster.m_iValue, ref dirty))
+      if (FieldPublicEqual(recordset.Inactive, this.InactiveMaster.m_iValue, ref dirty))
       {
         recordset.Inactive = this.InactiveMaster.m_iValue;
       }
       string sTag = this.Tag.m_sValue;
-      if (jp(recordset.Tag, sTag, ref dirty))
+      if (FieldPublicEqual(recordset.Tag, sTag, ref dirty))
       {
         string s = this.Tag.m_sValue;
         recordset.Tag = s;
@@ -209,7 +209,7 @@ namespace Valraria.Data
           }
         }
       }
-      if (jq(recordset.Code_Id, num, ref dirty))
+      if (FieldPublicEqual(recordset.Code_Id, num, ref dirty))
       {
         recordset.Code_Id = num;
       }
@@ -218,11 +218,11 @@ namespace Valraria.Data
       // user never outlives its owner.
       if (0 == s1.Length)
       {
-        if (jq(recordset.Private, 0, ref dirty))
+        if (FieldPublicEqual(recordset.Private, 0, ref dirty))
         {
           recordset.Private = 0;
         }
-        if (jq(recordset.ReadPriv, 0, ref dirty))
+        if (FieldPublicEqual(recordset.ReadPriv, 0, ref dirty))
         {
           recordset.ReadPriv = 0;
         }
@@ -230,11 +230,11 @@ namespace Valraria.Data
       else
       {
         string ownerId = User.kt(this.Owner.m_sValue);
-        if (jq(recordset.Private, 1, ref dirty))
+        if (FieldPublicEqual(recordset.Private, 1, ref dirty))
         {
           recordset.Private = 1;
         }
-        if (jp(recordset.Owner_Id, ownerId, ref dirty))
+        if (FieldPublicEqual(recordset.Owner_Id, ownerId, ref dirty))
         {
           recordset.Owner_Id = ownerId;
         }
@@ -242,7 +242,7 @@ namespace Valraria.Data
         // An empty ReadAccess clears only the flag, and ReadOnly_Id keeps whatever value it had.
         if (0 == s2.Length)
         {
-          if (jq(recordset.ReadPriv, 0, ref dirty))
+          if (FieldPublicEqual(recordset.ReadPriv, 0, ref dirty))
           {
             recordset.ReadPriv = 0;
           }
@@ -250,11 +250,11 @@ namespace Valraria.Data
         else
         {
           string readOnlyId = User.kt(this.ReadAccess.m_sValue);
-          if (jq(recordset.ReadPriv, 1, ref dirty))
+          if (FieldPublicEqual(recordset.ReadPriv, 1, ref dirty))
           {
             recordset.ReadPriv = 1;
           }
-          if (jp(recordset.ReadOnly_Id, readOnlyId, ref dirty))
+          if (FieldPublicEqual(recordset.ReadOnly_Id, readOnlyId, ref dirty))
           {
             recordset.ReadOnly_Id = readOnlyId;
           }
@@ -269,7 +269,7 @@ namespace Valraria.Data
         // The flag word is written back as the whole client type, which is how setting or clearing
         // Company, Individual, Contact or Lead reaches the record.
         int num1 = this.ClientTypeAbEntry.m_iValue;
-        if (jq(recordset.Client_Type, num1, ref dirty))
+        if (FieldPublicEqual(recordset.Client_Type, num1, ref dirty))
         {
           recordset.Client_Type = this.ClientTypeAbEntry.m_iValue;
         }

@@ -103,147 +103,147 @@ namespace Valraria.Data
 				// lc.
 				Disabled.m_iValue |= 236;
 
-				if(jq(r.Appt_Rights, ApptRights.m_iValue, ref f))
+				if(FieldPublicEqual(r.Appt_Rights, ApptRights.m_iValue, ref f))
 				{
 					r.Appt_Rights = ApptRights.m_iValue;
 				}
-				if(jq(r.Rights_Client, RightsClient.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Client, RightsClient.m_iValue, ref f))
 				{
 					r.Rights_Client = RightsClient.m_iValue;
 				}
-				if(jq(r.Rights_Contact, RightsContact.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Contact, RightsContact.m_iValue, ref f))
 				{
 					r.Rights_Contact = RightsContact.m_iValue;
 				}
-				if(jq(r.Rights_Desc, RightsDesc.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Desc, RightsDesc.m_iValue, ref f))
 				{
 					r.Rights_Desc = RightsDesc.m_iValue;
 				}
-				if(jq(r.Rights_Desc_Set, RightsDescSet.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Desc_Set, RightsDescSet.m_iValue, ref f))
 				{
 					r.Rights_Desc_Set = RightsDescSet.m_iValue;
 				}
-				if(jq(r.Rights_Notes, RightsNotes.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Notes, RightsNotes.m_iValue, ref f))
 				{
 					r.Rights_Notes = RightsNotes.m_iValue;
 				}
-				if(jq(r.Rights_Dates, RightsDates.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Dates, RightsDates.m_iValue, ref f))
 				{
 					r.Rights_Dates = RightsDates.m_iValue;
 				}
-				if(jq(r.Rights_Alt_Addr, RightsAltAddr.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Alt_Addr, RightsAltAddr.m_iValue, ref f))
 				{
 					r.Rights_Alt_Addr = RightsAltAddr.m_iValue;
 				}
-				if(jq(r.Rights_Letters, RightsLetters.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Letters, RightsLetters.m_iValue, ref f))
 				{
 					r.Rights_Letters = RightsLetters.m_iValue;
 				}
-				if(jq(r.Client_CMerge_Rights, ClientCMergeRights.m_iValue, ref f))
+				if(FieldPublicEqual(r.Client_CMerge_Rights, ClientCMergeRights.m_iValue, ref f))
 				{
 					r.Client_CMerge_Rights = ClientCMergeRights.m_iValue;
 				}
-				if(jq(r.Client_IMerge_Rights, ClientIMergeRights.m_iValue, ref f))
+				if(FieldPublicEqual(r.Client_IMerge_Rights, ClientIMergeRights.m_iValue, ref f))
 				{
 					r.Client_IMerge_Rights = ClientIMergeRights.m_iValue;
 				}
-				if(jq(r.Contact_Merge_Rights, ContactMergeRights.m_iValue, ref f))
+				if(FieldPublicEqual(r.Contact_Merge_Rights, ContactMergeRights.m_iValue, ref f))
 				{
 					r.Contact_Merge_Rights = ContactMergeRights.m_iValue;
 				}
-				if(jq(r.Alt_Addr_Merge_Rights, AltAddrMergeRights.m_iValue, ref f))
+				if(FieldPublicEqual(r.Alt_Addr_Merge_Rights, AltAddrMergeRights.m_iValue, ref f))
 				{
 					r.Alt_Addr_Merge_Rights = AltAddrMergeRights.m_iValue;
 				}
-				if(jq(r.Rights_Transfer_Export, RightsTransferExport.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Transfer_Export, RightsTransferExport.m_iValue, ref f))
 				{
 					r.Rights_Transfer_Export = RightsTransferExport.m_iValue;
 				}
-				if(jq(r.Rights_Strategy_Lib, RightsStrategyLib.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Strategy_Lib, RightsStrategyLib.m_iValue, ref f))
 				{
 					r.Rights_Strategy_Lib = RightsStrategyLib.m_iValue;
 				}
-				if(jq(r.Rights_Opportunities, RightsOpportunities.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Opportunities, RightsOpportunities.m_iValue, ref f))
 				{
 					r.Rights_Opportunities = RightsOpportunities.m_iValue;
 				}
-				if(jq(r.RightsMarketingLib, RightsMarketingLib.m_iValue, ref f))
+				if(FieldPublicEqual(r.RightsMarketingLib, RightsMarketingLib.m_iValue, ref f))
 				{
 					r.RightsMarketingLib = RightsMarketingLib.m_iValue;
 				}
-				if(jq(r.Rights_Quota, RightsQuota.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Quota, RightsQuota.m_iValue, ref f))
 				{
 					r.Rights_Quota = RightsQuota.m_iValue;
 				}
-				if(jq(r.Rights_Dashboard, RightsDashboard.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Dashboard, RightsDashboard.m_iValue, ref f))
 				{
 					r.Rights_Dashboard = RightsDashboard.m_iValue;
 				}
-				if(jq(r.Rights_ProductCatalog, RightsProductCatalog.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_ProductCatalog, RightsProductCatalog.m_iValue, ref f))
 				{
 					r.Rights_ProductCatalog = RightsProductCatalog.m_iValue;
 				}
-				if(jq(r.Rights_Lead, RightsLead.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Lead, RightsLead.m_iValue, ref f))
 				{
 					r.Rights_Lead = RightsLead.m_iValue;
 				}
-				if(jq(r.Rights_Campaigns, RightsCampaigns.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Campaigns, RightsCampaigns.m_iValue, ref f))
 				{
 					r.Rights_Campaigns = RightsCampaigns.m_iValue;
 				}
-				if(jq(r.Rights_OrderDesk, RightsOrderDesk.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_OrderDesk, RightsOrderDesk.m_iValue, ref f))
 				{
 					r.Rights_OrderDesk = RightsOrderDesk.m_iValue;
 				}
-				if(jq(r.Rights_CustomerService, RightsCustomerService.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_CustomerService, RightsCustomerService.m_iValue, ref f))
 				{
 					r.Rights_CustomerService = RightsCustomerService.m_iValue;
 				}
-				if(jq(r.Rights_KnowledgeBase, RightsKnowledgeBase.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_KnowledgeBase, RightsKnowledgeBase.m_iValue, ref f))
 				{
 					r.Rights_KnowledgeBase = RightsKnowledgeBase.m_iValue;
 				}
-				if(jq(r.Restrict_Group_Edit, RestrictGroupEdit.m_iValue, ref f))
+				if(FieldPublicEqual(r.Restrict_Group_Edit, RestrictGroupEdit.m_iValue, ref f))
 				{
 					r.Restrict_Group_Edit = RestrictGroupEdit.m_iValue;
 				}
-				if(jq(r.No_Update_Other_Notes, NoUpdateOtherNotes.m_iValue, ref f))
+				if(FieldPublicEqual(r.No_Update_Other_Notes, NoUpdateOtherNotes.m_iValue, ref f))
 				{
 					r.No_Update_Other_Notes = NoUpdateOtherNotes.m_iValue;
 				}
-				if(jq(r.Rights_Users, RightsUsers.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Users, RightsUsers.m_iValue, ref f))
 				{
 					r.Rights_Users = RightsUsers.m_iValue;
 				}
-				if(jq(r.Disabled, Disabled.m_iValue, ref f))
+				if(FieldPublicEqual(r.Disabled, Disabled.m_iValue, ref f))
 				{
 					r.Disabled = Disabled.m_iValue;
 				}
-				if(jq(r.User_ReadAccess, ReadAccess.m_iValue, ref f))
+				if(FieldPublicEqual(r.User_ReadAccess, ReadAccess.m_iValue, ref f))
 				{
 					r.User_ReadAccess = ReadAccess.m_iValue;
 				}
 
-				if(jq(r.OutlookSynchronization, OutlookSynchronization.m_iValue, ref f))
+				if(FieldPublicEqual(r.OutlookSynchronization, OutlookSynchronization.m_iValue, ref f))
 				{
 					r.OutlookSynchronization = OutlookSynchronization.m_iValue;
 				}
 
-				if(jq(r.CurrencyManagment, MgrCurrencies.m_iValue, ref f))
+				if(FieldPublicEqual(r.CurrencyManagment, MgrCurrencies.m_iValue, ref f))
 				{
 					r.CurrencyManagment = MgrCurrencies.m_iValue;
 				}
 
-				if(jq(r.Rights_Accounting, RightsAccounting.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Accounting, RightsAccounting.m_iValue, ref f))
 				{
 					r.Rights_Accounting = RightsAccounting.m_iValue;
 				}
-				if(jq(r.Rights_Action_Plan, RightsActionPlanLibrary.m_iValue, ref f))
+				if(FieldPublicEqual(r.Rights_Action_Plan, RightsActionPlanLibrary.m_iValue, ref f))
 				{
 					r.Rights_Action_Plan = RightsActionPlanLibrary.m_iValue;
 				}
 
-				if (jq(r.Rights_Printing, RightsPrintDest.m_iValue, ref f))
+				if (FieldPublicEqual(r.Rights_Printing, RightsPrintDest.m_iValue, ref f))
 				{
 					r.Rights_Printing = RightsPrintDest.m_iValue;
 				}

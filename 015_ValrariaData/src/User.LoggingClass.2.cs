@@ -480,64 +480,64 @@ namespace Valraria.Data
             /// </summary>
             internal void lt (BridaTix.IUsers users, ref bool changed)
             {
-                if (jq (users.Log_CSCases, LoggingCSCase.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_CSCases, LoggingCSCase.m_iValue, ref changed))
                 {
                     users.Log_CSCases = LoggingCSCase.m_iValue;
                 }
-                if (jq (users.Log_Emails, LoggingEmail.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Emails, LoggingEmail.m_iValue, ref changed))
                 {
                     users.Log_Emails = LoggingEmail.m_iValue;
                 }
-                if (jq (users.Save_Email_To_Documents, SaveEmailToDocuments.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Save_Email_To_Documents, SaveEmailToDocuments.m_iValue, ref changed))
                 {
                     users.Save_Email_To_Documents = SaveEmailToDocuments.m_iValue;
                 }
-                if (jq (users.Log_Letters, LoggingLetters.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Letters, LoggingLetters.m_iValue, ref changed))
                 {
                     users.Log_Letters = LoggingLetters.m_iValue;
                 }
-                if (jq (users.Log_Documents, LoggingDocuments.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Documents, LoggingDocuments.m_iValue, ref changed))
                 {
                     users.Log_Documents = LoggingDocuments.m_iValue;
                 }
-                if (jq (users.Log_Scheduled_Tasks, LoggingScheduleTask.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Scheduled_Tasks, LoggingScheduleTask.m_iValue, ref changed))
                 {
                     users.Log_Scheduled_Tasks = LoggingScheduleTask.m_iValue;
                 }
-                if (jq (users.Log_Modified_Tasks, LoggingModifiedTask.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Modified_Tasks, LoggingModifiedTask.m_iValue, ref changed))
                 {
                     users.Log_Modified_Tasks = LoggingModifiedTask.m_iValue;
                 }
-                if (jq (users.Log_Tasks, LoggingCompleteTask.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Tasks, LoggingCompleteTask.m_iValue, ref changed))
                 {
                     users.Log_Tasks = LoggingCompleteTask.m_iValue;
                 }
-                if (jq (users.LogOpportunityToClient, LoggingOpportunities.m_iValue, ref changed))
+                if (FieldPublicEqual (users.LogOpportunityToClient, LoggingOpportunities.m_iValue, ref changed))
                 {
                     users.LogOpportunityToClient = LoggingOpportunities.m_iValue;
                 }
-                if (jq (users.Log_Labels, LoggingLabels.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Labels, LoggingLabels.m_iValue, ref changed))
                 {
                     users.Log_Labels = LoggingLabels.m_iValue;
                 }
-                if (jq (users.Log_Envelopes, LoggingEnvelopes.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Envelopes, LoggingEnvelopes.m_iValue, ref changed))
                 {
                     users.Log_Envelopes = LoggingEnvelopes.m_iValue;
                 }
-                if (jq (users.Log_Time, LoggingTimers.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Time, LoggingTimers.m_iValue, ref changed))
                 {
                     users.Log_Time = LoggingTimers.m_iValue;
                 }
-                if (jq (users.Log_Campaign_To_Client, LoggingCampaigns.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Log_Campaign_To_Client, LoggingCampaigns.m_iValue, ref changed))
                 {
                     users.Log_Campaign_To_Client = LoggingCampaigns.m_iValue;
                 }
                 // This is the same Call_Time column that ls reads for phone-call logging.
-                if (jq (users.Call_Time, LoggingPhoneCalls.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Call_Time, LoggingPhoneCalls.m_iValue, ref changed))
                 {
                     users.Call_Time = LoggingPhoneCalls.m_iValue;
                 }
-                if (jq (users.Auto_Result_Dial, PhoneCallsViewResult.m_iValue, ref changed))
+                if (FieldPublicEqual (users.Auto_Result_Dial, PhoneCallsViewResult.m_iValue, ref changed))
                 {
                     users.Auto_Result_Dial = PhoneCallsViewResult.m_iValue;
                 }

@@ -42,8 +42,8 @@ namespace Valraria.Data
 				InitAbFields(ref pMaHost, sLoginString);
 				m_pMClientSyncScheduleTbl = null;
 				m_pConfig = null;
-				m_pUsers = MaHost.CreateObject("Users", LoginString) as IUsers;
-				m_pUserDetails = MaHost.CreateObject("UserDtls", LoginString) as IUserDetails;
+				m_pUsers = m_pMaHost.CreateObject("Users", m_sLoginString) as IUsers;
+				m_pUserDetails = m_pMaHost.CreateObject("UserDtls", m_sLoginString) as IUserDetails;
 				m_htID2Name = null;
 				m_pConfigSettingAccess = null;
 				bOk = true;
@@ -95,17 +95,17 @@ namespace Valraria.Data
 		{
 			m_pUsers.Clear();
 			m_pUserDetails.Clear();
-			Release(m_pUsers);
-			Release(m_pUserDetails);
+			ReleaseComObject(m_pUsers);
+			ReleaseComObject(m_pUserDetails);
 			if ( null != m_pMClientSyncScheduleTbl )
 			{
 				m_pMClientSyncScheduleTbl.Clear();
-				Release(m_pMClientSyncScheduleTbl);
+				ReleaseComObject(m_pMClientSyncScheduleTbl);
 			}
 			if ( null != m_pConfig )
 			{
 				m_pConfig.Clear();
-				Release(m_pConfig);
+				ReleaseComObject(m_pConfig);
 			}
 		}
 
@@ -134,7 +134,7 @@ namespace Valraria.Data
 				// Runs whether or not a detail row was found.
 				m_pUserDetails.EndSelect();
 
-				using (ResourceAccess pResourceAccess = new ResourceAccess(MaHost, LoginString))
+				using (ResourceAccess pResourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString))
 				{
 					pUser.AlternateDisplayName.m_sValue = pResourceAccess.GetUserDisplayName(pUser.Key);
 					// An empty alternate name falls back to the user id, so InternalDisplayName is
@@ -152,7 +152,7 @@ namespace Valraria.Data
 				// Created on first use and then reused for the lifetime of this object.
 				if ( null == m_pConfigSettingAccess )
 				{
-					m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+					m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 				}
 
 				string sUserId = pUser.UserId.m_sValue;
@@ -257,7 +257,7 @@ namespace Valraria.Data
 		/// </summary>
 		private void ReadListCalendar(ref AppMemberList pCalUserList)
 		{
-			AppointmentAccess cAccess = new AppointmentAccess(MaHost, LoginString);
+			AppointmentAccess cAccess = new AppointmentAccess(m_pMaHost, m_sLoginString);
 			string sUserKey;
 			AppMemberList pAppMemberList = pCalUserList;
 			
@@ -280,7 +280,7 @@ namespace Valraria.Data
 		{
 			try
 			{
-				IDetail pDetail = MaHost.CreateObject("MxDetail", LoginString) as IDetail;
+				IDetail pDetail = m_pMaHost.CreateObject("MxDetail", m_sLoginString) as IDetail;
 				pDetail.Clear();
 				pDetail.Client_Id = User.UserKeyToId(userKey);
 				pDetail.Contact_Number = 0;
@@ -292,7 +292,7 @@ namespace Valraria.Data
 					} while ( pDetail.GetNext() );
 					pDetail.EndSearch();
 				}
-				Release(pDetail);
+				ReleaseComObject(pDetail);
 			}
 			catch(COMException ex)
 			{
@@ -312,7 +312,7 @@ namespace Valraria.Data
 
 			try
 			{
-				NoteAccess pNoteAccess = new NoteAccess(MaHost, LoginString);
+				NoteAccess pNoteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
 				// A note matches if the user is its owner or holds its read access. Each field is
 				// replaced on its own, and every matched note is written back even when only one
 				// field changed.
@@ -348,7 +348,7 @@ namespace Valraria.Data
 
 			try
 			{
-				CSCaseAccess pCaseAccess = new CSCaseAccess(MaHost, LoginString);
+				CSCaseAccess pCaseAccess = new CSCaseAccess(m_pMaHost, m_sLoginString);
 				foreach (CSCase pCase in pCaseAccess.ReadList(MxSearchString.MakeEQ("AssignedTo", userKey)))
 				{
 					pCase.AssignedTo.m_sValue = transferToKey;
@@ -377,7 +377,7 @@ namespace Valraria.Data
 			}
 
 			m_htID2Name = new Hashtable();
-			IResources pResources = MaHost.CreateObject("Resources", LoginString) as IResources;
+			IResources pResources = m_pMaHost.CreateObject("Resources", m_sLoginString) as IResources;
 			pResources.Clear();
 			pResources.Record_Type = 1;
 			if ( pResources.Select(0) )
@@ -393,14 +393,14 @@ namespace Valraria.Data
 				pResources.EndSelect();
 			}
 			pResources.Clear();
-			Release(pResources);
+			ReleaseComObject(pResources);
 		}
 
 		private void UpdateResourceDisplayName(User pUser)
 		{
 			try
 			{
-				ResourceAccess pResourceAccess = new ResourceAccess(MaHost, LoginString);
+				ResourceAccess pResourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
 				pResourceAccess.UpdateUserDisplayName(pUser.Key, pUser.AlternateDisplayName.m_sValue);
 			}
 			catch(COMException ex)
@@ -418,12 +418,12 @@ namespace Valraria.Data
 		{
 			try
 			{
-				ResourceAccess pResourceAccess = new ResourceAccess(MaHost, LoginString);
+				ResourceAccess pResourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
 				pResourceAccess.UpdateUserDisplayName(pUser.Key, pUser.AlternateDisplayName.m_sValue);
 
 				if ( null == m_pConfigSettingAccess )
 				{
-					m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+					m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 				}
 
 				ConfigSetting pSetting = null;
@@ -616,7 +616,7 @@ namespace Valraria.Data
 					int iEnd = sSearchString.Length;
 					if( iStart<iEnd )
 					{
-						new UserSearchString(MaHost,LoginString,sSearchString).SetFilters(ref m_pUsers);
+						new UserSearchString(m_pMaHost,m_sLoginString,sSearchString).SetFilters(ref m_pUsers);
 					}
 				}
 				// Event code 2007 means no rows were found, so an empty list is returned instead
@@ -627,7 +627,7 @@ namespace Valraria.Data
 					{
 						pUser = new User();
 
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -704,7 +704,7 @@ namespace Valraria.Data
 					int iEnd = sSearchString.Length;
 					if( iStart<iEnd )
 					{
-						new UserSearchString(MaHost,LoginString,sSearchString).SetFilters(ref m_pUsers);
+						new UserSearchString(m_pMaHost,m_sLoginString,sSearchString).SetFilters(ref m_pUsers);
 					}
 				}
 				if ( m_pUsers.Select(iMaxRecords) )
@@ -722,7 +722,7 @@ namespace Valraria.Data
 						// ReadList always attaches it.
 						if (m_bCaching)
 						{
-							pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+							pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 						}
 						
                         if ( pUser.ReadFromObjectLight(m_pUsers) )
@@ -847,7 +847,7 @@ namespace Valraria.Data
 					throw new MxKeyTypeException(sUserKey);
 				}
 
-				using(GroupAccess pGroupAccess = new GroupAccess(MaHost, LoginString))
+				using(GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString))
 				{
 					// The group reader inherits this object's caching setting.
 					pGroupAccess.m_bCaching = m_bCaching;
@@ -970,7 +970,7 @@ namespace Valraria.Data
 					do
 					{
 						pUser = new User();
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -996,7 +996,7 @@ namespace Valraria.Data
 			
 			// The OptionAccess filter runs outside the try block, so a COMException thrown here is
 			// not wrapped.
-			new OptionAccess(MaHost,LoginString).IfCalendarLeaveOutAppMembers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutAppMembers(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1018,7 +1018,7 @@ namespace Valraria.Data
 					do
 					{
 						pUser = new User();
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -1042,7 +1042,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(MaHost,LoginString).IfCalendarLeaveOutAppMembers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutAppMembers(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1071,7 +1071,7 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -1098,7 +1098,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(MaHost,LoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1120,7 +1120,7 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -1147,7 +1147,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(MaHost,LoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1168,7 +1168,7 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -1195,7 +1195,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(MaHost,LoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1216,7 +1216,7 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(MaHost, LoginString, fieldNamesResource);
+						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						if ( pUser.ReadFromObjectImpl(m_pUsers) )
 						{
@@ -1243,7 +1243,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(MaHost,LoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1371,7 +1371,7 @@ namespace Valraria.Data
 						m_pUsers.EndSelect();
 					}
 					// Rights are reset only after the user row exists.
-					new RightAccess(MaHost, LoginString).TryResetAllRightsForUser(pUser.Key);
+					new RightAccess(m_pMaHost, m_sLoginString).TryResetAllRightsForUser(pUser.Key);
 									}
 			}
 			catch(COMException ex)
@@ -1537,7 +1537,7 @@ namespace Valraria.Data
 
 				DeleteUserDetailRecords(userKey);
 
-				TeamAccess pTeamAccess = new TeamAccess(MaHost, LoginString);
+				TeamAccess pTeamAccess = new TeamAccess(m_pMaHost, m_sLoginString);
 				foreach (Team pTeam in pTeamAccess.ReadList())
 				{
 					if ( pTeamAccess.IsMemberOf(pTeam.Key, userKey) )
@@ -1546,7 +1546,7 @@ namespace Valraria.Data
 					}
 				}
 
-				GroupAccess pGroupAccess = new GroupAccess(MaHost, LoginString);
+				GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString);
 				foreach (Group pGroup in pGroupAccess.GetSystemGroupList())
 				{
 					if ( pGroupAccess.IsMemberOf(pGroup.Key, userKey) )
@@ -1555,16 +1555,16 @@ namespace Valraria.Data
 					}
 				}
 
-				new RightAccess(MaHost, LoginString).RemoveRightsByOwner(userKey);
+				new RightAccess(m_pMaHost, m_sLoginString).RemoveRightsByOwner(userKey);
 
-				new MonitoringRuleAccess(MaHost, LoginString).RemoveForUser(userKey);
+				new MonitoringRuleAccess(m_pMaHost, m_sLoginString).RemoveForUser(userKey);
 
-				new ResourceAccess(MaHost, LoginString).RemoveResource(userKey);
+				new ResourceAccess(m_pMaHost, m_sLoginString).RemoveResource(userKey);
 
 				DeleteUserPhoto(userKey);
 
 				// Removes every config row whose task code is this user's id.
-				IConfig pConfig = MaHost.CreateObject("MxConfigRW", LoginString) as IConfig;
+				IConfig pConfig = m_pMaHost.CreateObject("MxConfigRW", m_sLoginString) as IConfig;
 				pConfig.Clear();
 				pConfig.TaskCode = User.UserKeyToId(userKey);
 				bool bOk = pConfig.Select(0);
@@ -1574,7 +1574,7 @@ namespace Valraria.Data
 					bOk = pConfig.GetNext();
 				}
 				pConfig.EndSelect();
-				Release(pConfig);
+				ReleaseComObject(pConfig);
 
 				m_pUsers.Clear();
 				User.UserKeyToObject(ref m_pUsers, userKey);
@@ -1655,7 +1655,7 @@ namespace Valraria.Data
 					// The password has changed, so the old login string is stale. A successful
 					// login returns the new one in pvtReason, and the caller's sLoginString is
 					// updated with it.
-					if ( MaHost.DBLoginCheck("", pUser.UserId.ToString().ToUpperInvariant(),sNewPassword, out pvtReason) ) 
+					if ( m_pMaHost.DBLoginCheck("", pUser.UserId.ToString().ToUpperInvariant(),sNewPassword, out pvtReason) ) 
 					{
 						sLoginString = pvtReason.ToString();
 					}
@@ -1767,7 +1767,7 @@ namespace Valraria.Data
 			string startDate = current.ToString("yyyy-MM-dd", System.Globalization.DateTimeFormatInfo.InvariantInfo);
 			string endDate = current.ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
 
-			IAppointments pAppts = MaHost.CreateObject("Appmnt", LoginString) as IAppointments;
+			IAppointments pAppts = m_pMaHost.CreateObject("Appmnt", m_sLoginString) as IAppointments;
 			pAppts.Clear();
 			// get all non-completed activities between start and end
 			pAppts.Completed = 0;
@@ -1814,7 +1814,7 @@ namespace Valraria.Data
 									pUser.Pegboard.FoundCurrentIcon.m_iValue = icon;
 									if ( 0 < pAppts.Client_Id.Length )
 									{
-										IAccount pAccount = MaHost.CreateObject("MxAcctRO", LoginString) as IAccount;
+										IAccount pAccount = m_pMaHost.CreateObject("MxAcctRO", m_sLoginString) as IAccount;
 										pAccount.Clear();
 										pAccount.Client_Id = pAppts.Client_Id;
 										if ( pAccount.Select(0) )
@@ -1854,7 +1854,7 @@ namespace Valraria.Data
 											pUser.Pegboard.FoundCurrentName.m_sValue = name;
 										}
 										pAccount.Clear();
-										Release(pAccount);
+										ReleaseComObject(pAccount);
 									}
 									string remarksValue = remarks.ToString();
 									pUser.Pegboard.FoundCurrentRemarks.m_sValue = remarksValue;
@@ -1867,7 +1867,7 @@ namespace Valraria.Data
 				pAppts.EndSelect();
 			}
 			pAppts.Clear();
-			Release(pAppts);
+			ReleaseComObject(pAppts);
 		
 		}
 
@@ -1886,7 +1886,7 @@ namespace Valraria.Data
 			string sCurrentUserKey = GetLogin();
 			if ( null == m_pConfigSettingAccess)
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			ConfigSettingList pConfigSettingList = new ConfigSettingList();
 			ConfigSetting pConfigSetting = new ConfigSetting();
@@ -1936,7 +1936,7 @@ namespace Valraria.Data
 
 			if ( null == m_pConfigSettingAccess)
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			ConfigSettingList pConfigSettingList = new ConfigSettingList();
 			ConfigSetting pConfigSetting = new ConfigSetting();
@@ -2032,7 +2032,7 @@ namespace Valraria.Data
 		/// </summary>
 		public RightList GetUserRights(string userKey)
 		{
-			return new RightAccess(MaHost, LoginString).GetRightListByOwner(userKey);
+			return new RightAccess(m_pMaHost, m_sLoginString).GetRightListByOwner(userKey);
 		}
 
 		/// <summary>
@@ -2040,7 +2040,7 @@ namespace Valraria.Data
 		/// </summary>
 		public RightList GetUserPermissionRights(string userKey)
 		{
-			return new RightAccess(MaHost, LoginString).GetSecurityPermissionListByOwner(userKey);
+			return new RightAccess(m_pMaHost, m_sLoginString).GetSecurityPermissionListByOwner(userKey);
 		}
 
 		/// <summary>
@@ -2048,7 +2048,7 @@ namespace Valraria.Data
 		/// </summary>
 		public RightList GetUserPrivilegeRights(string userKey)
 		{
-			return new RightAccess(MaHost, LoginString).GetSecurityPrivilegeListByOwner(userKey);
+			return new RightAccess(m_pMaHost, m_sLoginString).GetSecurityPrivilegeListByOwner(userKey);
 		}
 
 		/// <summary>
@@ -2056,7 +2056,7 @@ namespace Valraria.Data
 		/// </summary>
 		public RightList GetUserUserRoleRights(string userKey)
 		{
-			return new RightAccess(MaHost, LoginString).GetSecurityRoleListByOwner(userKey);
+			return new RightAccess(m_pMaHost, m_sLoginString).GetSecurityRoleListByOwner(userKey);
 		}
 
 		/// <summary>
@@ -2064,7 +2064,7 @@ namespace Valraria.Data
 		/// </summary>
 		public RightList GetUserPrintingRights(string userKey)
 		{
-			return new RightAccess(MaHost, LoginString).GetSecurityPrintingListByOwner(userKey);
+			return new RightAccess(m_pMaHost, m_sLoginString).GetSecurityPrintingListByOwner(userKey);
 		}
 
 		#endregion
@@ -2077,7 +2077,7 @@ namespace Valraria.Data
 		/// </summary>
 		public void UpdateUserRights(string userKey, RightList rightList)
 		{
-			RightAccess rightAccess = new RightAccess(MaHost, LoginString);
+			RightAccess rightAccess = new RightAccess(m_pMaHost, m_sLoginString);
 
 			rightAccess.UpdateRightsByOwner(userKey, rightList);
 
@@ -2095,7 +2095,7 @@ namespace Valraria.Data
 		public void InitMaxMobileWirelessDeployment(string userKey, string baseUrl, string deployTempFileFolder)
 		{
 			MaxMobileHelper pMaxMobileHelper = new MaxMobileHelper();
-			pMaxMobileHelper.InitiateWirelessDeployment(User.UserKeyToId(userKey), baseUrl, deployTempFileFolder, LoginString, MaHost);
+			pMaxMobileHelper.InitiateWirelessDeployment(User.UserKeyToId(userKey), baseUrl, deployTempFileFolder, m_sLoginString, m_pMaHost);
 		}
 		#endregion
 
@@ -2112,7 +2112,7 @@ namespace Valraria.Data
 
 			if ( null == m_pConfigSettingAccess )
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			// get setting
@@ -2190,7 +2190,7 @@ namespace Valraria.Data
 
 			if ( null == m_pConfigSettingAccess )
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 
 			// get setting
@@ -2312,7 +2312,7 @@ namespace Valraria.Data
 		{
 			if (null == m_pConfigSettingAccess)
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			m_pConfigSettingAccess.UpdateUserTimeZoneInfo(userKey, timezoneId, autoAjustDaylightSaving);
 		}
@@ -2324,7 +2324,7 @@ namespace Valraria.Data
 		{
 			if (null == m_pConfigSettingAccess)
 			{
-				m_pConfigSettingAccess = new ConfigSettingAccess(MaHost, LoginString);
+				m_pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			m_pConfigSettingAccess.GetUserTimeZoneInfo(userKey, ref timezoneInfo, ref autoAdjustDayLightSaving);
 		}
@@ -2362,7 +2362,7 @@ namespace Valraria.Data
 		{
 			UserList pALLUserList;
 			pALLUserList = ReadList("", 0);
-			new OptionAccess(MaHost, LoginString).IfCalendarLeaveOutUsers(ref pALLUserList);
+			new OptionAccess(m_pMaHost, m_sLoginString).IfCalendarLeaveOutUsers(ref pALLUserList);
 
 			return pALLUserList;
 		}
@@ -2579,7 +2579,7 @@ namespace Valraria.Data
 			// The search string is passed unchanged to ReadList. Users hidden by the calendar
 			// option are then removed.
 			string searchStr = "#U";
-			OptionAccess pOptions = new OptionAccess(MaHost, LoginString);
+			OptionAccess pOptions = new OptionAccess(m_pMaHost, m_sLoginString);
 			pUsers = ReadList(searchStr, maxRecords);
 			pOptions.IfCalendarLeaveOutUsers(ref pUsers);
 
@@ -2612,7 +2612,7 @@ namespace Valraria.Data
 		/// </summary>
 		public MonitoringRule ReadMonitoringRule(string userKey, MonitoringRuleType type)
 		{
-			MonitoringRuleAccess ruleAccess = new MonitoringRuleAccess(MaHost, LoginString);
+			MonitoringRuleAccess ruleAccess = new MonitoringRuleAccess(m_pMaHost, m_sLoginString);
 
 			MonitoringRule rule = ruleAccess.Read(userKey,type);
 
@@ -2633,7 +2633,7 @@ namespace Valraria.Data
 		}
 		public void UpdateMonitoringRule(MonitoringRule rule)
 		{
-			MonitoringRuleAccess ruleAccess = new MonitoringRuleAccess(MaHost, LoginString);
+			MonitoringRuleAccess ruleAccess = new MonitoringRuleAccess(m_pMaHost, m_sLoginString);
 
 			// NotificationId 0 marks a rule that has never been stored.
 			if (rule.NotificationId == 0)
@@ -2671,7 +2671,7 @@ namespace Valraria.Data
 			// Created on first use and reused. It is released in Disposing.
 			if (null == m_pMClientSyncScheduleTbl)
 			{
-				m_pMClientSyncScheduleTbl = MaHost.CreateObject("MxMClientSyncScheduleTbl", LoginString) as IMECISyncScheduleTbl;
+				m_pMClientSyncScheduleTbl = m_pMaHost.CreateObject("MxMClientSyncScheduleTbl", m_sLoginString) as IMECISyncScheduleTbl;
 			}
 
 			bool enabled = false;
@@ -2702,7 +2702,7 @@ namespace Valraria.Data
 		{
 			if (null == m_pConfig)
 			{
-				m_pConfig = MaHost.CreateObject("MxConfigRW", LoginString) as IConfig;
+				m_pConfig = m_pMaHost.CreateObject("MxConfigRW", m_sLoginString) as IConfig;
 			}
 			
 			bool enabled = false;
@@ -2734,7 +2734,7 @@ namespace Valraria.Data
 		{
 			bool result = false;
 
-			ILetters pLetters = (ILetters)MaHost.CreateObject("MxLetterDocRW", LoginString);
+			ILetters pLetters = (ILetters)m_pMaHost.CreateObject("MxLetterDocRW", m_sLoginString);
 			try
 			{
 				pLetters.Clear();
@@ -2753,13 +2753,13 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 
-			Release(pLetters);
+			ReleaseComObject(pLetters);
 			return result;
 		}
 
 		public Image ReadUserPhoto(string userKey)
 		{
-			ILetters pLetters = (ILetters)MaHost.CreateObject("MxLetterDocRW", LoginString);
+			ILetters pLetters = (ILetters)m_pMaHost.CreateObject("MxLetterDocRW", m_sLoginString);
 			Image image = null;
 			try
 			{
@@ -2779,7 +2779,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 
-			Release(pLetters);
+			ReleaseComObject(pLetters);
 			return image;
 		}
 
@@ -2792,7 +2792,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				ILetters pLetters = (ILetters)MaHost.CreateObject("MxLetterDocRW", LoginString);
+				ILetters pLetters = (ILetters)m_pMaHost.CreateObject("MxLetterDocRW", m_sLoginString);
 				try
 				{
 					MemoryStream pMS = new MemoryStream();
@@ -2837,7 +2837,7 @@ namespace Valraria.Data
 				{
 					throw new MxMaAccessComException(ex.ToString());
 				}
-				Release(pLetters);
+				ReleaseComObject(pLetters);
 			}
 		}
 
@@ -2846,7 +2846,7 @@ namespace Valraria.Data
 		/// </summary>
 		public void DeleteUserPhoto(string userKey)
 		{
-			ILetters pLetters = (ILetters)MaHost.CreateObject("MxLetterDocRW", LoginString);			
+			ILetters pLetters = (ILetters)m_pMaHost.CreateObject("MxLetterDocRW", m_sLoginString);			
 			
 			try
 			{
@@ -2869,7 +2869,7 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessComException(ex.ToString());
 			}
-			Release(pLetters);
+			ReleaseComObject(pLetters);
 		}
 
 		#endregion
@@ -2885,7 +2885,7 @@ namespace Valraria.Data
 
 			pUserList = new UserList();
 
-			IOppLink pOppLink = MaHost.CreateObject("MxOppLink", LoginString) as IOppLink;
+			IOppLink pOppLink = m_pMaHost.CreateObject("MxOppLink", m_sLoginString) as IOppLink;
 			pOppLink.Clear();
 			pOppLink.Type = primaryLinkType;
 			pOppLink.Opp_Id = primaryKey;
@@ -2903,9 +2903,9 @@ namespace Valraria.Data
 				pOppLink.EndSelect();
 			}
 			pOppLink.Clear();
-			Release(pOppLink);
+			ReleaseComObject(pOppLink);
 
-			new OptionAccess(MaHost, LoginString).IfCalendarLeaveOutUsers(ref pUserList);
+			new OptionAccess(m_pMaHost, m_sLoginString).IfCalendarLeaveOutUsers(ref pUserList);
 
 			return pUserList;
 		}
@@ -2917,7 +2917,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal void SaveNotifyTableUserIds(ArrayList userArrayList, int primaryLinkType, string primaryKey)
 		{
-			IOppLink pOppLink = MaHost.CreateObject("MxOppLink", LoginString) as IOppLink;
+			IOppLink pOppLink = m_pMaHost.CreateObject("MxOppLink", m_sLoginString) as IOppLink;
 			ArrayList storedIds = new ArrayList();
 
 			pOppLink.Clear();
@@ -2990,7 +2990,7 @@ namespace Valraria.Data
 			}
 
 			pOppLink.Clear();
-			Release(pOppLink);
+			ReleaseComObject(pOppLink);
 		}
 
 		/// <summary>
@@ -2998,7 +2998,7 @@ namespace Valraria.Data
 		/// </summary>
 		private void UpdateNotifyTableUserList(UserList userList, int primaryLinkType, string primaryKey)
 		{
-			IOppLink pOppLink = MaHost.CreateObject("MxOppLink", LoginString) as IOppLink;
+			IOppLink pOppLink = m_pMaHost.CreateObject("MxOppLink", m_sLoginString) as IOppLink;
 			ArrayList storedIds = new ArrayList();
 
 			pOppLink.Clear();
@@ -3066,7 +3066,7 @@ namespace Valraria.Data
 			}
 
 			pOppLink.Clear();
-			Release(pOppLink);
+			ReleaseComObject(pOppLink);
 		}
 
 		/// <summary>

@@ -144,26 +144,26 @@ namespace Valraria.Data
 		{
 			// Each column is assigned only when the comparison call returns true. bPropertiesSet
 			// is passed along so that callers can skip Update.
-			if(jq(misc.Table_Id, Table_Id.m_iValue, ref bPropertiesSet))
+			if(FieldPublicEqual(misc.Table_Id, Table_Id.m_iValue, ref bPropertiesSet))
 				misc.Table_Id=(int) Table_Id.m_iValue;
-			if(jq(misc.Type_Id, Type_Id.m_iValue, ref bPropertiesSet))
+			if(FieldPublicEqual(misc.Type_Id, Type_Id.m_iValue, ref bPropertiesSet))
 				misc.Type_Id=Type_Id.m_iValue;
 			string sText=Data.m_sValue;
-			if(jp(misc.TextCol, sText, ref bPropertiesSet))
+			if(FieldPublicEqual(misc.TextCol, sText, ref bPropertiesSet))
 				misc.TextCol=Data.m_sValue;
 			// An empty Owner clears Private and leaves Owner_Id as it was. A non-empty Owner sets
 			// Private to 1 and writes the converted owner id.
 			if(0==Owner.m_sValue.Length)
 			{
-				if(jq(misc.Private, 0, ref bPropertiesSet))
+				if(FieldPublicEqual(misc.Private, 0, ref bPropertiesSet))
 					misc.Private=0;
 			}
 			else
 			{
 				string sOwner=User.kt(Owner.m_sValue);
-				if(jq(misc.Private, 1, ref bPropertiesSet))
+				if(FieldPublicEqual(misc.Private, 1, ref bPropertiesSet))
 					misc.Private=1;
-				if(jp(misc.Owner_Id, sOwner, ref bPropertiesSet))
+				if(FieldPublicEqual(misc.Owner_Id, sOwner, ref bPropertiesSet))
 					misc.Owner_Id=sOwner;
 			}
 			// Always returns true, so the callers' MxSaveObjectPropsException is never raised from

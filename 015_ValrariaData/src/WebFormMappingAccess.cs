@@ -136,7 +136,7 @@ namespace Valraria.Data
 		private void Dispose()
 		{
 			m_maaMisc.Clear();
-			MxAccess.nv(m_maaMisc);
+			MxAccess.ReleaseComObject(m_maaMisc);
 		}
 
 		#region Get & Set

@@ -825,23 +825,23 @@ namespace Valraria.Data
                     return false;
                 }
             }
-            else if (this.jq(record.Type, this.RelatedTo.m_iValue, ref changed))
+            else if (this.FieldPublicEqual(record.Type, this.RelatedTo.m_iValue, ref changed))
             {
                 record.Type = this.RelatedTo.m_iValue;
             }
-            if (this.jp(record.Description, this.Name.m_sValue, ref changed))
+            if (this.FieldPublicEqual(record.Description, this.Name.m_sValue, ref changed))
             {
                 record.Description = this.Name.m_sValue;
             }
-            if (this.jq(record.RowLimit, this.MaximumNumberOfRecords.m_iValue, ref changed))
+            if (this.FieldPublicEqual(record.RowLimit, this.MaximumNumberOfRecords.m_iValue, ref changed))
             {
                 record.RowLimit = this.MaximumNumberOfRecords.m_iValue;
             }
-            if (this.jq(record.ListOption, this.ModifyCurrentListOption.m_iValue, ref changed))
+            if (this.FieldPublicEqual(record.ListOption, this.ModifyCurrentListOption.m_iValue, ref changed))
             {
                 record.ListOption = this.ModifyCurrentListOption.m_iValue;
             }
-            if (this.jp(record.Tag, this.Tag.m_sValue, ref changed))
+            if (this.FieldPublicEqual(record.Tag, this.Tag.m_sValue, ref changed))
             {
                 record.Tag = this.Tag.m_sValue;
             }
@@ -856,7 +856,7 @@ namespace Valraria.Data
             {
                 num = 0;
             }
-            if (this.jq(record.Ref_Setup_Id, num, ref changed))
+            if (this.FieldPublicEqual(record.Ref_Setup_Id, num, ref changed))
             {
                 record.Ref_Setup_Id = num;
             }
@@ -865,7 +865,7 @@ namespace Valraria.Data
             if (11 == this.RelatedTo.m_iValue || 3 == this.RelatedTo.m_iValue)
             {
                 int property = this.AbEntryProperty.m_iValue;
-                if (this.jq(record.Property, property, ref changed))
+                if (this.FieldPublicEqual(record.Property, property, ref changed))
                 {
                     record.Property = this.AbEntryProperty.m_iValue;
                 }
@@ -873,7 +873,7 @@ namespace Valraria.Data
             else if (6 == this.RelatedTo.m_iValue)
             {
                 int property = this.OpportunityProperty.m_iValue;
-                if (this.jq(record.Property, property, ref changed))
+                if (this.FieldPublicEqual(record.Property, property, ref changed))
                 {
                     record.Property = this.OpportunityProperty.m_iValue;
                 }
@@ -881,7 +881,7 @@ namespace Valraria.Data
             else if (10 == this.RelatedTo.m_iValue)
             {
                 int property = this.CSCaseProperty.m_iValue;
-                if (this.jq(record.Property, property, ref changed))
+                if (this.FieldPublicEqual(record.Property, property, ref changed))
                 {
                     record.Property = this.CSCaseProperty.m_iValue;
                 }
@@ -889,7 +889,7 @@ namespace Valraria.Data
             else if (9 == this.RelatedTo.m_iValue)
             {
                 int property = this.CampaignProperty.m_iValue;
-                if (this.jq(record.Property, property, ref changed))
+                if (this.FieldPublicEqual(record.Property, property, ref changed))
                 {
                     record.Property = this.CampaignProperty.m_iValue;
                 }
@@ -897,12 +897,12 @@ namespace Valraria.Data
             else if (22 == this.RelatedTo.m_iValue || 23 == this.RelatedTo.m_iValue)
             {
                 int property = this.CustomProperty.m_iValue;
-                if (this.jq(record.Property, property, ref changed))
+                if (this.FieldPublicEqual(record.Property, property, ref changed))
                 {
                     record.Property = this.CustomProperty.m_iValue;
                 }
             }
-            if (this.jp(record.Creator_Id, User.kt(this.Creator.m_sValue), ref changed))
+            if (this.FieldPublicEqual(record.Creator_Id, User.kt(this.Creator.m_sValue), ref changed))
             {
                 record.Creator_Id = User.kt(this.Creator.m_sValue);
             }
@@ -910,11 +910,11 @@ namespace Valraria.Data
             // a user id.
             if (0 == this.Owner.m_sValue.Length)
             {
-                if (this.jq(record.Private, 0, ref changed))
+                if (this.FieldPublicEqual(record.Private, 0, ref changed))
                 {
                     record.Private = 0;
                 }
-                if (this.jp(record.Owner_Id, ar.coe(25247), ref changed))
+                if (this.FieldPublicEqual(record.Owner_Id, ar.coe(25247), ref changed))
                 {
                     record.Owner_Id = ar.coe(25247);
                 }
@@ -922,11 +922,11 @@ namespace Valraria.Data
             else
             {
                 string ownerId = User.kt(this.Owner.m_sValue);
-                if (this.jq(record.Private, 1, ref changed))
+                if (this.FieldPublicEqual(record.Private, 1, ref changed))
                 {
                     record.Private = 1;
                 }
-                if (this.jp(record.Owner_Id, ownerId, ref changed))
+                if (this.FieldPublicEqual(record.Owner_Id, ownerId, ref changed))
                 {
                     record.Owner_Id = ownerId;
                 }
@@ -935,11 +935,11 @@ namespace Valraria.Data
             // ReadOnly_Id column.
             if (0 == this.ReadAccess.m_sValue.Length)
             {
-                if (this.jq(record.ReadPriv, 0, ref changed))
+                if (this.FieldPublicEqual(record.ReadPriv, 0, ref changed))
                 {
                     record.ReadPriv = 0;
                 }
-                if (this.jp(record.ReadOnly_Id, ar.coe(25247), ref changed))
+                if (this.FieldPublicEqual(record.ReadOnly_Id, ar.coe(25247), ref changed))
                 {
                     record.ReadOnly_Id = ar.coe(25247);
                 }
@@ -947,11 +947,11 @@ namespace Valraria.Data
             else
             {
                 string readOnlyId = User.kt(this.ReadAccess.m_sValue);
-                if (this.jq(record.ReadPriv, 1, ref changed))
+                if (this.FieldPublicEqual(record.ReadPriv, 1, ref changed))
                 {
                     record.ReadPriv = 1;
                 }
-                if (this.jp(record.ReadOnly_Id, readOnlyId, ref changed))
+                if (this.FieldPublicEqual(record.ReadOnly_Id, readOnlyId, ref changed))
                 {
                     record.ReadOnly_Id = readOnlyId;
                 }

@@ -476,46 +476,46 @@ namespace Valraria.Data
 			// record id, so only one of the two is written.
 			if ( isNew )
 			{
-				if ( jp( tbl.Plan_Id, PlanId.m_sValue, ref modified ) )
+				if ( FieldPublicEqual( tbl.Plan_Id, PlanId.m_sValue, ref modified ) )
 				{
 					tbl.Plan_Id = PlanId.m_sValue;
 				}
-				if ( jq( tbl.Plan_Number, PlanNumber.m_iValue, ref modified ) )
+				if ( FieldPublicEqual( tbl.Plan_Number, PlanNumber.m_iValue, ref modified ) )
 				{
 					tbl.Plan_Number = PlanNumber.m_iValue;
 				}
 			}
 			else
 			{
-				if ( jq( tbl.Record_Id, RecordId.m_iValue, ref modified ) )
+				if ( FieldPublicEqual( tbl.Record_Id, RecordId.m_iValue, ref modified ) )
 				{
 					tbl.Record_Id = RecordId.m_iValue;
 				}
 			}
 
-			if ( jq( tbl.Entity_Type, EntityType.m_iValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Entity_Type, EntityType.m_iValue, ref modified ) )
 			{
 				tbl.Entity_Type = EntityType.m_iValue;
 			}
-			if ( jp( tbl.Name, Name.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Name, Name.m_sValue, ref modified ) )
 			{
 				tbl.Name = Name.m_sValue;
 			}
-			if ( jp( tbl.Description, Description.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Description, Description.m_sValue, ref modified ) )
 			{
 				tbl.Description = Description.m_sValue;
 			}
-			if ( jp( tbl.Create_Date, CreationDate.Value, ref modified ) )
+			if ( FieldPublicEqual( tbl.Create_Date, CreationDate.Value, ref modified ) )
 			{
 				tbl.Create_Date = CreationDate.Value;
 			}
 			// Each field is written only when the compare helper reports a difference and sets
 			// modified. This lets the caller skip saving a row that has not changed.
-			if ( jp( tbl.Requestor_Id, User.kt( RequestedBy.m_sValue ), ref modified ) )
+			if ( FieldPublicEqual( tbl.Requestor_Id, User.kt( RequestedBy.m_sValue ), ref modified ) )
 			{
 				tbl.Requestor_Id = User.kt( RequestedBy.m_sValue );
 			}
-			if ( jp( tbl.Tag, Tag.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Tag, Tag.m_sValue, ref modified ) )
 			{
 				tbl.Tag = Tag.m_sValue;
 			}
@@ -524,26 +524,26 @@ namespace Valraria.Data
 			// Owner_Id and ReadOnly_Id columns are left untouched.
 			if ( 0 == Owner.m_sValue.Length )
 			{
-				if ( jq( tbl.Private, 0, ref modified ) ) tbl.Private = 0;
-				if ( jq( tbl.ReadPriv, 0, ref modified ) ) tbl.ReadPriv = 0;
+				if ( FieldPublicEqual( tbl.Private, 0, ref modified ) ) tbl.Private = 0;
+				if ( FieldPublicEqual( tbl.ReadPriv, 0, ref modified ) ) tbl.ReadPriv = 0;
 			}
 			else
 			{
 				string sOwner = User.kt( Owner.m_sValue );
-				if ( jq( tbl.Private, 1, ref modified ) ) tbl.Private = 1;
-				if ( jp( tbl.Owner_Id, sOwner, ref modified ) ) tbl.Owner_Id = sOwner;
+				if ( FieldPublicEqual( tbl.Private, 1, ref modified ) ) tbl.Private = 1;
+				if ( FieldPublicEqual( tbl.Owner_Id, sOwner, ref modified ) ) tbl.Owner_Id = sOwner;
 
 				// Read access is only kept for private plans. With an owner but no reader, only
 				// ReadPriv is cleared.
 				if ( 0 == ReadAccess.m_sValue.Length )
 				{
-					if ( jq( tbl.ReadPriv, 0, ref modified ) ) tbl.ReadPriv = 0;
+					if ( FieldPublicEqual( tbl.ReadPriv, 0, ref modified ) ) tbl.ReadPriv = 0;
 				}
 				else
 				{
 					string sReadAccess = User.kt( ReadAccess.m_sValue );
-					if ( jq( tbl.ReadPriv, 1, ref modified ) ) tbl.ReadPriv = 1;
-					if ( jp( tbl.ReadOnly_Id, sReadAccess, ref modified ) ) tbl.ReadOnly_Id = sReadAccess;
+					if ( FieldPublicEqual( tbl.ReadPriv, 1, ref modified ) ) tbl.ReadPriv = 1;
+					if ( FieldPublicEqual( tbl.ReadOnly_Id, sReadAccess, ref modified ) ) tbl.ReadOnly_Id = sReadAccess;
 				}
 			}
 
@@ -555,31 +555,31 @@ namespace Valraria.Data
 		{
 			if ( isNew )
 			{
-				if ( jp( tbl.Plan_Id, PlanId.m_sValue, ref modified ) )
+				if ( FieldPublicEqual( tbl.Plan_Id, PlanId.m_sValue, ref modified ) )
 				{
 					tbl.Plan_Id = PlanId.m_sValue;
 				}
-				if ( jq( tbl.Plan_Number, PlanNumber.m_iValue, ref modified ) )
+				if ( FieldPublicEqual( tbl.Plan_Number, PlanNumber.m_iValue, ref modified ) )
 				{
 					tbl.Plan_Number = PlanNumber.m_iValue;
 				}
 			}
 			else
 			{
-				if ( jq( tbl.Record_Id, RecordId.m_iValue, ref modified ) )
+				if ( FieldPublicEqual( tbl.Record_Id, RecordId.m_iValue, ref modified ) )
 				{
 					tbl.Record_Id = RecordId.m_iValue;
 				}
 			}
-			if ( jp( tbl.Start_Date, StartDate.Value, ref modified ) )
+			if ( FieldPublicEqual( tbl.Start_Date, StartDate.Value, ref modified ) )
 			{
 				tbl.Start_Date = StartDate.Value;
 			}
-			if ( jp( tbl.Name, Name.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Name, Name.m_sValue, ref modified ) )
 			{
 				tbl.Name = Name.m_sValue;
 			}
-			if ( jp( tbl.Description, Description.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Description, Description.m_sValue, ref modified ) )
 			{
 				tbl.Description = Description.m_sValue;
 			}
@@ -598,11 +598,11 @@ namespace Valraria.Data
 				ContactNumber.m_iValue = 0;
 			}
 
-			if ( jp( tbl.Client_Id, ClientId.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Client_Id, ClientId.m_sValue, ref modified ) )
 			{
 				tbl.Client_Id = ClientId.m_sValue;
 			}
-			if ( jq( tbl.Contact_Number, ContactNumber.m_iValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Contact_Number, ContactNumber.m_iValue, ref modified ) )
 			{
 				tbl.Contact_Number = ContactNumber.m_iValue;
 			}
@@ -669,20 +669,20 @@ namespace Valraria.Data
 				MasterNumber.m_iValue = 0;
 			}
 
-			if ( jq( tbl.Entity_Type, EntityType.m_iValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Entity_Type, EntityType.m_iValue, ref modified ) )
 			{
 				tbl.Entity_Type = EntityType.m_iValue;
 			}
-			if ( jp( tbl.Master_Id, MasterId.m_sValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Master_Id, MasterId.m_sValue, ref modified ) )
 			{
 				tbl.Master_Id = MasterId.m_sValue;
 			}
-			if ( jq( tbl.Master_Number, MasterNumber.m_iValue, ref modified ) )
+			if ( FieldPublicEqual( tbl.Master_Number, MasterNumber.m_iValue, ref modified ) )
 			{
 				tbl.Master_Number = MasterNumber.m_iValue;
 			}
 
-			if ( jp( tbl.Create_Date, CreationDate.Value, ref modified ) )
+			if ( FieldPublicEqual( tbl.Create_Date, CreationDate.Value, ref modified ) )
 			{
 				tbl.Create_Date = CreationDate.Value;
 			}

@@ -460,48 +460,48 @@ namespace Valraria.Data
                 return false;
 
             //fields that can't be modified
-            if (jp(pDocuments.Create_Date, CreationDate.Value, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Create_Date, CreationDate.Value, ref IsModified))
             {
                 // Each jp/jq call compares the record's value with this object's and sets
                 // IsModified when they differ; a field is written only when its test returns true.
                 pDocuments.Create_Date = CreationDate.Value;
             }
 
-            if (jp(pDocuments.Last_Modify_Date, LastModifyDate.Value, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Last_Modify_Date, LastModifyDate.Value, ref IsModified))
             {
                 pDocuments.Last_Modify_Date = LastModifyDate.Value;
             }
 
             //fields that that can be modified
             int iNoField = Flag.Value;
-            if (jq(pDocuments.Flag, iNoField, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Flag, iNoField, ref IsModified))
             {
                 pDocuments.Flag = Flag.Value;
             }
 
             int iValue = Status.Value;
 
-            if (jq(pDocuments.Status, iValue, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Status, iValue, ref IsModified))
             {
                 pDocuments.Status = Status.Value;
             }
             string sString = Name.Value;
-            if (jp(pDocuments.Name, sString, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Name, sString, ref IsModified))
             {
                 pDocuments.Name = Name.Value;
             }
             sString = Extension.Value;
-            if (jp(pDocuments.Extension, sString, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Extension, sString, ref IsModified))
             {
                 pDocuments.Extension = Extension.Value;
             }
             sString = Description.Value;
-            if (jp(pDocuments.Description, sString, ref IsModified))
+            if (FieldPublicEqual(pDocuments.Description, sString, ref IsModified))
             {
                 pDocuments.Description = Description.Value;
             }
             sString = KeyWords.Value;
-            if (jp(pDocuments.KeyWords, sString, ref IsModified))
+            if (FieldPublicEqual(pDocuments.KeyWords, sString, ref IsModified))
             {
                 pDocuments.KeyWords = KeyWords.Value;
             }
@@ -515,11 +515,11 @@ namespace Valraria.Data
                 // The owner is written back as a user key, the reverse of the User.ks conversion
                 // done on load.
                 string sKey = User.kt(Owner.Value);
-                if (jq(pDocuments.Private, 1, ref IsModified))
+                if (FieldPublicEqual(pDocuments.Private, 1, ref IsModified))
                 {
                     pDocuments.Private = 1;
                 }
-                if (jp(pDocuments.Owner_Id, sKey, ref IsModified))
+                if (FieldPublicEqual(pDocuments.Owner_Id, sKey, ref IsModified))
                 {
                     pDocuments.Owner_Id = sKey;
                 }
@@ -527,7 +527,7 @@ namespace Valraria.Data
             else
             {
                 //make this a public document, owner is nobody
-                if (jq(pDocuments.Private, 0, ref IsModified))
+                if (FieldPublicEqual(pDocuments.Private, 0, ref IsModified))
                 {
                     pDocuments.Private = 0;
                 }

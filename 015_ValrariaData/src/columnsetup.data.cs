@@ -83,7 +83,7 @@ namespace Valraria.Data
 		public OptionList ReadAbEntryUdfColumnSetupMergeFields()
 		{
 			OptionList optList = new OptionList();
-			using( OptionAccess odaOption = new OptionAccess( m_Application, Locale ) )
+			using( OptionAccess odaOption = new OptionAccess( m_pMaHost, m_sLoginString ) )
 			{
 				// Selects contact UDFs that are not in-list and have no aggregate type. It takes
 				// those with Not_CV above zero, or with Not_CV zero when they are negative
@@ -102,7 +102,7 @@ namespace Valraria.Data
 		public OptionList ReadOpportunityUdfColumnSetupMergeFields()
 		{
 			OptionList optList = new OptionList();
-			using( OptionAccess odaOption = new OptionAccess( m_Application, Locale ) )
+			using( OptionAccess odaOption = new OptionAccess( m_pMaHost, m_sLoginString ) )
 			{
 				odaOption.FillList( 0, optList, 0, "WHERE Udf.Type = " + GlobalValue.kUdfOpportunityType + " AND Udf.In_List = 0  AND Udf.AggregateType = 0 AND (Udf.Not_CV > 0 OR (Udf.Not_CV = 0 AND Udf.AggregateValue < 0 AND Udf.Aggregate_Table IN (1, 2)))", "", true );
 
@@ -117,7 +117,7 @@ namespace Valraria.Data
 		public OptionList ReadCSCaseUdfColumnSetupMergeFields()
 		{
 			OptionList optList = new OptionList();
-			using( OptionAccess odaOption = new OptionAccess( m_Application, Locale ) )
+			using( OptionAccess odaOption = new OptionAccess( m_pMaHost, m_sLoginString ) )
 			{
 				odaOption.FillList( 0, optList, 0, "WHERE Udf.Type = " + GlobalValue.kUdfCSCaseType + " AND Udf.In_List = 0  AND Udf.AggregateType = 0 AND (Udf.Not_CV > 0 OR (Udf.Not_CV = 0 AND Udf.AggregateValue < 0 AND Udf.Aggregate_Table IN (1, 2)))", "", true );
 
@@ -132,7 +132,7 @@ namespace Valraria.Data
 		public OptionList ReadCampaignUdfColumnSetupMergeFields()
 		{
 			OptionList optList = new OptionList();
-			using( OptionAccess odaOption = new OptionAccess( m_Application, Locale ) )
+			using( OptionAccess odaOption = new OptionAccess( m_pMaHost, m_sLoginString ) )
 			{
 				odaOption.FillList( 0, optList, 0, "WHERE Udf.Type = " + GlobalValue.kUdfCampaignType + " AND Udf.In_List = 0  AND Udf.AggregateType = 0 AND (Udf.Not_CV > 0 OR (Udf.Not_CV = 0 AND Udf.AggregateValue < 0 AND Udf.Aggregate_Table IN (1, 2)))", "", true );
 
@@ -147,7 +147,7 @@ namespace Valraria.Data
 		public OptionList ReadTaskUdfColumnSetupMergeFields()
 		{
 			OptionList optList = new OptionList();
-			using( OptionAccess odaOption = new OptionAccess( m_Application, Locale ) )
+			using( OptionAccess odaOption = new OptionAccess( m_pMaHost, m_sLoginString ) )
 			{
 				odaOption.FillList( 0, optList, 0, "WHERE Udf.Type = " + GlobalValue.kUdfTaskType + " AND Udf.In_List = 0  AND Udf.AggregateType = 0 AND (Udf.Not_CV > 0 OR (Udf.Not_CV = 0 AND Udf.AggregateValue < 0 AND Udf.Aggregate_Table IN (1, 2)))", "", true );
 
@@ -263,7 +263,7 @@ namespace Valraria.Data
 				abEntryIdentityList.Add( new EntryIdentity( clientId, contactNumber ) );
 			}
 
-			return AbEntryAccess.GetAbEntryPartnerDataSet( abEntryIdentityList, m_Application, Locale );
+			return AbEntryAccess.GetAbEntryPartnerDataSet( abEntryIdentityList, m_pMaHost, m_sLoginString );
 		}
 	
 		/// <summary>
@@ -303,8 +303,8 @@ namespace Valraria.Data
 			// Contains is called later.
 			if( oppEntryList.Count > 0 && ( currentStageFields || specificStages.Count > 0 ) )
 			{
-				BridaTix.ISalesProcessStageTbl thtStage  = m_Application.CreateObject( "MAData.SalesProcessStageTbl", 
-					Locale ) as BridaTix.ISalesProcessStageTbl;
+				BridaTix.ISalesProcessStageTbl thtStage  = m_pMaHost.CreateObject( "MAData.SalesProcessStageTbl", 
+					m_sLoginString ) as BridaTix.ISalesProcessStageTbl;
 
 				thtStage.Clear();
 
@@ -453,7 +453,7 @@ namespace Valraria.Data
 
 				// The COM stage table is released on every path inside this branch, including when
 				// the select returns nothing.
-				MxAccess.ReleaseObject( thtStage );
+				MxAccess.ReleaseComObject( thtStage );
 
 			}
 
@@ -473,9 +473,9 @@ namespace Valraria.Data
             Dictionary<string /*abEntryKey*/, List<string /*accountManagerKey*/>> htAccountManager
                 = new Dictionary<string, List<string>>();
 
-            if (m_Application.CreateObject("MAData.RowLevelRights", Locale) is BridaTix.IRowLevelRights tempVar) odaRlr = tempVar;
+            if (m_pMaHost.CreateObject("MAData.RowLevelRights", m_sLoginString) is BridaTix.IRowLevelRights tempVar) odaRlr = tempVar;
 
-			odaValrariaOwner = m_Application.CreateObject( "MAData.Account", Locale ) as BridaTix.IAccount;
+			odaValrariaOwner = m_pMaHost.CreateObject( "MAData.Account", m_sLoginString ) as BridaTix.IAccount;
 
 			HashSet<string /*clientKey*/> newSet = new HashSet<string>();
 			
@@ -522,7 +522,7 @@ namespace Valraria.Data
 				{
 					additionalKeys[ index++ ] = item;
 				}
-				AbEntrySearchString search = new AbEntrySearchString( m_Application, Locale, MxSearchString.MakeLIST( additionalKeys ) );
+				AbEntrySearchString search = new AbEntrySearchString( m_pMaHost, m_sLoginString, MxSearchString.MakeLIST( additionalKeys ) );
 
 				odaValrariaOwner.Clear();
 
@@ -660,8 +660,8 @@ namespace Valraria.Data
 				}
 			}
 
-			MxAccess.ReleaseObject( odaRlr );
-			MxAccess.ReleaseObject( odaValrariaOwner );
+			MxAccess.ReleaseComObject( odaRlr );
+			MxAccess.ReleaseComObject( odaValrariaOwner );
 
 			return htAccountManager;
 		}
@@ -678,7 +678,7 @@ namespace Valraria.Data
 			HashSet<string /*clientId*/> newSet  = new HashSet<string>();
 
 			AbEntryList abParentList = new AbEntryList();
-			AbEntryAccess odaAbEntry = new AbEntryAccess( m_Application, Locale );
+			AbEntryAccess odaAbEntry = new AbEntryAccess( m_pMaHost, m_sLoginString );
 
 			// The criteria below is a quoted OR list wrapped in *ALL ( ... ) *UNI, which is then
 			// passed to ReadList.
@@ -759,7 +759,7 @@ namespace Valraria.Data
 
 			System.DateTime dt = System.DateTime.Now;
 
-			if( m_Application.CreateObject( "MAData.EmailProfileTbl", Locale ) is IEmailProfileTbl tempVar ) odaEmailProfile = tempVar;
+			if( m_pMaHost.CreateObject( "MAData.EmailProfileTbl", m_sLoginString ) is IEmailProfileTbl tempVar ) odaEmailProfile = tempVar;
 
 			odaEmailProfile.Clear();
 
@@ -815,13 +815,13 @@ namespace Valraria.Data
 				odaEmailProfile.EndSelect();
 			}
 
-			MxAccess.ReleaseObject( odaEmailProfile );
+			MxAccess.ReleaseComObject( odaEmailProfile );
 
 			// Build the typeCode to text lookup
 
 			Dictionary<int /* typeCode */, string /* typeText */> htTypeText = new Dictionary<int, string>();
 
-			descMan = m_Application.CreateObject( "MAData.DetailDefs", Locale ) as BridaTix.IDetailDefs;
+			descMan = m_pMaHost.CreateObject( "MAData.DetailDefs", m_sLoginString ) as BridaTix.IDetailDefs;
 
 			descMan.Clear();
 			// Selects the description list for e-mail type codes. A code with no description is
@@ -844,7 +844,7 @@ namespace Valraria.Data
 
 			}
 
-			MxAccess.ReleaseObject( descMan );
+			MxAccess.ReleaseComObject( descMan );
 
 			// Build the String for each contact
 
@@ -917,7 +917,7 @@ namespace Valraria.Data
 			Dictionary<string /* AbEntryKey*/, string /* Full Contact Name*/> fullGridTable
                  = new Dictionary<string, string>();
 
-			if( m_Application.CreateObject( "MAData.Account", Locale ) is IAccount tempVar ) odaGridAccount = tempVar;
+			if( m_pMaHost.CreateObject( "MAData.Account", m_sLoginString ) is IAccount tempVar ) odaGridAccount = tempVar;
 
 			odaGridAccount.Clear();
 
@@ -968,7 +968,7 @@ namespace Valraria.Data
                 } while( odaGridAccount.GetNext() );
 			}
 
-			MxAccess.ReleaseObject( odaGridAccount );
+			MxAccess.ReleaseComObject( odaGridAccount );
 
 			return fullGridTable;
 		}
@@ -1002,7 +1002,7 @@ namespace Valraria.Data
 			{
                 // Entries that are not found are simply absent from the result, so callers must
                 // check before indexing.
-                IEnumerator entryEnumerator = new AbEntryAccess( m_Application, Locale )
+                IEnumerator entryEnumerator = new AbEntryAccess( m_pMaHost, m_sLoginString )
 					.ReadListFull( MxSearchString.MakeLIST( lostToKeyList.ToArray() ), new ArrayList(), false, 0 ).GetEnumerator();
 
                 while( entryEnumerator.MoveNext() )

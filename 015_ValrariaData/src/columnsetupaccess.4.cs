@@ -105,7 +105,7 @@ namespace Valraria.Data
 			//columns to be read!
 			if(cols.Count == 0) return (new DataTable());
 
-			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.MakeDbKey(m_strServer, m_strAppKey), GetUserLanguage());
+			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.MakeDbKey(m_pMaHost, m_sLoginString), GetUserLanguage());
 
 #if DEBUG
 			//Show elapsed time spent
@@ -167,7 +167,7 @@ namespace Valraria.Data
 			Hashtable pCurrencyPrefixHashTable = new Hashtable();
 
 			//Read in the tasklist
-			TaskAccess taskAccess = new TaskAccess(m_strServer, m_strAppKey);
+			TaskAccess taskAccess = new TaskAccess(m_pMaHost, m_sLoginString);
 			taskAccess.OpenDB = false;
 
 			taskAccess.CarryForward	= bCarryForward;
@@ -223,7 +223,7 @@ namespace Valraria.Data
 			bool accountManagerViewTable = false;
 			Module1.DetermineJoinedTables(cols, ref actPlanViewTable, ref oppViewTable, ref caseViewTable, ref chkBoxMappedToTaskTable, ref accountManagerViewTable);
 
-			AbEntryAccess abEntryAccess = new AbEntryAccess(m_strServer, m_strAppKey); 
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString); 
 			abEntryAccess.OpenDB = false;
 
 			//No more use of taskAccess.
@@ -373,7 +373,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					CSCaseAccess ca = new CSCaseAccess(this.m_strServer, this.m_strAppKey);
+					CSCaseAccess ca = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
 					ca.OpenDB = false;
 					cases = ca.ReadListFull(MxSearchString.MakeLIST(caseRefs), requiredFields, 0);
 #if DEBUG
@@ -400,7 +400,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					OpportunityAccess oa = new OpportunityAccess(m_strServer, m_strAppKey);
+					OpportunityAccess oa = new OpportunityAccess(m_pMaHost, m_sLoginString);
 					oa.OpenDB = false;
 					opportunities = oa.ReadListFull(MxSearchString.MakeOR(opportunityRefs), requiredFields, 0);
 #if DEBUG
@@ -526,7 +526,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					LeadAccess leadAccess = new LeadAccess(m_strServer, m_strAppKey);
+					LeadAccess leadAccess = new LeadAccess(m_pMaHost, m_sLoginString);
 					leadAccess.OpenDB = false;
 					leads = leadAccess.ReadListFull(MxSearchString.MakeOR(leadRefs), requiredFields, 0);
 				}
@@ -548,7 +548,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					ActionPlanAccess actPlanAccess = new ActionPlanAccess(m_strServer, m_strAppKey);
+					ActionPlanAccess actPlanAccess = new ActionPlanAccess(m_pMaHost, m_sLoginString);
 					plans = actPlanAccess.GetAllActPlanById(actPlanIdArray);
 				}
 				catch (Exception)
@@ -841,7 +841,7 @@ namespace Valraria.Data
 #endif
 			//for each task in out list, perform the fancy join that we created
 			int count = 0;
-			ResourceAccess mResourceAccess = new ResourceAccess(m_strServer, m_strAppKey);
+			ResourceAccess mResourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
 			while (taskEnumerator.MoveNext())
 			{
 				ActionPlan actPlanObject	= null;

@@ -44,7 +44,7 @@ namespace Valraria.Data
                 && !objKey.IsForObject(CSCase.KeyName) && !objKey.IsForObject(CSCase.SecondaryKeyName) && !objKey.IsForObject(LeadAction.KeyName) && !objKey.IsForObject(LeadAction.SecondaryKeyName))
                 throw new MxKeyTypeException(sParentKey);
 
-            pDetail = m_objectFactory.CreateObject(MaAccess.MACLSID_MaDetail, m_session) as BridaTix.IDetail;
+            pDetail = m_pMaHost.CreateObject(MaAccess.MACLSID_MaDetail, m_sLoginString) as BridaTix.IDetail;
 
             try
             {
@@ -267,8 +267,8 @@ namespace Valraria.Data
                 && !objKey.IsForObject(CSCase.KeyName) && !objKey.IsForObject(CSCase.SecondaryKeyName) && !objKey.IsForObject(LeadAction.KeyName) && !objKey.IsForObject(LeadAction.SecondaryKeyName))
                 throw new MxKeyTypeException(sParentKey);
 
-            pDetail = m_objectFactory.CreateObject(MaAccess.MACLSID_MaDetail, m_session) as BridaTix.IDetail;
-            pValues = m_objectFactory.CreateObject(MaAccess.MACLSID_MaUDFValuesTbl, m_session) as BridaTix.IUDFValuesTbl;
+            pDetail = m_pMaHost.CreateObject(MaAccess.MACLSID_MaDetail, m_sLoginString) as BridaTix.IDetail;
+            pValues = m_pMaHost.CreateObject(MaAccess.MACLSID_MaUDFValuesTbl, m_sLoginString) as BridaTix.IUDFValuesTbl;
 
             try 
             {
@@ -570,7 +570,7 @@ namespace Valraria.Data
                     opp.m_ChangedFieldIdList.Add(pField.m_iOptionListId);
                     opp.m_NotesToBeLogged.Append(logged);
 
-                    User currLoggedInUser = GetLoggedInUser(m_session);
+                    User currLoggedInUser = GetLoggedInUser(m_sLoginString);
                     // Note text is appended for the unified note only when both the record and the
                     // logged-in user's opportunity note setting are on.
                     if (opp.UnifiedNoteLogging && currLoggedInUser.Logging.OpportunitiesToNote.Value && logged.Length > 0)
@@ -582,7 +582,7 @@ namespace Valraria.Data
                     csCase.m_ChangedFieldIdList.Add(pField.m_iOptionListId);
                     csCase.m_NotesToBeLogged.Append(logged);
 
-                    User currLoggedInUser = GetLoggedInUser(m_session);
+                    User currLoggedInUser = GetLoggedInUser(m_sLoginString);
                     // This uses the user's case note setting rather than the opportunity one.
                     if (csCase.UnifiedNoteLogging && currLoggedInUser.Logging.CSCaseToNote.Value && logged.Length > 0)
                         csCase.m_NoteTextLogInsert.Append(logged);
@@ -938,7 +938,7 @@ namespace Valraria.Data
             {
                 UdfSetupList folderList = new UdfSetupList();
 
-                BridaTix.IUDFDefsTbl pIUDFDefsTbl = m_objectFactory.CreateObject(MaAccess.MACLSID_MaUDFDefsTbl, m_session) as BridaTix.IUDFDefsTbl;
+                BridaTix.IUDFDefsTbl pIUDFDefsTbl = m_pMaHost.CreateObject(MaAccess.MACLSID_MaUDFDefsTbl, m_sLoginString) as BridaTix.IUDFDefsTbl;
 
                 pIUDFDefsTbl.Clear();
                 // The same Table_Id 1 and Style_Id 1024 filter selects folder records here and in
@@ -1074,12 +1074,12 @@ namespace Valraria.Data
             
             // The company settings are read once and passed to every folder record that is read
             // below.
-            NameValueCollection companySettings = MxAbObject.ReadCompanySettingsPosition(MxAbObject.ReadCompanySettings(m_objectFactory, m_session), auv);
+            NameValueCollection companySettings = MxAbObject.ReadCompanySettingsPosition(MxAbObject.ReadCompanySettings(m_pMaHost, m_sLoginString), auv);
 
             inactiveFolders = new UdfDefinitionList();
 
             //Select Folders
-            pDefinition = m_objectFactory.CreateObject(MaAccess.MACLSID_MaDetailDefs, m_session) as BridaTix.IDetailDefs;
+            pDefinition = m_pMaHost.CreateObject(MaAccess.MACLSID_MaDetailDefs, m_sLoginString) as BridaTix.IDetailDefs;
             pDefinition.Clear();
             pDefinition.Table_Id = 1;
             pDefinition.Style_Id = 1024;

@@ -400,7 +400,7 @@ namespace Valraria.Data
 
 		private void ReleaseAccessObject()
 		{
-			MxAccess.nv(m_rEmailDocumentHash);
+			MxAccess.ReleaseComObject(m_rEmailDocumentHash);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -562,7 +562,7 @@ namespace Valraria.Data
 				{
 					// One account object is shared by all the rows, and it is released once after
 					// the loop.
-					IAccount pAccount = nr.CreateObject(ar.coe(52448), pn) as IAccount;
+					IAccount pAccount = m_pMaHost.CreateObject(ar.coe(52448), m_sLoginString) as IAccount;
 					do
 					{
 						string keyStr = null;
@@ -623,7 +623,7 @@ namespace Valraria.Data
 					// rows; when nothing is found, pAccount is never created.
 					m_rEmailDocumentHash.EndSelect();
 					pAccount.Clear();
-					MxAccess.nv(pAccount);
+					MxAccess.ReleaseComObject(pAccount);
 
 				} //if EmailDocumentHash.Select
 
@@ -697,7 +697,7 @@ namespace Valraria.Data
             // The account object is created before the loop and released only after every hash has
             // been processed; a COMException thrown inside the loop leaves the method before that
             // release.
-            IAccount pAccount = nr.CreateObject(ar.coe(52448), pn) as IAccount;
+            IAccount pAccount = m_pMaHost.CreateObject(ar.coe(52448), m_sLoginString) as IAccount;
             System.Collections.ArrayList hashedClientKeys = new System.Collections.ArrayList();
 
             // Each address hash runs its own query, so a contact reached by several hashes is
@@ -753,7 +753,7 @@ namespace Valraria.Data
                     throw new MxMaAccessComException(ex.ToString());
                 }
             }
-            MxAccess.nv(pAccount);
+            MxAccess.ReleaseComObject(pAccount);
             return hashedClientKeys;
         }
 

@@ -446,27 +446,27 @@ namespace Valraria.Data
 				CompanyName.hj();
 			}
 			base.__n0c9f7be7687e1dd140a43c90(a, b, ref d, ref i);
-			if (jp(a.Record_Type, ar.coe(17502), ref d))
+			if (FieldPublicEqual(a.Record_Type, ar.coe(17502), ref d))
 			{
 				a.Record_Type = ar.coe(17502);
 			}
-			if (jp(a.Name_Type, ar.coe(23525), ref d))
+			if (FieldPublicEqual(a.Name_Type, ar.coe(23525), ref d))
 			{
 				a.Name_Type = ar.coe(23525);
 			}
 			string sString = CompanyName.m_sValue;
-			if (jp(a.Name, sString, ref d))
+			if (FieldPublicEqual(a.Name, sString, ref d))
 			{
 				a.Name = CompanyName.m_sValue;
 			}
 			string sString2 = Territory.m_sValue;
-			if (jq(a.Territory_Id, Valraria.Data.Territory.ConvertToTerritoryId(sString2), ref d))
+			if (FieldPublicEqual(a.Territory_Id, Valraria.Data.Territory.ConvertToTerritoryId(sString2), ref d))
 			{
 				string territory = Territory.m_sValue;
 				a.Territory_Id = Valraria.Data.Territory.ConvertToTerritoryId(territory);
 			}
 			int iValue = TerritoryStatus.m_iValue;
-			if (jq(a.Territory_Status, iValue, ref d))
+			if (FieldPublicEqual(a.Territory_Status, iValue, ref d))
 			{
 				a.Territory_Status = TerritoryStatus.m_iValue;
 			}

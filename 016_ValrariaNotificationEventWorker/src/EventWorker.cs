@@ -89,7 +89,7 @@ namespace Valraria.Notification.EventWorker
                 // Extract schemas
                 AbEntrySchema AbEntrySchema = reader.ReadAbEntrySchema();
                 NotificationSetupSchema setupSchema = reader.ReadNotificationSetupSchema(AbEntrySchema);
-                Web.Data.Client.TJson.AbEntryTransformer abEntrySchemaTransformer = new Web.Data.Client.TJson.AbEntryTransformer(AbEntrySchema);
+                QuaneTec.Client.TJson.AbEntryTransformer abEntrySchemaTransformer = new QuaneTec.Client.TJson.AbEntryTransformer(AbEntrySchema);
 
                 // Extract all 'enabled' notifications for this entity type
                 Clause setupClause = new LogicalClause("$AND", new Clause[] {
@@ -120,7 +120,7 @@ namespace Valraria.Notification.EventWorker
                 // Extract schemas
                 OpportunitySchema OpportunityEntrySchema = reader.ReadOpportunitySchema();
                 NotificationSetupSchema setupSchema = reader.ReadNotificationSetupSchema(OpportunityEntrySchema);
-                Web.Data.Client.TJson.OpportunityTransformer opportunitySchemaTransformer = new Web.Data.Client.TJson.OpportunityTransformer(OpportunityEntrySchema);
+                QuaneTec.Client.TJson.OpportunityTransformer opportunitySchemaTransformer = new QuaneTec.Client.TJson.OpportunityTransformer(OpportunityEntrySchema);
 
                 // Extract all 'enabled' notifications for this entity type
                 Clause setupClause = new LogicalClause("$AND", new Clause[] {
@@ -148,7 +148,7 @@ namespace Valraria.Notification.EventWorker
                 // Extract schemas
                 CaseSchema CsCaseSchema = reader.ReadCaseSchema();
                 NotificationSetupSchema setupSchema = reader.ReadNotificationSetupSchema(CsCaseSchema);
-                Web.Data.Client.TJson.CaseTransformer caseSchemaTransformer = new Web.Data.Client.TJson.CaseTransformer(CsCaseSchema);
+                QuaneTec.Client.TJson.CaseTransformer caseSchemaTransformer = new QuaneTec.Client.TJson.CaseTransformer(CsCaseSchema);
 
                 // Extract all 'enabled' notifications for this entity type
                 Clause setupClause = new LogicalClause("$AND", new Clause[] {
@@ -373,7 +373,7 @@ namespace Valraria.Notification.EventWorker
         {
             try
             {
-                if (qe.Evaluate(criteria, objectNew.Object))
+                if (qe.Evaluate(criteria, (MxMultiValue)objectNew.Object))
                 {
                     return true;
                 }
@@ -393,8 +393,8 @@ namespace Valraria.Notification.EventWorker
         {
             try
             {
-                if (qe.Evaluate(criteria, objectNew.Object)
-                    && !qe.Evaluate(criteria, objectOriginal.Object))
+                if (qe.Evaluate(criteria, (MxMultiValue)objectNew.Object)
+                    && !qe.Evaluate(criteria, (MxMultiValue)objectOriginal.Object))
                 {
                     return true;
                 }

@@ -65,7 +65,7 @@ namespace Valraria.Notification.EventWorker
             else if (c is MxValueClause MxClause)
             {
                 // The field code is resolved relative to the given record type.
-                result.Add(MxClause.FCode.GetRelative(EntityName));
+                result.Add(MX.GetRelative(MxClause.FCode, EntityName));
             }
 
             return result;

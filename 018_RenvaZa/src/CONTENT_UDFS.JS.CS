@@ -19,6 +19,7 @@ using Resources;
 /// <summary>
 /// Summary description for UDFs
 /// </summary>
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     private void SetInterfaceStrings()
@@ -305,4 +306,5 @@ public partial class Content_UDFs : MaxAdminContentPage
 
         this.UdfAlphanumericMandatoryOptionsLabel.Text = m_StrResMgr.GetString(-1, "GEN_UDF_MANDATORY", true);
     }
+}
 }

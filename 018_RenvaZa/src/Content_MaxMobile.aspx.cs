@@ -9,6 +9,7 @@ using Valraria.Data;
 using Valraria.Web;
 using Valraria.License;
 
+namespace RenvaZa {
 public partial class Content_MaxMobile : MaxAdminContentPage
 {
     private const string SessionVar_UserSyncTable = "__SessionVar_UserSyncTable__";
@@ -843,4 +844,5 @@ public partial class Content_MaxMobile : MaxAdminContentPage
         txtAdvApnPwd.Text = GetMobileSettingValue(MaxMobileWapPassword);
     }
     #endregion
+}
 }

@@ -9,6 +9,7 @@ using Valraria.Web.UI.Webcontrols;
 using Valraria.Data;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     #region Opportunities: Processes, Stages, Completion Reasons, Types and Statuses
@@ -626,4 +627,5 @@ public partial class Content_Preferences : MaxAdminContentPage
     }
 
     #endregion
+}
 }

@@ -14,6 +14,7 @@ using System.Text;
 using System.Collections.Generic;
 using System.Security.Permissions;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     #region Opportunities
@@ -935,4 +936,5 @@ public partial class Content_Preferences : MaxAdminContentPage
 
     #endregion
 
+}
 }

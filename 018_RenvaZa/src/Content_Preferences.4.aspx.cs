@@ -13,6 +13,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Xml;
 
+namespace RenvaZa {
 public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
 {
     UdfSetupTableItemList SortUdfSetupTableItemListByDisplayName(UdfSetupTableItemList udfSetupTableItemList)
@@ -920,4 +921,5 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
             }
         }
     }
+}
 }

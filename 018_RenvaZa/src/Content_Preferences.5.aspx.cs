@@ -9,6 +9,7 @@ using System.Web.UI.WebControls;
 using Valraria.Data;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Content_Preferences
 	: MaxAdminContentPage
 {
@@ -890,4 +891,5 @@ public partial class Content_Preferences
 
     protected string appPath  = String.Empty;
     protected string interfaceStringCulture = "";
+}
 }

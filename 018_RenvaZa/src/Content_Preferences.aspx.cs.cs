@@ -14,6 +14,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     #region System Fields 
@@ -915,4 +916,5 @@ public partial class Content_Preferences : MaxAdminContentPage
               }
            }
      }
+}
 }

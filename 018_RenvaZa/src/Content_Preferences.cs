@@ -1,3 +1,4 @@
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     protected void ctrlSysOptions_CorporateCurrencyChanging(object sender, System.EventArgs e)
@@ -673,4 +674,5 @@ public partial class Content_Preferences : MaxAdminContentPage
         HiddenHosteSmtp.Value = "false";
         PopulateEmailServers(false);
     }
+}
 }

@@ -18,6 +18,7 @@ using Valraria.Web;
 using Valraria.Web.UI.Webcontrols;
 using Valraria.Portal.Shared;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     protected void Page_Load(object sender, EventArgs e)
@@ -687,4 +688,5 @@ public partial class Content_UDFs : MaxAdminContentPage
         // reads both.
         WriteSubTitleBreadCrumb();
     }
+}
 }

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using Valraria.Authentication;
 using System.Web.Services;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     /// <summary>
@@ -684,4 +685,5 @@ public partial class Content_UDFs : MaxAdminContentPage
 
 
     }
+}
 }

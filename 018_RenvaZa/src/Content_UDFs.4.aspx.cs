@@ -9,6 +9,7 @@ using Valraria.Web;
 using System.Threading;
 using System.Web;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     private void WriteToDatabase(UdfSetup setup, bool writeDescription, string description, bool isForSaaS, int mandatoryOptionsSelectedIndex = -1, string mandatoryFormulaText = "" )
@@ -910,4 +911,5 @@ public partial class Content_UDFs : MaxAdminContentPage
             ViewState["!_CheckedNodes"] = nodeValues;
         }
     }
+}
 }

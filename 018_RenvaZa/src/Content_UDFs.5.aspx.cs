@@ -12,6 +12,7 @@ using RenvaZa.Comparers;
 using RenvaZa;
 using SR = RenvaZa.FldResourceMgr;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     public enum TableID
@@ -443,4 +444,5 @@ public class UdfSaveWorkerClass
     private string newFormula;
     private UdfAccess uac;
     
+}
 }

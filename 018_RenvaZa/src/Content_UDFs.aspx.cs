@@ -17,6 +17,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Xml.Serialization;
 using UDF = RenvaZa.UDF;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     StrResourceMgr m_StrResMgr;
@@ -734,4 +735,5 @@ public partial class Content_UDFs : MaxAdminContentPage
     protected HtmlInputHidden UdfMoveToMandatory;
     protected Label UdfMoveToWarning;
     #endregion
+}
 }

@@ -14,6 +14,7 @@ using System.Web.UI.HtmlControls;
 using Valraria.Data;
 using Valraria.Web;
 
+namespace RenvaZa {
 public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
 {
     /// <summary>
@@ -1712,4 +1713,5 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
             hdfLastWorkingToIdx.Value = ddlCHWorkingTo.SelectedIndex.ToString();
         }
     }
+}
 }

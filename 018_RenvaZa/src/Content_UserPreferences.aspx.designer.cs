@@ -1,3 +1,4 @@
+namespace RenvaZa {
 public partial class Content_UserPreferences
 {
     protected global::System.Web.UI.ScriptManager ScriptManagerUsers;
@@ -6,7 +7,7 @@ public partial class Content_UserPreferences
     protected global::System.Web.UI.WebControls.Label SectionTitle;
     protected global::System.Web.UI.WebControls.HiddenField hdfUserKey;
     protected global::System.Web.UI.WebControls.Label SectionSubTitle;
-    protected global::Controls_PageTabs pgtTabs;
+    protected global::RenvaZa.Controls_PageTabs pgtTabs;
     protected global::System.Web.UI.WebControls.MultiView mtvPreferences;
     protected global::System.Web.UI.WebControls.View vueLogging;
     protected global::System.Web.UI.WebControls.Label Label16;
@@ -186,4 +187,5 @@ public partial class Content_UserPreferences
     protected global::System.Web.UI.WebControls.Button btnFonts;
     protected global::System.Web.UI.WebControls.Button btnAutoSignature;
     protected global::System.Web.UI.WebControls.Label lblErrMsg;
+}
 }

@@ -5,6 +5,7 @@ using Valraria.Web.UI;
 using RenvaZa;
 using Valraria.Data;
 
+namespace RenvaZa {
 public partial class Content_TeamDetails : MaxAdminContentPage
 {
     #region Class members
@@ -1006,4 +1007,5 @@ public partial class Content_TeamDetails : MaxAdminContentPage
         public string Member;
         public string Leader;
     }
+}
 }

@@ -1,3 +1,4 @@
+namespace RenvaZa {
 public partial class Content_TeamDetails
 {
     protected global::System.Web.UI.ScriptManager ScriptManager1;
@@ -7,7 +8,7 @@ public partial class Content_TeamDetails
     protected global::System.Web.UI.WebControls.HiddenField hdfTeamKey;
     protected global::System.Web.UI.WebControls.MultiView mtvRoot;
     protected global::System.Web.UI.WebControls.View vueTeamInfo;
-    protected global::Controls_PageTabs pgtTabs;
+    protected global::RenvaZa.Controls_PageTabs pgtTabs;
     protected global::System.Web.UI.WebControls.MultiView mtvTeamInfo;
     protected global::System.Web.UI.WebControls.View vueGeneral;
     protected global::System.Web.UI.WebControls.Label Label1;
@@ -29,7 +30,7 @@ public partial class Content_TeamDetails
     protected global::System.Web.UI.WebControls.Label lblMembers;
     protected global::System.Web.UI.UpdatePanel uppUcUserTree;
     protected global::System.Web.UI.WebControls.Panel Panel1;
-    protected global::Controls_UserTreeCtrl utvUsers;
+    protected global::RenvaZa.Controls_UserTreeCtrl utvUsers;
     protected global::System.Web.UI.UpdatePanel uppMemberBtns;
     protected global::System.Web.UI.WebControls.Button btnAdd;
     protected global::System.Web.UI.WebControls.Button btnAddAll;
@@ -49,5 +50,6 @@ public partial class Content_TeamDetails
     protected global::Valraria.Web.UI.ImageLinkButton btnListCancel;
     protected global::System.Web.UI.WebControls.HiddenField hdfOprCommand;
     protected global::System.Web.UI.WebControls.Panel panGroupTeamList;
-    protected global::Controls_GroupTeamListCtrl ucGroupTeamList;
+    protected global::RenvaZa.Controls_GroupTeamListCtrl ucGroupTeamList;
+}
 }

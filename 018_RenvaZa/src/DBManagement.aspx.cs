@@ -19,6 +19,7 @@ using Valraria.Portal.Shared;
 using Microsoft.Win32;
 using Resources;
 
+namespace RenvaZa {
 public class Content_DBManagement : MaxAdminContentPage
 {
     private const string IncompatibleNew = "NEW";
@@ -1379,4 +1380,5 @@ public class Content_DBManagement : MaxAdminContentPage
     }
     #endregion
 
+}
 }

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using Valraria.License;
 using System.Configuration;
 
+namespace RenvaZa {
 public class General
 {
 
@@ -128,4 +129,5 @@ public class General
 
 
 
+}
 }

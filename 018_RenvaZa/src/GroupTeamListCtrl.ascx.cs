@@ -10,6 +10,7 @@ using System.Collections.Specialized;
 using Valraria.Data;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Controls_GroupTeamListCtrl : System.Web.UI.UserControl {
   /// <summary>
   /// Rows built from Teams and Groups, kept in session between postbacks so sorting can rebind
@@ -173,4 +174,5 @@ public partial class Controls_GroupTeamListCtrl : System.Web.UI.UserControl {
     tbl.PrimaryKey = new DataColumn[] { tbl.Columns[ "Key" ] };
     return tbl;
   }
+}
 }

@@ -10,6 +10,7 @@ using RenvaZa;
 using RenvaZa.Comparers;
 using Valraria.Data;
 
+namespace RenvaZa {
 public partial class Content_Groups : RenvaZa.MaxAdminContentPage
 {
     private StrResourceMgr m_StrResMgr;
@@ -257,4 +258,5 @@ public partial class Content_Groups : RenvaZa.MaxAdminContentPage
 
     }
 
+}
 }

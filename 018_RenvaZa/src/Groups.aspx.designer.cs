@@ -1,3 +1,4 @@
+namespace RenvaZa {
 public partial class Content_Groups
 {
     protected global::System.Web.UI.ScriptManager ScriptManager1;
@@ -29,4 +30,5 @@ public partial class Content_Groups
     protected global::System.Web.UI.WebControls.GridView gdvGroups;
 
     protected global::System.Web.UI.WebControls.Label lblErrMsg;
+}
 }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Security.AccessControl;
 using System.Text;
 
+namespace RenvaZa {
 public class JSStringBuilder
 {
     private string[,] m_StrVarKeyList;
@@ -102,4 +103,5 @@ public class JSStringBuilder
         }
 
     }
+}
 }

@@ -11,6 +11,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class LeftPanelMenu : System.Web.UI.MasterPage
 {
     public string ContentImageUrl;
@@ -307,4 +308,5 @@ public partial class LeftPanelMenu : System.Web.UI.MasterPage
         protected global::System.Web.UI.WebControls.TreeView NavigationTree;
         protected global::System.Web.UI.WebControls.ContentPlaceHolder MaxAdminPageContent;
     #endregion
+}
 }

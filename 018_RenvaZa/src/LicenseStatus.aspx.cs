@@ -9,6 +9,7 @@ using System.Data;
 using System.Web;
 using System.Web.UI.WebControls;
 
+namespace RenvaZa {
 public partial class LicenseStatus : MaxAdminContentPage
 {
     const string SessionVar_RecPerPage = "__License_RecordsPerPage__";
@@ -285,4 +286,5 @@ public partial class LicenseStatus : MaxAdminContentPage
         }
         return content;
     }
+}
 }

@@ -10,6 +10,7 @@ using Valraria.Data;
 /// <summary>
 /// Base Class for All Admin Content Pages
 /// </summary>
+namespace RenvaZa {
 public class MaxAdminContentPage : System.Web.UI.Page
 {
     protected string ContentID;
@@ -187,4 +188,5 @@ public class MaxAdminContentPage : System.Web.UI.Page
     {
         return ABMaster.CreateEmailProfileAccess(LoginString);
     }
+}
 }

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Controls_MaxGridViewPagger : UserControl {
   /// <summary>
   /// "Page" is the GridView's built-in paging command name, so number buttons bubble up to the
@@ -380,4 +381,5 @@ public partial class Controls_MaxGridViewPagger : UserControl {
   #endregion Event Handling
 
   
+}
 }

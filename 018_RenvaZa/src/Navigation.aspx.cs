@@ -7,6 +7,7 @@ using Valraria.Portal.Shared;
 using Valraria.Web.UI;
 using System.Xml;
 
+namespace RenvaZa {
 public class Content_Navigation : MaxAdminContentPage
 {
     private StrResourceMgr m_StrResMgr;
@@ -139,4 +140,5 @@ public class Content_Navigation : MaxAdminContentPage
             SectionListTable.Rows.Add(RowCell);
         }
     }
+}
 }

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
+namespace RenvaZa {
 public partial class Controls_PageTabs : System.Web.UI.UserControl {
   /// <summary>
   /// Tabs are added by the host before Page_Load and turned into menu items only on the first
@@ -127,4 +128,5 @@ public partial class Controls_PageTabs : System.Web.UI.UserControl {
       }
     }
   }
+}
 }

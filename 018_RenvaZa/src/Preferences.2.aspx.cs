@@ -12,6 +12,7 @@ using RenvaZa;
 using UserAccess = Valraria.Data.UserAccess;
 using Valraria.Web.UI.Webcontrols;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     protected void Page_Load(object sender, EventArgs e)
@@ -773,4 +774,5 @@ public partial class Content_Preferences : MaxAdminContentPage
     }
     #endregion		// AddressBook Methods    
 
+}
 }

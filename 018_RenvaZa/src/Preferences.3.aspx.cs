@@ -16,6 +16,7 @@ using RenvaZa.WebUtilities;
 using RenvaZa;
 
 
+namespace RenvaZa {
 public partial class Content_Preferences: MaxAdminContentPage
 {
     #region private methods
@@ -267,7 +268,6 @@ public partial class Content_Preferences: MaxAdminContentPage
         }
     }
 
-    private enum ButtonLocation { Both, Top, Bottom };
 
     private void ClearCampNoItemSelectedMessage(ButtonLocation location)
     {
@@ -786,4 +786,5 @@ public partial class Content_Preferences: MaxAdminContentPage
 
     #endregion
 
+}
 }

@@ -10,6 +10,7 @@ using RenvaZa.UserGrouping;
 using Valraria.Data;
 using RenvaZa.Content.Controls;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     private void PopulateCSOptionsForm()
@@ -731,4 +732,5 @@ public partial class Content_Preferences : MaxAdminContentPage
         spaCsNotiActAddTemp.Visible = false;
         mtvCsNotification.SetActiveView(vueCsNotiList);
     }
+}
 }

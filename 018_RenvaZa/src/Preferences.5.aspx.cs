@@ -15,6 +15,7 @@ using RenvaZa.Preferences.KeyFields;
 using System.Web.UI.HtmlControls;
 using Valraria.Authentication;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     /// <summary>
@@ -943,4 +944,5 @@ public partial class Content_Preferences : MaxAdminContentPage
 
    
     #endregion
+}
 }

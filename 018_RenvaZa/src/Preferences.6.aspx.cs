@@ -30,6 +30,7 @@ using Valraria.Web.SmtpConnectivity;
 /// <summary>
 /// Preferences Control (Income Manager)
 /// </summary>
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
 
@@ -968,4 +969,5 @@ public partial class Content_Preferences : MaxAdminContentPage
     }
     #endregion
 
+}
 }

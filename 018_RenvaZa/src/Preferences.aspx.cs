@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
 {
     /// <summary>
@@ -1167,4 +1168,5 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
     protected HiddenField hidTreeStatus;
 
     #endregion
+}
 }

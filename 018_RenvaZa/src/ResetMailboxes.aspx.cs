@@ -1,5 +1,6 @@
 using System;
 
+namespace RenvaZa {
 public class Content_BackgroundWorker : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
@@ -7,4 +8,5 @@ public class Content_BackgroundWorker : System.Web.UI.Page
         // Blocks the request thread 180000 ms (3 minutes); no response body is written.
         System.Threading.Thread.Sleep(180000);
     }
+}
 }

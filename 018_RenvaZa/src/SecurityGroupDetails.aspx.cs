@@ -10,6 +10,7 @@ using Valraria.Web.UI.WebControls;
 using Valraria.Web.UI;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Content_SecurityGroupDetails : MaxAdminContentPage
 {
     private enum ConflictCode { NoConflict, PublicAllowanceConflict, PrivateAllowanceConflict };
@@ -1041,4 +1042,5 @@ public partial class Content_SecurityGroupDetails : MaxAdminContentPage
     protected void btnGroupCancel_Click(object sender, EventArgs e) {
         Response.Redirect(Redirection.ApplicationPath(Request) + "/Content/SecurityGroups.aspx?CID=secgrp");
     }
+}
 }

@@ -1,3 +1,4 @@
+namespace RenvaZa {
 public partial class Content_SecurityGroupDetails {
     protected global::System.Web.UI.ScriptManager ScriptManager1;
     protected global::System.Web.UI.WebControls.Image SectionImage;
@@ -6,7 +7,7 @@ public partial class Content_SecurityGroupDetails {
     protected global::System.Web.UI.UpdatePanel GroupList;
     protected global::System.Web.UI.WebControls.MultiView mtvRoot;
     protected global::System.Web.UI.WebControls.View vueGroup;
-    protected global::Controls_PageTabs pgtGroupTabs;
+    protected global::RenvaZa.Controls_PageTabs pgtGroupTabs;
     protected global::System.Web.UI.WebControls.MultiView mtvGroup;
     protected global::System.Web.UI.WebControls.View vueGroupInfo;
     protected global::System.Web.UI.WebControls.Label Label2;
@@ -27,7 +28,7 @@ public partial class Content_SecurityGroupDetails {
     protected global::System.Web.UI.WebControls.RequiredFieldValidator rfvID;
     protected global::System.Web.UI.WebControls.RegularExpressionValidator revID;
     protected global::System.Web.UI.WebControls.Label lblTitleRights;
-    protected global::Controls_AccessRightsCtrl ucGroupRights;
+    protected global::RenvaZa.Controls_AccessRightsCtrl ucGroupRights;
     protected global::System.Web.UI.WebControls.ValidationSummary vdsGroupMsg;
     protected global::System.Web.UI.WebControls.CustomValidator vcmGeneral;
     protected global::System.Web.UI.WebControls.View vueGroupMember;
@@ -42,7 +43,7 @@ public partial class Content_SecurityGroupDetails {
     protected global::System.Web.UI.WebControls.Label lblAvailableUsers;
     protected global::System.Web.UI.WebControls.Label lblMembers;
     protected global::System.Web.UI.WebControls.Panel panUserTree;
-    protected global::Controls_UserTreeCtrl ucUserTree;
+    protected global::RenvaZa.Controls_UserTreeCtrl ucUserTree;
     protected global::System.Web.UI.WebControls.Button btnMemAdd;
     protected global::System.Web.UI.WebControls.Button btnMemAddAll;
     protected global::System.Web.UI.WebControls.Button btnMemRemove;
@@ -58,7 +59,7 @@ public partial class Content_SecurityGroupDetails {
     protected global::System.Web.UI.WebControls.Label lblTitleRightUser;
     protected global::System.Web.UI.WebControls.Label lblUserNameOfRights;
     protected global::System.Web.UI.WebControls.HiddenField hdfUserKeyOfRights;
-    protected global::Controls_AccessRightsCtrl ucUserRights;
+    protected global::RenvaZa.Controls_AccessRightsCtrl ucUserRights;
     protected global::System.Web.UI.WebControls.ValidationSummary vsmUserRights;
     protected global::System.Web.UI.WebControls.CustomValidator vcmUserRights;
     protected global::System.Web.UI.WebControls.View vueTeamAndGroupList;
@@ -67,9 +68,10 @@ public partial class Content_SecurityGroupDetails {
     protected global::Valraria.Web.UI.ImageLinkButton btnListCancel;
     protected global::System.Web.UI.WebControls.HiddenField hdfOprCommand;
     protected global::System.Web.UI.WebControls.Panel panGroupTeamList;
-    protected global::Controls_GroupTeamListCtrl ucGroupTeamList;
+    protected global::RenvaZa.Controls_GroupTeamListCtrl ucGroupTeamList;
     protected global::System.Web.UI.WebControls.View vueMessage;
     protected global::System.Web.UI.WebControls.Label lblDelMainTitle;
     protected global::System.Web.UI.WebControls.Label lblMessage;
     protected global::System.Web.UI.WebControls.Button btnMsgOK;
+}
 }

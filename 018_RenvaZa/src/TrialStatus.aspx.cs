@@ -7,6 +7,7 @@ using RenvaZa;
 
 using Valraria.License;
 
+namespace RenvaZa {
 public partial class TrialStatus : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
@@ -64,4 +65,5 @@ public partial class TrialStatus : System.Web.UI.Page
         Session["__IsPassedTrialStatusPage__"] = (bool)true;
         Response.Redirect(Redirection.ApplicationPath(Request) + "/Default.aspx");
     }
+}
 }

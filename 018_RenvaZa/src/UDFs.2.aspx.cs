@@ -7,6 +7,7 @@ using System.Data;
 using System.Web.UI.WebControls;
 using System.Web.UI;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
 
@@ -704,4 +705,5 @@ public partial class Content_UDFs : MaxAdminContentPage
         // call this method.
         this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "setupCalcMethod", "$(function () { " + script + "});", true);
     }
+}
 }

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using Valraria.Data;
 using System.Linq;
 
+namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage
 {
     private TreeNode CreateRootNode()
@@ -630,4 +631,5 @@ if(clickable)
         return 0;
     }
     #endregion
+}
 }

@@ -23,6 +23,7 @@ using Valraria.License;
 
 #endregion
 
+namespace RenvaZa {
 public partial class Content_UserDetails : MaxAdminContentPage
 {
     #region Member Variables
@@ -3598,4 +3599,5 @@ public partial class Content_UserDetails : MaxAdminContentPage
         }
     }
     #endregion
+}
 }

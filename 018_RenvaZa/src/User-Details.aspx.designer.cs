@@ -1,3 +1,4 @@
+namespace RenvaZa {
 public partial class Content_UserDetails
 {
     protected global::System.Web.UI.ScriptManager ScriptManagerUsers;
@@ -12,7 +13,7 @@ public partial class Content_UserDetails
     protected global::System.Web.UI.WebControls.HiddenField hdfUserCopyFlag;
     protected global::System.Web.UI.WebControls.MultiView mtvUserRoot;
     protected global::System.Web.UI.WebControls.View vueUserProps;
-    protected global::Controls_PageTabs pgtUserPropTabs;
+    protected global::RenvaZa.Controls_PageTabs pgtUserPropTabs;
     protected global::System.Web.UI.WebControls.MultiView mtvUserProperties;
     protected global::System.Web.UI.WebControls.View vueMessage;
     protected global::System.Web.UI.WebControls.Label lblDelMainTitle;
@@ -119,7 +120,7 @@ public partial class Content_UserDetails
     protected global::Valraria.Web.UI.ImageLinkButton btnUserAR1Save;
     protected global::Valraria.Web.UI.ImageLinkButton btnUserAR1Cancel;
     protected global::System.Web.UI.WebControls.Panel panViewUserRights;
-    protected global::Controls_AccessRightsCtrl ucUserRightsView;
+    protected global::RenvaZa.Controls_AccessRightsCtrl ucUserRightsView;
     protected global::System.Web.UI.WebControls.View vueUserRightsModify;
     protected global::System.Web.UI.WebControls.Label Label6;
     protected global::Valraria.Web.UI.ImageLinkButton ImageLinkButton1;
@@ -128,7 +129,7 @@ public partial class Content_UserDetails
     protected global::System.Web.UI.WebControls.Label lblDelMsg;
     protected global::System.Web.UI.WebControls.TextBox txtDelRights;
     protected global::Valraria.Web.UI.ImageLinkButton btnDelOK;
-    protected global::Controls_AccessRightsCtrl ucUserRightsModify;
+    protected global::RenvaZa.Controls_AccessRightsCtrl ucUserRightsModify;
     protected global::System.Web.UI.WebControls.View vueUserGroupsAndTeams;
     protected global::System.Web.UI.WebControls.Label Label3;
     protected global::Valraria.Web.UI.ImageLinkButton btnUserGTSave;
@@ -193,7 +194,7 @@ public partial class Content_UserDetails
     protected global::System.Web.UI.WebControls.TextBox txtUserGroupName;
     protected global::System.Web.UI.WebControls.Label lblUserGroupID;
     protected global::System.Web.UI.WebControls.TextBox txtUserGroupID;
-    protected global::Controls_AccessRightsCtrl ucUserGroupRights;
+    protected global::RenvaZa.Controls_AccessRightsCtrl ucUserGroupRights;
     protected global::System.Web.UI.WebControls.Label lblErrMsgGroup;
     protected global::System.Web.UI.WebControls.View vueDistributions;
     protected global::System.Web.UI.WebControls.Label Label8;
@@ -205,4 +206,5 @@ public partial class Content_UserDetails
     protected global::System.Web.UI.WebControls.HiddenField hdfMsgField;
     protected global::System.Web.UI.WebControls.Label lblMessage1;
     protected global::System.Web.UI.WebControls.Button btnMsgOk1;
+}
 }

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using Valraria.Data;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class Controls_UserTreeCtrl : System.Web.UI.UserControl {
   protected global::System.Web.UI.WebControls.TreeView tvwUsers;
 
@@ -257,4 +258,5 @@ public partial class Controls_UserTreeCtrl : System.Web.UI.UserControl {
   public void SetUserCheckedState( string userKey, bool checkedState ) { 
     UpdateUserCheckState( tvwUsers.Nodes, userKey, checkedState );
   }
+}
 }

@@ -18,6 +18,7 @@ using System.Web.UI.WebControls;
 using System.ServiceModel;
 #endregion
 
+namespace RenvaZa {
 public class Content_Users : MaxAdminContentPage
 {
     #region Private Fields
@@ -1147,4 +1148,5 @@ public class Content_Users : MaxAdminContentPage
             throw new SessionExpiredException();
         }
     }
+}
 }

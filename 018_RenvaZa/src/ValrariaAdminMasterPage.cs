@@ -10,6 +10,7 @@ using Valraria.License;
 using Valraria.Data;
 using RenvaZa;
 
+namespace RenvaZa {
 public partial class ValrariaAdminMasterPage : System.Web.UI.MasterPage
 {
     #region Protected fields
@@ -190,4 +191,5 @@ public partial class ValrariaAdminMasterPage : System.Web.UI.MasterPage
         protected global::System.Web.UI.WebControls.ContentPlaceHolder MaxAdminLeftPanelMenu;
         protected global::System.Web.UI.WebControls.PlaceHolder phHelpMenu;
     #endregion
+}
 }

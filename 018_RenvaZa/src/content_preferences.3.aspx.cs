@@ -15,6 +15,7 @@ using RenvaZa.Upload;
 using Valraria.Authentication;
 using Valraria.Web.Configuration;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     protected void OppDeselectAllMonitButton_Click(object sender, EventArgs e)
@@ -891,4 +892,5 @@ public partial class Content_Preferences : MaxAdminContentPage
         // user's value is HTML-encoded before it is inserted.
         return string.Format(m_StrResMgr.GetString(-1, "MSG_PREF_NAME_CREATE_DUPLICATE", true).Replace("&lt;br/&gt;", "<br />"), Server.HtmlEncode(p));
     }
+}
 }

@@ -10,6 +10,7 @@ using System.Web;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
+namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage
 {
     /// <summary>
@@ -497,4 +498,5 @@ public partial class Content_Preferences : MaxAdminContentPage
 
         Editions.IsQuotaManagementAvailable();
     }
+}
 }

@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 
 namespace BridaTix.Server
 {
-    public class MaHost : BridaTix.IMaHost
+    public partial class MaHost : BridaTix.IMaHost
     {
         private readonly Dictionary<string, Table> tables = new Dictionary<string, Table>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, string[]> logins = new Dictionary<string, string[]>();

@@ -101,6 +101,20 @@ namespace BridaTix
         bool Update();
         string Updated_By_Id { get; set; }
         int Use_Client_Name { get; set; }
+        string Address_Line_1 { get; set; }
+        string Address_Line_2 { get; set; }
+        string City { get; set; }
+        string Country { get; set; }
+        bool Delete();
+        bool Insert();
+        double Latitude { get; set; }
+        bool LockRecord(out object lockingUserIdObj);
+        double Longitude { get; set; }
+        bool SelectContactsWithList(byte[] byteArray);
+        bool SelectParentsWithList(byte[] byteArray);
+        string State_Province { get; set; }
+        void UnlockRecord();
+        string Zip_Code { get; set; }
     }
 
     public interface IActionPlanTbl
@@ -1201,6 +1215,17 @@ namespace BridaTix
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         int Type { get; set; }
         bool Update();
+        int Alarm { get; set; }
+        int Alarm_Lead_Min { get; set; }
+        double Cost { get; set; }
+        int Duration { get; set; }
+        string End_Date { get; set; }
+        int Follow_Up_Task { get; set; }
+        string Priority { get; set; }
+        int Resp_Mem_id { get; set; }
+        int Score { get; set; }
+        int Status { get; set; }
+        int With_Role_Id { get; set; }
     }
 
     public interface IOppRating
@@ -1305,6 +1330,13 @@ namespace BridaTix
         int Team_Id { get; set; }
         string Team_Name { get; set; }
         string Updated_By_Id { get; set; }
+        void AddAccountCondition(BridaTix.IAccount pAccount);
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        int Opp_Type { get; set; }
+        bool SelectByCompetitor(object p0, object p1);
+        bool SelectByPartner(object p0, object p1);
+        bool SelectWithList(byte[] cliIdList);
     }
 
     public interface IOpportunityTbl
@@ -1326,6 +1358,9 @@ namespace BridaTix
         int Sequence_Number { get; set; }
         int Strategy_Id { get; set; }
         bool Update();
+        string GetLastEventDesc();
+        string Owner_Id { get; set; }
+        int Team_Id { get; set; }
     }
 
     public interface IOrderInfo
@@ -1343,6 +1378,17 @@ namespace BridaTix
 
     public interface IPartnerSearcher
     {
+        void Clear();
+        object Description { get; set; }
+        void EndSelect();
+        string Entry_Id { get; set; }
+        int Entry_Number { get; set; }
+        bool GetNext();
+        string PartnerName { get; set; }
+        string Partner_Id { get; set; }
+        string Partner_Number { get; set; }
+        bool Select(int lMaxRowCount = 0);
+        int Type { get; set; }
     }
 
     public interface IQuota
@@ -1721,6 +1767,106 @@ namespace BridaTix
         string User_WebSite { get; set; }
         string User_Zip_Code { get; set; }
     }
+    public interface IMECISyncRecTbl
+    {
+        void Clear();
+        void EndSelect();
+        bool GetNext();
+        string MaxRecId { get; set; }
+        bool Select(int lMaxRowCount = 0);
+        int SessionId { get; set; }
+        void SetEnumValue(object p0, object p1);
+        string SyncTable { get; set; }
+    }
+
+    public interface IMECISyncSessionTbl
+    {
+        void Clear();
+        void EndSelect();
+        string ExtDbName { get; set; }
+        string ExtType { get; set; }
+        string MaxUserId { get; set; }
+        bool Select(int lMaxRowCount = 0);
+        int SessionId { get; set; }
+    }
+
+    public interface IUDFDefsTbl
+    {
+        void Clear();
+        int Client_Type { get; set; }
+        int Code_Id { get; set; }
+        string Create_Date { get; set; }
+        string Creator_Id { get; set; }
+        int CustomSort { get; set; }
+        int Data_Machine_Id { get; set; }
+        int Def_Type { get; set; }
+        bool Delete();
+        string Description { get; set; }
+        void EndSelect();
+        bool GetDescription(out object p0);
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool GetNext();
+        int Hotlist { get; set; }
+        int Inactive { get; set; }
+        bool Insert();
+        int Mandatory { get; set; }
+        string Owner_Id { get; set; }
+        int Private { get; set; }
+        string ReadOnly_Id { get; set; }
+        int ReadPriv { get; set; }
+        string Requestor_Id { get; set; }
+        bool Select(int lMaxRowCount = 0);
+        int Sequence_Number { get; set; }
+        void SetDescription(string description);
+        void SetMaxValue(string fieldName, string p1, bool p2);
+        bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
+        bool SetSortOrder(string SortOrder);
+        int Style_Id { get; set; }
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        int Table_Id { get; set; }
+        string Tag { get; set; }
+        int Type_Id { get; set; }
+        bool Update();
+    }
+
+    public interface IUDFDependency
+    {
+        void Clear();
+        int Code_Id { get; set; }
+        int Code_Id_Dep { get; set; }
+        bool Delete();
+        void EndSelect();
+        string GetLastEventDesc();
+        bool GetNext();
+        bool Insert();
+        bool Select(int lMaxRowCount = 0);
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        int Type_Id { get; set; }
+        int Type_Id_Dep { get; set; }
+    }
+
+    public interface IUDFValuesTbl
+    {
+        void Clear();
+        string Client_Id { get; set; }
+        int Code_Id { get; set; }
+        int Contact_Number { get; set; }
+        string DateCol { get; set; }
+        bool Delete();
+        void EndSelect();
+        string GetLastEventDesc();
+        bool GetNext();
+        bool Insert();
+        bool Select(int lMaxRowCount = 0);
+        bool SetRange(string FieldName, object MinValue, object MaxValue);
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        int Type_Id { get; set; }
+    }
+
     // Names of the server's modules, handed to IMaHost.CreateObject.
     public static class MaModuleNames
     {

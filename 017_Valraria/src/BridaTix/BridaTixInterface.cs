@@ -348,6 +348,17 @@ namespace BridaTix
         bool DBLoginCheck(string p0, string p1, string sNewPassword, out object pvtReason);
         void GetDatabaseEntitySize(string p0, string p1, out int nSize);
         void RefreshConnection(string p0);
+
+        // Called by the campaign site and the security upgrade command; their DispIds are not in the tree.
+        void Init(string sAppName, string sAbKey, int nMode, string sProduct, string sAccessKey);
+        string OperationStart(string sLoginStr);
+        void OperationEnd(string sLoginStr, string sStamp);
+        bool UnsubscribeEmail(string sLoginStr, string sClientId, int nContactNo, string sEmail, int nEmailType, bool bAll, ref object pTypeName);
+        bool UpdateCampaignStatistics(string sLoginStr, int nProgId, int nActId, string sClientId, int nContactNo, int nRequestType, int nUrlIndex, ref object pUrl);
+        void ReadEmailProfile(string sLoginStr, string sClientId, int nContactNo, string sEmail, ref object pName, ref object pAddress, ref object pTypes);
+        bool SaveEmailProfile(string sLoginStr, string sClientId, int nContactNo, string sEmail, int nEmailType, bool bSubscribed);
+        void GetMaxUserUpgrade(int nEncryption, ref object pUser, ref object pPassword);
+        void GetMaxUserDowngrade(int nEncryption, ref object pUser, ref object pPassword);
     }
 
     /// <summary>

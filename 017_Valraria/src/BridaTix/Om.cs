@@ -327,6 +327,18 @@ namespace BridaTix
         string Process_Number { get; set; }
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         bool Update();
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        string Current_Stage_Change_Date { get; set; }
+        string Current_Stage_Id { get; set; }
+        int Current_Stage_Number { get; set; }
+        int Data_Machine_Id { get; set; }
+        bool Delete();
+        int Dynamic_Strat { get; set; }
+        bool Insert();
+        bool LockRecord(out object lockingUserIdObject);
+        int Sequence_Number { get; set; }
+        void UnlockRecord();
     }
 
     /// <summary>

@@ -290,5 +290,8 @@ namespace BridaTix
         string Reference_Id { get; set; }
         int Reference_Number { get; set; }
         string Attachment_Id { get; set; }
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int Attachment_Ref_Type { get; set; }
     }
 }

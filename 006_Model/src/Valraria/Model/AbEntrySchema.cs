@@ -90,7 +90,7 @@ namespace Valraria.Model
 		/// keeps the incoming status unchanged. Every other field is handled by the base
 		/// implementation.
 		/// </summary>
-		internal override ISecStatus ApplyInternalSecurity(SecStatusSchema statusSchema, MxFieldSchema fieldschema, ISecStatus secStatus, IMultiValue container)
+		internal override ISecStatus CreatePropertySecStatus(SecStatusSchema statusSchema, MxFieldSchema fieldschema, ISecStatus secStatus, IMultiValue container)
 		{
 			var permission = default(ISecStatus) ;
 			// Owner
@@ -140,7 +140,7 @@ namespace Valraria.Model
 			}
 			else
 			{
-				permission = base.ApplyInternalSecurity(statusSchema, fieldschema, secStatus, container) ;
+				permission = base.CreatePropertySecStatus(statusSchema, fieldschema, secStatus, container) ;
 			}
 
 			return permission ;

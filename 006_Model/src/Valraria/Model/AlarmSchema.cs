@@ -42,7 +42,7 @@ namespace Valraria.Model
 				c => new IntegerSchema( AContext, c ) { Name = "L-16448" }, propertyName );
 			// Date/Time
 			var dtContext = Code.FID.Contains( "L-11599" ) ?
-				new DatabaseDateTimeContext( AContext.DateTimeContext ) { IsDatabaseUtc = true } :
+				new DelegatingDateTimeContext( AContext.DateTimeContext ) { IsDatabaseUtc = true } :
 				AContext.DateTimeContext;
 			Add( new FieldCode( Code, "L-16684" ),
 				c => new DateTimeSchema( dtContext, AContext, c, "L-16684" ) { Nullable = true }, propertyName );

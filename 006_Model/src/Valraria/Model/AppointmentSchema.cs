@@ -6,7 +6,7 @@ namespace Valraria.Model
 {
 	/// <summary>
 	/// Schema for appointment records: standard fields plus user-defined fields, with per-field
-	/// security built by CreateSecStatus.
+	/// security built by CreatePropertySecStatus.
 	/// </summary>
 	public class AppointmentSchema : UdfObjectSchema
 	{
@@ -41,7 +41,7 @@ namespace Valraria.Model
 		protected override void AddProperty(string propertyName, bool includeLabels)
 		{
 			// All appointment date fields share this context, which treats stored values as UTC.
-			var dateContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+			var dateContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 			// Every Add receives propertyName, so one call can define either all fields or only
 			// the named one.
 			Add(new FieldCode(Code, "Code"), c => new KeySchema("cappt1", AContext, c, k => new AppointmentKey(k)) { ResourceId = "USR_EVT_1100", Name = "star", Sortable = true }, propertyName);
@@ -124,7 +124,7 @@ namespace Valraria.Model
 		/// the default access unless the privilege to modify system UDFs is held, and even then
 		/// delete is never granted. All other UDFs take the four rights from the UDF setup handler.
 		/// </summary>
-		internal override ISecStatus CreateSecStatus(SecStatusSchema schema, MxFieldSchema fld, ISecStatus secStatus) {
+		internal override ISecStatus CreatePropertySecStatus(SecStatusSchema schema, MxFieldSchema fld, ISecStatus secStatus) {
 			var secstatus = schema.CreateObject<SecStatus2LvlField>();
 
 			if (fld.UdfDefinition == null) {

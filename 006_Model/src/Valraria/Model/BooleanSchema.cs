@@ -98,9 +98,9 @@ namespace Valraria.Model
         public override T CreateObject<T>()
         {
             if (typeof(T) == typeof(IBooleanValue))
-                return new BooleanValue(this) as T;
+                return new BooleanFieldValue(this) as T;
             else
-                return new BooleanValue(this) as T;
+                return new BooleanFieldValue(this) as T;
         }
 
         /// <summary>

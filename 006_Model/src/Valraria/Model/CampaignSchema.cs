@@ -50,9 +50,9 @@ namespace Valraria.Model
             return null;
         }
 
-        internal override ISecStatus CreateCorporateSecStatus(SecStatusSchema schema, MxFieldSchema field, ISecStatus value, IMultiValue owner)
+        internal override ISecStatus CreatePropertySecStatus(SecStatusSchema schema, MxFieldSchema field, ISecStatus value, IMultiValue owner)
         {
-            return base.CreateCorporateSecStatus(schema, field, value, owner);
+            return base.CreatePropertySecStatus(schema, field, value, owner);
         }
 
         protected override void AddProperty(string propertyName, bool includeLabels)

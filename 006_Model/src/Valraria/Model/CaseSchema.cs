@@ -67,9 +67,9 @@ namespace Valraria.Model
         /// the customer service manager role. The lock only applies when n1 already carries a value
         /// for it, so a new value can still be set when none is stored.
         /// </summary>
-        internal override ISecStatus ConstructSecStatus(SecStatusSchema s, MxFieldSchema f, ISecStatus s2, IMultiValue n1)
+        internal override ISecStatus CreatePropertySecStatus(SecStatusSchema s, MxFieldSchema f, ISecStatus s2, IMultiValue n1)
         {
-            var s3 = base.ConstructSecStatus(s, f, s2, n1);
+            var s3 = base.CreatePropertySecStatus(s, f, s2, n1);
             if (s3.CanUpdate)
             {
                 if (f.Code.Any(new[] { "CXTSEXMGR" }) && !AContext.ImGod)
@@ -116,7 +116,7 @@ namespace Valraria.Model
             Add(new FieldCode(Code, "CXTSEXMGR") { MaxID = StringTable.GetString(29274) }, (c) => new UidSchema(AContext, c) { ResourceId = "CN", Name = "CaseManagerEXID", Nullable = true, HasOption = true, Sortable = true, AppliesTo = new[] { ValrariaType } }, propertyName);
             // This date column is read as UTC in the database, unlike the other date columns,
             // which use the context's own time zone.
-            IDateTimeContext databaseDateTimeContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            IDateTimeContext databaseDateTimeContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
             Add(new FieldCode(Code, StringTable.GetString(29292)) { MaxID = StringTable.GetString(29297) }, (c) => new DateTimeSchema(databaseDateTimeContext, AContext, c) { ResourceId = StringTable.GetString(28705), Name = StringTable.GetString(28729), Nullable = true, Sortable = true, AppliesTo = new[] { ValrariaType } }, propertyName);
             Add(new FieldCode(Code, StringTable.GetString(17609)), (c) => new DateTimeSchema(AContext.DateTimeContext, AContext, c) { ResourceId = StringTable.GetString(28829), Name = StringTable.GetString(31562), Nullable = false, Sortable = true, AppliesTo = new[] { ValrariaType } }, propertyName);
             Add(new FieldCode(Code, StringTable.GetString(17606)), (c) => new UidSchema(AContext, c) { ResourceId = StringTable.GetString(28855), Name = StringTable.GetString(31663), Nullable = false, HasOption = true, Sortable = true, AppliesTo = new[] { ValrariaType } }, propertyName);

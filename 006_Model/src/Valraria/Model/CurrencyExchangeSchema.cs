@@ -31,7 +31,7 @@ namespace Valraria.Model
 		{
 			// LastUpdated is stored in UTC in the database, so it gets its own date context, not
 			// the shared one.
-			var dateContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+			var dateContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
 			// The key lists the value kinds it can be queried against.
 			Add(new FieldCode(Code, "SubscriberEntryID"), c => new MxInt32KeySchema(MxEntityNames.CURRENCY_EXCHANGE, AContext, c, delegate (KeySchema s) { return new CurrencyExchangeKey(s); }) { ResourceId = "ID", Name = "ExchangeRateID", Queryable = new string[] { "Ste", "NumValue", "StringValue", "DateValue", "CurrValue", "CurXChgRate" } }, propertyName);

@@ -203,7 +203,7 @@ namespace Valraria.Model
 			data.Object = null;
 		}
 
-		public override void ApplyObject(IObject data, MxObjectSchema schema, IScope scope)
+		public override void Populate(IObject data, MxObjectSchema schema, IScope scope)
 		{
 			data.GetKey().TryParse(Key);
 
@@ -249,7 +249,7 @@ namespace Valraria.Model
 			data.SetObject(targetData);
 		}
 
-		public override void ApplyOriginal(Mutable data, IScope scope)
+		public override void Populate(Mutable data, IScope scope)
 		{
 			// For this operation type there is no original state to apply.
 			if (OperationType == StringTableLoader.GetString(24716))

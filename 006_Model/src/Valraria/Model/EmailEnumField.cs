@@ -60,7 +60,7 @@ namespace Valraria.Model
                 if (item == null || !item.HasValue)
                     val = "";
                 else
-                    val = string.Format("C={0} T={1} A={2}", item.Property<BooleanValue>(EmailSchema.CNTypeCode).HasValue? item.Property<BooleanValue>(EmailSchema.CNTypeCode).Value.ToString():"", item.Property<StringValue>(EmailSchema.TypeCode).HasValue ? item.Property<StringValue>(EmailSchema.TypeCode).Value.ToString() : "", item.Property<StringValue>(EmailSchema.AddressCode).HasValue? item.Property<StringValue>(EmailSchema.AddressCode).Value.ToString():"");
+                    val = string.Format("C={0} T={1} A={2}", item.Property<BooleanFieldValue>(EmailSchema.CNTypeCode).HasValue? item.Property<BooleanFieldValue>(EmailSchema.CNTypeCode).Value.ToString():"", item.Property<StringValue>(EmailSchema.TypeCode).HasValue ? item.Property<StringValue>(EmailSchema.TypeCode).Value.ToString() : "", item.Property<StringValue>(EmailSchema.AddressCode).HasValue? item.Property<StringValue>(EmailSchema.AddressCode).Value.ToString():"");
                 
                 // The first entry opens the brace; the rest follow after a comma.
                 if (items == null)

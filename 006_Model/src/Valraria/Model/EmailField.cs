@@ -54,7 +54,7 @@ namespace Valraria.Model
 				return;
 
 			var active = val.HasPropertyValue( "Active" );
-			bool? a = active ? (bool?)val.Property<BooleanValue>( "Active" ).Value : null;
+			bool? a = active ? (bool?)val.Property<BooleanFieldValue>( "Active" ).Value : null;
 			string afp = val.HasPropertyValue( "AssociatedFaxPort" ) ? val.Property<StringValue>( "AssociatedFaxPort" ).Value : null;
 			string rpa = val.HasPropertyValue( "ReceiveEmailPermission" ) ? val.Property<StringValue>( "ReceiveEmailPermission" ).Value : null;
 			string srv = val.HasPropertyValue( "SmtpRelayRoute" ) ? val.Property<StringValue>( "SmtpRelayRoute" ).Value : null;
@@ -64,19 +64,19 @@ namespace Valraria.Model
 
 			// Equals on the bool compares with a boxed bool?; a null a never matches, so this
 			// field's Active is kept.
-			if ( this.Property<BooleanValue>( "Active" ).HasValue && this.Property<BooleanValue>( "Active" ).Value.Equals( a ) )
+			if ( this.Property<BooleanFieldValue>( "Active" ).HasValue && this.Property<BooleanFieldValue>( "Active" ).Value.Equals( a ) )
 			{
-				this.Property<BooleanValue>( "Active" ).Clear();
+				this.Property<BooleanFieldValue>( "Active" ).Clear();
 			}
 			else
 			{
 				if ( !a.HasValue )
 				{
-					val.Property<BooleanValue>( "Active" ).Clear();
+					val.Property<BooleanFieldValue>( "Active" ).Clear();
 				}
 				else
 				{
-					val.Property<BooleanValue>( "Active" ).Value = a.Value;
+					val.Property<BooleanFieldValue>( "Active" ).Value = a.Value;
 				}
 			}
 

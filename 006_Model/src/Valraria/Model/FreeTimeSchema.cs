@@ -39,7 +39,7 @@ namespace Valraria.Model
 		/// <param name="includeLabels"></param>
 		protected override void AddProperty(string propertyName, bool includeLabels)
 		{
-			IDateTimeContext dtc = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true  };
+			IDateTimeContext dtc = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true  };
 			Add(new FieldCode(Code, "__id"), (fieldCode) => new KeySchema("entid", AContext, fieldCode, (keySchema) => { return new FreeTimeKey(keySchema); }), propertyName);
 			Add(new FieldCode(Code, "ftname"), (fieldCode) => new StringSchema(AContext, fieldCode), propertyName);
 			Add(new FieldCode(Code, "osql"), (fieldCode) => new StringSchema(AContext, fieldCode), propertyName);

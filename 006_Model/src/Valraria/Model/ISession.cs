@@ -1,7 +1,7 @@
 namespace Valraria.Model
 {
     using System;
-    using Extensions;
+    using static Extensions;
     using Models;
 
     /// <summary>

@@ -107,7 +107,7 @@ namespace Valraria.Model
 		protected override void AddProperty(string propertyName, bool includeLabels)
 		{
 			// All import timestamps share this context, so they are read as stored in UTC.
-			IDateTimeContext dtc = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true  };
+			IDateTimeContext dtc = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true  };
 			Add(new FieldCode(Code, "__id"), (fieldCode) => new MxEntityKeySchema("entid", AContext, fieldCode, (keySchema) => { return new ImportKey(keySchema); }) { Sortable = true }, propertyName);
 			Add(new FieldCode(Code, "__owner"), (fieldCode) => new UidSchema(AContext, fieldCode) { Sortable = true }, propertyName);
 			Add(new FieldCode(Code, "__crdate"), (fieldCode) => new DateTimeSchema(dtc, AContext, fieldCode) { Sortable = true }, propertyName);

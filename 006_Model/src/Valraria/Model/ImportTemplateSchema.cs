@@ -57,7 +57,7 @@ namespace Valraria.Model
 		{
 			// Creation dates are read as stored in UTC and converted through the context's
 			// date-time settings.
-			IDateTimeContext dtc = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true  };
+			IDateTimeContext dtc = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true  };
 			Add(new FieldCode(Code, "__id"), (fieldCode) => new MxInt32KeySchema("ITKeyId", AContext, fieldCode, (keySchema) => { return new ImportTemplateKey(keySchema); }) { Sortable = true }, propertyName);
 			Add(new FieldCode(Code, "__owner"), (fieldCode) => new UidSchema(AContext, fieldCode) { Sortable = true }, propertyName);
 			Add(new FieldCode(Code, "__crdate"), (fieldCode) => new DateTimeSchema(dtc, AContext, fieldCode) { Sortable = true }, propertyName);

@@ -127,7 +127,7 @@ namespace Valraria.Model
 			return sec;
 		}
 
-		internal override ISecStatus GenerateSecStatusForFields(SecStatusSchema schema, MxFieldSchema fieldschema, ISecStatus defaultst, IMultiValue storedstate)
+		internal override ISecStatus CreatePropertySecStatus(SecStatusSchema schema, MxFieldSchema fieldschema, ISecStatus defaultst, IMultiValue storedstate)
 		{
 			// Owner rule: unless the caller is ImGod or has the SalesManager role, a lead whose
 			// stored OwnerRefuid is another user gets a restricted clone of the default status. A
@@ -151,7 +151,7 @@ namespace Valraria.Model
 				}
 				return defaultst;
 			}
-			return base.GenerateSecStatusForFields(schema, fieldschema, defaultst, storedstate);
+			return base.CreatePropertySecStatus(schema, fieldschema, defaultst, storedstate);
 		}
 
 		protected override void AddProperty(string propertyName, bool includeLabels)
@@ -169,7 +169,7 @@ namespace Valraria.Model
         {
             definitionRecords = null;
             // Database date-time values are treated as UTC for every DateTimeSchema below.
-            var DateTimeContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true }; ;
+            var DateTimeContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true }; ;
             Add(new FieldCode(Code, StringTable.GetString(16533)), c => new MxEntityKeySchema(StringTable.GetString(64356), AContext, c, s => new LeadKey(s)) { Name = StringTable.GetString(18358), ResourceId = StringTable.GetString(64364), Sortable = true, Internal = DefaultEntry, AppliesTo = new string[] { "R:01" } }, propertyName);
             Add(new FieldCode(Code, StringTable.GetString(29313)), c => new UidKeySchema(AContext, c, s => new UidKey(s)) { Name = StringTable.GetString(18358), ResourceId = StringTable.GetString(64364), Sortable = false, Internal = !DefaultEntry, AppliesTo = new string[] { "R:01" } }, propertyName);
             Add(new FieldCode(Code, StringTable.GetString(12221)), c => new StringSchema(AContext, c) { Name = StringTable.GetString(16751), MaxLength = 79, ResourceId = "Leads.FirstName", HasOption = true, Sortable = true, AppliesTo = new string[] { "R:01" } }, propertyName);

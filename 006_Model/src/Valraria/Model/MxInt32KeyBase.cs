@@ -1,3 +1,4 @@
+using Valraria.Model.Properties;
 using System;
 
 namespace Valraria.Model

@@ -119,7 +119,7 @@ namespace Valraria.Model
         /// Location sub-fields always get a two-level security status that follows only whether the
         /// field schema is assignable; the current status passed in is ignored.
         /// </summary>
-        internal override ISecStatus __n54f6c2c8befae0d0c8ac7725(SecStatusSchema secStatusSchema, MxFieldSchema fieldSchema, ISecStatus current)
+        internal override ISecStatus CreatePropertySecStatus(SecStatusSchema secStatusSchema, MxFieldSchema fieldSchema, ISecStatus current)
         {
             SecStatus2LvlField status = secStatusSchema.CreateObject<SecStatus2LvlField>();
             status.Update(fieldSchema.Assignable);
@@ -186,7 +186,7 @@ namespace Valraria.Model
             // the database, so they get their own date context; all others share the context from
             // AContext.
             if (Code.FID.Contains(StringTable.GetString(11599)))
-                dateTimeContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+                dateTimeContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
             else
                 dateTimeContext = AContext.DateTimeContext;
 
@@ -235,7 +235,7 @@ namespace Valraria.Model
         /// Same rule as for locations: the result depends only on fieldSchema.Assignable, never on
         /// the current status.
         /// </summary>
-        internal override ISecStatus __n54f6c2c8befae0d0c8ac7725(SecStatusSchema secStatusSchema, MxFieldSchema fieldSchema, ISecStatus current)
+        internal override ISecStatus CreatePropertySecStatus(SecStatusSchema secStatusSchema, MxFieldSchema fieldSchema, ISecStatus current)
         {
             SecStatus2LvlField status = secStatusSchema.CreateObject<SecStatus2LvlField>();
             status.Update(fieldSchema.Assignable);

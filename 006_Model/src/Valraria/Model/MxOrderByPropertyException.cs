@@ -1,5 +1,5 @@
 using Valraria.Model.Access;
-using Valraria.Model.Access.ReadOption;
+using static Valraria.Model.Access.ReadOption;
 
 namespace Valraria.Model
 {

@@ -197,7 +197,7 @@ namespace Valraria.Model
             return s;
         }
 
-        internal override ISecStatus GetSecFieldsStatus(SecStatusSchema menu, MxFieldSchema schema, ISecStatus status, IMultiValue o)
+        internal override ISecStatus CreatePropertySecStatus(SecStatusSchema menu, MxFieldSchema schema, ISecStatus status, IMultiValue o)
         {
             // Only the two sales team fields are checked here. Update rights stay as they are for
             // holders of the sales team update right or the sales manager role; everyone else gets
@@ -215,7 +215,7 @@ namespace Valraria.Model
 
                 return status.Clone(default(bool?), default(bool?), false, false);
             }
-            return base.GetSecFieldsStatus(menu, schema, status, o);
+            return base.CreatePropertySecStatus(menu, schema, status, o);
         }
 
         protected override void AddProperty(string propertyName, bool includeLabels)

@@ -32,7 +32,7 @@ namespace Valraria.Model
 
         protected override void AddProperty(string propertyName, bool includeLabels)
         {
-            var fd = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var fd = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
             // Each mapping is nullable, so a rule may leave any target field unmapped; the null
             // argument is passed as is.

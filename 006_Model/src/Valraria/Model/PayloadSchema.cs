@@ -33,7 +33,7 @@ namespace Valraria.Model
         protected override void AddProperty(string propertyName, bool includeLabels)
         {
             // Built in every override but not passed to any of the fields below.
-            var fd = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var fd = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
             // The empty query lists leave these sub-objects with no queryable fields.
             Add(new FieldCode(Code, PropertyCode.PayloadSource), mi => new Valraria.Model.PayloadSourceSchema(AContext, mi) { Queryable = new string[] {  } }, propertyName);

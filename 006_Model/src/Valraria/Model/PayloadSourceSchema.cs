@@ -32,7 +32,7 @@ namespace Valraria.Model
 
         protected override void AddProperty(string propertyName, bool includeLabels)
         {
-            var fd = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var fd = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
             // Every link is nullable and read-only, so a source may carry any subset of them.
             Add(new FieldCode(Code, PropertyCode.Lead), mi => new Valraria.Model.LeadSchema(AContext, mi, ClientType.Lead) { Name = PropertyName.Lead, Nullable = true, Assignable = false }, propertyName);

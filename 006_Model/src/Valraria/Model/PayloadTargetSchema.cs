@@ -32,7 +32,7 @@ namespace Valraria.Model
 
         protected override void AddProperty(string propertyName, bool includeLabels)
         {
-            var fd = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var fd = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
             // The three address-book links differ only in client type, which picks the kind of
             // entry each accepts.

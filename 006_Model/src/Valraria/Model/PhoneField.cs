@@ -77,7 +77,7 @@ namespace Valraria.Model
 			{
 				return false;
 			}
-			if(HasPropertyValue( StringTable.GetString( 17697)) && Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).Value)
+			if(HasPropertyValue( StringTable.GetString( 17697)) && Property<BooleanFieldValue>( StringTable.GetString( 17697)).Value)
 			{
 				return false;
 			}
@@ -99,7 +99,7 @@ namespace Valraria.Model
 				bool? defaultFlag;
 				if(phoneField.HasPropertyValue( StringTable.GetString( 17697)))
 				{
-					defaultFlag= phoneField.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).Value;
+					defaultFlag= phoneField.Property<BooleanFieldValue>( StringTable.GetString( 17697)).Value;
 				}
 				else
 				{
@@ -113,16 +113,16 @@ namespace Valraria.Model
 				// When this entry lacks the flag or holds a different one, o keeps its own value,
 				// cleared if it had none. When both hold the same flag, it is dropped from this
 				// entry.
-				if(!this.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).HasValue || !this.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).Value.Equals( defaultFlag))
+				if(!this.Property<BooleanFieldValue>( StringTable.GetString( 17697)).HasValue || !this.Property<BooleanFieldValue>( StringTable.GetString( 17697)).Value.Equals( defaultFlag))
 				{
 					if(defaultFlag == null)
-						phoneField.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).Clear();
+						phoneField.Property<BooleanFieldValue>( StringTable.GetString( 17697)).Clear();
 					else
-						phoneField.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).Value= (bool) defaultFlag;
+						phoneField.Property<BooleanFieldValue>( StringTable.GetString( 17697)).Value= (bool) defaultFlag;
 				}
 				else
 				{
-					this.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).Clear();
+					this.Property<BooleanFieldValue>( StringTable.GetString( 17697)).Clear();
 				}
 				// A null value from o is put back as null, because Equals on a set string never
 				// matches null.
@@ -167,8 +167,8 @@ namespace Valraria.Model
 		public override int GetHashCode()
 		{
 			int hash= 19;
-			if(this.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).HasValue)
-				hash= hash * 31 + this.Property<Valraria.Model.BooleanValue>( StringTable.GetString( 17697)).GetHashCode();
+			if(this.Property<BooleanFieldValue>( StringTable.GetString( 17697)).HasValue)
+				hash= hash * 31 + this.Property<BooleanFieldValue>( StringTable.GetString( 17697)).GetHashCode();
 			if(this.Property<StringValue>( StringTable.GetString( 18395)).HasValue)
 				hash= hash * 31 + this.Property<StringValue>( StringTable.GetString( 18395)).GetHashCode();
 			if(this.Property<StringValue>( StringTable.GetString( 28560)).HasValue)

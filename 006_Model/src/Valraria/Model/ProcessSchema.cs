@@ -87,7 +87,7 @@ namespace Valraria.Model
 		{
 			// Schedule dates are stored as UTC and converted through the access context's
 			// date-time settings.
-			var dateContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+			var dateContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 			Add(new FieldCode(Code, _PROCESS_STAGE_ID), code => new MxEntityKeySchema(_PROCESS_STAGE_ID, AContext, code, c => new ProcessStageKey(c)) { Sortable = true}, propertyName);
 			Add(new FieldCode(Code, _TABLE_ID), code => new MxEntityKeySchema(_TABLE_ID, AContext, code, c => new ProcessStageSetupKey(c)) {Name = _TABLE_ID}, propertyName);
 			Add(new FieldCode(Code, _TABLE_INFO), code => new ProcessStageSetupSchema(AContext, code) {Name = _TABLE_INFO, Assignable = false, HasOption = true, Internal = true}, propertyName);
@@ -148,7 +148,7 @@ namespace Valraria.Model
 		protected override void AddProperty(string propertyName, bool includeLabels)
 		{
 			// Created and modified timestamps are stored as UTC.
-			var dateContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+			var dateContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 			Add(new FieldCode(Code, _TABLE_ID), code => new MxEntityKeySchema(_TABLE_ID, AContext, code, c => new ProcessSetupKey(c)) {Sortable = true}, propertyName);
 			Add(new FieldCode(Code, _OBJECT_ID_FIELD), code => new EntityTypeSchema(AContext, code), propertyName);
 			Add(new FieldCode(Code, _NAME), code => new StringSchema(AContext, code) {MaxLength = 255, Sortable = true}, propertyName);

@@ -41,7 +41,7 @@ namespace Valraria.Model
         {
             // One UTC-flagged context is shared by both date-time fields, so both are read and
             // written as UTC in the database.
-            var dateTimeContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var dateTimeContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
             // The key field wraps raw keys as ProcessStageSetupKey; the next field links to the
             // parent process setup as ProcessSetupKey.

@@ -39,7 +39,7 @@ namespace Valraria.Model
             // codes use the access context's own date handling.
             if (this.Code.FID.Contains("."))
             {
-                localDateContext = new DatabaseDateTimeContext(this.AContext.DateTimeContext)
+                localDateContext = new DelegatingDateTimeContext(this.AContext.DateTimeContext)
                 {
                     IsDatabaseUtc = true,
                 };
@@ -111,7 +111,7 @@ namespace Valraria.Model
         /// Security status here only reflects whether the field is assignable; the parent status is
         /// ignored.
         /// </summary>
-        internal override ISecStatus CreateSecStatus(SecStatusSchema proto, MxFieldSchema fieldSchema, ISecStatus parentSecStatus)
+        internal override ISecStatus CreatePropertySecStatus(SecStatusSchema proto, MxFieldSchema fieldSchema, ISecStatus parentSecStatus)
         {
             var status = proto.CreateObject<SecStatus2LvlField>();
             status.Update(fieldSchema.Assignable);
@@ -139,7 +139,7 @@ namespace Valraria.Model
                 case RecurringFrequency.Daily:
                     // The daily generator reads only the skip-weekend flag; the every and
                     // previous-workday fields are not used for this frequency.
-                    return new DailyGenerator(o.Property<DateTimeField>("F7077").Value, o.Property<DateTimeField>("F7082").Value, o.Property<BooleanValue>("F7118").Value);
+                    return new DailyGenerator(o.Property<DateTimeField>("F7077").Value, o.Property<DateTimeField>("F7082").Value, o.Property<BooleanFieldValue>("F7118").Value);
                 case RecurringFrequency.Weekly:
                     // For weekly, the occurrence field is the step in weeks and the every field is
                     // cast to DayOfWeek, so it must hold 0 (Sunday) to 6 (Saturday).

@@ -67,7 +67,7 @@ namespace Valraria.Model
         {
             // One context is shared by every date field below, so they all read database values as
             // UTC.
-            DatabaseDateTimeContext dtCtx = new DatabaseDateTimeContext( AContext.DateTimeContext );
+            DelegatingDateTimeContext dtCtx = new DelegatingDateTimeContext( AContext.DateTimeContext );
             dtCtx.IsDatabaseUtc = true; // Task date values from the database are UTC
 
             // Integer key field whose keys are created as TaskKey.
@@ -108,7 +108,7 @@ namespace Valraria.Model
         /// Always builds a two-level security status whose state follows whether the inherited
         /// field is assignable.
         /// </summary>
-        internal override ISecStatus CreateSecStatus( SecStatusSchema schema, MxFieldSchema inherited, ISecStatus other )
+        internal override ISecStatus CreatePropertySecStatus( SecStatusSchema schema, MxFieldSchema inherited, ISecStatus other )
         {
             SecStatus2LvlField ss = schema.CreateObject<SecStatus2LvlField>();
             ss.Update( inherited.Assignable );

@@ -57,7 +57,7 @@ namespace Valraria.Model
 		protected override void AddProperty(string propertyName, bool includeLabels)
 		{
             // Stored date-times are treated as UTC in the database.
-            var dateTimeContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var dateTimeContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
 
             // The id field builds WidgetConfigKey objects and can be sorted.
             Add(new FieldCode(Code, FieldName.Id), c => new MxInt32KeySchema("Widget", AContext, c, cc => new WidgetConfigKey(cc)) { Sortable = true }, propertyName);

@@ -200,7 +200,7 @@ namespace Valraria.Model
             // One context is shared by every date field built below; it marks stored times as UTC,
             // so the two date fields convert on the way to and from the database instead of using
             // the plain context.
-            var dtContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var dtContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
             Add(new FieldCode(Code, StringTable.GetString(16533)), fc => new KeySchema(StringTable.GetString(56669), AContext, fc, c => new ProductSetupKey(c)), propertyName);
             Add(new FieldCode(Code, StringTable.GetString(56642)), fc => new StringSchema(AContext, fc), propertyName);
             Add(new FieldCode(Code, StringTable.GetString(17891)), fc => new StringSchema(AContext, fc), propertyName);
@@ -256,7 +256,7 @@ namespace Valraria.Model
 
         protected override void AddProperty(string propertyName, bool includeLabels)
         {
-            var dtContext = new DatabaseDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
+            var dtContext = new DelegatingDateTimeContext(AContext.DateTimeContext) { IsDatabaseUtc = true };
             Add(new FieldCode(Code, StringTable.GetString(16533)), fc => new KeySchema(StringTable.GetString(56698), AContext, fc, c => new ProductKey(c)), propertyName);
             // A product embeds a full ProductSetupSchema as a nested field. The lambda runs per
             // field code, so each product schema builds its own setup schema, and its Queryable

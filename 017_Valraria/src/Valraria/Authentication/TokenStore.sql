@@ -34,3 +34,8 @@ CREATE TABLE ValrariaIdentityProviders (
     Status int NOT NULL,
     LoginUrl nvarchar(512) NULL,
     PRIMARY KEY (DatabaseName, Id));
+CREATE TABLE ValrariaOAuthClients (
+    client_id nvarchar(64) NOT NULL PRIMARY KEY,
+    client_secret nvarchar(128) NOT NULL,
+    redirect_uri nvarchar(512) NULL,
+    valraria_description nvarchar(256) NULL);

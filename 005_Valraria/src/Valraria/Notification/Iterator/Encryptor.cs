@@ -4,7 +4,7 @@ namespace Valraria.Notification.Iterator
 {
     class Encryptor
     {
-        private static String CodeKey = "<ENCRYPTION_KEY>";
+        private static String CodeKey = System.Configuration.ConfigurationManager.AppSettings["ENCRYPTION_KEY"] ?? "";
 
         public static String Decrypt(string DataIn)
         {

@@ -9,7 +9,7 @@ namespace Valraria.Notification.Iterator
     {
         // for legacy on premise clients
         private const string DEFAULT_TOKEN_USER_ID = "MATOKEN";
-        private const string DEFAULT_TOKEN_PASSWORD = "<TOKEN_DB_PASSWORD>";
+        private static readonly string DEFAULT_TOKEN_PASSWORD = System.Configuration.ConfigurationManager.AppSettings["TOKEN_DB_PASSWORD"] ?? "";
 
         private Iterator m_Iterator;
         private List<Workspace> m_job;

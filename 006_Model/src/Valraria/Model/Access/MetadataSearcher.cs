@@ -294,6 +294,8 @@ internal class MetadataSearch : MxDisposable, IMetadataSearcher
     }
 }
 
+// Left out of the build: an older copy of ISearcher<T>/IMetadataSearcher; SearcherInterfaces.cs and Interfaces.cs hold the ones the searchers implement.
+#if LEFT_OUT_DUPLICATE
 namespace Valraria.Model.Access
 {
     /// <summary>
@@ -314,3 +316,4 @@ namespace Valraria.Model.Access
     /// </summary>
     internal interface IMetadataSearcher : ISearcher<IMetadataObject>, IAccess { }
 }
+#endif

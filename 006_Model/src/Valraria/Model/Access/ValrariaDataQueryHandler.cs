@@ -576,7 +576,7 @@ namespace Valraria.Model.Access
                     var items = new List<string>();
                     foreach (IBooleanValue value in o.Items)
                     {
-                        if (((BooleanValue)value).Value)
+                        if (((BooleanFieldValue)value).Value)
                             items.Add(o.Schema.True.Key);
                         else
                             items.Add(o.Schema.False.Key);
@@ -814,7 +814,7 @@ namespace Valraria.Model.Access
                 // silently skipped.
                 string typeName = item.GetType().Name;
                 if (typeName == StringTableLoader.GetString(45776))
-                    ops.Add(Build(new BooleanClause(op, ((BooleanValue)item).Schema, (IBooleanValue)item)));
+                    ops.Add(Build(new BooleanClause(op, ((BooleanFieldValue)item).Schema, (IBooleanValue)item)));
                 else if (typeName == StringTableLoader.GetString(60659))
                     ops.Add(Build(new DateTimeClause(op, ((DateTimeField)item).Schema, (IDateTimeValue)item)));
                 else if (typeName == StringTableLoader.GetString(60740))
@@ -877,8 +877,8 @@ namespace Valraria.Model.Access
                 string typeName = item0.GetType().Name;
                 if (typeName == StringTableLoader.GetString(45776))
                     ops.Add(
-                        Build(new BooleanClause(op, ((BooleanValue)item0).Schema,
-                            (IEnumerable<IBooleanValue>)items.ConvertAll(c => (BooleanValue)c[key]))));
+                        Build(new BooleanClause(op, ((BooleanFieldValue)item0).Schema,
+                            (IEnumerable<IBooleanValue>)items.ConvertAll(c => (BooleanFieldValue)c[key]))));
                 else if (typeName == StringTableLoader.GetString(60659))
                     ops.Add(Build(new DateTimeClause(op, ((DateTimeField)item0).Schema,
                         (IEnumerable<IDateTimeValue>)items.ConvertAll(c => (DateTimeField)c[key]), false, false)));

@@ -37,7 +37,7 @@ namespace Valraria.Model.Query
         public BooleanClause(string op, BooleanSchema sch, bool value) : base(op, sch.Code)
         {
             this.Schema = sch;
-            BooleanValue val = this.Schema.CreateObject<BooleanValue>();
+            BooleanFieldValue val = this.Schema.CreateObject<BooleanFieldValue>();
             val.Value = value;
             this.SetValue(val);
         }
@@ -87,7 +87,7 @@ namespace Valraria.Model.Query
             XDocument doc = XmlSchema.StringToXml(xml);
             // Any nonzero number reads as true, e.g. "2" gives true; text that is not a number
             // makes Convert throw FormatException.
-            this.items = doc.Descendants("V").Select(e => { BooleanValue item = this.Schema.CreateObject<BooleanValue>(); if (!e.IsEmpty) item.Value = Convert.ToInt32(e.Value) == 0 ? false : true; return item; }).ToList<IBooleanValue>();
+            this.items = doc.Descendants("V").Select(e => { BooleanFieldValue item = this.Schema.CreateObject<BooleanFieldValue>(); if (!e.IsEmpty) item.Value = Convert.ToInt32(e.Value) == 0 ? false : true; return item; }).ToList<IBooleanValue>();
 
         }
 

@@ -33,11 +33,11 @@ namespace Valraria.Model.Query {
         if (HasValues) {
           // Each phone is shown as Type;CountryCode;AreaCode;Number, and a part without a value is
           // left blank, so a phone with only a number shows as ";;;5551234".
-          var s = (LowerItem != null && LowerItem.HasValue) ? string.Format("{0};{1};{2};{3}", (LowerItem.Property<BooleanValue>("Type").HasValue ? LowerItem.Property<BooleanValue>("Type").Value.ToString() : ""),
+          var s = (LowerItem != null && LowerItem.HasValue) ? string.Format("{0};{1};{2};{3}", (LowerItem.Property<BooleanFieldValue>("Type").HasValue ? LowerItem.Property<BooleanFieldValue>("Type").Value.ToString() : ""),
                                                                                                (LowerItem.Property<StringValue>("CountryCode").HasValue ? LowerItem.Property<StringValue>("CountryCode").Value.ToString() : ""),
                                                                                                (LowerItem.Property<StringValue>("AreaCode").HasValue ? LowerItem.Property<StringValue>("AreaCode").Value.ToString() : ""),
                                                                                                (LowerItem.Property<StringValue>("Number").HasValue ? LowerItem.Property<StringValue>("Number").Value.ToString() : "")) : "";
-          var e = (UpperItem != null && UpperItem.HasValue) ? string.Format("{0};{1};{2};{3}", (UpperItem.Property<BooleanValue>("Type").HasValue ? UpperItem.Property<BooleanValue>("Type").Value.ToString() : ""),
+          var e = (UpperItem != null && UpperItem.HasValue) ? string.Format("{0};{1};{2};{3}", (UpperItem.Property<BooleanFieldValue>("Type").HasValue ? UpperItem.Property<BooleanFieldValue>("Type").Value.ToString() : ""),
                                                                                                (UpperItem.Property<StringValue>("CountryCode").HasValue ? UpperItem.Property<StringValue>("CountryCode").Value.ToString() : ""),
                                                                                                (UpperItem.Property<StringValue>("AreaCode").HasValue ? UpperItem.Property<StringValue>("AreaCode").Value.ToString() : ""),
                                                                                                (UpperItem.Property<StringValue>("Number").HasValue ? UpperItem.Property<StringValue>("Number").Value.ToString() : "")) : "";
@@ -48,7 +48,7 @@ namespace Valraria.Model.Query {
         } else {
           // Single-value form uses only LowerItem; the same four parts are joined by ';' without
           // string.Format.
-          var v = (LowerItem != null && LowerItem.HasValue) ? (LowerItem.Property<BooleanValue>("Type").HasValue ? LowerItem.Property<BooleanValue>("Type").Value.ToString() : "") + ";" +
+          var v = (LowerItem != null && LowerItem.HasValue) ? (LowerItem.Property<BooleanFieldValue>("Type").HasValue ? LowerItem.Property<BooleanFieldValue>("Type").Value.ToString() : "") + ";" +
                                        (LowerItem.Property<StringValue>("CountryCode").HasValue ? LowerItem.Property<StringValue>("CountryCode").Value.ToString() : "") + ";" +
                                        (LowerItem.Property<StringValue>("AreaCode").HasValue ? LowerItem.Property<StringValue>("AreaCode").Value.ToString() : "") + ";" +
                                        (LowerItem.Property<StringValue>("Number").HasValue ? LowerItem.Property<StringValue>("Number").Value.ToString() : "") : "";
