@@ -396,7 +396,7 @@ namespace Campaigns
 					bResult = ((IMaHost)maHost).UpdateCampaignStatistics(sToken, nPrmProgId, nPrmActId, sPrmCliId, nPrmContNum, nPrmRequest, nPrmURLIndex, ref sReturn);
 					sRedirectURL = (string)sReturn;
 				}
-				Marshal.ReleaseComObject(maHost);			
+				if (Marshal.IsComObject(maHost)) Marshal.ReleaseComObject(maHost);			
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
@@ -450,7 +450,7 @@ namespace Campaigns
 				NameTxt.Text = (string)name;
 				EmailTxt.Text = sPrmEmailAddress + (emailAddresDes != "" ? emailAddresDes : "");
 
-				Marshal.ReleaseComObject(maHost);	
+				if (Marshal.IsComObject(maHost)) Marshal.ReleaseComObject(maHost);	
 			}
 			catch
 			{
@@ -516,7 +516,7 @@ namespace Campaigns
 			catch 
 			{
 			}
-			Marshal.ReleaseComObject(maHost);
+			if (Marshal.IsComObject(maHost)) Marshal.ReleaseComObject(maHost);
 			return success;
 		}
 

@@ -48,7 +48,7 @@ namespace Valraria.Notification.Iterator.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(dir, "registry"));
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey("Software\\Valraria Software\\Valraria\\Modules\\NOTIFY"))
             {
-                key.SetValue("Log Path", Path.Combine(dir, "logs"));
+                key.SetValue("Log Path", Directory.CreateDirectory(Path.Combine(dir, "logs")).FullName);
                 key.SetValue("Log Level", 3);
                 key.SetValue("Purge", 0);
             }
@@ -59,7 +59,7 @@ namespace Valraria.Notification.Iterator.Tests
             for (int i = 0; i < 60 && !log.Contains("Unable to log in"); i++)
             {
                 Thread.Sleep(1000);
-                string file = Directory.GetFiles(dir).FirstOrDefault(f => f.Contains("NOTIFY_"));
+                string file = Directory.GetFiles(dir, "*", SearchOption.AllDirectories).FirstOrDefault(f => f.Contains("NOTIFY_"));
                 log = file == null ? "" : File.ReadAllText(file);
             }
             host.Halt();

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Campaigns.Global" Language="C#" %>
