@@ -9,8 +9,9 @@
 //   EmailTypes         Email_Type, Name, Description: the e-mail types an address may subscribe to
 //   EmailProfileTbl    Email_Address, Email_Type, Enroll_Date: one row per type an address is subscribed to
 //   Operations         Stamp, Login: the operations begun with OperationStart and not yet ended
-// Every call needs a login string that AddLogin registered, as CreateObject does. Init takes the caller's settings as
-// they are: this stand-in holds no licence data, checks no key and makes none.
+// Every call needs a login string that AddLogin registered, as CreateObject does. Init checks the product's access
+// (licence) key: this stand-in holds no licence and makes no key, so it refuses every key but the one a test's own
+// call hands it through AcceptAccessKey.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,8 +33,20 @@ namespace BridaTix.Server
             logins = server.logins;
         }
 
+        private static string acceptedAccessKey;
+
+        /// <summary>For tests only: the access key Init accepts from now on (null: none).</summary>
+        public static void AcceptAccessKey(string key)
+        {
+            acceptedAccessKey = key;
+        }
+
         public void Init(string sAppName, string sAbKey, int nMode, string sProduct, string sAccessKey)
         {
+            if (!string.IsNullOrEmpty(sAccessKey) && sAccessKey != acceptedAccessKey)
+            {
+                throw new COMException("The access key of " + sProduct + " is not licensed.", unchecked((int)0x80040112));
+            }
         }
 
         private void CheckLogin(string sLoginStr)

@@ -56,8 +56,10 @@ namespace Campaigns.Tests
         /// <summary>The page with the controls its markup declares, run by ASP.NET's own ProcessRequest for one request.</summary>
         private class Page : Redirect
         {
-            public Page(string query, bool signedIn = true)
+            public Page(string query, bool signedIn = true, bool licensed = true)
             {
+                // The server refuses the page's access key unless the test hands it over (no licence is kept here).
+                BridaTix.Server.MaHost.AcceptAccessKey(licensed ? "MAHOST_LICENSE_KEY_PLACEHOLDER" : null);
                 Http = new HttpContext(new Request(AppDomain.CurrentDomain.BaseDirectory, query));
                 foreach (FieldInfo field in typeof(Redirect).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
                 {
@@ -197,6 +199,15 @@ namespace Campaigns.Tests
 
             Assert.Null(page.RedirectedTo);
             Assert.Null(Column("CampaignAccStatus", "OpenedEmail", r => "NOSESSION".Equals(r["ClientID"])));
+        }
+
+        [Fact]
+        public void WithoutALicensedAccessKeyTheServerRefusesAndThePageRecordsNothing()
+        {
+            Page page = new Page("Request=open&AB=DemoAB&ProgId=1&ActId=2&CliId=NOLICENCE&ContNum=0", licensed: false);
+
+            Assert.Null(page.RedirectedTo);
+            Assert.Null(Column("CampaignAccStatus", "OpenedEmail", r => "NOLICENCE".Equals(r["ClientID"])));
         }
 
         [Fact]
