@@ -1,0 +1,302 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Office.Core;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace BrivoRia.Tests
+{
+    /// <summary>One test a job, each through Connect and its ribbon buttons as Outlook drives them.</summary>
+    public class JobTests
+    {
+        [Fact]
+        public void Startup_RibbonTakesServerStringsAndFollowsTheSelection()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Crm.CustomStrings["TOOLBAR_BUTTON_SAVE_TO_AB"] = "File in the CRM";
+                Outlook.MailItem mail = addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Quote");
+                addIn.Start();
+                Assert.Equal("File in the CRM", (string)addIn.Ribbon.Find("Save2ABEntry").Attribute("label"));
+                Assert.False(addIn.Ribbon.IsEnabled("Save2ABEntry"));
+
+                addIn.Outlook.ActiveExplorer().Select(mail);
+
+                Assert.True(addIn.Ribbon.IsEnabled("Save2ABEntry"));
+                Assert.Contains("Save2ABEntry", addIn.Ribbon.Invalidated);
+            }
+        }
+
+        [Fact]
+        public void SaveEmailToContact_StoresTheMailAsDocumentOfTheSender()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Quote"));
+                addIn.Start();
+
+                addIn.Click("Save2ABEntry");
+
+                string ann = addIn.Crm.Entries.Single(e => e.FirstName == "Ann").Key;
+                Assert.Equal("Quote", addIn.Crm.Documents.Single(d => d.Keys.Contains(ann)).Subject);
+            }
+        }
+
+        [Fact]
+        public void SaveAndTrack_ThenTheSentReplyIsSavedInTheBackground_UntilTrackingStops()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                Outlook.MailItem mail = addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Order 42");
+                addIn.Outlook.ActiveExplorer().Select(mail);
+                addIn.Start();
+                addIn.Click("SaveAndTrack");
+                Assert.NotEmpty(addIn.Crm.TrackRules);
+
+                Outlook.MailItem reply = (Outlook.MailItem)addIn.Outlook.CreateItem(Outlook.OlItemType.olMailItem);
+                reply.Subject = "Order 42";
+                reply.Body = "Confirmed.";
+                reply.To = "Ann Smith <ann.smith@example.com>";
+                reply.Send();
+                addIn.Run(() => new EmailAutoSave(addIn.Outlook).Run());
+                Assert.Equal(2, addIn.Crm.Documents.Count(d => d.Subject == "Order 42"));
+
+                addIn.Outlook.ActiveExplorer().Select(mail);
+                addIn.Click("StopTracking");
+                Assert.Empty(addIn.Crm.TrackRules);
+            }
+        }
+
+        [Fact]
+        public void CreateContact_FromAnUnknownSender()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Carl Berg", "carl@berg.example", "Hello"));
+                addIn.Start();
+
+                addIn.Click("CreateContact");
+
+                Assert.Contains(addIn.Crm.Entries, e => e.LastName == "Berg" && e.Emails.Contains("carl@berg.example"));
+            }
+        }
+
+        [Fact]
+        public void CreateLead_FromTheSender()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Dora Lind", "dora@lind.example", "Interested"));
+                addIn.Start();
+
+                addIn.Click("CreateLead");
+
+                Assert.Contains(addIn.Crm.Leads, l => l.Email == "dora@lind.example");
+            }
+        }
+
+        [Fact]
+        public void CreateTask_ForTheRelatedEntry()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Call me"));
+                addIn.Start();
+
+                addIn.Click("CreateTask");
+
+                Assert.Contains(addIn.Crm.Tasks, t => t.Activities == "Call me");
+            }
+        }
+
+        [Fact]
+        public void CreateCase_ForTheRelatedEntry()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "It is broken"));
+                addIn.Start();
+
+                addIn.Click("CreateCase");
+
+                Assert.Contains(addIn.Crm.Cases, c => c.Subject == "It is broken");
+            }
+        }
+
+        [Fact]
+        public void SaveEmailToOpportunity_OfTheSendersCompany()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Licences"));
+                addIn.Start();
+                string opp = addIn.Crm.Opportunities.Single().Key;
+                // The user ticks the opportunity in the dialog's page (its script calls SwapOppEnabledFlag).
+                addIn.Answer = form => { (form as SaveEmail2OppDlg)?.SwapOppEnabledFlag(opp); return false; };
+
+                addIn.Click("Save2Opportunity");
+
+                Assert.Contains(addIn.Crm.Documents, d => d.Keys.Contains(opp) && d.Subject == "Licences");
+            }
+        }
+
+        [Fact]
+        public void SaveEmailToCase_OfTheSendersCompany()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Still broken"));
+                addIn.Start();
+                string cs = addIn.Crm.Cases.Single().Key;
+                // The user ticks the case in the dialog's page (its script calls SwapOppEnabledFlag).
+                addIn.Answer = form => { (form as SaveEmail2CSCaseDlg)?.SwapOppEnabledFlag(cs); return false; };
+
+                addIn.Click("Save2CSCase");
+
+                Assert.Contains(addIn.Crm.Documents, d => d.Keys.Contains(cs) && d.Subject == "Still broken");
+            }
+        }
+
+        [Fact]
+        public void SaveEmailToLead_CreatesTheLeadAndStoresTheMail()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Eve Nord", "eve@nord.example", "Prices"));
+                addIn.Start();
+
+                addIn.Click("Save2Lead");
+
+                string lead = addIn.Crm.Leads.Single(l => l.Email == "eve@nord.example").Key;
+                Assert.Contains(addIn.Crm.Documents, d => d.Keys.Contains(lead));
+            }
+        }
+
+        [Fact]
+        public void SendAndSave_SendsTheMailAndStoresIt()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Start();
+                Outlook.MailItem mail = (Outlook.MailItem)addIn.Outlook.CreateItem(Outlook.OlItemType.olMailItem);
+                mail.Subject = "Offer";
+                mail.Body = "Our offer.";
+                mail.To = "Ann Smith <ann.smith@example.com>";
+                Outlook.Inspector window = addIn.Outlook.Display(mail);
+                RibbonHost compose = null;
+                addIn.Run(() => compose = new RibbonHost(addIn.Connect, "Microsoft.Outlook.Mail.Compose", window));
+
+                addIn.Run(() => compose.Click("SendAndSave2ABEntry"));
+
+                Assert.True(mail.Sent);
+                Assert.Contains(addIn.Crm.Documents, d => d.Subject == "Offer");
+            }
+        }
+
+        [Fact]
+        public void ViewTracking_ListsTheEntriesTrackedByEmail()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Hi"));
+                addIn.Start();
+                addIn.Click("SaveTrackByEmail");
+
+                addIn.Click("ViewTracking");
+
+                Assert.Contains(addIn.Dialogs, d => d.Contains("ann.smith@example.com"));
+            }
+        }
+
+        [Fact]
+        public void Sync_BringsTheCrmTasksIntoOutlook()
+        {
+            using (AddIn addIn = new AddIn(enableSync: true))
+            {
+                addIn.Crm.Tasks.Add(new ValrariaWebServer.CrmTask { Key = "TK900", Activities = "Prepare demo",
+                    DateTime = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd 10:00:00"), AssignTo = addIn.Crm.Users[0].Key });
+                addIn.Start();
+
+                addIn.Click("Sync");
+
+                Outlook.MAPIFolder tasks = addIn.Outlook.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderTasks);
+                Assert.Contains(tasks.Items.Cast<Outlook.TaskItem>(), t => t.Subject == "Prepare demo");
+            }
+        }
+
+        [Fact]
+        public void Options_StoresWhatTheUserChanges()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Start();
+                addIn.Answer = form =>
+                {
+                    if (form is OptionsDlg)
+                        ((CheckBox)form.Controls.Find("checkBoxConfirmSending", true)[0]).Checked = true;
+                    return false;
+                };
+
+                addIn.Click("Options");
+
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Valraria Software\Valraria\Modules\BrivoRia"))
+                    Assert.Equal(1, key.GetValue("OptionConfirmSending"));
+            }
+        }
+
+        [Fact]
+        public void SetupWizard_OnFirstStart_LogsInAndKeepsTheSettings()
+        {
+            using (AddIn addIn = new AddIn(setUp: false))
+            {
+                int steps = 0;
+                addIn.Answer = form =>
+                {
+                    if (!(form is OptionsWizard))
+                        return false;
+                    // The user enters the server, the address book, the user id and password, then goes on.
+                    Func<string, Control> find = name => form.Controls.Find(name, true)[0];
+                    if (find("textBoxWebAccessURL").Visible)
+                    {
+                        find("textBoxWebAccessURL").Text = addIn.Url;
+                        ((CheckBox)find("checkBoxConfirmDefaultCreds")).Checked = true;
+                    }
+                    find("textBoxUsername").Text = "admin";
+                    find("textBoxPassword").Text = "admin";
+                    Button next = (Button)find("buttonNext"), finish = (Button)find("buttonFinish");
+                    (++steps > 20 ? (Button)find("buttonCancel") : finish.Visible && finish.Enabled ? finish : next).PerformClick();
+                    return true;
+                };
+
+                addIn.Start();
+
+                Assert.NotEmpty(addIn.Crm.Tokens);
+                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Valraria Software\Valraria\Modules\BrivoRia"))
+                {
+                    Assert.Equal(addIn.Url, key.GetValue("OptionBaseURL"));
+                    Assert.Equal("admin", key.GetValue("OptionUserID"));
+                }
+            }
+        }
+
+        [Fact]
+        public void Outlook2003_ToolbarButtonFollowsTheSelectionAndSavesTheMail()
+        {
+            using (AddIn addIn = new AddIn(outlookVersion: "11.0.0.8312"))
+            {
+                Outlook.MailItem mail = addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Old Outlook");
+                addIn.Start();
+                CommandBar bar = addIn.Outlook.ActiveExplorer().CommandBars[Utilities.BarName_Valraria];
+                CommandBarButtonClass save = bar.Controls.OfType<CommandBarButtonClass>().Single(b => b.Tag == BaseButton.ButtonTag_EmailSave);
+                Assert.False(save.Enabled);
+
+                addIn.Outlook.ActiveExplorer().Select(mail);
+                Assert.True(save.Enabled);
+                addIn.Run(() => save.Execute());
+
+                Assert.Contains(addIn.Crm.Documents, d => d.Subject == "Old Outlook");
+            }
+        }
+    }
+}
