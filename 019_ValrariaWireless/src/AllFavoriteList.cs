@@ -214,7 +214,7 @@ namespace Valraria.Wireless
 			// Copies into an ArrayList so the comparer can sort it, then rebuilds a
 			// FavoriteListList in the sorted order.
 			System.Collections.ArrayList fFavoriteListAListList = new System.Collections.ArrayList(fList);
-			fFavoriteListAListList.Sort(new Valraria.Wireless.Comparers.FavoriteListComparer());
+			fFavoriteListAListList.Sort(new RenvaZa.Comparers.FavoriteListComparer());
 
 			FavoriteListList outList = new FavoriteListList();
 			for (int i=0; i<fFavoriteListAListList.Count; i++)

@@ -56,8 +56,8 @@ namespace Valraria.Wireless
 			if (HttpContext.Current.Session[SessionKey] == null)
 			{
 				nameValues = new NameValueCollection();
-				DirectoryEntry obMimeMap = new DirectoryEntry("IIS://LocalHost/MimeMap");
-				PropertyValueCollection aMimeMap = obMimeMap.Properties["MimeMap"];
+				// The IIS metabase's map (IIS://LocalHost/MimeMap), here read from the file the site names.
+				System.Collections.IEnumerable aMimeMap = IISMimeType.ReadMimeMap();
 				foreach (object val in aMimeMap)
 				{
 					IISMimeType mimeType = val as IISMimeType;

@@ -19,14 +19,14 @@ namespace Valraria.Wireless
 		protected System.Web.UI.MobileControls.Label errorText;
 		protected System.Web.UI.MobileControls.Label innererrorText;
 
-		private Administrator.StrResourceMgr m_StrMgr;
+		private RenvaZa.StrResourceMgr m_StrMgr;
 		protected string interfaceStringErrMsg = "";
 		protected string interfaceStringErrSrc = "";
 		protected string interfaceStringChkLog = "";
 
 		private void SetInterfaceStrings()
 		{
-			this.m_StrMgr = ((Administrator.StrResourceMgr)(this.Session["StringResourceManager"]));
+			this.m_StrMgr = ((RenvaZa.StrResourceMgr)(this.Session["StringResourceManager"]));
 			this.interfaceStringErrMsg = this.m_StrMgr.GetString(-1, "MSG_ERR", true);
 			this.interfaceStringErrSrc = this.m_StrMgr.GetString(-1, "GEN_ERR_SOURCE", true);
 			this.interfaceStringChkLog = this.m_StrMgr.GetString(-1, "MSG_CHK_EVENT_LOG", true);

@@ -48,7 +48,7 @@ namespace Valraria.Wireless
 	
 		protected void Session_Start(Object sender, EventArgs e)
 		{
-			Administrator.StrResourceMgr strMgr = new Administrator.StrResourceMgr(Administrator.CustomizationModuleType.WIRELESS, Resources.PortalShared.ResourceManager, Resources.Wireless.ResourceManager, this.Context);
+			RenvaZa.StrResourceMgr strMgr = new RenvaZa.StrResourceMgr(RenvaZa.CustomizationModuleType.Wireless, Resources.PortalShared.ResourceManager, Resources.Wireless.ResourceManager, this.Context);
 			this.Session["StringResourceManager"] = strMgr;
 		}
 

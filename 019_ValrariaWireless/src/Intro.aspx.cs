@@ -23,7 +23,7 @@ namespace Valraria.Wireless
 		protected System.Web.UI.MobileControls.Command btnPWChange;
 		private string LoginString;
 		private string ErrorMessage;
-		private Administrator.StrResourceMgr m_StrMgr;
+		private RenvaZa.StrResourceMgr m_StrMgr;
 		protected string interfaceStringPageCaption = "";
 		protected string interfaceStringLoginTo = "";
 		protected string interfaceStringUserID = "";
@@ -162,7 +162,7 @@ namespace Valraria.Wireless
                     {
                         throw new Data.MxLoginException();
                     }
-                    this.ErrorMessage = Valraria.Wireless.Resources.Wireless.MSG_LOGIN_SUCCESS;
+                    this.ErrorMessage = global::Resources.Wireless.MSG_LOGIN_SUCCESS;
                     this.Login(sAuthentic, sUserId, sPassword);
                 }
 
@@ -438,7 +438,7 @@ namespace Valraria.Wireless
                 this.Session.Add("__cu", user);
                 Portal.Shared.TimeZoneHelper.InitializeTimeZoneHelper(user.Key, da, 0);
 
-                this.m_StrMgr = new Administrator.StrResourceMgr(Administrator.CustomizationModuleType.WIRELESS, Resources.PortalShared.ResourceManager, Resources.Wireless.ResourceManager, this.Context);
+                this.m_StrMgr = new RenvaZa.StrResourceMgr(RenvaZa.CustomizationModuleType.Wireless, Resources.PortalShared.ResourceManager, Resources.Wireless.ResourceManager, this.Context);
                 this.m_StrMgr.InitAddressBookCustomizedStrings(abMaster, this.LoginString);
                 this.Session.Add("StringResourceManager", this.m_StrMgr);
 

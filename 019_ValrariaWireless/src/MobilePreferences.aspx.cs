@@ -29,7 +29,7 @@ namespace Valraria.Wireless
         /// </summary>
         protected string SelectedStartupOption = StartUpOption.OptionValue.Home.ToString();
         
-        private Administrator.StrResourceMgr m_StrMgr;
+        private RenvaZa.StrResourceMgr m_StrMgr;
 
         protected System.Web.UI.HtmlControls.HtmlForm formPreferences;
 
@@ -44,7 +44,7 @@ namespace Valraria.Wireless
             // Get address book master from session
             AbMaster = (Valraria.Data.AddressBookMaster)ValrariaSession.AbMaster;
             // Get StrMgr for localization 
-            m_StrMgr = (Administrator.StrResourceMgr)Session["StringResourceManager"];
+            m_StrMgr = (RenvaZa.StrResourceMgr)Session["StringResourceManager"];
 
             interfaceStringTitle = m_StrMgr.GetString(-1, "GEN_PORTAL_MAXMOBILE", true);
             interfaceStringOk = m_StrMgr.GetString(-1, "GEN_TXT_SAVE", true);

@@ -39,7 +39,7 @@ namespace Valraria.Wireless
         /// </summary>
         protected string initView = "my";
 
-        private Administrator.StrResourceMgr m_StrMgr;
+        private RenvaZa.StrResourceMgr m_StrMgr;
 
         protected System.Web.UI.HtmlControls.HtmlForm formSettings;
         protected void Page_Load(object sender, EventArgs e)
@@ -52,7 +52,7 @@ namespace Valraria.Wireless
             AbMaster = (Valraria.Data.AddressBookMaster)ValrariaSession.AbMaster;
 
             // Get StrMgr for localization 
-            m_StrMgr = (Administrator.StrResourceMgr)Session["StringResourceManager"];
+            m_StrMgr = (RenvaZa.StrResourceMgr)Session["StringResourceManager"];
             interfaceStringMyColView = m_StrMgr.GetString(-1, "GEN_MY_COLUMN_SETUP_VIEW", true);
             interfaceStringAllColView = m_StrMgr.GetString(-1, "GEN_ALL_COLUMN_SETUP_VIEW", true);
             interfaceStringSelectColView = m_StrMgr.GetString(-1, "GEN_SETTINGS_SELECT_COLUMN_SETUP_VIEW", true);
@@ -134,7 +134,7 @@ namespace Valraria.Wireless
             var m_AbMaster = ValrariaSession.AbMaster;
             // get login string
             string strLoginString = (string)Session["loginString"];
-            Administrator.StrResourceMgr m_StrMgr = (Administrator.StrResourceMgr)Session["StringResourceManager"];
+            RenvaZa.StrResourceMgr m_StrMgr = (RenvaZa.StrResourceMgr)Session["StringResourceManager"];
 
             Valraria.Data.User user = Session["__cu"] as Data.User;
             

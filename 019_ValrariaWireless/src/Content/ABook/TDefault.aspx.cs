@@ -378,7 +378,7 @@ namespace Valraria.Wireless.Content.ABook
 
         private FavoriteListList SortFavoriteListList(FavoriteListList fList)
         {
-            Wireless.Comparers.FavoriteListComparer comparer = new Wireless.Comparers.FavoriteListComparer();
+            RenvaZa.Comparers.FavoriteListComparer comparer = new RenvaZa.Comparers.FavoriteListComparer();
             // The typed collections are copied to an ArrayList to sort with the comparer, then
             // copied back into a new typed list.
             ArrayList list = new ArrayList(fList);

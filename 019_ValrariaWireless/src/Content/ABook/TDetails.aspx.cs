@@ -802,7 +802,7 @@ namespace Valraria.Wireless.Content.ABook
             if (keyUdfList.Count > 0)
             {
                 ArrayList keyUdfList1 = new ArrayList(keyUdfList);
-                keyUdfList1.Sort(new Valraria.Wireless.Comparers.UDFComparer());
+                keyUdfList1.Sort(new RenvaZa.Comparers.UDFComparer());
 
                 abDet.DisplayTitle("Key Fields");
                 foreach (UdfDefinition item in keyUdfList1)

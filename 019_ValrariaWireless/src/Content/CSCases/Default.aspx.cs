@@ -16,6 +16,7 @@ using Valraria.Data;
 using Valraria.Web;
 using Valraria.Web.Binding;
 using Valraria.Wireless.Comparers;
+using RenvaZa.Comparers;
 using Valraria.Wireless;
 using Valraria.Wireless.Controls;
 

@@ -1044,7 +1044,7 @@ namespace Valraria.Wireless.Content.Calendar
 
         public ArrayList DisplayEntryInfo(AbEntry currentEntry, UdfDefinitionList udfDefList, AddressBookDetailsOutputAssistant abDet, StrResourceMgr m_StrMgr)
         {
-            switch (Valraria.Data.MaxData.GetEntryTypeString(currentEntry))
+            switch (MaxData.GetEntryTypeString(currentEntry))
             {
                 case "Contact":
                     return DisplayContact(udfDefList, abDet, m_StrMgr);
@@ -1177,8 +1177,8 @@ namespace Valraria.Wireless.Content.Calendar
                     appObj.Completed.Value = changeApptStatusTo;
                     if (appObj.IsAllDay.Value == 1 && changeApptStatusTo == 1)
                     {
-                        DateTime StartTime = DateTime.Parse(Valraria.Data.MaxData.ParseMxDateToDateTime(appObj.DateTime));
-                        DateTime EndTime = DateTime.Parse(Valraria.Data.MaxData.ParseMxDateToDateTime(appObj.EndDateTime));
+                        DateTime StartTime = DateTime.Parse(MaxData.ParseMxDateToDateTime(appObj.DateTime));
+                        DateTime EndTime = DateTime.Parse(MaxData.ParseMxDateToDateTime(appObj.EndDateTime));
 
                         //have to subtract 1 minute so it displays as 23:59. Otherwise stays at 00:00 and jumps to next day.
                         if ((EndTime.Minute >= 59 && EndTime.Second >= 0) || (EndTime.Minute == 0 && EndTime.Second == 0))

@@ -105,7 +105,7 @@ namespace Valraria.Wireless.Content.Calendar
 
         protected const string strTaskEditSessionId = "__MAX_TASK_EDIT_SESSION__";
 
-        private PanelControls pcs;
+        private PanelControls.Task.PanelControls pcs;
 
         private Task CurrentTask;
 
@@ -239,7 +239,7 @@ namespace Valraria.Wireless.Content.Calendar
             catch
             {
             }
-            pcs = new PanelControls();
+            pcs = new PanelControls.Task.PanelControls();
 
             if (NewTaskMode)
                 sTitle = m_StrMgr.GetString(ObjectType.UNDEFINEDOBJECT, "FLD_CAL_NEW_TASK", true); 
@@ -256,7 +256,7 @@ namespace Valraria.Wireless.Content.Calendar
             {
                 if (Session[strTaskEditSessionId] != null)
                 {
-                    pcs = (PanelControls)Session[strTaskEditSessionId];
+                    pcs = (PanelControls.Task.PanelControls)Session[strTaskEditSessionId];
                     retrieveFromTempSave();
                 }
 

@@ -15,6 +15,7 @@ namespace Valraria.Wireless.Content.Opportunities
     using Valraria.Data;
     using Valraria.Web;
     using Valraria.Wireless.Comparers;
+    using RenvaZa.Comparers;
 
     /// <summary>
     /// Wireless page displaying search settings for opportunity

@@ -14,6 +14,7 @@ using System.ComponentModel.DataAnnotations;
 using Valraria.Wireless.mvc.Classes.SearchField;
 using Valraria.Wireless.Content.ABook;
 using Valraria.Wireless.Comparers;
+using RenvaZa.Comparers;
 
 namespace Valraria.Wireless.mvc.Dialogs
 {

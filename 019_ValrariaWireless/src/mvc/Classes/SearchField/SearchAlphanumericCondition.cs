@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using ActivIO.Url;
 using System.Web;
 using Valraria.Data;
-using Valraria.Wireless.Class;
 
 using Valraria.Wireless.mvc;
-using Valraria.Wireless.mvc.Class;
 using Valraria.Wireless.mvc.Models.Shared;
 using System.Web.Mvc;
 

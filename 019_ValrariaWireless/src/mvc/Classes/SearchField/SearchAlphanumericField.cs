@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ActivIO.Url;
 using System.Collections;
 using System.Web;
 using RenvaZa;
 using Valraria.Data;
-using Valraria.Wireless.Class;
 
 using Valraria.Wireless.mvc;
-using Valraria.Wireless.mvc.Class;
 using Valraria.Wireless.mvc.Models.Shared;
 using System.Web.Mvc;
 

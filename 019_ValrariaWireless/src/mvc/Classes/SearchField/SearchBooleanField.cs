@@ -1,13 +1,10 @@
 using System;
-using ActivIO.Url;
 using System.Collections;
 using System.Web;
 using RenvaZa;
 using Valraria.Data;
-using Valraria.Wireless.Class;
 
 using Valraria.Wireless.mvc;
-using Valraria.Wireless.mvc.Class;
 using Valraria.Wireless.mvc.Models.Shared;
 using System.Web.Mvc;
 

@@ -1,0 +1,24 @@
+<%@ Page Language="C#" Inherits="Valraria.Wireless.Content.Calendar.TDelete" %>
+<!DOCTYPE html>
+<html>
+<head>
+  <meta name="viewport" content="width=device-width, initial-scale=1" />
+  <title><%= interfaceBrowserTitle %></title>
+</head>
+<body>
+  <form id="FormAppDelete" runat="server">
+    <div class="nav">
+      <a href="<%= stringBackUrl %>"><%= interfaceStringBack %></a>
+      <a href="<%= strNavHomeUrl %>"><%= strTabGoTo %></a>
+      <a href="<%= strNavABUrl %>"><%= strInterfaceNavAB %></a>
+      <a href="<%= strNavOppUrl %>"><%= strInterfaceNavOPP %></a>
+      <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
+      <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
+    </div>
+    <input type="checkbox" id="checkboxEmailNotification" runat="server" /><br />
+    <label id="labelcheckboxEmailNotification" runat="server"></label>
+    <a id="app_delete_ok" href="#" runat="server">app_delete_ok</a>
+    <a id="app_delete_cancel" href="#" runat="server">app_delete_cancel</a>
+  </form>
+</body>
+</html>

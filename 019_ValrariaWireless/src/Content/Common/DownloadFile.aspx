@@ -1,0 +1,20 @@
+<%@ Page Language="C#" Inherits="Valraria.Wireless.Content_DownloadFile" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+  <meta name="viewport" content="width=device-width, initial-scale=1" />
+  <title><%= interfaceBrowserTitle %></title>
+</head>
+<body>
+  <form id="form1" runat="server">
+    <div class="nav">
+      <a href="<%= stringBackUrl %>"><%= interfaceStringBack %></a>
+      <a href="<%= strNavHomeUrl %>"><%= strTabGoTo %></a>
+      <a href="<%= strNavABUrl %>"><%= strInterfaceNavAB %></a>
+      <a href="<%= strNavOppUrl %>"><%= strInterfaceNavOPP %></a>
+      <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
+      <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
+    </div>
+  </form>
+</body>
+</html>

@@ -1,0 +1,30 @@
+<%@ Page Language="C#" Inherits="Valraria.Wireless.Content.Opportunities.TDefault" %>
+<!DOCTYPE html>
+<html>
+<head>
+  <meta name="viewport" content="width=device-width, initial-scale=1" />
+  <title><%= interfaceBrowserTitle %></title>
+</head>
+<body>
+  <form id="MainForm" runat="server">
+    <asp:ScriptManager id="PageScriptManager" runat="server" EnablePageMethods="true" />
+    <div class="nav">
+      <a href="<%= stringBackUrl %>"><%= interfaceStringBack %></a>
+      <a href="<%= strNavHomeUrl %>"><%= strTabGoTo %></a>
+      <a href="<%= strNavABUrl %>"><%= strInterfaceNavAB %></a>
+      <a href="<%= strNavOppUrl %>"><%= strInterfaceNavOPP %></a>
+      <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
+      <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
+    </div>
+    <a id="oppSearchBtn" href="#" runat="server">oppSearchBtn</a>
+    <select id="searchProcess" runat="server"></select><br />
+    <input type="text" id="textSearchCmpy" runat="server" /><br />
+    <input type="hidden" id="textSelectSearchStatus" runat="server" />
+    <input type="hidden" id="textSelectSearchBy" runat="server" />
+    <input type="hidden" id="textSelectSearchProcess" runat="server" />
+    <input type="hidden" id="textSelectSearchFor" runat="server" />
+    <% if (ABListList != null) { %><table id="ABListList"><% foreach (object row in ABListList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
+    <% if (CatListList != null) { %><table id="CatListList"><% foreach (object row in CatListList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
+  </form>
+</body>
+</html>

@@ -1,0 +1,22 @@
+<%@ Page Language="C#" Inherits="Valraria.Wireless.Content.Opportunities.TDelete" %>
+<!DOCTYPE html>
+<html>
+<head>
+  <meta name="viewport" content="width=device-width, initial-scale=1" />
+  <title><%= interfaceBrowserTitle %></title>
+</head>
+<body>
+  <form id="FormOppDelete" runat="server">
+    <div class="nav">
+      <a href="<%= stringBackUrl %>"><%= interfaceStringBack %></a>
+      <a href="<%= strNavHomeUrl %>"><%= strTabGoTo %></a>
+      <a href="<%= strNavABUrl %>"><%= strInterfaceNavAB %></a>
+      <a href="<%= strNavOppUrl %>"><%= strInterfaceNavOPP %></a>
+      <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
+      <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
+    </div>
+    <a id="opp_delete_ok" href="#" runat="server">opp_delete_ok</a>
+    <a id="opp_delete_cancel" href="#" runat="server">opp_delete_cancel</a>
+  </form>
+</body>
+</html>
