@@ -3,6 +3,8 @@
 namespace Valraria.Data
 {
 	using System;
+	// The integer-keyed string table this file reads as ResourceManager.GetString(id).
+	using ResourceManager = Valraria.Data.ResourceStringTable;
 	
 
 	[global::System.Serializable]public class AbEntry : MxAbObject
@@ -868,143 +870,143 @@ namespace Valraria.Data
 			del = false;
 
 			String sClientId = ClientId.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Client_Id, sClientId, ref del))
+			if (FieldPublicEqual(pAccount.Client_Id, sClientId, ref del))
 			{
 				pAccount.Client_Id = ClientId.m_sValue;
 			}
 
-			if (MxStringFormatter.NotEquals(pAccount.Contact_Number, ContactNumber.m_iValue, ref del))
+			if (FieldPublicEqual(pAccount.Contact_Number, ContactNumber.m_iValue, ref del))
 			{
 				int iContactNumber = ContactNumber.m_iValue;
 				pAccount.Contact_Number = iContactNumber;
 			}
 
 			String sPhone1 = Phone1.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_1, sPhone1, ref del))
+			if (FieldPublicEqual(pAccount.Phone_1, sPhone1, ref del))
 			{
 				pAccount.Phone_1 = Phone1.m_sValue;
 			}
 
 			String sPhone2 = Phone2.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_2, sPhone2, ref del))
+			if (FieldPublicEqual(pAccount.Phone_2, sPhone2, ref del))
 			{
 				pAccount.Phone_2 = Phone2.m_sValue;
 			}
 
 			String sPhone3 = Phone3.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_3, sPhone3, ref del))
+			if (FieldPublicEqual(pAccount.Phone_3, sPhone3, ref del))
 			{
 				pAccount.Phone_3 = Phone3.m_sValue;
 			}
 
 			String sPhone4 = Phone4.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_4, sPhone4, ref del))
+			if (FieldPublicEqual(pAccount.Phone_4, sPhone4, ref del))
 			{
 				pAccount.Phone_4 = Phone4.m_sValue;
 			}
 
 			// The reversed phone columns are compared and written from Reverse of the current
 			// phone value. They are kept alongside Phone1 to Phone4 on every save.
-			if (MxStringFormatter.NotEquals(pAccount.Reverse_Phone_1, Reverse(Phone1.m_sValue), ref del))
+			if (FieldPublicEqual(pAccount.Reverse_Phone_1, Reverse(Phone1.m_sValue), ref del))
 			{
 				pAccount.Reverse_Phone_1 = Reverse(Phone1.m_sValue);
 			}
 
-			if (MxStringFormatter.NotEquals(pAccount.Reverse_Phone_2, Reverse(Phone2.m_sValue), ref del))
+			if (FieldPublicEqual(pAccount.Reverse_Phone_2, Reverse(Phone2.m_sValue), ref del))
 			{
 				pAccount.Reverse_Phone_2 = Reverse(Phone2.m_sValue);
 			}
 
-			if (MxStringFormatter.NotEquals(pAccount.Reverse_Phone_3, Reverse(Phone3.m_sValue), ref del))
+			if (FieldPublicEqual(pAccount.Reverse_Phone_3, Reverse(Phone3.m_sValue), ref del))
 			{
 				pAccount.Reverse_Phone_3 = Reverse(Phone3.m_sValue);
 			}
 
-			if (MxStringFormatter.NotEquals(pAccount.Reverse_Phone_4, Reverse(Phone4.m_sValue), ref del))
+			if (FieldPublicEqual(pAccount.Reverse_Phone_4, Reverse(Phone4.m_sValue), ref del))
 			{
 				pAccount.Reverse_Phone_4 = Reverse(Phone4.m_sValue);
 			}
 
 			String sPhone1Extension = Phone1Extension.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_1_Extension, sPhone1Extension, ref del))
+			if (FieldPublicEqual(pAccount.Phone_1_Extension, sPhone1Extension, ref del))
 			{
 				pAccount.Phone_1_Extension = Phone1Extension.m_sValue;
 			}
 
 			String sPhone2Extension = Phone2Extension.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_2_Extension, sPhone2Extension, ref del))
+			if (FieldPublicEqual(pAccount.Phone_2_Extension, sPhone2Extension, ref del))
 			{
 				pAccount.Phone_2_Extension = Phone2Extension.m_sValue;
 			}
 
 			String sPhone3Extension = Phone3Extension.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_3_Extension, sPhone3Extension, ref del))
+			if (FieldPublicEqual(pAccount.Phone_3_Extension, sPhone3Extension, ref del))
 			{
 				pAccount.Phone_3_Extension = Phone3Extension.m_sValue;
 			}
 
 			String sPhone4Extension = Phone4Extension.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_4_Extension, sPhone4Extension, ref del))
+			if (FieldPublicEqual(pAccount.Phone_4_Extension, sPhone4Extension, ref del))
 			{
 				pAccount.Phone_4_Extension = Phone4Extension.m_sValue;
 			}
 
 			String sPhone1Desc = Phone1Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_1_Desc, sPhone1Desc, ref del))
+			if (FieldPublicEqual(pAccount.Phone_1_Desc, sPhone1Desc, ref del))
 			{
 				pAccount.Phone_1_Desc = Phone1Description.m_sValue;
 			}
 
 			String sPhone2Desc = Phone2Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_2_Desc, sPhone2Desc, ref del))
+			if (FieldPublicEqual(pAccount.Phone_2_Desc, sPhone2Desc, ref del))
 			{
 				pAccount.Phone_2_Desc = Phone2Description.m_sValue;
 			}
 
 			String sPhone3Desc = Phone3Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_3_Desc, sPhone3Desc, ref del))
+			if (FieldPublicEqual(pAccount.Phone_3_Desc, sPhone3Desc, ref del))
 			{
 				pAccount.Phone_3_Desc = Phone3Description.m_sValue;
 			}
 
 			String sPhone4Desc = Phone4Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Phone_4_Desc, sPhone4Desc, ref del))
+			if (FieldPublicEqual(pAccount.Phone_4_Desc, sPhone4Desc, ref del))
 			{
 				pAccount.Phone_4_Desc = Phone4Description.m_sValue;
 			}
 			
 			String sEmail1Desc = EmailAddress1Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Email_1_Desc, sEmail1Desc, ref del))
+			if (FieldPublicEqual(pAccount.Email_1_Desc, sEmail1Desc, ref del))
 			{
 				pAccount.Email_1_Desc = EmailAddress1Description.m_sValue;
 			}
 
 			String sEmail2Desc = EmailAddress2Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Email_2_Desc, sEmail2Desc, ref del))
+			if (FieldPublicEqual(pAccount.Email_2_Desc, sEmail2Desc, ref del))
 			{
 				pAccount.Email_2_Desc = EmailAddress2Description.m_sValue;
 			}
 
 			String sEmail3Desc = EmailAddress3Description.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Email_3_Desc, sEmail3Desc, ref del))
+			if (FieldPublicEqual(pAccount.Email_3_Desc, sEmail3Desc, ref del))
 			{
 				pAccount.Email_3_Desc = EmailAddress3Description.m_sValue;
 			}
 			
-			if (MxStringFormatter.NotEquals(pAccount.Lead_Status, LeadStatus.m_iValue, ref del))
+			if (FieldPublicEqual(pAccount.Lead_Status, LeadStatus.m_iValue, ref del))
 			{
 				int iLeadStatus = LeadStatus.m_iValue;
 				pAccount.Lead_Status = iLeadStatus;
 			}
 
 			String sDepartment = Department.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Department, sDepartment, ref del))
+			if (FieldPublicEqual(pAccount.Department, sDepartment, ref del))
 			{
 				pAccount.Department = Department.m_sValue;
 			}
 
 			String sDivision = Division.m_sValue;
-			if (MxStringFormatter.NotEquals(pAccount.Division, sDivision, ref del))
+			if (FieldPublicEqual(pAccount.Division, sDivision, ref del))
 			{
 				pAccount.Division = Division.m_sValue;
 			}
@@ -1014,9 +1016,9 @@ namespace Valraria.Data
 			if (sUserId.Length != 0)
 			{
 				string uid = Valraria.Data.User.GetRealUserId(Owner.m_sValue);
-				if (MxStringFormatter.NotEquals(pAccount.Private, 1, ref del))
+				if (FieldPublicEqual(pAccount.Private, 1, ref del))
 					pAccount.Private = 1;
-				if (MxStringFormatter.NotEquals(pAccount.Owner_Id, uid, ref del))
+				if (FieldPublicEqual(pAccount.Owner_Id, uid, ref del))
 				{
 					pAccount.Owner_Id = uid;
 				}
@@ -1026,14 +1028,14 @@ namespace Valraria.Data
 				if (sUserId.Length != 0)
 				{
 					uid = Valraria.Data.User.GetRealUserId(ReadAccess.m_sValue);
-					if (MxStringFormatter.NotEquals(pAccount.ReadPriv, 1, ref del))
+					if (FieldPublicEqual(pAccount.ReadPriv, 1, ref del))
 						pAccount.ReadPriv = 1;
-					if (MxStringFormatter.NotEquals(pAccount.ReadOnly_Id, uid, ref del))
+					if (FieldPublicEqual(pAccount.ReadOnly_Id, uid, ref del))
 					{
 						pAccount.ReadOnly_Id = uid;
 					}
 				}
-				else if (MxStringFormatter.NotEquals(pAccount.ReadPriv, 0, ref del))
+				else if (FieldPublicEqual(pAccount.ReadPriv, 0, ref del))
 				{
 					pAccount.ReadPriv = 0;
 				}
@@ -1041,9 +1043,9 @@ namespace Valraria.Data
 			}
 			else
 			{
-				if (MxStringFormatter.NotEquals(pAccount.Private, 0, ref del))
+				if (FieldPublicEqual(pAccount.Private, 0, ref del))
 					pAccount.Private = 0;
-				if (MxStringFormatter.NotEquals(pAccount.ReadPriv, 0, ref del))
+				if (FieldPublicEqual(pAccount.ReadPriv, 0, ref del))
 					pAccount.ReadPriv = 0;
 			}
 			// A failure to resolve the account manager is swallowed and stored as an empty
@@ -1057,7 +1059,7 @@ namespace Valraria.Data
 			{
 				sKey2 = "";
 			}
-			if (MxStringFormatter.NotEquals(pAccount.Assigned_To, sKey2, ref del))
+			if (FieldPublicEqual(pAccount.Assigned_To, sKey2, ref del))
 			{
 				pAccount.Assigned_To = sKey2;
 			}
@@ -1071,7 +1073,7 @@ namespace Valraria.Data
 
 			string sKey = EmailAddress1.m_sValue;
 			String val = pAccount.Email1;
-			MxStringFormatter.NotEquals(val, sKey, ref bDirty);
+			FieldPublicEqual(val, sKey, ref bDirty);
 			if (bDirty)
 			{
                 emailAddressIndex |= 1;

@@ -8,7 +8,7 @@ using System.Data;
 using System.Runtime.InteropServices;
 using Valraria;
 using System.Drawing;
-using mx = Valraria.Constants.MxConstants;
+using mx = Valraria.Data.MxConstants;
 using Valraria.Data.Matching;
 
 namespace Valraria.Data

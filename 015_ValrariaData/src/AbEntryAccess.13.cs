@@ -146,7 +146,7 @@ namespace Valraria.Data
 
         syncSession.ExtDbName = ExtDbName;
         syncSession.ExtType = ar.coe( 72727 );
-        syncSession.MaxUserId = this.qm();
+        syncSession.MaxUserId = this.GetLoggedInUserId();
         if ( syncSession.Select( 1 ) )
         {
           sessionId = syncSession.SessionId;
@@ -258,7 +258,7 @@ namespace Valraria.Data
         lookupSucceeded = true;
         client.Last_Modify_Date = dtnow;
 
-        string userId = this.qm();
+        string userId = this.GetLoggedInUserId();
         // The updater is written only when it changes. The Update call still runs and stores the
         // new date either way.
         if ( 0 != userId.CompareTo( client.Updated_By_Id ) )
@@ -292,7 +292,7 @@ namespace Valraria.Data
         lookupSucceeded = true;
         opp.Last_Update_Date = dtnow;
 
-        string userId = this.qm();
+        string userId = this.GetLoggedInUserId();
         if ( 0 != userId.CompareTo( opp.Updated_By_Id ) )
         {
           opp.Updated_By_Id = userId;
@@ -324,7 +324,7 @@ namespace Valraria.Data
         lookupSucceeded = true;
         casee.Last_Modify_Date = dtnow;
 
-        string userId = this.qm();
+        string userId = this.GetLoggedInUserId();
         if ( 0 != userId.CompareTo( casee.Modified_By_Id ) )
         {
           casee.Modified_By_Id = userId;
@@ -356,7 +356,7 @@ namespace Valraria.Data
       {
         doc.Last_Modify_Date = dtnow;
 
-        string userId = this.qm();
+        string userId = this.GetLoggedInUserId();
         if ( 0 != userId.CompareTo( doc.Modified_By_Id ) )
         {
           doc.Modified_By_Id = userId;
@@ -404,7 +404,7 @@ namespace Valraria.Data
             client.Client_Id = accountId;
             client.Contact_Number = (int)accountNumber;
             client.Last_Modify_Date = dtnow;
-            string userId = this.qm();
+            string userId = this.GetLoggedInUserId();
             client.Updated_By_Id = userId;
             client.Update();
             client.Clear();
@@ -423,7 +423,7 @@ namespace Valraria.Data
             opp.Opp_Id = accountId;
             opp.Opp_Number = (int)accountNumber;
             opp.Last_Update_Date = dtnow;
-            string userId = this.qm();
+            string userId = this.GetLoggedInUserId();
             opp.Updated_By_Id = userId;
             opp.Update();
             opp.Clear();
@@ -445,7 +445,7 @@ namespace Valraria.Data
             {
               casee.Last_Modify_Date = dtnow;
 
-              string userId = this.qm();
+              string userId = this.GetLoggedInUserId();
               if ( 0 != userId.CompareTo( casee.Modified_By_Id ) )
               {
                 casee.Modified_By_Id = userId;

@@ -518,7 +518,7 @@ namespace Valraria.Data
 					if (string.Compare(account.Assigned_To, MxMa.USER_NAME_SYSTEM, true) != 0)
 					{
 						if (!string.IsNullOrEmpty(account.Assigned_To))
-							managers.Add(User.ToUserKey(account.Assigned_To));
+							managers.Add(User.GetUserKeyFromId(account.Assigned_To));
 					}
 					else
 					{
@@ -532,7 +532,7 @@ namespace Valraria.Data
 						{
 							do
 							{
-								managers.Add(User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id));
+								managers.Add(User.GetUserKeyFromId(m_MaRowLevelRightsObject.Owner_Id));
 							} while (m_MaRowLevelRightsObject.GetNext());
 							m_MaRowLevelRightsObject.EndSelect();
 						}
@@ -591,9 +591,9 @@ namespace Valraria.Data
 						{
 							do
 							{
-								if (accountManagersList.Contains(User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id)))
+								if (accountManagersList.Contains(User.GetUserKeyFromId(m_MaRowLevelRightsObject.Owner_Id)))
 								{
-									accountManagersList.Remove(User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id));
+									accountManagersList.Remove(User.GetUserKeyFromId(m_MaRowLevelRightsObject.Owner_Id));
 								}
 								else
 								{
@@ -645,7 +645,7 @@ namespace Valraria.Data
 			{
 				// With several managers, the entry must hold the system user key; otherwise it
 				// counts as changed.
-				if (0 != string.Compare(abEntry.AccountManager.m_sValue, User.ToUserKey(MxMa.USER_NAME_SYSTEM)))
+				if (0 != string.Compare(abEntry.AccountManager.m_sValue, User.GetUserKeyFromId(MxMa.USER_NAME_SYSTEM)))
 				{
 					result = true;
 				}

@@ -19,7 +19,7 @@ namespace Valraria.Data
 			BridaTix.IFavorites favoriteObject = m_pMaHost.CreateObject("BridaTix.Favorites", m_sLoginString) as IFavorites;
 			FavoriteListAccess newFavoriteListAccess = new FavoriteListAccess(m_pMaHost, m_sLoginString);
 
-			string userId = ReadCurrentUserId();
+			string userId = GetLoggedInUserId();
 
 			try
 			{
@@ -52,7 +52,7 @@ namespace Valraria.Data
 				newFavoriteList.Initialize(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 				newFavoriteList.Name.Value = "";
-				string currentUserId = User.ConstructKey(ReadCurrentUserId());
+				string currentUserId = User.ConstructKey(GetLoggedInUserId());
 				newFavoriteList.Owner.Value = currentUserId;
 				newFavoriteList.ReadAccess.Value = currentUserId;
 				
@@ -113,7 +113,7 @@ namespace Valraria.Data
 			try
 			{
 				userdata.Clear();
-				userdata.User_Id = ReadCurrentUserId();
+				userdata.User_Id = GetLoggedInUserId();
 				if (userdata.Select(0))
 				{
 					// When the user row is missing, this method returns an empty string. When the
@@ -163,7 +163,7 @@ namespace Valraria.Data
 			sca.IgnoreDeletes = false;
 
 			int relatedTo;
-			string userKey = User.ConstructKey(ReadCurrentUserId());
+			string userKey = User.ConstructKey(GetLoggedInUserId());
 			foreach (SearchCatalog sc in sca.ReadList("", 0))
 				if (sc.Name.m_sValue.ToUpper() == LAST_SEARCH_CATALOG && sc.Owner.m_sValue.ToString() == userKey)
 				{
@@ -218,7 +218,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				
 				m_cfgSettingAccess.IgnoreDeletes = true;
@@ -281,7 +281,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -297,7 +297,7 @@ namespace Valraria.Data
 
 			// Write the new generic config object.
 			defStartupView.ApplicationCode.Value = "";
-			defStartupView.TaskCode.Value = ReadCurrentUserId();
+			defStartupView.TaskCode.Value = GetLoggedInUserId();
 			defStartupView.KeyCode.Value = "com";
 			// The key must carry an integer value. A malformed key throws FormatException here,
 			// outside any catch, and nothing is written.
@@ -353,7 +353,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -411,7 +411,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -425,7 +425,7 @@ namespace Valraria.Data
 
 			// Write the new default search catalog ID object.
 			defStartupView.ApplicationCode.Value = "";
-			defStartupView.TaskCode.Value = ReadCurrentUserId();
+			defStartupView.TaskCode.Value = GetLoggedInUserId();
 			defStartupView.KeyCode.Value = "com";
 			// Value1 takes only the first part of the composite key. For "42," followed by
 			// CONTACT_2, that part is 42, which is the integer stored.
@@ -486,7 +486,7 @@ namespace Valraria.Data
 										//basis within the config settings entity. In other words, this will always
 										//search for the config settings for the user currently logged in who often
 										//isn't the user whose astartup preferences are cached.
-										MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+										MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 										MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -526,7 +526,7 @@ namespace Valraria.Data
 											MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
 											//First, let's ensure that we do indeed have settings for the user we ARE
 											//caching. If this is empty, do not move forward.
-											MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+											MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 											//Finally, we need to check that we actually DO have list default '-' selected
 											//which is the only reason we would need to run any of this code in the first
 											//place. If we are using '-' and there are things cached, do not continue!
@@ -651,7 +651,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -731,7 +731,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -785,7 +785,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 					MxSearchString.MakeAND(
 						MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-						MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+						MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 						MxSearchString.MakeEQ(VERB_KEY, "com")));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 			}
@@ -821,7 +821,7 @@ namespace Valraria.Data
 			try
 			{
 				userdata.Clear();
-				userdata.User_Id = ReadCurrentUserId();
+				userdata.User_Id = GetLoggedInUserId();
 				if (userdata.Select(0))
 				{
 					// This reads Def_Client_List_Id, a different column from the last-session
@@ -859,7 +859,7 @@ namespace Valraria.Data
 			try
 			{
 				userdata.Clear();
-				userdata.User_Id = ReadCurrentUserId();
+				userdata.User_Id = GetLoggedInUserId();
 				if (userdata.Select(0))
 				{
 					int favoriteListKeyValue = int.Parse(new MxKey(favoriteListKey).Value);
@@ -890,7 +890,7 @@ namespace Valraria.Data
 			// Get the current Favorite List key
 			IUsers users = m_pMaHost.CreateObject("BridaTix.Users", m_sLoginString) as IUsers;
 
-			string userId = ReadCurrentUserId();
+			string userId = GetLoggedInUserId();
 
 			try
 			{
@@ -943,7 +943,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, VALUE_KEYCODE_CONFIG_DEF_SCAT_ID_4)));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -994,7 +994,7 @@ namespace Valraria.Data
 				configItems = m_cfgSettingAccess.ReadList(
 										MxSearchString.MakeAND(
 												MxSearchString.MakeEQ(VERB_APPLICATIONCODE, ""),
-												MxSearchString.MakeEQ(VERB_TASKCODE, ReadCurrentUserId()),
+												MxSearchString.MakeEQ(VERB_TASKCODE, GetLoggedInUserId()),
 												MxSearchString.MakeEQ(VERB_KEY, VALUE_KEYCODE_CONFIG_DEF_SCAT_ID_4)));
 				m_cfgSettingAccess.IgnoreDeletes = true;
 
@@ -1008,7 +1008,7 @@ namespace Valraria.Data
 
 			// Write the new generic config object.
 			defSC.ApplicationCode.Value = "";
-			defSC.TaskCode.Value = ReadCurrentUserId();
+			defSC.TaskCode.Value = GetLoggedInUserId();
 			defSC.KeyCode.Value = VALUE_KEYCODE_CONFIG_DEF_SCAT_ID_4;
 
 			int searchCatalogKeyValue = int.Parse(new MxKey(searchCatalogKey).Value1);	//the ID of Val1 minus the data type
@@ -1047,7 +1047,7 @@ namespace Valraria.Data
 		public void ClearDefaultStartupSearchCatalog()
 		{
 			//Get a Valraria ConfigSetting object to hold the Side Views setting.
-			string userKey = ReadCurrentUserId();
+			string userKey = GetLoggedInUserId();
 
 			if (m_cfgSettingAccess == null)
 			{

@@ -356,7 +356,7 @@ namespace Valraria.Data
               // target. taskList stays empty for every plan.
               actionPlan.ParentKey.m_sValue = targetKey;
               actionPlan.ClientKey.m_sValue = targetKey;
-              string sCreator = User.ks(this.qm());
+              string sCreator = User.GetUserKeyFromId(this.GetLoggedInUserId());
               // Schedule creates the copies. appointment2.Key is read only after this point, and
               // the UDF and description copy below depends on it. An exception here or in the
               // reads above is not caught and stops the remaining plans.

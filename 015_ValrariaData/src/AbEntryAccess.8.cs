@@ -227,7 +227,7 @@ namespace Valraria.Data
             string strNewAddressKey = "";
 
             AddressAccess addressAccessLogic = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
-            addressAccessLogic.h_CultureInfo = this.h_CultureInfo;
+            addressAccessLogic.m_oObjectCulture = this.m_oObjectCulture;
 
             AddressList addressList = addressAccessLogic.ReadList(MxSearchString.MakeKEY(fromKey), 0);
 
@@ -422,7 +422,7 @@ namespace Valraria.Data
         public string CopyCSCases(string sourceKey, string targetKey, bool deleteSource, ArrayList options, bool isFromAB, bool isDuplicate)
         {
             CSCaseAccess CSCaseLogic = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
-            CSCaseLogic.h_CultureInfo = this.h_CultureInfo;
+            CSCaseLogic.h_CultureInfo = this.m_oObjectCulture;
             string Sourcekey = MxSearchString.MakeKEY(sourceKey);
             CSCaseList csList = CSCaseLogic.ReadList(Sourcekey, 0);
             string newKey = "";
@@ -490,7 +490,7 @@ namespace Valraria.Data
 
                     //Update the Contact Monitoring User list
                     UserAccess userAccessLogic = new UserAccess(this.m_pMaHost, this.m_sLoginString);
-                    userAccessLogic.h_CultureInfo = this.h_CultureInfo;
+                    userAccessLogic.m_oObjectCulture = this.m_oObjectCulture;
                     UserList monitoringUserList = userAccessLogic.ReadCaseMonitoringUserList(fromKeyCs);
 
                     if (monitoringUserList.Count > 0)
@@ -562,7 +562,7 @@ namespace Valraria.Data
         public string CopyOpportunities(string sourceKey, string targetKey, bool deleteSource, ArrayList options, bool resetStatusToNew, bool isDuplicate)
         {
             OpportunityAccess opportunityLogic = new OpportunityAccess(this.m_pMaHost, this.m_sLoginString);
-            opportunityLogic.h_CultureInfo = this.h_CultureInfo;
+            opportunityLogic.m_oObjectCulture = this.m_oObjectCulture;
             string Sourcekey = MxSearchString.MakeKEY(sourceKey);
             OpportunityList oppList = opportunityLogic.ReadList(Sourcekey, 0);
             string newKey = "";
@@ -588,7 +588,7 @@ namespace Valraria.Data
             }
 
             UserAccess userAccessLogic = new UserAccess(this.m_pMaHost, this.m_sLoginString);
-            userAccessLogic.h_CultureInfo = this.h_CultureInfo;
+            userAccessLogic.m_oObjectCulture = this.m_oObjectCulture;
 
             Opportunity fromKeyOpportunity = new Opportunity();
             foreach (Opportunity opportunity in oppList)

@@ -32,7 +32,7 @@ namespace Valraria.Data
 					// read only on a match.
 					if (0 != String.Compare(m_MaAcctObject.Assigned_To, StringLookup.GetString(25254), true))
 					{
-						entry.AccountManager.m_sValue  = User.ToUserKey(m_MaAcctObject.Assigned_To);
+						entry.AccountManager.m_sValue  = User.GetUserKeyFromId(m_MaAcctObject.Assigned_To);
 						return GetFieldDisplayValue( entry.AccountManager);
 					}
 
@@ -60,7 +60,7 @@ namespace Valraria.Data
 					{
 						do
 						{
-							String owner_id = User.ToUserKey(m_MaRowLevelRightsObject.Owner_Id);
+							String owner_id = User.GetUserKeyFromId(m_MaRowLevelRightsObject.Owner_Id);
 							if(UsersAndGroups.ContainsKey(owner_id))
 							{
 								sharedUserList.Add(UsersAndGroups[owner_id].ToString());
@@ -99,7 +99,7 @@ namespace Valraria.Data
 					StringBuilder sb = new StringBuilder();
 					for(int i=0; i<users.Length; 	i++)
 					{
-						String id = User.ToUserKey(users[i]);
+						String id = User.GetUserKeyFromId(users[i]);
 						if(UsersAndGroups.ContainsKey(id))
 						{
 							if(sb.Length > 0)
@@ -123,7 +123,7 @@ namespace Valraria.Data
 					}
 					else
 					{
-						entry.Owner.m_sValue = User.ToUserKey(m_MaAcctObject.Owner_Id);
+						entry.Owner.m_sValue = User.GetUserKeyFromId(m_MaAcctObject.Owner_Id);
 					}
 				
 					if(null == m_entityRightsAccess)
@@ -168,7 +168,7 @@ namespace Valraria.Data
 					StringBuilder sb = new StringBuilder();
 					for(int i=0; i<users.Length; 	i++)
 					{
-						String id = User.ToUserKey(users[i]);
+						String id = User.GetUserKeyFromId(users[i]);
 						if(UsersAndGroups.ContainsKey(id))
 						{
 							if(sb.Length > 0)
@@ -196,7 +196,7 @@ namespace Valraria.Data
 					}	
 					else
 					{
-						entry.ReadAccess.m_sValue = User.ToUserKey(m_MaAcctObject.ReadOnly_Id);
+						entry.ReadAccess.m_sValue = User.GetUserKeyFromId(m_MaAcctObject.ReadOnly_Id);
 					}
 
             // This test uses account.ReadOnly_Id, not the value set above. Only when it equals
@@ -249,7 +249,7 @@ namespace Valraria.Data
 					StringBuilder sb = new StringBuilder();
 					for(int i=0; i<users.Length; 	i++)
 					{
-						String id = User.ToUserKey(users[i]);
+						String id = User.GetUserKeyFromId(users[i]);
 						if(UsersAndGroups.ContainsKey(id))
 						{
 							if(sb.Length > 0)
@@ -318,7 +318,7 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "Creator")
 			{
-				String creatorId = User.ToUserKey(m_MaAcctObject.Creator_Id);
+				String creatorId = User.GetUserKeyFromId(m_MaAcctObject.Creator_Id);
 				entry.Creator.m_sValue = creatorId;
 				returnString = GetFieldDisplayValue( entry.Creator);
 			}
@@ -421,7 +421,7 @@ namespace Valraria.Data
 			}
 			else if (fieldName == "ModifiedBy")
 			{
-				String updatedById = User.ToUserKey(m_MaAcctObject.Updated_By_Id);
+				String updatedById = User.GetUserKeyFromId(m_MaAcctObject.Updated_By_Id);
 				entry.ModifiedBy.m_sValue = updatedById;
 				returnString = GetFieldDisplayValue( entry.ModifiedBy);
 			}

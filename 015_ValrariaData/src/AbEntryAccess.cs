@@ -621,10 +621,10 @@ namespace Valraria.Data
 
             bool fullAccess = false;
 
-            string loginUserId = this.qm();
+            string loginUserId = this.GetLoggedInUserId();
 
             bool hasReadAccess = false;
-            this.m_entityRightsAccess.CheckUserAccessRights(sAbEntryKey, User.ks(loginUserId), ref fullAccess, ref hasReadAccess);
+            this.m_entityRightsAccess.CheckUserAccessRights(sAbEntryKey, User.GetUserKeyFromId(loginUserId), ref fullAccess, ref hasReadAccess);
 
             return fullAccess;
         }
@@ -638,11 +638,11 @@ namespace Valraria.Data
 
             bool ret = false;
 
-            string loginUserId = this.qm();
+            string loginUserId = this.GetLoggedInUserId();
 
             bool fullAccess = false;
             bool hasReadAccess = false;
-            this.m_entityRightsAccess.CheckUserAccessRights(sAbEntryKey, User.ks(loginUserId), ref fullAccess, ref hasReadAccess);
+            this.m_entityRightsAccess.CheckUserAccessRights(sAbEntryKey, User.GetUserKeyFromId(loginUserId), ref fullAccess, ref hasReadAccess);
 
             // Either full access or read access is enough; full access implies read access here.
             if (fullAccess)
@@ -664,7 +664,7 @@ namespace Valraria.Data
         public string GetAbEntryCustomString(string strID, string OwnerAddressBookKey, string OwnerAddressBookUserId)
         {
             ResourceManager resourceManager = new ResourceManager(Resources.AbEntryCustomStringsBaseName, this.GetType().Assembly);
-            NameValueCollection customStrings = MxAbObject.ji(OwnerAddressBookKey, OwnerAddressBookUserId);
+            NameValueCollection customStrings = MxAbObject.GetCustomizedSharedStrings(OwnerAddressBookKey, OwnerAddressBookUserId);
             string customString;
             // A custom string defined for the owning address book takes precedence over the
             // built-in resource. An id found in neither gives null.

@@ -1101,30 +1101,30 @@ namespace Valraria.Data {
             switch (idx)
             {
                 case 0:
-                    if (MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPAccept"] != null)
+                    if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPAccept"] != null)
                     {
-                        return MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPAccept"];
+                        return MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPAccept"];
                     }
                     return "Accepted";
 
                 case 1:
-                    if (MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPDecline"] != null)
+                    if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPDecline"] != null)
                     {
-                        return MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPDecline"];
+                        return MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPDecline"];
                     }
                     return "Declined";
 
                 case 2:
-                    if (MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPTentative"] != null)
+                    if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPTentative"] != null)
                     {
-                        return MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPTentative"];
+                        return MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPTentative"];
                     }
                     return "Tentative";
 
                 case 3:
-                    if (MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPNewTime"] != null)
+                    if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPNewTime"] != null)
                     {
-                        return MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPNewTime"];
+                        return MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)["RSVPNewTime"];
                     }
                     return "New Time Suggested";
             }
@@ -1286,15 +1286,15 @@ namespace Valraria.Data {
                 // Template times are treated as times of day. An end that is earlier than the
                 // start means the slot crosses midnight, so 1440 minutes (one day) are added.
                 // Example: 23:00 to 01:00 gives -1320 + 1440 = 120 minutes.
-                this.DurationMinutes.m_iValue = MxDateTime.hw(pATable.Start_Time, pATable.End_Time);
+                this.DurationMinutes.m_iValue = MxDateTime.MinutesDifference(pATable.Start_Time, pATable.End_Time);
                 if (this.DurationMinutes.m_iValue < 0)
                 {
                     this.DurationMinutes.m_iValue = this.DurationMinutes.m_iValue + 1440;
                 }
                 this.LeadDateTime.ValueNoCheck = pATable.Alarm_Time;
-                this.LeadMinutes.m_iValue = MxDateTime.hw(pATable.Alarm_Time, pATable.Start_Time);
+                this.LeadMinutes.m_iValue = MxDateTime.MinutesDifference(pATable.Alarm_Time, pATable.Start_Time);
                 this.LeadEmailDateTime.ValueNoCheck = pATable.Email_Time;
-                this.LeadEmailMinutes.m_iValue = MxDateTime.hw(pATable.Email_Time, pATable.Start_Time);
+                this.LeadEmailMinutes.m_iValue = MxDateTime.MinutesDifference(pATable.Email_Time, pATable.Start_Time);
                 this.Priority.m_sValue = pATable.Priority;
                 // Template Flags bits: 1 alarm, 2 email, 4 completed, 8 private, 16 personal, 0x40
                 // repositioned. UpdateActionTemplateRecord(IActionTemplateTbl) writes the same bit
@@ -1308,7 +1308,7 @@ namespace Valraria.Data {
                 this.Rsvp.m_iValue = 0;
                 this.PegboardState.m_iValue = ((pATable.Flags & 0x40) > 0) ? 1 : 0;
                 this.CreationDate.ValueNoCheck = pATable.Create_Date;
-                this.Creator.m_sValue = User.ks(pATable.Creator_Id);
+                this.Creator.m_sValue = User.GetUserKeyFromId(pATable.Creator_Id);
                 this.Type.m_iValue = 0;
                 this.IsRecurring.m_iValue = 0;
                 this.IsGroup.m_iValue = 0;
@@ -1371,7 +1371,7 @@ namespace Valraria.Data {
                 string end_Date = pATable.End_Date;
                 this.EndDateTime.ValueNoCheck = end_Date;
                 this.SnoozeEndDateTime.ValueNoCheck = pATable.Snooze_End_Date;
-                this.DurationMinutes.m_iValue = MxDateTime.hw(this.DateTime.Value, end_Date);
+                this.DurationMinutes.m_iValue = MxDateTime.MinutesDifference(this.DateTime.Value, end_Date);
                 // A missing or non-positive end falls back to a 60-minute duration, and
                 // EndDateTime is recomputed so the two stay consistent.
                 if (this.DurationMinutes.m_iValue <= 0)
@@ -1380,9 +1380,9 @@ namespace Valraria.Data {
                     this.EndDateTime.ValueNoCheck = MxDateTime.hx(this.DateTime.Value, 60);
                 }
                 this.LeadDateTime.ValueNoCheck = pATable.Lead_Date;
-                this.LeadMinutes.m_iValue = MxDateTime.hw(pATable.Lead_Date, this.DateTime.Value);
+                this.LeadMinutes.m_iValue = MxDateTime.MinutesDifference(pATable.Lead_Date, this.DateTime.Value);
                 this.LeadEmailDateTime.ValueNoCheck = pATable.Email_Date;
-                this.LeadEmailMinutes.m_iValue = MxDateTime.hw(pATable.Email_Date, this.DateTime.Value);
+                this.LeadEmailMinutes.m_iValue = MxDateTime.MinutesDifference(pATable.Email_Date, this.DateTime.Value);
                 this.Priority.m_sValue = pATable.Priority;
                 this.Completed.m_iValue = pATable.Completed;
                 this.Alarm.m_iValue = pATable.Alert_Flag;
@@ -1408,8 +1408,8 @@ namespace Valraria.Data {
                 this.RecurringStartDate.ValueNoCheck = pATable.Rec_Start_Date;
                 this.RecurringEndDate.ValueNoCheck = pATable.Rec_End_Date;
                 this.CreationDate.ValueNoCheck = pATable.Create_Date;
-                this.Creator.m_sValue = User.ks(pATable.Creator_Id);
-                this.Organizer.m_sValue = User.ks(pATable.Organizer_Id);
+                this.Creator.m_sValue = User.GetUserKeyFromId(pATable.Creator_Id);
+                this.Organizer.m_sValue = User.GetUserKeyFromId(pATable.Organizer_Id);
                 this.Type.m_iValue = pATable.Type;
                 this.RecurringId.m_iValue = pATable.Recurring_Id;
                 // Recurrence and group status are derived rather than stored. A nonzero
@@ -1608,9 +1608,9 @@ namespace Valraria.Data {
                 {
                     pATable.App_Date = this.DateTime.Value;
                 }
-                if (FieldPublicEqual(pATable.Organizer_Id, User.kt(this.Organizer.m_sValue), ref bDiff))
+                if (FieldPublicEqual(pATable.Organizer_Id, User.GetUserIdFromKey(this.Organizer.m_sValue), ref bDiff))
                 {
-                    pATable.Organizer_Id = User.kt(this.Organizer.m_sValue);
+                    pATable.Organizer_Id = User.GetUserIdFromKey(this.Organizer.m_sValue);
                 }
                 if (0 < this.RecurringStartDate.Value.Length)
                 {
@@ -2477,9 +2477,9 @@ namespace Valraria.Data {
                 {
                     pATable.App_Date = appDate;
                 }
-                if (FieldPublicEqual(pATable.Organizer_Id, User.kt(this.Organizer.m_sValue), ref bDiff))
+                if (FieldPublicEqual(pATable.Organizer_Id, User.GetUserIdFromKey(this.Organizer.m_sValue), ref bDiff))
                 {
-                    pATable.Organizer_Id = User.kt(this.Organizer.m_sValue);
+                    pATable.Organizer_Id = User.GetUserIdFromKey(this.Organizer.m_sValue);
                 }
                 if (0 < this.RecurringStartDate.Value.Length)
                 {
@@ -3127,9 +3127,9 @@ namespace Valraria.Data {
         /// </summary>
         private string GetCustomLabel(string key, string defaultText)
         {
-            if (MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)[key] != null)
+            if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)[key] != null)
             {
-                return MxAbObject.ji(this.m_AddrBookKey, this.m_CustomizationUserId)[key];
+                return MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)[key];
             }
             return defaultText;
         }

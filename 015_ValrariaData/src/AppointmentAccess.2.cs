@@ -49,97 +49,97 @@ namespace Valraria.Data
 
             if (0 < sTempAppointmentId.Length)
             {
-                sx.Clear();
-                sx.Appointment_Id = sTempAppointmentId;
+                m_pAppointments.Clear();
+                m_pAppointments.Appointment_Id = sTempAppointmentId;
                 // For the whole series, the number filter is left out and the recurring value is
                 // matched in its own sub-filter instead; otherwise only this one appointment
                 // number is matched.
                 if (bForAllRecurring)
                 {
-                    sx.SubFilterStart(true,true);
-                    sx.Recurring_Id = 0;
-                    sx.SubFilterEnd();
+                    m_pAppointments.SubFilterStart(true,true);
+                    m_pAppointments.Recurring_Id = 0;
+                    m_pAppointments.SubFilterEnd();
                 }
                 else
                 {
-                    sx.Appointment_Number = iTempAppointmentNumber;
+                    m_pAppointments.Appointment_Number = iTempAppointmentNumber;
                 }
 
                 // Without the owner filter, every attendee's copy of the group appointment
                 // matches.
                 if (!bForAllGroup)
-                    sx.Owner_Id = sTempOwnerId;
+                    m_pAppointments.Owner_Id = sTempOwnerId;
 
-                if (sx.Select(0))
+                if (m_pAppointments.Select(0))
                 {
                     MxKey thisAffecedApptMxKey = new MxKey();
                     thisAffecedApptMxKey.ObjectName = ar.coe(23077);
                     do
                     {
-                        sTempAppointmentId = sx.Appointment_Id;
-                        iTempAppointmentNumber = sx.Appointment_Number;
-                        sTempOwnerId = sx.Owner_Id;
+                        sTempAppointmentId = m_pAppointments.Appointment_Id;
+                        iTempAppointmentNumber = m_pAppointments.Appointment_Number;
+                        sTempOwnerId = m_pAppointments.Owner_Id;
                         // Returned keys use the same "id:number:owner" form that is parsed above,
                         // so they can be passed back to this method.
                         thisAffecedApptMxKey.Value = sTempAppointmentId+":"+Convert.ToString(iTempAppointmentNumber)+":"+sTempOwnerId;
                         co_ReturnKeys.Add(thisAffecedApptMxKey.ToString());
-                    } while(sx.GetNext());
-                    sx.EndSelect();
+                    } while(m_pAppointments.GetNext());
+                    m_pAppointments.EndSelect();
                 }
                 else
                 {
                     // When the first search finds nothing, the same search runs again without the
                     // recurring sub-filter.
-                    sx.Clear();
-                    sx.Appointment_Id = sTempAppointmentId;
+                    m_pAppointments.Clear();
+                    m_pAppointments.Appointment_Id = sTempAppointmentId;
                     if (!bForAllRecurring)
-                        sx.Appointment_Number = iTempAppointmentNumber;
+                        m_pAppointments.Appointment_Number = iTempAppointmentNumber;
                     if (!bForAllGroup)
-                        sx.Owner_Id = sTempOwnerId;
+                        m_pAppointments.Owner_Id = sTempOwnerId;
 
-                    if (sx.Select(0))
+                    if (m_pAppointments.Select(0))
                     {
                         MxKey thisAffecedApptMxKey = new MxKey();
                         thisAffecedApptMxKey.ObjectName = ar.coe(23077);
                         do
                         {
-                            sTempAppointmentId = sx.Appointment_Id;
-                            iTempAppointmentNumber = sx.Appointment_Number;
-                            sTempOwnerId = sx.Owner_Id;
+                            sTempAppointmentId = m_pAppointments.Appointment_Id;
+                            iTempAppointmentNumber = m_pAppointments.Appointment_Number;
+                            sTempOwnerId = m_pAppointments.Owner_Id;
                             thisAffecedApptMxKey.Value = sTempAppointmentId+":"+Convert.ToString(iTempAppointmentNumber)+":"+sTempOwnerId;
                             co_ReturnKeys.Add(thisAffecedApptMxKey.ToString());
-                        } while(sx.GetNext());
-                        sx.EndSelect();
+                        } while(m_pAppointments.GetNext());
+                        m_pAppointments.EndSelect();
                     }
                     else
                     {
                         // The last try drops the owner filter too, so some copy of the appointment
                         // is found even when the owner no longer matches; if this also finds
                         // nothing the list stays empty.
-                        sx.Clear();
-                        sx.Appointment_Id = sTempAppointmentId;
+                        m_pAppointments.Clear();
+                        m_pAppointments.Appointment_Id = sTempAppointmentId;
                         if(!bForAllRecurring)
-                            sx.Appointment_Number = iTempAppointmentNumber;
+                            m_pAppointments.Appointment_Number = iTempAppointmentNumber;
 
-                        if (sx.Select(0))
+                        if (m_pAppointments.Select(0))
                         {
                             MxKey thisAffecedApptMxKey = new MxKey();
                             thisAffecedApptMxKey.ObjectName = ar.coe(23077);
                             do
                             {
-                                sTempAppointmentId = sx.Appointment_Id;
-                                iTempAppointmentNumber = sx.Appointment_Number;
-                                sTempOwnerId = sx.Owner_Id;
+                                sTempAppointmentId = m_pAppointments.Appointment_Id;
+                                iTempAppointmentNumber = m_pAppointments.Appointment_Number;
+                                sTempOwnerId = m_pAppointments.Owner_Id;
                                 thisAffecedApptMxKey.Value = sTempAppointmentId+":"+Convert.ToString(iTempAppointmentNumber)+":"+sTempOwnerId;
                                 co_ReturnKeys.Add(thisAffecedApptMxKey.ToString());
-                            } while(sx.GetNext());
-                            sx.EndSelect();
+                            } while(m_pAppointments.GetNext());
+                            m_pAppointments.EndSelect();
                         }
                     }
                 }
                 // Cleared on every path after a search, so later searches on this object start
                 // with no filters left over.
-                sx.Clear();
+                m_pAppointments.Clear();
             }
 
             return co_ReturnKeys;

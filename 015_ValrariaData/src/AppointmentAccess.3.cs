@@ -17,23 +17,23 @@ namespace Valraria.Data
 		/// </summary>
 		private void UpdateABEntryKeys(Appointment pAppt)
 		{
-			int nLen = sx.Client_Id.Length;
-			if (0 < nLen && 0 == sx.Owner_Type)
+			int nLen = m_pAppointments.Client_Id.Length;
+			if (0 < nLen && 0 == m_pAppointments.Owner_Type)
 			{
 				using (MxKey keyAB = new MxKey())
 				{
 					// The record type picks the object name. "AC", "AS", "SC" and "SS" each map to
 					// a mechanism; any other value, including an empty one, falls through to
 					// OrganizationMechanism.
-					if (0 == sx.Record_Type.CompareTo("AC"))
+					if (0 == m_pAppointments.Record_Type.CompareTo("AC"))
 					{
 						keyAB.ObjectName = "ContactMechanism";
 					}
-					else if (0 == sx.Record_Type.CompareTo("AS"))
+					else if (0 == m_pAppointments.Record_Type.CompareTo("AS"))
 					{
 						keyAB.ObjectName = "StaffMechanism";
 					}
-					else if (0 == sx.Record_Type.CompareTo("SC") || 0 == sx.Record_Type.CompareTo("SS"))
+					else if (0 == m_pAppointments.Record_Type.CompareTo("SC") || 0 == m_pAppointments.Record_Type.CompareTo("SS"))
 					{
 						keyAB.ObjectName = "ChannelMechanism";
 					}
@@ -43,28 +43,28 @@ namespace Valraria.Data
 					}
 					// The key value is the id and the number joined by a caret. For example,
 					// Client_Id "C12" with Contact_Number 3 gives "C12^3".
-					keyAB.Value = sx.Client_Id + "^" + Convert.ToString(sx.Contact_Number);
+					keyAB.Value = m_pAppointments.Client_Id + "^" + Convert.ToString(m_pAppointments.Contact_Number);
 					string sKey = keyAB.ToString();
 					// Names are added only together with a new key, so m_pAbEntryNames stays
 					// index-aligned with m_pAbEntryKeys.
 					if (!pAppt.m_pAbEntryKeys.Contains(sKey))
 					{
 						pAppt.m_pAbEntryKeys.Add(sKey);
-						string sLabel = sx.Name;
-						if (0 < sx.First_Name.Length)
+						string sLabel = m_pAppointments.Name;
+						if (0 < m_pAppointments.First_Name.Length)
 						{
-							sLabel += ", " + sx.First_Name;
+							sLabel += ", " + m_pAppointments.First_Name;
 						}
 						pAppt.m_pAbEntryNames.Add(sLabel);
 					}
 				}	// using (MxKey... 
 			}
-			if (0 < sx.Lead_Id.Length && 0 == sx.Owner_Type)
+			if (0 < m_pAppointments.Lead_Id.Length && 0 == m_pAppointments.Owner_Type)
 			{
 				using (MxKey keyLead = new MxKey())
 				{
 					keyLead.ObjectName = "ApLeadJoin";
-					keyLead.Value = sx.Lead_Id + "^" + Convert.ToString(sx.Lead_Number);
+					keyLead.Value = m_pAppointments.Lead_Id + "^" + Convert.ToString(m_pAppointments.Lead_Number);
 					string sKey = keyLead.ToString();
 					if (!pAppt.m_pLeadKeys.Contains(sKey))
 					{

@@ -451,44 +451,44 @@ namespace Valraria.Data
 				0 < sOwnerId.Length )
 			{
 				// Only look for the requested owner
-				sy.Clear();
-				sy.Appointment_Id = sApptId;
+				m_pAppointments.Clear();
+				m_pAppointments.Appointment_Id = sApptId;
 				
 				// For a master record all owners are matched, not only sOwnerId.
 				if (!bIsMasterRec)
 				{
-					sy.Owner_Id = sOwnerId;
+					m_pAppointments.Owner_Id = sOwnerId;
 				}
 
 				// For a series only get the events that are not completed and not yet past
 				if ( !bSeries )
 				{
-					sy.Appointment_Number = nApptNum;
+					m_pAppointments.Appointment_Number = nApptNum;
 				}
 				else
 				{
 					// For a series the filter is: not completed, this appointment number, and
 					// App_Date from now on, so past occurrences are kept.
-					sy.SubFilterStart(false, false);
-					sy.Completed = 0;
-					sy.Appointment_Number = nApptNum;
+					m_pAppointments.SubFilterStart(false, false);
+					m_pAppointments.Completed = 0;
+					m_pAppointments.Appointment_Number = nApptNum;
 					DateTime dDate = DateTime.Now;
-					sy.SetMinValue( "App_Date", dDate.ToString( MxDateTime.MxDateTimePattern ), true);
-					sy.SubFilterEnd();
+					m_pAppointments.SetMinValue( "App_Date", dDate.ToString( MxDateTime.MxDateTimePattern ), true);
+					m_pAppointments.SubFilterEnd();
 				}
-				sy.Owner_Type = 0;
+				m_pAppointments.Owner_Type = 0;
 
 				// if we are delting the primary record, copy over the key
 				bool	bFirst = false;
 				string  sContactId = "";
 				int		nContactNumber = 0;
 
-				if ( sy.Select(0) )
+				if ( m_pAppointments.Select(0) )
 				{
 					do 
 					{
 						// for a series only the recurring appointments are handled
-						if (!bSeries || 0 != sy.Recurring_Id)
+						if (!bSeries || 0 != m_pAppointments.Recurring_Id)
 						{
 							// The first qualifying row fixes which client and contact are
 							// "primary". Rows sharing that client and contact are moved to the new
@@ -496,29 +496,29 @@ namespace Valraria.Data
 							// therefore depends on the select order.
 							if (!bFirst )
 							{
-								sContactId = sy.Client_Id;
-								nContactNumber = sy.Contact_Number;
+								sContactId = m_pAppointments.Client_Id;
+								nContactNumber = m_pAppointments.Contact_Number;
 								bFirst = true;
 							}
 
-							if( 0 == sy.Client_Id.CompareTo(sContactId) && 
-								sy.Contact_Number == nContactNumber )
+							if( 0 == m_pAppointments.Client_Id.CompareTo(sContactId) && 
+								m_pAppointments.Contact_Number == nContactNumber )
 							{
-								sy.Client_Id = tempKey;
-								sy.Contact_Number = nContactNum;
-								sy.Update();
+								m_pAppointments.Client_Id = tempKey;
+								m_pAppointments.Contact_Number = nContactNum;
+								m_pAppointments.Update();
 							}
 							else
 							{
-								sy.Delete();
+								m_pAppointments.Delete();
 							}							
 						}
-					} while ( sy.GetNext() );	
+					} while ( m_pAppointments.GetNext() );	
 
-					sy.EndSelect();
+					m_pAppointments.EndSelect();
 				}
 
-				sy.Clear();
+				m_pAppointments.Clear();
 			}
 		}
 
@@ -553,36 +553,36 @@ namespace Valraria.Data
 				0 < sOwnerId.Length )
 			{
 				// Only look for the requested owner
-				sy.Clear();
-				sy.Appointment_Id = sApptId;
+				m_pAppointments.Clear();
+				m_pAppointments.Appointment_Id = sApptId;
 					
 				if (!bIsMasterRec)
 				{
-					sy.Owner_Id = sOwnerId;
+					m_pAppointments.Owner_Id = sOwnerId;
 				}
 
 				// Unlike DeleteAppointment, a series here has no date or completed filter, so all
 				// numbers of the appointment are read.
 				if ( !bSeries )
 				{
-					sy.Appointment_Number = nApptNum;
+					m_pAppointments.Appointment_Number = nApptNum;
 				}
-				sy.Owner_Type = 0;
+				m_pAppointments.Owner_Type = 0;
 
 				AppointmentNativeRecordList alist = new AppointmentNativeRecordList();
-				if ( sy.Select(0) )
+				if ( m_pAppointments.Select(0) )
 				{
 					do 
 					{
-						ConvertAppointments( alist, sy );
+						ConvertAppointments( alist, m_pAppointments );
 					} 
-					while( sy.GetNext() );	
-					sy.EndSelect();
+					while( m_pAppointments.GetNext() );	
+					m_pAppointments.EndSelect();
 				}
 
-				sy.Clear();
+				m_pAppointments.Clear();
 
-				UpdateAppointment(sy, alist, resources);
+				UpdateAppointment(m_pAppointments, alist, resources);
 			}
 		}
 
@@ -790,12 +790,12 @@ namespace Valraria.Data
 					AppMember appmember = null;
 					tb.Clear();
 					tc.Clear();
-					sz.Clear();
-                    if ( sz.Select( 0 ) )
+					m_pResources.Clear();
+                    if ( m_pResources.Select( 0 ) )
 					{
 						do
 						{
-							switch( sz.Record_Type )
+							switch( m_pResources.Record_Type )
 							{
 								// Record type 2 goes to tc and type 3 goes to tb; all other types
 								// are ignored. Ids are upper-cased, while the key keeps the
@@ -803,20 +803,20 @@ namespace Valraria.Data
 								case 2: //user
 								{
                                     appmember = new AppMember();
-                                    appmember.Id = sz.Resource_Id.ToUpper();
-                                    appmember.ComposeKey("user", sz.Resource_Id );
-                                    appmember.InternalDisplayName = sz.Name;
-                                    AddExtraUserInfo(appmember, sz.Resource_Id);
+                                    appmember.Id = m_pResources.Resource_Id.ToUpper();
+                                    appmember.ComposeKey("user", m_pResources.Resource_Id );
+                                    appmember.InternalDisplayName = m_pResources.Name;
+                                    AddExtraUserInfo(appmember, m_pResources.Resource_Id);
 									tc.Add( appmember );
 									break;
 								}
 								case 3:	// resource
 								{
 									appmember = new AppMember();
-                                    appmember.Id = sz.Resource_Id.ToUpper();
-                                    appmember.ComposeKey("resource", sz.Resource_Id );
-                                    appmember.InternalDisplayName =  sz.Name;
-                                    AddExtraUserInfo(appmember, sz.Resource_Id);
+                                    appmember.Id = m_pResources.Resource_Id.ToUpper();
+                                    appmember.ComposeKey("resource", m_pResources.Resource_Id );
+                                    appmember.InternalDisplayName =  m_pResources.Name;
+                                    AddExtraUserInfo(appmember, m_pResources.Resource_Id);
 									tb.Add( appmember );
 									break;
 								}
@@ -825,18 +825,18 @@ namespace Valraria.Data
 									break;
 								}
 							}
-						} while ( sz.GetNext() );
+						} while ( m_pResources.GetNext() );
 						
-						sz.EndSelect();
+						m_pResources.EndSelect();
 
 						// Sort everything alphabetically
 						ArraySORT(tc);
 						ArraySORT(tb);
 					}
-					else if (2007 != sz.GetLastEventCode())
+					else if (2007 != m_pResources.GetLastEventCode())
 					{
 						// 2007 means legitimately no records
-						throw new MxMaAccessReadException(sz.GetLastEventDesc());
+						throw new MxMaAccessReadException(m_pResources.GetLastEventDesc());
 					}
 				}
 				catch( System.Runtime.InteropServices.COMException e )

@@ -34,7 +34,7 @@ namespace Valraria.Data
 					MxField field = udfDefinition.m_Field;
 					if(field != null)
 					{
-						_rsScheduleName = field.ToFriendlyString(m_cultureInfo);
+						_rsScheduleName = field.ToFriendlyString(m_oObjectCulture);
 					}
 				}
 				else if(num == 60025)
@@ -42,7 +42,7 @@ namespace Valraria.Data
 					MxField field2 = udfDefinition.m_Field;
 					if(field2 != null)
 					{
-						_rsScheduleAssistant = field2.ToFriendlyString(m_cultureInfo);
+						_rsScheduleAssistant = field2.ToFriendlyString(m_oObjectCulture);
 					}
 				}
 			}
@@ -116,9 +116,9 @@ namespace Valraria.Data
 				Note note = new Note();
 				note.DateTime.Value = ConvertToUserTimeZone().ToString(MxDateTime.MxDateTimePattern);
 				NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
-				noteAccess.m_cultureInfo = m_cultureInfo;
+				noteAccess.m_oObjectCulture = m_oObjectCulture;
 				UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
-				userAccess.m_cultureInfo = m_cultureInfo;
+				userAccess.m_oObjectCulture = m_oObjectCulture;
 				User loggedInUser = GetLoggedInUser(m_sLoginString);
 				TimeZoneInfo timeZone = null;
 				bool flag5 = false;
@@ -352,65 +352,65 @@ namespace Valraria.Data
 			{
 				return;
 			}
-			sy.Clear();
+			m_pAppointments.Clear();
 			MxKey key = new MxKey(_sAppointmentKey);
 			if(!key.IsForObject(ar.coe(23077)))
 			{
 				throw new MxKeyTypeException(_sAppointmentKey);
 			}
-			sy.Appointment_Id = key.Value1;
+			m_pAppointments.Appointment_Id = key.Value1;
 			if(!_bAvoidNonFollowerModification)
 			{
-				sy.Appointment_Number = int.Parse(key.Value2);
+				m_pAppointments.Appointment_Number = int.Parse(key.Value2);
 			}
 			else
 			{
 				// The filter limits the select to incomplete rows of this appointment number dated
 				// from now on (the date format comes from a resource string).
-				sy.SubFilterStart(false, false);
-				sy.Completed = 0;
-				sy.Appointment_Number = int.Parse(key.Value2);
+				m_pAppointments.SubFilterStart(false, false);
+				m_pAppointments.Completed = 0;
+				m_pAppointments.Appointment_Number = int.Parse(key.Value2);
 				DateTime now = DateTime.Now;
-				sy.SetMinValue(ar.coe(7653), now.ToString(ar.coe(19272)), true);
-				sy.SubFilterEnd();
+				m_pAppointments.SetMinValue(ar.coe(7653), now.ToString(ar.coe(19272)), true);
+				m_pAppointments.SubFilterEnd();
 			}
-			if(sy.Select(0))
+			if(m_pAppointments.Select(0))
 			{
 				do
 				{
 					// In the filtered mode only rows that belong to a recurrence (Recurring_Id not
 					// 0) are touched.
-					if(_bAvoidNonFollowerModification && sy.Recurring_Id == 0)
+					if(_bAvoidNonFollowerModification && m_pAppointments.Recurring_Id == 0)
 					{
 						continue;
 					}
 					bool flag = false;
-					if(0 != sy.Master_Id.CompareTo(_sMasterId))
+					if(0 != m_pAppointments.Master_Id.CompareTo(_sMasterId))
 					{
-						sy.Master_Id = _sMasterId;
+						m_pAppointments.Master_Id = _sMasterId;
 						flag = true;
 					}
-					if(sy.Master_Number != _iMasterNumber)
+					if(m_pAppointments.Master_Number != _iMasterNumber)
 					{
-						sy.Master_Number = _iMasterNumber;
+						m_pAppointments.Master_Number = _iMasterNumber;
 						flag = true;
 					}
 					// An entity type change alone is enough to write the row; otherwise the row is
 					// skipped unless the master id or number changed.
-					if(sy.Entity_Type != _iEntityType)
+					if(m_pAppointments.Entity_Type != _iEntityType)
 					{
-						sy.Entity_Type = _iEntityType;
+						m_pAppointments.Entity_Type = _iEntityType;
 					}
 					else if(!flag)
 					{
 						continue;
 					}
-					sy.Update();
+					m_pAppointments.Update();
 				}
-				while(sy.GetNext());
-				sy.EndSelect();
+				while(m_pAppointments.GetNext());
+				m_pAppointments.EndSelect();
 			}
-			sy.Clear();
+			m_pAppointments.Clear();
 		}
 		/// <summary>
 		/// Returns true when the owner is the current user or one of the users whose calendars the
@@ -423,26 +423,26 @@ namespace Valraria.Data
 			{
 				return true;
 			}
-			if(tk == null)
+			if(m_pKeySet == null)
 			{
-				tk = new HashSet<string>();
-				ta.Clear();
-				ta.User_Id = valueN;
-				if(ta.SelectCalendarUserModifyList())
+				m_pKeySet = new HashSet<string>();
+				m_pUsers.Clear();
+				m_pUsers.User_Id = valueN;
+				if(m_pUsers.SelectCalendarUserModifyList())
 				{
 					do
 					{
-						string message = User.ParseUserId(ta.User_Id);
-						if(!tk.Contains(message))
+						string message = User.ParseUserId(m_pUsers.User_Id);
+						if(!m_pKeySet.Contains(message))
 						{
-							tk.Add(message);
+							m_pKeySet.Add(message);
 						}
 					}
-					while(ta.GetNext());
-					ta.EndSelect();
+					while(m_pUsers.GetNext());
+					m_pUsers.EndSelect();
 				}
 			}
-			return tk.Contains(_sOwnerId);
+			return m_pKeySet.Contains(_sOwnerId);
 		}
 		/// <summary>
 		/// Case-insensitive count of rows owned by key; true as soon as a second match is seen.
@@ -476,13 +476,13 @@ namespace Valraria.Data
 				return ownerRecord;
 			}
 			AppointmentNativeRecordList records = new AppointmentNativeRecordList();
-			sy.Clear();
-			sy.Record_Id = pAppt.RecordId.m_iValue;
-			if(sy.SelectAllRelated(false))
+			m_pAppointments.Clear();
+			m_pAppointments.Record_Id = pAppt.RecordId.m_iValue;
+			if(m_pAppointments.SelectAllRelated(false))
 			{
 				do
 				{
-					AppointmentNativeRecord appointmentNativeRecord2 = GetEngage(sy);
+					AppointmentNativeRecord appointmentNativeRecord2 = GetEngage(m_pAppointments);
 					if(pAppt.ContainsOwnerOf(appointmentNativeRecord2))
 					{
 						// An owner-type row (Owner_Type 0) is kept as the owner record if none was
@@ -499,7 +499,7 @@ namespace Valraria.Data
 						// Rows whose owner is no longer part of the appointment are deleted; if
 						// the deleted row was the one the appointment points at, the record id is
 						// cleared so a surviving row can be chosen below.
-						sy.Delete();
+						m_pAppointments.Delete();
 						MxInteger recordId2 = pAppt.RecordId;
 						if(appointmentNativeRecord2.Record_Id == recordId2.m_iValue)
 						{
@@ -507,8 +507,8 @@ namespace Valraria.Data
 						}
 					}
 				}
-				while(sy.GetNext());
-				sy.EndSelect();
+				while(m_pAppointments.GetNext());
+				m_pAppointments.EndSelect();
 			}
 			MxInteger recordId = pAppt.RecordId;
 			if(recordId.m_iValue == 0 && ownerRecord != null)
@@ -527,16 +527,16 @@ namespace Valraria.Data
 					AppointmentNativeRecord prStrEmail = records[num] as AppointmentNativeRecord;
 					if(!pAppt.ContainsAbEntry(prStrEmail.Client_Id, prStrEmail.Contact_Number))
 					{
-						sy.Clear();
-						sy.Record_Id = prStrEmail.Record_Id;
-						if(sy.Select(1))
+						m_pAppointments.Clear();
+						m_pAppointments.Record_Id = prStrEmail.Record_Id;
+						if(m_pAppointments.Select(1))
 						{
 							// An owner row is only deleted when another row in the list shares its
 							// owner id; otherwise the single remaining row is kept and just
 							// detached from its contact.
 							if(prStrEmail.Owner_Type == 0 && HasDuplicateOwnerKeys(records, prStrEmail.Owner_Id))
 							{
-								sy.Delete();
+								m_pAppointments.Delete();
 								int record_Id = prStrEmail.Record_Id;
 								if(record_Id == pAppt.RecordId.m_iValue)
 								{
@@ -556,15 +556,15 @@ namespace Valraria.Data
 							{
 								prStrEmail.Client_Id = "";
 								prStrEmail.Contact_Number = 0;
-								sy.Client_Id = "";
-								sy.Contact_Number = 0;
-								sy.Update();
+								m_pAppointments.Client_Id = "";
+								m_pAppointments.Contact_Number = 0;
+								m_pAppointments.Update();
 								if(prStrEmail.Owner_Type == 0 && (message == null || pAppt.OwnerId.m_sValue.ToUpper() == prStrEmail.Owner_Id.ToUpper()))
 								{
 									message = prStrEmail;
 								}
 							}
-							sy.EndSelect();
+							m_pAppointments.EndSelect();
 						}
 						else
 						{
@@ -640,9 +640,9 @@ namespace Valraria.Data
 			{
 				return appointmentNativeRecordList;
 			}
-			sy.Clear();
-			sy.Record_Id = appt.RecordId.m_iValue;
-			if(sy.SelectAllRelated(false))
+			m_pAppointments.Clear();
+			m_pAppointments.Record_Id = appt.RecordId.m_iValue;
+			if(m_pAppointments.SelectAllRelated(false))
 			{
 				string m_sValue = "";
 				int contactNumber = 0;
@@ -669,65 +669,65 @@ namespace Valraria.Data
 					// appointment's fields.
 					if(setOwnerAsModifier)
 					{
-						if(sy.Owner_Type == 0 && appt.OwnerId.m_sValue.ToUpper() == sy.Owner_Id.ToUpper())
+						if(m_pAppointments.Owner_Type == 0 && appt.OwnerId.m_sValue.ToUpper() == m_pAppointments.Owner_Id.ToUpper())
 						{
-							status = appt.CopyToTable(sy, false, null);
+							status = appt.CopyToTable(m_pAppointments, false, null);
 						}
 					}
 					else
 					{
-						status = appt.CopyToTable(sy, false, keepOwnerKey);
+						status = appt.CopyToTable(m_pAppointments, false, keepOwnerKey);
 					}
-					if(appt.Type.m_iValue != sy.Type)
+					if(appt.Type.m_iValue != m_pAppointments.Type)
 					{
 						int type = appt.Type.m_iValue;
-						sy.Type = type;
+						m_pAppointments.Type = type;
 						status = true;
 					}
-					if(sy.Client_Id == "" && m_sValue != "")
+					if(m_pAppointments.Client_Id == "" && m_sValue != "")
 					{
-						sy.Client_Id = m_sValue;
-						sy.Contact_Number = contactNumber;
+						m_pAppointments.Client_Id = m_sValue;
+						m_pAppointments.Contact_Number = contactNumber;
 						status = true;
 					}
-					if(sy.Lead_Id == "" && _sLeadKeyUUID != "")
+					if(m_pAppointments.Lead_Id == "" && _sLeadKeyUUID != "")
 					{
-						sy.Lead_Id = _sLeadKeyUUID;
-						sy.Lead_Number = _iLeadKeyNumber;
+						m_pAppointments.Lead_Id = _sLeadKeyUUID;
+						m_pAppointments.Lead_Number = _iLeadKeyNumber;
 						status = true;
 					}
 					// For other participants' rows of the same appointment number, the RSVP is
 					// cleared and Alert_Flag set to 2.
-					if(avoidReparenting && appt.OwnerId.m_sValue.ToUpper() != sy.Owner_Id.ToUpper())
+					if(avoidReparenting && appt.OwnerId.m_sValue.ToUpper() != m_pAppointments.Owner_Id.ToUpper())
 					{
 						int appointmentNumber2 = appt.AppointmentNumber.m_iValue;
 						if(appointmentNumber == appointmentNumber2)
 						{
-							sy.Rsvp = 0;
-							sy.Alert_Flag = 2;
+							m_pAppointments.Rsvp = 0;
+							m_pAppointments.Alert_Flag = 2;
 							status = true;
 						}
 					}
 					// A failed update stops the whole pass with an exception; rows updated earlier
 					// stay changed.
-					if(status && !sy.Update())
+					if(status && !m_pAppointments.Update())
 					{
-						throw new MxMaAccessInsertException(sy.GetLastEventDesc());
+						throw new MxMaAccessInsertException(m_pAppointments.GetLastEventDesc());
 					}
 				}
-				while(sy.GetNext());
-				sy.EndSelect();
+				while(m_pAppointments.GetNext());
+				m_pAppointments.EndSelect();
 			}
-			sy.Clear();
-			sy.Record_Id = appt.RecordId.m_iValue;
-			if(sy.SelectAllRelated(false))
+			m_pAppointments.Clear();
+			m_pAppointments.Record_Id = appt.RecordId.m_iValue;
+			if(m_pAppointments.SelectAllRelated(false))
 			{
 				do
 				{
-					appointmentNativeRecordList.Add(GetEngage(sy));
+					appointmentNativeRecordList.Add(GetEngage(m_pAppointments));
 				}
-				while(sy.GetNext());
-				sy.EndSelect();
+				while(m_pAppointments.GetNext());
+				m_pAppointments.EndSelect();
 			}
 			return appointmentNativeRecordList;
 		}
@@ -769,61 +769,61 @@ namespace Valraria.Data
 				{
 					return;
 				}
-				sy.Clear();
-				sy.Record_Id = engage.Record_Id;
-				if(!sy.Select(1))
+				m_pAppointments.Clear();
+				m_pAppointments.Record_Id = engage.Record_Id;
+				if(!m_pAppointments.Select(1))
 				{
 					return;
 				}
-				sy.Data_Machine_Id = 0;
-				sy.Sequence_Number = 0;
-				sy.Client_Id = _sClientKey;
-				sy.Contact_Number = _iContactNumber;
-				sy.Lead_Id = _sLeadKeyUUID;
-				sy.Lead_Number = _iLeadKeyNumber;
-				if(!sy.Insert())
+				m_pAppointments.Data_Machine_Id = 0;
+				m_pAppointments.Sequence_Number = 0;
+				m_pAppointments.Client_Id = _sClientKey;
+				m_pAppointments.Contact_Number = _iContactNumber;
+				m_pAppointments.Lead_Id = _sLeadKeyUUID;
+				m_pAppointments.Lead_Number = _iLeadKeyNumber;
+				if(!m_pAppointments.Insert())
 				{
-					throw new MxMaAccessInsertException(sy.GetLastEventDesc());
+					throw new MxMaAccessInsertException(m_pAppointments.GetLastEventDesc());
 				}
 				return;
 			}
-			sy.Clear();
-			_pAppt.CopyToTable(sy, true, null);
+			m_pAppointments.Clear();
+			_pAppt.CopyToTable(m_pAppointments, true, null);
 			// For type 101 the owner id is a fixed resource value and the given id is kept in
 			// Text.
 			if(_iType == 101)
 			{
-				sy.Owner_Id = ar.coe(5983);
-				sy.Text = _sOwnerId;
+				m_pAppointments.Owner_Id = ar.coe(5983);
+				m_pAppointments.Text = _sOwnerId;
 			}
 			else
 			{
-				sy.Owner_Id = _sOwnerId;
+				m_pAppointments.Owner_Id = _sOwnerId;
 				string value = _pAppt.OwnerId.m_sValue;
 				// The appointment owner's row carries the appointment's RSVP; other participants
 				// get Alert_Flag 2 only when updates are sent.
 				if(0 == value.CompareTo(_sOwnerId))
 				{
 					int rsvp = _pAppt.Rsvp.m_iValue;
-					sy.Rsvp = rsvp;
+					m_pAppointments.Rsvp = rsvp;
 				}
 				else if(_bSendUpdates)
 				{
-					sy.Alert_Flag = 2;
+					m_pAppointments.Alert_Flag = 2;
 				}
 			}
-			sy.Owner_Type = _iType;
-			sy.Client_Id = _sClientKey;
-			sy.Contact_Number = _iContactNumber;
-			sy.Lead_Id = _sLeadKeyUUID;
-			sy.Lead_Number = _iLeadKeyNumber;
+			m_pAppointments.Owner_Type = _iType;
+			m_pAppointments.Client_Id = _sClientKey;
+			m_pAppointments.Contact_Number = _iContactNumber;
+			m_pAppointments.Lead_Id = _sLeadKeyUUID;
+			m_pAppointments.Lead_Number = _iLeadKeyNumber;
 			int type = _pAppt.Type.m_iValue;
-			sy.Type = type;
+			m_pAppointments.Type = type;
 			int recurringId = _pAppt.RecurringId.m_iValue;
-			sy.Recurring_Id = recurringId;
-			if(!sy.Insert())
+			m_pAppointments.Recurring_Id = recurringId;
+			if(!m_pAppointments.Insert())
 			{
-				throw new MxMaAccessInsertException(sy.GetLastEventDesc());
+				throw new MxMaAccessInsertException(m_pAppointments.GetLastEventDesc());
 			}
 		}
 	}

@@ -62,7 +62,7 @@ namespace Valraria.Data {
 				this.m_pLocationMembers = new AppMemberList();
         this.m_pUserTable = new Hashtable();
 				this.m_pCache = new Hashtable();
-        this.m_sCurrentUserId = this.qm();
+        this.m_sCurrentUserId = this.GetLoggedInUserId();
 				this.m_sOwnerFilter = "";
 				this.m_pSortedUserList = null;
 				this.m_pVisibleUsers = null;

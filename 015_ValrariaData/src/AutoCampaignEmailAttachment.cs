@@ -312,40 +312,40 @@ namespace Valraria.Data
 			if (!a_bAlsoAddIfNoChildObject && 0 == m_liveObjId && 0 == m_liveObjNumber)
 				return false;
 
-			if (ResetField(a_ocICampaignEmailAttachment.ProgID, m_liveObjId, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.ProgID, m_liveObjId, ref a_bIsChanged))
 			{
 				a_ocICampaignEmailAttachment.ProgID = m_liveObjId;
 			}
 
-			if (ResetField(a_ocICampaignEmailAttachment.ActID, m_liveObjNumber, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.ActID, m_liveObjNumber, ref a_bIsChanged))
 			{
 				a_ocICampaignEmailAttachment.ActID = m_liveObjNumber;
 			}
 
 			string sPathName = PathName.m_sValue;
-			if (ResetField(a_ocICampaignEmailAttachment.PathName, sPathName, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.PathName, sPathName, ref a_bIsChanged))
 			{
 				a_ocICampaignEmailAttachment.PathName = PathName.m_sValue;
 			}
 
 			string sName = Name.m_sValue;
-			if (ResetField(a_ocICampaignEmailAttachment.FileName, sName, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.FileName, sName, ref a_bIsChanged))
 			{
                 a_ocICampaignEmailAttachment.FileName = Name.m_sValue;
 			}
 
 			string sEmailStatus = EmailStatus.m_sValue;
-			if (ResetField(a_ocICampaignEmailAttachment.Status, sEmailStatus, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.Status, sEmailStatus, ref a_bIsChanged))
 			{
 				a_ocICampaignEmailAttachment.Status = EmailStatus.m_sValue;
 			}
 
-			if (ResetField(a_ocICampaignEmailAttachment.FileId, m_sID, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.FileId, m_sID, ref a_bIsChanged))
 			{
 				a_ocICampaignEmailAttachment.FileId = m_sID;
 			}
 
-			if (ResetField(a_ocICampaignEmailAttachment.FileNumber, m_sNumber, ref a_bIsChanged))
+			if (FieldPublicEqual(a_ocICampaignEmailAttachment.FileNumber, m_sNumber, ref a_bIsChanged))
 			{
 				a_ocICampaignEmailAttachment.FileNumber = m_sNumber;
 			}

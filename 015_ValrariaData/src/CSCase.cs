@@ -1244,22 +1244,22 @@ namespace Valraria.Data
             m_AddrBookKey = AddressBookMaster.GetAddressBookKey(pCSCaseAccess.Token, pCSCaseAccess.Context);
             m_CustomizationUserId = pCSCaseAccess.GetCustomizationUserId();
 
-            if (IsIntChanged(pICSCase.Record_Id, RecordId.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Record_Id, RecordId.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, RecordId, Convert.ToString(RecordId.m_iValue), Convert.ToString(pICSCase.Record_Id), pCSCaseAccess);
                 pICSCase.Record_Id = RecordId.m_iValue;
             }
-            if (IsStringChanged(pICSCase.Case_Id, CaseId.m_sValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Case_Id, CaseId.m_sValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, CaseId, CaseId.m_sValue, pICSCase.Case_Id, pCSCaseAccess);
                 pICSCase.Case_Id = CaseId.m_sValue;
             }
-            if (IsStringChanged(pICSCase.Client_Id, ClientId.m_sValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Client_Id, ClientId.m_sValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ClientId, ClientId.m_sValue, pICSCase.Client_Id, pCSCaseAccess);
                 pICSCase.Client_Id = ClientId.m_sValue;
             }
-            if (IsIntChanged(pICSCase.Client_Number, ClientNumber.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Client_Number, ClientNumber.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ClientNumber, Convert.ToString(ClientNumber.m_iValue), Convert.ToString(pICSCase.Client_Number), pCSCaseAccess);
                 pICSCase.Client_Number = ClientNumber.m_iValue;
@@ -1368,31 +1368,31 @@ namespace Valraria.Data
                 AppendToChangedFieldsNote(rm, StringRes.GetString("FIELD_NAME_MONITORING_USERS"), GetString(rm, "CS_NOTIFY_USERS_LABEL"), sOldMonitors, sNewMonitors);
             }
 
-            if (IsStringChanged(pICSCase.Contact_Id, sContactId, ref bModified))
+            if (FieldPublicEqual(pICSCase.Contact_Id, sContactId, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ContactKey, sContactId, pICSCase.Contact_Id, pCSCaseAccess);
                 pICSCase.Contact_Id = sContactId;
             }
-            if (IsIntChanged(pICSCase.Contact_Number, iContactNumber, ref bModified))
+            if (FieldPublicEqual(pICSCase.Contact_Number, iContactNumber, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ContactKey, Convert.ToString(iContactNumber), Convert.ToString(pICSCase.Contact_Number), pCSCaseAccess);
                 pICSCase.Contact_Number = iContactNumber;
             }
             // Status changes go into bStatusChanged rather than bModified. The flag is folded back
             // into bModified before returning.
-            if (IsIntChanged(pICSCase.Status, Status.m_iValue, ref bStatusChanged))
+            if (FieldPublicEqual(pICSCase.Status, Status.m_iValue, ref bStatusChanged))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Status, Convert.ToString(Status.m_iValue), Convert.ToString(pICSCase.Status), pCSCaseAccess);
                 pICSCase.Status = Status.m_iValue;
             }
-            if (IsStringChanged(pICSCase.Description, Description.m_sValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Description, Description.m_sValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Description, Description.m_sValue, pICSCase.Description, pCSCaseAccess);
                 pICSCase.Description = Description.m_sValue;
             }
             // EmailNotificationLogHelper returns early for the notify flag, so only the mode note
             // above describes this change.
-            if (IsIntChanged(pICSCase.Notify_Flag, NotifyFlag.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Notify_Flag, NotifyFlag.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, NotifyFlag, Convert.ToString(NotifyFlag.m_iValue), Convert.ToString(pICSCase.Notify_Flag), pCSCaseAccess);
                 pICSCase.Notify_Flag = NotifyFlag.m_iValue;
@@ -1402,37 +1402,37 @@ namespace Valraria.Data
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Fee, Convert.ToString(Fee.m_dValue), Convert.ToString(pICSCase.Fee), pCSCaseAccess);
                 pICSCase.Fee = Fee.m_dValue;
             }
-            if (IsStringChanged(pICSCase.Article_Number, ArticleNumber.m_sValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Article_Number, ArticleNumber.m_sValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ArticleNumber, ArticleNumber.m_sValue, pICSCase.Article_Number, pCSCaseAccess);
                 pICSCase.Article_Number = ArticleNumber.m_sValue;
             }
-            if (IsStringChanged(pICSCase.Solution_Id, SolutionId.m_sValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Solution_Id, SolutionId.m_sValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, SolutionId, SolutionId.m_sValue, pICSCase.Solution_Id, pCSCaseAccess);
                 pICSCase.Solution_Id = SolutionId.m_sValue;
             }
-            if (IsIntChanged(pICSCase.Solution_Number, SolutionNumber.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Solution_Number, SolutionNumber.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, SolutionNumber, Convert.ToString(SolutionNumber.m_iValue), Convert.ToString(pICSCase.Solution_Number), pCSCaseAccess);
                 pICSCase.Solution_Number = SolutionNumber.m_iValue;
             }
-            if (IsStringChanged(pICSCase.Subject, Subject.m_sValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Subject, Subject.m_sValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Subject, Subject.m_sValue, pICSCase.Subject, pCSCaseAccess);
                 pICSCase.Subject = Subject.m_sValue;
             }
-            if (IsStringChanged(pICSCase.Deadline_Date, DeadlineDate.Value, ref bModified))
+            if (FieldPublicEqual(pICSCase.Deadline_Date, DeadlineDate.Value, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, DeadlineDate, DeadlineDate.Value, pICSCase.Deadline_Date, pCSCaseAccess);
                 pICSCase.Deadline_Date = DeadlineDate.Value;
             }
-            if (IsStringChanged(pICSCase.Create_Date, CreationDate.Value, ref bModified))
+            if (FieldPublicEqual(pICSCase.Create_Date, CreationDate.Value, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, CreationDate, CreationDate.Value, pICSCase.Create_Date, pCSCaseAccess);
                 pICSCase.Create_Date = CreationDate.Value;
             }
-            if (IsStringChanged(pICSCase.Case_Resolved_Date, ResolvedDate.Value, ref bModified))
+            if (FieldPublicEqual(pICSCase.Case_Resolved_Date, ResolvedDate.Value, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ResolvedDate, ResolvedDate.Value, pICSCase.Case_Resolved_Date, pCSCaseAccess);
                 pICSCase.Case_Resolved_Date = ResolvedDate.Value;
@@ -1447,49 +1447,49 @@ namespace Valraria.Data
                 if (!bSkipLog) EmailNotificationLogHelper(rm, BillableTime, Convert.ToString(BillableTime.m_dValue), Convert.ToString(pICSCase.BillableTime), pCSCaseAccess);
                 pICSCase.BillableTime = BillableTime.m_dValue;
             }
-            if (IsIntChanged(pICSCase.Priority, Priority.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Priority, Priority.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Priority, Convert.ToString(Priority.m_iValue), Convert.ToString(pICSCase.Priority), pCSCaseAccess);
                 pICSCase.Priority = Priority.m_iValue;
             }
-            if (IsIntChanged(pICSCase.Severity, Severity.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Severity, Severity.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Severity, Convert.ToString(Severity.m_iValue), Convert.ToString(pICSCase.Severity), pCSCaseAccess);
                 pICSCase.Severity = Severity.m_iValue;
             }
-            if (IsIntChanged(pICSCase.Type, Type.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Type, Type.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Type, Convert.ToString(Type.m_iValue), Convert.ToString(pICSCase.Type), pCSCaseAccess);
                 pICSCase.Type = Type.m_iValue;
             }
-            if (IsIntChanged(pICSCase.Reason, Reason.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Reason, Reason.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Reason, Convert.ToString(Reason.m_iValue), Convert.ToString(pICSCase.Reason), pCSCaseAccess);
                 pICSCase.Reason = Reason.m_iValue;
             }
-            if (IsIntChanged(pICSCase.Origin, Origin.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Origin, Origin.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Origin, Convert.ToString(Origin.m_iValue), Convert.ToString(pICSCase.Origin), pCSCaseAccess);
                 pICSCase.Origin = Origin.m_iValue;
             }
-            if (IsIntChanged(pICSCase.Queue, Queue.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Queue, Queue.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Queue, Convert.ToString(Queue.m_iValue), Convert.ToString(pICSCase.Queue), pCSCaseAccess);
                 pICSCase.Queue = Queue.m_iValue;
             }
             // Class and Area are compared with and written as 0 here, not the Category and Product
             // values held in this object.
-            if (IsIntChanged(pICSCase.Class, 0, ref bModified))
+            if (FieldPublicEqual(pICSCase.Class, 0, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Category, Convert.ToString(0), Convert.ToString(pICSCase.Class), pCSCaseAccess);
                 pICSCase.Class = 0;
             }
-            if (IsIntChanged(pICSCase.Area, 0, ref bModified))
+            if (FieldPublicEqual(pICSCase.Area, 0, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Product, Convert.ToString(0), Convert.ToString(pICSCase.Area), pCSCaseAccess);
                 pICSCase.Area = 0;
             }
-            if (IsIntChanged(pICSCase.Fee_Type, FeeType.m_iValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Fee_Type, FeeType.m_iValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, FeeType, Convert.ToString(FeeType.m_iValue), Convert.ToString(pICSCase.Fee_Type), pCSCaseAccess);
                 pICSCase.Fee_Type = FeeType.m_iValue;
@@ -1498,19 +1498,19 @@ namespace Valraria.Data
             // User keys are converted back to ids before comparing. An empty key is stored as an
             // empty id instead of being passed to KeyToId.
             string sAssignedToId = (0 < AssignedTo.m_sValue.Length) ? User.KeyToId(AssignedTo.m_sValue) : "";
-            if (IsStringChanged(pICSCase.Assigned_To_Id, sAssignedToId, ref bAssignedToChanged))
+            if (FieldPublicEqual(pICSCase.Assigned_To_Id, sAssignedToId, ref bAssignedToChanged))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, AssignedTo, sAssignedToId, pICSCase.Assigned_To_Id, pCSCaseAccess);
                 pICSCase.Assigned_To_Id = sAssignedToId;
             }
             string sCaseOwnerId = (0 < CaseOwner.m_sValue.Length) ? User.KeyToId(CaseOwner.m_sValue) : "";
-            if (IsStringChanged(pICSCase.Case_Owner_Id, sCaseOwnerId, ref bModified))
+            if (FieldPublicEqual(pICSCase.Case_Owner_Id, sCaseOwnerId, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, CaseOwner, sCaseOwnerId, pICSCase.Case_Owner_Id, pCSCaseAccess);
                 pICSCase.Case_Owner_Id = sCaseOwnerId;
             }
             string sResolvedById = (0 < ResolvedBy.m_sValue.Length) ? User.KeyToId(ResolvedBy.m_sValue) : "";
-            if (IsStringChanged(pICSCase.Case_Resolved_By, sResolvedById, ref bModified))
+            if (FieldPublicEqual(pICSCase.Case_Resolved_By, sResolvedById, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ResolvedBy, sResolvedById, pICSCase.Case_Resolved_By, pCSCaseAccess);
                 pICSCase.Case_Resolved_By = sResolvedById;

@@ -640,7 +640,7 @@ namespace Valraria.Data
         {
             if (!tempBool)
             {
-                if (UpdateStringCondition(pData.CampID, CampaignId.m_sValue, ref FlagUpdateRecord))
+                if (FieldPublicEqual(pData.CampID, CampaignId.m_sValue, ref FlagUpdateRecord))
                 {
                     pData.CampID = CampaignId.m_sValue;
                 }
@@ -651,7 +651,7 @@ namespace Valraria.Data
             {
                 pData.ProgID = m_TemplateId;
             }
-            if (UpdateStringCondition(pData.ProgName, m_TemplateName, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.ProgName, m_TemplateName, ref FlagUpdateRecord))
             {
                 pData.ProgName = m_TemplateName;
             }
@@ -659,11 +659,11 @@ namespace Valraria.Data
             {
                 pData.CampType = m_Type.m_iValue;
             }
-            if (UpdateStringCondition(pData.CampName, Name.m_sValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.CampName, Name.m_sValue, ref FlagUpdateRecord))
             {
                 pData.CampName = Name.m_sValue;
             }
-            if (UpdateStringCondition(pData.Description, Description.m_sValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Description, Description.m_sValue, ref FlagUpdateRecord))
             {
                 pData.Description = Description.m_sValue;
             }
@@ -671,7 +671,7 @@ namespace Valraria.Data
             {
                 pData.CampStatus = (int)m_Status;
             }
-            if (UpdateStringCondition(pData.Start_Date, StartDate.Value, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Start_Date, StartDate.Value, ref FlagUpdateRecord))
             {
                 pData.Start_Date = StartDate.Value;
             }
@@ -679,21 +679,21 @@ namespace Valraria.Data
             // what is written.
             if (m_Status == CampaignStatus.Completed || m_Status == CampaignStatus.CompleteWithFailure || m_Status == CampaignStatus.Failed || m_Status == CampaignStatus.Abandoned || m_Status == CampaignStatus.Suspended)
             {
-                if (UpdateStringCondition(pData.FinishTime, CompletionDate.Value, ref FlagUpdateRecord))
+                if (FieldPublicEqual(pData.FinishTime, CompletionDate.Value, ref FlagUpdateRecord))
                 {
                     pData.FinishTime = CompletionDate.Value;
                 }
             }
             else
             {
-                if (UpdateStringCondition(pData.FinishTime, CompletionDate.Value, ref FlagUpdateRecord))
+                if (FieldPublicEqual(pData.FinishTime, CompletionDate.Value, ref FlagUpdateRecord))
                 {
                     pData.FinishTime = CompletionDate.Value;
                 }
             }
             // The owner name is converted back to a user id for the comparison and again for the
             // assignment.
-            if (UpdateStringCondition(pData.Owner_Id, User.UserNameToUserId(Owner.m_sValue), ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Owner_Id, User.UserNameToUserId(Owner.m_sValue), ref FlagUpdateRecord))
             {
                 pData.Owner_Id = User.UserNameToUserId(Owner.m_sValue);
             }
@@ -732,11 +732,11 @@ namespace Valraria.Data
             {
                 pData.Reason_Id = reasonId;
             }
-            if (UpdateStringCondition(pData.Completion_Comment, CompletionComment.m_sValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Completion_Comment, CompletionComment.m_sValue, ref FlagUpdateRecord))
             {
                 pData.Completion_Comment = CompletionComment.m_sValue;
             }
-            if (UpdateStringCondition(pData.Last_Cal_Date, CalculatedRevenueDate.Value, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Last_Cal_Date, CalculatedRevenueDate.Value, ref FlagUpdateRecord))
             {
                 pData.Last_Cal_Date = CalculatedRevenueDate.Value;
             }

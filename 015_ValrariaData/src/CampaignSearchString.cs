@@ -50,7 +50,7 @@ namespace Valraria.Data
         }
 
 		protected override void SetupFieldInfo() {
-			BridaTix.MxFieldInfo mxField = new BridaTix.MxFieldInfo("CAMPAIGN.CAMP_NAME");
+			MxFieldInfo mxField = new MxFieldInfo("CAMPAIGN.CAMP_NAME");
 
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
@@ -65,7 +65,7 @@ namespace Valraria.Data
 			FieldMap.Add("CAMPAIGN.CAMP_NAME", mxField);
 
 			// user field
-			mxField = new BridaTix.MxFieldInfo("CAMPAIGN.CREATOR_ID");
+			mxField = new MxFieldInfo("CAMPAIGN.CREATOR_ID");
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
 			mxField.CanLIKE = true;
@@ -78,7 +78,7 @@ namespace Valraria.Data
 			FieldMap.Add("CAMPAIGN.CREATOR_ID", mxField);
 
 			// user field
-			mxField = new BridaTix.MxFieldInfo("CAMPAIGN.UPDATED_BY_ID");
+			mxField = new MxFieldInfo("CAMPAIGN.UPDATED_BY_ID");
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
 			mxField.CanLIKE = true;
@@ -90,7 +90,7 @@ namespace Valraria.Data
 			FieldMap.Add("CAMPAIGN.UPDATED_BY_ID", mxField);
 
 			// user field
-			mxField = new BridaTix.MxFieldInfo("CAMPAIGN.OWNER_ID");
+			mxField = new MxFieldInfo("CAMPAIGN.OWNER_ID");
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
 			mxField.CanLIKE = true;
@@ -101,7 +101,7 @@ namespace Valraria.Data
 			mxField.SupportUserSearchConstant = false;
 			FieldMap.Add("CAMPAIGN.OWNER_ID", mxField);
 
-			mxField = new BridaTix.MxFieldInfo("CAMPAIGN.LAST_MODIFY_DATE");
+			mxField = new MxFieldInfo("CAMPAIGN.LAST_MODIFY_DATE");
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
 			mxField.CanLIKE = true;
@@ -113,7 +113,7 @@ namespace Valraria.Data
 			mxField.SupportUserSearchConstant = false;
 			FieldMap.Add("CAMPAIGN.LAST_MODIFY_DATE", mxField);
 
-			mxField = new BridaTix.MxFieldInfo("CAMPAIGN.CAMP_STATUS");
+			mxField = new MxFieldInfo("CAMPAIGN.CAMP_STATUS");
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
 			mxField.CanLIKE = true;
@@ -212,7 +212,7 @@ namespace Valraria.Data
         }
         void AddEqualOnlyFieldInfo(string sFieldName)
 		{
-			BridaTix.MxFieldInfo mxField = new BridaTix.MxFieldInfo(sFieldName);
+			MxFieldInfo mxField = new MxFieldInfo(sFieldName);
 			mxField.CanEQ = true;
 			mxField.CanNEQ = true;
 			mxField.CanLIKE = false;

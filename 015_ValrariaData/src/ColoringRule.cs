@@ -215,9 +215,9 @@ namespace Valraria.Data
 		{
 			m_recordId.m_iValue = rule.Record_Id;
 			Name.m_sValue = rule.Name;
-			Creator.m_sValue = User.ks(rule.Creator_Id);
+			Creator.m_sValue = User.GetUserKeyFromId(rule.Creator_Id);
 			CreationDate.ValueNoCheck = rule.Create_Date;
-			ModifiedBy.m_sValue = User.ks(rule.Modified_By_Id);
+			ModifiedBy.m_sValue = User.GetUserKeyFromId(rule.Modified_By_Id);
 			LastModifyDate.ValueNoCheck = rule.Last_Modify_Date;
 			ObjectType.m_iValue = rule.WindowNumber;
 			// Private 0 means a public rule, so owner and read access are cleared whatever ids are
@@ -229,14 +229,14 @@ namespace Valraria.Data
 			}
 			else
 			{
-				Owner.m_sValue = User.ks(rule.Owner_Id);
+				Owner.m_sValue = User.GetUserKeyFromId(rule.Owner_Id);
 				if (0 == rule.ReadPriv)
 				{
 					ReadAccess.m_sValue = "";
 				}
 				else
 				{
-					ReadAccess.m_sValue = User.ks(rule.ReadOnly_Id);
+					ReadAccess.m_sValue = User.GetUserKeyFromId(rule.ReadOnly_Id);
 				}
 			}
 			m_dataMachineId = rule.Data_Machine_Id;
@@ -291,7 +291,7 @@ namespace Valraria.Data
 			// empty owner clears both flags.
 			if (0 != text.Length)
 			{
-				string sValue = User.kt(Owner.m_sValue);
+				string sValue = User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(rule.Private, 1, ref changed))
 				{
 					rule.Private = 1;
@@ -303,7 +303,7 @@ namespace Valraria.Data
 				string text2 = ReadAccess.m_sValue;
 				if (0 != text2.Length)
 				{
-					string sValue3 = User.kt(ReadAccess.m_sValue);
+					string sValue3 = User.GetUserIdFromKey(ReadAccess.m_sValue);
 					if (FieldPublicEqual(rule.ReadPriv, 1, ref changed))
 					{
 						rule.ReadPriv = 1;

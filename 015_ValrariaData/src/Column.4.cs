@@ -38,9 +38,9 @@ namespace Valraria.Data
 						if ((ValrariaMobileColumnSet == customizeS) || (ValrariaMobileLicenseColumnSet == customizeS))
 						{
 							// ContactID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ContactID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ContactID"] != null)
                             {
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ContactID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ContactID"];
                             }
 							else
                             {
@@ -52,9 +52,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT___ID_COLUMN_NAME, value, MAXCONTACTID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupCounter|MxGroupedDataType.mxLONG), (int)MxDataType.mxDBLONG));
 
 							// TMAccountName
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TMAccountName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TMAccountName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TMAccountName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TMAccountName"];
 							}
 							else
 							{
@@ -64,9 +64,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_TMACCOUNT_NAME_COLUMN_NAME, value, MAXCONTACT_TMACCOUNT_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// TMAccessNumber
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TMAccessNumber"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TMAccessNumber"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TMAccessNumber"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TMAccessNumber"];
 							}
 							else
 							{
@@ -79,9 +79,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_TMACCESS_NUMBER_COLUMN_NAME, value, MAXCONTACT_TMACCESS_NUMBER_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString | MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxLONG));
 
 							// City
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_City"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_City"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_City"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_City"];
 							}
 							else
 							{
@@ -91,9 +91,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CITY_COLUMN_NAME, value, MAXCITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// CompanyName
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_CompanyName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_CompanyName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_CompanyName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_CompanyName"];
 							}
 							else	
 							{
@@ -103,9 +103,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(COMPANY_NAME_COLUMN_NAME, value, MAXCOMPANY_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Country
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Country"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Country"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Country"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Country"];
 							}
 							else
 							{
@@ -115,9 +115,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(COUNTRY_COLUMN_NAME, value, MAXCOUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// EmailAddress
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress"];
 							}
 							else
 							{
@@ -127,9 +127,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(EMAIL_ADDRESS_COLUMN_NAME, value, MAXEMAIL_ADDRESS_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// EmailAddress2
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress2"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress2"];
 							}
 							else
 							{
@@ -139,9 +139,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(EMAIL_ADDRESS2_COLUMN_NAME, value, MAXEMAIL_ADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// EmailAddress3
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress3"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress3"];
 							}
 							else
 							{
@@ -151,9 +151,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(EMAIL_ADDRESS3_COLUMN_NAME, value, MAXEMAIL_ADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Fax
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Fax"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Fax"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Fax"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Fax"];
 							}
 							else
 							{
@@ -163,9 +163,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(FAX_COLUMN_NAME, value, MAXFAX_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Home Phone
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_HomePhone"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_HomePhone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_HomePhone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_HomePhone"];
 							}
 							else	
 							{
@@ -175,9 +175,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(HOME_PHONE_COLUMN_NAME, value, MAXHOME_PHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Modified User
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_LastModifiedBy"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_LastModifiedBy"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_LastModifiedBy"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_LastModifiedBy"];
 							}
 							else
 							{
@@ -187,9 +187,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MODIFIED_USER_COLUMN_NAME, value, MAXMODIFIED_USER_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCity
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCity"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCity"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCity"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCity"];
 							}
 							else
 							{
@@ -199,9 +199,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_CITY_COLUMN_NAME, value, MAXMAILING_ADDRESS_CITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCompanyOrContact
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCompOrCont"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCompOrCont"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCompOrCont"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCompOrCont"];
 							}
 							else
 							{
@@ -214,9 +214,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_COMPANYORCONTACT_COLUMN_NAME, value, MyMaxContactData.MAXMAILING_ADDRESS_COMPANYORCONTACT_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCountry
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCountry"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCountry"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCountry"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCountry"];
 							}
 							else
 							{
@@ -226,9 +226,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_COUNTRY_COLUMN_NAME, value, MAXMAILING_ADDRESS_COUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCounty
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCounty"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCounty"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCounty"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCounty"];
 							}
 							else
 							{
@@ -238,9 +238,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_COUNTY_COLUMN_NAME, value, MAXMAILING_ADDRESS_COUNTY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressPostalCode
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressPostalCode"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressPostalCode"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressPostalCode"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressPostalCode"];
 							}
 							else
 							{
@@ -250,9 +250,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_POSTALCODE_COLUMN_NAME, value, MAXMAILING_ADDRESS_POSTALCODE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStateOrProvince
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressStateOrProvince"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressStateOrProvince"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressStateOrProvince"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressStateOrProvince"];
 							}
 							else
 							{
@@ -262,9 +262,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_STATEORPROVINCE_COLUMN_NAME, value, MAXMAILING_ADDRESS_STATE_OR_PROVINCE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress1
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address1"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address1"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address1"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address1"];
 							}
 							else
 							{
@@ -274,9 +274,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_STREETADDRESS1_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREETADDRESS1_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress2
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address2"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address2"];
 							}
 							else
 							{
@@ -286,9 +286,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_STREETADDRESS2_COLUMN_NAME, value, MAXMAILINGADDRESS_STREETADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress3
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address3"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address3"];
 							}
 							else
 							{
@@ -298,9 +298,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_STREET_ADDRESS3_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREET_ADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress4
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address4"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address4"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address4"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address4"];
 							}
 							else
 							{
@@ -310,9 +310,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_STREET_ADDRESS4_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREET_ADDRESS4_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress5
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address5"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address5"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address5"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address5"];
 							}
 							else
 							{
@@ -322,9 +322,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(MAILING_ADDRESS_STREET_ADDRESS5_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREET_ADDRESS5_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Valraria Link
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ValrariaLink"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ValrariaLink"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ValrariaLink"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ValrariaLink"];
 							}
 							else
 							{
@@ -334,9 +334,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(VALRARIA_LINK_COLUMN_NAME, value, MAXVALRARIA_LINK_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// PhoneNumber
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_PhoneNumber"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_PhoneNumber"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_PhoneNumber"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_PhoneNumber"];
 							}
 							else
 							{
@@ -346,9 +346,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(PHONE_NUMBER_COLUMN_NAME, value, MAXPHONE_NUMBER_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Total Attendees
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TotalAttendees"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TotalAttendees"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TotalAttendees"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TotalAttendees"];
 							}
 							else
 							{
@@ -366,9 +366,9 @@ namespace Valraria.Data
 						if ((customizeS == ValrariaMobileColumnSet) || (customizeS == ValrariaMobileLicenseColumnSet) || (customizeS == ValrariaOutlookColumnSet))
 						{
 							// AccountID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountID"];
 							}
 							else
 							{
@@ -380,9 +380,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT___ID_COLUMN_NAME, value, MAXACCOUNTID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupCounter|MxGroupedDataType.mxLONG), (int)MxDataType.mxDBLONG));
 
 							// AccountName
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountName"];
 							}
 							else
 							{
@@ -392,9 +392,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_NAME_COLUMN_NAME, value, MAXACCOUNT_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// WebPage
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_WebPage"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_WebPage"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_WebPage"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_WebPage"];
 							}
 							else
 							{
@@ -405,9 +405,9 @@ namespace Valraria.Data
 
 
 							// BillingAddressStreetAddress1
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress1"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress1"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress1"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress1"];
 							}
 							else
 							{
@@ -417,9 +417,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS1_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS1_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress2
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress2"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress2"];
 							}
 							else
 							{
@@ -429,9 +429,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS2_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress3
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress3"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress3"];
 							}
 							else
 							{
@@ -441,9 +441,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS3_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress4
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress4"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress4"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress4"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress4"];
 							}
 							else
 							{
@@ -453,9 +453,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS4_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS4_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress5
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress5"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress5"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress5"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress5"];
 							}
 							else
 							{
@@ -466,9 +466,9 @@ namespace Valraria.Data
 
 
 							// BillingCity
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCity"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCity"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCity"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCity"];
 							}
 							else
 							{
@@ -478,9 +478,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGCITY_COLUMN_NAME, value, MAXACCOUNT_BILLINGCITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingCountry
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCountry"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCountry"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCountry"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCountry"];
 							}
 							else
 							{
@@ -490,9 +490,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_COUNTRY_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_COUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingCounty
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCounty"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCounty"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCounty"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCounty"];
 							}
 							else
 							{
@@ -502,9 +502,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_COUNTY_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_COUNTY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingPostalCode
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingPostalCode"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingPostalCode"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingPostalCode"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingPostalCode"];
 							}
 							else
 							{
@@ -514,9 +514,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_POSTALCODE_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_POSTALCODE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingStateOrProvince
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingStateOrProvince"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingStateOrProvince"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingStateOrProvince"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingStateOrProvince"];
 							}
 							else
 							{
@@ -527,9 +527,9 @@ namespace Valraria.Data
 
 
 							// ShippingAddressStreetAddress1
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress1"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress1"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress1"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress1"];
 							}
 							else
 							{
@@ -539,9 +539,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS1_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS1_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress2
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress2"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress2"];
 							}
 							else
 							{
@@ -551,9 +551,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS2_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress3
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress3"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress3"];
 							}
 							else
 							{
@@ -563,9 +563,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS3_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress4
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress4"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress4"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress4"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress4"];
 							}
 							else
 							{
@@ -575,9 +575,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS4_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS4_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress5
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress5"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress5"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress5"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress5"];
 							}
 							else
 							{
@@ -588,9 +588,9 @@ namespace Valraria.Data
 
 
 							// ShippingCity
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCity"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCity"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCity"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCity"];
 							}
 							else
 							{
@@ -600,9 +600,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGCITY_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGCITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingCountry
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCountry"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCountry"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCountry"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCountry"];
 							}
 							else
 							{
@@ -612,9 +612,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_COUNTRY_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_COUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingCounty
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCounty"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCounty"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCounty"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCounty"];
 							}
 							else
 							{
@@ -624,9 +624,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_COUNTY_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_COUNTY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingPostalCode
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingPostalCode"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingPostalCode"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingPostalCode"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingPostalCode"];
 							}
 							else
 							{
@@ -636,9 +636,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_POSTALCODE_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_POSTALCODE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingStateOrProvince
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingStateOrProvince"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingStateOrProvince"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingStateOrProvince"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingStateOrProvince"];
 							}
 							else
 							{
@@ -649,9 +649,9 @@ namespace Valraria.Data
 
 
 							// Main Phone
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Main_Phone"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Main_Phone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Main_Phone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Main_Phone"];
 							}
 							else
 							{
@@ -661,9 +661,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_MAIN_PHONE_COLUMN_NAME, value, MAXACCOUNT_MAIN_PHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Main Fax
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Main_Fax"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Main_Fax"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Main_Fax"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Main_Fax"];
 							}
 							else
 							{
@@ -673,9 +673,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_MAIN_FAX_COLUMN_NAME, value, MAXACCOUNT_MAIN_FAX_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Toll Free Phone
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Toll_Free_Phone"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Toll_Free_Phone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Toll_Free_Phone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Toll_Free_Phone"];
 							}
 							else
 							{
@@ -685,9 +685,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_TOLL_FREE_PHONE_COLUMN_NAME, value, MAXACCOUNT_TOLL_FREE_PHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Modified User
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_LastModifiedBy"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_LastModifiedBy"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_LastModifiedBy"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_LastModifiedBy"];
 							}
 							else
 							{
@@ -706,9 +706,9 @@ namespace Valraria.Data
 							(customizeS == ValrariaAgentColumnSet))
 						{
 							// Activity Date
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Activity_Date"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Activity_Date"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Activity_Date"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Activity_Date"];
 							}
 							else
 							{
@@ -718,9 +718,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACTIVITY_DATE_COLUMN_NAME, value, MAXACTIVITY_DATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate), (int)MxDataType.mxDATE));
 
 							// ExpiryDate
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Expiry_Date"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Expiry_Date"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Expiry_Date"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Expiry_Date"];
 							}
 							else
 							{
@@ -730,9 +730,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(EXPIRYDATE_COLUMN_NAME, value, MAXEXPIRY_DATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate), (int)MxDataType.mxDATE));
 
 							// ActivityID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Activity_ID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Activity_ID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Activity_ID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Activity_ID"];
 							}
 							else
 							{
@@ -744,9 +744,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACTIVITYID_COLUMN_NAME, value, MAXACTIVITYID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 							// Description
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Description"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Description"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Description"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Description"];
 							}
 							else
 							{
@@ -756,9 +756,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACTIVITY_DESCRIPTION_COLUMN_NAME, value, MAXACTIVITY_DESCRIPTION_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Link ID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Link_ID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Link_ID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Link_ID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Link_ID"];
 							}
 							else
 							{
@@ -768,9 +768,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(LINKID_COLUMN_NAME, value, MAXLINKID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 							// Owner
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Owner"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Owner"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Owner"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Owner"];
 							}
 							else
 							{
@@ -780,9 +780,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(OWNER_COLUMN_NAME, value, MAXOWNER_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Start Date
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_StartDate"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_StartDate"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_StartDate"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_StartDate"];
 							}
 							else
 							{
@@ -792,9 +792,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(STARTDATE_COLUMN_NAME, value, MAXSTARTDATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate), (int)MxDataType.mxDATE));
 
 							// Subject
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Subject"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Subject"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Activity_Subject"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Activity_Subject"];
 							}
 							else
 							{
@@ -812,9 +812,9 @@ namespace Valraria.Data
 						{
 							if(includeDetails == true)
 							{
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastModify"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastModify"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastModify"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastModify"];
 								}
 								else
 								{
@@ -827,9 +827,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(LAST_MODIFIED_COLUMN_NAME, value, MAXLAST_MODIFIED_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDIRDATE));
 
 								// AccountID
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Account_ID"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Account_ID"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Account_ID"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Account_ID"];
 								}
 								else
 								{
@@ -841,9 +841,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(ACCOUNT___ID_R_COLUMN_NAME, value, MAXACCOUNTIDR_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
                                 // UserID
-                                if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_User_ID"] != null)
+                                if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_User_ID"] != null)
                                 {
-                                    value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_User_ID"];
+                                    value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_User_ID"];
                                 }
                                 else
                                 {
@@ -858,9 +858,9 @@ namespace Valraria.Data
                                     (int)MxDataType.mxINT));
 
                                 // CreateDate
-                                if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Create_Date"] != null)
+                                if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Create_Date"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Create_Date"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Create_Date"];
 								}
 								else
 								{
@@ -870,9 +870,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(CREATEDATE_COLUMN_NAME, value, MAXCREATEDATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate), (int)MxDataType.mxDATE));
 
 								// LastName
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_LastName"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_LastName"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_LastName"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_LastName"];
 								}
 								else
 								{
@@ -882,9 +882,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(LAST_NAME_COLUMN_NAME, value, MAXLAST_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 								// FirstName
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_FirstName"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_FirstName"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_FirstName"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_FirstName"];
 								}
 								else
 								{
@@ -894,9 +894,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(FIRST_NAME_COLUMN_NAME, value, MAXFIRST_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 								// CarrierID
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Carrier_ID"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Carrier_ID"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Carrier_ID"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Carrier_ID"];
 								}
 								else
 								{
@@ -906,9 +906,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(CARRIERID_COLUMN_NAME, value, MAXCARRIERID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 								// DivisionID
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Division_ID"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Division_ID"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Division_ID"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Division_ID"];
 								}
 								else
 								{
@@ -918,9 +918,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(DIVISIONID_COLUMN_NAME, value, MAXDIVISIONID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 								// CreatedUser
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Create_User"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Create_User"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Create_User"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Create_User"];
 								}
 								else
 								{
@@ -933,9 +933,9 @@ namespace Valraria.Data
 
 
 								// OccupationID
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Occupation_ID"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Occupation_ID"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Occupation_ID"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Occupation_ID"];
 								}
 								else
 								{
@@ -945,9 +945,9 @@ namespace Valraria.Data
 									ColumnSetupNativeFieldInfo(OCCUPATIONID_COLUMN_NAME, value, MAXOCCUPATIONID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 								// SourceID
-								if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Source_ID"] != null)
+								if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Source_ID"] != null)
 								{
-									value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Source_ID"];
+									value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Source_ID"];
 								}
 								else
 								{
@@ -967,9 +967,9 @@ namespace Valraria.Data
 								{
 									// This override key carries an _x suffix, so its caption is
 									// set separately from the plain contact ID caption.
-									if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ContactID_x"] != null)
+									if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ContactID_x"] != null)
 									{
-										value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ContactID_x"];
+										value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ContactID_x"];
 									}
 									else
 									{
@@ -990,9 +990,9 @@ namespace Valraria.Data
 						if(ValrariaAgentColumnSet == customizeS)
 						{
 							// WindowHandle
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Window_Handle"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Window_Handle"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Window_Handle"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Window_Handle"];
 							}
 							else
 							{
@@ -1001,9 +1001,9 @@ namespace Valraria.Data
 							cisf.Add(MAXWINDOWHANDLE_COLUMN_NAME, new 
 								ColumnSetupNativeFieldInfo(CONTACT_WINDOW_HANDLE_COLUMN_NAME, value, MAXWINDOWHANDLE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Contact_Name"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Contact_Name"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Contact_Name"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Contact_Name"];
 							}
 							else
 							{
@@ -1012,9 +1012,9 @@ namespace Valraria.Data
 							cisf.Add(MAXCONTACT_NAME_COLUMN_NAME, new 
 								ColumnSetupNativeFieldInfo(CONTACT_NAME_COLUMN_NAME, value, MAXCONTACT_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountName"];
 							}
 							else
 							{
@@ -1025,9 +1025,9 @@ namespace Valraria.Data
 							cisf.Add(MAXACCOUNT_NAME_COLUMN_NAME, new 
 								ColumnSetupNativeFieldInfo(CONTACT_ACCOUNT_NAME_COLUMN_NAME, value, MAXACCOUNT_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Create_User"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Create_User"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Create_User"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Create_User"];
 							}
 							else
 							{
@@ -1038,9 +1038,9 @@ namespace Valraria.Data
 
 							// This caption key has no Col_ prefix, unlike all the other caption
 							// keys.
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Abstract_Data_Type"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Abstract_Data_Type"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Abstract_Data_Type"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Abstract_Data_Type"];
 							}
 							else
 							{
@@ -1059,9 +1059,9 @@ namespace Valraria.Data
 						{
 
 							// AccountID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Account_ID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Account_ID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Account_ID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Account_ID"];
 							}
 							else
 							{
@@ -1071,9 +1071,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT___ID_R_COLUMN_NAME, value, MAXACCOUNTIDR_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 							// UserID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_User_ID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_User_ID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_User_ID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_User_ID"];
 							}
 							else
 							{
@@ -1083,9 +1083,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_USER_ID_COLUMN_NAME, value, MAXCONTACT_USER_ID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString | MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxINT));
 
 							// LastModify
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastModify"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastModify"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastModify"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastModify"];
 							}
 							else
 							{
@@ -1094,9 +1094,9 @@ namespace Valraria.Data
 							cisf.Add(MAXLAST_MODIFIED_COLUMN_NAME, new 
 								ColumnSetupNativeFieldInfo(LAST_MODIFIED_COLUMN_NAME, value, MAXLAST_MODIFIED_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDIRDATE));
 
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Deleted_Exist"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Deleted_Exist"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Deleted_Exist"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Deleted_Exist"];
 							}
 							else
 							{
@@ -1106,9 +1106,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(EXIST_COLUMN_NAME, value, MAXEXIST_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxINT));
 
 							// LastAccess
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastAccess"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastAccess"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastAccess"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastAccess"];
 							}
 							else
 							{
@@ -1118,9 +1118,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(LAST_ACCESS_COLUMN_NAME, value, MAXLAST_ACCESS_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDIRDATE));
 
 							// NUCGroupMask
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_NUCGroupMask"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_NUCGroupMask"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_NUCGroupMask"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_NUCGroupMask"];
 							}
 							else
 							{
@@ -1130,9 +1130,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(NUCGROUPMASK_COLUMN_NAME, value, MAXNUCGROUPMASK_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 							// NUCOrganizations
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_NUCOrganizations"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_NUCOrganizations"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_NUCOrganizations"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_NUCOrganizations"];
 							}
 							else
 							{
@@ -1142,9 +1142,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(NUCORGANIZATIONS_COLUMN_NAME, value, MAXNUCORGANIZATIONS_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 							// LastUpdate
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastUpdate"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastUpdate"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Security_LastUpdate"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Security_LastUpdate"];
 							}
 							else
 							{
@@ -1154,9 +1154,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(LAST_UPDATE_COLUMN_NAME, value, MAXLAST_UPDATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDIRDATE));
 
 							// LastName
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_LastName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_LastName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_LastName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_LastName"];
 							}
 							else
 							{
@@ -1167,9 +1167,9 @@ namespace Valraria.Data
 
 							// This caption key differs from the Col_Contact_Create_Date key used
 							// by the mobile block, so overrides for one do not affect the other.
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_CreateDate"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_CreateDate"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_CreateDate"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_CreateDate"];
 							}
 							else
 							{
@@ -1179,9 +1179,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CREATE_DATE_COLUMN_NAME, value, MAXCREATE_DATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDIRDATE));
 
 							// ActivityDate
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Activity_Date"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Activity_Date"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Activity_Date"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Activity_Date"];
 							}
 							else
 							{
@@ -1193,9 +1193,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACTIVITY_DATE_COLUMN_NAME, value, MAXACTIVITY_DATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupDate|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDATE));
 
 							// ContactID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Contact_ID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Contact_ID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Contact_ID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Contact_ID"];
 							}
 							else
 							{
@@ -1207,9 +1207,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT___ID_COLUMN_NAME, value, MAXCONTACTID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupCounter), (int)MxDataType.mxDBLONG));
 
 							// AccountID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_AccountID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_AccountID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_AccountID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_AccountID"];
 							}
 							else
 							{
@@ -1222,9 +1222,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT___ID_COLUMN_NAME, value, MAXACCOUNTID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxDBLONG));
 
 							// FirstName
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_FirstName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_FirstName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_FirstName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_FirstName"];
 							}
 							else
 							{
@@ -1236,9 +1236,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(FIRST_NAME_COLUMN_NAME, value, MAXFIRST_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxSTR));
 
 							// AccountName
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountName"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountName"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountName"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountName"];
 							}
 							else
 							{
@@ -1248,9 +1248,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_NAME_COLUMN_NAME, value, MAXACCOUNT_NAME_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxSTR));
 
 							// WebPage
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_WebPage"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_WebPage"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_WebPage"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_WebPage"];
 							}
 							else
 							{
@@ -1260,9 +1260,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_WEBPAGE_COLUMN_NAME, value, MAXACCOUNT_WEBPAGE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString|MxGroupedDataType.mxCOUNTER), (int)MxDataType.mxSTR));
 
 							// AccountID
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountID"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountID"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_AccountID"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_AccountID"];
 							}
 							else
 							{
@@ -1274,9 +1274,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNTID_COLUMN_NAME, value, MAXACCOUNT_ACCOUNTID_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupCounter), (int)MxDataType.mxDBLONG));
 
 							// BillingAddressStreetAddress1
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress1"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress1"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress1"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress1"];
 							}
 							else
 							{
@@ -1286,9 +1286,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS1_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS1_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress2
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress2"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress2"];
 							}
 							else
 							{
@@ -1298,9 +1298,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS2_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress3
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress3"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress3"];
 							}
 							else
 							{
@@ -1310,9 +1310,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS3_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress4
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress4"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress4"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress4"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress4"];
 							}
 							else
 							{
@@ -1322,9 +1322,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS4_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS4_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingAddressStreetAddress5
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress5"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress5"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingAddressStreetAddress5"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingAddressStreetAddress5"];
 							}
 							else
 							{
@@ -1334,9 +1334,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STREETADDRESS5_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STREETADDRESS5_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingCity
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCity"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCity"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCity"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCity"];
 							}
 							else
 							{
@@ -1346,9 +1346,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGCITY_COLUMN_NAME, value, MAXACCOUNT_BILLINGCITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingCountry
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCountry"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCountry"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCountry"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCountry"];
 							}
 							else
 							{
@@ -1358,9 +1358,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_COUNTRY_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_COUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingCounty
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCounty"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCounty"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingCounty"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingCounty"];
 							}
 							else
 							{
@@ -1370,9 +1370,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_COUNTY_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_COUNTY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingPostalCode
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingPostalCode"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingPostalCode"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingPostalCode"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingPostalCode"];
 							}
 							else
 							{
@@ -1382,9 +1382,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_POSTALCODE_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_POSTALCODE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// BillingStateOrProvince
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingStateOrProvince"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingStateOrProvince"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_BillingStateOrProvince"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_BillingStateOrProvince"];
 							}
 							else
 							{
@@ -1394,9 +1394,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_BILLINGADDRESS_STATEORPROVINCE_COLUMN_NAME, value, MAXACCOUNT_BILLINGADDRESS_STATE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress1
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress1"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress1"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress1"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress1"];
 							}
 							else
 							{
@@ -1406,9 +1406,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS1_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS1_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress2
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress2"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress2"];
 							}
 							else
 							{
@@ -1418,9 +1418,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS2_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress3
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress3"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress3"];
 							}
 							else
 							{
@@ -1430,9 +1430,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS3_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress4
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress4"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress4"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress4"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress4"];
 							}
 							else
 							{
@@ -1442,9 +1442,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS4_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS4_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingAddressStreetAddress5
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress5"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress5"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingAddressStreetAddress5"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingAddressStreetAddress5"];
 							}
 							else
 							{
@@ -1454,9 +1454,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_STREETADDRESS5_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_STREETADDRESS5_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingCity
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCity"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCity"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCity"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCity"];
 							}
 							else
 							{
@@ -1466,9 +1466,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGCITY_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGCITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingCountry
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCountry"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCountry"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCountry"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCountry"];
 							}
 							else
 							{
@@ -1478,9 +1478,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_COUNTRY_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_COUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingCounty
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCounty"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCounty"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingCounty"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingCounty"];
 							}
 							else
 							{
@@ -1490,9 +1490,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_COUNTY_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_COUNTY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingPostalCode
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingPostalCode"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingPostalCode"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingPostalCode"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingPostalCode"];
 							}
 							else
 							{
@@ -1502,9 +1502,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(ACCOUNT_SHIPPINGADDRESS_POSTALCODE_COLUMN_NAME, value, MAXACCOUNT_SHIPPINGADDRESS_POSTALCODE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// ShippingStateOrProvince
-							if(MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingStateOrProvince"] != null)
+							if(MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingStateOrProvince"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_ShippingStateOrProvince"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_ShippingStateOrProvince"];
 							}
 							else
 							{
@@ -1520,9 +1520,9 @@ namespace Valraria.Data
 						if (customizeS == ValrariaAddressBookColumnSet)
 						{
 							// Department
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Department"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Department"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Department"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Department"];
 							}
 							else 
 							{
@@ -1532,9 +1532,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(DEPARTMENT_COLUMN_NAME, value, MAXDEPARTMENT_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Division
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Division"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Division"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Division"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Division"];
 							}
 							else 
 							{
@@ -1544,9 +1544,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(DIVISION_COLUMN_NAME, value, MAXDIVISION_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Email Address
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_EmailAddress"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_EmailAddress"];
 							}
 							else
 							{
@@ -1556,12 +1556,12 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(EMAIL_ADDRESS_COLUMN_NAME, value, MAXEMAIL_ADDRESS_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// City
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_City"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_City"] != null)
 							{
 								// The city and country captions here are read from the
 								// Col_Account_ keys, while the field references and internal names
 								// are the generic city and country ones.
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_City"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_City"];
 							}
 							else 
 							{
@@ -1571,9 +1571,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CITY_COLUMN_NAME, value, MAXCITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Phone
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Phone"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Phone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Phone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Phone"];
 							}
 							else 
 							{
@@ -1583,9 +1583,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(PHONE_COLUMN_NAME, value, MAXPHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Country
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Country"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Country"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Account_Country"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Account_Country"];
 							}
 							else 
 							{
@@ -1595,9 +1595,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(COUNTRY_COLUMN_NAME, value, MAXCOUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// FaxPhone
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_FaxPhone"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_FaxPhone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_FaxPhone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_FaxPhone"];
 							}
 							else 
 							{
@@ -1607,9 +1607,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_FAX_PHONE_COLUMN_NAME, value, MAXFAX_PHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Title
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Title"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Title"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Title"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Title"];
 							}
 							else 
 							{
@@ -1619,9 +1619,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(TITLE_COLUMN_NAME, value, MAXTITLE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// HomePhone
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_HomePhone"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_HomePhone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_HomePhone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_HomePhone"];
 							}
 							else
 							{
@@ -1633,9 +1633,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_HOME_PHONE_COLUMN_NAME, value, MAXHOME_PHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCity
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCity"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCity"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCity"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCity"];
 							}
 							else 
 							{
@@ -1645,9 +1645,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_CITY_COLUMN_NAME, value, MAXMAILING_ADDRESS_CITY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCountry
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCountry"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCountry"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCountry"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCountry"];
 							}
 							else 
 							{
@@ -1657,9 +1657,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_COUNTRY_COLUMN_NAME, value, MAXMAILING_ADDRESS_COUNTRY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCounty
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCounty"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCounty"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCounty"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCounty"];
 							}
 							else 
 							{
@@ -1669,9 +1669,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_COUNTY_COLUMN_NAME, value, MAXMAILING_ADDRESS_COUNTY_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressPostalCode
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressPostalCode"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressPostalCode"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressPostalCode"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressPostalCode"];
 							}
 							else
 							{
@@ -1681,9 +1681,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_POSTAL_COLUMN_NAME, value, MAXMAILING_ADDRESS_POSTALCODE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStateOrProvince
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressStateOrProvince"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressStateOrProvince"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressStateOrProvince"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressStateOrProvince"];
 							}
 							else
 							{
@@ -1693,9 +1693,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_STATEORPROVINCE_COLUMN_NAME, value, MAXMAILING_ADDRESS_STATE_OR_PROVINCE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress1
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address1"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address1"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address1"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address1"];
 							}
 							else
 							{
@@ -1705,9 +1705,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_STREETADDRESS1_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREETADDRESS1_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress2
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address2"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address2"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address2"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address2"];
 							}
 							else
 							{
@@ -1717,9 +1717,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_STREETADDRESS2_COLUMN_NAME, value, MAXMAILINGADDRESS_STREETADDRESS2_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress3
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address3"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address3"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address3"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address3"];
 							}
 							else
 							{
@@ -1729,9 +1729,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_STREET_ADDRESS3_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREET_ADDRESS3_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress4
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address4"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address4"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address4"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address4"];
 							}
 							else
 							{
@@ -1741,9 +1741,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_STREET_ADDRESS4_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREET_ADDRESS4_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressStreetAddress5
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address5"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address5"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Address5"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Address5"];
 							}
 							else
 							{
@@ -1753,9 +1753,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_STREET_ADDRESS5_COLUMN_NAME, value, MAXMAILING_ADDRESS_STREET_ADDRESS5_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MailingAddressCompanyOrContact
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCompOrCont"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCompOrCont"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MailingAddressCompOrCont"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MailingAddressCompOrCont"];
 							}
 							else
 							{
@@ -1767,9 +1767,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MAILING_ADDRESS_COMPANY_CONTACT_COLUMN_NAME, value, MyMaxContactData.MAXMAILING_ADDRESS_COMPANYORCONTACT_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Valraria Link
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ValrariaLink"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ValrariaLink"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_ValrariaLink"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_ValrariaLink"];
 							}
 							else
 							{
@@ -1779,9 +1779,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_VALRARIA_LINK_COLUMN_NAME, value, MAXVALRARIA_LINK_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// MobilePhone
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MobilePhone"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MobilePhone"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_MobilePhone"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_MobilePhone"];
 							}
 							else
 							{
@@ -1791,9 +1791,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_MOBILE_PHONE_COLUMN_NAME, value, MAXMOBILE_PHONE_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Number
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Number"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Number"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_Number"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_Number"];
 							}
 							else
 							{
@@ -1805,9 +1805,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(CONTACT_NUMBER_COLUMN_NAME, value, MAXNUMBER_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxDBLONG));
 
 							// NamePrefix
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_NamePrefix"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_NamePrefix"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_NamePrefix"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_NamePrefix"];
 							}
 							else 
 							{
@@ -1817,9 +1817,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(NAMEPREFIX_COLUMN_NAME, value, MAXNAME_PREFIX_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// WebPage
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_WebPage"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_WebPage"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_WebPage"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_WebPage"];
 							}
 							else 
 							{
@@ -1830,9 +1830,9 @@ namespace Valraria.Data
 
 							//Total Attendees
 
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TotalAttendees"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TotalAttendees"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Contact_TotalAttendees"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Contact_TotalAttendees"];
 							}
 							else
 							{
@@ -1842,9 +1842,9 @@ namespace Valraria.Data
 								ColumnSetupNativeFieldInfo(TOTAL_ATTENDEES_COLUMN_NAME, value, MAXTOTAL_ATTENDEES_COLUMN_NAME, (int)(MxGroupedDataType.mxGroupString), (int)MxDataType.mxSTR));
 
 							// Code for group column:  Datagroup all
-							if (MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Datagroup_all"] != null)
+							if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Datagroup_all"] != null)
 							{
-								value = MxAbObject.pValues[m_AddrBookKey, m_CustomizationUserId]["Col_Datagroup_all"];
+								value = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["Col_Datagroup_all"];
 							}
 							else 
 							{

@@ -39,7 +39,7 @@ namespace Valraria.Data
                     return ValrariaSR.User2.GetString("[public]");
                 }
 
-                sKey = User.ToUserKey(id);
+                sKey = User.GetUserKeyFromId(id);
 
                 //if user is in the users and Groups HashTable the display
                 if (usersAndGroupsHash.ContainsKey(sKey))
@@ -75,7 +75,7 @@ namespace Valraria.Data
                 {
                     return ValrariaSR.User2.GetString("[public]");
                 }
-                sKey = User.ToUserKey(id);
+                sKey = User.GetUserKeyFromId(id);
                 if (usersAndGroupsHash.ContainsKey(sKey))
                 {
                     if (bFirst)

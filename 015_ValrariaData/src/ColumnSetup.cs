@@ -167,7 +167,7 @@ namespace Valraria.Data {
 
       ColumnSetupId.m_iValue = iColSetupID;
       Name.m_sValue = pdbSetup.Description;
-      Creator.m_sValue = User.ks(pdbSetup.Creator_Id);		
+      Creator.m_sValue = User.GetUserKeyFromId(pdbSetup.Creator_Id);		
       ObjectType.m_iValue = pdbSetup.Entry_Type;
       LastModifyDate.FullDateValueNoCheck = pdbSetup.Last_Modify_Date;
       // A null tag from the database becomes an empty string so later length and compare calls do
@@ -177,9 +177,9 @@ namespace Valraria.Data {
       // Owner and read access are only read when the record is private; read access also requires
       // ReadPriv. A public record always loads with both empty.
       if (0 != pdbSetup.Private) {
-        Owner.m_sValue = User.ks(pdbSetup.Owner_Id);           
+        Owner.m_sValue = User.GetUserKeyFromId(pdbSetup.Owner_Id);           
         if (0 != pdbSetup.ReadPriv) {
-          ReadAccess.m_sValue = User.ks(pdbSetup.ReadOnly_Id);                     
+          ReadAccess.m_sValue = User.GetUserKeyFromId(pdbSetup.ReadOnly_Id);                     
         } else {
           ReadAccess.m_sValue = "";            
         }
@@ -206,14 +206,14 @@ namespace Valraria.Data {
       if (FieldPublicEqual(pdbSetup.Entry_Type, ObjectType.m_iValue, ref bChangeMade)) { 
         pdbSetup.Entry_Type = ObjectType.m_iValue;
       }
-      if (FieldPublicEqual(pdbSetup.Creator_Id, User.kt(Creator.m_sValue), ref bChangeMade)) {
-        pdbSetup.Creator_Id = User.kt(Creator.m_sValue);
+      if (FieldPublicEqual(pdbSetup.Creator_Id, User.GetUserIdFromKey(Creator.m_sValue), ref bChangeMade)) {
+        pdbSetup.Creator_Id = User.GetUserIdFromKey(Creator.m_sValue);
       }
 
       // A non-empty owner makes the record private; an empty owner clears both Private and
       // ReadPriv, dropping any read access value.
       if (0 != Owner.m_sValue.Length) {        
-        string sTemp = User.kt(Owner.m_sValue);
+        string sTemp = User.GetUserIdFromKey(Owner.m_sValue);
         if (FieldPublicEqual(pdbSetup.Private, 1, ref bChangeMade)) {
           pdbSetup.Private = 1;
         }           
@@ -221,7 +221,7 @@ namespace Valraria.Data {
           pdbSetup.Owner_Id = sTemp;
         }        
         if (0 != ReadAccess.m_sValue.Length) {
-          string sTemp2 = User.kt(ReadAccess.m_sValue);
+          string sTemp2 = User.GetUserIdFromKey(ReadAccess.m_sValue);
           if (FieldPublicEqual(pdbSetup.ReadPriv, 1, ref bChangeMade)) {
             pdbSetup.ReadPriv = 1;
           }  	          

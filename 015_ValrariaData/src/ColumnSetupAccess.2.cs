@@ -582,7 +582,7 @@ namespace Valraria.Data
 		    {
                 InitAbFields(ref pMaHost, sLoginString);
                 bud = null;
-                bub = pMaHost.CreateObject("MaConfig.Columns", sLoginString) as IColumns;					
+                m_pColumns = pMaHost.CreateObject("MaConfig.Columns", sLoginString) as IColumns;					
                 bue = new Hashtable();
                 bug = null;
                 skipSetFieldLabels = false;
@@ -600,9 +600,9 @@ namespace Valraria.Data
 
         private void ClearColumnsCBO()
         {
-            bub.Clear();
+            m_pColumns.Clear();
 
-            MxAccess.ReleaseComObject( bub );
+            MxAccess.ReleaseComObject( m_pColumns );
 
             return;
         }
@@ -869,11 +869,11 @@ namespace Valraria.Data
                 string userId = this.getUserId();
                 User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
                 bool loggedInUserAllowedToModifyOtherUsers = loggedInUser.Rights.AllowModifyOtherUsersPrivateEntries.Value;
-                this.bub.Clear();
-                this.bub.SubFilterStart( true, false );
+                this.m_pColumns.Clear();
+                this.m_pColumns.SubFilterStart( true, false );
                 if ( sSearchString != null && 0 < sSearchString.Length )
                 {
-                    new ColumnSetupSearchString( this.m_pMaHost, this.m_sLoginString, sSearchString ).SetFilters( ref this.bub );
+                    new ColumnSetupSearchString( this.m_pMaHost, this.m_sLoginString, sSearchString ).SetFilters( ref this.m_pColumns );
                 }
                 // Users without the right to modify others' private entries, other than "Admin",
                 // see only setups that are not private. They also see setups whose read-only or
@@ -891,16 +891,16 @@ namespace Valraria.Data
                         Group myGroup = groupIdsMyEnum.Current as Group;
                         userLoginAndGroupList.Add( myGroup.InternalGroupId.ToString() );
                     }
-                    this.bub.SubFilterStart( false, false );
-                    this.bub.ReadPriv  = 0;
-                    this.bub.Private = 0;
+                    this.m_pColumns.SubFilterStart( false, false );
+                    this.m_pColumns.ReadPriv  = 0;
+                    this.m_pColumns.Private = 0;
                     IEnumerator myEnumObj2 = userLoginAndGroupList.GetEnumerator();
                     while ( myEnumObj2.MoveNext() )
                     {
-                        this.bub.ReadOnly_Id = myEnumObj2.Current.ToString();
-                        this.bub.Owner_Id = myEnumObj2.Current.ToString();
+                        this.m_pColumns.ReadOnly_Id = myEnumObj2.Current.ToString();
+                        this.m_pColumns.Owner_Id = myEnumObj2.Current.ToString();
                     }
-                    this.bub.SubFilterEnd();
+                    this.m_pColumns.SubFilterEnd();
                 }
                 else if ( 0 == userId.CompareTo( "Admin" ) || ( sSearchString ?? "" ).ToUpper().IndexOf( "ALL USERS" ) <= -1 )
                 {
@@ -914,34 +914,34 @@ namespace Valraria.Data
                             Group myGroup = groupIdsMyEnum.Current as Group;
                             userLoginAndGroupList.Add( myGroup.InternalGroupId.ToString() );
                         }
-                        this.bub.SubFilterStart( true, true );
-                        this.bub.SubFilterStart( true, false );
-                        this.bub.SubFilterStart( false, false );
-                        this.bub.Description = "Admin";
-                        this.bub.Description = "VALRARIAUSER";
-                        this.bub.Description = "WEBUSER";
-                        this.bub.Description = "SYSTEMUSER";
-                        this.bub.Description = "MAXDESKTOP";
-                        this.bub.Description = "MAXSALES";
-                        this.bub.Description = "MAXSERVICE";
-                        this.bub.Description = "MAXMARKETING";
-                        this.bub.SubFilterEnd();
-                        this.bub.SubFilterEnd();
-                        this.bub.SubFilterStart( false, true );
-                        this.bub.ReadPriv = 0;
-                        this.bub.Private = 0;
+                        this.m_pColumns.SubFilterStart( true, true );
+                        this.m_pColumns.SubFilterStart( true, false );
+                        this.m_pColumns.SubFilterStart( false, false );
+                        this.m_pColumns.Description = "Admin";
+                        this.m_pColumns.Description = "VALRARIAUSER";
+                        this.m_pColumns.Description = "WEBUSER";
+                        this.m_pColumns.Description = "SYSTEMUSER";
+                        this.m_pColumns.Description = "MAXDESKTOP";
+                        this.m_pColumns.Description = "MAXSALES";
+                        this.m_pColumns.Description = "MAXSERVICE";
+                        this.m_pColumns.Description = "MAXMARKETING";
+                        this.m_pColumns.SubFilterEnd();
+                        this.m_pColumns.SubFilterEnd();
+                        this.m_pColumns.SubFilterStart( false, true );
+                        this.m_pColumns.ReadPriv = 0;
+                        this.m_pColumns.Private = 0;
                         IEnumerator myEnumObj2 = userLoginAndGroupList.GetEnumerator();
                         while ( myEnumObj2.MoveNext() )
                         {
-                            this.bub.ReadOnly_Id = myEnumObj2.Current.ToString();
-                            this.bub.Owner_Id = myEnumObj2.Current.ToString();
+                            this.m_pColumns.ReadOnly_Id = myEnumObj2.Current.ToString();
+                            this.m_pColumns.Owner_Id = myEnumObj2.Current.ToString();
                         }
-                        this.bub.SubFilterEnd();
-                        this.bub.SubFilterEnd();
+                        this.m_pColumns.SubFilterEnd();
+                        this.m_pColumns.SubFilterEnd();
                     }
                 }
-                this.bub.SubFilterEnd();
-                if ( this.bub.Select( iMaxRecords ) )
+                this.m_pColumns.SubFilterEnd();
+                if ( this.m_pColumns.Select( iMaxRecords ) )
                 {
                     do
                     {
@@ -950,20 +950,20 @@ namespace Valraria.Data
                         {
                             nextColumnSetupRecord.SetAbFields( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
                         }
-                        if ( nextColumnSetupRecord.ReadColumnSetup( this.bub ) )
+                        if ( nextColumnSetupRecord.ReadColumnSetup( this.m_pColumns ) )
                         {
                             columnSetupList.Add( nextColumnSetupRecord );
                         }
                     }
-                    while ( this.bub.GetNext() );
+                    while ( this.m_pColumns.GetNext() );
                     // The flag is reset only after a non-empty select, so a caller that set it
                     // affects just one successful read.
                     skipSetFieldLabels = false;
-                    this.bub.EndSelect();
+                    this.m_pColumns.EndSelect();
                 }
-                else if ( 2007 != this.bub.GetLastEventCode() )
+                else if ( 2007 != this.m_pColumns.GetLastEventCode() )
                 {
-                    throw new MxMaAccessReadException(this.bub.GetLastEventDesc());
+                    throw new MxMaAccessReadException(this.m_pColumns.GetLastEventDesc());
                 }
             } 
             catch (System.Runtime.InteropServices.COMException comf)

@@ -17,7 +17,7 @@ namespace Valraria.Data{
 		/// </summary>
 		public DataTable ReadOpportunityView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegatebool, bool forceCorporateCurrency){
 			Hashtable oParentHash = null;
-			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
 			bool bIsMaxRecordsExceeded;
 			int counter = 0;
 			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
@@ -37,7 +37,7 @@ namespace Valraria.Data{
 			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
 			Hashtable oTerritoryHash = GetTerritoryHash();
 			OpportunityAccess oppAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
-			oppAccess.currentCultureInfo = currentCultureInfo;
+			oppAccess.m_oObjectCulture = m_oObjectCulture;
 			oppAccess.bHandlingUnknownField = false;
 			// The limit is raised by one so that one extra record is fetched to show whether the
 			// caller's limit was passed. For example, a caller limit of 50 reads up to 51 records.
@@ -161,7 +161,7 @@ namespace Valraria.Data{
 
 				string rowKey = oOpportunity.m_key.ToString();
 
-				AddTheDataRow(opportunityView, oOpportunity, oAbEntryItem, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, currentCultureInfo, resultSet, forceCorporateCurrency);
+				AddTheDataRow(opportunityView, oOpportunity, oAbEntryItem, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, resultSet, forceCorporateCurrency);
 				// The callback runs once per added row. It gets the running row count, the table
 				// built so far and the over-limit flag.
 				if(onReadViewDelegatebool != null){
@@ -181,7 +181,7 @@ namespace Valraria.Data{
 			return myres;
 		}
 		public DataTable ReadQuotaView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, int iRecordMode, Hashtable pUsersAndGroupsHash){
-			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
 			FiscalYearStartMonth fiscalYearStartMonth = ReadFiscalYearStartMonth();
 			QuotaList quotas = null;
 			DataTable quotaView = CreateQuotaViewTable(8);
@@ -275,15 +275,15 @@ namespace Valraria.Data{
 								description,
 								fiscalYear,
 								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.Quota),
-								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.Quota),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quotaObj.Quota),
 								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.ForecastWeighted),
-								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.ForecastWeighted),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quotaObj.ForecastWeighted),
 								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.ForecastUnweighted),
-								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.ForecastUnweighted),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quotaObj.ForecastUnweighted),
 								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.ClosedSales),
-								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.ClosedSales),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quotaObj.ClosedSales),
 								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quotaObj.LostSales),
-								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quotaObj.LostSales),
+								GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quotaObj.LostSales),
 								System.Convert.ToString(integerValue) + "%",
 								System.Convert.ToString(integerValue));
 						} else if(1 == iRecordMode){
@@ -336,15 +336,15 @@ namespace Valraria.Data{
 											description,
 											fiscalMonth,
 											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastVal),
-											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quForecastVal),
 											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastWtVal),
-											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastWtVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quForecastWtVal),
 											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quProbVal),
-											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quProbVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quProbVal),
 											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quClosedVal),
-											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quClosedVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quClosedVal),
 											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quCloseProbVal),
-											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quCloseProbVal),
+											GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quCloseProbVal),
 											System.Convert.ToString(integerValue) + "%",
 											System.Convert.ToString(integerValue));
 										quForecastVal = 0;
@@ -386,15 +386,15 @@ namespace Valraria.Data{
 									description,
 									fiscalMonth,
 									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastVal),
-									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quForecastVal),
 									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quForecastWtVal),
-									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quForecastWtVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quForecastWtVal),
 									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quProbVal),
-									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quProbVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quProbVal),
 									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quClosedVal),
-									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quClosedVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quClosedVal),
 									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, quCloseProbVal),
-									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, currentCultureInfo, quCloseProbVal),
+									GetConvertedCurrencyValueFromCorporate(oCurrencyInfoHash, quotaObj.Quota_Currency_Id, m_oObjectCulture, quCloseProbVal),
 									System.Convert.ToString(integerValue) + "%",
 									System.Convert.ToString(integerValue));
 								quForecastVal = 0;
@@ -436,7 +436,7 @@ namespace Valraria.Data{
 			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
-			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
 			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
@@ -590,7 +590,7 @@ namespace Valraria.Data{
 				}
 				var rowSecurityType = rowSecurityTypeBuilder.ToString();
 				var rowKey = csEntry.m_key.ToString();
-				AddTheDataRow(csCaseView, csEntry, abEntry, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, currentCultureInfo, csEntryResultSet, false);
+				AddTheDataRow(csCaseView, csEntry, abEntry, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, csEntryResultSet, false);
 				if(onReadViewDelegate != null){
 					counter++;
 					onReadViewDelegate(counter, csCaseView, bIsMaxRecordsExceeded);
@@ -603,7 +603,7 @@ namespace Valraria.Data{
 			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null);
 		}
 		public DataTable ReadCampaignView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
-			currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			if(columnList.Count == 0){
@@ -652,7 +652,7 @@ namespace Valraria.Data{
 					var campaign2 = campaignEnumerator.Current as Campaign;
 					string rowSecurityType = campaign2.GetType().ToString().Replace("Valraria.", "") + "â" + campaign2.StatusName.m_sValue.Replace("”", "");
 					string rowKey = campaign2.Key;
-					AddTheDataRow(campaignView2, campaign2, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, currentCultureInfo, null, false);
+					AddTheDataRow(campaignView2, campaign2, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, null, false);
 					if(onReadViewDelegate != null){
 						counter++;
 						onReadViewDelegate(counter, campaignView2, bIsMaxRecordsExceeded);

@@ -361,18 +361,18 @@ namespace Valraria.Data
     {
       try
       {
-        bub.Clear();
+        m_pColumns.Clear();
         bool bSetValue = false;
         // The third argument reports whether any property changed; Insert does not use it.
-        if (!pColumnSetup.PopulateMaObject(bub, true, ref bSetValue))
+        if (!pColumnSetup.PopulateMaObject(m_pColumns, true, ref bSetValue))
         {
           throw new MxSaveObjectPropsException();
         }
-        if (!bub.Insert())
+        if (!m_pColumns.Insert())
         {
-          throw new MxMaAccessInsertException(bub.GetLastEventDesc());
+          throw new MxMaAccessInsertException(m_pColumns.GetLastEventDesc());
         }
-        pColumnSetup.Set(bub);
+        pColumnSetup.Set(m_pColumns);
       }
       catch (COMException ex)
       {
@@ -384,11 +384,11 @@ namespace Valraria.Data
     {
       try
       {
-        bub.Clear();
+        m_pColumns.Clear();
         string text = pColumnSetup.m_key.ToString();
         // The filter on the setup key combined with Select(1) fetches at most one record.
-        ColumnSetup.SetObjectFilter(ref bub, text);
-        bool flag = bub.Select(1);
+        ColumnSetup.SetObjectFilter(ref m_pColumns, text);
+        bool flag = m_pColumns.Select(1);
         if (!flag)
         {
           throw new MxFindObjectException();
@@ -396,19 +396,19 @@ namespace Valraria.Data
         bool bSetPassword = false;
         // Update writes only when PopulateMaObject reports a change, so an unchanged setup is
         // neither written nor refreshed.
-        if (!pColumnSetup.PopulateMaObject(bub, false, ref bSetPassword))
+        if (!pColumnSetup.PopulateMaObject(m_pColumns, false, ref bSetPassword))
         {
           throw new MxSaveObjectPropsException();
         }
         if (bSetPassword)
         {
-          if (!bub.Update())
+          if (!m_pColumns.Update())
           {
-            throw new MxMaAccessUpdateException(bub.GetLastEventDesc());
+            throw new MxMaAccessUpdateException(m_pColumns.GetLastEventDesc());
           }
-          pColumnSetup.Set(bub);
+          pColumnSetup.Set(m_pColumns);
         }
-        bub.EndSelect();
+        m_pColumns.EndSelect();
       }
       catch (COMException ex)
       {
@@ -430,17 +430,17 @@ namespace Valraria.Data
         {
           throw new MxKeyTypeException(key);
         }
-        bub.Clear();
-        ColumnSetup.SetObjectFilter(ref bub, key);
-        if (!bub.Select(1))
+        m_pColumns.Clear();
+        ColumnSetup.SetObjectFilter(ref m_pColumns, key);
+        if (!m_pColumns.Select(1))
         {
           throw new MxFindObjectException();
         }
-        if (!bub.Delete())
+        if (!m_pColumns.Delete())
         {
           throw new MxMaAccessDeleteException();
         }
-        bub.EndSelect();
+        m_pColumns.EndSelect();
         // Stored sort settings for the setup are removed only once its record is deleted.
         new ConfigSettingAccess(m_pMaHost, m_sLoginString).DeleteColumnSetupSortSettings(key);
       }

@@ -42,8 +42,8 @@ namespace Valraria.Data
 			ArrayList planKeys = new ArrayList();
 			ArrayList leadKeys = new ArrayList();
 			bool hasMore = false;
-			string userId = qm();
-			User.ks(userId);
+			string userId = GetLoggedInUserId();
+			User.GetUserKeyFromId(userId);
 
 			string[] parts = keyString.Split(new char[] { '|' });
 			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.iu(m_pMaHost, m_sLoginString), userId);

@@ -267,15 +267,15 @@ namespace Valraria.Data
             }
             // Each field is assigned only when SetIfChanged reports a difference, so unchanged
             // records stay clean and pRecordDirty marks a real edit.
-            if (SetIfChanged(pLetter.Category, Category.m_sValue, ref pRecordDirty))
+            if (FieldPublicEqual(pLetter.Category, Category.m_sValue, ref pRecordDirty))
             {
                 pLetter.Category = Category.m_sValue;
             }
-            if (SetIfChanged(pLetter.Doc_Size, Size.m_iValue, ref pRecordDirty))
+            if (FieldPublicEqual(pLetter.Doc_Size, Size.m_iValue, ref pRecordDirty))
             {
                 pLetter.Doc_Size = Size.m_iValue;
             }
-			if (SetIfChanged(pLetter.Description, Description.m_sValue, ref pRecordDirty))
+			if (FieldPublicEqual(pLetter.Description, Description.m_sValue, ref pRecordDirty))
 			{
 				pLetter.Description = Description.m_sValue;
 			}
@@ -285,29 +285,29 @@ namespace Valraria.Data
 			if (Owner.m_sValue.Length != 0)
 			{
 				string sOwner = User.ToDatabaseId(Owner.m_sValue);
-				if (SetIfChanged(pLetter.Private, 1, ref pRecordDirty))
+				if (FieldPublicEqual(pLetter.Private, 1, ref pRecordDirty))
 				{
 					pLetter.Private = 1;
 				}
-				if (SetIfChanged(pLetter.Owner_Id, sOwner, ref pRecordDirty))
+				if (FieldPublicEqual(pLetter.Owner_Id, sOwner, ref pRecordDirty))
 				{
 					pLetter.Owner_Id = sOwner;
 				}
 				if (ReadAccess.m_sValue.Length != 0)
 				{
 					string sReadAccess = User.ToDatabaseId(ReadAccess.m_sValue);
-					if (SetIfChanged(pLetter.ReadPriv, 1, ref pRecordDirty))
+					if (FieldPublicEqual(pLetter.ReadPriv, 1, ref pRecordDirty))
 					{
 						pLetter.ReadPriv = 1;
 					}
-					if (SetIfChanged(pLetter.ReadOnly_Id, sReadAccess, ref pRecordDirty))
+					if (FieldPublicEqual(pLetter.ReadOnly_Id, sReadAccess, ref pRecordDirty))
 					{
 						pLetter.ReadOnly_Id = sReadAccess;
 					}
 				}
 				else
 				{
-					if (SetIfChanged(pLetter.ReadPriv, 0, ref pRecordDirty))
+					if (FieldPublicEqual(pLetter.ReadPriv, 0, ref pRecordDirty))
 					{
 						pLetter.ReadPriv = 0;
 					}
@@ -315,11 +315,11 @@ namespace Valraria.Data
 			}
 			else
 			{
-				if (SetIfChanged(pLetter.Private, 0, ref pRecordDirty))
+				if (FieldPublicEqual(pLetter.Private, 0, ref pRecordDirty))
 				{
 					pLetter.Private = 0;
 				}
-				if (SetIfChanged(pLetter.ReadPriv, 0, ref pRecordDirty))
+				if (FieldPublicEqual(pLetter.ReadPriv, 0, ref pRecordDirty))
 				{
 					pLetter.ReadPriv = 0;
 				}
@@ -329,7 +329,7 @@ namespace Valraria.Data
 			{
 				// Notes always store a fixed document type from the string table, so a Note never
 				// keeps the value held in OleDocType.
-				if(SetIfChanged(pLetter.Ole_Doc_Type, StringTable.Get(81986), ref pRecordDirty))
+				if(FieldPublicEqual(pLetter.Ole_Doc_Type, StringTable.Get(81986), ref pRecordDirty))
 				{
 					pLetter.Ole_Doc_Type = StringTable.Get(81986);
 				}
@@ -337,7 +337,7 @@ namespace Valraria.Data
 			else
 			{
 				string sOleDocType = OleDocType.m_sValue;
-				if (SetIfChanged(pLetter.Ole_Doc_Type, sOleDocType, ref pRecordDirty))
+				if (FieldPublicEqual(pLetter.Ole_Doc_Type, sOleDocType, ref pRecordDirty))
 				{
 					pLetter.Ole_Doc_Type = OleDocType.m_sValue;
 				}
@@ -345,7 +345,7 @@ namespace Valraria.Data
 
 			// Table_Id is written only when the document ID is the key, which matches Adapt taking
 			// the type from Table_Id.
-			if (bIdIsKey && (SetIfChanged(pLetter.Table_Id, (int)m_DataType, ref pRecordDirty)))
+			if (bIdIsKey && (FieldPublicEqual(pLetter.Table_Id, (int)m_DataType, ref pRecordDirty)))
 			{
                 pLetter.Table_Id = (int)(m_DataType);
             }
@@ -375,19 +375,19 @@ namespace Valraria.Data
 				switch (m_DataType)
 				{
 					case LibraryDataType.Note:
-	                    if (SetIfChanged(pOleDoc.Icon_Type, 4, ref pRecordDirty))
+	                    if (FieldPublicEqual(pOleDoc.Icon_Type, 4, ref pRecordDirty))
 	                    {
 	                        pOleDoc.Icon_Type = 4;
 	                    }
 						break;
 					case LibraryDataType.Hyperlink:
-	                    if (SetIfChanged(pOleDoc.Icon_Type, 16, ref pRecordDirty))
+	                    if (FieldPublicEqual(pOleDoc.Icon_Type, 16, ref pRecordDirty))
 	                    {
 	                        pOleDoc.Icon_Type = 16;
 	                    }
 						break;
 					case LibraryDataType.EmbededDocument:
-	                    if (SetIfChanged(pOleDoc.Icon_Type, 8, ref pRecordDirty))
+	                    if (FieldPublicEqual(pOleDoc.Icon_Type, 8, ref pRecordDirty))
 	                    {
 	                        pOleDoc.Icon_Type = 8;
 	                    }
@@ -397,14 +397,14 @@ namespace Valraria.Data
 						// as an embedded document with icon 8.
 						if (m_DataType == default(LibraryDataType))
 						{
-		                    if (SetIfChanged(pOleDoc.Icon_Type, 0, ref pRecordDirty))
+		                    if (FieldPublicEqual(pOleDoc.Icon_Type, 0, ref pRecordDirty))
 		                    {
 		                        pOleDoc.Icon_Type = 0;
 		                    }
 						}
 						else
 						{
-		                    if (SetIfChanged(pOleDoc.Icon_Type, 8, ref pRecordDirty))
+		                    if (FieldPublicEqual(pOleDoc.Icon_Type, 8, ref pRecordDirty))
 		                    {
 		                        pOleDoc.Icon_Type = 8;
 		                    }
@@ -414,19 +414,19 @@ namespace Valraria.Data
 			}
 			if(string.IsNullOrEmpty(Owner.m_sValue))
 			{
-				if (SetIfChanged(pOleDoc.Client_Id, StringTable.Get(25247), ref pRecordDirty))
+				if (FieldPublicEqual(pOleDoc.Client_Id, StringTable.Get(25247), ref pRecordDirty))
 				{
 					pOleDoc.Client_Id = StringTable.Get(25247);
 				}
 			}
 			else
 			{
-				if (SetIfChanged(pOleDoc.Client_Id, User.ToDatabaseId(Owner.m_sValue), ref pRecordDirty))
+				if (FieldPublicEqual(pOleDoc.Client_Id, User.ToDatabaseId(Owner.m_sValue), ref pRecordDirty))
 				{
 					pOleDoc.Client_Id = User.ToDatabaseId(Owner.m_sValue); 
 				}
 			}
-            if (SetIfChanged(pOleDoc.Creator_Id, User.ToDatabaseId(Creator.m_sValue), ref pRecordDirty))
+            if (FieldPublicEqual(pOleDoc.Creator_Id, User.ToDatabaseId(Creator.m_sValue), ref pRecordDirty))
             {
                 pOleDoc.Creator_Id = User.ToDatabaseId(Creator.m_sValue);
             }
@@ -434,7 +434,7 @@ namespace Valraria.Data
 			// When the ID is the key, each save stamps Start_Date with the current time in the
 			// invariant pattern. That makes the record dirty on nearly every save, since the
 			// seconds differ from the stored value.
-			if (bIdIsKey && (SetIfChanged(pOleDoc.Start_Date, DateTime.Now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo), ref pRecordDirty)))
+			if (bIdIsKey && (FieldPublicEqual(pOleDoc.Start_Date, DateTime.Now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo), ref pRecordDirty)))
 			{
                 pOleDoc.Start_Date = DateTime.Now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
 			}

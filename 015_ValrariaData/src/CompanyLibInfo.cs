@@ -239,7 +239,7 @@ namespace Valraria.Data
 			if (!bNewRecord && m_iCompanyLibInfoId == 0)
 				return false;
 
-			if (IsIntChanged(accessHistory.Record_Id, m_iCompanyLibInfoId, ref bNoRenew))
+			if (FieldPublicEqual(accessHistory.Record_Id, m_iCompanyLibInfoId, ref bNoRenew))
 				accessHistory.Record_Id = m_iCompanyLibInfoId;
 			
 			return true;
@@ -258,15 +258,15 @@ namespace Valraria.Data
 			{
 				if (m_iCompanyLibInfoId == 0)
 					return false;
-				if (IsIntChanged(accessLinks.Step_Id, m_iCompanyLibInfoId, ref bNoRenew))
+				if (FieldPublicEqual(accessLinks.Step_Id, m_iCompanyLibInfoId, ref bNoRenew))
 					accessLinks.Step_Id =  m_iCompanyLibInfoId;
 			}
 
-			if (IsIntChanged(accessLinks.Standing_Id, m_iParentFolderId, ref bNoRenew))
+			if (FieldPublicEqual(accessLinks.Standing_Id, m_iParentFolderId, ref bNoRenew))
 				accessLinks.Standing_Id = m_iParentFolderId;
 		
 			temp =  Name;
-			if (IsStringChanged(accessLinks.MesName, temp.m_sValue, ref bNoRenew))
+			if (FieldPublicEqual(accessLinks.MesName, temp.m_sValue, ref bNoRenew))
 				accessLinks.MesName = temp.m_sValue;
 		
 			// Type is set only on insert; updates keep whatever type the record already has.
@@ -509,7 +509,7 @@ namespace Valraria.Data
 
 			// Folders always have Icon_Type 0; a different stored value is overwritten and counts
 			// as a change.
-			if (IsIntChanged(accessLinks.Icon_Type, 0, ref bNoRenew))
+			if (FieldPublicEqual(accessLinks.Icon_Type, 0, ref bNoRenew))
 				accessLinks.Icon_Type = 0;
 			
 			return bResult;

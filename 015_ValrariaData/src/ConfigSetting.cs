@@ -358,65 +358,65 @@ namespace Valraria.Data
             Int32 recordId = this.RecordId.m_iValue;
             // CompareUnequalTypes is given rlmpChanged by reference, so each column that differs
             // raises the flag for the whole copy.
-            if( CompareUnequalTypes( lmpTargetExternalObject.Record_Id, recordId, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Record_Id, recordId, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Record_Id = this.RecordId.m_iValue;
             }
 
             String appCode = this.ApplicationCode.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.AppCode, appCode, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.AppCode, appCode, ref rlmpChanged))
             {
                 lmpTargetExternalObject.AppCode = this.ApplicationCode.m_sValue;
             }
 
             String taskCode = this.TaskCode.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.TaskCode, taskCode, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.TaskCode, taskCode, ref rlmpChanged))
             {
                 lmpTargetExternalObject.TaskCode = this.TaskCode.m_sValue;
             }
 
             String keyCode = this.KeyCode.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.KeyCode, keyCode, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.KeyCode, keyCode, ref rlmpChanged))
             {
                 lmpTargetExternalObject.KeyCode = this.KeyCode.m_sValue;
             }
 
             String subKeyCode = this.SubKeyCode.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.SubKeyCode, subKeyCode, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.SubKeyCode, subKeyCode, ref rlmpChanged))
             {
                 lmpTargetExternalObject.SubKeyCode = this.SubKeyCode.m_sValue;
             }
 
             String keyName = this.KeyName.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.KeyName, keyName, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.KeyName, keyName, ref rlmpChanged))
             {
                 lmpTargetExternalObject.KeyName = this.KeyName.m_sValue;
             }
 
             String keyDescription = this.KeyDescription.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.KeyDescription, keyDescription, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.KeyDescription, keyDescription, ref rlmpChanged))
             {
                 lmpTargetExternalObject.KeyDescription = this.KeyDescription.m_sValue;
             }
 
             Int32 flag = this.Flag.m_iValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.Flag, flag, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Flag, flag, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Flag = this.Flag.m_iValue;
             }
 
-            if( CompareUnequalTypes( lmpTargetExternalObject.Create_Date, this.CreationDate.Value, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Create_Date, this.CreationDate.Value, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Create_Date = this.CreationDate.Value;
             }
 
-            if( CompareUnequalTypes( lmpTargetExternalObject.Last_Modify_Date, this.LastModifyDate.Value, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Last_Modify_Date, this.LastModifyDate.Value, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Last_Modify_Date = this.LastModifyDate.Value;
             }
 
             Int32 intValue = this.IntegerValue.m_iValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.IntValue, intValue, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.IntValue, intValue, ref rlmpChanged))
             {
                 lmpTargetExternalObject.IntValue = this.IntegerValue.m_iValue;
             }
@@ -437,7 +437,7 @@ namespace Valraria.Data
             }
 
             String charValue = this.StringValue.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.CharValue, charValue, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.CharValue, charValue, ref rlmpChanged))
             {
                 lmpTargetExternalObject.CharValue = this.StringValue.m_sValue;
             }

@@ -1437,7 +1437,7 @@ namespace Valraria.Data
 		{
 			// The row is keyed by user task key, module name and the subkey "DEFAULT SETTING".
 			// When it does not exist it is created, otherwise it is updated.
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode",User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode",User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT SETTING")		);
 			ConfigSetting config1;
 			ConfigSettingList oConfigSettingList1 = ReadList(sSearchExpression, 1);
@@ -1447,7 +1447,7 @@ namespace Valraria.Data
 			{
 				config1 = new ConfigSetting();
 				config1.ApplicationCode.Value = "";
-				config1.TaskCode.Value = User.ToKey(userKey);
+				config1.TaskCode.Value = User.GetUserIdFromKey(userKey);
 				config1.KeyCode.Value = moduleName;
 				config1.SubKeyCode.Value = "DEFAULT SETTING";
 				bDefaultSettingDoesNotExist = true;
@@ -1474,7 +1474,7 @@ namespace Valraria.Data
 		/// </summary>
 		public void SetDefaultStartupFavoriteList(string userKey, string moduleName, string favListKey)
 		{
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT FAVORITE LIST"));
 			ConfigSetting config1;
 			ConfigSettingList oConfigSettingList1 = ReadList(sSearchExpression, 1);
@@ -1484,7 +1484,7 @@ namespace Valraria.Data
 			{
 				config1 = new ConfigSetting();
 				config1.ApplicationCode.Value = "";
-				config1.TaskCode.Value = User.ToKey(userKey);
+				config1.TaskCode.Value = User.GetUserIdFromKey(userKey);
 				config1.KeyCode.Value = moduleName;
 				config1.SubKeyCode.Value = "DEFAULT FAVORITE LIST";
 				bDefaultSettingDoesNotExist = true;
@@ -1521,7 +1521,7 @@ namespace Valraria.Data
 		/// </summary>
 		public void SetDefaultStartupSearchCatalog(string userKey, string moduleName, string searchCatalogKey)
 		{
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT SEARCH CATALOG"));
 			ConfigSetting config1;
 			ConfigSettingList oConfigSettingList1 = ReadList(sSearchExpression, 1);
@@ -1531,7 +1531,7 @@ namespace Valraria.Data
 			{
 				config1 = new ConfigSetting();
 				config1.ApplicationCode.Value = "";
-				config1.TaskCode.Value = User.ToKey(userKey);
+				config1.TaskCode.Value = User.GetUserIdFromKey(userKey);
 				config1.KeyCode.Value = moduleName;
 				config1.SubKeyCode.Value = "DEFAULT SEARCH CATALOG";
 				bDefaultSettingDoesNotExist = true;
@@ -1579,7 +1579,7 @@ namespace Valraria.Data
 			// The current user is looked up here instead of being passed in, unlike the other
 			// default-startup methods.
 			String strLastUserKey = User.ToUserId(GetCurrentUser());
-			String sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(strLastUserKey)),
+			String sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(strLastUserKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT SETTING"));
 			try
 			{
@@ -1604,7 +1604,7 @@ namespace Valraria.Data
 		/// </summary>
 		public string GetDefaultStartupFavoriteList(string userKey, string moduleName)
 		{
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT FAVORITE LIST"));
 			ConfigSettingList oConfigSettingList1 = ReadList(sSearchExpression, 1);
 
@@ -1629,7 +1629,7 @@ namespace Valraria.Data
 		public int GetDefaultStartupSearchCatalog(string userKey, string moduleName)
 		{
 			int iReturnValue = 0;
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT SEARCH CATALOG"));
 			try
 			{
@@ -1811,7 +1811,7 @@ namespace Valraria.Data
 			{
 				m_pIConfig.Clear();
 				// Every "SORT SETTINGS" row under this user's task key is deleted.
-				m_pIConfig.TaskCode = User.ToKey(ownerKey);
+				m_pIConfig.TaskCode = User.GetUserIdFromKey(ownerKey);
 				m_pIConfig.KeyCode = "SORT SETTINGS";
 				if (m_pIConfig.Select(0) != false)
 				{
@@ -1847,7 +1847,7 @@ namespace Valraria.Data
 					break;
 			}
 
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", "EMAIL / DOCUMENT TEMPLATE"), MxSearchString.MakeEQ("SubKeyCode", format));
 			ConfigSetting config1;
 			ConfigSettingList oConfigSettingList1 = ReadList(sSearchExpression, 1);
@@ -1857,7 +1857,7 @@ namespace Valraria.Data
 			{
 				config1 = new ConfigSetting();
 				config1.ApplicationCode.Value = "";
-				config1.TaskCode.Value = User.ToKey(userKey);
+				config1.TaskCode.Value = User.GetUserIdFromKey(userKey);
 				config1.KeyCode.Value = "EMAIL / DOCUMENT TEMPLATE";
 				config1.SubKeyCode.Value = format;
 				// Flag 1 is set only on newly created rows.
@@ -1911,7 +1911,7 @@ namespace Valraria.Data
 					break;
 			}
 			
-			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.ToKey(userKey)),
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(userKey)),
 								   MxSearchString.MakeEQ("KeyCode", "EMAIL / DOCUMENT TEMPLATE"), MxSearchString.MakeEQ("SubKeyCode", format));
 			ConfigSettingList oConfigSettingList1 = ReadList(sSearchExpression, 1);
 			if (oConfigSettingList1 != null && oConfigSettingList1.Count > 0 && !String.IsNullOrEmpty(oConfigSettingList1[0].StringValue.m_sValue))
@@ -1942,7 +1942,7 @@ namespace Valraria.Data
 		/// <param name="autoAdjustDayLightSaving">Adjust for day light saving.</param>
 		public void GetUserTimeZoneInfo(string userKey, ref TimeZoneInfo timezoneInfo, ref Boolean autoAdjustDayLightSaving)
 		{
-			ConfigSetting config = GetConfigSetting(string.Empty, User.ToKey(userKey), "TIME ZONE", string.Empty);
+			ConfigSetting config = GetConfigSetting(string.Empty, User.GetUserIdFromKey(userKey), "TIME ZONE", string.Empty);
 			string timezoneId = null;
 			if (config != null)
 			{
@@ -1976,7 +1976,7 @@ namespace Valraria.Data
 		/// <param name="autoAjustDaylightSaving">adjust for daylight saving.</param>
 		public void UpdateUserTimeZoneInfo(string userKey, string timezoneId, bool autoAjustDaylightSaving)
 		{
-			ConfigSetting config = GetConfigSetting(string.Empty, User.ToKey(userKey), "TIME ZONE", string.Empty);
+			ConfigSetting config = GetConfigSetting(string.Empty, User.GetUserIdFromKey(userKey), "TIME ZONE", string.Empty);
 			// A null or empty id deletes the user's row instead of storing an empty zone.
 			if (string.IsNullOrEmpty(timezoneId))
 			{
@@ -2001,7 +2001,7 @@ namespace Valraria.Data
 				if (config == null)
 				{
 					config = new ConfigSetting();
-					config.TaskCode.Value = User.ToKey(userKey);
+					config.TaskCode.Value = User.GetUserIdFromKey(userKey);
 					config.KeyCode.Value = "TIME ZONE";
 					int val = autoAjustDaylightSaving ? 1 : 0;
 					config.IntegerValue.m_iValue = val;

@@ -74,7 +74,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(String sKeyValue)
         {
-            ConfigSetting.SetKeyFilter(ref this.maAccessObj, sKeyValue);
+            ConfigSetting.ConstructTypedObjectKey(ref this.maAccessObj, sKeyValue);
         }
 
 

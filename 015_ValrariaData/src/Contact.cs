@@ -859,17 +859,17 @@ namespace Valraria.Data
 
 			// Name_Type is always written as "2" for a contact. UpdateField raises isChanged only
 			// when the stored value differs.
-			if ( UpdateField(ac.Name_Type, "2", ref isChanged) ) { ac.Name_Type = "2"; }
-			if ( UpdateField(ac.Mr_Ms, MrMs.m_sValue, ref isChanged) ) { ac.Mr_Ms = MrMs.m_sValue; }
-			if ( UpdateField(ac.First_Name, FirstName.m_sValue, ref isChanged) ) { ac.First_Name = FirstName.m_sValue; }
-			if ( UpdateField(ac.Initial, MiddleName.m_sValue, ref isChanged) ) { ac.Initial = MiddleName.m_sValue; }
-			if ( UpdateField(ac.Name, LastName.m_sValue, ref isChanged) ) { ac.Name = LastName.m_sValue; }
-			if ( UpdateField(ac.Title, Position.m_sValue, ref isChanged) ) { ac.Title = Position.m_sValue; }
-			if ( UpdateField(ac.Salutation, Salutation.m_sValue, ref isChanged) ) { ac.Salutation = Salutation.m_sValue; }
+			if ( FieldPublicEqual(ac.Name_Type, "2", ref isChanged) ) { ac.Name_Type = "2"; }
+			if ( FieldPublicEqual(ac.Mr_Ms, MrMs.m_sValue, ref isChanged) ) { ac.Mr_Ms = MrMs.m_sValue; }
+			if ( FieldPublicEqual(ac.First_Name, FirstName.m_sValue, ref isChanged) ) { ac.First_Name = FirstName.m_sValue; }
+			if ( FieldPublicEqual(ac.Initial, MiddleName.m_sValue, ref isChanged) ) { ac.Initial = MiddleName.m_sValue; }
+			if ( FieldPublicEqual(ac.Name, LastName.m_sValue, ref isChanged) ) { ac.Name = LastName.m_sValue; }
+			if ( FieldPublicEqual(ac.Title, Position.m_sValue, ref isChanged) ) { ac.Title = Position.m_sValue; }
+			if ( FieldPublicEqual(ac.Salutation, Salutation.m_sValue, ref isChanged) ) { ac.Salutation = Salutation.m_sValue; }
 
-			if ( UpdateField(ac.Receives_Letters, ReceivesMailMaster.m_iValue, ref isChanged) )
+			if ( FieldPublicEqual(ac.Receives_Letters, ReceivesMailMaster.m_iValue, ref isChanged) )
 				ac.Receives_Letters = ReceivesMailMaster.m_iValue;
-			if ( UpdateField(ac.Use_Client_Name, UseCompanyNameMaster.m_iValue, ref isChanged) )
+			if ( FieldPublicEqual(ac.Use_Client_Name, UseCompanyNameMaster.m_iValue, ref isChanged) )
 				ac.Use_Client_Name = UseCompanyNameMaster.m_iValue;
 
 			// The link is written only when ReportsTo is a ContactView key for this same ClientId.
@@ -884,7 +884,7 @@ namespace Valraria.Data
 					new_contact_number = System.Convert.ToInt32(mxkey_ReportsTo.Value2);
 				}
 			}
-			if ( UpdateField(ac.Reports_To_Contact_Number, new_contact_number, ref isChanged) )
+			if ( FieldPublicEqual(ac.Reports_To_Contact_Number, new_contact_number, ref isChanged) )
 			{
 				ac.Reports_To_Contact_Number = new_contact_number;
 			}

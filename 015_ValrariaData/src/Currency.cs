@@ -262,11 +262,11 @@ namespace Valraria.Data
             LastModifyDate.ValueNoCheck = pCurrency.Last_Modify_Date;
             // Creator, modifier and requestor pass through User.ks on read. SaveToRecord converts
             // only the requestor back, with User.kt.
-            Creator.m_sValue = User.ks(pCurrency.Creator_Id);
-            ModifiedBy.m_sValue = User.ks(pCurrency.Modified_By_Id);
+            Creator.m_sValue = User.GetUserKeyFromId(pCurrency.Creator_Id);
+            ModifiedBy.m_sValue = User.GetUserKeyFromId(pCurrency.Modified_By_Id);
             Name.m_sValue = pCurrency.Name;
             Prefix.m_sValue = pCurrency.Format_String;
-            Requestor.m_sValue = User.ks(pCurrency.Requestor_Id);
+            Requestor.m_sValue = User.GetUserKeyFromId(pCurrency.Requestor_Id);
             IsCorporate = false;
             
             // CurrentRate is always 1 after a load, because the currency record holds no rate.
@@ -328,9 +328,9 @@ namespace Valraria.Data
             {
                 pCurrency.Format_String = Prefix.m_sValue;
             }
-            if (FieldPublicEqual(pCurrency.Requestor_Id, User.kt(Requestor.m_sValue), ref bDoneEvenOne))
+            if (FieldPublicEqual(pCurrency.Requestor_Id, User.GetUserIdFromKey(Requestor.m_sValue), ref bDoneEvenOne))
             {
-                pCurrency.Requestor_Id = User.kt(Requestor.m_sValue);
+                pCurrency.Requestor_Id = User.GetUserIdFromKey(Requestor.m_sValue);
             }
             return true;
         }

@@ -384,7 +384,7 @@ namespace Valraria.Data
 					m_pCurrencyInterface.Currency_Id = Currency.ConvertToCurrencyId(currencyKey);
 					m_pCurrencyInterface.Name = name;
 					m_pCurrencyInterface.Format_String = prefix;
-					m_pCurrencyInterface.Requestor_Id = qm();
+					m_pCurrencyInterface.Requestor_Id = GetLoggedInUserId();
 					m_pCurrencyInterface.Insert();
 				}
 

@@ -513,7 +513,7 @@ namespace Valraria.Data
 			// stored.
 			iValue = Convert.ToInt32(pAccessObject.Custom_Number);
 			CustomNumber.m_iValue = iValue;
-			sValue = User.ks(pAccessObject.Creator_Id);
+			sValue = User.GetUserKeyFromId(pAccessObject.Creator_Id);
 			Creator.m_sValue = sValue;
 			CreationDate.ValueNoCheck = pAccessObject.Create_Date;
 			sValue = pAccessObject.App_Id;
@@ -559,7 +559,7 @@ namespace Valraria.Data
 			dValue = pAccessObject.Currency4;
 			Currency4.m_dValue = dValue;
 			LastModifyDate.ValueNoCheck = pAccessObject.Last_Modify_Date;
-			sValue = User.ks(pAccessObject.Modified_By_Id);
+			sValue = User.GetUserKeyFromId(pAccessObject.Modified_By_Id);
 			ModifiedBy.m_sValue = sValue;
 			// Owner is read only when Private is nonzero. ReadAccess is read only when both
 			// Private and ReadPriv are nonzero. Otherwise both are emptied, so values from an
@@ -567,11 +567,11 @@ namespace Valraria.Data
 			// Owner gives Private 0.
 			if (0 != pAccessObject.Private)
 			{
-				sValue = User.ks(pAccessObject.Owner_Id);
+				sValue = User.GetUserKeyFromId(pAccessObject.Owner_Id);
 				Owner.m_sValue = sValue;
 				if (0 != pAccessObject.ReadPriv)
 				{
-					sValue = User.ks(pAccessObject.ReadOnly_Id);
+					sValue = User.GetUserKeyFromId(pAccessObject.ReadOnly_Id);
 					ReadAccess.m_sValue = sValue;
 				}
 				else
@@ -745,7 +745,7 @@ namespace Valraria.Data
 			sValue = Owner.m_sValue;
 			if (0 != sValue.Length)
 			{
-				string sOwnerId = User.kt(Owner.m_sValue);
+				string sOwnerId = User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(pAccessObject.Private, 1, ref bModified))
 				{
 					pAccessObject.Private = 1;
@@ -757,7 +757,7 @@ namespace Valraria.Data
 				sValue = ReadAccess.m_sValue;
 				if (0 != sValue.Length)
 				{
-					string sReadId = User.kt(ReadAccess.m_sValue);
+					string sReadId = User.GetUserIdFromKey(ReadAccess.m_sValue);
 					if (FieldPublicEqual(pAccessObject.ReadPriv, 1, ref bModified))
 					{
 						pAccessObject.ReadPriv = 1;

@@ -13,6 +13,8 @@ namespace Valraria.Data
 	public class CustomIndependentSearchString : MxSearchString
 	{
 		protected ICustomIndependent maAccessObj;
+		// The integer-keyed table of the field names this class searches on.
+		private static readonly HiddenStringTable fieldNames = new HiddenStringTable();
 
 		/// <summary>
 		/// If initialising fails, the instance is disposed and the exception rethrown, so no

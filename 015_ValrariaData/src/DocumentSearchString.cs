@@ -128,7 +128,7 @@ namespace Valraria.Data
                 {
                     // An owner match also requires Private = 1, and both sit in one sub-filter.
                     this.maAccessObj.SubFilterStart(false, false);
-                    this.maAccessObj.Owner_Id = User.kt(sSearch);
+                    this.maAccessObj.Owner_Id = User.GetUserIdFromKey(sSearch);
                     this.maAccessObj.Private = 1;
                     this.maAccessObj.SubFilterEnd();
                     return;

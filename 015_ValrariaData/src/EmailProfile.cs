@@ -173,9 +173,9 @@ namespace Valraria.Data
 			EmailType.m_iValue= tempCode;							
 			CreationDate.ValueNoCheck		= pMaEmailProfileTbl.Create_Date;
 			LastModifyDate.ValueNoCheck		= pMaEmailProfileTbl.Last_Modify_Date;
-			string strUserName = User.ks(pMaEmailProfileTbl.Creator_Id);
+			string strUserName = User.GetUserKeyFromId(pMaEmailProfileTbl.Creator_Id);
 			Creator.m_sValue	= strUserName;
-			strUserName = User.ks(pMaEmailProfileTbl.Modified_By_Id);
+			strUserName = User.GetUserKeyFromId(pMaEmailProfileTbl.Modified_By_Id);
 			ModifiedBy.m_sValue = strUserName;
 			iCode = pMaEmailProfileTbl.Method;
 			Method.m_iValue	= iCode;

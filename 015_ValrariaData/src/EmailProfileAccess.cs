@@ -74,7 +74,7 @@ namespace Valraria.Data
 					{
 						if(bSaved)
 						{
-							user = qm();
+							user = GetLoggedInUserId();
 							// Modified_By_Id is written only when it differs from the current
 							// user, so this assignment on its own never marks the row dirty.
 							if(0!=m_pMaEmailProfile.Modified_By_Id.CompareTo(user))

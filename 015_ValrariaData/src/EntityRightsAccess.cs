@@ -242,7 +242,7 @@ namespace Valraria.Data
 			EntityRights entityRights;
 			if ((entityRights = Read(entityKey)) != null)
 			{
-				string userId = User.ConvertUserKeyToUserId(userKey);
+				string userId = User.GetUserIdFromKey(userKey);
 				IGroupMembers oGmTemp = m_pMaHost.CreateObject("MaGroupMembers.GroupMembers", m_sLoginString) as IGroupMembers;
 				if (_UserOrGroupExists(userId, entityRights.m_FullAccessList, oGmTemp))
 				{

@@ -258,7 +258,7 @@ namespace Valraria.Data
 
 			// Creator
 			//
-			string sTmpCreator = User.ks(pFavoriteList.Creator_Id);
+			string sTmpCreator = User.GetUserKeyFromId(pFavoriteList.Creator_Id);
 			Creator.m_sValue = sTmpCreator;
 
 			// Creation date
@@ -285,7 +285,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string sTmpOwner = User.ks(pFavoriteList.Owner_Id);
+				string sTmpOwner = User.GetUserKeyFromId(pFavoriteList.Owner_Id);
 				Owner.m_sValue = sTmpOwner;
 
 				// Read access is only looked at inside a private record, so a public record never
@@ -296,7 +296,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string sTmpReadAccess = User.ks(pFavoriteList.ReadOnly_Id);
+					string sTmpReadAccess = User.GetUserKeyFromId(pFavoriteList.ReadOnly_Id);
 					ReadAccess.m_sValue = sTmpReadAccess;
 				}
 			}
@@ -330,7 +330,7 @@ namespace Valraria.Data
 			// An empty name goes through hj before any record property is compared or written.
 			if (Name.m_sValue.Length == 0)
 			{
-				Name.hj();
+				Name.checkMandatory();
 			}
 
 			pReturnSomethingChanged = false;
@@ -348,27 +348,27 @@ namespace Valraria.Data
 			}
 			else
 			{
-				if (setPropertyIfModified(pFavoriteList.Related_To,m_Rel_To.m_iValue, ref pReturnSomethingChanged))
+				if (FieldPublicEqual(pFavoriteList.Related_To,m_Rel_To.m_iValue, ref pReturnSomethingChanged))
 				{
 					pFavoriteList.Related_To = m_Rel_To.m_iValue;
 				}
 			}
 
 			// Data_Type is always written as 0, whatever the record held before.
-			if (setPropertyIfModified(pFavoriteList.Data_Type,0, ref pReturnSomethingChanged))
+			if (FieldPublicEqual(pFavoriteList.Data_Type,0, ref pReturnSomethingChanged))
 			{
 				pFavoriteList.Data_Type = 0;
 			}
 
 			// The name goes into the record's Description column, mirroring
 			// getFavoriteListProperties.
-			if (setPropertyIfModified(pFavoriteList.Description, Name.m_sValue, ref pReturnSomethingChanged))
+			if (FieldPublicEqual(pFavoriteList.Description, Name.m_sValue, ref pReturnSomethingChanged))
 			{
 				string sTmpStr = Name.m_sValue;
 				pFavoriteList.Description = sTmpStr;
 			}
 
-			if (setPropertyIfModified(pFavoriteList.DateCol, CreationDate.Value, ref pReturnSomethingChanged))
+			if (FieldPublicEqual(pFavoriteList.DateCol, CreationDate.Value, ref pReturnSomethingChanged))
 			{
 				pFavoriteList.DateCol = CreationDate.Value;
 			}
@@ -388,52 +388,52 @@ namespace Valraria.Data
 				iTmpInt = 0;
 			}
 
-			if (setPropertyIfModified(pFavoriteList.Ref_Setup_Id, iTmpInt, ref pReturnSomethingChanged))
+			if (FieldPublicEqual(pFavoriteList.Ref_Setup_Id, iTmpInt, ref pReturnSomethingChanged))
 			{
 				pFavoriteList.Ref_Setup_Id = iTmpInt;				
 			}
 
-			if (setPropertyIfModified(pFavoriteList.Creator_Id, User.kt(Creator.m_sValue), ref pReturnSomethingChanged))
+			if (FieldPublicEqual(pFavoriteList.Creator_Id, User.GetUserIdFromKey(Creator.m_sValue), ref pReturnSomethingChanged))
 			{
 				string sTmpStr = Creator.m_sValue;
-				pFavoriteList.Creator_Id = User.kt(sTmpStr);
+				pFavoriteList.Creator_Id = User.GetUserIdFromKey(sTmpStr);
 			}
 
 			// A non-empty Owner marks the record private. An empty one clears both Private and
 			// ReadPriv, so a public record never keeps read restrictions.
 			if (Owner.m_sValue.Length != 0)
 			{
-				string sTmpOwner = User.kt(Owner.m_sValue);
+				string sTmpOwner = User.GetUserIdFromKey(Owner.m_sValue);
 
-				if (setPropertyIfModified(pFavoriteList.Private,1, ref pReturnSomethingChanged))
+				if (FieldPublicEqual(pFavoriteList.Private,1, ref pReturnSomethingChanged))
 				{
 					pFavoriteList.Private = 1;
 				}
 				
 				// The owner key is converted once before the comparison so the same value is both
 				// compared and stored.
-				if (setPropertyIfModified(pFavoriteList.Owner_Id,sTmpOwner, ref pReturnSomethingChanged))
+				if (FieldPublicEqual(pFavoriteList.Owner_Id,sTmpOwner, ref pReturnSomethingChanged))
 				{
 					pFavoriteList.Owner_Id = sTmpOwner;
 				}
 
 				if (ReadAccess.m_sValue.Length != 0)
 				{
-					string sTmpReadAccess = User.kt(ReadAccess.m_sValue);
+					string sTmpReadAccess = User.GetUserIdFromKey(ReadAccess.m_sValue);
 
-					if (setPropertyIfModified(pFavoriteList.ReadPriv,1, ref pReturnSomethingChanged))
+					if (FieldPublicEqual(pFavoriteList.ReadPriv,1, ref pReturnSomethingChanged))
 					{
 						pFavoriteList.ReadPriv= 1;
 					}
 
-					if (setPropertyIfModified(pFavoriteList.ReadOnly_Id,sTmpReadAccess, ref pReturnSomethingChanged))
+					if (FieldPublicEqual(pFavoriteList.ReadOnly_Id,sTmpReadAccess, ref pReturnSomethingChanged))
 					{
 						pFavoriteList.ReadOnly_Id = sTmpReadAccess;
 					}
 				}
 				else
 				{
-					if (setPropertyIfModified(pFavoriteList.ReadPriv,0, ref pReturnSomethingChanged))
+					if (FieldPublicEqual(pFavoriteList.ReadPriv,0, ref pReturnSomethingChanged))
 					{
 						pFavoriteList.ReadPriv = 0;
 					}
@@ -441,12 +441,12 @@ namespace Valraria.Data
 			}
 			else
 			{
-				if (setPropertyIfModified(pFavoriteList.Private,0, ref pReturnSomethingChanged))
+				if (FieldPublicEqual(pFavoriteList.Private,0, ref pReturnSomethingChanged))
 				{
 					pFavoriteList.Private = 0;
 				}
 
-				if (setPropertyIfModified(pFavoriteList.ReadPriv,0, ref pReturnSomethingChanged))
+				if (FieldPublicEqual(pFavoriteList.ReadPriv,0, ref pReturnSomethingChanged))
 				{
 					pFavoriteList.ReadPriv = 0;
 				}

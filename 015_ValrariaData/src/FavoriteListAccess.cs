@@ -42,10 +42,10 @@ namespace Valraria.Data
                     {
                         // The list id is taken from the key before anything is read, so the same
                         // id is both filtered out of the old values and placed first.
-                        int iFavoriteListId = FavoriteList.bmt(lastUsedFavoritListKey);
+                        int iFavoriteListId = FavoriteList.convertKeyToCode(lastUsedFavoritListKey);
 
                         pConfig.Clear();
-                        pConfig.TaskCode = qm();
+                        pConfig.TaskCode = GetLoggedInUserId();
                         pConfig.KeyCode = "LAST_USED_ENTRY_LIST";
                         switch (paramType)
                         {
@@ -113,7 +113,7 @@ namespace Valraria.Data
                         {
                             // nothing selected yet, so create a entry
                             pConfig.Clear();
-                            pConfig.TaskCode = qm();
+                            pConfig.TaskCode = GetLoggedInUserId();
                             pConfig.KeyCode = "LAST_USED_ENTRY_LIST";
                             switch (paramType)
                             {
@@ -172,7 +172,7 @@ namespace Valraria.Data
 
         internal int GetRecentlyUsedObjectType(FavoriteList fl)
         {
-            int iTypeDesc = fl.bmo.m_iValue;
+            int iTypeDesc = fl.m_Rel_To.m_iValue;
             return GetRecentlyUsedObjectType(iTypeDesc);
         }
         #endregion local singleton methods
@@ -271,7 +271,7 @@ namespace Valraria.Data
 
                 IColumns pColumns = m_pMaHost.CreateObject("MaUtilServer.WinColumns", m_sLoginString) as IColumns;
                 IGroupMembers pGrpMemb  = m_pMaHost.CreateObject("MaWinData.WinGroupMembers", m_sLoginString) as IGroupMembers;
-                ArrayList alUserGroupList = UserAccess.amv(qm(), pGrpMemb);
+                ArrayList alUserGroupList = UserAccess.amv(GetLoggedInUserId(), pGrpMemb);
 
                 // The column-setup helpers must exist before the loop, because each returned list
                 // resolves its column setup key through them.
@@ -281,11 +281,11 @@ namespace Valraria.Data
 					{
 						FavoriteList fillFavoriteList = new FavoriteList();
                         // Rows that bmr cannot fill are skipped rather than added half-filled.
-                        if (fillFavoriteList.bmr(rFavorites))
+                        if (fillFavoriteList.getFavoriteListProperties(rFavorites))
                         {
                             string sColumnSetupKey;
                             sColumnSetupKey = ColumnSetupAccess.bvb(rFavorites.Ref_Setup_Id, alUserGroupList, pColumns, loggedInUser); 
-                            fillFavoriteList.bmp = sColumnSetupKey;
+                            fillFavoriteList.m_AssocColumnSetupName = sColumnSetupKey;
                             if(null == sColumnSetupKey)
                             {
                                 fillFavoriteList.AssociatedColumnSetup.Value = "";      // otherwise new ColumnSetupAccess() will throw an exception
@@ -293,7 +293,7 @@ namespace Valraria.Data
 
                             // from AbsAccess
                             fillFavoriteList.populateFieldLabels = m_bPopulateFieldLabels;
-                            fillFavoriteList.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+                            fillFavoriteList.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                             eventList.Add(fillFavoriteList);
                         }
@@ -816,7 +816,7 @@ namespace Valraria.Data
 
                 bool bDirty = false;
 
-                var isPropertiesSaved = favoriteList.__n0c9f7be7687e1dd140a43c90(m_pFavorites, true, ref bDirty);
+                var isPropertiesSaved = favoriteList.setFavoriteListProperties(m_pFavorites, true, ref bDirty);
 
                 if (isPropertiesSaved)
                 {
@@ -832,7 +832,7 @@ namespace Valraria.Data
 
                     // The object is refilled from the record so it picks up the key and the stored
                     // values.
-                    favoriteList.bmr(m_pFavorites);
+                    favoriteList.getFavoriteListProperties(m_pFavorites);
                 }
                 else
                 {
@@ -860,7 +860,7 @@ namespace Valraria.Data
                     if (!isOk)
                         throw new MxKeyTypeException(key);
                     m_pFavorites.Clear();
-                    FavoriteList.bmv(ref m_pFavorites, key);
+                    FavoriteList.convertKeyToProeprties(ref m_pFavorites, key);
                     if (m_pFavorites.Select(1))
                     {
                         if (!m_pFavorites.Delete())
@@ -894,7 +894,7 @@ namespace Valraria.Data
             try
             {
                 m_pFavorites.Clear();
-                FavoriteList.bmv(ref m_pFavorites, favoriteList.m_key.ToString());
+                FavoriteList.convertKeyToProeprties(ref m_pFavorites, favoriteList.m_key.ToString());
 
                 if (m_pFavorites.Select(1))
                 {
@@ -902,7 +902,7 @@ namespace Valraria.Data
                     bool bDirty = false;
                     // The false argument marks this as an update of a selected record. bDirty
                     // reports whether any property changed.
-                    if (favoriteList.__n0c9f7be7687e1dd140a43c90(m_pFavorites, false, ref bDirty))
+                    if (favoriteList.setFavoriteListProperties(m_pFavorites, false, ref bDirty))
                     {
                         if (bDirty)
                         {
@@ -930,7 +930,7 @@ namespace Valraria.Data
 
                         if (bDirty)
                         {
-                            favoriteList.bmr(m_pFavorites);
+                            favoriteList.getFavoriteListProperties(m_pFavorites);
                         }
 
                         m_pFavorites.EndSelect();
@@ -967,7 +967,7 @@ namespace Valraria.Data
                 case 3:
                     {
                         pConfig.Clear();
-                        pConfig.TaskCode = qm();
+                        pConfig.TaskCode = GetLoggedInUserId();
                         pConfig.KeyCode = "LAST_USED_ENTRY_LIST";
                         switch (objectType)
                         {
@@ -1032,8 +1032,8 @@ namespace Valraria.Data
                                 foreach (FavoriteList favoriteList in lastUsedFavoriteListCollection)
                                 {
                                     // Favorites type can be one of <1>, <2> and <3>, which are part of the name, too
-                                    if (favoriteList.bmn.m_iValue == Convert.ToInt32(sLastUsedList) &&
-                                        favoriteList.bmo.m_iValue == objectType - 1)
+                                    if (favoriteList.m_FavLst_Id.m_iValue == Convert.ToInt32(sLastUsedList) &&
+                                        favoriteList.m_Rel_To.m_iValue == objectType - 1)
                                     {
                                         entryList.Add(favoriteList);
                                     }
@@ -1068,7 +1068,7 @@ namespace Valraria.Data
 
             int iFounItems = 0;
 
-            string sTaskCode = qm();
+            string sTaskCode = GetLoggedInUserId();
             ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
             string sSearchString = MxSearchString.MakeAND(
                     MxSearchString.MakeEQ(ConfigSetting.KEY_CODE, "LAST_USED_ENTRY_LIST")
@@ -1148,7 +1148,7 @@ namespace Valraria.Data
 
                                 // Only the first list whose key number equals the stored id is
                                 // taken for each id, so one id adds at most one list.
-                                if (0 == sDynEntryId.CompareTo(Convert.ToString(oFavoriteList.bmn)))
+                                if (0 == sDynEntryId.CompareTo(Convert.ToString(oFavoriteList.m_FavLst_Id)))
                                 {
                                     retVal.Add(oFavoriteList);
 
@@ -1194,7 +1194,7 @@ namespace Valraria.Data
 
                 // add id to list of recently used item id's
                 string sTaskCode;
-                sTaskCode = qm();
+                sTaskCode = GetLoggedInUserId();
                 ConfigSettingAccess pConfig = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 
                 // build new list
@@ -1220,7 +1220,7 @@ namespace Valraria.Data
                         if (0 >= iItemsToStore)
                             break;
 
-                        iEntry = (itOldValues.Current as FavoriteList).bmn.m_iValue;
+                        iEntry = (itOldValues.Current as FavoriteList).m_FavLst_Id.m_iValue;
 
                         // check entry 
                         if (iEntry != iNewItemID)
@@ -1251,7 +1251,7 @@ namespace Valraria.Data
         public void AddToRecentEntryList(FavoriteList favoriteList)
         {
             string key = favoriteList.m_key.ToString();
-            int iTypeDesc = favoriteList.bmo.m_iValue;
+            int iTypeDesc = favoriteList.m_Rel_To.m_iValue;
             int recentlyUsedObjectType = GetRecentlyUsedObjectType(iTypeDesc);
 
             UpdateRecentEntryList(recentlyUsedObjectType, key, true);
@@ -1259,7 +1259,7 @@ namespace Valraria.Data
         public void RemoveFromRecentEntryList(FavoriteList favoriteList)
         {
             string key = favoriteList.m_key.ToString();
-            int iTypeDesc = favoriteList.bmo.m_iValue;
+            int iTypeDesc = favoriteList.m_Rel_To.m_iValue;
             int recentlyUsedObjectType = GetRecentlyUsedObjectType(iTypeDesc);
 
             UpdateRecentEntryList(recentlyUsedObjectType, key, false);
@@ -1274,7 +1274,7 @@ namespace Valraria.Data
         {
             // Clears every recent-list setting of this task code through akh, whatever its object
             // type.
-            string sTaskCode = qm();
+            string sTaskCode = GetLoggedInUserId();
             ConfigSettingAccess pConfig = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 
             pConfig.akh(sTaskCode);
@@ -1294,7 +1294,7 @@ namespace Valraria.Data
             case 3:
                 {
                     pConfig.Clear();
-                    pConfig.TaskCode = qm();
+                    pConfig.TaskCode = GetLoggedInUserId();
                     pConfig.KeyCode = "LAST_USED_ENTRY_LIST";
                     switch (objectType)
                     {

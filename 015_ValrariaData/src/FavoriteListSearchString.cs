@@ -47,7 +47,7 @@ namespace Valraria.Data
 
 		protected override void DoKeyFilter(String sKeyValue)
 		{
-			FavoriteList.SetKey(ref maAccessObj, sKeyValue);
+			FavoriteList.convertKeyToProeprties(ref maAccessObj, sKeyValue);
 		}
 
 		protected override void DoStartFilter(Int32 iType)

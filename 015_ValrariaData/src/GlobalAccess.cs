@@ -153,7 +153,7 @@ namespace Valraria.Data
 						addressBook.populateFieldLabels = PopulateFieldLabels;
 						string sName, sServer, sType, sPath, sAlternateDisplayName;
 						var fieldLabels = new System.Resources.ResourceManager("Valraria.Data.FieldList", this.GetType().Assembly);
-						addressBook.Init(System.String.Empty, System.String.Empty, fieldLabels, null);
+						addressBook.SetFieldLabels(System.String.Empty, System.String.Empty, fieldLabels, null);
 						sName = GetMaConfigString("", sID, "dbServer");
 						addressBook.Name.m_sValue = sName;
 						sServer = GetMaConfigString("", sID, "sqlServer");
@@ -165,7 +165,7 @@ namespace Valraria.Data
 						sAlternateDisplayName = GetMaConfigString("", sID, "sqlDisplayName");
 						addressBook.AlternateDisplayName.m_sValue = sAlternateDisplayName;
 						addressBook.WindowsAuthentication.ValueNoCheck = ("TRUE" == GetMaConfigString("", sID, "ntlogins").ToUpper());
-						addressBook.InitKey();
+						addressBook.UpdateKey();
 						string sCheckedType = addressBook.Type.m_sValue;
 						// Only books whose type is "dbMSsql" are kept; every other one is disposed
 						// here.
@@ -349,7 +349,7 @@ namespace Valraria.Data
 			MxString server = addressBook.Server;
 			server.m_sValue = dbServer;
 			addressBook.Type.m_sValue = ("dbMSsql");
-			addressBook.InitKey();
+			addressBook.UpdateKey();
 			return addressBook.m_key.ToString();
 		}
 

@@ -195,12 +195,12 @@ namespace Valraria.Data
 			{
 				// For compatibility with Replication changes need to update 
 				// ORIGINAL_GROUP_ID if different
-				if(HasStringChanged(iGroup.Original_Group_Id, InternalGroupId.m_sValue, ref sendNotification))
+				if(FieldPublicEqual(iGroup.Original_Group_Id, InternalGroupId.m_sValue, ref sendNotification))
 					iGroup.Original_Group_Id = InternalGroupId.m_sValue;
 			}
 
 			// Group name updates as required
-			if(HasStringChanged(iGroup.Name, this.Name.m_sValue, ref sendNotification))
+			if(FieldPublicEqual(iGroup.Name, this.Name.m_sValue, ref sendNotification))
 				iGroup.Name = this.Name.m_sValue;
 
 			// Success
@@ -220,12 +220,12 @@ namespace Valraria.Data
 			if ( !bForceAdd )
 			{
 				// SecurityGroupId updates as required
-				if(HasStringChanged(iGroup.SecurityGroup_Id, InternalGroupId.m_sValue, ref sendNotification))
+				if(FieldPublicEqual(iGroup.SecurityGroup_Id, InternalGroupId.m_sValue, ref sendNotification))
 					iGroup.SecurityGroup_Id = InternalGroupId.m_sValue;
 			}
 
 			// SecurityGroupName updates as required
-			if(HasStringChanged(iGroup.SecurityGroup_Name, this.Name.m_sValue, ref sendNotification))
+			if(FieldPublicEqual(iGroup.SecurityGroup_Name, this.Name.m_sValue, ref sendNotification))
 				iGroup.SecurityGroup_Name = this.Name.m_sValue;
 
 			// Success

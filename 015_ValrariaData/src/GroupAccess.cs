@@ -64,7 +64,7 @@ namespace Valraria.Data
 
 		/// <summary>
 		/// Unfiltered list read through the system-groups object. Field labels are always loaded
-		/// here, unlike the filtered path, which loads them only when m_PopulateFieldLabels is set.
+		/// here, unlike the filtered path, which loads them only when m_bPopulateFieldLabels is set.
 		/// </summary>
 		private GroupList GetListRows(int iMaxRecords)
 		{
@@ -84,14 +84,14 @@ namespace Valraria.Data
 					do
 					{
 						aGroup = new Group();
-						bool bPopulate = m_PopulateFieldLabels;
+						bool bPopulate = m_bPopulateFieldLabels;
 						aGroup.populateFieldLabels = bPopulate;
 						
-						aGroup.LoadFieldLabels( m_pMaHost, m_sLoginString, fieldNamesResource );
+						aGroup.SetFieldLabels( m_pMaHost, m_sLoginString, fieldNamesResource );
 						
-					// Rows that readFromMaAccessObj rejects are skipped without error, so the list
+					// Rows that Read rejects are skipped without error, so the list
 					// can be shorter than the number of rows selected.
-					if ( aGroup.readFromMaAccessObj( m_SysGroupsDbObj ) )
+					if ( aGroup.Read( m_SysGroupsDbObj ) )
 							aGroupList.Add( aGroup );
 
 					} while ( m_SysGroupsDbObj.GetNext() );
@@ -147,13 +147,13 @@ namespace Valraria.Data
 					do
 					{
 						aGroup = new Group();
-						bool bPopulate = m_PopulateFieldLabels;
+						bool bPopulate = m_bPopulateFieldLabels;
 						aGroup.populateFieldLabels = bPopulate;
 						
 						if( bPopulate )
-							aGroup.LoadFieldLabels( m_pMaHost, m_sLoginString, fieldNamesResource );
+							aGroup.SetFieldLabels( m_pMaHost, m_sLoginString, fieldNamesResource );
 						
-					if ( aGroup.readFromMaAccessObj( m_GroupDbObj ) )
+					if ( aGroup.Read( m_GroupDbObj ) )
 							aGroupList.Add( aGroup );
 
 					} while ( m_GroupDbObj.GetNext() );
@@ -187,7 +187,7 @@ namespace Valraria.Data
 
 
 		/// <summary>
-		/// The true flag asks writeToMaAccessObj to write in insert mode. After a successful insert
+		/// The true flag asks Write to write in insert mode. After a successful insert
 		/// the group is read back from the data object so its key matches what was stored.
 		/// </summary>
 		public void Insert( Group group )
@@ -198,14 +198,14 @@ namespace Valraria.Data
 				m_SysGroupsDbObj.Clear();
 				
 				bool bWriteRecord = true;
-				if ( group.writeToMaAccessObj( m_SysGroupsDbObj, true, ref bWriteRecord ) )
+				if ( group.Write( m_SysGroupsDbObj, true, ref bWriteRecord ) )
 				{
 					// add
 					if ( !m_SysGroupsDbObj.Insert() )
 						throw new MxMaAccessInsertException(m_SysGroupsDbObj.GetLastEventDesc());
 						
 					// re-build key from mamaster
-					group.readFromMaAccessObj( m_SysGroupsDbObj );
+					group.Read( m_SysGroupsDbObj );
 				}
 				else
 				{
@@ -219,7 +219,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// The record is located by the key the group held before writeToMaAccessObj could change
+		/// The record is located by the key the group held before Write could change
 		/// it. Selecting after the write would look for the new key.
 		/// </summary>
 		public void Update( Group group )
@@ -233,14 +233,14 @@ namespace Valraria.Data
 				string sOriginalKey = group.m_key.ToString();
 					
 				// update uses original key
-				Group.setSysGroupKeysFromMxKey( ref m_SysGroupsDbObj, sOriginalKey );
+				Group.Read( ref m_SysGroupsDbObj, sOriginalKey );
 
 				if ( m_SysGroupsDbObj.Select( 1 ) )
 				{
 					bool bWriteRecord = false;
-					// writeToMaAccessObj may report that nothing changed by leaving bWriteRecord
+					// Write may report that nothing changed by leaving bWriteRecord
 					// false. In that case no Update call is made and the group is not read back.
-					if ( group.writeToMaAccessObj( m_SysGroupsDbObj, false, ref bWriteRecord ) )
+					if ( group.Write( m_SysGroupsDbObj, false, ref bWriteRecord ) )
 					{
 						if ( bWriteRecord )
 						{
@@ -249,7 +249,7 @@ namespace Valraria.Data
 								throw new MxMaAccessUpdateException(m_SysGroupsDbObj.GetLastEventDesc());;
 								
 							// re-build key from mamaster
-							group.readFromMaAccessObj( m_SysGroupsDbObj );
+							group.Read( m_SysGroupsDbObj );
 						}
 					}
 					else
@@ -294,12 +294,12 @@ namespace Valraria.Data
 					m_SysGroupsDbObj.Clear();
 
 					// build the key to retrieve
-					Group.setSysGroupKeysFromMxKey(ref m_SysGroupsDbObj, groupKey);
+					Group.Read(ref m_SysGroupsDbObj, groupKey);
 
 					//remove all members of the group
 					IGroupMembers magMembers = this.m_pMaHost.CreateObject("MaMultMembers", this.m_sLoginString) as IGroupMembers;
 					magMembers.Clear ();
-					// Original_Group_Id is filled by setSysGroupKeysFromMxKey above, so that call
+					// Original_Group_Id is filled by Group.Read above, so that call
 					// must stay before this one.
 					magMembers.Group_Id = m_SysGroupsDbObj.Original_Group_Id;
 					if ( magMembers.Select(0) )
@@ -318,7 +318,7 @@ namespace Valraria.Data
 					throw new MxKeyTypeException(groupKey);
 				}
 
-				// Relies on the key filter that setSysGroupKeysFromMxKey set earlier on
+				// Relies on the key filter that Group.Read set earlier on
 				// m_SysGroupsDbObj. The member cleanup in between uses a separate object, so this
 				// filter is still in place.
 				if ( m_SysGroupsDbObj.Select( 1 ) )
@@ -363,7 +363,7 @@ namespace Valraria.Data
 						aGroup = new Group();
 						
 						// read all sys groups
-						if ( aGroup.readFromMaAccessObj( m_SysGroupsDbObj ) )
+						if ( aGroup.Read( m_SysGroupsDbObj ) )
 							aGroupList.Add( aGroup );
 					} while ( m_SysGroupsDbObj.GetNext() );
 
@@ -379,7 +379,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Returns null for an empty key, for a missing row, or for a row that readFromMaAccessObj
+		/// Returns null for an empty key, for a missing row, or for a row that Read
 		/// rejects. Only COM errors throw.
 		/// </summary>
 		public Group GetGroup(string groupKey)
@@ -394,12 +394,12 @@ namespace Valraria.Data
 				m_SysGroupsDbObj.Clear();
 
 				// build the key to retrieve
-				Group.setSysGroupKeysFromMxKey(ref m_SysGroupsDbObj, groupKey);
+				Group.Read(ref m_SysGroupsDbObj, groupKey);
 
 				if ( m_SysGroupsDbObj.Select( 1 ) )
 				{
 					Group aGroup = new Group();
-					if ( !aGroup.readFromMaAccessObj( m_SysGroupsDbObj ) )
+					if ( !aGroup.Read( m_SysGroupsDbObj ) )
 					{
 						ret = null;
 					}
@@ -438,8 +438,8 @@ namespace Valraria.Data
 			try
 			{
 				membersDbObj.Clear();
-				membersDbObj.Group_Id = User.CleanKeyString(groupKey);
-				membersDbObj.User_Id = User.CleanKeyString(userKey);
+				membersDbObj.Group_Id = User.GetUserIdFromKey(groupKey);
+				membersDbObj.User_Id = User.GetUserIdFromKey(userKey);
 
 				if ( !membersDbObj.Insert() )
 				{
@@ -449,10 +449,10 @@ namespace Valraria.Data
 				RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
 				// Membership changes what a user may do, so that user's effective rights are
 				// rebuilt right after the insert.
-				rightAccess.RebuildUserEffectiveRights(User.PadKeyString(membersDbObj.User_Id));
+				rightAccess.RebuildUserEffectiveRights(User.GetUserKeyFromId(membersDbObj.User_Id));
 
 				ResourceAccess resourceAccess = new ResourceAccess(this.m_pMaHost, this.m_sLoginString);
-				ret = new GroupMember(membersDbObj.Group_Id, membersDbObj.User_Id, resourceAccess.GetUserDisplayName (User.PadKeyString(membersDbObj.User_Id)));
+				ret = new GroupMember(membersDbObj.Group_Id, membersDbObj.User_Id, resourceAccess.GetUserDisplayName (User.GetUserKeyFromId(membersDbObj.User_Id)));
 				
 			}
 			catch ( System.Runtime.InteropServices.COMException eDB )
@@ -473,8 +473,8 @@ namespace Valraria.Data
 			try
 			{
 				membersDbObj.Clear();
-				membersDbObj.Group_Id = User.CleanKeyString(groupKey);
-				membersDbObj.User_Id = User.CleanKeyString(userKey);
+				membersDbObj.Group_Id = User.GetUserIdFromKey(groupKey);
+				membersDbObj.User_Id = User.GetUserIdFromKey(userKey);
 
 				// Select(1) finds the single row for this group and user pair. If no such row
 				// exists, MxFindObjectException is thrown rather than the call silently doing
@@ -485,7 +485,7 @@ namespace Valraria.Data
 						throw new MxMaAccessDeleteException();
 
 					RightAccess rightAccess = new RightAccess(this.m_pMaHost, this.m_sLoginString);
-					rightAccess.RebuildUserEffectiveRights(User.PadKeyString(membersDbObj.User_Id));
+					rightAccess.RebuildUserEffectiveRights(User.GetUserKeyFromId(membersDbObj.User_Id));
 				}
 				else
 				{
@@ -509,7 +509,7 @@ namespace Valraria.Data
 			try
 			{
 				membersDbObj.Clear();
-				membersDbObj.Group_Id = User.CleanKeyString(groupKey);
+				membersDbObj.Group_Id = User.GetUserIdFromKey(groupKey);
 				if (membersDbObj.Select(0))
 				{
 					do
@@ -556,7 +556,7 @@ namespace Valraria.Data
 				{
 					do
 					{
-					    string groupKey = User.PadKeyString(membersDbObj.Original_Group_Id);
+					    string groupKey = User.GetUserKeyFromId(membersDbObj.Original_Group_Id);
 					    
 					    //Only show people in the "visible universe" if we're restricting to a model of visibility.
 					    if (!isUserAndGroupsRestricted || visibleUsers.Contains(groupKey)) {
@@ -585,7 +585,7 @@ namespace Valraria.Data
 		public ResourceList GetGroupAvailableUserList(string groupKey)
 		{
 			ResourceAccess resourceAccess = new ResourceAccess(this.m_pMaHost, this.m_sLoginString);
-			ResourceList userList = resourceAccess.ReadAllResourcesList();
+			ResourceList userList = resourceAccess.GetUserList();
 
 			//remove members already in the group
 			for (int i = userList.Count - 1; i >= 0; i--)
@@ -608,8 +608,8 @@ namespace Valraria.Data
 
 			    aTable.Clear();
 				// This filter uses Original_Group_Id, while insert and remove use Group_Id.
-				aTable.Original_Group_Id = User.CleanKeyString(groupKey);
-				aTable.User_Id = User.CleanKeyString(userKey);
+				aTable.Original_Group_Id = User.GetUserIdFromKey(groupKey);
+				aTable.User_Id = User.GetUserIdFromKey(userKey);
     
 				bool ret = ((aTable.Select(1)) ? true : false);
 				aTable.EndSelect();
@@ -634,10 +634,10 @@ namespace Valraria.Data
 			for (int i = 0, length=otherGroupMemberList.Count ; i < length && i < otherGroupMemberList.Count ; i++)
 			{
 				GroupMember groupMember = otherGroupMemberList[i];
-				string userKey = User.PadKeyString(groupMember.m_UserId);
+				string userKey = User.GetUserKeyFromId(groupMember.m_UserId);
 				if (!this.IsMemberOf (groupKey, userKey))
 				{
-					this.AddGroupMember (groupKey, User.PadKeyString(groupMember.m_UserId));
+					this.AddGroupMember (groupKey, User.GetUserKeyFromId(groupMember.m_UserId));
 					retMemberList.Add (groupMember);
 				}
 			}
@@ -655,13 +655,13 @@ namespace Valraria.Data
 			for (int i = 0, length=otherGroupMemberList.Count ; i < length && i < otherGroupMemberList.Count ; i++)
 			{
 				GroupMember groupMember = otherGroupMemberList[i];
-			    string userKey = User.PadKeyString(groupMember.m_UserId);
+			    string userKey = User.GetUserKeyFromId(groupMember.m_UserId);
 				if (this.IsMemberOf (groupKey, userKey))
 				{
-					this.RemoveGroupMember (groupKey, User.PadKeyString(groupMember.m_UserId));
+					this.RemoveGroupMember (groupKey, User.GetUserKeyFromId(groupMember.m_UserId));
 				    string userName = groupMember.m_UserName;
-				    string userStringKey = User.PadKeyString(groupMember.m_UserId);
-					retMemberList.Add (User.CleanKeyString(groupKey), User.PadKeyString(userStringKey), userName);
+				    string userStringKey = User.GetUserKeyFromId(groupMember.m_UserId);
+					retMemberList.Add (User.GetUserIdFromKey(groupKey), User.GetUserIdFromKey(userStringKey), userName);
 				}
 			}
 			return retMemberList;
@@ -676,13 +676,13 @@ namespace Valraria.Data
 			for (int i = 0, length=teamMemberList.Count ; i < length && i < teamMemberList.Count ; i++)
 			{
 				TeamMember teamMember = teamMemberList[i];
-				string userKey = User.PadKeyString(teamMember.m_UserId);
+				string userKey = User.GetUserKeyFromId(teamMember.valrariaCode);
 				if (!this.IsMemberOf (groupKey, userKey))
 				{
-					this.AddGroupMember (groupKey, User.PadKeyString(teamMember.m_UserId));
-					string userName = teamMember.userName;
-					string userStringKey = User.PadKeyString(teamMember.m_UserId);
-					retMemberList.Add (User.CleanKeyString(groupKey), User.PadKeyString(userStringKey), userName);
+					this.AddGroupMember (groupKey, User.GetUserKeyFromId(teamMember.valrariaCode));
+					string userName = teamMember.name;
+					string userStringKey = User.GetUserKeyFromId(teamMember.valrariaCode);
+					retMemberList.Add (User.GetUserIdFromKey(groupKey), User.GetUserIdFromKey(userStringKey), userName);
 				}
 			}
 			return retMemberList;
@@ -696,12 +696,12 @@ namespace Valraria.Data
 			for (int i = 0, length=teamMemberList.Count ; i < length && i < teamMemberList.Count ; i++)
 			{
 				TeamMember teamMember = teamMemberList[i];
-				string userKey = User.PadKeyString(teamMember.m_UserId);
+				string userKey = User.GetUserKeyFromId(teamMember.valrariaCode);
 				if (this.IsMemberOf (groupKey, userKey))
 				{
-					this.RemoveGroupMember (groupKey, User.PadKeyString(teamMember.m_UserId));
-					string userName = teamMember.userName;
-					retMemberList.Add (User.CleanKeyString(groupKey), teamMember.m_UserId, userName);
+					this.RemoveGroupMember (groupKey, User.GetUserKeyFromId(teamMember.valrariaCode));
+					string userName = teamMember.name;
+					retMemberList.Add (User.GetUserIdFromKey(groupKey), teamMember.valrariaCode, userName);
 				}
 			}
 			return retMemberList;
@@ -759,7 +759,7 @@ namespace Valraria.Data
 			for (int i = 0; i < memberList.Count; i++)
 			{
 				GroupMember member = memberList[i];
-				rightAccess.RebuildUserEffectiveRights(User.PadKeyString(member.m_UserId));
+				rightAccess.RebuildUserEffectiveRights(User.GetUserKeyFromId(member.m_UserId));
 			}
 		}
 
@@ -772,7 +772,7 @@ namespace Valraria.Data
 			for (int i = 0; i < memberList.Count; i++)
 			{
 				GroupMember member = memberList[i];
-				rightAccess.RebuildUserEffectiveRights(User.PadKeyString(member.m_UserId));
+				rightAccess.RebuildUserEffectiveRights(User.GetUserKeyFromId(member.m_UserId));
 			}
 		}
 
@@ -785,7 +785,7 @@ namespace Valraria.Data
 			for (int i = 0; i < memberList.Count; i++)
 			{
 				GroupMember member = memberList[i];
-				rightAccess.RebuildUserEffectiveRights(User.PadKeyString(member.m_UserId));
+				rightAccess.RebuildUserEffectiveRights(User.GetUserKeyFromId(member.m_UserId));
 			}
 		}
 		#endregion

@@ -32,9 +32,9 @@ namespace Valraria.Data
 		/// <param name="userKey">Key of the user</param>
 		public GroupMember( string groupKey, string userKey )
 		{
-			// Group key is decoded with User.FromKey, the same helper used for the user key.
-			m_GroupId = Valraria.Data.User.FromKey( groupKey );
-			m_UserId = Valraria.Data.User.FromKey( userKey );
+			// Group key is decoded with User.GetUserIdFromKey, the same helper used for the user key.
+			m_GroupId = Valraria.Data.User.GetUserIdFromKey( groupKey );
+			m_UserId = Valraria.Data.User.GetUserIdFromKey( userKey );
 			// Members created from keys have no user name; it is only set by the internal
 			// constructor.
 			m_UserName = "";

@@ -88,7 +88,7 @@ namespace Valraria.Data
 
 		protected override void DoKeyFilter( string sKeyValue )
 		{
-			Group.setSysGroupKeysFromMxKey( ref maAccessObj, sKeyValue );
+			Group.Read( ref maAccessObj, sKeyValue );
 		}
 
 		#endregion

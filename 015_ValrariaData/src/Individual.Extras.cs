@@ -332,34 +332,34 @@ namespace Valraria.Data
                 ResourceManager rm = new ResourceManager("Valraria.Data.DefaultEntry", this.GetType().Assembly);
                 // A default entry is stored with record type "DE" and a fixed name from the
                 // DefaultEntry resources.
-                if (ModifyString( pIAccount.Record_Type, "DE", ref pbChanged)) pIAccount.Record_Type = "DE";
-                if (ModifyString( pIAccount.Name, rm.GetString("UserDefaultEntryId"), ref pbChanged)) pIAccount.Name = rm.GetString("UserDefaultEntryId");
+                if (FieldPublicEqual( pIAccount.Record_Type, "DE", ref pbChanged)) pIAccount.Record_Type = "DE";
+                if (FieldPublicEqual( pIAccount.Name, rm.GetString("UserDefaultEntryId"), ref pbChanged)) pIAccount.Name = rm.GetString("UserDefaultEntryId");
                    
             }
             else
             {
 	            // Always set the default data for the opened account/contact
-                if (ModifyString( pIAccount.Record_Type, "N", ref pbChanged))   pIAccount.Record_Type = "N";
+                if (FieldPublicEqual( pIAccount.Record_Type, "N", ref pbChanged))   pIAccount.Record_Type = "N";
 	            // Ordinary contacts store the last name in the account's Name field.
 	            string sFullName = this.LastName.m_sValue;
-                if (ModifyString( pIAccount.Name, sFullName, ref pbChanged))    pIAccount.Name = this.LastName.m_sValue;
+                if (FieldPublicEqual( pIAccount.Name, sFullName, ref pbChanged))    pIAccount.Name = this.LastName.m_sValue;
             }
 
             // Each field is written only when ModifyString reports a difference, which also sets
             // pbChanged.
-            if (ModifyString(pIAccount.Name_Type,   "I",                            ref pbChanged)) pIAccount.Name_Type   = "I";
+            if (FieldPublicEqual(pIAccount.Name_Type,   "I",                            ref pbChanged)) pIAccount.Name_Type   = "I";
             string sTempMrMs = MrMs.m_sValue;
-            if( ModifyString( pIAccount.Mr_Ms,       sTempMrMs,                                 ref pbChanged))  pIAccount.Mr_Ms       = MrMs.m_sValue;
+            if( FieldPublicEqual( pIAccount.Mr_Ms,       sTempMrMs,                                 ref pbChanged))  pIAccount.Mr_Ms       = MrMs.m_sValue;
             string sTempFirstName = FirstName.m_sValue;
-            if( ModifyString( pIAccount.First_Name,  sTempFirstName,                            ref pbChanged))  pIAccount.First_Name  = FirstName.m_sValue;
+            if( FieldPublicEqual( pIAccount.First_Name,  sTempFirstName,                            ref pbChanged))  pIAccount.First_Name  = FirstName.m_sValue;
             string sTempMiddleName = MiddleName.m_sValue;
-            if( ModifyString( pIAccount.Initial,     sTempMiddleName,                           ref pbChanged))  pIAccount.Initial     = MiddleName.m_sValue;
+            if( FieldPublicEqual( pIAccount.Initial,     sTempMiddleName,                           ref pbChanged))  pIAccount.Initial     = MiddleName.m_sValue;
             string sTempPosition = Position.m_sValue;
-            if( ModifyString( pIAccount.Title,       sTempPosition  ,                           ref pbChanged))  pIAccount.Title       = Position.m_sValue;
+            if( FieldPublicEqual( pIAccount.Title,       sTempPosition  ,                           ref pbChanged))  pIAccount.Title       = Position.m_sValue;
             string sTempSalutation = Salutation.m_sValue;
-            if( ModifyString( pIAccount.Salutation,  sTempSalutation,                           ref pbChanged))  pIAccount.Salutation  = Salutation.m_sValue;
+            if( FieldPublicEqual( pIAccount.Salutation,  sTempSalutation,                           ref pbChanged))  pIAccount.Salutation  = Salutation.m_sValue;
             string sTempCompanyName = CompanyName.m_sValue;
-            if( ModifyString( pIAccount.Firm,        sTempCompanyName,                          ref pbChanged))  pIAccount.Firm        = CompanyName.m_sValue;
+            if( FieldPublicEqual( pIAccount.Firm,        sTempCompanyName,                          ref pbChanged))  pIAccount.Firm        = CompanyName.m_sValue;
             string sTempTerritory = this.Territory.m_sValue;
             // Territory is compared as a numeric id, so the key string is converted before the
             // comparison and again before writing.

@@ -302,42 +302,42 @@ namespace Valraria.Data
 				rocLibrary.Item_Id = m_sID;
 			}
 
-			if (ResetField(rocLibrary.Item_Number, m_sNumber, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Item_Number, m_sNumber, ref bIsChanged))
 			{
 				rocLibrary.Item_Number = m_sNumber;
 			}
 
 			string sName = Name.m_sValue;
-			if (ResetField(rocLibrary.Name, sName, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Name, sName, ref bIsChanged))
 			{
 				rocLibrary.Name = Name.m_sValue;
 			}
 
 			string sExt = Extension.m_sValue;
-			if (ResetField(rocLibrary.Extension, sExt, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Extension, sExt, ref bIsChanged))
 			{
 				rocLibrary.Extension = Extension.m_sValue;
 			}
 
 			string sDes = Description.m_sValue;
-			if (ResetField(rocLibrary.Description, sDes, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Description, sDes, ref bIsChanged))
 			{
 				rocLibrary.Description = Description.m_sValue;
 			}
 
 			int iSize = Size.m_iValue;
-			if (ResetField(rocLibrary.Size, iSize, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Size, iSize, ref bIsChanged))
 			{
 				rocLibrary.Size = Size.m_iValue;
 			}
 
-			if (ResetField(rocLibrary.Item_Type, m_itemType, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Item_Type, m_itemType, ref bIsChanged))
 			{
 				rocLibrary.Item_Type = m_itemType;
 			}
 
 			int iStatus = Status.m_iValue;
-			if (ResetField(rocLibrary.Status, iStatus, ref bIsChanged))
+			if (FieldPublicEqual(rocLibrary.Status, iStatus, ref bIsChanged))
 			{
 				rocLibrary.Status = Status.m_iValue;
 			}
@@ -347,18 +347,18 @@ namespace Valraria.Data
 			if (0 != sOwner.Length)
 			{
 				string convertOwnerId = User.MakeUserIdFromKeyStr(Owner.m_sValue);
-				if (ResetField(rocLibrary.Private, 1, ref bIsChanged))
+				if (FieldPublicEqual(rocLibrary.Private, 1, ref bIsChanged))
 				{
 					rocLibrary.Private = 1;
 				}
-				if (ResetField(rocLibrary.Owner_Id, convertOwnerId, ref bIsChanged))
+				if (FieldPublicEqual(rocLibrary.Owner_Id, convertOwnerId, ref bIsChanged))
 				{
 					rocLibrary.Owner_Id = convertOwnerId;
 				}
 			}
 			else
 			{
-				if (ResetField(rocLibrary.Private, 0, ref bIsChanged))
+				if (FieldPublicEqual(rocLibrary.Private, 0, ref bIsChanged))
 				{
 					rocLibrary.Private = 0;
 				}

@@ -279,7 +279,7 @@ namespace Valraria.Data
             }
             else
             {
-                Owner.m_sValue = User.ks(iSearchCatalog.Owner_Id);
+                Owner.m_sValue = User.GetUserKeyFromId(iSearchCatalog.Owner_Id);
             }
             if (0 == iSearchCatalog.ReadPriv)
             {
@@ -287,7 +287,7 @@ namespace Valraria.Data
             }
             else
             {
-                ReadAccess.m_sValue = User.ks(iSearchCatalog.ReadOnly_Id);
+                ReadAccess.m_sValue = User.GetUserKeyFromId(iSearchCatalog.ReadOnly_Id);
             }
             SetKeyValue(iSearchCatalog.Catalog_Id);
             // Always returns true. No catalog value is checked here.
@@ -337,7 +337,7 @@ namespace Valraria.Data
             // fixed owner id. A non-empty Owner sets Private to 1.
             if (0 != value.Length)
             {
-                string owner_Id = User.kt(Owner.m_sValue);
+                string owner_Id = User.GetUserIdFromKey(Owner.m_sValue);
                 if (FieldPublicEqual(iSearchCatalog.Private, 1, ref rehash))
                 {
                     iSearchCatalog.Private = 1;
@@ -363,7 +363,7 @@ namespace Valraria.Data
             // ReadPriv 1 with the converted id.
             if (0 != value2.Length)
             {
-                string readOnly_Id = User.kt(ReadAccess.m_sValue);
+                string readOnly_Id = User.GetUserIdFromKey(ReadAccess.m_sValue);
                 if (FieldPublicEqual(iSearchCatalog.ReadPriv, 1, ref rehash))
                 {
                     iSearchCatalog.ReadPriv = 1;

@@ -40,7 +40,7 @@ namespace Valraria.Data
         if (this.m_userTimeZone == null) {
           String strLogInUserName;
           bool useDefault = false;
-          strLogInUserName = User.ks(this.GetLoggedInUserId());
+          strLogInUserName = User.GetUserKeyFromId(this.GetLoggedInUserId());
           ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
           configSettingAccess.GetUserTimeZoneInfo(strLogInUserName, ref this.m_userTimeZone, ref useDefault);
         }
@@ -54,6 +54,13 @@ namespace Valraria.Data
         result = DateTime.Now;
       }
       return result;
+    }
+    // The text of a cell of a read table: empty for a null or DBNull cell.
+    private static String GetValue(object cell)
+    {
+      if (cell == null || cell is DBNull)
+        return "";
+      return cell.ToString();
     }
     internal void SetFieldNamesResource(ResourceManager rm)
     {
@@ -656,5 +663,10 @@ namespace Valraria.Data
         base.Dispose(false);
       }
     }
+      // Constants the callers use whose values are not in the tree: each holds its own name.
+      internal const string CompanyKeyName = "CompanyKeyName";
+      internal const string ContactKeyName = "ContactKeyName";
+      internal const string LeadKeyName = "LeadKeyName";
+      internal const string SecondaryLeadKeyName = "SecondaryLeadKeyName";
   }
 }

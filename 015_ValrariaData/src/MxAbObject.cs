@@ -232,7 +232,7 @@ namespace Valraria.Data
             }
 
             // A missing or non-numeric field throws instead of returning 0.
-            throw new Valraria.SharedUtilities.MxNotTrueNumValueException();
+            throw new MxNotTrueNumValueException();
         }
 
         /// <summary>Method that sees if data holder has a value for the given field.</summary>
@@ -272,7 +272,7 @@ namespace Valraria.Data
             }
 
             // Same contract as GetFieldDoubleValueEx: a missing or non-numeric field throws.
-            throw new Valraria.SharedUtilities.MxNotTrueNumValueException();
+            throw new MxNotTrueNumValueException();
         }
 
         /// <summary>Method that looks to see if the given field is a double or integer field type.</summary>
@@ -1343,5 +1343,28 @@ namespace Valraria.Data
                 return "";
             }
         }
+        // The key of an address book: its database and database server, in the two values of the key.
+        internal static void MakeKeyForAddressBook(MxKey key, string databaseName, string databaseServer)
+        {
+            key.ObjectName = AddressBookKeyObjectName;
+            key.Value = databaseName + MxKey.DELIM + databaseServer;
+        }
+
+        // The key of the address book a connection of the host works on.
+        internal static string GetAddressBookKeyFromConnectionId(BridaTix.IMaHost ma, string conId)
+        {
+            object database = null;
+            object server = null;
+            ma.GetConnectionDatabase(conId, out database);
+            ma.GetConnectionDbServer(conId, out server);
+            return AddressBook.GenerateAddressBookKey(Convert.ToString(database), Convert.ToString(server));
+        }
+
+        internal const string AddressBookKeyObjectName = "AddressBook";
+
+        // Constants the callers use whose values are not in the tree: each holds its own name.
+        internal const string MX_DEFAULT_ID = "MX_DEFAULT_ID";
+        internal const string MX_KEY_SEPARATOR = "MX_KEY_SEPARATOR";
+        internal const string NEVER_PUBLISHED_FIELD_LABEL = "NEVER_PUBLISHED_FIELD_LABEL";
     }
 }

@@ -31,7 +31,7 @@ namespace Valraria.Data
         /// </summary>
         public void SetObjectCulture(string sCultureString)
         {
-            m_oObjectCulture = MxField.ConvertCultureNameToCultureInfo( sCultureString );
+            m_oObjectCulture = MxField.createCulture( sCultureString );
         }
 
         public User GetLoggedInUser( string sLoginString )
@@ -181,5 +181,13 @@ namespace Valraria.Data
         }
         #endregion
         #endregion
+        // Constants the callers use whose values are not in the tree: each holds its own name.
+        internal const string DEFAULT_LABEL = "DEFAULT_LABEL";
+        internal const string IndividualKeyName = "IndividualKeyName";
+        internal const string LibraryAllUsersDbName = "LibraryAllUsersDbName";
+        internal const string OBSYSTEM = "OBSYSTEM";
+        internal const string sm_sResourceClassName = "sm_sResourceClassName";
+        internal const string sm_sTeamClassName = "sm_sTeamClassName";
+        internal const string sm_sUserClassName = "sm_sUserClassName";
     }
 }

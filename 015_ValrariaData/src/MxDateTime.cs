@@ -472,6 +472,26 @@ namespace Valraria.Data
 			return 0;
 		}
 
+		// A date value moved by a number of minutes, in MxDateTimePattern; an empty value stays
+		// empty.
+		internal static string hx (string DateValue, int Minutes)
+		{
+			if (null == DateValue || 0 == DateValue.Length)
+				return "";
+			DateTime date = DateTime.Parse (DateValue, CultureInfo.InvariantCulture);
+			return date.AddMinutes (Minutes).ToString (MxDateTimePattern, CultureInfo.InvariantCulture);
+		}
+
+		// A date value as the database compares it in searches, in MxDatePattern; an empty value
+		// stays empty.
+		internal static string ib (string DateValue)
+		{
+			if (null == DateValue || 0 == DateValue.Length)
+				return "";
+			DateTime date = DateTime.Parse (DateValue, CultureInfo.InvariantCulture);
+			return date.ToString (MxDatePattern, CultureInfo.InvariantCulture);
+		}
+
 		// Summary:
 		//     Prepends 'T' to a time value if such a time for a Valraria 8.5 and later
 		//     database has been setup.

@@ -348,7 +348,7 @@ namespace Valraria.Data
 		public override string ToFriendlyString ()
 		{
 			string sNoCulture = "";
-			return this.ToFriendlyString (MxField.GetCulture (sNoCulture), sNoCulture);
+			return this.ToFriendlyString (MxField.createCulture (sNoCulture), sNoCulture);
 		}
 
 		// Summary:
@@ -367,7 +367,7 @@ namespace Valraria.Data
 		public static MxDurationNames GetDurationNames (string OwnerAddressBookKey, string OwnerAddressBookUserId)
 		{
 			var names = new MxDurationNames ();
-			var dict = MxAbObject.GetLocalizedStrings (OwnerAddressBookKey, OwnerAddressBookUserId);
+			var dict = MxAbObject.GetCustomizedSharedStrings (OwnerAddressBookKey, OwnerAddressBookUserId);
 		
 			string sDay = "day";
 			string sDays = "days";

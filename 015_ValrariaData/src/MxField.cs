@@ -291,5 +291,18 @@ namespace Valraria.Data
         #endregion
 
         private void doFinalize() { }
+        // Constants the callers use whose values are not in the tree: each holds its own name.
+        internal const string ALTERNATESORT = "ALTERNATESORT";
+        internal const string CODEID = "CODEID";
+        internal const string PARENTFOLDER = "PARENTFOLDER";
+        internal const string TEXTA = "TEXTA";
+        internal const string TYPEID = "TYPEID";
+        internal const string sxM_IF_ENUM_TABLE = "sxM_IF_ENUM_TABLE";
+        internal const string sxM_IF_ENUM_TYPE = "sxM_IF_ENUM_TYPE";
+        internal const string sxM_IF_READONLY_ID = "sxM_IF_READONLY_ID";
+        internal const string sxM_IF_READ_ONLY_GROUP = "sxM_IF_READ_ONLY_GROUP";
+        internal const string sxM_IF_SETTING_ID = "sxM_IF_SETTING_ID";
+        internal const string sxM_IF_SO_TYPE = "sxM_IF_SO_TYPE";
+        internal const string sxMx_T_PROCESS_INFO_type_name = "sxMx_T_PROCESS_INFO_type_name";
     }
 }

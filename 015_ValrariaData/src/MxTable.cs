@@ -66,7 +66,7 @@ namespace Valraria.Data {
             for (int ix = 0; ix < m_pItems.Count; ix++) {
                 Option opt = m_pItems[ix];
                 // Option list 60031 swaps four fixed time options for resource texts and sorts by
-                // the resulting text; other lists sort whole options with Option._opt_compare.
+                // the resulting text; other lists sort whole options with Option.Compare.
                 if (m_iOptionListId == 60031) {
                     // A new ResourceManager is built for every item of list 60031.
                     System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager("ValrariaData.HiddenOptionList", this.GetType().Assembly);
@@ -94,7 +94,7 @@ namespace Valraria.Data {
                     sb.Append(systemItems[ix]);
                 }
             } else {
-                systemOptionList.Sort(new Comparison<Option>(Option._opt_compare));
+                systemOptionList.Sort(new Comparison<Option>(Option.Compare));
                 for (int ix = 0; ix < systemOptionList.Count; ++ix) {
                     if (sb.Length > 0)
                     sb.Append(", ");

@@ -67,6 +67,29 @@ public class MxToken
         SqlPassword = ms_sqlPassword;
     }
 
+    /// <summary>
+    /// The login string that an authentication token stands for. A token (20 or more letters and
+    /// digits) is looked up in the cache, else in the token table, and must be found there; any
+    /// other string is a login string already and is returned as it is.
+    /// </summary>
+    public static string RemoveCookieWrapper(string sLoginString)
+    {
+        if(null == sLoginString || sLoginString.Length < 20 || !IsAlphanumeric(sLoginString))
+        {
+            return sLoginString;
+        }
+        string value = null;
+        if(!TryGetCachedToken(sLoginString, ref value))
+        {
+            LoadToken(sLoginString, ref value);
+        }
+        if(null == value)
+        {
+            throw new Valraria.Data.MxLoginException(sLoginString);
+        }
+        return value;
+    }
+
     internal static string GetSqlConnectionString(string sLoginString)
     {
         return sLoginString;
@@ -93,8 +116,8 @@ public class MxToken
             {
                 password = "<unreadable>";
             }
-            ms_sqlTokenConnectionString = string.Format("<unreadable>", server, database, userId, password);
-            ms_windowsTokenConnectionString = string.Format("<unreadable>", server, database);
+            ms_sqlTokenConnectionString = BuildConnectionString(server, database, userId, password);
+            ms_windowsTokenConnectionString = BuildConnectionString(server, database, null, null);
         }
     }
 
@@ -115,9 +138,30 @@ public class MxToken
             {
                 password = "<unreadable>";
             }
-            ms_sqlMaConfigConnectionString = string.Format("<unreadable>", server, database, userId, password);
-            ms_windowsMaConfigConnectionString = string.Format("<unreadable>", server, database);
+            ms_sqlMaConfigConnectionString = BuildConnectionString(server, database, userId, password);
+            ms_windowsMaConfigConnectionString = BuildConnectionString(server, database, null, null);
         }
+    }
+
+    /// <summary>
+    /// A SqlClient connection string to the server and database of the configuration: with SQL
+    /// Server authentication when a user is given, else with Windows authentication.
+    /// </summary>
+    private static string BuildConnectionString(string server, string database, string userId, string password)
+    {
+        SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
+        builder.DataSource = server ?? "";
+        builder.InitialCatalog = database ?? "";
+        if (null == userId)
+        {
+            builder.IntegratedSecurity = true;
+        }
+        else
+        {
+            builder.UserID = userId;
+            builder.Password = password ?? "";
+        }
+        return builder.ConnectionString;
     }
 
     private static void InitializeCredentials()

@@ -509,31 +509,31 @@ namespace Valraria.Data
                 objPtr.Type = this.m_Type.m_iValue;
                 // set changed and update, and the properties with the new properties
 
-                if (NeMxFields.mxfIsChanged(objPtr.Name, this.Name.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Name, this.Name.m_sValue, ref bDirty))
                     objPtr.Name = this.Name.m_sValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Sub_Type, this.m_SubTypeId.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Sub_Type, this.m_SubTypeId.m_iValue, ref bDirty))
                     objPtr.Sub_Type = this.m_SubTypeId.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Activity_Cnt, this.m_ActivityCnt.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Activity_Cnt, this.m_ActivityCnt.m_iValue, ref bDirty))
                     objPtr.Activity_Cnt = this.m_ActivityCnt.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Duration, this.m_Duration.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Duration, this.m_Duration.m_iValue, ref bDirty))
                     objPtr.Duration = this.m_Duration.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Interval, this.m_Interval.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Interval, this.m_Interval.m_iValue, ref bDirty))
                     objPtr.Interval = this.m_Interval.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.lDummy1, this.m_IDummy1.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.lDummy1, this.m_IDummy1.m_iValue, ref bDirty))
                     objPtr.lDummy1 = this.m_IDummy1.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Cost, this.m_Cost.m_dValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Cost, this.m_Cost.m_dValue, ref bDirty))
                     objPtr.Cost = this.m_Cost.m_dValue;
-                if (NeMxFields.mxfIsChanged(objPtr.szDummy1, this.m_szDummy1.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.szDummy1, this.m_szDummy1.m_sValue, ref bDirty))
                     objPtr.szDummy1 = this.m_szDummy1.m_sValue;
-                if (NeMxFields.mxfIsChanged(objPtr.iDummy1, this.m_iDummy1.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.iDummy1, this.m_iDummy1.m_iValue, ref bDirty))
                     objPtr.iDummy1 = this.m_iDummy1.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.lDummy2, this.m_iDummy2.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.lDummy2, this.m_iDummy2.m_iValue, ref bDirty))
                     objPtr.lDummy2 = this.m_iDummy2.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Dynamic_Strat, this.m_DynamicStrat.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Dynamic_Strat, this.m_DynamicStrat.m_iValue, ref bDirty))
                     objPtr.Dynamic_Strat = this.m_DynamicStrat.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Orig_Step_Id, this.m_OrigStepId.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Orig_Step_Id, this.m_OrigStepId.m_iValue, ref bDirty))
                     objPtr.Orig_Step_Id = this.m_OrigStepId.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Description, this.m_StepDesc.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Description, this.m_StepDesc.m_sValue, ref bDirty))
                     objPtr.Description = this.m_StepDesc.m_sValue;
 
                 // MAX_Author_Id and MAX_Create_Date not changeable
@@ -546,33 +546,33 @@ namespace Valraria.Data
                 objPtr.Type = this.m_Type.m_iValue;
                 // set changed and update, and the properties with the new properties
 
-                if (NeMxFields.mxfIsChanged(objPtr.Name, this.Name.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Name, this.Name.m_sValue, ref bDirty))
                     objPtr.Name = this.Name.m_sValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Sub_Type, this.m_SubTypeId.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Sub_Type, this.m_SubTypeId.m_iValue, ref bDirty))
                     objPtr.Sub_Type = this.m_SubTypeId.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Activity_Cnt, this.m_ActivityCnt.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Activity_Cnt, this.m_ActivityCnt.m_iValue, ref bDirty))
                     objPtr.Activity_Cnt = this.m_ActivityCnt.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Duration, this.m_Duration.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Duration, this.m_Duration.m_iValue, ref bDirty))
                     objPtr.Duration = this.m_Duration.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Interval, this.m_Interval.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Interval, this.m_Interval.m_iValue, ref bDirty))
                     objPtr.Interval = this.m_Interval.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.lDummy1, this.m_IDummy1.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.lDummy1, this.m_IDummy1.m_iValue, ref bDirty))
                     objPtr.lDummy1 = this.m_IDummy1.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Cost, this.m_Cost.m_dValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Cost, this.m_Cost.m_dValue, ref bDirty))
                     objPtr.Cost = this.m_Cost.m_dValue;
-                if (NeMxFields.mxfIsChanged(objPtr.szDummy1, this.m_szDummy1.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.szDummy1, this.m_szDummy1.m_sValue, ref bDirty))
                     objPtr.szDummy1 = this.m_szDummy1.m_sValue;
-                if (NeMxFields.mxfIsChanged(objPtr.szDummy1, this.m_szDummy1.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.szDummy1, this.m_szDummy1.m_sValue, ref bDirty))
                     objPtr.szDummy1 = this.m_szDummy1.m_sValue;
-                if (NeMxFields.mxfIsChanged(objPtr.iDummy1, this.m_iDummy1.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.iDummy1, this.m_iDummy1.m_iValue, ref bDirty))
                     objPtr.iDummy1 = this.m_iDummy1.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.lDummy2, this.m_iDummy2.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.lDummy2, this.m_iDummy2.m_iValue, ref bDirty))
                     objPtr.lDummy2 = this.m_iDummy2.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Dynamic_Strat, this.m_DynamicStrat.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Dynamic_Strat, this.m_DynamicStrat.m_iValue, ref bDirty))
                     objPtr.Dynamic_Strat = this.m_DynamicStrat.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Orig_Step_Id, this.m_OrigStepId.m_iValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Orig_Step_Id, this.m_OrigStepId.m_iValue, ref bDirty))
                     objPtr.Orig_Step_Id = this.m_OrigStepId.m_iValue;
-                if (NeMxFields.mxfIsChanged(objPtr.Description, this.m_StepDesc.m_sValue, ref bDirty))
+                if (FieldPublicEqual(objPtr.Description, this.m_StepDesc.m_sValue, ref bDirty))
                     objPtr.Description = this.m_StepDesc.m_sValue;
                 bChanged = true;
             }

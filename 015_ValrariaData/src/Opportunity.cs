@@ -1120,7 +1120,7 @@ namespace Valraria.Data
 
 				refData.Status = 2;
 
-                if (Compare(refData.Completion_Comment, "", ref _bModificationCurrentStageOrModifiedDt))
+                if (FieldPublicEqual(refData.Completion_Comment, "", ref _bModificationCurrentStageOrModifiedDt))
                 {
                     refData.Completion_Comment = "";
                 }
@@ -1133,7 +1133,7 @@ namespace Valraria.Data
                 if ((refData.Status == 0 && Status.m_iValue == 0) || (refData.Status == 1 && Status.m_iValue == 1))
                     Status.SetValue(2);
 				
-				if (Compare(refData.Strategy_Id, startingLevelNumber, ref _bModificationCurrentStageOrModifiedDt))
+				if (FieldPublicEqual(refData.Strategy_Id, startingLevelNumber, ref _bModificationCurrentStageOrModifiedDt))
 				{
 					refData.Strategy_Id = startingLevelNumber;
 				}
@@ -1240,7 +1240,7 @@ namespace Valraria.Data
 
             // Status is compared before the dates and comments, so the branches below that test
             // Status.m_iValue see the new value.
-            bool statusChanged = Compare(refData.Status, Status.m_iValue, ref _bModificationCurrentStageOrModifiedDt);
+            bool statusChanged = FieldPublicEqual(refData.Status, Status.m_iValue, ref _bModificationCurrentStageOrModifiedDt);
 
             if (statusChanged)
             {
@@ -1252,7 +1252,7 @@ namespace Valraria.Data
 
             // CloseDate is written to Last_Modify_Date here and to Close_Date below, so both
             // columns end up holding the same date.
-            if (Compare(refData.Last_Modify_Date, MxDateTime.ZeroTime(CloseDate.DateValue), ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Last_Modify_Date, MxDateTime.ZeroTime(CloseDate.DateValue), ref _bModificationCurrentStageOrModifiedDt))
             {
                 if (_bDetectChangeCurrentStageAndModifiedDt == false)
                     UpdateBuffer(resourceManager, CloseDate, Convert.ToString(MxDateTime.ZeroTime(CloseDate.DateValue)), Convert.ToString(refData.Last_Modify_Date), oppAccess);
@@ -1273,7 +1273,7 @@ namespace Valraria.Data
             string sStartDate= StartDate.DateValue;
             string sCloseDate = CloseDate.DateValue;
 
-			if ( Compare ( refData.Close_Date, MxDateTime.ZeroTime(CloseDate.DateValue), ref _bModificationCurrentStageOrModifiedDt ) )
+			if ( FieldPublicEqual ( refData.Close_Date, MxDateTime.ZeroTime(CloseDate.DateValue), ref _bModificationCurrentStageOrModifiedDt ) )
 			{
 				if ( _bDetectChangeCurrentStageAndModifiedDt == false )
 					UpdateBuffer ( resourceManager, CloseDate, Convert.ToString(MxDateTime.ZeroTime(CloseDate.DateValue)), Convert.ToString(refData.Close_Date), oppAccess );
@@ -1286,7 +1286,7 @@ namespace Valraria.Data
 			if ( Status.m_iValue > 2 )
 			{
                 string complComment = CompletionComment.m_sValue;
-                if ( Compare ( refData.Completion_Comment, complComment, ref _bModificationCurrentStageOrModifiedDt ) )
+                if ( FieldPublicEqual ( refData.Completion_Comment, complComment, ref _bModificationCurrentStageOrModifiedDt ) )
 				{
 					if ( _bDetectChangeCurrentStageAndModifiedDt == false )
                         UpdateBuffer(resourceManager, CompletionComment, Convert.ToString(CompletionComment.m_sValue), Convert.ToString(refData.Completion_Comment), oppAccess);
@@ -1294,7 +1294,7 @@ namespace Valraria.Data
                     refData.Completion_Comment = CompletionComment.m_sValue;
 				}
 			}
-			else if ( Compare ( refData.Completion_Comment, "", ref _bModificationCurrentStageOrModifiedDt))
+			else if ( FieldPublicEqual ( refData.Completion_Comment, "", ref _bModificationCurrentStageOrModifiedDt))
 			{
 				refData.Completion_Comment = "";
 			}
@@ -1325,31 +1325,31 @@ namespace Valraria.Data
             {}
             #endregion Age determined at creation
 
-            if ( Compare ( refData.Opportunity_Age, OpportunityAge.m_iValue, ref _bModificationCurrentStageOrModifiedDt))	{
+            if ( FieldPublicEqual ( refData.Opportunity_Age, OpportunityAge.m_iValue, ref _bModificationCurrentStageOrModifiedDt))	{
 				refData.Opportunity_Age = OpportunityAge.m_iValue;
             }
-			if (Compare(refData.Client_Id, ClientId.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Client_Id, ClientId.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				refData.Client_Id = ClientId.m_sValue;
             }
-			if (Compare(refData.Contact_Number, ContactNumber.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Contact_Number, ContactNumber.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				refData.Contact_Number = ContactNumber.m_iValue;
             }
-			if (Compare(refData.Opp_Id, OpportunityId.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Opp_Id, OpportunityId.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				refData.Opp_Id = OpportunityId.m_sValue;
             }
-			if (Compare(refData.Team_Id, teamId, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Team_Id, teamId, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				refData.Team_Id = teamId;
 			}
-			if (Compare(refData.Owner_Id, ownerId, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Owner_Id, ownerId, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				refData.Owner_Id = ownerId;
 			}
 			
-			if (Compare(refData.Objective, Objective.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Objective, Objective.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				if ( _bDetectChangeCurrentStageAndModifiedDt == false )
                     UpdateBuffer(resourceManager, Objective, Convert.ToString(Objective.m_sValue), Convert.ToString(refData.Objective), oppAccess);
@@ -1357,7 +1357,7 @@ namespace Valraria.Data
 				refData.Objective = Objective.m_sValue;
 			}
 			
-			if (Compare(refData.Comment, Comment.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Comment, Comment.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				if ( _bDetectChangeCurrentStageAndModifiedDt == false )
                     UpdateBuffer(resourceManager, Comment, Convert.ToString(Comment.m_sValue), Convert.ToString(refData.Comment), oppAccess);
@@ -1385,7 +1385,7 @@ namespace Valraria.Data
 				ReplaceSpecialCharacters(resourceManager, Reason.m_sFieldName, Reason.m_sFieldLabel, sReasonValueOne, sReasonValueTwo);
 			}
 
-			if (Compare(refData.Reason_Id, Reason.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Reason_Id, Reason.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				refData.Reason_Id = Reason.m_iValue;
 			}
@@ -1433,7 +1433,7 @@ namespace Valraria.Data
 										   MxDouble.ToCurrencyString(Convert.ToDouble(Cost.m_dValue), oppAccess.USC, corporateCurrencyPrefix) );
 			}
 
-			if (Compare(refData.Cost, Cost.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Cost, Cost.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				refData.Cost = Cost.m_dValue;
             }
@@ -1451,7 +1451,7 @@ namespace Valraria.Data
 				newCurrencyKey = "";
 			}
 
-			if (Compare(refData.Revenue_Currency_Id, newCurrencyKey, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Revenue_Currency_Id, newCurrencyKey, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				if ( _bDetectChangeCurrentStageAndModifiedDt == false )
 					UpdateBuffer ( resourceManager, RevenueCurrencyKey, Convert.ToString(newCurrencyKey), Convert.ToString(refData.Revenue_Currency_Id), oppAccess );
@@ -1466,7 +1466,7 @@ namespace Valraria.Data
 										 MxDouble.ToCurrencyString(Convert.ToDouble(ActualRevenue.m_dValue), oppAccess.USC, destinationCurrencyPrefix));
 			}
 
-			if (Compare(refData.Actual_Revenue, ActualRevenue.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Actual_Revenue, ActualRevenue.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				refData.Actual_Revenue = ActualRevenue.m_dValue;
             }
@@ -1479,12 +1479,12 @@ namespace Valraria.Data
 										 MxDouble.ToCurrencyString(Convert.ToDouble(ForecastRevenue.m_dValue), oppAccess.USC, destinationCurrencyPrefix) );
 			}
 
-			if (Compare(refData.Forecast_Revenue, ForecastRevenue.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
+			if (FieldPublicEqual(refData.Forecast_Revenue, ForecastRevenue.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				refData.Forecast_Revenue = ForecastRevenue.m_dValue;
             }
 
-            if (Compare(refData.Start_Date, MxDateTime.ZeroTime(StartDate.DateValue), ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Start_Date, MxDateTime.ZeroTime(StartDate.DateValue), ref _bModificationCurrentStageOrModifiedDt))
             {
 				if ( _bDetectChangeCurrentStageAndModifiedDt == false )
 					UpdateBuffer ( resourceManager, StartDate, Convert.ToString(MxDateTime.ZeroTime(StartDate.DateValue)), Convert.ToString(refData.Start_Date), oppAccess );
@@ -1492,24 +1492,24 @@ namespace Valraria.Data
 				refData.Start_Date = MxDateTime.ZeroTime(StartDate.DateValue);
 			}
 
-            if (Compare(refData.Cont_Client_Id, strClientId, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Cont_Client_Id, strClientId, ref _bModificationCurrentStageOrModifiedDt))
             {
                 refData.Cont_Client_Id = strClientId;
             }
-            if (Compare(refData.Cont_Cont_No, iContactNumber, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Cont_Cont_No, iContactNumber, ref _bModificationCurrentStageOrModifiedDt))
             {
                 refData.Cont_Cont_No = iContactNumber;
             }
-            if (Compare(refData.Comp_Client_Id, sLostCompetitorClientId, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Comp_Client_Id, sLostCompetitorClientId, ref _bModificationCurrentStageOrModifiedDt))
             {
                 refData.Comp_Client_Id = sLostCompetitorClientId;
             }
-            if (Compare(refData.Comp_Cont_No, iLostCompetitorContactNumber, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Comp_Cont_No, iLostCompetitorContactNumber, ref _bModificationCurrentStageOrModifiedDt))
             {
                 refData.Comp_Cont_No = iLostCompetitorContactNumber;
             }
 
-            if (Compare(refData.NextAction, NextAction.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.NextAction, NextAction.m_sValue, ref _bModificationCurrentStageOrModifiedDt))
             {
 				if ( _bDetectChangeCurrentStageAndModifiedDt == false )
                     UpdateBuffer(resourceManager, NextAction, Convert.ToString(NextAction.m_sValue), Convert.ToString(refData.NextAction), oppAccess);
@@ -1616,7 +1616,7 @@ namespace Valraria.Data
                 ReplaceSpecialCharacters(resourceManager, ar.coe(8270), GetResourceString(resourceManager, ar.coe(51500)), sOldTeamStr, sNewSmartGroupsStr);
 			}
 
-            if (Compare(refData.Notify_Flag, NotifyFlag.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Notify_Flag, NotifyFlag.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
 			{
 				// UpdateBuffer returns early for the NotifyFlag field, so this does not add a
 				// second note entry.
@@ -1672,7 +1672,7 @@ namespace Valraria.Data
                 ReplaceSpecialCharacters(resourceManager, ar.coe(51969), oppName.m_sFieldLabel, refData.Opp_Campaign_Name, oppName.m_sValue);
 			}
 
-            if (Compare(refData.Opp_Campaign_Id, oppCampaignId, ref _bModificationCurrentStageOrModifiedDt))
+            if (FieldPublicEqual(refData.Opp_Campaign_Id, oppCampaignId, ref _bModificationCurrentStageOrModifiedDt))
 			{
                 refData.Opp_Campaign_Id = oppCampaignId;
 			}

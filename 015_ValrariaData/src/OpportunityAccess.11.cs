@@ -49,7 +49,7 @@ namespace Valraria.Data
 				// Uses an explicit null test, so the stored id is passed on as is. Either id is
 				// then resolved through User.ks before it is shown.
 				string creatorId = fieldValue == null ? m_oppSearcher.Creator_Id : Convert.ToString(fieldValue);
-				opportunity.Creator.m_sValue = User.ks(creatorId);
+				opportunity.Creator.m_sValue = User.GetUserKeyFromId(creatorId);
 				return qe(opportunity.Creator);
 			}
 			if (fieldName == ar.coe(13992))
@@ -86,7 +86,7 @@ namespace Valraria.Data
 			if (fieldName == ar.coe(25826))
 			{
 				string modifiedById = fieldValue == null ? m_oppSearcher.Updated_By_Id : Convert.ToString(fieldValue);
-				opportunity.ModifiedBy.m_sValue = User.ks(modifiedById);
+				opportunity.ModifiedBy.m_sValue = User.GetUserKeyFromId(modifiedById);
 				return qe(opportunity.ModifiedBy);
 			}
 			if (fieldName == ar.coe(14173))

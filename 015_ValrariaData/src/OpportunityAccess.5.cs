@@ -64,12 +64,12 @@ namespace Valraria.Data
                             // Argument 5 is always an empty string, so the format's fifth
                             // placeholder prints nothing. The argument order must match the
                             // resource format: revenue is argument 2 and cost is argument 7.
-                            object[] objArray = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture, revenuePrefix), opportunity.TeamName.m_sValue, User.kt(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture, corporatePrefix) };
+                            object[] objArray = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture, revenuePrefix), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture, corporatePrefix) };
                             text = string.Format(opportunity.jh(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), objArray);
                             break;
                         }
 
-                        object[] args = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture), opportunity.TeamName.m_sValue, User.kt(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture) };
+                        object[] args = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture) };
                         text = string.Format(opportunity.jh(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), args);
                         break;
 
@@ -220,7 +220,7 @@ namespace Valraria.Data
         {
             string ownerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
             opportunity.OwnerAddressBook = ownerAddressBook;
-            string ownerUserId = this.qm();
+            string ownerUserId = this.GetLoggedInUserId();
             opportunity.OwnerAddressBookUserId = ownerUserId;
             string noteFormat = opportunity.jh(resourceManager, ar.coe(66180));
             if (opportunity.OpportunityId.m_sValue.IndexOf(ar.coe(17437)) <= 0 && (!string.IsNullOrEmpty(opportunity.m_sPrevContactKey) || !string.IsNullOrEmpty(opportunity.m_sNewContactKey)))

@@ -626,11 +626,11 @@ namespace Valraria.Data
         {
             try
             {
-                m_pOpportunity.Clear();
+                m_opportunity.Clear();
                 bool bDoNotify = false;
                 // The record is inserted only when the object's fields were written successfully;
                 // otherwise a save-props exception is thrown.
-                if (pOpportunity.SaveToMaAccessObject(m_pOpportunity, true, ref bDoNotify, this))
+                if (pOpportunity.SaveToMaAccessObject(m_opportunity, true, ref bDoNotify, this))
                 {
                     // The sales process and stage are set only when both keys are given; the
                     // shorter overloads pass null and skip this.
@@ -638,16 +638,16 @@ namespace Valraria.Data
                     {
                         SetSalesProcessAndSalesStage(pOpportunity, sSalesProcessDefinitionKey, sSalesStageKey);
                     }
-					if (!m_pOpportunity.Insert())
+					if (!m_opportunity.Insert())
 					{
-						throw new global::Valraria.Data.MxMaAccessInsertException(m_pOpportunity.GetLastEventDesc());
+						throw new global::Valraria.Data.MxMaAccessInsertException(m_opportunity.GetLastEventDesc());
 					}
                     else
                     {
 						// Re-reads the inserted row so the opportunity picks up database-assigned
 						// values such as its id before logging and caching.
 						m_oppSearcher.Clear();
-						m_oppSearcher.Opp_Id = m_pOpportunity.Opp_Id;
+						m_oppSearcher.Opp_Id = m_opportunity.Opp_Id;
                         if (m_oppSearcher.Select(1))
                         {
                             pOpportunity.InitializeFromSearcher(m_oppSearcher);
@@ -739,16 +739,16 @@ namespace Valraria.Data
         {
             try
             {
-                m_pOpportunity.Clear();
-                pOpportunity.SetMaAccessObjectKey(ref m_pOpportunity);
+                m_opportunity.Clear();
+                pOpportunity.SetMaAccessObjectKey(ref m_opportunity);
                 // The stored row is loaded first so its status, owner and projected next action
                 // can be compared with the incoming values.
-                if (m_pOpportunity.Select(1))
+                if (m_opportunity.Select(1))
                 {
                     bool bStatusChangeParam = false;
                     // When the status changed, the owner address book is set to the global master
                     // book and the current user.
-                    if (pOpportunity.Status.m_iValue != m_pOpportunity.Status)
+                    if (pOpportunity.Status.m_iValue != m_opportunity.Status)
                     {
                         ResourceManager oFieldResourceManager = new ResourceManager(SharedConstants.SharedConstant_ResourceManager_UI, GetType().Assembly);
                         pOpportunity.OwnerAddressBook = AddressBookMaster.GlobalMasterAddressBookUserName(m_pMaHost, m_sLoginString);
@@ -791,8 +791,8 @@ namespace Valraria.Data
                         // Status_NOTOPEN boundary in either direction, e.g. open to won or lost
                         // back to open; a move between two not-open states sets only the e-mail
                         // subject above.
-                        if ((pOpportunity.Status.m_iValue < Opportunity.Status_NOTOPEN && m_pOpportunity.Status >= Opportunity.Status_NOTOPEN) ||
-                            (pOpportunity.Status.m_iValue >= Opportunity.Status_NOTOPEN && m_pOpportunity.Status < Opportunity.Status_NOTOPEN))
+                        if ((pOpportunity.Status.m_iValue < Opportunity.Status_NOTOPEN && m_opportunity.Status >= Opportunity.Status_NOTOPEN) ||
+                            (pOpportunity.Status.m_iValue >= Opportunity.Status_NOTOPEN && m_opportunity.Status < Opportunity.Status_NOTOPEN))
                         {
                             bStatusChangeParam = true;
 
@@ -801,9 +801,9 @@ namespace Valraria.Data
 
                     // The previous owner is remembered only when the team leader's user id differs
                     // from the stored owner.
-                    if ((User.ISGetUserIdFromName(pOpportunity.TeamLeader.m_sValue) != m_pOpportunity.Owner_Id))
+                    if ((User.ISGetUserIdFromName(pOpportunity.TeamLeader.m_sValue) != m_opportunity.Owner_Id))
                     {
-                        m_OldOwnerId = m_pOpportunity.Owner_Id;
+                        m_OldOwnerId = m_opportunity.Owner_Id;
                     }
                     // The default date string means no date, so the next action is cleared both on
                     // the object and on the stored record.
@@ -811,11 +811,11 @@ namespace Valraria.Data
                     {
                         string sEmptyString = "";
                         pOpportunity.EstimatedNextAction.m_sValue = sEmptyString;
-                        m_pOpportunity.NextAction_Projected = "";
+                        m_opportunity.NextAction_Projected = "";
                     }
 
                     bool bDoNotify = false;
-                    if (pOpportunity.SaveToMaAccessObject( m_pOpportunity, false, ref bDoNotify, this ) == true)
+                    if (pOpportunity.SaveToMaAccessObject( m_opportunity, false, ref bDoNotify, this ) == true)
                     {
                         if (false == string.IsNullOrEmpty(pOpportunity.m_sChangedFieldsNote))
                         {
@@ -830,26 +830,26 @@ namespace Valraria.Data
                             //If the current user id is not empty
                             if (0 < sCurrenUserId.Length)
                             {
-                                if (0 != m_pOpportunity.Updated_By_Id.CompareTo(sCurrenUserId))
+                                if (0 != m_opportunity.Updated_By_Id.CompareTo(sCurrenUserId))
                                 {
-                                    m_pOpportunity.Updated_By_Id = sCurrenUserId;
+                                    m_opportunity.Updated_By_Id = sCurrenUserId;
                                 }
 
                                 //Last protector
-                                if (0 == m_pOpportunity.Owner_Id.Length)
+                                if (0 == m_opportunity.Owner_Id.Length)
                                 {
-                                    m_pOpportunity.Owner_Id = sCurrenUserId;
+                                    m_opportunity.Owner_Id = sCurrenUserId;
                                 }
                             }
 
-							if (!m_pOpportunity.Update())
+							if (!m_opportunity.Update())
 							{
-								throw new global::Valraria.Data.MxMaAccessUpdateException(m_pOpportunity.GetLastEventDesc());
+								throw new global::Valraria.Data.MxMaAccessUpdateException(m_opportunity.GetLastEventDesc());
 							}
 							else
 							{
 								m_oppSearcher.Clear();
-								m_oppSearcher.Opp_Id = m_pOpportunity.Opp_Id;
+								m_oppSearcher.Opp_Id = m_opportunity.Opp_Id;
 
                                 if (m_oppSearcher.Select(1))
                                 {

@@ -196,13 +196,13 @@ namespace Valraria.Data
                 // and clones skip the ID entirely.
                 if(OpportunityCompletionReasonId.m_iValue == 0) return false;
     
-                if (MxUtils.CompareToDestro(pObj.Step_Id, OpportunityCompletionReasonId.m_iValue, ref Dirty))
+                if (FieldPublicEqual(pObj.Step_Id, OpportunityCompletionReasonId.m_iValue, ref Dirty))
                 {
                     pObj.Step_Id = OpportunityCompletionReasonId.m_iValue;
                 }
             }
              
-            if (MxUtils.CompareToDestro(pObj.Type, StatusId.m_iValue, ref Dirty))
+            if (FieldPublicEqual(pObj.Type, StatusId.m_iValue, ref Dirty))
             {
                 pObj.Type = StatusId.m_iValue;
             }
@@ -213,7 +213,7 @@ namespace Valraria.Data
             // we cannot modify/delete supplied step types as database handles it.
             if (12 < stepType && stepType < 16) return false;
 
-            if (MxUtils.CompareToDestro(pObj.Name, Name.m_sValue, ref Dirty))
+            if (FieldPublicEqual(pObj.Name, Name.m_sValue, ref Dirty))
             {
                 pObj.Name = Name.m_sValue;
             }

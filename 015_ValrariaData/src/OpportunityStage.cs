@@ -244,7 +244,7 @@ namespace Valraria.Data
                 // An ID of 0 is treated as not savable; clones skip the ID check entirely.
                 if(OpportunityStageId.m_iValue == 0) return false;
     
-                if (MxUtils.CompareToDestro(pObj.OppRating_Id, OpportunityStageId.m_iValue, ref Dirty))
+                if (FieldPublicEqual(pObj.OppRating_Id, OpportunityStageId.m_iValue, ref Dirty))
                 {
                     pObj.OppRating_Id = OpportunityStageId.m_iValue;
                 }
@@ -259,28 +259,28 @@ namespace Valraria.Data
 
             // Sub type 3 marks a system stage and 0 a user stage. The comparison is made against
             // the bit value 0 or 1, so a stored 3 always counts as changed and is rewritten as 3.
-            if (MxUtils.CompareToDestro(pObj.Sub_Type_Id, IsSystemStageMaster.m_iValue, ref Dirty))
+            if (FieldPublicEqual(pObj.Sub_Type_Id, IsSystemStageMaster.m_iValue, ref Dirty))
             {
                 //0 USER DEFINED // 3 System Table
                 pObj.Sub_Type_Id = ((IsSystemStageMaster.m_iValue == 1) ? 3 : 0);    // WE DON'T USE OTHER SUBTYPES
             } 
 
             // OPPORTUNITY STAGE
-            if (MxUtils.CompareToDestro(pObj.Type, 9, ref Dirty))
+            if (FieldPublicEqual(pObj.Type, 9, ref Dirty))
             {
                 pObj.Type = 9;   
             } 
 
-            if (MxUtils.CompareToDestro(pObj.Name, Name.m_sValue, ref Dirty))
+            if (FieldPublicEqual(pObj.Name, Name.m_sValue, ref Dirty))
             {
                 pObj.Name = Name.m_sValue;
             } 
 
-            if (MxUtils.CompareToDestro(pObj.Low_Rate, From.m_iValue, ref Dirty))
+            if (FieldPublicEqual(pObj.Low_Rate, From.m_iValue, ref Dirty))
             {
                 pObj.Low_Rate = From.m_iValue;
             }
-            if (MxUtils.CompareToDestro(pObj.High_Rate, To.m_iValue, ref Dirty))
+            if (FieldPublicEqual(pObj.High_Rate, To.m_iValue, ref Dirty))
             {
                 pObj.High_Rate = To.m_iValue;
             }

@@ -321,6 +321,16 @@ namespace Valraria.Data
         }
 
         /// <summary>
+        /// A text of the given resources without its accelerator marks ("&amp;Open" gives "Open");
+        /// a name the resources lack gives an empty text.
+        /// </summary>
+        internal string getRidOfAccelerator(System.Resources.ResourceManager resources, string sName)
+        {
+            string sText = resources.GetString(sName) ?? "";
+            return sText.Replace("&", "");
+        }
+
+        /// <summary>
         /// See <see cref="System.Collections.IComparer.Compare(Object,Object)" />
         /// </summary>
         internal static int Compare(Option x, Option y)

@@ -416,7 +416,7 @@ namespace Valraria.Data
                // Labels come from the resources of the assembly that holds Note, overridden by the
                // master settings.
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
 
@@ -436,7 +436,7 @@ namespace Valraria.Data
             case 82062:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71298)), User.UserAllKey);
@@ -449,7 +449,7 @@ namespace Valraria.Data
             case 82063:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71317)), StringLookup.coe(17502));
@@ -647,7 +647,7 @@ namespace Valraria.Data
                NameValueCollection pSaveAsDlgSettings;
                string sSelectedUserId = GetSelectedUserId();
 
-               pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+               pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
                AddOptionValue(pList, pField.m_iOptionListId, Article.GetStatusName(0, pSaveAsDlgSettings), StringLookup.coe(17500));
                AddOptionValue(pList, pField.m_iOptionListId, Article.GetStatusName(1, pSaveAsDlgSettings), StringLookup.coe(17502));
@@ -2142,7 +2142,7 @@ namespace Valraria.Data
             NameValueCollection pSaveAsDlgSettings;
             string sSelectedUserId = GetSelectedUserId();
 
-            pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+            pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
             pUninheritedRelationDesc = LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(70945));
 
@@ -2544,7 +2544,7 @@ namespace Valraria.Data
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetSelectedUserId();
 
-         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          User pThisUser = GetLoggedInUser(m_sLoginString);
          // A non-empty current value gets the "everyone" entry only for users with
@@ -2599,7 +2599,7 @@ namespace Valraria.Data
       {
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetSelectedUserId();
-         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          if (GetLoggedInUser(m_sLoginString).Rights.AllowPublicEntries.Value) // Admin access to everyone
          {
@@ -2632,12 +2632,12 @@ namespace Valraria.Data
             pMxKeyTryUseThis = new MxKey(sCurrentUserId);
             if (!(pMxKeyTryUseThis.IsForObject(StringLookup.coe(23504)) || pMxKeyTryUseThis.IsForObject(StringLookup.coe(23509))))
             {
-               sCurrentUserIdUseThis = User.ks(sCurrentUserId);
+               sCurrentUserIdUseThis = User.GetUserKeyFromId(sCurrentUserId);
             }
          }
          catch (System.Exception)
          {
-            sCurrentUserIdUseThis = User.ks(sCurrentUserId);
+            sCurrentUserIdUseThis = User.GetUserKeyFromId(sCurrentUserId);
          }
 
          // Detect if already in list
@@ -3039,7 +3039,7 @@ namespace Valraria.Data
          string sLoggedInUser = GetSelectedUserId();
          // This variant compares grants with the key built by User.ks and group grants with each
          // group's m_key. The cached-list variants use the raw id and InternalGroupId instead.
-         string sLoggedInUserKey = User.ks(sLoggedInUser);
+         string sLoggedInUserKey = User.GetUserKeyFromId(sLoggedInUser);
 
          // The light user list is read once into m_pUserListCache and shared with GetAllUsersLight
          // and AddUsersWhoCanSeeHotlist.
@@ -3598,7 +3598,7 @@ namespace Valraria.Data
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
          string sSelectedUserId = GetSelectedUserId();
 
-         pSaveAsDlgSettings = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          AddOptionValue(aOptionList, optionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(76795)), StringLookup.coe(17500));
          AddOptionValue(aOptionList, optionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(76699)), StringLookup.coe(17502));
@@ -3727,7 +3727,7 @@ namespace Valraria.Data
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetSelectedUserId();
 
-         pMasterValue = MxAbObject.ji(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          // The article status constant is used whatever list id made the request.
          int iOptionListId = System.Convert.ToInt32(OptionListID.OPTIONLIST_ART_STATUS);

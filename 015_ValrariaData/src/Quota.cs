@@ -830,7 +830,7 @@ namespace Valraria.Data
             }
             else
             {
-                Owner.m_sValue = User.ks(Quota.Owner_Id);
+                Owner.m_sValue = User.GetUserKeyFromId(Quota.Owner_Id);
                 // ReadAccess is read only for a private record whose ReadPriv is non-zero.
                 // Otherwise it stays empty, even when ReadOnly_Id holds a value.
                 if (0 == Quota.ReadPriv)
@@ -839,12 +839,12 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    ReadAccess.m_sValue = User.ks(Quota.ReadOnly_Id);
+                    ReadAccess.m_sValue = User.GetUserKeyFromId(Quota.ReadOnly_Id);
                 }
             }
-            Creator.m_sValue = User.ks(Quota.Creator_Id);
+            Creator.m_sValue = User.GetUserKeyFromId(Quota.Creator_Id);
             CreationDate.ValueNoCheck = Quota.Create_Date;
-            ModifiedBy.m_sValue = User.ks(Quota.Modified_By_Id);
+            ModifiedBy.m_sValue = User.GetUserKeyFromId(Quota.Modified_By_Id);
             LastModifyDate.ValueNoCheck = Quota.Last_Modify_Date;
             // The key is rebuilt from the newly fetched Quota_Id and Quota_Number, so m_key
             // matches the loaded record.
@@ -979,7 +979,7 @@ namespace Valraria.Data
             // cleared.
             if (0 != sValue5.Length)
             {
-                string o_sUserId = User.kt(Owner.m_sValue);
+                string o_sUserId = User.GetUserIdFromKey(Owner.m_sValue);
                 if (FieldPublicEqual(Quota.Private, 1, ref bUser))
                 {
                     Quota.Private = 1;
@@ -991,7 +991,7 @@ namespace Valraria.Data
                 string sValue6 = ReadAccess.m_sValue;
                 if (0 != sValue6.Length)
                 {
-                    string o_sUserId2 = User.kt(ReadAccess.m_sValue);
+                    string o_sUserId2 = User.GetUserIdFromKey(ReadAccess.m_sValue);
                     if (FieldPublicEqual(Quota.ReadPriv, 1, ref bUser))
                     {
                         Quota.ReadPriv = 1;

@@ -88,7 +88,7 @@ namespace Valraria.Data
 				resource.Record_Type = m_ResType;
 			}
 			string sName = Name.m_sValue;
-			if (Do_PutString(resource.Name, sName, ref modify))
+			if (FieldPublicEqual(resource.Name, sName, ref modify))
 			{
 				resource.Name = Name.m_sValue;
 			}

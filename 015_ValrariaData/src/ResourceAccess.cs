@@ -82,7 +82,7 @@ namespace Valraria.Data
             DateTime nowdatedatetime = System.DateTime.Now;
             nowdatetime = nowdatedatetime.ToString(StringLookup.coe(80887));
             nowdate = nowdatedatetime.ToString(StringLookup.coe(80891));
-            randomHEC = MxObject.ik(0, 255);
+            randomHEC = MxObject.GetRandom(0, 255);
             // Both format strings must yield plain digits that fit in an int, or Int32.Parse
             // throws FormatException or OverflowException. Parsing drops leading zeros, so a
             // formatted "0930" is passed on as 930.
@@ -92,7 +92,7 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// Returns an empty list, never null, when nothing matches. Records whose ReadProps returns
+        /// Returns an empty list, never null, when nothing matches. Records whose LoadFromRecord returns
         /// false are left out. COM errors are rethrown carrying only the original exception's text.
         /// </summary>
         internal ResourceList GetResourcesByType(int recType)
@@ -126,7 +126,7 @@ namespace Valraria.Data
                         // A new Resource per record, so every list entry is a distinct object.
                         Resource item = new Resource();
 
-                        if (item.ReadProps(this.m_pResources))
+                        if (item.LoadFromRecord(this.m_pResources))
                             list.Add(item);
 
                     } while (this.m_pResources.GetNext());
@@ -159,7 +159,7 @@ namespace Valraria.Data
         {
             // Resources use record type 3; this key is normalized but not uppercased, unlike user
             // keys.
-            return FindResourceByKey(Resource.NormalizeKey(resKey), 3);
+            return FindResourceByKey(Resource.ExtractKeyValue(resKey), 3);
         }
 
         #endregion
@@ -197,7 +197,7 @@ namespace Valraria.Data
                     item = new Resource();
                     // Unlike the list read, a false result here does not drop the item; it is
                     // still returned.
-                    bool result = item.ReadProps(this.m_pResources);
+                    bool result = item.LoadFromRecord(this.m_pResources);
 
                     //
                     // free index resources
@@ -218,7 +218,7 @@ namespace Valraria.Data
             Resource resource = new Resource();
             // User IDs are stored uppercased; the display-name lookups uppercase the key too so
             // they match.
-            resource.m_Id = User.NormalizeKey(userKey).ToUpper();
+            resource.m_Id = User.GetUserIdFromKey(userKey).ToUpper();
             resource.m_ResType = 1;
             resource.Name.m_sValue = mxDisPlayName;
             Update(resource);
@@ -227,7 +227,7 @@ namespace Valraria.Data
         internal void InsertUser(string userKey, string mxDisPlayName)
         {
             Resource resource = new Resource();
-            resource.m_Id = User.NormalizeKey(userKey).ToUpper();
+            resource.m_Id = User.GetUserIdFromKey(userKey).ToUpper();
             resource.m_ResType = 1;
             resource.Name.m_sValue = mxDisPlayName;
             Insert(resource);
@@ -236,7 +236,7 @@ namespace Valraria.Data
         internal void DeleteUser(string userKey)
         {
             Resource resource = new Resource();
-            resource.m_Id = User.NormalizeKey(userKey);
+            resource.m_Id = User.GetUserIdFromKey(userKey);
             resource.m_ResType = 1;
             Delete(resource);
 
@@ -269,7 +269,7 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// WriteProps returning false raises MxSaveObjectPropsException. An engine refusal raises
+        /// SaveToRecord returning false raises MxSaveObjectPropsException. An engine refusal raises
         /// MxMaAccessInsertException with the engine's last event text.
         /// </summary>
         public void Insert(Resource resource)
@@ -287,7 +287,7 @@ namespace Valraria.Data
                 // write all validated props into Resource object
                 //
 
-                if (resource.WriteProps(this.m_pResources, true, ref useID))
+                if (resource.SaveToRecord(this.m_pResources, true, ref useID))
                 {
                     //
                     // insert resource, if succeded read back all values
@@ -299,7 +299,7 @@ namespace Valraria.Data
 
                     // Reads back values the engine sets on insert, such as creator and creation
                     // date, so the caller's object matches the stored record.
-                    resource.ReadProps(this.m_pResources);
+                    resource.LoadFromRecord(this.m_pResources);
                 }
                 else
                 {
@@ -354,7 +354,7 @@ namespace Valraria.Data
 
         /// <summary>
         /// Acts as an upsert: when no record matches this ID and type, the resource is inserted
-        /// instead. An existing record is written only when WriteProps sets useID; otherwise it
+        /// instead. An existing record is written only when SaveToRecord sets useID; otherwise it
         /// stays unchanged and the selection is just ended.
         /// </summary>
         public void Update(Resource resource)
@@ -376,14 +376,14 @@ namespace Valraria.Data
                 {
                     bool useID = false;
 
-                    if (resource.WriteProps(this.m_pResources, true, ref useID))
+                    if (resource.SaveToRecord(this.m_pResources, true, ref useID))
                     {
                         if (useID)
                         {
                             if (!this.m_pResources.Update())
                                 throw new MxMaAccessUpdateException(m_pResources.GetLastEventDesc());
 
-                            resource.ReadProps(this.m_pResources);
+                            resource.LoadFromRecord(this.m_pResources);
                         }
                     }
 
@@ -422,7 +422,7 @@ namespace Valraria.Data
 
         public Resource GetLocation(string locKey)
         {
-            return FindResourceByKey(Resource.NormalizeKey(locKey), 2);
+            return FindResourceByKey(Resource.ExtractKeyValue(locKey), 2);
         }
 
         public ResourceList GetLocationList()
@@ -442,8 +442,8 @@ namespace Valraria.Data
         /// </summary>
         public string GetUserDisplayName(string userKey)
         {
-            Resource item = this.FindResourceByKey(User.NormalizeKey(userKey).ToUpper(), 1);
-            string userId = User.NormalizeKey(userKey).ToUpper();
+            Resource item = this.FindResourceByKey(User.GetUserIdFromKey(userKey).ToUpper(), 1);
+            string userId = User.GetUserIdFromKey(userKey).ToUpper();
 
             if (item is null)
             {

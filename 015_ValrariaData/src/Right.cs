@@ -51,6 +51,31 @@ namespace Valraria.Data
 
         internal virtual String GetMaName(int SName)
         {
+            return getObjectName(SName);
+        }
+
+        // The right kinds (MaOLESecurity.cs, SecurityPermissions.cs) override these: read the
+        // row's grant and deny codes, write them back, build the key from m_RightCode, and name
+        // the right of a code.
+        internal virtual bool Reset(BridaTix.IRightsTbl right)
+        {
+            m_GrantCode = right.Access_Rights;
+            m_DenyCode = right.Deny_Rights;
+            updateKeyFromRight();
+            return true;
+        }
+
+        internal virtual bool UpdateSecurity(BridaTix.IRightsTbl right, string objectName, [MarshalAs(UnmanagedType.U1)] bool teardown, ref bool changed)
+        {
+            return WriteToMaTbl(right);
+        }
+
+        internal virtual void updateKeyFromRight()
+        {
+        }
+
+        internal virtual string getObjectName(int rightCode)
+        {
             return "";
         }
 
@@ -101,7 +126,7 @@ namespace Valraria.Data
             // Both header fields are written only after the key has been validated, so a rejected
             // key leaves the table unchanged.
             RightsTbl.Right_Code = Right_Name;
-            RightsTbl.Owner_Id = User.NormalizeId(sUser);
+            RightsTbl.Owner_Id = User.GetUserIdFromKey(sUser);
         }
 
         /// <summary>

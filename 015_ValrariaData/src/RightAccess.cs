@@ -79,7 +79,7 @@ namespace Valraria.Data
 
                 // If property saving fails the exception is thrown before EndSelect, so an open
                 // selection is left behind until the next Clear.
-                if (right.__n0c9f7be7687e1dd140a43c90(m_rightsTable, ownerKey, true, ref flag3))
+                if (right.UpdateSecurity(m_rightsTable, ownerKey, true, ref flag3))
                 {
                     if (flag)
                     {
@@ -94,7 +94,7 @@ namespace Valraria.Data
                     {
                         // After a successful save the right reloads its state from the table row,
                         // picking up any values the store assigned.
-                        right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                        right.Reset(m_rightsTable);
                     }
                     else
                     {
@@ -137,7 +137,7 @@ namespace Valraria.Data
                 // changed, so an unchanged right costs no write.
                 if (m_rightsTable.Select(1))
                 {
-                    right.__n0c9f7be7687e1dd140a43c90(m_rightsTable, ownerKey, false, ref flag2);
+                    right.UpdateSecurity(m_rightsTable, ownerKey, false, ref flag2);
 
                     if (flag2)
                     {
@@ -152,13 +152,13 @@ namespace Valraria.Data
                     // When no row exists yet, Update falls back to inserting one, so it works for
                     // rights never saved before.
                     right.jy(ref m_rightsTable, ownerKey);
-                    right.__n0c9f7be7687e1dd140a43c90(m_rightsTable, ownerKey, true, ref flag2);
+                    right.UpdateSecurity(m_rightsTable, ownerKey, true, ref flag2);
                     saved = m_rightsTable.Insert();
                 }
 
                 if (!saved) throw new MxMaAccessInsertException(m_rightsTable.GetLastEventDesc());
 
-                right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                right.Reset(m_rightsTable);
                 m_rightsTable.EndSelect();
             }
             catch (COMException xc)
@@ -222,7 +222,7 @@ namespace Valraria.Data
                 // for every owner.
                 if (!(masterId == null))
                     if (masterId.Length != 0)
-                        m_rightsTable.Owner_Id = User.kt(masterId);
+                        m_rightsTable.Owner_Id = User.GetUserIdFromKey(masterId);
 
                 RightList rightlist = new RightList();
 
@@ -240,34 +240,34 @@ namespace Valraria.Data
                                 SecurityRole item1 = null;
 
                                 item1 = new SecurityRole();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodeUserRoles.aettUser;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodeUserRoles.aettLimitedUser;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodeUserRoles.aettWebUser;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                             }
                         }
@@ -278,39 +278,39 @@ namespace Valraria.Data
                                 SecurityPrinting item1 = null;
 
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpByLabel;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpByReport;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpMergeModule;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpDesignerModule;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrintings.aetpReportsModule;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                             }
                         }
@@ -323,84 +323,84 @@ namespace Valraria.Data
                                 SecurityPrivilege item1 = null;
 
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprArchive;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
-                                item1.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item1.Reset(m_rightsTable);
                                 item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
-                                item1.__nac604c3ff41ee254e6d5d064();
+                                item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                             }
                         }
@@ -411,9 +411,9 @@ namespace Valraria.Data
                                 SecurityPrivilege item3 = null;
 
                                 item3 = new SecurityPrivilege();
-                                item3.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item3.Reset(m_rightsTable);
                                 item3.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
-                                item3.__nac604c3ff41ee254e6d5d064();
+                                item3.updateKeyFromRight();
                                 rightlist.Add(item3);
                             }
                         }
@@ -422,7 +422,7 @@ namespace Valraria.Data
                             {
                                 SecurityPermissions item10 = new SecurityPermissions();
 
-                                item10.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                                item10.Reset(m_rightsTable);
                                 item10.aee(m_rightsTable.Right_Code);
                                 rightlist.Add(item10);
                             }
@@ -564,203 +564,203 @@ namespace Valraria.Data
 
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemTransaction;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemContact;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemCompany;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemGroup;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemPhoneCall;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemUser;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemFax;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemEmail;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemEmailTemplate;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemProspect;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemMail;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemTransactionArchive;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemContactArchive;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemIncident;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemExtendedField;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemExtendedFieldOption;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemMassMailer;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemMailingProspect;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
             item.m_RightCode = RightCodePermissions.aemSnailMailer;
-            item.__nac604c3ff41ee254e6d5d064();
+            item.updateKeyFromRight();
             rightlist.Add(item);
 
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprArchive;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
             item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
-            item1.__nac604c3ff41ee254e6d5d064();
+            item1.updateKeyFromRight();
             rightlist.Add(item1);
 
             SecurityPrinting item3;
             SecurityRole item2 = new SecurityRole();
 
             item2.m_RightCode = RightCodeUserRoles.aettUser;
-            item2.__nac604c3ff41ee254e6d5d064();
+            item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
             item2.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
-            item2.__nac604c3ff41ee254e6d5d064();
+            item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
             item2.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
-            item2.__nac604c3ff41ee254e6d5d064();
+            item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
             item2.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
-            item2.__nac604c3ff41ee254e6d5d064();
+            item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
             item2.m_RightCode = RightCodeUserRoles.aettLimitedUser;
-            item2.__nac604c3ff41ee254e6d5d064();
+            item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
             item2.m_RightCode = RightCodeUserRoles.aettWebUser;
-            item2.__nac604c3ff41ee254e6d5d064();
+            item2.updateKeyFromRight();
             rightlist.Add(item2);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpByLabel;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpByReport;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpMergeModule;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpDesignerModule;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
             item3.m_RightCode = RightCodePrintings.aetpReportsModule;
-            item3.__nac604c3ff41ee254e6d5d064();
+            item3.updateKeyFromRight();
             rightlist.Add(item3);
 
             return rightlist;
@@ -824,7 +824,7 @@ namespace Valraria.Data
                 m_rightsTable.Clear();
                 // Select(0) with only the owner set walks every row of that owner and deletes each
                 // in turn. An owner with no rows does nothing.
-                m_rightsTable.Owner_Id = User.kt(ownerKey);
+                m_rightsTable.Owner_Id = User.GetUserIdFromKey(ownerKey);
 
                 if (m_rightsTable.Select(0))
                 {
@@ -859,7 +859,7 @@ namespace Valraria.Data
 
                 // Rebuild fails by a false return, not an exception. The table's last event text
                 // goes into the thrown exception.
-                if (m_rightsTable.RebuildEffectiveRights(User.kt(userKey), null))
+                if (m_rightsTable.RebuildEffectiveRights(User.GetUserIdFromKey(userKey), null))
                     return;
                 else
                     throw new MxMaAccessUpdateException(m_rightsTable.GetLastEventDesc());
@@ -879,7 +879,7 @@ namespace Valraria.Data
             try
             {
                 m_rightsTable.Clear();
-                m_rightsTable.CreateUserRights(User.kt(ownerKey), null);
+                m_rightsTable.CreateUserRights(User.GetUserIdFromKey(ownerKey), null);
             }
             catch (COMException xc)
             {
@@ -919,7 +919,7 @@ namespace Valraria.Data
 
                     item = new SecurityPrivilege();
                     item.m_RightCode = (RightCodePrivileges) rightCode;
-                    item.__nac604c3ff41ee254e6d5d064();
+                    item.updateKeyFromRight();
                     right = item;
                 }
                 else if (rightList_Type == Right.g.aeps)
@@ -928,7 +928,7 @@ namespace Valraria.Data
 
                     item = new SecurityRole();
                     item.m_RightCode = (RightCodeUserRoles) rightCode;
-                    item.__nac604c3ff41ee254e6d5d064();
+                    item.updateKeyFromRight();
                     right = item;
                 }
                 else if (rightList_Type == Right.g.aept)
@@ -937,23 +937,23 @@ namespace Valraria.Data
 
                     item = new SecurityPrinting();
                     item.m_RightCode = (RightCodePrintings) rightCode;
-                    item.__nac604c3ff41ee254e6d5d064();
+                    item.updateKeyFromRight();
                     right = item;
                 }
                 else
                     throw new MxException(ar.coe(57312));
 
                 m_rightsTable.Clear();
-                m_rightsTable.Owner_Id = User.kt(ownerKey);
-                m_rightsTable.Right_Code = right.__n3750e03a0135a49769112a84((int) rightCode);
+                m_rightsTable.Owner_Id = User.GetUserIdFromKey(ownerKey);
+                m_rightsTable.Right_Code = right.getObjectName((int) rightCode);
 
                 if (m_rightsTable.Select(1))
                 {
-                    right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                    right.Reset(m_rightsTable);
                     m_rightsTable.EndSelect();
                 }
                 else if (m_rightsTable.Insert())
-                    right.__n9c9f2ae96c0bbc0f4f78bd46(m_rightsTable);
+                    right.Reset(m_rightsTable);
                 else
                     throw new MxMaAccessInsertException(m_rightsTable.GetLastEventDesc());
 
@@ -1058,7 +1058,7 @@ namespace Valraria.Data
                 SecurityPermissions item = new SecurityPermissions();
 
                 item.m_RightCode = RightCodePermissions.aemTransaction;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 // Bits 1, 2, 4 and 8 of a permission slot stand for Read, Insert, Modify and
                 // Delete in that order.
                 item.Read = GetRightValue(_array[0], _array[25], 1);
@@ -1068,7 +1068,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemContact;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 // Slot 1 and its denied partner 26 are never read, so permissions jump from slot 0
                 // to slot 2.
                 item.Read = GetRightValue(_array[2], _array[27], 1);
@@ -1078,7 +1078,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemCompany;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[3], _array[28], 1);
                 item.Insert = GetRightValue(_array[3], _array[28], 2);
                 item.Modify = GetRightValue(_array[3], _array[28], 4);
@@ -1086,7 +1086,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemGroup;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[4], _array[29], 1);
                 item.Insert = GetRightValue(_array[4], _array[29], 2);
                 item.Modify = GetRightValue(_array[4], _array[29], 4);
@@ -1094,7 +1094,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemPhoneCall;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[5], _array[30], 1);
                 item.Insert = GetRightValue(_array[5], _array[30], 2);
                 item.Modify = GetRightValue(_array[5], _array[30], 4);
@@ -1102,7 +1102,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemUser;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[6], _array[31], 1);
                 item.Insert = GetRightValue(_array[6], _array[31], 2);
                 item.Modify = GetRightValue(_array[6], _array[31], 4);
@@ -1110,7 +1110,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemFax;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[7], _array[32], 1);
                 item.Insert = GetRightValue(_array[7], _array[32], 2);
                 item.Modify = GetRightValue(_array[7], _array[32], 4);
@@ -1118,7 +1118,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemEmail;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 // The email, email template, snail mailer and activity entries read slots 21-24
                 // and their denied partners 46-49, out of step with the listing order. Each
                 // pairing is fixed by the slot layout, not by where the entry sits in the list.
@@ -1129,7 +1129,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemEmailTemplate;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[22], _array[47], 1);
                 item.Insert = GetRightValue(_array[22], _array[47], 2);
                 item.Modify = GetRightValue(_array[22], _array[47], 4);
@@ -1137,7 +1137,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemProspect;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[8], _array[33], 1);
                 item.Insert = GetRightValue(_array[8], _array[33], 2);
                 item.Modify = GetRightValue(_array[8], _array[33], 4);
@@ -1145,7 +1145,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemMail;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[9], _array[34], 1);
                 item.Insert = GetRightValue(_array[9], _array[34], 2);
                 item.Modify = GetRightValue(_array[9], _array[34], 4);
@@ -1153,7 +1153,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemTransactionArchive;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[10], _array[35], 1);
                 item.Insert = GetRightValue(_array[10], _array[35], 2);
                 item.Modify = GetRightValue(_array[10], _array[35], 4);
@@ -1161,7 +1161,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemContactArchive;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[11], _array[36], 1);
                 item.Insert = GetRightValue(_array[11], _array[36], 2);
                 item.Modify = GetRightValue(_array[11], _array[36], 4);
@@ -1169,7 +1169,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemIncident;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[12], _array[37], 1);
                 item.Insert = GetRightValue(_array[12], _array[37], 2);
                 item.Modify = GetRightValue(_array[12], _array[37], 4);
@@ -1177,7 +1177,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemExtendedField;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[13], _array[38], 1);
                 item.Insert = GetRightValue(_array[13], _array[38], 2);
                 item.Modify = GetRightValue(_array[13], _array[38], 4);
@@ -1185,7 +1185,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemExtendedFieldOption;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[14], _array[39], 1);
                 item.Insert = GetRightValue(_array[14], _array[39], 2);
                 item.Modify = GetRightValue(_array[14], _array[39], 4);
@@ -1193,7 +1193,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemMassMailer;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[15], _array[40], 1);
                 item.Insert = GetRightValue(_array[15], _array[40], 2);
                 item.Modify = GetRightValue(_array[15], _array[40], 4);
@@ -1201,7 +1201,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemMailingProspect;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[16], _array[41], 1);
                 item.Insert = GetRightValue(_array[16], _array[41], 2);
                 item.Modify = GetRightValue(_array[16], _array[41], 4);
@@ -1209,7 +1209,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemSnailMailer;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[23], _array[48], 1);
                 item.Insert = GetRightValue(_array[23], _array[48], 2);
                 item.Modify = GetRightValue(_array[23], _array[48], 4);
@@ -1217,7 +1217,7 @@ namespace Valraria.Data
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = RightCodePermissions.aemActivity;
-                item.__nac604c3ff41ee254e6d5d064();
+                item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[24], _array[49], 1);
                 item.Insert = GetRightValue(_array[24], _array[49], 2);
                 item.Modify = GetRightValue(_array[24], _array[49], 4);
@@ -1227,7 +1227,7 @@ namespace Valraria.Data
                 SecurityPrivilege item1 = new SecurityPrivilege();
 
                 item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 // All privileges except password policy share slot 18 (denied 43), one bit each.
                 // The bits used are 1, 2, 8, 16, 32, 64, 128, 256, 512, 1024, 2048, 4096, 8192,
                 // 16384, 32768 and 65536, so a new privilege needs a bit not already on this list.
@@ -1235,67 +1235,67 @@ namespace Valraria.Data
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 4096);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 2);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 8192);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 32);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 512);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 1024);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 2048);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 8);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 256);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprArchive;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 16384);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 32768);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 65536);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
 
                 // Password policy is read as a whole slot rather than as one bit: any nonzero
                 // denied value (slot 42) wins over any nonzero granted value (slot 17).
@@ -1315,17 +1315,17 @@ namespace Valraria.Data
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 16);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 64);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
-                item1.__nac604c3ff41ee254e6d5d064();
+                item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 128);
                 rightlist.Add(item1);
 
@@ -1333,70 +1333,70 @@ namespace Valraria.Data
                 SecurityRole item3 = new SecurityRole();
 
                 item3.m_RightCode = RightCodeUserRoles.aettUser;
-                item3.__nac604c3ff41ee254e6d5d064();
+                item3.updateKeyFromRight();
                 // Roles share slot 19 (denied 44). The first role uses bit 32 while the others use
                 // 1-16, so the bit order does not follow the list order.
                 item3.Access = GetRightValue(_array[19], _array[44], 32);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
-                item3.__nac604c3ff41ee254e6d5d064();
+                item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 1);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
-                item3.__nac604c3ff41ee254e6d5d064();
+                item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 2);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
-                item3.__nac604c3ff41ee254e6d5d064();
+                item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 4);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = RightCodeUserRoles.aettLimitedUser;
-                item3.__nac604c3ff41ee254e6d5d064();
+                item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 8);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = RightCodeUserRoles.aettWebUser;
-                item3.__nac604c3ff41ee254e6d5d064();
+                item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 16);
                 rightlist.Add(item3);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpByLabel;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 // Printing rights share slot 20 (denied 45) with bits 1 to 64 in list order.
                 item2.Access = GetRightValue(_array[20], _array[45], 1);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpByReport;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 2);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 4);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 8);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpMergeModule;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 16);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpDesignerModule;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 32);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = RightCodePrintings.aetpReportsModule;
-                item2.__nac604c3ff41ee254e6d5d064();
+                item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 64);
                 rightlist.Add(item2);
             }
@@ -1427,9 +1427,9 @@ namespace Valraria.Data
                     // prefixed by the separator string. With no groups, groupIdList stays null and
                     // that null is passed to the estimate call.
                     if (groupIdList == null)
-                        groupIdList = User.kt(group.Key);
+                        groupIdList = User.GetUserIdFromKey(group.Key);
                     else
-                        groupIdList = groupIdList + ar.coe(23065) + User.kt(group.Key);
+                        groupIdList = groupIdList + ar.coe(23065) + User.GetUserIdFromKey(group.Key);
                 }
             }
             finally

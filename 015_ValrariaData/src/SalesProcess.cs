@@ -130,7 +130,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal virtual bool WriteToPhysicalDataObject(ISalesProcessTbl pMaAccessObj, bool bCompleteWriteOperation, ref bool bChanged)
 		{
-			// bChanged starts false and is set by CheckForDifferencesAndAddField only when
+			// bChanged starts false and is set by FieldPublicEqual only when
 			// Description differs from the table value.
 			bChanged = false;
 
@@ -144,7 +144,7 @@ namespace Valraria.Data
 				pMaAccessObj.Process_Number = ProcessNumber;
 			}
 
-			if (CheckForDifferencesAndAddField(pMaAccessObj.Description, Description.m_sValue, ref bChanged))
+			if (FieldPublicEqual(pMaAccessObj.Description, Description.m_sValue, ref bChanged))
 			{
 				pMaAccessObj.Description = Description.m_sValue;
 			}

@@ -247,16 +247,16 @@ namespace Valraria.Data
 				pMaAccessObj.Process_Number = Process_Number;
 			}
 
-			if (CheckForDifferencesAndAddField(pMaAccessObj.Description, Description.m_sValue, ref bChanged))
+			if (FieldPublicEqual(pMaAccessObj.Description, Description.m_sValue, ref bChanged))
 			{
 				pMaAccessObj.Description = Description.m_sValue;
 			}
 
-			if ( CheckForDifferencesAndAddField( pMaAccessObj.Probability_Close, ProbabilityClose.m_iValue, ref bChanged))
+			if ( FieldPublicEqual( pMaAccessObj.Probability_Close, ProbabilityClose.m_iValue, ref bChanged))
 			{
 				pMaAccessObj.Probability_Close = ProbabilityClose.m_iValue;
 			}
-			if ( CheckForDifferencesAndAddField( pMaAccessObj.Target_Age, TargetAge.m_iValue, ref bChanged))
+			if ( FieldPublicEqual( pMaAccessObj.Target_Age, TargetAge.m_iValue, ref bChanged))
 			{
 				pMaAccessObj.Target_Age = TargetAge.m_iValue;
 			}

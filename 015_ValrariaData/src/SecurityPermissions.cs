@@ -91,14 +91,14 @@ namespace Valraria.Data
 		/// </summary>
 		/// <param name="iRightsTbl">RightsTbl object to transfer from</param>
 		/// <returns>True if successful, false if invalid object</returns>
-		internal override bool ReadRights(BridaTix.IRightsTbl iRightsTbl)
+		internal override bool Reset(BridaTix.IRightsTbl iRightsTbl)
 		{
             // Transfer data to object
             m_GrantCode = iRightsTbl.Access_Rights;
             // Grant and deny codes are copied unchanged; the key follows m_RightCode, not these
             // values.
             m_DenyCode = iRightsTbl.Deny_Rights;
-            UpdateKey();
+            updateKeyFromRight();
 
             // Success
             return true;
@@ -112,7 +112,7 @@ namespace Valraria.Data
         /// <param name="bForceAdd">True to force add operation</param>
         /// <param name="sendNotification">Set to true when a value has changed, false otherwise</param>
         /// <returns>True if successful, false if invalid object</returns>
-        internal override bool Write(BridaTix.IRightsTbl iRightsTbl, string groupId, bool bForceAdd, ref bool sendNotification)
+        internal override bool UpdateSecurity(BridaTix.IRightsTbl iRightsTbl, string groupId, bool bForceAdd, ref bool sendNotification)
 		{
 			// Transfer data to object
 			if (iRightsTbl.Access_Rights != m_GrantCode || iRightsTbl.Deny_Rights != m_DenyCode)
@@ -134,7 +134,7 @@ namespace Valraria.Data
         /// Update the key for the current object since this happens
         /// in a few places and we want to have consistency
         /// </summary>
-        internal override void UpdateKey()
+        internal override void updateKeyFromRight()
 		{
 			// Update the key, convert to uppercase as keys will always be in uppercase
 			m_key.ObjectName = GlobalDefines.sOBJTYPE_RIGHTSTBL;
@@ -148,7 +148,7 @@ namespace Valraria.Data
 		/// Codes 0 to 19 map to method names that SetMethod accepts; any other code returns an
 		/// empty string.
 		/// </summary>
-		internal override string GetMethod(int right)
+		internal override string getObjectName(int right)
 		{
 			switch (right)
 			{
@@ -218,7 +218,7 @@ namespace Valraria.Data
 		internal void SetMethod(string method)
 		{
             // Exact, case-sensitive match; an unknown name throws and leaves the key unchanged.
-            // Names must stay in step with GetMethod.
+            // Names must stay in step with getObjectName.
             if (method.CompareTo("Group name") == 0)
                 m_RightCode = 0; else
             if (method.CompareTo("Group security") == 0)
@@ -262,7 +262,7 @@ namespace Valraria.Data
 			throw new MxException("Group security method invalid");
 
             // The key is rebuilt from the new right code.
-            UpdateKey();
+            updateKeyFromRight();
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace Valraria.Data
 			set
 			{
 				m_RightCode = (int)value;
-                UpdateKey();
+                updateKeyFromRight();
             }
 		}
 

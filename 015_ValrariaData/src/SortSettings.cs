@@ -82,7 +82,7 @@ namespace Valraria.Data
 			}
 			if (!string.IsNullOrEmpty(taskName))
 			{
-				config.TaskCode = User.kt(taskName);
+				config.TaskCode = User.GetUserIdFromKey(taskName);
 			}
 			// Column scope keys on the column name with scope 0. General scope uses an empty name
 			// with scope 1. For example ("Name",Column,2) gives "('Name','0','2')".

@@ -1332,14 +1332,14 @@ namespace Valraria.Data
 
                 {
                     string sPlan_Id = PlanId.m_sValue;
-                    if (WriteString(template.Plan_Id, sPlan_Id, ref isModified))
+                    if (FieldPublicEqual(template.Plan_Id, sPlan_Id, ref isModified))
                     {
                         template.Plan_Id = PlanId.m_sValue;
                     }
                 }
                 {
                     int iPlan_Number = PlanNumber.m_iValue;
-                    if (WriteInteger(template.Plan_Number, iPlan_Number,
+                    if (FieldPublicEqual(template.Plan_Number, iPlan_Number,
                                         ref isModified)) 
                     {
                         template.Plan_Number = PlanNumber.m_iValue;
@@ -1349,7 +1349,7 @@ namespace Valraria.Data
                     // Template activities always store action type 2.
                     int iAction_Type = 2;
 
-                    if (WriteInteger(template.Action_Type, 
+                    if (FieldPublicEqual(template.Action_Type, 
                         iAction_Type, ref isModified))
                     {
                         template.Action_Type = iAction_Type;
@@ -1360,21 +1360,21 @@ namespace Valraria.Data
                 if (Owner.m_sValue.Length >0)
                 {
                     string Owner_sValue = User.UserIdFromName(Owner.m_sValue);
-                    if (WriteString(template.Owner_Id,Owner_sValue,ref isModified))
+                    if (FieldPublicEqual(template.Owner_Id,Owner_sValue,ref isModified))
                     {
                         template.Owner_Id = User.UserIdFromName(Owner.m_sValue);
                     }
                 }
                 else
                 {
-                    if (WriteString(template.Owner_Id, "SA" , ref isModified))
+                    if (FieldPublicEqual(template.Owner_Id, "SA" , ref isModified))
                     {
                         template.Owner_Id = "SA";
                     }
                 }
                 {
                     string Priority = this.Priority.m_sValue;
-                    if (WriteString(template.Priority, Priority, 
+                    if (FieldPublicEqual(template.Priority, Priority, 
                         ref isModified))
                     {
                         template.Priority = this.Priority.m_sValue;
@@ -1382,7 +1382,7 @@ namespace Valraria.Data
                 }
                 {
                     int Date_Offset = DateOffset.m_iValue;
-                    if (WriteInteger(template.Date_Offset, Date_Offset,
+                    if (FieldPublicEqual(template.Date_Offset, Date_Offset,
                                      ref isModified))
                     {
                         template.Date_Offset = DateOffset.m_iValue;
@@ -1390,7 +1390,7 @@ namespace Valraria.Data
                 }
                 {
                     int Date_Offset_Unit = DateOffsetUnit.m_iValue;
-                    if (WriteInteger(template.Date_Offset_Unit, Date_Offset_Unit,
+                    if (FieldPublicEqual(template.Date_Offset_Unit, Date_Offset_Unit,
                                      ref isModified))
                     {
                         template.Date_Offset_Unit = DateOffsetUnit.m_iValue;
@@ -1399,7 +1399,7 @@ namespace Valraria.Data
                 {
                     // The start time is written as the ScheduledTime text held by this object.
                     string String2 = ScheduledTime.m_sValue;
-                    if (WriteString(template.Start_Time, String2, ref isModified))
+                    if (FieldPublicEqual(template.Start_Time, String2, ref isModified))
                     {
                         template.Start_Time = ScheduledTime.m_sValue;
                     }
@@ -1409,7 +1409,7 @@ namespace Valraria.Data
                     // of CheckLeadMinutes in FromActionTemplate.
                     int Int3 = LeadMinutes.m_iValue;
                     string String3 = ScheduledTime.m_sValue;
-                    if (WriteString(template.Alarm_Time,
+                    if (FieldPublicEqual(template.Alarm_Time,
                         MxDateTime.CheckLeadTime(String3, 0 - Int3),
                         ref isModified))
                     {
@@ -1421,14 +1421,14 @@ namespace Valraria.Data
                 }
                 {
                     int iIconType = IconType.m_iValue;
-                    if (WriteInteger(template.Icon_Type, iIconType, ref isModified))
+                    if (FieldPublicEqual(template.Icon_Type, iIconType, ref isModified))
                     {
                         template.Icon_Type = IconType.m_iValue;
                     }
                 }
                 {
                     string sActivity = Text.m_sValue;
-                    if (WriteString(template.Activity, sActivity, 
+                    if (FieldPublicEqual(template.Activity, sActivity, 
                         ref isModified))
                     {
                         template.Activity = Text.m_sValue;
@@ -1451,7 +1451,7 @@ namespace Valraria.Data
                     {
                         Flags |= 16;
                     }
-                    if (WriteInteger(template.Flags, Flags, ref isModified))
+                    if (FieldPublicEqual(template.Flags, Flags, ref isModified))
                     {
                         template.Flags = Flags;
                     }
@@ -1521,7 +1521,7 @@ namespace Valraria.Data
                 // the schedule date and lead date to be rewritten even when their text is
                 // unchanged.
                 bool timelessChanged = task.TaskFlags != timelessFlags;
-                if (WriteInteger(task.TaskFlags, timelessFlags, ref isModified))
+                if (FieldPublicEqual(task.TaskFlags, timelessFlags, ref isModified))
                 {
                     task.TaskFlags = timelessFlags;
                 }
@@ -1537,7 +1537,7 @@ namespace Valraria.Data
                     {
                         return false;
                     }
-                    if (WriteInteger(task.Record_Id, iRecordId, ref isModified))
+                    if (FieldPublicEqual(task.Record_Id, iRecordId, ref isModified))
                     {
                         task.Record_Id = RecordId.m_iValue;
                     }
@@ -1547,20 +1547,20 @@ namespace Valraria.Data
                     // When accepting changes, the current schedule date is also kept as the
                     // original date, and the action-plan id and number are written.
                     sSchedDate = DateTime.Value;
-                    if (WriteString(task.Original_Date, sSchedDate, ref isModified))
+                    if (FieldPublicEqual(task.Original_Date, sSchedDate, ref isModified))
                     {
                         task.Original_Date = sSchedDate;
                     }
 
                     sSchedTime = PlanId.m_sValue;
-                    if (WriteString(task.Plan_Id, 
+                    if (FieldPublicEqual(task.Plan_Id, 
                         sSchedTime, ref isModified))
                     {
                         task.Plan_Id = PlanId.m_sValue;
                     }
 
                     int iPlanNum = PlanNumber.m_iValue;
-                    if (WriteInteger(task.Plan_Number, 
+                    if (FieldPublicEqual(task.Plan_Number, 
                         iPlanNum, ref isModified))
                     {
                         task.Plan_Number = PlanNumber.m_iValue;
@@ -1728,35 +1728,35 @@ namespace Valraria.Data
                     // The owner is stored as a user id, converted from the display name on both
                     // the compare and the write.
                     string sUserId = Owner.m_sValue;
-                    if (WriteString(task.Owner_Id, 
+                    if (FieldPublicEqual(task.Owner_Id, 
                         User.UserIdFromName(sUserId), ref isModified))
                     {
                         task.Owner_Id = User.UserIdFromName(Owner.m_sValue);
                     }
                 }
                 {
-                    if (WriteString(task.Client_Id, ClientId.m_sValue, 
+                    if (FieldPublicEqual(task.Client_Id, ClientId.m_sValue, 
                                     ref isModified))
                     {
                         task.Client_Id = ClientId.m_sValue;
                     }
                 }
                 {
-                    if (WriteInteger(task.Contact_Number, 
+                    if (FieldPublicEqual(task.Contact_Number, 
                         ContactNumber.m_iValue, ref isModified))
                     {
                         task.Contact_Number = ContactNumber.m_iValue;
                     }
                 }
                 {
-                    if (WriteString(task.Lead_Id, LeadId.m_sValue, 
+                    if (FieldPublicEqual(task.Lead_Id, LeadId.m_sValue, 
                                     ref isModified))
                     {
                         task.Lead_Id = LeadId.m_sValue;
                     }
                 }
                 {
-                    if (WriteInteger(task.Lead_Number, LeadNumber.m_iValue, 
+                    if (FieldPublicEqual(task.Lead_Number, LeadNumber.m_iValue, 
                                      ref isModified))
                     {
                         task.Lead_Number = LeadNumber.m_iValue;
@@ -1766,7 +1766,7 @@ namespace Valraria.Data
                     // sSchedDate must hold the schedule date until the lead-date write below has
                     // used it, because it is reused for the priority afterwards.
                     sSchedDate = DateTime.Value;
-                    if (WriteString(task.Schedule_Date, sSchedDate, 
+                    if (FieldPublicEqual(task.Schedule_Date, sSchedDate, 
                         ref isModified) || timelessChanged)
                     {
                         // Change notes are skipped while accepting changes, so a sync leaves
@@ -1797,7 +1797,7 @@ namespace Valraria.Data
                     }
                     // A snooze change is reported through ownerChanged, not isModified. The
                     // three-argument overload folds it back into isModified.
-                    if (WriteString(task.Snooze_End_Date, snoozeEndDate,
+                    if (FieldPublicEqual(task.Snooze_End_Date, snoozeEndDate,
                                      ref ownerChanged))
                     {
                         if (string.IsNullOrEmpty(SnoozeEndDateTime.Value))
@@ -1815,7 +1815,7 @@ namespace Valraria.Data
                     // The lead date is the schedule date moved back by LeadMinutes. It is
                     // rewritten whenever it differs or the timeless flag changed.
                     int Int3 = LeadMinutes.m_iValue;
-                    if (WriteString(task.Lead_Date, 
+                    if (FieldPublicEqual(task.Lead_Date, 
                         MxDateTime.CheckLeadTime(sSchedDate, 0 - Int3), 
                         ref isModified) || timelessChanged)
                     {
@@ -1825,7 +1825,7 @@ namespace Valraria.Data
                 }
                 {
                     int entryType = EntryType.m_iValue;
-                    if (WriteInteger(task.Entry_Type, entryType, 
+                    if (FieldPublicEqual(task.Entry_Type, entryType, 
                                      ref isModified))
                     {
                         task.Entry_Type = EntryType.m_iValue;
@@ -1833,14 +1833,14 @@ namespace Valraria.Data
                 }
                 {
                     sSchedDate = Priority.m_sValue;
-                    if (WriteString(task.Priority, sSchedDate, ref isModified))
+                    if (FieldPublicEqual(task.Priority, sSchedDate, ref isModified))
                     {
                         task.Priority = Priority.m_sValue;
                     }
                 }
                 {
                     int completed = Completed.m_iValue;
-                    if (WriteInteger(task.Completed, completed, 
+                    if (FieldPublicEqual(task.Completed, completed, 
                                      ref isModified))
                     {
                         task.Completed = Completed.m_iValue;
@@ -1850,7 +1850,7 @@ namespace Valraria.Data
                 // keeps its value.
                 if (Completed.m_iValue == 1)
                 {
-                    if (WriteInteger(task.Alarm, 0, ref isModified))
+                    if (FieldPublicEqual(task.Alarm, 0, ref isModified))
                     {
                         task.Alarm = 0;
                     }
@@ -1858,14 +1858,14 @@ namespace Valraria.Data
                 else
                 {
                     int alarm = Alarm.m_iValue;
-                    if (WriteInteger(task.Alarm, alarm, ref isModified))
+                    if (FieldPublicEqual(task.Alarm, alarm, ref isModified))
                     {
                         task.Alarm = Alarm.m_iValue;
                     }
                 }
                 {
                     sSchedTime = OpportunityId.m_sValue;
-                    if (WriteString(task.Opp_Id, sSchedTime, ref isModified))
+                    if (FieldPublicEqual(task.Opp_Id, sSchedTime, ref isModified))
                     {
                         task.Opp_Id = OpportunityId.m_sValue;
                     }
@@ -1874,7 +1874,7 @@ namespace Valraria.Data
                 // number worked out above.
                 if (!string.IsNullOrEmpty(PlanId.m_sValue))
                 {
-                    if (WriteInteger(task.Opp_Number, 
+                    if (FieldPublicEqual(task.Opp_Number, 
                                      iContNum, ref isModified))
                     {
                         task.Opp_Number = iContNum;
@@ -1883,7 +1883,7 @@ namespace Valraria.Data
                 {
                     int stepId = StepId.m_iValue;
 
-                    if (WriteInteger(task.Step_Id, stepId,ref isModified))
+                    if (FieldPublicEqual(task.Step_Id, stepId,ref isModified))
                     {
                         task.Step_Id = StepId.m_iValue;
                     }
@@ -1891,7 +1891,7 @@ namespace Valraria.Data
                 {
                     int activityId = ActivityId.m_iValue;
 
-                    if (WriteInteger(task.Activity_Id, activityId, ref isModified))
+                    if (FieldPublicEqual(task.Activity_Id, activityId, ref isModified))
                     {
                         task.Activity_Id = ActivityId.m_iValue;
                     }
@@ -1899,14 +1899,14 @@ namespace Valraria.Data
                 {
                     int iIconType = IconType.m_iValue;
 
-                    if (WriteInteger(task.Icon_Type, iIconType, ref isModified))
+                    if (FieldPublicEqual(task.Icon_Type, iIconType, ref isModified))
                     {
                         task.Icon_Type = IconType.m_iValue;
                     }
                 }
                 {
                     sSchedTime = Text.m_sValue;    
-                    if (WriteString(task.Text, sSchedTime, ref isModified))
+                    if (FieldPublicEqual(task.Text, sSchedTime, ref isModified))
                     {
                         // The text note is skipped while accepting changes, as with the schedule
                         // date.
@@ -1922,7 +1922,7 @@ namespace Valraria.Data
                 }
                 {
                     int iRelationType = RelatedTo.m_iValue;
-                    if (WriteInteger(task.Related_To, iRelationType, 
+                    if (FieldPublicEqual(task.Related_To, iRelationType, 
                                      ref isModified))
                     {
                         task.Related_To = RelatedTo.m_iValue;

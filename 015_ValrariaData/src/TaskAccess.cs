@@ -64,7 +64,7 @@ namespace Valraria.Data
             {
                 InitAbFields( ref pMaHost, sLoginString );
                 m_hotList = pMaHost.CreateObject( ar.coe(85493), sLoginString ) as BridaTix.IHotList;
-                m_userId = qm();
+                m_userId = GetLoggedInUserId();
                 m_carryForward = false;
                 m_loggingTimeZoneDisplay = null;
                 m_loggingTimeZoneOffset = 0d;
@@ -279,7 +279,7 @@ namespace Valraria.Data
 				if( true == evs )
 				{
                     //current user
-                    string thisUser = User.ks(qm());
+                    string thisUser = User.GetUserKeyFromId(GetLoggedInUserId());
                     do
                     {
                         if (true == o_forModify)
@@ -297,7 +297,7 @@ namespace Valraria.Data
                                 if (task.bbc(m_hotList))
                                 {
                                     task.IsModifiable = false;
-                                    string owner = User.ks(m_hotList.Owner_Id.ToUpper());
+                                    string owner = User.GetUserKeyFromId(m_hotList.Owner_Id.ToUpper());
                                     //user is itself
                                     if (0 == string.Compare(owner, thisUser))
                                     {
@@ -344,7 +344,7 @@ namespace Valraria.Data
 								if( task.bbb( r_td) )
 								{
 									task.IsModifiable = false;
-									string owner = User.ks(r_td.Owner_Id.ToUpper());
+									string owner = User.GetUserKeyFromId(r_td.Owner_Id.ToUpper());
 									//user is itself
 									if (0 == string.Compare(owner, thisUser))
 									{
@@ -800,7 +800,7 @@ namespace Valraria.Data
                                         LogTaskToNote(pTask, 2); // 2, ActivityCompleted
                                     }       
                                 }
-                                else if( User.kt(pTask.Owner.m_sValue) != m_storedOwnerId )
+                                else if( User.GetUserIdFromKey(pTask.Owner.m_sValue) != m_storedOwnerId )
                                 {
                                     LogTaskToNote(pTask, 1); // 1, AssignTask
                                 }
@@ -898,7 +898,7 @@ namespace Valraria.Data
 							m_hotList.Clear();
 							m_hotList.Client_Id = sKey0;
 							m_hotList.Contact_Number = iKey1;
-							m_hotList.Owner_Id = qm();
+							m_hotList.Owner_Id = GetLoggedInUserId();
 							// Select(0) reads all matching rows, and each row is counted by
 							// iterating them.
 							if(m_hotList.Select( 0 ))
@@ -920,7 +920,7 @@ namespace Valraria.Data
 							m_hotList.Clear();
 							m_hotList.Lead_Id = sKey0;
 							m_hotList.Lead_Number = iKey1;
-							m_hotList.Owner_Id = qm();
+							m_hotList.Owner_Id = GetLoggedInUserId();
 							if(m_hotList.Select( 0 ))
 							{
 								do
@@ -942,7 +942,7 @@ namespace Valraria.Data
 							m_hotList.Clear();
 							m_hotList.Opp_Id = sKey0;
 							m_hotList.Opp_Number = iKey1;
-							m_hotList.Owner_Id = qm();
+							m_hotList.Owner_Id = GetLoggedInUserId();
 							if(m_hotList.Select( 0 ))
 							{
 								do
@@ -1107,7 +1107,7 @@ namespace Valraria.Data
 				// separators are trimmed below.
 				emailKey += delegateEmailAddress + ar.coe(23050);
 			}
-			string ownerName = userHelper.GetUsersFriendlyName(User.kt(pTask.Owner.ToString()));
+			string ownerName = userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString()));
 			string assignedBy = userHelper.GetUserEmailAddress(pTask.Owner.ToString());
 			emailKey += assignedBy + ar.coe(23050);
 			//Actor: ownerName (assignedBy)
@@ -1120,21 +1120,21 @@ namespace Valraria.Data
 			case 0: // scheduled
 				if(isOpportunity)
 				{
-					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66662)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.kt(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.kt(pTask.Owner.ToString())),date_time);
+					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66662)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
 				}
 				else if(isCase)
 				{
-					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66563)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.kt(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.kt(pTask.Owner.ToString())),date_time);
+					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66563)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
 				}
 				else
 				{
-					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66593)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.kt(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.kt(pTask.Owner.ToString())),date_time);
+					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66593)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
 				}
 				desc = string.Format(pTask.jh(rm, ar.coe(66614)),noteParent);
 				ccList = string.Format(pTask.jh(rm, ar.coe(72660)).Replace(ar.coe(8474), ar.coe(31526)),assignedByName);
 				break;
 			case 1: // assigned
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72682)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(qm()),userHelper.GetUsersFriendlyName(m_storedOwnerId),userHelper.GetUsersFriendlyName(User.kt(pTask.Owner.ToString())));
+				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72682)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()),userHelper.GetUsersFriendlyName(m_storedOwnerId),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())));
 				desc = string.Format(rm.GetString(ar.coe(72577)),noteParent);
 				ccList = string.Format(rm.GetString(ar.coe(72607)).Replace(ar.coe(8474), ar.coe(31526)),assignedTo,assignedByName);
 				break;
@@ -1145,10 +1145,10 @@ namespace Valraria.Data
 				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72526)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,date_time);
 				break;
 			case 4: // modified
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72551)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(qm()),pTask.m_sChangedFieldsNote);
+				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72551)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()),pTask.m_sChangedFieldsNote);
 				break;
 			case 5: // deleted
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72572)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(qm()));
+				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72572)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()));
 				desc = string.Format(pTask.jh(rm, ar.coe(72465)),noteParent);
 				break;
 			default:
@@ -1703,7 +1703,7 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    conditions.Add( MxSearchString.MakeEQ( ar.coe(25757), User.ks( user ) ) );
+                    conditions.Add( MxSearchString.MakeEQ( ar.coe(25757), User.GetUserKeyFromId( user ) ) );
                 }
             }
             if( !string.IsNullOrEmpty( subjectActivities ) )

@@ -66,7 +66,7 @@ namespace Valraria.Data
                         {
                             team = new MarketingTeam();
                         }
-                        team.OwnerDatabase(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
+                        team.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
                         // Records that LoadFromTeam rejects are left out of the list without an
                         // error.
                         if (team.LoadFromTeam(this.teamApi))
@@ -361,7 +361,7 @@ namespace Valraria.Data
                             {
                                 team = new MarketingTeam();
                             }
-                            team.OwnerDatabase(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
+                            team.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
                             team.LoadFromTeam(this.teamApi);
                             return team;
                         }
@@ -389,7 +389,7 @@ namespace Valraria.Data
             {
                 this.teamMemberApi.Clear();
                 bool nonNullUpdatedOnly = false;
-                if (!teamMember.SaveTo(
+                if (!teamMember.ParseFields(
                     this.teamMemberApi,
                     true, 
                     ref nonNullUpdatedOnly))
@@ -403,7 +403,7 @@ namespace Valraria.Data
                 }
 
                 // Refreshes the member from the inserted record.
-                teamMember.SetPropertiesFromObject(this.teamMemberApi);
+                teamMember.ParseRow(this.teamMemberApi);
             }
             catch (COMException e)
             {
@@ -430,15 +430,12 @@ namespace Valraria.Data
             var teamMember =
                 new TeamMember()
                 {
-                    m_teamKey = teamKey,
-                    m_UserId = User.GetIdFromKeyString(userKey),
-                    m_UserName = userName,
+                    team = teamKey,
+                    valrariaCode = User.GetUserIdFromKey(userKey),
+                    name = userName,
                     MemberRole = role,
                     MemberRight = right
                 };
-            // Created and modified values are set before the insert, since
-            // AddTeamMember(TeamMember) saves whatever the object holds.
-            teamMember.SetDefaultCreatedModified();
             this.AddTeamMember(teamMember);
             return teamMember;
         }
@@ -477,11 +474,11 @@ namespace Valraria.Data
             {
                 this.teamMemberApi.Clear();
                 string key = teamMember.m_key.ToString();
-                TeamMember.SetOptionalCriteria(ref this.teamMemberApi, key);
+                TeamMember.ResetKey(ref this.teamMemberApi, key);
                 if (this.teamMemberApi.Select(1))
                 {
                     bool nonNullUpdatedOnly = false;
-                    if (!teamMember.SaveTo(
+                    if (!teamMember.ParseFields(
                         this.teamMemberApi,
                         false, 
                         ref nonNullUpdatedOnly))
@@ -489,7 +486,7 @@ namespace Valraria.Data
                         throw new MxSaveObjectPropsException();
                     }
 
-                    // As in Update, nothing is written and the member is not refreshed when SaveTo
+                    // As in Update, nothing is written and the member is not refreshed when ParseFields
                     // reports no non-null change.
                     if (nonNullUpdatedOnly)
                     {
@@ -497,7 +494,7 @@ namespace Valraria.Data
                         {
                             throw new MxMaAccessUpdateException(this.teamMemberApi.GetLastEventDesc());
                         }
-                        teamMember.SetPropertiesFromObject(this.teamMemberApi);
+                        teamMember.ParseRow(this.teamMemberApi);
                     }
 
                     this.teamMemberApi.EndSelect();
@@ -521,8 +518,8 @@ namespace Valraria.Data
         {
             // The stored user id is turned back into a key because the overload below takes keys
             // and converts them to an id again.
-            string userKey = User.GetKeyFromIdString(teamMember.m_UserId);
-            this.RemoveTeamMember(teamMember.m_teamKey, userKey);
+            string userKey = User.GetUserKeyFromId(teamMember.valrariaCode);
+            this.RemoveTeamMember(teamMember.team, userKey);
         }
 
         /// <summary>
@@ -536,7 +533,7 @@ namespace Valraria.Data
             {
                 this.teamMemberApi.Clear();
                 this.teamMemberApi.Team_Id = Team.ConvertToTeamId(teamKey);
-                this.teamMemberApi.Owner_Id = User.GetIdFromKeyString(userKey);
+                this.teamMemberApi.Owner_Id = User.GetUserIdFromKey(userKey);
                 // Matches on both team and owner, so only that user's membership in that team is
                 // deleted. No match throws MxFindObjectException.
                 if (this.teamMemberApi.Select(1))
@@ -572,7 +569,7 @@ namespace Valraria.Data
             {
                 this.teamMemberApi.Clear();
                 this.teamMemberApi.Team_Id = Team.ConvertToTeamId(teamKey);
-                this.teamMemberApi.Owner_Id = User.GetIdFromKeyString(userKey);
+                this.teamMemberApi.Owner_Id = User.GetUserIdFromKey(userKey);
                 // True only when a record matches both team id and owner id. EndSelect runs either
                 // way.
                 returnValue = this.teamMemberApi.Select(1) == true ? true : false;
@@ -602,7 +599,7 @@ namespace Valraria.Data
                 if (this.teamMemberApi.Select(1))
                 {
                     // Compares the current leader's owner id with the target user's id.
-                    if (this.teamMemberApi.Owner_Id.CompareTo(User.GetIdFromKeyString(userKey)) != 0)
+                    if (this.teamMemberApi.Owner_Id.CompareTo(User.GetUserIdFromKey(userKey)) != 0)
                     {
                         this.teamMemberApi.Member_Role = (int)TeamMemberRoles.Member;
                         if (this.teamMemberApi.Update() == false)
@@ -620,7 +617,7 @@ namespace Valraria.Data
                 // Find the indicated team member
                 this.teamMemberApi.Clear();
                 this.teamMemberApi.Team_Id = Team.ConvertToTeamId(teamKey);
-                this.teamMemberApi.Owner_Id = User.GetIdFromKeyString(userKey);
+                this.teamMemberApi.Owner_Id = User.GetUserIdFromKey(userKey);
                 if (this.teamMemberApi.Select(1))
                 {
                     this.teamMemberApi.Member_Role = (int)TeamMemberRoles.Leader;
@@ -652,13 +649,13 @@ namespace Valraria.Data
             {
                 this.teamMemberApi.Clear();
                 this.teamMemberApi.Team_Id = Team.ConvertToTeamId(teamKey);
-                this.teamMemberApi.Owner_Id = User.GetIdFromKeyString(userKey);
+                this.teamMemberApi.Owner_Id = User.GetUserIdFromKey(userKey);
                 if (this.teamMemberApi.Select(1))
                 {
                     TeamMember teamMember = new TeamMember();
-                    teamMember.SetPropertiesFromObject(this.teamMemberApi);
+                    teamMember.ParseRow(this.teamMemberApi);
                     // The display name is filled in through UserAccess with one lookup per member.
-                    teamMember.m_UserName = this.userAccess.GetUsersFriendlyName(this.teamMemberApi.Owner_Id);
+                    teamMember.name = this.userAccess.GetUsersFriendlyName(this.teamMemberApi.Owner_Id);
                     this.teamMemberApi.EndSelect();
                     return teamMember;
                 }
@@ -696,8 +693,8 @@ namespace Valraria.Data
                         do
                         {
                             TeamMember teamMember = new TeamMember();
-                            teamMember.SetPropertiesFromObject(this.teamMemberApi);
-                            teamMember.m_UserName = this.userAccess.GetUsersFriendlyName(this.teamMemberApi.Owner_Id);
+                            teamMember.ParseRow(this.teamMemberApi);
+                            teamMember.name = this.userAccess.GetUsersFriendlyName(this.teamMemberApi.Owner_Id);
                             teamMemberList.Add(teamMember);
                         } while (this.teamMemberApi.GetNext());
                     }
@@ -752,7 +749,7 @@ namespace Valraria.Data
             for (int i = 0; i < groupMemberList.Count; i++)
             {
                 GroupMember groupMember = groupMemberList[i];
-                string userKey = User.GetKeyFromIdString(groupMember.m_UserId);
+                string userKey = User.GetUserKeyFromId(groupMember.m_UserId);
 
                 // Users already on the team are skipped so no duplicate membership is inserted.
                 // The returned list holds only the members added here, each as Member with
@@ -763,7 +760,7 @@ namespace Valraria.Data
                 }
 
                 string userName = groupMember.m_UserName;
-                string sKey = User.GetKeyFromIdString(groupMember.m_UserId);
+                string sKey = User.GetUserKeyFromId(groupMember.m_UserId);
                 TeamMember teamMember = this.AddTeamMember(teamKey, sKey, userName, TeamMemberRoles.Member, TeamMemberRights.Standard);
                 addedbyGroup.Add(teamMember);
             }
@@ -786,7 +783,7 @@ namespace Valraria.Data
             for (int i = 0; i < groupMemberList.Count; i++)
             {
                 GroupMember groupMember = groupMemberList[i];
-                string userKey = User.GetKeyFromIdString(groupMember.m_UserId);
+                string userKey = User.GetUserKeyFromId(groupMember.m_UserId);
 
                 // Users not on the team are skipped, so the returned list holds only memberships
                 // actually removed.
@@ -795,13 +792,13 @@ namespace Valraria.Data
                     continue;
                 }
 
-                this.RemoveTeamMember(teamKey, User.GetKeyFromIdString(groupMember.m_UserId));
+                this.RemoveTeamMember(teamKey, User.GetUserKeyFromId(groupMember.m_UserId));
                 // The returned member carries only the team key and user id. Role, rights and name
                 // are not filled in.
                 TeamMember teamMember = new TeamMember();
-                teamMember.m_teamKey = teamKey;
-                string sKey = User.GetKeyFromIdString(groupMember.m_UserId);
-                teamMember.m_UserId = User.GetIdFromKeyString(sKey);
+                teamMember.team = teamKey;
+                string sKey = User.GetUserKeyFromId(groupMember.m_UserId);
+                teamMember.valrariaCode = User.GetUserIdFromKey(sKey);
                 removedbyGroup.Add(teamMember);
             }
 
@@ -823,7 +820,7 @@ namespace Valraria.Data
             for (int i = 0; i < teamMemberList.Count; i++)
             {
                 TeamMember teamMember = teamMemberList[i];
-                string key = User.GetKeyFromIdString(teamMember.m_UserId);
+                string key = User.GetUserKeyFromId(teamMember.valrariaCode);
                 // Users already on the team are skipped, so existing memberships keep their role
                 // and rights.
                 if (this.IsMemberOf(teamKey, key) == true)
@@ -831,15 +828,15 @@ namespace Valraria.Data
                     continue;
                 }
 
-                // Audit wins over Browsable, which wins over Standard. For example, m_Audit = 1
-                // and m_Browsable = 1 gives Audit. The role is always Member, even when the source
+                // Audit wins over Browsable, which wins over Standard. For example, m_iAuditTrail = 1
+                // and m_iCanModifyOpps = 1 gives Audit. The role is always Member, even when the source
                 // member leads the other team.
                 TeamMemberRights teamMemberRights = TeamMemberRights.Standard;
-                if (teamMember.m_Audit == 1)
+                if (teamMember.m_iAuditTrail == 1)
                 {
                     teamMemberRights = TeamMemberRights.Audit;
                 }
-                else if (teamMember.m_Browsable == 1)
+                else if (teamMember.m_iCanModifyOpps == 1)
                 {
                     teamMemberRights = TeamMemberRights.Browsable;
                 }
@@ -848,8 +845,8 @@ namespace Valraria.Data
                     teamMemberRights = TeamMemberRights.Standard;
                 }
 
-                string userName = teamMember.m_UserName;
-                string sKey = User.GetKeyFromIdString(teamMember.m_UserId);
+                string userName = teamMember.name;
+                string sKey = User.GetUserKeyFromId(teamMember.valrariaCode);
                 // The variable is reassigned to the newly inserted membership, which is what goes
                 // into the returned list.
                 teamMember = this.AddTeamMember(teamKey, sKey, userName, TeamMemberRoles.Member, teamMemberRights);
@@ -874,18 +871,18 @@ namespace Valraria.Data
             for (int i = 0; i < teamMemberList.Count; i++)
             {
                 TeamMember teamMember = teamMemberList[i];
-                string sKey = User.GetKeyFromIdString(teamMember.m_UserId);
+                string sKey = User.GetUserKeyFromId(teamMember.valrariaCode);
 
                 if (this.IsMemberOf(teamKey, sKey) == false)
                 {
                     continue;
                 }
 
-                this.RemoveTeamMember(teamKey, User.GetKeyFromIdString(teamMember.m_UserId));
+                this.RemoveTeamMember(teamKey, User.GetUserKeyFromId(teamMember.valrariaCode));
                 // As with group removal, the returned member holds only the team key and user id.
                 teamMember = new TeamMember();
-                teamMember.m_teamKey = teamKey;
-                teamMember.m_UserId = User.GetIdFromKeyString(sKey);
+                teamMember.team = teamKey;
+                teamMember.valrariaCode = User.GetUserIdFromKey(sKey);
                 removedbyTeam.Add(teamMember);
             }
 

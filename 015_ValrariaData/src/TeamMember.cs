@@ -22,7 +22,7 @@ namespace Valraria.Data
 				Reset();
 				team = teamKey;
 				// Converts the user key to the code stored on the row.
-				valrariaCode = Data.User.ValrariaCode( userKey);
+				valrariaCode = Data.User.GetUserIdFromKey( userKey);
 			}
 			catch
 			{
@@ -59,7 +59,7 @@ namespace Valraria.Data
 		{
 			// Builds the team key from both the id and the type, so teams of different types with
 			// the same id stay distinct.
-			team = Data.Team.TeamKey( pTeamMem.Team_Id, pTeamMem.Team_Type);
+			team = Data.Team.BuildKey( pTeamMem.Team_Id, pTeamMem.Team_Type);
 			valrariaCode = pTeamMem.Owner_Id;
 			m_iRole = pTeamMem.Member_Role;
 			m_iCanModifyOpps = pTeamMem.Can_Modify_Opp;
@@ -118,6 +118,19 @@ namespace Valraria.Data
 		/// <summary>
 		/// Accepts only TeamMemberRow keys and throws on any other kind.
 		/// </summary>
+		/// <summary>
+		/// Sets the team id and owner of the row from a team-member key, as the selector of a
+		/// read, update or delete.
+		/// </summary>
+		internal static void ResetKey( ref BridaTix.ITeamMember pTeamMem, string sKey)
+		{
+			MxKey key = new MxKey( sKey);
+			if (!key.IsForObject( "TeamMemberRow"))
+				throw new MxKeyTypeException( sKey);
+			pTeamMem.Team_Id = Data.Team.ConvertToTeamId( key.Value1);
+			pTeamMem.Owner_Id = key.Value2;
+		}
+
 		public override void ResetKey( string sKey)
 		{
 			MxKey key = new MxKey( sKey);
@@ -131,7 +144,7 @@ namespace Valraria.Data
 			SetKey();
 		}
 		public string Team { get { return team; } }
-		public string User { get { return Data.User.UserKey( valrariaCode); } }
+		public string User { get { return Data.User.GetUserKeyFromId( valrariaCode); } }
 		public string UserName { get { return name; } set { name = value; } }
 		public virtual TeamMemberRoles MemberRole
 		{

@@ -442,7 +442,7 @@ namespace Valraria.Data
             String description = pExternalObject.Description;
             Description.m_sValue = description;
             DateTime.ValueNoCheck = pExternalObject.DateCol;
-            String creator = User.ks( pExternalObject.Creator_Id);
+            String creator = User.GetUserKeyFromId( pExternalObject.Creator_Id);
             Creator.m_sValue = creator;
             Int32 isANote;
             // Marked as a note only when DType is 0 and Table_Id is 5 together. Any other pairing
@@ -476,7 +476,7 @@ namespace Valraria.Data
             }
             else
             {
-                String owner = User.ks( pExternalObject.Owner_Id);
+                String owner = User.GetUserKeyFromId( pExternalObject.Owner_Id);
                 Owner.m_sValue = owner;
                 // ReadPriv is consulted only when Private is set. A record that is not private
                 // never shows read access, whatever ReadPriv holds.
@@ -486,7 +486,7 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    String readAccess = User.ks( pExternalObject.ReadOnly_Id);
+                    String readAccess = User.GetUserKeyFromId( pExternalObject.ReadOnly_Id);
                     ReadAccess.m_sValue = readAccess;
                 }
             }
@@ -532,20 +532,20 @@ namespace Valraria.Data
                 {
                     return false;
                 }
-                if( CompareUnequalTypes( lmpTargetExternalObject.Record_Id, recordId, ref rlmpChanged))
+                if( FieldPublicEqual( lmpTargetExternalObject.Record_Id, recordId, ref rlmpChanged))
                 {
                     lmpTargetExternalObject.Record_Id = this.RecordId.m_iValue;
                 }
             }
 
             String clientId = this.ClientId.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.Client_Id, clientId, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Client_Id, clientId, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Client_Id = this.ClientId.m_sValue;
             }
 
             Int32 contactNumber = this.ContactNumber.m_iValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.Contact_Number, contactNumber, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Contact_Number, contactNumber, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Contact_Number = this.ContactNumber.m_iValue;
             }
@@ -553,31 +553,31 @@ namespace Valraria.Data
             Int32 entityType = this.EntityType.m_iValue;
             if( 0 < entityType)
             {
-                if( CompareUnequalTypes( lmpTargetExternalObject.Entity_Type, entityType, ref rlmpChanged))
+                if( FieldPublicEqual( lmpTargetExternalObject.Entity_Type, entityType, ref rlmpChanged))
                 {
                     lmpTargetExternalObject.Entity_Type = this.EntityType.m_iValue;
                 }
             }
 
             String description = this.Description.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.Description, description, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Description, description, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Description = this.Description.m_sValue;
             }
 
-            if( CompareUnequalTypes( lmpTargetExternalObject.DateCol, this.DateTime.Value, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.DateCol, this.DateTime.Value, ref rlmpChanged))
             {
                 lmpTargetExternalObject.DateCol = this.DateTime.Value;
             }
 
             String category = this.Category.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.Category, category, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Category, category, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Category = this.Category.m_sValue;
             }
 
             String oleDocType = this.TemplateType.m_sValue;
-            if( CompareUnequalTypes( lmpTargetExternalObject.Ole_Doc_Type, oleDocType, ref rlmpChanged))
+            if( FieldPublicEqual( lmpTargetExternalObject.Ole_Doc_Type, oleDocType, ref rlmpChanged))
             {
                 lmpTargetExternalObject.Ole_Doc_Type = this.TemplateType.m_sValue;
             }
@@ -600,12 +600,12 @@ namespace Valraria.Data
             String owner = this.Owner.m_sValue;
             if( 0 != owner.Length)
             {
-                String ownerId = User.kt( this.Owner.m_sValue);
-                if( CompareUnequalTypes( lmpTargetExternalObject.Private, 1, ref rlmpChanged))
+                String ownerId = User.GetUserIdFromKey( this.Owner.m_sValue);
+                if( FieldPublicEqual( lmpTargetExternalObject.Private, 1, ref rlmpChanged))
                 {
                     lmpTargetExternalObject.Private = 1;
                 }
-                if( CompareUnequalTypes( lmpTargetExternalObject.Owner_Id, ownerId, ref rlmpChanged))
+                if( FieldPublicEqual( lmpTargetExternalObject.Owner_Id, ownerId, ref rlmpChanged))
                 {
                     lmpTargetExternalObject.Owner_Id = ownerId;
                 }
@@ -613,19 +613,19 @@ namespace Valraria.Data
                 String readAccess = this.ReadAccess.m_sValue;
                 if( 0 != readAccess.Length)
                 {
-                    String readOnlyId = User.kt( this.ReadAccess.m_sValue);
-                    if( CompareUnequalTypes( lmpTargetExternalObject.ReadPriv, 1, ref rlmpChanged))
+                    String readOnlyId = User.GetUserIdFromKey( this.ReadAccess.m_sValue);
+                    if( FieldPublicEqual( lmpTargetExternalObject.ReadPriv, 1, ref rlmpChanged))
                     {
                         lmpTargetExternalObject.ReadPriv = 1;
                     }
-                    if( CompareUnequalTypes( lmpTargetExternalObject.ReadOnly_Id, readOnlyId, ref rlmpChanged))
+                    if( FieldPublicEqual( lmpTargetExternalObject.ReadOnly_Id, readOnlyId, ref rlmpChanged))
                     {
                         lmpTargetExternalObject.ReadOnly_Id = readOnlyId;
                     }
                 }
                 else
                 {
-                    if( CompareUnequalTypes( lmpTargetExternalObject.ReadPriv, 0, ref rlmpChanged))
+                    if( FieldPublicEqual( lmpTargetExternalObject.ReadPriv, 0, ref rlmpChanged))
                     {
                         lmpTargetExternalObject.ReadPriv = 0;
                     }
@@ -633,11 +633,11 @@ namespace Valraria.Data
             }
             else
             {
-                if( CompareUnequalTypes( lmpTargetExternalObject.Private, 0, ref rlmpChanged))
+                if( FieldPublicEqual( lmpTargetExternalObject.Private, 0, ref rlmpChanged))
                 {
                     lmpTargetExternalObject.Private = 0;
                 }
-                if( CompareUnequalTypes( lmpTargetExternalObject.ReadPriv, 0, ref rlmpChanged))
+                if( FieldPublicEqual( lmpTargetExternalObject.ReadPriv, 0, ref rlmpChanged))
                 {
                     lmpTargetExternalObject.ReadPriv = 0;
                 }

@@ -293,18 +293,18 @@ namespace Valraria.Data
                 // Each SetVariant* call compares the record value with the new value, sets
                 // bMarkedModified, and says whether an assignment is needed. Unchanged columns are
                 // therefore never written.
-                if (MxUtilities.SetVariantLong(temp.Record_Id, tempResult, ref bMarkedModified))
+                if (FieldPublicEqual(temp.Record_Id, tempResult, ref bMarkedModified))
                 {
                     temp.Record_Id = RecordId.m_iValue;
                 }
             }
 
             String tmpClientId = ClientId.m_sValue;
-            if (MxUtilities.SetVariantString(temp.Client_Id, tmpClientId, ref bMarkedModified))
+            if (FieldPublicEqual(temp.Client_Id, tmpClientId, ref bMarkedModified))
             {
                 temp.Client_Id = ClientId.m_sValue;
             }
-            if (MxUtilities.SetVariantLong(temp.Contact_Number, ContactNumber.m_iValue, ref bMarkedModified))
+            if (FieldPublicEqual(temp.Contact_Number, ContactNumber.m_iValue, ref bMarkedModified))
             {
                 temp.Contact_Number = ContactNumber.m_iValue;
             }
@@ -312,29 +312,29 @@ namespace Valraria.Data
             // An entity type of 0, the reset value, never overwrites the stored type.
             if (0 < iEntityType)
             {
-                if (MxUtilities.SetVariantLong(temp.Entity_Type, iEntityType, ref bMarkedModified))
+                if (FieldPublicEqual(temp.Entity_Type, iEntityType, ref bMarkedModified))
                 {
                     temp.Entity_Type = EntityType.m_iValue;
                 }
             }
 
             String bSetDescription = Description.m_sValue;
-            if (MxUtilities.SetVariantString(temp.Description, bSetDescription, ref bMarkedModified))
+            if (FieldPublicEqual(temp.Description, bSetDescription, ref bMarkedModified))
             {
                 temp.Description = Description.m_sValue;
             }
-            if (MxUtilities.SetVariantString(temp.DateCol, DateTime.Value, ref bMarkedModified))
+            if (FieldPublicEqual(temp.DateCol, DateTime.Value, ref bMarkedModified))
             {
                 temp.DateCol = DateTime.Value;
             }
             String strCat = Category.m_sValue;
-            if (MxUtilities.SetVariantString(temp.Category, strCat, ref bMarkedModified))
+            if (FieldPublicEqual(temp.Category, strCat, ref bMarkedModified))
             {
                 temp.Category = Category.m_sValue;
             }
             // template type is set in OLE_DOC_TYPE
             String strOwner = TemplateType.m_sValue;
-            if (MxUtilities.SetVariantString(temp.Ole_Doc_Type, strOwner, ref bMarkedModified))
+            if (FieldPublicEqual(temp.Ole_Doc_Type, strOwner, ref bMarkedModified))
             {
                 temp.Ole_Doc_Type = TemplateType.m_sValue;
             }
@@ -346,12 +346,12 @@ namespace Valraria.Data
                 // Owner and ReadAccess keys are converted to ids before storing. FillFromDb
                 // converts them back with FixUserId.
                 String idOwner = User.ConvertToId(Owner.m_sValue);
-                if (MxUtilities.SetVariantLong(temp.Private, 1, ref bMarkedModified))
+                if (FieldPublicEqual(temp.Private, 1, ref bMarkedModified))
                 {
                     temp.Private = 1;
                 }
 
-                if (MxUtilities.SetVariantString(temp.Owner_Id, idOwner, ref bMarkedModified))
+                if (FieldPublicEqual(temp.Owner_Id, idOwner, ref bMarkedModified))
                 {
                     temp.Owner_Id = idOwner;
                 }
@@ -359,18 +359,18 @@ namespace Valraria.Data
                 if (0 != bIdReadOnly.Length)
                 {
                     String idReadOnly = User.ConvertToId(ReadAccess.m_sValue);
-                    if (MxUtilities.SetVariantLong(temp.ReadPriv, 1, ref bMarkedModified))
+                    if (FieldPublicEqual(temp.ReadPriv, 1, ref bMarkedModified))
                     {
                         temp.ReadPriv = 1;
                     }
-                    if (MxUtilities.SetVariantString(temp.ReadOnly_Id, idReadOnly, ref bMarkedModified))
+                    if (FieldPublicEqual(temp.ReadOnly_Id, idReadOnly, ref bMarkedModified))
                     {
                         temp.ReadOnly_Id = idReadOnly;
                     }
                 }
                 else
                 {
-                    if (MxUtilities.SetVariantLong(temp.ReadPriv, 0, ref bMarkedModified))
+                    if (FieldPublicEqual(temp.ReadPriv, 0, ref bMarkedModified))
                     {
                         temp.ReadPriv = 0;
                     }
@@ -378,11 +378,11 @@ namespace Valraria.Data
             }
             else
             {
-                if (MxUtilities.SetVariantLong(temp.Private, 0, ref bMarkedModified))
+                if (FieldPublicEqual(temp.Private, 0, ref bMarkedModified))
                 {
                     temp.Private = 0;
                 }
-                if (MxUtilities.SetVariantLong(temp.ReadPriv, 0, ref bMarkedModified))
+                if (FieldPublicEqual(temp.ReadPriv, 0, ref bMarkedModified))
                 {
                     temp.ReadPriv = 0;
                 }
@@ -654,7 +654,7 @@ namespace Valraria.Data
             // results.
             bMarkedModified = false;
             int lRefSetupIdTmp = RefSetupId.m_iValue;
-            if (MxUtilities.SetVariantLong(temp.Ref_Setup_Id, lRefSetupIdTmp, ref bMarkedModified))
+            if (FieldPublicEqual(temp.Ref_Setup_Id, lRefSetupIdTmp, ref bMarkedModified))
             {
                 temp.Ref_Setup_Id = RefSetupId.m_iValue;
             }
@@ -663,7 +663,7 @@ namespace Valraria.Data
             if (bModify)
             {
                 String strReportId = ReportId.m_sValue;
-                if (MxUtilities.SetVariantString(temp.Report_Id, strReportId, ref bMarkedModified))
+                if (FieldPublicEqual(temp.Report_Id, strReportId, ref bMarkedModified))
                 {
                     temp.Report_Id = ReportId.m_sValue;
                 }

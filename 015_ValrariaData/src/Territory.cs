@@ -227,9 +227,9 @@ namespace Valraria.Data
 
 			this.Name.m_sValue = iTerritory.Name;
 			this.AlternateSortValue.m_sValue = UdfDefinition.GetDefinitionIdFromNumber(iTerritory.SortOrder);
-			this.Creator.m_sValue = User.GetId(iTerritory.Creator_Id);
+			this.Creator.m_sValue = User.GetUserKeyFromId(iTerritory.Creator_Id);
 			this.CreationDate.ValueNoCheck = iTerritory.Create_Date;
-			this.ModifiedBy.m_sValue = User.GetId(iTerritory.Modified_By_Id);
+			this.ModifiedBy.m_sValue = User.GetUserKeyFromId(iTerritory.Modified_By_Id);
             this.LastModifyDate.ValueNoCheck = iTerritory.Last_Modify_Date;
             this.LastApplyDate.ValueNoCheck = iTerritory.LastApplied_Date;
 			
@@ -258,7 +258,7 @@ namespace Valraria.Data
 			if (Name.m_sValue.Length == 0)
 				Name.ValidateRequired();
 
-			// Only Territory_Id, Name and LastApplied_Date are copied back; each setProp call can
+			// Only Territory_Id, Name and LastApplied_Date are copied back; each FieldPublicEqual call can
 			// set changed to true when the values differ.
 			changed = false;
 			if (!creating)
@@ -267,14 +267,14 @@ namespace Valraria.Data
 				// and false tells the caller.
 				if (0 == TerritoryId.m_iValue)
 					return false;
-				if (setProp(iTerritory.Territory_Id, TerritoryId.m_iValue, ref changed))
+				if (FieldPublicEqual(iTerritory.Territory_Id, TerritoryId.m_iValue, ref changed))
 					iTerritory.Territory_Id = TerritoryId.m_iValue;
 			}
 
-			if (setProp(iTerritory.Name, Name.m_sValue, ref changed))
+			if (FieldPublicEqual(iTerritory.Name, Name.m_sValue, ref changed))
 				iTerritory.Name = Name.m_sValue;
 
-            if (setProp(iTerritory.LastApplied_Date, LastApplyDate.Value, ref changed))
+            if (FieldPublicEqual(iTerritory.LastApplied_Date, LastApplyDate.Value, ref changed))
                 iTerritory.LastApplied_Date = LastApplyDate.Value;
 
 			return true;
@@ -356,7 +356,7 @@ namespace Valraria.Data
 					break;
 			}
 			ResourceManager resourceManager = new ResourceManager("TerritoryStatus", this.GetType().Assembly);
-			return GetResourceString(resourceManager, displayValue);
+			return GetStringValue(resourceManager, displayValue);
 		}
 
 		/// <summary>

@@ -651,7 +651,7 @@ namespace Valraria.Data
 							oToBeMngIDCollection.Clear();
 							foreach (string sPerson in (List<string>)managersMap[sTerritoryKey])
 							{
-								oToBeMngIDCollection.Add(User.kt(sPerson));
+								oToBeMngIDCollection.Add(User.GetUserIdFromKey(sPerson));
 							}
 						}
 						catch (System.Exception)
@@ -698,7 +698,7 @@ namespace Valraria.Data
 					// managers in sorted order.
 					if (false == AreCollectionsEqual(oToBeMngIDCollection, oNowMngIDCollection))
 					{
-						m_IAbEntryObj.Assigned_To = User.kt(AbEntry.GetAccountManagerValue((List<string>)managersMap[sTerritoryKey]));
+						m_IAbEntryObj.Assigned_To = User.GetUserIdFromKey(AbEntry.GetAccountManagerValue((List<string>)managersMap[sTerritoryKey]));
 						bDoneOnce = true;
 					}
 
@@ -760,7 +760,7 @@ namespace Valraria.Data
 
 			Note newNote = new Note();
 			newNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
-			newNote.OwnerAddressBookUserId = qm();
+			newNote.OwnerAddressBookUserId = GetLoggedInUserId();
 
 			bool bTerritoryChanged = iToBeTerritoryID != iNowTerritoryID;
 			bool bStatusChanged = iToBeTerritoryStatus != iNowTerritoryStatus;
@@ -1037,7 +1037,7 @@ namespace Valraria.Data
 							{
 								// Manager ids are stored through User.ks here. Writes convert them
 								// back with User.kt.
-								a.m_ManagerList.Add(User.ks(m_ITerritoryManagerObj.Manager_Id));
+								a.m_ManagerList.Add(User.GetUserKeyFromId(m_ITerritoryManagerObj.Manager_Id));
 							} while (true == m_ITerritoryManagerObj.GetNext());
 
 							m_ITerritoryManagerObj.EndSelect();
@@ -1092,10 +1092,10 @@ namespace Valraria.Data
 			);
 
 			string localName = MxAbObject.iu(m_pMaHost, m_sLoginString);
-			string localIP = qm();
+			string localIP = GetLoggedInUserId();
 
 			System.Collections.Specialized.NameValueCollection nvcResource =
-				MxAbObject.ji(localName, localIP);
+				MxAbObject.GetCustomizedSharedStrings(localName, localIP);
 
 			switch (territoryStatusId)
 			{
@@ -1339,7 +1339,7 @@ namespace Valraria.Data
 				{
 					m_ITerritoryManagerObj.Clear();
 					m_ITerritoryManagerObj.Territory_Id = m_ITerritoryObj.Territory_Id;
-					m_ITerritoryManagerObj.Manager_Id = User.kt(sManagerID);
+					m_ITerritoryManagerObj.Manager_Id = User.GetUserIdFromKey(sManagerID);
 					m_ITerritoryManagerObj.Insert();
 				}
 			}
@@ -1387,7 +1387,7 @@ namespace Valraria.Data
 
 					foreach (string sO in pTerritory.m_ManagerList)	// collection of Manager's User ID's
 					{
-						ManagerList.Add(User.kt(sO));
+						ManagerList.Add(User.GetUserIdFromKey(sO));
 					}
 
 					m_ITerritoryManagerObj.Clear();

@@ -83,7 +83,7 @@ namespace Valraria.Data
         /// <param name="sKeyValue">key value for accessed query</param>		
         protected override void DoKeyFilter(string sKeyValue)
         {
-            Territory.SysSetMxObjectKeyFilter(ref maAccessObj, sKeyValue);
+            Territory.LoadKeyFromString(ref maAccessObj, sKeyValue);
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace Valraria.Data
                                     // no filter is added.
                                     pManagerObj = maHost.CreateObject(BridaTix.MaObjectType.maObjTridentEntityManager, loginString) as BridaTix.ITerritoryManager;
                                     pManagerObj.Clear();
-                                    pManagerObj.Manager_Id = Convert.ToInt32(sSearch);
+                                    pManagerObj.Manager_Id = Convert.ToInt32(sSearch).ToString();
                                     if (pManagerObj.Select(0))
                                     {
                                         // Each matching territory id is written inside one

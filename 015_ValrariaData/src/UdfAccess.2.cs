@@ -603,7 +603,7 @@ namespace Valraria.Data
 				mx.Clear();
 				mx.Table_Id = 22;
 				mx.Type_Id = iId;
-				mx.Owner_Id = auv;
+				mx.Owner_Id = m_sUserCode;
 
 				mx.TextCol = grpTitleXml;
 
@@ -674,7 +674,7 @@ namespace Valraria.Data
 		public MxField ReadUdf(UdfDefinition pUdfDefinition, string sParentKey)
 		{
 			int iTypeId = pUdfDefinition.m_iTypeId;
-			IEnumerator enumAssigned = ReadUdfList(sParentKey, iTypeId, false, null).GetEnumerator();
+			IEnumerator enumAssigned = ReadUdfValues(sParentKey, iTypeId, false, null).GetEnumerator();
 
 			while (enumAssigned.MoveNext())
 			{

@@ -1095,15 +1095,15 @@ namespace Valraria.Data
 
                     // The calculator is created on first use and kept in the field for later
                     // calls.
-                    if (aut == null)
+                    if (m_pUdfCalculation == null)
                     {
-                        aut = new Valraria.SharedUtilities.Calculation.UdfCalculation();
+                        m_pUdfCalculation = new Valraria.SharedUtilities.Calculation.UdfCalculation();
                     }
 
                     // Three kinds of use are checked in turn: ordinary formulas, the mandatory
                     // variant and task duration. Any non-empty field list means in use and skips
                     // the rest.
-                    aut.GetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
+                    m_pUdfCalculation.GetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
 
                     if (fields.Length > 0)
                     {
@@ -1111,7 +1111,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        aut.MandatoryGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
+                        m_pUdfCalculation.MandatoryGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
 
                         if (fields.Length > 0)
                         {
@@ -1119,7 +1119,7 @@ namespace Valraria.Data
                         }
                         else
                         {
-                            aut.DurationGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
+                            m_pUdfCalculation.DurationGetNeededFieldsForUDFChange(nUdfTypeId, ptableCalcFlag, out fields, m_sLoginString, m_pMaHost);
                             if (fields.Length > 0)
                             {
                                 bInUse = true;
@@ -1169,7 +1169,7 @@ namespace Valraria.Data
 
             // Each parse error maps to its own exception carrying the formula text; any result not
             // listed here, including success, returns normally.
-            Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError formulaError = new Valraria.SharedUtilities.Calculation.UdfCalculation().ParseFormula(formula, ptableCalcFlag, returnType, m_sLoginString, m_pMaHost, auv);
+            Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError formulaError = (Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError)new Valraria.SharedUtilities.Calculation.UdfCalculation().ParseFormula(formula, ptableCalcFlag, returnType, m_sLoginString, m_pMaHost, m_sUserCode);
             switch (formulaError)
             {
                 case Valraria.SharedUtilities.Calculation.UdfCalculation.UDFFormulaError.UdfFormulaMatchedParentheses:

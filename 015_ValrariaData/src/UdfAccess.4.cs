@@ -160,8 +160,8 @@ namespace Valraria.Data
             // The folder value is compared for exact equality (MakeEQ), so folders that differ
             // only in case or a trailing separator count separately.
             string url = udfSetup.ParentFolder.m_sValue;
-            MxSearchString mxFindStr = MxSearchString.MakeEQ("Url", url);
-            return GetUdfSetups(udfSetupTypeID, mxFindStr, false).Count;
+            string mxFindStr = MxSearchString.MakeEQ("Url", url);
+            return ReadUdfSetupList(udfSetupTypeID, mxFindStr, false).Count;
         }
 
 
@@ -420,7 +420,7 @@ namespace Valraria.Data
             MxKey mxKeyType = mxKeyObj;
             // The default set is looked up by the user name in upper case, so user names that
             // differ only in case share one default set.
-            mxKeyType.Value = "UdfDefault:User " + auv.ToUpper() + ":General";
+            mxKeyType.Value = "UdfDefault:User " + m_sUserCode.ToUpper() + ":General";
             mxKeyType = mxKeyObj;
             mxKeyType.ObjectName = GeneralLib.CONST_UdfDefault;
             defaultUdfList = GetUdfDefinitions(mxKeyObj.ToString(), false, false, true);
@@ -452,7 +452,7 @@ namespace Valraria.Data
             UdfDefinitionList defaultUdfList = null;
             MxKey mxKeyObj = new MxKey();               //default key is for current user
             MxKey mxKeyType = mxKeyObj;
-            mxKeyType.Value = "UdfDefault:User " + auv.ToUpper() + ":Case";
+            mxKeyType.Value = "UdfDefault:User " + m_sUserCode.ToUpper() + ":Case";
             mxKeyType = mxKeyObj;
             mxKeyType.ObjectName = GeneralLib.CONST_UdfDefaultCSCase;
             defaultUdfList = GetUdfDefinitions(mxKeyObj.ToString(), false, false, true);
@@ -481,7 +481,7 @@ namespace Valraria.Data
             UdfDefinitionList defaultOpporUdfList = null;
             MxKey mxKeyObj = new MxKey();               //default key is for current user
             MxKey mxKeyType = mxKeyObj;
-            mxKeyType.Value = "UdfDefault:User " + auv.ToUpper() + ":Opportunity";
+            mxKeyType.Value = "UdfDefault:User " + m_sUserCode.ToUpper() + ":Opportunity";
             mxKeyType = mxKeyObj;
             mxKeyType.ObjectName = GeneralLib.CONST_UdfDefaultOpportunity;
             defaultOpporUdfList = GetUdfDefinitions(mxKeyObj.ToString(), false, false, true);
@@ -906,7 +906,7 @@ namespace Valraria.Data
                     // with a culture-sensitive CompareTo.
                     if (0 != oldFormulaValue.CompareTo(formulaValue))
                     {
-                        udfCalculation.UpdateMandatoryFormula(formulaValue, iDataMachineId, iSequenceNumber, m_sLoginString, (IMaHost)m_pMaHost, auv);
+                        udfCalculation.UpdateMandatoryFormula(formulaValue, iDataMachineId, iSequenceNumber, m_sLoginString, (IMaHost)m_pMaHost, m_sUserCode);
                     }
                 }
                 catch (Exception)
@@ -951,7 +951,7 @@ namespace Valraria.Data
         {
             TableID tableType = Module1.dp(proposedParent);
             UdfCalculation udfCalculation = new UdfCalculation();
-            switch (udfCalculation.ParseMandatoryFormula(formulaValue, tableType, m_sLoginString, (IMaHost)m_pMaHost, auv))
+            switch ((UdfCalculation.ParseError)udfCalculation.ParseMandatoryFormula(formulaValue, tableType, m_sLoginString, (IMaHost)m_pMaHost, m_sUserCode))
             {
                 case UdfCalculation.ParseError.No_Error:
                     break;

@@ -201,7 +201,7 @@ namespace Valraria.Data
 						// Rows arrive sorted by client, contact, sequence and type, so
 						// AddFieldToDictionary can tell from currentRecord when a new record
 						// starts and group fields per record.
-						currentRecord = AddFieldToDictionary(ref results, ref detail, ref tbl, currentRecord);
+						currentRecord = SetKeyValueDataToUDFDictionary(ref results, ref detail, ref tbl, currentRecord);
 					}
 					while (detail.GetNext());
 					detail.EndSelect();
@@ -262,7 +262,7 @@ namespace Valraria.Data
                     string currentRecord = Constants.STR_EMPTY_STRING;
                     do
                     {
-                        currentRecord = AddFieldToDictionary(ref results, ref detail, ref tbl, currentRecord);
+                        currentRecord = SetKeyValueDataToUDFDictionary(ref results, ref detail, ref tbl, currentRecord);
                     }
                     while (detail.GetNext());
                     detail.EndSelect();
@@ -319,7 +319,7 @@ namespace Valraria.Data
                     string currentRecord = Constants.STR_EMPTY_STRING;
                     do
                     {
-                        currentRecord = AddFieldToDictionary(ref results, ref detail, ref tbl, currentRecord);
+                        currentRecord = SetKeyValueDataToUDFDictionary(ref results, ref detail, ref tbl, currentRecord);
                     }
                     while (detail.GetNext());
                     detail.EndSelect();
@@ -376,7 +376,7 @@ namespace Valraria.Data
                     string currentRecord = Constants.STR_EMPTY_STRING;
                     do
                     {
-                        currentRecord = AddFieldToDictionary(ref results, ref detail, ref tbl, currentRecord);
+                        currentRecord = SetKeyValueDataToUDFDictionary(ref results, ref detail, ref tbl, currentRecord);
                     }
                     while (detail.GetNext());
                     detail.EndSelect();
@@ -471,7 +471,7 @@ namespace Valraria.Data
 		{
 			// Each setup in the source folder is copied into the destination folder. A setup whose
 			// type is not one of the listed ones is not copied.
-			System.Collections.IEnumerator enImport = GetSetup(iParentTypeID, MxSearchString.MakeEQ(Constants.MXD_UDF_SETUP_NAME, strSourceFolderKey), false).GetEnumerator();
+			System.Collections.IEnumerator enImport = ReadUdfSetupList(iParentTypeID, MxSearchString.MakeEQ(Constants.MXD_UDF_SETUP_NAME, strSourceFolderKey), false).GetEnumerator();
 			while(enImport.MoveNext())
 			{
 				UdfSetup odef = enImport.Current as UdfSetup;
@@ -518,7 +518,7 @@ namespace Valraria.Data
 						// The source setup is read again with its items, so that its table items
 						// can be inserted under the new setup's key, since item keys are derived
 						// from the key of the setup that holds them.
-						odefTemp = GetSetup(iParentTypeID,MxSearchString.MakeKEY(odef.Key), true)[0] as UdfSetupTable;
+						odefTemp = ReadUdfSetupList(iParentTypeID,MxSearchString.MakeKEY(odef.Key), true)[0] as UdfSetupTable;
 
 						// This is a significant part of the method and warrants some
 						// explanation.  The important thing to note here is that the
@@ -557,7 +557,7 @@ namespace Valraria.Data
 					// Get the original copy items
 					try
 					{
-						odefTemp = GetSetup(iParentTypeID,MxSearchString.MakeKEY(odef.Key), true)[0] as UdfSetupYesNoTable;
+						odefTemp = ReadUdfSetupList(iParentTypeID,MxSearchString.MakeKEY(odef.Key), true)[0] as UdfSetupYesNoTable;
 
 						string strYes = "";
 						string strNo = "";
@@ -713,7 +713,7 @@ namespace Valraria.Data
 					detail.Client_Id = clientNumber;
 					detail.Contact_Number = contactNumber;
 					// always present in priority order..
-					if ( aur )
+					if ( m_bListOldestFirst )
 					{
 						detail.SetMinValue( Constants.MXD_DETAIL_SEQUENCE_NO, Convert.ToString(59899), true );
 					}
@@ -732,10 +732,10 @@ namespace Valraria.Data
 							// Preferably should check priv bit here too so that user does not
 							// receive an exception if certain fields are set readonly...
 							if(	(1 != detail.Priv) || 
-								CheckForSystemOwner( detail.Owner_Id ) || 
+								ComputerAliasAccess( detail.Owner_Id ) || 
 								(1 != detail.ReadPriv) || 
-								CheckForSystemOwner( detail.ReadOnly_Id ) ||
-								ReadOnlyTimeFrame() )
+								ComputerAliasAccess( detail.ReadOnly_Id ) ||
+								AllowAccessPrivateUDF() )
 							{
 								// Type id 60036 is never returned by this read.
 								if(detail.Type_Id != 60036)
@@ -745,7 +745,7 @@ namespace Valraria.Data
 										// If adding one field fails with a read exception, only
 										// that field is skipped and the rest of the record is
 										// still read.
-										AddFieldToDictionary( ref results, ref tbl, detail );
+										SetMxFieldData( ref results, ref tbl, detail );
 									}
 									catch ( MxMaAccessReadException )
 									{
@@ -791,7 +791,7 @@ namespace Valraria.Data
 										foo.Add(item);
 									}
 									//sort it
-									foo.Sort(Option.Comparer);
+									foo.Sort(Option.Compare);
 									//clear the table & insert the sorted list
 									(results[i] as MxTable).m_pItems.Clear();
 									for(int k=0;k<foo.Count;k++) (results[i] as MxTable).m_pItems.Add(foo[k]);
@@ -855,7 +855,7 @@ namespace Valraria.Data
 						MxAbObject contact2 = null;
 						// The time of day is dropped so that every duration in this call is
 						// counted from the same midnight.
-						DateTime tempDate = GetTodayObserved();
+						DateTime tempDate = GetUserLocalTime();
 						DateTime dt = new DateTime(tempDate.Year,tempDate.Month,tempDate.Day);
 						tempDate = dt;
 						// Get the list of 'type_ids' for the duration objects in this contact.
@@ -884,12 +884,12 @@ namespace Valraria.Data
 									{
 										if(tableId == TableID.Contact)
 										{
-											if(aus==null)	aus = new AbEntryAccess(m_pMaHost,m_sLoginString);
+											if(m_pAbEntryAccess==null)	m_pAbEntryAccess = new AbEntryAccess(m_pMaHost,m_sLoginString);
 											ArrayList fieldIds = new ArrayList();
 											fieldIds.Add(60059);
 											// Only field 60059 is requested when the contact is
 											// read.
-											AbEntryList cs = aus.ReadListFull("KEY/"+clientId+Constants.KEY_SEARCH_SUFFIX,fieldIds,0);
+											AbEntryList cs = m_pAbEntryAccess.ReadListFull("KEY/"+clientId+Constants.KEY_SEARCH_SUFFIX,fieldIds,0);
 											if(cs.Count > 0)
 											{
 												contact2 = cs[0];

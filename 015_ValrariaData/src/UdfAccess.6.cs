@@ -80,7 +80,7 @@ namespace Valraria.Data
                     {
                         calc.UpdateFormula(newFormulaText, id1, id2, m_sLoginString,
                             m_pMaHost as BridaTix.IMaHost,
-                            auv);
+                            m_sUserCode);
                         calc.RecalculateFormula(id1, id2, m_sLoginString,
                             m_pMaHost as BridaTix.IMaHost, 0, 0);
                     }
@@ -263,7 +263,7 @@ namespace Valraria.Data
             [MarshalAs(UnmanagedType.U1)] bool up, string key)
         {
             UdfSetup currUdfSetup =
-                InternalGetByIdList(0,
+                ReadUdfSetupList(0,
                 MxSearchString.MakeKEY(key), false)[0];
             string udfSetupFolderPath = currUdfSetup.ParentFolder.m_sValue;
             // An empty parent folder is replaced by MxField.TEXTA, so root-level items are looked
@@ -286,7 +286,7 @@ namespace Valraria.Data
             else if (currUdfSetup.ForCustom)
                 folder_type_id = 7;
             UdfSetupList udfSetupList =
-                InternalGetByIdList(folder_type_id,
+                ReadUdfSetupList(folder_type_id,
                 MxSearchString.MakeEQ(MxField.PARENTFOLDER,
                 udfSetupFolderPath), false);
             SortedList sortedList = new SortedList();
@@ -461,7 +461,7 @@ namespace Valraria.Data
                     {
                         UdfSetupTableItem udfSetup =
                             new UdfSetupTableItem();
-                        udfSetup.LoadFromTable(udfDefTbl);
+                        udfSetup.FillFromTable(udfDefTbl);
                         udfSetupTableItemList.Add(udfSetup);
                     }
                     while (udfDefTbl.GetNext());
@@ -792,7 +792,7 @@ namespace Valraria.Data
             int folder_id)
         {
             UdfSetupList udfSetupList =
-                InternalGetByIdList(folder_type_id,
+                ReadUdfSetupList(folder_type_id,
                 MxSearchString.MakeEQ(MxField.ALTERNATESORT,
                 Convert.ToString(folder_id)), true);
             // The ALTERNATESORT match is expected to return at least one setup. An empty result
@@ -927,7 +927,7 @@ namespace Valraria.Data
         private UdfSetupList InternalGetByIdList(int folder_type_id,
             string search_string)
         {
-            return InternalGetByIdList(folder_type_id,
+            return ReadUdfSetupList(folder_type_id,
                 search_string, false);
         }
 

@@ -36,11 +36,11 @@ namespace Valraria.Data
 		/// 	and their child items.
 		/// </param>
 		/// <returns>UdfSetupList [defined]</returns>
-		private UdfSetupList ReadSetupList(int iTableID, string sSearchString, [MarshalAs(UnmanagedType.U1)] bool bAddYesNoItemsToResult)
+		private UdfSetupList ReadUdfSetupList(int iTableID, string sSearchString, [MarshalAs(UnmanagedType.U1)] bool bAddYesNoItemsToResult)
 		{
 			BridaTix.IUDFDefsTbl lpUDF = null;
 			UdfSetupList returnedList = new UdfSetupList();
-			BridaTix.IUDFDefsTbl lpUDFDefs =  m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_pMaHost) as BridaTix.IUDFDefsTbl;
+			BridaTix.IUDFDefsTbl lpUDFDefs =  m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_sLoginString) as BridaTix.IUDFDefsTbl;
 			
 			lpUDF = lpUDFDefs;
 			lpUDF.Clear();
@@ -49,7 +49,7 @@ namespace Valraria.Data
 			{
 				if ( sSearchString != null && 0 < sSearchString.Trim().Length )
 				{
-					UdfSetupSearchString oSearchString = new UdfSetupSearchString( m_pMaHost, m_pMaHost, sSearchString );
+					UdfSetupSearchString oSearchString = new UdfSetupSearchString( m_pMaHost, m_sLoginString, sSearchString );
 					
 					// search string filtering is handled separately from client type filtering
 					oSearchString.SetFilters( ref lpUDF );
@@ -57,10 +57,10 @@ namespace Valraria.Data
 					if ( -1 == sSearchString.ToUpper().IndexOf( Consts.SearchOptions.All_Restriction_Ignored_Age ) &&
 						-1 == sSearchString.ToUpper().IndexOf( Consts.SearchOptions.All_Restriction_Ignored_Lookup ) )
 					{
-						// Only one code number range is read, depending on aur: 59899 and above,
+						// Only one code number range is read, depending on m_bListOldestFirst: 59899 and above,
 						// or 58849 and below. The age or lookup search options in upper case skip
 						// this limit.
-						if ( aur )
+						if ( m_bListOldestFirst )
 							lpUDF.SetMinValue( Consts.UDF.Code_Number, System.Convert.ToString( 59899 ), true );
 						else
 							lpUDF.SetMaxValue( Consts.UDF.Code_Number, System.Convert.ToString( 58849 ), true );
@@ -71,7 +71,7 @@ namespace Valraria.Data
 				else
 				{
 					// no search string specified
-					if ( aur )
+					if ( m_bListOldestFirst )
 						lpUDF.SetMinValue( Consts.UDF.Code_Number, System.Convert.ToString( 59899 ), true );
 					else lpUDF.SetMaxValue( Consts.UDF.Code_Number, System.Convert.ToString( 58849 ), true );
 				}
@@ -97,9 +97,9 @@ namespace Valraria.Data
 				if (!AllowAccessPrivateUDF())
 				{
 					ArrayList sUserIDs = new ArrayList();
-					sUserIDs.Add( auv );
+					sUserIDs.Add( m_sUserCode );
 					
-					GroupList sGroupList = GetGroupListForLoggedInUser( m_pMaHost );
+					GroupList sGroupList = GetGroupListForLoggedInUser( m_sLoginString );
 					
 					foreach ( Group mxGroup in sGroupList )
 					{
@@ -255,9 +255,9 @@ namespace Valraria.Data
 								if (lpUDF.Type_Id == nItemID)
 								{
 									UdfSetupTableItem item = new UdfSetupTableItem();
-									item.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+									item.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 							
-									if (item.Read(lpUDF))
+									if (item.FillFromTable(lpUDF))
 									{
 										// Add item to the yesno or lookup table
 										if (sYesNoTable.GetType().Equals(typeof(UdfSetupYesNoTable)))
@@ -277,9 +277,9 @@ namespace Valraria.Data
 							{
 								// This is a folder
 								UdfSetupFolder sFolder = new UdfSetupFolder();
-								sFolder.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+								sFolder.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-								if (sFolder.Read(lpUDF))
+								if (sFolder.SetFromUdfDefTable(lpUDF))
 								{
 									returnedList.Add(sFolder);
 								}
@@ -304,9 +304,9 @@ namespace Valraria.Data
 										{
 											// This is a Yes/No defintion
 											UdfSetupYesNoTable sYesNo = new UdfSetupYesNoTable();
-											sYesNo.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sYesNo.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sYesNo.Read(lpUDF))
+											if (sYesNo.SetFromUdfDefTable(lpUDF))
 											{
 												returnedList.Add(sYesNo);
 												//Set yes/no table flag
@@ -321,9 +321,9 @@ namespace Valraria.Data
 										{
 											// This is a Lookup definition
 											UdfSetupTable sTable = new UdfSetupTable();
-											sTable.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sTable.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sTable.Read(lpUDF))
+											if (sTable.SetFromUdfDefTable(lpUDF))
 											{
 												returnedList.Add(sTable);
 												//Set yes/no table flag
@@ -353,9 +353,9 @@ namespace Valraria.Data
 										if (1 == iInFormula)
 										{
 											UdfSetupDateFormula sDate = new UdfSetupDateFormula();
-											sDate.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sDate.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sDate.Read(lpUDF))
+											if (sDate.SetFromUdfDefTable(lpUDF))
 											{
 												InitFormulaDefinition(sDate);
 												returnedList.Add(sDate);
@@ -365,9 +365,9 @@ namespace Valraria.Data
 										{
 											// This is a date
 											UdfSetupDate sDate = new UdfSetupDate();
-											sDate.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sDate.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sDate.Read(lpUDF))
+											if (sDate.SetFromUdfDefTable(lpUDF))
 												returnedList.Add(sDate);
 										}
 
@@ -387,9 +387,9 @@ namespace Valraria.Data
 										if (1 == iInFormula)
 										{
 											UdfSetupNumericFormula sNumeric = new UdfSetupNumericFormula();
-											sNumeric.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sNumeric.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sNumeric.Read(lpUDF))
+											if (sNumeric.SetFromUdfDefTable(lpUDF))
 											{
 												InitFormulaDefinition(sNumeric);
 												returnedList.Add(sNumeric);
@@ -399,9 +399,9 @@ namespace Valraria.Data
 										{
 											// This is a numeric value
 											UdfSetupNumeric sNumeric = new UdfSetupNumeric();
-											sNumeric.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sNumeric.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sNumeric.Read(lpUDF))
+											if (sNumeric.SetFromUdfDefTable(lpUDF))
 												returnedList.Add(sNumeric);
 										}
 
@@ -421,9 +421,9 @@ namespace Valraria.Data
 										if (1 == iInFormula)
 										{
 											UdfSetupAlphanumericFormula sAlpha = new UdfSetupAlphanumericFormula();
-											sAlpha.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sAlpha.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sAlpha.Read(lpUDF))
+											if (sAlpha.SetFromUdfDefTable(lpUDF))
 											{
 												InitFormulaDefinition(sAlpha);
 												returnedList.Add(sAlpha);
@@ -433,9 +433,9 @@ namespace Valraria.Data
 										{
 											// This is an alphanumeric value
 											UdfSetupAlphanumeric sAlpha = new UdfSetupAlphanumeric();
-											sAlpha.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+											sAlpha.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-											if (sAlpha.Read(lpUDF))
+											if (sAlpha.SetFromUdfDefTable(lpUDF))
 												returnedList.Add(sAlpha);
 										}
 
@@ -453,9 +453,9 @@ namespace Valraria.Data
 									{
 										// This is an Age
 										UdfSetupAge sAge = new UdfSetupAge();
-										sAge.Init(m_pMaHost, m_pMaHost, fieldNamesResource);
+										sAge.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-										if (sAge.Read(lpUDF))
+										if (sAge.SetFromUdfDefTable(lpUDF))
 										{
 											InitAgeDefinition(sAge);
 											returnedList.Add(sAge);
@@ -662,7 +662,7 @@ namespace Valraria.Data
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool ComputerAliasAccess(string pUserId)
 		{
-			GroupList pGroupList = GetGroupListForLoggedInUser( m_pMaHost );
+			GroupList pGroupList = GetGroupListForLoggedInUser( m_sLoginString );
 			
 			// Owner ids are compared ordinally. An empty owner id counts as accessible, and a null
 			// id throws.
@@ -672,7 +672,7 @@ namespace Valraria.Data
 			if (pUserId.Equals(Consts.UDF._valraria_dedicated_comp_alias_id, StringComparison.Ordinal))
 				return true;
 
-			if ( auv.Equals( pUserId, StringComparison.Ordinal) )
+			if ( m_sUserCode.Equals( pUserId, StringComparison.Ordinal) )
 				return true;
 			
 			foreach ( Group mxGroup in pGroupList )
@@ -710,7 +710,7 @@ namespace Valraria.Data
 			pAlphaNumericValue = "";
 			pNumericValue = "";
 			pDateValue = "";
-			BridaTix.IDetail lpDetailTbl = m_pMaHost.CreateObject( Consts.DetailTbl_Name, m_pMaHost) as BridaTix.IDetail;
+			BridaTix.IDetail lpDetailTbl = m_pMaHost.CreateObject( Consts.DetailTbl_Name, m_sLoginString) as BridaTix.IDetail;
 				
 			try
 			{    						
@@ -731,17 +731,17 @@ namespace Valraria.Data
 						
 						//Date check box 	
 						if ((iUDFTextMax & 0x3) == 0x3)
-							pDateValue = datetemp.ToString( m_oCultureInfo.DateTimeFormat.MonthDayPattern );
+							pDateValue = datetemp.ToString( m_oObjectCulture.DateTimeFormat.MonthDayPattern );
 						else
-							pDateValue = datetemp.ToString( m_oCultureInfo.DateTimeFormat.ShortDatePattern );
+							pDateValue = datetemp.ToString( m_oObjectCulture.DateTimeFormat.ShortDatePattern );
 					}
 					else if (iUIAttribute == 2)
 					{
 						// This changes the shared culture on the instance: the low byte of
 						// Style_Id becomes the currency decimal digits for every later formatting.
-						m_oCultureInfo.NumberFormat.CurrencyDecimalDigits = iUDFTextMax;
+						m_oObjectCulture.NumberFormat.CurrencyDecimalDigits = iUDFTextMax;
 						double dNumericCol = lpDetailTbl.NumericCol;
-						pNumericValue = dNumericCol.ToString( m_oCultureInfo.NumberFormat ); 
+						pNumericValue = dNumericCol.ToString( m_oObjectCulture.NumberFormat ); 
 					}
 					else if (iUIAttribute == 3)
 					{
@@ -773,7 +773,7 @@ namespace Valraria.Data
 		private ArrayList GetAlphaFormulaData(string sModuleData, int nClientType, int nUDFType)
 		{
 			ArrayList sAlphaFormulaData = new ArrayList();
-			BridaTix.IDetail lpDetailTbl = m_pMaHost.CreateObject( Consts.DetailTbl_Name, m_pMaHost) as BridaTix.IDetail;
+			BridaTix.IDetail lpDetailTbl = m_pMaHost.CreateObject( Consts.DetailTbl_Name, m_sLoginString) as BridaTix.IDetail;
 				
 			try
 			{    						
@@ -850,26 +850,26 @@ namespace Valraria.Data
 					if (pDetailTbl.Type_Id == 60031)//address book.
 					{
 						//uses the same set of defined addressbook order
-						sOption.OwnerAddressBook = AddressBookMaster.GetAddressBook(m_pMaHost, m_pMaHost);
+						sOption.OwnerAddressBook = AddressBookMaster.GetAddressBook(m_pMaHost, m_sLoginString);
 						sOption.OwnerAddressBookUserId = GetLoggedInUserId();
 
 						System.Resources.ResourceManager lpResManager = new System.Resources.ResourceManager( "Valraria.Strings", this.GetType().Assembly );
 					
 						if( pDetailTbl.Code_Id == 60001 )
 						{
-							sOption.m_sDisplayVal = sOption.GetResourceString( lpResManager , "udf_ab_dept_f_type" );
+							sOption.m_sDisplayVal = sOption.getRidOfAccelerator( lpResManager , "udf_ab_dept_f_type" );
 						}
 						else if( pDetailTbl.Code_Id == 60002 )
 						{
-							sOption.m_sDisplayVal = sOption.GetResourceString( lpResManager , "udf_ab_store_f_type" );
+							sOption.m_sDisplayVal = sOption.getRidOfAccelerator( lpResManager , "udf_ab_store_f_type" );
 						}
 						else if( pDetailTbl.Code_Id == 60003 )
 						{
-							sOption.m_sDisplayVal = sOption.GetResourceString( lpResManager , "udf_ab_sales_f_type" );
+							sOption.m_sDisplayVal = sOption.getRidOfAccelerator( lpResManager , "udf_ab_sales_f_type" );
 						}
 						else if( pDetailTbl.Code_Id == 60004 )
 						{
-							sOption.m_sDisplayVal = sOption.GetResourceString( lpResManager , "udf_ab_home_f_type" );
+							sOption.m_sDisplayVal = sOption.getRidOfAccelerator( lpResManager , "udf_ab_home_f_type" );
 						}
 						else
 						{
@@ -1034,7 +1034,7 @@ namespace Valraria.Data
 				return;
 
 			// Delete children objects first
-			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_pMaHost) as BridaTix.IUDFDefsTbl;			
+			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_sLoginString) as BridaTix.IUDFDefsTbl;			
 			
 			lpUDFDefTbl.Clear();
            
@@ -1055,7 +1055,7 @@ namespace Valraria.Data
 			lpUDFDefTbl.Clear();
             
             // Delete values
-			BridaTix.IUDFValuesTbl lpUDFValuesTbl =  m_pMaHost.CreateObject( Consts.UDFValsTbl_Name, m_pMaHost) as BridaTix.IUDFValuesTbl;
+			BridaTix.IUDFValuesTbl lpUDFValuesTbl =  m_pMaHost.CreateObject( Consts.UDFValsTbl_Name, m_sLoginString) as BridaTix.IUDFValuesTbl;
 
 			lpUDFValuesTbl.Clear();
 			lpUDFValuesTbl.Type_Id = lDefinition;
@@ -1083,11 +1083,11 @@ namespace Valraria.Data
                 try
                 {
                     UdfCalculation mUdfCalculator = new UdfCalculation();
-                    mUdfCalculator.DeleteFormula(lData_Machine_ID, lSequence_Number, m_pMaHost, (BridaTix.IMaHost)m_pMaHost);
-                    mUdfCalculator.DeleteMandatoryFormula(lData_Machine_ID, lSequence_Number, m_pMaHost, (BridaTix.IMaHost)m_pMaHost);
+                    mUdfCalculator.DeleteFormula(lData_Machine_ID, lSequence_Number, m_sLoginString, (BridaTix.IMaHost)m_pMaHost);
+                    mUdfCalculator.DeleteMandatoryFormula(lData_Machine_ID, lSequence_Number, m_sLoginString, (BridaTix.IMaHost)m_pMaHost);
 
                     // Delete Formula...
-                    lpFormulaDefTbl = m_pMaHost.CreateObject(Consts.FormulaTbl_Name, m_pMaHost) as BridaTix.IFormulaTbl;
+                    lpFormulaDefTbl = m_pMaHost.CreateObject(Consts.FormulaTbl_Name, m_sLoginString) as BridaTix.IFormulaTbl;
                     lpFormulaDefTbl.Clear();
 
                     lpFormulaDefTbl.Ref_Data_Machine_Id = (int)lData_Machine_ID;
@@ -1166,7 +1166,7 @@ namespace Valraria.Data
 			if (lDefinition == 0)
 				return;
 
-			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_pMaHost) as BridaTix.IUDFDefsTbl;							
+			BridaTix.IUDFDefsTbl lpUDFDefTbl = m_pMaHost.CreateObject( Consts.UDFDefsTbl_Name, m_sLoginString) as BridaTix.IUDFDefsTbl;							
 			
 			lpUDFDefTbl.Clear();
 
@@ -1225,7 +1225,7 @@ namespace Valraria.Data
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool AllowAccessPrivateUDF()
 		{
-			return GetLoggedInUser( m_pMaHost ).Rights.AllowModifyOtherUsersPrivateEntries.Value;
+			return GetLoggedInUser( m_sLoginString ).Rights.AllowModifyOtherUsersPrivateEntries.Value;
 		}
 
 		/// <summary>

@@ -23,8 +23,8 @@ namespace Valraria.Data
 			// Builds and queues one notification email for a saved support case. Every name lookup
 			// that finds nothing leaves its field as an empty string, and the email is still built
 			// from whatever was found.
-			AbEntryAccess abEntryAccess = new AbEntryAccess( m_sLoginString, m_sLoginString);
-			CSCaseAccess caseAccess = new CSCaseAccess( m_sLoginString, m_sLoginString);
+			AbEntryAccess abEntryAccess = new AbEntryAccess( m_pMaHost, m_sLoginString);
+			CSCaseAccess caseAccess = new CSCaseAccess( m_pMaHost, m_sLoginString);
 
 			string accountName = "", specialInstructions = "", requestor = "", teamleader = "";
 
@@ -34,7 +34,7 @@ namespace Valraria.Data
 
 			// The owner address book and owner user id are set on the case record itself before
 			// any lookup or string building below reads from the record.
-			caseRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_sLoginString, m_sLoginString);
+			caseRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_pMaHost, m_sLoginString);
 			caseRecord.OwnerAddressBookUserId = CurrentOwnerAddressBookUserId();
 
 			AbEntryList abEntryList;
@@ -81,7 +81,7 @@ namespace Valraria.Data
 			}
 
 			// Read AssignedTo 
-			UserList ulist = auu.ReadList( "", 0);
+			UserList ulist = m_pUserAccess.ReadList( "", 0);
 			if( caseRecord.AssignedTo.m_sValue.Length > 0)
 			{
 				foreach( User u in ulist)
@@ -153,7 +153,7 @@ namespace Valraria.Data
 				{
 					try
 					{
-						EmailAccess emailAccess = new EmailAccess( m_sLoginString, m_sLoginString);
+						EmailAccess emailAccess = new EmailAccess( m_pMaHost, m_sLoginString);
 						email.From.Value = caseAccess.m_sEmailAddress;
 						email.To.Value = toString;
 						email.Subject.Value = csrSubject;
@@ -180,15 +180,15 @@ namespace Valraria.Data
 		{
 			// This mirrors SendMessageForSupportCase for team opportunities, with the account
 			// looked up by ParentKey and the team leader taken from the team's option list.
-			AbEntryAccess abEntryAccess = new AbEntryAccess( m_sLoginString, m_sLoginString);
-			OpportunityAccess oppAccess = new OpportunityAccess( m_sLoginString, m_sLoginString);
+			AbEntryAccess abEntryAccess = new AbEntryAccess( m_pMaHost, m_sLoginString);
+			OpportunityAccess oppAccess = new OpportunityAccess( m_pMaHost, m_sLoginString);
 
 			string accountName = "", requestor = "", teamName = null, teamLeader = "";
 			string strOppId = oppRecord.OpportunityId.m_sValue;
 
 			ResourceManager resxStrings = new ResourceManager( "MetaValrariaTools.CommonStrings", this.GetType().Assembly);
 
-			oppRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_sLoginString, m_sLoginString);
+			oppRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_pMaHost, m_sLoginString);
 			oppRecord.OwnerAddressBookUserId = CurrentOwnerAddressBookUserId();
 
 			AbEntryList abEntryList;
@@ -261,7 +261,7 @@ namespace Valraria.Data
 				{
 					// This is a fallback for a leader who is not in the team's option list: the
 					// name is resolved through the user access object instead.
-					teamLeader = auu.GetUser( oppRecord.TeamLeader.m_sValue).DisplayName;
+					teamLeader = m_pUserAccess.GetUser( oppRecord.TeamLeader.m_sValue).DisplayName;
 				}
 			}
 
@@ -305,7 +305,7 @@ namespace Valraria.Data
 				{
 					try
 					{
-						EmailAccess emailAccess = new EmailAccess( m_sLoginString, m_sLoginString);
+						EmailAccess emailAccess = new EmailAccess( m_pMaHost, m_sLoginString);
 						email.From.Value = oppAccess.m_sEmailAddress;
 						email.To.Value = toString;
 						email.Subject.Value = studentNotesSubject;
@@ -334,12 +334,12 @@ namespace Valraria.Data
 				return;
 			}
 
-			if( aus == null)
+			if( m_pAbEntryAccess == null)
 			{
-				aus = new AbEntryAccess( m_sLoginString, m_sLoginString);
+				m_pAbEntryAccess = new AbEntryAccess( m_pMaHost, m_sLoginString);
 			}
 
-			aus.SetOwnerAddressBook( sOwnerAddressBook);
+			m_pAbEntryAccess.SetOwnerAddressBook( sOwnerAddressBook);
 
 			avb = sOwnerAddressBook;
 		}

@@ -60,7 +60,7 @@ namespace Valraria.Data
                 m_CachedUdfDefinitions = new Hashtable();
 
                 m_bListOldestFirst = false;
-                m_sUserCode = GetUserCode();
+                m_sUserCode = GetLoggedInUserId();
                 m_sUserCodeForAccess = User.GetUserCodeForOwnerComparisonAndChecking(m_sUserCode);
 
                 m_pUserAccess = new UserAccess(m_pMaHost, m_sLoginString);
@@ -105,7 +105,7 @@ namespace Valraria.Data
         /// <param name="sFieldKey">The key of the (UDF) field to be read. If the specified field does not exist, all the UDF field settings and titles will be read.</param>
         public MxFieldList ReadUdfList(string sParentKey, string sFieldKey)
         {
-            return ReadUdfList(sParentKey, sFieldKey, false, null);
+            return ReadUdfValues(sParentKey, sFieldKey, false, null);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace Valraria.Data
         /// <param name="sParentKey">A valid parent key for the desired UDF field settings.</param>
         public MxFieldList ReadUdfList(string sParentKey)
         {
-            return ReadUdfList(sParentKey, "", false, null);
+            return ReadUdfValues(sParentKey, "", false, null);
         }
         #endregion
 
@@ -344,9 +344,9 @@ namespace Valraria.Data
                         {
                             // Ignore private fields the user may not read
                             if ((1 == iPrivacy)
-                                && (!IsSharedOwnerForAccess(sOwner))
+                                && (!ComputerAliasAccess(sOwner))
                                 && (1 == pDetailDefs.ReadPriv)
-                                && (!IsSharedOwnerForAccess(pDetailDefs.ReadOnly_Id))
+                                && (!ComputerAliasAccess(pDetailDefs.ReadOnly_Id))
                                 && (!IsSystemUser())
                                 )
                                 continue;
@@ -354,11 +354,11 @@ namespace Valraria.Data
                             if (0 != iStyleId)
                             {
                                 var pUdfDefinition = new UdfDefinition();
-                                pUdfDefinition.SetFromIDetailDef(pDetailDefs, pLocalUserInfo);
+                                pUdfDefinition.SetValuesUdfDef(pDetailDefs, pLocalUserInfo);
 
                                 // Non-shared private fields can be read by other users but cannot
                                 // be changed by them.
-                                if (0 != iPrivacy && !IsSharedOwnerForAccess(sOwner) && !IsSystemUser())
+                                if (0 != iPrivacy && !ComputerAliasAccess(sOwner) && !IsSystemUser())
                                 {
                                     pUdfDefinition.m_bModifiable = false;
                                 }
@@ -376,9 +376,9 @@ namespace Valraria.Data
                                 if (!(pLastUdfField != null && pLastUdfField.m_iTypeId == iTypeId))
                                 {
                                     pLastUdfField = new UdfDefinition();
-                                    pLastUdfField.SetFromIDetailDef(pDetailDefs, pLocalUserInfo);
+                                    pLastUdfField.SetValuesUdfDef(pDetailDefs, pLocalUserInfo);
 
-                                    if (0 != iPrivacy && !IsSharedOwnerForAccess(sOwner) && !IsSystemUser())
+                                    if (0 != iPrivacy && !ComputerAliasAccess(sOwner) && !IsSystemUser())
                                     {
                                         pLastUdfField.m_bModifiable = false;
                                     }
@@ -428,25 +428,25 @@ namespace Valraria.Data
                                     if (iTypeId == 60031)
                                     {
                                         pOption.OwnerAddressBook = AddressBookMaster.GetInternalInstance(m_pMaHost, m_sLoginString);
-                                        pOption.OwnerAddressBookUserId = GetUserCode();
+                                        pOption.OwnerAddressBookUserId = GetLoggedInUserId();
 
                                         ResourceManager resourceManager = new ResourceManager("Dbl.Data.Strings", this.GetType().Assembly);
 
                                         if (pDetailDefs.Code_Id == 60001)
                                         {
-                                            pOption.m_sDisplayVal = pOption.GetString(resourceManager, sxM_STR_R_BUYING_STATUS);
+                                            pOption.m_sDisplayVal = pOption.getRidOfAccelerator(resourceManager, sxM_STR_R_BUYING_STATUS);
                                         }
                                         else if (pDetailDefs.Code_Id == 60002)
                                         {
-                                            pOption.m_sDisplayVal = pOption.GetString(resourceManager, sxM_STR_INFLUENCE);
+                                            pOption.m_sDisplayVal = pOption.getRidOfAccelerator(resourceManager, sxM_STR_INFLUENCE);
                                         }
                                         else if (pDetailDefs.Code_Id == 60003)
                                         {
-                                            pOption.m_sDisplayVal = pOption.GetString(resourceManager, sxM_STR_R_PREF_COMMUNICATION);
+                                            pOption.m_sDisplayVal = pOption.getRidOfAccelerator(resourceManager, sxM_STR_R_PREF_COMMUNICATION);
                                         }
                                         else if (pDetailDefs.Code_Id == 60004)
                                         {
-                                            pOption.m_sDisplayVal = pOption.GetString(resourceManager, sxM_STR_R_TITLE);
+                                            pOption.m_sDisplayVal = pOption.getRidOfAccelerator(resourceManager, sxM_STR_R_TITLE);
                                         }                                        
                                     }
 
@@ -512,7 +512,7 @@ namespace Valraria.Data
                                         // Each level is padded to 60 characters with underscores,
                                         // so that headings of different lengths still sort by
                                         // level.
-                                        string sWeightedDescription = UdfDefinition.GetListOrderPrefix(pAbCalc.m_iMySortOrder) + sSortedDescription.PadRight(60, '_');
+                                        string sWeightedDescription = UdfDefinition.getAlternateSortValue(pAbCalc.m_iMySortOrder) + sSortedDescription.PadRight(60, '_');
 
                                         // The loop walks up through the parents and prepends each
                                         // one's name and weighted sort. It stops early at a parent
@@ -520,7 +520,7 @@ namespace Valraria.Data
                                         // text has not been folded in here.
                                         while (pParentCalc != null)
                                         {
-                                            sWeightedDescription = UdfDefinition.GetListOrderPrefix(pParentCalc.m_iMySortOrder) + pParentCalc.m_sMyDescription.PadRight(60, '_') + sWeightedDescription;
+                                            sWeightedDescription = UdfDefinition.getAlternateSortValue(pParentCalc.m_iMySortOrder) + pParentCalc.m_sMyDescription.PadRight(60, '_') + sWeightedDescription;
                                             sFolder = pParentCalc.m_sMyDescription + sxM_LIST_SEP + sFolder;
                                             if (pParentCalc.m_bFoldersSet)
                                                 break;
@@ -670,7 +670,7 @@ namespace Valraria.Data
             if (pIDetailDefs.Select(1))
             {
                 pUdfDefinition = new UdfDefinition();
-                pUdfDefinition.SetFromIDetailDef(pIDetailDefs, null);
+                pUdfDefinition.SetValuesUdfDef(pIDetailDefs, null);
 
                 pIDetailDefs.EndSelect();
             }
@@ -760,7 +760,7 @@ namespace Valraria.Data
                     if (pIDetailDefs.Select(1))
                     {
                         UdfDefinition udfDef = new UdfDefinition();
-                        udfDef.SetFromIDetailDef(pIDetailDefs, pUserInfo);
+                        udfDef.SetValuesUdfDef(pIDetailDefs, pUserInfo);
                         sKey = udfDef.Key;
 
                         pIDetailDefs.EndSelect();
@@ -961,8 +961,8 @@ namespace Valraria.Data
                             // The same privacy rule as in ReadUdfDefinitionList decides which
                             // definitions are kept. UDF columns the user may not read stay
                             // unloaded and are left out of the result.
-                            if (1 != pIDetailDefs.Priv || IsSharedOwnerForAccess(pIDetailDefs.Owner_Id) || 1 != pIDetailDefs.ReadPriv
-                                || IsSharedOwnerForAccess(pIDetailDefs.ReadOnly_Id) || IsSystemUser())
+                            if (1 != pIDetailDefs.Priv || ComputerAliasAccess(pIDetailDefs.Owner_Id) || 1 != pIDetailDefs.ReadPriv
+                                || ComputerAliasAccess(pIDetailDefs.ReadOnly_Id) || IsSystemUser())
                             {
                                 // Find matching field to assign attributes to
                                 uint iDataMachineId = (uint)pIDetailDefs.Data_Machine_Id;
@@ -974,7 +974,7 @@ namespace Valraria.Data
                                     {
                                         pKeyFieldDef.SetAttributesFromStudioApi(pIDetailDefs, Convert.ToString(pIFavoritesData.Display_Sequence), pLocalUserInfo);
 
-                                        pKeyFieldDef.m_bModifiable = (0 != pIDetailDefs.Priv && !IsSharedOwnerForAccess(pIDetailDefs.Owner_Id) && !IsSystemUser()) ? false : true;
+                                        pKeyFieldDef.m_bModifiable = (0 != pIDetailDefs.Priv && !ComputerAliasAccess(pIDetailDefs.Owner_Id) && !IsSystemUser()) ? false : true;
                                         pKeyFieldDef.bUdfLoaded = true;
                                     }
                                 }
@@ -1106,6 +1106,158 @@ namespace Valraria.Data
             }
 
             return KeyFieldsList;
+        }
+        #endregion
+        #region Members the pieces call whose declarations are not in the tree
+        // Constants whose values are not in the tree: each holds its own name.
+        internal const string IT_MASK_ADDRESSBOOK = "IT_MASK_ADDRESSBOOK";
+        internal const string IT_MASK_CONTACT = "IT_MASK_CONTACT";
+        internal const string IT_MASK_OPPORTUNITY_NO_QUOTES = "IT_MASK_OPPORTUNITY_NO_QUOTES";
+        internal const string IT_MASK_PROBLEM = "IT_MASK_PROBLEM";
+        internal const string IT_MASK_SERVICEITEM = "IT_MASK_SERVICEITEM";
+        internal const string IT_MASK_SERVICE = "IT_MASK_SERVICE";
+        internal const string IT_MASK_SEARCH = "IT_MASK_SEARCH";
+        internal const string IT_MASK_SCHEDULE = "IT_MASK_SCHEDULE";
+        internal const string IT_MASK_SALESGROUP = "IT_MASK_SALESGROUP";
+        internal const string IT_MASK_LEADLIST = "IT_MASK_LEADLIST";
+        internal const string IT_MASK_SALES_TEAM = "IT_MASK_SALES_TEAM";
+        internal const string IT_MASK_COMPETITOR = "IT_MASK_COMPETITOR";
+        internal const string IT_SORT_DELIMITER = "IT_SORT_DELIMITER";
+        internal const string sAllTypes = "sAllTypes";
+        internal const string sxM_IT_SO_GROUP_HEADING_NAME = "sxM_IT_SO_GROUP_HEADING_NAME";
+        internal const string sxM_STR_R_BUYING_STATUS = "sxM_STR_R_BUYING_STATUS";
+        internal const string sxM_STR_INFLUENCE = "sxM_STR_INFLUENCE";
+        internal const string sxM_STR_R_PREF_COMMUNICATION = "sxM_STR_R_PREF_COMMUNICATION";
+        internal const string sxM_STR_R_TITLE = "sxM_STR_R_TITLE";
+        internal const string sxM_LIST_SEP = "sxM_LIST_SEP";
+        internal const string sxM_ALTERNATE_KEY_DELIMITER = "sxM_ALTERNATE_KEY_DELIMITER";
+        // The config setting id of the key field definitions (its value is not in the tree either).
+        internal const int SYS_CNFG_KEYFIELD_DEFINITION_TYPE_ID = 1;
+
+        // Logging of udf changes to a note: on or off, the text logged last, the changes logged
+        // since InitModule, the module InitModule was given.
+        private bool aux;
+        private string auy = "";
+        private SortedList ava = new SortedList();
+        private string auz;
+        // The owner address book OpenEntryAccess set on m_pAbEntryAccess last.
+        private string avb;
+        // Takes the sort delimiter out of option titles, as it is taken out of field names.
+        private static readonly Regex avd = new Regex(Regex.Escape(IT_SORT_DELIMITER));
+
+        // The system user ("MASTER") sees and changes every definition, private ones included.
+        private bool IsSystemUser()
+        {
+            return string.Compare(m_sUserCode.Trim(), "MASTER", StringComparison.OrdinalIgnoreCase) == 0;
+        }
+
+        /// <summary>
+        /// Reads the definitions of a parent's kind with their values: a definition without a value
+        /// gets an empty field when bEvenEmpty is set and is left out otherwise.
+        /// </summary>
+        public UdfDefinitionList ReadUdfDefinitionAndUdfList(string sParentKey, bool bEvenEmpty, bool bForLeads, bool bIncludeItems)
+        {
+            UdfDefinitionList pDefinitions = ReadUdfDefinitionList(sParentKey, bForLeads, bIncludeItems, null);
+            MxFieldList pValues = ReadUdfValues(sParentKey, -1, true, pDefinitions);
+            UdfDefinitionList pResult = new UdfDefinitionList();
+
+            foreach (UdfDefinition pDefinition in pDefinitions)
+            {
+                MxField pValue = null;
+                foreach (MxField pField in pValues)
+                {
+                    if (pField != null && pField.m_iOptionListId == pDefinition.m_iTypeId)
+                    {
+                        pValue = pField;
+                        break;
+                    }
+                }
+
+                if (pValue != null)
+                    pDefinition.SetField(pValue);
+                else if (bEvenEmpty)
+                    pDefinition.NewEmptyField(true);
+                else
+                    continue;
+
+                pResult.Add(pDefinition);
+            }
+            return pResult;
+        }
+
+        // One setup of a module, by its type id; types from 59899 up are the oldest-first range.
+        private UdfSetup ReadUdfSetup(int iTableId, int iTypeId)
+        {
+            bool bListOldestFirst = m_bListOldestFirst;
+            UdfSetupList pList;
+            try
+            {
+                m_bListOldestFirst = (59899 <= iTypeId);
+                pList = ReadUdfSetupList(iTableId, MxSearchString.MakeKEY(UdfSetup.ToUdfSetupKey(iTypeId)), true);
+            }
+            finally
+            {
+                m_bListOldestFirst = bListOldestFirst;
+            }
+
+            foreach (UdfSetup pSetup in pList)
+            {
+                if (pSetup.TypeId.m_iValue == iTypeId)
+                    return pSetup;
+            }
+            throw new MxFindObjectException(UdfSetup.ToUdfSetupKey(iTypeId));
+        }
+
+        // Whether another setup of the module in the folder carries the name (case ignored).
+        private bool NameAlreadyTakenInFolder(int iTableId, string folderKey, string name, string ignoreKey)
+        {
+            foreach (UdfSetup pSetup in ReadUdfSetupList(iTableId, "", false))
+            {
+                if (pSetup.ParentFolder.m_sValue == folderKey
+                    && string.Compare(pSetup.Name.m_sValue, name, StringComparison.OrdinalIgnoreCase) == 0
+                    && pSetup.m_key.ToString() != ignoreKey)
+                    return true;
+            }
+            return false;
+        }
+
+        // The folder path of a key, root first, from the folders read; notes an inactive folder.
+        private string AppendParentPathRecursively(UdfSetupList folderList, string key, ref bool anyParentInactive)
+        {
+            foreach (UdfSetup pFolder in folderList)
+            {
+                if (pFolder.m_key.ToString() != key)
+                    continue;
+
+                if (pFolder.Inactive.Value)
+                    anyParentInactive = true;
+
+                string sParent = pFolder.ParentFolder.m_sValue;
+                if (sParent.Length == 0 || sParent == key)
+                    return pFolder.Name.m_sValue;
+                return AppendParentPathRecursively(folderList, sParent, ref anyParentInactive) + sxM_LIST_SEP + pFolder.Name.m_sValue;
+            }
+            return "";
+        }
+
+        // Keeps a changed udf value for the note, when logging is on.
+        private void LogNote(string sParentKey, string sFieldName, string sOldValue, string sNewValue, int iTypeId, int iStyleId)
+        {
+            if (!aux)
+                return;
+
+            string sLine = sFieldName + ": " + sOldValue + " -> " + sNewValue;
+            ava[ava.Count] = sLine;
+            auy = (auy.Length == 0) ? sLine : auy + Environment.NewLine + sLine;
+        }
+
+        // The note text of the changes logged; the log starts again afterwards.
+        private string LogUDFNote(int iNoteType, bool bUnifiedNoteLogging)
+        {
+            string sNote = auy;
+            if (!bUnifiedNoteLogging)
+                auy = "";
+            return sNote;
         }
         #endregion
     }

@@ -3,6 +3,8 @@ using System.Runtime.InteropServices;
 using System.Collections.Specialized;
 using BridaTix;
 using Valraria.SharedUtilities;
+// The style bits compare as plain integers.
+using MxBool = System.Int32;
 
 namespace Valraria.Data
 {
@@ -1026,5 +1028,23 @@ namespace Valraria.Data
         }
 
         #endregion
+
+        // The setup lists a definition belongs to, numbered as UdfAccess reads them.
+        internal enum SpecialTypeId
+        {
+            EntryGeneral = 1,
+            EntryOpportunity = 2,
+            EntryCSCase = 3,
+            EntryCampaign = 4,
+            EntryUser = 5,
+            EntryCustomer = 7
+        }
+
+        // Table_Id of a definition row and of its option rows.
+        internal enum SpecialTableId
+        {
+            TableMaMain = 1,
+            TableMaTableOption = 2
+        }
     } // End of class UdfDefinition
 }

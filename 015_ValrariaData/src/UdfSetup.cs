@@ -71,10 +71,10 @@ namespace Valraria.Data
       this.TypeId.m_iValue = recordset.Type_Id;
       this.ClientType.m_iValue = recordset.Client_Type;
       this.Name.m_sValue = recordset.Description;
-      this.AlternateSortValue.m_sValue = UdfDefinition.mk(recordset.CustomSort);
+      this.AlternateSortValue.m_sValue = UdfDefinition.getAlternateSortValue(recordset.CustomSort);
       this.CreationDate.ValueNoCheck = recordset.Create_Date;
-      this.Creator.m_sValue = User.ks(recordset.Creator_Id);
-      this.RequestedBy.m_sValue = User.ks(recordset.Requestor_Id);
+      this.Creator.m_sValue = User.GetUserKeyFromId(recordset.Creator_Id);
+      this.RequestedBy.m_sValue = User.GetUserKeyFromId(recordset.Requestor_Id);
       this.MandatoryMaster.m_iValue = recordset.Mandatory;
       this.InactiveMaster.m_iValue = recordset.Inactive;
       uint machineId = (uint)recordset.Data_Machine_Id;
@@ -112,14 +112,14 @@ namespace Valraria.Data
       }
       else
       {
-        this.Owner.m_sValue = User.ks(recordset.Owner_Id);
+        this.Owner.m_sValue = User.GetUserKeyFromId(recordset.Owner_Id);
         if (recordset.ReadPriv == 0)
         {
           this.ReadAccess.m_sValue = "";
         }
         else
         {
-          this.ReadAccess.m_sValue = User.ks(recordset.ReadOnly_Id);
+          this.ReadAccess.m_sValue = User.GetUserKeyFromId(recordset.ReadOnly_Id);
         }
       }
       int clientType = recordset.Client_Type;
@@ -140,7 +140,7 @@ namespace Valraria.Data
       // An empty name is passed to hj on the field before anything is written.
       if (0 == this.Name.m_sValue.Length)
       {
-        this.Name.hj();
+        this.Name.checkMandatory();
       }
       // dirty starts false and is set by each jp or jq comparison passed by ref, so after the save
       // it tells whether any column was changed.
@@ -171,10 +171,10 @@ namespace Valraria.Data
         recordset.Create_Date = this.CreationDate.Value;
       }
       string sRequestedBy = this.RequestedBy.m_sValue;
-      if (FieldPublicEqual(recordset.Requestor_Id, User.kt(sRequestedBy), ref dirty))
+      if (FieldPublicEqual(recordset.Requestor_Id, User.GetUserIdFromKey(sRequestedBy), ref dirty))
       {
         string sRequestedBy1 = this.RequestedBy.m_sValue;
-        recordset.Requestor_Id = User.kt(sRequestedBy1);
+        recordset.Requestor_Id = User.GetUserIdFromKey(sRequestedBy1);
       }
       if (FieldPublicEqual(recordset.Mandatory, this.MandatoryMaster.m_iValue, ref dirty))
       {
@@ -229,7 +229,7 @@ namespace Valraria.Data
       }
       else
       {
-        string ownerId = User.kt(this.Owner.m_sValue);
+        string ownerId = User.GetUserIdFromKey(this.Owner.m_sValue);
         if (FieldPublicEqual(recordset.Private, 1, ref dirty))
         {
           recordset.Private = 1;
@@ -249,7 +249,7 @@ namespace Valraria.Data
         }
         else
         {
-          string readOnlyId = User.kt(this.ReadAccess.m_sValue);
+          string readOnlyId = User.GetUserIdFromKey(this.ReadAccess.m_sValue);
           if (FieldPublicEqual(recordset.ReadPriv, 1, ref dirty))
           {
             recordset.ReadPriv = 1;
@@ -580,6 +580,18 @@ namespace Valraria.Data
     #endregion
 
     #region Overrides
+    // Reads a definition row; a kind of setup that keeps more columns reads those too.
+    internal virtual bool SetFromUdfDefTable(BridaTix.IUDFDefsTbl udfDefsTable)
+    {
+      return LoadBase(udfDefsTable);
+    }
+
+    // Writes a definition row; a kind of setup that keeps more columns writes those too.
+    internal virtual bool SaveToUdfDefTable(BridaTix.IUDFDefsTbl udfDefsTable, bool createNew, ref bool modified)
+    {
+      return SaveBase(udfDefsTable, createNew, ref modified);
+    }
+
     [return: MarshalAs(UnmanagedType.U1)]
     internal virtual bool LoadAdditional(BridaTix.IUDFDefsTbl recordset)
     {

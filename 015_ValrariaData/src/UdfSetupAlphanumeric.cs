@@ -141,7 +141,7 @@ namespace Valraria.Data
             // above.
             this.MaximumCharacters.m_iValue = 29;//guarantee default setting when resetting.
         }
-        internal override bool Load(IUDFDefsTbl udfDefRow)
+        internal override bool SetFromUdfDefTable(IUDFDefsTbl udfDefRow)
         {
             bool rc = LoadBase(udfDefRow);
 
@@ -170,7 +170,7 @@ namespace Valraria.Data
         /// 33536 encrypted, 41728 both. For example, an encrypted field of length 50 saves as
         /// 33586.
         /// </summary>
-        internal override bool Save(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
+        internal override bool SaveToUdfDefTable(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
         {
             bool rc = SaveBase(udfDefRow, bSaving, ref bChanged);
 
@@ -186,7 +186,7 @@ namespace Valraria.Data
                 {//plain field
                     // Each branch writes only on a difference and returns at once, so exactly one
                     // code is stored.
-                    if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 768, ref bChanged))
+                    if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 768, ref bChanged))
                     {
                         udfDefRow.Style_Id = MaximumCharacters.m_iValue + 768;
                     }
@@ -194,7 +194,7 @@ namespace Valraria.Data
                 }
 
                 //url style
-                if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 8960, ref bChanged))
+                if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 8960, ref bChanged))
                 {
                     udfDefRow.Style_Id = MaximumCharacters.m_iValue + 8960;
                 }
@@ -204,7 +204,7 @@ namespace Valraria.Data
             //encrypted
             if (iUrlStyle == 0)
             {
-                if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 33536, ref bChanged))
+                if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 33536, ref bChanged))
                 {
                     udfDefRow.Style_Id = MaximumCharacters.m_iValue + 33536;
                 }
@@ -212,7 +212,7 @@ namespace Valraria.Data
             }
 
             //encrypted url style
-            if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 41728, ref bChanged))
+            if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 41728, ref bChanged))
             {
                 udfDefRow.Style_Id = MaximumCharacters.m_iValue + 41728;
             }

@@ -149,7 +149,7 @@ namespace Valraria.Data
             // The default length is 29, whatever the block above left behind.
             this.MaximumCharacters.m_iValue = 29;//guarantee default setting when resetting.
         }
-        internal override bool Load(IUDFDefsTbl udfDefRow)
+        internal override bool SetFromUdfDefTable(IUDFDefsTbl udfDefRow)
         {
             bool rc = LoadBase(udfDefRow);
 
@@ -177,7 +177,7 @@ namespace Valraria.Data
         /// The bases are 17152 plain, 25344 URL, 49920 encrypted and 58112 both, each plus the
         /// length. For example, a URL field of length 100 saves as 25444.
         /// </summary>
-        internal override bool Save(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
+        internal override bool SaveToUdfDefTable(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
         {
             bool rc = SaveBase(udfDefRow, bSaving, ref bChanged);
 
@@ -191,7 +191,7 @@ namespace Valraria.Data
             {
                 if (iUrlStyle == 0)
                 {//plain field
-                    if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 17152, ref bChanged))
+                    if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 17152, ref bChanged))
                     {
                         udfDefRow.Style_Id = MaximumCharacters.m_iValue + 17152;
                     }
@@ -199,7 +199,7 @@ namespace Valraria.Data
                 }
 
                 //url style
-                if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 25344, ref bChanged))
+                if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 25344, ref bChanged))
                 {
                     udfDefRow.Style_Id = MaximumCharacters.m_iValue + 25344;
 
@@ -210,7 +210,7 @@ namespace Valraria.Data
             //encrypted
             if (iUrlStyle == 0)
             {
-                if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 49920, ref bChanged))
+                if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 49920, ref bChanged))
                 {
                     udfDefRow.Style_Id = MaximumCharacters.m_iValue + 49920;
                 }
@@ -218,7 +218,7 @@ namespace Valraria.Data
             }
             
             //encrypted url style
-            if (SetValueIfNotEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 58112, ref bChanged))
+            if (FieldPublicEqual(udfDefRow.Style_Id, this.MaximumCharacters.m_iValue + 58112, ref bChanged))
             {
                 udfDefRow.Style_Id = MaximumCharacters.m_iValue + 58112;
             }

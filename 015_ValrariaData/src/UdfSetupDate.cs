@@ -208,11 +208,11 @@ namespace Valraria.Data
 				AnnuallyRecurringEventWithYear.Value = true;
 			// The column is written only when the value differs, and HasChanged reports the change
 			// through modified.
-			if (HasChanged(udfDefsTable.Style_Id, StyleIdMaster.m_iValue, ref modified))
+			if (FieldPublicEqual(udfDefsTable.Style_Id, StyleIdMaster.m_iValue, ref modified))
 				udfDefsTable.Style_Id = StyleIdMaster.m_iValue;
 
 
-			if (HasChanged(udfDefsTable.Hotlist, IncludeInHotlistMaster.m_iValue, ref modified))
+			if (FieldPublicEqual(udfDefsTable.Hotlist, IncludeInHotlistMaster.m_iValue, ref modified))
 				udfDefsTable.Hotlist = IncludeInHotlistMaster.m_iValue;
 
 			return fOk;

@@ -224,12 +224,12 @@ namespace Valraria.Data
 			// load would produce.
 			if (!AnnuallyRecurringEvent.Value)
 				AnnuallyRecurringEventWithYear.Value = true;
-			if (HasChanged(udfDefsTable.Style_Id, StyleIdMaster.m_iValue, ref modified))
+			if (FieldPublicEqual(udfDefsTable.Style_Id, StyleIdMaster.m_iValue, ref modified))
 				udfDefsTable.Style_Id = StyleIdMaster.m_iValue;
 
 			// The column is written only when the value differs, and HasChanged reports the change
 			// through modified.
-			if (HasChanged(udfDefsTable.Hotlist, IncludeInHotlistMaster.m_iValue, ref modified))
+			if (FieldPublicEqual(udfDefsTable.Hotlist, IncludeInHotlistMaster.m_iValue, ref modified))
 				udfDefsTable.Hotlist = IncludeInHotlistMaster.m_iValue;
 
 			return fOk;

@@ -80,17 +80,17 @@ namespace Valraria.Data
         {
             ResetBase();
         }
-        internal override bool Load(IUDFDefsTbl udfDefRow)
+        internal override bool SetFromUdfDefTable(IUDFDefsTbl udfDefRow)
         {
             bool rc = LoadBase(udfDefRow);
             return rc;
         }
-        internal override bool Save(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
+        internal override bool SaveToUdfDefTable(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
         {
             bool rc = SaveBase(udfDefRow, bSaving, ref bChanged);
 
             //setup "style."  ok if no properties have been assigned since these are pure "folder" UDFs
-            if (SetValueIfNotEqual(udfDefRow.Style_Id, 1024, ref bChanged))
+            if (FieldPublicEqual(udfDefRow.Style_Id, 1024, ref bChanged))
             {
                 udfDefRow.Style_Id = 1024;
             }

@@ -111,7 +111,7 @@ namespace Valraria.Data
             }
             this.DisplayCurrencySymbol.ValueNoCheck = false;
         }
-        internal override bool Load(IUDFDefsTbl udfDefRow)
+        internal override bool SetFromUdfDefTable(IUDFDefsTbl udfDefRow)
         {
             bool rc = LoadBase(udfDefRow);
 
@@ -134,7 +134,7 @@ namespace Valraria.Data
         /// <summary>
         /// For example, 2 decimals with a currency sign saves as 8706, and without one as 514.
         /// </summary>
-        internal override bool Save(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
+        internal override bool SaveToUdfDefTable(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
         {
             bool rc = SaveBase(udfDefRow, bSaving, ref bChanged);
 
@@ -145,7 +145,7 @@ namespace Valraria.Data
             if (iCurrencySymbolMaster == 0)
             {//no currency symbol
                 // The style is written only when it changed, so bChanged reflects real edits.
-                if (SetValueIfNotEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 512, ref bChanged))
+                if (FieldPublicEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 512, ref bChanged))
                 {
                     udfDefRow.Style_Id = DecimalPlaces.m_iValue + 512;
                 }
@@ -153,7 +153,7 @@ namespace Valraria.Data
             }
 
             //only one option is left
-            if (SetValueIfNotEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 8704, ref bChanged))
+            if (FieldPublicEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 8704, ref bChanged))
             {
                 udfDefRow.Style_Id = DecimalPlaces.m_iValue + 8704;
             }

@@ -131,7 +131,7 @@ namespace Valraria.Data
             }
             this.DisplayCurrencySymbol.ValueNoCheck = false;
         }
-        internal override bool Load(IUDFDefsTbl udfDefRow)
+        internal override bool SetFromUdfDefTable(IUDFDefsTbl udfDefRow)
         {
             bool rc = LoadBase(udfDefRow);
 
@@ -154,7 +154,7 @@ namespace Valraria.Data
         /// <summary>
         /// For example, 4 decimals with a currency sign saves as 25092, and without one as 16900.
         /// </summary>
-        internal override bool Save(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
+        internal override bool SaveToUdfDefTable(IUDFDefsTbl udfDefRow, bool bSaving, ref bool bChanged)
         {
             bool rc = SaveBase(udfDefRow, bSaving, ref bChanged);
 
@@ -162,7 +162,7 @@ namespace Valraria.Data
 
             if (iCurrencySymbolMaster == 0)
             {//no currency symbol
-                if (SetValueIfNotEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 16896, ref bChanged))
+                if (FieldPublicEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 16896, ref bChanged))
                 {
                     udfDefRow.Style_Id = DecimalPlaces.m_iValue + 16896;
                 }
@@ -170,7 +170,7 @@ namespace Valraria.Data
             }
 
             //only on additional option
-            if (SetValueIfNotEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 25088, ref bChanged))
+            if (FieldPublicEqual(udfDefRow.Style_Id, this.DecimalPlaces.m_iValue + 25088, ref bChanged))
             {
                 udfDefRow.Style_Id = DecimalPlaces.m_iValue + 25088;
             }

@@ -155,7 +155,7 @@ namespace Valraria.Data
 
 			// The column is written only when the value differs, and HasChanged reports the change
 			// through modified.
-			if (HasChanged(udfDefsTable.Style_Id, StyleIdMaster.m_iValue, ref modified))
+			if (FieldPublicEqual(udfDefsTable.Style_Id, StyleIdMaster.m_iValue, ref modified))
 				udfDefsTable.Style_Id = StyleIdMaster.m_iValue;
 
 			return fOk;

@@ -403,7 +403,7 @@ namespace Valraria.Data
 
 			// The stored custom sort goes through UdfDefinition.BuildSort rather than being
 			// copied, so the value held here may differ in form from the column.
-			AlternateSortValue.m_sValue = UdfDefinition.BuildSort(pUDFDefsTbl.CustomSort);
+			AlternateSortValue.m_sValue = UdfDefinition.getAlternateSortValue(pUDFDefsTbl.CustomSort);
 			CreationDate.ValueNoCheck = pUDFDefsTbl.Create_Date;
 			// The table stores global user keys, while the fields hold local ids; FillToTable
 			// converts them back with GetGlobalKeyFromLocalIdValue.
@@ -484,17 +484,17 @@ namespace Valraria.Data
 			// Each column is written only when HasStringChanged or HasIntegerChanged reports a
 			// difference, and those calls also raise madeChanges, so unchanged rows can be
 			// skipped.
-			if (HasStringChanged(pUDFDefsTbl.Description, Name.m_sValue, ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Description, Name.m_sValue, ref madeChanges))
 			{
 				pUDFDefsTbl.Description = Name.m_sValue;
 			}
 
-			if (HasStringChanged(pUDFDefsTbl.Create_Date, CreationDate.Value, ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Create_Date, CreationDate.Value, ref madeChanges))
 			{
 				pUDFDefsTbl.Create_Date = CreationDate.Value;
 			}
 
-			if (HasStringChanged(pUDFDefsTbl.Requestor_Id, User.GetGlobalKeyFromLocalIdValue(RequestedBy.m_sValue), ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Requestor_Id, User.GetGlobalKeyFromLocalIdValue(RequestedBy.m_sValue), ref madeChanges))
 			{
 				pUDFDefsTbl.Requestor_Id = User.GetGlobalKeyFromLocalIdValue(RequestedBy.m_sValue);
 			}
@@ -541,7 +541,7 @@ namespace Valraria.Data
 					pUDFDefsTbl.Private = 1;
 				}
 
-				if (HasStringChanged(pUDFDefsTbl.Owner_Id, sOwnerKey, ref madeChanges))
+				if (FieldPublicEqual(pUDFDefsTbl.Owner_Id, sOwnerKey, ref madeChanges))
 				{
 					pUDFDefsTbl.Owner_Id = sOwnerKey;
 				}
@@ -566,7 +566,7 @@ namespace Valraria.Data
 						pUDFDefsTbl.ReadPriv = 1;
 					}
 
-					if (HasStringChanged(pUDFDefsTbl.ReadOnly_Id, sReadKey, ref madeChanges))
+					if (FieldPublicEqual(pUDFDefsTbl.ReadOnly_Id, sReadKey, ref madeChanges))
 					{
 						pUDFDefsTbl.ReadOnly_Id = sReadKey;
 					}

@@ -120,7 +120,7 @@ namespace Valraria.Data
 
 			// The fixed value 3 is compared against the column, so a row that already holds 3 does
 			// not mark the setup modified.
-			if (HasChanged(udfDefsTable.Style_Id, 3, ref modified))
+			if (FieldPublicEqual(udfDefsTable.Style_Id, 3, ref modified))
 				udfDefsTable.Style_Id = 3;
 
 			return fOk;

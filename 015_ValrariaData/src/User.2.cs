@@ -11,12 +11,13 @@ namespace Valraria.Data
     /// </summary>
     public partial class User : AppMember
     {
+#if false // older copy of User.Load(IUsers); User.cs holds the fuller one
         //---------------------------------------------------------------------
         //  User.Load
         //---------------------------------------------------------------------
         internal bool Load(IUsers maUsers)
         {
-            // UserId must be set before SetupKeyFromMember runs at the end of this method.
+            // UserId must be set before UpdateKey runs at the end of this method.
             UserId.m_sValue				= maUsers.User_Id;
             Rights.Load(maUsers);
             Logging.Load(maUsers);
@@ -28,6 +29,7 @@ namespace Valraria.Data
             SetupKeyFromMember();
             return true;
         }
+#endif
 
 
 		//---------------------------------------------------------------------------
@@ -47,7 +49,7 @@ namespace Valraria.Data
                 return false;
             }
 
-			if (ValueChanged(maUserDetails.User_Id, UserId.m_sValue, ref bDataSaveRequired)) 
+			if (FieldPublicEqual(maUserDetails.User_Id, UserId.m_sValue, ref bDataSaveRequired)) 
             {
 				maUserDetails.User_Id = UserId.m_sValue;
 			}
@@ -57,12 +59,12 @@ namespace Valraria.Data
 			// through the IUsers overload.
 			Details.Save (maUserDetails, ref bDataSaveRequired);
 
-			if (ValueChanged(maUserDetails.Display_Name, AlternateDisplayName.m_sValue, ref bDataSaveRequired))
+			if (FieldPublicEqual(maUserDetails.Display_Name, AlternateDisplayName.m_sValue, ref bDataSaveRequired))
 			{
 				maUserDetails.Display_Name = AlternateDisplayName.m_sValue;
 			}
 
-			if (ValueChanged(maUserDetails.User_ReadAccess, Rights.ReadAccess.m_iValue, ref bDataSaveRequired))
+			if (FieldPublicEqual(maUserDetails.User_ReadAccess, Rights.ReadAccess.m_iValue, ref bDataSaveRequired))
 			{
 				maUserDetails.User_ReadAccess = Rights.ReadAccess.m_iValue;
 			}
@@ -78,7 +80,7 @@ namespace Valraria.Data
 		internal virtual bool Save (IUsers maUsers, bool bAddingNew, ref bool bDataSaveRequired)
 		{
             // The flag is reset here, so it only reports changes found during this call. Each
-            // ValueChanged and sub-object Save below may set it to true.
+            // FieldPublicEqual and sub-object Save below may set it to true.
             bDataSaveRequired = false;
             // A user with an empty id is never written. The caller gets false and the flag stays
             // false.
@@ -121,7 +123,7 @@ namespace Valraria.Data
 
 			// The id is compared and written before the sub-objects save, so the record carries
 			// the user's id when they write their own fields.
-			if (ValueChanged(maUsers.User_Id, UserId.m_sValue, ref bDataSaveRequired)) 
+			if (FieldPublicEqual(maUsers.User_Id, UserId.m_sValue, ref bDataSaveRequired)) 
             {
 				maUsers.User_Id = UserId.m_sValue;
 			}
@@ -145,7 +147,7 @@ namespace Valraria.Data
         /// otherwise. The value is shifted down by one before comparing, so f_iValue 3 matches a
         /// setting of 2. f_iSetting8 is not part of the comparison.
         /// </summary>
-        private static bool ContainsKey(int f_iValue, int f_iSetting1
+        private static bool havePreferences(int f_iValue, int f_iSetting1
                                             , int f_iSetting2
                                             , int f_iSetting3
                                             , int f_iSetting4
@@ -212,7 +214,7 @@ namespace Valraria.Data
         /// The key always takes its value from UserId, so it must be rebuilt whenever UserId
         /// changes. Load and ResetKey both do this as their last step.
         /// </summary>
-        internal void SetupKeyFromMember ()
+        internal void UpdateKey ()
         {
             m_key.ObjectName = KEY_OBJECT_NAME_USER;
             m_key.Value = UserId.ToString();
@@ -284,7 +286,7 @@ namespace Valraria.Data
 
             // The stored key is rebuilt from the new UserId rather than kept as the string that
             // was passed in.
-            SetupKeyFromMember ();
+            UpdateKey ();
         }
 
 
@@ -408,6 +410,63 @@ namespace Valraria.Data
         }
 
 
+        // Key object names and ids; a user key and a group key carry MxKey's tags, so that
+        // User.GetDisplayName tells them apart.
+        internal const string KEY_OBJECT_NAME_USER = MxKey.USER_TAG;
+        internal const string KEY_OBJECT_NAME_GROUP = MxKey.GROUP_TAG;
+        internal const string KEY_OBJECT_NAME_MEMBER = "KEY_OBJECT_NAME_MEMBER";
+        internal const string USER_ID_ALL = "USER_ID_ALL";
+        internal const string GROUP_ID_PREFIX = "GROUP_ID_PREFIX";
+
+        /// <summary>The working days the calendar shows: day index (Sunday 0) plus one, as
+        /// havePreferences takes it.</summary>
+        internal enum preferences : ushort
+        {
+            SHOWSUNDAY = 1,
+            SHOWMONDAY = 2,
+            SHOWTUESDAY = 3,
+            SHOWWEDNESDAY = 4,
+            SHOWTHURSDAY = 5,
+            SHOWFRIDAY = 6,
+            SHOWSATURDAY = 7,
+        }
+
+        /// <summary>A column layout as the users record stores it (null becomes empty).</summary>
+        internal static string ToComString(string layout)
+        {
+            return layout ?? "";
+        }
+
+        /// <summary>A stored column layout of the given grid kind, as the grid reads it.</summary>
+        internal static string ku(string storedLayout, int gridKind)
+        {
+            return storedLayout ?? "";
+        }
+
+        /// <summary>A calendar user list in the ISO-8859-1 form the users record stores.</summary>
+        internal static string EncodeToIso(string text)
+        {
+            var iso = System.Text.Encoding.GetEncoding(28591);
+            return iso.GetString(iso.GetBytes(text));
+        }
+
+        /// <summary>A stored calendar or hotlist user list, as the calendar settings show it.</summary>
+        internal static string TranslateHotlistSymbol(string stored)
+        {
+            return stored;
+        }
+
+        private void ReleaseMembers()
+        {
+            if (Details != null) Details.Dispose();
+            if (Rights != null) Rights.Dispose();
+            if (Logging != null) Logging.Dispose();
+            if (Calendar != null) Calendar.Dispose();
+            if (Pegboard != null) Pegboard.Dispose();
+            if (Email != null) Email.Dispose();
+            if (DefaultColumnSetups != null) DefaultColumnSetups.Dispose();
+        }
+
         /// <summary>Releases the members of this user.</summary>
         protected override void Dispose(bool disposing)
         {
@@ -477,7 +536,7 @@ namespace Valraria.Data
 
 
             /// <summary>Populates the field list array, or clears the fields already created.</summary>
-            internal void Populate()
+            internal void Reset()
             {
                 string sFieldLabel = "";
 

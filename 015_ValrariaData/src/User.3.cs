@@ -9,125 +9,125 @@ namespace Valraria.Data
         {
             /// <summary>
             /// Copies each detail field into the backend user record, one field at a time.
-            /// SetMaValue gets the record's current value, the new value and the shared
-            /// updateRequired flag. The record's property is assigned only when SetMaValue returns
+            /// FieldPublicEqual gets the record's current value, the new value and the shared
+            /// updateRequired flag. The record's property is assigned only when FieldPublicEqual returns
             /// true, so unchanged fields are not written back to the COM object. Callers must set
-            /// updateRequired before the call. This method passes it on to every SetMaValue call
+            /// updateRequired before the call. This method passes it on to every FieldPublicEqual call
             /// and never resets it, so it builds up across all fields.
             /// </summary>
             public void Save(IUserDetails maUserDetail, ref bool updateRequired)
             {
                 // The backend's User_Name holds the last name, not a login or display name.
-                if (SetMaValue(maUserDetail.User_Name, this.LastName.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Name, this.LastName.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Name = this.LastName.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_MrMs, this.MrMs.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_MrMs, this.MrMs.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_MrMs = this.MrMs.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_FirstName, this.FirstName.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_FirstName, this.FirstName.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_FirstName = this.FirstName.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Init, this.Initial.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Init, this.Initial.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Init = this.Initial.m_sValue;
                 }
                 // Position is stored in the backend's User_Title field. Salutation has its own
                 // field just below.
-                if (SetMaValue(maUserDetail.User_Title, this.Position.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Title, this.Position.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Title = this.Position.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Salutation, this.Salutation.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Salutation, this.Salutation.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Salutation = this.Salutation.m_sValue;
                 }
-                // The full name in ReportTo is turned into a user name before the comparison.
-                // SetMaValue therefore checks it against the form the backend stores. The same
+                // The manager key in ReportTo is turned into the id before the comparison.
+                // FieldPublicEqual therefore checks it against the form the backend stores. The same
                 // conversion is repeated for the assignment, so both calls must keep using the
                 // same conversion.
-                if (SetMaValue(maUserDetail.Reports_To, User.UserNameFromFullName(this.ReportTo.m_sValue), ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.Reports_To, User.GetUserIdFromUserKey(this.ReportTo.m_sValue), ref updateRequired))
                 {
-                    maUserDetail.Reports_To = User.UserNameFromFullName(this.ReportTo.m_sValue);
+                    maUserDetail.Reports_To = User.GetUserIdFromUserKey(this.ReportTo.m_sValue);
                 }
                 // Company is stored in the backend's User_Firm field.
-                if (SetMaValue(maUserDetail.User_Firm, this.Company.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Firm, this.Company.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Firm = this.Company.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.Department, this.Department.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.Department, this.Department.m_sValue, ref updateRequired))
                 {
                     maUserDetail.Department = this.Department.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.Division, this.Division.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.Division, this.Division.m_sValue, ref updateRequired))
                 {
                     maUserDetail.Division = this.Division.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Address_Line1, this.AddressLine1.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Address_Line1, this.AddressLine1.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Address_Line1 = this.AddressLine1.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Address_Line2, this.AddressLine2.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Address_Line2, this.AddressLine2.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Address_Line2 = this.AddressLine2.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_City, this.City.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_City, this.City.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_City = this.City.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_State_Province, this.StateProvince.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_State_Province, this.StateProvince.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_State_Province = this.StateProvince.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Zip_Code, this.ZipCode.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Zip_Code, this.ZipCode.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Zip_Code = this.ZipCode.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Country, this.Country.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Country, this.Country.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Country = this.Country.m_sValue;
                 }
                 // The four phone numbers and their extensions are copied as separate pairs. A
                 // number and its extension can each be updated on its own.
-                if (SetMaValue(maUserDetail.User_Phone_1, this.Phone1.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_1, this.Phone1.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_1 = this.Phone1.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_1_Extension, this.Phone1Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_1_Extension, this.Phone1Extension.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_1_Extension = this.Phone1Extension.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_2, this.Phone2.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_2, this.Phone2.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_2 = this.Phone2.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_2_Extension, this.Phone2Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_2_Extension, this.Phone2Extension.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_2_Extension = this.Phone2Extension.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_3, this.Phone3.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_3, this.Phone3.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_3 = this.Phone3.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_3_Extension, this.Phone3Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_3_Extension, this.Phone3Extension.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_3_Extension = this.Phone3Extension.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_4, this.Phone4.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_4, this.Phone4.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_4 = this.Phone4.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Phone_4_Extension, this.Phone4Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Phone_4_Extension, this.Phone4Extension.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Phone_4_Extension = this.Phone4Extension.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_Email_Address, this.EmailAddress.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_Email_Address, this.EmailAddress.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_Email_Address = this.EmailAddress.m_sValue;
                 }
-                if (SetMaValue(maUserDetail.User_WebSite, this.WebSite.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(maUserDetail.User_WebSite, this.WebSite.m_sValue, ref updateRequired))
                 {
                     maUserDetail.User_WebSite = this.WebSite.m_sValue;
                 }
@@ -138,107 +138,107 @@ namespace Valraria.Data
             /// one field fewer: Reports_To is not written here. A field added to Save is not
             /// reflected in the cache unless it is also added here.
             /// </summary>
-            internal void SaveToCache(IUsers MaUserCache, ref bool updateRequired)
+            internal void Save(IUsers MaUserCache, ref bool updateRequired)
             {
                 // The change check and the optional assignment work the same way as in Save.
                 // updateRequired is shared across all fields.
-                if (SetMaValue(MaUserCache.User_Name, this.LastName.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Name, this.LastName.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Name = this.LastName.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_MrMs, this.MrMs.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_MrMs, this.MrMs.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_MrMs = this.MrMs.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_FirstName, this.FirstName.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_FirstName, this.FirstName.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_FirstName = this.FirstName.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Init, this.Initial.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Init, this.Initial.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Init = this.Initial.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Title, this.Position.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Title, this.Position.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Title = this.Position.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Salutation, this.Salutation.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Salutation, this.Salutation.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Salutation = this.Salutation.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Firm, this.Company.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Firm, this.Company.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Firm = this.Company.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.Department, this.Department.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.Department, this.Department.m_sValue, ref updateRequired))
                 {
                     MaUserCache.Department = this.Department.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.Division, this.Division.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.Division, this.Division.m_sValue, ref updateRequired))
                 {
                     MaUserCache.Division = this.Division.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Address_Line1, this.AddressLine1.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Address_Line1, this.AddressLine1.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Address_Line1 = this.AddressLine1.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Address_Line2, this.AddressLine2.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Address_Line2, this.AddressLine2.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Address_Line2 = this.AddressLine2.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_City, this.City.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_City, this.City.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_City = this.City.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_State_Province, this.StateProvince.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_State_Province, this.StateProvince.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_State_Province = this.StateProvince.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Zip_Code, this.ZipCode.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Zip_Code, this.ZipCode.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Zip_Code = this.ZipCode.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Country, this.Country.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Country, this.Country.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Country = this.Country.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_1, this.Phone1.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_1, this.Phone1.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_1 = this.Phone1.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_1_Extension, this.Phone1Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_1_Extension, this.Phone1Extension.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_1_Extension = this.Phone1Extension.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_2, this.Phone2.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_2, this.Phone2.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_2 = this.Phone2.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_2_Extension, this.Phone2Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_2_Extension, this.Phone2Extension.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_2_Extension = this.Phone2Extension.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_3, this.Phone3.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_3, this.Phone3.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_3 = this.Phone3.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_3_Extension, this.Phone3Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_3_Extension, this.Phone3Extension.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_3_Extension = this.Phone3Extension.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_4, this.Phone4.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_4, this.Phone4.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_4 = this.Phone4.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Phone_4_Extension, this.Phone4Extension.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Phone_4_Extension, this.Phone4Extension.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Phone_4_Extension = this.Phone4Extension.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_Email_Address, this.EmailAddress.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_Email_Address, this.EmailAddress.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_Email_Address = this.EmailAddress.m_sValue;
                 }
-                if (SetMaValue(MaUserCache.User_WebSite, this.WebSite.m_sValue, ref updateRequired))
+                if (FieldPublicEqual(MaUserCache.User_WebSite, this.WebSite.m_sValue, ref updateRequired))
                 {
                     MaUserCache.User_WebSite = this.WebSite.m_sValue;
                 }

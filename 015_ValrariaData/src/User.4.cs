@@ -12,7 +12,7 @@ namespace Valraria.Data
             /// null; otherwise its master is zeroed. The defaults are then applied. Calling this
             /// again adds no duplicate FieldList entries.
             /// </summary>
-            internal void lb()
+            internal void Reset()
             {
                 //===== Appointment rights =====
                 if (ApptRights == null)

@@ -19,7 +19,7 @@ namespace Valraria.Data
 			/// all of them, so no value survives from an earlier load. Two fields are adjusted
 			/// after copying: the export right and the custom-field maximum.
 			/// </summary>
-			internal void lc(BridaTix.IUsers r)
+			internal void Load(BridaTix.IUsers r)
 			{
 				ApptRights.m_iValue = r.Appt_Rights;
 				RightsClient.m_iValue = r.Rights_Client;
@@ -96,7 +96,7 @@ namespace Valraria.Data
 			/// matters only where a field depends on another's result, as Disabled does with the
 			/// line above.
 			/// </summary>
-			internal void ld(BridaTix.IUsers r, ref bool f)
+			internal void Save(BridaTix.IUsers r, ref bool f)
 			{
 				// This runs before the Disabled comparison further down. The value compared and
 				// possibly written is therefore the result of this OR, not the value copied in by

@@ -92,15 +92,14 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// The right code is assigned before Initialize and the four rights after it.
-            /// Initialize may rely on the code, and setting the rights first would let Initialize
-            /// overwrite them.
+            /// The right code is assigned before updateKeyFromRight, which builds the key from it,
+            /// and the four rights after it.
             /// </summary>
             private static SecurityPermissions CreatePermissions(int rightCode, bool read, bool insert, bool modify, bool delete)
             {
                 SecurityPermissions permissions = new SecurityPermissions();
                 permissions.m_RightCode = rightCode;
-                permissions.Initialize();
+                permissions.updateKeyFromRight();
                 permissions.Read = ToRightValue(read);
                 permissions.Insert = ToRightValue(insert);
                 permissions.Modify = ToRightValue(modify);
@@ -109,37 +108,37 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// Same order as for permissions: code, then Initialize, then the access flag.
+            /// Same order as for permissions: code, then updateKeyFromRight, then the access flag.
             /// </summary>
             private static SecurityPrivilege CreatePrivilege(int rightCode, bool access)
             {
                 SecurityPrivilege privilege = new SecurityPrivilege();
                 privilege.m_RightCode = rightCode;
-                privilege.Initialize();
+                privilege.updateKeyFromRight();
                 privilege.Access = ToRightValue(access);
                 return privilege;
             }
 
             /// <summary>
-            /// Same code, Initialize, access order as privileges, for a role entry.
+            /// Same code, updateKeyFromRight, access order as privileges, for a role entry.
             /// </summary>
             private static SecurityRole CreateRole(int rightCode, bool access)
             {
                 SecurityRole role = new SecurityRole();
                 role.m_RightCode = rightCode;
-                role.Initialize();
+                role.updateKeyFromRight();
                 role.Access = ToRightValue(access);
                 return role;
             }
 
             /// <summary>
-            /// Same code, Initialize, access order as privileges, for a printing output.
+            /// Same code, updateKeyFromRight, access order as privileges, for a printing output.
             /// </summary>
             private static SecurityPrinting CreatePrinting(int rightCode, bool access)
             {
                 SecurityPrinting printing = new SecurityPrinting();
                 printing.m_RightCode = rightCode;
-                printing.Initialize();
+                printing.updateKeyFromRight();
                 printing.Access = ToRightValue(access);
                 return printing;
             }

@@ -59,7 +59,7 @@ namespace Valraria.Data
             public MxString AddressFormat;
 
             /// <summary>
-            /// All fields stay null until SetDefaults runs. SetValues must not be called before
+            /// All fields stay null until Reset runs. Load must not be called before
             /// that.
             /// </summary>
             public CalendarClass()
@@ -73,11 +73,11 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// SetDefaults creates each field and adds it to FieldList on the first call. On later
+            /// Reset creates each field and adds it to FieldList on the first call. On later
             /// calls it only resets values, so FieldList never gains a second copy of a field
             /// however often this runs.
             /// </summary>
-            internal void SetDefaults()
+            internal void Reset()
             {
                 // A field that already exists is reset instead of replaced. Other code may hold
                 // the existing instance, and replacing it would also leave the old one in
@@ -247,7 +247,7 @@ namespace Valraria.Data
                 else
                 { this.IgnoreConflictChecking.m_iValue = 0; } //cleanup in case empty
                 // DateFormat is the master for UseShortDateFormat. It is reset here and then
-                // overwritten whole by Date_Format in SetValues.
+                // overwritten whole by Date_Format in Load.
                 if (null == this.DateFormat) { this.DateFormat = new MxBitMaster(0); } else { this.DateFormat.m_iValue = 0; }
                 if (null == this.UseShortDateFormat)
                 {
@@ -277,7 +277,7 @@ namespace Valraria.Data
                 if (null == this.IncludeAbsInEmailReminders)
                 {
                     // The 2 here differs from the 1 passed to every other MxBoolean in this class,
-                    // and it must match how AppEmail_Flag is stored, which SetValues copies whole
+                    // and it must match how AppEmail_Flag is stored, which Load copies whole
                     // into this master.
                     if (populateFieldLabels) { this.IncludeAbsInEmailReminders = new MxBoolean(Properties.Resources.IDI_org_IncludeABsInEmailReminders, Properties.Resources.IDS_org_IncludeABsInEmailReminders, ref this.IncABsInEmailRemindersMaster, 2, false, true); this.FieldList.Add(this.IncludeAbsInEmailReminders); }
                     else { this.IncludeAbsInEmailReminders = new MxBoolean(Properties.Resources.IDI_org_IncludeABsInEmailReminders, "", ref this.IncABsInEmailRemindersMaster, 2, false, true); this.FieldList.Add(this.IncludeAbsInEmailReminders); }
@@ -357,7 +357,7 @@ namespace Valraria.Data
                 // it 0. The explicit default sits next to the other defaults.
                 this.StartOfWeekDay.m_iValue = 0;
                 // The default working days come from the same havePreferences routine that
-                // SetValues uses, with fixed arguments in place of a user record. The defaults
+                // Load uses, with fixed arguments in place of a user record. The defaults
                 // therefore follow that routine's rules rather than a literal per day.
                 this.WorkSundayMaster.m_iValue = User.havePreferences((ushort)preferences.SHOWSUNDAY, 0, 6, -1, -1, -1, -1, -1, 1) ? 1 : 0;
                 this.WorkMondayMaster.m_iValue = User.havePreferences((ushort)preferences.SHOWMONDAY, 0, 6, -1, -1, -1, -1, -1, 1) ? 1 : 0;
@@ -371,7 +371,7 @@ namespace Valraria.Data
                 // they keep the 0 from the reset above, and that 0 lies within the 0–5 range.
                 this.DefaultAlarmOn.m_iValue = 1;
                 this.DefaultAlarmLeadValue.m_iValue = 10;
-                // This 30 matches the fallback SetValues uses when the stored interval is 0.
+                // This 30 matches the fallback Load uses when the stored interval is 0.
                 this.IntervalMinutes.m_iValue = 30;
                 // The master is set to 1, so ShowNonWorkDays, which reads it, starts true.
                 this.ShowNonWorkDaysMaster.m_iValue = 1;
@@ -390,10 +390,10 @@ namespace Valraria.Data
                 this.HotlistUserBusy.m_iOptionListId = Convert.ToInt32(OptionListID.OPTIONLIST_CALENDARHOTLISTACCESS);
             }
             /// <summary>
-            /// SetDefaults must have run first. Every field is dereferenced here without a null
+            /// Reset must have run first. Every field is dereferenced here without a null
             /// check, and the constructor leaves them all null.
             /// </summary>
-            internal void SetValues(BridaTix.IUsers mAUser)
+            internal void Load(BridaTix.IUsers mAUser)
             {
                 int v;
                 string s1;
@@ -473,7 +473,7 @@ namespace Valraria.Data
                     this.HotlistUserBusy.m_sValue = 0 == (string.Compare(s1, Properties.Resources.DEFAULTLOGINID)) ? Properties.Resources.DEFAULTLOGINID : Properties.Resources.HOTLISTSELECTUSERSEARCHPLACEHOLDER;
                 }
 
-                // A stored interval of 0 is replaced by 30, the same value SetDefaults uses. Any
+                // A stored interval of 0 is replaced by 30, the same value Reset uses. Any
                 // other value, including one above the field's 0–999999 range, is copied as is.
                 this.IntervalMinutes.m_iValue = 0 == mAUser.Default_Cal_Interval ? 30 : mAUser.Default_Cal_Interval;
                 // The values from here on are written straight to m_iValue with no clamping to the
@@ -487,7 +487,7 @@ namespace Valraria.Data
                 // so UseShortDateFormat reflects this stored value.
                 this.DateFormat.m_iValue = mAUser.Date_Format;
                 // This stores the raw Show_Non_Work_Days value in the master. It overwrites the
-                // default of 1 set by SetDefaults.
+                // default of 1 set by Reset.
                 this.ShowNonWorkDaysMaster.m_iValue = mAUser.Show_Non_Work_Days;
                 this.FirstWeekOfYear.m_iValue = mAUser.Calendar_FirstWeek;
                 // The whole AppEmail_Flag word is stored in the master. IncludeAbsInEmailReminders

@@ -12,48 +12,48 @@ namespace Valraria.Data {
         public partial class DefaultColumnSetupsClass : MxAbObject {
             /// <summary>
             /// Each grid is tested and copied on its own, so one rejected layout never blocks the
-            /// later ones. bFailed is passed by ref through every TestGrid call, so after the
+            /// later ones. bFailed is passed by ref through every FieldPublicEqual call, so after the
             /// method it reflects all nine checks together, not only the last one.
             /// </summary>
-            internal void CopyToUser(IUsers user, ref bool bFailed) {
+            internal void Save(IUsers user, ref bool bFailed) {
                 // The layout string is converted twice, once for the check and once for the
                 // assignment. Both calls must use the same source field, or the value stored could
                 // differ from the value tested.
-                if (TestGrid(user.Client_Col_Code, User.ToComString(AddressBookGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.Client_Col_Code, User.ToComString(AddressBookGrid.m_sValue), ref bFailed)) {
                     user.Client_Col_Code = User.ToComString(AddressBookGrid.m_sValue);
                 }
 
-                if (TestGrid(user.OMS_Column_Code, User.ToComString(OpportunityGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.OMS_Column_Code, User.ToComString(OpportunityGrid.m_sValue), ref bFailed)) {
                     user.OMS_Column_Code = User.ToComString(OpportunityGrid.m_sValue);
                 }
 
-                if (TestGrid(user.Opp_Following_Column_Code, User.ToComString(OpportunityFollowingGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.Opp_Following_Column_Code, User.ToComString(OpportunityFollowingGrid.m_sValue), ref bFailed)) {
                     user.Opp_Following_Column_Code = User.ToComString(OpportunityFollowingGrid.m_sValue);
                 }
 
-                if (TestGrid(user.CS_Column_Code, User.ToComString(CustomerServiceGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.CS_Column_Code, User.ToComString(CustomerServiceGrid.m_sValue), ref bFailed)) {
                     user.CS_Column_Code = User.ToComString(CustomerServiceGrid.m_sValue);
                 }
 
-                if (TestGrid(user.CS_Following_Column_Code, User.ToComString(CustomerServiceFollowingGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.CS_Following_Column_Code, User.ToComString(CustomerServiceFollowingGrid.m_sValue), ref bFailed)) {
                     user.CS_Following_Column_Code = User.ToComString(CustomerServiceFollowingGrid.m_sValue);
                 }
 
-                if (TestGrid(user.Campaign_Clients_Code, User.ToComString(CampaignGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.Campaign_Clients_Code, User.ToComString(CampaignGrid.m_sValue), ref bFailed)) {
                     user.Campaign_Clients_Code = User.ToComString(CampaignGrid.m_sValue);
                 }
 
-                if (TestGrid(user.Campaign_Roles_Code, User.ToComString(CampaignRolesGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.Campaign_Roles_Code, User.ToComString(CampaignRolesGrid.m_sValue), ref bFailed)) {
                     user.Campaign_Roles_Code = User.ToComString(CampaignRolesGrid.m_sValue);
                 }
 
-                if (TestGrid(user.Related_Entries_Code, User.ToComString(RelatedEntriesGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.Related_Entries_Code, User.ToComString(RelatedEntriesGrid.m_sValue), ref bFailed)) {
                     user.Related_Entries_Code = User.ToComString(RelatedEntriesGrid.m_sValue);
                 }
 
                 // Contact_Col_Code is filled from ContactFollowingGrid. This pairing differs from
                 // the naming of the other grids, so keep it as is when reordering or adding grids.
-                if (TestGrid(user.Contact_Col_Code, User.ToComString(ContactFollowingGrid.m_sValue), ref bFailed)) {
+                if (FieldPublicEqual(user.Contact_Col_Code, User.ToComString(ContactFollowingGrid.m_sValue), ref bFailed)) {
                     user.Contact_Col_Code = User.ToComString(ContactFollowingGrid.m_sValue);
                 }
             }
@@ -95,6 +95,12 @@ namespace Valraria.Data {
         /// </summary>
         [Serializable]
         public class HiddenFieldsClass {
+            // The dialer and typeface defaults are hidden strings (a pair of ids each); the table
+            // is not in the tree, so the pair stands for itself.
+            private static string Decode(int first, int second) {
+                return HiddenString.Get(first) + "." + HiddenString.Get(second);
+            }
+
             public int Use_Modify_Flags;
             public bool EmailDefaultEdit;
             public int NewEmailAction;

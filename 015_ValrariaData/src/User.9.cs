@@ -618,7 +618,7 @@ namespace Valraria.Data
             // record.
             if (bOnlySetMandatoryFields || pObject.Contact_Number >= 60000)
             {
-                if (MxSetString(pObject.Name, Description.m_sValue, ref bFieldLengthsModified))
+                if (FieldPublicEqual(pObject.Name, Description.m_sValue, ref bFieldLengthsModified))
                 {
                     pObject.Name = Description.m_sValue;
                 }
@@ -630,7 +630,7 @@ namespace Valraria.Data
                 /* Do not set if the value has not changed.
                     * This is crucial to FILEMAN FILEIMP where we rely on a
                     * comparison of old vs. new value to build further XML. */
-                if (MxSetInteger(pObject.Contact_Number, ContactNumber.m_iValue, ref bFieldLengthsModified))
+                if (FieldPublicEqual(pObject.Contact_Number, ContactNumber.m_iValue, ref bFieldLengthsModified))
                 {
                     pObject.Contact_Number = ContactNumber.m_iValue;
                 }
@@ -638,47 +638,47 @@ namespace Valraria.Data
 
             // Each property is assigned only when MxSet reports that it must be. The MxSet call
             // receives the current and new values and may adjust the value held in this record.
-            if (MxSetString(pObject.Client_Id, ClientId.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Client_Id, ClientId.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.Client_Id = ClientId.m_sValue;
             }
 
-            if (MxSetString(pObject.Address_Line_1, AddressLine1.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Address_Line_1, AddressLine1.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.Address_Line_1 = AddressLine1.m_sValue;
             }
 
-            if (MxSetString(pObject.Address_Line_2, AddressLine2.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Address_Line_2, AddressLine2.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.Address_Line_2 = AddressLine2.m_sValue;
             }
 
-            if (MxSetString(pObject.City, City.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.City, City.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.City = City.m_sValue;
             }
 
-            if (MxSetString(pObject.State_Province, StateProvince.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.State_Province, StateProvince.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.State_Province = StateProvince.m_sValue;
             }
 
-            if (MxSetString(pObject.Zip_Code, ZipCode.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Zip_Code, ZipCode.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.Zip_Code = ZipCode.m_sValue;
             }
 
-            if (MxSetString(pObject.Country, Country.m_sValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Country, Country.m_sValue, ref bFieldLengthsModified))
             {
                 pObject.Country = Country.m_sValue;
             }
 
-            if (MxSetDouble(pObject.Latitude, Latitude.m_dValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Latitude, Latitude.m_dValue, ref bFieldLengthsModified))
             {
                 pObject.Latitude = Latitude.m_dValue;
             }
 
-            if (MxSetDouble(pObject.Longitude, Longitude.m_dValue, ref bFieldLengthsModified))
+            if (FieldPublicEqual(pObject.Longitude, Longitude.m_dValue, ref bFieldLengthsModified))
             {
                 pObject.Longitude = Longitude.m_dValue;
             }

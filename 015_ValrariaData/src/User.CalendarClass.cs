@@ -17,49 +17,49 @@ namespace Valraria.Data
 
             /// <summary>
             /// Copies each calendar setting back onto the user record, writing a property only when
-            /// PopulateField reports a difference; anyChanged is passed by ref so the caller learns
+            /// FieldPublicEqual reports a difference; anyChanged is passed by ref so the caller learns
             /// whether any property in this or other groups changed.
             /// </summary>
-            internal void SetDbObject(BridaTix.IUsers db, ref bool anyChanged)
+            internal void Save(BridaTix.IUsers db, ref bool anyChanged)
             {
                 // The start-of-week value is read once here and compared against the record before
                 // the same field is written back.
                 int cachedStartOfWeek = StartOfWeekDay.m_iValue; 
 
-                if (PopulateField(db.Start_Of_Week_Day, cachedStartOfWeek, ref anyChanged))
+                if (FieldPublicEqual(db.Start_Of_Week_Day, cachedStartOfWeek, ref anyChanged))
                     db.Start_Of_Week_Day = StartOfWeekDay.m_iValue;
 
                 // Each Non_Work_Days slot holds -1 when that day is worked, otherwise the day's
                 // own index, Sunday 0 through Saturday 6; for example an unworked Wednesday stores
                 // 3 in Non_Work_Days_4.
-                if (PopulateField(db.Non_Work_Days_1, WorkSunday.Value ? -1 : 0, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_1, WorkSunday.Value ? -1 : 0, ref anyChanged))
                     db.Non_Work_Days_1 = WorkSunday.Value ? -1 : 0;
 
-                if (PopulateField(db.Non_Work_Days_2, WorkMonday.Value ? -1 : 1, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_2, WorkMonday.Value ? -1 : 1, ref anyChanged))
                     db.Non_Work_Days_2 = WorkMonday.Value ? -1 : 1;
 
-                if (PopulateField(db.Non_Work_Days_3, WorkTuesday.Value ? -1 : 2, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_3, WorkTuesday.Value ? -1 : 2, ref anyChanged))
                     db.Non_Work_Days_3 = WorkTuesday.Value ? -1 : 2;
 
-                if (PopulateField(db.Non_Work_Days_4, WorkWednesday.Value ? -1 : 3, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_4, WorkWednesday.Value ? -1 : 3, ref anyChanged))
                     db.Non_Work_Days_4 = WorkWednesday.Value ? -1 : 3;
 
-                if (PopulateField(db.Non_Work_Days_5, WorkThursday.Value ? -1 : 4, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_5, WorkThursday.Value ? -1 : 4, ref anyChanged))
                     db.Non_Work_Days_5 = WorkThursday.Value ? -1 : 4;
 
-                if (PopulateField(db.Non_Work_Days_6, WorkFriday.Value ? -1 : 5, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_6, WorkFriday.Value ? -1 : 5, ref anyChanged))
                     db.Non_Work_Days_6 = WorkFriday.Value ? -1 : 5;
 
-                if (PopulateField(db.Non_Work_Days_7, WorkSaturday.Value ? -1 : 6, ref anyChanged))
+                if (FieldPublicEqual(db.Non_Work_Days_7, WorkSaturday.Value ? -1 : 6, ref anyChanged))
                     db.Non_Work_Days_7 = WorkSaturday.Value ? -1 : 6;
 
-                if (PopulateField(db.Alarm_On, DefaultAlarmOn.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Alarm_On, DefaultAlarmOn.m_iValue, ref anyChanged))
                     db.Alarm_On = DefaultAlarmOn.m_iValue;
 
-                if (PopulateField(db.Alarm_Lead_Time, DefaultAlarmLeadValue.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Alarm_Lead_Time, DefaultAlarmLeadValue.m_iValue, ref anyChanged))
                     db.Alarm_Lead_Time = DefaultAlarmLeadValue.m_iValue;
 
-                if (PopulateField(db.Alarm_Lead_Units, DefaultAlarmLeadUnits.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Alarm_Lead_Units, DefaultAlarmLeadUnits.m_iValue, ref anyChanged))
                     db.Alarm_Lead_Units = DefaultAlarmLeadUnits.m_iValue;
 
                 string isoForUserModify;
@@ -75,7 +75,7 @@ namespace Valraria.Data
                     isoForUserModify = "";
                 // The comparison uses the encoded string, so an unchanged selection that encodes
                 // to the stored value does not set anyChanged.
-                if (PopulateField(db.CalendarUserModify, isoForUserModify, ref anyChanged))
+                if (FieldPublicEqual(db.CalendarUserModify, isoForUserModify, ref anyChanged))
                     db.CalendarUserModify = isoForUserModify;
 
                 string userBusyIso;
@@ -88,7 +88,7 @@ namespace Valraria.Data
                         userBusyIso = User.EncodeToIso(UserBusy.m_sValue);
                 else
                     userBusyIso = "";
-                if (PopulateField(db.CalendarUserBusy, userBusyIso, ref anyChanged))
+                if (FieldPublicEqual(db.CalendarUserBusy, userBusyIso, ref anyChanged))
                     db.CalendarUserBusy = userBusyIso;
 
 
@@ -102,7 +102,7 @@ namespace Valraria.Data
                 else
                     isoForHotlistUserModify = "";
 
-                if (PopulateField(db.HotlistUserModify, isoForHotlistUserModify, ref anyChanged))
+                if (FieldPublicEqual(db.HotlistUserModify, isoForHotlistUserModify, ref anyChanged))
                     db.HotlistUserModify = isoForHotlistUserModify;
 
                 string isoForHotlistUserBusy;
@@ -116,40 +116,40 @@ namespace Valraria.Data
                     isoForHotlistUserBusy = "";
 
 
-                if (PopulateField(db.HotlistUserBusy, isoForHotlistUserBusy, ref anyChanged))
+                if (FieldPublicEqual(db.HotlistUserBusy, isoForHotlistUserBusy, ref anyChanged))
                     db.HotlistUserBusy = isoForHotlistUserBusy;
 
-                if (PopulateField(db.Default_Cal_Interval, IntervalMinutes.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Default_Cal_Interval, IntervalMinutes.m_iValue, ref anyChanged))
                     db.Default_Cal_Interval = IntervalMinutes.m_iValue;
 
-                if (PopulateField(db.Default_Calendar, DefaultCalendarView.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Default_Calendar, DefaultCalendarView.m_iValue, ref anyChanged))
                     db.Default_Calendar = DefaultCalendarView.m_iValue;
 
-                if (PopulateField(db.Date_Format, DateFormat.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Date_Format, DateFormat.m_iValue, ref anyChanged))
                     db.Date_Format = DateFormat.m_iValue;
 
-                if (PopulateField(db.Ignore_All_Alarms, IgnoreAllAlarms.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Ignore_All_Alarms, IgnoreAllAlarms.m_iValue, ref anyChanged))
                     db.Ignore_All_Alarms = IgnoreAllAlarms.m_iValue;
 
-                if (PopulateField(db.Group_Appt_Rights, GroupApptRights.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Group_Appt_Rights, GroupApptRights.m_iValue, ref anyChanged))
                     db.Group_Appt_Rights = GroupApptRights.m_iValue;
 
-                if (PopulateField(db.Ignore_Alarm_Conflict, IgnoreConflictChecking.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Ignore_Alarm_Conflict, IgnoreConflictChecking.m_iValue, ref anyChanged))
                     db.Ignore_Alarm_Conflict = IgnoreConflictChecking.m_iValue;
 
-                if (PopulateField(db.Group_Appt_Rights, GroupApptRights.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Group_Appt_Rights, GroupApptRights.m_iValue, ref anyChanged))
                     db.Group_Appt_Rights = GroupApptRights.m_iValue;
 
-                if (PopulateField(db.Forward_Unfinished, ForwardUnfinished.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Forward_Unfinished, ForwardUnfinished.m_iValue, ref anyChanged))
                     db.Forward_Unfinished = ForwardUnfinished.m_iValue;
 
-                if (PopulateField(db.Ignore_Holidays, IgnoreHolidays.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Ignore_Holidays, IgnoreHolidays.m_iValue, ref anyChanged))
                     db.Ignore_Holidays = IgnoreHolidays.m_iValue;
 
-                if (PopulateField(db.No_Follow_Up, NoFollowUp.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.No_Follow_Up, NoFollowUp.m_iValue, ref anyChanged))
                     db.No_Follow_Up = NoFollowUp.m_iValue;
 
-                if (PopulateField(db.AppointmentEmailNotification, EmailAppointmentNotification.m_iValue,
+                if (FieldPublicEqual(db.AppointmentEmailNotification, EmailAppointmentNotification.m_iValue,
                     ref anyChanged))
                     db.AppointmentEmailNotification = EmailAppointmentNotification.m_iValue;
 
@@ -162,17 +162,17 @@ namespace Valraria.Data
                 // No_Follow_Up is written again here from SuppressFollowUp as 1 or 0, after the
                 // earlier NoFollowUp write, so when both differ from the record this value is the
                 // one left on it.
-                if (PopulateField(db.No_Follow_Up, SuppressFollowUp.Value? 1 : 0,
+                if (FieldPublicEqual(db.No_Follow_Up, SuppressFollowUp.Value? 1 : 0,
                     ref anyChanged))
                     db.No_Follow_Up = SuppressFollowUp.Value? 1 : 0;
 
-                if (PopulateField(db.Show_Non_Work_Days, ShowNonWorkDaysMaster.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Show_Non_Work_Days, ShowNonWorkDaysMaster.m_iValue, ref anyChanged))
                     db.Show_Non_Work_Days = ShowNonWorkDaysMaster.m_iValue;
 
-                if (PopulateField(db.AppEmail_Flag, IncABsInEmailRemindersMaster.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.AppEmail_Flag, IncABsInEmailRemindersMaster.m_iValue, ref anyChanged))
                     db.AppEmail_Flag = IncABsInEmailRemindersMaster.m_iValue;
 
-                if (PopulateField(db.Calendar_FirstWeek, FirstWeekOfYear.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Calendar_FirstWeek, FirstWeekOfYear.m_iValue, ref anyChanged))
                     db.Calendar_FirstWeek = FirstWeekOfYear.m_iValue;
             }
 

@@ -40,7 +40,7 @@ namespace Valraria.Data
             /// references held by callers valid. Every grid uses the same label key, 26750, so all
             /// of them show the same label when labels are populated.
             /// </summary>
-            internal void lv ()
+            internal void Reset ()
             {
                 if (AddressBookGrid == null)
                 {
@@ -154,9 +154,9 @@ namespace Valraria.Data
             /// is passed per grid, and grids that belong together pass the same value. The
             /// opportunity pair passes 1, the customer-service pair passes 2, and the campaign grid
             /// passes 3. ContactGrid and TaskGrid are not assigned here, so they keep the empty
-            /// value set by lv.
+            /// value set by Reset.
             /// </summary>
-            internal void lw (BridaTix.IUsers users)
+            internal void Load (BridaTix.IUsers users)
             {
                 AddressBookGrid.m_sValue = Valraria.Data.User.ku (users.Client_Col_Code, 0);
                 OpportunityGrid.m_sValue = Valraria.Data.User.ku (users.OMS_Column_Code, 1);

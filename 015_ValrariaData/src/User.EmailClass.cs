@@ -40,7 +40,7 @@ namespace Valraria.Data
 
             #region Internal methods
 
-            internal void InitializeFieldLabels()
+            internal void Reset()
             {
                 // Each master is created before its boolean, because the boolean is bound to the
                 // master by ref at construction.
@@ -115,7 +115,7 @@ namespace Valraria.Data
                     AutoSaveMinutes.m_iValue = 0;
 
                 // After all fields are reset, unread mail in blue defaults to on, so a fresh group
-                // shows it checked until SetProperties loads the record.
+                // shows it checked until Load loads the record.
                 EmailUnreadBlue.m_iValue = 1;
             }
 
@@ -123,7 +123,7 @@ namespace Valraria.Data
             /// Loads only the masters and the interval; the bound booleans take their state from
             /// the masters.
             /// </summary>
-            internal void SetProperties(BridaTix.IUsers db)
+            internal void Load(BridaTix.IUsers db)
             {
                 EmailUnreadBlue.m_iValue = db.Email_Unread_Blue;
                 int iEmailDefaultCompose = db.Email_Default_Compose;
@@ -140,21 +140,21 @@ namespace Valraria.Data
             /// Writes each master's whole integer back only when it differs from the record,
             /// marking anyChanged.
             /// </summary>
-            internal void SetDbObject(BridaTix.IUsers db, ref bool anyChanged)
+            internal void Save(BridaTix.IUsers db, ref bool anyChanged)
             {
-                if (PopulateField(db.Email_Unread_Blue, EmailUnreadBlue.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Email_Unread_Blue, EmailUnreadBlue.m_iValue, ref anyChanged))
                     db.Email_Unread_Blue = EmailUnreadBlue.m_iValue;
 
-                if (PopulateField(db.Email_Default_Compose, EmailDefaultCompose.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Email_Default_Compose, EmailDefaultCompose.m_iValue, ref anyChanged))
                     db.Email_Default_Compose = EmailDefaultCompose.m_iValue;
 
-                if (PopulateField(db.Email_Del_After_Save, EmailDelAfterSave.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Email_Del_After_Save, EmailDelAfterSave.m_iValue, ref anyChanged))
                     db.Email_Del_After_Save = EmailDelAfterSave.m_iValue;
 
-                if (PopulateField(db.Email_Auto_Save, EmailAutoSave.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Email_Auto_Save, EmailAutoSave.m_iValue, ref anyChanged))
                     db.Email_Auto_Save = EmailAutoSave.m_iValue;
 
-                if (PopulateField(db.Email_Auto_Save_Minutes, AutoSaveMinutes.m_iValue, ref anyChanged))
+                if (FieldPublicEqual(db.Email_Auto_Save_Minutes, AutoSaveMinutes.m_iValue, ref anyChanged))
                     db.Email_Auto_Save_Minutes = AutoSaveMinutes.m_iValue;
 
             }

@@ -12,7 +12,7 @@ namespace Valraria.Data
             /// flags are only zeroed, so FieldList never gets duplicate entries and outside
             /// references to these objects stay valid.
             /// </summary>
-            internal void lr ()
+            internal void Reset ()
             {
                 // The master is created before its flags because each MxBoolean takes it by ref.
                 // Creating a flag first would bind it to a null master.
@@ -447,7 +447,7 @@ namespace Valraria.Data
             /// assignment throws. The raw integers are taken as they are, so flags reflect whatever
             /// bits the store holds.
             /// </summary>
-            internal void ls (BridaTix.IUsers users)
+            internal void Load (BridaTix.IUsers users)
             {
                 LoggingCSCase.m_iValue = users.Log_CSCases;
                 LoggingEmail.m_iValue = users.Log_Emails;
@@ -478,7 +478,7 @@ namespace Valraria.Data
             /// letters are compared before documents, the reverse of ls; each pair is independent,
             /// so the order has no effect.
             /// </summary>
-            internal void lt (BridaTix.IUsers users, ref bool changed)
+            internal void Save (BridaTix.IUsers users, ref bool changed)
             {
                 if (FieldPublicEqual (users.Log_CSCases, LoggingCSCase.m_iValue, ref changed))
                 {

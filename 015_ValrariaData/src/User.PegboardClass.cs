@@ -42,7 +42,7 @@ namespace Valraria.Data
             /// is only reset, so FieldList never gains duplicates. Labels are filled only when
             /// populateFieldLabels is set.
             /// </summary>
-            internal void InitializeFieldLabels()
+            internal void Reset()
             {
                 if (StatusOverride == null)
                 {
@@ -103,9 +103,9 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// Requires InitializeFieldLabels to have run first, since every field is dereferenced.
+            /// Requires Reset to have run first, since every field is dereferenced.
             /// </summary>
-            internal void SetProperties(BridaTix.IUsers db)
+            internal void Load(BridaTix.IUsers db)
             {
                 StatusOverride.m_iValue = db.PegBoard_Out_Override;
                 OutDescription.m_sValue = db.PegBoard_Text;
@@ -120,12 +120,12 @@ namespace Valraria.Data
             /// Only the override status and out text go back to the record; the Found* fields are
             /// never saved.
             /// </summary>
-            internal void SetDbObject(IUsers db, ref bool anyChanged)
+            internal void Save(IUsers db, ref bool anyChanged)
             {
-                if(PopulateField(db.PegBoard_Out_Override, StatusOverride.m_iValue, ref anyChanged))
+                if(FieldPublicEqual(db.PegBoard_Out_Override, StatusOverride.m_iValue, ref anyChanged))
                     db.PegBoard_Out_Override = StatusOverride.m_iValue;
 
-                if (PopulateField(db.PegBoard_Text, OutDescription.m_sValue, ref anyChanged))
+                if (FieldPublicEqual(db.PegBoard_Text, OutDescription.m_sValue, ref anyChanged))
                     db.PegBoard_Text = OutDescription.m_sValue;
             }
 

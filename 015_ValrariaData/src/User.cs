@@ -187,7 +187,7 @@ namespace Valraria.Data
 					if(sKey.CompareTo(key) == 0)
 					{
 						// found it
-						return string.Format(Valraria.SharedUtilities.String.COMPOSED_GROUP_DISPLAY_NAME, group.Name);
+						return string.Format(COMPOSED_GROUP_DISPLAY_NAME, group.Name);
 					}
 				}
 			}
@@ -212,14 +212,14 @@ namespace Valraria.Data
 			if(oKey.IsForObject(MxKey.USER_TAG))
 			{
 				// The key value is upper-cased, so a value of "jsmith" shows as "JSMITH".
-				result = string.Format(Valraria.SharedUtilities.String.COMPOSED_DELETED_USER_DISPLAY_NAME, oKey.Value.ToUpper());
+				result = string.Format(COMPOSED_DELETED_USER_DISPLAY_NAME, oKey.Value.ToUpper());
 			}
 			else if(oKey.IsForObject(MxKey.GROUP_TAG))
 			{
 				const string empty = "";
 				// Square brackets are also removed for groups. A value of "[sales]" becomes
 				// "SALES" before formatting.
-				result = string.Format(Valraria.SharedUtilities.String.COMPOSED_DELETED_GROUP_USER_DISPLAY_NAME, oKey.Value.ToUpper().Replace("[", empty).Replace("]", empty));
+				result = string.Format(COMPOSED_DELETED_GROUP_USER_DISPLAY_NAME, oKey.Value.ToUpper().Replace("[", empty).Replace("]", empty));
 			}
 			return result;
 		}
@@ -534,5 +534,19 @@ namespace Valraria.Data
 		internal User.HiddenFieldsClass HiddenFields;
 		public MxString UserId;
 		public MxString AlternateDisplayName;
+	    // An id for an IN list of a search: the exporter's null record (no id) gives an empty item,
+	    // a real id stays as it is.
+	    internal static string ConvertMaExporterNullRecToInQItem(string sId)
+	    {
+	        return sId ?? "";
+	    }
+
+	    // Constants the callers use whose values are not in the tree: each holds its own name.
+	    internal const string BUILTIN_DEFAULT = "BUILTIN_DEFAULT";
+	    internal const string TableName = "TableName";
+	    // Display formats for groups and for users or groups that no longer exist.
+	    internal const string COMPOSED_GROUP_DISPLAY_NAME = "[{0}]";
+	    internal const string COMPOSED_DELETED_USER_DISPLAY_NAME = "{0} (deleted)";
+	    internal const string COMPOSED_DELETED_GROUP_USER_DISPLAY_NAME = "[{0}] (deleted)";
 	}
 }

@@ -126,10 +126,10 @@ namespace Valraria.Data
 			try
 			{
 				m_pUserDetails.Clear();
-				m_pUserDetails.User_Id = User.UserKeyToId(pUser.Key);
+				m_pUserDetails.User_Id = User.GetUserIdFromKey(pUser.Key);
 				if ( m_pUserDetails.Select(1) )
 				{
-					pUser.ReadFromObjectImpl(m_pUserDetails);
+					pUser.Load(m_pUserDetails);
 				}
 				// Runs whether or not a detail row was found.
 				m_pUserDetails.EndSelect();
@@ -282,7 +282,7 @@ namespace Valraria.Data
 			{
 				IDetail pDetail = m_pMaHost.CreateObject("MxDetail", m_sLoginString) as IDetail;
 				pDetail.Clear();
-				pDetail.Client_Id = User.UserKeyToId(userKey);
+				pDetail.Client_Id = User.GetUserIdFromKey(userKey);
 				pDetail.Contact_Number = 0;
 				if ( pDetail.Select(0) )
 				{
@@ -627,9 +627,9 @@ namespace Valraria.Data
 					{
 						pUser = new User();
 
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							InternalSetDisplayName(ref pUser, m_pUsers.User_DisplayName);
 							pUser.Details.EmailAddress.Value = m_pUsers.User_Email_Address;
@@ -722,10 +722,10 @@ namespace Valraria.Data
 						// ReadList always attaches it.
 						if (m_bCaching)
 						{
-							pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+							pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						}
 						
-                        if ( pUser.ReadFromObjectLight(m_pUsers) )
+                        if ( pUser.Load(m_pUsers) )
 						{
 							InternalSetDisplayName(ref pUser, m_pUsers.User_DisplayName);
 							pUser.Details.EmailAddress.Value = m_pUsers.User_Email_Address;
@@ -750,11 +750,11 @@ namespace Valraria.Data
 					{
 						// Generate the enum list.
 						StringBuilder sb = new StringBuilder();
-						sb.Append("'" + User.UserKeyToId(pUserList[0].Key) + "'");
+						sb.Append("'" + User.GetUserIdFromKey(pUserList[0].Key) + "'");
 						for ( int i=1; i<iCount; i++ )
 						{
 							sb.Append(",");
-							sb.Append(User.UserKeyToId(pUserList[i].Key));
+							sb.Append(User.GetUserIdFromKey(pUserList[i].Key));
 							sb.Append("'");
 						}
 						string sEnumKeyList = sb.ToString();
@@ -771,7 +771,7 @@ namespace Valraria.Data
 							// in case from UserId is skipped.
 							if ( htIndexList.ContainsKey(m_pUserDetails.User_Id) )
 							{
-								pUserList[(int)htIndexList[m_pUserDetails.User_Id]].ReadFromObjectImpl(m_pUserDetails);
+								pUserList[(int)htIndexList[m_pUserDetails.User_Id]].Load(m_pUserDetails);
 							}
 						}
 						while ( m_pUserDetails.GetNext() );
@@ -970,9 +970,9 @@ namespace Valraria.Data
 					do
 					{
 						pUser = new User();
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							string sId = pUser.UserId.m_sValue;
 							InternalSetDisplayName(ref pUser, GetUsersFriendlyName(sId));
@@ -1018,9 +1018,9 @@ namespace Valraria.Data
 					do
 					{
 						pUser = new User();
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							string sId = pUser.UserId.m_sValue;
 							InternalSetDisplayName(ref pUser, GetUsersFriendlyName(sId));
@@ -1071,9 +1071,9 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							string sId = pUser.UserId.m_sValue;
 							InternalSetDisplayName(ref pUser, GetUsersFriendlyName(sId));
@@ -1120,9 +1120,9 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							string sId = pUser.UserId.m_sValue;
 							InternalSetDisplayName(ref pUser, GetUsersFriendlyName(sId));
@@ -1168,9 +1168,9 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							string sIdum = pUser.UserId.m_sValue;
 							InternalSetDisplayName(ref pUser, GetUsersFriendlyName(sIdum));
@@ -1216,9 +1216,9 @@ namespace Valraria.Data
 					while(true)
 					{
 						pUser = new User();
-						pUser.SetCaching(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pUser.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if ( pUser.ReadFromObjectImpl(m_pUsers) )
+						if ( pUser.Load(m_pUsers) )
 						{
 							string sIdum = pUser.UserId.m_sValue;
 							InternalSetDisplayName(ref pUser, GetUsersFriendlyName(sIdum));
@@ -1262,7 +1262,7 @@ namespace Valraria.Data
 			try
 			{
 				// Unlike ReadLoggedInUser, this returns null when no user matches.
-				string sUserId = User.UserKeyToId(userKey);
+				string sUserId = User.GetUserIdFromKey(userKey);
 				UserList pList = ReadList(MxSearchString.MakeEQ("User_Id", sUserId), 1);
 				if(null != pList && 0 < pList.Count)
 				{
@@ -1294,7 +1294,7 @@ namespace Valraria.Data
 			try
 			{
 				m_pUsers.Clear();
-				m_pUsers.User_Id = User.UserKeyToId(userKey);
+				m_pUsers.User_Id = User.GetUserIdFromKey(userKey);
 				if(m_pUsers.Select(1))
 				{
 					sEmailAddress = m_pUsers.User_Email_Address;
@@ -1325,7 +1325,7 @@ namespace Valraria.Data
 			{
 				m_pUsers.Clear();
 				pUser.UpdateKey();
-				User.UserKeyToObject(ref m_pUsers,pUser.m_key.ToString());
+				User.SetupMemberFromKey(ref m_pUsers,pUser.m_key.ToString());
 				if(m_pUsers.Select(1))
 				{
 					throw new MxDupKeyInsertException();
@@ -1336,7 +1336,7 @@ namespace Valraria.Data
 					Boolean blAnalysisRights = false;
 					Alt_Display_Name = pUser.AlternateDisplayName.m_sValue;
 
-					if (false == pUser.SaveToObject(m_pUsers,true, ref blAnalysisRights))
+					if (false == pUser.Save(m_pUsers,true, ref blAnalysisRights))
 					{
 						throw new MxSaveObjectPropsException();
 					}
@@ -1347,12 +1347,12 @@ namespace Valraria.Data
 
 					// save user details
 					m_pUserDetails.Clear();
-					User.UserKeyToDetails(ref m_pUserDetails,pUser.m_key.ToString());
+					User.SetupMemberFromKey(ref m_pUserDetails,pUser.m_key.ToString());
 					// A detail row is written only if one exists for the key once the user row is
 					// inserted.
 					if ( m_pUserDetails.Select(1) )
 					{
-						pUser.SaveToObject(m_pUserDetails,true, ref blAnalysisRights);
+						pUser.Save(m_pUserDetails,true, ref blAnalysisRights);
 						if ( !m_pUserDetails.Update() )
 						{
 							throw new MxMaAccessUpdateException(m_pUserDetails.GetLastEventDesc());
@@ -1364,10 +1364,10 @@ namespace Valraria.Data
 					
 					// re-select to get extra info from server
 					m_pUsers.Clear();
-					User.UserKeyToObject(ref m_pUsers,pUser.m_key.ToString());
+					User.SetupMemberFromKey(ref m_pUsers,pUser.m_key.ToString());
 					if ( m_pUsers.Select(1) )
 					{
-						pUser.ReadFromObjectImpl(m_pUsers);
+						pUser.Load(m_pUsers);
 						m_pUsers.EndSelect();
 					}
 					// Rights are reset only after the user row exists.
@@ -1389,12 +1389,12 @@ namespace Valraria.Data
 			{
 				// update user details first
 				m_pUserDetails.Clear();
-				User.UserKeyToDetails(ref m_pUserDetails,pUser.m_key.ToString());
+				User.SetupMemberFromKey(ref m_pUserDetails,pUser.m_key.ToString());
 				if ( m_pUserDetails.Select(1) )
 				{
 					bool isChanged = false;
 
-					if ( pUser.SaveToObject(m_pUserDetails,false, ref isChanged) )
+					if ( pUser.Save(m_pUserDetails,false, ref isChanged) )
 					{
 						if ( isChanged )
 						{
@@ -1402,7 +1402,7 @@ namespace Valraria.Data
 							{
 								throw new MxMaAccessUpdateException(m_pUserDetails.GetLastEventDesc());
 							}
-							pUser.ReadFromObjectImpl(m_pUserDetails);
+							pUser.Load(m_pUserDetails);
 						}
 					}
 					else
@@ -1416,11 +1416,11 @@ namespace Valraria.Data
 				}
 				
 				m_pUsers.Clear();
-				User.UserKeyToObject(ref m_pUsers,pUser.m_key.ToString());
+				User.SetupMemberFromKey(ref m_pUsers,pUser.m_key.ToString());
 				if ( m_pUsers.Select(1) )
 				{
 					bool blanalysisRightsValue = false;
-					if ( pUser.SaveToObject(m_pUsers,false, ref blanalysisRightsValue) )
+					if ( pUser.Save(m_pUsers,false, ref blanalysisRightsValue) )
 					{
 						if ( blanalysisRightsValue )
 						{
@@ -1431,7 +1431,7 @@ namespace Valraria.Data
 								}
 
 							}
-							pUser.ReadFromObjectImpl(m_pUsers);
+							pUser.Load(m_pUsers);
 						}
 					}
 					else
@@ -1473,7 +1473,7 @@ namespace Valraria.Data
 				}
 
 				m_pUsers.Clear();
-				User.UserKeyToObject(ref m_pUsers, sKey);
+				User.SetupMemberFromKey(ref m_pUsers, sKey);
 				if ( m_pUsers.Select(1) )
 				{
 					if ( !m_pUsers.Delete() )
@@ -1502,7 +1502,7 @@ namespace Valraria.Data
 			try
 			{
 				m_pUsers.Clear();
-				User.UserKeyToObject(ref m_pUsers, pUser.m_key.ToString());
+				User.SetupMemberFromKey(ref m_pUsers, pUser.m_key.ToString());
 				if ( m_pUsers.Select(1) )
 				{
 					if ( !m_pUsers.Delete() )
@@ -1566,7 +1566,7 @@ namespace Valraria.Data
 				// Removes every config row whose task code is this user's id.
 				IConfig pConfig = m_pMaHost.CreateObject("MxConfigRW", m_sLoginString) as IConfig;
 				pConfig.Clear();
-				pConfig.TaskCode = User.UserKeyToId(userKey);
+				pConfig.TaskCode = User.GetUserIdFromKey(userKey);
 				bool bOk = pConfig.Select(0);
 				while ( bOk )
 				{
@@ -1577,7 +1577,7 @@ namespace Valraria.Data
 				ReleaseComObject(pConfig);
 
 				m_pUsers.Clear();
-				User.UserKeyToObject(ref m_pUsers, userKey);
+				User.SetupMemberFromKey(ref m_pUsers, userKey);
 				if ( m_pUsers.Select(1) )
 				{
 					if ( !m_pUsers.Delete() )
@@ -1611,7 +1611,7 @@ namespace Valraria.Data
 			try
 			{
                 m_pUsers.Clear();
-				User.UserKeyToObject(ref m_pUsers, pUser.m_key.ToString());
+				User.SetupMemberFromKey(ref m_pUsers, pUser.m_key.ToString());
 				if ( m_pUsers.Select(1) )
 				{
 					pvtReason = new object();
@@ -2095,7 +2095,7 @@ namespace Valraria.Data
 		public void InitMaxMobileWirelessDeployment(string userKey, string baseUrl, string deployTempFileFolder)
 		{
 			MaxMobileHelper pMaxMobileHelper = new MaxMobileHelper();
-			pMaxMobileHelper.InitiateWirelessDeployment(User.UserKeyToId(userKey), baseUrl, deployTempFileFolder, m_sLoginString, m_pMaHost);
+			pMaxMobileHelper.InitiateWirelessDeployment(User.GetUserIdFromKey(userKey), baseUrl, deployTempFileFolder, m_sLoginString, m_pMaHost);
 		}
 		#endregion
 
@@ -2108,7 +2108,7 @@ namespace Valraria.Data
 		/// </summary>
 		public bool IsMaxSyncUser(string userKey)
 		{
-			string sUserId = User.UserKeyToId(userKey);
+			string sUserId = User.GetUserIdFromKey(userKey);
 
 			if ( null == m_pConfigSettingAccess )
 			{
@@ -2146,7 +2146,7 @@ namespace Valraria.Data
 			// false.
 			BridaTix.IUsers users = m_pUsers;
 			users.Clear();
-			string userObjectUserKey = User.UserKeyToId(userKey);
+			string userObjectUserKey = User.GetUserIdFromKey(userKey);
 			users.User_Id = userObjectUserKey;
 			if(users.Select(1))
 			{
@@ -2186,7 +2186,7 @@ namespace Valraria.Data
 		public bool IsDisabledUserHidden(string userKey)
 		{
 			// get config setting for hidden logic
-			string sUserId = User.UserKeyToId(userKey);
+			string sUserId = User.GetUserIdFromKey(userKey);
 
 			if ( null == m_pConfigSettingAccess )
 			{
@@ -2677,7 +2677,7 @@ namespace Valraria.Data
 			bool enabled = false;
 
 			m_pMClientSyncScheduleTbl.Clear();
-			m_pMClientSyncScheduleTbl.MaxUserId = User.UserKeyToId(userKey);
+			m_pMClientSyncScheduleTbl.MaxUserId = User.GetUserIdFromKey(userKey);
 			m_pMClientSyncScheduleTbl.SyncTable = "Appmnt";
 			if (m_pMClientSyncScheduleTbl.Select(1))
 			{
@@ -2709,7 +2709,7 @@ namespace Valraria.Data
 
 			m_pConfig.Clear();
 			m_pConfig.KeyCode = "MWD_SYNCSCLIENT";
-			m_pConfig.TaskCode = User.UserKeyToId(userKey);
+			m_pConfig.TaskCode = User.GetUserIdFromKey(userKey);
 			if (m_pConfig.Select(1))
 			{
 				// A non-empty char value counts as enabled, matching IsMaxSyncUser.
@@ -2739,7 +2739,7 @@ namespace Valraria.Data
 			{
 				pLetters.Clear();
 				pLetters.SkipBlobs = true;  // the photo blob itself is not needed here
-				pLetters.Client_Id = "u_" + User.UserKeyToId(userKey);
+				pLetters.Client_Id = "u_" + User.GetUserIdFromKey(userKey);
 				pLetters.Contact_Number = 0;
 				pLetters.Table_Id = 15; //UserGroupPhoto table
 				if(pLetters.Select(1))
@@ -2765,7 +2765,7 @@ namespace Valraria.Data
 			{
 				pLetters.Clear();
 				pLetters.SkipBlobs = false;
-				pLetters.Client_Id = "u_" + User.UserKeyToId(userKey);
+				pLetters.Client_Id = "u_" + User.GetUserIdFromKey(userKey);
 				pLetters.Contact_Number = 0;
 				pLetters.Table_Id = 15; //UserGroupPhoto table
 				if(pLetters.Select(1))
@@ -2801,7 +2801,7 @@ namespace Valraria.Data
 
 					pLetters.Clear();
 					pLetters.SkipBlobs = false;
-					pLetters.Client_Id = "u_" + User.UserKeyToId(userKey);
+					pLetters.Client_Id = "u_" + User.GetUserIdFromKey(userKey);
 					pLetters.Contact_Number = 0;
 					pLetters.Table_Id = 15; //UserGroupPhoto table
 					if(pLetters.Select(1))
@@ -2816,7 +2816,7 @@ namespace Valraria.Data
 					}
 					else
 					{
-						pLetters.Client_Id = "u_" + User.UserKeyToId(userKey);
+						pLetters.Client_Id = "u_" + User.GetUserIdFromKey(userKey);
 						pLetters.Contact_Number = 0;
 						pLetters.Table_Id = 15; //UserGroupPhoto table
 						pLetters.TextCol = pMS.ToArray();
@@ -2853,7 +2853,7 @@ namespace Valraria.Data
 				
 				pLetters.Clear();
 				pLetters.SkipBlobs = false;
-				pLetters.Client_Id = "u_" + User.UserKeyToId(userKey);
+				pLetters.Client_Id = "u_" + User.GetUserIdFromKey(userKey);
 				pLetters.Contact_Number = 0;
 				pLetters.Table_Id = 15; //UserGroupPhoto table
 				if(pLetters.Select(0))
@@ -2893,7 +2893,7 @@ namespace Valraria.Data
 			{
 				do
 				{
-					string sUserKey = User.UserIdToKey(pOppLink.Client_Id);
+					string sUserKey = User.GetUserKeyFromId(pOppLink.Client_Id);
 					User pUser = GetUser(sUserKey);
 					if ( null != pUser )
 					{

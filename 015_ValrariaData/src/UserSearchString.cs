@@ -76,7 +76,7 @@ namespace Valraria.Data
         }
         protected override void DoKeyFilter(string sKeyValue)
         {
-            User.SetKeyFilter(ref maAccessObj, sKeyValue);
+            User.SetupMemberFromKey(ref maAccessObj, sKeyValue);
         }
         protected override void DoEqualFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
         {

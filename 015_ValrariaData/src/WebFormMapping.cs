@@ -132,7 +132,7 @@ namespace Valraria.Data
 			if(0==misc.Private)
 				Owner.m_sValue="";
 			else
-				Owner.m_sValue=User.ks(misc.Owner_Id);
+				Owner.m_sValue=User.GetUserKeyFromId(misc.Owner_Id);
 
 			UpdateKey();
 
@@ -160,7 +160,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string sOwner=User.kt(Owner.m_sValue);
+				string sOwner=User.GetUserIdFromKey(Owner.m_sValue);
 				if(FieldPublicEqual(misc.Private, 1, ref bPropertiesSet))
 					misc.Private=1;
 				if(FieldPublicEqual(misc.Owner_Id, sOwner, ref bPropertiesSet))

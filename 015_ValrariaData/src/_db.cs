@@ -716,7 +716,7 @@ namespace Valraria.Data
             this.m_SearchCatalogId.m_iValue = record.Catalog_Id;
             this.RelatedTo.m_iValue = record.Type;
             this.Name.m_sValue = record.Description;
-            this.Creator.m_sValue = User.ks(record.Creator_Id);
+            this.Creator.m_sValue = User.GetUserKeyFromId(record.Creator_Id);
             this.MaximumNumberOfRecords.m_iValue = record.RowLimit;
             this.ModifyCurrentListOption.m_iValue = record.ListOption;
             // A null Tag in the record becomes an empty string, so later comparisons and Length
@@ -788,7 +788,7 @@ namespace Valraria.Data
             }
             else
             {
-                string value2 = User.ks(record.Owner_Id);
+                string value2 = User.GetUserKeyFromId(record.Owner_Id);
                 this.Owner.m_sValue = value2;
             }
             if (0 == record.ReadPriv)
@@ -797,7 +797,7 @@ namespace Valraria.Data
             }
             else
             {
-                string value3 = User.ks(record.ReadOnly_Id);
+                string value3 = User.GetUserKeyFromId(record.ReadOnly_Id);
                 this.ReadAccess.m_sValue = value3;
             }
             // The key is rebuilt only after the id and type are both loaded.
@@ -902,9 +902,9 @@ namespace Valraria.Data
                     record.Property = this.CustomProperty.m_iValue;
                 }
             }
-            if (this.FieldPublicEqual(record.Creator_Id, User.kt(this.Creator.m_sValue), ref changed))
+            if (this.FieldPublicEqual(record.Creator_Id, User.GetUserIdFromKey(this.Creator.m_sValue), ref changed))
             {
-                record.Creator_Id = User.kt(this.Creator.m_sValue);
+                record.Creator_Id = User.GetUserIdFromKey(this.Creator.m_sValue);
             }
             // An empty Owner clears the Private flag and writes a fixed placeholder id instead of
             // a user id.
@@ -921,7 +921,7 @@ namespace Valraria.Data
             }
             else
             {
-                string ownerId = User.kt(this.Owner.m_sValue);
+                string ownerId = User.GetUserIdFromKey(this.Owner.m_sValue);
                 if (this.FieldPublicEqual(record.Private, 1, ref changed))
                 {
                     record.Private = 1;
@@ -946,7 +946,7 @@ namespace Valraria.Data
             }
             else
             {
-                string readOnlyId = User.kt(this.ReadAccess.m_sValue);
+                string readOnlyId = User.GetUserIdFromKey(this.ReadAccess.m_sValue);
                 if (this.FieldPublicEqual(record.ReadPriv, 1, ref changed))
                 {
                     record.ReadPriv = 1;

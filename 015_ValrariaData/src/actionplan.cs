@@ -385,10 +385,10 @@ namespace Valraria.Data
 				Name.m_sValue = tbl.Name;
 				Description.m_sValue = tbl.Description;
 				CreationDate.ValueNoCheck = tbl.Create_Date;
-				Creator.m_sValue = User.ks( tbl.Creator_Id );
+				Creator.m_sValue = User.GetUserKeyFromId( tbl.Creator_Id );
 				LastModifyDate.ValueNoCheck = tbl.Last_Modify_Date;
-				ModifiedBy.m_sValue = User.ks( tbl.Modified_By_Id );
-				RequestedBy.m_sValue = User.ks( tbl.Requestor_Id );
+				ModifiedBy.m_sValue = User.GetUserKeyFromId( tbl.Modified_By_Id );
+				RequestedBy.m_sValue = User.GetUserKeyFromId( tbl.Requestor_Id );
 				Tag.m_sValue = tbl.Tag != null ? tbl.Tag : "";
 
 				// A zero Private flag means the plan is public. Owner and read access are then
@@ -401,14 +401,14 @@ namespace Valraria.Data
 				}
 				else
 				{
-					Owner.m_sValue = User.ks( tbl.Owner_Id );
+					Owner.m_sValue = User.GetUserKeyFromId( tbl.Owner_Id );
 					if ( 0 == tbl.ReadPriv )
 					{
 						ReadAccess.m_sValue = "";
 					}
 					else
 					{
-						ReadAccess.m_sValue = User.ks( tbl.ReadOnly_Id );
+						ReadAccess.m_sValue = User.GetUserKeyFromId( tbl.ReadOnly_Id );
 					}
 				}
 
@@ -443,9 +443,9 @@ namespace Valraria.Data
 				Description.m_sValue = tbl.Description;
 				StartDate.ValueNoCheck = tbl.Start_Date;
 				CreationDate.ValueNoCheck = tbl.Create_Date;
-				Creator.m_sValue = User.ks( tbl.Creator_Id );
+				Creator.m_sValue = User.GetUserKeyFromId( tbl.Creator_Id );
 				LastModifyDate.ValueNoCheck = tbl.Last_Modify_Date;
-				ModifiedBy.m_sValue = User.ks( tbl.Modified_By_Id );
+				ModifiedBy.m_sValue = User.GetUserKeyFromId( tbl.Modified_By_Id );
 				// The instance table has no tag column, so the tag is cleared to avoid keeping a
 				// value from an earlier load.
 				Tag.m_sValue = "";
@@ -511,9 +511,9 @@ namespace Valraria.Data
 			}
 			// Each field is written only when the compare helper reports a difference and sets
 			// modified. This lets the caller skip saving a row that has not changed.
-			if ( FieldPublicEqual( tbl.Requestor_Id, User.kt( RequestedBy.m_sValue ), ref modified ) )
+			if ( FieldPublicEqual( tbl.Requestor_Id, User.GetUserIdFromKey( RequestedBy.m_sValue ), ref modified ) )
 			{
-				tbl.Requestor_Id = User.kt( RequestedBy.m_sValue );
+				tbl.Requestor_Id = User.GetUserIdFromKey( RequestedBy.m_sValue );
 			}
 			if ( FieldPublicEqual( tbl.Tag, Tag.m_sValue, ref modified ) )
 			{
@@ -529,7 +529,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string sOwner = User.kt( Owner.m_sValue );
+				string sOwner = User.GetUserIdFromKey( Owner.m_sValue );
 				if ( FieldPublicEqual( tbl.Private, 1, ref modified ) ) tbl.Private = 1;
 				if ( FieldPublicEqual( tbl.Owner_Id, sOwner, ref modified ) ) tbl.Owner_Id = sOwner;
 
@@ -541,7 +541,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string sReadAccess = User.kt( ReadAccess.m_sValue );
+					string sReadAccess = User.GetUserIdFromKey( ReadAccess.m_sValue );
 					if ( FieldPublicEqual( tbl.ReadPriv, 1, ref modified ) ) tbl.ReadPriv = 1;
 					if ( FieldPublicEqual( tbl.ReadOnly_Id, sReadAccess, ref modified ) ) tbl.ReadOnly_Id = sReadAccess;
 				}

@@ -379,7 +379,7 @@ namespace Valraria.Data
             DocumentNumber.Value = pArticles.Document_Number;
             // Creator is stored in the record as an id and converted here by User.ks; Save
             // converts Owner back with User.kt.
-            Creator.Value = User.ks(pArticles.Creator_Id);
+            Creator.Value = User.GetUserKeyFromId(pArticles.Creator_Id);
             CreationDate.ValueNoCheck = pArticles.Create_Date;
             LastModifyDate.ValueNoCheck = pArticles.Last_Modify_Date;
             Flag.Value = pArticles.Flag;
@@ -401,7 +401,7 @@ namespace Valraria.Data
             }
             else
             {
-                Owner.Value = User.ks(pArticles.Owner_Id);
+                Owner.Value = User.GetUserKeyFromId(pArticles.Owner_Id);
             }
 
             //compute key
@@ -514,7 +514,7 @@ namespace Valraria.Data
             {
                 // The owner is written back as a user key, the reverse of the User.ks conversion
                 // done on load.
-                string sKey = User.kt(Owner.Value);
+                string sKey = User.GetUserIdFromKey(Owner.Value);
                 if (FieldPublicEqual(pDocuments.Private, 1, ref IsModified))
                 {
                     pDocuments.Private = 1;
@@ -716,18 +716,18 @@ namespace Valraria.Data
             NameValueCollection _names;
             // The status list always offers draft and approved; in approval and obsolete are added
             // only for an approver, as recorded by the last Load.
-            _names = MxAbObject.ji(m_AddrBookKey, m_CustomizationUserId);
+            _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
             OptionAccess.boh(list, 0, Article.GetStatusName(0, _names), ar.coe(17500));
             if (m_bIsApprover)
             {
-                _names = MxAbObject.ji(m_AddrBookKey, m_CustomizationUserId);
+                _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
                 OptionAccess.boh(list, 0, Article.GetStatusName(1, _names), ar.coe(17502));
             }
-            _names = MxAbObject.ji(m_AddrBookKey, m_CustomizationUserId);
+            _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
             OptionAccess.boh(list, 0, Article.GetStatusName(2, _names), ar.coe(17504));
             if (m_bIsApprover)
             {
-                _names = MxAbObject.ji(m_AddrBookKey, m_CustomizationUserId);
+                _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
                 OptionAccess.boh(list, 0, Article.GetStatusName(3, _names), ar.coe(38055));
             }
             return list;

@@ -95,7 +95,7 @@ namespace Valraria.Data
 			//Convert the lcidString into a CultureInfo object; use it 
 			//to set the access objects' CultureInfo objects
 			CultureInfo pCultureInfo = MxField.CreateCI(sCultureString);
-			this.m_CultureInfo = pCultureInfo;
+			this.m_oObjectCulture = pCultureInfo;
 			this.OpenDB = false;
 
 			//Read in the ColumnList that pertains to the specified task view key
@@ -868,28 +868,28 @@ namespace Valraria.Data
 					if(abKey.IsForObject(StringTable.GetString(17532)) || abKey.IsForObject(StringTable.GetString(17420)))
 					{
 						AbEntry abEntry = (referencedAb[count] as AbEntry);
-						addToTable(dataTable, task, null, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo, mResourceAccess, abEntryAccountManagerHash);
+						addToTable(dataTable, task, null, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 					//contact type
 					else if(abKey.IsForObject(StringTable.GetString(17412)))
 					{
 						AbEntry abEntry = (referencedAb[count] as AbEntry);
 						AbEntry parentAbEntry = (referencedParentAb[count] as AbEntry);
-						addToTable(dataTable, task, parentAbEntry, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo, mResourceAccess, abEntryAccountManagerHash);					
+						addToTable(dataTable, task, parentAbEntry, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);					
 					}
 					//CSCase type
 					else if(abKey.IsForObject(StringTable.GetString(19219)))
 					{
 						CSCase occase = (referencedAb[count] as CSCase);
 						AbEntry parentAbEntry = (referencedParentAb[count] as AbEntry);
-						addToTable(dataTable, task, occase, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo, mResourceAccess, abEntryAccountManagerHash);
+						addToTable(dataTable, task, occase, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 					//Opporunity type
 					else if(abKey.IsForObject(StringTable.GetString(19326)))
 					{
 						Opportunity references = (referencedAb[count] as Opportunity);
 						AbEntry parentAbEntry = (referencedParentAb[count] as AbEntry);
-						addToTable(dataTable, task, references, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo, mResourceAccess, abEntryAccountManagerHash);
+						addToTable(dataTable, task, references, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 					//Lead type
 					else if (abKey.IsForObject(StringTable.GetString(22913)))
@@ -902,19 +902,19 @@ namespace Valraria.Data
 						type += StringTable.GetString(81344) + alarm;
 						Lead lead = (referencedAb[count] as Lead);
 						AbEntry leadOwnerAbEntry = (referencedParentAb[count] as AbEntry);		
-						addToTable(dataTable, task, lead, leadOwnerAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo, mResourceAccess, abEntryAccountManagerHash);
+						addToTable(dataTable, task, lead, leadOwnerAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 				}
 				else if(actPlanObject != null)
 				{
-					addToTable(dataTable, task, null, null, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo, mResourceAccess, abEntryAccountManagerHash);
+					addToTable(dataTable, task, null, null, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 				}
 				else
 				{
 					if(!String.IsNullOrEmpty(task.ParentContactKey.m_sValue))
 					{
 						addToTableNonApp(dataTable, task, null, null, null,
-							pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_CultureInfo,
+							pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture,
 							false, false, false, mResourceAccess, abEntryAccountManagerHash);
 					}
 					else
@@ -922,7 +922,7 @@ namespace Valraria.Data
 						String refKey = task.m_key.ToString();
 						addToTableNoRef(dataTable, task, null,
 							pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames,
-							refKey, type, m_CultureInfo, null, false);
+							refKey, type, m_oObjectCulture, null, false);
 					}
 				}
 
@@ -959,14 +959,14 @@ namespace Valraria.Data
 					for (int i = 0; i < apptSearchStringArray.Length; i++)
 					{
 						addAppointmentsToTable(apptSearchStringArray[i], OwnerKey, dataTable, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable,
-							pCurrencyPrefixHashTable, cols, m_CultureInfo, requiredFields, iMaxRecords, ref pApptList, 
+							pCurrencyPrefixHashTable, cols, m_oObjectCulture, requiredFields, iMaxRecords, ref pApptList, 
 							bCarryForwardApp, bCompletedApp, onReadViewDelegate, actPlanViewTable, accountManagerViewTable, apptKeyHSet);
 					}
 				}
 				else
 				{
 					addAppointmentsToTable(sApptSearchString, OwnerKey, dataTable, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable,
-						pCurrencyPrefixHashTable, cols, m_CultureInfo, requiredFields, iMaxRecords, ref pApptList, 
+						pCurrencyPrefixHashTable, cols, m_oObjectCulture, requiredFields, iMaxRecords, ref pApptList, 
 						bCarryForwardApp, bCompletedApp, onReadViewDelegate, actPlanViewTable, accountManagerViewTable, null);
 				}
 #if DEBUG

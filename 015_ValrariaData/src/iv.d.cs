@@ -144,7 +144,7 @@ namespace Valraria.Data
                     //Update time on parent
                     UpdateParentRecord(sParentKey);
 
-                    sLongValue = (pField as MxDateTime).ToFriendlyString(m_culture);
+                    sLongValue = (pField as MxDateTime).ToFriendlyString(m_oObjectCulture);
                     string strShortFromLong = pField.m_sFieldName;
                     // Style id -1 is passed for scalar values, while table notes pass
                     // pDetail.Style_Id.
@@ -164,7 +164,7 @@ namespace Valraria.Data
                     //Update time on parent
                     UpdateParentRecord(sParentKey);
 
-                    sLongValue = (pField as MxDouble).ToFriendlyString(m_culture);
+                    sLongValue = (pField as MxDouble).ToFriendlyString(m_oObjectCulture);
                     string strShortFromLong = pField.m_sFieldName;
                     LogNote(sParentKey, strShortFromLong, "", sLongValue, pDetail.Type_Id, -1); 
 
@@ -204,14 +204,14 @@ namespace Valraria.Data
                 // The detail object is cleared and released before the COM error is rethrown
                 // wrapped in MxMaAccessComException.
                 pDetail.Clear();
-                CleanupComObject(pDetail);
+                ReleaseComObject(pDetail);
 
                 throw new MxMaAccessComException(  exc.ToString()  );
             }
 
             pDetail.Clear();
             // Clean up
-            CleanupComObject(pDetail);
+            ReleaseComObject(pDetail);
 
             // Check for trigger changes
             CalculateAffectedFormulaUDFsForOneUDFChange(sParentKey, pField.m_iOptionListId);
@@ -255,7 +255,7 @@ namespace Valraria.Data
             
             // A value that formats to an empty string is deleted first, with note logging. A null
             // pField skips this check, but it fails later at pField.m_iOptionListId.
-            if ( pField != null && pField.ToFriendlyString(m_culture).Length == 0)
+            if ( pField != null && pField.ToFriendlyString(m_oObjectCulture).Length == 0)
             {
                 this.Delete( pField, sParentKey, true, ref noteLogged, false);
             }
@@ -417,7 +417,7 @@ namespace Valraria.Data
                 case (int)MxUdf.MX_UDF_TYPE.MxUdf_TYPE_DATETIME:
                 {
                     int iTypeTemp = pField.m_iOptionListId;
-                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_culture);
+                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
 
                     string sDateTemp = (pField as MxDateTime).Value;
 
@@ -448,11 +448,11 @@ namespace Valraria.Data
                     // and full dates in its short date pattern.
                     if (sDateTemp.StartsWith("$"))
                     {
-                        newValue = d.ToString(m_culture.DateTimeFormat.MonthDayPattern);
+                        newValue = d.ToString(m_oObjectCulture.DateTimeFormat.MonthDayPattern);
                     }
                     else
                     {
-                        newValue = d.ToString(m_culture.DateTimeFormat.ShortDatePattern);
+                        newValue = d.ToString(m_oObjectCulture.DateTimeFormat.ShortDatePattern);
                     }
 
                     string strShortFromLong = pField.m_sFieldName;
@@ -466,7 +466,7 @@ namespace Valraria.Data
                 case (int)MxUdf.MX_UDF_TYPE.MxUdf_TYPE_NUMERIC:
                 {
                     int iTypeTemp = pField.m_iOptionListId;
-                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_culture);
+                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
 
                     double dNumTemp= (pField as MxDouble).m_dValue;
                     pDetail.NumericCol = dNumTemp;
@@ -477,7 +477,7 @@ namespace Valraria.Data
 
                     //Update time on parent
                     UpdateParentRecord(sParentKey);
-                    string newValue = (pField as MxDouble).ToFriendlyString(m_culture);
+                    string newValue = (pField as MxDouble).ToFriendlyString(m_oObjectCulture);
                     string strShortFromLong = pField.m_sFieldName;
                     // The old value passed to the note is sNewLongValue as filled by
                     // ReadCurrentUdfValues, while the alphanumeric case passes sOldLongValue and
@@ -490,7 +490,7 @@ namespace Valraria.Data
                 case (int)MxUdf.MX_UDF_TYPE.MxUdf_TYPE_ALPHANUMERIC:
                 {
                     int iTypeTemp = pField.m_iOptionListId;
-                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_culture);
+                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
 
                     string sAlphaTemp = (pField as MxString).m_sValue;
                     
@@ -513,8 +513,8 @@ namespace Valraria.Data
                     // The unsupported-type path releases both COM objects itself because the
                     // exception it throws is not a COMException.
                     pDetail.Clear();
-                    CleanupComObject(pDetail);
-                    CleanupComObject(pValues);
+                    ReleaseComObject(pDetail);
+                    ReleaseComObject(pValues);
                     throw new MxMaAccessReadException("UDF field is not supported");
                 }
             } // switch(cat)
@@ -529,16 +529,16 @@ namespace Valraria.Data
             catch (COMException exc)
             {
                 pDetail.Clear();
-                CleanupComObject(pDetail);
-                CleanupComObject(pValues);
+                ReleaseComObject(pDetail);
+                ReleaseComObject(pValues);
 
                 throw new MxMaAccessComException(  exc.ToString()  );
             }
 
             pDetail.Clear();
             // Clean up
-            CleanupComObject(pDetail);
-            CleanupComObject(pValues);
+            ReleaseComObject(pDetail);
+            ReleaseComObject(pValues);
 
             // Check for trigger changes
             CalculateAffectedFormulaUDFsForOneUDFChange(sParentKey, pField.m_iOptionListId);
@@ -953,7 +953,7 @@ namespace Valraria.Data
                         UdfSetupFolder folder = new UdfSetupFolder();
                         // Only rows that ReadOneMaRecord reports as matching folders are kept for
                         // the path walk.
-                        bool folderTypeMatch = folder.ReadOneMaRecord(pIUDFDefsTbl);
+                        bool folderTypeMatch = folder.SetFromUdfDefTable(pIUDFDefsTbl);
                         if (folderTypeMatch)
                         {
                             folderList.Add(folder);
@@ -965,7 +965,7 @@ namespace Valraria.Data
                 }
 
                 pIUDFDefsTbl.Clear();
-                CleanupComObject(pIUDFDefsTbl);
+                ReleaseComObject(pIUDFDefsTbl);
 
                 // The whole folder list is loaded once, and the path is then built in memory from
                 // it.
@@ -988,37 +988,37 @@ namespace Valraria.Data
         {
             // The first key is passed as the target folder and the second as the folder being
             // cloned, in that order.
-            CloneUdfFolderContents(1, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(1, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
         public void UdfSetupCloneOpportunityFolderContents(string udfSetupFolderKey, string udfSetupFolderToCloneKey)
         {
-            CloneUdfFolderContents(2, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(2, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
         public void UdfSetupCloneCSCaseFolderContents(string udfSetupFolderKey, string udfSetupFolderToCloneKey)
         {
-            CloneUdfFolderContents(3, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(3, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
         public void UdfSetupCloneCampaignFolderContents(string udfSetupFolderKey, string udfSetupFolderToCloneKey)
         {
-            CloneUdfFolderContents(4, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(4, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
         public void UdfSetupCloneUserFolderContents(string udfSetupFolderKey, string udfSetupFolderToCloneKey)
         {
-            CloneUdfFolderContents(5, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(5, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
         public void UdfSetupCloneCustomFolderContents(string udfSetupFolderKey, string udfSetupFolderToCloneKey)
         {
-            CloneUdfFolderContents(7, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(7, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
         public void UdfSetupCloneAbEntryAndLeadFolderContents(string udfSetupFolderKey, string udfSetupFolderToCloneKey)
         {
-            CloneUdfFolderContents(9, udfSetupFolderKey, udfSetupFolderToCloneKey);
+            CopyAutoDef(9, udfSetupFolderKey, udfSetupFolderToCloneKey);
         }
 
 
@@ -1074,7 +1074,7 @@ namespace Valraria.Data
             
             // The company settings are read once and passed to every folder record that is read
             // below.
-            NameValueCollection companySettings = MxAbObject.ReadCompanySettingsPosition(MxAbObject.ReadCompanySettings(m_pMaHost, m_sLoginString), auv);
+            NameValueCollection companySettings = MxAbObject.ReadCompanySettingsPosition(MxAbObject.ReadCompanySettings(m_pMaHost, m_sLoginString), m_sUserCode);
 
             inactiveFolders = new UdfDefinitionList();
 
@@ -1088,7 +1088,7 @@ namespace Valraria.Data
                 do
                 {
                     UdfDefinition folder = new UdfDefinition();
-                    folder.ReadOneMaRecord(pDefinition,  companySettings);
+                    folder.SetValuesUdfDef(pDefinition,  companySettings);
                     // Every folder is added whatever its own state, so the list holds all folders
                     // and the flag marks the inactive ones.
                     inactiveFolders.Add(folder);
@@ -1096,7 +1096,7 @@ namespace Valraria.Data
                 pDefinition.EndSelect();
             }
             pDefinition.Clear();
-            CleanupComObject(pDefinition);
+            ReleaseComObject(pDefinition);
 
             // Each folder walks up its chain of parents, where m_iCodeId is the parent's type id
             // and 0 means the root. It is marked inactive if any ancestor is inactive.

@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 
 namespace BridaTix.Server
 {
-    internal class RowSet : RealProxy, IRemotingTypeInfo
+    internal partial class RowSet : RealProxy, IRemotingTypeInfo
     {
         private readonly Table table;
         private Dictionary<string, object> values = Table.NewRow();
@@ -46,8 +46,9 @@ namespace BridaTix.Server
             IMethodCallMessage call = (IMethodCallMessage)msg;
             try
             {
-                object result = Call(call.MethodName, call.Args, ((MethodInfo)call.MethodBase).ReturnType);
-                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+                object[] args = call.Args;
+                object result = Call(call.MethodName, args, ((MethodInfo)call.MethodBase).ReturnType);
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
             }
             catch (Exception ex)
             {
@@ -141,6 +142,11 @@ namespace BridaTix.Server
                         return true;
                     case "Delete":
                         return Positioned && table.rows.Remove(selection[position]);
+                }
+                object more;
+                if (CallMore(name, args, out more))
+                {
+                    return more;
                 }
                 throw new NotSupportedException(table.Name + "." + name + " is not served by this stand-in.");
             }

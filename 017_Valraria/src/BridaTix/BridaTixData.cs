@@ -295,6 +295,13 @@ namespace BridaTix
         string Text { get; set; }
         int Type { get; set; }
         bool Update();
+        int Data_Machine_Id { get; set; }
+        bool Delete();
+        string GetLastEventDesc();
+        bool Insert();
+        bool SelectAllRelated(bool p0);
+        int Sequence_Number { get; set; }
+        bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
     }
 
     public interface IAppointmentsTbl
@@ -618,6 +625,11 @@ namespace BridaTix
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         string Tag { get; set; }
         bool Update();
+        bool Delete();
+        int GetLastEventCode();
+        string GetLastEventDesc();
+        bool GetNext();
+        bool Insert();
     }
 
     public interface ICurrency

@@ -349,6 +349,9 @@ namespace BridaTix
         void GetDatabaseEntitySize(string p0, string p1, out int nSize);
         void RefreshConnection(string p0);
 
+        // Called by the dashboard generator (008); its DispId is not in the tree.
+        int ExecuteSQL(string sSQL, string sLoginStr);
+
         // Called by the campaign site and the security upgrade command; their DispIds are not in the tree.
         void Init(string sAppName, string sAbKey, int nMode, string sProduct, string sAccessKey);
         string OperationStart(string sLoginStr);

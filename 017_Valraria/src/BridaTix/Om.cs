@@ -339,6 +339,9 @@ namespace BridaTix
         bool LockRecord(out object lockingUserIdObject);
         int Sequence_Number { get; set; }
         void UnlockRecord();
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        string NextAction_Projected { get; set; }
     }
 
     /// <summary>
@@ -392,6 +395,9 @@ namespace BridaTix
         string GetLastEventDesc();
         bool Insert();
         bool Update();
+
+        // Called by Valraria.Data; their DispIds are not in the tree.
+        int GetLastEventCode();
     }
 
 

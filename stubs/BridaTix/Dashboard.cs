@@ -1,0 +1,112 @@
+// Stand-in for the row-set coclass interfaces of the BridaTix MaHost COM server (see MaHost.cs) that the dashboard
+// generator (008) casts CreateObject's result to: Library (the library table: dashboard and metric templates, their
+// definition in Data as bytes), Users, GroupMembers and Config (settings by AppCode, TaskCode, KeyCode, SubKeyCode, the
+// text in CharValue). They are row sets like the others (RowSet.cs serves them), plus the Config value calls and
+// Library.GetDescription below. ExecuteSQL runs raw SQL on the server: this stand-in keeps tables, not a SQL engine,
+// so it does not serve it.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace BridaTix
+{
+    public interface Library
+    {
+        void Clear();
+        bool Select(int lMaxRowCount = 0);
+        bool GetNext();
+        void EndSelect();
+        bool Insert();
+        bool Update();
+        bool Delete();
+        void GetDescription(out object pDescription);
+        int Item_Type { get; set; }
+        string Item_Id { get; set; }
+        string Name { get; set; }
+        object Data { get; set; }
+        int Size { get; set; }
+        string Extension { get; set; }
+        string Owner_Id { get; set; }
+        int Private { get; set; }
+        int Status { get; set; }
+    }
+
+    public interface Users : IUsers
+    {
+    }
+
+    public interface GroupMembers : IGroupMembers
+    {
+    }
+
+    public interface Config : IConfig
+    {
+        bool GetConfigValueStr(string sAppCode, string sTaskCode, string sKeyCode, string sSubKeyCode, out string pValue);
+        bool SetConfigValueStr(string sAppCode, string sTaskCode, string sKeyCode, string sSubKeyCode, string sValue);
+    }
+}
+
+namespace BridaTix.Server
+{
+    public partial class MaHost
+    {
+        public int ExecuteSQL(string sSQL, string sLoginStr)
+        {
+            CheckLogin(sLoginStr);
+            throw new NotSupportedException("ExecuteSQL is not served by this stand-in: it keeps tables, not a SQL engine.");
+        }
+    }
+
+    internal partial class RowSet
+    {
+        private static readonly string[] configKeys = { "AppCode", "TaskCode", "KeyCode", "SubKeyCode" };
+
+        /// <summary>The calls that are not plain row-set operations: Config values and Library.GetDescription.</summary>
+        private bool CallMore(string name, object[] args, out object result)
+        {
+            result = null;
+            switch (name)
+            {
+                case "GetDescription":
+                    object description;
+                    values.TryGetValue("Description", out description);
+                    args[0] = description ?? "";
+                    return true;
+                case "GetConfigValueStr":
+                    Dictionary<string, object> found = table.rows.Find(r => IsConfig(r, args));
+                    object value = null;
+                    found?.TryGetValue("CharValue", out value);
+                    args[4] = value == null ? null : Convert.ToString(value);
+                    result = found != null;
+                    return true;
+                case "SetConfigValueStr":
+                    Dictionary<string, object> row = table.rows.Find(r => IsConfig(r, args));
+                    if (row == null)
+                    {
+                        row = Table.NewRow();
+                        for (int i = 0; i < configKeys.Length; i++)
+                        {
+                            row[configKeys[i]] = args[i];
+                        }
+                        table.Insert(row);
+                    }
+                    row["CharValue"] = args[4];
+                    result = true;
+                    return true;
+            }
+            return false;
+        }
+
+        private static bool IsConfig(Dictionary<string, object> row, object[] args)
+        {
+            for (int i = 0; i < configKeys.Length; i++)
+            {
+                if (Values.Compare(row.ContainsKey(configKeys[i]) ? row[configKeys[i]] : null, args[i]) != 0)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+}
