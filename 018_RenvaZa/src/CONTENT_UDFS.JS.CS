@@ -6,13 +6,9 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using Valraria;
-using ValrariaWebRequest;
-using Valraria.Structures;
 using System.Web.UI.MobileControls;
 using Valraria.ReportingServices.Extension;
 using System.Text;
-using Valraria.Authentication.WebAdminTool;
-using Valraria.Authentication.WebAdminTool.Objects;
 using System.Web.Services.Protocols;
 using Resources;
 

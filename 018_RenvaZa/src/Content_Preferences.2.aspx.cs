@@ -744,7 +744,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         foreach (string s in grps.Groups.Keys)
         {
             UserUnitGroup grp = (UserUnitGroup)grps.Groups[s];
-            if (grp.Type == UserHierarchyRoot.Internal)
+            if (grp.Type == UserGroupTypeEnum.None)
                 foreach (TreeNode node in grp.Node.ChildNodes)
                 {
                     // Users of internal groups are added as top-level nodes without their group
@@ -759,7 +759,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         foreach (string s in grps.Groups.Keys)
         {
             UserUnitGroup grp = (UserUnitGroup)grps.Groups[s];
-            if (grp.Type != UserHierarchyRoot.Internal)
+            if (grp.Type != UserGroupTypeEnum.None)
             {
                 OppMonitoringTreeView.Nodes.Add( grp.Node );
                 // need to encode HTML in case of characters such as &

@@ -2,8 +2,8 @@ using RenvaZa.Comparers;
 using RenvaZa.Preferences.KeyFields;
 using Valraria.Data;
 using Valraria.Portal.Shared;
-using Valraria.Services.Language;
 using System;
+using Group = Valraria.Data.Group;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -830,7 +830,7 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
 
         // An owner that is not among the bound items is added as an extra selected item, so the
         // stored value is still shown.
-        if (!this.SelectDropDownItem(kfItemList.Owner.Value, this.OwnerDropDownList))
+        if (!SelectDropDownItem(kfItemList.Owner.Value, this.OwnerDropDownList))
         {
             this.OwnerDropDownList.SelectedIndex = -1;
             ListItem newOwner = new ListItem(UserAccessHelper.GetUsersFriendlyNameByKey(kfItemList.Owner.Value), kfItemList.Owner.Value);
@@ -838,7 +838,7 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
             this.OwnerDropDownList.Items.Add(newOwner);
         }
 
-        if (!this.SelectDropDownItem(kfItemList.Owner.Value, this.OwnerDropDownList))
+        if (!SelectDropDownItem(kfItemList.Owner.Value, this.OwnerDropDownList))
         {
             this.OwnerDropDownList.SelectedIndex = -1;
             ListItem newOwner = new ListItem(UserAccessHelper.GetUsersFriendlyNameByKey(kfItemList.Owner.Value), kfItemList.Owner.Value);
@@ -846,7 +846,7 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
             this.OwnerDropDownList.Items.Add(newOwner);
         }
 
-        if (!this.SelectDropDownItem(kfItemList.ReadAccess.Value, this.ReadAccessDropDownList))
+        if (!SelectDropDownItem(kfItemList.ReadAccess.Value, this.ReadAccessDropDownList))
         {
             this.ReadAccessDropDownList.SelectedIndex = -1;
 
@@ -855,7 +855,7 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
             this.ReadAccessDropDownList.Items.Add(newReadAccess);
         }
 
-        if (!this.SelectDropDownItem(kfItemList.RequestedBy.Value, this.RequestedByDownList))
+        if (!SelectDropDownItem(kfItemList.RequestedBy.Value, this.RequestedByDownList))
         {
             this.RequestedByDownList.SelectedIndex = -1;
             ListItem newRequestedBy = new ListItem(UserAccessHelper.GetUsersFriendlyNameByKey(kfItemList.RequestedBy.Value), kfItemList.RequestedBy.Value);

@@ -1,7 +1,5 @@
 using RenvaZa;
-using Valraria.Anywhere;
 using Valraria.Data;
-using Valraria.Web.UI.WebControls;
 
 using System;
 using System.Collections;
@@ -704,7 +702,7 @@ public partial class Content_Preferences : MaxAdminContentPage
     {
         UdfSetupTableItem oItem = new UdfSetupTableItem();
         //Bind the Owner and the Read Access Drop downs
-        object OwnerList = GrabCachedList("cl_OwnerList", oItem.Owner);
+        OptionList OwnerList = GrabCachedList("cl_OwnerList", oItem.Owner);
         BindDropDown(oOwnerDropdown, OwnerList, string.Empty);
     }
 
@@ -712,12 +710,12 @@ public partial class Content_Preferences : MaxAdminContentPage
     {
         UdfSetupTableItem oItem = new UdfSetupTableItem();
         //Bind the Owner and the Read Access Drop downs
-        object OwnerList = GrabCachedList("cl_CreatorList", oItem.Creator);
+        OptionList OwnerList = GrabCachedList("cl_CreatorList", oItem.Creator);
         // A new item's creator and requester default to the current user when that user is in the
         // list.
         BindDropDown(oCreatorDropdown, OwnerList, CurrentUser.Key);
         //The Request List is the same as the creator's
-        object RequestList = GrabCachedList("cl_RequestorList", oItem.RequestedBy);
+        OptionList RequestList = GrabCachedList("cl_RequestorList", oItem.RequestedBy);
         BindDropDown(oRequestorDropdown, RequestList, CurrentUser.Key);
     }
 
@@ -733,13 +731,13 @@ public partial class Content_Preferences : MaxAdminContentPage
     {
         KeyFieldDefinitionList oItem = new KeyFieldDefinitionList();
         //Bind the Owner and the Read Access Drop downs
-        object OwnerList = GrabCachedList("cl_OwnerList", oItem.Owner);
+        OptionList OwnerList = GrabCachedList("cl_OwnerList", oItem.Owner);
         BindDropDown(oOwnerDropdown, OwnerList, CurrentUser.Key);
         //Read access
-        object ReadAccess = GrabCachedList("cl_ReadAccessList", oItem.ReadAccess);
+        OptionList ReadAccess = GrabCachedList("cl_ReadAccessList", oItem.ReadAccess);
         BindDropDown(oReadAccessDropdown, ReadAccess, CurrentUser.Key);
         //Also Bind the Requestor's dropdown
-        object RequestList = GrabCachedList("cl_RequestorList", oItem.RequestedBy);
+        OptionList RequestList = GrabCachedList("cl_RequestorList", oItem.RequestedBy);
         BindDropDown(oRequestorDropdown, RequestList, CurrentUser.Key);
     }
 

@@ -393,7 +393,7 @@ public partial class Content_UDFs : MaxAdminContentPage
     /// Shows the list of UDFs for the selected object.
     /// </summary>
     /// <param name="bCancel">Whether the update was canceled.</param>
-    private void ReloadUdfListFromAnActivePanel(bool bCancel)
+    private void ReloadUdfListFromAnActivePanel(bool bCancel = false)
     {
         // Load the list of UDFs for the selected Type.
         string udfLoadSP = "UDFAB";

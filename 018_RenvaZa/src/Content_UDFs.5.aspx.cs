@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.Security;
 using RenvaZa.Comparers;
 using RenvaZa;
-using SR = RenvaZa.FldResourceMgr;
 
 namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage

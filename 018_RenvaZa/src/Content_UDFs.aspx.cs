@@ -1,7 +1,5 @@
 using Valraria;
 using RenvaZa;
-using Valraria.HttpModules;
-using Valraria.Support;
 using Valraria.Web;
 using System;
 using System.Collections.Generic;
@@ -15,7 +13,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Serialization;
-using UDF = RenvaZa.UDF;
 
 namespace RenvaZa {
 public partial class Content_UDFs : MaxAdminContentPage

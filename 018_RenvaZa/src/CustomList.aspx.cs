@@ -1,4 +1,5 @@
 using System;
+using RenvaZa.Content.Controls;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Valraria.Web.UI;
@@ -616,7 +617,7 @@ public partial class Content_TeamDetails : MaxAdminContentPage
 
     protected void btnAdd_Click(object sender, EventArgs e)
     {
-        string[] users = this.utvUsers.GetCheckedUsers();
+        System.Collections.Specialized.StringCollection users = this.utvUsers.GetCheckedUsers();
         foreach (string user in users)
         {
             //Add new members

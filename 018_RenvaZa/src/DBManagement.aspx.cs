@@ -10,8 +10,8 @@ using System.Collections.Generic;
 using RenvaZa;
 using Valraria;
 using Valraria.Data;
-
-
+using Valraria.Web;
+using Valraria.Authentication;
 using System.Data;
 using System.Data.SqlClient;
 using System.Xml;

@@ -4,8 +4,6 @@ using System.Collections;
 
 using System.Web.UI.WebControls;
 
-using Valraria.Base;
-using Valraria.Web.UI.WebControls;
 using RenvaZa;
 using RenvaZa.Comparers;
 using Valraria.Data;

@@ -1,4 +1,5 @@
 using System;
+using RenvaZa.Content.Controls;
 using System.Collections;
 using System.Text;
 using System.Web;
@@ -6,7 +7,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Valraria.Data;
-using Valraria.EntLib.Exceptions;
 using Valraria.Portal.Shared;
 using RenvaZa;
 using UserAccess = Valraria.Data.UserAccess;
@@ -389,7 +389,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         TreeNode newCategoryNode = new TreeNode(ADD_NEW_VALUE_LINK, node.Node.Value);
         node.Node.ChildNodes.Add(newCategoryNode);
 
-        foreach (UdfSetupTableItem tableItem in SortUdfSetupTableItemList(node.MemberList))
+        foreach (UdfSetupTableItem tableItem in SortUdfSetupTableItemList((UdfSetupTableItemList)node.MemberList))
         {
             TreeNode categoryNode = new TreeNode();
             tableItem.Name.Value = tableItem.Name.Value;

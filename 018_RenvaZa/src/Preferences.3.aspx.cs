@@ -9,10 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using Valraria.Data;
-using Valraria.User;
 using Valraria.Web.UI;
-using Valraria.Web.UI.WebControls;
-using RenvaZa.WebUtilities;
 using RenvaZa;
 
 

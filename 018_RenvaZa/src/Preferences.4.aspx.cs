@@ -194,7 +194,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         foreach (string key in groups.Groups.Keys)
         {
             UserUnitGroup group = (UserUnitGroup)groups.Groups[key];
-            if (group.Type == UserGroupingType.Unit)
+            if (group.Type == UserGroupTypeEnum.None)
             {
                 foreach (TreeNode unitNode in group.Node.ChildNodes)
                 {
@@ -211,7 +211,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         foreach (string key in groups.Groups.Keys)
         {
             UserUnitGroup group = (UserUnitGroup)groups.Groups[key];
-            if (group.Type != UserGroupingType.Unit)
+            if (group.Type != UserGroupTypeEnum.None)
             {
                 MonitoringTreeView.Nodes.Add(group.Node);
                 // Only the group node just added (the last one) and its direct children are

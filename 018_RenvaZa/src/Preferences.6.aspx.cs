@@ -16,15 +16,10 @@ using Valraria.Web.UI.Webcontrols;
 using System.Text;
 using Valraria.ReportingServices.Extension;
 
-using Microsoft.ReportingServices.Interfaces;
 
-using Valraria.Web.WebControls.Widget;
 // added for email server testing click event
 using System.Net.Mail;
 using Valraria.Common;
-using Valraria.Web.WebControls;
-using Valraria.Web.Logging;
-using Valraria.Web.SmtpConnectivity;
 
 
 /// <summary>

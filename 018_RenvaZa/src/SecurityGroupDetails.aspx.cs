@@ -1,4 +1,5 @@
 using System;
+using RenvaZa.Content.Controls;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Data;
@@ -6,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Specialized;
 
 using Valraria.Data;
-using Valraria.Web.UI.WebControls;
 using Valraria.Web.UI;
 using RenvaZa;
 

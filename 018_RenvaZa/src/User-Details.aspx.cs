@@ -1,5 +1,7 @@
 #region Using Directives
 using System;
+using RenvaZa.Content.Controls;
+using Group = Valraria.Data.Group;
 using System.Configuration;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +18,6 @@ using Valraria.Data;
 using Valraria.Data.Import;
 using Valraria.Web;
 using Valraria.Web.UI.Webcontrols;
-using Valraria.Web.UI.Infocentre;
 using Valraria.Web.UI;
 using Valraria.Portal.Shared;
 using Valraria.License;
@@ -887,7 +888,7 @@ public partial class Content_UserDetails : MaxAdminContentPage
                                                                                                                            }
                                                                                                                           )
                                                                                       ));
-                    foreach(var csc in csCopyList)
+                    foreach(ConfigSetting csc in csCopyList)
                     {
                         csc.TaskCode.Value = u.UserId.Value;
                         var csSrchItem = csa.GetConfigSetting(csc.ApplicationCode.Value, csc.TaskCode.Value, csc.KeyCode.Value, csc.SubKeyCode.Value);

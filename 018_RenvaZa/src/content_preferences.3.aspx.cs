@@ -11,9 +11,7 @@ using System.Security;
 using System.Text;
 using System.Web.Services;
 using RenvaZa;
-using RenvaZa.Upload;
 using Valraria.Authentication;
-using Valraria.Web.Configuration;
 
 namespace RenvaZa {
 public partial class Content_Preferences : MaxAdminContentPage

@@ -1,5 +1,4 @@
 using Valraria.Data.Import;
-using Valraria.FormRepository;
 using Valraria.Portal.Shared;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 namespace RenvaZa
 {
     using System;
+    using RenvaZa.Content.Controls;
     using System.Data;
     using System.Web;
     using System.Web.UI;
@@ -161,7 +162,7 @@ namespace RenvaZa
                     PanelPermission.Style["height"] = "325px";
                 }
 
-                if (Portal.Shared.Editions.IsTeamEdtion())
+                if (Valraria.Portal.Shared.Editions.IsTeamEdtion())
                 {
                     PanelRoles.Style["height"] = "45px";
                 }
@@ -299,7 +300,7 @@ namespace RenvaZa
             dr["Read"] = dr["Insert"] = dr["Modify"] = dr["Delete"] = TriStateCheckBox.CheckState.False;
             m_PerTbl.Rows.Add(dr);
 
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_PerTbl.NewRow();
                 dr["Id"] = RightCodePermissions.SEC_ORD;
@@ -317,7 +318,7 @@ namespace RenvaZa
             dr["Read"] = dr["Insert"] = dr["Modify"] = dr["Delete"] = TriStateCheckBox.CheckState.False;
             m_PerTbl.Rows.Add(dr);
 
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_PerTbl.NewRow();
                 dr["Id"] = RightCodePermissions.SEC_CAMP;
@@ -350,7 +351,7 @@ namespace RenvaZa
             dr["Read"] = dr["Insert"] = dr["Modify"] = dr["Delete"] = TriStateCheckBox.CheckState.False;
             m_PerTbl.Rows.Add(dr);
 
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_PerTbl.NewRow();
                 dr["Id"] = RightCodePermissions.SEC_QUOTA;
@@ -403,7 +404,7 @@ namespace RenvaZa
             dr["Access"] = TriStateCheckBox.CheckState.False;
             m_PriTbl.Rows.Add(dr);
 
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_PriTbl.NewRow();
                 dr["Id"] = RightCodePrivileges.PRIV_SYS_EDIT;
@@ -416,7 +417,7 @@ namespace RenvaZa
             dr["Access"] = TriStateCheckBox.CheckState.False;
             m_PriTbl.Rows.Add(dr);
             
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_PriTbl.NewRow();
                 dr["Id"] = RightCodePrivileges.PRIV_EMAIL_TEMPLATE;
@@ -449,7 +450,7 @@ namespace RenvaZa
             dr["Access"] = TriStateCheckBox.CheckState.False;
             m_PriTbl.Rows.Add(dr);
 
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_PriTbl.NewRow();
                 dr["Id"] = RightCodePrivileges.SITEADMIN_MANAGE_CURRENCY;
@@ -469,7 +470,7 @@ namespace RenvaZa
             DataRow dr;
 
             //3. User Role
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 dr = m_RolTbl.NewRow();
                 dr["Id"] = RightCodeUserRoles.SEC_ADMIN;
@@ -677,7 +678,7 @@ namespace RenvaZa
 
             // Team edition leaves out some permission rows, so the remaining rows sit at lower
             // positions. The index ranges in the two branches differ for that reason.
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 m_PerTbl.Rows[8]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_ORDREDESK", false);
                 m_PerTbl.Rows[9]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_OPP", false);
@@ -688,7 +689,7 @@ namespace RenvaZa
                 m_PerTbl.Rows[8]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_OPP", false);
             }
 
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 m_PerTbl.Rows[11]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_CAMP", false);
                 m_PerTbl.Rows[12]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_CS", false);
@@ -716,7 +717,7 @@ namespace RenvaZa
             m_PriTbl.Rows[5]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_ALLOW_EXPORT", false);
             m_PriTbl.Rows[6]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_ALLOW_SYNC", false);
  
-            if (!Portal.Shared.Editions.IsTeamEdtion())
+            if (!Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 m_PriTbl.Rows[7]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_MODIFY_SYS_TBL", false);
                 m_PriTbl.Rows[8]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_MODIFY_NOTE_PROP", false);
@@ -738,7 +739,7 @@ namespace RenvaZa
             }
 
             //User Roles
-            if (Portal.Shared.Editions.IsTeamEdtion())
+            if (Valraria.Portal.Shared.Editions.IsTeamEdtion())
             {
                 m_RolTbl.Rows[0]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRGHT_SALES_MGR", false);
                 m_RolTbl.Rows[1]["Name"] = m_StrResMgr.GetString(-1, "GEN_ACCESSRIGHT_SALES_REPRESENTATIVE", false);
@@ -782,7 +783,7 @@ namespace RenvaZa
             try
             {
                 // Knowledge Base
-                if (!Portal.Shared.Editions.IsKnowledgeBaseAvailable())
+                if (!Valraria.Portal.Shared.Editions.IsKnowledgeBaseAvailable())
                 {
                     for (int i = 0; i < m_PerTbl.Rows.Count; i++)
                     {
@@ -807,7 +808,7 @@ namespace RenvaZa
                 }
 
                 // Quota Management
-                if (!Portal.Shared.Editions.IsQuotaManagementAvailable())
+                if (!Valraria.Portal.Shared.Editions.IsQuotaManagementAvailable())
                 {
                     for (int i = 0; i < m_PerTbl.Rows.Count; i++)
                     {

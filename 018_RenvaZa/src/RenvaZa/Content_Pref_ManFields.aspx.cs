@@ -177,7 +177,7 @@ namespace RenvaZa
                 {
                     continue;
                 }
-                if (Portal.Shared.Editions.IsTeamEdtion() && ((mf.Owner == MandatoryFieldsOwner.TeamInternalContact) || (mf.Owner == MandatoryFieldsOwner.ActivityWithAccount) || (mf.Owner == MandatoryFieldsOwner.CompanySales)))
+                if (Valraria.Portal.Shared.Editions.IsTeamEdtion() && ((mf.Owner == MandatoryFieldsOwner.TeamInternalContact) || (mf.Owner == MandatoryFieldsOwner.ActivityWithAccount) || (mf.Owner == MandatoryFieldsOwner.CompanySales)))
                 {
                     continue;
                 }                
@@ -196,7 +196,7 @@ namespace RenvaZa
                     childNode.Value = mfd_f.Index.ToString();
                     childNode.Text = String.Format("{0} - {1}", mfd_f.Name, GetMandatoryValueString(mfd_f.Value));
                     // this field is not shown for team edition.
-                    if (Portal.Shared.Editions.IsTeamEdtion() && childNode.Value == "13")
+                    if (Valraria.Portal.Shared.Editions.IsTeamEdtion() && childNode.Value == "13")
                     {
                         continue;
                     }

@@ -1,6 +1,5 @@
 namespace RenvaZa
 {
-    using Valraria.Business.Service.Extension.Contancts;
     using System;
     using System.ServiceModel;
     using System.ServiceModel.Web;
@@ -8,11 +7,8 @@ namespace RenvaZa
     using System.Web.UI.WebControls;
     using Valraria.Data;
     using System.Resources;
-    using Valraria.Goals;
-    using RenvaZa.ExternalEmailService;
     using Valraria.License;
     using Valraria.Portal.Shared;
-    using Valraria.Portal.Extension.Shared;
 
     public partial class Content_Preferences : MaxAdminContentPage
     {

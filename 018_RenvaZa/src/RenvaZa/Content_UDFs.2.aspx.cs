@@ -14,7 +14,6 @@ namespace RenvaZa
     using Valraria.Data;
     using Valraria.Authentication;
     using RenvaZa.Dialogs;
-    using TableID = Valraria.Data.MaxDBSession.TableID;
 
 	public partial class Content_UDFs : MaxAdminContentPage
 	{

@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using System.Text;
 
 //Additional
-using Valraria.Views.Admin;
 using Valraria.Data;
 using Valraria.Web;
 using RenvaZa;

@@ -321,7 +321,7 @@ namespace RenvaZa
                     }
                     else if (type.CompareTo("MO") == 0)
                     {
-                        QuaneTec.Text = m_StrResMgr.GetString(-1, "GEN_UDF_MOVETO", true);
+                        UdfMoveToFormLabel.Text = m_StrResMgr.GetString(-1, "GEN_UDF_MOVETO", true);
                         LoadUpdateMoveToPanelFields(setup);
                     }
 

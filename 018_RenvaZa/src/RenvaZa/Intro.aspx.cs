@@ -88,7 +88,7 @@ namespace RenvaZa
 							throw new MxLoginABException();
 
 						if(loginId.Length == 0 || password.Length == 0)
-							throw new Authentication.LoginException("");
+							throw new Valraria.Authentication.LoginException("");
 
 						Session["currentUserBrowserTimeZoneOffSet"] = hidBrowserTimezoneOffSet.Value;
 						Session["currentUserBrowserTime"] = hidClientDate.Value;
@@ -159,7 +159,7 @@ namespace RenvaZa
 		#region Helpers
         private  void  GetAuthenticationComponents(string token, ref string abName, ref string abKey, ref string loginId, ref string password, bool WindowsAuthentication) 
 		{
-			Authentication.TokenManager tm = ValrariaSession.GetTokenManager(WindowsAuthentication, HttpContext.Current.Application);
+			Valraria.Authentication.TokenManager tm = ValrariaSession.GetTokenManager(WindowsAuthentication, HttpContext.Current.Application);
 			string appid, vendorid;
 			string server = "";
 			loginId = tm.GetUserIdentity(token, out abName, out server, out appid, out vendorid);
@@ -228,7 +228,7 @@ namespace RenvaZa
                 Session.Add("loginString", LoginString);
                 Session.Add("loggedInUser", user);
 
-                masterab.LogUserSignIn(user.Key, "MA_EMPADMIN", Utilities.BrowserName(Request),
+                masterab.LogUserSignIn(user.Key, "MA_EMPADMIN", Valraria.Web.Utilities.BrowserName(Request),
                     Session.SessionID, Session.Timeout, LoginString);
                 SaveACookie("lastForcedDB", abName);
                 Session.Add("WorkspaceName", abName);

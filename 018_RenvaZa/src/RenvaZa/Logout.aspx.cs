@@ -35,9 +35,9 @@ namespace RenvaZa
                 // Assumes loggedInUser is set whenever loginString is, because Login always stores
                 // both together.
                 ValrariaSession.AbMaster.LogUserSignOut(((User)Session["loggedInUser"]).Key, 
-                    "MA_EMPADMIN", Utilities.BrowserName(Request), Session.SessionID, Session["loginString"].ToString());
+                    "MA_EMPADMIN", Valraria.Web.Utilities.BrowserName(Request), Session.SessionID, Session["loginString"].ToString());
                 // Marks this as an explicit sign-out.
-                Authentication.SessionVars.IsUserSignOut = true;
+                RenvaZa.SessionVars.IsUserSignOut = true;
             }
             try
             {
@@ -104,7 +104,7 @@ namespace RenvaZa
             string id = "valraria";
             // The first enabled provider other than the built-in one wins; with none enabled,
             // "valraria" is returned.
-            Authentication.IdPInfo[] idpList = Authentication.LoginManagerSQL.GetIdps(abName);
+            Valraria.Authentication.IdPInfo[] idpList = Valraria.Authentication.LoginManagerSQL.GetIdps(abName);
             foreach (var idp in idpList)
             {
                 if (idp.Id != "valraria" && idp.Status == 1)   // enabled in database

@@ -3,11 +3,8 @@ using System.Collections;
 using System.Text;
 using System.Web.UI.WebControls;
 using RenvaZa.Comparers;
-using RenvaZa.WebControls;
 using Valraria.Data;
 using Valraria.Data.Import.Settings.Jobs;
-using Valraria.Web.UI.WebControls;
-using RootNode = RenvaZa.Content_Preferences.RootNode;
 using Control=System.Web.UI.Control;
 
 namespace RenvaZa {

@@ -1,12 +1,11 @@
 using System;
 using Valraria.Data;
-using Valraria.Web.ValrariaSession;
+using Valraria.Web;
 using System.Collections;
 using System.Web.SessionState;
 using RenvaZa.Comparers;
 using System.Text;
 using Valraria.Web.UI;
-using Valraria.Author;
 using System.Web.UI.WebControls;
 using System.IO;
 using System.Configuration;
@@ -16,7 +15,7 @@ namespace RenvaZa
 	public class DivisionUserGroupType : Valraria.Web.UI.MultiUser.MultiUserGroupType
 	{
 		public DivisionUserGroupType( StrResourceMgr strResMgr )
-			: base( Web.UI.MultiUser.MultiUserGroupEnum.Division, "Divisions", strResMgr )
+			: base( Valraria.Web.UI.MultiUser.MultiUserGroupEnum.Division, "Divisions", strResMgr )
 		{ 
 		}
 

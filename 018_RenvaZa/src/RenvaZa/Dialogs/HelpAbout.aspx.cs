@@ -94,7 +94,7 @@ namespace RenvaZa.Dialogs
             txtMessage.Text = "";
 
             // Get license type information
-            License.LicenseControl lic = new License.LicenseControl();
+            Valraria.License.LicenseControl lic = new Valraria.License.LicenseControl();
             int seats, days, nExpiryDays;
             int iResult = lic.LicenseManagerGetType(out seats, out days, out nExpiryDays);
 
@@ -104,7 +104,7 @@ namespace RenvaZa.Dialogs
 
             // Switch package (license type) value to trial version if that
             // license type has been set
-            if (iResult == (int)License.LicenseType.TrialLimited)
+            if (iResult == (int)Valraria.License.LicenseType.TrialLimited)
             {
                 bool hasPrefix = false;
                 if (0 < strLicenseType.Length)
@@ -169,7 +169,7 @@ namespace RenvaZa.Dialogs
             txtMessage.Text += "Valraria.Web.dll: " + fvi1.FileVersion + "\r\n";
 
             // Web users only exist in non-prelim packages
-            if (iResult != (int)License.LicenseType.TrialLimited)
+            if (iResult != (int)Valraria.License.LicenseType.TrialLimited)
             {
                 AddressBookMaster ab = ValrariaSession.AbMaster;
                 string loginString = (string)Session["loginString"];

@@ -6,12 +6,9 @@ using RenvaZa.Comparers;
 using System.Web;
 using System.Web.UI.WebControls;
 
-using RenvaZa.Utilities;
 using Valraria.Data; 
-using Valraria.Licensing;
 using Valraria.Portal.Shared;
 using Valraria.Web;
-using Valraria.Web.WebExtensions;
 using OptionsComparer = RenvaZa.Comparers.OptionsComparer;
 using Page = System.Web.UI.Page;
 

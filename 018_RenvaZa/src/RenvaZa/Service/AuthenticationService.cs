@@ -14,6 +14,7 @@ namespace RenvaZa.Service
     [WebService(Namespace = "http://tempuri.org/")]
     [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
     [ToolboxItem(false)]
+    [ScriptService]
     public class AuthenticationService : System.Web.Services.WebService
     {
         /// <summary>

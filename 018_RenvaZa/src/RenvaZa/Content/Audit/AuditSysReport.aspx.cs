@@ -2,12 +2,9 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Valraria.BaseClasses;
-using Valraria.Web.UI.WebControls;
 using RenvaZa;
 using System.Text;
 using System.Data;
-using Valraria.Database;
 using RenvaZa.Content;
 
 // Read audit trail and generate system audit report

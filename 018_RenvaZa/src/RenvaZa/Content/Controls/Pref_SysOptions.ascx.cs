@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Valraria.Data;
 using Valraria.Portal.Shared;
-using Valraria.Data.AddressBook;
 using Valraria.Web;
 
 namespace RenvaZa.Content.Controls
@@ -120,16 +119,15 @@ namespace RenvaZa.Content.Controls
         #region Properties
         /// <summary>
         /// Windows INI reader. When the key is missing, it copies the given default (here empty)
-        /// into the buffer.
+        /// into the buffer. (kernel32 is not on Linux: the stand-in in stubs/Kernel32 reads the file.)
         /// </summary>
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-        private static extern UInt32 GetPrivateProfileString(
+        private static UInt32 GetPrivateProfileString(
            string lpAppName,
            string lpKeyName,
            string lpDefault,
            StringBuilder lpReturnedString,
            UInt32 nSize,
-           string lpFileName);
+           string lpFileName) => Kernel32.ProfileApi.GetPrivateProfileString(lpAppName, lpKeyName, lpDefault, lpReturnedString, nSize, lpFileName);
 
         protected Valraria.Data.AddressBookMaster AbMaster
         {
@@ -150,10 +148,10 @@ namespace RenvaZa.Content.Controls
         {
             get
             {
-                return (Data.User)Session["loggedInUser"];
+                return (Valraria.Data.User)Session["loggedInUser"];
             }
         }
-        protected Valraria.StrResourceMgr StrResMgr
+        protected RenvaZa.StrResourceMgr StrResMgr
         {
             get
             {
