@@ -1,6 +1,7 @@
-// Stand-in for the CRM web server that the Outlook add-in talks to (not in this tree): this is not the real server.
-// The CRM data it keeps in memory: users, address book entries, opportunities, cases, leads, tasks, the e-mails
-// saved as documents and the e-mail tracking rules; and the search expressions the add-in sends.
+// Stand-in for the CRM web server that the Outlook and Word add-ins talk to (not in this tree): this is not the real
+// server. The CRM data it keeps in memory: users, address book entries, opportunities, cases, leads, tasks, the e-mails
+// and documents saved to records, the Word templates, the merge notes and the e-mail tracking rules; and the search
+// expressions the add-in sends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,7 @@ namespace ValrariaWebServer
 {
     public class User
     {
-        public string AddressBook, UserId, Password, Key, Name;
+        public string AddressBook, UserId, Password, Key, Name, Email = "";
         public bool Disabled;
         public bool DocumentInsert = true, CSCaseInsert = true;
     }
@@ -18,6 +19,8 @@ namespace ValrariaWebServer
     {
         public string Key, FirstName = "", LastName = "", CompanyName = "", Type = "Individual", ParentKey = "", LeadStatus = "0";
         public List<string> Emails = new List<string>();
+        /// <summary>The other fields of the entry (MrMs, AddressLine1, City, ZipCode, Phone1, ...).</summary>
+        public readonly Dictionary<string, string> Details = new Dictionary<string, string>();
 
         public string Field(string name)
         {
@@ -29,7 +32,10 @@ namespace ValrariaWebServer
                 case "AbEntryType": return Type;
                 case "LeadStatus": return LeadStatus;
                 case "Key": return Key;
-                default: return "";
+                case "EmailAddress": return Emails.FirstOrDefault() ?? "";
+                default:
+                    string value;
+                    return Details.TryGetValue(name, out value) ? value : "";
             }
         }
 
@@ -62,8 +68,22 @@ namespace ValrariaWebServer
     public class Document
     {
         public List<string> Keys = new List<string>();
-        public string From, To, Subject, Body, Owner, Category, ReadAccess;
+        public string From, To, Subject, Body, Owner, Category, ReadAccess, Name, Description, FileName;
         public int Attachments;
+        public byte[] Data;
+    }
+
+    /// <summary>A Word template on the server; FullAccess is the user who may change it.</summary>
+    public class Template
+    {
+        public string Key, Name, Description, FileName, FullAccess, ReadAccess;
+        public byte[] Data;
+    }
+
+    /// <summary>A merge note on a record: what was printed, faxed, e-mailed or labelled for it.</summary>
+    public class Note
+    {
+        public string Key, UserKey, Type, Text;
     }
 
     /// <summary>A tracking rule: mail of the thread (subject hash and an address hash) or of an address goes to Key.</summary>
@@ -85,6 +105,10 @@ namespace ValrariaWebServer
         public readonly List<CrmTask> Tasks = new List<CrmTask>();
         public readonly List<Document> Documents = new List<Document>();
         public readonly List<TrackRule> TrackRules = new List<TrackRule>();
+        public readonly List<Template> Templates = new List<Template>();
+        public readonly List<Note> Notes = new List<Note>();
+        public readonly List<string> DocumentCategories = new List<string> { "E-mail", "Correspondence" };
+        public readonly List<string> ReadAccessLists = new List<string> { "Public", "Private" };
         public readonly Dictionary<string, string> CustomStrings = new Dictionary<string, string>();
         public readonly List<string> Products = new List<string> { "Licence", "Support" };
         public readonly List<string> Categories = new List<string> { "Question", "Complaint" };
@@ -94,13 +118,21 @@ namespace ValrariaWebServer
             return prefix + (++m_NextKey).ToString("D6");
         }
 
-        /// <summary>A CRM with one address book "Demo", its user ADMIN (password admin) and two entries.</summary>
+        /// <summary>A CRM with one address book "Demo", its user ADMIN (password admin) and three entries.</summary>
         public static Crm Demo()
         {
             Crm crm = new Crm();
-            crm.Users.Add(new User { AddressBook = "Demo", UserId = "ADMIN", Password = "admin", Key = crm.NewKey("US"), Name = "Administrator" });
+            crm.Users.Add(new User { AddressBook = "Demo", UserId = "ADMIN", Password = "admin", Key = crm.NewKey("US"), Name = "Administrator",
+                Email = "admin@valraria.example" });
             Entry company = crm.AddEntry("Company", "", "", "Smith Trading", "info@smith.example", "");
             crm.AddEntry("Contact", "Ann", "Smith", "Smith Trading", "ann.smith@example.com", company.Key);
+            foreach (Entry e in crm.Entries)
+            {
+                e.Details["AddressLine1"] = "12 High Street";
+                e.Details["City"] = "Leeds";
+                e.Details["ZipCode"] = "LS1 4AB";
+            }
+            crm.AddEntry("Individual", "Ada", "Lovelace", "", "ada@lovelace.example", "").Details["City"] = "London";
             crm.Opportunities.Add(new Opportunity { Key = crm.NewKey("OP"), EntryKey = company.Key, Objective = "20 licences", Stage = "Proposal", CloseDate = DateTime.Today.AddDays(30) });
             crm.Cases.Add(new Case { Key = crm.NewKey("CS"), Number = "1001", EntryKey = company.Key, Subject = "Installation", Deadline = DateTime.Today.AddDays(7) });
             return crm;

@@ -1,4 +1,5 @@
-// Stand-in for the CRM web server that the Outlook add-in talks to (not in this tree): this is not the real server.
+// Stand-in for the CRM web server that the Outlook and Word add-ins talk to (not in this tree): this is not the real
+// server.
 // Starts it on the address of its setting (App.config ListenUrl, or the first argument) with the demo data.
 using System;
 using System.Configuration;

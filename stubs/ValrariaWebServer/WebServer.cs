@@ -1,6 +1,7 @@
-// Stand-in for the CRM web server that the Outlook add-in talks to (not in this tree): this is not the real server.
-// Serves /Services/Search.aspx and /Services/Import.aspx (requests by ?request=NAME, answers in the XML the
-// add-in reads), /Services/Merge.aspx (the web client's auto-login) and the sync service (SyncService.cs).
+// Stand-in for the CRM web server that the Outlook and Word add-ins talk to (not in this tree): this is not the real
+// server. Serves /Services/Search.aspx and /Services/Import.aspx (requests by ?request=NAME, answers in the XML the
+// add-ins read), /Services/Merge.aspx (the Word add-in's merge requests, Merge.cs, else the web client's auto-login)
+// and the sync service (SyncService.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -79,6 +80,9 @@ namespace ValrariaWebServer
                 {
                     if (path.EndsWith("/OutlookSyncService.svc", StringComparison.OrdinalIgnoreCase))
                         answer = Encoding.UTF8.GetBytes(Sync.Handle(ctx.Request.Headers["SOAPAction"], body));
+                    else if (path.EndsWith("/Merge.aspx", StringComparison.OrdinalIgnoreCase)
+                        && (ctx.Request.QueryString["request"] != null || ctx.Request.QueryString["key"] != null))
+                        answer = Merge(ctx.Request.QueryString, body, out status);
                     else if (path.EndsWith("/Merge.aspx", StringComparison.OrdinalIgnoreCase))
                     {
                         contentType = "text/html; charset=utf-8";
@@ -135,9 +139,9 @@ namespace ValrariaWebServer
                     return Encoding.UTF8.GetBytes(Login(Encoding.UTF8.GetString(body)));
             }
 
-            // Everything else acts for the user of the token.
-            User user;
-            if (!Crm.Tokens.TryGetValue(q["token"] ?? "", out user) && !Crm.Tokens.TryGetValue(q["altoken"] ?? "", out user))
+            // Everything else acts for the user of the token (the Word add-in sends the web client's as LoginString).
+            User user = TokenUser(q);
+            if (user == null)
             {
                 status = 403;
                 return new byte[0];
@@ -182,8 +186,8 @@ namespace ValrariaWebServer
         private IEnumerable<XElement> DocumentChoices(User user)
         {
             return Choices("Owners", "Owner", new[] { user.UserId })
-                .Concat(Choices("ReadAccessLists", "ReadAccess", new[] { "Public", "Private" }))
-                .Concat(Choices("Categories", "Category", new[] { "E-mail", "Correspondence" }));
+                .Concat(Choices("ReadAccessLists", "ReadAccess", Crm.ReadAccessLists))
+                .Concat(Choices("Categories", "Category", Crm.DocumentCategories));
         }
 
         private XElement EntryResult(Entry e)
@@ -251,10 +255,14 @@ namespace ValrariaWebServer
                         new XAttribute("Key", l.Key), new XAttribute("FirstName", l.FirstName), new XAttribute("LastName", l.LastName),
                         new XAttribute("CompanyName", l.CompanyName), new XAttribute("Email", l.Email), new XAttribute("AssignedTo", l.AssignedTo ?? ""),
                         new XAttribute("Status", l.Status), new XAttribute("Process", l.Process), new XAttribute("Source", l.Source))),
-                        Choices("Owners", "Owner", new[] { user.UserId }), Choices("ReadAccessLists", "ReadAccess", new[] { "Public", "Private" }));
+                        Choices("Owners", "Owner", new[] { user.UserId }), Choices("ReadAccessLists", "ReadAccess", Crm.ReadAccessLists));
                 }
                 case "ABENTRY":
                     return new XElement("Result", new XAttribute("Key", AddEntry(input)));
+                case "DOCUMENT":
+                    return SaveDocument(input);
+                case "SAVETEMPLATE":
+                    return SaveTemplate(input, user);
                 case "LEADENTRY":
                 {
                     Lead lead = new Lead { Key = Crm.NewKey("LD"), FirstName = Text(input, "FirstName"), LastName = Text(input, "LastName"),

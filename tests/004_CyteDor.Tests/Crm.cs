@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using CyteDor;
 using CyteDor.Data;
@@ -21,8 +19,9 @@ using ValrariaClient;
 namespace CyteDor.Tests
 {
     /// <summary>
-    /// Word with the add-in loaded, both Valraria clients (stand-ins) on their pipes, and the CRM server's merge
-    /// pages answered by a small HTTP listener on 127.0.0.1 that keeps what it is sent.
+    /// Word with the add-in loaded, both Valraria clients (stand-ins) on their pipes, and the CRM server (stand-in) on a
+    /// free port of the host of the setting ServerHost: Web Access lists People from the server's address book, signed in
+    /// as ADMIN; the Windows client serves People itself.
     /// </summary>
     public static class Crm
     {
@@ -30,26 +29,29 @@ namespace CyteDor.Tests
         public static readonly Connect AddIn = new Connect();
         public static readonly RibbonHost Ribbon;
         public static readonly ClientStandIn Win, Web;
-        public static readonly List<KeyValuePair<string, string>> Posts = new List<KeyValuePair<string, string>>();
+        public static readonly ValrariaWebServer.WebServer Server = new ValrariaWebServer.WebServer(ValrariaWebServer.Crm.Demo());
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "CyteDorTests");
-        public static byte[] TemplateDoc;
-        private static readonly HttpListener Server = new HttpListener();
 
         static Crm()
         {
             Directory.CreateDirectory(Folder);
             System.Windows.Forms.Application.Idle += Idle;
             Word.PrintFolder = Path.Combine(Folder, "printed");
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            string host = ConfigurationManager.AppSettings["ServerHost"];
+            TcpListener free = new TcpListener(IPAddress.Parse(host), 0);
             free.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            string url = "http://" + host + ":" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
             free.Stop();
-            Server.Prefixes.Add(url);
-            Server.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            Server.Start(url);
             Win = NewClient(TalkToBrowser.WinPipe, url);
-            Web = NewClient(TalkToBrowser.WebPipe, url);
-            Web.Login = "session1";
+            Web = new ClientStandIn(TalkToBrowser.WebPipe, url);
+            foreach (string[] p in People)
+            {
+                ValrariaWebServer.Entry entry = Server.Crm.AddEntry("Individual", p[1], p[2], "", "", "");
+                entry.Details["City"] = p[3];
+                Web.Records.Add(new Dictionary<string, string> { { "Key", entry.Key } });
+            }
+            Web.Login = new WebClient().UploadString(url + "Services/Search.aspx?request=TOKEN", "Demo|ADMIN|admin");
 
             object missing = Type.Missing;
             Word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
@@ -84,6 +86,12 @@ namespace CyteDor.Tests
                 new KeyValuePair<string, string>("C.LastName", "Last Name"),
                 new KeyValuePair<string, string>("C.City", "City"),
             };
+        }
+
+        /// <summary>The server's key of People[person], as Web Access lists it.</summary>
+        public static string WebKey(int person)
+        {
+            return Web.Records[person]["Key"];
         }
 
         /// <summary>Both clients run; the one used last (the registry) is taken when the add-in next checks.</summary>
@@ -142,58 +150,6 @@ namespace CyteDor.Tests
                     return inner;
             }
             return null;
-        }
-
-        public static string Decode64(string xml, string element)
-        {
-            int start = xml.IndexOf("<" + element + ">") + element.Length + 2;
-            return Encoding.UTF8.GetString(Convert.FromBase64String(xml.Substring(start, xml.IndexOf("</" + element + ">") - start)));
-        }
-
-        private static void Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext ctx = Server.GetContext();
-                string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                string request = ctx.Request.QueryString["request"];
-                lock (Posts)
-                    Posts.Add(new KeyValuePair<string, string>(request ?? "VALUES", body));
-                byte[] answer = Encoding.UTF8.GetBytes(Answer(request, ctx.Request.QueryString["key"], body) ?? "");
-                if (request == "TEMPLATEDOC")
-                    answer = TemplateDoc;
-                if (request == "GETENVELOPEFORMAT")
-                    ctx.Response.StatusCode = 404;
-                ctx.Response.OutputStream.Write(answer, 0, answer.Length);
-                ctx.Response.Close();
-            }
-        }
-
-        private static string Answer(string request, string key, string body)
-        {
-            switch (request)
-            {
-                case null:
-                    string[] person = People.First(p => p[0] == key);
-                    return "<AbEntries><AbEntry C.FirstName=\"" + person[1] + "\" C.LastName=\"" + person[2] + "\" C.City=\"" + person[3] + "\"/></AbEntries>";
-                case "GETVERSION": return "<SearchResults VersionMajor=\"4\" VersionMinor=\"0\"/>";
-                case "FieldListAbEntry":
-                    return "<MergeFields>" + string.Concat(Fields().Select(f => "<Field name=\"" + f.Key + "\" friendlyName=\"" + f.Value + "\"/>")) + "</MergeFields>";
-                case "FieldListUser":
-                case "FieldListOpportunity":
-                case "FieldListCSCase": return "<MergeFields/>";
-                case "WORDSTRINGCUSTOMIZATION": return "<CustomStrings/>";
-                case "GETDOCUMENTOPTIONS":
-                    return "<DocumentOptions CurrentABEntry=\"Ada Lovelace\" DefaultOwner=\"u1\" DefaultReadAccess=\"r1\" DefaultCategory=\"c1\">"
-                        + "<Categories><Option Value=\"Letters\" Name=\"c1\"/></Categories><Owners><Option Value=\"Sam\" Name=\"u1\"/></Owners>"
-                        + "<ReadAccess><Option Value=\"Everyone\" Name=\"r1\"/></ReadAccess></DocumentOptions>";
-                case "TEMPLATELIST": return "<Templates><Template ID=\"t1\" Value=\"Offer\" Description=\"An offer\"/></Templates>";
-                case "FULLACCESSREADACCESS": return "<Accesses><FullAccess ID=\"u1\" Value=\"Sam\"/><ReadAccess ID=\"r1\" Value=\"Everyone\"/></Accesses>";
-                case "GETCUSTOMFORMATADDRESS":
-                    return "<CustomFormatAddresses>" + string.Concat(body.Split('|').Select(id => People.First(p => p[0] == id))
-                        .Select(p => "<Address Value=\"" + p[1] + " " + p[2] + "&#13;&#10;" + p[3] + "\"/>")) + "</CustomFormatAddresses>";
-                default: return "<Result Inserted=\"1\"/>";
-            }
         }
     }
 }

@@ -138,13 +138,11 @@ namespace CyteDor.Tests
 
             Crm.Ribbon.Click("SaveDocument");
 
-            string post = Crm.Posts.Last(p => p.Key == "DOCUMENT").Value;
-            Assert.Contains("<SaveToKey>1</SaveToKey>", post);
-            Assert.Equal("Offer", Crm.Decode64(post, "Name"));
-            Assert.Equal("u1", Crm.Decode64(post, "Owner"));
-            Assert.Equal("c1", Crm.Decode64(post, "Category"));
-            byte[] data = Convert.FromBase64String(post.Substring(post.IndexOf("<Data>") + 6, post.IndexOf("</Data>") - post.IndexOf("<Data>") - 6));
-            Assert.StartsWith("Hello Ada", new Aspose.Words.Document(new MemoryStream(data)).ToString(Aspose.Words.SaveFormat.Text));
+            ValrariaWebServer.Document saved = Crm.Server.Crm.Documents.Last(d => d.Name == "Offer");
+            Assert.Equal(new[] { Crm.WebKey(0) }, saved.Keys);
+            Assert.Equal("ADMIN", saved.Owner);
+            Assert.Equal("Correspondence", saved.Category);
+            Assert.StartsWith("Hello Ada", new Aspose.Words.Document(new MemoryStream(saved.Data)).ToString(Aspose.Words.SaveFormat.Text));
         }
 
         [Fact]
@@ -152,9 +150,16 @@ namespace CyteDor.Tests
         {
             Crm.UseClient(TalkToBrowser.CLIENT.WEB);
             DocumentClass template = Crm.NewDocument("Template", "Template text");
-            Crm.TemplateDoc = File.ReadAllBytes(template.FullName);
+            Crm.Server.Crm.Templates.Add(new ValrariaWebServer.Template { Key = Crm.Server.Crm.NewKey("TP"), Name = "Offer", Description = "An offer",
+                FullAccess = "ADMIN", ReadAccess = "Public", Data = File.ReadAllBytes(template.FullName) });
             Crm.NewDocument("Busy", "Some text");
-            Crm.Answering = f => f.DialogResult = DialogResult.OK;
+            Crm.Answering = f =>
+            {
+                ListBox list = f is SelectTemplateDlg ? Crm.Find<ListBox>(f) : null;
+                if (list != null)
+                    list.SelectedItem = list.Items.Cast<TemplateData>().First(t => t.Name == "Offer");
+                f.DialogResult = DialogResult.OK;
+            };
 
             Crm.Ribbon.Click("SelectTemplate");
 
@@ -177,10 +182,10 @@ namespace CyteDor.Tests
 
             Crm.Ribbon.Click("CreateTemplate");
 
-            string post = Crm.Posts.Last(p => p.Key == "SAVETEMPLATE").Value;
-            Assert.Equal("Welcome letter", Crm.Decode64(post, "Name"));
-            Assert.Equal("u1", Crm.Decode64(post, "FullAccess"));
-            Assert.Equal("r1", Crm.Decode64(post, "ReadAccess"));
+            ValrariaWebServer.Template saved = Crm.Server.Crm.Templates.Last(t => t.Name == "Welcome letter");
+            Assert.Equal("ADMIN", saved.FullAccess);
+            Assert.Equal("Public", saved.ReadAccess);
+            Assert.StartsWith("Welcome", new Aspose.Words.Document(new MemoryStream(saved.Data)).ToString(Aspose.Words.SaveFormat.Text));
         }
 
         [Fact]
@@ -211,7 +216,7 @@ namespace CyteDor.Tests
         public void PrintLabels_WithWebAccess_FillsTheSheetFromTheChosenPosition()
         {
             Crm.UseClient(TalkToBrowser.CLIENT.WEB);
-            Crm.Web.Selected.AddRange(new[] { "2", "3" });
+            Crm.Web.Selected.AddRange(new[] { Crm.WebKey(1), Crm.WebKey(2) });
             Crm.NewDocument("WebLabelsMain", "");
             Crm.Answering = f =>
             {
@@ -239,7 +244,7 @@ namespace CyteDor.Tests
         public void PrintEnvelopes_PutsEachAddressOnAnEnvelope()
         {
             Crm.UseClient(TalkToBrowser.CLIENT.WEB);
-            Crm.Web.Selected.AddRange(new[] { "1", "3" });
+            Crm.Web.Selected.AddRange(new[] { Crm.WebKey(0), Crm.WebKey(2) });
             Crm.NewDocument("EnvelopesMain", "");
             Crm.Answering = f =>
             {
@@ -247,6 +252,7 @@ namespace CyteDor.Tests
                 if (d == null) return;
                 d.ReturnAddress = "Valraria Inc";
                 d.AllCapitals = true;
+                d.LogText = "Sent";
                 d.DialogResult = DialogResult.OK;
             };
 
@@ -254,6 +260,7 @@ namespace CyteDor.Tests
 
             Assert.EndsWith(DataManager.MAX_TEMPDOCX_LABEL_ENVELOPE_EXT, Crm.Active.FullName);
             Assert.StartsWith("VALRARIA INC\r\nADA LOVELACE\r\nLONDON\r\n\f\f\fVALRARIA INC\r\nGRACE HOPPER\r\nARLINGTON\r\n", Crm.Active.Text);
+            Assert.Contains(Crm.Server.Crm.Notes, n => n.Key == Crm.WebKey(2) && n.Type == "LabelPrint" && n.Text == "Sent - Grace Hopper");
         }
     }
 }

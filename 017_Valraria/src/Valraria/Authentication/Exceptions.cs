@@ -17,6 +17,39 @@ namespace Valraria.Authentication
     /// <summary>The address-book database has a version that this program can't work with.</summary>
     public class CompatibleDbVersionException : Exception
     {
-        public CompatibleDbVersionException(string message) : base(message) { }
+        public CompatibleDbVersionException(string message, string errorDetail = null) : base(message) { ErrorDetail = errorDetail ?? ""; }
+
+        /// <summary>Why: "NEW" (the database is newer), "OLD" (older) or "SQLONLY" (no such database).</summary>
+        public string ErrorDetail { get; private set; }
+    }
+
+    /// <summary>A login was refused.</summary>
+    public class LoginException : Exception
+    {
+        public LoginException(string message) : base(message) { }
+    }
+
+    /// <summary>What was entered to log in is incomplete or wrong.</summary>
+    public class LoginInputException : LoginException
+    {
+        public LoginInputException(string message) : base(message) { }
+    }
+
+    /// <summary>The user's login is disabled.</summary>
+    public class LoginDisabledException : LoginException
+    {
+        public LoginDisabledException(string userId) : base("The login of " + userId + " is disabled.") { }
+    }
+
+    /// <summary>The user lacks the administrator role that the program needs.</summary>
+    public class AdministratorRoleException : Exception
+    {
+        public AdministratorRoleException(string message) : base(message) { }
+    }
+
+    /// <summary>The Windows (NT) authentication of the user failed.</summary>
+    public class NtAuthenticationException : Exception
+    {
+        public NtAuthenticationException(string message) : base(message) { }
     }
 }

@@ -71,6 +71,12 @@ namespace Valraria.Authentication
             return null;
         }
 
+        /// <summary>Ends a token: it no longer identifies its user.</summary>
+        public void RevokeToken(string token)
+        {
+            Execute("DELETE FROM ValrariaTokens WHERE Token = @Token AND StoreName = @Store", "@Token", token, "@Store", Name);
+        }
+
         private SqlCommand Command(SqlConnection connection, string sql, object[] parameters)
         {
             SqlCommand command = new SqlCommand(sql, connection);
