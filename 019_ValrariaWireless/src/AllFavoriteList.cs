@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Web.UI.MobileControls;
-using Valraria.Generic;
 using Valraria.Data;
 using Valraria.Web;
 using RenvaZa;

@@ -255,7 +255,7 @@ namespace Valraria.Wireless
 		/// <param name="key">The key.</param>
 		private void DownloadCompLibDocument(string key)
 		{
-			string sKEY = key.TrimEnd(MaxSearchString.KEY_DELIMINATOR.ToCharArray());
+			string sKEY = key.TrimEnd(MxSearchString.KEY_DELIMINATOR.ToCharArray());
 
             AddressBookMaster AbMaster = ValrariaSession.AbMaster;
             RenvaZa.StrResourceMgr m_StrMgr = (RenvaZa.StrResourceMgr)(Session["StringResourceManager"]);

@@ -10,12 +10,8 @@ using System.DirectoryServices;
 using IISOle;
 using Valraria.Data;
 using Valraria.Web;
-using Valraria.Wireless.Settings;
 using System.Data.OleDb;
 using RenvaZa;
-using EditBoxes = Valraria.Configurator.EditBoxes;
-using Valraria.Data.Csi.Configurator;
-using Valraria.Wireless.DetailsOutput.Documents;
 using Mxd2Rtf;
 
 

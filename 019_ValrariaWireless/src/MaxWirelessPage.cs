@@ -11,7 +11,6 @@ using Valraria.Portal.Shared;
 using Valraria.Data;
 using Valraria.Security;
 using Valraria.Web;
-using wsEIPCore;
 using RenvaZa;
 using Valraria.Authentication;
 

@@ -7,7 +7,6 @@ using System.Xml;
 using System.Web.SessionState;
 using System.Web.Services;
 
-using Valraria.UI;
 using Valraria.Data;
 using RenvaZa;
 using Valraria.Web;

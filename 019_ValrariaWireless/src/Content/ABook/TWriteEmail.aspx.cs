@@ -14,11 +14,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.MobileControls;
 using RenvaZa;
-using Valraria.AttachmentCore;
-using Valraria.AttachmentServices.Data;
 using Valraria.Data;
-using Valraria.Mxd.Common.DependencyResolver.HtmlParser;
-using Valraria.Portal.Services;
 using Valraria.Portal.Shared;
 
 namespace Valraria.Wireless.Content.ABook

@@ -14,11 +14,9 @@ using System.Web.UI.WebControls.WebParts;
 using RenvaZa;
 using Valraria.Data;
 using Valraria.Web;
-using Valraria.Web.Binding;
 using Valraria.Wireless.Comparers;
 using RenvaZa.Comparers;
 using Valraria.Wireless;
-using Valraria.Wireless.Controls;
 
 namespace Valraria.Wireless.Content.CSCases
 {

@@ -6,7 +6,6 @@ using Valraria.Portal.Shared;
 using Valraria.Wireless.PanelControls.CSCases;
 using RenvaZa;
 using Valraria.Web;
-using Valraria.Wireless.ErrorHandle;
 
 namespace Valraria.Wireless.Content.CSCases
 {

@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Collections.Generic;
 using Valraria.Data;
 using Valraria.Web;
-using Valraria.Wireless.Library;
 using RenvaZa;
 
 namespace Valraria.Wireless.Content.Calendar

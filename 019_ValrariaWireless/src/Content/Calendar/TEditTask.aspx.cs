@@ -13,7 +13,6 @@ using Valraria;
 using Valraria.Data;
 using RenvaZa;
 using PanelControls= Valraria.Wireless.PanelControls.Task.PanelControls;
-using Valraria.Portal.Objects;
 using Valraria.Portal.Shared;
 
 namespace Valraria.Wireless.Content.Calendar

@@ -15,8 +15,6 @@ using Valraria;
 using RenvaZa;
 using Valraria.Data;
 using Valraria.Web;
-using Valraria.Logging;
-using Valraria.Configuration;
 
 namespace Valraria.Wireless.Content.Documents
 {

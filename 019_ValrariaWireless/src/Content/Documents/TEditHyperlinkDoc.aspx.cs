@@ -9,7 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using Valraria.Web;
-using BrileDor;
 using RenvaZa;
 using Valraria.Data;
 using Valraria.Portal.Shared;

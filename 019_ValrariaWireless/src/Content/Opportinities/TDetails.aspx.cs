@@ -19,7 +19,6 @@ using Valraria.Portal.Shared;
 using Wireless.UserControls;
 using System.Collections.Generic;
 using System.Web.Services;
-using MmaValraria;
 
 
 namespace Valraria.Wireless.Content.Opportinities

@@ -170,7 +170,7 @@ namespace Valraria.Wireless
 		#region Users, groups and territories
 
 		/// <summary>The user with this key (null when there is none).</summary>
-		private static User UserByKey(UserAccess access, string key)
+		internal static User UserByKey(UserAccess access, string key)
 		{
 			if (string.IsNullOrEmpty(key))
 				return null;

@@ -1,4 +1,5 @@
 using System;
+using System.Web.SessionState;
 using Valraria.Data;
 
 namespace Valraria.Wireless
@@ -55,6 +56,21 @@ namespace Valraria.Wireless
 		{
 			UdfDefinition definition = GetUdfDefByID(list, typeId);
 			return definition == null ? null : new MyUdf(definition);
+		}
+
+		/// <summary>The definition of the user-defined field <paramref name="fieldKey"/> of the owner type's records
+		/// (MaxFieldOwnerType), read through <paramref name="access"/> (user-defined or detail fields) once a session.</summary>
+		public static UdfDefinitionList ReadUdfDefinitionList(HttpSessionState session, UdfAccess access, string ownerType, string fieldKey, bool includeItems)
+		{
+			string cacheKey = "__udfdef_" + access.GetType().Name + "_" + ownerType + "_" + fieldKey + "_" + includeItems;
+			UdfDefinitionList list = session == null ? null : session[cacheKey] as UdfDefinitionList;
+			if (list == null)
+			{
+				list = access.ReadUdfDefinitionList(MaxFields.OwnerObjectKey(ownerType), fieldKey, includeItems);
+				if (session != null)
+					session[cacheKey] = list;
+			}
+			return list;
 		}
 	}
 }

@@ -8,7 +8,6 @@ using System.Web.Mvc;
 using Valraria.Data;
 using RenvaZa;
 using Valraria.Web;
-using Valraria.Wireless.Dialogs;
 using System.Data;
 using System.ComponentModel.DataAnnotations;
 using Valraria.Wireless.mvc.Classes.SearchField;
@@ -522,12 +521,12 @@ namespace Valraria.Wireless.mvc.Dialogs
                         //the file public user entry...remove it, replace it with the correct thing
                         displayedValues.RemoveAt(0);
 
-                        Option optPublic = new Option(field.mxField.OptionListId, MxSearchString.UserPublicCode, User.GetUserKeyFromId(MxSearchString.UserPublicCode));
+                        Option optPublic = new Option(field.mxField.OptionListId, MxSearchString.UserPublicCode, Valraria.Data.User.GetUserKeyFromId(MxSearchString.UserPublicCode));
                         displayedValues.Insert(0, optPublic);
                     }
                 }
                    
-                Option optCurrent = new Option(field.mxField.OptionListId, m_strResMgr.GetString(-1,"GEN_SEARCH_CONST_CUR_USER"), User.GetUserKeyFromId(MxSearchString.UserCurrentCode));
+                Option optCurrent = new Option(field.mxField.OptionListId, m_strResMgr.GetString(-1,"GEN_SEARCH_CONST_CUR_USER"), Valraria.Data.User.GetUserKeyFromId(MxSearchString.UserCurrentCode));
                 displayedValues.Insert(0, optCurrent);
             }
 

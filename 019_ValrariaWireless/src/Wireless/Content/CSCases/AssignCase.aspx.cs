@@ -12,7 +12,6 @@ using System.Web.UI.WebControls.WebParts;
 using RenvaZa;
 using Valraria.Data;
 using Valraria.Web;
-using Valraria.Web.Binding;
 using Valraria.Wireless;
 
 namespace Wireless.Content.CSCases
