@@ -287,63 +287,63 @@ namespace Valraria.Data {
             IDetail pIDetail;
             pIDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
 
-            this.ReassignRecordsToNewClientIdContactNumber(58850,
+            this.CopyOfSpecialRecordHppData(58850,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58852,
+            this.CopyOfSpecialRecordHppData(58852,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58853,
+            this.CopyOfSpecialRecordHppData(58853,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58851,
+            this.CopyOfSpecialRecordHppData(58851,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(60030,
+            this.CopyOfSpecialRecordHppData(60030,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(60031,
+            this.CopyOfSpecialRecordHppData(60031,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(57798,
+            this.CopyOfSpecialRecordHppData(57798,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(59900,
+            this.CopyOfSpecialRecordHppData(59900,
                                                            sClientId,
                                                            0,
                                                            sNewIndividualsClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58854,
+            this.CopyOfSpecialRecordHppData(58854,
                                                            sClientId,
                                                            iContactNumber,
                                                            sNewIndividualsClientId,
@@ -474,70 +474,70 @@ namespace Valraria.Data {
             IDetail pIDetail;
             pIDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
 
-            this.ReassignRecordsToNewClientIdContactNumber(58850,
+            this.CopyOfSpecialRecordHppData(58850,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58852,
+            this.CopyOfSpecialRecordHppData(58852,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58853,
+            this.CopyOfSpecialRecordHppData(58853,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58851,
+            this.CopyOfSpecialRecordHppData(58851,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, false);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58851,
+            this.CopyOfSpecialRecordHppData(58851,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(60030,
-                                                           pKey.Value1,
-                                                           0,
-                                                           sClientId,
-                                                           iContactNumber,
-                                                           pIDetail, true);
-
-            this.ReassignRecordsToNewClientIdContactNumber(60031,
+            this.CopyOfSpecialRecordHppData(60030,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(57798,
+            this.CopyOfSpecialRecordHppData(60031,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(59900,
+            this.CopyOfSpecialRecordHppData(57798,
+                                                           pKey.Value1,
+                                                           0,
+                                                           sClientId,
+                                                           iContactNumber,
+                                                           pIDetail, true);
+
+            this.CopyOfSpecialRecordHppData(59900,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58854,
+            this.CopyOfSpecialRecordHppData(58854,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
@@ -761,70 +761,70 @@ namespace Valraria.Data {
             IDetail pIDetail;
             pIDetail = this.m_pMaHost.CreateObject(MaxTable.ipDetails, this.m_sLoginString) as IDetail;
 
-            this.ReassignRecordsToNewClientIdContactNumber(58850,
+            this.CopyOfSpecialRecordHppData(58850,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58852,
+            this.CopyOfSpecialRecordHppData(58852,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58853,
+            this.CopyOfSpecialRecordHppData(58853,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58851,
+            this.CopyOfSpecialRecordHppData(58851,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, false);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58851,
+            this.CopyOfSpecialRecordHppData(58851,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(60030,
-                                                           pKey.Value1,
-                                                           0,
-                                                           sClientId,
-                                                           iContactNumber,
-                                                           pIDetail, true);
-
-            this.ReassignRecordsToNewClientIdContactNumber(60031,
+            this.CopyOfSpecialRecordHppData(60030,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(57798,
+            this.CopyOfSpecialRecordHppData(60031,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(59900,
+            this.CopyOfSpecialRecordHppData(57798,
+                                                           pKey.Value1,
+                                                           0,
+                                                           sClientId,
+                                                           iContactNumber,
+                                                           pIDetail, true);
+
+            this.CopyOfSpecialRecordHppData(59900,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsToNewClientIdContactNumber(58854,
+            this.CopyOfSpecialRecordHppData(58854,
                                                            pKey.Value1,
                                                            0,
                                                            sClientId,

@@ -210,7 +210,7 @@ namespace Valraria.Data
 						{
 							note.ClientId.m_sValue = _pAppointment.MasterId.m_sValue;
 							note.ContactNumber.m_iValue = _pAppointment.MasterNumber.m_iValue;
-							note.ParentType.m_iValue = MxAbObject.GetEntityTypeFromKey(_pAppointment.ParentKey.m_sValue, false);
+							note.EntityType.m_iValue = MxAbObject.GetEntityTypeFromKey(_pAppointment.ParentKey.m_sValue, false);
 							noteAccess.Insert(note);
 						}
 						else if(0 < _pAppointment.m_pLeadKeys.Count)
@@ -223,7 +223,7 @@ namespace Valraria.Data
 								// Key.Value2 must parse as an integer, otherwise int.Parse throws
 								// and the catch below ends all logging.
 								note.ContactNumber.m_iValue = int.Parse(key.Value2);
-								note.ParentType.m_iValue = 19;
+								note.EntityType.m_iValue = 19;
 								noteAccess.Insert(note);
 							}
 						}
@@ -235,7 +235,7 @@ namespace Valraria.Data
 								MxKey key2 = new MxKey(enumerator2.Current.ToString());
 								note.ClientId.m_sValue = key2.Value1;
 								note.ContactNumber.m_iValue = int.Parse(key2.Value2);
-								note.ParentType.m_iValue = 1;
+								note.EntityType.m_iValue = 1;
 								noteAccess.Insert(note);
 							}
 						}
@@ -246,7 +246,7 @@ namespace Valraria.Data
 					{
 						note.ClientId.m_sValue = loggedInUser.UserId.ToString();
 						note.ContactNumber.m_iValue = 0;
-						note.ParentType.m_iValue = MxAbObject.GetEntityTypeFromKey(loggedInUser.Key, false);
+						note.EntityType.m_iValue = MxAbObject.GetEntityTypeFromKey(loggedInUser.Key, false);
 						noteAccess.Insert(note);
 					}
 				}

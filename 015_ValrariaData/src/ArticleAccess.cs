@@ -14,6 +14,9 @@ namespace Valraria.Data
 	/// </summary>
 	public class ArticleAccess : MxAbAccess
 	{
+		// The article field names, an integer-indexed table that is not in the tree (hidden strings).
+		internal static readonly HiddenStringTable ms_arsaFieldNames = new HiddenStringTable();
+
 		private IDocuments maAccessObj_;
 
 		#region Constructors and Destructors
@@ -115,7 +118,7 @@ namespace Valraria.Data
 						{
 							var article = new Article();
 
-							article.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
+							article.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 							// Only records that Initialize accepts are added to the list.
 							if (article.Initialize(maAccessObj_, this))
 							{

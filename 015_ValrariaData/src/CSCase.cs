@@ -1106,14 +1106,14 @@ namespace Valraria.Data
             if (0 == OldValue.Length)
             {
                 m_sChangedFieldsNote = m_sChangedFieldsNote +
-                    String.Format(GetString(rm, "CS_AUDIT_FIELD_SET_NOTE"), FieldLabel, NewValue) +
+                    String.Format(GetStringValue(rm, "CS_AUDIT_FIELD_SET_NOTE"), FieldLabel, NewValue) +
                     StringRes.GetString("FIELD_VALUE_NEW_LINE");
             }
             else
             {
                 String sNewLine = StringRes.GetString("FIELD_VALUE_NEW_LINE");
                 m_sChangedFieldsNote = m_sChangedFieldsNote +
-                    String.Format(GetString(rm, "CS_AUDIT_FIELD_CHANGED_NOTE").Replace(StringRes.GetString("FIELD_VALUE_NEW_LINE_TAG"), sNewLine),
+                    String.Format(GetStringValue(rm, "CS_AUDIT_FIELD_CHANGED_NOTE").Replace(StringRes.GetString("FIELD_VALUE_NEW_LINE_TAG"), sNewLine),
                         FieldLabel, OldValue, NewValue) + sNewLine;
             }
 
@@ -1346,26 +1346,26 @@ namespace Valraria.Data
             if (pICSCase.Notify_Flag != NotifyFlag.m_iValue)
             {
                 string sQuote = StringRes.GetString("FIELD_VALUE_QUOTE");
-                string sMonitorsPrefix = StringRes.GetString("FIELD_VALUE_NOTIFY_SEPARATOR") + GetString(rm, "CS_NOTIFY_MONITORED_BY") + StringRes.GetString("FIELD_VALUE_SPACE");
+                string sMonitorsPrefix = StringRes.GetString("FIELD_VALUE_NOTIFY_SEPARATOR") + GetStringValue(rm, "CS_NOTIFY_MONITORED_BY") + StringRes.GetString("FIELD_VALUE_SPACE");
                 if (pICSCase.Notify_Flag == 0)
-                    sOldMonitors = sQuote + GetString(rm, "CS_NOTIFY_NONE") + sQuote;
+                    sOldMonitors = sQuote + GetStringValue(rm, "CS_NOTIFY_NONE") + sQuote;
                 else if (pICSCase.Notify_Flag == 1)
-                    sOldMonitors = sQuote + GetString(rm, "CS_NOTIFY_ALL_USERS") + sMonitorsPrefix + sOldMonitors;
+                    sOldMonitors = sQuote + GetStringValue(rm, "CS_NOTIFY_ALL_USERS") + sMonitorsPrefix + sOldMonitors;
                 else if (pICSCase.Notify_Flag == 2)
-                    sOldMonitors = sQuote + GetString(rm, "CS_NOTIFY_SELECTED_USERS") + sMonitorsPrefix + sOldMonitors;
+                    sOldMonitors = sQuote + GetStringValue(rm, "CS_NOTIFY_SELECTED_USERS") + sMonitorsPrefix + sOldMonitors;
 
                 if (NotifyFlag.m_iValue == 0)
-                    sNewMonitors = sQuote + GetString(rm, "CS_NOTIFY_NONE") + sQuote;
+                    sNewMonitors = sQuote + GetStringValue(rm, "CS_NOTIFY_NONE") + sQuote;
                 else if (NotifyFlag.m_iValue == 1)
-                    sNewMonitors = sQuote + GetString(rm, "CS_NOTIFY_ALL_USERS") + sMonitorsPrefix + sNewMonitors;
+                    sNewMonitors = sQuote + GetStringValue(rm, "CS_NOTIFY_ALL_USERS") + sMonitorsPrefix + sNewMonitors;
                 else if (NotifyFlag.m_iValue == 2)
-                    sNewMonitors = sQuote + GetString(rm, "CS_NOTIFY_SELECTED_USERS") + sMonitorsPrefix + sNewMonitors;
+                    sNewMonitors = sQuote + GetStringValue(rm, "CS_NOTIFY_SELECTED_USERS") + sMonitorsPrefix + sNewMonitors;
 
-                AppendToChangedFieldsNote(rm, StringRes.GetString("FIELD_NAME_MONITORING_USERS"), GetString(rm, "CS_NOTIFY_OPTION_LABEL"), sOldMonitors, sNewMonitors);
+                AppendToChangedFieldsNote(rm, StringRes.GetString("FIELD_NAME_MONITORING_USERS"), GetStringValue(rm, "CS_NOTIFY_OPTION_LABEL"), sOldMonitors, sNewMonitors);
             }
             else if (pICSCase.Notify_Flag == 2 && NotifyFlag.m_iValue == 2 && sOldMonitors != sNewMonitors)
             {
-                AppendToChangedFieldsNote(rm, StringRes.GetString("FIELD_NAME_MONITORING_USERS"), GetString(rm, "CS_NOTIFY_USERS_LABEL"), sOldMonitors, sNewMonitors);
+                AppendToChangedFieldsNote(rm, StringRes.GetString("FIELD_NAME_MONITORING_USERS"), GetStringValue(rm, "CS_NOTIFY_USERS_LABEL"), sOldMonitors, sNewMonitors);
             }
 
             if (FieldPublicEqual(pICSCase.Contact_Id, sContactId, ref bModified))
@@ -2276,25 +2276,25 @@ namespace Valraria.Data
             switch (Priority.m_iValue)
             {
                 case 57900:
-                    PriorityName.m_sValue = GetString(rm, "CS_LEVEL_LABEL_0");
+                    PriorityName.m_sValue = GetStringValue(rm, "CS_LEVEL_LABEL_0");
                     break;
                 case 57901:
-                    PriorityName.m_sValue = GetString(rm, "CS_LEVEL_LABEL_1");
+                    PriorityName.m_sValue = GetStringValue(rm, "CS_LEVEL_LABEL_1");
                     break;
                 case 57902:
-                    PriorityName.m_sValue = GetString(rm, "CS_LEVEL_LABEL_2");
+                    PriorityName.m_sValue = GetStringValue(rm, "CS_LEVEL_LABEL_2");
                     break;
             }
             switch (Severity.m_iValue)
             {
                 case 57900:
-                    SeverityName.m_sValue = GetString(rm, "CS_LEVEL_LABEL_0");
+                    SeverityName.m_sValue = GetStringValue(rm, "CS_LEVEL_LABEL_0");
                     break;
                 case 57901:
-                    SeverityName.m_sValue = GetString(rm, "CS_LEVEL_LABEL_1");
+                    SeverityName.m_sValue = GetStringValue(rm, "CS_LEVEL_LABEL_1");
                     break;
                 case 57902:
-                    SeverityName.m_sValue = GetString(rm, "CS_LEVEL_LABEL_2");
+                    SeverityName.m_sValue = GetStringValue(rm, "CS_LEVEL_LABEL_2");
                     break;
             }
         }

@@ -873,35 +873,35 @@ namespace Valraria.Data
             switch (enumStatus)
             {
                 case CampaignStatus.Abandoned:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus4"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus4"] : lrmMan.GetString("campChangeStatus4"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus4"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus4"] : lrmMan.GetString("campChangeStatus4"
 );
                     break;
                 case CampaignStatus.CompleteWithFailure:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus5"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus5"] : lrmMan.GetString("campChangeStatus5"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus5"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus5"] : lrmMan.GetString("campChangeStatus5"
 );
                     break;
                 case CampaignStatus.Completed:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus3"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus3"] : lrmMan.GetString("campChangeStatus3"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus3"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus3"] : lrmMan.GetString("campChangeStatus3"
 );
                     break;
                 case CampaignStatus.Failed:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campExecStatus5"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campExecStatus5"] : lrmMan.GetString("campExecStatus5"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campExecStatus5"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campExecStatus5"] : lrmMan.GetString("campExecStatus5"
 );
                     break;
                 case CampaignStatus.InProcess:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus2"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus2"] : lrmMan.GetString("campChangeStatus2"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus2"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus2"] : lrmMan.GetString("campChangeStatus2"
 );
                     break;
                 case CampaignStatus.New:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campExecStatus1"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campExecStatus1"] : lrmMan.GetString("campExecStatus1"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campExecStatus1"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campExecStatus1"] : lrmMan.GetString("campExecStatus1"
 );
                     break;
                 case CampaignStatus.Suspended:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus6"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus6"] : lrmMan.GetString("campChangeStatus6"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus6"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campChangeStatus6"] : lrmMan.GetString("campChangeStatus6"
 );
                     break;
                 case CampaignStatus.Updated:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campExecStatus2"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campExecStatus2"] : lrmMan.GetString("campExecStatus2"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campExecStatus2"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campExecStatus2"] : lrmMan.GetString("campExecStatus2"
 );
                     break;
                 default:
@@ -923,23 +923,23 @@ namespace Valraria.Data
             switch (iCampType)
             {
                 case 0:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName0"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName0"] : lrmMan.GetString("campTypeName0"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName0"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName0"] : lrmMan.GetString("campTypeName0"
 );
                     break;
                 case 10:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName10"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName10"] : lrmMan.GetString("campTypeName10"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName10"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName10"] : lrmMan.GetString("campTypeName10"
 );
                     break;
                 case 15:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName15"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName15"] : lrmMan.GetString("campTypeName15"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName15"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName15"] : lrmMan.GetString("campTypeName15"
 );
                     break;
                 case 20:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName20"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName20"] : lrmMan.GetString("campTypeName20"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName20"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName20"] : lrmMan.GetString("campTypeName20"
 );
                     break;
                 case 30:
-                    pstrName = (MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName30"] != null) ? MxAbObject.JobInfo(m_AddrBookKey, m_CustomizationUserId)["campTypeName30"] : lrmMan.GetString("campTypeName30"
+                    pstrName = (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName30"] != null) ? MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)["campTypeName30"] : lrmMan.GetString("campTypeName30"
 );
                     break;
                 default:

@@ -18,6 +18,8 @@ namespace Valraria.Data
 	{
 		private BridaTix.IConfig m_pIConfig;
 		private bool m_bSortOrdersRead;
+		// Whether read settings resolve their string values (on unless a method turns it off).
+		internal bool ResolveStringValue = true;
 		private int m_nDashboardOption;
 		private Boolean m_bDashboardAnnouncements;
 		private Boolean m_bDashboardTasksAndAppointments;
@@ -942,7 +944,7 @@ namespace Valraria.Data
 				StringBuilder ssContent = new StringBuilder();
 				// Each element of Data is converted to a 16-bit value and cast to a char, one char
 				// per element.
-				foreach (Object oChar in oILibrary.Data as Array)
+				foreach (Object oChar in oILibrary.Data)
 				{
 					ssContent.Append((char)Convert.ToInt16(oChar));
 				}
@@ -1243,7 +1245,7 @@ namespace Valraria.Data
 			IAuditLogTbl auditFunctions;
 			auditFunctions = m_pMaHost.CreateObject("WAuditTbl", m_sLoginString) as IAuditLogTbl;
 			// A new audit COM object is created and released on every call.
-			bResult = auditFunctions.IsEnabled(sqlTableName, (eMaModule)Module);
+			bResult = auditFunctions.IsEnabled(sqlTableName, Module);
 			MxAccess.ReleaseComObject(auditFunctions);
 			return bResult;
 		}
@@ -1502,7 +1504,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				int favoriteType = FavoriteList.ConvertKeyToTypeId(favListKey);
+				int favoriteType = FavoriteList.convertKeyToCode(favListKey);
 				config1.IntegerValue.m_iValue = favoriteType;
 			}
 
@@ -1578,7 +1580,7 @@ namespace Valraria.Data
 			string strReturnValue = "";
 			// The current user is looked up here instead of being passed in, unlike the other
 			// default-startup methods.
-			String strLastUserKey = User.ToUserId(GetCurrentUser());
+			String strLastUserKey = GetLoggedInUser(m_sLoginString).Key;
 			String sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("TaskCode", User.GetUserIdFromKey(strLastUserKey)),
 								   MxSearchString.MakeEQ("KeyCode", moduleName), MxSearchString.MakeEQ("SubKeyCode", "DEFAULT SETTING"));
 			try
@@ -1671,12 +1673,11 @@ namespace Valraria.Data
 			{
 				SortSettings setting = null;
 				m_pIConfig.Clear();
-				SortSettings.InitializeRetrieveQuery(m_pIConfig, ownerKey, application, moduleName, SortSettings.ObjectOption.eConfigurableColumnSetup, ColumnSetup.ConvertToId(columnSetupKey));
+				SortSettings.SetConfigKey(m_pIConfig, ownerKey, application, moduleName, SortSettings.SortScope.General, ColumnSetup.ConvertToId(columnSetupKey));
 				// Null is returned when no stored settings match.
 				if(m_pIConfig.Select(1) != false)
 				{
-					setting = new SortSettings();
-					setting.ReadQuery(m_pIConfig);
+					setting = new SortSettings(m_pIConfig.IntValue, (SortSettings.SortOrder)Enum.Parse(typeof(SortSettings.SortOrder), m_pIConfig.CharValue));
 					m_pIConfig.EndSelect();
 				}
 				return setting;
@@ -1695,21 +1696,21 @@ namespace Valraria.Data
 			try
 			{
 				m_pIConfig.Clear();
-				SortSettings.InitializeRetrieveQuery(m_pIConfig, ownerKey, application, moduleName, SortSettings.ObjectOption.eConfigurableColumnSetup, ColumnSetup.ConvertToId(columnSetupKey));
+				SortSettings.SetConfigKey(m_pIConfig, ownerKey, application, moduleName, SortSettings.SortScope.General, ColumnSetup.ConvertToId(columnSetupKey));
 				// When a matching row exists it is overwritten. Otherwise the query is cleared and
 				// set up again before insert, so nothing from the failed select reaches the new
 				// row.
 				if(m_pIConfig.Select(1) != false)
 				{
-					setting.WriteQuery(m_pIConfig);
+					setting.WriteTo(m_pIConfig);
 					m_pIConfig.Update();
 					m_pIConfig.EndSelect();
 				}
 				else
 				{
 					m_pIConfig.Clear();
-					SortSettings.InitializeRetrieveQuery(m_pIConfig, ownerKey, application, moduleName, SortSettings.ObjectOption.eConfigurableColumnSetup, ColumnSetup.ConvertToId(columnSetupKey));
-					setting.WriteQuery(m_pIConfig);
+					SortSettings.SetConfigKey(m_pIConfig, ownerKey, application, moduleName, SortSettings.SortScope.General, ColumnSetup.ConvertToId(columnSetupKey));
+					setting.WriteTo(m_pIConfig);
 					m_pIConfig.Insert();
 				}
 			}
@@ -1728,11 +1729,10 @@ namespace Valraria.Data
 			{
 				SortSettings setting =  null;
 				m_pIConfig.Clear();
-				SortSettings.InitializeRetrieveQuery(m_pIConfig, ownerKey, application, moduleName, SortSettings.ObjectOption.eGrid, gridId);
+				SortSettings.SetConfigKey(m_pIConfig, ownerKey, application, moduleName, SortSettings.SortScope.Column, gridId);
 				if(m_pIConfig.Select(1) != false)
 				{
-					setting = new SortSettings();
-					setting.ReadQuery(m_pIConfig);
+					setting = new SortSettings(m_pIConfig.IntValue, (SortSettings.SortOrder)Enum.Parse(typeof(SortSettings.SortOrder), m_pIConfig.CharValue));
 					m_pIConfig.EndSelect();
 				}
 				return setting;
@@ -1752,18 +1752,18 @@ namespace Valraria.Data
 			{
 				m_pIConfig.Clear();
 				// The upsert steps match the column-setup version, keyed by grid id instead.
-				SortSettings.InitializeRetrieveQuery(m_pIConfig, ownerKey, application, moduleName, SortSettings.ObjectOption.eGrid, gridId);
+				SortSettings.SetConfigKey(m_pIConfig, ownerKey, application, moduleName, SortSettings.SortScope.Column, gridId);
 				if (m_pIConfig.Select(1) != false)
 				{
-					setting.WriteQuery(m_pIConfig);
+					setting.WriteTo(m_pIConfig);
 					m_pIConfig.Update();
 					m_pIConfig.EndSelect();
 				}
 				else
 				{
 					m_pIConfig.Clear();
-					SortSettings.InitializeRetrieveQuery(m_pIConfig, ownerKey, application, moduleName, SortSettings.ObjectOption.eGrid, gridId);
-					setting.WriteQuery(m_pIConfig);
+					SortSettings.SetConfigKey(m_pIConfig, ownerKey, application, moduleName, SortSettings.SortScope.Column, gridId);
+					setting.WriteTo(m_pIConfig);
 					m_pIConfig.Insert();
 				}
 			}
@@ -1785,7 +1785,7 @@ namespace Valraria.Data
 				m_pIConfig.Clear();
 				// Null owner, application and module are passed, so the rows for this column setup
 				// are deleted for every owner.
-				SortSettings.InitializeRetrieveQuery(m_pIConfig, null, null, null, SortSettings.ObjectOption.eConfigurableColumnSetup, ColumnSetup.ConvertToId(columnSetupKey));
+				SortSettings.SetConfigKey(m_pIConfig, null, null, null, SortSettings.SortScope.General, ColumnSetup.ConvertToId(columnSetupKey));
 				if (m_pIConfig.Select(0) != false)
 				{
 					do
@@ -2336,11 +2336,11 @@ namespace Valraria.Data
 						// This follows the ResolveStringValue flag at the moment of the read. Some
 						// methods change that flag around a read.
 						if(ResolveStringValue)
-							pConfigSettingTemp.AssignFromSql(m_pMaHost, m_sLoginString, fieldNamesResource);
+							pConfigSettingTemp.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						// Rows that fail to load are skipped without any error, so Count can be
 						// lower than the number of rows selected.
-						if (pConfigSettingTemp.LoadFromQuery(m_pIConfig))
+						if (pConfigSettingTemp.OverwriteFromExternalObject(m_pIConfig))
 						{
 							pConfigSettingList.Add(pConfigSettingTemp);
 						}
@@ -2397,13 +2397,13 @@ namespace Valraria.Data
 				// fields left from an earlier select or filter would go into the new row.
 				m_pIConfig.Clear();
 				bool fieldAsses = false;
-				if (pConfigSetting.SaveToQuery(m_pIConfig, true, ref fieldAsses))
+				if (pConfigSetting.CopyToExternalObject(m_pIConfig, true, ref fieldAsses))
 				{
 					if (m_pIConfig.Insert() != false)
 					{
 						// After a successful insert the object is reloaded from the query, so its
 						// key and any server-set fields match the stored row.
-						pConfigSetting.LoadFromQuery(m_pIConfig);
+						pConfigSetting.OverwriteFromExternalObject(m_pIConfig);
 					}
 					else
 					{
@@ -2439,10 +2439,10 @@ namespace Valraria.Data
 				// The update finds the row only by its key. A ConfigSetting built with new and
 				// never inserted or read cannot be found, and MxFindObjectException is thrown.
 				// Several callers rely on that to fall back to Insert.
-				ConfigSetting.SetKeyFilter(ref m_pIConfig, sKeyTemp);
+				ConfigSetting.ConstructTypedObjectKey(ref m_pIConfig, sKeyTemp);
                 if (m_pIConfig.Select(1))
 				{
-					if (pConfigSetting.SaveToQuery(m_pIConfig, false, ref fieldAsses))
+					if (pConfigSetting.CopyToExternalObject(m_pIConfig, false, ref fieldAsses))
 					{
 						// When SaveToQuery reports that no field was assigned, neither Update nor
 						// the reload runs. The select is still ended.
@@ -2450,7 +2450,7 @@ namespace Valraria.Data
 						{
 							if (m_pIConfig.Update())
 							{
-								pConfigSetting.LoadFromQuery(m_pIConfig);
+								pConfigSetting.OverwriteFromExternalObject(m_pIConfig);
 							}
 							else
 							{
@@ -2499,7 +2499,7 @@ namespace Valraria.Data
 					throw new MxKeyTypeException(sKey);
 				}
 				m_pIConfig.Clear();
-				ConfigSetting.SetKeyFilter(ref m_pIConfig, sKey);
+				ConfigSetting.ConstructTypedObjectKey(ref m_pIConfig, sKey);
 				// Select(1) followed by Delete removes at most one row per call. A key that no
 				// longer exists raises MxFindObjectException.
 				if (m_pIConfig.Select(1) != false)
@@ -2529,7 +2529,7 @@ namespace Valraria.Data
 			try
 			{
 				m_pIConfig.Clear();
-				ConfigSetting.SetKeyFilter(ref m_pIConfig, pConfigSetting.m_key.ToString());
+				ConfigSetting.ConstructTypedObjectKey(ref m_pIConfig, pConfigSetting.m_key.ToString());
 				if (m_pIConfig.Select(1) != false)
 				{
 					if (m_pIConfig.Delete() == false)

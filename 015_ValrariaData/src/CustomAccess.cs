@@ -277,7 +277,7 @@ namespace Valraria.Data
                         do
                         {
                             var pCustomIndependent = new CustomIndependent();
-                            pCustomIndependent.Init(m_pMaHost,m_sLoginString,fieldNamesResource); // documentation tells us to initialize the object after creating it
+                            pCustomIndependent.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource); // documentation tells us to initialize the object after creating it
                             if (pCustomIndependent.ReadProperties(this.pICustomIndependent))
                             {
                                 pCust.Add(pCustomIndependent);
@@ -353,7 +353,7 @@ namespace Valraria.Data
                     do
                     {
                         var pCustomChild = new CustomChild();
-						pCustomChild.Init(m_pMaHost,m_sLoginString,fieldNamesResource); // documentation tells us to initialize the object after creating it
+						pCustomChild.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource); // documentation tells us to initialize the object after creating it
 						if (pCustomChild.ReadProperties(this.pICustomChild))
 						{
 							pCust.Add(pCustomChild);

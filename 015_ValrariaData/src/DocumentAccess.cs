@@ -894,7 +894,7 @@ namespace Valraria.Data
 				throw new MxKeyTypeException(sUserKey);
 			DefaultDocument pDoc = new DefaultDocument();
 			pDoc.ParentEntityType.m_iValue = iEntityType;
-			pDoc.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
+			pDoc.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 			// The per-user default document is stored as a letter record whose client id is a
 			// fixed prefix, the user id and a per-entity suffix, with contact number 0.
 			string sWork = ar.coe(17431) + userKey.Value + sKey;
@@ -1226,7 +1226,7 @@ namespace Valraria.Data
 						int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
 
 						Document pDocument = new Document();
-						pDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pDocument.LoadFromLetters(m_ILetters))
 						{
 							pDocument.Category.m_iOptionListVariable = iView;
@@ -1367,7 +1367,7 @@ namespace Valraria.Data
 						int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
 
 						Document pDocument = new Document();
-						pDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pDocument.LoadFromLetters(m_ILetters))
 						{
 							pDocument.Category.m_iOptionListVariable = iView;
@@ -2330,8 +2330,8 @@ namespace Valraria.Data
 					{
 						pTemplateDocument = new TemplateDocument();
 						pTemplateDocument.populateFieldLabels = populateFieldLabels;
-						pTemplateDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if(pTemplateDocument.LoadTemplateFromLetters(m_ILetters))
+						pTemplateDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if(pTemplateDocument.OverwriteFromExternalObject(m_ILetters))
 						{
 							objWork = new object();
 							// The stored header holds the subject, which overrides the loaded
@@ -2450,9 +2450,9 @@ namespace Valraria.Data
 					{
 						pTemplateDocument = new TemplateDocument();
 						pTemplateDocument.populateFieldLabels = populateFieldLabels;
-						pTemplateDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pTemplateDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						pTemplateDocument.mergeFields = mergeFields;
-						if(pTemplateDocument.LoadTemplateFromLetters(m_ILetters))
+						if(pTemplateDocument.OverwriteFromExternalObject(m_ILetters))
 						{
 							if(mergeFields)
 							{
@@ -2505,7 +2505,7 @@ namespace Valraria.Data
 				// Merge fields are converted to storage form before the graphics upload, so the
 				// uploaded HTML is the version that gets stored.
 				pTemplateDocument.TemplateText.Value = pEmailAccess.UploadEmailTemplateGraphics(ReplaceMaxMergeFields(sInitialHTML, false, skipRemoveLineBreaks), email, true);
-				if(pTemplateDocument.SaveToLetters(m_ILetters, true, ref bIsNew))
+				if(pTemplateDocument.CopyToExternalObject(m_ILetters, true, ref bIsNew))
 				{
 					string sInsertionHTML = pTemplateDocument.TemplateText.m_sValue;
 					string sInsertionType = pTemplateDocument.TemplateType.m_sValue;
@@ -2521,7 +2521,7 @@ namespace Valraria.Data
 					m_ILetters.SetHeader(sHeader);
 					// The record is read back and its merge fields converted to display form, so
 					// the caller's object matches what it would get on a read.
-					pTemplateDocument.LoadTemplateFromLetters(m_ILetters);
+					pTemplateDocument.OverwriteFromExternalObject(m_ILetters);
 					string sOuter = pTemplateDocument.TemplateText.m_sValue;
 					string sNewTempHTML = ReplaceMaxMergeFields(sOuter, true, false);
 					pTemplateDocument.TemplateText.Value = sNewTempHTML;
@@ -2557,7 +2557,7 @@ namespace Valraria.Data
 				string sInitialHTML = pTemplateDocument.TemplateText.m_sValue;
 				string sMergeHTML = ReplaceMaxMergeFields(sInitialHTML, false, false);
 				pTemplateDocument.TemplateText.Value = pEmailAccess.ModifyTemplateHTMLToUploadSelectedAttachments(sMergeHTML, applicationFolderPath, true);
-				if(pTemplateDocument.SaveToLetters(m_ILetters, true, ref bIsNew))
+				if(pTemplateDocument.CopyToExternalObject(m_ILetters, true, ref bIsNew))
 				{
 					string sInsertionHTML = pTemplateDocument.TemplateText.m_sValue;
 					string sInsertionType = pTemplateDocument.TemplateType.m_sValue;
@@ -2566,7 +2566,7 @@ namespace Valraria.Data
 						throw new MxMaAccessInsertException(m_ILetters.GetLastEventDesc());
 					string sTemplateDesc = pTemplateDocument.LongDescription.m_sValue;
 					m_ILetters.SetDescription(sTemplateDesc);
-					pTemplateDocument.LoadTemplateFromLetters(m_ILetters);
+					pTemplateDocument.OverwriteFromExternalObject(m_ILetters);
 					string sOuter = pTemplateDocument.TemplateText.m_sValue;
 					string sNewTempHTML = ReplaceMaxMergeFields(sOuter, true, false);
 					pTemplateDocument.TemplateText.Value = sNewTempHTML;
@@ -2613,13 +2613,13 @@ namespace Valraria.Data
 						string sMergeHTML = ReplaceMaxMergeFields(sInitialHTML, false, false);
 						pTemplateDocument.TemplateText.Value = pEmailAccess.UploadEmailTemplateGraphics(sMergeHTML, email, true);
 						TemplateDocument pTemplateDocumentTmp = new TemplateDocument();
-						pTemplateDocumentTmp.LoadTemplateFromLetters(m_ILetters);
+						pTemplateDocumentTmp.OverwriteFromExternalObject(m_ILetters);
 						string sOldHTML = pTemplateDocumentTmp.TemplateText.m_sValue;
 						// Graphics are checked against an empty new HTML, so every graphic of the
 						// old HTML is offered for deletion.
 						pEmailAccess.DeleteUnusedEmailTemplateGraphics(sOldHTML, "");
 					}
-					if(pTemplateDocument.SaveToLetters(m_ILetters, false, ref bDoUpdate))
+					if(pTemplateDocument.CopyToExternalObject(m_ILetters, false, ref bDoUpdate))
 					{
 						if(bDoUpdate)
 						{
@@ -2658,7 +2658,7 @@ namespace Valraria.Data
 						}
 						if(bDoUpdate)
 						{
-							pTemplateDocument.LoadTemplateFromLetters(m_ILetters);
+							pTemplateDocument.OverwriteFromExternalObject(m_ILetters);
 							string sOuter = pTemplateDocument.TemplateText.m_sValue;
 							string sNewTempHTML = ReplaceMaxMergeFields(sOuter, true, false);
 							pTemplateDocument.TemplateText.Value = sNewTempHTML;
@@ -2715,13 +2715,13 @@ namespace Valraria.Data
 							);
 					pTemplateDocument.TemplateText.Value = sHtmlText;
 					pTemplateDocumentTmp = new TemplateDocument();
-					pTemplateDocumentTmp.LoadTemplateFromLetters(m_ILetters);
+					pTemplateDocumentTmp.OverwriteFromExternalObject(m_ILetters);
 					string sNewHTML = pTemplateDocument.TemplateText.m_sValue;
 					string sOldHTML = pTemplateDocumentTmp.TemplateText.m_sValue;
 					// Only graphics found in the old HTML and absent from the new HTML are offered
 					// for deletion.
 					pEmailAccess.DeleteUnusedEmailTemplateGraphics(sOldHTML, sNewHTML);
-					if(pTemplateDocument.SaveToLetters(m_ILetters, false, ref bDoUpdate))
+					if(pTemplateDocument.CopyToExternalObject(m_ILetters, false, ref bDoUpdate))
 					{
 						if(bDoUpdate)
 						{
@@ -2746,7 +2746,7 @@ namespace Valraria.Data
 						}
 						if(bDoUpdate)
 						{
-							pTemplateDocument.LoadTemplateFromLetters(m_ILetters);
+							pTemplateDocument.OverwriteFromExternalObject(m_ILetters);
 							string sOuter = pTemplateDocument.TemplateText.m_sValue;
 							string sNewTempHTML = ReplaceMaxMergeFields(sOuter, true, false);
 							pTemplateDocument.TemplateText.Value = sNewTempHTML;
@@ -2790,7 +2790,7 @@ namespace Valraria.Data
 				if(m_ILetters.Select(1))
 				{
 					TemplateDocument pTempDocument = new TemplateDocument();
-					pTempDocument.LoadTemplateFromLetters(m_ILetters);
+					pTempDocument.OverwriteFromExternalObject(m_ILetters);
 					string sUserId = User.GetUserIdFromKey(GetSessionUserKey());
 					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 					string sType = pTempDocument.TemplateType.m_sValue;
@@ -2895,7 +2895,7 @@ namespace Valraria.Data
 						int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
 
 						Document pDocument = new Document();
-						pDocument.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
+						pDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pDocument.LoadFromLetters(m_ILetters))
 						{
 							pDocument.Category.m_iOptionListVariable = iView;
@@ -2982,8 +2982,8 @@ namespace Valraria.Data
 						{
 							pTemplateLibrary = new TemplateLib();
 						}
-						pTemplateLibrary.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if(pTemplateLibrary.LoadTemplateLibFromLetters(m_ILetters))
+						pTemplateLibrary.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if(pTemplateLibrary.FillFromDb(m_ILetters))
 						{
 							pTemplateLibrary.Category.m_iOptionListVariable = iView;
 							pTemplateLibList.Add(pTemplateLibrary);
@@ -3059,8 +3059,8 @@ namespace Valraria.Data
 						{
 							pTemplateLibrary = new TemplateLib();
 						}
-						pTemplateLibrary.Setup(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if(pTemplateLibrary.LoadTemplateLibFromLetters(m_ILetters))
+						pTemplateLibrary.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if(pTemplateLibrary.FillFromDb(m_ILetters))
 						{
 							pTemplateLibrary.Category.m_iOptionListVariable = iView;
 							pTemplateLibList.Add(pTemplateLibrary);
@@ -3121,7 +3121,7 @@ namespace Valraria.Data
 			{
 				m_ILetters.Clear();
 				bool bIsNew = false;
-				if(pTemplate.SaveToLetters(m_ILetters, true, ref bIsNew))
+				if(pTemplate.FillDb(m_ILetters, true, ref bIsNew))
 				{
 					WriteCompressedStream(tableId, pData);
 					if(!m_ILetters.Insert())
@@ -3129,7 +3129,7 @@ namespace Valraria.Data
 					string sTemplateDesc = pTemplate.LongDescription.m_sValue;
 					m_ILetters.SetDescription(sTemplateDesc);
 					int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
-					pTemplate.LoadTemplateLibFromLetters(m_ILetters);
+					pTemplate.FillFromDb(m_ILetters);
 					pTemplate.Category.m_iOptionListVariable = iView;
 				}
 				else
@@ -3165,7 +3165,7 @@ namespace Valraria.Data
 			{
 				m_ILetters.Clear();
 				bool bIsNew = false;
-				if(pTemplate.SaveToLetters(m_ILetters, true, ref bIsNew))
+				if(pTemplate.FillDb(m_ILetters, true, ref bIsNew))
 				{
 					if(bIsTemplateFile)
 					{
@@ -3176,7 +3176,7 @@ namespace Valraria.Data
 					string sTemplateDesc = pTemplate.LongDescription.m_sValue;
 					m_ILetters.SetDescription(sTemplateDesc);
 					int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
-					pTemplate.LoadTemplateLibFromLetters(m_ILetters);
+					pTemplate.FillFromDb(m_ILetters);
 					pTemplate.Category.m_iOptionListVariable = iView;
 					if(tableId == 16)
 					{

@@ -21,6 +21,11 @@ namespace Valraria.Data
         /// The type of entity that these rights pertain to
         /// </summary>
         internal int m_EntityType;
+
+        // The row-level rights table's ProgID, and the member that stands for every user (the
+        // shared owner marker).
+        internal const string EntityRightsProgId = "EntityRightsProgId";
+        internal static string MaxpropOwnerAccess { get { return My.g("E"); } }
         /// <summary>
         /// The entity ID of the entity that these rights pertain to
         /// </summary>
@@ -97,7 +102,7 @@ namespace Valraria.Data
         /// <param name="entityType"> The entity type these rights pertain to (Company, Contact, Opp) </param>
         /// <param name="entityId"> The entity id these rights pertain to </param>
         /// <param name="entitySeq"> the entity sequence these rights pertain to </param>
-        internal EntityRights( h entityType, int entityId, int entitySeq )
+        internal EntityRights( EntityTypes entityType, int entityId, int entitySeq )
         {
             //'Because VS 2003 does not honor class level initialization of variables and the client does not
             //'initialize in the default constructor, we call the EntityRights intiailzation routine to
@@ -323,11 +328,11 @@ namespace Valraria.Data
         /// <summary>
         /// The type of entity that these rights pertain to
         /// </summary>
-        internal h Type
+        internal EntityTypes Type
         {
-            // The stored int is cast back without any range check, so -1 comes back as an h value
-            // with no named member unless h defines one.
-            get { return (h)this.m_EntityType; }
+            // The stored int is cast back without any range check, so -1 comes back as an EntityTypes value
+            // with no named member unless EntityTypes defines one.
+            get { return (EntityTypes)this.m_EntityType; }
         }
 
         /// <summary>
@@ -371,14 +376,14 @@ namespace Valraria.Data
                     string memberKey = memKeyRightsCol.AllKeys[i];
 
                     // convert user key to member key by adding the '1' prefix
-                    AddSingleFullAccessUser(  User.StripUserType( memberKey ) );
+                    AddSingleFullAccessUser(  User.GetUserIdFromKey( memberKey ) );
                 }
                 else if( memberRights == 1 )
                 {
                     string memberKey = memKeyRightsCol.AllKeys[i];
 
                     // convert user key to member key by adding the '1' prefix
-                    AddSingleReadAccessUser(  User.StripUserType( memberKey ) );
+                    AddSingleReadAccessUser(  User.GetUserIdFromKey( memberKey ) );
                 }
             }
         }
@@ -412,7 +417,7 @@ namespace Valraria.Data
                 string _fullMemberKey = fullMemKeyArray[i];
 
                 // Convert it to a User Key
-                AddSingleFullAccessUser(User.StripUserType(_fullMemberKey));
+                AddSingleFullAccessUser(User.GetUserIdFromKey(_fullMemberKey));
             }
 
             // Read keys added after "everyone" in either list are ignored by the read add rules.
@@ -421,7 +426,7 @@ namespace Valraria.Data
                 string _readMemberKey = readMemKeyArray[i];
 
                 // Convert it to a User Key
-                AddSingleReadAccessUser(User.StripUserType(_readMemberKey));
+                AddSingleReadAccessUser(User.GetUserIdFromKey(_readMemberKey));
             }
         }
 
@@ -476,7 +481,7 @@ namespace Valraria.Data
             else
             {
                 // Make it a user key
-                return ( User.MemberKeyToKey( fullAccessFieldKeyStr ) );
+                return ( User.GetUserKeyFromId( fullAccessFieldKeyStr ) );
             }
         }
 
@@ -498,7 +503,7 @@ namespace Valraria.Data
             else
             {
                 // Make it a user key
-                return User.MemberKeyToKey(readAccessFieldKeyStr);
+                return User.GetUserKeyFromId(readAccessFieldKeyStr);
             }
         }
 
@@ -515,11 +520,11 @@ namespace Valraria.Data
                 // The check is made on the converted text, so a key that converts to an empty
                 // string does not count as the first entry.
                 if (string.IsNullOrEmpty(fullAccessSB.ToString()))
-                    fullAccessSB.Append(User.MemberKeyToKey(memberKey));
+                    fullAccessSB.Append(User.GetUserKeyFromId(memberKey));
                 else
                 {
                     //Use Member Key List Seperator
-                    fullAccessSB.Append(string.Format(My.g("ꑼ"), User.MemberKeyToKey(memberKey)));
+                    fullAccessSB.Append(string.Format(My.g("ꑼ"), User.GetUserKeyFromId(memberKey)));
                 }
             }
             // Return what we have
@@ -540,11 +545,11 @@ namespace Valraria.Data
                 // The same first-entry rule applies here, so a key that converts to an empty
                 // string is not counted as the first entry.
                 if (string.IsNullOrEmpty(readAccessSB.ToString()))
-                    readAccessSB.Append(User.MemberKeyToKey(memberKey));
+                    readAccessSB.Append(User.GetUserKeyFromId(memberKey));
                 else
                 {
                     //Use Member Key List Seperator
-                    readAccessSB.Append(string.Format(My.g("ꑼ"), User.MemberKeyToKey(memberKey)));
+                    readAccessSB.Append(string.Format(My.g("ꑼ"), User.GetUserKeyFromId(memberKey)));
                 }
             }
             // Return what we have
@@ -559,7 +564,7 @@ namespace Valraria.Data
         {
             // The key passes through the user-type strip before the add rules, the same way as
             // keys loaded by Reset.
-            this.AddSingleFullAccessUser( User.StripUserType( memberKey ) );
+            this.AddSingleFullAccessUser( User.GetUserIdFromKey( memberKey ) );
         }
 
         /// <summary>
@@ -570,7 +575,7 @@ namespace Valraria.Data
         {
             // The read add rules apply, so the call does nothing when the key or "everyone"
             // already has access.
-            this.AddSingleReadAccessUser( User.StripUserType( memberKey ) );
+            this.AddSingleReadAccessUser( User.GetUserIdFromKey( memberKey ) );
         }
     }
 }

@@ -52,22 +52,22 @@ namespace Valraria.Data
 			int num = usePrivateRights;
 			if (num == 0)
 			{
-				result.AddFullAccessRight(EntityRights.MaxpropOwnerAccess);
+				result.AddSingleFullAccessUser(EntityRights.MaxpropOwnerAccess);
 			}
 			else if (string.Compare(ownerId, "maxprop.none", true) != 0)
 			{
-				result.AddFullAccessRight(ownerId);
+				result.AddSingleFullAccessUser(ownerId);
 			}
 			bool readRows = false;
 			if (ownerOnlyPrivate == 0)
 			{
-				result.AddReadAccessAccessRight(EntityRights.MaxpropOwnerAccess);
+				result.AddSingleReadAccessUser(EntityRights.MaxpropOwnerAccess);
 			}
 			else
 			{
 				if (string.Compare(entityOwner, "maxprop.none", true) != 0)
 				{
-					result.AddReadAccessAccessRight(entityOwner);
+					result.AddSingleReadAccessUser(entityOwner);
 				}
 				if (ownerOnlyPrivate == 1 && string.Compare(entityOwner, "maxprop.none", true) == 0)
 				{
@@ -93,11 +93,11 @@ namespace Valraria.Data
 						// exists. A row with both bits goes to the full list only.
 						if ((m_RowLevelRights.Rights & 1) != 0 && string.Compare(ownerId, "maxprop.none", true) == 0)
 						{
-							result.AddFullAccessRight(m_RowLevelRights.Owner_Id);
+							result.AddSingleFullAccessUser(m_RowLevelRights.Owner_Id);
 						}
 						else if ((m_RowLevelRights.Rights & 2) != 0 && string.Compare(entityOwner, "maxprop.none", true) == 0)
 						{
-							result.AddReadAccessAccessRight(m_RowLevelRights.Owner_Id);
+							result.AddSingleReadAccessUser(m_RowLevelRights.Owner_Id);
 						}
 					}
 					while (m_RowLevelRights.GetNext());
@@ -342,22 +342,22 @@ namespace Valraria.Data
 			int num = usePrivateRights;
 			if (num == 0)
 			{
-				result.AddFullAccessRight(EntityRights.MaxpropOwnerAccess);
+				result.AddSingleFullAccessUser(EntityRights.MaxpropOwnerAccess);
 			}
 			else if (string.Compare(ownerId, "maxprop.none", true) != 0)
 			{
-				result.AddFullAccessRight(ownerId);
+				result.AddSingleFullAccessUser(ownerId);
 			}
 			bool readRecords = false;
 			if (ownerOnlyPrivate == 0)
 			{
-				result.AddReadAccessAccessRight(EntityRights.MaxpropOwnerAccess);
+				result.AddSingleReadAccessUser(EntityRights.MaxpropOwnerAccess);
 			}
 			else
 			{
 				if (string.Compare(entityOwner, "maxprop.none", true) != 0)
 				{
-					result.AddReadAccessAccessRight(entityOwner);
+					result.AddSingleReadAccessUser(entityOwner);
 				}
 				if (ownerOnlyPrivate == 1 && string.Compare(entityOwner, "maxprop.none", true) == 0)
 				{
@@ -377,11 +377,11 @@ namespace Valraria.Data
 						EntityRightsRecord entityRightsRecord = enumerator.Current;
 						if ((entityRightsRecord.Rights & 1) != 0 && string.Compare(ownerId, "maxprop.none", true) == 0)
 						{
-							result.AddFullAccessRight(entityRightsRecord.Owner_Id);
+							result.AddSingleFullAccessUser(entityRightsRecord.Owner_Id);
 						}
 						else if ((entityRightsRecord.Rights & 2) != 0 && string.Compare(entityOwner, "maxprop.none", true) == 0)
 						{
-							result.AddReadAccessAccessRight(entityRightsRecord.Owner_Id);
+							result.AddSingleReadAccessUser(entityRightsRecord.Owner_Id);
 						}
 					}
 				}

@@ -644,6 +644,11 @@ namespace Valraria.Data
 		public MxString AssociatedColumnSetup;
 
 		internal string m_AssocColumnSetupName;
+
+		// Separates the list ids kept in one config value ("5,7,3").
+		internal const string bna = ",";
+		// The search field of a list's type description; its name is not in the tree.
+		internal const string TYPE_DESC = "TYPE_DESC";
 	};
 
 

@@ -35,7 +35,7 @@ namespace Valraria.Data
             m_iType = 6;
             // Only the resource id is passed as the label key. The field name is not used for the
             // lookup.
-            m_sFieldLabel = MxAbObject.ReadLabel(nvcLabels, pResourceMng, null, sResourceId);
+            m_sFieldLabel = MxAbObject.FindLabelString(nvcLabels, pResourceMng, null, sResourceId);
         }
 
 
@@ -175,7 +175,7 @@ namespace Valraria.Data
             ResourceManager irm = new ResourceManager("Valraria.Data.Resources", typeof(MxFieldDef).Assembly);
 
 
-            nvcLabels = MxAbObject.GetNVFieldLabels(sAddrBookKey, sUserId);
+            nvcLabels = MxAbObject.GetCustomizedSharedStrings(sAddrBookKey, sUserId);
 
 
             // Ids are fixed per list. The same field constant can carry different ids in the
@@ -228,7 +228,7 @@ namespace Valraria.Data
             ResourceManager irm = new ResourceManager("Valraria.Data.Resources", typeof(MxFieldDef).Assembly);
 
 
-            nvcLabels = MxAbObject.GetNVFieldLabels(sAddrBookKey, sUserId);
+            nvcLabels = MxAbObject.GetCustomizedSharedStrings(sAddrBookKey, sUserId);
 
 
             // The same label key can appear in both lists with a different data type. Work fax,
@@ -299,6 +299,103 @@ namespace Valraria.Data
             // FieldLabel, which returns that field unchanged.
             return String.Compare(x.m_sFieldLabel, y.m_sFieldLabel);
         }
+
+        // Field names and label resource ids of the lists above; their values are not in the tree:
+        // each holds its own name.
+        internal const string COMPANY_FIELD__COMPANY_NAME_LABEL = "COMPANY_FIELD__COMPANY_NAME_LABEL";
+        internal const string COMPANY_FIELD__COMPANY_NAME_NAME = "COMPANY_FIELD__COMPANY_NAME_NAME";
+        internal const string COMPANY_FIELD__CONTACT_LABEL = "COMPANY_FIELD__CONTACT_LABEL";
+        internal const string COMPANY_FIELD__CONTACT_NAME = "COMPANY_FIELD__CONTACT_NAME";
+        internal const string COMPANY_FIELD__WORK_CALL_RATING_LABEL = "COMPANY_FIELD__WORK_CALL_RATING_LABEL";
+        internal const string COMPANY_FIELD__WORK_CALL_RATING_NAME = "COMPANY_FIELD__WORK_CALL_RATING_NAME";
+        internal const string COMPANY_FIELD__WORK_CATEGORY_LABEL = "COMPANY_FIELD__WORK_CATEGORY_LABEL";
+        internal const string COMPANY_FIELD__WORK_CATEGORY_NAME = "COMPANY_FIELD__WORK_CATEGORY_NAME";
+        internal const string COMPANY_FIELD__WORK_MOBILE_PHONE_LABEL = "COMPANY_FIELD__WORK_MOBILE_PHONE_LABEL";
+        internal const string COMPANY_FIELD__WORK_MOBILE_PHONE_NAME = "COMPANY_FIELD__WORK_MOBILE_PHONE_NAME";
+        internal const string COMPANY_FIELD__WORK_PERSONAL_PHONE_LABEL = "COMPANY_FIELD__WORK_PERSONAL_PHONE_LABEL";
+        internal const string COMPANY_FIELD__WORK_PERSONAL_PHONE_NAME = "COMPANY_FIELD__WORK_PERSONAL_PHONE_NAME";
+        internal const string COMPANY_FIELD__WORK_PHONE_IND_LABEL = "COMPANY_FIELD__WORK_PHONE_IND_LABEL";
+        internal const string COMPANY_FIELD__WORK_PHONE_IND_NAME = "COMPANY_FIELD__WORK_PHONE_IND_NAME";
+        internal const string COMPANY_FIELD__WORK_UPD_USER_LABEL = "COMPANY_FIELD__WORK_UPD_USER_LABEL";
+        internal const string COMPANY_FIELD__WORK_UPD_USER_NAME = "COMPANY_FIELD__WORK_UPD_USER_NAME";
+        internal const string COMPANY_FIELD__WORK_USERDEF11_LABEL = "COMPANY_FIELD__WORK_USERDEF11_LABEL";
+        internal const string COMPANY_FIELD__WORK_USERDEF11_NAME = "COMPANY_FIELD__WORK_USERDEF11_NAME";
+        internal const string COMPANY_FIELD__WORK_USERDEF12_LABEL = "COMPANY_FIELD__WORK_USERDEF12_LABEL";
+        internal const string COMPANY_FIELD__WORK_USERDEF12_NAME = "COMPANY_FIELD__WORK_USERDEF12_NAME";
+        internal const string COMPANY_FIELD__WORK_USERDEF13_LABEL = "COMPANY_FIELD__WORK_USERDEF13_LABEL";
+        internal const string COMPANY_FIELD__WORK_USERDEF13_NAME = "COMPANY_FIELD__WORK_USERDEF13_NAME";
+        internal const string CONTACT_FIELD__REGARDING_LABEL = "CONTACT_FIELD__REGARDING_LABEL";
+        internal const string CONTACT_FIELD__REGARDING_NAME = "CONTACT_FIELD__REGARDING_NAME";
+        internal const string CONTACT_FIELD__REL_COMPANY_LABEL = "CONTACT_FIELD__REL_COMPANY_LABEL";
+        internal const string CONTACT_FIELD__REL_COMPANY_NAME = "CONTACT_FIELD__REL_COMPANY_NAME";
+        internal const string CONTACT_FIELD__WORK_ADDMAP_LABEL = "CONTACT_FIELD__WORK_ADDMAP_LABEL";
+        internal const string CONTACT_FIELD__WORK_ADDMAP_NAME = "CONTACT_FIELD__WORK_ADDMAP_NAME";
+        internal const string CONTACT_FIELD__WORK_ADDR_LABEL = "CONTACT_FIELD__WORK_ADDR_LABEL";
+        internal const string CONTACT_FIELD__WORK_ADDR_NAME = "CONTACT_FIELD__WORK_ADDR_NAME";
+        internal const string CONTACT_FIELD__WORK_CALL_RANK_FIELD_LABEL = "CONTACT_FIELD__WORK_CALL_RANK_FIELD_LABEL";
+        internal const string CONTACT_FIELD__WORK_CALL_RANK_FIELD_NAME = "CONTACT_FIELD__WORK_CALL_RANK_FIELD_NAME";
+        internal const string CONTACT_FIELD__WORK_CG_IND_LABEL = "CONTACT_FIELD__WORK_CG_IND_LABEL";
+        internal const string CONTACT_FIELD__WORK_CG_IND_NAME = "CONTACT_FIELD__WORK_CG_IND_NAME";
+        internal const string CONTACT_FIELD__WORK_CG_LABEL = "CONTACT_FIELD__WORK_CG_LABEL";
+        internal const string CONTACT_FIELD__WORK_CG_NAME = "CONTACT_FIELD__WORK_CG_NAME";
+        internal const string CONTACT_FIELD__WORK_COMPANYNAME_LABEL = "CONTACT_FIELD__WORK_COMPANYNAME_LABEL";
+        internal const string CONTACT_FIELD__WORK_COMPANYNAME_NAME = "CONTACT_FIELD__WORK_COMPANYNAME_NAME";
+        internal const string CONTACT_FIELD__WORK_COMP_ROLE_LABEL = "CONTACT_FIELD__WORK_COMP_ROLE_LABEL";
+        internal const string CONTACT_FIELD__WORK_COMP_ROLE_NAME = "CONTACT_FIELD__WORK_COMP_ROLE_NAME";
+        internal const string CONTACT_FIELD__WORK_EMAIL_LABEL = "CONTACT_FIELD__WORK_EMAIL_LABEL";
+        internal const string CONTACT_FIELD__WORK_EMAIL_NAME = "CONTACT_FIELD__WORK_EMAIL_NAME";
+        internal const string CONTACT_FIELD__WORK_FAX_IND_LABEL = "CONTACT_FIELD__WORK_FAX_IND_LABEL";
+        internal const string CONTACT_FIELD__WORK_FAX_IND_NAME = "CONTACT_FIELD__WORK_FAX_IND_NAME";
+        internal const string CONTACT_FIELD__WORK_FAX_LABEL = "CONTACT_FIELD__WORK_FAX_LABEL";
+        internal const string CONTACT_FIELD__WORK_FAX_NAME = "CONTACT_FIELD__WORK_FAX_NAME";
+        internal const string CONTACT_FIELD__WORK_INDUSTRY_LABEL = "CONTACT_FIELD__WORK_INDUSTRY_LABEL";
+        internal const string CONTACT_FIELD__WORK_INDUSTRY_NAME = "CONTACT_FIELD__WORK_INDUSTRY_NAME";
+        internal const string CONTACT_FIELD__WORK_INITIAL_LABEL = "CONTACT_FIELD__WORK_INITIAL_LABEL";
+        internal const string CONTACT_FIELD__WORK_INITIAL_NAME = "CONTACT_FIELD__WORK_INITIAL_NAME";
+        internal const string CONTACT_FIELD__WORK_JOBTITLE_LABEL = "CONTACT_FIELD__WORK_JOBTITLE_LABEL";
+        internal const string CONTACT_FIELD__WORK_JOBTITLE_NAME = "CONTACT_FIELD__WORK_JOBTITLE_NAME";
+        internal const string CONTACT_FIELD__WORK_LAST_UPD_USER_LABEL = "CONTACT_FIELD__WORK_LAST_UPD_USER_LABEL";
+        internal const string CONTACT_FIELD__WORK_LAST_UPD_USER_NAME = "CONTACT_FIELD__WORK_LAST_UPD_USER_NAME";
+        internal const string CONTACT_FIELD__WORK_LEAD_LABEL = "CONTACT_FIELD__WORK_LEAD_LABEL";
+        internal const string CONTACT_FIELD__WORK_LEAD_NAME = "CONTACT_FIELD__WORK_LEAD_NAME";
+        internal const string CONTACT_FIELD__WORK_LOCATION_LABEL = "CONTACT_FIELD__WORK_LOCATION_LABEL";
+        internal const string CONTACT_FIELD__WORK_LOCATION_NAME = "CONTACT_FIELD__WORK_LOCATION_NAME";
+        internal const string CONTACT_FIELD__WORK_OTHERS_LABEL = "CONTACT_FIELD__WORK_OTHERS_LABEL";
+        internal const string CONTACT_FIELD__WORK_OTHERS_NAME = "CONTACT_FIELD__WORK_OTHERS_NAME";
+        internal const string CONTACT_FIELD__WORK_OUTCOME_LABEL = "CONTACT_FIELD__WORK_OUTCOME_LABEL";
+        internal const string CONTACT_FIELD__WORK_OUTCOME_NAME = "CONTACT_FIELD__WORK_OUTCOME_NAME";
+        internal const string CONTACT_FIELD__WORK_PERS_ROLE_LABEL = "CONTACT_FIELD__WORK_PERS_ROLE_LABEL";
+        internal const string CONTACT_FIELD__WORK_PERS_ROLE_NAME = "CONTACT_FIELD__WORK_PERS_ROLE_NAME";
+        internal const string CONTACT_FIELD__WORK_PHONE_IND_LABEL = "CONTACT_FIELD__WORK_PHONE_IND_LABEL";
+        internal const string CONTACT_FIELD__WORK_PHONE_IND_NAME = "CONTACT_FIELD__WORK_PHONE_IND_NAME";
+        internal const string CONTACT_FIELD__WORK_PHONE_LABEL = "CONTACT_FIELD__WORK_PHONE_LABEL";
+        internal const string CONTACT_FIELD__WORK_PHONE_NAME = "CONTACT_FIELD__WORK_PHONE_NAME";
+        internal const string CONTACT_FIELD__WORK_REFERRED_BY_LABEL = "CONTACT_FIELD__WORK_REFERRED_BY_LABEL";
+        internal const string CONTACT_FIELD__WORK_REFERRED_BY_NAME = "CONTACT_FIELD__WORK_REFERRED_BY_NAME";
+        internal const string CONTACT_FIELD__WORK_UD12_LABEL = "CONTACT_FIELD__WORK_UD12_LABEL";
+        internal const string CONTACT_FIELD__WORK_UD12_NAME = "CONTACT_FIELD__WORK_UD12_NAME";
+        internal const string CONTACT_FIELD__WORK_UD13_LABEL = "CONTACT_FIELD__WORK_UD13_LABEL";
+        internal const string CONTACT_FIELD__WORK_UD13_NAME = "CONTACT_FIELD__WORK_UD13_NAME";
+        internal const string CONTACT_FIELD__WORK_UD14_LABEL = "CONTACT_FIELD__WORK_UD14_LABEL";
+        internal const string CONTACT_FIELD__WORK_UD14_NAME = "CONTACT_FIELD__WORK_UD14_NAME";
+        internal const string CONTACT_FIELD__WORK_UPDATE_DATE_LABEL = "CONTACT_FIELD__WORK_UPDATE_DATE_LABEL";
+        internal const string CONTACT_FIELD__WORK_UPDATE_DATE_NAME = "CONTACT_FIELD__WORK_UPDATE_DATE_NAME";
+        internal const string CONTACT_FIELD__WORK_USERDEF1_LABEL = "CONTACT_FIELD__WORK_USERDEF1_LABEL";
+        internal const string CONTACT_FIELD__WORK_USERDEF1_NAME = "CONTACT_FIELD__WORK_USERDEF1_NAME";
+        internal const string CONTACT_FIELD__WORK_USERDEF2_LABEL = "CONTACT_FIELD__WORK_USERDEF2_LABEL";
+        internal const string CONTACT_FIELD__WORK_USERDEF2_NAME = "CONTACT_FIELD__WORK_USERDEF2_NAME";
+        internal const string CONTACT_FIELD__WORK_USERDEF4_LABEL = "CONTACT_FIELD__WORK_USERDEF4_LABEL";
+        internal const string CONTACT_FIELD__WORK_USERDEF4_NAME = "CONTACT_FIELD__WORK_USERDEF4_NAME";
+        internal const string CONTACT_FIELD__WORK_USERDEF5_LABEL = "CONTACT_FIELD__WORK_USERDEF5_LABEL";
+        internal const string CONTACT_FIELD__WORK_USERDEF5_NAME = "CONTACT_FIELD__WORK_USERDEF5_NAME";
+        internal const string CONTACT_FIELD__WORK_USERDEF6_LABEL = "CONTACT_FIELD__WORK_USERDEF6_LABEL";
+        internal const string CONTACT_FIELD__WORK_USERDEF6_NAME = "CONTACT_FIELD__WORK_USERDEF6_NAME";
+        internal const string CONTACT_FIELD__WORK_USERDEF7_LABEL = "CONTACT_FIELD__WORK_USERDEF7_LABEL";
+        internal const string CONTACT_FIELD__WORK_USERDEF7_NAME = "CONTACT_FIELD__WORK_USERDEF7_NAME";
+        internal const string CONTACT_FIELD__WORK_WEB_ADDR_IND_LABEL = "CONTACT_FIELD__WORK_WEB_ADDR_IND_LABEL";
+        internal const string CONTACT_FIELD__WORK_WEB_ADDR_IND_NAME = "CONTACT_FIELD__WORK_WEB_ADDR_IND_NAME";
+        internal const string CONTACT_FIELD__WORK_WEB_ADDR_LABEL = "CONTACT_FIELD__WORK_WEB_ADDR_LABEL";
+        internal const string CONTACT_FIELD__WORK_WEB_ADDR_NAME = "CONTACT_FIELD__WORK_WEB_ADDR_NAME";
     }
 
 

@@ -220,6 +220,25 @@ namespace Valraria.Data
 			return sValue;
 		}
 
+		/// <summary>
+		/// Writes one key of the configuration store; the counterpart of GetMaConfigString, with the
+		/// same handling of COM errors.
+		/// </summary>
+		public virtual void SetMaConfigString(string sFile, string sSection, string sKey, string sValue)
+		{
+			try
+			{
+				m_MaConfig.SetConfigString(sFile, sSection, sKey, sValue);
+			}
+			catch (System.Runtime.InteropServices.COMException ex)
+			{
+				if (-1879048181 != ex.ErrorCode)
+				{
+					throw new MxMaConfigConnectionException();
+				}
+			}
+		}
+
 		//GetWebServiceInfo
 		public void GetWebServiceInfo(string sAddressBook, ref string sServiceUserId, ref string sServicePassword)
 		{
@@ -430,7 +449,16 @@ namespace Valraria.Data
 		{
 			GlobalLicenseTypeValraria = 0,
 			GlobalLicenseTypePortal = 1,
-			GlobalLicenseTypeMaxMobile = 2
+			GlobalLicenseTypeMaxMobile = 2,
+			// The names the admin site uses: the three above, and kinds that have no seat count
+			// of their own in the configuration store (GetReducedLicenseCount keeps their maximum).
+			Valraria = GlobalLicenseTypeValraria,
+			GLOBAL_DB_LIC_PORTAL = GlobalLicenseTypePortal,
+			Mobile = GlobalLicenseTypeMaxMobile,
+			ProductUsers = 3,
+			WebAccess = 4,
+			DatabaseAccess = 5,
+			ErpFactor = 6
 		}
 
 	}

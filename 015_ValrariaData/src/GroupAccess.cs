@@ -16,6 +16,8 @@ namespace Valraria.Data
 	/// </summary>
 	public class GroupAccess : MxAbAccess
 	{
+		// Whether read groups get their field labels attached (set by UserAccess).
+		internal bool m_bCaching;
 		#region Protected Properties
 
 		private ISecurityGroup		  m_GroupDbObj = null;

@@ -97,40 +97,40 @@ namespace Valraria.Data
 		public static string GetString(object p0) { return Convert.ToString(p0); }
 	}
 // AppResources: 35 uses in Task.cs
-	public enum AppResources
+	public static class AppResources
 	{
-		aaUser,
-		aeActionPlanId,
-		aeActionPlanNumber,
-		aeActivityId,
-		aeAlarm,
-		aeClient,
-		aeCompleted,
-		aeContactNumber,
-		aeCreationDate,
-		aeCreator,
-		aeData,
-		aeDate,
-		aeEntryType,
-		aeIcon,
-		aeLead,
-		aeLeadID,
-		aeLeadNumber,
-		aeOpportunity,
-		aeOpportunityNumber,
-		aeOwner,
-		aeParent,
-		aeParentCont,
-		aePersonal,
-		aePriority,
-		aeRecordID,
-		aeRelation,
-		aeStep,
-		aeSubject,
-		aeTime,
-		aeTimeless,
-		apDateOffset,
-		apDateOffsetUnit,
+		public const string aaUser = "aaUser";
+		public const string aeActionPlanId = "aeActionPlanId";
+		public const string aeActionPlanNumber = "aeActionPlanNumber";
+		public const string aeActivityId = "aeActivityId";
+		public const string aeAlarm = "aeAlarm";
+		public const string aeClient = "aeClient";
+		public const string aeCompleted = "aeCompleted";
+		public const string aeContactNumber = "aeContactNumber";
+		public const string aeCreationDate = "aeCreationDate";
+		public const string aeCreator = "aeCreator";
+		public const string aeData = "aeData";
+		public const string aeDate = "aeDate";
+		public const string aeEntryType = "aeEntryType";
+		public const string aeIcon = "aeIcon";
+		public const string aeLead = "aeLead";
+		public const string aeLeadID = "aeLeadID";
+		public const string aeLeadNumber = "aeLeadNumber";
+		public const string aeOpportunity = "aeOpportunity";
+		public const string aeOpportunityNumber = "aeOpportunityNumber";
+		public const string aeOwner = "aeOwner";
+		public const string aeParent = "aeParent";
+		public const string aeParentCont = "aeParentCont";
+		public const string aePersonal = "aePersonal";
+		public const string aePriority = "aePriority";
+		public const string aeRecordID = "aeRecordID";
+		public const string aeRelation = "aeRelation";
+		public const string aeStep = "aeStep";
+		public const string aeSubject = "aeSubject";
+		public const string aeTime = "aeTime";
+		public const string aeTimeless = "aeTimeless";
+		public const string apDateOffset = "apDateOffset";
+		public const string apDateOffsetUnit = "apDateOffsetUnit";
 	}
 // ApplicationStrings: 2 uses in SalesProcess.cs, SalesProcessStage.cs
 	public static class ApplicationStrings

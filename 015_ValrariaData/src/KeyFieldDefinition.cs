@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Specialized;
+using BridaTix;
 
 namespace Valraria.Data
 {
@@ -15,6 +17,14 @@ namespace Valraria.Data
 
         public KeyFieldDefinition()
         {
+        }
+
+        // Takes a udf column's settings from its detail definition row; the saved layout, the
+        // upper 16 bits of the display sequence, keeps the column on the right.
+        internal void SetAttributesFromStudioApi(IDetailDefs pRs, string sDisplaySequence, NameValueCollection udfs)
+        {
+            SetValuesUdfDef(pRs, udfs);
+            m_bRightCol = (Convert.ToUInt32(sDisplaySequence) & 0xFFFF0000) != 0;
         }
     }
 }

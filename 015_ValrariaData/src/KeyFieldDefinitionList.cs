@@ -130,7 +130,7 @@ namespace Valraria.Data
             {
                 Reset();
                 RelatedTo.m_iValue = 9999;
-                ProcessId.m_iValue = MxObject.new_iRandomNumber(1, 268435455);
+                ProcessId.m_iValue = MxObject.GetRandom(1, 268435455);
                 disposing = true;
             } 
             finally
@@ -350,7 +350,7 @@ namespace Valraria.Data
 
             // A unique negative TypeId marks the list as not yet stored; the key is rebuilt from
             // it right away.
-            int iNewId = MxObject.new_iUniqueNegativeNumber();
+            int iNewId = MxObject.GetNewArtificialKey();
             TypeId.m_iValue = iNewId;
             _initKeyAndSubKeys();
         }
@@ -366,10 +366,10 @@ namespace Valraria.Data
             ProcessId.m_iValue = pFavorite.Process_Id;
             RelatedTo.m_iValue = pFavorite.Related_To;
             Name.m_sValue = pFavorite.Description;
-            Creator.m_sValue = User.cleanupUserKey(pFavorite.Creator_Id);
+            Creator.m_sValue = User.GetUserKeyFromId(pFavorite.Creator_Id);
             CreationDate.ValueNoCheck = pFavorite.DateCol;
             LastModifiedDate.ValueNoCheck = pFavorite.DateCol;
-            LastModifiedBy.m_sValue = User.cleanupUserKey(pFavorite.Creator_Id);
+            LastModifiedBy.m_sValue = User.GetUserKeyFromId(pFavorite.Creator_Id);
             // A null Tag from the record becomes an empty string.
             Tag.m_sValue = (pFavorite.Tag == null) ? "" : pFavorite.Tag;
             if (0 == pFavorite.Private)
@@ -379,17 +379,17 @@ namespace Valraria.Data
             } 
             else
             {
-                Owner.m_sValue = User.cleanupUserKey(pFavorite.Owner_Id);
+                Owner.m_sValue = User.GetUserKeyFromId(pFavorite.Owner_Id);
                 if (0 == pFavorite.ReadPriv)
                 {
                     ReadAccess.m_sValue = "";
                 } 
                 else
                 {
-                    ReadAccess.m_sValue = User.cleanupUserKey(pFavorite.ReadOnly_Id);
+                    ReadAccess.m_sValue = User.GetUserKeyFromId(pFavorite.ReadOnly_Id);
                 }
             }
-            RequestedBy.m_sValue = User.cleanupUserKey(pFavorite.Requestor_Id);
+            RequestedBy.m_sValue = User.GetUserKeyFromId(pFavorite.Requestor_Id);
             _initKeyAndSubKeys();
             return true;
         }
@@ -405,7 +405,7 @@ namespace Valraria.Data
             string value = Name.m_sValue;
             if (0 == value.Length)
             {
-                Name.Validate();
+                Name.checkMandatory();
             }
 
             modified = false;
@@ -421,24 +421,24 @@ namespace Valraria.Data
             {
                 // RelatedTo and ProcessId are written only when forceRelatedTo is set; otherwise
                 // the record keeps its own values.
-                if (isIntChanged(pFavorite.Related_To, RelatedTo.m_iValue, ref modified))
+                if (FieldPublicEqual(pFavorite.Related_To, RelatedTo.m_iValue, ref modified))
                 {
                     pFavorite.Related_To = RelatedTo.m_iValue;
                 }
-                if (isIntChanged(pFavorite.Process_Id, ProcessId.m_iValue, ref modified))
+                if (FieldPublicEqual(pFavorite.Process_Id, ProcessId.m_iValue, ref modified))
                 {
                     pFavorite.Process_Id = ProcessId.m_iValue;
                 }
             }
-            if (isIntChanged(pFavorite.Data_Type, 1, ref modified))
+            if (FieldPublicEqual(pFavorite.Data_Type, 1, ref modified))
             {
                 pFavorite.Data_Type = 1;
             }
-            if (isValueChanged(pFavorite.Description, Name.m_sValue, ref modified))
+            if (FieldPublicEqual(pFavorite.Description, Name.m_sValue, ref modified))
             {
                 pFavorite.Description = Name.m_sValue;
             }
-            if (isValueChanged(pFavorite.DateCol, CreationDate.Value, ref modified))
+            if (FieldPublicEqual(pFavorite.DateCol, CreationDate.Value, ref modified))
             {
                 pFavorite.DateCol = CreationDate.Value;
             }
@@ -446,7 +446,7 @@ namespace Valraria.Data
             // Tag is stored only for lists with the 9999 code.
             if (RelatedTo.m_iValue == 9999)
             {
-                if (isValueChanged(pFavorite.Tag, Tag.m_sValue, ref modified))
+                if (FieldPublicEqual(pFavorite.Tag, Tag.m_sValue, ref modified))
                 {
                     pFavorite.Tag = Tag.m_sValue;
                 }
@@ -457,31 +457,31 @@ namespace Valraria.Data
             // without an owner.
             if (0 != ownerUserKeyString.Length)
             {
-                string ownerKeyString = User.cleanupGroupKey(Owner.m_sValue);
-                if (isIntChanged(pFavorite.Private, 1, ref modified))
+                string ownerKeyString = User.GetUserIdFromKey(Owner.m_sValue);
+                if (FieldPublicEqual(pFavorite.Private, 1, ref modified))
                 {
                     pFavorite.Private = 1;
                 }
-                if (isValueChanged(pFavorite.Owner_Id, ownerKeyString, ref modified))
+                if (FieldPublicEqual(pFavorite.Owner_Id, ownerKeyString, ref modified))
                 {
                     pFavorite.Owner_Id = ownerKeyString;
                 }
                 string readAccessUserKeyString = ReadAccess.m_sValue;
                 if (0 != readAccessUserKeyString.Length)
                 {
-                    string readAccessKeyString = User.cleanupGroupKey(ReadAccess.m_sValue);
-                    if (isIntChanged(pFavorite.ReadPriv, 1, ref modified))
+                    string readAccessKeyString = User.GetUserIdFromKey(ReadAccess.m_sValue);
+                    if (FieldPublicEqual(pFavorite.ReadPriv, 1, ref modified))
                     {
                         pFavorite.ReadPriv = 1;
                     }
-                    if (isValueChanged(pFavorite.ReadOnly_Id, readAccessKeyString, ref modified))
+                    if (FieldPublicEqual(pFavorite.ReadOnly_Id, readAccessKeyString, ref modified))
                     {
                         pFavorite.ReadOnly_Id = readAccessKeyString;
                     }
                 } 
                 else
                 {
-                    if (isIntChanged(pFavorite.ReadPriv, 0, ref modified))
+                    if (FieldPublicEqual(pFavorite.ReadPriv, 0, ref modified))
                     {
                         pFavorite.ReadPriv = 0;
                     }
@@ -489,11 +489,11 @@ namespace Valraria.Data
             }
             else
             {
-                if (isIntChanged(pFavorite.Private, 0, ref modified))
+                if (FieldPublicEqual(pFavorite.Private, 0, ref modified))
                 {
                     pFavorite.Private = 0;
                 }
-                if (isIntChanged(pFavorite.ReadPriv, 0, ref modified))
+                if (FieldPublicEqual(pFavorite.ReadPriv, 0, ref modified))
                 {
                     pFavorite.ReadPriv = 0;
                 }
@@ -503,8 +503,8 @@ namespace Valraria.Data
             // An empty RequestedBy leaves the stored requestor untouched rather than clearing it.
             if (0 != requestorUserKeyString.Length)
             {
-                string requestorKeyString = User.cleanupGroupKey(RequestedBy.m_sValue);
-                if (isValueChanged(pFavorite.Requestor_Id, requestorKeyString, ref modified))
+                string requestorKeyString = User.GetUserIdFromKey(RequestedBy.m_sValue);
+                if (FieldPublicEqual(pFavorite.Requestor_Id, requestorKeyString, ref modified))
                 {
                     pFavorite.Requestor_Id = requestorKeyString;
                 }

@@ -68,7 +68,7 @@ namespace Valraria.Data {
                     if (! this.m_mECISyncScheduleTbl.Select(iMaxRecords)) break;
                     do {
                         MECISyncSchedule pMECISyncSchedule = new MECISyncSchedule();
-                        pMECISyncSchedule.SetFieldNamesResource(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
+                        pMECISyncSchedule.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
                         // continue in a do/while still evaluates GetNext, so a failed load moves
                         // on to the next row.
                         if (! pMECISyncSchedule.Load(this.m_mECISyncScheduleTbl)) continue;
@@ -108,31 +108,31 @@ namespace Valraria.Data {
                 bool bDoneLoading = pMobileSyncSetting.Load(pMECISyncScheduleList);
                 
                 if (!bStatusOnly) {
-                    string sAbEntryNoteCategoryUdfList = pMobileSyncSetting.AbEntryNoteCategoryIds.m_sValue;
+                    string sAbEntryNoteCategoryUdfList = pMobileSyncSetting.mNotesCategoryFromAb.m_sValue;
                     this.GetUdfList("AbEntry_Note", sAbEntryNoteCategoryUdfList, pMobileSyncSetting.AbEntryNoteCategoryList);
 
-                    string sAbEntryDocCategoryUdfList = pMobileSyncSetting.AbEntryDocCategoryIds.m_sValue;
+                    string sAbEntryDocCategoryUdfList = pMobileSyncSetting.mDocCategoryFromAb.m_sValue;
                     this.GetUdfList("AbEntry_Doc", sAbEntryDocCategoryUdfList, pMobileSyncSetting.AbEntryDocCategoryList);
 
-                    string sAbEntryUdfList = pMobileSyncSetting.AbEntryUdfIds.m_sValue;
+                    string sAbEntryUdfList = pMobileSyncSetting.mUdfListFromAb.m_sValue;
                     this.GetUdfList("AbEntry_UDF", sAbEntryUdfList, pMobileSyncSetting.AbEntryUDFList);
 
-                    string sOppNoteCategoryUdfList = pMobileSyncSetting.OppNoteCategoryIds.m_sValue;
+                    string sOppNoteCategoryUdfList = pMobileSyncSetting.mNotesCategoryFromOpp.m_sValue;
                     this.GetUdfList("Opp_Note", sOppNoteCategoryUdfList, pMobileSyncSetting.OppNoteCategoryList);
 
-                    string sOppDocCategoryUdfList = pMobileSyncSetting.OppDocCategoryIds.m_sValue;
+                    string sOppDocCategoryUdfList = pMobileSyncSetting.mDocCategoryFromOpp.m_sValue;
                     this.GetUdfList("Opp_Doc", sOppDocCategoryUdfList, pMobileSyncSetting.OppDocCategoryList);
 
-                    string sOppUdfList = pMobileSyncSetting.OppUdfIds.m_sValue;
+                    string sOppUdfList = pMobileSyncSetting.mUdfListFromOpp.m_sValue;
                     this.GetUdfList("Opp_UDF", sOppUdfList, pMobileSyncSetting.OppUDFList);
 
-                    string sCSCaseNoteCategoryUdfList = pMobileSyncSetting.CSCaseNoteCategoryIds.m_sValue;
+                    string sCSCaseNoteCategoryUdfList = pMobileSyncSetting.mNotesCategoryFromCsCase.m_sValue;
                     this.GetUdfList("CSCase_Note", sCSCaseNoteCategoryUdfList, pMobileSyncSetting.CSCaseNoteCategoryList);
 
-                    string sCSCaseDocCategoryUdfList = pMobileSyncSetting.CSCaseDocCategoryIds.m_sValue;
+                    string sCSCaseDocCategoryUdfList = pMobileSyncSetting.mDocCategoryFromCsCase.m_sValue;
                     this.GetUdfList("CSCase_Doc", sCSCaseDocCategoryUdfList, pMobileSyncSetting.CSCaseDocCategoryList);
 
-                    string sCSCaseUdfList = pMobileSyncSetting.CSCaseUdfIds.m_sValue;
+                    string sCSCaseUdfList = pMobileSyncSetting.mUdfListFromCsCase.m_sValue;
                     this.GetUdfList("CSCase_UDF", sCSCaseUdfList, pMobileSyncSetting.CSCaseUDFList);
                 }
             }
@@ -954,7 +954,7 @@ namespace Valraria.Data {
             //"DateTo" is "Get this sort of thing up until this date"
             if (sType == "DateFrom") {
                 if (iMinutes == 0) return ""; //"Date-From=-1920-01-01 00:00:00.00" - so, essentially don't include this filter at all
-                else if (iMinutes == -1) return "Date-From=" + MxDateTime.MinValueDB + ";";
+                else if (iMinutes == -1) return "Date-From=" + MxDateTime.MinValue + ";";
                 else {
                     // DateFrom looks back in time: 1440 minutes at 2024-05-10 12:00 gives
                     // "Date-From=2024-05-09 12:00:00.000;".
@@ -964,7 +964,7 @@ namespace Valraria.Data {
             }
             else if (sType == "DateTo") {
                 if (iMinutes == 0) return ""; //"Date-To=9999-01-01 00:00:00.00" - so, essentially don't include this filter at all
-                else if (iMinutes == -1) return "Date-To=" + MxDateTime.MaxValueDB + ";";
+                else if (iMinutes == -1) return "Date-To=" + MxDateTime.MaxValue + ";";
                 else {
                     // DateTo looks forward: 60 minutes at 12:00 gives "Date-To=… 13:00:00.000;".
                     // Both use local time, not UTC.

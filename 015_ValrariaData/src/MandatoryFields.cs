@@ -321,7 +321,7 @@ namespace Valraria.Data
 			{
 				// The message definitions are fetched once per field added, so building one
 				// owner's list makes as many calls as it has fields.
-				NameValueCollection col = MxAbObject.GetMessageDefs(m_OwnerAddrBookKey,m_OwnerAddressBookUserId);
+				NameValueCollection col = MxAbObject.GetCustomizedSharedStrings(m_OwnerAddrBookKey,m_OwnerAddressBookUserId);
 				if (col[resource] != null)
 				{
 					defValue = col[resource];

@@ -92,7 +92,7 @@ namespace Valraria.Data
                     this.config.SubKeyCode = key;
                     if (this.config.Select(1))
                     {
-                        mandatory.LoadFieldCollection(this.config.CharValue);
+                        mandatory.ParseMandatoryToString(this.config.CharValue);
                         this.config.EndSelect();
                     }
                 }
@@ -109,7 +109,7 @@ namespace Valraria.Data
             try
             {
                 string key = mandatoryFields.Owner.ToString();
-                string fieldCollString = mandatoryFields.PackFieldCollString();
+                string fieldCollString = mandatoryFields.ParseMandatoryToString();
                 {
                     IConfig cached = this.config;
                     cached.Clear();

@@ -157,6 +157,9 @@ namespace Valraria.Data
 		// Returns:
 		//     Returns a negative random integer greater than than -999,999,999.
 		internal static int GetNewArtificialKey () { return MxObject.GetRandom(-999999999, -1); }
+
+		// The object name a key carries for an object type (an MxObjectType constant).
+		internal static string GetClassName (string objectType) { return objectType; }
 		
 		#endregion
 	}

@@ -103,7 +103,7 @@ namespace Valraria.Data
 			}
 			DefaultNote ret = new DefaultNote();
 			ret.bTextOnly = bTextOnly;
-			ret.Init(m_pMaHost, m_sLoginString, fieldNamesResource);
+			ret.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 			// Preset to 9 so the result has an entity type even when no stored note row exists.
 			ret.EntityType.m_iValue = 9;
 			// The row id is "MAXRBCP" plus the key value plus the type suffix. For example, value
@@ -528,7 +528,7 @@ namespace Valraria.Data
 		private CSCase ReadCaseForNote(Note pNote)
 		{
 			CSCase ret = new CSCase();
-			ret.Init(m_pMaHost, m_sLoginString, fieldNamesResource);
+			ret.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 			bool flag = false;
 			ICSCase pCase = m_pMaHost.CreateObject("CSCase", m_sLoginString) as ICSCase;
 			pCase.Clear();
@@ -557,7 +557,7 @@ namespace Valraria.Data
 		private Opportunity ReadOpportunityForNote(Note pNote)
 		{
 			Opportunity ret = new Opportunity();
-			ret.Init(m_pMaHost, m_sLoginString, fieldNamesResource);
+			ret.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 			bool flag = false;
 			IOppSearcher pOpp = m_pMaHost.CreateObject("OppSearcher", m_sLoginString) as IOppSearcher;
 			pOpp.Clear();
@@ -819,7 +819,7 @@ namespace Valraria.Data
 						Note item = new Note();
 						if (this.bIsFullTextSearchingSupported)
 						{
-							item.InitForUser(str3, loggedInUserKey, this.fieldNamesResource, null);
+							item.SetFieldLabels(str3, loggedInUserKey, this.fieldNamesResource, null);
 						}
 						if (item.ReadPropertiesFromMAAccess(this.m_pNotes))
 						{
@@ -961,7 +961,7 @@ namespace Valraria.Data
 						Note item = new Note();
 						if (this.bIsFullTextSearchingSupported)
 						{
-							item.InitForUser(str15, str13, this.fieldNamesResource, null);
+							item.SetFieldLabels(str15, str13, this.fieldNamesResource, null);
 						}
 						if (item.ReadPropertiesFromMAAccess(this.m_pNotes))
 						{

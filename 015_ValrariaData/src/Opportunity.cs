@@ -622,14 +622,14 @@ namespace Valraria.Data
 			// An empty old or new value is shown as a resource text rather than a blank in the
 			// note.
 			if (sOldValue.Length <= 0)
-				sOldValue = GetResourceString(resourceManager, ar.coe(51870));
+				sOldValue = GetStringValue(resourceManager, ar.coe(51870));
 
 			if (sNewValue.Length <= 0)
-				sNewValue = GetResourceString(resourceManager, ar.coe(51870));
+				sNewValue = GetStringValue(resourceManager, ar.coe(51870));
 
 			// Two labels are replaced by other display texts before being written to the note.
-			if (FieldLabel == GetResourceString(resourceManager, ar.coe(51884)))
-				FieldLabel = GetResourceString(resourceManager, ar.coe(51810));
+			if (FieldLabel == GetStringValue(resourceManager, ar.coe(51884)))
+				FieldLabel = GetStringValue(resourceManager, ar.coe(51810));
 			else if (FieldLabel == fieldResourceManager.GetString(ar.coe(12798)))
 				FieldLabel = fieldResourceManager.GetString(ar.coe(51740));
 
@@ -639,7 +639,7 @@ namespace Valraria.Data
 			// The format takes the label, the old value and the new value in that order. Callers
 			// must pass the stored value as sOldValue.
 			m_sChangedFieldsNote = string.Concat(m_sChangedFieldsNote,
-				string.Format(GetResourceString(resourceManager, ar.coe(51772)).Replace(ar.coe(8474), separator), FieldLabel, sOldValue, sNewValue),
+				string.Format(GetStringValue(resourceManager, ar.coe(51772)).Replace(ar.coe(8474), separator), FieldLabel, sOldValue, sNewValue),
 				separator);
 
 			// This name is the ForecastRevenue field name. Its changes are recorded under the
@@ -1584,36 +1584,36 @@ namespace Valraria.Data
 			{
                 if (refData.Notify_Flag == 0)
                 {
-					sOldTeamStr = ar.coe(30096) + GetResourceString(resourceManager, ar.coe(51597)) + ar.coe(30096);
+					sOldTeamStr = ar.coe(30096) + GetStringValue(resourceManager, ar.coe(51597)) + ar.coe(30096);
                 }
                 else if (refData.Notify_Flag == 1)
                 {
-					sOldTeamStr = ar.coe(30096) + GetResourceString(resourceManager, ar.coe(51625)) + ar.coe(8326) + GetResourceString(resourceManager, ar.coe(51538)) + ar.coe(23521) + sOldTeamStr;
+					sOldTeamStr = ar.coe(30096) + GetStringValue(resourceManager, ar.coe(51625)) + ar.coe(8326) + GetStringValue(resourceManager, ar.coe(51538)) + ar.coe(23521) + sOldTeamStr;
                 }
                 else if (refData.Notify_Flag == 2)
                 {
-                    sOldTeamStr = ar.coe(30096) + GetResourceString(resourceManager, ar.coe(51564)) + ar.coe(8326) + GetResourceString(resourceManager, ar.coe(51538)) + ar.coe(23521) + sOldTeamStr;
+                    sOldTeamStr = ar.coe(30096) + GetStringValue(resourceManager, ar.coe(51564)) + ar.coe(8326) + GetStringValue(resourceManager, ar.coe(51538)) + ar.coe(23521) + sOldTeamStr;
                 }
 
                 if (NotifyFlag.m_iValue == 0)
                 {
-					sNewSmartGroupsStr = ar.coe(30096) + GetResourceString(resourceManager, ar.coe(51597)) + ar.coe(30096);
+					sNewSmartGroupsStr = ar.coe(30096) + GetStringValue(resourceManager, ar.coe(51597)) + ar.coe(30096);
                 }
                 else if (NotifyFlag.m_iValue == 1)
                 {
-					sNewSmartGroupsStr = ar.coe(30096) + GetResourceString(resourceManager, ar.coe(51625)) + ar.coe(8326) + GetResourceString(resourceManager, ar.coe(51538)) + ar.coe(23521) + sNewSmartGroupsStr;
+					sNewSmartGroupsStr = ar.coe(30096) + GetStringValue(resourceManager, ar.coe(51625)) + ar.coe(8326) + GetStringValue(resourceManager, ar.coe(51538)) + ar.coe(23521) + sNewSmartGroupsStr;
                 }
                 else if (NotifyFlag.m_iValue == 2)
                 {
-					sNewSmartGroupsStr = ar.coe(30096) + GetResourceString(resourceManager, ar.coe(51564)) + ar.coe(8326) + GetResourceString(resourceManager, ar.coe(51538)) + ar.coe(23521) + sNewSmartGroupsStr;
+					sNewSmartGroupsStr = ar.coe(30096) + GetStringValue(resourceManager, ar.coe(51564)) + ar.coe(8326) + GetStringValue(resourceManager, ar.coe(51538)) + ar.coe(23521) + sNewSmartGroupsStr;
                 }
 
-				ReplaceSpecialCharacters(resourceManager, ar.coe(8270), GetResourceString(resourceManager, ar.coe(51476)), sOldTeamStr, sNewSmartGroupsStr);
+				ReplaceSpecialCharacters(resourceManager, ar.coe(8270), GetStringValue(resourceManager, ar.coe(51476)), sOldTeamStr, sNewSmartGroupsStr);
 			}
             else if (refData.Notify_Flag == 2 && NotifyFlag.m_iValue == 2 &&
 					sOldTeamStr!=sNewSmartGroupsStr)
 			{
-                ReplaceSpecialCharacters(resourceManager, ar.coe(8270), GetResourceString(resourceManager, ar.coe(51500)), sOldTeamStr, sNewSmartGroupsStr);
+                ReplaceSpecialCharacters(resourceManager, ar.coe(8270), GetStringValue(resourceManager, ar.coe(51500)), sOldTeamStr, sNewSmartGroupsStr);
 			}
 
             if (FieldPublicEqual(refData.Notify_Flag, NotifyFlag.m_iValue, ref _bModificationCurrentStageOrModifiedDt))
@@ -1824,19 +1824,19 @@ namespace Valraria.Data
             switch (idx)
             {
                 case 0:
-					return GetResourceString(resourceManager, ar.coe(51408));
+					return GetStringValue(resourceManager, ar.coe(51408));
                 case 1:
-					return GetResourceString(resourceManager, ar.coe(51435));
+					return GetStringValue(resourceManager, ar.coe(51435));
                 case 2:
-					return GetResourceString(resourceManager, ar.coe(51338));
+					return GetStringValue(resourceManager, ar.coe(51338));
                 case 3:
-					return GetResourceString(resourceManager, ar.coe(51372));
+					return GetStringValue(resourceManager, ar.coe(51372));
                 case 4:
-					return GetResourceString(resourceManager, ar.coe(51271));
+					return GetStringValue(resourceManager, ar.coe(51271));
                 case 5:
-					return GetResourceString(resourceManager, ar.coe(51299));
+					return GetStringValue(resourceManager, ar.coe(51299));
                 case 6:
-					return GetResourceString(resourceManager, ar.coe(51204));
+					return GetStringValue(resourceManager, ar.coe(51204));
                 default:
 					return "";
             }
@@ -2175,118 +2175,118 @@ namespace Valraria.Data
 
             // The first name that matches wins, so the order matters where names repeat. Every
             // value argument is evaluated before its call, including FieldViewValue.
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53247), additionalValue2, MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53142), opportunity.CloseDate.ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9921), opportunity.FieldViewValue(ar.coe(11438), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53153), opportunity.FieldViewValue(ar.coe(13261), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53172), additionalValue3, MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9959), opportunity.FieldViewValue(ar.coe(8975), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(13088), opportunity.FieldViewValue(ar.coe(13088), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9972), opportunity.FieldViewValue(ar.coe(25930), culture).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53074), opportunity.FieldViewValue(ar.coe(25896), culture).ToString(), MergeTransformTypeFriendlyUserName, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(27932), opportunity.FieldViewValue(ar.coe(27932), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15213), opportunity.FieldViewValue(ar.coe(15755), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53094), opportunity.FieldViewValue(ar.coe(26080), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53113), opportunity.FieldViewValue(ar.coe(25826), culture).ToString(), MergeTransformTypeFriendlyUserName, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53009), opportunity.FieldViewValue(ar.coe(14173), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15567), opportunity.FieldViewValue(ar.coe(15567), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53021), opportunity.FieldViewValue(ar.coe(12328), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(53040), opportunity.FieldViewValue(ar.coe(12808), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52932), additionalValue1, MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52962), opportunity.FieldViewValue(ar.coe(12645), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(11862), opportunity.FieldViewValue(ar.coe(11862), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52983), opportunity.FieldViewValue(ar.coe(13021), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52991), opportunity.FieldViewValue(ar.coe(52991), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52869), opportunity.FieldViewValue(ar.coe(2730), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(14284), opportunity.FieldViewValue(ar.coe(14284), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52880), opportunity.FieldViewValue(ar.coe(15660), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(52890), opportunity.FieldViewValue(ar.coe(52906), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53247), additionalValue2, MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53142), opportunity.CloseDate.ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9921), opportunity.FieldViewValue(ar.coe(11438), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53153), opportunity.FieldViewValue(ar.coe(13261), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53172), additionalValue3, MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9959), opportunity.FieldViewValue(ar.coe(8975), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(13088), opportunity.FieldViewValue(ar.coe(13088), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9972), opportunity.FieldViewValue(ar.coe(25930), culture).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53074), opportunity.FieldViewValue(ar.coe(25896), culture).ToString(), MergeTransformTypeFriendlyUserName, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(27932), opportunity.FieldViewValue(ar.coe(27932), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15213), opportunity.FieldViewValue(ar.coe(15755), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53094), opportunity.FieldViewValue(ar.coe(26080), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53113), opportunity.FieldViewValue(ar.coe(25826), culture).ToString(), MergeTransformTypeFriendlyUserName, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53009), opportunity.FieldViewValue(ar.coe(14173), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15567), opportunity.FieldViewValue(ar.coe(15567), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53021), opportunity.FieldViewValue(ar.coe(12328), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(53040), opportunity.FieldViewValue(ar.coe(12808), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52932), additionalValue1, MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52962), opportunity.FieldViewValue(ar.coe(12645), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(11862), opportunity.FieldViewValue(ar.coe(11862), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52983), opportunity.FieldViewValue(ar.coe(13021), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52991), opportunity.FieldViewValue(ar.coe(52991), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52869), opportunity.FieldViewValue(ar.coe(2730), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(14284), opportunity.FieldViewValue(ar.coe(14284), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52880), opportunity.FieldViewValue(ar.coe(15660), culture).ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(52890), opportunity.FieldViewValue(ar.coe(52906), culture, useShortDateFormat).ToString(), MergeTransformTypeDateOnly, ref result, culture)) return result;
 
             // User fields
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9774), user.Details.AddressLine1.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9664), user.Details.AddressLine2.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9682), user.Details.City.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9690), user.Details.Company.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9701), user.Details.Country.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9712), user.Details.Department.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9726), user.DisplayName.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9614), user.Details.Division.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9626), user.Details.EmailAddress.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9643), user.Details.FirstName.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9657), user.Details.LastName.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9542), user.Details.Initial.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9553), user.Details.MrMs.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9562), user.Details.Phone1.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9573), user.Details.Phone1Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9594), user.Details.Phone2.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9477), user.Details.Phone2Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9498), user.Details.Phone3.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9509), user.Details.Phone3Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9530), user.Details.Phone4.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9413), user.Details.Phone4Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9434), user.Details.Position.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9446), user.Details.Salutation.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9460), user.Details.StateProvince.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9370), user.Details.WebSite.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9381), user.Details.ZipCode.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9774), user.Details.AddressLine1.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9664), user.Details.AddressLine2.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9682), user.Details.City.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9690), user.Details.Company.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9701), user.Details.Country.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9712), user.Details.Department.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9726), user.DisplayName.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9614), user.Details.Division.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9626), user.Details.EmailAddress.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9643), user.Details.FirstName.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9657), user.Details.LastName.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9542), user.Details.Initial.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9553), user.Details.MrMs.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9562), user.Details.Phone1.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9573), user.Details.Phone1Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9594), user.Details.Phone2.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9477), user.Details.Phone2Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9498), user.Details.Phone3.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9509), user.Details.Phone3Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9530), user.Details.Phone4.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9413), user.Details.Phone4Extension.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9434), user.Details.Position.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9446), user.Details.Salutation.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9460), user.Details.StateProvince.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9370), user.Details.WebSite.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9381), user.Details.ZipCode.ToString(), MergeTransformTypeNone, ref result, culture)) return result;
             // Some names map to an empty string, so they merge to nothing instead of staying
             // unknown.
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9293), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9293), "", MergeTransformTypeNone, ref result, culture)) return result;
 
             // Current date and time
             DateTime currentDate = System.DateTime.Now;
             // Both date and time use the current moment, and the transform code picks which part
             // is shown.
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9312), currentDate.ToString(MxDateTime.MxDateTimePattern), MergeTransformTypeDateOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9312), currentDate.ToString(MxDateTime.MxDateTimePattern), MergeTransformTypeDateOnly, ref result, culture)) return result;
             DateTime currentTime = System.DateTime.Now;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9325), currentTime.ToString(MxDateTime.MxDateTimePattern), MergeTransformTypeTimeOnly, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9325), currentTime.ToString(MxDateTime.MxDateTimePattern), MergeTransformTypeTimeOnly, ref result, culture)) return result;
 
             // Address book entry fields
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9236), CSCase.GetEntryFieldValue(ar.coe(25653), company, individual, contact, culture), MergeTransformTypeFriendlyUserName, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(9268), CSCase.GetEntryFieldValue(ar.coe(24423), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15299), CSCase.GetEntryFieldValue(ar.coe(24323), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(5576), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24336), CSCase.GetEntryFieldValue(ar.coe(24336), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(17532), CSCase.GetEntryFieldValue(ar.coe(31529), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15326), CSCase.GetEntryFieldValue(ar.coe(27872), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24259), CSCase.GetEntryFieldValue(ar.coe(24259), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24388), CSCase.GetEntryFieldValue(ar.coe(24388), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24399), CSCase.GetEntryFieldValue(ar.coe(24399), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24088), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(31311), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(31397), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15256), CSCase.GetEntryFieldValue(ar.coe(26329), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15274), CSCase.GetEntryFieldValue(ar.coe(26292), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15294), CSCase.GetEntryFieldValue(ar.coe(26127), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15186), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15190), CSCase.GetEntryFieldValue(ar.coe(24478), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15201), CSCase.GetEntryFieldValue(ar.coe(25757), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15213), CSCase.GetEntryFieldValue(ar.coe(27965), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15115), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15143), CSCase.GetEntryFieldValue(ar.coe(24575), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15153), CSCase.GetEntryFieldValue(ar.coe(31107), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15165), CSCase.GetEntryFieldValue(ar.coe(24462), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15043), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24276), CSCase.GetEntryFieldValue(ar.coe(24284), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24197), CSCase.GetEntryFieldValue(ar.coe(24205), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24246), CSCase.GetEntryFieldValue(ar.coe(24254), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15060), CSCase.GetEntryFieldValue(ar.coe(24671), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15080), CSCase.GetEntryFieldValue(ar.coe(24671), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15100), CSCase.GetEntryFieldValue(ar.coe(24671), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24291), CSCase.GetEntryFieldValue(ar.coe(24309), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24212), CSCase.GetEntryFieldValue(ar.coe(24309), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24133), CSCase.GetEntryFieldValue(ar.coe(24309), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(14992), CSCase.GetEntryFieldValue(ar.coe(25616), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24496), CSCase.GetEntryFieldValue(ar.coe(24496), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(1808), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15003), CSCase.GetEntryFieldValue(ar.coe(25683), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15015), CSCase.GetEntryFieldValue(ar.coe(32485), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15026), CSCase.GetEntryFieldValue(ar.coe(31735), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(24505), CSCase.GetEntryFieldValue(ar.coe(24505), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(15037), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(14931), CSCase.GetEntryFieldValue(ar.coe(24356), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(14972), "", MergeTransformTypeNone, ref result, culture)) return result;
-            if (CSCase.TryMergeField(fieldName, users, ar.coe(14853), CSCase.GetEntryFieldValue(ar.coe(24379), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9236), CSCase.GetAbEntryFieldViewValue(ar.coe(25653), company, individual, contact, culture), MergeTransformTypeFriendlyUserName, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(9268), CSCase.GetAbEntryFieldViewValue(ar.coe(24423), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15299), CSCase.GetAbEntryFieldViewValue(ar.coe(24323), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(5576), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24336), CSCase.GetAbEntryFieldViewValue(ar.coe(24336), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(17532), CSCase.GetAbEntryFieldViewValue(ar.coe(31529), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15326), CSCase.GetAbEntryFieldViewValue(ar.coe(27872), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24259), CSCase.GetAbEntryFieldViewValue(ar.coe(24259), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24388), CSCase.GetAbEntryFieldViewValue(ar.coe(24388), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24399), CSCase.GetAbEntryFieldViewValue(ar.coe(24399), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24088), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(31311), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(31397), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15256), CSCase.GetAbEntryFieldViewValue(ar.coe(26329), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15274), CSCase.GetAbEntryFieldViewValue(ar.coe(26292), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15294), CSCase.GetAbEntryFieldViewValue(ar.coe(26127), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15186), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15190), CSCase.GetAbEntryFieldViewValue(ar.coe(24478), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15201), CSCase.GetAbEntryFieldViewValue(ar.coe(25757), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15213), CSCase.GetAbEntryFieldViewValue(ar.coe(27965), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15115), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15143), CSCase.GetAbEntryFieldViewValue(ar.coe(24575), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15153), CSCase.GetAbEntryFieldViewValue(ar.coe(31107), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15165), CSCase.GetAbEntryFieldViewValue(ar.coe(24462), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15043), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24276), CSCase.GetAbEntryFieldViewValue(ar.coe(24284), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24197), CSCase.GetAbEntryFieldViewValue(ar.coe(24205), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24246), CSCase.GetAbEntryFieldViewValue(ar.coe(24254), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15060), CSCase.GetAbEntryFieldViewValue(ar.coe(24671), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15080), CSCase.GetAbEntryFieldViewValue(ar.coe(24671), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15100), CSCase.GetAbEntryFieldViewValue(ar.coe(24671), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24291), CSCase.GetAbEntryFieldViewValue(ar.coe(24309), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24212), CSCase.GetAbEntryFieldViewValue(ar.coe(24309), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24133), CSCase.GetAbEntryFieldViewValue(ar.coe(24309), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(14992), CSCase.GetAbEntryFieldViewValue(ar.coe(25616), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24496), CSCase.GetAbEntryFieldViewValue(ar.coe(24496), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(1808), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15003), CSCase.GetAbEntryFieldViewValue(ar.coe(25683), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15015), CSCase.GetAbEntryFieldViewValue(ar.coe(32485), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15026), CSCase.GetAbEntryFieldViewValue(ar.coe(31735), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(24505), CSCase.GetAbEntryFieldViewValue(ar.coe(24505), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(15037), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(14931), CSCase.GetAbEntryFieldViewValue(ar.coe(24356), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(14972), "", MergeTransformTypeNone, ref result, culture)) return result;
+            if (CSCase.GetMacroValue(fieldName, users, ar.coe(14853), CSCase.GetAbEntryFieldViewValue(ar.coe(24379), company, individual, contact, culture), MergeTransformTypeNone, ref result, culture)) return result;
 
             // An unknown field name merges to an empty string.
             return result;
@@ -2441,25 +2441,25 @@ namespace Valraria.Data
             switch (Status.m_iValue)
             {
                 case 0:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51408));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51408));
                     break;
                 case 1:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51435));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51435));
                     break;
                 case 2:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51338));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51338));
                     break;
                 case 3:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51372));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51372));
                     break;
                 case 4:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51271));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51271));
                     break;
                 case 5:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51299));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51299));
                     break;
                 case 6:
-                    StatusName.m_sValue = GetResourceString(resourceManager, ar.coe(51204));
+                    StatusName.m_sValue = GetStringValue(resourceManager, ar.coe(51204));
                     break;
             }
         }

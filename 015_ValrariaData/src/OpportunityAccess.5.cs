@@ -115,13 +115,13 @@ namespace Valraria.Data
                         Note note = new Note();
                         string opportunityId = opportunity.OpportunityId.m_sValue;
                         note.ClientId.m_sValue = opportunityId;
-                        note.vz.m_iValue = 0;
+                        note.ContactNumber.m_iValue = 0;
                         note.Type.m_iValue = 9;
                         string creatorKey = GetLoggedInUserKey();
                         note.Creator.m_sValue = creatorKey;
                         note.DateTime.ValueNoCheck = noteDateTime;
                         note.Text.m_sValue = text;
-                        note.wa.m_iValue = 2;
+                        note.EntityType.m_iValue = 2;
                         noteAccess.Insert(note);
                         // A creation (logType 0) is also recorded on the client's record as a type
                         // 8 note. A change is recorded only on the opportunity.
@@ -132,13 +132,13 @@ namespace Valraria.Data
                             note.Reset();
                             string clientId = opportunity.ClientId.m_sValue;
                             note.ClientId.m_sValue = clientId;
-                            note.vz.m_iValue = 0;
+                            note.ContactNumber.m_iValue = 0;
                             note.Type.m_iValue = 8;
                             string clientCreatorKey = GetLoggedInUserKey();
                             note.Creator.m_sValue = clientCreatorKey;
                             note.DateTime.ValueNoCheck = noteDateTime;
                             note.Text.m_sValue = text;
-                            note.wa.m_iValue = 1;
+                            note.EntityType.m_iValue = 1;
                             noteAccess.Insert(note);
                         }
                     }
@@ -163,21 +163,21 @@ namespace Valraria.Data
                     // The journal entry is filed under the logged-in user's id, not under the
                     // opportunity.
                     journalNote.ClientId.m_sValue = journalUserId;
-                    journalNote.vz.m_iValue = 0;
+                    journalNote.ContactNumber.m_iValue = 0;
                     journalNote.Type.m_iValue = 9;
                     journalNote.Text.m_sValue = text;
                     int userNumber = MxAbObject.jr(current.Key, false);
-                    journalNote.wa.m_iValue = userNumber;
+                    journalNote.EntityType.m_iValue = userNumber;
                     journalAccess.Insert(journalNote);
                     // The client journal entry reuses journalNote without a reset. Its date and
-                    // text carry over, and only the key, type and wa value change.
+                    // text carry over, and only the key, type and entity type change.
                     if (logType == 0)
                     {
                         string clientId = opportunity.ClientId.m_sValue;
                         journalNote.ClientId.m_sValue = clientId;
-                        journalNote.vz.m_iValue = 0;
+                        journalNote.ContactNumber.m_iValue = 0;
                         journalNote.Type.m_iValue = 8;
-                        journalNote.wa.m_iValue = 1;
+                        journalNote.EntityType.m_iValue = 1;
                         journalAccess.Insert(journalNote);
                     }
                 }

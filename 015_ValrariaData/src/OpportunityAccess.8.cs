@@ -751,7 +751,7 @@ namespace Valraria.Data
             Valraria.Data.Note data = new Valraria.Data.Note();
             string strClientId = opportunity.OpportunityId.m_sValue;
             data.ClientId.m_sValue = strClientId;
-            data.Client.m_iValue = (int)EClientType.Opportunity;
+            data.EntityType.m_iValue = (int)EClientType.Opportunity;
             data.Type.m_iValue = (int)EInteractionType.InternalNote;
 
             string sUserKey = GetLoggedInUserKey();
@@ -771,7 +771,7 @@ namespace Valraria.Data
               // Insert contact note
               string sContactKey = opportunity.ClientId.m_sValue;
               data.ClientId.m_sValue = sContactKey;
-              data.Client.m_iValue = (int)EClientType.Opportunity;
+              data.EntityType.m_iValue = (int)EClientType.Opportunity;
               data.Type.m_iValue = (int)EInteractionType.NoteToContact;
 
               sUserKey = GetLoggedInUserKey();

@@ -109,9 +109,9 @@ namespace Valraria.Data
 					{
 						note = item as Note;
 						note.ClientId.m_sValue = clientId;
-						note.vz.m_iValue = contactNumber;
+						note.ContactNumber.m_iValue = contactNumber;
 						note.DateTime.ValueNoCheck = dateText;
-						note.wa.m_iValue = 2;
+						note.EntityType.m_iValue = 2;
 						noteAccess.Insert(note);
 					}
 					catch(Exception) { }

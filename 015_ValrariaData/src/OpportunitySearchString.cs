@@ -1233,35 +1233,35 @@ namespace Valraria.Data
 			if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.SearchField_DueDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(DateFieldNames.DUEDATE, sMin, MxDateTime.ToSearchDate(sMax));
+				maAccessObj.SetRange(DateFieldNames.DUEDATE, sMin, MxDateTime.ib(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.SearchField_ModifyDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(MxOpportunityData.LAST_MODIFY_DATE, sMin, MxDateTime.ToSearchDate(sMax));
+				maAccessObj.SetRange(MxOpportunityData.LAST_MODIFY_DATE, sMin, MxDateTime.ib(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_CloseDate)))
 			{
-				maAccessObj.SetFilterRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ToSearchDate(sMax), bNeg, true);
+				maAccessObj.SetFilterRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ib(sMax), bNeg, true);
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_CloseByDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ToSearchDate(sMax));
+				maAccessObj.SetRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ib(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.SearchField_CreateDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(MxOpportunityData.CREATE_DATE, sMin, MxDateTime.ToSearchDate(sMax));
+				maAccessObj.SetRange(MxOpportunityData.CREATE_DATE, sMin, MxDateTime.ib(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_StartDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(MxOpportunityData.START_DATE, sMin, MxDateTime.ToSearchDate(sMax));
+				maAccessObj.SetRange(MxOpportunityData.START_DATE, sMin, MxDateTime.ib(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_StageAge)))
@@ -1328,7 +1328,7 @@ namespace Valraria.Data
 
 				maAccessObj.SubFilterStart(true);
 				maAccessObj.SetRange(SystemFieldNames.STATUS, SharedUtil.NoValueAssignedCode, MxOpportunityData.STATUS_IN_PROGRESS);
-				maAccessObj.SetRange(MxOpportunityData.START_DATE, strDateTo, MxDateTime.ToSearchDate(strDateFrom));	// because start date cannot > today (local)
+				maAccessObj.SetRange(MxOpportunityData.START_DATE, strDateTo, MxDateTime.ib(strDateFrom));	// because start date cannot > today (local)
 				maAccessObj.SubFilterEnd();
 
 				maAccessObj.SubFilterEnd();
@@ -1420,7 +1420,7 @@ namespace Valraria.Data
 			{
 				// The end date goes through ToSearchDate so notes from the whole end day are
 				// included.
-				strTemp3 = MxDateTime.ToSearchDate(sEndDate);
+				strTemp3 = MxDateTime.ib(sEndDate);
 			}
 
 			bool bIsAll = false;
@@ -1469,7 +1469,7 @@ namespace Valraria.Data
 
 			string strEndDateTime = sEndDate;
 			if (0 < sEndDate.Length)
-				strEndDateTime = MxDateTime.ToSearchDate(sEndDate);
+				strEndDateTime = MxDateTime.ib(sEndDate);
 
 			string strTemp = sDocName;
 			if (0 < sDocName.Length)
@@ -1636,8 +1636,8 @@ namespace Valraria.Data
 							// search date shaped yyyy-MM-dd, characters 5-6 and 8-9 give MMDD, so
 							// the year is ignored.
 							iDetailDataTypeID = 4;
-							strMin = MxDateTime.ToSearchDate(sMin);
-							strMax = MxDateTime.ToSearchDate(sMax);
+							strMin = MxDateTime.ib(sMin);
+							strMax = MxDateTime.ib(sMax);
 							// Substring throws if ToSearchDate returns fewer than 10 characters.
 							// Nothing here catches that.
 							string strMonth = strMin.Substring(5, 2);
@@ -1649,7 +1649,7 @@ namespace Valraria.Data
 							strMax = strMonth1 + strDay1;
 						}
 						else
-							strMax = MxDateTime.ToSearchDate(sMax);
+							strMax = MxDateTime.ib(sMax);
 						break;
 					case 2:
 						double dMinI, dMaxI;
@@ -1713,12 +1713,12 @@ namespace Valraria.Data
 										// OR group.
 										if (strBasicDurationField == SystemFieldNames.CLOSEDATE)
 										{
-											maAccessObj.SetFilterRange(strBasicDurationField, strMin, MxDateTime.ToSearchDate(strMax), bNeg, true);
+											maAccessObj.SetFilterRange(strBasicDurationField, strMin, MxDateTime.ib(strMax), bNeg, true);
 										}
 										else
 										{
 											maAccessObj.SubFilterStart(false, bNeg);
-											maAccessObj.SetRange(strBasicDurationField, strMin, MxDateTime.ToSearchDate(strMax));
+											maAccessObj.SetRange(strBasicDurationField, strMin, MxDateTime.ib(strMax));
 											maAccessObj.SubFilterEnd();
 										}
 									}
@@ -1816,12 +1816,12 @@ namespace Valraria.Data
 							{
 								if (strBasicDurationField == SystemFieldNames.CLOSEDATE)
 								{
-									maAccessObj.SetFilterRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ToSearchDate(strDateMaxAgeRange), bNeg, true);
+									maAccessObj.SetFilterRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ib(strDateMaxAgeRange), bNeg, true);
 								}
 								else
 								{
 									maAccessObj.SubFilterStart(false, bNeg);
-									maAccessObj.SetRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ToSearchDate(strDateMaxAgeRange));
+									maAccessObj.SetRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ib(strDateMaxAgeRange));
 									maAccessObj.SubFilterEnd();
 								}
 							}

@@ -140,7 +140,7 @@ namespace Valraria.Data
             {
                AutomatedCampaign pAutoCampaign = new AutomatedCampaign();
                pAutoCampaign.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
-               pAutoCampaign.OwnerAddressBookUserId = GetSelectedUserId();
+               pAutoCampaign.OwnerAddressBookUserId = GetLoggedInUserId();
 
                AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(15), StringLookup.coe(71473));
                AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(20), StringLookup.coe(71476));
@@ -224,7 +224,7 @@ namespace Valraria.Data
             {
                Appointment pAppointment = new Appointment();
                pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
-               pAppointment.OwnerAddressBookUserId = GetSelectedUserId();
+               pAppointment.OwnerAddressBookUserId = GetLoggedInUserId();
 
                AddOptionValue(pList, iOptionListId, pAppointment.GetRSVPName(0), StringLookup.coe(17500));
                AddOptionValue(pList, iOptionListId, pAppointment.GetRSVPName(1), StringLookup.coe(17502));
@@ -237,7 +237,7 @@ namespace Valraria.Data
             {
                Appointment pAppointment = new Appointment();
                pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
-               pAppointment.OwnerAddressBookUserId = GetSelectedUserId();
+               pAppointment.OwnerAddressBookUserId = GetLoggedInUserId();
 
                AddOptionValue(pList, iOptionListId, pAppointment.rz(0), StringLookup.coe(17500));
                AddOptionValue(pList, iOptionListId, pAppointment.rz(1), StringLookup.coe(17502));
@@ -416,7 +416,7 @@ namespace Valraria.Data
                // Labels come from the resources of the assembly that holds Note, overridden by the
                // master settings.
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
 
@@ -436,7 +436,7 @@ namespace Valraria.Data
             case 82062:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71298)), User.UserAllKey);
@@ -449,7 +449,7 @@ namespace Valraria.Data
             case 82063:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetSelectedUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71317)), StringLookup.coe(17502));
@@ -645,7 +645,7 @@ namespace Valraria.Data
             case 82030:
             {
                NameValueCollection pSaveAsDlgSettings;
-               string sSelectedUserId = GetSelectedUserId();
+               string sSelectedUserId = GetLoggedInUserId();
 
                pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
@@ -2140,7 +2140,7 @@ namespace Valraria.Data
             ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
 
             NameValueCollection pSaveAsDlgSettings;
-            string sSelectedUserId = GetSelectedUserId();
+            string sSelectedUserId = GetLoggedInUserId();
 
             pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
@@ -2542,7 +2542,7 @@ namespace Valraria.Data
       internal void AddUsersAndGroupsOptions(OptionList aOptionList, int optionListId, string aCurrentUserId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bNewRecord)
       {
          NameValueCollection pMasterValue;
-         string sSelectedUserId = GetSelectedUserId();
+         string sSelectedUserId = GetLoggedInUserId();
 
          pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
@@ -2598,7 +2598,7 @@ namespace Valraria.Data
       internal void AddPublicUserOption(OptionList aOptionList, int optionListId)
       {
          NameValueCollection pMasterValue;
-         string sSelectedUserId = GetSelectedUserId();
+         string sSelectedUserId = GetLoggedInUserId();
          pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          if (GetLoggedInUser(m_sLoginString).Rights.AllowPublicEntries.Value) // Admin access to everyone
@@ -2809,7 +2809,7 @@ namespace Valraria.Data
 
          // Every comparison below uses this id. Group grants are matched against the
          // InternalGroupId of the logged-in user's own groups.
-         string sLoggedInUser = GetSelectedUserId();
+         string sLoggedInUser = GetLoggedInUserId();
 
          GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
@@ -2865,7 +2865,7 @@ namespace Valraria.Data
             GetSortedUserList();
          }
 
-         string sLoggedInUser = GetSelectedUserId();
+         string sLoggedInUser = GetLoggedInUserId();
 
          GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
@@ -2916,7 +2916,7 @@ namespace Valraria.Data
          }
 
          GroupAccess pGroupAccess = new GroupAccess(m_pMaHost, m_sLoginString);
-         string sLoggedInUser = GetSelectedUserId();
+         string sLoggedInUser = GetLoggedInUserId();
 
          foreach (OptionListUser pUserInfo in m_aSortedUserList)
          {
@@ -2994,7 +2994,7 @@ namespace Valraria.Data
             GetSortedUserList();
          }
 
-         string sLoggedInUser = GetSelectedUserId();
+         string sLoggedInUser = GetLoggedInUserId();
 
          GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
@@ -3036,7 +3036,7 @@ namespace Valraria.Data
 
       internal void AddHotlistAccessibleUserList(UserList aOptionList, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bHotlistOnlyIfBusyTime)
       {
-         string sLoggedInUser = GetSelectedUserId();
+         string sLoggedInUser = GetLoggedInUserId();
          // This variant compares grants with the key built by User.ks and group grants with each
          // group's m_key. The cached-list variants use the raw id and InternalGroupId instead.
          string sLoggedInUserKey = User.GetUserKeyFromId(sLoggedInUser);
@@ -3094,7 +3094,7 @@ namespace Valraria.Data
             GetSortedUserList();
          }
 
-         string sLoggedInUser = GetSelectedUserId();
+         string sLoggedInUser = GetLoggedInUserId();
 
          GroupList aCurrentGroups = GetGroupListForLoggedInUser(m_sLoginString); // not distilled
          System.Collections.Hashtable aGroupMembership = new System.Collections.Hashtable();
@@ -3268,7 +3268,7 @@ namespace Valraria.Data
       {
          Note pNote = new Note();
          pNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
-         pNote.OwnerAddressBookUserId = GetSelectedUserId();
+         pNote.OwnerAddressBookUserId = GetLoggedInUserId();
 
          AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.TrackingMessageReceivers), StringLookup.coe(17500));
          AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.TrackingMessageCC), StringLookup.coe(17502));
@@ -3302,7 +3302,7 @@ namespace Valraria.Data
       {
          Opportunity pOpportunity = new Opportunity();
          pOpportunity.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
-         pOpportunity.OwnerAddressBookUserId = GetSelectedUserId();
+         pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
 
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
          AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51408)), StringLookup.coe(17500));
@@ -3596,7 +3596,7 @@ namespace Valraria.Data
       {
          NameValueCollection pSaveAsDlgSettings;
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-         string sSelectedUserId = GetSelectedUserId();
+         string sSelectedUserId = GetLoggedInUserId();
 
          pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
@@ -3615,7 +3615,7 @@ namespace Valraria.Data
          {
             CSCase pCsCase = new CSCase();
             pCsCase.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
-            pCsCase.OwnerAddressBookUserId = GetSelectedUserId();
+            pCsCase.OwnerAddressBookUserId = GetLoggedInUserId();
 
             ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
             AddOptionValue(aOptionList, optionListId, pCsCase.jh(pResManager, StringLookup.coe(14838)), System.Convert.ToString(57900));
@@ -3725,7 +3725,7 @@ namespace Valraria.Data
       internal void AddArticleStatusOptions(OptionList aOptionList)
       {
          NameValueCollection pMasterValue;
-         string sSelectedUserId = GetSelectedUserId();
+         string sSelectedUserId = GetLoggedInUserId();
 
          pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
 
@@ -3750,7 +3750,7 @@ namespace Valraria.Data
             GetSortedUserList();
          }
 
-         string sSelectedUserId = GetSelectedUserId();
+         string sSelectedUserId = GetLoggedInUserId();
 
          foreach (OptionListUser pUserInfo in m_aSortedUserList)
          {
@@ -3880,7 +3880,7 @@ namespace Valraria.Data
       {
          AutomatedCampaign pAutoCampaign = new AutomatedCampaign();
          pAutoCampaign.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
-         pAutoCampaign.OwnerAddressBookUserId = GetSelectedUserId();
+         pAutoCampaign.OwnerAddressBookUserId = GetLoggedInUserId();
 
          AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.New), System.Convert.ToInt32(CampaignStatus.New).ToString());
          AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.InProcess), System.Convert.ToInt32(CampaignStatus.InProcess).ToString());

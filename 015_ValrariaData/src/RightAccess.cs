@@ -57,7 +57,7 @@ namespace Valraria.Data
                 bool flag = false;
                 bool flag3 = false;
 
-                right.jy(ref m_rightsTable, ownerKey);
+                right.WriteMaHeader(ref m_rightsTable, ownerKey);
 
                 // Select(1) looks for an existing row for this owner and right. When one exists
                 // the row is updated instead of inserted, so calling Insert twice does not produce
@@ -72,7 +72,7 @@ namespace Valraria.Data
                     // The keys are set again after the failed Select, likely because the miss left
                     // the table's current fields unset. The reason is not visible here, so this
                     // step stays in place.
-                    right.jy(ref m_rightsTable, ownerKey);
+                    right.WriteMaHeader(ref m_rightsTable, ownerKey);
                 }
 
                 bool saved;
@@ -129,7 +129,7 @@ namespace Valraria.Data
             try
             {
                 m_rightsTable.Clear();
-                right.jy(ref m_rightsTable, ownerKey);
+                right.WriteMaHeader(ref m_rightsTable, ownerKey);
                 bool saved = true;
                 bool flag2 = false;
 
@@ -151,7 +151,7 @@ namespace Valraria.Data
                 {
                     // When no row exists yet, Update falls back to inserting one, so it works for
                     // rights never saved before.
-                    right.jy(ref m_rightsTable, ownerKey);
+                    right.WriteMaHeader(ref m_rightsTable, ownerKey);
                     right.UpdateSecurity(m_rightsTable, ownerKey, true, ref flag2);
                     saved = m_rightsTable.Insert();
                 }
@@ -180,7 +180,7 @@ namespace Valraria.Data
             try
             {
                 m_rightsTable.Clear();
-                Right.jz(ref m_rightsTable, ownerKey, rightKey);
+                Right.WriteMaHeader(ref m_rightsTable, ownerKey, rightKey);
 
                 // Deleting a right that does not exist is a silent no-op; only a failed delete of
                 // an existing row throws.
@@ -212,7 +212,7 @@ namespace Valraria.Data
         /// Builds the typed right list for one owner, or for all owners when masterId is empty.
         /// rightListType filters the kinds returned, and aep returns every kind.
         /// </summary>
-        private RightList LoadRightList(string masterId, Right.g rightListType)
+        private RightList LoadRightList(string masterId, Right.Types rightListType)
         {
             try
             {
@@ -235,81 +235,81 @@ namespace Valraria.Data
                         // seven printing rights.
                         if (m_rightsTable.Right_Code.CompareTo(ar.coe(55818)) == 0)
                         {
-                            if ((rightListType == Right.g.aep) || (rightListType == Right.g.aeps))
+                            if ((rightListType == Right.Types.RT_USER) || (rightListType == Right.Types.RT_ROLE))
                             {
                                 SecurityRole item1 = null;
 
                                 item1 = new SecurityRole();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodeUserRoles.aettUser;
+                                item1.m_RightCode = (int)RightCodeUserRoles.aettUser;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
+                                item1.m_RightCode = (int)RightCodeUserRoles.aettGroupAdministrator;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
+                                item1.m_RightCode = (int)RightCodeUserRoles.aettLimitedAdministrator;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
+                                item1.m_RightCode = (int)RightCodeUserRoles.aettSystemAdministrator;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodeUserRoles.aettLimitedUser;
+                                item1.m_RightCode = (int)RightCodeUserRoles.aettLimitedUser;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityRole();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodeUserRoles.aettWebUser;
+                                item1.m_RightCode = (int)RightCodeUserRoles.aettWebUser;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                             }
                         }
                         else if (m_rightsTable.Right_Code.CompareTo(ar.coe(55941)) == 0)
                         {
-                            if ((rightListType == Right.g.aep) || (rightListType == Right.g.aept))
+                            if ((rightListType == Right.Types.RT_USER) || (rightListType == Right.Types.RT_PRINTING))
                             {
                                 SecurityPrinting item1 = null;
 
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpByLabel;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpByLabel;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpByReport;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpByReport;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpCreateModifyPrintOptions;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpRemoveExistingPrintOptions;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpMergeModule;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpMergeModule;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpDesignerModule;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpDesignerModule;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrinting();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrintings.aetpReportsModule;
+                                item1.m_RightCode = (int)RightCodePrintings.aetpReportsModule;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                             }
@@ -318,112 +318,112 @@ namespace Valraria.Data
                         {
                             // The privilege rows and the separate password-policy row both feed
                             // the privilege list; only list types aepp and aep include them.
-                            if ((rightListType == Right.g.aepp) || (rightListType == Right.g.aep))
+                            if ((rightListType == Right.Types.RT_PRIVILEGE) || (rightListType == Right.Types.RT_USER))
                             {
                                 SecurityPrivilege item1 = null;
 
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprInstallUpgradeAlarms;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprRunSCP;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersPreferences;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyGroupLeaderList;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyPublicGroups;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersRights;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprViewArchive;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprViewAlarms;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprCreateCampaignOffer;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyCompanies;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprMembershipAccess;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprFollowDendriteProcess;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprViewGroupCalendars;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprArchive;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprArchive;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprCreateEditGroupCalendars;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                                 item1 = new SecurityPrivilege();
                                 item1.Reset(m_rightsTable);
-                                item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
+                                item1.m_RightCode = (int)RightCodePrivileges.aeprChooseLanguage;
                                 item1.updateKeyFromRight();
                                 rightlist.Add(item1);
                             }
                         }
                         else if (m_rightsTable.Right_Code.CompareTo(ar.coe(55697)) == 0)
                         {
-                            if ((rightListType == Right.g.aepp) || (rightListType == Right.g.aep))
+                            if ((rightListType == Right.Types.RT_PRIVILEGE) || (rightListType == Right.Types.RT_USER))
                             {
                                 SecurityPrivilege item3 = null;
 
                                 item3 = new SecurityPrivilege();
                                 item3.Reset(m_rightsTable);
-                                item3.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
+                                item3.m_RightCode = (int)RightCodePrivileges.aeprPasswordPolicy;
                                 item3.updateKeyFromRight();
                                 rightlist.Add(item3);
                             }
                         }
                         else if (m_rightsTable.Right_Code.CompareTo(ar.coe(57299)) != 0)
-                            if ((rightListType == Right.g.aepm) || (rightListType == Right.g.aep))
+                            if ((rightListType == Right.Types.RT_PERMISSION) || (rightListType == Right.Types.RT_USER))
                             {
                                 SecurityPermissions item10 = new SecurityPermissions();
 
                                 item10.Reset(m_rightsTable);
-                                item10.aee(m_rightsTable.Right_Code);
+                                item10.SetMethod(m_rightsTable.Right_Code);
                                 rightlist.Add(item10);
                             }
 
@@ -450,7 +450,7 @@ namespace Valraria.Data
         /// </summary>
         public RightList GetRightListByOwner(string ownerKey)
         {
-            return LoadRightList(ownerKey, Right.g.aep);
+            return LoadRightList(ownerKey, Right.Types.RT_USER);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace Valraria.Data
         /// </summary>
         public RightList GetSecurityPermissionListByOwner(string ownerKey)
         {
-            return LoadRightList(ownerKey, Right.g.aepm);
+            return LoadRightList(ownerKey, Right.Types.RT_PERMISSION);
         }
 
         /// <summary>
@@ -470,7 +470,7 @@ namespace Valraria.Data
         /// </summary>
         public RightList GetSecurityPrivilegeListByOwner(string ownerKey)
         {
-            return LoadRightList(ownerKey, Right.g.aepp);
+            return LoadRightList(ownerKey, Right.Types.RT_PRIVILEGE);
         }
 
         /// <summary>
@@ -480,7 +480,7 @@ namespace Valraria.Data
         /// </summary>
         public RightList GetSecurityRoleListByOwner(string ownerKey)
         {
-            return LoadRightList(ownerKey, Right.g.aeps);
+            return LoadRightList(ownerKey, Right.Types.RT_ROLE);
         }
 
         /// <summary>
@@ -490,7 +490,7 @@ namespace Valraria.Data
         /// </summary>
         public RightList GetSecurityPrintingListByOwner(string ownerKey)
         {
-            return LoadRightList(ownerKey, Right.g.aept);
+            return LoadRightList(ownerKey, Right.Types.RT_PRINTING);
         }
 
         /// <summary>
@@ -502,7 +502,7 @@ namespace Valraria.Data
 
         public SecurityPrivilege GetRightPrivilege(string ownerKey, RightCodePrivileges rightCode)
         {
-            return (SecurityPrivilege) LoadRight(ownerKey, Right.g.aepp, (int) rightCode);
+            return (SecurityPrivilege) LoadRight(ownerKey, Right.Types.RT_PRIVILEGE, (int) rightCode);
         }
 
         /// <summary>
@@ -514,7 +514,7 @@ namespace Valraria.Data
 
         public SecurityPermissions GetRightPermission(string ownerKey, RightCodePermissions rightCode)
         {
-            return (SecurityPermissions) LoadRight(ownerKey, Right.g.aepm, (int) rightCode);
+            return (SecurityPermissions) LoadRight(ownerKey, Right.Types.RT_PERMISSION, (int) rightCode);
         }
 
         /// <summary>
@@ -526,7 +526,7 @@ namespace Valraria.Data
 
         public SecurityRole GetRightUserRole(string ownerKey, RightCodeUserRoles rightCode)
         {
-            return (SecurityRole) LoadRight(ownerKey, Right.g.aeps, (int) rightCode);
+            return (SecurityRole) LoadRight(ownerKey, Right.Types.RT_ROLE, (int) rightCode);
         }
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace Valraria.Data
 
         public SecurityPrinting GetRightPrinting(string ownerKey, RightCodePrintings rightCode)
         {
-            return (SecurityPrinting) LoadRight(ownerKey, Right.g.aept, (int) rightCode);
+            return (SecurityPrinting) LoadRight(ownerKey, Right.Types.RT_PRINTING, (int) rightCode);
         }
 
         /// <summary>
@@ -563,203 +563,203 @@ namespace Valraria.Data
             SecurityPrivilege item1;
 
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemTransaction;
+            item.m_RightCode = (int)RightCodePermissions.aemTransaction;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemContact;
+            item.m_RightCode = (int)RightCodePermissions.aemContact;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemCompany;
+            item.m_RightCode = (int)RightCodePermissions.aemCompany;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemGroup;
+            item.m_RightCode = (int)RightCodePermissions.aemGroup;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemPhoneCall;
+            item.m_RightCode = (int)RightCodePermissions.aemPhoneCall;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemUser;
+            item.m_RightCode = (int)RightCodePermissions.aemUser;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemFax;
+            item.m_RightCode = (int)RightCodePermissions.aemFax;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemEmail;
+            item.m_RightCode = (int)RightCodePermissions.aemEmail;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemEmailTemplate;
+            item.m_RightCode = (int)RightCodePermissions.aemEmailTemplate;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemProspect;
+            item.m_RightCode = (int)RightCodePermissions.aemProspect;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemMail;
+            item.m_RightCode = (int)RightCodePermissions.aemMail;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemTransactionArchive;
+            item.m_RightCode = (int)RightCodePermissions.aemTransactionArchive;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemContactArchive;
+            item.m_RightCode = (int)RightCodePermissions.aemContactArchive;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemIncident;
+            item.m_RightCode = (int)RightCodePermissions.aemIncident;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemExtendedField;
+            item.m_RightCode = (int)RightCodePermissions.aemExtendedField;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemExtendedFieldOption;
+            item.m_RightCode = (int)RightCodePermissions.aemExtendedFieldOption;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemMassMailer;
+            item.m_RightCode = (int)RightCodePermissions.aemMassMailer;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemMailingProspect;
+            item.m_RightCode = (int)RightCodePermissions.aemMailingProspect;
             item.updateKeyFromRight();
             rightlist.Add(item);
             item = new SecurityPermissions();
-            item.m_RightCode = RightCodePermissions.aemSnailMailer;
+            item.m_RightCode = (int)RightCodePermissions.aemSnailMailer;
             item.updateKeyFromRight();
             rightlist.Add(item);
 
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprInstallUpgradeAlarms;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprRunSCP;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersPreferences;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprModifyGroupLeaderList;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprModifyPublicGroups;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersRights;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprViewArchive;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprViewAlarms;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprViewGroupCalendars;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprArchive;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprArchive;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprCreateEditGroupCalendars;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprPasswordPolicy;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprCreateCampaignOffer;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprModifyCompanies;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprMembershipAccess;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprFollowDendriteProcess;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
             item1 = new SecurityPrivilege();
-            item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
+            item1.m_RightCode = (int)RightCodePrivileges.aeprChooseLanguage;
             item1.updateKeyFromRight();
             rightlist.Add(item1);
 
             SecurityPrinting item3;
             SecurityRole item2 = new SecurityRole();
 
-            item2.m_RightCode = RightCodeUserRoles.aettUser;
+            item2.m_RightCode = (int)RightCodeUserRoles.aettUser;
             item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
-            item2.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
+            item2.m_RightCode = (int)RightCodeUserRoles.aettGroupAdministrator;
             item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
-            item2.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
+            item2.m_RightCode = (int)RightCodeUserRoles.aettLimitedAdministrator;
             item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
-            item2.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
+            item2.m_RightCode = (int)RightCodeUserRoles.aettSystemAdministrator;
             item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
-            item2.m_RightCode = RightCodeUserRoles.aettLimitedUser;
+            item2.m_RightCode = (int)RightCodeUserRoles.aettLimitedUser;
             item2.updateKeyFromRight();
             rightlist.Add(item2);
             item2 = new SecurityRole();
-            item2.m_RightCode = RightCodeUserRoles.aettWebUser;
+            item2.m_RightCode = (int)RightCodeUserRoles.aettWebUser;
             item2.updateKeyFromRight();
             rightlist.Add(item2);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpByLabel;
+            item3.m_RightCode = (int)RightCodePrintings.aetpByLabel;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpByReport;
+            item3.m_RightCode = (int)RightCodePrintings.aetpByReport;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
+            item3.m_RightCode = (int)RightCodePrintings.aetpCreateModifyPrintOptions;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
+            item3.m_RightCode = (int)RightCodePrintings.aetpRemoveExistingPrintOptions;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpMergeModule;
+            item3.m_RightCode = (int)RightCodePrintings.aetpMergeModule;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpDesignerModule;
+            item3.m_RightCode = (int)RightCodePrintings.aetpDesignerModule;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
             item3 = new SecurityPrinting();
-            item3.m_RightCode = RightCodePrintings.aetpReportsModule;
+            item3.m_RightCode = (int)RightCodePrintings.aetpReportsModule;
             item3.updateKeyFromRight();
             rightlist.Add(item3);
 
@@ -874,7 +874,7 @@ namespace Valraria.Data
         /// Asks the table to create the stored rights rows for this owner. Its boolean result is
         /// not checked.
         /// </summary>
-        internal void aew(string ownerKey)
+        internal void TryResetAllRightsForUser(string ownerKey)
         {
             try
             {
@@ -897,13 +897,13 @@ namespace Valraria.Data
         /// <exception cref="MxMaAccessInsertException">Raised when there is a MaAccess specific error during insertion.</exception>
         /// <exception cref="MxMaAccessComException">Raised when a COM exception has been thrown.</exception>
 
-        private Right LoadRight(string ownerKey, Right.g rightList_Type, int rightCode)
+        private Right LoadRight(string ownerKey, Right.Types rightList_Type, int rightCode)
         {
             try
             {
                 Right right = null;
 
-                if (rightList_Type == Right.g.aepm)
+                if (rightList_Type == Right.Types.RT_PERMISSION)
                 {
                     SecurityPermissions item = null;
                     item = new SecurityPermissions();
@@ -913,30 +913,30 @@ namespace Valraria.Data
                     item.RightCode = (RightCodePermissions) rightCode;
                     right = item;
                 }
-                else if (rightList_Type == Right.g.aepp)
+                else if (rightList_Type == Right.Types.RT_PRIVILEGE)
                 {
                     SecurityPrivilege item = null;
 
                     item = new SecurityPrivilege();
-                    item.m_RightCode = (RightCodePrivileges) rightCode;
+                    item.m_RightCode = (int) (RightCodePrivileges) rightCode;
                     item.updateKeyFromRight();
                     right = item;
                 }
-                else if (rightList_Type == Right.g.aeps)
+                else if (rightList_Type == Right.Types.RT_ROLE)
                 {
                     SecurityRole item = null;
 
                     item = new SecurityRole();
-                    item.m_RightCode = (RightCodeUserRoles) rightCode;
+                    item.m_RightCode = (int) (RightCodeUserRoles) rightCode;
                     item.updateKeyFromRight();
                     right = item;
                 }
-                else if (rightList_Type == Right.g.aept)
+                else if (rightList_Type == Right.Types.RT_PRINTING)
                 {
                     SecurityPrinting item = null;
 
                     item = new SecurityPrinting();
-                    item.m_RightCode = (RightCodePrintings) rightCode;
+                    item.m_RightCode = (int) (RightCodePrintings) rightCode;
                     item.updateKeyFromRight();
                     right = item;
                 }
@@ -1018,6 +1018,108 @@ namespace Valraria.Data
         }
 
         /// <summary>
+        /// The reverse of ParseEffectiveRights: packs a right list into the effective-rights buffer
+        /// (granted masks in slots 0-24, denied masks in 25-49, four little-endian bytes each), using
+        /// the same slot and bit of each right. Rights the buffer has no slot for are left out.
+        /// </summary>
+        private object afb(RightList rightList)
+        {
+            int[] rights = new int[50];
+            foreach (Right right in rightList)
+            {
+                SecurityPermissions permissions = right as SecurityPermissions;
+                if (permissions != null)
+                {
+                    switch (permissions.m_RightCode)
+                    {
+                        case (int)RightCodePermissions.aemTransaction: SetRightValue(rights, 0, 1, permissions.Read); SetRightValue(rights, 0, 2, permissions.Insert); SetRightValue(rights, 0, 4, permissions.Modify); SetRightValue(rights, 0, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemContact: SetRightValue(rights, 2, 1, permissions.Read); SetRightValue(rights, 2, 2, permissions.Insert); SetRightValue(rights, 2, 4, permissions.Modify); SetRightValue(rights, 2, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemCompany: SetRightValue(rights, 3, 1, permissions.Read); SetRightValue(rights, 3, 2, permissions.Insert); SetRightValue(rights, 3, 4, permissions.Modify); SetRightValue(rights, 3, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemGroup: SetRightValue(rights, 4, 1, permissions.Read); SetRightValue(rights, 4, 2, permissions.Insert); SetRightValue(rights, 4, 4, permissions.Modify); SetRightValue(rights, 4, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemPhoneCall: SetRightValue(rights, 5, 1, permissions.Read); SetRightValue(rights, 5, 2, permissions.Insert); SetRightValue(rights, 5, 4, permissions.Modify); SetRightValue(rights, 5, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemUser: SetRightValue(rights, 6, 1, permissions.Read); SetRightValue(rights, 6, 2, permissions.Insert); SetRightValue(rights, 6, 4, permissions.Modify); SetRightValue(rights, 6, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemFax: SetRightValue(rights, 7, 1, permissions.Read); SetRightValue(rights, 7, 2, permissions.Insert); SetRightValue(rights, 7, 4, permissions.Modify); SetRightValue(rights, 7, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemEmail: SetRightValue(rights, 21, 1, permissions.Read); SetRightValue(rights, 21, 2, permissions.Insert); SetRightValue(rights, 21, 4, permissions.Modify); SetRightValue(rights, 21, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemEmailTemplate: SetRightValue(rights, 22, 1, permissions.Read); SetRightValue(rights, 22, 2, permissions.Insert); SetRightValue(rights, 22, 4, permissions.Modify); SetRightValue(rights, 22, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemProspect: SetRightValue(rights, 8, 1, permissions.Read); SetRightValue(rights, 8, 2, permissions.Insert); SetRightValue(rights, 8, 4, permissions.Modify); SetRightValue(rights, 8, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemMail: SetRightValue(rights, 9, 1, permissions.Read); SetRightValue(rights, 9, 2, permissions.Insert); SetRightValue(rights, 9, 4, permissions.Modify); SetRightValue(rights, 9, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemTransactionArchive: SetRightValue(rights, 10, 1, permissions.Read); SetRightValue(rights, 10, 2, permissions.Insert); SetRightValue(rights, 10, 4, permissions.Modify); SetRightValue(rights, 10, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemContactArchive: SetRightValue(rights, 11, 1, permissions.Read); SetRightValue(rights, 11, 2, permissions.Insert); SetRightValue(rights, 11, 4, permissions.Modify); SetRightValue(rights, 11, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemIncident: SetRightValue(rights, 12, 1, permissions.Read); SetRightValue(rights, 12, 2, permissions.Insert); SetRightValue(rights, 12, 4, permissions.Modify); SetRightValue(rights, 12, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemExtendedField: SetRightValue(rights, 13, 1, permissions.Read); SetRightValue(rights, 13, 2, permissions.Insert); SetRightValue(rights, 13, 4, permissions.Modify); SetRightValue(rights, 13, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemExtendedFieldOption: SetRightValue(rights, 14, 1, permissions.Read); SetRightValue(rights, 14, 2, permissions.Insert); SetRightValue(rights, 14, 4, permissions.Modify); SetRightValue(rights, 14, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemMassMailer: SetRightValue(rights, 15, 1, permissions.Read); SetRightValue(rights, 15, 2, permissions.Insert); SetRightValue(rights, 15, 4, permissions.Modify); SetRightValue(rights, 15, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemMailingProspect: SetRightValue(rights, 16, 1, permissions.Read); SetRightValue(rights, 16, 2, permissions.Insert); SetRightValue(rights, 16, 4, permissions.Modify); SetRightValue(rights, 16, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemSnailMailer: SetRightValue(rights, 23, 1, permissions.Read); SetRightValue(rights, 23, 2, permissions.Insert); SetRightValue(rights, 23, 4, permissions.Modify); SetRightValue(rights, 23, 8, permissions.Delete); break;
+                        case (int)RightCodePermissions.aemActivity: SetRightValue(rights, 24, 1, permissions.Read); SetRightValue(rights, 24, 2, permissions.Insert); SetRightValue(rights, 24, 4, permissions.Modify); SetRightValue(rights, 24, 8, permissions.Delete); break;
+                    }
+                    continue;
+                }
+                SecurityPrivilege privilege = right as SecurityPrivilege;
+                if (privilege != null)
+                {
+                    switch (privilege.m_RightCode)
+                    {
+                        case (int)RightCodePrivileges.aeprInstallUpgradeAlarms: SetRightValue(rights, 18, 1, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprRunSCP: SetRightValue(rights, 18, 4096, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprModifyAnotherUsersPreferences: SetRightValue(rights, 18, 2, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprModifyGroupLeaderList: SetRightValue(rights, 18, 8192, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprModifyCompanies: SetRightValue(rights, 18, 32, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprModifyPublicGroups: SetRightValue(rights, 18, 512, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprModifyAnotherUsersRights: SetRightValue(rights, 18, 1024, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprViewArchive: SetRightValue(rights, 18, 2048, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprViewAlarms: SetRightValue(rights, 18, 8, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprViewGroupCalendars: SetRightValue(rights, 18, 256, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprArchive: SetRightValue(rights, 18, 16384, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprCreateEditGroupCalendars: SetRightValue(rights, 18, 32768, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprChooseLanguage: SetRightValue(rights, 18, 65536, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprPasswordPolicy:  break;
+                        case (int)RightCodePrivileges.aeprCreateCampaignOffer: SetRightValue(rights, 18, 16, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprMembershipAccess: SetRightValue(rights, 18, 64, privilege.Access); break;
+                        case (int)RightCodePrivileges.aeprFollowDendriteProcess: SetRightValue(rights, 18, 128, privilege.Access); break;
+                    }
+                    continue;
+                }
+                SecurityRole role = right as SecurityRole;
+                if (role != null)
+                {
+                    switch (role.m_RightCode)
+                    {
+                        case (int)RightCodeUserRoles.aettUser: SetRightValue(rights, 19, 32, role.Access); break;
+                        case (int)RightCodeUserRoles.aettGroupAdministrator: SetRightValue(rights, 19, 1, role.Access); break;
+                        case (int)RightCodeUserRoles.aettLimitedAdministrator: SetRightValue(rights, 19, 2, role.Access); break;
+                        case (int)RightCodeUserRoles.aettSystemAdministrator: SetRightValue(rights, 19, 4, role.Access); break;
+                        case (int)RightCodeUserRoles.aettLimitedUser: SetRightValue(rights, 19, 8, role.Access); break;
+                        case (int)RightCodeUserRoles.aettWebUser: SetRightValue(rights, 19, 16, role.Access); break;
+                    }
+                    continue;
+                }
+                SecurityPrinting printing = right as SecurityPrinting;
+                if (printing != null)
+                {
+                    switch (printing.m_RightCode)
+                    {
+                        case (int)RightCodePrintings.aetpByLabel: SetRightValue(rights, 20, 1, printing.Access); break;
+                        case (int)RightCodePrintings.aetpByReport: SetRightValue(rights, 20, 2, printing.Access); break;
+                        case (int)RightCodePrintings.aetpCreateModifyPrintOptions: SetRightValue(rights, 20, 4, printing.Access); break;
+                        case (int)RightCodePrintings.aetpRemoveExistingPrintOptions: SetRightValue(rights, 20, 8, printing.Access); break;
+                        case (int)RightCodePrintings.aetpMergeModule: SetRightValue(rights, 20, 16, printing.Access); break;
+                        case (int)RightCodePrintings.aetpDesignerModule: SetRightValue(rights, 20, 32, printing.Access); break;
+                        case (int)RightCodePrintings.aetpReportsModule: SetRightValue(rights, 20, 64, printing.Access); break;
+                    }
+                    continue;
+                }
+            }
+            byte[] buffer = new byte[rights.Length * 4];
+            for (int index = 0; index < rights.Length; index++)
+            {
+                for (int shift = 0; shift < 4; shift++)
+                    buffer[index * 4 + shift] = (byte)((rights[index] >> (8 * shift)) & 0xFF);
+            }
+            return buffer;
+        }
+
+        /// <summary>
         /// Turns the raw effective-rights buffer into a full typed right list covering permissions,
         /// privileges, roles and printing rights. The fixed slot positions are the contract with
         /// the table's byte layout.
@@ -1057,7 +1159,7 @@ namespace Valraria.Data
 
                 SecurityPermissions item = new SecurityPermissions();
 
-                item.m_RightCode = RightCodePermissions.aemTransaction;
+                item.m_RightCode = (int)RightCodePermissions.aemTransaction;
                 item.updateKeyFromRight();
                 // Bits 1, 2, 4 and 8 of a permission slot stand for Read, Insert, Modify and
                 // Delete in that order.
@@ -1067,7 +1169,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[0], _array[25], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemContact;
+                item.m_RightCode = (int)RightCodePermissions.aemContact;
                 item.updateKeyFromRight();
                 // Slot 1 and its denied partner 26 are never read, so permissions jump from slot 0
                 // to slot 2.
@@ -1077,7 +1179,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[2], _array[27], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemCompany;
+                item.m_RightCode = (int)RightCodePermissions.aemCompany;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[3], _array[28], 1);
                 item.Insert = GetRightValue(_array[3], _array[28], 2);
@@ -1085,7 +1187,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[3], _array[28], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemGroup;
+                item.m_RightCode = (int)RightCodePermissions.aemGroup;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[4], _array[29], 1);
                 item.Insert = GetRightValue(_array[4], _array[29], 2);
@@ -1093,7 +1195,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[4], _array[29], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemPhoneCall;
+                item.m_RightCode = (int)RightCodePermissions.aemPhoneCall;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[5], _array[30], 1);
                 item.Insert = GetRightValue(_array[5], _array[30], 2);
@@ -1101,7 +1203,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[5], _array[30], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemUser;
+                item.m_RightCode = (int)RightCodePermissions.aemUser;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[6], _array[31], 1);
                 item.Insert = GetRightValue(_array[6], _array[31], 2);
@@ -1109,7 +1211,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[6], _array[31], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemFax;
+                item.m_RightCode = (int)RightCodePermissions.aemFax;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[7], _array[32], 1);
                 item.Insert = GetRightValue(_array[7], _array[32], 2);
@@ -1117,7 +1219,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[7], _array[32], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemEmail;
+                item.m_RightCode = (int)RightCodePermissions.aemEmail;
                 item.updateKeyFromRight();
                 // The email, email template, snail mailer and activity entries read slots 21-24
                 // and their denied partners 46-49, out of step with the listing order. Each
@@ -1128,7 +1230,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[21], _array[46], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemEmailTemplate;
+                item.m_RightCode = (int)RightCodePermissions.aemEmailTemplate;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[22], _array[47], 1);
                 item.Insert = GetRightValue(_array[22], _array[47], 2);
@@ -1136,7 +1238,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[22], _array[47], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemProspect;
+                item.m_RightCode = (int)RightCodePermissions.aemProspect;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[8], _array[33], 1);
                 item.Insert = GetRightValue(_array[8], _array[33], 2);
@@ -1144,7 +1246,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[8], _array[33], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemMail;
+                item.m_RightCode = (int)RightCodePermissions.aemMail;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[9], _array[34], 1);
                 item.Insert = GetRightValue(_array[9], _array[34], 2);
@@ -1152,7 +1254,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[9], _array[34], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemTransactionArchive;
+                item.m_RightCode = (int)RightCodePermissions.aemTransactionArchive;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[10], _array[35], 1);
                 item.Insert = GetRightValue(_array[10], _array[35], 2);
@@ -1160,7 +1262,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[10], _array[35], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemContactArchive;
+                item.m_RightCode = (int)RightCodePermissions.aemContactArchive;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[11], _array[36], 1);
                 item.Insert = GetRightValue(_array[11], _array[36], 2);
@@ -1168,7 +1270,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[11], _array[36], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemIncident;
+                item.m_RightCode = (int)RightCodePermissions.aemIncident;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[12], _array[37], 1);
                 item.Insert = GetRightValue(_array[12], _array[37], 2);
@@ -1176,7 +1278,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[12], _array[37], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemExtendedField;
+                item.m_RightCode = (int)RightCodePermissions.aemExtendedField;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[13], _array[38], 1);
                 item.Insert = GetRightValue(_array[13], _array[38], 2);
@@ -1184,7 +1286,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[13], _array[38], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemExtendedFieldOption;
+                item.m_RightCode = (int)RightCodePermissions.aemExtendedFieldOption;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[14], _array[39], 1);
                 item.Insert = GetRightValue(_array[14], _array[39], 2);
@@ -1192,7 +1294,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[14], _array[39], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemMassMailer;
+                item.m_RightCode = (int)RightCodePermissions.aemMassMailer;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[15], _array[40], 1);
                 item.Insert = GetRightValue(_array[15], _array[40], 2);
@@ -1200,7 +1302,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[15], _array[40], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemMailingProspect;
+                item.m_RightCode = (int)RightCodePermissions.aemMailingProspect;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[16], _array[41], 1);
                 item.Insert = GetRightValue(_array[16], _array[41], 2);
@@ -1208,7 +1310,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[16], _array[41], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemSnailMailer;
+                item.m_RightCode = (int)RightCodePermissions.aemSnailMailer;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[23], _array[48], 1);
                 item.Insert = GetRightValue(_array[23], _array[48], 2);
@@ -1216,7 +1318,7 @@ namespace Valraria.Data
                 item.Delete = GetRightValue(_array[23], _array[48], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
-                item.m_RightCode = RightCodePermissions.aemActivity;
+                item.m_RightCode = (int)RightCodePermissions.aemActivity;
                 item.updateKeyFromRight();
                 item.Read = GetRightValue(_array[24], _array[49], 1);
                 item.Insert = GetRightValue(_array[24], _array[49], 2);
@@ -1226,7 +1328,7 @@ namespace Valraria.Data
 
                 SecurityPrivilege item1 = new SecurityPrivilege();
 
-                item1.m_RightCode = RightCodePrivileges.aeprInstallUpgradeAlarms;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprInstallUpgradeAlarms;
                 item1.updateKeyFromRight();
                 // All privileges except password policy share slot 18 (denied 43), one bit each.
                 // The bits used are 1, 2, 8, 16, 32, 64, 128, 256, 512, 1024, 2048, 4096, 8192,
@@ -1234,67 +1336,67 @@ namespace Valraria.Data
                 item1.Access = GetRightValue(_array[18], _array[43], 1);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprRunSCP;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprRunSCP;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 4096);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersPreferences;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersPreferences;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 2);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprModifyGroupLeaderList;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyGroupLeaderList;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 8192);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprModifyCompanies;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyCompanies;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 32);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprModifyPublicGroups;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyPublicGroups;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 512);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprModifyAnotherUsersRights;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersRights;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 1024);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprViewArchive;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprViewArchive;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 2048);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprViewAlarms;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprViewAlarms;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 8);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprViewGroupCalendars;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprViewGroupCalendars;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 256);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprArchive;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprArchive;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 16384);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprCreateEditGroupCalendars;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprCreateEditGroupCalendars;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 32768);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprChooseLanguage;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprChooseLanguage;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 65536);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprPasswordPolicy;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprPasswordPolicy;
                 item1.updateKeyFromRight();
 
                 // Password policy is read as a whole slot rather than as one bit: any nonzero
@@ -1314,17 +1416,17 @@ namespace Valraria.Data
 
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprCreateCampaignOffer;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprCreateCampaignOffer;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 16);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprMembershipAccess;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprMembershipAccess;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 64);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
-                item1.m_RightCode = RightCodePrivileges.aeprFollowDendriteProcess;
+                item1.m_RightCode = (int)RightCodePrivileges.aeprFollowDendriteProcess;
                 item1.updateKeyFromRight();
                 item1.Access = GetRightValue(_array[18], _array[43], 128);
                 rightlist.Add(item1);
@@ -1332,70 +1434,70 @@ namespace Valraria.Data
                 SecurityPrinting item2 = null;
                 SecurityRole item3 = new SecurityRole();
 
-                item3.m_RightCode = RightCodeUserRoles.aettUser;
+                item3.m_RightCode = (int)RightCodeUserRoles.aettUser;
                 item3.updateKeyFromRight();
                 // Roles share slot 19 (denied 44). The first role uses bit 32 while the others use
                 // 1-16, so the bit order does not follow the list order.
                 item3.Access = GetRightValue(_array[19], _array[44], 32);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
-                item3.m_RightCode = RightCodeUserRoles.aettGroupAdministrator;
+                item3.m_RightCode = (int)RightCodeUserRoles.aettGroupAdministrator;
                 item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 1);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
-                item3.m_RightCode = RightCodeUserRoles.aettLimitedAdministrator;
+                item3.m_RightCode = (int)RightCodeUserRoles.aettLimitedAdministrator;
                 item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 2);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
-                item3.m_RightCode = RightCodeUserRoles.aettSystemAdministrator;
+                item3.m_RightCode = (int)RightCodeUserRoles.aettSystemAdministrator;
                 item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 4);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
-                item3.m_RightCode = RightCodeUserRoles.aettLimitedUser;
+                item3.m_RightCode = (int)RightCodeUserRoles.aettLimitedUser;
                 item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 8);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
-                item3.m_RightCode = RightCodeUserRoles.aettWebUser;
+                item3.m_RightCode = (int)RightCodeUserRoles.aettWebUser;
                 item3.updateKeyFromRight();
                 item3.Access = GetRightValue(_array[19], _array[44], 16);
                 rightlist.Add(item3);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpByLabel;
+                item2.m_RightCode = (int)RightCodePrintings.aetpByLabel;
                 item2.updateKeyFromRight();
                 // Printing rights share slot 20 (denied 45) with bits 1 to 64 in list order.
                 item2.Access = GetRightValue(_array[20], _array[45], 1);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpByReport;
+                item2.m_RightCode = (int)RightCodePrintings.aetpByReport;
                 item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 2);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpCreateModifyPrintOptions;
+                item2.m_RightCode = (int)RightCodePrintings.aetpCreateModifyPrintOptions;
                 item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 4);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpRemoveExistingPrintOptions;
+                item2.m_RightCode = (int)RightCodePrintings.aetpRemoveExistingPrintOptions;
                 item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 8);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpMergeModule;
+                item2.m_RightCode = (int)RightCodePrintings.aetpMergeModule;
                 item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 16);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpDesignerModule;
+                item2.m_RightCode = (int)RightCodePrintings.aetpDesignerModule;
                 item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 32);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
-                item2.m_RightCode = RightCodePrintings.aetpReportsModule;
+                item2.m_RightCode = (int)RightCodePrintings.aetpReportsModule;
                 item2.updateKeyFromRight();
                 item2.Access = GetRightValue(_array[20], _array[45], 64);
                 rightlist.Add(item2);

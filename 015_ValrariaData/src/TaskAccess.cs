@@ -1201,16 +1201,16 @@ namespace Valraria.Data
 				if(isOpportunity)
 				{
 					note.ClientId.m_sValue = pTask.OpportunityId.m_sValue;
-					// vz and wa take a parent number and type code: 2 opportunity, 5 case, 19
+					// ContactNumber and EntityType take a parent number and type code: 2 opportunity, 5 case, 19
 					// lead, 1 address book entry.
-					note.vz.m_iValue = 0;
-					note.wa.m_iValue = 2;
+					note.ContactNumber.m_iValue = 0;
+					note.EntityType.m_iValue = 2;
 				}
 				else if(isCase)
 				{
 					note.ClientId.m_sValue = pTask.OpportunityId.m_sValue;
-					note.vz.m_iValue = 0;
-					note.wa.m_iValue = 5;
+					note.ContactNumber.m_iValue = 0;
+					note.EntityType.m_iValue = 5;
 				}
 				else
 				{
@@ -1218,14 +1218,14 @@ namespace Valraria.Data
 					{
 						MxKey leadkey = new MxKey(pTask.LeadKey.m_sValue);
 						note.ClientId.m_sValue = leadkey.Value1;
-						note.vz.m_iValue = Convert.ToInt32(leadkey.Value2);
-						note.wa.m_iValue = 19;
+						note.ContactNumber.m_iValue = Convert.ToInt32(leadkey.Value2);
+						note.EntityType.m_iValue = 19;
 					}
 					else
 					{
 						note.ClientId.m_sValue = pTask.ClientId.m_sValue;
-						note.vz.m_iValue = pTask.ContactNumber.m_iValue;
-						note.wa.m_iValue = 1;
+						note.ContactNumber.m_iValue = pTask.ContactNumber.m_iValue;
+						note.EntityType.m_iValue = 1;
 					}
 				}
 				// A note is inserted only when a parent id was resolved.

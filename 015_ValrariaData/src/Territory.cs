@@ -226,7 +226,7 @@ namespace Valraria.Data
 			this.TerritoryId.m_iValue = iTerritory.Territory_Id;
 
 			this.Name.m_sValue = iTerritory.Name;
-			this.AlternateSortValue.m_sValue = UdfDefinition.GetDefinitionIdFromNumber(iTerritory.SortOrder);
+			this.AlternateSortValue.m_sValue = UdfDefinition.getAlternateSortValue(iTerritory.SortOrder);
 			this.Creator.m_sValue = User.GetUserKeyFromId(iTerritory.Creator_Id);
 			this.CreationDate.ValueNoCheck = iTerritory.Create_Date;
 			this.ModifiedBy.m_sValue = User.GetUserKeyFromId(iTerritory.Modified_By_Id);

@@ -280,7 +280,7 @@ namespace Valraria.Data
 						using (AbEntrySearchString seachString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sSearchString))
 						{
 							seachString.SetFilters(ref m_IAbEntryObj);
-							bSelectStatus = m_IAbEntryObj.SelectWithList(seachString.bme);
+							bSelectStatus = m_IAbEntryObj.SelectWithList(seachString.m_incList);
 						}
 					}
 					else
@@ -311,7 +311,7 @@ namespace Valraria.Data
 					using (AbEntrySearchString seachString = new AbEntrySearchString(m_pMaHost, m_sLoginString, sSearchString))
 					{
 						seachString.SetFilters(ref m_IAbEntryObj);
-						bSelectStatus = m_IAbEntryObj.SelectFromFavoriteList(seachString.bmf);
+						bSelectStatus = m_IAbEntryObj.SelectFromFavoriteList(seachString.m_incListLength);
 					}
 				}
 
@@ -759,7 +759,7 @@ namespace Valraria.Data
 			ResourceManager rm = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
 
 			Note newNote = new Note();
-			newNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+			newNote.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			newNote.OwnerAddressBookUserId = GetLoggedInUserId();
 
 			bool bTerritoryChanged = iToBeTerritoryID != iNowTerritoryID;
@@ -783,7 +783,7 @@ namespace Valraria.Data
 					// Parts of the note are joined with this separator, only between parts.
 					PerformNote += StringLookup.coe(31526);
 				}
-				PerformNote += string.Format(newNote.jh(rm, StringLookup.coe(121509)),
+				PerformNote += string.Format(newNote.GetStringValue(rm, StringLookup.coe(121509)),
 											 GetTerritoryMap(namesMap, iNowTerritoryID),
 											 GetTerritoryMap(namesMap, iToBeTerritoryID));
 			}
@@ -795,7 +795,7 @@ namespace Valraria.Data
 				{
 					PerformNote += StringLookup.coe(31526);
 				}
-				PerformNote += string.Format(newNote.jh(rm, StringLookup.coe(121408)),
+				PerformNote += string.Format(newNote.GetStringValue(rm, StringLookup.coe(121408)),
 											 GetTerritoryStatusName(iNowTerritoryStatus),
 											 GetTerritoryStatusName(iToBeTerritoryStatus));
 			}
@@ -829,7 +829,7 @@ namespace Valraria.Data
 					ToBeManagers.Append(sID);
 				}
 
-				PerformNote += string.Format(newNote.jh(rm, StringLookup.coe(121442)),
+				PerformNote += string.Format(newNote.GetStringValue(rm, StringLookup.coe(121442)),
 											 NowManagers.ToString(),
 											 ToBeManagers.ToString()
 										  );
@@ -1018,11 +1018,11 @@ namespace Valraria.Data
 					do
 					{
 						a = new Territory();
-						a.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+						a.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 						// A continue inside a do-while jumps to the GetNext condition, so a row
 						// that cannot be loaded is skipped without ending the read.
-						if (false == a.bsd(m_ITerritoryObj))
+						if (false == a.LoadFromObject(m_ITerritoryObj))
 						{
 							continue;
 						}
@@ -1091,7 +1091,7 @@ namespace Valraria.Data
 				new System.Resources.ResourceManager(StringLookup.coe(30809), System.Reflection.Assembly.GetAssembly(typeof(Note))
 			);
 
-			string localName = MxAbObject.iu(m_pMaHost, m_sLoginString);
+			string localName = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			string localIP = GetLoggedInUserId();
 
 			System.Collections.Specialized.NameValueCollection nvcResource =
@@ -1323,7 +1323,7 @@ namespace Valraria.Data
 
 				bool bAutoAssignSortOrder = false;
 
-				if (false == pTerritory.__n0c9f7be7687e1dd140a43c90(m_ITerritoryObj, true, ref bAutoAssignSortOrder))
+				if (false == pTerritory.LoadValues(m_ITerritoryObj, true, ref bAutoAssignSortOrder))
 				{
 					throw new MxSaveObjectPropsException();
 				}
@@ -1333,7 +1333,7 @@ namespace Valraria.Data
 					throw new MxMaAccessInsertException(m_ITerritoryObj.GetLastEventDesc());
 				}
 
-				pTerritory.bsd(m_ITerritoryObj);
+				pTerritory.LoadFromObject(m_ITerritoryObj);
 
 				foreach (string sManagerID in pTerritory.m_ManagerList)
 				{
@@ -1361,12 +1361,12 @@ namespace Valraria.Data
 			try
 			{
 				m_ITerritoryObj.Clear();
-				Territory.bsg(ref m_ITerritoryObj, pTerritory.m_key.ToString());
+				Territory.LoadKeyFromString(ref m_ITerritoryObj, pTerritory.m_key.ToString());
 				if (m_ITerritoryObj.Select(1))
 				{
 					bool bAutoAssignSortOrder = false;
 
-					if (false == pTerritory.__n0c9f7be7687e1dd140a43c90(m_ITerritoryObj, false, ref bAutoAssignSortOrder))
+					if (false == pTerritory.LoadValues(m_ITerritoryObj, false, ref bAutoAssignSortOrder))
 					{
 						throw new MxSaveObjectPropsException();
 					}
@@ -1378,7 +1378,7 @@ namespace Valraria.Data
 							throw new MxMaAccessUpdateException(m_ITerritoryObj.GetLastEventDesc());
 						}
 
-						pTerritory.bsd(m_ITerritoryObj);
+						pTerritory.LoadFromObject(m_ITerritoryObj);
 					}
 
 					// handle managers
@@ -1469,7 +1469,7 @@ namespace Valraria.Data
 				int iCatalogId = 0;
 
 				m_ITerritoryObj.Clear();
-				Territory.bsg(ref m_ITerritoryObj, territoryKey);
+				Territory.LoadKeyFromString(ref m_ITerritoryObj, territoryKey);
 				if (m_ITerritoryObj.Select(1))
 				{
 					SearchCatalogAccess scA;

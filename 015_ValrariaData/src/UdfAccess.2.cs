@@ -132,7 +132,7 @@ namespace Valraria.Data
 			// Only the first matching row is added. EndSelect is not called on this path.
 			if (favList.Select(MxCursorType.ctFwd))
 			{
-				keyFieldDefList.Add(favList);
+				keyFieldDefList.pullFromFavorite(favList);
 			}
 
 			favList.Clear();
@@ -270,7 +270,7 @@ namespace Valraria.Data
 				{
 					bool bUpdated = false;
 
-					if (KeyFieldDefList.PopulateFavoritesDataObject(favList, false, ref bUpdated))
+					if (KeyFieldDefList.pushToFavorite(favList, false, ref bUpdated))
 					{
 						if (bUpdated)
 						{
@@ -311,7 +311,7 @@ namespace Valraria.Data
 				{
 					bool bUpdated = false;
 
-					if (KeyFieldDefList.PopulateFavoritesDataObject(favList, false, ref bUpdated))
+					if (KeyFieldDefList.pushToFavorite(favList, false, ref bUpdated))
 					{
 						if (bUpdated)
 						{
@@ -344,7 +344,7 @@ namespace Valraria.Data
 			bool bUpdated = false;
 			// Nothing is inserted when the populate call returns false. This case is not reported
 			// to the caller.
-			if (KeyFieldDefList.PopulateFavoritesDataObject(favList, true, ref bUpdated))
+			if (KeyFieldDefList.pushToFavorite(favList, true, ref bUpdated))
 			{
 				if (false == favList.Insert())
 				{
@@ -488,7 +488,7 @@ namespace Valraria.Data
                     }
 
                     favDataList.Type_Id = iListId;
-                    favDataList.Display_Sequence = iSeqNum;
+                    favDataList.Display_Sequence = (uint)iSeqNum;
 
                     favDataList.Key_Field_Data_Id = 0;
                     favDataList.Key_Field_Data_Type = pUDF.m_iCodeId;
@@ -525,7 +525,7 @@ namespace Valraria.Data
                         favDataList.Data_Machine_Id_Ref = (int)uiMachineId;
                         favDataList.Sequence_Number_Ref = (int)uiSeqNumber;
                         favDataList.Type_Id = iListId;
-                        favDataList.Display_Sequence = iSeqNum;
+                        favDataList.Display_Sequence = (uint)iSeqNum;
                         favDataList.Key_Field_Data_Id = 0;
                         favDataList.Key_Field_Data_Type = (int)uiKeyFieldDataType;
                         if (false == favDataList.Insert())
@@ -754,7 +754,7 @@ namespace Valraria.Data
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 		public bool GetShowTreeViewSetting()
 		{
-			string sUser = GetLoggedInUserName();
+			string sUser = GetLoggedInUserId();
 			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			string sCriteria = MxSearchString.MakeAND((MxSearchString.MakeEQ(MxConsts.SiteSettingFieldKeyCode, MxConsts.MxConfigSettingKeyCodeGlobalUser)),
 															(MxSearchString.MakeEQ(MxConsts.SiteSettingFieldGroupCode, MxConsts.MxConfigSettingGroupCodeShowTreeView)),
@@ -778,7 +778,7 @@ namespace Valraria.Data
 			[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
 				bool bVal)
 		{
-			string sUser = GetLoggedInUserName();
+			string sUser = GetLoggedInUserId();
 			ConfigSettingAccess settingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			string sCriteria = MxSearchString.MakeAND((MxSearchString.MakeEQ(MxConsts.SiteSettingFieldKeyCode, MxConsts.MxConfigSettingKeyCodeGlobalUser)),
 															(MxSearchString.MakeEQ(MxConsts.SiteSettingFieldGroupCode, MxConsts.MxConfigSettingGroupCodeShowTreeView)),
@@ -798,7 +798,7 @@ namespace Valraria.Data
 				}
 
 				int iVal = bVal ? 1 : 0;
-				pVal.SetValue(iVal);
+				pVal.Value = iVal;
 
 				settingAccess.Update(pSetting);
 				return;

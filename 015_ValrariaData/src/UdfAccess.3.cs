@@ -1144,7 +1144,7 @@ namespace Valraria.Data
         public void VerifyFormula(UdfSetup setup, MxAbObject proposedParent)
         {
             // The parent decides which table the formula's field references are resolved against.
-            Valraria.SharedUtilities.Calculation.TableID ptableCalcFlag = Module1.GetTableIdForParent(proposedParent);
+            Valraria.SharedUtilities.Calculation.TableID ptableCalcFlag = GetTableIdForParent(proposedParent);
 
             var returnType = Valraria.SharedUtilities.Calculation.ReturnType.UNKNOWN;
             string formula = "";

@@ -423,7 +423,7 @@ namespace Valraria.Data
             mxKeyType.Value = "UdfDefault:User " + m_sUserCode.ToUpper() + ":General";
             mxKeyType = mxKeyObj;
             mxKeyType.ObjectName = GeneralLib.CONST_UdfDefault;
-            defaultUdfList = GetUdfDefinitions(mxKeyObj.ToString(), false, false, true);
+            defaultUdfList = ReadUdfDefinitionAndUdfList(mxKeyObj.ToString(), false, false, true);
             foreach (UdfDefinition udfDefThruPointer in pUdfList)
             {
                 if (udfDefThruPointer.m_Field == null)
@@ -455,7 +455,7 @@ namespace Valraria.Data
             mxKeyType.Value = "UdfDefault:User " + m_sUserCode.ToUpper() + ":Case";
             mxKeyType = mxKeyObj;
             mxKeyType.ObjectName = GeneralLib.CONST_UdfDefaultCSCase;
-            defaultUdfList = GetUdfDefinitions(mxKeyObj.ToString(), false, false, true);
+            defaultUdfList = ReadUdfDefinitionAndUdfList(mxKeyObj.ToString(), false, false, true);
             foreach (UdfDefinition udfDefThruPointer in pUdfList)
             {
                 if (udfDefThruPointer.m_Field == null)
@@ -484,7 +484,7 @@ namespace Valraria.Data
             mxKeyType.Value = "UdfDefault:User " + m_sUserCode.ToUpper() + ":Opportunity";
             mxKeyType = mxKeyObj;
             mxKeyType.ObjectName = GeneralLib.CONST_UdfDefaultOpportunity;
-            defaultOpporUdfList = GetUdfDefinitions(mxKeyObj.ToString(), false, false, true);
+            defaultOpporUdfList = ReadUdfDefinitionAndUdfList(mxKeyObj.ToString(), false, false, true);
             foreach (UdfDefinition udfDefThruPointer in pUdfList)
             {
                 if (udfDefThruPointer.m_Field == null)
@@ -508,7 +508,7 @@ namespace Valraria.Data
         /// </summary>
         public void LoadCurrentUserDefaultCampaignEntryValues(ref UdfDefinitionList pUdfList)
         {
-            UdfDefinitionList defaultCampUdfList = GetUdfDefinitions("", false, false, true);
+            UdfDefinitionList defaultCampUdfList = ReadUdfDefinitionAndUdfList("", false, false, true);
             foreach (UdfDefinition udfDefThruPointer in pUdfList)
             {
                 if (udfDefThruPointer.m_Field == null)
@@ -949,7 +949,7 @@ namespace Valraria.Data
         /// </summary>
         public void VerifyMandatoryFormula(UdfSetup setup, String formulaValue, MxAbObject proposedParent)
         {
-            TableID tableType = Module1.dp(proposedParent);
+            TableID tableType = GetTableIdForParent(proposedParent);
             UdfCalculation udfCalculation = new UdfCalculation();
             switch ((UdfCalculation.ParseError)udfCalculation.ParseMandatoryFormula(formulaValue, tableType, m_sLoginString, (IMaHost)m_pMaHost, m_sUserCode))
             {

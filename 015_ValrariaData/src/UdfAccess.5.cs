@@ -25,7 +25,7 @@ namespace Valraria.Data
 		/// </summary>
 		public string[] GetTypeIdsOfDependentUDFs( MxAbObject proposedParent )
 		{
-			TableID tableId  = MxAbObject.ConvertToTableId( proposedParent );
+			TableID tableId  = GetTableIdForParent( proposedParent );
 
 			UdfCalculation udfCalc = new UdfCalculation();
 			String typeIdsLst = "";
@@ -42,7 +42,7 @@ namespace Valraria.Data
         /// </summary>
         public string[] GetNeededFieldsForMandatoryCheck( MxAbObject proposedParent )
 		{
-            TableID tableId = MxAbObject.ConvertToTableId(proposedParent);
+            TableID tableId = GetTableIdForParent(proposedParent);
 
             UdfCalculation udfCalc = new UdfCalculation();
             String typeIdsLst = "";
@@ -60,7 +60,7 @@ namespace Valraria.Data
 		public Dictionary<string,int> GetCalculatedMandatoryFields( MxAbObject proposedParent, string[] neededValues )
 		{
 			//First, load the given formula from the table contained within.
-            TableID tableId = MxAbObject.ConvertToTableId(proposedParent);
+            TableID tableId = GetTableIdForParent(proposedParent);
 			UdfCalculation udfCalc = new UdfCalculation();
 			
 			StringBuilder lists = new StringBuilder();

@@ -457,7 +457,7 @@ namespace Valraria.Data
 
 										if (sAge.SetFromUdfDefTable(lpUDF))
 										{
-											InitAgeDefinition(sAge);
+											InternalRefreshFormulaField(sAge);
 											returnedList.Add(sAge);
 										}
                                         break;
@@ -581,7 +581,7 @@ namespace Valraria.Data
 			UdfDefinitionList sUDFList = ReadUdfDefinitionList(nModuleTypeId);			
 
 			Valraria.Data.UdfDefinitionList sUDFList2 = new Valraria.Data.UdfDefinitionList();
-			MxFieldList oMxFields = ReadList(nModuleTypeId, "", bInModule, sUDFList);
+			MxFieldList oMxFields = ReadUdfValues(nModuleTypeId, "", bInModule, sUDFList);
 
 			foreach ( UdfDefinition sUDFItem in sUDFList )
 			{
@@ -1071,7 +1071,7 @@ namespace Valraria.Data
 			
 			lpUDFValuesTbl.Clear();
 			MxAccess.ReleaseComObject(lpUDFValuesTbl);
-			SetSortOrder(lDefinition, -1);
+			RemoveSortOrder(lDefinition, -1);
 		
 			// Formulas are removed only when both record ids are non-zero. Failures here are
 			// ignored so that the definition is still deleted.

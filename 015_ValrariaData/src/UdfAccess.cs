@@ -33,6 +33,9 @@ namespace Valraria.Data
 
         bool m_bOverridePriv;
 
+        // Set by DetailFieldAccess, which reads udf values.
+        internal bool bAllowUdfRead;
+
         // For UDF Sheets
         private string m_sPreviousUdfSheetType;
         private string m_sPreviousUdfSheetParentKey;
@@ -1258,6 +1261,159 @@ namespace Valraria.Data
             if (!bUnifiedNoteLogging)
                 auy = "";
             return sNote;
+        }
+        // The formula table of a parent record: opportunities, cases and campaigns have their
+        // own; every address book kind uses the address book's.
+        private static TableID GetTableIdForParent(MxAbObject parent)
+        {
+            if (parent is Opportunity)
+                return TableID.Opportunity;
+            if (parent is CSCase)
+                return TableID.Case;
+            if (parent is Campaign)
+                return TableID.Campaign;
+            return TableID.AbEntry;
+        }
+
+        // The id of a key field definition list is the value of its key.
+        private int GetKeyFieldDefinitionListId(string sKeyFieldDefinitionListKey)
+        {
+            return Convert.ToInt32(new MxKey(sKeyFieldDefinitionListKey).Value);
+        }
+
+        // The e-mail address one udf of a record holds (its alphanumeric detail row); empty when
+        // the record has none.
+        private string GetBestEmailAddress(IDetail detail, string sClientId, int iContactNumber, int iTypeId)
+        {
+            string sAddress = "";
+            detail.Clear();
+            detail.Client_Id = sClientId;
+            detail.Contact_Number = iContactNumber;
+            detail.Type_Id = iTypeId;
+            if (detail.Select(1))
+            {
+                sAddress = detail.AlphaNumericCol ?? "";
+                detail.EndSelect();
+            }
+            detail.Clear();
+            return sAddress;
+        }
+        // Loads the formula of a formula setup, which its definition row does not hold.
+        private void InitFormulaDefinition(UdfSetup udfSetup)
+        {
+            uint iSequenceNumber = 0;
+            uint iDataMachineId = GetFieldReferenceFromTypeId((uint)udfSetup.TypeId.m_iValue, ref iSequenceNumber);
+            if (0 == iDataMachineId || 0 == iSequenceNumber)
+                return;
+
+            string sFormula = "";
+            new UdfCalculation().LoadFormula(ref sFormula, iDataMachineId, iSequenceNumber, m_sLoginString, m_pMaHost);
+
+            MxString formula = null;
+            if (udfSetup is UdfSetupAlphanumericFormula)
+                formula = ((UdfSetupAlphanumericFormula)udfSetup).Formula;
+            else if (udfSetup is UdfSetupNumericFormula)
+                formula = ((UdfSetupNumericFormula)udfSetup).Formula;
+            else if (udfSetup is UdfSetupDateFormula)
+                formula = ((UdfSetupDateFormula)udfSetup).Formula;
+            if (formula != null)
+                formula.m_sValue = sFormula ?? "";
+        }
+
+        // The sort value of an option, as ReadUdfDefinitionList builds it: the custom sort padded
+        // to 12 digits ("D"s without one), then the title without the sort delimiter.
+        private string SortOption(string sCustomSort, string sTitle)
+        {
+            int iCustomSort;
+            int.TryParse(sCustomSort, out iCustomSort);
+            string sSortOption = "DDDDDDDDDDDD";
+            if (0 != iCustomSort)
+                sSortOption = Math.Abs(iCustomSort).ToString().PadLeft(12, '0');
+            return sSortOption + avd.Replace(sTitle ?? "", "");
+        }
+        /// <summary>
+        /// Deletes every value of a udf from a record (bDelAllValues is not used) and logs the
+        /// removal as Insert and Update log theirs.
+        /// </summary>
+        public void Delete(MxField pField, string sParentKey, bool bDelAllValues, ref string noteLogged, bool UnifiedNoteLogging)
+        {
+            MxKey objKey = new MxKey(sParentKey);
+            string sClientId;
+            int iContactNumber = 0;
+            if (objKey.IsForObject(MxAbAccess.ContactKeyName))
+                sClientId = objKey.Value;
+            else
+            {
+                sClientId = objKey.Value1;
+                iContactNumber = Convert.ToInt32(objKey.Value2);
+            }
+
+            string sOldValue = pField.ToFriendlyString(m_oObjectCulture);
+            bool bDeleted = false;
+            BridaTix.IDetail pDetail = m_pMaHost.CreateObject(MaAccess.MACLSID_MaDetail, m_sLoginString) as BridaTix.IDetail;
+            try
+            {
+                pDetail.Clear();
+                pDetail.Client_Id = sClientId;
+                pDetail.Contact_Number = iContactNumber;
+                pDetail.Type_Id = pField.m_iOptionListId;
+                if (pDetail.Select(0))
+                {
+                    do
+                    {
+                        bDeleted |= pDetail.Delete();
+                    } while (pDetail.GetNext());
+                    pDetail.EndSelect();
+                }
+            }
+            catch (COMException exc)
+            {
+                pDetail.Clear();
+                ReleaseComObject(pDetail);
+                throw new MxMaAccessComException(exc.ToString());
+            }
+            pDetail.Clear();
+            ReleaseComObject(pDetail);
+
+            if (bDeleted)
+            {
+                UpdateParentRecord(sParentKey);
+                LogNote(sParentKey, pField.m_sFieldName, sOldValue, "", pField.m_iOptionListId, -1);
+                noteLogged = LogUDFNote(-1, UnifiedNoteLogging);
+            }
+
+            // Check for trigger changes
+            CalculateAffectedFormulaUDFsForOneUDFChange(sParentKey, pField.m_iOptionListId);
+        }
+
+        // The codes a table udf of a record holds.
+        private ArrayList ReadTableValues(string sClientId, int iContactNumber, int iTypeId)
+        {
+            ArrayList codes = new ArrayList();
+            BridaTix.IUDFValuesTbl pValues = m_pMaHost.CreateObject(MaAccess.MACLSID_MaUDFValuesTbl, m_sLoginString) as BridaTix.IUDFValuesTbl;
+            pValues.Clear();
+            pValues.Client_Id = sClientId;
+            pValues.Contact_Number = iContactNumber;
+            pValues.Type_Id = iTypeId;
+            if (pValues.Select(0))
+            {
+                do
+                {
+                    codes.Add(Convert.ToString(pValues.Code_Id));
+                } while (pValues.GetNext());
+                pValues.EndSelect();
+            }
+            pValues.Clear();
+            ReleaseComObject(pValues);
+            return codes;
+        }
+
+        // Marks the parent record changed, through the address book access that does it.
+        private void UpdateParentRecord(string sParentKey)
+        {
+            if (m_pAbEntryAccess == null)
+                m_pAbEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
+            m_pAbEntryAccess.UpdateParentModifyDate(sParentKey);
         }
         #endregion
     }

@@ -930,14 +930,14 @@ namespace Valraria.Data
             }
             else
             {
-                m_FullAccess = User.GetUserMask(pRs.Owner_Id);
+                m_FullAccess = User.GetUserKeyFromId(pRs.Owner_Id);
                 if (0 == pRs.ReadPriv)
                 {
                     m_ReadAccess = "";
                 }
                 else
                 {
-                    m_ReadAccess = User.GetUserMask(pRs.ReadOnly_Id);
+                    m_ReadAccess = User.GetUserKeyFromId(pRs.ReadOnly_Id);
                 }
             }
             m_sAlternateSortValue = getAlternateSortValue(pRs.CustomSort);

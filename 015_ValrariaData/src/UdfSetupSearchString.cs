@@ -78,7 +78,7 @@ namespace Valraria.Data
 		/// <param name="sKeyValue">Key (really the table id) to filter on</param>
 		protected override void DoKeyFilter( string sKeyValue)
 		{
-            UdfSetup.SetIndexKeyValue(ref maAccessObj, sKeyValue);
+            UdfSetup.ApplyKeyFilter(ref maAccessObj, sKeyValue);
 		}
 
 		/// <summary>

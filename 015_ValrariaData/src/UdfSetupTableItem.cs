@@ -407,8 +407,8 @@ namespace Valraria.Data
 			CreationDate.ValueNoCheck = pUDFDefsTbl.Create_Date;
 			// The table stores global user keys, while the fields hold local ids; FillToTable
 			// converts them back with GetGlobalKeyFromLocalIdValue.
-			Creator.m_sValue = User.GetLocalIdFromGlobalKeyValue(pUDFDefsTbl.Creator_Id);
-			RequestedBy.m_sValue = User.GetLocalIdFromGlobalKeyValue(pUDFDefsTbl.Requestor_Id);
+			Creator.m_sValue = User.GetUserKeyFromId(pUDFDefsTbl.Creator_Id);
+			RequestedBy.m_sValue = User.GetUserKeyFromId(pUDFDefsTbl.Requestor_Id);
 			// Writing the master value sets IsInactive, which reads bit 1 of this master.
 			IsInactiveMaster.m_iValue = pUDFDefsTbl.Inactive;
 			// The alternate id joins the machine id and the sequence number with an underscore,
@@ -441,7 +441,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				Owner.m_sValue = User.GetLocalIdFromGlobalKeyValue(pUDFDefsTbl.Owner_Id);
+				Owner.m_sValue = User.GetUserKeyFromId(pUDFDefsTbl.Owner_Id);
 				// Read access is only taken from the row when the entry is private and ReadPriv is
 				// set.
 				if (pUDFDefsTbl.ReadPriv == 0)
@@ -450,7 +450,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					ReadAccess.m_sValue = User.GetLocalIdFromGlobalKeyValue(pUDFDefsTbl.ReadOnly_Id);
+					ReadAccess.m_sValue = User.GetUserKeyFromId(pUDFDefsTbl.ReadOnly_Id);
 				}
 			}
 
@@ -494,22 +494,22 @@ namespace Valraria.Data
 				pUDFDefsTbl.Create_Date = CreationDate.Value;
 			}
 
-			if (FieldPublicEqual(pUDFDefsTbl.Requestor_Id, User.GetGlobalKeyFromLocalIdValue(RequestedBy.m_sValue), ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Requestor_Id, User.GetUserIdFromKey(RequestedBy.m_sValue), ref madeChanges))
 			{
-				pUDFDefsTbl.Requestor_Id = User.GetGlobalKeyFromLocalIdValue(RequestedBy.m_sValue);
+				pUDFDefsTbl.Requestor_Id = User.GetUserIdFromKey(RequestedBy.m_sValue);
 			}
 
-			if (HasIntegerChanged(pUDFDefsTbl.Inactive, IsInactiveMaster.m_iValue, ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Inactive, IsInactiveMaster.m_iValue, ref madeChanges))
 			{
 				pUDFDefsTbl.Inactive = IsInactiveMaster.m_iValue;
 			}
 
-			if (HasIntegerChanged(pUDFDefsTbl.Mandatory, Default.m_iValue, ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Mandatory, Default.m_iValue, ref madeChanges))
 			{
 				pUDFDefsTbl.Mandatory = Default.m_iValue;
 			}
 
-			if (HasIntegerChanged(pUDFDefsTbl.Hotlist, ItemFlagsMaster.m_iValue, ref madeChanges))
+			if (FieldPublicEqual(pUDFDefsTbl.Hotlist, ItemFlagsMaster.m_iValue, ref madeChanges))
 			{
 				pUDFDefsTbl.Hotlist = ItemFlagsMaster.m_iValue;
 			}
@@ -520,12 +520,12 @@ namespace Valraria.Data
 			// The owner is empty, therefore the UDF is open
 			if (0 == sPvtOwnerId.Length)
 			{
-				if (HasIntegerChanged(pUDFDefsTbl.Private, 0, ref madeChanges))
+				if (FieldPublicEqual(pUDFDefsTbl.Private, 0, ref madeChanges))
 				{
 					pUDFDefsTbl.Private = 0;
 				}
 
-				if (HasIntegerChanged(pUDFDefsTbl.ReadPriv, 0, ref madeChanges))
+				if (FieldPublicEqual(pUDFDefsTbl.ReadPriv, 0, ref madeChanges))
 				{
 					pUDFDefsTbl.ReadPriv = 0;
 				}
@@ -534,9 +534,9 @@ namespace Valraria.Data
 			{
 				// A non-empty owner makes the entry private, and the owner's local id is stored as
 				// a global key.
-				sOwnerKey = User.GetGlobalKeyFromLocalIdValue(Owner.m_sValue);
+				sOwnerKey = User.GetUserIdFromKey(Owner.m_sValue);
 
-				if (HasIntegerChanged(pUDFDefsTbl.Private, 1, ref madeChanges))
+				if (FieldPublicEqual(pUDFDefsTbl.Private, 1, ref madeChanges))
 				{
 					pUDFDefsTbl.Private = 1;
 				}
@@ -552,16 +552,16 @@ namespace Valraria.Data
 				// FillFromTable ignores that id while ReadPriv is 0.
 				if (0 == sPvtReadId.Length)
 				{
-					if (HasIntegerChanged(pUDFDefsTbl.ReadPriv, 0, ref madeChanges))
+					if (FieldPublicEqual(pUDFDefsTbl.ReadPriv, 0, ref madeChanges))
 					{
 						pUDFDefsTbl.ReadPriv = 0;
 					}
 				}
 				else
 				{
-					sReadKey = User.GetGlobalKeyFromLocalIdValue(ReadAccess.m_sValue);
+					sReadKey = User.GetUserIdFromKey(ReadAccess.m_sValue);
 
-					if (HasIntegerChanged(pUDFDefsTbl.ReadPriv, 1, ref madeChanges))
+					if (FieldPublicEqual(pUDFDefsTbl.ReadPriv, 1, ref madeChanges))
 					{
 						pUDFDefsTbl.ReadPriv = 1;
 					}

@@ -28,6 +28,16 @@ namespace Valraria.Data
 		private IConfig m_pConfig;
 		private ConfigSettingAccess m_pConfigSettingAccess;
 		private ArrayList m_pSortedUsersInSplitOwner;
+		// Whether read users get their field labels attached; group readers made here inherit it.
+		internal bool m_bCaching;
+
+		/// <summary>The user id this access object's login connects as.</summary>
+		private string GetLogin()
+		{
+			object userId = null;
+			m_pMaHost.GetConnectionUserId(m_sLoginString, out userId);
+			return userId == null ? "" : userId.ToString();
+		}
 
 		/// <summary>
 		/// Construct a UserAccess object
@@ -401,7 +411,7 @@ namespace Valraria.Data
 			try
 			{
 				ResourceAccess pResourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
-				pResourceAccess.UpdateUserDisplayName(pUser.Key, pUser.AlternateDisplayName.m_sValue);
+				pResourceAccess.UpdateUser(pUser.Key, pUser.AlternateDisplayName.m_sValue);
 			}
 			catch(COMException ex)
 			{
@@ -419,7 +429,7 @@ namespace Valraria.Data
 			try
 			{
 				ResourceAccess pResourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
-				pResourceAccess.UpdateUserDisplayName(pUser.Key, pUser.AlternateDisplayName.m_sValue);
+				pResourceAccess.UpdateUser(pUser.Key, pUser.AlternateDisplayName.m_sValue);
 
 				if ( null == m_pConfigSettingAccess )
 				{
@@ -1557,9 +1567,9 @@ namespace Valraria.Data
 
 				new RightAccess(m_pMaHost, m_sLoginString).RemoveRightsByOwner(userKey);
 
-				new MonitoringRuleAccess(m_pMaHost, m_sLoginString).RemoveForUser(userKey);
+				new MonitoringRuleAccess(m_pMaHost, m_sLoginString).DeleteAllForUser(userKey);
 
-				new ResourceAccess(m_pMaHost, m_sLoginString).RemoveResource(userKey);
+				new ResourceAccess(m_pMaHost, m_sLoginString).DeleteUser(userKey);
 
 				DeleteUserPhoto(userKey);
 
@@ -2297,6 +2307,87 @@ namespace Valraria.Data
 		}
 
 
+		/// <summary>
+		/// The user's open appointments whose alarm is set, one row each, ordered by alarm time. With
+		/// an alarm key only that appointment is read; otherwise the alarms due by endDateTime.
+		/// includeSnoozed keeps alarms snoozed past endDateTime; the "due now" read leaves them out.
+		/// </summary>
+		private System.Data.DataTable ReadAlarms(string userKey, bool includeSnoozed, DateTime endDateTime, string alarmKey)
+		{
+			string end = endDateTime.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
+			return ReadAppointmentRows(userKey, alarmKey, "Lead_Date", delegate(IAppointments pAppts)
+			{
+				pAppts.Alert_Flag = 1;
+				if (alarmKey == null)
+				{
+					pAppts.SetRange("Lead_Date", "", end);
+				}
+			}, delegate(IAppointments pAppts)
+			{
+				return includeSnoozed || alarmKey != null || pAppts.Snooze_End_Date.Length == 0
+					|| string.CompareOrdinal(pAppts.Snooze_End_Date, end) <= 0;
+			});
+		}
+
+		/// <summary>
+		/// The user's open appointments that carry an e-mail notification, ordered by start date;
+		/// with a notification key only that appointment is read.
+		/// </summary>
+		private System.Data.DataTable ReadNotifications(string userKey, string notificationKey)
+		{
+			return ReadAppointmentRows(userKey, notificationKey, "App_Date", delegate(IAppointments pAppts)
+			{
+				pAppts.Email_Flag = 1;
+			}, null);
+		}
+
+		private System.Data.DataTable ReadAppointmentRows(string userKey, string appointmentKey, string sortOrder, Action<IAppointments> filter, Func<IAppointments, bool> keep)
+		{
+			System.Data.DataTable table = new System.Data.DataTable();
+			foreach (string column in new string[] { "Key", "AlarmDate", "StartDate", "EndDate", "SnoozeEndDate", "EmailDate", "Text", "ClientId", "ContactNumber", "Private" })
+			{
+				table.Columns.Add(column, typeof(string));
+			}
+
+			IAppointments pAppts = m_pMaHost.CreateObject("Appmnt", m_sLoginString) as IAppointments;
+			try
+			{
+				pAppts.Clear();
+				pAppts.Owner_Id = User.GetUserIdFromKey(userKey);
+				pAppts.Completed = 0;
+				if (appointmentKey != null)
+				{
+					pAppts.Appointment_Id = new MxKey(appointmentKey).Value;
+				}
+				filter(pAppts);
+				pAppts.SetSortOrder(sortOrder);
+				if (pAppts.Select(0))
+				{
+					do
+					{
+						if (keep == null || keep(pAppts))
+						{
+							table.Rows.Add(pAppts.Appointment_Id, pAppts.Lead_Date, pAppts.App_Date, pAppts.End_Date, pAppts.Snooze_End_Date,
+								pAppts.Email_Date, 0 == pAppts.Private ? pAppts.Text : "", pAppts.Client_Id,
+								pAppts.Contact_Number.ToString(CultureInfo.InvariantCulture), pAppts.Private.ToString(CultureInfo.InvariantCulture));
+						}
+					} while (pAppts.GetNext());
+					pAppts.EndSelect();
+				}
+			}
+			catch (COMException ex)
+			{
+				throw new MxMaAccessComException(ex.ToString());
+			}
+			finally
+			{
+				pAppts.Clear();
+				ReleaseComObject(pAppts);
+			}
+			return table;
+		}
+
+
 		#endregion
 
 
@@ -2620,7 +2711,7 @@ namespace Valraria.Data
 			{
 				rule = new MonitoringRule();
 				
-				rule.RuleType = (int)type;
+				rule.m_type = (int)type;
 
 				rule.Owner.Value = userKey;
 
@@ -2635,8 +2726,8 @@ namespace Valraria.Data
 		{
 			MonitoringRuleAccess ruleAccess = new MonitoringRuleAccess(m_pMaHost, m_sLoginString);
 
-			// NotificationId 0 marks a rule that has never been stored.
-			if (rule.NotificationId == 0)
+			// A catalog id of 0 in the rule's key marks a rule that has never been stored.
+			if (rule.m_key.Value == "0")
 			{
 				ruleAccess.Insert(rule);
 			}
@@ -2963,8 +3054,8 @@ namespace Valraria.Data
 			foreach (object newId in newIds)
 			{
 				// Each inserted link gets new step and activity ids.
-				int iStepId = (int)MxObject.GenerateUniqueId();
-				int iActivityId = (int)MxObject.GenerateUniqueId();
+				int iStepId = MxObject.GetRandom();
+				int iActivityId = MxObject.GetRandom();
 				pOppLink.Clear();
 				pOppLink.Opp_Id = primaryKey;
 				pOppLink.Type = primaryLinkType;
@@ -3039,8 +3130,8 @@ namespace Valraria.Data
 
 			foreach (object newId in newIds)
 			{
-				int iStepId = (int)MxObject.GenerateUniqueId();
-				int iActivityId = (int)MxObject.GenerateUniqueId();
+				int iStepId = MxObject.GetRandom();
+				int iActivityId = MxObject.GetRandom();
 				pOppLink.Clear();
 				pOppLink.Opp_Id = primaryKey;
 				pOppLink.Type = primaryLinkType;

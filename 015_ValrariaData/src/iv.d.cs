@@ -417,7 +417,7 @@ namespace Valraria.Data
                 case (int)MxUdf.MX_UDF_TYPE.MxUdf_TYPE_DATETIME:
                 {
                     int iTypeTemp = pField.m_iOptionListId;
-                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
+                    GetUdfDetailValue(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
 
                     string sDateTemp = (pField as MxDateTime).Value;
 
@@ -466,7 +466,7 @@ namespace Valraria.Data
                 case (int)MxUdf.MX_UDF_TYPE.MxUdf_TYPE_NUMERIC:
                 {
                     int iTypeTemp = pField.m_iOptionListId;
-                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
+                    GetUdfDetailValue(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
 
                     double dNumTemp= (pField as MxDouble).m_dValue;
                     pDetail.NumericCol = dNumTemp;
@@ -490,7 +490,7 @@ namespace Valraria.Data
                 case (int)MxUdf.MX_UDF_TYPE.MxUdf_TYPE_ALPHANUMERIC:
                 {
                     int iTypeTemp = pField.m_iOptionListId;
-                    ReadCurrentUdfValues(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
+                    GetUdfDetailValue(sClient_Id, iContact_Num, iTypeTemp, ref sOldLongValue, ref sNewLongValue, ref sLongValue, m_oObjectCulture);
 
                     string sAlphaTemp = (pField as MxString).m_sValue;
                     

@@ -84,6 +84,7 @@ namespace BridaTix
         bool SelectWithCampaignCondition(object condition);
         bool SelectWithOppCondition(object condition);
         void SetMaxValue(object p0, int p1, bool p2);
+        bool SetMaxValue(string FieldName, string MaxValue, bool bInclusive);
     }
 
     /// <summary>
