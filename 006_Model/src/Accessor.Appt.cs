@@ -1202,8 +1202,8 @@ internal class AppointmentSqlMapper : UdfFieldQueryBase
             throw new QueryFieldSqlException(none.LastErrorCode, c);
         }
 
-        string imaster = master.BuildClauseSql(c);
-        string inone = none.BuildClauseSql(c);
+        string imaster = master.GetClause(c);
+        string inone = none.GetClause(c);
         if (imaster == null)
         {
             throw new QueryFieldSqlException(master.LastErrorCode, c);

@@ -7,6 +7,7 @@ using System.Data.SqlClient;
 
 using Valraria.Model;
 using Valraria.Model.Access.Sql;
+using Appointment = Valraria.Model.Appointment;
 
 internal class AppointmentWriter : AccessBase
 {

@@ -1,6 +1,8 @@
 using System;
 using Valraria.Data;
 using Valraria.Model;
+using MxObject = Valraria.Model.MxObject;
+using MxKey = Valraria.Model.MxKey;
 
 class CurrencyExchangeObject : MxObject, ICurrencyExchangeObject
 {

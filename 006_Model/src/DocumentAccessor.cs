@@ -2,6 +2,8 @@ using Valraria.Data;
 using Valraria.Model;
 using Valraria.Model.Access;
 using System;
+using MxException = Valraria.Model.MxException;
+using MxKey = Valraria.Model.MxKey;
 
 internal class DocumentAccessor : DocumentAccessBase, IDocumentAccess, IAccess, IDisposable
 {

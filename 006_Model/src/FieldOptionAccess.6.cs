@@ -6,6 +6,7 @@ using System.Linq;
 using Valraria.Model;
 using Valraria.Model.Access;
 using Valraria.Model.Query;
+using Environment = System.Environment;
 
 internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAccess, IDisposable,
     IFieldOptionStringHandler, IFieldOptionIntegerHandler, IFieldOptionStringItem2Handler,

@@ -5,6 +5,8 @@ using Valraria.Authentication;
 using Valraria.Data;
 using Valraria.Model;
 using Valraria.Model.Security;
+using MxObject = Valraria.Model.MxObject;
+using MxKey = Valraria.Model.MxKey;
 
 internal class FieldMapper : MxDisposable
 {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Text;
 using Valraria.Data;
 using Valraria.Model;
+using MxObject = Valraria.Model.MxObject;
+using MxKey = Valraria.Model.MxKey;
 
 /// <summary>
 /// Object record for a product setup, whose properties are created on demand from its schema.

@@ -7,6 +7,7 @@ using Valraria.Model;
 using Valraria.Model.Access;
 using Valraria.Model.Query;
 using Valraria.Model.Security;
+using MxException = Valraria.Model.MxException;
 
 #region    SchemaSearcher
 

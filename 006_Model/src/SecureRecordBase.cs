@@ -11,6 +11,7 @@ using System.Security.Principal;
 using System.Text;
 
 using RecordHolderType = System.Int32;
+using MxKey = Valraria.Model.MxKey;
 
 internal abstract class SecureRecordBase : MxDisposable
 {
@@ -1260,6 +1261,7 @@ internal abstract class SecureRecordBase : MxDisposable
     public abstract class NamedSource : QuotedNameBase
     {
         public abstract string AliasOrName { get; }
+        public virtual string Name { get { return AliasOrName; } }
     }
 
 
@@ -1269,7 +1271,7 @@ internal abstract class SecureRecordBase : MxDisposable
         protected string alias;
 
 
-        public string Name
+        public override string Name
         {
             get { return name; }
         }

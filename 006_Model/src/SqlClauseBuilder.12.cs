@@ -7,9 +7,9 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 {
 	public enum BuildState
 	{
-		Default = 0,
-		Alternate = 1,
-		Extended = 2,
+		NormalMode = 0,
+		Searching = 1,
+		GroupBy = 2,
 	}
 
 	/// <summary>
@@ -56,6 +56,11 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 		public BooleanClauseBuilder(SqlClauseBuilder builder, BooleanSchema schema) : base(builder, schema)
 		{
 			TableAlias = StringTableLoader.GetString(51047);
+		}
+
+		protected override object GetKeyValue(IBooleanValue value)
+		{
+			return value.Value;
 		}
 
 		protected override string BuildComparison(string op, IBooleanValue value, BooleanClause clause)

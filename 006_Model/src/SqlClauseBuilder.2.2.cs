@@ -137,7 +137,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
         public static string CombineClauses(string separator, bool enclose, params string[] values)
         {
             // The values are passed on in the order given.
-            return SqlClauseBuilder.JoinWithSeparator(separator, enclose, values.AsEnumerable());
+            return SqlClauseBuilder.JoinWithSeparator(separator, enclose, System.Linq.Enumerable.AsEnumerable(values));
         }
     }
 }

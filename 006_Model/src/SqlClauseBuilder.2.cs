@@ -120,7 +120,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
         {
             if (key.HasEntityType && key.HasId && key.HasNumber)
             { }
-            else if (ModelHelpers.Keys.FirstOrDefault(n => n.EntityType == key.EntityType && n.Number == key.Number) is MxEntityKey found)
+            else if (ModelHelpers.Keys.OfType<MxEntityKey>().FirstOrDefault(n => n.EntityType == key.EntityType && n.Number == key.Number) is MxEntityKey found)
             {
                 key = found;
             }
@@ -171,7 +171,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 
         if (list.Count > 0)
         {
-            return JoinNonEmpty(StringTableLoader.GetString(34658), list.AsEnumerable());
+            return JoinNonEmpty(StringTableLoader.GetString(34658), System.Linq.Enumerable.AsEnumerable(list));
         }
 
         return null;

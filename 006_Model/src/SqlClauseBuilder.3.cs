@@ -416,7 +416,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 	}
 	public static string JoinWithSeparatorParams(string op, bool @invert, params string[] items)
 	{
-		return JoinWithSeparator(op, @invert, items.AsEnumerable());
+		return JoinWithSeparator(op, @invert, System.Linq.Enumerable.AsEnumerable(items));
 	}
 	public virtual void AppendPhraseClause(StringBuilder buffer, PhraseClause clause)
 	{

@@ -394,7 +394,7 @@ internal class SqlQueryTranslator : SqlClauseBuilder
 		{
 			ClientType = Valraria.Model.ClientType.Unknown,
 			SearchMode = true
-		}.CreateAbEntryQuery(this, c, d,
+		}.CreateEntity(this, c, d,
 			StringTableLoader.GetString(43079),
 			StringTableLoader.GetString(85598),
 			string.Format(StringTableLoader.GetString(70682),

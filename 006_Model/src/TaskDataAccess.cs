@@ -7,6 +7,8 @@ using Valraria.Model.Security;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using MxObject = Valraria.Model.MxObject;
+using MxException = Valraria.Model.MxException;
 
 class TaskQueryHandler : ValrariaDataQueryHandler<ITaskObject>
 {

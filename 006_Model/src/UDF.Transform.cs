@@ -5,6 +5,7 @@ using Valraria.Model;
 using Valraria.Model.Access;
 using Valraria.Model.Security;
 using static Valraria.Model.MetadataSchema;
+using MxException = Valraria.Model.MxException;
 
 /// <summary>
 /// Maps custom field definitions (UdfSetup records) to metadata schema objects and back. The UDF

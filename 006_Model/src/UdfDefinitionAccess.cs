@@ -9,6 +9,7 @@ using Valraria.Model.Query;
 using Valraria.Model.Security;
 using static Valraria.Model.MetadataSchema;
 using AppliesToEnum = Valraria.Model.MetadataSchema.AppliesToEnumSchema.AppliesToEnum;
+using MxException = Valraria.Model.MxException;
 
 #region SchemaSearcher2
 class SchemaSearcher2 : UdfSetupBuilder, ISchemaSearcher

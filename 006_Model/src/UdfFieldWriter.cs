@@ -6,6 +6,7 @@ using Valraria.Data;
 using Valraria.Model;
 using Valraria.Model.Access;
 using ISecDescriptor2Lvl = Valraria.Model.Security.ISecDescriptor2Lvl;
+using MxException = Valraria.Model.MxException;
 
 internal partial class UdfFieldWriter : FieldMapper
 {

@@ -293,10 +293,10 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase {
         // A function field with a base type receives that field's column specs. Without one, the
         // function creates its column from the name and ordinal alone.
         if (baseField != null) {
-            DataColumn column = field.Function.CreateColumn(field.BaseType, BuildColumnSpecs(field.BaseType), name, ordinal);
+            DataColumn column = field.Function.ApplyFunclets(field.BaseType, BuildColumnSpecs(field.BaseType), name, ordinal);
             return column;
         } else {
-            DataColumn column = field.Function.CreateColumn(null, null, name, ordinal);
+            DataColumn column = field.Function.ApplyFunclets(null, null, name, ordinal);
             return column;
         }
     }

@@ -6,6 +6,7 @@ using Valraria.Model.Access.Sql;
 using Valraria.Model.Security;
 using System.Globalization;
 using Valraria.Model.Mandatory;
+using Valraria.Model.Formula;
 using System.Collections.Concurrent;
 using Valraria.Data;
 using Valraria.Authentication;
@@ -183,7 +184,7 @@ namespace Valraria.Model
             if (!groupCache && UidKey.IsGroup(uid))
             {
                 IScope scope = new Scope(new string[] { GenericUserGroup.Code_Key, GenericUserGroup.Code_Name });
-                SecGroupSchema si = new SecGroupSchema(this, new FieldCode(DotNet.Field.FieldName.SecGroup));
+                SecGroupSchema si = new SecGroupSchema(this, new FieldCode(FieldName.SecGroup));
                 using (var sgs = this.CreateAccess<ISecGroupSearcher>(fname: UidKey.Query4GroupsSym))
                     if (sgs.Read(si, scope, null, new ReadOption(0)))
                     {
@@ -201,7 +202,7 @@ namespace Valraria.Model
             else if (!useridCache)
             {
                 IScope scope_ = new Scope(new string[] { User.Code_Key, User.Code_Name });
-                UserSchema sj = new UserSchema(this, new FieldCode(DotNet.Field.FieldName.User));
+                UserSchema sj = new UserSchema(this, new FieldCode(FieldName.User));
                 using (var sgs = this.CreateAccess<IUserSearcher>(fname: UidKey.Query4UsersSym))
                     if (sgs.Read(sj, scope_))
                     {

@@ -4,7 +4,7 @@ using System;
 
 namespace Valraria.Model
 {
-    public class AddressSchema : MxObjectSchema
+    public partial class AddressSchema : MxObjectSchema
     {
         /// 
         /// MX Object and the code for this type

@@ -8,7 +8,7 @@ namespace Valraria.Model
 	/// Schema for appointment records: standard fields plus user-defined fields, with per-field
 	/// security built by CreatePropertySecStatus.
 	/// </summary>
-	public class AppointmentSchema : UdfObjectSchema
+	public partial class AppointmentSchema : UdfObjectSchema
 	{
 		public override string ValrariaType { get { return "Appointment"; } }
 

@@ -4,7 +4,7 @@ namespace Valraria.Model
 {
 	// The meta for the Audit Log object. (The internal values used to track values in the context
 	// of their implemenation under the covers.)
-	public class AuditLogSchema : MxObjectSchema
+	public partial class AuditLogSchema : MxObjectSchema
 	{
 		/// <summary>
 		/// Version 0.4. It is assigned to every instance in the constructor.

@@ -37,7 +37,17 @@ namespace Valraria.Model
         CurrencyExchange = 1024,
 
         Default = 268435456,
-        AddOnDetail = 536870912
+        AddOnDetail = 536870912,
+        // Names the callers use, and the client kinds they add (free bits).
+        Person = Individual,
+        RemoteContact = 8,
+        NewCustomer = 2048,
+        Order = 131072,
+        Plan = 262144,
+        CampaignAssocbl = 524288,
+        UniversalId = 1048576,
+        Note = 2097152,
+        Invalid = -1
     }
 
 }

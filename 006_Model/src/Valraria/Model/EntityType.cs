@@ -73,6 +73,16 @@ namespace Valraria.Model
         CustomizationString = 1021,
         CustomizationLink = 1022,
         SAML2Config = 1023,
-        RecurringPattern = 10001
+        RecurringPattern = 10001,
+        // Names the callers use for the types above, and the kinds they add.
+        None = Unknown,
+        AbEntry = AddressBook,
+        Contact = AddressBook,
+        Case = CustomerService,
+        Group1 = 2001,
+        Group2 = 2002,
+        Self = 2003,
+        Base = 2004,
+        Any = -1
     }
 }

@@ -74,6 +74,11 @@ namespace Valraria.Model
 			psch = null;
 			return false;
 		} // TryGetProperty
+
+		internal override MxFieldSchema EnsureProperty(string fcode)
+		{
+			return null;
+		}
 	} // StringEnum2Schema
 
 	/// <summary>

@@ -12,6 +12,52 @@ namespace Valraria.Model
     /// </summary>
     public class FieldCode
     {
+        // Codes the callers compare field codes with; each names the field it stands for.
+        /// <summary>Code of an object's key property.</summary>
+        public static readonly string PK = MxValue.ID_CODE;
+        public const string ActualPrice = "ActualPrice";
+        public const string AddressKey = "AddressKey";
+        public const string Any_Entity = "Any_Entity";
+        public const string ChangedOn = "ChangedOn";
+        public const string ClassicEntity = "ClassicEntity";
+        public const string Classification_Current = "Classification_Current";
+        public const string Classification_History = "Classification_History";
+        public const string CorporatePreferences = "CorporatePreferences";
+        public const string Cost = "Cost";
+        public const string CreationDate = "CreationDate";
+        public const string EntitySecurity = "EntitySecurity";
+        public const string EntityType = "EntityType";
+        public const string HybridEntity = "HybridEntity";
+        public const string HybridProductPreferences = "HybridProductPreferences";
+        public const string HybridProductSetup = "HybridProductSetup";
+        public const string HybridSecurity = "HybridSecurity";
+        public const string HybridTaxability = "HybridTaxability";
+        public const string IDAlias = "IDAlias";
+        public const string Inactive = "Inactive";
+        public const string KeyDelim = "\t";
+        public const string KnowledgebaseLinks = "KnowledgebaseLinks";
+        public const string LinkSource = "LinkSource";
+        public const string ModernEntity = "ModernEntity";
+        public const string Owner = "Owner";
+        public const string Price = "Price";
+        public const string ProductCode = "ProductCode";
+        public const string ProductDesc = "ProductDesc";
+        public const string RestrictedKey = "RestrictedKey";
+        public const string SECSTR_DEF_ACCESS = "SECSTR_DEF_ACCESS";
+        public const string SECSTR_DEF_READ = "SECSTR_DEF_READ";
+        public const string SECSTR_DEF_WRITE = "SECSTR_DEF_WRITE";
+        public const string SECSTR_WRITE = "SECSTR_WRITE";
+        public const string SecurityCurrent = "SecurityCurrent";
+        public const string TargetLink = "TargetLink";
+        public const string Wildcard = "*";
+        public const string hybridNotes = "hybridNotes";
+        public const string hybridPrice = "hybridPrice";
+        public const string hybridProductCode = "hybridProductCode";
+        public const string hybridProductDesc = "hybridProductDesc";
+        public const string hybridProductVendor = "hybridProductVendor";
+        public const string hybridUOfM = "hybridUOfM";
+        public const string hybridVendor = "hybridVendor";
+
         protected string _id;
 
         private string _fid;

@@ -8,7 +8,7 @@ namespace Valraria.Model
 	/// <summary>
 	/// Folder definitions for objects allows sorting
 	/// </summary>
-	public class FolderSchema : MxObjectSchema
+	public partial class FolderSchema : MxObjectSchema
 	{
 		/// <summary>
 		/// GetObjectType

@@ -10,7 +10,7 @@ namespace Valraria.Model
   /// Schema for a location value made up of latitude, longitude, a summary, a display string and
   /// metadata.
   /// </summary>
-  public class GeoLocationSchema : MxMultiValueSchema
+  public partial class GeoLocationSchema : MxMultiValueSchema
   {
     public const string MxType = "GeoLocationField";
 

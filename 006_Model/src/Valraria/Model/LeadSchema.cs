@@ -9,7 +9,7 @@ using Valraria.Model.Query;
 
 namespace Valraria.Model
 {
-	public class LeadSchema : UdfObjectSchema
+	public partial class LeadSchema : UdfObjectSchema
 	{
 		/// <summary>
 		/// Only major 1 is decided here. A minor newer than Version_1_Latest gives -2, an equal

@@ -7,7 +7,7 @@ using System.Collections.Concurrent;
 using static Valraria.Model.SchemaSchema;
 namespace Valraria.Model
 {
-	public static class ModelHelpers
+	public static partial class ModelHelpers
 	{
 		/// <summary>
 		/// Yields new key instances on every enumeration. The plain MxKey comes last, after every
@@ -145,7 +145,7 @@ namespace Valraria.Model
 		public static int CompareSys(string s1, string s2) => string.Compare(s1, s2, StringComparison.Ordinal);
 
 		public static bool EqualSysCaseless(string s1, string s2) => CompareSysCaseless(s1, s2) == 0;
-		public static bool CaselessSysEqual(string s1, string s2) => CompareSysCaseless(s1, s2) == 0;
+		public static bool CaselessSysEqual(this string s1, string s2) => CompareSysCaseless(s1, s2) == 0;
 		/// <summary>
 		/// True if s1 equals any of the extra values ordinally without regard to case. With no
 		/// extra values it returns false.
@@ -159,12 +159,12 @@ namespace Valraria.Model
 
 		internal static System.Random SharedRandom = new System.Random();
 
-		public static bool EqualCaseless(string s1, string s2) => CompareCaseless(s1, s2) == 0;
+		public static bool EqualCaseless(this string s1, string s2) => CompareCaseless(s1, s2) == 0;
 		public static bool EqualSys(string s1, string s2) => CompareSys(s1, s2) == 0;
 		/// <summary>
 		/// ToLower here uses the current culture, unlike the ordinal comparisons around it.
 		/// </summary>
-		public static string ToSysLower(string s)
+		public static string ToSysLower(this string s)
 		{
 			if (s == null) return null;
 			return s.ToLower();

@@ -98,11 +98,6 @@ namespace Valraria.Model
 						key = new CustomKey(this);
 					}
 					break;
-				case (int)Valraria.Model.ClientType.CustomChild:
-					{
-						key = new CustomChildKey(this);
-					}
-					break;
 			}
 
 			return key;

@@ -819,6 +819,10 @@ namespace Valraria.Model
 	/// </summary>
 	public abstract class MxValue : IValue
 	{
+		/// <summary>Code of the key property of an object (the code its schema registers the key under).</summary>
+		public static readonly string ID_CODE = StringTable.GetString(16533);
+		/// <summary>Code of the property that holds an object's display text.</summary>
+		public const string DISPLAYVALUE_CODE = "DisplayValue";
 
 		protected IMetadataObject _metadata;
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Valraria.Model
 {
-    public abstract class MxObject : MxMultiValue, IObject
+    public abstract partial class MxObject : MxMultiValue, IObject
     {
         public MxObject()
             : base()
@@ -22,7 +22,7 @@ namespace Valraria.Model
             base.CopyTo((IValue)obj);
         }
 
-        public abstract bool Equals(MxObject o);
+        public virtual bool Equals(MxObject o) { return base.Equals(o); }
 
         public override bool Equals(object o)
         {

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace Valraria.Model
 {
-    public abstract class MxObjectSchema : MxMultiValueSchema
+    public abstract partial class MxObjectSchema : MxMultiValueSchema
     {
         /// <summary>
         /// Every object schema is created with the "Key" type.

@@ -10,7 +10,7 @@ namespace Valraria.Model
     /// Identifies a user or group by its bare uid, and keeps the encoded stored key in Value
     /// alongside it.
     /// </summary>
-    public class UidKey : MxKey
+    public partial class UidKey : MxKey
     {
         internal const string UserLabel = "User";
         internal const string GroupLabel = "Group";

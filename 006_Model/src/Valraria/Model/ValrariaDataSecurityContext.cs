@@ -177,7 +177,7 @@ namespace Valraria.Model
         /// Created on first use and kept afterwards, so it reads rights from the user loaded at
         /// that moment.
         /// </summary>
-        public IRole Role
+        public Security.IRole Role
         {
             get 
             {
@@ -405,7 +405,7 @@ namespace Valraria.Model
         /// Maps each role flag straight to the loaded user's rights, read on every call and not
         /// copied.
         /// </summary>
-        private class RoleRights : IRole
+        private class RoleRights : Security.IRole
         {
             protected User user;
             public RoleRights (User loginUser)

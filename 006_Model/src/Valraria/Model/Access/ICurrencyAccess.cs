@@ -3,7 +3,7 @@ namespace Valraria.Model.Access
     /// <summary>
     /// Provides access to the currency settings.
     /// </summary>
-    public interface ICurrencyAccess : IAccess
+    public interface ICurrencyAccess : IAccess, System.IDisposable
     {
         /// <summary>
         /// Sets the security context for currency reads.

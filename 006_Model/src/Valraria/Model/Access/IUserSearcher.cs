@@ -14,7 +14,7 @@ namespace Valraria.Model.Access
 		/// <summary>
 		/// A maxRecords of 0 is the default, used when no limit is given.
 		/// </summary>
-		bool Read(UserSchema schema, IScope scope, Clause q, int maxRecords = 0);
+		bool Read(UserSchema schema, IScope scope, Clause q = null, int maxRecords = 0);
 		bool Read(UserSchema schema, IScope scope, Clause q, ReadOption options);
 	}
 }

@@ -18,7 +18,7 @@ namespace Valraria.Model.Query
 		/// Returns the typed schema as its general field schema so shared query code can read the
 		/// field.
 		/// </summary>
-		public override Metadata.MxFieldSchema GetSchema()
+		public override MxFieldSchema GetSchema()
 		{ return Schema; }
 
 		/// <summary>

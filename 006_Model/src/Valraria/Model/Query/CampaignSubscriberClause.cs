@@ -17,7 +17,7 @@ namespace Valraria.Model.Query
 		/// <summary>
 		/// Exposes the typed schema to shared query code as a general field schema.
 		/// </summary>
-		public override Metadata.MxFieldSchema GetSchema()
+		public override MxFieldSchema GetSchema()
 		{ return Schema; }
 
 		/// <summary>

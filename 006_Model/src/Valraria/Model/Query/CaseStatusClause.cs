@@ -17,7 +17,7 @@ namespace Valraria.Model.Query
 		/// </summary>
 		public CaseStatusSchema Schema { get; protected set; }
 
-		public override Metadata.MxFieldSchema GetSchema()
+		public override MxFieldSchema GetSchema()
 		{ return Schema; }
 
 		/// <summary>

@@ -36,6 +36,22 @@ namespace Valraria.Model.Query
         /// </summary>
         public static readonly string[] FieldlessOperators = { "is null", "is not null", "not exists", "exists" };
         public static readonly string[] LogicalOperators = { "and", "or", "and not", "or not" };
+
+        // The field operators by name.
+        public const string EQUAL = "=";
+        public const string Equal = EQUAL;
+        public const string NotEqual = "<>";
+        public const string LESS_OR_EQUAL = "<=";
+        public const string GREATER_OR_EQUAL = ">=";
+        public const string IN = "in";
+        /// <summary>Matches the records outside the uid scope of the clause.</summary>
+        public const string UID_SCOPE_NOT_HIT = "not in";
+
+        public static class Comparison
+        {
+            public const string Equal = EQUAL;
+            public const string NotEqual = Clause.NotEqual;
+        }
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ namespace Valraria.Model.Query
 		/// <summary>
 		/// Returns the typed schema for code that only knows the general field schema.
 		/// </summary>
-		public override Metadata.MxFieldSchema GetSchema()
+		public override MxFieldSchema GetSchema()
 		{ return Schema; }
 
 		/// <summary>

@@ -17,7 +17,7 @@ namespace Valraria.Model.Query
 		/// <summary>
 		/// Gives shared query code the typed schema as the general field schema.
 		/// </summary>
-		public override Metadata.MxFieldSchema GetSchema()
+		public override MxFieldSchema GetSchema()
 		{ return Schema; }
 
 		/// <summary>

@@ -20,7 +20,7 @@ namespace Valraria.Model.Query
 		/// <summary>
 		/// Returns the Long schema as the general field schema.
 		/// </summary>
-		public override Metadata.MxFieldSchema GetSchema()
+		public override MxFieldSchema GetSchema()
 		{ return Schema; }
 
 		/// <summary>
