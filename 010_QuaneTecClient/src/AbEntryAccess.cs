@@ -78,7 +78,7 @@ namespace QuaneTec.Client
         /// </returns>
         public AbEntry Read(Scope scope, AbEntryKey key, Action<AbEntryReadOperation> fn = null)
         {
-            // Builds a generic key clause for equality on "Key". Import and template reads use the
+            // Builds a generic key clause for equality on "Key". Template reads use the
             // Int32 variant instead.
             var x = new AbEntryReadOperation(this.Transformer, this.Schema, scope, new MxEntityKeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }

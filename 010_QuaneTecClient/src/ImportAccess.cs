@@ -69,8 +69,8 @@ namespace QuaneTec.Client
         /// </returns>
         public Import Read(Scope scope, ImportKey key, Action<ImportReadOperation> fn = null)
         {
-            // Import keys use the Int32 key clause on "Key". Only the first returned record is
-            // kept.
+            // Import keys are entity keys, matched by an entity key clause on "Key". Only the first
+            // returned record is kept.
             var x = new ImportReadOperation(this.Transformer, this.Schema, scope, new MxEntityKeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }
             QuaneTecClient.Result res = this.client.Execute(this.client.Read, x);

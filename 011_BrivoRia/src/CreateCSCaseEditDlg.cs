@@ -41,13 +41,7 @@ namespace BrivoRia
             panel.Controls.Add(textBoxDescription);
             panel.Controls.Add(PickButton(true));
             panel.Controls.Add(PickButton(false));
-            Button ok = new Button { Text = UtilitiesResString.ResString("GEN_BUTTON_OK"), DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = UtilitiesResString.ResString("AB_DLG_BUTTON_CANCEL"), DialogResult = DialogResult.Cancel };
-            panel.Controls.Add(ok);
-            panel.Controls.Add(cancel);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.Add(panel);
+            DialogButtons.AddOkCancel(this, panel);
         }
 
         private Button PickButton(bool products)

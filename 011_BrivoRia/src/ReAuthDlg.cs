@@ -26,13 +26,7 @@ namespace BrivoRia
             panel.Controls.Add(textBoxURL);
             panel.Controls.Add(radioWinAuth);
             panel.Controls.Add(radioOAuth);
-            Button ok = new Button { Text = UtilitiesResString.ResString("GEN_BUTTON_OK"), DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = UtilitiesResString.ResString("AB_DLG_BUTTON_CANCEL"), DialogResult = DialogResult.Cancel };
-            panel.Controls.Add(ok);
-            panel.Controls.Add(cancel);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.Add(panel);
+            DialogButtons.AddOkCancel(this, panel);
             FormClosing += delegate
             {
                 m_sBaseURL = textBoxURL.Text.Trim();

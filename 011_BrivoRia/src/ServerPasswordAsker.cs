@@ -34,13 +34,7 @@ namespace BrivoRia
                 panel.Controls.Add(new Label { Text = UtilitiesResString.ResString("SERVER_PASSWORD_DLG_DOMAIN"), AutoSize = true });
                 panel.Controls.Add(textBoxDomain);
             }
-            Button ok = new Button { Text = UtilitiesResString.ResString("GEN_BUTTON_OK"), DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = UtilitiesResString.ResString("AB_DLG_BUTTON_CANCEL"), DialogResult = DialogResult.Cancel };
-            panel.Controls.Add(ok);
-            panel.Controls.Add(cancel);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.Add(panel);
+            DialogButtons.AddOkCancel(this, panel);
             FormClosing += delegate
             {
                 m_sUserId = textBoxUserId.Text;

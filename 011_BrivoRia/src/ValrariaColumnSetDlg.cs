@@ -28,13 +28,7 @@ namespace BrivoRia
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
             panel.Controls.Add(listBoxSetups);
-            Button ok = new Button { Text = UtilitiesResString.ResString("GEN_BUTTON_OK"), DialogResult = DialogResult.OK };
-            Button cancel = new Button { Text = UtilitiesResString.ResString("AB_DLG_BUTTON_CANCEL"), DialogResult = DialogResult.Cancel };
-            panel.Controls.Add(ok);
-            panel.Controls.Add(cancel);
-            AcceptButton = ok;
-            CancelButton = cancel;
-            Controls.Add(panel);
+            DialogButtons.AddOkCancel(this, panel);
 
             Dictionary<string, string> setups = new Dictionary<string, string>();
             new TalkToServer().GetColumnSetupList("SetupList", entityType.ToString(), ref setups, columnSetupId);

@@ -8,14 +8,14 @@ using ExcelDataReader;
 
 namespace GemBox.Spreadsheet
 {
-    /// <summary>Holds the licence key the caller sets; the key is the caller's setting, none is made here.</summary>
+    /// <summary>
+    /// The caller's licence key: this stand-in can verify no key, so it accepts none and keeps none; it runs
+    /// unlicensed, as the Aspose.Words stand-in does.
+    /// </summary>
     public static class SpreadsheetInfo
     {
-        public static string LicenseKey { get; private set; }
-
         public static void SetLicense(string licenseKey)
         {
-            LicenseKey = licenseKey;
         }
     }
 

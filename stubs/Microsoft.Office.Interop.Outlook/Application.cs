@@ -10,7 +10,6 @@ namespace Microsoft.Office.Interop.Outlook
 {
     public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
     public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
-    public delegate void ExplorerEvents_10_InlineResponseEventHandler(object Item);
     public delegate void InspectorEvents_10_CloseEventHandler();
     public delegate void InspectorsEvents_NewInspectorEventHandler(Inspector Inspector);
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
@@ -107,7 +106,6 @@ namespace Microsoft.Office.Interop.Outlook
     public interface ExplorerEvents_10_Event
     {
         event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
-        event ExplorerEvents_10_InlineResponseEventHandler InlineResponse;
     }
 
     public class Explorer : _Explorer, ExplorerEvents_10_Event
@@ -124,11 +122,10 @@ namespace Microsoft.Office.Interop.Outlook
         public Selection Selection { get { return m_Selection; } }
         public CommandBars CommandBars { get { return m_CommandBars; } }
 
-        /// <summary>The reply being written in the reading pane, or null.</summary>
-        public object ActiveInlineResponse { get; private set; }
+        /// <summary>The reply being written in the reading pane: none, as no inline reply is started here.</summary>
+        public object ActiveInlineResponse { get; }
 
         public event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
-        public event ExplorerEvents_10_InlineResponseEventHandler InlineResponse;
 
         /// <summary>The user selects items in the current folder.</summary>
         public void Select(params object[] items)
@@ -136,14 +133,6 @@ namespace Microsoft.Office.Interop.Outlook
             m_Selection = new Selection(items);
             if (SelectionChange != null)
                 SelectionChange();
-        }
-
-        /// <summary>The user starts an inline reply in the reading pane.</summary>
-        public void StartInlineResponse(MailItem item)
-        {
-            ActiveInlineResponse = item;
-            if (InlineResponse != null)
-                InlineResponse(item);
         }
     }
 

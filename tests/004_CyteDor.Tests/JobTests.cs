@@ -39,17 +39,6 @@ namespace CyteDor.Tests
         }
 
         [Fact]
-        public void LoadFields_ListsTheClientFieldsByDisplayName()
-        {
-            Crm.UseClient(TalkToBrowser.CLIENT.WIN);
-            Assert.True(DataManager.Instance.ClientIsRunning(false));
-
-            Assert.True(DataManager.Instance.LoadAllFields());
-            Assert.Contains("City", DataManager.Instance.m_arClientFieldsDisp.Cast<string>());
-            Assert.Equal("C.City", DataManager.Instance.DisplayNameToFieldName(mxTable.tblClients, "City"));
-        }
-
-        [Fact]
         public void InsertField_TypesTheValueOrLinksTheField()
         {
             Crm.UseClient(TalkToBrowser.CLIENT.WIN);
@@ -67,6 +56,8 @@ namespace CyteDor.Tests
             // A field button links as the last insert did.
             Crm.Ribbon.Click("C.LastName");
 
+            Assert.Contains("City", DataManager.Instance.m_arClientFieldsDisp.Cast<string>());
+            Assert.Equal("C.City", DataManager.Instance.DisplayNameToFieldName(mxTable.tblClients, "City"));
             Assert.StartsWith("Dear AdaCityLast Name", doc.Text);
             Assert.Equal("City", ((Microsoft.Office.Core.DocumentProperties)doc.CustomDocumentProperties)["C.City"].Value);
             Assert.Equal(2, doc.Fields.Count);

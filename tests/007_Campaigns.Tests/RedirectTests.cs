@@ -193,18 +193,14 @@ namespace Campaigns.Tests
         }
 
         [Fact]
-        public void WithoutASessionTheServerRefusesAndThePageRecordsNothing()
+        public void WithoutASessionOrALicensedAccessKeyTheServerRefusesAndThePageRecordsNothing()
         {
             Page page = new Page("Request=open&AB=DemoAB&ProgId=1&ActId=2&CliId=NOSESSION&ContNum=0", signedIn: false);
 
             Assert.Null(page.RedirectedTo);
             Assert.Null(Column("CampaignAccStatus", "OpenedEmail", r => "NOSESSION".Equals(r["ClientID"])));
-        }
 
-        [Fact]
-        public void WithoutALicensedAccessKeyTheServerRefusesAndThePageRecordsNothing()
-        {
-            Page page = new Page("Request=open&AB=DemoAB&ProgId=1&ActId=2&CliId=NOLICENCE&ContNum=0", licensed: false);
+            page = new Page("Request=open&AB=DemoAB&ProgId=1&ActId=2&CliId=NOLICENCE&ContNum=0", licensed: false);
 
             Assert.Null(page.RedirectedTo);
             Assert.Null(Column("CampaignAccStatus", "OpenedEmail", r => "NOLICENCE".Equals(r["ClientID"])));

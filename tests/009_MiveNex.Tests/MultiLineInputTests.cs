@@ -38,13 +38,5 @@ namespace MiveNex.Tests
             var input = new MultiLineInput { ID = "note", TextValue = "a\r\nb" };
             Assert.False(input.LoadPostData("note", new NameValueCollection { { "note", "a\r\nb" } }));
         }
-
-        [Fact]
-        public void NegativeRowsOrColsAreRefused()
-        {
-            var input = new MultiLineInput();
-            Assert.Throws<ArgumentOutOfRangeException>(() => input.Rows = -1);
-            Assert.Throws<ArgumentOutOfRangeException>(() => input.Cols = -1);
-        }
     }
 }

@@ -39,10 +39,9 @@ namespace Valraria.Authentication.Command.Tests
             return trace.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
         }
 
+        // Four arguments (A) and six (C) are the runs of the tests below.
         [Theory]
-        [InlineData(4, "Valraria.Authentication.Command (A), (localdb)\\none AB1 MANAGER")]
         [InlineData(5, "Valraria.Authentication.Command (B), (localdb)\\none AB1 MANAGER (prepare)")]
-        [InlineData(6, "Valraria.Authentication.Command (C), (localdb)\\none AB1 MANAGER JOE")]
         [InlineData(3, "Valraria.Authentication.Command (?) PASS (not clear flight plan)")]
         public void TheNumberOfArgumentsPicksTheMode(int count, string first)
         {
@@ -56,6 +55,7 @@ namespace Valraria.Authentication.Command.Tests
         {
             string[] lines = Run(Server, "AB1", "MANAGER", "secret");
 
+            Assert.Equal("Valraria.Authentication.Command (A), (localdb)\\none AB1 MANAGER", lines[0]);
             Assert.Equal("Valraria.Authentication.Command, get system user...", lines[lines.Length - 1]);
         }
 
@@ -77,6 +77,7 @@ namespace Valraria.Authentication.Command.Tests
         {
             string[] lines = Run(Server, "AB1", "MANAGER", "secret", "JOE", "joe-pw");
 
+            Assert.Equal("Valraria.Authentication.Command (C), (localdb)\\none AB1 MANAGER JOE", lines[0]);
             Assert.Contains("Valraria.Authentication.Command, try connect to sql as MANAGER...", lines);
             Assert.Contains("Valraria.Authentication.Command, ERROR", lines);
             Assert.DoesNotContain("Valraria.Authentication.Command, password updated", lines);

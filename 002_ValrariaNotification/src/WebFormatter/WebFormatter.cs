@@ -140,7 +140,7 @@ namespace Valraria.Notification.WebFormatter
                 }
             }
 
-            env = new MxEnvironment(Compatibility.Latest);
+            env = new MxEnvironment(Compatibility.ValrariaCrmLive);
             client = new QuaneTecClient(env, binding, endpoint, null, null);
 
             if (useCredential)

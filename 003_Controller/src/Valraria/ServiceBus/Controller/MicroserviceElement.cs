@@ -12,21 +12,18 @@ namespace Valraria.ServiceBus.Controller
         public string Name
         {
             get { return (string)this["name"]; }
-            set { this["name"] = value; }
         }
 
         [ConfigurationProperty("path", IsRequired = true)]
         public string Path
         {
             get { return (string)this["path"]; }
-            set { this["path"] = value; }
         }
 
         [ConfigurationProperty("class", IsRequired = true)]
         public string Class
         {
             get { return (string)this["class"]; }
-            set { this["class"] = value; }
         }
     }
 }
