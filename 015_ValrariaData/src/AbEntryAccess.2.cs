@@ -108,8 +108,8 @@ namespace Valraria.Data
 				}
 			}
 			queryString.Append(MxSearchString.RP);
-			// bOverride is cleared before ReadList; the flag is consumed by the base access class.
-			bOverride = false;
+			// IgnoreDeletes is cleared before ReadList; the flag is consumed by the base access class.
+			IgnoreDeletes = false;
 			string queryString1 = queryString.ToString();
 			return ReadList(queryString1, 0);
 		}
@@ -118,7 +118,7 @@ namespace Valraria.Data
 		{
 			string queryString = ComposeSearchStringForContactList(sParentKey);
 			string queryString1 = queryString;
-			bOverride = false;
+			IgnoreDeletes = false;
 			return ReadList(queryString1, 0);
 		}
 
@@ -740,14 +740,14 @@ namespace Valraria.Data
 				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			}
 			// The override is turned off only for this query and turned back on afterwards.
-			m_cfgSettingAccess.bOverride = false;
+			m_cfgSettingAccess.IgnoreDeletes = false;
 			string query = MxSearchString.MakeAND(
 				MxSearchString.MakeEQ("Config_Key", entryPromptType),
 				MxSearchString.MakeEQ("Data_Type", MxMa.MX_CONFIG_DATATYPE_INT),
 				MxSearchString.MakeEQ("Sort_Order", userId)
 				);
 			configSettingList = m_cfgSettingAccess.ReadList(query, 0);
-			m_cfgSettingAccess.bOverride = true;
+			m_cfgSettingAccess.IgnoreDeletes = true;
 			var enumerator = configSettingList.GetEnumerator();
 			// Only the first matching setting is used. A missing setting or a value of 0 gives an
 			// empty string; otherwise the value is wrapped as a relation key.

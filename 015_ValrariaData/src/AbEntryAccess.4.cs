@@ -1117,13 +1117,13 @@ namespace Valraria.Data {
             ConfigSettingList pReturnedConfigSettings = new ConfigSettingList();
             ConfigSetting pConfigSettingOption = new ConfigSetting();
             try {
-                this.m_cfgSettingAccess.bProtectedCall = false;
+                this.m_cfgSettingAccess.IgnoreDeletes = false;
                 pReturnedConfigSettings = this.m_cfgSettingAccess.ReadList(
                     MxSearchString.MakeAND(
                         MxSearchString.MakeEQ(MxForConfigSetting.s_ApplicationCode, ""),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_TaskCode, sUserName),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_KeyCode, MxForDefaultStartupView.s_CONTENT)));
-                this.m_cfgSettingAccess.bProtectedCall = true;
+                this.m_cfgSettingAccess.IgnoreDeletes = true;
                 pConfigSettingOption = pReturnedConfigSettings[0];
             }
             catch (Exception) {
@@ -1151,13 +1151,13 @@ namespace Valraria.Data {
             ConfigSettingList pReturnedConfigSettings = new ConfigSettingList();
             ConfigSetting pConfigSettingOption = new ConfigSetting();
             try {
-                this.m_cfgSettingAccess.bProtectedCall = false;
+                this.m_cfgSettingAccess.IgnoreDeletes = false;
                 pReturnedConfigSettings = this.m_cfgSettingAccess.ReadList(
                     MxSearchString.MakeAND(
                         MxSearchString.MakeEQ(MxForConfigSetting.s_ApplicationCode, ""),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_TaskCode, sUserName),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_KeyCode, MxForDefaultStartupView.s_CONTENT)));
-                this.m_cfgSettingAccess.bProtectedCall = true;
+                this.m_cfgSettingAccess.IgnoreDeletes = true;
                 pConfigSettingOption = pReturnedConfigSettings[0];
             }
             catch (Exception) {
@@ -1192,13 +1192,13 @@ namespace Valraria.Data {
             ConfigSettingList pReturnedConfigSettings = new ConfigSettingList();
             ConfigSetting pConfigSettingOption = new ConfigSetting();
             try {
-                this.m_cfgSettingAccess.bProtectedCall = false;
+                this.m_cfgSettingAccess.IgnoreDeletes = false;
                 pReturnedConfigSettings = this.m_cfgSettingAccess.ReadList(
                     MxSearchString.MakeAND(
                         MxSearchString.MakeEQ(MxForConfigSetting.s_ApplicationCode, ""),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_TaskCode, sUserName),
                         MxSearchString.MakeEQ(MxForConfigSetting.s_KeyCode, MxForDefaultStartupView.s_REQUESTTYPE)));
-                this.m_cfgSettingAccess.bProtectedCall = true;
+                this.m_cfgSettingAccess.IgnoreDeletes = true;
                 pConfigSettingOption = pReturnedConfigSettings[0];
             }
             catch (Exception) {

@@ -1470,11 +1470,11 @@ namespace Valraria.Data {
         {
             if (0 == this.DateTime.Value.Length)
             {
-                this.DateTime.hj();
+                this.DateTime.checkMandatory();
             }
             if (0 == this.Text.m_sValue.Length)
             {
-                this.Text.hj();
+                this.Text.checkMandatory();
             }
             bDiff = false;
             if (FieldPublicEqual(pATable.Plan_Id, this.PlanId.m_sValue, ref bDiff))
@@ -1572,11 +1572,11 @@ namespace Valraria.Data {
         {
             if (0 == this.DateTime.Value.Length)
             {
-                this.DateTime.hj();
+                this.DateTime.checkMandatory();
             }
             if (0 == this.Text.m_sValue.Length)
             {
-                this.Text.hj();
+                this.Text.checkMandatory();
             }
             bDiff = false;
             if (!bForceUpdate && (0 == this.RecordId.m_iValue))
@@ -2078,7 +2078,7 @@ namespace Valraria.Data {
                     if (localName == "INVALID")
                     {
                         ResourceManager manager = new ResourceManager("Valraria.ResourceLib.Valraria", base.GetType().Assembly);
-                        localName = jh(manager, "UNASSIGNED");
+                        localName = GetStringValue(manager, "UNASSIGNED");
                     }
                     member.ComposeKey("USER", pATable.Owner_Id);
                     member.InternalDisplayName = localName;
@@ -2446,11 +2446,11 @@ namespace Valraria.Data {
         {
             if (0 == this.DateTime.Value.Length)
             {
-                this.DateTime.hj();
+                this.DateTime.checkMandatory();
             }
             if (0 == this.Text.m_sValue.Length)
             {
-                this.Text.hj();
+                this.Text.checkMandatory();
             }
             bool bDiff = false;
             string appDate = this.DateTime.Value;

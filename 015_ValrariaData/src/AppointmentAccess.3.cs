@@ -318,13 +318,13 @@ namespace Valraria.Data
 				switch (freq.m_iValue)
 				{
 					case 0:
-						pMessage.Append(pAppThis.jh(pResource, "opt_nonrecurring"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_nonrecurring"));
 						break;
 					case 1:
 					{
 						string sOccur = GetFrequencyTypeString(freq, pAppThis.RecurringOccurrences.m_iValue);
 						string sDay = GetDayOfWeekTypeString(pAppThis.RecurringFrequency, pAppThis.RecurringDayOfWeek.m_iValue);
-						pMessage.Append(pAppThis.jh(pResource, "opt_on_day_of_week"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_on_day_of_week"));
 						pMessage.Append(" ");
 						if (null != sOccur && "" != sOccur)
 						{
@@ -340,7 +340,7 @@ namespace Valraria.Data
 						// The names here are swapped against case 1, but the output order is the
 						// same: the occurrence text, then the day text.
 						string sOccur = GetDayOfWeekTypeString(pAppThis.RecurringFrequency, pAppThis.RecurringDayOfWeek.m_iValue);
-						pMessage.Append(pAppThis.jh(pResource, "opt_every"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_every"));
 						pMessage.Append(" ");
 						if (null != sDay && "" != sDay)
 						{
@@ -349,14 +349,14 @@ namespace Valraria.Data
 						}
 						pMessage.Append(sOccur);
 						pMessage.Append(" ");
-						pMessage.Append(pAppThis.jh(pResource, "opt_weeks"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_weeks"));
 						break;
 					}
 					case 3:
 					{
 						string sDay = GetFrequencyTypeString(freq, pAppThis.RecurringOccurrences.m_iValue);
 						string sOccur = GetDayOfWeekTypeString(pAppThis.RecurringFrequency, pAppThis.RecurringDayOfWeek.m_iValue);
-						pMessage.Append(pAppThis.jh(pResource, "opt_every"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_every"));
 						pMessage.Append(" ");
 						if (null != sDay && "" != sDay)
 						{
@@ -365,19 +365,19 @@ namespace Valraria.Data
 						}
 						pMessage.Append(sOccur);
 						pMessage.Append(" ");
-						pMessage.Append(pAppThis.jh(pResource, "opt_days"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_days"));
 						break;
 					}
 					case 4:
-						pMessage.Append(pAppThis.jh(pResource, "opt_weekdays"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "opt_weekdays"));
 						break;
 				}
 				pMessage.Append(".");
-				pMessage.Append(pAppThis.jh(pResource, "rpt_from"));
+				pMessage.Append(pAppThis.GetStringValue(pResource, "rpt_from"));
 				pMessage.Append(" ");
 				pMessage.Append(pAppThis.RecurringStartDate.ToFriendlyString(m_pCulture));
 				pMessage.Append(" ");
-				pMessage.Append(pAppThis.jh(pResource, "varto"));
+				pMessage.Append(pAppThis.GetStringValue(pResource, "varto"));
 				pMessage.Append(" ");
 				pMessage.Append(pAppThis.RecurringEndDate.ToFriendlyString(m_pCulture));
 				pMessage.Append(".");
@@ -387,7 +387,7 @@ namespace Valraria.Data
 				{
 					if (false == bIsAllDay)
 					{
-						pMessage.Append(pAppThis.jh(pResource, "StartTime:"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "StartTime:"));
 						pMessage.Append(" ");
 						pMessage.Append(pDateOrigStart.ToShortTimeString());
 
@@ -396,7 +396,7 @@ namespace Valraria.Data
 						{
 							// Make it bold..
 							pMessage.Append("<b>");
-							pMessage.Append(pAppThis.jh(pResource, "_NewText"));
+							pMessage.Append(pAppThis.GetStringValue(pResource, "_NewText"));
 							pMessage.Append(" ");
 							pMessage.Append(pDateStart.ToShortTimeString());
 							pMessage.Append("</b>");
@@ -413,7 +413,7 @@ namespace Valraria.Data
 				{
 					if (false == bIsAllDay)
 					{
-						pMessage.Append(pAppThis.jh(pResource, "EndTime:"));
+						pMessage.Append(pAppThis.GetStringValue(pResource, "EndTime:"));
 						pMessage.Append(" ");
 						pMessage.Append(pDateOrigEnd.ToShortTimeString());
 
@@ -422,7 +422,7 @@ namespace Valraria.Data
 						{
 							// Make it bold..
 							pMessage.Append("<b>");
-							pMessage.Append(pAppThis.jh(pResource, "_NewText"));
+							pMessage.Append(pAppThis.GetStringValue(pResource, "_NewText"));
 							pMessage.Append(" ");
 							pMessage.Append(pDateEnd.ToShortTimeString());
 							pMessage.Append("</b>");
@@ -434,7 +434,7 @@ namespace Valraria.Data
 					}
 					else
 					{
-						pMessage.Append("<span style=\"color:#3366CC\">" + pAppThis.jh(pResource, "AllDayText:") + "</span> ");
+						pMessage.Append("<span style=\"color:#3366CC\">" + pAppThis.GetStringValue(pResource, "AllDayText:") + "</span> ");
 					}
 					pMessage.Append(".");
 				}
@@ -485,7 +485,7 @@ namespace Valraria.Data
 			// Format start time
 			try
 			{
-				pMessage.Append(pAppThis.jh(pResource, "StartTime:"));
+				pMessage.Append(pAppThis.GetStringValue(pResource, "StartTime:"));
 				pMessage.Append(" ");
 				pMessage.Append(sOrigStext);
 				if (pDateStart != DateTime.MaxValue
@@ -493,7 +493,7 @@ namespace Valraria.Data
 				{
 					// Make it bold..
 					pMessage.Append("<b>");
-					pMessage.Append(pAppThis.jh(pResource, "_NewText"));
+					pMessage.Append(pAppThis.GetStringValue(pResource, "_NewText"));
 					pMessage.Append(" ");
 					pMessage.Append(sStext);
 					pMessage.Append("</b>");
@@ -507,7 +507,7 @@ namespace Valraria.Data
 			// Format end time
 			try
 			{
-				pMessage.Append(pAppThis.jh(pResource, "EndTime:"));
+				pMessage.Append(pAppThis.GetStringValue(pResource, "EndTime:"));
 				pMessage.Append(" ");
 				pMessage.Append(sOrigEtext);
 				if (pDateEnd != DateTime.MaxValue
@@ -515,7 +515,7 @@ namespace Valraria.Data
 				{
 					// Make it bold..
 					pMessage.Append("<b>");
-					pMessage.Append(pAppThis.jh(pResource, "_NewText"));
+					pMessage.Append(pAppThis.GetStringValue(pResource, "_NewText"));
 					pMessage.Append(" ");
 					pMessage.Append(sEtext);
 					pMessage.Append("</b>");
@@ -524,7 +524,7 @@ namespace Valraria.Data
 
 				if (bIsAllDay)
 				{
-					pMessage.Append("<span style=\"color:#3366CC\">" + pAppThis.jh(pResource, "AllDayText:") + "</span> ");
+					pMessage.Append("<span style=\"color:#3366CC\">" + pAppThis.GetStringValue(pResource, "AllDayText:") + "</span> ");
 				}
 				else
 				{
@@ -611,7 +611,7 @@ namespace Valraria.Data
 			{
 				if (bForceChange)
 				{
-					pText.Append(pApp.jh(pResource, "New_Message:"));
+					pText.Append(pApp.GetStringValue(pResource, "New_Message:"));
 					pText.Append(" ");
 				}
 				pText.Append(WebUtility.HtmlEncode(pApp.Text.m_sValue));
@@ -628,7 +628,7 @@ namespace Valraria.Data
 			string sTemp = pApp.Priority.m_sValue;
 			if (0 < sTemp.Length)
 			{
-				pText.Append(pApp.jh(pResource, "PriorityText:"));
+				pText.Append(pApp.GetStringValue(pResource, "PriorityText:"));
 				pText.Append(" ");
 				pText.Append(WebUtility.HtmlEncode(pApp.Priority.m_sValue));
 				pText.Append("<br />");
@@ -647,9 +647,9 @@ namespace Valraria.Data
 			StringBuilder pText = new StringBuilder();
 			if (0 < pItems.Count)
 			{
-				pText.Append(pApp.jh(pResource, "ResourcesText:"));
+				pText.Append(pApp.GetStringValue(pResource, "ResourcesText:"));
 				pText.Append("<br />");
-				pText.Append(pApp.jh(pResource, "_Removed:"));
+				pText.Append(pApp.GetStringValue(pResource, "_Removed:"));
 				pText.Append("<br />");
 				foreach (object o in pItems)
 				{
@@ -679,7 +679,7 @@ namespace Valraria.Data
 
 			// This is to format the display text
 			StringBuilder pText = new StringBuilder();
-			pText.Append(pApp.jh(pResource, "UsersText:"));
+			pText.Append(pApp.GetStringValue(pResource, "UsersText:"));
 			pText.Append("<br />");
 			AppMemberList pInvitees = pApp.m_pUsers;
 			UserAccess pAccess = new UserAccess(m_pMaHost, m_sLoginString);
@@ -965,7 +965,7 @@ namespace Valraria.Data
 				if (0 < pInvitees1.Count)
 				{
 					pText.Append("<br />");
-					pText.Append(pApp.jh(pResource, "_Added:"));
+					pText.Append(pApp.GetStringValue(pResource, "_Added:"));
 					pText.Append("<br />");
 					foreach (object o in pInvitees1)
 					{
@@ -976,7 +976,7 @@ namespace Valraria.Data
 				if (0 < pInvitees2.Count)
 				{
 					pText.Append("<br />");
-					pText.Append(pApp.jh(pResource, "_Removed:"));
+					pText.Append(pApp.GetStringValue(pResource, "_Removed:"));
 					pText.Append("<br />");
 					foreach (object o in pInvitees2)
 					{

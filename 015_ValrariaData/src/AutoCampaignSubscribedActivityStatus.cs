@@ -439,9 +439,9 @@ namespace Valraria.Data
             }
             set
             {
-                // The setter goes through hp instead of writing m_iValue directly the way the
+                // The setter goes through SetCheckedValue instead of writing m_iValue directly the way the
                 // getter reads it.
-                activitySubscriberStatus.hp((int)value);
+                activitySubscriberStatus.SetCheckedValue((int)value);
             }
 		}
 
@@ -456,7 +456,7 @@ namespace Valraria.Data
             }
             set
             {
-                activityType.hp((int)value);
+                activityType.SetCheckedValue((int)value);
             }
 		}
 

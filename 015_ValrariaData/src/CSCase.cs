@@ -2322,7 +2322,7 @@ namespace Valraria.Data
                 if (ClientId.m_bModifiable)
                 {
                     ClientId.Value = parentKey.Value1;
-                    ClientNumber.SetValue(Convert.ToInt32(parentKey.Value2));
+                    ClientNumber.SetCheckedValue(Convert.ToInt32(parentKey.Value2));
                 }
             }
         }

@@ -254,7 +254,7 @@ namespace Valraria.Data
 			string name = Name.m_sValue;
 			if (0 == name.Length)
 			{
-				Name.hj();
+				Name.checkMandatory();
 			}
 			changed = false;
 			if (!isNew)

@@ -42,9 +42,9 @@ namespace Valraria.Data
 				ruleSeqId.m_iValue = Rule.RuleSeqId;
 				iObjectType = Rule.ObjectType.m_iValue;
 				strSearchString = searchString;
-				TextColor.SetValue (textColor);
-				BackColor.SetValue (backColor);
-				Priority.SetValue (priority);
+				TextColor.SetCheckedValue(textColor);
+				BackColor.SetCheckedValue(backColor);
+				Priority.SetCheckedValue(priority);
 				objectCreated = true;
 			}
 			finally
@@ -71,8 +71,8 @@ namespace Valraria.Data
 				ruleSeqId.m_iValue = Rule.RuleSeqId;
 				iObjectType = Rule.ObjectType.m_iValue;
 				strSearchString = searchString;
-				TextColor.SetValue (textColor);
-				BackColor.SetValue (backColor);
+				TextColor.SetCheckedValue(textColor);
+				BackColor.SetCheckedValue(backColor);
 				objectCreated = true;
 			}
 			finally

@@ -28,6 +28,10 @@ namespace Valraria.Data
       private Hashtable m_pPartnerTerritoryHasTerritoryHash;
 
       private string m_sColumnType = null;
+      // The sorted user list cache, the running totals the view reads fill, and the parent key of a related view.
+      private ArrayList bud;
+      private Hashtable bue;
+      private string bug;
 
       //Add the Delegate for DataTable Merger
       public ColumnSetup_FieldMergingHandler OnColFieldMerging;

@@ -10,7 +10,7 @@ namespace Valraria.Data
 	/// Letters table. Its key is "Document" with the row's record id.
 	/// </summary>
 	[Serializable()]
-	public abstract class Document : MxAbObject
+	public class Document : MxAbObject
 	{
 		internal const string DocumentObjectName = "Document";
 
@@ -31,7 +31,7 @@ namespace Valraria.Data
 		public MxInteger IsAHyperlink;
 		public MxString NoteText;
 
-		protected Document() : base()
+		public Document() : base()
 		{
 			Reset();
 		}

@@ -2602,7 +2602,7 @@ namespace Valraria.Data
 				m_ILetters.Clear();
 				m_ILetters.SkipBlobs = false;
 
-				pTemplateDocument.SetTemplateLettersFilter(ref m_ILetters);
+				pTemplateDocument.CreateObjectKey(ref m_ILetters);
 				if(m_ILetters.Select(1))
 				{
 					bool bDoUpdate = false;
@@ -2698,7 +2698,7 @@ namespace Valraria.Data
 				m_ILetters.Clear();
 				m_ILetters.SkipBlobs = false;
 
-				pTemplateDocument.SetTemplateLettersFilter(ref m_ILetters);
+				pTemplateDocument.CreateObjectKey(ref m_ILetters);
 				if(m_ILetters.Select(1))
 				{
 					bDoUpdate = false;
@@ -2786,7 +2786,7 @@ namespace Valraria.Data
 			try
 			{
 				m_ILetters.Clear();
-				TemplateDocument.LocateTemplate(ref m_ILetters, sKey);
+				TemplateDocument.ConstructTypedObjectKey(ref m_ILetters, sKey);
 				if(m_ILetters.Select(1))
 				{
 					TemplateDocument pTempDocument = new TemplateDocument();
@@ -2834,7 +2834,7 @@ namespace Valraria.Data
 			{
 				m_ILetters.Clear();
 				TemplateDocument pDocument = pTemplateDocument;
-				pDocument.SetTemplateLettersFilter(ref m_ILetters);
+				pDocument.CreateObjectKey(ref m_ILetters);
 				if(m_ILetters.Select(1))
 				{
 					string sUserId = User.GetUserIdFromKey(GetSessionUserKey());
@@ -3001,7 +3001,7 @@ namespace Valraria.Data
 								sKey = System.Convert.ToString(pRepTemplates.Ref_Data_Machine_Id) + ar.coe(25267) + System.Convert.ToString(pRepTemplates.Ref_Sequence_Number);
 								if(templatesDict.ContainsKey(sKey))
 								{
-									templatesDict[sKey].LoadFromReportTemplates(pRepTemplates);
+									templatesDict[sKey].GetLetters(pRepTemplates);
 								}
 							}
 							while(pRepTemplates.GetNext());
@@ -3078,7 +3078,7 @@ namespace Valraria.Data
 						pRepTemplates.Ref_Sequence_Number = (int) uiSequence;
 						if(pRepTemplates.Select(1))
 						{
-							pTempLib.LoadFromReportTemplates(pRepTemplates);
+							pTempLib.GetLetters(pRepTemplates);
 						}
 						MxAccess.ReleaseComObject(pRepTemplates);
 					}
@@ -3185,11 +3185,11 @@ namespace Valraria.Data
 						pRepTemplates.Clear();
 						pRepTemplates.Ref_Data_Machine_Id = m_ILetters.Data_Machine_Id;
 						pRepTemplates.Ref_Sequence_Number = m_ILetters.Sequence_Number;
-						if(pTempLib.SaveToReportTemplates(pRepTemplates, true, ref bIsNew))
+						if(pTempLib.SetLetters(pRepTemplates, true, ref bIsNew))
 						{
 							if(!pRepTemplates.Insert())
 								throw new MxMaAccessInsertException(pRepTemplates.GetLastEventDesc());
-							pTempLib.LoadFromReportTemplates(pRepTemplates);
+							pTempLib.GetLetters(pRepTemplates);
 							MxAccess.ReleaseComObject(pRepTemplates);
 						}
 						else
@@ -3242,14 +3242,14 @@ namespace Valraria.Data
 				m_ILetters.Clear();
 				m_ILetters.SkipBlobs = true;
 
-				TemplateLib.SetTemplateLibLettersFilter(ref m_ILetters);
+				TemplateLib.FillLetters(ref m_ILetters);
 				if(m_ILetters.Select(1))
 				{
 					// Blobs are skipped while locating the record and enabled again before
 					// writing.
 					m_ILetters.SkipBlobs = false;
 					bool bDoUpdate = false;
-					if(TemplateLib.SaveToLetters(m_ILetters, false, ref bDoUpdate))
+					if(TemplateLib.FillDb(m_ILetters, false, ref bDoUpdate))
 					{
 						// This overload always calls Update, even when nothing changed, because
 						// the data has just been written.
@@ -3275,7 +3275,7 @@ namespace Valraria.Data
 						if(bDoUpdate)
 						{
 							int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
-							TemplateLib.LoadTemplateLibFromLetters(m_ILetters);
+							TemplateLib.FillFromDb(m_ILetters);
 							TemplateLib.Category.m_iOptionListVariable = iView;
 						}
 						m_ILetters.EndSelect();
@@ -3320,12 +3320,12 @@ namespace Valraria.Data
 				m_ILetters.Clear();
 				m_ILetters.SkipBlobs = true;
 
-				TemplateLib.SetTemplateLibLettersFilter(ref m_ILetters);
+				TemplateLib.FillLetters(ref m_ILetters);
 				if(m_ILetters.Select(1))
 				{
 					m_ILetters.SkipBlobs = false;
 					bool bDoUpdate = false;
-					if(TemplateLib.SaveToLetters(m_ILetters, false, ref bDoUpdate))
+					if(TemplateLib.FillDb(m_ILetters, false, ref bDoUpdate))
 					{
 						if(bIsTemplateFile)
 						{
@@ -3361,7 +3361,7 @@ namespace Valraria.Data
 							if(pRepTemplates.Select(1))
 							{
 								bool bChanged = false;
-								if(pTempLib.SaveToReportTemplates(pRepTemplates, false, ref bChanged))
+								if(pTempLib.SetLetters(pRepTemplates, false, ref bChanged))
 								{
 									if(bChanged && (!pRepTemplates.Update()))
 									{
@@ -3378,7 +3378,7 @@ namespace Valraria.Data
 						if(bDoUpdate)
 						{
 							int iView = TranslateVirtualTemplateView(m_ILetters.Entity_Type, m_ILetters.Client_Id, m_ILetters.Contact_Number);
-							TemplateLib.LoadTemplateLibFromLetters(m_ILetters);
+							TemplateLib.FillFromDb(m_ILetters);
 							TemplateLib.Category.m_iOptionListVariable = iView;
 						}
 						m_ILetters.EndSelect();

@@ -319,8 +319,8 @@ namespace Valraria.Data
 			{
 				EmailAddress.Value = pKey.Value1;
 				int pCodeUdfSetupItem1 = System.Convert.ToInt32(pKey.Value2);
-				// The type is set through hp rather than m_iValue directly, unlike Read and Reset.
-				EmailType.hp(pCodeUdfSetupItem1);
+				// The type is set through SetCheckedValue rather than m_iValue directly, unlike Read and Reset.
+				EmailType.SetCheckedValue(pCodeUdfSetupItem1);
 			}
 			else
 			{

@@ -1214,9 +1214,9 @@ namespace Valraria.Data
 // MxForConfigSetting: 9 uses in AbEntryAccess.4.cs
 	public static class MxForConfigSetting
 	{
-		public const string s_ApplicationCode = "s_ApplicationCode";
-		public const string s_KeyCode = "s_KeyCode";
-		public const string s_TaskCode = "s_TaskCode";
+		public const string s_ApplicationCode = "ApplicationCode";
+		public const string s_KeyCode = "KeyCode";
+		public const string s_TaskCode = "TaskCode";
 	}
 // MxForContact: 2 uses in AbEntryAccess.4.cs
 	public static class MxForContact
@@ -2076,11 +2076,12 @@ namespace Valraria.Data
 		public const string CSTR_ERR_SEARCHSTRING_UNSUPPORTED_FIELD = "CSTR_ERR_SEARCHSTRING_UNSUPPORTED_FIELD";
 		public const string CSTR_ERR_SEARCHSTRING_VERIFY_FAIL_FIELD = "CSTR_ERR_SEARCHSTRING_VERIFY_FAIL_FIELD";
 		public const string CSTR_ERR_SEARCHSTRING_VERIFY_FAIL_OP = "CSTR_ERR_SEARCHSTRING_VERIFY_FAIL_OP";
-		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_APPCODE = "CstrFRIENDLY_FIELD__CONFIG_SETTING_APPCODE";
-		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_KEY = "CstrFRIENDLY_FIELD__CONFIG_SETTING_KEY";
+		// The friendly field names of a config-setting search are those ConfigSettingAccess searches by.
+		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_APPCODE = "ApplicationCode";
+		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_KEY = "KeyCode";
 		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_MODULECODE = "CstrFRIENDLY_FIELD__CONFIG_SETTING_MODULECODE";
-		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_SUBKEY = "CstrFRIENDLY_FIELD__CONFIG_SETTING_SUBKEY";
-		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_TASKCODE = "CstrFRIENDLY_FIELD__CONFIG_SETTING_TASKCODE";
+		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_SUBKEY = "SubKeyCode";
+		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_TASKCODE = "TaskCode";
 		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_VALUE = "CstrFRIENDLY_FIELD__CONFIG_SETTING_VALUE";
 	}
 // StrategyType: 2 uses in OpportunityAccess.9.cs

@@ -17,6 +17,8 @@ namespace Valraria.Data
   public class MxAbAccess : MxAccess
   {
     internal string m_sLoginString;
+    // Cleared by callers around a ReadList of a settings, catalog or favourite-list access, and set again after.
+    internal bool IgnoreDeletes = true;
     internal Hashtable m_optionListCache;
     internal UserList m_userList;
     internal GroupList m_groupList;

@@ -1364,7 +1364,7 @@ namespace Valraria.Data
 
         // Constants the callers use whose values are not in the tree: each holds its own name.
         internal const string MX_DEFAULT_ID = "MX_DEFAULT_ID";
-        internal const string MX_KEY_SEPARATOR = "MX_KEY_SEPARATOR";
+        internal const string MX_KEY_SEPARATOR = MxKey.DELIM;
         internal const string NEVER_PUBLISHED_FIELD_LABEL = "NEVER_PUBLISHED_FIELD_LABEL";
     }
 }

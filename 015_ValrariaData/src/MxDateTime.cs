@@ -116,6 +116,8 @@ namespace Valraria.Data
 		/// </summary>
 		internal static string MinValue = "1900-01-01";
 		internal static string MaxValue = "2050-12-31";
+		// The stored form of "no date" (value not in the tree: it holds its own name).
+		internal const string NO_DATE_CHR2 = "NO_DATE_CHR2";
 		
 		#endregion
 

@@ -397,18 +397,19 @@ namespace Valraria.Data
         #endregion
 
         private static Regex keyValidator = new Regex(@"FX#{1}[0-9A-Fa-f]{20,}", RegexOptions.Compiled);
-        // Constants the callers use whose values are not in the tree: each holds its own name.
+        // Constants the callers use whose values are not in the tree: each holds its own name. The
+        // separators between the parts of a key value are the delimiter Value1..Value4 split on.
         internal const string ACC_KEY = "ACC_KEY";
         internal const string COM_KEY = "COM_KEY";
         internal const string CON_KEY = "CON_KEY";
         internal const string ColumnObjectName = "ColumnObjectName";
         internal const string DELIM = "@";
-        internal const string DivString = "DivString";
+        internal const string DivString = DELIM;
         internal const string GROUP_TAG = "GROUP_TAG";
         internal const string IND_KEY = "IND_KEY";
         internal const string LEAD_KEY = "LEAD_KEY";
         internal const int MULTIPLE_KEY_DELIMITER = 1000;
-        internal const string MX_KEY_SEP_2 = "MX_KEY_SEP_2";
+        internal const string MX_KEY_SEP_2 = DELIM;
         internal const string MxKeyDocumentStr = "MxKeyDocumentStr";
         internal const string MxKeyFolderStr = "MxKeyFolderStr";
         internal const string OBJECT_AB_CONTACT = "OBJECT_AB_CONTACT";
@@ -416,11 +417,11 @@ namespace Valraria.Data
         internal const string OBJECT_ROLE = "OBJECT_ROLE";
         internal const string OppString = "OppString";
         internal const string RELATION_KEY = "RELATION_KEY";
-        internal const string SEPARATOR = "SEPARATOR";
-        internal const string SEPARATOR_KEY = "SEPARATOR_KEY";
+        internal const string SEPARATOR = DELIM;
+        internal const string SEPARATOR_KEY = DELIM;
         internal const string USER_TAG = "USER_TAG";
         internal const string USR_KEY = "USR_KEY";
-        internal const string m_Seperator = "m_Seperator";
+        internal const string m_Seperator = DELIM;
         internal const string m_strKeyPrefix = "m_strKeyPrefix";
     }
 }

@@ -1131,7 +1131,7 @@ namespace Valraria.Data
                 // status comparison. An opportunity saved from those states is therefore written
                 // as status 2.
                 if ((refData.Status == 0 && Status.m_iValue == 0) || (refData.Status == 1 && Status.m_iValue == 1))
-                    Status.SetValue(2);
+                    Status.SetCheckedValue(2);
 				
 				if (FieldPublicEqual(refData.Strategy_Id, startingLevelNumber, ref _bModificationCurrentStageOrModifiedDt))
 				{
@@ -1808,7 +1808,7 @@ namespace Valraria.Data
 				{
 					ClientId.Value = key.Value1;
 					int number = System.Convert.ToInt32(key.Value2);
-                    ContactNumber.SetValue(number);
+                    ContactNumber.SetCheckedValue(number);
 				}
 			} 
 		}

@@ -65,12 +65,12 @@ namespace Valraria.Data
                             // placeholder prints nothing. The argument order must match the
                             // resource format: revenue is argument 2 and cost is argument 7.
                             object[] objArray = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture, revenuePrefix), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture, corporatePrefix) };
-                            text = string.Format(opportunity.jh(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), objArray);
+                            text = string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), objArray);
                             break;
                         }
 
                         object[] args = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture) };
-                        text = string.Format(opportunity.jh(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), args);
+                        text = string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), args);
                         break;
 
                     case 1:
@@ -222,7 +222,7 @@ namespace Valraria.Data
             opportunity.OwnerAddressBook = ownerAddressBook;
             string ownerUserId = this.GetLoggedInUserId();
             opportunity.OwnerAddressBookUserId = ownerUserId;
-            string noteFormat = opportunity.jh(resourceManager, ar.coe(66180));
+            string noteFormat = opportunity.GetStringValue(resourceManager, ar.coe(66180));
             if (opportunity.OpportunityId.m_sValue.IndexOf(ar.coe(17437)) <= 0 && (!string.IsNullOrEmpty(opportunity.m_sPrevContactKey) || !string.IsNullOrEmpty(opportunity.m_sNewContactKey)))
             {
                 string newContactName = string.Empty;
@@ -411,7 +411,7 @@ namespace Valraria.Data
                         primaryTemplateId = 10;
                         secondaryTemplateId = 15;
                         string objectiveName2 = opportunity.Objective.m_sValue;
-                        subject = string.Concat(string.Concat(opportunity.jh(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.jh(resourceManager, ar.coe(65929))), ar.coe(23521)), objectiveName2);
+                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(65929))), ar.coe(23521)), objectiveName2);
                         body = string.Concat(details, ar.coe(31526), comment);
                         break;
                     }
@@ -421,17 +421,17 @@ namespace Valraria.Data
                     // three formatted standing texts; anything else uses 13/18.
                     if (0 < this.bdr.Length)
                     {
-                        if (this.bdr == string.Format(opportunity.jh(resourceManager, ar.coe(66152)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
+                        if (this.bdr == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66152)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
                         {
                             primaryTemplateId = 9;
                             secondaryTemplateId = 14;
                         }
-                        else if (this.bdr == string.Format(opportunity.jh(resourceManager, ar.coe(66056)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
+                        else if (this.bdr == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66056)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
                         {
                             primaryTemplateId = 11;
                             secondaryTemplateId = 16;
                         }
-                        else if (this.bdr == string.Format(opportunity.jh(resourceManager, ar.coe(66083)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
+                        else if (this.bdr == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66083)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
                         {
                             primaryTemplateId = 12;
                             secondaryTemplateId = 17;
@@ -448,9 +448,9 @@ namespace Valraria.Data
                     else
                     {
                         string objectiveName3 = opportunity.Objective.m_sValue;
-                        subject = string.Concat(string.Concat(opportunity.jh(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.jh(resourceManager, ar.coe(65987))), ar.coe(5832)), objectiveName3);
+                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(65987))), ar.coe(5832)), objectiveName3);
                         body = string.Concat(details, comment, ar.coe(95147));
-                        body = string.Concat(body, string.Concat(opportunity.jh(resourceManager, ar.coe(66023)), ar.coe(31526)));
+                        body = string.Concat(body, string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(66023)), ar.coe(31526)));
                         if (opportunity.m_NoteTextLogInsert.Length > 0)
                         {
                             body = string.Concat(body, opportunity.m_NoteTextLogInsert.ToString(), ar.coe(31526));
@@ -466,8 +466,8 @@ namespace Valraria.Data
 
                 case 2:
                     {
-                        subject = string.Concat(string.Concat(opportunity.jh(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(ar.coe(23521), opportunity.jh(resourceManager, ar.coe(66215))));
-                        body = string.Concat(string.Concat(opportunity.jh(resourceManager, ar.coe(66122)), ar.coe(23521)), this.bdp, ar.coe(31526), string.Concat(details, ar.coe(31526), comment));
+                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(66215))));
+                        body = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(66122)), ar.coe(23521)), this.bdp, ar.coe(31526), string.Concat(details, ar.coe(31526), comment));
                         break;
                     }
             }

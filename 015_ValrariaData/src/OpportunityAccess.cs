@@ -216,13 +216,13 @@ namespace Valraria.Data
 				if (orders.Contains(successFactor.OpportunitySuccessFactorId.ToString()))
 				{
 					int weight = int.Parse(orders[successFactor.OpportunitySuccessFactorId.ToString()].ToString());
-					successFactor.Weight.hp(weight);
+					successFactor.Weight.SetCheckedValue(weight);
 				}
 				else
 				{
 					// Success factors with no link for this strategy get weight zero before
 					// Reweight runs, so stale weights from an earlier read never survive.
-					successFactor.Weight.hp(0);
+					successFactor.Weight.SetCheckedValue(0);
 				}
 			}
 			// Reweight runs only after every factor has a raw weight, because it works on the
@@ -262,11 +262,11 @@ namespace Valraria.Data
 				if (orders.Contains(role.OpportunityRoleId.ToString()))
 				{
 					int weight = int.Parse(orders[role.OpportunityRoleId.ToString()].ToString());
-					role.Weight.hp(weight);
+					role.Weight.SetCheckedValue(weight);
 				}
 				else
 				{
-					role.Weight.hp(0);
+					role.Weight.SetCheckedValue(0);
 				}
 			}
 			OpportunityRole.Reweight(ref roles);
@@ -308,7 +308,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					step.Order.hp(0);
+					step.Order.SetCheckedValue(0);
 				}
 			}
 		}

@@ -148,7 +148,7 @@ namespace Valraria.Data
         {
             // An empty name is passed to Name.hj before anything is written.
             if ( Name.m_sValue.Length == 0 )
-                Name.hj();
+                Name.checkMandatory();
 
             bChanged = false;
 

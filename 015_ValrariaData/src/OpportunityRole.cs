@@ -251,7 +251,7 @@ namespace Valraria.Data
 
 			if (this.Name.m_sValue.Length == 0)
 			{
-				this.Name.hj();
+				this.Name.checkMandatory();
 			}
 			// Same update-versus-insert split as OpportunityStanding.WriteToOMSObject: an update
 			// needs a nonzero id, and an insert records the id as Orig_Step_Id.
@@ -338,7 +338,7 @@ namespace Valraria.Data
 				if(1 == pList.Count)
 				{
 					// A single role simply gets all 100.
-					pList[0].Weight.hp(100);
+					pList[0].Weight.SetCheckedValue(100);
 				}
 				else
 				{

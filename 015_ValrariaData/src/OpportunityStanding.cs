@@ -278,7 +278,7 @@ namespace Valraria.Data
 			// An empty name is handed to hj() before anything is written; Name is mandatory.
 			if (this.Name.m_sValue.Length == 0)
 			{
-				this.Name.hj();
+				this.Name.checkMandatory();
 			}
 			if (false == bNewValues)
 			{

@@ -109,7 +109,7 @@ namespace Valraria.Data
         internal virtual bool WriteTo( BridaTix.IOMSObject pObject, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bNew, ref bool bChanged )
         {
             if ( Name.m_sValue.Length == 0 )
-                Name.hj();
+                Name.checkMandatory();
 
             bChanged = false;
 

@@ -924,7 +924,7 @@ namespace Valraria.Data
                         {
                             // LeadMinutes is derived from the gap between the alarm time and the
                             // start time, rather than stored.
-                            int Lead_Minutes = MxDateTime.CheckLeadMinutes(
+                            int Lead_Minutes = MxDateTime.MinutesDifference(
                                 template.Alarm_Time, template.Start_Time);
                             LeadMinutes.m_iValue = Lead_Minutes;
 
@@ -1045,7 +1045,7 @@ namespace Valraria.Data
                     SnoozeEndDateTime.ValueNoCheck = task.Snooze_End_Date;
                     LeadDateTime.ValueNoCheck = task.Lead_Date;
                     {
-                        int Lead_Minutes = MxDateTime.CheckLeadMinutes(
+                        int Lead_Minutes = MxDateTime.MinutesDifference(
                             task.Lead_Date, task.Schedule_Date);
                         LeadMinutes.m_iValue = Lead_Minutes;
 
@@ -1202,7 +1202,7 @@ namespace Valraria.Data
                     SnoozeEndDateTime.ValueNoCheck = task.Snooze_End_Date;
                     LeadDateTime.ValueNoCheck = task.Lead_Date;
                     {
-                        int Lead_Minutes = MxDateTime.CheckLeadMinutes(
+                        int Lead_Minutes = MxDateTime.MinutesDifference(
                             task.Lead_Date, task.Schedule_Date);
                         LeadMinutes.m_iValue = Lead_Minutes;
 
@@ -1320,10 +1320,10 @@ namespace Valraria.Data
         internal virtual bool WriteField(BridaTix.IActionTemplateTbl template, 
             ref bool isModified)
         {
-            // Only an empty subject is trimmed; a non-empty subject is written as it stands.
+            // An empty subject is refused when the field is mandatory.
             if (Text.m_sValue.Length == 0)
             {
-                Text.Trim();
+                Text.checkMandatory();
             }
             {
 
@@ -1406,16 +1406,16 @@ namespace Valraria.Data
                 }
                 {
                     // The alarm time is the scheduled time moved back by LeadMinutes, the reverse
-                    // of CheckLeadMinutes in FromActionTemplate.
+                    // of MinutesDifference in FromActionTemplate.
                     int Int3 = LeadMinutes.m_iValue;
                     string String3 = ScheduledTime.m_sValue;
                     if (FieldPublicEqual(template.Alarm_Time,
-                        MxDateTime.CheckLeadTime(String3, 0 - Int3),
+                        MxDateTime.hx(String3, 0 - Int3),
                         ref isModified))
                     {
                         int Int4 = LeadMinutes.m_iValue;
                         string String4 = ScheduledTime.m_sValue;
-                        template.Alarm_Time = MxDateTime.CheckLeadTime(
+                        template.Alarm_Time = MxDateTime.hx(
                             String4, 0 - Int4);
                     }
                 }
@@ -1472,17 +1472,14 @@ namespace Valraria.Data
                                           ref bool ownerChanged, 
                                           TaskAccess caller)
         {
-            // An empty schedule date is trimmed before it is read, so the write below always sees
-            // the normalised empty value.
+            // An empty schedule date or subject is refused when the field is mandatory.
             if (DateTime.Value.Length == 0)
             {
-                DateTime.Trim();
+                DateTime.checkMandatory();
             }
-            // The subject is trimmed the same way only when it is empty; a non-empty subject is
-            // written exactly as it stands.
             if (Text.m_sValue.Length == 0)
             {
-                Text.Trim();
+                Text.checkMandatory();
             }
             {
                 string sSchedDate;
@@ -1816,11 +1813,11 @@ namespace Valraria.Data
                     // rewritten whenever it differs or the timeless flag changed.
                     int Int3 = LeadMinutes.m_iValue;
                     if (FieldPublicEqual(task.Lead_Date, 
-                        MxDateTime.CheckLeadTime(sSchedDate, 0 - Int3), 
+                        MxDateTime.hx(sSchedDate, 0 - Int3), 
                         ref isModified) || timelessChanged)
                     {
                         int Int4 = LeadMinutes.m_iValue;
-                        task.Lead_Date = MxDateTime.CheckLeadTime(sSchedDate, 0 - Int4);
+                        task.Lead_Date = MxDateTime.hx(sSchedDate, 0 - Int4);
                     }
                 }
                 {
@@ -2558,7 +2555,7 @@ namespace Valraria.Data
 
             // The format string has its CRLF line breaks turned into NL. Each note line is
             // appended, so notes build up across writes.
-            m_sChangedFieldsNote += String.Format(LoadResourceString(resMgr, "apVariousNoteFormat").Replace(CRLF, NL),  field , prevValue, currValue) + NL;
+            m_sChangedFieldsNote += String.Format(GetStringValue(resMgr, "apVariousNoteFormat").Replace(CRLF, NL),  field , prevValue, currValue) + NL;
         }
 
         // ******************************************************************

@@ -1017,7 +1017,7 @@ namespace Valraria.Data
 						company_name = opportunity.ParentName.m_sValue;
 						if(opportunity.ContactName.m_sValue.Length > 0)
 						{
-							company_name = company_name + ar.coe(23521) + pTask.jh(rm, ar.coe(66733)) + ar.coe(23521);
+							company_name = company_name + ar.coe(23521) + pTask.GetStringValue(rm, ar.coe(66733)) + ar.coe(23521);
 							company_name = company_name + opportunity.ContactName.m_sValue;
 						}
 					}
@@ -1038,7 +1038,7 @@ namespace Valraria.Data
 						company_name = csCase.ParentName.m_sValue;
 						if(csCase.ContactName.m_sValue.Length > 0)
 						{
-							company_name = company_name + ar.coe(23521) + pTask.jh(rm, ar.coe(66635)) + ar.coe(23521);
+							company_name = company_name + ar.coe(23521) + pTask.GetStringValue(rm, ar.coe(66635)) + ar.coe(23521);
 							company_name = company_name + csCase.ContactName.m_sValue;
 						}
 					}
@@ -1120,36 +1120,36 @@ namespace Valraria.Data
 			case 0: // scheduled
 				if(isOpportunity)
 				{
-					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66662)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
+					printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(66662)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
 				}
 				else if(isCase)
 				{
-					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66563)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
+					printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(66563)).Replace(ar.coe(8474), ar.coe(31526)),company_name,pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
 				}
 				else
 				{
-					printableEquivalent = string.Format(pTask.jh(rm, ar.coe(66593)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
+					printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(66593)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Creator.ToString())),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())),date_time);
 				}
-				desc = string.Format(pTask.jh(rm, ar.coe(66614)),noteParent);
-				ccList = string.Format(pTask.jh(rm, ar.coe(72660)).Replace(ar.coe(8474), ar.coe(31526)),assignedByName);
+				desc = string.Format(pTask.GetStringValue(rm, ar.coe(66614)),noteParent);
+				ccList = string.Format(pTask.GetStringValue(rm, ar.coe(72660)).Replace(ar.coe(8474), ar.coe(31526)),assignedByName);
 				break;
 			case 1: // assigned
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72682)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()),userHelper.GetUsersFriendlyName(m_storedOwnerId),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())));
+				printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(72682)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()),userHelper.GetUsersFriendlyName(m_storedOwnerId),userHelper.GetUsersFriendlyName(User.GetUserIdFromKey(pTask.Owner.ToString())));
 				desc = string.Format(rm.GetString(ar.coe(72577)),noteParent);
 				ccList = string.Format(rm.GetString(ar.coe(72607)).Replace(ar.coe(8474), ar.coe(31526)),assignedTo,assignedByName);
 				break;
 			case 2: // completed
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72631)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,date_time);
+				printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(72631)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,date_time);
 				break;
 			case 3: // reopened
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72526)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,date_time);
+				printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(72526)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,date_time);
 				break;
 			case 4: // modified
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72551)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()),pTask.m_sChangedFieldsNote);
+				printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(72551)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()),pTask.m_sChangedFieldsNote);
 				break;
 			case 5: // deleted
-				printableEquivalent = string.Format(pTask.jh(rm, ar.coe(72572)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()));
-				desc = string.Format(pTask.jh(rm, ar.coe(72465)),noteParent);
+				printableEquivalent = string.Format(pTask.GetStringValue(rm, ar.coe(72572)).Replace(ar.coe(8474), ar.coe(31526)),pTask.Text,company_name,userHelper.GetUsersFriendlyName(GetLoggedInUserId()));
+				desc = string.Format(pTask.GetStringValue(rm, ar.coe(72465)),noteParent);
 				break;
 			default:
 				printableEquivalent = "";
@@ -1165,9 +1165,9 @@ namespace Valraria.Data
 			noteBody.Append(ar.coe(31526));
 			noteBody.Append(ar.coe(72495) + desc);
 			noteBody.Append(ar.coe(31526));
-			noteBody.Append(string.Format(pTask.jh(rm, ar.coe(72505)).Replace(ar.coe(8474), ar.coe(31526)),schedOn,inactive,pTask.Priority.m_sValue,pTask.Text.m_sValue));
+			noteBody.Append(string.Format(pTask.GetStringValue(rm, ar.coe(72505)).Replace(ar.coe(8474), ar.coe(31526)),schedOn,inactive,pTask.Priority.m_sValue,pTask.Text.m_sValue));
 			if(company_name!="")
-				noteBody.Append(string.Format(pTask.jh(rm, ar.coe(72399)).Replace(ar.coe(8474), ar.coe(31526)),company_name));
+				noteBody.Append(string.Format(pTask.GetStringValue(rm, ar.coe(72399)).Replace(ar.coe(8474), ar.coe(31526)),company_name));
 			noteBody.Append(ccList);
 			string ccval = emailKey.Trim(ar.coe(5768).ToCharArray());
 			m_mostRecentLoggedNote = string.Concat(ccval, ar.coe(5771), noteBody.ToString());

@@ -516,12 +516,12 @@ namespace Valraria.Data
             Boolean pbIgnoreFieldFlags,
             ref Boolean rlmpChanged)
         {
-            // An empty description triggers hj on the mandatory Description field before anything
+            // An empty description triggers checkMandatory on the mandatory Description field before anything
             // is copied.
             String qcValue = this.Description.m_sValue;
             if( 0 == qcValue.Length)
             {
-                this.Description.hj();
+                this.Description.checkMandatory();
             }
 
             rlmpChanged = false;

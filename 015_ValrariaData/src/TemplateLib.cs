@@ -276,7 +276,7 @@ namespace Valraria.Data
             if (0 == Description.m_sValue.Length)
             {
                 // An empty Description is sent to CheckMandatory, since Reset marked it mandatory.
-                Description.CheckMandatory();
+                Description.checkMandatory();
             }
             bMarkedModified = false;
             // Record_Id is written only when bModify is false. On that path a RecordId of 0 stops

@@ -30,7 +30,7 @@ namespace Valraria.Data
 
             //get fields by field id, even though there could be more than 1.
             //only deal with first one
-            MxFieldList fields = GetFields(sParentKey, iFieldId, false, null);
+            MxFieldList fields = ReadUdfValues(sParentKey, iFieldId, false, null);
 
             // When the record already holds this field, the first match is reused and updated in
             // place rather than a second copy inserted.
@@ -119,7 +119,7 @@ namespace Valraria.Data
                 if (fieldExistedAlreadyandShouldNotBeDeleted)
                 {
                     string sReturnKey = "";
-                    UpdateField(nm, sParentKey, ref sReturnKey, false);
+                    UpdateUdfValue(nm, sParentKey, ref sReturnKey, false);
                 }
                 else
                 {
@@ -136,7 +136,7 @@ namespace Valraria.Data
                 if (fieldExistedAlreadyandShouldNotBeDeleted)
                 {
                     string sReturnKey = "";
-                    UpdateField(mcff, sParentKey, ref sReturnKey, false);
+                    UpdateUdfValue(mcff, sParentKey, ref sReturnKey, false);
                 }
                 else
                 {
@@ -151,7 +151,7 @@ namespace Valraria.Data
                 if (fieldExistedAlreadyandShouldNotBeDeleted)
                 {
                     string sReturnKey = "";
-                    UpdateField(doub, sParentKey, ref sReturnKey, false);
+                    UpdateUdfValue(doub, sParentKey, ref sReturnKey, false);
                 }
                 else
                 {
@@ -166,7 +166,7 @@ namespace Valraria.Data
                 if (fieldExistedAlreadyandShouldNotBeDeleted)
                 {
                     string sReturnKey = "";
-                    UpdateField(mcs, sParentKey, ref sReturnKey, false);
+                    UpdateUdfValue(mcs, sParentKey, ref sReturnKey, false);
                 }
                 else
                 {
@@ -214,7 +214,7 @@ namespace Valraria.Data
                 throw (new MxFindObjectException());
             }
 
-            MxFieldList fields = this.GetFields(sParentKey, iFieldId, false, null);
+            MxFieldList fields = ReadUdfValues(sParentKey, iFieldId, false, null);
 
             // Only the first field found is read; every branch returns inside the loop.
             foreach (MxField val in fields)
@@ -325,7 +325,7 @@ namespace Valraria.Data
         public void UdfSetupMoveUp(string udfSetupKey)
         {
             // true moves the setup up, false moves it down; both share UdfSetupScrollOrder.
-            UdfSetupScrollOrder(true, udfSetupKey);
+            InternalModifyFolderCustomSort(true, udfSetupKey);
         }
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace Valraria.Data
         /// <param name="udfSetupKey">UDF setup key as string</param>
         public void UdfSetupMoveDown(string udfSetupKey)
         {
-            UdfSetupScrollOrder(false, udfSetupKey);
+            InternalModifyFolderCustomSort(false, udfSetupKey);
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace Valraria.Data
                 bool bWrite = false;
                 // CollectNewValues copies the setup's properties into the view; false means they
                 // could not be collected and nothing is inserted.
-                if (udfSetup.CollectNewValues(udfSetupView, true, ref bWrite))
+                if (udfSetup.SaveToUdfDefTable(udfSetupView, true, ref bWrite))
                 {
                     udfSetupView.Table_Id = 1; // Hardcode to UDF setups, does not need to be specified
                     // Type ids of 55000 and above are taken as given, with a fixed data machine id
@@ -390,7 +390,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        udfSetupView.Type_Id = this.GetNextNewUdfTypeId();
+                        udfSetupView.Type_Id = this.InternalGetMaxFolderID();
                     }
 
                     if (udfSetupView.Insert() == false)
@@ -400,7 +400,7 @@ namespace Valraria.Data
 
                     // Values produced by the insert, such as the assigned type id, are copied back
                     // onto the setup before they are used below.
-                    udfSetup.GetGeneratedValues(udfSetupView);
+                    udfSetup.SetFromUdfDefTable(udfSetupView);
 
                     nClientType = udfSetupView.Client_Type;
 
@@ -408,7 +408,7 @@ namespace Valraria.Data
                     // rows.
                     if ((udfSetupView.Style_Id & 0x4000) != 0)
                     {
-                        UdfSetupHistoriedInsert(udfSetup);
+                        InternalCalculateExFormulaField(udfSetup);
                         UdfSetupHistoricalInsert(udfSetup);
                     }
                     // Bits 8 to 12 of the style hold a kind code; code 6 gets age-table and
@@ -417,7 +417,7 @@ namespace Valraria.Data
                     // calls as null.
                     if ((udfSetupView.Style_Id >> 8 & 0x1F) == 6)
                     {
-                        UdfSetupAgeTableInsert(udfSetup as UdfSetupAge);
+                        InternalWriteFormulaField(udfSetup as UdfSetupAge);
                         UdfSetupAgeUnitsInsert(udfSetup as UdfSetupAge);
                     }
                 }
@@ -514,14 +514,14 @@ namespace Valraria.Data
                 udfSetupView.Clear();
 
                 // The composed key positions the view on the existing setup row before the select.
-                UdfSetup.SetComposedKey(ref udfSetupView, udfSetup.m_key.ToString());
+                UdfSetup.ApplyKeyFilter(ref udfSetupView, udfSetup.m_key.ToString());
                 udfSetupView.Table_Id = 1; // Hardcode to UDF setups, does not need to be specified
 
                 // Select(1) takes a write lock; a missing row throws MxFindObjectException.
                 if (udfSetupView.Select(1)) // Get a write lock
                 {
                     bool bWrite = false;
-                    if (udfSetup.CollectNewValues(udfSetupView, false, ref bWrite))
+                    if (udfSetup.SaveToUdfDefTable(udfSetupView, false, ref bWrite))
                     {
                         // The row is updated only when CollectNewValues reports a changed
                         // property.
@@ -532,14 +532,14 @@ namespace Valraria.Data
                             {
                                 throw (new MxMaAccessUpdateException(udfSetupView.GetLastEventDesc()));
                             }
-                            udfSetup.GetGeneratedValues(udfSetupView);
+                            udfSetup.SetFromUdfDefTable(udfSetupView);
                         }
                         // The historied and age rows are written on every update, whether or not
                         // the setup row itself changed.
                         if ((udfSetupView.Style_Id & 0x4000) != 0)
                         {
                             // Update historied value
-                            UdfSetupHistoriedInsert(udfSetup);
+                            InternalCalculateExFormulaField(udfSetup);
 
                             // Update historical value
                             UdfSetupHistoricalInsert(udfSetup);
@@ -547,7 +547,7 @@ namespace Valraria.Data
                         if ((udfSetupView.Style_Id >> 8 & 0x1F) == 6)
                         {
                             // Update age table value
-                            UdfSetupAgeTableInsert(udfSetup as UdfSetupAge);
+                            InternalWriteFormulaField(udfSetup as UdfSetupAge);
 
                             // Update age units value
                             UdfSetupAgeUnitsInsert(udfSetup as UdfSetupAge);
@@ -615,7 +615,7 @@ namespace Valraria.Data
 
             // Rewrites the sequence for this type id; the meaning of 10 lives in
             // UdfSetupPutSequence.
-            UdfSetupPutSequence(nUdfTypeID, 10);
+            RemoveSortOrder(nUdfTypeID, 10);
         }
 
         /// <summary>
@@ -686,7 +686,7 @@ namespace Valraria.Data
                 throw new MxDeletableObjectException(udfSetupKey);
             }
 
-            UdfSetupDoDelete(nUdfTypeID, nDataMachId, nSequenceNumber, 10);
+            DeleteEntireUDF(nUdfTypeID, nDataMachId, nSequenceNumber, 10);
         }
 
         /// <summary>
@@ -716,11 +716,11 @@ namespace Valraria.Data
                 udfSetupView.Clear();
 
                 bool bWrite = false;
-                if (item.CollectNewValues(udfSetupView, true, ref bWrite))
+                if (item.FillToTable(udfSetupView, true, ref bWrite))
                 {
                     udfSetupView.Type_Id = nUdfTypeId;
                     // The code id is the next one free for this setup.
-                    udfSetupView.Code_Id = this.GetNewItemCodeId(nUdfTypeId);
+                    udfSetupView.Code_Id = this.InternalGetMaxKeyID(nUdfTypeId);
                     if (nUdfTypeId >= 55000)
                     {
                         udfSetupView.Data_Machine_Id = 1000;
@@ -738,7 +738,7 @@ namespace Valraria.Data
                         throw (new MxMaAccessInsertException(udfSetupView.GetLastEventDesc()));
                     }
 
-                    item.GetGeneratedValues(udfSetupView);
+                    item.FillFromTable(udfSetupView);
                 }
                 else
                 {
@@ -801,11 +801,11 @@ namespace Valraria.Data
                 udfSetupView.Clear();
 
                 // Update item
-                UdfSetupTableItem.SetComposedKey(ref udfSetupView, item.m_key.ToString());
+                UdfSetupTableItem.SetSearchBy(ref udfSetupView, item.m_key.ToString());
                 if (udfSetupView.Select(1))
                 {
                     bool bWrite = false;
-                    if (item.CollectNewValues(udfSetupView, false, ref bWrite))
+                    if (item.FillToTable(udfSetupView, false, ref bWrite))
                     {
                         // Update this item and related items if this item is checked as default for Yes/No table
                         bDefaultItemEverChecked = bDefaultItemEverChecked || ((int)UdfSetupTableItem.UdfDefault.UdfDefaultChecked == item.Default.m_iValue); 
@@ -816,7 +816,7 @@ namespace Valraria.Data
                             {
                                 throw (new MxMaAccessUpdateException(udfSetupView.GetLastEventDesc()));
                             }
-                            item.GetGeneratedValues(udfSetupView);
+                            item.FillFromTable(udfSetupView);
                         }
                         udfSetupView.EndSelect();
 

@@ -35,7 +35,7 @@ namespace Valraria.Data
 			// The owner address book and owner user id are set on the case record itself before
 			// any lookup or string building below reads from the record.
 			caseRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_pMaHost, m_sLoginString);
-			caseRecord.OwnerAddressBookUserId = CurrentOwnerAddressBookUserId();
+			caseRecord.OwnerAddressBookUserId = GetLoggedInUserId();
 
 			AbEntryList abEntryList;
 
@@ -189,7 +189,7 @@ namespace Valraria.Data
 			ResourceManager resxStrings = new ResourceManager( "MetaValrariaTools.CommonStrings", this.GetType().Assembly);
 
 			oppRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_pMaHost, m_sLoginString);
-			oppRecord.OwnerAddressBookUserId = CurrentOwnerAddressBookUserId();
+			oppRecord.OwnerAddressBookUserId = GetLoggedInUserId();
 
 			AbEntryList abEntryList;
 
@@ -383,7 +383,7 @@ namespace Valraria.Data
 
 					// The finally block makes sure base.Dispose runs even when closing the entry
 					// accesses throws.
-					CloseAllEntryAccess();
+					ClearOwnUdfSavedData();
 
 				}
 				finally

@@ -1415,6 +1415,176 @@ namespace Valraria.Data
                 m_pAbEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
             m_pAbEntryAccess.UpdateParentModifyDate(sParentKey);
         }
+        // The client type of a setup, from its definition row.
+        private int GetClientTypeFromUdfSetupKey(string udfSetupKey)
+        {
+            int nTypeId = GetTypeIdFromUdfSetupKey(udfSetupKey);
+            int nClientType = 0;
+            bool bFound = false;
+            IUDFDefsTbl udfDefs = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
+            udfDefs.Clear();
+            udfDefs.Type_Id = nTypeId;
+            udfDefs.Table_Id = UdfDefinition.SpecialTableId.TableMaMain.GetHashCode();
+            if (udfDefs.Select(1))
+            {
+                nClientType = udfDefs.Client_Type;
+                bFound = true;
+                udfDefs.EndSelect();
+            }
+            udfDefs.Clear();
+            ReleaseComObject(udfDefs);
+            if (!bFound)
+                throw new MxFindObjectException(udfSetupKey);
+            return nClientType;
+        }
+        // Sets the custom sort of one table item row; false when the item is not found.
+        private bool PutTableItemSort(IUDFDefsTbl udfDefs, int nTypeId, int nCodeId, int nCustomSort)
+        {
+            bool bFound = false;
+            udfDefs.Clear();
+            udfDefs.Table_Id = UdfDefinition.SpecialTableId.TableMaTableOption.GetHashCode();
+            udfDefs.Type_Id = nTypeId;
+            udfDefs.Code_Id = nCodeId;
+            if (udfDefs.Select(1))
+            {
+                bFound = true;
+                if (udfDefs.CustomSort != nCustomSort)
+                {
+                    udfDefs.CustomSort = nCustomSort;
+                    if (!udfDefs.Update())
+                        throw new MxMaAccessUpdateException(udfDefs.GetLastEventDesc());
+                }
+                udfDefs.EndSelect();
+            }
+            udfDefs.Clear();
+            return bFound;
+        }
+
+        /// <summary>
+        /// Moves a table item one place up or down among its setup's items, which are listed by
+        /// custom sort: the item and its neighbour exchange their sort values.
+        /// </summary>
+        private void UdfSetupTableItemScrollOrder(bool up, string udfSetupTableItemKey)
+        {
+            MxKey key = new MxKey(udfSetupTableItemKey);
+            int nTypeId = Convert.ToInt32(key.Value1);
+            int nCodeId = Convert.ToInt32(key.Value2);
+
+            List<int> codes = new List<int>();
+            List<int> sorts = new List<int>();
+            IUDFDefsTbl udfDefs = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
+            try
+            {
+                udfDefs.Clear();
+                udfDefs.Table_Id = UdfDefinition.SpecialTableId.TableMaTableOption.GetHashCode();
+                udfDefs.Type_Id = nTypeId;
+                if (udfDefs.Select(0))
+                {
+                    do
+                    {
+                        int i = 0;
+                        while (i < sorts.Count && sorts[i] <= udfDefs.CustomSort)
+                            ++i;
+                        codes.Insert(i, udfDefs.Code_Id);
+                        sorts.Insert(i, udfDefs.CustomSort);
+                    } while (udfDefs.GetNext());
+                    udfDefs.EndSelect();
+                }
+
+                int nIndex = codes.IndexOf(nCodeId);
+                if (nIndex < 0)
+                    throw new MxFindObjectException(udfSetupTableItemKey);
+                int nOther = up ? nIndex - 1 : nIndex + 1;
+                if (0 <= nOther && nOther < codes.Count)
+                {
+                    int nNewSort = sorts[nOther];
+                    int nOtherSort = sorts[nIndex];
+                    // Equal sort values would leave the order as it is: the item steps past its
+                    // neighbour by one.
+                    if (nNewSort == nOtherSort)
+                        nNewSort += up ? -1 : 1;
+                    PutTableItemSort(udfDefs, nTypeId, nCodeId, nNewSort);
+                    PutTableItemSort(udfDefs, nTypeId, codes[nOther], nOtherSort);
+                }
+            }
+            catch (COMException ex)
+            {
+                throw new MxMaAccessComException(ex.ToString());
+            }
+            ReleaseComObject(udfDefs);
+        }
+
+        // Resets an item's place: its custom sort becomes the given sequence, which then moves on.
+        private void UdfSetupTableItemPutSequence(int nTypeId, int nCodeId, ref int nSequence)
+        {
+            IUDFDefsTbl udfDefs = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
+            try
+            {
+                if (!PutTableItemSort(udfDefs, nTypeId, nCodeId, nSequence))
+                    throw new MxFindObjectException(UdfSetupTableItem.ToUdfSetupTableItemKey(nTypeId, nCodeId));
+                ++nSequence;
+            }
+            catch (COMException ex)
+            {
+                throw new MxMaAccessComException(ex.ToString());
+            }
+            ReleaseComObject(udfDefs);
+        }
+
+        /// <summary>
+        /// Before an item is deleted: when it is its setup's default (Mandatory) item and no other
+        /// item is, the first other item becomes the default, so a setup keeps one.
+        /// </summary>
+        private void UdfSetupTableItemResetMandatoryOrder(int nTypeId, int nItemCodeId)
+        {
+            bool bRemovedIsDefault = false;
+            bool bOtherIsDefault = false;
+            int nFirstOther = 0;
+            IUDFDefsTbl udfDefs = m_pMaHost.CreateObject(MaxTypes.UdfSetupLib, m_sLoginString) as IUDFDefsTbl;
+            try
+            {
+                udfDefs.Clear();
+                udfDefs.Table_Id = UdfDefinition.SpecialTableId.TableMaTableOption.GetHashCode();
+                udfDefs.Type_Id = nTypeId;
+                if (udfDefs.Select(0))
+                {
+                    do
+                    {
+                        bool bDefault = (int)UdfSetupTableItem.UdfDefault.UdfDefaultChecked == udfDefs.Mandatory;
+                        if (udfDefs.Code_Id == nItemCodeId)
+                            bRemovedIsDefault = bDefault;
+                        else
+                        {
+                            bOtherIsDefault |= bDefault;
+                            if (0 == nFirstOther)
+                                nFirstOther = udfDefs.Code_Id;
+                        }
+                    } while (udfDefs.GetNext());
+                    udfDefs.EndSelect();
+                }
+
+                if (bRemovedIsDefault && !bOtherIsDefault && 0 != nFirstOther)
+                {
+                    udfDefs.Clear();
+                    udfDefs.Table_Id = UdfDefinition.SpecialTableId.TableMaTableOption.GetHashCode();
+                    udfDefs.Type_Id = nTypeId;
+                    udfDefs.Code_Id = nFirstOther;
+                    if (udfDefs.Select(1))
+                    {
+                        udfDefs.Mandatory = (int)UdfSetupTableItem.UdfDefault.UdfDefaultChecked;
+                        if (!udfDefs.Update())
+                            throw new MxMaAccessUpdateException(udfDefs.GetLastEventDesc());
+                        udfDefs.EndSelect();
+                    }
+                }
+                udfDefs.Clear();
+            }
+            catch (COMException ex)
+            {
+                throw new MxMaAccessComException(ex.ToString());
+            }
+            ReleaseComObject(udfDefs);
+        }
         #endregion
     }
 }

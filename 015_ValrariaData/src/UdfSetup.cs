@@ -32,6 +32,10 @@ namespace Valraria.Data
     public MxBoolean Lead;
 
     internal MxString AlternateId;
+
+    // Titles of the two items a new yes/no setup gets; their texts are not in the tree, each holds its own name.
+    internal const string DEFAULT_YES_TITLE = "DEFAULT_YES_TITLE";
+    internal const string DEFAULT_NO_TITLE = "DEFAULT_NO_TITLE";
     public MxString Tag;
 
     #region Construction/Destruction

@@ -29,6 +29,13 @@ namespace Valraria.Data
 		public MxString ReadAccess;
 		internal MxString AlternateId;
 		public MxInteger Default;
+
+		// The Default (Mandatory column) of an item: 1 marks the default item.
+		internal enum UdfDefault
+		{
+			UdfDefaultUnchecked = 0,
+			UdfDefaultChecked = 1
+		}
 		internal MxBitMaster ItemFlagsMaster;
 		public MxBoolean ItemFlag1;
 		#endregion

@@ -813,7 +813,7 @@ namespace Valraria.Data
             // An empty Name is handed to hj before anything is written, because Name is mandatory.
             if (0 == this.Name.m_sValue.Length)
             {
-                this.Name.hj();
+                this.Name.checkMandatory();
             }
             changed = false;
             // The record type is written only for new records; an existing record keeps its stored

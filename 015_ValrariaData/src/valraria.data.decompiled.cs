@@ -443,7 +443,7 @@ namespace Valraria.Data
 			if (text.Length == 0)
 			{
 				// Called only for an empty name, before the base write runs.
-				CompanyName.hj();
+				CompanyName.checkMandatory();
 			}
 			base.__n0c9f7be7687e1dd140a43c90(a, b, ref d, ref i);
 			if (FieldPublicEqual(a.Record_Type, ar.coe(17502), ref d))

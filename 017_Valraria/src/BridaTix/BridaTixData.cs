@@ -100,6 +100,7 @@ namespace BridaTix
         string Title { get; set; }
         bool Update();
         string Updated_By_Id { get; set; }
+        void UpdateLastModifyFieldsBasedOnEmail(string sEmail);
         int Use_Client_Name { get; set; }
         string Address_Line_1 { get; set; }
         string Address_Line_2 { get; set; }
@@ -350,6 +351,9 @@ namespace BridaTix
         int Recurring_Id { get; set; }
         int Rsvp { get; set; }
         bool Select(int lMaxRowCount = 0);
+        bool SelectAllRelated(bool p0);
+        bool SetRange(string FieldName, object MinValue, object MaxValue);
+        bool SetSortOrder(string SortOrder);
         int Skip_Weekend { get; set; }
         string Snooze_End_Date { get; set; }
         void SubFilterEnd();
@@ -361,8 +365,28 @@ namespace BridaTix
 
     public interface IAuditLogTbl
     {
+        string Application { get; set; }
+        void Clear();
+        string Create_Date { get; set; }
+        string Creator { get; set; }
+        string Data_New { get; set; }
+        string Data_Org { get; set; }
+        string Data_Source { get; set; }
         void Enable(string sqlTableName, int p1, bool p2);
+        int Entity_Type { get; set; }
+        bool GetNext();
         bool IsEnabled(string sqlTableName, object p1);
+        string Key_Id { get; set; }
+        int Key_Number { get; set; }
+        string Operation_Id { get; set; }
+        string Operation_Tag { get; set; }
+        string Operation_Type { get; set; }
+        bool Select(int lMaxRowCount = 0);
+        bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
+        bool SetRange(string FieldName, object MinValue, object MaxValue);
+        bool SetSortOrder(string SortOrder);
+        void SubFilterEnd();
+        void SubFilterStart(bool bAndConcatenation, bool bNot);
     }
 
     public interface ICampaignAccStatus
@@ -888,6 +912,7 @@ namespace BridaTix
         int Record_Id { get; set; }
         bool Select(int lMaxRowCount = 0);
         void SetNullOrMinValue(string p0, string p1);
+        bool SetRange(string FieldName, object MinValue, object MaxValue);
         void SubFilterEnd();
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         bool Update();
@@ -1338,7 +1363,7 @@ namespace BridaTix
         int Strategy_Id { get; set; }
         string Strategy_Name { get; set; }
         void SubFilterEnd();
-        void SubFilterStart(bool bAndConcatenation, bool bNot);
+        void SubFilterStart(bool bAndConcatenation, bool bNot = false);
         int Team_Id { get; set; }
         string Team_Name { get; set; }
         string Updated_By_Id { get; set; }
@@ -1831,7 +1856,9 @@ namespace BridaTix
         bool Select(int lMaxRowCount = 0);
         int Sequence_Number { get; set; }
         void SetDescription(string description);
+        void SetEnumValue(string p0, string p1);
         void SetMaxValue(string fieldName, string p1, bool p2);
+        bool SetMaxValue(string FieldName, object MaxValue, bool bInclusive);
         bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
         bool SetSortOrder(string SortOrder);
         int Style_Id { get; set; }
@@ -1862,6 +1889,7 @@ namespace BridaTix
 
     public interface IUDFValuesTbl
     {
+        string AlphaNumericCol { get; set; }
         void Clear();
         string Client_Id { get; set; }
         int Code_Id { get; set; }
@@ -1872,8 +1900,11 @@ namespace BridaTix
         string GetLastEventDesc();
         bool GetNext();
         bool Insert();
+        double NumericCol { get; set; }
         bool Select(int lMaxRowCount = 0);
+        void SetEnumValue(string p0, string p1);
         bool SetRange(string FieldName, object MinValue, object MaxValue);
+        bool SetSortOrder(string SortOrder);
         void SubFilterEnd();
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         int Type_Id { get; set; }

@@ -363,6 +363,10 @@ namespace BridaTix
         bool SaveEmailProfile(string sLoginStr, string sClientId, int nContactNo, string sEmail, int nEmailType, bool bSubscribed);
         void GetMaxUserUpgrade(int nEncryption, ref object pUser, ref object pPassword);
         void GetMaxUserDowngrade(int nEncryption, ref object pUser, ref object pPassword);
+
+        // Called by Valraria.Model; their DispIds are not in the tree.
+        bool RetrieveDataMachineName(string sLoginStr, int nDataMachineId, out string pName);
+        void EnableTimeZoneConversion(bool bEnable);
     }
 
     /// <summary>

@@ -1,0 +1,28 @@
+using BridaTix;
+
+namespace Valraria.Data
+{
+	// The constructor of DocumentAccess, the piece the callers create it through with
+	// (IMaHost, loginString); it opens the letters object the other piece works on.
+	public partial class DocumentAccess
+	{
+		public DocumentAccess(IMaHost pMaHost, string sLoginString)
+		{
+			bool flag = false;
+			try
+			{
+				this.InitAbFields(ref pMaHost, sLoginString);
+				this.m_ILetters = pMaHost.CreateObject("Letters", sLoginString) as ILetters;
+				this.m_sMaintenanceType = "";
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+	}
+}
