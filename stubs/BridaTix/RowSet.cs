@@ -144,7 +144,7 @@ namespace BridaTix.Server
                         return Positioned && table.rows.Remove(selection[position]);
                 }
                 object more;
-                if (CallMore(name, args, out more))
+                if (CallMore(name, args, out more) || CallModel(name, args, out more))
                 {
                     return more;
                 }
@@ -185,6 +185,8 @@ namespace BridaTix.Server
             position = to;
             if (!Positioned)
             {
+                // Past the last row the cursor holds no record: its fields read empty again.
+                values = Table.NewRow();
                 return false;
             }
             values = new Dictionary<string, object>(selection[position], StringComparer.OrdinalIgnoreCase);
