@@ -354,7 +354,7 @@ namespace BrileDor
 
                 //read metric templates
                 string sTemplateTable = "Library";
-                Library templateTable = (BridaTix.Library)mahost.CreateObject(sTemplateTable, (string)sLoginString);
+                BridaTix.Library templateTable = (BridaTix.Library)mahost.CreateObject(sTemplateTable, (string)sLoginString);
                 if (templateTable != null)
                 {
                     templateTable.Item_Type = (int)BridaTixrayItemType.KeyIndicator_Metric_Template;

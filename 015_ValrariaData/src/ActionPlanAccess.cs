@@ -277,7 +277,7 @@ namespace Valraria.Data
           {
             ActionPlan pPlan = new ActionPlan();
             
-            if (pPlan.SetFromTemplateTbl(m_pActionPlanTemplateTbl))
+            if (pPlan.unpack(m_pActionPlanTemplateTbl))
             {
               pReturn.Add(pPlan);
             }
@@ -453,7 +453,7 @@ namespace Valraria.Data
           do
           {
             pTask = new Task();
-            if (pTask.SetFromTemplateTbl(m_pActionTemplateTbl))
+            if (pTask.FromActionTemplate(m_pActionTemplateTbl))
             {
               if (forSchedule)
               { pTask.RecordId.m_iValue = 0; }
@@ -516,7 +516,7 @@ namespace Valraria.Data
           string sNewPlanId = CreatePlanId();
           pActionPlan.PlanId.m_sValue = sNewPlanId;
           pActionPlan.PlanNumber.m_iValue = 0;
-          if (pActionPlan.SetProperties(m_pActionPlanTemplateTbl,true,ref bUpdateReqd))
+          if (pActionPlan.pack(m_pActionPlanTemplateTbl,true,ref bUpdateReqd))
           {
             if (!m_pActionPlanTemplateTbl.Insert())
             {
@@ -525,7 +525,7 @@ namespace Valraria.Data
             
             // The plan is refreshed from the inserted row before its children are inserted, so
             // they use the stored plan id.
-            pActionPlan.SetFromTemplateTbl(m_pActionPlanTemplateTbl);
+            pActionPlan.unpack(m_pActionPlanTemplateTbl);
             
             foreach(Appointment pAppointment in pActionPlan.Appointments)
             {
@@ -557,7 +557,7 @@ namespace Valraria.Data
           m_pActionPlanTbl.Clear();
         
           bool ba = false;  //local variable to avoid read-only properties
-          if (pActionPlan.SetProperties(m_pActionPlanTbl,true,ref ba))
+          if (pActionPlan.pack(m_pActionPlanTbl,true,ref ba))
           {
             // The plan number is set after SetProperties so that it overrides any number the plan
             // object carried.
@@ -566,7 +566,7 @@ namespace Valraria.Data
             {
               throw new MxMaAccessInsertException(m_pActionPlanTbl.GetLastEventDesc());
             }
-            pActionPlan.SetFromActionPlanTbl(m_pActionPlanTbl);
+            pActionPlan.unpack(m_pActionPlanTbl);
             pActionPlan.PlanNumber.m_iValue = iPlanNumber;
             pActionPlan.ReviseId();
           }
@@ -596,11 +596,11 @@ namespace Valraria.Data
           m_pActionPlanTemplateTbl.Clear();
           // The plan row must stay selected, because UpdateLastModifyDate later calls Update on
           // this same table object.
-          ActionPlan.FilterOnPlan(ref m_pActionPlanTemplateTbl, pActionPlan.m_key.ToString());
+          ActionPlan.PackKey(ref m_pActionPlanTemplateTbl, pActionPlan.m_key.ToString());
           if (m_pActionPlanTemplateTbl.Select(1))
           {
             bool bUpdateReqd = false;
-            if (pActionPlan.SetProperties(m_pActionPlanTemplateTbl,false,ref bUpdateReqd))
+            if (pActionPlan.pack(m_pActionPlanTemplateTbl,false,ref bUpdateReqd))
             {
               if (bUpdateReqd)
               {
@@ -608,7 +608,7 @@ namespace Valraria.Data
                 {
                   throw new MxMaAccessUpdateException(m_pActionPlanTemplateTbl.GetLastEventDesc());
                 }
-                pActionPlan.SetFromTemplateTbl(m_pActionPlanTemplateTbl);
+                pActionPlan.unpack(m_pActionPlanTemplateTbl);
               }
 
               // Child rows are reconciled only when both lists are present, so a plan loaded
@@ -725,7 +725,7 @@ namespace Valraria.Data
                               continue; //do not update auto-select owner type
                             }
                             bool ba = false;    //local variable to avoid read-only properties
-                            if (pAppointmentFound.SetActionTemplateTblProperties(m_pActionTemplateTbl,ref ba))
+                            if (pAppointmentFound.UpdateActionTemplateRecord(m_pActionTemplateTbl,ref ba))
                             {
                               if (ba)
                               {
@@ -799,7 +799,7 @@ namespace Valraria.Data
                         // bUpdateReqd is reused here as scratch after the plan update above, so
                         // its earlier value is lost.
                         bUpdateReqd = false;
-                        if (appointment.SetActionTemplateTblProperties(m_pActionTemplateTbl,ref bUpdateReqd))
+                        if (appointment.UpdateActionTemplateRecord(m_pActionTemplateTbl,ref bUpdateReqd))
                         {
                           UpdateLastModifyDate();
                           m_pActionTemplateTbl.Insert();
@@ -839,7 +839,7 @@ namespace Valraria.Data
                         }
 
                         bUpdateReqd = false;
-                        if (appointment.SetActionTemplateTblProperties(m_pActionTemplateTbl,ref bUpdateReqd))
+                        if (appointment.UpdateActionTemplateRecord(m_pActionTemplateTbl,ref bUpdateReqd))
                         {
                           m_pActionTemplateTbl.Activity = sActivity;
                             
@@ -861,7 +861,7 @@ namespace Valraria.Data
                         m_pActionTemplateTbl.Owner_Type = (int) eOwnerType.tResource;
                               
                         bUpdateReqd = false;
-                        if (appointment.SetActionTemplateTblProperties(m_pActionTemplateTbl,ref bUpdateReqd))
+                        if (appointment.UpdateActionTemplateRecord(m_pActionTemplateTbl,ref bUpdateReqd))
                         {
                           m_pActionTemplateTbl.Insert();
                         }
@@ -896,11 +896,11 @@ namespace Valraria.Data
         {
           //local plan
           m_pActionPlanTbl.Clear();
-          ActionPlan.FilterOnPlan(ref m_pActionPlanTbl, pActionPlan.m_key.ToString());
+          ActionPlan.PackKey(ref m_pActionPlanTbl, pActionPlan.m_key.ToString());
           if (m_pActionPlanTbl.Select(1))
           {
             bool ba = false;  //local variable to avoid read-only properties
-            if (pActionPlan.SetProperties(m_pActionPlanTbl,false,ref ba))
+            if (pActionPlan.pack(m_pActionPlanTbl,false,ref ba))
             {
               if (ba)
               {
@@ -908,7 +908,7 @@ namespace Valraria.Data
                 {
                   throw new MxMaAccessUpdateException(m_pActionPlanTbl.GetLastEventDesc());
                 }
-                pActionPlan.SetFromActionPlanTbl(m_pActionPlanTbl);
+                pActionPlan.unpack(m_pActionPlanTbl);
               }
             }
             else
@@ -965,7 +965,7 @@ namespace Valraria.Data
           //clear key
           m_pActionPlanTemplateTbl.Clear();
 
-          ActionPlan.FilterOnPlan(ref m_pActionPlanTemplateTbl, pActionPlan.m_key.ToString());
+          ActionPlan.PackKey(ref m_pActionPlanTemplateTbl, pActionPlan.m_key.ToString());
 
           if (m_pActionPlanTemplateTbl.Select(1))
           {
@@ -1630,7 +1630,7 @@ namespace Valraria.Data
       bool bUpdateReqd = false;
       // The row is saved whenever the properties could be applied. The return value reports only
       // whether anything changed, which drives the last-modify stamp.
-      if (pTaskFound.SetActionTemplateTblProperties(m_pActionTemplateTbl,ref bUpdateReqd))
+      if (pTaskFound.UpdateActionTemplateRecord(m_pActionTemplateTbl,ref bUpdateReqd))
       {
         if (!m_pActionTemplateTbl.Update())
         {
@@ -1726,7 +1726,7 @@ namespace Valraria.Data
           {
             ActionPlan pActionPlan = new ActionPlan();
             
-            if (pActionPlan.SetFromActionPlanTbl(m_pActionPlanTbl))
+            if (pActionPlan.unpack(m_pActionPlanTbl))
             {
               pReturn.Add(pActionPlan);
             }
@@ -1778,7 +1778,7 @@ namespace Valraria.Data
           do
           {
             ActionPlan pActionPlan = new ActionPlan();
-            if (pActionPlan.SetFromActionPlanTbl(m_pActionPlanTbl))
+            if (pActionPlan.unpack(m_pActionPlanTbl))
             {
               pActionPlan.ActivitiesCount = 
                 GetTotalActivitiesCount(pActionPlan,userKeyHash,userKeyHashCal);

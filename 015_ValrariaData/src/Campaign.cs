@@ -647,7 +647,7 @@ namespace Valraria.Data
             }
             // m_TemplateId parses the Template key, so Template must hold a key whose value is
             // numeric.
-            if (UpdateIntCondition(pData.ProgID, m_TemplateId, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.ProgID, m_TemplateId, ref FlagUpdateRecord))
             {
                 pData.ProgID = m_TemplateId;
             }
@@ -655,7 +655,7 @@ namespace Valraria.Data
             {
                 pData.ProgName = m_TemplateName;
             }
-            if (UpdateIntCondition(pData.CampType, m_Type.m_iValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.CampType, m_Type.m_iValue, ref FlagUpdateRecord))
             {
                 pData.CampType = m_Type.m_iValue;
             }
@@ -667,7 +667,7 @@ namespace Valraria.Data
             {
                 pData.Description = Description.m_sValue;
             }
-            if (UpdateIntCondition(pData.CampStatus, (int)m_Status, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.CampStatus, (int)m_Status, ref FlagUpdateRecord))
             {
                 pData.CampStatus = (int)m_Status;
             }
@@ -697,27 +697,27 @@ namespace Valraria.Data
             {
                 pData.Owner_Id = User.UserNameToUserId(Owner.m_sValue);
             }
-            if (UpdateDoubleCondition(pData.Budget, Budget.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Budget, Budget.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Budget = Budget.m_dValue;
             }
-            if (UpdateDoubleCondition(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Forecast_Revenue = ForecastRevenue.m_dValue;
             }
-            if (UpdateDoubleCondition(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Forecast_Revenue = ForecastRevenue.m_dValue;
             }
-            if (UpdateDoubleCondition(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Forecast_Revenue = ForecastRevenue.m_dValue;
             }
-            if (UpdateIntCondition(pData.TestStatus, m_TestStatus, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.TestStatus, m_TestStatus, ref FlagUpdateRecord))
             {
                 pData.TestStatus = m_TestStatus;
             }
-            if (UpdateDoubleCondition(pData.Actual_Revenue, ActualRevenue.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Actual_Revenue, ActualRevenue.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Actual_Revenue = ActualRevenue.m_dValue;
             }
@@ -728,7 +728,7 @@ namespace Valraria.Data
             {
                 reasonId = OMSObject.FindNameObject(Reason.m_sValue);
             }
-            if (UpdateIntCondition(pData.Reason_Id, reasonId, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Reason_Id, reasonId, ref FlagUpdateRecord))
             {
                 pData.Reason_Id = reasonId;
             }
@@ -740,11 +740,11 @@ namespace Valraria.Data
             {
                 pData.Last_Cal_Date = CalculatedRevenueDate.Value;
             }
-            if (UpdateDoubleCondition(pData.Calculated_Won_Revenue, CalculatedWonRevenue.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Calculated_Won_Revenue, CalculatedWonRevenue.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Calculated_Won_Revenue = CalculatedWonRevenue.m_dValue;
             }
-            if (UpdateDoubleCondition(pData.Calculated_InProgress_Revenue, CalculatedInProgressRevenue.m_dValue, ref FlagUpdateRecord))
+            if (FieldPublicEqual(pData.Calculated_InProgress_Revenue, CalculatedInProgressRevenue.m_dValue, ref FlagUpdateRecord))
             {
                 pData.Calculated_InProgress_Revenue = CalculatedInProgressRevenue.m_dValue;
             }

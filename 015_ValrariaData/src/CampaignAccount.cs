@@ -248,7 +248,7 @@ namespace Valraria.Data
             ClientEmail.Value = a.AccEMail;
             // The option list is set on each load, not in Reset.
             Status.RawOptionListId = Convert.ToInt32(OptionListID.OPTIONLIST_CMPA_STATUS);
-            Status.OptionListExclusive = true;
+            Status.InternalOptionListExclusive = true;
 
             GenerateUniqueKey();
             return true;

@@ -17,7 +17,7 @@ namespace Valraria.Data{
 		/// </summary>
 		public DataTable ReadOpportunityView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegatebool, bool forceCorporateCurrency){
 			Hashtable oParentHash = null;
-			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.createCulture(sCultureString);
 			bool bIsMaxRecordsExceeded;
 			int counter = 0;
 			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
@@ -181,7 +181,7 @@ namespace Valraria.Data{
 			return myres;
 		}
 		public DataTable ReadQuotaView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, int iRecordMode, Hashtable pUsersAndGroupsHash){
-			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.createCulture(sCultureString);
 			FiscalYearStartMonth fiscalYearStartMonth = ReadFiscalYearStartMonth();
 			QuotaList quotas = null;
 			DataTable quotaView = CreateQuotaViewTable(8);
@@ -436,7 +436,7 @@ namespace Valraria.Data{
 			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
-			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.createCulture(sCultureString);
 			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
@@ -456,7 +456,7 @@ namespace Valraria.Data{
 			Hashtable oTerritoryHash = GetTerritoryHash();
 			CSCaseAccess csEntryAccess = new CSCaseAccess(m_pMaHost, m_sLoginString);
 			csEntryAccess.bHandlingUnknownField = false;
-			csEntryAccess.currentCultureInfo = MxField.GetCultureInfo(sCultureString);
+			csEntryAccess.currentCultureInfo = MxField.createCulture(sCultureString);
 			if(iMaxRecords > 0){
 				++iMaxRecords;
 			}
@@ -603,7 +603,7 @@ namespace Valraria.Data{
 			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null);
 		}
 		public DataTable ReadCampaignView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
-			m_oObjectCulture = MxField.GetCultureInfo(sCultureString);
+			m_oObjectCulture = MxField.createCulture(sCultureString);
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			if(columnList.Count == 0){

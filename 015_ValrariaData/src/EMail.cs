@@ -286,33 +286,33 @@ namespace Valraria.Data
 			// single field differed.
 			bUnequal = false;
 
-			if (CompareString(pIEmail.Mail_From, From.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Mail_From, From.m_sValue, ref bUnequal))
 				pIEmail.Mail_From = From.m_sValue;
-			if (CompareString(pIEmail.Mail_To, To.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Mail_To, To.m_sValue, ref bUnequal))
 				pIEmail.Mail_To = To.m_sValue;
-			if (CompareString(pIEmail.Mail_Cc, Cc.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Mail_Cc, Cc.m_sValue, ref bUnequal))
 				pIEmail.Mail_Cc = Cc.m_sValue;
-			if (CompareString(pIEmail.Mail_Bcc, Bcc.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Mail_Bcc, Bcc.m_sValue, ref bUnequal))
 				pIEmail.Mail_Bcc = Bcc.m_sValue;
-			if (CompareString(pIEmail.Subject, Subject.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Subject, Subject.m_sValue, ref bUnequal))
 				pIEmail.Subject = Subject.m_sValue;
-			if (CompareString(pIEmail.Body, Body.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Body, Body.m_sValue, ref bUnequal))
 				pIEmail.Body = Body.m_sValue;
 			// The interface takes a short; Priority stays within 0 to 5, so the cast never
 			// truncates.
-			if (CompareInteger(pIEmail.Priority, Priority.m_iValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Priority, Priority.m_iValue, ref bUnequal))
 				pIEmail.Priority = (short)Priority.m_iValue;
-			if (CompareInteger(pIEmail.Reference_Type, ReferenceType.m_iValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Reference_Type, ReferenceType.m_iValue, ref bUnequal))
 				pIEmail.Reference_Type = ReferenceType.m_iValue;
 
-			if (CompareString(pIEmail.Reference_Id, ReferenceId.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Reference_Id, ReferenceId.m_sValue, ref bUnequal))
 				pIEmail.Reference_Id = ReferenceId.m_sValue;
-			if (CompareInteger(pIEmail.Reference_Number, ReferenceNumber.m_iValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Reference_Number, ReferenceNumber.m_iValue, ref bUnequal))
 				pIEmail.Reference_Number = ReferenceNumber.m_iValue;
-			if (CompareString(pIEmail.Attachment_Id, AttachmentId.m_sValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Attachment_Id, AttachmentId.m_sValue, ref bUnequal))
 				pIEmail.Attachment_Id = AttachmentId.m_sValue;
 
-			if (CompareInteger(pIEmail.Type, Type.m_iValue, ref bUnequal))
+			if (FieldPublicEqual(pIEmail.Type, Type.m_iValue, ref bUnequal))
 				pIEmail.Type = Type.m_iValue;
 
 			// An attachment id ending in the suffix marks a reference attachment (ref type 1); any
@@ -320,10 +320,10 @@ namespace Valraria.Data
 			if (0 < AttachmentId.m_sValue.Length &&
 				AttachmentId.m_sValue.EndsWith(MxEmail.ATTACHMENT_REF_TYPE_SUFFIX))
 			{
-				if (CompareInteger(pIEmail.Attachment_Ref_Type, 1, ref bUnequal))
+				if (FieldPublicEqual(pIEmail.Attachment_Ref_Type, 1, ref bUnequal))
 					pIEmail.Attachment_Ref_Type = 1;
 			}
-			else if (CompareInteger(pIEmail.Attachment_Ref_Type, 0, ref bUnequal))
+			else if (FieldPublicEqual(pIEmail.Attachment_Ref_Type, 0, ref bUnequal))
 				pIEmail.Attachment_Ref_Type = 0;
 
 			return true;

@@ -537,7 +537,7 @@ namespace Valraria.Data
 			{
 				flag = true;
 				CSCaseAccess access = new CSCaseAccess(m_pMaHost, m_sLoginString);
-				ret.ReadAttrsFromMAAccess(pCase, access.ReadStatusOptionListForResolve());
+				ret.Reset(pCase, access.ReadStatusOptionListForResolve());
 				((IDisposable) access).Dispose();
 				pCase.EndSelect();
 			}
@@ -566,7 +566,7 @@ namespace Valraria.Data
 			{
 				flag = true;
 				OpportunityAccess access = new OpportunityAccess(m_pMaHost, m_sLoginString);
-				ret.ReadAttrsFromMAAccess(pOpp);
+				ret.GetOpportunity(pOpp);
 				((IDisposable) access).Dispose();
 				pOpp.EndSelect();
 			}

@@ -4,13 +4,13 @@ using System.Collections;
 using BridaTix;
 using System.Data;
 
-using MxKeyTypeException = Valraria.SharedUtilities.Exceptions.MxKeyTypeException;
-using MxFindObjectException = Valraria.SharedUtilities.Exceptions.MxFindObjectException;
-using MxCreateObjectException = Valraria.SharedUtilities.Exceptions.MxCreateObjectException;
-using MxSaveObjectPropsException = Valraria.SharedUtilities.Exceptions.MxSaveObjectPropsException;
-using MxMaAccessInsertException = Valraria.SharedUtilities.Exceptions.MxMaAccessInsertException;
-using MxMaAccessUpdateException = Valraria.SharedUtilities.Exceptions.MxMaAccessUpdateException;
-using MxMaAccessComException = Valraria.SharedUtilities.Exceptions.MxMaAccessComException;
+using MxKeyTypeException = Valraria.Data.MxKeyTypeException;
+using MxFindObjectException = Valraria.Data.MxFindObjectException;
+using MxCreateObjectException = Valraria.Data.MxCreateObjectException;
+using MxSaveObjectPropsException = Valraria.Data.MxSaveObjectPropsException;
+using MxMaAccessInsertException = Valraria.Data.MxMaAccessInsertException;
+using MxMaAccessUpdateException = Valraria.Data.MxMaAccessUpdateException;
+using MxMaAccessComException = Valraria.Data.MxMaAccessComException;
 using Valraria.Data;
 using Valraria.SharedUtilities;
 

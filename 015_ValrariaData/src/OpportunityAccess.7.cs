@@ -319,7 +319,7 @@ namespace Valraria.Data
 
                         // Rows that fail to initialize are skipped rather than failing the whole
                         // list.
-                        if (pOpportunity.InitializeFromSearcher(m_oppSearcher))
+                        if (pOpportunity.GetOpportunity(m_oppSearcher))
                         {
                             pOpportunity.OpportunityAge.m_today = dtToday;
 
@@ -650,7 +650,7 @@ namespace Valraria.Data
 						m_oppSearcher.Opp_Id = m_opportunity.Opp_Id;
                         if (m_oppSearcher.Select(1))
                         {
-                            pOpportunity.InitializeFromSearcher(m_oppSearcher);
+                            pOpportunity.GetOpportunity(m_oppSearcher);
                             CalculateFormulaUdfs(ref pOpportunity);
                             string oppId = pOpportunity.OpportunityId.m_sValue;
                             // Cache bookkeeping uses the id read back from the database, not the
@@ -855,12 +855,12 @@ namespace Valraria.Data
                                 {
 
 									string sNewStrategyName = pOpportunity.StrategyName.m_sValue;
-									// Captured before InitializeFromSearcher overwrites
+									// Captured before GetOpportunity overwrites
 									// pOpportunity with the stored record, so the strategy name
 									// sent by the caller can be compared with the one saved; when
 									// it changed, history and link logging are skipped.
 									bool bIsStrategyChanged = m_oppSearcher.Strategy_Name != sNewStrategyName;
-                                    pOpportunity.InitializeFromSearcher(m_oppSearcher);
+                                    pOpportunity.GetOpportunity(m_oppSearcher);
                                     CalculateFormulaUdfs(ref pOpportunity);
                                     if (false == bIsStrategyChanged)
                                     {

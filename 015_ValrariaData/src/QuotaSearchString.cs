@@ -691,7 +691,7 @@ namespace Valraria.Data
 
             // The object's current value is compared first so unchanged columns are left alone and
             // d stays false.
-            if (IntValueChanged(a.Table_Id, oValue, ref d))
+            if (FieldPublicEqual(a.Table_Id, oValue, ref d))
             {
                 BridaTix.IMisc afias = a;
 
@@ -702,7 +702,7 @@ namespace Valraria.Data
             }
 
             oValue = Type_Id.m_iValue;
-            if (IntValueChanged(a.Type_Id, oValue, ref d))
+            if (FieldPublicEqual(a.Type_Id, oValue, ref d))
             {
                 a.Type_Id = Type_Id.m_iValue;
             }
@@ -723,7 +723,7 @@ namespace Valraria.Data
             if (0 != pZString2.Length)
             {
                 string sUserId = User.ToIdFromKey(this.Owner.m_sValue);
-                if (IntValueChanged(a.Private, 1, ref d))
+                if (FieldPublicEqual(a.Private, 1, ref d))
                 {
                     a.Private = 1;
                 }
@@ -732,7 +732,7 @@ namespace Valraria.Data
                     a.Owner_Id = sUserId;
                 }
             }
-            else if (IntValueChanged(a.Private, 0, ref d))
+            else if (FieldPublicEqual(a.Private, 0, ref d))
             {
                 a.Private = 0;
             }

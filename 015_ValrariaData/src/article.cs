@@ -336,20 +336,20 @@ namespace Valraria.Data
             Owner.MustBeUserOrGroupKey = true;
             int id = Convert.ToInt32(OptionListID.OPTIONLIST_ART_OWNER);
             Owner.OptionListID = id;
-            Owner.OptionListExclusive = true;
+            Owner.InternalOptionListExclusive = true;
 
             Creator.MustBeUserOrGroupKey = true;
             id = Convert.ToInt32(OptionListID.OPTIONLIST_CREATOR);
             Creator.OptionListID = id;
-            Creator.OptionListExclusive = true;
+            Creator.InternalOptionListExclusive = true;
 
             id = Convert.ToInt32(OptionListID.OPTIONLIST_ART_STATUS);
             Status.OptionListID = id;
-            Status.OptionListExclusive = true;
+            Status.InternalOptionListExclusive = true;
 
             id = Convert.ToInt32(OptionListID.OPTIONLIST_ART_EXTENSION);
             Extension.OptionListID = id;
-            Extension.OptionListExclusive = true;
+            Extension.InternalOptionListExclusive = true;
 
             // Cleared on every reset so the approver rights of a previously loaded document do not
             // carry over to this one.
@@ -423,14 +423,14 @@ namespace Valraria.Data
                 // approval (1) and obsolete (3) lock non-approvers out. Example: status 1 with
                 // bIsApprover false gives bMod false.
                 bMod = (bIsStatusDraft || bIsApprover || bIsStatusApproved) ? true : false;
-                Owner.Modifiable = bMod;
-                Flag.Modifiable = bMod;
-                Status.Modifiable = bMod;
-                Name.Modifiable = bMod;
-                Extension.Modifiable = bMod;
-                Description.Modifiable = bMod;
-                KeyWords.Modifiable = bMod;
-                Data.Modifiable = bMod;
+                Owner.m_bModifiable = bMod;
+                Flag.m_bModifiable = bMod;
+                Status.m_bModifiable = bMod;
+                Name.m_bModifiable = bMod;
+                Extension.m_bModifiable = bMod;
+                Description.m_bModifiable = bMod;
+                KeyWords.m_bModifiable = bMod;
+                Data.m_bModifiable = bMod;
 
                 //save info
                 m_bIsApprover = bIsApprover;

@@ -214,30 +214,30 @@ namespace Valraria.Data
 			// are left untouched in r.
 			if (!bRelationOnly)
 			{
-				if (ChangeValue(r.Record_Id, m_RecordId, ref changed))
+				if (FieldPublicEqual(r.Record_Id, m_RecordId, ref changed))
 				{
 					r.Record_Id = m_RecordId;
 				}
 			}
 
-			if (ChangeValue(r.Record_Type, RecordType.m_iValue, ref changed))
+			if (FieldPublicEqual(r.Record_Type, RecordType.m_iValue, ref changed))
 			{
 				r.Record_Type = RecordType.m_iValue;
 			}
 
-			if (ChangeValue(r.Ref_Data_Machine_Id, RefDataMachineId.m_iValue, ref changed))
+			if (FieldPublicEqual(r.Ref_Data_Machine_Id, RefDataMachineId.m_iValue, ref changed))
 			{
 				r.Ref_Data_Machine_Id = RefDataMachineId.m_iValue;
 			}
 
-			if (ChangeValue(r.Ref_Sequence_Number, RefSequenceNumber.m_iValue, ref changed))
+			if (FieldPublicEqual(r.Ref_Sequence_Number, RefSequenceNumber.m_iValue, ref changed))
 			{
 				r.Ref_Sequence_Number = RefSequenceNumber.m_iValue;
 			}
 
 			if (!bRelationOnly)
 			{
-			if (ChangeValue(r.Client_Id, ClientId.m_sValue, ref changed))
+			if (FieldPublicEqual(r.Client_Id, ClientId.m_sValue, ref changed))
 			{
 				r.Client_Id = ClientId.m_sValue;
 			}
@@ -245,7 +245,7 @@ namespace Valraria.Data
 
 			if (!bRelationOnly)
 			{
-			if (ChangeValue(r.Contact_Number, ContactNumber.m_iValue, ref changed))
+			if (FieldPublicEqual(r.Contact_Number, ContactNumber.m_iValue, ref changed))
 			{
 				r.Contact_Number = ContactNumber.m_iValue;
 			}
@@ -253,18 +253,18 @@ namespace Valraria.Data
 
 			if (!bRelationOnly)
 			{
-			if (ChangeValue(r.Entity_Type, EntityType.m_iValue, ref changed))
+			if (FieldPublicEqual(r.Entity_Type, EntityType.m_iValue, ref changed))
 			{
 				r.Entity_Type = EntityType.m_iValue;
 			}
 			}
 
-			if (ChangeValue(r.Creator_Id, CreatorId.m_sValue, ref changed))
+			if (FieldPublicEqual(r.Creator_Id, CreatorId.m_sValue, ref changed))
 			{
 				r.Creator_Id = CreatorId.m_sValue;
 			}
 
-			if (ChangeValue(r.Email_Address, EmailAddress.m_sValue, ref changed))
+			if (FieldPublicEqual(r.Email_Address, EmailAddress.m_sValue, ref changed))
 			{
 				r.Email_Address = EmailAddress.m_sValue;
 			}
