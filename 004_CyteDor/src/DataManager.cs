@@ -77,6 +77,8 @@ namespace CyteDor.Data
 			m_SkipMergeFields = new Dictionary<string, string>();
 			m_TalkToServer = new TalkToServer();
 			m_TalkToBrowser = new TalkToBrowser();
+			Connect.m_Application.WindowActivate += new ApplicationEvents4_WindowActivateEventHandler(m_Application_WindowActivate);
+			Connect.m_Application.WindowDeactivate += new ApplicationEvents4_WindowDeactivateEventHandler(m_Application_WindowDeactivate);
 		}
 
 		public static DataManager Instance

@@ -294,7 +294,15 @@ namespace CyteDor
             private ImageConverter() : base(null) { }
             public static stdole.IPictureDisp Convert(System.Drawing.Image image)
             {
-                return GetIPictureDispFromPicture(image) as stdole.IPictureDisp;
+                try
+                {
+                    return GetIPictureDispFromPicture(image) as stdole.IPictureDisp;
+                }
+                catch (NotImplementedException)
+                {
+                    // Mono has no OLE pictures: the host takes the image itself.
+                    return new stdole.StdPicture(image);
+                }
             }
         }
     }

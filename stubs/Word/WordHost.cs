@@ -2,7 +2,8 @@
 // that lets the add-in run: documents are DocumentFormat.OpenXml trees, opened from and saved to .docx files, with
 // a selection (an insertion point), fields, custom properties, tables, envelopes and a comma-separated mail merge.
 // Word's own dialogs (mailing label, envelope) answer as if OK was pressed with the first choice; PrintOut writes
-// the document's text to a file in PrintFolder instead of a printer.
+// the document's text to a file in PrintFolder instead of a printer. Switching the active document deactivates the old
+// window and activates the new (WindowDeactivate/WindowActivate); Product sets the version that ProductCode() reports.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,6 +33,7 @@ namespace Microsoft.Office.Interop.Word
             WordBasic = new WordBasicClass(this);
             ScreenUpdating = true;
             ActivePrinter = "";
+            Product = "{00000000-0000-0000-0000-000000000000}";
             UserAddress = "";
             PrintFolder = Path.GetTempPath();
         }
@@ -48,9 +50,27 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>Where PrintOut writes the printed text (stand-in only).</summary>
         public string PrintFolder { get; set; }
 
+        /// <summary>
+        /// What ProductCode() answers (stand-in only): the add-in reads the first digit of its fourth part, 1 for Word
+        /// 2003 (toolbar, no ribbon). The default is a newer Word.
+        /// </summary>
+        public string Product { get; set; }
+
         public string ProductCode()
         {
-            return "{00000000-0000-0000-0000-000000000000}";
+            return Product;
+        }
+
+        public event ApplicationEvents4_WindowActivateEventHandler WindowActivate;
+        public event ApplicationEvents4_WindowDeactivateEventHandler WindowDeactivate;
+
+        /// <summary>The window of one document gives way to another's (either may be none).</summary>
+        internal void SwitchWindow(DocumentClass from, DocumentClass to)
+        {
+            if (from != null && WindowDeactivate != null)
+                WindowDeactivate(from, from.ActiveWindow);
+            if (to != null && WindowActivate != null)
+                WindowActivate(to, to.ActiveWindow);
         }
 
         internal string NextPrintFile(string name)
@@ -64,8 +84,21 @@ namespace Microsoft.Office.Interop.Word
     {
         private readonly ApplicationClass m_App;
         internal readonly List<DocumentClass> Items = new List<DocumentClass>();
-        internal DocumentClass Active;
+        private DocumentClass m_Active;
         private int m_Count;
+
+        /// <summary>The document whose window is active; a change deactivates the old window and activates the new.</summary>
+        internal DocumentClass Active
+        {
+            get { return m_Active; }
+            set
+            {
+                DocumentClass old = m_Active;
+                m_Active = value;
+                if (old != value)
+                    m_App.SwitchWindow(old, value);
+            }
+        }
 
         internal DocumentsClass(ApplicationClass app) { m_App = app; }
 

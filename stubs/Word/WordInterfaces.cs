@@ -31,8 +31,18 @@ namespace Microsoft.Office.Interop.Word
         object WordBasic { get; }
     }
 
+    public delegate void ApplicationEvents4_WindowActivateEventHandler(Document Doc, Window Wn);
+    public delegate void ApplicationEvents4_WindowDeactivateEventHandler(Document Doc, Window Wn);
+
+    [ComImport, Guid("cec6be06-bc1d-4422-8107-5dbf597770fc")]
+    public interface ApplicationEvents4_Event
+    {
+        event ApplicationEvents4_WindowActivateEventHandler WindowActivate;
+        event ApplicationEvents4_WindowDeactivateEventHandler WindowDeactivate;
+    }
+
     [ComImport, Guid("472cdc29-c2c6-41c5-b47e-1cde7539dbc3"), CoClass(typeof(ApplicationClass))]
-    public interface Application : _Application { }
+    public interface Application : _Application, ApplicationEvents4_Event { }
 
     [ComImport, Guid("9e006a7c-9e83-44f9-8a18-63f496b7a33b")]
     public interface Documents : IEnumerable

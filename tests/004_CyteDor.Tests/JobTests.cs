@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows.Forms;
 using CyteDor;
 using CyteDor.Data;
+using Extensibility;
+using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Win32;
 using Xunit;
@@ -159,7 +161,7 @@ namespace CyteDor.Tests
         }
 
         [Fact]
-        public void CreateTemplate_UploadsTheDocumentWithNameAndAccess()
+        public void CreateAndUpdateTemplate_UploadsTheDocumentWithNameAndAccess_ThenReplacesIt()
         {
             Crm.UseClient(TalkToBrowser.CLIENT.WEB);
             Crm.NewDocument("Welcome", "Welcome");
@@ -177,6 +179,48 @@ namespace CyteDor.Tests
             Assert.Equal("ADMIN", saved.FullAccess);
             Assert.Equal("Public", saved.ReadAccess);
             Assert.StartsWith("Welcome", new Aspose.Words.Document(new MemoryStream(saved.Data)).ToString(Aspose.Words.SaveFormat.Text));
+
+            Crm.Active.ActiveWindow.Selection.TypeText(" back");
+            Crm.Answering = f =>
+            {
+                ListBox list = f is SelectTemplateDlg ? Crm.Find<ListBox>(f) : null;
+                if (list == null) return;
+                list.SelectedItem = list.Items.Cast<TemplateData>().Single(t => t.Key == saved.Key);
+                f.DialogResult = DialogResult.OK;
+            };
+
+            Crm.Ribbon.Click("UpdateTemplate");
+
+            Assert.Same(saved, Crm.Server.Crm.Templates.Last(t => t.Name == "Welcome letter"));
+            Assert.StartsWith("Welcome back", new Aspose.Words.Document(new MemoryStream(saved.Data)).ToString(Aspose.Words.SaveFormat.Text));
+        }
+
+        [Fact]
+        public void Word2003_RunsTheCommandsFromTheToolbar()
+        {
+            Crm.UseClient(TalkToBrowser.CLIENT.WIN);
+            DocumentClass doc = Crm.NewDocument("Toolbar", "Minutes");
+            Crm.Answering = f => f.DialogResult = DialogResult.Yes;
+            Connect addIn = new Connect();
+            Array custom = new object[0];
+            Crm.Word.Product = "{00000000-0000-0000-1000-000000000000}";
+            try
+            {
+                addIn.OnConnection(Crm.Word, ext_ConnectMode.ext_cm_Startup, null, ref custom);
+                addIn.OnStartupComplete(ref custom);
+                CommandBarButtonClass send = Crm.Word.CommandBars["Valraria CRM"].Controls.Cast<CommandBarButtonClass>().Single(b => b.Tag == "SendTo");
+                Assert.NotNull(send.Picture);
+                send.Execute();
+                addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+            }
+            finally
+            {
+                Crm.Word.Product = "{00000000-0000-0000-0000-000000000000}";
+                Connect.m_Application = Crm.Word;
+            }
+
+            Assert.Contains("1|" + doc.FullName, Crm.Win.Links);
+            Assert.Null(Crm.Word.CommandBars["Valraria CRM"]);
         }
 
         [Fact]
