@@ -199,6 +199,37 @@ namespace BrivoRia
 		}
 
 		/// <summary>
+		/// The button of this command on the add-in's toolbar of each item window that opens (Outlook versions
+		/// without the ribbon), where showOn accepts the window; the window's closing is handled by its wrapper.
+		/// </summary>
+		protected void AddInspectorButton(ButtonType type, Microsoft.Office.Core._CommandBarButtonEvents_ClickEventHandler clickHandler,
+			System.Predicate<Microsoft.Office.Interop.Outlook.Inspector> showOn)
+		{
+			((Microsoft.Office.Interop.Outlook.InspectorsEvents_Event)m_Inspectors).NewInspector += delegate(Microsoft.Office.Interop.Outlook.Inspector Inspector)
+			{
+				if(showOn(Inspector))
+				{
+					bool bNewOne = false;
+					AddButton(UtilitiesGetValrariaToolbar.GetValrariaToolbar(Inspector), type, Inspector, ref bNewOne, clickHandler);
+				}
+			};
+		}
+
+		/// <summary>A mail being written (not sent yet).</summary>
+		protected static bool IsComposeWindow(Microsoft.Office.Interop.Outlook.Inspector Inspector)
+		{
+			Microsoft.Office.Interop.Outlook.MailItem mail = Inspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
+			return mail != null && !mail.Sent;
+		}
+
+		/// <summary>A mail received or sent.</summary>
+		protected static bool IsReadWindow(Microsoft.Office.Interop.Outlook.Inspector Inspector)
+		{
+			Microsoft.Office.Interop.Outlook.MailItem mail = Inspector.CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
+			return mail != null && mail.Sent;
+		}
+
+		/// <summary>
 		/// Returns null for a null bar or an unknown type, and also when an exception is caught and
 		/// shown. NewOne is true only when a fresh control was created.
 		/// </summary>

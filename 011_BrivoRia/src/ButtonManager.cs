@@ -151,6 +151,11 @@ namespace BrivoRia
             ((Outlook.ApplicationEvents_11_Event)application).ItemSend += Application_ItemSend;
             ((Outlook.InspectorsEvents_Event)m_Inspectors).NewInspector += Inspectors_NewInspector;
             ((Outlook.ExplorerEvents_10_Event)m_Explorer).SelectionChange += Explorer_SelectionChange;
+            if (m_Version >= 15.0)
+            {
+                // Outlook 2013 and later: a reply written in the reading pane is sent through its own Send event.
+                ((Outlook.ExplorerEvents_10_Event)m_Explorer).InlineResponse += item => ((Outlook.ItemEvents_10_Event)item).Send += Inline_Response_ItemSend;
+            }
 
             if (!m_bRibbon)
             {

@@ -9,6 +9,8 @@ namespace BrivoRia
 	{
 		public CreateLeadButton(Outlook._Application Application) : base(Application)
 		{
+			((Outlook.ExplorerEvents_10_Event)m_Explorer).FolderSwitch += Explorer_FolderSwitch;
+			((Outlook.ItemsEvents_Event)m_Explorer.CurrentFolder.Items).ItemAdd += Items_ItemAdd;
 		}
 
 		CommandBarButton m_tmpAddButton;

@@ -11,6 +11,8 @@ namespace BrivoRia
 		public CreateTaskButton(Outlook._Application Application) : base(Application)
 		{
 			AddExplorerButton(ButtonType.TaskCreate, Button_Click_Explorer, Explorer_SelectionChange);
+			((Outlook.ExplorerEvents_10_Event)m_Explorer).FolderSwitch += Explorer_FolderSwitch;
+			AddInspectorButton(ButtonType.TaskCreate, Button_Click_Inspector, IsReadWindow);
 		}
 
 		private void Explorer_FolderSwitch()

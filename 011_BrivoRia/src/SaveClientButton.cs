@@ -17,6 +17,9 @@ namespace BrivoRia
         public SaveClientButton(_Application Application) : base(Application)
         {
             AddExplorerButton(ButtonType.ContactSave, Button_Click_Explorer, Explorer_SelectionChange);
+            ((ExplorerEvents_10_Event)m_Explorer).FolderSwitch += Explorer_FolderSwitch;
+            ((ItemsEvents_Event)m_Explorer.CurrentFolder.Items).ItemAdd += Items_ItemAdd;
+            AddInspectorButton(ButtonType.ContactSave, Button_Click_Inspector, i => i.CurrentItem is ContactItem);
         }
 
         private CommandBarButton m_tmpAddButton;
@@ -228,6 +231,8 @@ namespace BrivoRia
         public SaveEmail2CSCaseButton(_Application Application) : base(Application)
         {
             AddExplorerButton(ButtonType.EmailSave2Case, Button_Click_Explorer, Explorer_SelectionChange);
+            AddInspectorButton(ButtonType.EmailSave2Case, ButtonSave_Click_Inspector, IsReadWindow);
+            AddInspectorButton(ButtonType.EmailSendAndSave2Case, ButtonSaveAndSend_Click_Inspector, IsComposeWindow);
         }
 
         private void Explorer_SelectionChange()

@@ -23,6 +23,8 @@ namespace BrivoRia
         public SaveEmail2LeadButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
         {
             AddExplorerButton(ButtonType.EmailSave2Lead, Button_Click_Explorer, Explorer_SelectionChange);
+            AddInspectorButton(ButtonType.EmailSave2Lead, ButtonSave_Click_Inspector, IsReadWindow);
+            AddInspectorButton(ButtonType.EmailSendAndSave2Lead, ButtonSaveAndSend_Click_Inspector, IsComposeWindow);
         }
 
         private bool inlinResponse;

@@ -39,6 +39,11 @@ namespace BrivoRia
             m_bSaveAndTrackByEmail = bSaveAndTrackByEmail;
             AddExplorerButton(bSaveAndTrackByEmail ? ButtonType.EmailSaveTrackByEmail : (bSaveAndTrack ? ButtonType.EmailSaveAndTrack : ButtonType.EmailSave),
                 ButtonSave_Click_Explorer, Explorer_SelectionChange);
+            ((ExplorerEvents_10_Event)m_Explorer).FolderSwitch += Explorer_FolderSwitch;
+            AddInspectorButton(bSaveAndTrackByEmail ? ButtonType.EmailSaveTrackByEmail : (bSaveAndTrack ? ButtonType.EmailSaveAndTrack : ButtonType.EmailSave),
+                ButtonSave_Click_Inspector, IsReadWindow);
+            if (!bSaveAndTrack && !bSaveAndTrackByEmail)
+                AddInspectorButton(ButtonType.EmailSendAndSave, ButtonSaveAndSend_Click_Inspector, IsComposeWindow);
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ namespace BrivoRia
         public StopTrackingButton(Outlook._Application Application) : base(Application)
         {
             AddExplorerButton(ButtonType.EmailStopTracking, Button_Click_Explorer, Explorer_SelectionChange);
+            AddInspectorButton(ButtonType.EmailStopTracking, ButtonSave_Click_Inspector, IsReadWindow);
         }
 
         /// <summary>

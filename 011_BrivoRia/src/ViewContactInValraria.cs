@@ -61,7 +61,15 @@ namespace BrivoRia
                     string strParam = HttpUtility.UrlEncode(sbKeyList.ToString());
 
                     string url = server.GetAutoLoginURL(strParam);
-                    Process.Start(url);
+                    try
+                    {
+                        Process.Start(url);
+                    }
+                    catch (System.ComponentModel.Win32Exception)
+                    {
+                        // Mono 6 no longer hands a URL to the desktop's opener (mono#19836): the same opener, called directly.
+                        Process.Start("xdg-open", "\"" + url + "\"");
+                    }
                 }
                 else if (emails.Count == 0 || emails[0] == null || ((string)emails[0]).Length == 0)
                 {

@@ -14,6 +14,9 @@ namespace BrivoRia
         public ViewContactInValrariaButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
         {
             AddExplorerButton(ButtonType.ViewContactInValraria, Button_Click_Explorer, Explorer_SelectionChange);
+            ((ExplorerEvents_10_Event)m_Explorer).FolderSwitch += Explorer_FolderSwitch;
+            ((ItemsEvents_Event)m_Explorer.CurrentFolder.Items).ItemAdd += Items_ItemAdd;
+            AddInspectorButton(ButtonType.ViewContactInValraria, Button_Click_Inspector, i => IsReadWindow(i) || i.CurrentItem is ContactItem);
         }
 
         #region member

@@ -12,6 +12,7 @@ namespace BrivoRia
 		public ViewTrackingButton(Microsoft.Office.Interop.Outlook._Application Application) : base(Application)
 		{
 			AddExplorerButton(ButtonType.EmailViewTracking, Button_Click_Explorer, Explorer_SelectionChange);
+			AddInspectorButton(ButtonType.EmailViewTracking, ButtonSave_Click_Inspector, IsReadWindow);
 		}
 
 		#region Methods - Override Abstract

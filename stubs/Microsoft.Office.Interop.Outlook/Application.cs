@@ -10,6 +10,8 @@ namespace Microsoft.Office.Interop.Outlook
 {
     public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);
     public delegate void ExplorerEvents_10_SelectionChangeEventHandler();
+    public delegate void ExplorerEvents_10_FolderSwitchEventHandler();
+    public delegate void ExplorerEvents_10_InlineResponseEventHandler(object Item);
     public delegate void InspectorEvents_10_CloseEventHandler();
     public delegate void InspectorsEvents_NewInspectorEventHandler(Inspector Inspector);
     public delegate void ItemEvents_10_SendEventHandler(ref bool Cancel);
@@ -106,6 +108,8 @@ namespace Microsoft.Office.Interop.Outlook
     public interface ExplorerEvents_10_Event
     {
         event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
+        event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
+        event ExplorerEvents_10_InlineResponseEventHandler InlineResponse;
     }
 
     public class Explorer : _Explorer, ExplorerEvents_10_Event
@@ -117,15 +121,36 @@ namespace Microsoft.Office.Interop.Outlook
         public Explorer(Application application)
         {
             m_Application = application;
+            CurrentFolder = application.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
         }
 
         public Selection Selection { get { return m_Selection; } }
+        public MAPIFolder CurrentFolder { get; private set; }
         public CommandBars CommandBars { get { return m_CommandBars; } }
 
-        /// <summary>The reply being written in the reading pane: none, as no inline reply is started here.</summary>
-        public object ActiveInlineResponse { get; }
+        /// <summary>The reply being written in the reading pane, if the user started one.</summary>
+        public object ActiveInlineResponse { get; private set; }
 
         public event ExplorerEvents_10_SelectionChangeEventHandler SelectionChange;
+        public event ExplorerEvents_10_FolderSwitchEventHandler FolderSwitch;
+        public event ExplorerEvents_10_InlineResponseEventHandler InlineResponse;
+
+        /// <summary>The user opens another folder: nothing is selected in it yet.</summary>
+        public void SwitchFolder(MAPIFolder folder)
+        {
+            CurrentFolder = folder;
+            if (FolderSwitch != null)
+                FolderSwitch();
+            Select();
+        }
+
+        /// <summary>The user starts a reply in the reading pane.</summary>
+        public void ReplyInline(MailItem reply)
+        {
+            ActiveInlineResponse = reply;
+            if (InlineResponse != null)
+                InlineResponse(reply);
+        }
 
         /// <summary>The user selects items in the current folder.</summary>
         public void Select(params object[] items)

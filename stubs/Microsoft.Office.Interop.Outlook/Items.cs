@@ -53,7 +53,10 @@ namespace Microsoft.Office.Interop.Outlook
                 Folder.Items.Stored.Remove(this);
             Folder = folder;
             if (!folder.Items.Stored.Contains(this))
+            {
                 folder.Items.Stored.Add(this);
+                folder.Items.RaiseItemAdd(this);
+            }
         }
 
         public void Delete()

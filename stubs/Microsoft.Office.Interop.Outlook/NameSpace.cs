@@ -161,12 +161,19 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
+    public delegate void ItemsEvents_ItemAddEventHandler(object Item);
+
+    public interface ItemsEvents_Event
+    {
+        event ItemsEvents_ItemAddEventHandler ItemAdd;
+    }
+
     /// <summary>
     /// The items of a folder, or a view of them after Sort / Restrict. Restrict understands the filters Outlook
     /// documents for Jet ("[Prop] op 'value'" joined by AND / OR) and the DASL category match
     /// ("@SQL=(\"urn:schemas-microsoft-com:office:office#Keywords\" LIKE '%x%')").
     /// </summary>
-    public class Items : IEnumerable
+    public class Items : IEnumerable, ItemsEvents_Event
     {
         private readonly Application m_Application;
         private readonly MAPIFolder m_Folder;
@@ -187,6 +194,14 @@ namespace Microsoft.Office.Interop.Outlook
         internal IEnumerable<ItemBase> All { get { return m_View ?? Stored; } }
 
         public bool IncludeRecurrences { get; set; }
+
+        public event ItemsEvents_ItemAddEventHandler ItemAdd;
+
+        internal void RaiseItemAdd(ItemBase item)
+        {
+            if (ItemAdd != null)
+                ItemAdd(item);
+        }
         public int Count { get { return All.Count(); } }
         public object this[object Index] { get { return All.ElementAt(Convert.ToInt32(Index) - 1); } }
 

@@ -195,6 +195,59 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void ViewContact_OpensTheSendersEntryInTheWebClient()
+        {
+            // The browser: Mono opens a URL through xdg-open, here a script that writes down what it is given.
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "xdg-" + Guid.NewGuid().ToString("N"));
+            string opened = System.IO.Path.Combine(dir, "opened");
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "xdg-open"), "#!/bin/sh\necho \"$1\" > " + opened + ".tmp && mv " + opened + ".tmp " + opened + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + dir + "/xdg-open").WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + Environment.GetEnvironmentVariable("PATH"));
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Question"));
+                addIn.Start();
+
+                addIn.Click("ViewContact");
+
+                for (int i = 0; i < 100 && !System.IO.File.Exists(opened); i++)
+                    System.Threading.Thread.Sleep(100);
+                string ann = addIn.Crm.Entries.Single(e => e.FirstName == "Ann").Key;
+                string url = System.IO.File.ReadAllText(opened).Trim();
+                Assert.StartsWith(addIn.Url + "?ab=Demo&ss=LIST(" + ann + ")&altoken=", url);
+            }
+        }
+
+        [Fact]
+        public void InlineReply_AskedOnSend_IsSavedToTheContact()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Quote"));
+                addIn.Start();
+                Options.m_bConfirmSending = true;
+                Outlook.MailItem reply = (Outlook.MailItem)addIn.Outlook.CreateItem(Outlook.OlItemType.olMailItem);
+                reply.Subject = "RE: Quote";
+                reply.Body = "Accepted.";
+                reply.To = "Ann Smith <ann.smith@example.com>";
+                addIn.Outlook.ActiveExplorer().ReplyInline(reply);
+                // Asked where to save it, the user picks the contact.
+                addIn.Answer = form =>
+                {
+                    if (form is ValrariaSendingEmailDlg)
+                        form.Controls[0].Controls.OfType<Button>().First().PerformClick();
+                    return form is ValrariaSendingEmailDlg;
+                };
+
+                addIn.Run(() => reply.Send());
+
+                Assert.True(reply.Sent);
+                Assert.Contains(addIn.Crm.Documents, d => d.Subject == "RE: Quote");
+            }
+        }
+
+        [Fact]
         public void ViewTracking_ListsTheEntriesTrackedByEmail()
         {
             using (AddIn addIn = new AddIn())
@@ -281,7 +334,7 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
-        public void Outlook2003_ToolbarButtonFollowsTheSelectionAndSavesTheMail()
+        public void Outlook2003_ToolbarButtonsSaveTheSelectedMail_AndSendAndSaveTheMailInItsWindow()
         {
             using (AddIn addIn = new AddIn(outlookVersion: "11.0.0.8312"))
             {
@@ -296,6 +349,19 @@ namespace BrivoRia.Tests
                 addIn.Run(() => save.Execute());
 
                 Assert.Contains(addIn.Crm.Documents, d => d.Subject == "Old Outlook");
+
+                // A mail being written has the add-in's toolbar in its own window.
+                Outlook.MailItem offer = (Outlook.MailItem)addIn.Outlook.CreateItem(Outlook.OlItemType.olMailItem);
+                offer.Subject = "Old offer";
+                offer.Body = "Our offer.";
+                offer.To = "Ann Smith <ann.smith@example.com>";
+                Outlook.Inspector window = addIn.Outlook.Display(offer);
+                CommandBarButtonClass send = window.CommandBars[Utilities.BarName_Valraria].Controls.OfType<CommandBarButtonClass>()
+                    .Single(b => b.Tag.StartsWith(BaseButton.ButtonTag_EmailSaveAndSend));
+                addIn.Run(() => send.Execute());
+
+                Assert.True(offer.Sent);
+                Assert.Contains(addIn.Crm.Documents, d => d.Subject == "Old offer");
             }
         }
     }
