@@ -539,7 +539,7 @@ namespace Valraria.Data
 							string sNewLDCKey = m_MaAcctObject.Client_Id;
 							pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 							pAbEntry.CurrentAddress.ContactNumber.m_iValue = iCurrentAddressContactNumber;
-							pAbEntry.CurrentAddress.me();
+							pAbEntry.CurrentAddress.BuildKey();
 							// Contact number 0 is the default address, so its description is not
 							// looked up.
 							if (iCurrentAddressContactNumber > 0) 
@@ -563,7 +563,7 @@ namespace Valraria.Data
 							// default contact number
 							pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 							pAbEntry.CurrentAddress.ContactNumber.m_iValue = 0;
-							pAbEntry.CurrentAddress.me();
+							pAbEntry.CurrentAddress.BuildKey();
 						}
 					}
 					// reset address info
@@ -690,7 +690,7 @@ namespace Valraria.Data
 					    string sNewLDCKey = m_MaAcctObject.Client_Id;
 						pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 						pAbEntry.CurrentAddress.ContactNumber.m_iValue = iCurrentAddressContactNumber;
-						pAbEntry.CurrentAddress.me();
+						pAbEntry.CurrentAddress.BuildKey();
 					}
 					m_MaAcctObject.EndSelect();
 
@@ -718,7 +718,7 @@ namespace Valraria.Data
 								string sNewLDCKey = m_MaAcctObject.Client_Id;
 								pAbEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 								pAbEntry.CurrentAddress.ContactNumber.m_iValue = 0;
-								pAbEntry.CurrentAddress.me();
+								pAbEntry.CurrentAddress.BuildKey();
 							}
 
 							m_MaAcctObject.Updated_By_Id = sLoginId;
@@ -731,14 +731,14 @@ namespace Valraria.Data
 								{
 									try
 									{
-										bAddressSaved = dtlsAAcc.SaveAddress(pAbEntry.CurrentAddress, 0);
+										bAddressSaved = dtlsAAcc.UpdateAddress(pAbEntry.CurrentAddress, 0);
 									}
 									catch (MxFindObjectException)
 									{
 									}
 								}
 								else
-									bAddressSaved = dtlsAAcc.SaveAddress(pAbEntry.CurrentAddress, iCurrentAddressContactNumber);
+									bAddressSaved = dtlsAAcc.UpdateAddress(pAbEntry.CurrentAddress, iCurrentAddressContactNumber);
 							}
 							else
 							{
@@ -747,14 +747,14 @@ namespace Valraria.Data
 								{
 									try
 									{
-										bAddressSaved = dtlsAAcc.SaveAddress(pAbEntry.CurrentAddress, -1);
+										bAddressSaved = dtlsAAcc.UpdateAddress(pAbEntry.CurrentAddress, -1);
 									}
 									catch (MxFindObjectException)
 									{
 									}
 								}
 								else
-									bAddressSaved = dtlsAAcc.SaveAddress(addrCurrent, -1);
+									bAddressSaved = dtlsAAcc.UpdateAddress(addrCurrent, -1);
 							}
 
 							// The last modify date is only touched when nothing on the row was
@@ -869,7 +869,7 @@ namespace Valraria.Data
 										string sNewLDCKey = m_MaAcctObject.Client_Id;
 										pDefaultEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 										pDefaultEntry.CurrentAddress.ContactNumber.m_iValue = 0;
-										pDefaultEntry.CurrentAddress.me();
+										pDefaultEntry.CurrentAddress.BuildKey();
 									}
 									// END defaults handling
 									dtlsAAcc.Update(pDefaultEntry.CurrentAddress);
@@ -906,7 +906,7 @@ namespace Valraria.Data
 										string sNewLDCKey = m_MaAcctObject.Client_Id;
 										pDefaultEntry.CurrentAddress.ClientId.m_sValue = sNewLDCKey;
 										pDefaultEntry.CurrentAddress.ContactNumber.m_iValue = 0;
-										pDefaultEntry.CurrentAddress.me();
+										pDefaultEntry.CurrentAddress.BuildKey();
 									}
 									// reset address info
 									pDefaultEntry.CurrentAddress.AddressLine1.m_sValue = sAddressLine1;

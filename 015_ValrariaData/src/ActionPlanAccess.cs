@@ -1447,7 +1447,7 @@ namespace Valraria.Data
         m_pActionTemplateTbl.Owner_Id = sUserKey;
         m_pActionTemplateTbl.Owner_Type = (int)eOwnerType.tUser;
 
-        if (pAppointment.SetActionTemplateTblProperties(m_pActionTemplateTbl,
+        if (pAppointment.UpdateActionTemplateRecord(m_pActionTemplateTbl,
                     ref bUpdateReqd))
           {
             m_pActionTemplateTbl.Insert();
@@ -1476,10 +1476,10 @@ namespace Valraria.Data
           sActivity = location.ToString();
         }
 
-        if (pAppointment.SetActionTemplateTblProperties(m_pActionTemplateTbl,
+        if (pAppointment.UpdateActionTemplateRecord(m_pActionTemplateTbl,
                     ref bUpdateReqd))
         {
-          // Activity is set after SetActionTemplateTblProperties so that value is not overwritten
+          // Activity is set after UpdateActionTemplateRecord so that value is not overwritten
           // by it.
           m_pActionTemplateTbl.Activity = sActivity;
             
@@ -1494,7 +1494,7 @@ namespace Valraria.Data
           m_pActionTemplateTbl.Owner_Id = new MxKey(member.Key).Value;
           m_pActionTemplateTbl.Owner_Type = (int) eOwnerType.tResource;
               
-          if (pAppointment.SetActionTemplateTblProperties(m_pActionTemplateTbl,
+          if (pAppointment.UpdateActionTemplateRecord(m_pActionTemplateTbl,
                   ref bUpdateReqd))
           {
             m_pActionTemplateTbl.Insert();
@@ -1512,7 +1512,7 @@ namespace Valraria.Data
       m_pActionTemplateTbl.Owner_Type = (int)eOwnerType.tUser;
 
       bool bUpdateReqd = false;
-      if (pTask.SetActionTemplateTblProperties(m_pActionTemplateTbl,
+      if (pTask.WriteField(m_pActionTemplateTbl,
               ref bUpdateReqd))
       {
         UpdateLastModifyDate();
@@ -1630,7 +1630,7 @@ namespace Valraria.Data
       bool bUpdateReqd = false;
       // The row is saved whenever the properties could be applied. The return value reports only
       // whether anything changed, which drives the last-modify stamp.
-      if (pTaskFound.UpdateActionTemplateRecord(m_pActionTemplateTbl,ref bUpdateReqd))
+      if (pTaskFound.WriteField(m_pActionTemplateTbl,ref bUpdateReqd))
       {
         if (!m_pActionTemplateTbl.Update())
         {

@@ -192,15 +192,15 @@ namespace Valraria.Data
         /// </summary>
         public Hashtable RetrieveNewOrphanKeys()
         {
-            if (th != null)
-                return th;
+            if (m_pCache != null)
+                return m_pCache;
             else
                 return new Hashtable();
         }
 
         public void SetSortedUserList(Object pSortedUserList)
         {
-            ti = pSortedUserList as ArrayList;
+            m_pSortedUserList = pSortedUserList as ArrayList;
         }
 
 
@@ -208,7 +208,7 @@ namespace Valraria.Data
         {
             get
             {
-                return su;
+                return m_sContextKey;
             }
         }
 
@@ -216,11 +216,11 @@ namespace Valraria.Data
         {
             get
             {
-                return sw;
+                return m_sContextText;
             }
             set
             {
-                sw = value;
+                m_sContextText = value;
             }
         }
 
@@ -228,12 +228,12 @@ namespace Valraria.Data
         {
             get
             {
-                return sv;
+                return m_dContextValue;
             }
 
             set
             {
-                sv = value;
+                m_dContextValue = value;
             }
         }
 

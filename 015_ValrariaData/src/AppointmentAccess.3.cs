@@ -165,13 +165,13 @@ namespace Valraria.Data
 		internal AppMemberList GetOblisticUsers()
 		{
 			SetDBPermissions();
-			return td;
+			return m_pLocationMembers;
 		}
 
 		internal Hashtable GetColorTable()
 		{
 			SetDBPermissions();
-			return te;
+			return m_pUserTable;
 		}
 
 		/// <summary>
@@ -184,7 +184,7 @@ namespace Valraria.Data
 			UpdateConfigPermissions();
 
 			char[] tokens = { ',', ';' };
-			IEnumerator ie = tg.Split(tokens).GetEnumerator();
+			IEnumerator ie = m_sOwnerFilter.Split(tokens).GetEnumerator();
 			while (ie.MoveNext())
 			{
 				string userKey = ie.Current.ToString();
@@ -277,12 +277,12 @@ namespace Valraria.Data
 				// gives 11:30.
 				pDateOrigEnd = pDateOrigStart.AddMinutes((double)nMin);
 
-				// The sv hour shift is applied only when sw is not null, and it is applied to both
+				// The m_dContextValue hour shift is applied only when m_sContextText is not null, and it is applied to both
 				// appointments so their times stay comparable.
-				if (null != sw)
+				if (null != m_sContextText)
 				{
-					pDateOrigStart = pDateOrigStart.AddHours(sv);
-					pDateOrigEnd = pDateOrigEnd.AddHours(sv);
+					pDateOrigStart = pDateOrigStart.AddHours(m_dContextValue);
+					pDateOrigEnd = pDateOrigEnd.AddHours(m_dContextValue);
 				}
 			}
 			catch (Exception)
@@ -297,10 +297,10 @@ namespace Valraria.Data
 					// The end of pAppOrig is read directly from EndDateTime, not derived from a
 					// duration.
 					pDateEnd = DateTime.Parse(pAppOrig.EndDateTime.Value);
-					if (null != sw)
+					if (null != m_sContextText)
 					{
-						pDateStart = pDateStart.AddHours(sv);
-						pDateEnd = pDateEnd.AddHours(sv);
+						pDateStart = pDateStart.AddHours(m_dContextValue);
+						pDateEnd = pDateEnd.AddHours(m_dContextValue);
 					}
 					MxInteger allDay = pAppOrig.IsAllDay;
 					bIsOrigAllDay = (1 == allDay.m_iValue) ? true : false;

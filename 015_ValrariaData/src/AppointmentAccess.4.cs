@@ -360,9 +360,9 @@ namespace Valraria.Data
 			}
 			newRecord.Private = record.Private;
 			newRecord.Type = record.Type;
-			// Rsvp is 1 only when the new owner is tf, which is also written as Creator_Id below.
-			// For type 101, Owner_Id is empty, so Rsvp is 1 only if tf is empty as well.
-			newRecord.Rsvp = (0 == tf.CompareTo(newRecord.Owner_Id)? 1 : 0 );
+			// Rsvp is 1 only when the new owner is m_sCurrentUserId, which is also written as Creator_Id below.
+			// For type 101, Owner_Id is empty, so Rsvp is 1 only if m_sCurrentUserId is empty as well.
+			newRecord.Rsvp = (0 == m_sCurrentUserId.CompareTo(newRecord.Owner_Id)? 1 : 0 );
 
 			newRecord.Recurring_Id = record.Recurring_Id;
 			newRecord.Appt_Rec_Freq = record.Appt_Rec_Freq;
@@ -373,7 +373,7 @@ namespace Valraria.Data
 			newRecord.Rec_Start_Date = record.Rec_Start_Date.ToString();
 			newRecord.Rec_End_Date = record.Rec_End_Date.ToString();
 			newRecord.PegBoardState = record.PegBoardState;
-			newRecord.Creator_Id = tf;
+			newRecord.Creator_Id = m_sCurrentUserId;
 			DateTime dDate = DateTime.Now;
 			// Create_Date is the local time of the copy, not the time of the source record.
 			newRecord.Create_Date = dDate.ToString( MxDateTime.MxDateTimePattern );
@@ -781,15 +781,15 @@ namespace Valraria.Data
         /// </summary>
 		private void	AddUsers()
 		{
-			// The lists are loaded once; if either tb or tc is empty, both are cleared and
+			// The lists are loaded once; if either m_pResourceMembers or m_pUserMembers is empty, both are cleared and
 			// reloaded from sz.
-			if( 0 == tb.Count || 0 == tc.Count )
+			if( 0 == m_pResourceMembers.Count || 0 == m_pUserMembers.Count )
 			{
 				try
 				{
 					AppMember appmember = null;
-					tb.Clear();
-					tc.Clear();
+					m_pResourceMembers.Clear();
+					m_pUserMembers.Clear();
 					m_pResources.Clear();
                     if ( m_pResources.Select( 0 ) )
 					{
@@ -797,7 +797,7 @@ namespace Valraria.Data
 						{
 							switch( m_pResources.Record_Type )
 							{
-								// Record type 2 goes to tc and type 3 goes to tb; all other types
+								// Record type 2 goes to the user members and type 3 to the resource members; all other types
 								// are ignored. Ids are upper-cased, while the key keeps the
 								// original case.
 								case 2: //user
@@ -807,7 +807,7 @@ namespace Valraria.Data
                                     appmember.ComposeKey("user", m_pResources.Resource_Id );
                                     appmember.InternalDisplayName = m_pResources.Name;
                                     AddExtraUserInfo(appmember, m_pResources.Resource_Id);
-									tc.Add( appmember );
+									m_pUserMembers.Add( appmember );
 									break;
 								}
 								case 3:	// resource
@@ -817,7 +817,7 @@ namespace Valraria.Data
                                     appmember.ComposeKey("resource", m_pResources.Resource_Id );
                                     appmember.InternalDisplayName =  m_pResources.Name;
                                     AddExtraUserInfo(appmember, m_pResources.Resource_Id);
-									tb.Add( appmember );
+									m_pResourceMembers.Add( appmember );
 									break;
 								}
 								default:
@@ -830,8 +830,8 @@ namespace Valraria.Data
 						m_pResources.EndSelect();
 
 						// Sort everything alphabetically
-						ArraySORT(tc);
-						ArraySORT(tb);
+						ArraySORT(m_pUserMembers);
+						ArraySORT(m_pResourceMembers);
 					}
 					else if (2007 != m_pResources.GetLastEventCode())
 					{
@@ -852,9 +852,9 @@ namespace Valraria.Data
 		/// </summary>
 		private void AddMasterUsers()
 		{
-			// Runs only while td is empty. te gets every td id once, and the first entry wins for
+			// Runs only while m_pLocationMembers is empty. m_pUserTable gets every m_pLocationMembers id once, and the first entry wins for
 			// duplicates.
-			bool bAlreadyAddedMasters = (0 < td.Count);
+			bool bAlreadyAddedMasters = (0 < m_pLocationMembers.Count);
 
 			if( !bAlreadyAddedMasters )
 			{
@@ -894,9 +894,9 @@ namespace Valraria.Data
 					MxAccess.ReleaseComObject( resources );
 
 					// OPTION LIST USERS
-					if( null != ti )
+					if( null != m_pSortedUserList )
 					{
-						myEnumerator = ti.GetEnumerator();
+						myEnumerator = m_pSortedUserList.GetEnumerator();
 
 						while ( myEnumerator.MoveNext() )
 						{
@@ -907,7 +907,7 @@ namespace Valraria.Data
 							appmember.ComposeKey( "user", ol.sUserId );
 							appmember.InternalDisplayName = ol.sDisplayName;
 							AddExtraUserInfo(appmember, ol.sUserId);
-							td.Add (appmember);
+							m_pLocationMembers.Add (appmember);
 						}
 					}
 					else	// otherwise the userlist comes from the users table
@@ -936,13 +936,13 @@ namespace Valraria.Data
 									appmember.InternalDisplayName = users.User_FirstName + " " + users.User_Name;
                             
 								AddExtraUserInfo( appmember, users.User_Id );
-								td.Add (appmember); 
+								m_pLocationMembers.Add (appmember); 
 							}while	(users.GetNext());
                             
 							users.EndSelect();
 
 							// Sort everything alphabetically
-							ArraySORT(td);
+							ArraySORT(m_pLocationMembers);
 						}
 
 						// Wrap up user object
@@ -950,10 +950,10 @@ namespace Valraria.Data
 					}
 
 					// Add Master values to hashtable for a contains check later
-					while( j < td.Count )
+					while( j < m_pLocationMembers.Count )
 					{
-						if( !te.Contains( td[j].Id ) )
-							te.Add( td[j].Id, td[j] );
+						if( !m_pUserTable.Contains( m_pLocationMembers[j].Id ) )
+							m_pUserTable.Add( m_pLocationMembers[j].Id, m_pLocationMembers[j] );
 
 						j++;
 					}
@@ -973,9 +973,9 @@ namespace Valraria.Data
 		/// </summary>
 		private void GetDefaultCalendarName()
 		{
-			// Reads only while tg is empty. When no row exists tg stays empty, so the read is
+			// Reads only while m_sOwnerFilter is empty. When no row exists m_sOwnerFilter stays empty, so the read is
 			// tried again on the next call.
-			if( 0 == tg.Length )
+			if( 0 == m_sOwnerFilter.Length )
 			{
 				// Create new config object
 				BridaTix.IConfig itemRead = m_pMaHost.CreateObject("Valraria.Config", m_sLoginString) as BridaTix.IConfig;
@@ -983,13 +983,13 @@ namespace Valraria.Data
 				{
 					// Locate calendar key name if possible
 					itemRead.Clear();
-					itemRead.TaskCode = tf;
+					itemRead.TaskCode = m_sCurrentUserId;
 					itemRead.KeyCode = MxConst.APPT_DEFAULT_CALENDAR_NAME;
 					itemRead.SubKeyCode = MxConst.APPT_DATACODE;
 
 					if (itemRead.Select(1))
 					{
-						tg = itemRead.CharValue;
+						m_sOwnerFilter = itemRead.CharValue;
 						itemRead.EndSelect();
 					}
 				}
@@ -1005,7 +1005,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Upsert of tg for user tf. The row is not closed with EndSelect after the update, and
+		/// Upsert of m_sOwnerFilter for user m_sCurrentUserId. The row is not closed with EndSelect after the update, and
 		/// release is skipped on a COM error.
 		/// </summary>
 		private void UpdateDefaultCalendarName()
@@ -1014,23 +1014,23 @@ namespace Valraria.Data
 			try
 			{
 				itemUpdate.Clear();
-				itemUpdate.TaskCode = tf;
+				itemUpdate.TaskCode = m_sCurrentUserId;
 				itemUpdate.KeyCode = MxConst.APPT_DEFAULT_CALENDAR_NAME;
 				itemUpdate.SubKeyCode = MxConst.APPT_DATACODE;
 				if ( itemUpdate.Select(1) )
 				{
 					// Already has one in database, update
-					itemUpdate.CharValue = tg;
+					itemUpdate.CharValue = m_sOwnerFilter;
 					itemUpdate.Update();
 				}
 				else
 				{
 					// New one, add it
 					itemUpdate.Clear();
-					itemUpdate.TaskCode = tf;
+					itemUpdate.TaskCode = m_sCurrentUserId;
 					itemUpdate.KeyCode = MxConst.APPT_DEFAULT_CALENDAR_NAME;
 					itemUpdate.SubKeyCode = MxConst.APPT_DATACODE;
-					itemUpdate.CharValue = tg;
+					itemUpdate.CharValue = m_sOwnerFilter;
 					itemUpdate.Insert();
 				}
 			}

@@ -49,15 +49,15 @@ namespace Valraria.Data
 		}
 		/// <summary>
 		/// Builds two texts: stringBuilder3 becomes the note body, stringBuilder4 the message
-		/// stored in su, prefixed by the comma-trimmed address list. Any exception is swallowed, so
-		/// a failure leaves su partly built and notes possibly half inserted.
+		/// stored in m_sContextKey, prefixed by the comma-trimmed address list. Any exception is swallowed, so
+		/// a failure leaves m_sContextKey partly built and notes possibly half inserted.
 		/// </summary>
 		private void getPersonalMessage(int _iOpCode, Appointment _pAppointment, string _strUsername, string _strPassword, string _strPort, bool _isSuntimeTimeZone, Appointment _pOldAppt, bool _sendUpdates)
 		{
 			ResourceManager resourceManager = new ResourceManager(ar.coe(30809), GetType().Assembly);
 			_pAppointment.OwnerAddressBook = AddressBookMaster.AddressBook(m_pMaHost, m_sLoginString);
 			_pAppointment.OwnerAddressBookUserId = GetCurrentLoggedInUserId();
-			su = "";
+			m_sContextKey = "";
 			bool bLogEntries = true;
 			// A new appointment (op code 0) that carries a plan id is not logged as notes or
 			// journal entries.
@@ -124,12 +124,12 @@ namespace Valraria.Data
 				bool flag5 = false;
 				userAccess.GetUserTimeZoneInfo(loggedInUser.Key, ref timeZone, ref flag5);
 				string value = "";
-				// A preset time zone label in sw wins; otherwise the label uses the user's
+				// A preset time zone label in m_sContextText wins; otherwise the label uses the user's
 				// daylight name only when the appointment falls in daylight time and the user's
 				// flag allows it.
-				if(sw != null)
+				if(m_sContextText != null)
 				{
-					value = sw;
+					value = m_sContextText;
 				}
 				else if(timeZone != null)
 				{
@@ -194,7 +194,7 @@ namespace Valraria.Data
 				// Joins both address lists with the separator and trims separator characters from
 				// the ends, so an empty part leaves no dangling separator.
 				string text3 = (prStrEmail + ar.coe(5768) + message).Trim(ar.coe(5768).ToCharArray());
-				su = text3 + ar.coe(5771) + stringBuilder4.ToString();
+				m_sContextKey = text3 + ar.coe(5771) + stringBuilder4.ToString();
 				note.Type.m_iValue = 5;
 				note.Text.m_sValue = stringBuilder3.ToString();
 				if(bLogEntries)

@@ -105,7 +105,7 @@ namespace Valraria.Data
         /// fields.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        internal override bool FillObject(BridaTix.ICampaignSearcher pSearch)
+        internal override bool ReadViaSearcher(BridaTix.ICampaignSearcher pSearch)
         {
             switch (pSearch.Opp_Type)
             {
@@ -132,7 +132,7 @@ namespace Valraria.Data
                 default:
                     break;
             }
-            return base.FillObject(pSearch);
+            return base.ReadViaSearcher(pSearch);
         }
 
 		#endregion overrides

@@ -16,6 +16,17 @@ namespace Valraria.Data
 
 		internal int m_sequenceNumber;
 
+		// The stored rule's row id, which its rule data rows point at.
+		internal int RuleDataMachineId
+		{
+			get { return m_dataMachineId; }
+		}
+
+		internal int RuleSequenceNumber
+		{
+			get { return m_sequenceNumber; }
+		}
+
 		public MxString Name = null;
 
 		public MxString Creator = null;

@@ -39,7 +39,7 @@ namespace Valraria.Data
 				// assignments write into.
 				Reset ();
 				ruleDataMachineId.m_iValue = Rule.RuleDataMachineId;
-				ruleSeqId.m_iValue = Rule.RuleSeqId;
+				ruleSeqId.m_iValue = Rule.RuleSequenceNumber;
 				iObjectType = Rule.ObjectType.m_iValue;
 				strSearchString = searchString;
 				TextColor.SetCheckedValue(textColor);
@@ -68,7 +68,7 @@ namespace Valraria.Data
 			{
 				Reset ();
 				ruleDataMachineId.m_iValue = Rule.RuleDataMachineId;
-				ruleSeqId.m_iValue = Rule.RuleSeqId;
+				ruleSeqId.m_iValue = Rule.RuleSequenceNumber;
 				iObjectType = Rule.ObjectType.m_iValue;
 				strSearchString = searchString;
 				TextColor.SetCheckedValue(textColor);
@@ -263,32 +263,32 @@ namespace Valraria.Data
 				{
 					return false;
 				}
-				if (DirtyValue (pDataRecord.Record_Id, recordId.m_iValue, ref bIsModified))
+				if (FieldPublicEqual (pDataRecord.Record_Id, recordId.m_iValue, ref bIsModified))
 				{
 					pDataRecord.Record_Id = recordId.m_iValue;
 				}
 			}
-			if (DirtyValue (pDataRecord.Catalog_Id, catalogId.m_iValue, ref bIsModified))
+			if (FieldPublicEqual (pDataRecord.Catalog_Id, catalogId.m_iValue, ref bIsModified))
 			{
 				pDataRecord.Catalog_Id = catalogId.m_iValue;
 			}
-			if (DirtyValue (pDataRecord.TextColor, TextColor.m_iValue, ref bIsModified))
+			if (FieldPublicEqual (pDataRecord.TextColor, TextColor.m_iValue, ref bIsModified))
 			{
 				pDataRecord.TextColor = TextColor.m_iValue;
 			}
-			if (DirtyValue (pDataRecord.BackgroundColor, BackColor.m_iValue, ref bIsModified))
+			if (FieldPublicEqual (pDataRecord.BackgroundColor, BackColor.m_iValue, ref bIsModified))
 			{
 				pDataRecord.BackgroundColor = BackColor.m_iValue;
 			}
-			if (DirtyValue (pDataRecord.Rule_Data_Machine_Id, ruleDataMachineId.m_iValue, ref bIsModified))
+			if (FieldPublicEqual (pDataRecord.Rule_Data_Machine_Id, ruleDataMachineId.m_iValue, ref bIsModified))
 			{
 				pDataRecord.Rule_Data_Machine_Id = ruleDataMachineId.m_iValue;
 			}
-			if (DirtyValue (pDataRecord.Rule_Sequence_Number, ruleSeqId.m_iValue, ref bIsModified))
+			if (FieldPublicEqual (pDataRecord.Rule_Sequence_Number, ruleSeqId.m_iValue, ref bIsModified))
 			{
 				pDataRecord.Rule_Sequence_Number = ruleSeqId.m_iValue;
 			}
-			if (DirtyValue (pDataRecord.Priority, Priority.m_iValue, ref bIsModified))
+			if (FieldPublicEqual (pDataRecord.Priority, Priority.m_iValue, ref bIsModified))
 			{
 				pDataRecord.Priority = Priority.m_iValue;
 			}

@@ -1866,7 +1866,8 @@ namespace Valraria.Data
 		Person,
 	}
 // Resources: 87 uses in AbEntryAccess.cs, EmailProfile.cs, EmailProfileAccess.cs, EmailProfileList.cs
-	public static class Resources
+// Internal: the web sites have their own Resources classes, which a public one here would hide.
+	internal static class Resources
 	{
 		public const string AbEntryCustomStringsBaseName = "AbEntryCustomStringsBaseName";
 		public const string AccountOfAddressBook = "AccountOfAddressBook";

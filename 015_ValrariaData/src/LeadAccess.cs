@@ -106,7 +106,7 @@ namespace Valraria.Data
                         pLead = new Lead();
                         // Records that fail conversion are skipped, so the list can be shorter
                         // than the rows read.
-                        if (pLead.ComeFromLeadObject(maLead))
+                        if (pLead.ModifyLeadWithInteropRecord(maLead))
                         {
                             pLeadList.Add(pLead);
                         }

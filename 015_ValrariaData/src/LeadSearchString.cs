@@ -101,7 +101,7 @@ namespace Valraria.Data
         protected override void DoKeyFilter(String sKeyValue)
         {
             // A bare key value is turned into filters by the lead class, not by the field map.
-            Valraria.Data.Lead.TranslateSearchString(ref maAccessObj, sKeyValue);
+            Valraria.Data.Lead.SaveToRecordFromKey(ref maAccessObj, sKeyValue);
         }
         /// <summary>
         /// Equality, range and like filters do nothing here, so field-based terms add no filter to

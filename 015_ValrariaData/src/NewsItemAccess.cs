@@ -219,9 +219,9 @@ namespace Valraria.Data
           {
             pNewsItem = new NewsItem();
             pNewsItem.iv(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
-            // Only records that byk reports as loaded are added to the list; the others are
+            // Only records that ReadProps reports as loaded are added to the list; the others are
             // dropped without an error.
-            if (true == pNewsItem.byk(this.maNewsItem))
+            if (true == pNewsItem.ReadProps(this.maNewsItem))
             {
               pNewsItemList.Add(pNewsItem);
             }
@@ -345,14 +345,14 @@ namespace Valraria.Data
 
           bool bForEmail = false;
           // The true argument marks an insert; the last argument only matters to Update.
-          if (true == pNewsItem.__n0c9f7be7687e1dd140a43c90(maNewsItem, true, ref bForEmail))
+          if (true == pNewsItem.SetObjectMxFields(maNewsItem, true, ref bForEmail))
           {
 
             if (true == maNewsItem.Insert())
             {
               // Reloads the wrapper from the inserted record so it takes values set by the
               // database.
-              pNewsItem.byk(maNewsItem);
+              pNewsItem.ReadProps(maNewsItem);
             }
             else
             {
@@ -388,11 +388,11 @@ namespace Valraria.Data
           maNewsItem.Clear();
 
           // The record is located by key first; Update needs the selected row in the buffer.
-          NewsItem.byn(ref this.maNewsItem, pNewsItem.m_key.ToString());
+          NewsItem.SetObjectKeyMxFieldsFromKeyString(ref this.maNewsItem, pNewsItem.m_key.ToString());
           if (true == maNewsItem.Select(1))
           {
             bool bForEmail = false;
-            if (true == pNewsItem.__n0c9f7be7687e1dd140a43c90(maNewsItem, false, ref bForEmail))
+            if (true == pNewsItem.SetObjectMxFields(maNewsItem, false, ref bForEmail))
             {
 
               // The database update runs only when bForEmail is set; otherwise the call returns
@@ -401,7 +401,7 @@ namespace Valraria.Data
               {
                 if (true == maNewsItem.Update())
                 {
-                  pNewsItem.byk(maNewsItem);
+                  pNewsItem.ReadProps(maNewsItem);
                 }
                 else
                 {  
@@ -457,7 +457,7 @@ namespace Valraria.Data
 
               maNewsItem.Clear();
                 
-              NewsItem.byn(ref this.maNewsItem, sKey);
+              NewsItem.SetObjectKeyMxFieldsFromKeyString(ref this.maNewsItem, sKey);
 
               if (true == maNewsItem.Select(1))
               {
@@ -504,7 +504,7 @@ namespace Valraria.Data
 
         maNewsItem.Clear();
 
-        NewsItem.byn(ref this.maNewsItem, pNewsItem.m_key.ToString());
+        NewsItem.SetObjectKeyMxFieldsFromKeyString(ref this.maNewsItem, pNewsItem.m_key.ToString());
         if (true == maNewsItem.Select(1))
         {
           if (false == maNewsItem.Delete())

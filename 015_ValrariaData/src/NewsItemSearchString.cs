@@ -93,7 +93,7 @@ namespace Valraria.Data
     protected override void DoKeyFilter(string sKeyValue)
     {
       // Maps a key filter in the search string to a key lookup on the news item object.
-      NewsItem.byn(ref this.maAccessObj, sKeyValue);
+      NewsItem.SetObjectKeyMxFieldsFromKeyString(ref this.maAccessObj, sKeyValue);
     }
 
     /// <summary>

@@ -504,12 +504,18 @@ namespace BridaTix
         string ProgName { get; set; }
         int ProgType { get; set; }
         bool Select(int lMaxRowCount = 0);
+        bool GetNext();
+        void EndSelect();
     }
 
     public interface ICampaignSearcher
     {
         double Actual_Revenue { get; set; }
         void BeginSelectFilter(bool p0);
+        void Clear();
+        bool Select(int lMaxRowCount = 0);
+        bool GetNext();
+        void EndSelect();
         double Calculated_InProgress_Revenue { get; set; }
         double Calculated_Won_Revenue { get; set; }
         string Close_Date { get; set; }

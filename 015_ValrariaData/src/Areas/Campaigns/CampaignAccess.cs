@@ -1,0 +1,190 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using BridaTix;
+
+namespace Valraria.Data
+{
+    /// <summary>
+    /// Data access for campaigns (traditional and automated), the automated-campaign templates and the campaign
+    /// reasons. Written from its callers (ColumnSetupAccess, OptionAccess, the admin and mobile sites): they create it
+    /// with the COM host and the login string, as the other access classes.
+    /// </summary>
+    public class CampaignAccess : MxAbAccess
+    {
+        private ICampaignSearcher maSearcher;
+        private ICampaignData maData;
+
+        public CampaignAccess(IMaHost pMaHost, string sLoginString)
+        {
+            bool bOkToDispose = false;
+            try
+            {
+                InitAbFields(ref pMaHost, sLoginString);
+                maSearcher = pMaHost.CreateObject("Valraria.CampSearcher", sLoginString) as ICampaignSearcher;
+                maData = pMaHost.CreateObject("Valraria.CampData", sLoginString) as ICampaignData;
+                bOkToDispose = true;
+            }
+            finally
+            {
+                if (!bOkToDispose)
+                    base.Dispose(true);
+            }
+        }
+
+        /// <summary>The name ColumnSetupAccess.6.cs gives bHandlingUnknownField.</summary>
+        internal bool nu
+        {
+            get { return bHandlingUnknownField; }
+            set { bHandlingUnknownField = value; }
+        }
+
+        public CampaignList ReadList(string sSearchString)
+        {
+            return ReadList(sSearchString, 0);
+        }
+
+        public CampaignList ReadList(string sSearchString, int iMaxRecords)
+        {
+            return ReadListFull(sSearchString, new ArrayList(), iMaxRecords);
+        }
+
+        /// <summary>
+        /// The campaigns the search string selects, traditional ones (type 10) as Campaign, the others as
+        /// AutomatedCampaign. A limit of 0 reads all.
+        /// </summary>
+        public CampaignList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, int iMaxRecords)
+        {
+            CampaignList pCampaignList = new CampaignList();
+            try
+            {
+                maSearcher.Clear();
+                if (sSearchString != null && 0 < sSearchString.Length)
+                {
+                    CampaignSearchStringEx pSearch = new CampaignSearchStringEx(m_pMaHost, m_sLoginString, sSearchString);
+                    pSearch.SetFilters(ref maSearcher);
+                }
+                if (maSearcher.Select(iMaxRecords))
+                {
+                    do
+                    {
+                        Campaign pCampaign = maSearcher.Opp_Type == 10 ? new Campaign() : new AutomatedCampaign();
+                        if (pCampaign.ReadViaSearcher(maSearcher))
+                            pCampaignList.Add(pCampaign);
+                    }
+                    while (maSearcher.GetNext());
+                    maSearcher.EndSelect();
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+            return pCampaignList;
+        }
+
+        /// <summary>Every automated-campaign template.</summary>
+        public AutoCampaignTemplateList ReadAutomatedCampaignTemplateList()
+        {
+            AutoCampaignTemplateList pList = new AutoCampaignTemplateList();
+            ICampaignProgLib progLib = m_pMaHost.CreateObject("Valraria.CampProgLib", m_sLoginString) as ICampaignProgLib;
+            try
+            {
+                progLib.Clear();
+                if (progLib.Select(0))
+                {
+                    do
+                    {
+                        AutoCampaignTemplate pTemplate = new AutoCampaignTemplate();
+                        if (pTemplate.FillObject(progLib))
+                            pList.Add(pTemplate);
+                    }
+                    while (progLib.GetNext());
+                    progLib.EndSelect();
+                }
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+            finally
+            {
+                MxAccess.ReleaseComObject(progLib);
+            }
+            return pList;
+        }
+
+        /// <summary>The campaign reasons of one type (won, lost or abandoned).</summary>
+        public CampaignReasonList ReadCampaignReasonList(CampaignReasonType type)
+        {
+            CampaignReasonList pList = new CampaignReasonList();
+            using (OMSObjectAccess omsAccess = new OMSObjectAccess(m_pMaHost, m_sLoginString))
+            {
+                foreach (OMSObject pObject in omsAccess.Select((int)type, 0))
+                {
+                    CampaignReason pReason = pObject as CampaignReason;
+                    if (pReason != null)
+                        pList.Add(pReason);
+                }
+            }
+            return pList;
+        }
+
+        /// <summary>True when a campaign still gives the reason of this key.</summary>
+        public bool IsCampaignReasonActive(string sKey)
+        {
+            bool bActive;
+            try
+            {
+                maData.Clear();
+                maData.Reason_Id = OMSObject.MakeKeyValue(sKey);
+                bActive = maData.Select(1);
+                if (bActive)
+                    maData.EndSelect();
+            }
+            catch (COMException e)
+            {
+                throw new MxMaAccessComException(e.ToString());
+            }
+            return bActive;
+        }
+
+        public void Insert(CampaignReason pReason)
+        {
+            using (OMSObjectAccess omsAccess = new OMSObjectAccess(m_pMaHost, m_sLoginString))
+                omsAccess.Insert(pReason);
+        }
+
+        public void Update(CampaignReason pReason)
+        {
+            using (OMSObjectAccess omsAccess = new OMSObjectAccess(m_pMaHost, m_sLoginString))
+                omsAccess.Update(pReason);
+        }
+
+        public void Delete(CampaignReason pReason)
+        {
+            using (OMSObjectAccess omsAccess = new OMSObjectAccess(m_pMaHost, m_sLoginString))
+                omsAccess.Delete(pReason);
+        }
+
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    MxAccess.ReleaseComObject(maSearcher);
+                    MxAccess.ReleaseComObject(maData);
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}
