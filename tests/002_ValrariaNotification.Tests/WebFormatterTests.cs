@@ -9,27 +9,11 @@ using Newtonsoft.Json.Linq;
 using QuaneTecDataService;
 using Valraria.ServiceBus.Controller;
 using Valraria.ServiceBus.Interface;
+using Valraria.ServiceBus.Tests;
 using Xunit;
 
 namespace Valraria.Notification.WebFormatter.Tests
 {
-    /// <summary>Publishes nothing by itself: the test publishes through the controller it was given.</summary>
-    public class Publisher : IMicroservice
-    {
-        public static IServiceBusController Bus;
-        public static readonly ManualResetEvent Started = new ManualResetEvent(false);
-        public List<string> GetMessageFilter() { return null; }
-        public void Init(IServiceBusController controller) { Bus = controller; Started.Set(); }
-        public void Event(IMessage E) { }
-        public void Stop() { }
-    }
-
-    class Host : ValrariaServiceBus
-    {
-        public void Start() { OnStart(new string[0]); }
-        public void Halt() { OnStop(); }
-    }
-
     class Log : ILogging
     {
         public readonly List<string> Errors = new List<string>();
@@ -39,18 +23,6 @@ namespace Valraria.Notification.WebFormatter.Tests
         public void Warn(string m, string x = null, string r = null) { }
         public void Error(string m, string x = null, string r = null) { Errors.Add(m); }
         public void Fatal(string m, string x = null, string r = null) { }
-    }
-
-    class NotificationEvent : IMessage
-    {
-        public string Message { get; set; } = "NotificationEvent";
-        public string API_token { get; set; }
-        public string API_URL { get; set; }
-        public string API_basicAuthenticationPassword { get; set; }
-        public string UserId { get; set; }
-        public string DBID { get; set; } = "Demo";
-        public ILogging Logging { get; set; }
-        public Dictionary<string, object> ExtendedProperties { get; set; }
     }
 
     public class WebFormatterTests
@@ -80,9 +52,9 @@ namespace Valraria.Notification.WebFormatter.Tests
                 Assert.True(Publisher.Started.WaitOne(TimeSpan.FromSeconds(30)), "the plug-ins were not loaded");
 
                 var log = new Log();
-                Func<Dictionary<string, object>, NotificationEvent> publish = p =>
+                Func<Dictionary<string, object>, TestMessage> publish = p =>
                 {
-                    var e = new NotificationEvent { API_URL = service.ServiceUrl, API_token = token, Logging = log, ExtendedProperties = p };
+                    var e = new TestMessage { Message = "NotificationEvent", DBID = "Demo", API_URL = service.ServiceUrl, API_token = token, Logging = log, ExtendedProperties = p };
                     Publisher.Bus.Event(e);
                     return e;
                 };

@@ -6,6 +6,7 @@ using System.Threading;
 using Microsoft.Win32;
 using Valraria.ServiceBus.Controller;
 using Valraria.ServiceBus.Interface;
+using Valraria.ServiceBus.Tests;
 using Xunit;
 
 namespace Valraria.Notification.Iterator.Tests
@@ -18,12 +19,6 @@ namespace Valraria.Notification.Iterator.Tests
         public void Init(IServiceBusController controller) { }
         public void Event(IMessage E) { lock (Received) Received.Add(E); }
         public void Stop() { }
-    }
-
-    class Host : ValrariaServiceBus
-    {
-        public void Start() { OnStart(new string[0]); }
-        public void Halt() { OnStop(); }
     }
 
     public class IteratorTests

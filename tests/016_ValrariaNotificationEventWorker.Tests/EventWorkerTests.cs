@@ -9,21 +9,11 @@ using Newtonsoft.Json.Linq;
 using QuaneTecDataService;
 using Valraria.ServiceBus.Controller;
 using Valraria.ServiceBus.Interface;
+using Valraria.ServiceBus.Tests;
 using Xunit;
 
 namespace Valraria.Notification.EventWorker.Tests
 {
-    /// <summary>Publishes nothing by itself: the test publishes through the controller it was given.</summary>
-    public class Publisher : IMicroservice
-    {
-        public static IServiceBusController Bus;
-        public static readonly ManualResetEvent Started = new ManualResetEvent(false);
-        public List<string> GetMessageFilter() { return null; }
-        public void Init(IServiceBusController controller) { Bus = controller; Started.Set(); }
-        public void Event(IMessage E) { }
-        public void Stop() { }
-    }
-
     public class Recorder : IMicroservice
     {
         public static readonly List<IMessage> Received = new List<IMessage>();
@@ -31,12 +21,6 @@ namespace Valraria.Notification.EventWorker.Tests
         public void Init(IServiceBusController controller) { }
         public void Event(IMessage E) { lock (Received) Received.Add(E); }
         public void Stop() { }
-    }
-
-    class Host : ValrariaServiceBus
-    {
-        public void Start() { OnStart(new string[0]); }
-        public void Halt() { OnStop(); }
     }
 
     class Log : ILogging
@@ -48,18 +32,6 @@ namespace Valraria.Notification.EventWorker.Tests
         public void Warn(string m, string x = null, string r = null) { Lines.Add(m); }
         public void Error(string m, string x = null, string r = null) { Lines.Add(m); }
         public void Fatal(string m, string x = null, string r = null) { Lines.Add(m); }
-    }
-
-    class Published : IMessage
-    {
-        public string Message { get; set; }
-        public string API_token { get; set; }
-        public string API_URL { get; set; }
-        public string API_basicAuthenticationPassword { get; set; }
-        public string UserId { get; set; }
-        public string DBID { get; set; }
-        public ILogging Logging { get; set; }
-        public Dictionary<string, object> ExtendedProperties { get; set; } = new Dictionary<string, object>();
     }
 
     public class EventWorkerTests
@@ -84,7 +56,7 @@ namespace Valraria.Notification.EventWorker.Tests
                 var host = new Host();
                 host.Start();
                 Assert.True(Publisher.Started.WaitOne(TimeSpan.FromSeconds(30)), "the plug-ins were not loaded");
-                var message = new Published { Message = "GenerateNotifications", DBID = "Demo", API_URL = service.ServiceUrl, API_token = token, UserId = "ADMIN", Logging = new Log() };
+                var message = new TestMessage { Message = "GenerateNotifications", DBID = "Demo", API_URL = service.ServiceUrl, API_token = token, UserId = "ADMIN", Logging = new Log() };
                 message.ExtendedProperties["WEB_URL"] = "http://crm.example/web";
                 Publisher.Bus.Event(message);
                 host.Halt();
