@@ -9,6 +9,8 @@ namespace Valraria.Data
 
 	[global::System.Serializable]public class AbEntry : MxAbObject
 	{
+		// The object name of address-book entry keys.
+		internal static string KeyName { get { return Valraria.Data.MxObject.GetClassName(MxObjectType.MX_AB_ENTRY); } }
 		internal EntityRights m_FullReadAccessRights;
 		public MxString FullName;
 		public MxString ClientId;
@@ -798,8 +800,8 @@ namespace Valraria.Data
 			MaxDateTime_LastModifyDate.ValueNoCheck = pAccount.Last_Modify_Date;
 			MaxDateTime_CreationDate.ValueNoCheck = pAccount.Create_Date;
 
-			MaxString_CreationId.m_sValue = Valraria.Data.User.GetPseudoAccountName(pAccount.Creator_Id);
-			MaxString_UpdateId.m_sValue = Valraria.Data.User.GetPseudoAccountName(pAccount.Updated_By_Id);
+			MaxString_CreationId.m_sValue = Valraria.Data.User.GetUserKeyFromId(pAccount.Creator_Id);
+			MaxString_UpdateId.m_sValue = Valraria.Data.User.GetUserKeyFromId(pAccount.Updated_By_Id);
 
 			MxInteger_LeadStatus.m_iValue = pAccount.Lead_Status;
 
@@ -825,18 +827,18 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string ownerId = Valraria.Data.User.GetPseudoAccountName(pAccount.Owner_Id);
+				string ownerId = Valraria.Data.User.GetUserKeyFromId(pAccount.Owner_Id);
 				Owner.m_sValue = ownerId;
 				
 				if (pAccount.ReadPriv == 0)
 					ReadAccess.m_sValue = "";
 				else
 				{
-					string readId = Valraria.Data.User.GetPseudoAccountName(pAccount.ReadOnly_Id);
+					string readId = Valraria.Data.User.GetUserKeyFromId(pAccount.ReadOnly_Id);
 					ReadAccess.m_sValue = readId;
 				}
 			}
-			string s = Valraria.Data.User.GetPseudoAccountName(pAccount.Assigned_To);
+			string s = Valraria.Data.User.GetUserKeyFromId(pAccount.Assigned_To);
 			AccountManager.m_sValue = s;
 
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -1832,7 +1834,7 @@ namespace Valraria.Data
 			{
 				if (accountManagers.Count == 0)
 				{
-					return Valraria.Data.User.GetPseudoAccountName("");
+					return Valraria.Data.User.GetUserKeyFromId("");
 				}
 				else if (accountManagers.Count == 1)
 				{
@@ -1840,10 +1842,10 @@ namespace Valraria.Data
 				}
 				else
 				{
-					return Valraria.Data.User.GetPseudoAccountName(MxResources.GetResourceString(568));
+					return Valraria.Data.User.GetUserKeyFromId(MxResources.GetResourceString(568));
 				}
 			}
-			return Valraria.Data.User.GetPseudoAccountName("");
+			return Valraria.Data.User.GetUserKeyFromId("");
 		}
 		
 		/// <summary>

@@ -554,12 +554,12 @@ namespace Valraria.Data
 			var managers = new List<string>();
 			// A stored value that maps to the system user means more than one manager, so the list
 			// is read from the database.
-			if (0 == string.Compare(User.ToUserId(abEntry.AccountManager.m_sValue), MxMa.USER_NAME_SYSTEM, true)) // this means more than one AM
+			if (0 == string.Compare(User.GetUserIdFromKey(abEntry.AccountManager.m_sValue), MxMa.USER_NAME_SYSTEM, true)) // this means more than one AM
 			{
 				var abEntryKey = abEntry.m_key.ToString();
 				managers = ReadAccountManagers(abEntryKey);
 			}
-			else if (!string.IsNullOrEmpty(User.ToUserId(abEntry.AccountManager.m_sValue)))
+			else if (!string.IsNullOrEmpty(User.GetUserIdFromKey(abEntry.AccountManager.m_sValue)))
 			{
 				managers.Add(abEntry.AccountManager.m_sValue);
 			}
@@ -608,7 +608,7 @@ namespace Valraria.Data
 							m_MaRowLevelRightsObject.Master_Table_Id = 1001;
 							m_MaRowLevelRightsObject.Master_Data_Machine_Id = m_MaAcctObject.Data_Machine_Id;
 							m_MaRowLevelRightsObject.Master_Sequence_Number = m_MaAcctObject.Sequence_Number;
-							m_MaRowLevelRightsObject.Owner_Id = User.ToUserId(am);
+							m_MaRowLevelRightsObject.Owner_Id = User.GetUserIdFromKey(am);
 							m_MaRowLevelRightsObject.Rights = 0;
 							m_MaRowLevelRightsObject.Insert();
 						}

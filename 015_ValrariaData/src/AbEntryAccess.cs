@@ -326,7 +326,7 @@ namespace Valraria.Data
                         dictionary2 = this.m_entityRightsAccess.btp(this.m_MaAcctObject);
                     }
                     int num = 0;
-                    string localDataPath = MxAbObject.iu(this.m_pMaHost, this.m_sLoginString);
+                    string localDataPath = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
                     do
                     {
                         // With a cap, the counter is checked before the row is read, so at most

@@ -162,14 +162,14 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 	}
 
 	/// <summary>
-	/// The body is stored as a template id plus a template number, and Library.apy rebuilds it from
+	/// The body is stored as a template id plus a template number, and Library.MakeKeyStr rebuilds it from
 	/// those two values.
 	/// </summary>
 	public string MessageBody
 	{
 		get
 		{
-			return Library.apy((this.m_messageTemplateId), (this.m_messageTemplateNumber));
+			return Library.MakeKeyStr((this.m_messageTemplateId), (this.m_messageTemplateNumber));
 		}
 
 		set
@@ -196,7 +196,7 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 	{
 		get
 		{
-			return Library.apy((this.m_textTemplateId), (this.m_textTemplateNumber));
+			return Library.MakeKeyStr((this.m_textTemplateId), (this.m_textTemplateNumber));
 		}
 
 		// This setter parses the key without first checking for an empty value.

@@ -34,23 +34,23 @@ namespace Valraria.Data
 		/// </summary>
 		public AutoCampaignEmailActivity(string campaignTemplateKey): this() 
 		{ 
-            CampaignTemplateId = AutoCampaignTemplate.ConvertKeyToId(campaignTemplateKey); 
+            AutoCampaignTemplateId = Valraria.Data.AutoCampaignTemplate.ConvertKeyToId(campaignTemplateKey); 
 		}
 
-        public MxString RedirectionURL { get { return m_RedirectionURL; } }
-        public MxString RedirectionURL1 { get { return m_RedirectionURL1; } }
-        public MxString RedirectionURL2 { get { return m_RedirectionURL2; } }
-        public MxString RedirectionURL3 { get { return m_RedirectionURL3; } }
-        public MxString RedirectionURL4 { get { return m_RedirectionURL4; } }
-        public MxString SenderName { get { return m_SenderName; } }
-        public MxString SenderAddress { get { return m_SenderAddress; } }
-        public MxString CcName { get { return m_CcName; } }
-        public MxString CcAddress { get { return m_CcAddress; } }
-        public MxString BccAddress { get { return m_BccAddress; } }
-        public MxString ReplyToName { get { return m_ReplyToName; } }
-        public MxString ReplyToAddress { get { return m_ReplyToAddress; } }
-        public MxString Subject { get { return m_Subject; } }
-        public MxInteger EmailType { get { return m_EmailType; } }
+        public MxString RedirectionURL { get { return m_redirectionUrl; } }
+        public MxString RedirectionURL1 { get { return m_redirectionUrl1; } }
+        public MxString RedirectionURL2 { get { return m_redirectionUrl2; } }
+        public MxString RedirectionURL3 { get { return m_redirectionUrl3; } }
+        public MxString RedirectionURL4 { get { return m_redirectionUrl4; } }
+        public MxString SenderName { get { return m_senderName; } }
+        public MxString SenderAddress { get { return m_senderAddress; } }
+        public MxString CcName { get { return m_ccName; } }
+        public MxString CcAddress { get { return m_ccAddress; } }
+        public MxString BccAddress { get { return m_bccAddress; } }
+        public MxString ReplyToName { get { return m_replyToName; } }
+        public MxString ReplyToAddress { get { return m_replyToAddress; } }
+        public MxString Subject { get { return m_subject; } }
+        public MxInteger EmailType { get { return m_emailType; } }
 
         public override void Reset()
         {           
@@ -63,9 +63,9 @@ namespace Valraria.Data
                 // The label text is loaded only when populateFieldLabels is set; otherwise the
                 // field gets an empty label.
                 if (populateFieldLabels)
-                    IncludeInAllCcEmails = new MxBoolean("MD_IS_INCLUDE_CC", Utilities.LoadString(ValrariaErrorMessages.IDS_NONE_SELECTED_RAD), ref FieldListConfig, 4, false, true);
+                    IncludeInAllCcEmails = new MxBoolean("MD_IS_INCLUDE_CC", Utilities.LoadString(ValrariaErrorMessages.IDS_NONE_SELECTED_RAD), ref m_bitFlags, 4, false, true);
                 else
-                    IncludeInAllCcEmails = new MxBoolean("MD_IS_INCLUDE_CC", "", ref FieldListConfig, 4, false, true);
+                    IncludeInAllCcEmails = new MxBoolean("MD_IS_INCLUDE_CC", "", ref m_bitFlags, 4, false, true);
                 FieldList.Add(IncludeInAllCcEmails);
             }
             else
@@ -76,16 +76,16 @@ namespace Valraria.Data
             if (IncludeInAllBccEmails == null)
             {
                 if (populateFieldLabels)
-                    IncludeInAllBccEmails = new MxBoolean("MD_IS_INCLUDE_BCC", Utilities.LoadString(ValrariaErrorMessages.IDS_NONE_SELECTED_RAD), ref FieldListConfig, 8, false, true);
+                    IncludeInAllBccEmails = new MxBoolean("MD_IS_INCLUDE_BCC", Utilities.LoadString(ValrariaErrorMessages.IDS_NONE_SELECTED_RAD), ref m_bitFlags, 8, false, true);
                 else
-                    IncludeInAllBccEmails = new MxBoolean("MD_IS_INCLUDE_BCC", "", ref FieldListConfig, 8, false, true);
+                    IncludeInAllBccEmails = new MxBoolean("MD_IS_INCLUDE_BCC", "", ref m_bitFlags, 8, false, true);
                 FieldList.Add(IncludeInAllBccEmails);
             }
             else
                 IncludeInAllBccEmails.Value = false;
 
             // Set after base.Reset so the base cannot overwrite the activity type.
-            ActivityType = MarketingPlanActivityType.Email;
+            TypeId = MarketingPlanActivityType.Email;
         }
 	}
 }

@@ -115,7 +115,7 @@ namespace Valraria.Data
 
 			// Self-closing marks, the key delimiter and ">" become spaces so that attribute
 			// boundaries read as plain blanks.
-			String tmpStr = imageTag.Replace("/ ", " ").Replace("\\ ", " ").Replace("/>", " ").Replace(MxKey.MULTIPLE_KEY_DELIMITER, " ").Replace(">", " ");
+			String tmpStr = imageTag.Replace("/ ", " ").Replace("\\ ", " ").Replace("/>", " ").Replace(Convert.ToString(MxKey.MULTIPLE_KEY_DELIMITER), " ").Replace(">", " ");
 
 			int iSrcEnd;
 			for (int i = 0; i < tmpStr.Length; i++)

@@ -8,7 +8,7 @@ namespace Valraria.Data
         /// <summary>
         /// Printer shares its backing field with CcName in the base class.
         /// </summary>
-        public MxString Printer { get { return m_CcName; } }
+        public MxString Printer { get { return m_ccName; } }
 
 		public AutoCampaignPrintActivity() : base()
 		{
@@ -25,7 +25,7 @@ namespace Valraria.Data
 		}
 
 		public AutoCampaignPrintActivity(string campaignTemplateKey): this() 
-			{ CampaignTemplateId = AutoCampaignTemplate.ConvertKeyToId(campaignTemplateKey); }
+			{ AutoCampaignTemplateId = Valraria.Data.AutoCampaignTemplate.ConvertKeyToId(campaignTemplateKey); }
 
         public override void Reset()
         {   
@@ -33,10 +33,10 @@ namespace Valraria.Data
             
             // Reset overwrites the subject and template name with fixed defaults each time it
             // runs.
-            m_Subject.Value = @"sender@mail.example";
+            m_subject.Value = @"sender@mail.example";
             TemplateName.Value = @"Fax Template";
 
-		    ActivityType = MarketingPlanActivityType.Print;
+		    TypeId = MarketingPlanActivityType.Print;
 		}
 	}
 }

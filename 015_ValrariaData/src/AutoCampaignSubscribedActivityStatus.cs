@@ -153,11 +153,11 @@ namespace Valraria.Data
                     str1 = ar.GetString(87257);	// ActType
 				else
                     str1 = "";
-                // Unlike the other fields, no range bounds are passed for the activity type.
+                // Unlike the other fields, the activity type is not narrowed: any int is in range.
                 activityType = tempMarketingPlanActivityType = new MxInteger(
                     ar.GetString(87271),		// ActType
                     str1,
-					true);
+					int.MinValue, int.MaxValue, true);
                 FieldList.Add(tempMarketingPlanActivityType);
             }
             else

@@ -225,8 +225,8 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// A write is made only where UpdateInt or UpdateString reports a difference. Those helpers
-        /// also set foundUpdate. For an existing record with id 0 it returns false and writes
+        /// A write is made only where FieldPublicEqual reports a difference. That helper
+        /// also sets foundUpdate. For an existing record with id 0 it returns false and writes
         /// nothing. For a new record the id and type are skipped and only the name and description
         /// are synced.
         /// </summary>
@@ -243,23 +243,23 @@ namespace Valraria.Data
                 {
                     return result;
                 }
-                if (AutoCampaignTemplate.UpdateInt(campaignTemplate.ProgID, id, ref foundUpdate))
+                if (FieldPublicEqual(campaignTemplate.ProgID, id, ref foundUpdate))
                 {
                     campaignTemplate.ProgID = this.m_Id;
                 }
-                if (AutoCampaignTemplate.UpdateInt(campaignTemplate.ProgType, this.m_TemplateType, ref foundUpdate))
+                if (FieldPublicEqual(campaignTemplate.ProgType, this.m_TemplateType, ref foundUpdate))
                 {
                     campaignTemplate.ProgType = this.m_TemplateType;
                 }
             }
             string text = this.Name.m_sValue;
 
-            if (AutoCampaignTemplate.UpdateString(campaignTemplate.ProgName, text, ref foundUpdate))
+            if (FieldPublicEqual(campaignTemplate.ProgName, text, ref foundUpdate))
             {
                 campaignTemplate.ProgName = this.Name.m_sValue;
             }
             string text2 = this.Description.m_sValue;
-            if (AutoCampaignTemplate.UpdateString(campaignTemplate.Description, text2, ref foundUpdate))
+            if (FieldPublicEqual(campaignTemplate.Description, text2, ref foundUpdate))
             {
                 campaignTemplate.Description = this.Description.m_sValue;
             }

@@ -17,6 +17,9 @@ namespace Valraria.Data
 
     public class CSCase : MxAbObject
     {
+        // The object names of case keys (see UpdateKeyEquivalent); the secondary form's name isn't in the tree.
+        internal static string KeyName { get { return StringRes.GetString("FIELD_VALUE_CSC"); } }
+        internal const string SecondaryKeyName = "SecondaryKeyName";
         #region private member variables
         static int MergeTransformTypeNone = 0;
         static int MergeTransformTypeFriendlyUserName = 1;
@@ -1169,8 +1172,8 @@ namespace Valraria.Data
             SolutionNumber.m_iValue = pICSCase.Solution_Number;
             NotifyFlag.m_iValue = pICSCase.Notify_Flag;
             Fee.m_dValue = pICSCase.Fee;
-            Creator.m_sValue = User.IdToKey(pICSCase.Creator_Id);
-            ModifiedBy.m_sValue = User.IdToKey(pICSCase.Modified_By_Id);
+            Creator.m_sValue = User.GetUserKeyFromId(pICSCase.Creator_Id);
+            ModifiedBy.m_sValue = User.GetUserKeyFromId(pICSCase.Modified_By_Id);
             SolutionId.m_sValue = pICSCase.Solution_Id;
             Subject.m_sValue = pICSCase.Subject;
             ArticleNumber.m_sValue = pICSCase.Article_Number;
@@ -1189,9 +1192,9 @@ namespace Valraria.Data
             Category.m_iValue = pICSCase.Class;
             Product.m_iValue = pICSCase.Area;
             FeeType.m_iValue = pICSCase.Fee_Type;
-            AssignedTo.m_sValue = User.IdToKey(pICSCase.Assigned_To_Id);
-            CaseOwner.m_sValue = User.IdToKey(pICSCase.Case_Owner_Id);
-            ResolvedBy.m_sValue = User.IdToKey(pICSCase.Case_Resolved_By);
+            AssignedTo.m_sValue = User.GetUserKeyFromId(pICSCase.Assigned_To_Id);
+            CaseOwner.m_sValue = User.GetUserKeyFromId(pICSCase.Case_Owner_Id);
+            ResolvedBy.m_sValue = User.GetUserKeyFromId(pICSCase.Case_Resolved_By);
             TypeName.m_sValue = pICSCase.Type_Name;
             ReasonName.m_sValue = pICSCase.Reason_Name;
             OriginName.m_sValue = pICSCase.Origin_Name;

@@ -462,6 +462,9 @@ namespace Valraria.Data
             CheckMandatoryFields();
         }
         #endregion
+        // Key constants the callers use whose values are not in the tree: each holds its own name.
+        internal const string CampaignObjectName = "CampaignObjectName";
+        internal const string CampaignVersion = "CampaignVersion";
         #region Internal methods
         /// <summary>
         /// Fills the fields from a search result row. It returns false and changes nothing when the

@@ -247,7 +247,7 @@ namespace Valraria.Data
             ClientName.Value = a.AccFullName;
             ClientEmail.Value = a.AccEMail;
             // The option list is set on each load, not in Reset.
-            Status.RawOptionListId = Convert.ToInt32(OptionListID.OPTIONLIST_CMPA_STATUS);
+            Status.m_iOptionListId = Convert.ToInt32(OptionListID.OPTIONLIST_CMPA_STATUS);
             Status.InternalOptionListExclusive = true;
 
             GenerateUniqueKey();
@@ -314,6 +314,24 @@ namespace Valraria.Data
         /// Key layout is campaign id, separator, client id, separator, contact number. For example
         /// "C1", "K7" and 42 give C1, sep, K7, sep, 42 under object name "CMPA".
         /// </summary>
+        /// <summary>
+        /// Whether a field goes to the COM record: every field on an insert (bReplaceLogic), otherwise only one
+        /// that differs from the record's value. pbAllDefault is set once a field is to be written.
+        /// </summary>
+        private Boolean ReplaceOrNotify(String sValue, String sRecordValue, Boolean bReplaceLogic, ref Boolean pbAllDefault)
+        {
+            Boolean bWrite = FieldPublicEqual(sValue, sRecordValue, ref pbAllDefault) || bReplaceLogic;
+            pbAllDefault |= bWrite;
+            return bWrite;
+        }
+
+        private Boolean ReplaceOrNotify(int iValue, int iRecordValue, Boolean bReplaceLogic, ref Boolean pbAllDefault)
+        {
+            Boolean bWrite = FieldPublicEqual(iValue, iRecordValue, ref pbAllDefault) || bReplaceLogic;
+            pbAllDefault |= bWrite;
+            return bWrite;
+        }
+
         internal void GenerateUniqueKey()
         {
             m_key.ObjectName = "CMPA";

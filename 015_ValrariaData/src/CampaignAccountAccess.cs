@@ -93,12 +93,12 @@ namespace Valraria.Data
 						// Fill list with the key values of the found recs.
 						pCampaignAccount = new CampaignAccount();
 						// Copies host, login and field-label resources into the new item before
-						// ReadProps fills its values.
-						pCampaignAccount.SetPropsFromMxData(m_pMaHost, m_sLoginString, fieldNamesResource);
+						// ComeFromCampaignAccountsObject fills its values.
+						pCampaignAccount.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						// Records whose ReadProps returns false are skipped rather than failing
+						// Records whose ComeFromCampaignAccountsObject returns false are skipped rather than failing
 						// the whole read.
-						if (true == pCampaignAccount.ReadProps(maAccessObj))
+						if (true == pCampaignAccount.ComeFromCampaignAccountsObject(maAccessObj))
 							pCampaignAccountList.Add(pCampaignAccount);
 
 						bFound = maAccessObj.GetNext();
@@ -163,13 +163,13 @@ namespace Valraria.Data
 
 				// Insert mode does not demand an existing id; a false return means the object's
 				// fields could not be written to the access object.
-				if (true == pCampaignAccount.SetObjectMxFields(maAccessObj, true, ref bIsPropValueValidForServer))
+				if (true == pCampaignAccount.PopulateCampaignAccountsObject(maAccessObj, true, ref bIsPropValueValidForServer))
 				{
 					if (true == maAccessObj.Insert())
 					{
 						// Reads the record back so values set by the server, such as a new id,
 						// reach the caller's object.
-						pCampaignAccount.ReadProps(maAccessObj);
+						pCampaignAccount.ComeFromCampaignAccountsObject(maAccessObj);
 					}
 					else
 						throw new MxMaAccessInsertException(maAccessObj.GetLastEventDesc());
@@ -194,11 +194,11 @@ namespace Valraria.Data
 				maAccessObj.Clear();
 				// The key must be set and selected first, so the update applies to the located
 				// record and not to whatever the object last held.
-				pCampaignAccount.SetObjectKeyMxFields(ref maAccessObj);
+				pCampaignAccount.GenerateValrariaKey(ref maAccessObj);
 				if (true == maAccessObj.Select(1))
 				{
 					bool bIsPropValueValidForServer = false;
-					if (true == pCampaignAccount.SetObjectMxFields(maAccessObj, false, ref bIsPropValueValidForServer))
+					if (true == pCampaignAccount.PopulateCampaignAccountsObject(maAccessObj, false, ref bIsPropValueValidForServer))
 					{
 						// When nothing differs from the stored record, no update is sent and no
 						// exception is thrown; the method returns silently.
@@ -206,7 +206,7 @@ namespace Valraria.Data
 						{
 							if (true == maAccessObj.Update())
 							{
-								pCampaignAccount.ReadProps(maAccessObj);
+								pCampaignAccount.ComeFromCampaignAccountsObject(maAccessObj);
 							}
 							else
 								throw new MxMaAccessUpdateException(maAccessObj.GetLastEventDesc());
@@ -248,7 +248,7 @@ namespace Valraria.Data
 				maAccessObj.Clear();
 				// Sets the key fields even when no such record exists, so the select below can
 				// report a missing record as MxFindObjectException.
-				CampaignAccount.SetObjectKeyMxFieldsFromKeyString(ref maAccessObj, sKey);
+				CampaignAccount.GenerateValrariaKeyStatic(ref maAccessObj, sKey);
 
 				bool bFound = maAccessObj.Select(1);
 				if (true == bFound)
@@ -276,7 +276,7 @@ namespace Valraria.Data
 			try
 			{
 				maAccessObj.Clear();
-				pCampaignAccount.SetObjectKeyMxFields(ref maAccessObj);
+				pCampaignAccount.GenerateValrariaKey(ref maAccessObj);
 
 				bool bFound = maAccessObj.Select(1);
 				if (true == bFound)

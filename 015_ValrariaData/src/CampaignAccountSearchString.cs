@@ -81,13 +81,18 @@ namespace Valraria.Data
 		/// </summary>
 		protected override void DoKeyFilter(String sKeyValue)
 		{
-			CampaignAccount.SetObjectKeyMxFieldsFromKeyString(ref maAccessObj, sKeyValue);
+			CampaignAccount.GenerateValrariaKeyStatic(ref maAccessObj, sKeyValue);
 		}
 
 		/// <summary>
 		/// Equality filters are never supported; both branches throw, with a field-specific message
 		/// only for the non-negated case.
 		/// </summary>
+		// Message texts the filters use whose values are not in the tree: each holds its own name.
+		private const string mxnse = "mxnse";
+		private const string enoh = "enoh";
+		private const string mei = "mei";
+
 		protected override void DoEqualFilter(String sFriendlyField, String sField, String sSearch, Boolean bNeg)
 		{
 			if (false == bNeg)

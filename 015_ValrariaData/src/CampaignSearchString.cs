@@ -132,7 +132,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(string sKeyValue)
         {
-            Campaign.SetProcessingObjectSelection(ref this.maAccessObj, sKeyValue);
+            Campaign.CopyKeyToCommand(ref this.maAccessObj, sKeyValue);
         }
 
         protected override void DoEqualFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)

@@ -155,7 +155,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(string sKeyValue)
         {
-            Campaign.SetKeyFilter(ref this.maAccessObj, sKeyValue);
+            Campaign.CopyKeyToSearcher(ref this.maAccessObj, sKeyValue);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace Valraria.Data
                     // alone.
                     BridaTix.ICampaignProgLib progLib = this.maHost.CreateObject(StringResources.Get(91727), this.loginString) as BridaTix.ICampaignProgLib;
                     progLib.Clear();
-                    AutoCampaignTemplate.SetKeyFilter(ref progLib, sSearch);
+                    AutoCampaignTemplate.SetKeyValue(ref progLib, sSearch);
                     if (progLib.Select(1))
                     {
                         searchValue = progLib.ProgName;

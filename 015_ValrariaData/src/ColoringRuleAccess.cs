@@ -66,7 +66,7 @@ namespace Valraria.Data {
 			try
 			{	
 				// Preserve the record id of the rule data
-				RecordId = RuleData.RecordId.m_iValue;
+				RecordId = RuleData.recordId.m_iValue;
 				// Clear comes first so filters left from an earlier select do not narrow this
 				// lookup.
 				maAccessRuleDataObj.Clear();
@@ -83,7 +83,7 @@ namespace Valraria.Data {
 				}
 				else
 				{
-					RuleData.CatalogId.m_iValue = Catalog_Id;
+					RuleData.catalogId.m_iValue = Catalog_Id;
 				}
 			}
 			catch(System.Runtime.InteropServices.COMException e)
@@ -340,11 +340,11 @@ namespace Valraria.Data {
 					while(true)
 					{
 						Rule = new ColoringRule();
-						Rule.populateFieldLabels = populateFieldLabels;
-						Rule.InitializeFieldNames(m_pMaHost, m_sLoginString, fieldNamesResource);
+						Rule.populateFieldLabels = PopulateFieldLabels;
+						Rule.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						// Rules whose properties fail to read are skipped rather than failing the
 						// whole list.
-						if (Rule.ReadProperties(maAccessObj))
+						if (Rule.ReadFrom(maAccessObj))
 						{
 							coloring_rules.Add(Rule);
 						}
@@ -408,9 +408,9 @@ namespace Valraria.Data {
 				maAccessObj.Clear();
 
 				bool bAssignFirstUser = false;
-				// ModifyProperties with true prepares the fields for insert; if it returns false
+				// WriteTo with true prepares the fields for insert; if it returns false
 				// nothing is written.
-				if (! pColoringRule.ModifyProperties(maAccessObj, true, ref bAssignFirstUser))
+				if (! pColoringRule.WriteTo(maAccessObj, true, ref bAssignFirstUser))
 				{
 					throw new MxSaveObjectPropsException();
 				}
@@ -422,7 +422,7 @@ namespace Valraria.Data {
 				}
 				
 				// Read back the Coloring Rule values
-				pColoringRule.ReadProperties(maAccessObj);
+				pColoringRule.ReadFrom(maAccessObj);
 
 			}
 			catch(System.Runtime.InteropServices.COMException e)
@@ -452,18 +452,18 @@ namespace Valraria.Data {
 				// Bind the record to its entry in the database
 				maAccessObj.Clear();
 				string key = pColoringRule.m_key.ToString();
-				ColoringRule.BindRecord(ref maAccessObj, key);
+				ColoringRule.ApplyKey(ref maAccessObj, key);
 
 				if (maAccessObj.Select(1))
 				{
 				
 					bool bAssignFirstUser = false;
-					if (! pColoringRule.ModifyProperties(maAccessObj, false, ref bAssignFirstUser))
+					if (! pColoringRule.WriteTo(maAccessObj, false, ref bAssignFirstUser))
 					{
 						throw new MxSaveObjectPropsException();
 					}
 
-					// The row is written only when ModifyProperties sets bAssignFirstUser;
+					// The row is written only when WriteTo sets bAssignFirstUser;
 					// otherwise a found record is left unchanged without an error.
 					if (bAssignFirstUser)
 					{
@@ -474,7 +474,7 @@ namespace Valraria.Data {
 						}
 
 						// Read back values in case something changed during the update call
-						pColoringRule.ReadProperties(maAccessObj);
+						pColoringRule.ReadFrom(maAccessObj);
 					}
 				}
 				else
@@ -501,7 +501,7 @@ namespace Valraria.Data {
 				// Bind the record to its entry in the database
 				maAccessObj.Clear();
 				string key = pColoringRule.m_key.ToString();
-				ColoringRule.BindRecord(ref maAccessObj, key);
+				ColoringRule.ApplyKey(ref maAccessObj, key);
 
 				if (maAccessObj.Select(1))
 				{					
@@ -657,12 +657,12 @@ namespace Valraria.Data {
 					while(true)
 					{
 						RuleData = new ColoringRuleData();
-						if (RuleData.ReadProperties(maAccessRuleDataObj))
+						if (RuleData.RecordToNative(maAccessRuleDataObj))
 						{							
 							// Each row's data type is taken from the rule's object type, not from
 							// the row.
 							int RuleDataMachineId = ColoringRule.ObjectType.m_iValue;
-							RuleData.RuleDataType = RuleDataMachineId;
+							RuleData.iObjectType = RuleDataMachineId;
 							
 							if (Reverse)
 							{
@@ -722,7 +722,7 @@ namespace Valraria.Data {
 		{
 			string sSearchString = string.Empty;
 			
-			int iSearchCatalog = RuleData.CatalogId.m_iValue;
+			int iSearchCatalog = RuleData.catalogId.m_iValue;
 			if(0 < iSearchCatalog)
 			{
 				MxKey key = new MxKey();
@@ -732,7 +732,7 @@ namespace Valraria.Data {
 
 				SearchCatalogAccess catalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 				catalogAccess.bAppendWildCards = false;
-				sSearchString = catalogAccess.ReadSearchStringForObjectType(key.ToString(), MapRuleDataType(RuleData.RuleDataType));
+				sSearchString = catalogAccess.ReadSearchStringForObjectType(key.ToString(), MapRuleDataType(RuleData.iObjectType));
 
 				if(null != catalogAccess)
 				    ((IDisposable)catalogAccess).Dispose();
@@ -752,7 +752,7 @@ namespace Valraria.Data {
 		/// </summary>
 		public void SaveColoringRuleDataSearchString(ColoringRuleData RuleData)
 		{
-			string SearchString = RuleData.FastSearch;
+			string SearchString = RuleData.strSearchString;
 			
 			// A null FastSearch makes CompareTo return nonzero, and the Length checks below then
 			// throw.
@@ -762,7 +762,7 @@ namespace Valraria.Data {
 			SearchCatalogAccess catalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
 
 			// Get the CatalogId.
-			int iSearchCatalog = RuleData.CatalogId.m_iValue;
+			int iSearchCatalog = RuleData.catalogId.m_iValue;
 
 			if(0 != iSearchCatalog)
 			{
@@ -799,7 +799,7 @@ namespace Valraria.Data {
 					string s = newCatalogEntry.m_key.ToString();
 							
 					// set the catalog string
-					catalogAccess.SetSearchStringForObjectType(s, SearchString, MapRuleDataType(RuleData.RuleDataType));
+					catalogAccess.SetSearchStringForObjectType(s, SearchString, MapRuleDataType(RuleData.iObjectType));
 
 					// The new catalog id is attached to the rule data, so later saves update this
 					// catalog and do not insert another.
@@ -832,9 +832,9 @@ namespace Valraria.Data {
 			{								
 				SaveColoringRuleDataSearchString(RuleData);
 
-				// The same flag is shared by every item in the loop. Items whose ModifyProperties
+				// The same flag is shared by every item in the loop. Items whose IsDirty
 				// returns false are not inserted.
-				if (RuleData.ModifyProperties(maAccessRuleDataObj, true, ref bAssignFirstUser))
+				if (RuleData.IsDirty(maAccessRuleDataObj, true, ref bAssignFirstUser))
 				{
 					if (!maAccessRuleDataObj.Insert())
 					{
@@ -842,7 +842,7 @@ namespace Valraria.Data {
 					}
 
 					// Read back the Coloring Rule values
-					RuleData.ReadProperties(maAccessRuleDataObj);
+					RuleData.RecordToNative(maAccessRuleDataObj);
 				}
 			}
 		}//SaveColoringRuleDataList

@@ -89,7 +89,7 @@ namespace Valraria.Data
 			BridaTix.IColoringRules refVar_ =  maAccessObj;
 			// Key filters bind the object to the record by key; the ref copy is stored back in
 			// case binding replaces the reference.
-			ColoringRule.BindRecord(ref refVar_, sKeyValue);
+			ColoringRule.ApplyKey(ref refVar_, sKeyValue);
 			maAccessObj = refVar_;
 		}
 

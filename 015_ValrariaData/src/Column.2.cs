@@ -53,10 +53,10 @@ namespace Valraria.Data
                     return StringLookup.coe(53465);
                 }
             }
-            // For types 1 and 2, every match in this shared block also needs agx(fieldId), while
-            // type 0 never calls agx. A false result does not reject the name. It falls through to
+            // For types 1 and 2, every match in this shared block also needs IsColumnKind(fieldId), while
+            // type 0 never calls IsColumnKind. A false result does not reject the name. It falls through to
             // the type's own block, which may map it elsewhere: for type 1, name key 2801 gives
-            // (23525, 31611) here but (55022, 11438) further down. Because && short-circuits, agx
+            // (23525, 31611) here but (55022, 11438) further down. Because && short-circuits, IsColumnKind
             // runs only after a name has matched.
             bool checkAccess = 1 == entityType || 2 == entityType;
             // These names are shared by types 0, 1 and 2, all on table key 23525. Type 0 has no
@@ -64,225 +64,225 @@ namespace Valraria.Data
             // types 6 to 8.
             if (0 == entityType || 1 == entityType || 2 == entityType)
             {
-                // This name is checked without agx and returns a fixed string without recording
+                // This name is checked without IsColumnKind and returns a fixed string without recording
                 // anything. It therefore resolves the same way for any fieldId.
                 if (IsFieldName(fieldName, 53475))
                 {
                     return StringLookup.coe(53483);
                 }
-                if (IsFieldName(fieldName, 17532) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 17532) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 31529);
                 }
-                if (IsFieldName(fieldName, 53495) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53495) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 27965);
                 }
-                if (IsFieldName(fieldName, 15326) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 15326) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 27872);
                 }
-                if (IsFieldName(fieldName, 53377) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53377) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24284);
                 }
-                if (IsFieldName(fieldName, 53385) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53385) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24205);
                 }
-                if (IsFieldName(fieldName, 53393) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53393) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24254);
                 }
-                if (IsFieldName(fieldName, 53401) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53401) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24175);
                 }
-                if (IsFieldName(fieldName, 53409) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53409) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24309);
                 }
-                if (IsFieldName(fieldName, 53427) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53427) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24230);
                 }
-                if (IsFieldName(fieldName, 53317) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53317) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24151);
                 }
-                if (IsFieldName(fieldName, 53335) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53335) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24072);
                 }
-                if (IsFieldName(fieldName, 53353) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53353) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24671);
                 }
-                if (IsFieldName(fieldName, 53366) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53366) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24620);
                 }
-                if (IsFieldName(fieldName, 53251) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53251) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 26617);
                 }
-                if (IsFieldName(fieldName, 53264) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53264) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 26438);
                 }
-                if (IsFieldName(fieldName, 53277) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53277) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 26329);
                 }
-                if (IsFieldName(fieldName, 53290) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53290) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 26292);
                 }
-                if (IsFieldName(fieldName, 53303) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 53303) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 26127);
                 }
-                if (IsFieldName(fieldName, 55236) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55236) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 26080);
                 }
-                if (IsFieldName(fieldName, 55253) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55253) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25930);
                 }
                 // Some name keys lead to the same column. For example, 25896 and 55265 both give
                 // (23525, 25896), so removing one check drops only that alias.
-                if (IsFieldName(fieldName, 25896) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 25896) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25896);
                 }
-                if (IsFieldName(fieldName, 55265) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55265) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25896);
                 }
-                if (IsFieldName(fieldName, 55276) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55276) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25826);
                 }
-                if (IsFieldName(fieldName, 55290) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55290) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 31735);
                 }
-                if (IsFieldName(fieldName, 24388) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24388) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24388);
                 }
-                if (IsFieldName(fieldName, 24399) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24399) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24399);
                 }
-                if (IsFieldName(fieldName, 9268) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 9268) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24423);
                 }
-                if (IsFieldName(fieldName, 15299) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 15299) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24323);
                 }
-                if (IsFieldName(fieldName, 24336) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24336) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24336);
                 }
-                if (IsFieldName(fieldName, 14931) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 14931) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24356);
                 }
-                if (IsFieldName(fieldName, 55174) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55174) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24379);
                 }
-                if (IsFieldName(fieldName, 24259) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24259) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24259);
                 }
-                if (IsFieldName(fieldName, 24462) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24462) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24462);
                 }
-                if (IsFieldName(fieldName, 15190) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 15190) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24478);
                 }
-                if (IsFieldName(fieldName, 24488) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24488) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 31107);
                 }
-                if (IsFieldName(fieldName, 15143) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 15143) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24575);
                 }
-                if (IsFieldName(fieldName, 55183) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55183) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24496);
                 }
-                if (IsFieldName(fieldName, 24505) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 24505) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 24505);
                 }
-                if (IsFieldName(fieldName, 15015) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 15015) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 32485);
                 }
-                if (IsFieldName(fieldName, 2801) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 2801) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 31611);
                 }
-                if (IsFieldName(fieldName, 55189) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55189) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 31529);
                 }
-                if (IsFieldName(fieldName, 8232) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 8232) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25653);
                 }
-                if (IsFieldName(fieldName, 1808) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 1808) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 55194);
                 }
-                if (IsFieldName(fieldName, 55203) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55203) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 55215);
                 }
-                if (IsFieldName(fieldName, 22913) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 22913) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 31735);
                 }
-                if (IsFieldName(fieldName, 55226) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55226) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 32485);
                 }
-                if (IsFieldName(fieldName, 55108) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55108) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25757);
                 }
-                if (IsFieldName(fieldName, 55117) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55117) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 25683);
                 }
-                if (IsFieldName(fieldName, 51175) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 51175) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 32434);
                 }
-                if (IsFieldName(fieldName, 55129) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55129) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 30946);
                 }
-                if (IsFieldName(fieldName, 55142) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55142) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 30888);
                 }
-                if (IsFieldName(fieldName, 55159) && (!checkAccess || agx(fieldId)))
+                if (IsFieldName(fieldName, 55159) && (!checkAccess || IsColumnKind(fieldId)))
                 {
                     return AddBasicFieldReference(23525, 55042);
                 }
             }
             // The type-1 block mostly uses table key 55022. It is reached only when the shared
-            // block found no match or agx returned false.
+            // block found no match or IsColumnKind returned false.
             if (1 == entityType)
             {
                 // These four names map to fixed user-defined ids even though udfId was not
@@ -483,7 +483,7 @@ namespace Valraria.Data
                 // The caller's fieldName is used as given for the field part. Every other branch
                 // builds its result only from lookup keys. The result is recorded in the basic
                 // list, just as AddBasicFieldReference does.
-                string field = agz(StringLookup.coe(55022), fieldName);
+                string field = FormatPair(StringLookup.coe(55022), fieldName);
                 m_pBasicFieldList.Add(field);
                 return field;
             }
@@ -555,7 +555,7 @@ namespace Valraria.Data
                 {
                     return AddBasicFieldReference(54652, 8753);
                 }
-                // For type 2 this name is reached only when agx(fieldId) was false, because the
+                // For type 2 this name is reached only when IsColumnKind(fieldId) was false, because the
                 // shared block tests 17532 first. It then resolves to (54652, 11438) instead of
                 // (23525, 31529).
                 if (IsFieldName(fieldName, 17532))
@@ -820,7 +820,7 @@ namespace Valraria.Data
             }
             // Type 4 uses table keys that also belong to other types (23525, 54652, 55022, 60151),
             // plus 60046 of its own. A column change in those tables may need the same change
-            // here. No agx check applies, even for names that types 1 and 2 check, such as 17532.
+            // here. No IsColumnKind check applies, even for names that types 1 and 2 check, such as 17532.
             if (IsFieldName(fieldName, 60037))
             {
                 return AddBasicFieldReference(23525, 25653);
@@ -1012,12 +1012,12 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// The reference is built from two lookup keys through agz. It is added to the basic list
+        /// The reference is built from two lookup keys through FormatPair. It is added to the basic list
         /// before being returned, so the stored and returned text are the same.
         /// </summary>
         private string AddBasicFieldReference(int tableKey, int fieldKey)
         {
-            string reference = agz(StringLookup.coe(tableKey), StringLookup.coe(fieldKey));
+            string reference = FormatPair(StringLookup.coe(tableKey), StringLookup.coe(fieldKey));
             m_pBasicFieldList.Add(reference.ToString());
             return reference;
         }

@@ -43,12 +43,12 @@ namespace Valraria.Data
 		[HandleProcessCorruptedStateExceptions]
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			// Only an explicit dispose runs agr; the base class is disposed even if agr throws.
+			// Only an explicit dispose clears the reference lists; the base class is disposed even if that throws.
 			if (disposing)
 			{
 				try
 				{
-					agr();
+					CleanupLosingLists();
 				}
 				finally
 				{

@@ -244,7 +244,7 @@ namespace Valraria.Data
                         break;
                     }
                     string sMadFieldId2 = pMadColumnData.Field_Id;
-                    string sField3 = this.GetSingleFieldValue(sMadFieldId2, pMadColumnData.Field_Type, pMadColumnData.Type_Id, nColumnFieldKind);
+                    string sField3 = this.ResolveFieldType(sMadFieldId2, pMadColumnData.Field_Type, pMadColumnData.Type_Id, nColumnFieldKind);
                     if (0 < sField3.Length)
                     {
                         if (pMadColumnData.Field_Prefix.Length == 0 || pMadColumnData.Field_Prefix.IndexOf("\u0006") == -1)
@@ -261,7 +261,7 @@ namespace Valraria.Data
                     {
                         sMadFieldId = "KIND_NAME";
                     }
-                    string sField = this.GetSingleFieldValue(sMadFieldId, pMadColumnData.Field_Type, pMadColumnData.Type_Id, nColumnFieldKind);
+                    string sField = this.ResolveFieldType(sMadFieldId, pMadColumnData.Field_Type, pMadColumnData.Type_Id, nColumnFieldKind);
                     if (0 < sField.Length)
                     {
                         // A space goes between parts only when something is already built and the
@@ -373,16 +373,16 @@ namespace Valraria.Data
             width.m_iValue = nWidth2;
             this.Alignment = alignment;
             string sDef;
-            if (MxAbObject.CustomizationLabelDictionary(this.m_AddrBookKey, this.m_CustomizationUserId)[sCaptionKey] != null)
+            if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)[sCaptionKey] != null)
             {
-                sDef = MxAbObject.CustomizationLabelDictionary(this.m_AddrBookKey, this.m_CustomizationUserId)[sCaptionKey];
+                sDef = MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)[sCaptionKey];
             }
             else
             {
                 sDef = pResourceManager.GetString(sCaptionKey);
             }
             this.Header.m_sValue = sDef;
-            string sFieldValue = this.GetSingleFieldValue(sFieldIdentifier, 1, 0, nColumnFieldKind);
+            string sFieldValue = this.ResolveFieldType(sFieldIdentifier, 1, 0, nColumnFieldKind);
             this.Text.m_sValue = sFieldValue;
             this.SortText.m_sValue = sFieldValue;
             this.ComposeKey();

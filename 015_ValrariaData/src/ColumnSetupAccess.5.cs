@@ -364,7 +364,7 @@ namespace Valraria.Data
         m_pColumns.Clear();
         bool bSetValue = false;
         // The third argument reports whether any property changed; Insert does not use it.
-        if (!pColumnSetup.PopulateMaObject(m_pColumns, true, ref bSetValue))
+        if (!pColumnSetup.SaveToMxAccess(m_pColumns, true, ref bSetValue))
         {
           throw new MxSaveObjectPropsException();
         }
@@ -372,7 +372,7 @@ namespace Valraria.Data
         {
           throw new MxMaAccessInsertException(m_pColumns.GetLastEventDesc());
         }
-        pColumnSetup.Set(m_pColumns);
+        pColumnSetup.LoadFromMxAccess(m_pColumns);
       }
       catch (COMException ex)
       {
@@ -387,16 +387,16 @@ namespace Valraria.Data
         m_pColumns.Clear();
         string text = pColumnSetup.m_key.ToString();
         // The filter on the setup key combined with Select(1) fetches at most one record.
-        ColumnSetup.SetObjectFilter(ref m_pColumns, text);
+        ColumnSetup.PopulateMxAccessObjectWithKeyEx(ref m_pColumns, text);
         bool flag = m_pColumns.Select(1);
         if (!flag)
         {
           throw new MxFindObjectException();
         }
         bool bSetPassword = false;
-        // Update writes only when PopulateMaObject reports a change, so an unchanged setup is
+        // Update writes only when SaveToMxAccess reports a change, so an unchanged setup is
         // neither written nor refreshed.
-        if (!pColumnSetup.PopulateMaObject(m_pColumns, false, ref bSetPassword))
+        if (!pColumnSetup.SaveToMxAccess(m_pColumns, false, ref bSetPassword))
         {
           throw new MxSaveObjectPropsException();
         }
@@ -406,7 +406,7 @@ namespace Valraria.Data
           {
             throw new MxMaAccessUpdateException(m_pColumns.GetLastEventDesc());
           }
-          pColumnSetup.Set(m_pColumns);
+          pColumnSetup.LoadFromMxAccess(m_pColumns);
         }
         m_pColumns.EndSelect();
       }
@@ -431,7 +431,7 @@ namespace Valraria.Data
           throw new MxKeyTypeException(key);
         }
         m_pColumns.Clear();
-        ColumnSetup.SetObjectFilter(ref m_pColumns, key);
+        ColumnSetup.PopulateMxAccessObjectWithKeyEx(ref m_pColumns, key);
         if (!m_pColumns.Select(1))
         {
           throw new MxFindObjectException();

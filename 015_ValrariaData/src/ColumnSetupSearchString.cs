@@ -64,7 +64,7 @@ namespace Valraria.Data
 		
 		protected override void DoKeyFilter(string sKeyValue)
 		{
-			ColumnSetup.agp(ref maAccessObj, sKeyValue);
+			ColumnSetup.PopulateMxAccessObjectWithKeyEx(ref maAccessObj, sKeyValue);
 		}
 
 		protected override string VerifyField(string sField, int iOpCode , ref MxFieldInfo fldInfo)

@@ -13,6 +13,9 @@ namespace Valraria.Data
     [Serializable]
     public class ConfigSetting : MxAbObject
     {
+        // Search field names of the key and task codes.
+        internal const string KEY_CODE = "KeyCode";
+        internal const string TASK_CODE = "TaskCode";
         public MxInteger RecordId;
         public MxString ApplicationCode;
         public MxString TaskCode;

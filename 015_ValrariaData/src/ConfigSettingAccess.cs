@@ -738,6 +738,43 @@ namespace Valraria.Data
 			Insert(oConfigSetting);
 		}
 
+		/// <summary>
+		/// The recently used favourite lists of a task code: one "LAST_USED_ENTRY_LIST" row whose
+		/// string value joins the list ids with FavoriteList.bna, newest first.
+		/// </summary>
+		internal void SaveRecentEntryList(string sTaskCode, ArrayList alItems)
+		{
+			DeleteRecentEntryList(sTaskCode);
+			ConfigSetting oConfigSetting = new ConfigSetting();
+			StringBuilder ssItems = new StringBuilder();
+			foreach (Object oItem in alItems)
+			{
+				if (0 < ssItems.Length)
+					ssItems.Append(FavoriteList.bna);
+				ssItems.Append(oItem.ToString());
+			}
+
+			oConfigSetting.ApplicationCode.Value = "";
+			oConfigSetting.TaskCode.Value = sTaskCode;
+			oConfigSetting.KeyCode.Value = "LAST_USED_ENTRY_LIST";
+			oConfigSetting.SubKeyCode.Value = "";
+			oConfigSetting.KeyName.Value = "";
+			oConfigSetting.KeyDescription.Value = "";
+			oConfigSetting.Flag.m_iValue = 0;
+			oConfigSetting.IntegerValue.m_iValue = 0;
+			oConfigSetting.StringValue.Value = ssItems.ToString();
+			Insert(oConfigSetting);
+		}
+
+		internal void DeleteRecentEntryList(string sTaskCode)
+		{
+			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ(ConfigSetting.KEY_CODE, "LAST_USED_ENTRY_LIST"),
+								   MxSearchString.MakeEQ(ConfigSetting.TASK_CODE, sTaskCode));
+
+			foreach (ConfigSetting oConfigSetting in ReadList(sSearchExpression, 0))
+				Delete(oConfigSetting.m_key.ToString());
+		}
+
 		internal void DeleteMyWorkDayItemList2(string sTaskCode)
 		{
 			string sSearchExpression = MxSearchString.MakeAND(MxSearchString.MakeEQ("KeyCode", "MYWORKDAY / ITEM LIST 2"),

@@ -271,7 +271,7 @@ namespace Valraria.Data
 
                 IColumns pColumns = m_pMaHost.CreateObject("MaUtilServer.WinColumns", m_sLoginString) as IColumns;
                 IGroupMembers pGrpMemb  = m_pMaHost.CreateObject("MaWinData.WinGroupMembers", m_sLoginString) as IGroupMembers;
-                ArrayList alUserGroupList = UserAccess.amv(GetLoggedInUserId(), pGrpMemb);
+                ArrayList alUserGroupList = UserAccess.GetUserAndGroupIds(GetLoggedInUserId(), pGrpMemb);
 
                 // The column-setup helpers must exist before the loop, because each returned list
                 // resolves its column setup key through them.
@@ -284,7 +284,7 @@ namespace Valraria.Data
                         if (fillFavoriteList.getFavoriteListProperties(rFavorites))
                         {
                             string sColumnSetupKey;
-                            sColumnSetupKey = ColumnSetupAccess.bvb(rFavorites.Ref_Setup_Id, alUserGroupList, pColumns, loggedInUser); 
+                            sColumnSetupKey = ColumnSetupAccess.GetColumnSetupDescription(rFavorites.Ref_Setup_Id, alUserGroupList, pColumns, loggedInUser); 
                             fillFavoriteList.m_AssocColumnSetupName = sColumnSetupKey;
                             if(null == sColumnSetupKey)
                             {
@@ -1232,7 +1232,7 @@ namespace Valraria.Data
                     }while (itOldValues.MoveNext());
                 }
 
-                pConfig.akg(sTaskCode, alNewList);
+                pConfig.SaveRecentEntryList(sTaskCode, alNewList);
                 pConfig.Dispose();
             }
             else
@@ -1272,12 +1272,12 @@ namespace Valraria.Data
         /// <summary>Write a description of ClearRecentEntryList() here.</summary>    
         public void ClearRecentEntryList()
         {
-            // Clears every recent-list setting of this task code through akh, whatever its object
+            // Clears every recent-list setting of this task code, whatever its object
             // type.
             string sTaskCode = GetLoggedInUserId();
             ConfigSettingAccess pConfig = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 
-            pConfig.akh(sTaskCode);
+            pConfig.DeleteRecentEntryList(sTaskCode);
             
             pConfig.Dispose();
         }

@@ -1343,6 +1343,18 @@ namespace Valraria.Data
 // MxRefs: 4 uses in UdfSetupTableItem.cs
 	public static class MxRefs
 	{
+		// The localized name of a reference item from the lookup resources.
+		public static string RefName(System.Resources.ResourceManager resources, string name)
+		{
+			try
+			{
+				return resources.GetString(name) ?? name;
+			}
+			catch (System.Resources.MissingManifestResourceException)
+			{
+				return name;
+			}
+		}
 	}
 // MxRes: 13 uses in UdfSetupTableItem.cs
 	public static class MxRes
@@ -1498,6 +1510,8 @@ namespace Valraria.Data
 // My: 27 uses in EntityRights.cs
 	public static class My
 	{
+		// A hidden string keyed by a short text (see HiddenStrings.cs): the key is given as the text.
+		internal static string g(string id) { return id; }
 	}
 // MyMaxContactData: 2 uses in Column.4.cs
 	public static class MyMaxContactData
@@ -2197,6 +2211,12 @@ namespace Valraria.Data
 // UDefs: 12 uses in UdfSetupAlphanumeric.cs, UdfSetupAlphanumericFormula.cs, UdfSetupNumeric.cs, UdfSetupNumericFormula.cs
 	public static class UDefs
 	{
+		public static string get_UDF_AFLD_SIZE() { return "UDF_AFLD_SIZE"; }
+		public static string get_UDF_ENCRYPT() { return "UDF_ENCRYPT"; }
+		public static string get_UDF_URLSTYLE() { return "UDF_URLSTYLE"; }
+		public static string get_UDF_FORMULA() { return "UDF_FORMULA"; }
+		public static string get_UDF_NFLD_PLACES() { return "UDF_NFLD_PLACES"; }
+		public static string get_USE_REAL_CURRENCY_SIGN() { return "USE_REAL_CURRENCY_SIGN"; }
 	}
 // UdfFkeyTypeConverter: 3 uses in ActionPlanAccess.cs
 	public static class UdfFkeyTypeConverter

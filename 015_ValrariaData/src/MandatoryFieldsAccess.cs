@@ -79,7 +79,7 @@ namespace Valraria.Data
 
         public MandatoryFields Read(MandatoryFieldsOwner ownerType)
         {
-            MandatoryFields mandatory = new MandatoryFields(ownerType, MxAbObject.GetMainObjectTypeId(base.m_pMaHost, base.m_sLoginString), base.GetLanguageId(), this.fieldNamesResource);
+            MandatoryFields mandatory = new MandatoryFields(ownerType, MxAbObject.GetAddressBookKeyFromConnectionId(base.m_pMaHost, base.m_sLoginString), base.GetLoggedInUserId(), this.fieldNamesResource);
             try
             {
                 string key = ownerType.ToString();

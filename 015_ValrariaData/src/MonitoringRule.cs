@@ -232,7 +232,7 @@ namespace Valraria.Data
             return ReadAvailableMonitoredFields(type, null, null);
         }
         /// <summary>
-        /// Unlike the defaults, this result is sorted with the comparer from l, so the order is
+        /// Unlike the defaults, this result is sorted with MxCompareFieldDef, so the order is
         /// stable for display.
         /// </summary>
         public static List<MxFieldDef> ReadAvailableMonitoredFields(MonitoringRuleType type, string addrBookKey, string userId)
@@ -259,15 +259,15 @@ namespace Valraria.Data
                     }
                     break;
             }
-            IComparer<MxFieldDef> comparer = new l();
+            IComparer<MxFieldDef> comparer = new MxCompareFieldDef();
             list.Sort(comparer);
             return list;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        internal virtual bool ReadFromSearchCatalog(ISearchCatalog iSearchCatalog)
+        internal virtual bool CopyFromObject(ISearchCatalog iSearchCatalog)
         {
             // Private and ReadPriv equal to 0 map to an empty Owner and an empty ReadAccess. This
-            // mirrors the empty-string checks in WriteToSearchCatalog, so a read followed by a
+            // mirrors the empty-string checks in CopyToObject, so a read followed by a
             // write keeps the catalog flags the same.
             this.m_type = iSearchCatalog.Type;
             Description.m_sValue = iSearchCatalog.Description;
@@ -294,7 +294,7 @@ namespace Valraria.Data
             return true;
         }
         [return: MarshalAs(UnmanagedType.U1)]
-        internal virtual bool WriteToSearchCatalog(ISearchCatalog iSearchCatalog, [MarshalAs(UnmanagedType.U1)] bool checkDuplicates, ref bool rehash)
+        internal virtual bool CopyToObject(ISearchCatalog iSearchCatalog, [MarshalAs(UnmanagedType.U1)] bool checkDuplicates, ref bool rehash)
         {
             // An update, where checkDuplicates is false, needs a stored key. With key 0 the method
             // returns false before rehash is touched, so the caller's rehash value stays as it
@@ -397,13 +397,13 @@ namespace Valraria.Data
         }
         internal void ApplyKeyTo(ref ISearchCatalog catalog)
         {
-            ApplyKeyTo(ref catalog, m_key.ToString());
+            SetColumnsForId(ref catalog, m_key.ToString());
         }
         /// <summary>
         /// Throws MxKeyTypeException for a key of another object type, leaving catalogItems
         /// unchanged.
         /// </summary>
-        internal static void ApplyKeyTo(ref ISearchCatalogItems catalogItems, string key)
+        internal static void SetColumnsForId(ref ISearchCatalogItems catalogItems, string key)
         {
             MxKey typ = new MxKey(key);
             if (typ.IsForObject(ar.coe(85589)))
@@ -413,7 +413,7 @@ namespace Valraria.Data
             }
             throw new MxKeyTypeException(key);
         }
-        internal static void ApplyKeyTo(ref ISearchCatalog catalog, string key)
+        internal static void SetColumnsForId(ref ISearchCatalog catalog, string key)
         {
             MxKey typ = new MxKey(key);
             if (typ.IsForObject(ar.coe(85589)))

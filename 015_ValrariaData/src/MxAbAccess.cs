@@ -555,8 +555,8 @@ namespace Valraria.Data
         }
       }
       if (udfIdList.Count > 0) {
-        List<UdfDefinition> udfList = udfAccess.avf(tableName, true, false, udfIdList);
-        foreach (var udfDef in udfList) {
+        UdfDefinitionList udfList = udfAccess.ReadUdfDefinitionList(tableName, true, false, udfIdList);
+        foreach (UdfDefinition udfDef in udfList) {
           int typeId = udfDef.m_iTypeId;
           // Dictionary.Add throws if a type id is already present in dictNameToDef, including from
           // an earlier call.

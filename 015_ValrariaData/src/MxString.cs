@@ -301,5 +301,20 @@ namespace Valraria.Data
         internal Int32 m_iMaximumLength;
         internal Boolean m_bMustBeUserKey;
         internal Boolean m_bMustBeUserOrGroupKey;
+
+        /// <summary>Gives the field the shortest value its range allows (MinimumCharacters spaces).</summary>
+        internal void SetValueToMinimumValue()
+        {
+            m_sValue = new string(' ', m_iMinimumLength);
+        }
+
+        /// <summary>Throws, as a too short assignment does, when the value is shorter than the field's minimum.</summary>
+        internal void ValidateRequired()
+        {
+            if (m_sValue.Length < m_iMinimumLength)
+            {
+                throw new MxStringCheckCharacterCountException(InternalFieldName + " (must be in the range [" + m_iMinimumLength + ".." + m_iMaximumLength + "] Characters)");
+            }
+        }
     }
 }

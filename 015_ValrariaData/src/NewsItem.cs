@@ -26,6 +26,31 @@ namespace Valraria.Data
 		public  MxString 			StoryText;
 
 
+		// Field, label and object names the class uses whose values are not in the tree: each holds its own name.
+		private const string mlan = "mlan";
+		private const string melw = "melw";
+		private const string mliz = "mliz";
+		private const string mljb = "mljb";
+		private const string mle = "mle";
+		private const string meu = "meu";
+		private const string mck = "mck";
+		private const string mbp = "mbp";
+		private const string mdk = "mdk";
+		private const string mbi = "mbi";
+		private const string mga = "mga";
+		private const string med = "med";
+		private const string ozn = "ozn";
+		private const string mgr = "mgr";
+		private const string mgj = "mgj";
+		private const string mgb = "mgb";
+		private const string mef = "mef";
+		private const string mjc = "mjc";
+		private const string mlt = "mlt";
+		private const string msq = "msq";
+		private const string ljv = "ljv";
+		private const string mdt = "mdt";
+		private const string ljg = "ljg";
+
 		public NewsItem(): base()
 		{
 			bool bOkToDispose = false;

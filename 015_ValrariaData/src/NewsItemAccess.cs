@@ -218,7 +218,7 @@ namespace Valraria.Data
           do
           {
             pNewsItem = new NewsItem();
-            pNewsItem.iv(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
+            pNewsItem.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
             // Only records that ReadProps reports as loaded are added to the list; the others are
             // dropped without an error.
             if (true == pNewsItem.ReadProps(this.maNewsItem))

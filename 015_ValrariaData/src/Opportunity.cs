@@ -15,6 +15,9 @@ namespace Valraria.Data
     [Serializable]
     public class Opportunity : MxAbObject
     {
+        // The object names of opportunity keys (see ReconstructMainKey); the secondary form's name isn't in the tree.
+        internal static string KeyName { get { return ar.coe(19326); } }
+        internal const string SecondaryKeyName = "SecondaryKeyName";
 		/// <summary>
 		/// Nothing is held here that needs explicit release. Dispose calls this inside a try so the
 		/// base cleanup still runs.

@@ -28,7 +28,7 @@ namespace Valraria.Data
                 }
 
                 ResourceManager resourceManager = new ResourceManager(ar.coe(30809), this.GetType().Assembly);
-                opportunity.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+                opportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                 string userId = current.UserId.m_sValue;
                 opportunity.OwnerAddressBookUserId = userId;
                 int length = opportunity.Strategy.m_sValue.Length;
@@ -218,7 +218,7 @@ namespace Valraria.Data
         /// </summary>
         private void LogContactChangeNote(ResourceManager resourceManager, Opportunity opportunity)
         {
-            string ownerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+            string ownerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
             opportunity.OwnerAddressBook = ownerAddressBook;
             string ownerUserId = this.GetLoggedInUserId();
             opportunity.OwnerAddressBookUserId = ownerUserId;
@@ -268,7 +268,7 @@ namespace Valraria.Data
         {
             ResourceManager resourceManager = new ResourceManager(ar.coe(30809), this.GetType().Assembly);
             User user = GetLoggedInUser(m_sLoginString);
-            string ownerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+            string ownerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
             opportunity.OwnerAddressBook = ownerAddressBook;
             string ownerUserId = user.UserId.m_sValue;
             opportunity.OwnerAddressBookUserId = ownerUserId;

@@ -139,13 +139,13 @@ namespace Valraria.Data
             case 82011:
             {
                AutomatedCampaign pAutoCampaign = new AutomatedCampaign();
-               pAutoCampaign.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+               pAutoCampaign.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                pAutoCampaign.OwnerAddressBookUserId = GetLoggedInUserId();
 
-               AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(15), StringLookup.coe(71473));
-               AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(20), StringLookup.coe(71476));
-               AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(30), StringLookup.coe(71479));
-               AddOptionValue(pList, iOptionListId, pAutoCampaign.aph(10), StringLookup.coe(46756));
+               AddOptionValue(pList, iOptionListId, pAutoCampaign.GetHardCodedDescOf(15), StringLookup.coe(71473));
+               AddOptionValue(pList, iOptionListId, pAutoCampaign.GetHardCodedDescOf(20), StringLookup.coe(71476));
+               AddOptionValue(pList, iOptionListId, pAutoCampaign.GetHardCodedDescOf(30), StringLookup.coe(71479));
+               AddOptionValue(pList, iOptionListId, pAutoCampaign.GetHardCodedDescOf(10), StringLookup.coe(46756));
                break;
             }
 
@@ -223,7 +223,7 @@ namespace Valraria.Data
             case 82028:
             {
                Appointment pAppointment = new Appointment();
-               pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+               pAppointment.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                pAppointment.OwnerAddressBookUserId = GetLoggedInUserId();
 
                AddOptionValue(pList, iOptionListId, pAppointment.GetRSVPName(0), StringLookup.coe(17500));
@@ -236,14 +236,14 @@ namespace Valraria.Data
             case 82029:
             {
                Appointment pAppointment = new Appointment();
-               pAppointment.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+               pAppointment.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                pAppointment.OwnerAddressBookUserId = GetLoggedInUserId();
 
-               AddOptionValue(pList, iOptionListId, pAppointment.rz(0), StringLookup.coe(17500));
-               AddOptionValue(pList, iOptionListId, pAppointment.rz(1), StringLookup.coe(17502));
-               AddOptionValue(pList, iOptionListId, pAppointment.rz(2), StringLookup.coe(17504));
-               AddOptionValue(pList, iOptionListId, pAppointment.rz(3), StringLookup.coe(38055));
-               AddOptionValue(pList, iOptionListId, pAppointment.rz(4), StringLookup.coe(38057));
+               AddOptionValue(pList, iOptionListId, pAppointment.GetResponseName(0), StringLookup.coe(17500));
+               AddOptionValue(pList, iOptionListId, pAppointment.GetResponseName(1), StringLookup.coe(17502));
+               AddOptionValue(pList, iOptionListId, pAppointment.GetResponseName(2), StringLookup.coe(17504));
+               AddOptionValue(pList, iOptionListId, pAppointment.GetResponseName(3), StringLookup.coe(38055));
+               AddOptionValue(pList, iOptionListId, pAppointment.GetResponseName(4), StringLookup.coe(38057));
                break;
             }
 
@@ -264,20 +264,20 @@ namespace Valraria.Data
 
             case 82033:
             {
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(1), System.Convert.ToString(1));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(2), System.Convert.ToString(2));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(3), System.Convert.ToString(3));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(4), System.Convert.ToString(4));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(5), System.Convert.ToString(5));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(6), System.Convert.ToString(6));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(7), System.Convert.ToString(7));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(99), System.Convert.ToString(99));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(101), System.Convert.ToString(101));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(102), System.Convert.ToString(102));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(103), System.Convert.ToString(103));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(104), System.Convert.ToString(104));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(105), System.Convert.ToString(105));
-               AddOptionValue(pList, iOptionListId, CampaignAccount.byd(199), System.Convert.ToString(199));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(1), System.Convert.ToString(1));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(2), System.Convert.ToString(2));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(3), System.Convert.ToString(3));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(4), System.Convert.ToString(4));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(5), System.Convert.ToString(5));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(6), System.Convert.ToString(6));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(7), System.Convert.ToString(7));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(99), System.Convert.ToString(99));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(101), System.Convert.ToString(101));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(102), System.Convert.ToString(102));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(103), System.Convert.ToString(103));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(104), System.Convert.ToString(104));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(105), System.Convert.ToString(105));
+               AddOptionValue(pList, iOptionListId, CampaignAccount.StatusCodeToString(199), System.Convert.ToString(199));
                break;
             }
 
@@ -416,7 +416,7 @@ namespace Valraria.Data
                // Labels come from the resources of the assembly that holds Note, overridden by the
                // master settings.
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
 
@@ -436,7 +436,7 @@ namespace Valraria.Data
             case 82062:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71298)), User.UserAllKey);
@@ -449,7 +449,7 @@ namespace Valraria.Data
             case 82063:
             {
                ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
-               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+               NameValueCollection pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71412)), "");
                AddOptionValue(pList, iOptionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(71317)), StringLookup.coe(17502));
@@ -647,7 +647,7 @@ namespace Valraria.Data
                NameValueCollection pSaveAsDlgSettings;
                string sSelectedUserId = GetLoggedInUserId();
 
-               pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+               pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), sSelectedUserId);
 
                AddOptionValue(pList, pField.m_iOptionListId, Article.GetStatusName(0, pSaveAsDlgSettings), StringLookup.coe(17500));
                AddOptionValue(pList, pField.m_iOptionListId, Article.GetStatusName(1, pSaveAsDlgSettings), StringLookup.coe(17502));
@@ -2142,7 +2142,7 @@ namespace Valraria.Data
             NameValueCollection pSaveAsDlgSettings;
             string sSelectedUserId = GetLoggedInUserId();
 
-            pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+            pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), sSelectedUserId);
 
             pUninheritedRelationDesc = LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(70945));
 
@@ -2544,7 +2544,7 @@ namespace Valraria.Data
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetLoggedInUserId();
 
-         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          User pThisUser = GetLoggedInUser(m_sLoginString);
          // A non-empty current value gets the "everyone" entry only for users with
@@ -2599,7 +2599,7 @@ namespace Valraria.Data
       {
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetLoggedInUserId();
-         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          if (GetLoggedInUser(m_sLoginString).Rights.AllowPublicEntries.Value) // Admin access to everyone
          {
@@ -3267,7 +3267,7 @@ namespace Valraria.Data
       internal void AddNoteOptions(OptionList aOptionList, int optionListId, int iOptionFilterType)
       {
          Note pNote = new Note();
-         pNote.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+         pNote.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
          pNote.OwnerAddressBookUserId = GetLoggedInUserId();
 
          AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.TrackingMessageReceivers), StringLookup.coe(17500));
@@ -3301,16 +3301,16 @@ namespace Valraria.Data
       internal void AddOpportunityOptions(OptionList aOptionList, int optionListId)
       {
          Opportunity pOpportunity = new Opportunity();
-         pOpportunity.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
+         pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
          pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
 
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
-         AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51408)), StringLookup.coe(17500));
-         AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51338)), StringLookup.coe(17504));
-         AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51372)), StringLookup.coe(38055));
-         AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51271)), StringLookup.coe(38057));
-         AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51299)), StringLookup.coe(30823));
-         AddOptionValue(aOptionList, optionListId, pOpportunity.jh(pResManager, StringLookup.coe(51204)), StringLookup.coe(92137));
+         AddOptionValue(aOptionList, optionListId, pOpportunity.GetStringValue(pResManager, StringLookup.coe(51408)), StringLookup.coe(17500));
+         AddOptionValue(aOptionList, optionListId, pOpportunity.GetStringValue(pResManager, StringLookup.coe(51338)), StringLookup.coe(17504));
+         AddOptionValue(aOptionList, optionListId, pOpportunity.GetStringValue(pResManager, StringLookup.coe(51372)), StringLookup.coe(38055));
+         AddOptionValue(aOptionList, optionListId, pOpportunity.GetStringValue(pResManager, StringLookup.coe(51271)), StringLookup.coe(38057));
+         AddOptionValue(aOptionList, optionListId, pOpportunity.GetStringValue(pResManager, StringLookup.coe(51299)), StringLookup.coe(30823));
+         AddOptionValue(aOptionList, optionListId, pOpportunity.GetStringValue(pResManager, StringLookup.coe(51204)), StringLookup.coe(92137));
       }
 
       internal void AddOppRatingOptions(OptionList aOptionList, int optionListId, int iOptionFilterType)
@@ -3423,7 +3423,7 @@ namespace Valraria.Data
                   string sKey;
 
                   sDescription = pProcessTbl.Description;
-                  sKey = SalesProcess.ckm(pProcessTbl.Process_Id, pProcessTbl.Process_Number);
+                  sKey = SalesProcess.CreateKey(pProcessTbl.Process_Id, pProcessTbl.Process_Number);
                   AddOptionValue(aOptionList, optionListId, sDescription, sKey);
                }
             }
@@ -3598,7 +3598,7 @@ namespace Valraria.Data
          ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), Assembly.GetAssembly(typeof(Note)));
          string sSelectedUserId = GetLoggedInUserId();
 
-         pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pSaveAsDlgSettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          AddOptionValue(aOptionList, optionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(76795)), StringLookup.coe(17500));
          AddOptionValue(aOptionList, optionListId, LookupStringOrResource(pResManager, pSaveAsDlgSettings, StringLookup.coe(76699)), StringLookup.coe(17502));
@@ -3614,13 +3614,13 @@ namespace Valraria.Data
          if (iResourceId < 0)
          {
             CSCase pCsCase = new CSCase();
-            pCsCase.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
+            pCsCase.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
             pCsCase.OwnerAddressBookUserId = GetLoggedInUserId();
 
             ResourceManager pResManager = new ResourceManager(StringLookup.coe(30809), GetType().Assembly);
-            AddOptionValue(aOptionList, optionListId, pCsCase.jh(pResManager, StringLookup.coe(14838)), System.Convert.ToString(57900));
-            AddOptionValue(aOptionList, optionListId, pCsCase.jh(pResManager, StringLookup.coe(14811)), System.Convert.ToString(57901));
-            AddOptionValue(aOptionList, optionListId, pCsCase.jh(pResManager, StringLookup.coe(14786)), System.Convert.ToString(57902));
+            AddOptionValue(aOptionList, optionListId, pCsCase.GetStringValue(pResManager, StringLookup.coe(14838)), System.Convert.ToString(57900));
+            AddOptionValue(aOptionList, optionListId, pCsCase.GetStringValue(pResManager, StringLookup.coe(14811)), System.Convert.ToString(57901));
+            AddOptionValue(aOptionList, optionListId, pCsCase.GetStringValue(pResManager, StringLookup.coe(14786)), System.Convert.ToString(57902));
             return;
          }
 
@@ -3653,9 +3653,9 @@ namespace Valraria.Data
 
       internal void AddNewsItemOptions(OptionList aOptionList, int optionListId)
       {
-         AddOptionValue(aOptionList, optionListId, NewsItem.byo(1), StringLookup.coe(17502));
-         AddOptionValue(aOptionList, optionListId, NewsItem.byo(2), StringLookup.coe(17504));
-         AddOptionValue(aOptionList, optionListId, NewsItem.byo(4), StringLookup.coe(38057));
+         AddOptionValue(aOptionList, optionListId, NewsItem.GetLinkTypeAsString(1), StringLookup.coe(17502));
+         AddOptionValue(aOptionList, optionListId, NewsItem.GetLinkTypeAsString(2), StringLookup.coe(17504));
+         AddOptionValue(aOptionList, optionListId, NewsItem.GetLinkTypeAsString(4), StringLookup.coe(38057));
       }
 
       //-----------------------------------------------------------------------------------------
@@ -3727,7 +3727,7 @@ namespace Valraria.Data
          NameValueCollection pMasterValue;
          string sSelectedUserId = GetLoggedInUserId();
 
-         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.iu(m_pMaHost, m_sLoginString), sSelectedUserId);
+         pMasterValue = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), sSelectedUserId);
 
          // The article status constant is used whatever list id made the request.
          int iOptionListId = System.Convert.ToInt32(OptionListID.OPTIONLIST_ART_STATUS);
@@ -3879,14 +3879,14 @@ namespace Valraria.Data
       internal void AddCampaignStatusOptions(OptionList aOptionList, int optionListId)
       {
          AutomatedCampaign pAutoCampaign = new AutomatedCampaign();
-         pAutoCampaign.OwnerAddressBook = MxAbObject.iu(m_pMaHost, m_sLoginString);
+         pAutoCampaign.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
          pAutoCampaign.OwnerAddressBookUserId = GetLoggedInUserId();
 
-         AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.New), System.Convert.ToInt32(CampaignStatus.New).ToString());
-         AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.InProcess), System.Convert.ToInt32(CampaignStatus.InProcess).ToString());
-         AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.Completed), System.Convert.ToInt32(CampaignStatus.Completed).ToString());
-         AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.Abandoned), System.Convert.ToInt32(CampaignStatus.Abandoned).ToString());
-         AddOptionValue(aOptionList, optionListId, pAutoCampaign.apg(CampaignStatus.Suspended), System.Convert.ToInt32(CampaignStatus.Suspended).ToString());
+         AddOptionValue(aOptionList, optionListId, pAutoCampaign.GetStatusName(CampaignStatus.New), System.Convert.ToInt32(CampaignStatus.New).ToString());
+         AddOptionValue(aOptionList, optionListId, pAutoCampaign.GetStatusName(CampaignStatus.InProcess), System.Convert.ToInt32(CampaignStatus.InProcess).ToString());
+         AddOptionValue(aOptionList, optionListId, pAutoCampaign.GetStatusName(CampaignStatus.Completed), System.Convert.ToInt32(CampaignStatus.Completed).ToString());
+         AddOptionValue(aOptionList, optionListId, pAutoCampaign.GetStatusName(CampaignStatus.Abandoned), System.Convert.ToInt32(CampaignStatus.Abandoned).ToString());
+         AddOptionValue(aOptionList, optionListId, pAutoCampaign.GetStatusName(CampaignStatus.Suspended), System.Convert.ToInt32(CampaignStatus.Suspended).ToString());
       }
 
       internal void AddOmsObjectOptions(OptionList aOptionList, int optionListId, int iResType)
@@ -3899,13 +3899,13 @@ namespace Valraria.Data
 
          AddOptionValue(aOptionList, optionListId, "", StringLookup.coe(17500));
 
-         OMSObjectList pOmsObj = new OmsObjectAccess(m_pMaHost, m_sLoginString).aqw(iResType, 0);
+         OMSObjectList pOmsObj = new OMSObjectAccess(m_pMaHost, m_sLoginString).Select(iResType, 0);
          if (pOmsObj != null)
          {
             foreach (OMSObject pOmsData in pOmsObj)
             {
                string strEntryName = pOmsData.Name.m_sValue;
-               AddOptionValue(aOptionList, optionListId, strEntryName, System.Convert.ToString(OMSObject.aqm(pOmsData.Key)));
+               AddOptionValue(aOptionList, optionListId, strEntryName, System.Convert.ToString(OMSObject.MakeKeyValue(pOmsData.Key)));
             }
          }
       }

@@ -301,6 +301,9 @@ namespace Valraria.Data
 
         public MxDouble QuotaAmountMonth12;
 
+        /// <summary>Whether the logged-in user may change this quota; QuotaAccess.ReadList sets it.</summary>
+        public bool AccessPermitted;
+
         /// <summary>
         /// <para>Constructor</para>
         /// </summary>
@@ -952,7 +955,7 @@ namespace Valraria.Data
                 Quota.FiscalYear = iValue3;
             }
             double dValue = QuotaValue.m_dValue;
-            if (jn(Quota.Quota_Value, dValue, ref bUser))
+            if (FieldPublicEqual(Quota.Quota_Value, dValue, ref bUser))
             {
                 double dValue2 = QuotaValue.m_dValue;
                 Quota.Quota_Value = dValue2;

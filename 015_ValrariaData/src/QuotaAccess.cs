@@ -276,8 +276,8 @@ namespace Valraria.Data
                         htMilestones[Convert.ToString(m_qta.Data_Machine_Id) + MxConstants.Strings.COLLECTION_KEY_DELIMITER + Convert.ToString(m_qta.Sequence_Number)] = new ArrayList();
 
                         Quota qta = new Quota();
-                        qta.InstantiateThis(m_pMaHost, m_sLoginString, fieldNamesResource);
-                        if (qta.InstantiateProperties(m_qta))
+                        qta.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+                        if (qta.Internal_Fetch(m_qta))
                         {
                             // test security
                             int accessPermitted;
@@ -312,7 +312,7 @@ namespace Valraria.Data
                     try
                     {
                         // Retrieve the equivalent ArrayLists from the hashtables
-                        String id = quota.Data_Machine_Id.ToString() + MxConstants.Strings.COLLECTION_KEY_DELIMITER + quota.Sequence_Number.ToString();
+                        String id = quota.m_xDataMachineId.ToString() + MxConstants.Strings.COLLECTION_KEY_DELIMITER + quota.m_xSequenceNumber.ToString();
                         if (htMilestones.ContainsKey(id) && htAmounts.ContainsKey(id))
                         {
                             arlMilestones = htMilestones[id] as ArrayList;
@@ -426,7 +426,7 @@ namespace Valraria.Data
 
                 bool bModified = false;
 
-                if (!pQuota.InstantiateObject(m_qta, true, ref bModified))
+                if (!pQuota.SqlFetch(m_qta, true, ref bModified))
                 {
                     throw new MxSaveObjectPropsException();
                 }
@@ -458,11 +458,11 @@ namespace Valraria.Data
                 double milestoneAmount11 = pQuota.QuotaAmountMonth11.m_dValue;
                 double milestoneAmount12 = pQuota.QuotaAmountMonth12.m_dValue;
 
-                pQuota.InstantiateProperties(m_qta);
+                pQuota.Internal_Fetch(m_qta);
 
                 double quotaValue = pQuota.QuotaValue.m_dValue;
-                int    sequenceNum = pQuota.Sequence_Number.m_iValue;
-                int    dataMachineId = pQuota.Data_Machine_Id.m_iValue;
+                int    sequenceNum = pQuota.m_xSequenceNumber.m_iValue;
+                int    dataMachineId = pQuota.m_xDataMachineId.m_iValue;
 
                 // Update the child percentage records
                 SaveMilestones(dataMachineId, sequenceNum, quotaValue,
@@ -495,14 +495,14 @@ namespace Valraria.Data
                 double milestoneAmount12 = pQuota.QuotaAmountMonth12.m_dValue;
 
                 m_qta.Clear();
-                Quota.SetKeyFilter(ref m_qta, pQuota.m_key.ToString());
+                Quota.InitIQueryFromKeyString(ref m_qta, pQuota.m_key.ToString());
 
                 if (m_qta.Select(1))
                 {
                     // Load any modified fields
                     bool modified = false;
 
-                    if (pQuota.InstantiateObject(m_qta, false, ref modified))
+                    if (pQuota.SqlFetch(m_qta, false, ref modified))
                     {
                         if (modified)
                         {
@@ -511,12 +511,12 @@ namespace Valraria.Data
                                 throw new MxMaAccessUpdateException(m_qta.GetLastEventDesc());
                             }
 
-                            pQuota.InstantiateProperties(m_qta);
+                            pQuota.Internal_Fetch(m_qta);
                         }
 
                         double quotaValue = pQuota.QuotaValue.m_dValue;
-                        int dataMachineId = pQuota.Data_Machine_Id.m_iValue;
-                        int sequenceNum = pQuota.Sequence_Number.m_iValue;
+                        int dataMachineId = pQuota.m_xDataMachineId.m_iValue;
+                        int sequenceNum = pQuota.m_xSequenceNumber.m_iValue;
 
                         // Update the child percentage records
                         SaveMilestones(dataMachineId, sequenceNum, quotaValue,
@@ -734,7 +734,7 @@ namespace Valraria.Data
 
                 // Delete the quota
                 m_qta.Clear();
-                Quota.SetKeyFilter(ref m_qta, sKey);
+                Quota.InitIQueryFromKeyString(ref m_qta, sKey);
 
                 if (m_qta.Select(1))
                 {
@@ -759,7 +759,7 @@ namespace Valraria.Data
             try
             {
                 m_qta.Clear();
-                Quota.SetKeyFilter(ref m_qta, pQuota.m_key.ToString());
+                Quota.InitIQueryFromKeyString(ref m_qta, pQuota.m_key.ToString());
 
                 // Delete the quota
                 if (m_qta.Select(1))
@@ -891,11 +891,11 @@ namespace Valraria.Data
                     orderBy = MxConstants.SmallStrings.ASCENDING;
                 }
                 drSorted = dataTable.Select("", sortFieldDb + " " + orderBy);
-                result = SerializeDataRowsAsMetricResult(drSorted, groupBy);
+                result = GetDashboardIndicatorValue(drSorted, groupBy);
             }
             else
             {
-                result = SerializeDataTableAsMetricResult(dataTable, groupBy);
+                result = GetDashboardIndicatorValue(dataTable, groupBy);
             }
 
             return metricID + MxConstants.Strings.METRIC_SEPERATOR + result + MxConstants.Strings.METRIC_DELIM;
@@ -922,7 +922,7 @@ namespace Valraria.Data
             bool found = false;
 
             Quota quota = new Quota();
-            quota.InstantiateThis(m_pMaHost, m_sLoginString, fieldNamesResource);
+            quota.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
             // Find the label based on the dynamically-passed-in field name
             foreach (MxField field in quota.FieldList)

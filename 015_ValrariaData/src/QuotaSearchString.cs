@@ -382,7 +382,7 @@ namespace Valraria.Data
             {
                 MonitoringRule objResult = new MonitoringRule();
                 objMonitoringRuleCatalog.Clear();
-                objMonitoringRuleCatalog.Owner_Id = User.ToIdFromKey(userKey);
+                objMonitoringRuleCatalog.Owner_Id = User.GetUserIdFromKey(userKey);
                 objMonitoringRuleCatalog.Type = (int)ruleFor;
                 if (objMonitoringRuleCatalog.Select(1))
                 {
@@ -667,7 +667,7 @@ namespace Valraria.Data
             }
             else
             {
-                ostring = User.ToKeyFromId(a.Owner_Id);
+                ostring = User.GetUserKeyFromId(a.Owner_Id);
                 Owner.m_sValue = ostring;
             }
 
@@ -722,7 +722,7 @@ namespace Valraria.Data
             string pZString2 = this.Owner.m_sValue;
             if (0 != pZString2.Length)
             {
-                string sUserId = User.ToIdFromKey(this.Owner.m_sValue);
+                string sUserId = User.GetUserIdFromKey(this.Owner.m_sValue);
                 if (FieldPublicEqual(a.Private, 1, ref d))
                 {
                     a.Private = 1;

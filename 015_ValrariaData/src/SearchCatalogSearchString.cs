@@ -52,7 +52,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(string sKeyValue)
         {
-            SearchCatalog.SetCatalogKey(ref maAccessObj, sKeyValue);
+            SearchCatalog.ApplyKeyToRecord(ref maAccessObj, sKeyValue);
         }
 
         /// <summary>

@@ -906,7 +906,7 @@ namespace Valraria.Data
 
                         }
                         {
-                            string Owner_Id = User.NameFromUserId(template.Owner_Id);
+                            string Owner_Id = User.GetUserKeyFromId(template.Owner_Id);
                             Owner.m_sValue = Owner_Id;
 
                         }
@@ -967,7 +967,7 @@ namespace Valraria.Data
                         CreationDate.ValueNoCheck = template.Create_Date;
                         {
 
-                            string Creator_Id = User.NameFromUserId(template.Creator_Id);
+                            string Creator_Id = User.GetUserKeyFromId(template.Creator_Id);
                             Creator.m_sValue = Creator_Id;
 
                         }
@@ -1031,7 +1031,7 @@ namespace Valraria.Data
 
                     }
                     {
-                        string Owner_Id = User.NameFromUserId(task.Owner_Id);
+                        string Owner_Id = User.GetUserKeyFromId(task.Owner_Id);
                         Owner.m_sValue = Owner_Id;
 
                     }
@@ -1119,7 +1119,7 @@ namespace Valraria.Data
                     }
                     CreationDate.ValueNoCheck = task.Create_Date;
                     {
-                        string Creator_Id = User.NameFromUserId(task.Creator_Id);
+                        string Creator_Id = User.GetUserKeyFromId(task.Creator_Id);
                         Creator.m_sValue = Creator_Id;
 
                     }
@@ -1188,7 +1188,7 @@ namespace Valraria.Data
 
                     }
                     {
-                        string Owner_Id = User.NameFromUserId(task.Owner_Id);
+                        string Owner_Id = User.GetUserKeyFromId(task.Owner_Id);
                         Owner.m_sValue = Owner_Id;
 
                     }
@@ -1274,7 +1274,7 @@ namespace Valraria.Data
                     }
                     CreationDate.ValueNoCheck = task.Create_Date;
                     {
-                        string Creator_Id = User.NameFromUserId(task.Creator_Id);
+                        string Creator_Id = User.GetUserKeyFromId(task.Creator_Id);
                         Creator.m_sValue = Creator_Id;
 
                     }
@@ -1359,10 +1359,10 @@ namespace Valraria.Data
                 // id first.
                 if (Owner.m_sValue.Length >0)
                 {
-                    string Owner_sValue = User.UserIdFromName(Owner.m_sValue);
+                    string Owner_sValue = User.GetUserIdFromKey(Owner.m_sValue);
                     if (FieldPublicEqual(template.Owner_Id,Owner_sValue,ref isModified))
                     {
-                        template.Owner_Id = User.UserIdFromName(Owner.m_sValue);
+                        template.Owner_Id = User.GetUserIdFromKey(Owner.m_sValue);
                     }
                 }
                 else
@@ -1726,9 +1726,9 @@ namespace Valraria.Data
                     // the compare and the write.
                     string sUserId = Owner.m_sValue;
                     if (FieldPublicEqual(task.Owner_Id, 
-                        User.UserIdFromName(sUserId), ref isModified))
+                        User.GetUserIdFromKey(sUserId), ref isModified))
                     {
-                        task.Owner_Id = User.UserIdFromName(Owner.m_sValue);
+                        task.Owner_Id = User.GetUserIdFromKey(Owner.m_sValue);
                     }
                 }
                 {

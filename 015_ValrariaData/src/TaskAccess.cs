@@ -999,7 +999,7 @@ namespace Valraria.Data
 			bool isCase = pTask.OpportunityId.m_sValue.Length != 0 && pTask.RelatedTo.m_iValue == 5;
 			string company_name = "";
 			ResourceManager rm = new ResourceManager(ar.coe(30809), GetType().Assembly);
-			pTask.OwnerAddressBook = AddressBookMaster.cmy(m_pMaHost, m_sLoginString);
+			pTask.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			pTask.OwnerAddressBookUserId = user.UserId.m_sValue;
 
 			if(isOpportunity)

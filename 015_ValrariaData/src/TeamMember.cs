@@ -106,8 +106,7 @@ namespace Valraria.Data
 		internal void SetKey()
 		{
 			m_key.ObjectName = "TeamMemberRow";
-			// For example, team "T" and code "C" give the value "T<:>C".
-			m_key.Value = team + "<:>" + valrariaCode;
+			m_key.Value = team + MxKey.DELIM + valrariaCode;
 		}
 
 		internal void ResetKey( ref BridaTix.ITeamMember pTeamMem)

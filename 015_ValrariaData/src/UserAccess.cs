@@ -1006,7 +1006,7 @@ namespace Valraria.Data
 			
 			// The OptionAccess filter runs outside the try block, so a COMException thrown here is
 			// not wrapped.
-			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutAppMembers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).FilterAppMembersByUniverse(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1052,7 +1052,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutAppMembers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).FilterAppMembersByUniverse(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1108,7 +1108,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).FilterUsersByUniverse(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1157,7 +1157,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).FilterUsersByUniverse(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1205,7 +1205,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).FilterUsersByUniverse(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -1253,7 +1253,7 @@ namespace Valraria.Data
 				throw new MxMaAccessComException(ex.ToString());
 			}
 			
-			new OptionAccess(m_pMaHost,m_sLoginString).IfCalendarLeaveOutUsers(ref pCalUserList);
+			new OptionAccess(m_pMaHost,m_sLoginString).FilterUsersByUniverse(ref pCalUserList);
 
 			return pCalUserList;
 		}
@@ -2453,7 +2453,7 @@ namespace Valraria.Data
 		{
 			UserList pALLUserList;
 			pALLUserList = ReadList("", 0);
-			new OptionAccess(m_pMaHost, m_sLoginString).IfCalendarLeaveOutUsers(ref pALLUserList);
+			new OptionAccess(m_pMaHost, m_sLoginString).FilterUsersByUniverse(ref pALLUserList);
 
 			return pALLUserList;
 		}
@@ -2672,7 +2672,7 @@ namespace Valraria.Data
 			string searchStr = "#U";
 			OptionAccess pOptions = new OptionAccess(m_pMaHost, m_sLoginString);
 			pUsers = ReadList(searchStr, maxRecords);
-			pOptions.IfCalendarLeaveOutUsers(ref pUsers);
+			pOptions.FilterUsersByUniverse(ref pUsers);
 
 			return pUsers;
 		}
@@ -2996,7 +2996,7 @@ namespace Valraria.Data
 			pOppLink.Clear();
 			ReleaseComObject(pOppLink);
 
-			new OptionAccess(m_pMaHost, m_sLoginString).IfCalendarLeaveOutUsers(ref pUserList);
+			new OptionAccess(m_pMaHost, m_sLoginString).FilterUsersByUniverse(ref pUserList);
 
 			return pUserList;
 		}

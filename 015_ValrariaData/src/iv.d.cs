@@ -40,7 +40,7 @@ namespace Valraria.Data
             // throws before a COM object is created.
             if (!objKey.IsForObject(AbEntry.KeyName) && !objKey.IsForObject(MxAbAccess.CompanyKeyName) && !objKey.IsForObject(MxAccess.IndividualKeyName)
                 && !objKey.IsForObject(Opportunity.KeyName) && !objKey.IsForObject(Opportunity.SecondaryKeyName) && !objKey.IsForObject(MxAbAccess.ContactKeyName)
-                && !objKey.IsForObject(Campaign.KeyName) && !objKey.IsForObject(MxAbAccess.LeadKeyName) && !objKey.IsForObject(MxAbAccess.SecondaryLeadKeyName)
+                && !objKey.IsForObject(Campaign.CampaignObjectName) && !objKey.IsForObject(MxAbAccess.LeadKeyName) && !objKey.IsForObject(MxAbAccess.SecondaryLeadKeyName)
                 && !objKey.IsForObject(CSCase.KeyName) && !objKey.IsForObject(CSCase.SecondaryKeyName) && !objKey.IsForObject(LeadAction.KeyName) && !objKey.IsForObject(LeadAction.SecondaryKeyName))
                 throw new MxKeyTypeException(sParentKey);
 
@@ -263,7 +263,7 @@ namespace Valraria.Data
 
             if (!objKey.IsForObject(AbEntry.KeyName) && !objKey.IsForObject(MxAbAccess.CompanyKeyName) && !objKey.IsForObject(MxAccess.IndividualKeyName)
                 && !objKey.IsForObject(Opportunity.KeyName) && !objKey.IsForObject(Opportunity.SecondaryKeyName) && !objKey.IsForObject(MxAbAccess.ContactKeyName)
-                && !objKey.IsForObject(Campaign.KeyName) && !objKey.IsForObject(MxAbAccess.LeadKeyName) && !objKey.IsForObject(MxAbAccess.SecondaryLeadKeyName)
+                && !objKey.IsForObject(Campaign.CampaignObjectName) && !objKey.IsForObject(MxAbAccess.LeadKeyName) && !objKey.IsForObject(MxAbAccess.SecondaryLeadKeyName)
                 && !objKey.IsForObject(CSCase.KeyName) && !objKey.IsForObject(CSCase.SecondaryKeyName) && !objKey.IsForObject(LeadAction.KeyName) && !objKey.IsForObject(LeadAction.SecondaryKeyName))
                 throw new MxKeyTypeException(sParentKey);
 

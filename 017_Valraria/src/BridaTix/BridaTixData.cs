@@ -540,6 +540,8 @@ namespace BridaTix
         void SetDetailIn(int udfId, int dataType, string sSearch, bool bNeg);
         void SetDetailLike(int p0, string sSearch, bool bNeg);
         void SetDetailRange(int udfId, int dataType, string minNumber, string maxNumber, bool bNeg);
+        void SetDetailRange(int udfId, int dataType, object minValue, object maxValue, bool bNeg);
+        void SetMaxValue(string fieldName, object value, bool p2);
         void SetEnumValue(object p0, object p1);
         void SetExactDetailIn(int p0, string sSearch, bool bNeg);
         void SetFilterLike(string sField, string searchValue, bool bNeg, bool p3);
@@ -1628,6 +1630,7 @@ namespace BridaTix
         string Description { get; set; }
         void EndSelect();
         string GetLastEventDesc();
+        bool GetNext();
         bool Insert();
         int ListOption { get; set; }
         string Owner_Id { get; set; }
@@ -1653,12 +1656,15 @@ namespace BridaTix
         bool Delete();
         void EndSelect();
         string EndValue { get; set; }
+        string EndValueAge { get; set; }
+        string GetLastEventDesc();
         bool GetNext();
         bool Insert();
         int ItemNo { get; set; }
         int NotFlag { get; set; }
         bool Select(int lMaxRowCount = 0);
         string StartValue { get; set; }
+        string StartValueAge { get; set; }
         int Style_Id { get; set; }
         int Type { get; set; }
         int Type_Id { get; set; }

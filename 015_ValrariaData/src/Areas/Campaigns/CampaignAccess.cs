@@ -124,7 +124,10 @@ namespace Valraria.Data
                 {
                     CampaignReason pReason = pObject as CampaignReason;
                     if (pReason != null)
+                    {
                         pList.Add(pReason);
+                        CampaignOmsMembers.RememberOmsName(pReason.ReasonId, pReason.Name.m_sValue);
+                    }
                 }
             }
             return pList;

@@ -2,8 +2,7 @@ using System;
 
 namespace Valraria.Data
 {
-	// Shared members written by the users-area developer; to be moved into their classes
-	// (MxAccess.cs, MxString.cs) by their owner.
+	// Written by the users-area developer; moves into MxAccess.cs once that file builds.
 	public partial class MxAccess
 	{
 		/// <summary>The current date and time that modified dates and "today" ranges are taken from.</summary>
@@ -13,21 +12,4 @@ namespace Valraria.Data
 		}
 	}
 
-	internal static class MxStringMembers
-	{
-		/// <summary>Gives the field the shortest value its range allows (MinimumCharacters spaces).</summary>
-		internal static void SetValueToMinimumValue(this MxString field)
-		{
-			field.m_sValue = new string(' ', field.m_iMinimumLength);
-		}
-
-		/// <summary>Throws, as a too short assignment does, when the value is shorter than the field's minimum.</summary>
-		internal static void ValidateRequired(this MxString field)
-		{
-			if (field.m_sValue.Length < field.m_iMinimumLength)
-			{
-				throw new MxStringCheckCharacterCountException(field.InternalFieldName + " (must be in the range [" + field.m_iMinimumLength + ".." + field.m_iMaximumLength + "] Characters)");
-			}
-		}
-	}
 }
