@@ -67,7 +67,7 @@ internal class ActivityFieldQuery : OpportunityLinkAccess
         if (!SearchMode)
             return null;
         return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }
-            .jma(this, schema, scope, StringTableLoader.GetString(43079), StringTableLoader.GetString(85598), string.Format(StringTableLoader.GetString(85593), ClauseContext.AliasOrName, StringTableLoader.GetString(85598)), !Context.ImGod, StringTableLoader.GetString(36249), StringTableLoader.GetString(36259), null);
+            .CreateEntity(this, schema, scope, StringTableLoader.GetString(43079), StringTableLoader.GetString(85598), string.Format(StringTableLoader.GetString(85593), ClauseContext.AliasOrName, StringTableLoader.GetString(85598)), !Context.ImGod, StringTableLoader.GetString(36249), StringTableLoader.GetString(36259), null);
     }
 
     internal SecureRecordBase.ColumnBinding CreateRelatedEntryLookup(KeySchema schema)

@@ -19,6 +19,11 @@ internal class AddressAccessBase : FieldMapper
     protected Valraria.Data.AbEntryAccess AbEntryAccessCache;
     #endregion
 
+    // Codes of the address schema's owning-entry key, default flag and description.
+    protected const string AbEntryFieldName = "Rf";
+    protected const string IsDefaultAddressFieldName = "Cu";
+    protected const string AddressDescriptionFieldName = "Description";
+
     #region [ Manual clone code ]
 
     /// <summary>

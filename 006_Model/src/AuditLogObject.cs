@@ -138,7 +138,7 @@ internal class AuditLogObject : MxObject, IAuditLogObject
         IObject obj = auditLogObject;
         if (obj != null)
         {
-            this.scrapProcessor.__n7251274eafa01bbf49e54d46(obj, sch, scope);
+            this.scrapProcessor.Populate(obj, sch, scope);
         }
         return auditLogObject;
     }

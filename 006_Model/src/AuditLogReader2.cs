@@ -310,7 +310,7 @@ class AuditLogReader2: ValueSetterBase, IAuditLogSearcher
 
                 case nameof(AuditLogSchema.Agent): d.ApplyCreated(w.Property<Mutable>(field), aScope.GetPropertyScope(field)); break;
                 case nameof(AuditLogSchema.Target): d.ApplyModified(w.Property<Mutable>(field), aScope.GetPropertyScope(field)); break;
-                case nameof(AuditLogSchema.TargetBefore): d.ApplyPrevious(w.Property<Mutable>(field), aScope.GetPropertyScope(field)); break;
+                case nameof(AuditLogSchema.TargetBefore): d.Populate(w.Property<Mutable>(field), aScope.GetPropertyScope(field)); break;
             }
         }
 

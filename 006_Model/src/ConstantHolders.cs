@@ -632,3 +632,40 @@ internal static class codeMax
 	public const string opNE = "opNE";
 	public const string opNOTNULL = "opNOTNULL";
 }
+
+internal static class Common
+{
+	public const string KEY = "KEY";
+	public const string NAME = "NAME";
+	public const string UID = "UID";
+}
+
+/// <summary>Names of the numeric-field attributes a schema reports through GetAttributes.</summary>
+internal static class codeAttributes
+{
+	public const string decPlaces = "decPlaces";
+	public const string fieldMax = "fieldMax";
+	public const string fieldMin = "fieldMin";
+}
+
+/// <summary>Field codes of the note object: its subject is the schema's "Topic" field.</summary>
+internal static class Fields
+{
+	public const string SubjectCode = "Topic";
+}
+
+/// <summary>
+/// The 32-bit FNV-1a hash of a string's UTF-16 code units, by which column factories switch on a name
+/// before comparing it exactly.
+/// </summary>
+internal static class StringHasher
+{
+	public static uint Fnv1aHash(string s)
+	{
+		uint hash = 2166136261;
+		if (s != null)
+			foreach (char c in s)
+				hash = unchecked((hash ^ c) * 16777619);
+		return hash;
+	}
+}

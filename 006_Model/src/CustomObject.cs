@@ -5,6 +5,9 @@ using Valraria.Model;
 /// </summary>
 class CustomObject : MxObject, ICustomObject
 {
+    /// <summary>Name of the schema's text-name field.</summary>
+    public const string TextName = "TextName";
+
     private CustomSchema _Schema;
     public CustomSchema Schema { get { return _Schema; } protected set { _Schema = value; } }
 

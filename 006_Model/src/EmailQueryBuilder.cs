@@ -216,15 +216,15 @@ internal class EmailQueryBuilder : SqlClauseBuilder
     protected override SecureRecordBase.DataColumn CreateField(string name, int index)
     {
         if (name == StringTableLoader.GetString(98800))
-            return new SecureRecordBase.DataColumn(TableInfo, name, index, SqlDbType.VarChar, false, 255);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, index, SqlDbType.VarChar, false, 255);
         if (name == StringTableLoader.GetString(98793))
-            return new SecureRecordBase.DataColumn(TableInfo, name, index, SqlDbType.VarChar, true, 16);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, index, SqlDbType.VarChar, true, 16);
         if (name == StringTableLoader.GetString(98785) || name == StringTableLoader.GetString(34304) || name == StringTableLoader.GetString(98810))
-            return new SecureRecordBase.DataColumn(TableInfo, name, index, SqlDbType.SmallInt, false, -1);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, index, SqlDbType.SmallInt, false, -1);
         if (name == StringTableLoader.GetString(35875) || name == StringTableLoader.GetString(33363))
-            return new SecureRecordBase.DataColumn(TableInfo, name, index, SqlDbType.Int, false, -1);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, index, SqlDbType.Int, false, -1);
         if (name == StringTableLoader.GetString(36249))
-            return new SecureRecordBase.DataColumn(TableInfo, name, index, SqlDbType.VarChar, false, 24);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, index, SqlDbType.VarChar, false, 24);
 
         throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), name));
     }

@@ -35,13 +35,13 @@ internal class FieldMappingSearcher : FieldMappingAccessBase, IFieldMappingSearc
             StringBuilder stringBuilder = new StringBuilder(1024);
             SqlFieldMapping fieldMapping = new SqlFieldMapping(Context, sqlCommand, StringTableLoader.GetString(60801));
 
-            mappedFields = fieldMapping.__na02b4be98f14218bba2d5d25(schema, scope);
-            string where = fieldMapping.ntq(q);
-            string option2 = fieldMapping.nsi(schema, option);
-            fieldMapping.nwf(stringBuilder);
-            fieldMapping.nwr(stringBuilder);
-            fieldMapping.nwy(stringBuilder, where);
-            fieldMapping.nse(stringBuilder, option2);
+            mappedFields = fieldMapping.BuildMultiValueProperties(schema, scope);
+            string where = fieldMapping.ToSql(q);
+            string option2 = fieldMapping.BuildOrderByClause(schema, option);
+            fieldMapping.AppendSelect(stringBuilder);
+            fieldMapping.AppendTableHeader(stringBuilder);
+            fieldMapping.AppendBlock2(stringBuilder, where);
+            fieldMapping.AppendBlock(stringBuilder, option2);
             sqlCommand.CommandText = stringBuilder.ToString();
             // The reader stays open after the command's using block ends. Dispose closes it.
             reader = sqlCommand.ExecuteReader();

@@ -116,19 +116,19 @@ internal class FieldMappingWriter2 : MxDisposable
     {
         currentValues = new object[8];
         queryBuilder.OnBeforeBuild(true);
-        SecureRecordBase.DataColumn.SetIntColumn(19, queryBuilder.nve(StringTableLoader.GetString(34304)), delegate (int d, object e)
+        SecureRecordBase.DataColumn.SetIntColumn(19, queryBuilder.FindOrAddField(StringTableLoader.GetString(34304)), delegate (int d, object e)
         {
             currentValues[d] = e;
         });
-        SecureRecordBase.DataColumn.SetStringColumn(queryBuilder.Context.CurrentUserId, queryBuilder.nve(StringTableLoader.GetString(33485)), delegate (int d, object e)
+        SecureRecordBase.DataColumn.SetStringColumn(queryBuilder.Context.CurrentUserId, queryBuilder.FindOrAddField(StringTableLoader.GetString(33485)), delegate (int d, object e)
         {
             currentValues[d] = e;
         });
-        SecureRecordBase.DataColumn.SetStringColumn(queryBuilder.Context.CurrentUserId, queryBuilder.nve(StringTableLoader.GetString(70255)), delegate (int d, object e)
+        SecureRecordBase.DataColumn.SetStringColumn(queryBuilder.Context.CurrentUserId, queryBuilder.FindOrAddField(StringTableLoader.GetString(70255)), delegate (int d, object e)
         {
             currentValues[d] = e;
         });
-        SecureRecordBase.DataColumn.SetStringColumn(string.Empty, queryBuilder.nve(StringTableLoader.GetString(148390)), delegate (int d, object e)
+        SecureRecordBase.DataColumn.SetStringColumn(string.Empty, queryBuilder.FindOrAddField(StringTableLoader.GetString(148390)), delegate (int d, object e)
         {
             currentValues[d] = e;
         });
@@ -144,7 +144,7 @@ internal class FieldMappingWriter2 : MxDisposable
         {
             using (SqlCommand sqlCommand = new SqlCommand("", c.Connection, c))
             {
-                queryBuilder.nuz(sqlCommand);
+                queryBuilder.UseCommand(sqlCommand);
                 queryBuilder.OnBeforeBuild(true);
                 sqlCommand.CommandText = string.Format(StringTableLoader.GetString(147697), d.Id);
 
@@ -237,7 +237,7 @@ internal class FieldMappingWriter2 : MxDisposable
         {
             using (SqlCommand sqlCommand = new SqlCommand("", c.Connection, c))
             {
-                queryBuilder.nuz(sqlCommand);
+                queryBuilder.UseCommand(sqlCommand);
 
                 // Insert path: the scalar returned becomes the new Key. A null result converts to
                 // 0.
@@ -245,8 +245,8 @@ internal class FieldMappingWriter2 : MxDisposable
                 {
                     List<SecureRecordBase.DataColumn> columns = new List<SecureRecordBase.DataColumn>();
                     StringBuilder insertBuilder = new StringBuilder(1024);
-                    columns.Add(queryBuilder.nve(StringTableLoader.GetString(46830)));
-                    queryBuilder.nwk(insertBuilder, currentValues, columns);
+                    columns.Add(queryBuilder.FindOrAddField(StringTableLoader.GetString(46830)));
+                    queryBuilder.AppendColumnsAndValues(insertBuilder, currentValues, columns);
                     sqlCommand.CommandText = insertBuilder.ToString();
 
                     int id = Convert.ToInt32(sqlCommand.ExecuteScalar());
@@ -258,14 +258,14 @@ internal class FieldMappingWriter2 : MxDisposable
                 else
                 {
                     StringBuilder stringBuilder = new StringBuilder(1024);
-                    string where = queryBuilder.ntq(new MxInt32KeyClause(StringTableLoader.GetString(18245), Schema[StringTableLoader.GetString(16533)] as KeySchema, Key));
+                    string where = queryBuilder.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), Schema[StringTableLoader.GetString(16533)] as KeySchema, Key));
 
-                    // The update is sent only when nwn returns true. Otherwise no command runs for
+                    // The update is sent only when TryAppendChangedColumns returns true. Otherwise no command runs for
                     // the main row.
-                    if (queryBuilder.nwn(stringBuilder, currentValues, originalValues, null))
+                    if (queryBuilder.TryAppendChangedColumns(stringBuilder, currentValues, originalValues, null))
                     {
-                        queryBuilder.nwr(stringBuilder);
-                        queryBuilder.nwy(stringBuilder, where);
+                        queryBuilder.AppendTableHeader(stringBuilder);
+                        queryBuilder.AppendBlock2(stringBuilder, where);
                         sqlCommand.CommandText = stringBuilder.ToString();
                         sqlCommand.ExecuteNonQuery();
                     }
@@ -291,7 +291,7 @@ internal class FieldMappingWriter2 : MxDisposable
         using (SqlCommand sqlCommand = new SqlCommand("", c.Connection, c))
         {
             FieldMappingWriter mapWriter = MapCrud;
-            mapWriter.nuz(sqlCommand);
+            mapWriter.UseCommand(sqlCommand);
 
             List<FieldMappingWriter.MappingRow> list = null;
             List<FieldMappingWriter.MappingRow> list2 = null;

@@ -56,7 +56,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
 	/// Every reason read also fills the schema cache once, before any filtering, so the cache holds
 	/// all record types.
 	/// </summary>
-	IEnumerable<ILongValue> IFieldOptionStringItem2Handler.SelectReason(OpportunitySchema.ReasonSchema reasonSchema, int entityType)
+	IEnumerable<ILongValue> IFieldOptionAccess.ReadReasons(OpportunitySchema.ReasonSchema reasonSchema, int entityType)
 	{
         var reasons = ReadReasons().ToList();
 		if(!reasonSchema.Cached)
@@ -75,7 +75,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
         }
 	}
 
-	private IEnumerable<Tuple<long, string, int>> ReadReasons()
+	public IEnumerable<Tuple<long, string, int>> ReadReasons()
 	{
         using (var Cmd2 = this.Connection.CreateCommand())
         {
@@ -111,7 +111,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
 	/// Yields a placeholder team first, then the stored teams; the placeholder has key 65535 and
 	/// empty name fields, each set only when the scope asks for it.
 	/// </summary>
-	IEnumerable<ISalesTeamObject> IFieldOptionTerritoryHandler.Select(SalesTeamSchema territorySchema, IScope scope, FieldOption option, Query.Clause clause)
+	IEnumerable<ISalesTeamObject> IFieldOptionAccess.ReadSalesTeam(SalesTeamSchema territorySchema, IScope scope, Query.Clause clause, FieldOption option)
 	{
 		var defaultTerritory = territorySchema.CreateObject<ISalesTeamObject>();
 		if(scope.Contains(SalesTeamSchema.PrimaryKeyField.Name))

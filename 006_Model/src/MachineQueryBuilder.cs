@@ -1,3 +1,4 @@
+using Valraria.Model;
 /// <summary>
 /// Maps lower-case field names to the columns of one table and gives each column its SQL type; all
 /// names come from the string table, so no literal column names appear here.

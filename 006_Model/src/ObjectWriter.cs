@@ -623,7 +623,7 @@ internal class ObjectWriter : AccessFilter, ISecDescriptor2LvlEx, ISecDataDescri
     {
         SqlClauseBuilder.StringAccessor accessor;
         if (Crud.SearchMode)
-            accessor = Crud.CreateLongStringAccessor(field);
+            accessor = Crud.CreateStringField(field);
         else
             accessor = null;
         if (accessor != null)
@@ -834,7 +834,7 @@ internal class ObjectWriter : AccessFilter, ISecDescriptor2LvlEx, ISecDataDescri
             }
             else if (field is GeoLocationSchema)
             {
-                binding = Crud.CreateGeoLocationAccessor((GeoLocationSchema)field, scope);
+                binding = Crud.CreateGeoLocationBinding((GeoLocationSchema)field, scope);
             }
             else
             {

@@ -116,7 +116,7 @@ internal abstract class SchemaFieldBuilder : UdfFieldQueryBase
 		// The join type depends on DefaultMode. The last flag turns on security checks unless the
 		// context is ImGod.
 		return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }
-			.jma(this, field, scope, DefaultMode ? StringTableLoader.GetString(43079) : StringTableLoader.GetString(85585), StringTableLoader.GetString(85598),
+			.CreateEntity(this, field, scope, DefaultMode ? StringTableLoader.GetString(43079) : StringTableLoader.GetString(85585), StringTableLoader.GetString(85598),
 				string.Format(StringTableLoader.GetString(85593), ClauseContext.AliasOrName, StringTableLoader.GetString(85598)), !Context.ImGod,
 				StringTableLoader.GetString(36249), StringTableLoader.GetString(36259), null);
 	}
@@ -125,7 +125,7 @@ internal abstract class SchemaFieldBuilder : UdfFieldQueryBase
 	{
 		if (!SearchMode) return null;
 		return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }
-			.jma(this, field, scope, StringTableLoader.GetString(43079), StringTableLoader.GetString(85539),
+			.CreateEntity(this, field, scope, StringTableLoader.GetString(43079), StringTableLoader.GetString(85539),
 				string.Format(StringTableLoader.GetString(85551), ClauseContext.AliasOrName, StringTableLoader.GetString(85539)), !Context.ImGod,
 				StringTableLoader.GetString(33614), StringTableLoader.GetString(33629), null);
 	}

@@ -17,6 +17,12 @@ internal abstract partial class SqlClauseBuilder
                 || string.Equals(c.AliasOrName, expected, StringComparison.OrdinalIgnoreCase));
     }
 
+    /// <summary>The name of the column that a sales process or stage column scheme stands for.</summary>
+    public string FieldName(ColumnScheme scheme)
+    {
+        return FindOrAddField(scheme.Key).Name;
+    }
+
     /// <summary>The SQL of each item of a mutable-key clause, in order.</summary>
     internal IEnumerable<string> EnumerateMutableItems(IEnumerable<IMutable> items, bool orRelated)
     {

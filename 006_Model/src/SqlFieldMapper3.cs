@@ -960,7 +960,7 @@ internal class SqlFieldMapper3 : UdfFieldQueryBase
     protected String FormatUidKeyClause(UidKeyClause q)
     {
         var ran = new SqlClauseBuilder.UidKeyClauseBuilder(this, StringTableLoader.GetString(165837), SqlDbType.VarChar);
-        return ran.oay(StringTableLoader.GetString(165846), q);
+        return ran.FormatSql(StringTableLoader.GetString(165846), q);
     }
 
     /// <summary>

@@ -26,11 +26,11 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
             fieldMapping.OnBeforeBuild(true);
 
             // ReadObject reads mappedFields, so it is set before the reader is opened.
-            mappedFields = fieldMapping.__na02b4be98f14218bba2d5d25(o.Schema, scope);
-            string where = fieldMapping.ntq(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
-            fieldMapping.nwf(stringBuilder);
-            fieldMapping.nwr(stringBuilder);
-            fieldMapping.nwy(stringBuilder, where);
+            mappedFields = fieldMapping.BuildMultiValueProperties(o.Schema, scope);
+            string where = fieldMapping.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
+            fieldMapping.AppendSelect(stringBuilder);
+            fieldMapping.AppendTableHeader(stringBuilder);
+            fieldMapping.AppendBlock2(stringBuilder, where);
             command.CommandText = stringBuilder.ToString();
 
             // Only the first matching row is used. True means a row matched the key.
@@ -146,9 +146,9 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
                     StringBuilder stringBuilder = new StringBuilder(1024);
                     SqlFieldMapping fieldMapping = new SqlFieldMapping(Context, sqlCommand, null);
 
-                    fieldMapping.nwq(stringBuilder);
-                    fieldMapping.nwr(stringBuilder);
-                    fieldMapping.nwy(stringBuilder, fieldMapping.ntq(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16879)] as KeySchema, o.Key)));
+                    fieldMapping.AppendAlias(stringBuilder);
+                    fieldMapping.AppendTableHeader(stringBuilder);
+                    fieldMapping.AppendBlock2(stringBuilder, fieldMapping.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16879)] as KeySchema, o.Key)));
 
                     sqlCommand.CommandText = stringBuilder.ToString();
                     sqlCommand.ExecuteNonQuery();
@@ -171,11 +171,11 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
             StringBuilder stringBuilder = new StringBuilder(1024);
             SqlFieldMapping fieldMapping = new SqlFieldMapping(Context, currentCommand, StringTableLoader.GetString(60801));
             fieldMapping.OnBeforeBuild(true);
-            fieldMapping.nwf(stringBuilder);
-            fieldMapping.nwr(stringBuilder);
+            fieldMapping.AppendSelect(stringBuilder);
+            fieldMapping.AppendTableHeader(stringBuilder);
 
-            string where = fieldMapping.ntq(new MxInt32KeyClause(StringTableLoader.GetString(18245), (KeySchema)c[StringTableLoader.GetString(16879)], d));
-            fieldMapping.nwy(stringBuilder, where);
+            string where = fieldMapping.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), (KeySchema)c[StringTableLoader.GetString(16879)], d));
+            fieldMapping.AppendBlock2(stringBuilder, where);
             currentCommand.CommandText = stringBuilder.ToString();
 
             using (SqlDataReader sqlDataReader = currentCommand.ExecuteReader())

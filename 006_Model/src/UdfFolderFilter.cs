@@ -25,7 +25,7 @@ class UdfFolderFilter : ExpressionFilter<SchemaObject> {
         SchemaClause schemaClause = ops as SchemaClause;
         if (schemaClause != null)
         {
-            LogicalClause ld = new LogicalClause(LogicalClause._AND);
+            LogicalClause ld = new LogicalClause(Conjunction.And);
             // The lower item's scope list decides which sub-clauses are added. Each scope value is
             // read through IMultiValue under the same alias.
             ISchemaObject item = ((SchemaClause)ops).LowerItem;

@@ -29,8 +29,8 @@ internal class UdfSetupFolderAccess : FolderSetupBase, IFolderAccess
 	public bool Create(IFolderObject o)
 	{
 		// Validate
-		string message;
-		if (!o.Schema.Validate(o, out message))
+		string message = null;
+		if (!o.Schema.Validate(o, ref message))
 			throw new ObjectValidationException(ErrorCode.CreateValidationFail, FolderTypeName, message);
 
 		// check what is contained in o object, if o does not contain the key or the count < 1, throw ObjectValidationException
@@ -122,8 +122,8 @@ internal class UdfSetupFolderAccess : FolderSetupBase, IFolderAccess
 	public bool Update(IFolderObject o)
 	{
 		// Validate
-		string message;
-		if (!o.Schema.Validate(o, out message))
+		string message = null;
+		if (!o.Schema.Validate(o, ref message))
 			throw new ObjectValidationException(ErrorCode.UpdateValidationFail, FolderTypeName, message, o.Key);
 
 		// Retreieve existing setup folder

@@ -23,6 +23,23 @@ namespace Valraria.Model
         public string CurrentUserId { get; protected set; }
         public bool ImGod { get; protected set; }
         public VersionInfo Version { get; protected set; }
+
+        private Dictionary<string, MxFieldSchema> schemaByType;
+
+        public IReadOnlyDictionary<string, MxFieldSchema> Schema
+        {
+            get
+            {
+                if (schemaByType == null)
+                {
+                    var byType = new Dictionary<string, MxFieldSchema>();
+                    foreach (var schema in ModelHelpers.GetSchemas(this))
+                        if (!byType.ContainsKey(schema.ValrariaType)) byType.Add(schema.ValrariaType, schema);
+                    schemaByType = byType;
+                }
+                return schemaByType;
+            }
+        }
         public ISecContext Security { get { return sctx; } }
         #endregion
         #endregion

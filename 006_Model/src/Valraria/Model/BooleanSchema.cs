@@ -16,6 +16,7 @@ namespace Valraria.Model
             Boolean = 1,
             Integer = 2,
             Table,
+            OneRadioButton,
         }
         public const string MxType = "BooleanField";
         public class Item

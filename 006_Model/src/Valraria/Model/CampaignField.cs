@@ -14,6 +14,9 @@ namespace Valraria.Model
   {
     public const string ObjectName = "Campaign";
 
+    /// <summary>Key type name: the one OpportunitySchema gives its campaign key field.</summary>
+    private const string KN_CAMPAIGN = "CAMPAIGN";
+
     /// <summary>
     /// Creates the key for the object.
     /// </summary>
@@ -58,6 +61,9 @@ namespace Valraria.Model
   }
   public class CampaignObject : MxObject, ICampaignObject
   {
+        /// <summary>Code of the key property: CampaignSchema's key field (FieldCodes.UId).</summary>
+        private const string BCKey = FieldCodes.UId;
+
         private CampaignSchema _schema;
 
         /// <summary>

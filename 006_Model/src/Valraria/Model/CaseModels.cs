@@ -369,6 +369,10 @@ namespace Valraria.Model
 
         public CalendarLegendLocation(CalendarLegendLocationSchema schema) { Schema = schema; }
 
+        /// <summary>Names of the visibility and colour properties, as the legend bindings name them (nameof).</summary>
+        public const string Visible = nameof(Visible);
+        public const string Color = nameof(Color);
+
         /// <summary>
         /// The text comes from the schema, so a value built without a schema throws here.
         /// </summary>
@@ -540,6 +544,10 @@ namespace Valraria.Model
         public CalendarLegendUserSchema Schema { get; protected set; }
 
         public CalendarLegendUser(CalendarLegendUserSchema schema) { Schema = schema; }
+
+        /// <summary>Names of the visibility and colour properties, as the legend bindings name them (nameof).</summary>
+        public const string Visible = nameof(Visible);
+        public const string Color = nameof(Color);
 
         public override string DisplayValue { get { return Schema.GetDisplayValue(this); } }
         protected override IValue CreateProperty(string scode, ref MxFieldSchema fsch)

@@ -84,7 +84,7 @@ namespace Valraria.Model
             // while they stay readable.
             Add(new FieldCode(Code, MXFC.MXFC_MSG_TYPE), c => new TypeSchema(AContext, c) { Queryable = new string[] { } }, propertyName);
             Add(new FieldCode(Code, MXFC.MXFC_MSG_SUBJECT), c => new StringSchema(AContext, c) { Queryable = new string[] { } }, propertyName);
-            Add(new FieldCode(Code, 0x4072), c => new StringSchema(AContext, c) { Assignable = false, Queryable = new string[] { } }, propertyName);
+            Add(new FieldCode(Code, StringTable.GetString(0x4072)), c => new StringSchema(AContext, c) { Assignable = false, Queryable = new string[] { } }, propertyName);
             // Internal and excluded from queries, options and sorting.
             Add(new FieldCode(Code, MXFC.MXFC_MSG_LINK), c => new StringSchema(AContext, c) { Queryable = new string[] { }, HasOption = false, Sortable = false, Internal = true }, propertyName);
             // The status field is a plain integer that is internal, not queryable and not

@@ -542,6 +542,12 @@ namespace Valraria.Model
         }
 
 
+        /// <summary>True when the code's ID equals the given short code under the given comparison.</summary>
+        public bool Equals(string scode, StringComparison comparison)
+        {
+            return string.Equals(_id, scode, comparison);
+        }
+
         public static bool Contains(string fscode, string scode)
         {
             return fscode.IndexOf(scode, 0, StringComparison.OrdinalIgnoreCase) >= 0;

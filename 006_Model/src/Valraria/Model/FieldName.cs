@@ -49,4 +49,35 @@ namespace Valraria.Model
 	{
 		public const string IsMulti = "IsMulti";
 	}
+
+	/// <summary>Field names of the custom-record and e-mail message schemas; each names the field it stands for.</summary>
+	public static class Field
+	{
+		public const string CREATEDBY = "CREATEDBY";
+		public const string CREATEDON = "CREATEDON";
+		public const string CUSTOM_ID = "CUSTOM_ID";
+		public const string EMAIL_MSG_ID = "EMAIL_MSG_ID";
+		public const string MODIFIEDBY = "MODIFIEDBY";
+		public const string MODIFIEDON = "MODIFIEDON";
+		public const string NOTE = "NOTE";
+		public const string SITECODE = "SITECODE";
+		public const string USERDEF1 = "USERDEF1";
+		public const string USERDEF2 = "USERDEF2";
+		public const string USERDEF3 = "USERDEF3";
+		public const string USERDEF4 = "USERDEF4";
+		public const string USERDEF5 = "USERDEF5";
+		public const string USERDEF6 = "USERDEF6";
+		public const string USERDEF7 = "USERDEF7";
+		public const string USERDEF8 = "USERDEF8";
+		public const string USERDEF9 = "USERDEF9";
+		public const string USERDEF10 = "USERDEF10";
+		public const string USERDEF11 = "USERDEF11";
+		public const string USERDEF12 = "USERDEF12";
+		public const string USERDEF13 = "USERDEF13";
+		public const string USERDEF14 = "USERDEF14";
+		public const string USERDEF15 = "USERDEF15";
+		public const string USERDEF16 = "USERDEF16";
+		public const string USERDEF17 = "USERDEF17";
+		public const string USERDEF18 = "USERDEF18";
+	}
 }

@@ -142,6 +142,7 @@ namespace Valraria.Model
             Active = 1,
             Converted = 2,
             Archived = 3,
+            Empty = -1,
         }
 
         /// <summary>

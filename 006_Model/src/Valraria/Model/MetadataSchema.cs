@@ -224,6 +224,26 @@ namespace Valraria.Model
                     : base(schema)
                 { }
             }
+            /// <summary>
+            /// Applies-to values of the address-book kinds: the same string-table entries that
+            /// ModelHelpers.GetSchemas gives the company, individual and contact schemas as AppliesTo;
+            /// aeAll is the value that stands for every kind.
+            /// </summary>
+            public static readonly string aeCompany = StringTable.GetString(16751);
+            public static readonly string aeIndividual = StringTable.GetString(16759);
+            public static readonly string aeContact = StringTable.GetString(16762);
+            public const string aeAll = "All";
+            // The other kinds a UDF folder can apply to; no file names their values, so each holds its
+            // own name.
+            public const string aeAreaAndExchanges = "aeAreaAndExchanges";
+            public const string aeAreaRoles = "aeAreaRoles";
+            public const string aeEvent = "aeEvent";
+            public const string aeIssueType = "aeIssueType";
+            public const string aeUser = "aeUser";
+
+            /// <summary>Code of the applies-to field of a folder (the "linkto" field of MetadataSchema).</summary>
+            public const string TYPE_NAME = "linkto";
+
             public AppliesToEnumSchema(IAccessContext ctx, FieldCode code)
                 : base(ctx, code)
             {

@@ -31,11 +31,56 @@ namespace Valraria.Model
 		public const string calendar_tsupdated_FIELD = "calendar_tsupdated_FIELD";
 		public const string calendar_wfinstance_FIELD = "calendar_wfinstance_FIELD";
 		public const string key = "key";
+
+		/// <summary>System strings that field codes carry as extra codes.</summary>
+		public static class SysStrings
+		{
+			public const string MXSTR_CUS_PROJECT_STS = "MXSTR_CUS_PROJECT_STS";
+		}
+
+		/// <summary>Field codes of the address-book, favorite-list, security and UDF records, grouped by record.</summary>
+		public static class ADDRESSBOOK
+		{
+			public static class FIELD
+			{
+				public const string ID = "ID";
+			}
+		}
+		public static class FAVORITELIST
+		{
+			public static class FIELD
+			{
+				public const string NATIVE_SCRIPT_ID = "NATIVE_SCRIPT_ID";
+				public const string RELATED_TO = "RELATED_TO";
+			}
+		}
+		public static class SECURITY
+		{
+			public static class FIELD
+			{
+				public const string LOCKED_2LVL = "LOCKED_2LVL";
+				public const string READ2LOCK = "READ2LOCK";
+				public const string READ2LOCK_2LVL = "READ2LOCK_2LVL";
+			}
+		}
+		public static class UDF
+		{
+			public static class FIELD
+			{
+				public const string PROJECT = "PROJECT";
+			}
+		}
 	}
 
 	/// <summary>Codes and column names the callers read from AddressSchema; each names what it stands for.</summary>
 	public partial class AddressSchema
 	{
+		/// <summary>Code of the reference to the owning address-book entry ("Rf").</summary>
+		public static readonly FieldCode ParentKeySchema = new FieldCode("Rf");
+		/// <summary>Code of the current-address flag ("Cu"), true on the parent entry's main location.</summary>
+		public static readonly FieldCode IsMainLocationSchema = new FieldCode("Cu");
+		public static readonly FieldCode OldAddressIDSchema = new FieldCode("OldAddressID");
+
 		public const string ACCESS_COUNT_COL = "ACCESS_COUNT_COL";
 		public const string AccessCount = "AccessCount";
 		public const string AddressUserID = "AddressUserID";
@@ -100,11 +145,27 @@ namespace Valraria.Model
 	public partial class AuditLogSchema
 	{
 		public const string CreateDate = "CreateDate";
+		public const string Agent = "Agent";
+		public const string Application = "Application";
+		public const string Creator = "Creator";
+		public const string Operation = "Operation";
+		public const string OperationType = "OperationType";
+		public const string Source = "Source";
+		public const string Target = "Target";
+		public const string TargetBefore = "TargetBefore";
 	}
 
 	public partial class FolderSchema
 	{
-		public const string AppliesToProperty = "AppliesToProperty";
+		// The applies-to ("foldtype", the AppliesToEnumSchema field), name and custom-order fields of
+		// FolderSchema; the description, sub-folder and tag codes name no field there and hold their
+		// own names.
+		public const string AppliesToProperty = "foldtype";
+		public const string NameProperty = "foldname";
+		public const string OrderProperty = "foldorder";
+		public const string DescriptionProperty = "DescriptionProperty";
+		public const string AppliesToSubFolderProperty = "AppliesToSubFolderProperty";
+		public const string TagProperty = "TagProperty";
 	}
 
 	public partial class LeadSchema
@@ -139,5 +200,33 @@ namespace Valraria.Model
 		/// <summary>Codes an object schema registers its key and name properties under.</summary>
 		protected static readonly string keyref = MxValue.ID_CODE;
 		protected const string nameref = "Name";
+
+		/// <summary>Code of the property whose text an entry schema shows as the entry's display value.</summary>
+		public const string DisplayKeyCode = "DisplayKeyCode";
+
+		/// <summary>Property codes of the process, process-stage and process-setup schemas (ProcessSchema.cs).</summary>
+		protected const string _ASSIGNABLE = "ASSIGNABLE";
+		protected const string _CONFIG_XML = "CONFIG_XML";
+		protected const string _CREATED = "CREATED";
+		protected const string _DBLINK_UID = "DBLINK_UID";
+		protected const string _DURATION = "DURATION";
+		protected const string _IMPORTED_ID = "IMPORTED_ID";
+		protected const string _MODIFIED = "MODIFIED";
+		protected const string _MODIFIED_BY = "MODIFIED_BY";
+		protected const string _MODIFIELD = "MODIFIELD";
+		protected const string _MODIFIELD_BY = "MODIFIELD_BY";
+		protected const string _NAME = "NAME";
+		protected const string _OBJECT_ID_FIELD = "OBJECT_ID_FIELD";
+		protected const string _OUTCOME = "OUTCOME";
+		protected const string _OWNER = "OWNER";
+		protected const string _PROCESS_ID = "PROCESS_ID";
+		protected const string _PROCESS_STAGE_ID = "PROCESS_STAGE_ID";
+		protected const string _PROCESS_STAGE_NAME = "PROCESS_STAGE_NAME";
+		protected const string _REV = "REV";
+		protected const string _SCHEDULE_END = "SCHEDULE_END";
+		protected const string _SCHEDULE_START = "SCHEDULE_START";
+		protected const string _SKIP = "SKIP";
+		protected const string _TABLE_ID = "TABLE_ID";
+		protected const string _TABLE_INFO = "TABLE_INFO";
 	}
 }

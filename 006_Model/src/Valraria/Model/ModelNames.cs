@@ -56,4 +56,44 @@ namespace Valraria.Model
 		public const string AllowMultiSelect = "AllowMultiSelect";
 		public const string UseCode = "UseCode";
 	}
+	/// <summary>Names of the payload schemas' properties; each names the property it stands for.</summary>
+	public static class PropertyName
+	{
+		public const string Name = "Name";
+		public const string Company = "Company";
+		public const string Contact = "Contact";
+		public const string Individual = "Individual";
+		public const string Lead = "Lead";
+		public const string MainContact = "MainContact";
+		public const string MainLead = "MainLead";
+		public const string MainParty = "MainParty";
+		public const string Opportunity = "Opportunity";
+	}
+
+	/// <summary>The entry types that the cross-reference value "All" of a custom-schema applies-to list stands for.</summary>
+	public static class AppliesToCusXRefSchema
+	{
+		public const string Address = "Address";
+		public const string Product = "Product";
+		public const string Tag = "Tag";
+	}
+
+	/// <summary>Schema type names (each schema's ValrariaType) under which the workflow engines look the sales schemas up.</summary>
+	public static class SchemaType
+	{
+		public const string SalesProcess = "SalesProcess";
+		public const string SalesProcessSetup = "SalesProcessSetup";
+		public const string SalesStageSetup = "SalesStageSetup";
+	}
+
+	/// <summary>The metadata program's schema: the properties of a schema object that scope a UDF folder query.</summary>
+	public static class MetadataProgram
+	{
+		public static class Schema
+		{
+			public const string ExpressionScope = "ExpressionScope";
+			public const string FolderScope = "FolderScope";
+			public const string FolderNameProperty = "FolderNameProperty";
+		}
+	}
 }

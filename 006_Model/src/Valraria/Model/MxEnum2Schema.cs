@@ -588,6 +588,9 @@ namespace Valraria.Model
     public class MxObjectEvaluator<T> 
         where T:MxObjectSchema
     {
+        /// <summary>Called for each field code in an evaluated scope, with the scope's short code.</summary>
+        public delegate void Evaluator(FieldCode code, string scode);
+
         private T _Schema;
         public Evaluator Evaluators;
 

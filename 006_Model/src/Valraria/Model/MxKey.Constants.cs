@@ -7,6 +7,15 @@ namespace Valraria.Model
 		public const string Separator = SEPARATOR;
 		public const string Seperator = SEPARATOR;
 
+		/// <summary>
+		/// Type tags of the event, notification-target and notification-message keys: slots 50, 51 and 58
+		/// of the hidden string table 0. They stay undecoded; like StringTableLoader, each holds its own
+		/// slot marked with '#', never the text.
+		/// </summary>
+		protected static readonly string _ts0_50 = "#ts0_50";
+		protected static readonly string _ts0_51 = "#ts0_51";
+		protected static readonly string _ts0_58 = "#ts0_58";
+
 		/// <summary>First token of a key whose record has not been loaded yet.</summary>
 		public const string UnloadedSymbol = "~";
 

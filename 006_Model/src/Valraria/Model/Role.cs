@@ -10,6 +10,14 @@ namespace Valraria.Model
     /// </summary>
     public class Role : MxValue, IRole
     {
+        /// <summary>Property codes of the six role flags: the names of the IRole flags.</summary>
+        public const string Administrator_SCode = "Administrator";
+        public const string SalesManager_SCode = "SalesManager";
+        public const string SalesRepresentative_SCode = "SalesRepresentative";
+        public const string CustomerServiceManager_SCode = "CustomerServiceManager";
+        public const string CustomerServiceRepresentative_SCode = "CustomerServiceRepresentative";
+        public const string KnowledgeBaseApprover_SCode = "KnowledgeBaseApprover";
+
         private RoleSchema roleSchema;
 
         protected bool? _admn;

@@ -10,6 +10,9 @@ namespace Valraria.Model
     /// </summary>
     public abstract class UdfObjectSchema : MxObjectSchema
     {
+        /// <summary>Marker that a property name names a user-defined field (as CustomSchema tests it).</summary>
+        protected const string UDF = ".Udf.";
+
 		public UdfObjectSchema(IAccessContext ctx, FieldCode code, ClientType ctype) : base(ctx, code)
 			=> ClientType = ctype;
 

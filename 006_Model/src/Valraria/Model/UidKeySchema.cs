@@ -99,6 +99,10 @@ namespace Valraria.Model
     /// </summary>
     public sealed class UidSchema : UidKeySchema
     {
+        /// <summary>The user-id field that restricts a sales-team read to the caller's teams (the team's
+        /// member field "5025" of SalesTeamSchema).</summary>
+        public static class UserIdField { public const string Name = "5025"; }
+
         public UidSchema( IAccessContext ctx, FieldCode code )
             : base( ctx, code, s => new UidKey( s ) )
             { }

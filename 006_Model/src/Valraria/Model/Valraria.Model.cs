@@ -279,6 +279,10 @@ namespace Valraria.Model {
         string CorporateCurrencyCode {
             get;
         }
+        /// <summary>The schemas of ModelHelpers.GetSchemas by type name (ValrariaType); the first of a name wins.</summary>
+        System.Collections.Generic.IReadOnlyDictionary<string, MxFieldSchema> Schema {
+            get;
+        }
     }
     /// <summary>
     /// Action plan, activity visibility, address, attachment and the other keyed objects below

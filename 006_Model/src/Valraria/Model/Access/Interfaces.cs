@@ -111,6 +111,9 @@ namespace Valraria.Model.Access
         /// the combined interface picks among them by the schema argument's type.
         /// </summary>
         IEnumerable<IIntegerValue> Read(IntegerSchema schema, IObject obj, FieldOption options);
+
+        /// <summary>The opportunity status values offered for an integer field, the zero member left out.</summary>
+        IEnumerable<IIntegerValue> Select(MxFieldSchema schema);
     }
 
     public interface IFieldOptionLocationHandler

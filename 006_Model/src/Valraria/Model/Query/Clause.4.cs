@@ -293,6 +293,16 @@ namespace Valraria.Model.Query
             return null;
         }
 
+        /// <summary>
+        /// A folder condition has no member to compare on a plain object, so here it yields null and
+        /// is skipped like any untranslated clause; filters over objects that carry folders (such as
+        /// UdfFolderFilter) override it.
+        /// </summary>
+        protected virtual Expression<Func<T, bool>> CreateFolderExpression(FolderClause ops)
+        {
+            return null;
+        }
+
         #endregion
 
     }
