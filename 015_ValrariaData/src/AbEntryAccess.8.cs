@@ -422,7 +422,7 @@ namespace Valraria.Data
         public string CopyCSCases(string sourceKey, string targetKey, bool deleteSource, ArrayList options, bool isFromAB, bool isDuplicate)
         {
             CSCaseAccess CSCaseLogic = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
-            CSCaseLogic.h_CultureInfo = this.m_oObjectCulture;
+            CSCaseLogic.m_oObjectCulture = this.m_oObjectCulture;
             string Sourcekey = MxSearchString.MakeKEY(sourceKey);
             CSCaseList csList = CSCaseLogic.ReadList(Sourcekey, 0);
             string newKey = "";

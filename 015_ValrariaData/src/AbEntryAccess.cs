@@ -590,7 +590,7 @@ namespace Valraria.Data
                 throw new MxKeyTypeException(sAbEntryKey);
 
             CSCaseAccess csCaseAccess = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
-            csCaseAccess.nu = this.m_bPopulateFieldLabels;
+            csCaseAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             string str1 = MxSearchString.MakeKEY(sAbEntryKey);
             CSCaseList csCaseList = csCaseAccess.ReadList(str1, 0);
             csCaseAccess.Dispose();

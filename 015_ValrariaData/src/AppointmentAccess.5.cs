@@ -55,7 +55,7 @@ namespace Valraria.Data
 		private void getPersonalMessage(int _iOpCode, Appointment _pAppointment, string _strUsername, string _strPassword, string _strPort, bool _isSuntimeTimeZone, Appointment _pOldAppt, bool _sendUpdates)
 		{
 			ResourceManager resourceManager = new ResourceManager(ar.coe(30809), GetType().Assembly);
-			_pAppointment.OwnerAddressBook = AddressBookMaster.AddressBook(m_pMaHost, m_sLoginString);
+			_pAppointment.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			_pAppointment.OwnerAddressBookUserId = GetCurrentLoggedInUserId();
 			m_sContextKey = "";
 			bool bLogEntries = true;

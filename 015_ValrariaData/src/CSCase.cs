@@ -1036,7 +1036,7 @@ namespace Valraria.Data
             // 0.
             if (null != cSCaseAccess)
             {
-                using (ConfigSettingAccess cfg = new ConfigSettingAccess(cSCaseAccess.Token, cSCaseAccess.Context))
+                using (ConfigSettingAccess cfg = new ConfigSettingAccess(cSCaseAccess.m_pMaHost, cSCaseAccess.m_sLoginString))
                 {
                     bStatusModifiable = cfg.IsCaseStatusModifiable();
                     iDefaultStatus = cfg.GetDefaultCaseStatus();
@@ -1085,7 +1085,7 @@ namespace Valraria.Data
                 {
                     if (null != cSCaseAccess)
                     {
-                        UserAccess pUserAccess = new UserAccess(cSCaseAccess.Token, cSCaseAccess.Context);
+                        UserAccess pUserAccess = new UserAccess(cSCaseAccess.m_pMaHost, cSCaseAccess.m_sLoginString);
                         UserList alUsers = pUserAccess.ReadCaseMonitoringUserList(pDefaultCSCaseEntry);
                         MonitoringUsers.Clear();
                         foreach (User sUser in alUsers)
@@ -1244,8 +1244,8 @@ namespace Valraria.Data
             ResourceManager rm = new ResourceManager(StringRes.GetString("RESOURCE_BASE_NAME"), GetType().Assembly);
             // These two assignments must run before any note is written. The field-id lookup and
             // the custom label lookups depend on the address book key and customization user.
-            m_AddrBookKey = AddressBookMaster.GetAddressBookKey(pCSCaseAccess.Token, pCSCaseAccess.Context);
-            m_CustomizationUserId = pCSCaseAccess.GetCustomizationUserId();
+            m_AddrBookKey = MxAbObject.GetAddressBookKeyFromConnectionId(pCSCaseAccess.m_pMaHost, pCSCaseAccess.m_sLoginString);
+            m_CustomizationUserId = pCSCaseAccess.GetLoggedInUserId();
 
             if (FieldPublicEqual(pICSCase.Record_Id, RecordId.m_iValue, ref bModified))
             {
@@ -1281,7 +1281,7 @@ namespace Valraria.Data
                 }
                 if (0 < sContactId.Length)
                 {
-                    AbEntryAccess abEntryAccess = new AbEntryAccess(pCSCaseAccess.Token, pCSCaseAccess.Context);
+                    AbEntryAccess abEntryAccess = new AbEntryAccess(pCSCaseAccess.m_pMaHost, pCSCaseAccess.m_sLoginString);
                     AbEntryList abEntries = abEntryAccess.ReadList(MxSearchString.MakeKEY(ContactKey.m_sValue), 0);
                     if (0 < abEntries.Count)
                     {
@@ -1305,7 +1305,7 @@ namespace Valraria.Data
             string sListSeparator = StringRes.GetString("FIELD_VALUE_LIST_SEPARATOR");
             string sOldMonitors = "";
             string sNewMonitors = "";
-            UserAccess userAccess = new UserAccess(pCSCaseAccess.Token, pCSCaseAccess.Context);
+            UserAccess userAccess = new UserAccess(pCSCaseAccess.m_pMaHost, pCSCaseAccess.m_sLoginString);
             // Notify flag 1 means every monitoring user, taken from the user list with no case
             // argument. Flag 2 means users stored for this case. Flag 0 lists nobody.
             if (pICSCase.Notify_Flag != 0)
@@ -1846,7 +1846,7 @@ namespace Valraria.Data
             // This is a reference comparison, so only the AssignedTo field of this instance sets
             // the bit, not another field that happens to be equal.
             if ((object)mxField == (object)AssignedTo) pCSCaseAccess.m_ReadKind |= 4;
-            CultureInfo cultureInfo = pCSCaseAccess.CultureInfo;
+            CultureInfo cultureInfo = pCSCaseAccess.m_oObjectCulture;
             String newValInLog = newValue;
             String oldValInLog = oldValue;
             if (field.GetType().Equals(typeof(MxDateTime)))
@@ -1906,7 +1906,7 @@ namespace Valraria.Data
                 {
                     int p53;
                     p53 = p52;
-                    OptionList optionList = pCSCaseAccess.GetOptionList(p53);
+                    OptionList optionList = new OptionAccess(pCSCaseAccess.m_pMaHost, pCSCaseAccess.m_sLoginString).ReadList(p53);
                     Int32 oldval = Convert.ToInt32(oldValue);
                     Int32 newval = (field as MxInteger).m_iValue;
 

@@ -243,7 +243,7 @@ namespace Valraria.Data
 			CSCaseAccess access = new CSCaseAccess(m_pMaHost, m_sLoginString);
 			UserAccess access2 = new UserAccess(m_pMaHost, m_sLoginString);
 			ResourceManager manager = new ResourceManager("Valraria.Data.CSCaseNotificationPlainTxtEmail", GetType().Assembly);
-			pCase.OwnerAddressBook = AddressBookMaster.GetMyAbEntryKey(m_pMaHost, m_sLoginString);
+			pCase.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			pCase.OwnerAddressBookUserId = GetLoggedInUserKey();
 			MxKey key1 = new MxKey();
 			string sParentName = "";
@@ -391,7 +391,7 @@ namespace Valraria.Data
 			OpportunityAccess access = new OpportunityAccess(m_pMaHost, m_sLoginString);
 			UserAccess access2 = new UserAccess(m_pMaHost, m_sLoginString);
 			ResourceManager manager = new ResourceManager("Valraria.Data.CSCaseNotificationPlainTxtEmail", GetType().Assembly);
-			pOpp.OwnerAddressBook = AddressBookMaster.GetMyAbEntryKey(m_pMaHost, m_sLoginString);
+			pOpp.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			pOpp.OwnerAddressBookUserId = GetLoggedInUserKey();
 			string sParentName = "";
 			string sContactName = "";
@@ -812,12 +812,12 @@ namespace Valraria.Data
 				if (this.m_pNotes.Select(iMaxRecords))
 				{
 					int num = GetCategoryOptionListVariable(this.m_pNotes.Entity_Type, this.m_pNotes.Client_Id, this.m_pNotes.Contact_Number);
-					string str3 = MxAbObject.WidgetKeyToUserKey(this.m_pMaHost, this.m_sLoginString);
+					string str3 = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
 					string loggedInUserKey = this.GetLoggedInUserKey();
 					do
 					{
 						Note item = new Note();
-						if (this.bIsFullTextSearchingSupported)
+						if (this.IsFullTextSearchingSupported())
 						{
 							item.SetFieldLabels(str3, loggedInUserKey, this.fieldNamesResource, null);
 						}
@@ -954,12 +954,12 @@ namespace Valraria.Data
 				if (this.m_pNotes.Select(iMaxRecords))
 				{
 					int num = GetCategoryOptionListVariable(this.m_pNotes.Entity_Type, this.m_pNotes.Client_Id, this.m_pNotes.Contact_Number);
-					string str15 = MxAbObject.WidgetKeyToUserKey(this.m_pMaHost, this.m_sLoginString);
+					string str15 = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
 					string str13 = GetLoggedInUserKey();
 					do
 					{
 						Note item = new Note();
-						if (this.bIsFullTextSearchingSupported)
+						if (this.IsFullTextSearchingSupported())
 						{
 							item.SetFieldLabels(str15, str13, this.fieldNamesResource, null);
 						}

@@ -1108,8 +1108,8 @@ namespace Valraria.Data
 
             // The address book key and user ID are taken from oppAccess before any comparison.
             // oppAccess must not be null, or this throws.
-            m_AddrBookKey = AddressBookMaster.GetOrCreateAddressBookMaster(oppAccess.Navigator, oppAccess.Server);
-			m_CustomizationUserId = oppAccess.GetUserId();
+            m_AddrBookKey = MxAbObject.GetAddressBookKeyFromConnectionId(oppAccess.m_pMaHost, oppAccess.m_sLoginString);
+			m_CustomizationUserId = oppAccess.GetLoggedInUserId();
 			
 			// Detection mode only finds whether anything differs. Status is forced to 2, the
 			// completion comment is cleared, and no note entries are written through UpdateBuffer.

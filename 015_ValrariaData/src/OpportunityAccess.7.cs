@@ -751,7 +751,7 @@ namespace Valraria.Data
                     if (pOpportunity.Status.m_iValue != m_opportunity.Status)
                     {
                         ResourceManager oFieldResourceManager = new ResourceManager(SharedConstants.SharedConstant_ResourceManager_UI, GetType().Assembly);
-                        pOpportunity.OwnerAddressBook = AddressBookMaster.GlobalMasterAddressBookUserName(m_pMaHost, m_sLoginString);
+                        pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                         pOpportunity.OwnerAddressBookUserId = GetCurrentUserId();
                         switch (pOpportunity.Status.m_iValue)
                         {

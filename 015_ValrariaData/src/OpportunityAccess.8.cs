@@ -1071,7 +1071,7 @@ namespace Valraria.Data
     {
       // Owner address book and owner user are set on the caller's object before linking, even when
       // linking fails.
-      pOpportunity.OwnerAddressBook = AddressBookMaster.GetCurrentAddressBook(m_pMaHost, m_sLoginString);
+      pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 
       pOpportunity.OwnerAddressBookUserId = GetCurrentUserKey();
 

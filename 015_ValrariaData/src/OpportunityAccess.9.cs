@@ -42,7 +42,7 @@ namespace Valraria.Data
             // The owner address book and its user id are set on the opportunity before the event
             // text is built, which suggests the event check uses them.
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
-            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(m_pMaHost, m_sLoginString);
+            pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
             pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
 
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
@@ -191,7 +191,7 @@ namespace Valraria.Data
             // The owner address book and its user id are set on the opportunity before the event
             // text is built, the same as in the partner delete.
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
-            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(m_pMaHost, m_sLoginString);
+            pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
             pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
 
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
@@ -230,7 +230,7 @@ namespace Valraria.Data
         public void DeleteCompetitorLink(Opportunity pOpportunity, string sCompetitorKey)
         {
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
-            pOpportunity.OwnerAddressBook = AddressBookMaster.ConstructAddressBook(m_pMaHost, m_sLoginString);
+            pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
             pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
 
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);

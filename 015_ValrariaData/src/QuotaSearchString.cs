@@ -47,7 +47,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(string sKeyValue)
         {
-            Quota.ApplyTextFilter(ref maAccessObj, sKeyValue);
+            Quota.InitIQueryFromKeyString(ref maAccessObj, sKeyValue);
         }
 
         protected override string VerifyField(string sField, int iOpCode, ref MxFieldInfo fldInfo)
@@ -276,7 +276,7 @@ namespace Valraria.Data
         /// </summary>
         private List<MxFieldDef> GetMonitoredFields(string monitoringRuleKey, MonitoringRuleType monitoringRuleType)
         {
-            BridaTix.IUDFDefsTbl objUDFDefsTbl = m_pMaHost.CreateObject("AbExpressObjName.cMiscDefsTbl", ref m_sLoginString) as BridaTix.IUDFDefsTbl;
+            BridaTix.IUDFDefsTbl objUDFDefsTbl = m_pMaHost.CreateObject("AbExpressObjName.cMiscDefsTbl", m_sLoginString) as BridaTix.IUDFDefsTbl;
             List<MxFieldDef> fieldDefColl = new List<MxFieldDef>();
 
             try
@@ -362,8 +362,8 @@ namespace Valraria.Data
             {
                 InitAbFields(ref maHost, loginString);
 
-                this.objMonitoringRuleCatalog = (BridaTix.ISearchCatalog)maHost.CreateObject("MaAccessBO.cSearchCatalog", ref loginString);
-                this.objMonitoringRuleCatalogItems = (BridaTix.ISearchCatalogItems)maHost.CreateObject("MaAccessBO.cSearchCatalogItems", ref loginString);
+                this.objMonitoringRuleCatalog = (BridaTix.ISearchCatalog)maHost.CreateObject("MaAccessBO.cSearchCatalog", loginString);
+                this.objMonitoringRuleCatalogItems = (BridaTix.ISearchCatalogItems)maHost.CreateObject("MaAccessBO.cSearchCatalogItems", loginString);
             }
         }
 
@@ -714,7 +714,7 @@ namespace Valraria.Data
             #region UDFData Info
 
             string pZString1 = this.Data.m_sValue;
-            if (StringValueChanged(a.TextCol, pZString1, ref d))
+            if (FieldPublicEqual(a.TextCol, pZString1, ref d))
             {
                 a.TextCol = this.Data.m_sValue;
             }
@@ -727,7 +727,7 @@ namespace Valraria.Data
                 {
                     a.Private = 1;
                 }
-                if (StringValueChanged(a.Owner_Id, sUserId, ref d))
+                if (FieldPublicEqual(a.Owner_Id, sUserId, ref d))
                 {
                     a.Owner_Id = sUserId;
                 }

@@ -1500,8 +1500,8 @@ namespace Valraria.Data
                 // two-flag overload passes null, which keeps whatever was set before.
                 if (caller != null)
                 {
-                    m_AddrBookKey = AddressBookMaster.MakeKey(caller.AddressBookName, caller.AddressBookServer);
-                    m_CustomizationUserId = caller.GetCustomizationUserId();
+                    m_AddrBookKey = MxAbObject.GetAddressBookKeyFromConnectionId(caller.m_pMaHost, caller.m_sLoginString);
+                    m_CustomizationUserId = caller.GetLoggedInUserId();
                 }
 
                 // The whole TaskFlags column is written from the timeless bit alone: 1 when

@@ -850,7 +850,7 @@ namespace Valraria.Data
 					if (pDetailTbl.Type_Id == 60031)//address book.
 					{
 						//uses the same set of defined addressbook order
-						sOption.OwnerAddressBook = AddressBookMaster.GetAddressBook(m_pMaHost, m_sLoginString);
+						sOption.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 						sOption.OwnerAddressBookUserId = GetLoggedInUserId();
 
 						System.Resources.ResourceManager lpResManager = new System.Resources.ResourceManager( "Valraria.Strings", this.GetType().Assembly );

@@ -34,7 +34,7 @@ namespace Valraria.Data
 
 			// The owner address book and owner user id are set on the case record itself before
 			// any lookup or string building below reads from the record.
-			caseRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_pMaHost, m_sLoginString);
+			caseRecord.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			caseRecord.OwnerAddressBookUserId = GetLoggedInUserId();
 
 			AbEntryList abEntryList;
@@ -188,7 +188,7 @@ namespace Valraria.Data
 
 			ResourceManager resxStrings = new ResourceManager( "MetaValrariaTools.CommonStrings", this.GetType().Assembly);
 
-			oppRecord.OwnerAddressBook = AddressBookMaster.GetCreator( m_pMaHost, m_sLoginString);
+			oppRecord.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			oppRecord.OwnerAddressBookUserId = GetLoggedInUserId();
 
 			AbEntryList abEntryList;

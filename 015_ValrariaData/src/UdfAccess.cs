@@ -430,7 +430,7 @@ namespace Valraria.Data
                                     // a localized string for code ids 60001 to 60004.
                                     if (iTypeId == 60031)
                                     {
-                                        pOption.OwnerAddressBook = AddressBookMaster.GetInternalInstance(m_pMaHost, m_sLoginString);
+                                        pOption.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                                         pOption.OwnerAddressBookUserId = GetLoggedInUserId();
 
                                         ResourceManager resourceManager = new ResourceManager("Dbl.Data.Strings", this.GetType().Assembly);

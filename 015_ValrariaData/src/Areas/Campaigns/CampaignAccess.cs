@@ -50,8 +50,8 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// The campaigns the search string selects, traditional ones (type 10) as Campaign, the others as
-        /// AutomatedCampaign. A limit of 0 reads all.
+        /// The campaigns the search string selects, traditional ones as Campaign, the others as AutomatedCampaign.
+        /// A limit of 0 reads all.
         /// </summary>
         public CampaignList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, int iMaxRecords)
         {
@@ -68,7 +68,7 @@ namespace Valraria.Data
                 {
                     do
                     {
-                        Campaign pCampaign = maSearcher.Opp_Type == 10 ? new Campaign() : new AutomatedCampaign();
+                        Campaign pCampaign = maSearcher.Opp_Type == Convert.ToInt32(CampaignType.TraditionalCampaign) ? new Campaign() : new AutomatedCampaign();
                         if (pCampaign.ReadViaSearcher(maSearcher))
                             pCampaignList.Add(pCampaign);
                     }

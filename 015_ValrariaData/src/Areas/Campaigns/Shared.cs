@@ -17,7 +17,7 @@ namespace Valraria.Data
 namespace Valraria.Data
 {
     // Members the campaign, lead and news classes call on classes of other areas that declare none (User,
-    // MxAccess, MxInteger, MxString). Written here as extension members until their owners move them in.
+    // Utilities, MxAccess, MxInteger, MxString). Written here as extension members until their owners move them in.
     internal static class CampaignAreaMembers
     {
         extension(User)
