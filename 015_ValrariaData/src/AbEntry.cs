@@ -730,8 +730,8 @@ namespace Valraria.Data
 			// Cached read rights are dropped, so they are recomputed for whatever entry is loaded
 			// next.
 			m_FullReadAccessRights = null;
-			// ConstructKey runs last because it reads the just-reset ClientId and ContactNumber.
-			ConstructKey();
+			// BuildKey runs last because it reads the just-reset ClientId and ContactNumber.
+			BuildKey();
 		}
 		
 		public virtual void CheckMandatoryFields()
@@ -744,7 +744,7 @@ namespace Valraria.Data
 		/// Creator, modifier, owner, read access and account manager ids are converted to pseudo
 		/// account names. The key is rebuilt at the end from the loaded ClientId and ContactNumber.
 		/// </summary>
-		internal virtual bool Populate(BridaTix.IAccount pAccount, bool fetchAllData)
+		internal virtual bool ReadFromAccount(BridaTix.IAccount pAccount, bool fetchAllData)
 		{
 			CheckMandatoryFields();
 
@@ -818,7 +818,7 @@ namespace Valraria.Data
 			}
 
 			// Owner and ReadAccess are filled only when the account is private. ReadAccess
-			// additionally needs ReadPriv set, which mirrors the save rules in the other Populate
+			// additionally needs ReadPriv set, which mirrors the save rules in WriteToAccount
 			// overload.
 			if (pAccount.Private == 0)
 			{
@@ -855,7 +855,7 @@ namespace Valraria.Data
 
 			PortalPin.m_sValue = sb.ToString();
 
-			ConstructKey();
+			BuildKey();
 			
 			return true;
 		}
@@ -865,7 +865,7 @@ namespace Valraria.Data
 		/// MxStringFormatter.NotEquals reports a difference, and del collects whether anything
 		/// differs. The method always returns true.
 		/// </summary>
-		internal virtual bool Populate(BridaTix.IAccount pAccount, bool fetchAllData, ref bool del, ref int emailAddressIndex)
+		internal virtual bool WriteToAccount(BridaTix.IAccount pAccount, bool fetchAllData, ref bool del, ref int emailAddressIndex)
 		{
 			// del starts false; after this it only changes through the NotEquals calls and the
 			// e-mail check below.
@@ -1017,7 +1017,7 @@ namespace Valraria.Data
 			string sUserId = Owner.m_sValue;
 			if (sUserId.Length != 0)
 			{
-				string uid = Valraria.Data.User.GetRealUserId(Owner.m_sValue);
+				string uid = Valraria.Data.User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(pAccount.Private, 1, ref del))
 					pAccount.Private = 1;
 				if (FieldPublicEqual(pAccount.Owner_Id, uid, ref del))
@@ -1029,7 +1029,7 @@ namespace Valraria.Data
 				sUserId = ReadAccess.m_sValue;
 				if (sUserId.Length != 0)
 				{
-					uid = Valraria.Data.User.GetRealUserId(ReadAccess.m_sValue);
+					uid = Valraria.Data.User.GetUserIdFromKey(ReadAccess.m_sValue);
 					if (FieldPublicEqual(pAccount.ReadPriv, 1, ref del))
 						pAccount.ReadPriv = 1;
 					if (FieldPublicEqual(pAccount.ReadOnly_Id, uid, ref del))
@@ -1055,7 +1055,7 @@ namespace Valraria.Data
 			string sKey2 = "";
 			try
 			{
-				sKey2 = Valraria.Data.User.GetRealUserId(AccountManager.m_sValue);
+				sKey2 = Valraria.Data.User.GetUserIdFromKey(AccountManager.m_sValue);
 			}
 			catch (Exception)
 			{
@@ -1105,13 +1105,13 @@ namespace Valraria.Data
 			return m_key.ToString();
 		}
 
-		internal virtual void ConstructKey()
+		internal virtual void BuildKey()
 		{
 			m_key.ObjectName = Valraria.Data.MxObject.GetClassName(MxObjectType.MX_AB_ENTRY);
 			m_key.Value = ClientId.ToString() + ':' + ContactNumber.ToString();
 		}
 
-		internal virtual void ToAccountKey(ref BridaTix.IAccount pAccount)
+		internal virtual void SeekAccount(ref BridaTix.IAccount pAccount)
 		{
 			ToAccountKey(ref pAccount, m_key.ToString());
 		}
@@ -1244,7 +1244,7 @@ namespace Valraria.Data
 			}
 			// The key is rebuilt so m_key always carries the entry class name, whichever derived
 			// type sKey named.
-			ConstructKey();
+			BuildKey();
 		}
 		
         /// <summary>
@@ -1876,9 +1876,9 @@ namespace Valraria.Data
 					tag = MxResources.GetResourceString(561);
 				}
 
-				if (MxBC_AppConfig.ConfigAdminInfo[m_AddrBookKey, m_CustomizationUserId][tag] != null)
+				if (MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)[tag] != null)
 				{
-                    result = MxBC_AppConfig.ConfigAdminInfo[m_AddrBookKey, m_CustomizationUserId][tag];
+                    result = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId)[tag];
 				}
 				return result;
 			}
@@ -1887,7 +1887,7 @@ namespace Valraria.Data
 		/// <summary>Returns the configured label for the given email address index (1 to 3), or the default label when none is configured.</summary>
 		public static string GetEmailAddressLabel(int index, string OwnerAddressBookKey, string OwnerAddressBookUserId)
 		{
-			System.Collections.Specialized.NameValueCollection adminInfo = MxBC_AppConfig.ConfigAdminInfo[OwnerAddressBookKey, OwnerAddressBookUserId];
+			System.Collections.Specialized.NameValueCollection adminInfo = MxAbObject.GetCustomizedSharedStrings(OwnerAddressBookKey, OwnerAddressBookUserId);
 			switch (index)
 			{
 				case 1: {

@@ -805,7 +805,7 @@ namespace Valraria.Data
         {
             object lockingUserIdObj = null;
             m_MaAcctObject.Clear();
-            AbEntry.mx(ref m_MaAcctObject, key);
+            AbEntry.ToAccountKey(ref m_MaAcctObject, key);
             bool lockSuccessful = true;
             if (m_MaAcctObject.Select(1))
             {

@@ -48,7 +48,7 @@ namespace Valraria.Data
     public void UnlockRecord( string key )
     {
       this.m_MaAcctObject.Clear();
-      AbEntry.mx( ref this.m_MaAcctObject,  // IAccount
+      AbEntry.ToAccountKey( ref this.m_MaAcctObject,  // IAccount
                   key );         // string
       // The record is unlocked only if it was found. EndSelect runs either way to close the
       // selection.

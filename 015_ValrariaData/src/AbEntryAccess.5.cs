@@ -52,7 +52,7 @@ namespace Valraria.Data
 				newFavoriteList.Initialize(m_pMaHost, m_sLoginString, fieldNamesResource);
 
 				newFavoriteList.Name.Value = "";
-				string currentUserId = User.ConstructKey(GetLoggedInUserId());
+				string currentUserId = User.GetUserKeyFromId(GetLoggedInUserId());
 				newFavoriteList.Owner.Value = currentUserId;
 				newFavoriteList.ReadAccess.Value = currentUserId;
 				
@@ -163,7 +163,7 @@ namespace Valraria.Data
 			sca.IgnoreDeletes = false;
 
 			int relatedTo;
-			string userKey = User.ConstructKey(GetLoggedInUserId());
+			string userKey = User.GetUserKeyFromId(GetLoggedInUserId());
 			foreach (SearchCatalog sc in sca.ReadList("", 0))
 				if (sc.Name.m_sValue.ToUpper() == LAST_SEARCH_CATALOG && sc.Owner.m_sValue.ToString() == userKey)
 				{

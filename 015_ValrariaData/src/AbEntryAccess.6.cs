@@ -628,174 +628,174 @@ namespace Valraria.Data
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).LastName);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).LastName);
 				}
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).LastName);
+					return this.GetFieldDisplayValue((abEntry as Contact).LastName);
 				}
 			}
 			else if (strFieldName == "FirstName")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).FirstName);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).FirstName);
 				}
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).FirstName);
+					return this.GetFieldDisplayValue((abEntry as Contact).FirstName);
 				}
 			}
 			else if (strFieldName == "MiddleName")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).MiddleName);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).MiddleName);
 				}
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).MiddleName);
+					return this.GetFieldDisplayValue((abEntry as Contact).MiddleName);
 				}
 			}
 			else if (strFieldName == "Title")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Company).CompanyName);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Company).CompanyName);
 				}
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).CompanyName);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).CompanyName);
 				}
 			}
 			else if (strFieldName == "MrMs")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).MrMs);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).MrMs);
 				}
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).MrMs);
+					return this.GetFieldDisplayValue((abEntry as Contact).MrMs);
 				}
 			}
 			else if (strFieldName == "AccountManager")
 			{
-				return this.qe(abEntry.AccountManager);
+				return this.GetFieldDisplayValue(abEntry.AccountManager);
 			}
 			else if (strFieldName == "Owner")
 			{
-				return this.qe(abEntry.Owner);
+				return this.GetFieldDisplayValue(abEntry.Owner);
 			}
 			else if (strFieldName == "ReadAccess")
 			{
-				return this.qe(abEntry.ReadAccess);
+				return this.GetFieldDisplayValue(abEntry.ReadAccess);
 			}
 			else if (strFieldName == "Department")
 			{
-				return this.qe(abEntry.Department);
+				return this.GetFieldDisplayValue(abEntry.Department);
 			}
 			else if (strFieldName == "Division")
 			{
-				return this.qe(abEntry.Division);
+				return this.GetFieldDisplayValue(abEntry.Division);
 			}
 			else if (strFieldName == "Phone1")
 			{
-				return this.qe(abEntry.Phone1);
+				return this.GetFieldDisplayValue(abEntry.Phone1);
 			}
 			else if (strFieldName == "Phone1Description")
 			{
-				return this.qe(abEntry.Phone1Description);
+				return this.GetFieldDisplayValue(abEntry.Phone1Description);
 			}
 			else if (strFieldName == "Phone1Extension")
 			{
-				return this.qe(abEntry.Phone1Extension);
+				return this.GetFieldDisplayValue(abEntry.Phone1Extension);
 			}
 			else if (strFieldName == "Phone2")
 			{
-				return this.qe(abEntry.Phone2);
+				return this.GetFieldDisplayValue(abEntry.Phone2);
 			}
 			else if (strFieldName == "Phone2Description")
 			{
-				return this.qe(abEntry.Phone2Description);
+				return this.GetFieldDisplayValue(abEntry.Phone2Description);
 			}
 			else if (strFieldName == "Phone2Extension")
 			{
-				return this.qe(abEntry.Phone2Extension);
+				return this.GetFieldDisplayValue(abEntry.Phone2Extension);
 			}
 			else if (strFieldName == "Phone3")
 			{
-				return this.qe(abEntry.Phone3);
+				return this.GetFieldDisplayValue(abEntry.Phone3);
 			}
 			else if (strFieldName == "Phone3Description")
 			{
-				return this.qe(abEntry.Phone3Description);
+				return this.GetFieldDisplayValue(abEntry.Phone3Description);
 			}
 			else if (strFieldName == "Phone3Extension")
 			{
-				return this.qe(abEntry.Phone3Extension);
+				return this.GetFieldDisplayValue(abEntry.Phone3Extension);
 			}
 			else if (strFieldName == "Phone4")
 			{
-				return this.qe(abEntry.Phone4);
+				return this.GetFieldDisplayValue(abEntry.Phone4);
 			}
 			else if (strFieldName == "Phone4Description")
 			{
-				return this.qe(abEntry.Phone4Description);
+				return this.GetFieldDisplayValue(abEntry.Phone4Description);
 			}
 			else if (strFieldName == "Phone4Extension")
 			{
-				return this.qe(abEntry.Phone4Extension);
+				return this.GetFieldDisplayValue(abEntry.Phone4Extension);
 			}
 			else if (strFieldName == "Position")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).Position);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).Position);
 				}
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).Position);
+					return this.GetFieldDisplayValue((abEntry as Contact).Position);
 				}
 			}
 			else if (strFieldName == "ReportsTo")
 			{
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).ReportsTo);
+					return this.GetFieldDisplayValue((abEntry as Contact).ReportsTo);
 				}
 			}
 			else if (strFieldName == "Salutation")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).Salutation);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).Salutation);
 				}
 				if (abEntry.GetType().Equals(typeof(Contact)))
 				{
-					return this.qe((abEntry as Contact).Salutation);
+					return this.GetFieldDisplayValue((abEntry as Contact).Salutation);
 				}
 			}
 			else if (strFieldName == "Territory")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Company).Territory);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Company).Territory);
 				}
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).Territory);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).Territory);
 				}
 			}
 			else if (strFieldName == "TerritoryStatus")
 			{
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Company).TerritoryStatus);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Company).TerritoryStatus);
 				}
 				if (abEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return this.qe((abEntry as global::Valraria.Data.Individual).TerritoryStatus);
+					return this.GetFieldDisplayValue((abEntry as global::Valraria.Data.Individual).TerritoryStatus);
 				}
 			}
 			return "";

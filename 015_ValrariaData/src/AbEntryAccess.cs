@@ -344,7 +344,7 @@ namespace Valraria.Data
                         {
                             Company company2 = new Company(this.m_bPopulateFieldLabels);
                             company2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
-                            if (company2.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
+                            if (company2.ReadFromAccount(this.m_MaAcctObject, true))
                             {
                                 this.bkf((AbEntry)company2, false);
                                 this.bkm((AbEntry)company2, dictionary, dictionary3, dictionary4, now);
@@ -369,7 +369,7 @@ namespace Valraria.Data
                         {
                             Individual individual3 = new Individual(this.m_bPopulateFieldLabels);
                             individual3.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
-                            if (individual3.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
+                            if (individual3.ReadFromAccount(this.m_MaAcctObject, true))
                             {
                                 this.bkf((AbEntry)individual3, false);
                                 this.bkm((AbEntry)individual3, dictionary, dictionary3, dictionary4, now);
@@ -389,7 +389,7 @@ namespace Valraria.Data
                         {
                             Contact contact2 = new Contact(this.m_bPopulateFieldLabels);
                             contact2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
-                            if (contact2.__n9c9f2ae96c0bbc0f4f78bd46(this.m_MaAcctObject, true))
+                            if (contact2.ReadFromAccount(this.m_MaAcctObject, true))
                             {
                                 this.bkf((AbEntry)contact2, false);
                                 this.bkm((AbEntry)contact2, dictionary, dictionary3, dictionary4, now);

@@ -59,8 +59,8 @@ namespace Valraria.Data
 							// are returned. Other numbers are skipped.
 							if ((0 >= m_address.Contact_Number) || (60000 <= m_address.Contact_Number)) {
 								addr = new Address();
-								addr.iv(this.m_pMaHost, this.m_sLoginString, fieldNamesResource);
-								if (addr.mb(m_address)) {
+								addr.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, fieldNamesResource);
+								if (addr.FromAddressObject(m_address)) {
 									list.Add(addr);
 								}
 							}
@@ -107,9 +107,9 @@ namespace Valraria.Data
 				bool newPrimaryPhone = false;
 				// The final argument is true for insert and false for update. It is the same call
 				// UpdateAddress makes.
-				if (true == pAddress.__n0c9f7be7687e1dd140a43c90(m_address, true, ref newPrimaryPhone)) {
+				if (true == pAddress.ToAddressObject(m_address, true, ref newPrimaryPhone)) {
 					if (true == m_address.Insert()) {
-						pAddress.mb(m_address);
+						pAddress.FromAddressObject(m_address);
 					}
 					else {
 						throw new MxMaAccessInsertException(m_address.GetLastEventDesc());
@@ -136,13 +136,13 @@ namespace Valraria.Data
 				}
 
 				m_address.Clear();
-				Address.mg(ref m_address, pAddress.m_key.ToString());
+				Address.GetAddressObject(ref m_address, pAddress.m_key.ToString());
 
 
 				if (true == m_address.Select(1)) {
 					// Update properties from JV object to MM
 					bool newPrimaryPhone = false;
-					if (true == pAddress.__n0c9f7be7687e1dd140a43c90(m_address, false, ref newPrimaryPhone)) {
+					if (true == pAddress.ToAddressObject(m_address, false, ref newPrimaryPhone)) {
 						// The engine update is only written when newPrimaryPhone is set. Otherwise
 						// the method returns false without writing.
 						if (true == newPrimaryPhone) {
@@ -151,7 +151,7 @@ namespace Valraria.Data
 							}
 							else {
 								retVal = true;
-								pAddress.mb(m_address);
+								pAddress.FromAddressObject(m_address);
 							}
 						}
 						// EndSelect is skipped when Update throws.
@@ -193,9 +193,9 @@ namespace Valraria.Data
 				}
 
 				m_address.Clear();
-				// Address.mg converts spaces in key values to %20.  Don't use Convert::ToString(object) 
+				// Address.GetAddressObject converts spaces in key values to %20.  Don't use Convert::ToString(object) 
 				// as it removes the spaces.  Fixes 216142.
-				Address.mg(ref m_address, sKey);
+				Address.GetAddressObject(ref m_address, sKey);
 				if (true == m_address.Select(1)) {
 					if (!m_address.Delete()) {
 						throw new MxMaAccessDeleteException();
@@ -215,9 +215,9 @@ namespace Valraria.Data
 			try {
 				IAddress maAddress = m_address;
 				maAddress.Clear();
-				// Address.mg converts spaces in key values to %20.  Don't use Convert::ToString(object) 
+				// Address.GetAddressObject converts spaces in key values to %20.  Don't use Convert::ToString(object) 
 				// as it removes the spaces.  Fixes 216142.
-				Address.mg(ref m_address, pAddress.m_key.ToString());
+				Address.GetAddressObject(ref m_address, pAddress.m_key.ToString());
 				if (true == m_address.Select(1)) {
 					if (!m_address.Delete()) {
 						throw new MxMaAccessDeleteException();

@@ -58,7 +58,7 @@ namespace Valraria.Data
 		}
 		protected override void DoKeyFilter(String sKeyValue)
 		{
-			Address.mg(ref maAccessObj, sKeyValue);
+			Address.GetAddressObject(ref maAccessObj, sKeyValue);
 		}
 		// Private Internal Functions
 		protected override String VerifyField(String sField, int iOpCode, ref MxFieldInfo fldInfo)

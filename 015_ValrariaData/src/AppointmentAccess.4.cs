@@ -38,7 +38,7 @@ namespace Valraria.Data
 			if (app.m_pAbEntryKeys.Count > 0)
 			{
 				AbEntryAccess abEntry = new AbEntryAccess(m_pMaHost, m_sLoginString);
-				strBuild.Append(app.GetLabel(rm, "parti"));
+				strBuild.Append(app.GetStringValue(rm, "parti"));
 				strBuild.Append("\r\n");
 				sKeySet = new string[app.m_pAbEntryKeys.Count];
 
@@ -125,7 +125,7 @@ namespace Valraria.Data
 			if (app.m_pLeadKeys.Count > 0)
 			{
 				LeadAccess lAccessss = new LeadAccess(m_pMaHost, m_sLoginString);
-				strBuild.Append(app.GetLabel(rm, "parti"));
+				strBuild.Append(app.GetStringValue(rm, "parti"));
 				strBuild.Append("\r\n");
 				string[]	sKeySet = new string[app.m_pLeadKeys.Count];
 				
@@ -188,7 +188,7 @@ namespace Valraria.Data
 
 			if (0 < app.m_pLocations.Count)
 			{
-				strBuild.Append(app.GetLabel(rm, "Locati"));
+				strBuild.Append(app.GetStringValue(rm, "Locati"));
 				strBuild.Append("\r\n");
 				for (int j = 0; j < app.m_pLocations.Count; j++)
 				{
@@ -224,7 +224,7 @@ namespace Valraria.Data
 
 			if (count > 0)
 			{
-				strBuild.Append(app.GetLabel(rm, "Resour"));
+				strBuild.Append(app.GetStringValue(rm, "Resour"));
 				strBuild.Append("\r\n");
 				if (app.m_pResources.Count > 0)
 				{
@@ -250,7 +250,7 @@ namespace Valraria.Data
 			
 			if( 0 < sPlan.Length )
 			{
-				strBuild.Append( app.GetLabel( rm, "Notein" ) );
+				strBuild.Append( app.GetStringValue( rm, "Notein" ) );
 				strBuild.Append("\r\n");
 				strBuild.Append(sPlan);
 				strBuild.Append("\r\n");
@@ -263,7 +263,7 @@ namespace Valraria.Data
 			// Append other details if present
 			if( 0	< sDetails.Length )
 			{
-				strBuild.Append( app.GetLabel( rm, "Detail" ) );
+				strBuild.Append( app.GetStringValue( rm, "Detail" ) );
 				strBuild.Append("\r\n");
 				strBuild.Append(sDetails);
 				strBuild.Append("\r\n");

@@ -398,16 +398,16 @@ namespace Valraria.Data {
             // the previous appointment. Rows of Type 0 always start a new appointment.
             if (appointment != null && 0 != this.m_pAppointments.Type && lastType == this.m_pAppointments.Type && 0 == lastDate.CompareTo(appDate))
             {
-              appointment.rl(this.m_pAppointments, this, true, canView);
+              appointment.FindIAppointmentsRecord(this.m_pAppointments, this, true, canView);
             }
             else
             {
               appointment = new Appointment();
               if (0 != sAppointmentKey.Length && m_bPopulateFieldLabels)
               {
-                appointment.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+                appointment.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
               }
-              appointment.rl(this.m_pAppointments, this, true, canView);
+              appointment.FindIAppointmentsRecord(this.m_pAppointments, this, true, canView);
               // Modifiability is worked out afresh below for each new appointment.
               appointment.IsModifiable = false;
               appointmentList.Add(appointment);
@@ -780,7 +780,7 @@ namespace Valraria.Data {
             {
 							arrayList.Add((object)appKey);
 							appointmentFound = new Appointment();
-							appointmentFound.rl(this.m_pAppointments, this, true, true);
+							appointmentFound.FindIAppointmentsRecord(this.m_pAppointments, this, true, true);
 							// Errors while building the company and lead keys are swallowed, so
 							// the appointment is still added without them.
 							try

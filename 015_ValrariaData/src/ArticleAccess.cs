@@ -279,7 +279,7 @@ namespace Valraria.Data
 				var sRetVal = "";
 
 				maAccessObj_.Clear();
-				Article.SetObjectKey(ref maAccessObj_, sKey);
+				Article.SetDocumentFilter(ref maAccessObj_, sKey);
 				if (maAccessObj_.Select(1))
 				{
 					sMaResult = new object();
@@ -326,7 +326,7 @@ namespace Valraria.Data
 
 			maAccessObj_.Clear();
 			maAccessObj_.SkipBlobs = false;
-			Article.SetObjectKey(ref maAccessObj_, sKey);
+			Article.SetDocumentFilter(ref maAccessObj_, sKey);
 			if (maAccessObj_.Select(1))
 			{
 				// Get the object.
@@ -359,7 +359,7 @@ namespace Valraria.Data
 				maAccessObj_.Clear();
 				
 				string sObjectKey = sKey;
-				Article.SetObjectKey(ref maAccessObj_, sObjectKey);
+				Article.SetDocumentFilter(ref maAccessObj_, sObjectKey);
 				
 				if (maAccessObj_.Select(1))
 				{
@@ -415,7 +415,7 @@ namespace Valraria.Data
 				}
 
 				maAccessObj_.Clear();
-				Article.SetObjectKey(ref maAccessObj_, sKey);
+				Article.SetDocumentFilter(ref maAccessObj_, sKey);
 
 				if (maAccessObj_.Select(1))
 				{

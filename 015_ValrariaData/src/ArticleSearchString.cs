@@ -223,7 +223,7 @@ namespace Valraria.Data
 		}
 		protected override void DoKeyFilter(string sKeyValue)
 		{
-			Article.SetObjectKey(ref maAccessObj, sKeyValue);
+			Article.SetDocumentFilter(ref maAccessObj, sKeyValue);
 		}
 
 		/// <summary>

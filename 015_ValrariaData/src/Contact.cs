@@ -853,7 +853,7 @@ namespace Valraria.Data
 			//ensure LastName is stored in 'trimmed' form
 			string str_SavedLast = LastName.m_sValue.Trim();
 			LastName.m_sValue = str_SavedLast;
-			if ( 0 == LastName.m_sValue.Length ) { LastName.ClearAll(); }
+			if ( 0 == LastName.m_sValue.Length ) { LastName.checkMandatory(); }
 
 			base.WriteToAccount(ac, newRecord, ref isChanged, ref changeCount);
 
@@ -917,7 +917,7 @@ namespace Valraria.Data
 			MxKey temp_MxKey = new MxKey( sKey );
 			if ( temp_MxKey.IsForObject( "ContactView" ) )
 			{
-				AbEntry.SeekEntryAccount( ref ac, sKey );
+				AbEntry.ToAccountKey( ref ac, sKey );
 			}
 			else
 			{

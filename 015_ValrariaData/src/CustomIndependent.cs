@@ -716,22 +716,22 @@ namespace Valraria.Data
 				pAccessObject.Date4 = Date4.Value;
 			}
 			double dValue = Currency1.m_dValue;
-			if (jn(pAccessObject.Currency1, dValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Currency1, dValue, ref bModified))
 			{
 				pAccessObject.Currency1 = Currency1.m_dValue;
 			}
 			dValue = Currency2.m_dValue;
-			if (jn(pAccessObject.Currency2, dValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Currency2, dValue, ref bModified))
 			{
 				pAccessObject.Currency2 = Currency2.m_dValue;
 			}
 			dValue = Currency3.m_dValue;
-			if (jn(pAccessObject.Currency3, dValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Currency3, dValue, ref bModified))
 			{
 				pAccessObject.Currency3 = Currency3.m_dValue;
 			}
 			dValue = Currency4.m_dValue;
-			if (jn(pAccessObject.Currency4, dValue, ref bModified))
+			if (FieldPublicEqual(pAccessObject.Currency4, dValue, ref bModified))
 			{
 				pAccessObject.Currency4 = Currency4.m_dValue;
 			}

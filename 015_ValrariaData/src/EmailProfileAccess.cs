@@ -458,7 +458,7 @@ namespace Valraria.Data
                         EmailProfile pEmailProfile = new EmailProfile();
                         // Each new object must be bound to the host, login and field-name resource
                         // before Read fills it.
-                        pEmailProfile.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+                        pEmailProfile.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
                         if (pEmailProfile.Read(m_pMaEmailProfile))
                         {
                             pEmailProfileList.Add(pEmailProfile);

@@ -947,11 +947,6 @@ namespace Valraria.Data
 			public const string OBJECT_NAME = "OBJECT_NAME";
 		}
 	}
-// MxBC_AppConfig: 3 uses in AbEntry.cs
-	public static class MxBC_AppConfig
-	{
-		public const string ConfigAdminInfo = "ConfigAdminInfo";
-	}
 // MxCLiterals: 9 uses in OPPORTUNITYSUCCESSFACTOR.CS
 	public static class MxCLiterals
 	{

@@ -150,7 +150,7 @@ namespace Valraria.Data
             TerritoryStatus.m_iOptionListId = System.Convert.ToInt32(OptionListID.OPTIONLIST_TERRITORYSTATUS);
 
             // The key is rebuilt from the reset client id and contact number.
-            UpdateKey();
+            BuildKey();
         }
 
     /// <summary>
@@ -278,10 +278,10 @@ namespace Valraria.Data
             Territory.   m_sValue = pDefaultEntry.Territory.   m_sValue;
         }
 
-        internal override bool  CopyValuesFromMaIIndividual(BridaTix.IAccount pIAccount, bool blankOutMissingValues)
+        internal override bool  ReadFromAccount(BridaTix.IAccount pIAccount, bool blankOutMissingValues)
         {
             // The base copy runs first, then the person fields overwrite whatever it set.
-            bool retVal = base.CopyValuesFromMaIIndividual(pIAccount, blankOutMissingValues);
+            bool retVal = base.ReadFromAccount(pIAccount, blankOutMissingValues);
 
             // The full name is built from first, middle and last name rather than read from the
             // record.
@@ -302,12 +302,12 @@ namespace Valraria.Data
 
             // The key is rebuilt because the base copy may have changed the client id or contact
             // number.
-            UpdateKey();
+            BuildKey();
 
             return retVal;
         }
 
-        internal override bool  CopyValuesToMaIIndividual(BridaTix.IAccount pIAccount, bool blankOutMissingValues, ref bool pbChanged, ref int piChangedFieldsMask)
+        internal override bool  WriteToAccount(BridaTix.IAccount pIAccount, bool blankOutMissingValues, ref bool pbChanged, ref int piChangedFieldsMask)
         {
             // The exact type is compared, so only DefaultEntry itself counts and a subclass of it
             // does not.
@@ -320,12 +320,12 @@ namespace Valraria.Data
                 LastName.m_sValue = LastName.m_sValue.Trim();
                 if (0 == LastName.m_sValue.Length)
                 {
-                    LastName.ResetToDefault();
+                    LastName.checkMandatory();
                 }
             }
 
 		    // The base copy runs after LastName is trimmed so it sees the cleaned value.
-		    base.CopyValuesToMaIIndividual( pIAccount, blankOutMissingValues, ref pbChanged, ref piChangedFieldsMask);
+		    base.WriteToAccount( pIAccount, blankOutMissingValues, ref pbChanged, ref piChangedFieldsMask);
 
             if (isDefault)
             {
@@ -363,26 +363,26 @@ namespace Valraria.Data
             string sTempTerritory = this.Territory.m_sValue;
             // Territory is compared as a numeric id, so the key string is converted before the
             // comparison and again before writing.
-            if( ModifyLongLong( pIAccount.Territory_Id, Valraria.Data.Territory.ConvertToTerritoryId(sTempTerritory), ref pbChanged))
+            if( FieldPublicEqual( pIAccount.Territory_Id, Valraria.Data.Territory.ConvertToTerritoryId(sTempTerritory), ref pbChanged))
             {
                 string sTempTerritoryToApply = this.Territory.m_sValue;
                 pIAccount.Territory_Id = Valraria.Data.Territory.ConvertToTerritoryId(sTempTerritoryToApply);
             }
             int iTempTerritoryStatus = TerritoryStatus.m_iValue;
-            if( ModifyInteger(pIAccount.Territory_Status ,                        iTempTerritoryStatus             ,            ref pbChanged)) pIAccount.Territory_Status=TerritoryStatus.m_iValue;
+            if( FieldPublicEqual(pIAccount.Territory_Status ,                        iTempTerritoryStatus             ,            ref pbChanged)) pIAccount.Territory_Status=TerritoryStatus.m_iValue;
 	        
             // Always reports success; the base call's result is not passed on.
             return true;
         }
 
-        internal override void UpdateKey()
+        internal override void BuildKey()
         {
             m_key.ObjectName = "Individual";
             // The key is client id and contact number joined by a colon, for example "120:3".
             m_key.Value=this.ClientId.ToString()+":"+this.ContactNumber.ToString();
         }
 
-        internal override void CopyKeysToMaIntf(ref BridaTix.IAccount pMaIIndividual)
+        internal override void SeekAccount(ref BridaTix.IAccount pMaIIndividual)
         {
             ApplyIndividualKey(ref pMaIIndividual, m_key.ToString());
         }
@@ -395,7 +395,7 @@ namespace Valraria.Data
             {
                 throw new MxKeyTypeException(strKey);
             }
-		    AbEntry.ApplyKey(ref pIAccount, strKey);
+		    AbEntry.ToAccountKey(ref pIAccount, strKey);
         }
 
         #region MANAGER

@@ -265,14 +265,14 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string sOwner = User.MakeKeyStr(rocLibrary.Owner_Id);
+				string sOwner = User.GetUserKeyFromId(rocLibrary.Owner_Id);
 				Owner.m_sValue = sOwner;
 			}
 
-			string sCreator = User.MakeKeyStr(rocLibrary.Creator_Id);
+			string sCreator = User.GetUserKeyFromId(rocLibrary.Creator_Id);
 			m_mxsCreator.m_sValue = sCreator;
 
-			string sLastModifier = User.MakeKeyStr(rocLibrary.Modified_By_Id);
+			string sLastModifier = User.GetUserKeyFromId(rocLibrary.Modified_By_Id);
 			m_mxsLastModifier.m_sValue = sLastModifier;
 
 			m_mxdCreationDate.ValueNoCheck = rocLibrary.Create_Date;
@@ -346,7 +346,7 @@ namespace Valraria.Data
 			// Owner only clears Private and leaves Owner_Id as it was.
 			if (0 != sOwner.Length)
 			{
-				string convertOwnerId = User.MakeUserIdFromKeyStr(Owner.m_sValue);
+				string convertOwnerId = User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(rocLibrary.Private, 1, ref bIsChanged))
 				{
 					rocLibrary.Private = 1;

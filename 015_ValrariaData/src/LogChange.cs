@@ -43,14 +43,14 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    sTmpFormat = AbObj.GetLocalizedString(resxStrings, "UdfChangeHeader").Replace("\\n", "\n");
+                    sTmpFormat = AbObj.GetStringValue(resxStrings, "UdfChangeHeader").Replace("\\n", "\n");
                     if (m_sOld.Length <= 0)
                     {
-                        m_sOld = AbObj.GetLocalizedString(resxStrings, "LogChangesEmptyValue");
+                        m_sOld = AbObj.GetStringValue(resxStrings, "LogChangesEmptyValue");
                     }
                     if (m_sNew.Length <= 0)
                     {
-                        m_sNew = AbObj.GetLocalizedString(resxStrings, "LogChangesEmptyValue");
+                        m_sNew = AbObj.GetStringValue(resxStrings, "LogChangesEmptyValue");
                     }
                 }
                 return string.Format(sTmpFormat, m_sFieldName, m_sOld, m_sNew);
@@ -97,22 +97,22 @@ namespace Valraria.Data
                         {
                             if (forEmail)
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatForEmailNotExists"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatForEmailNotExists"); 
                             }
                             else
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatHideNotExists"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatHideNotExists"); 
                             }
                         }
                         else
                         {
                             if (forEmail)
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatForEmailNotExists"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatForEmailNotExists"); 
                             }
                             else
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatNotExists"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatNotExists"); 
                             }
                         }
                     }
@@ -162,22 +162,22 @@ namespace Valraria.Data
                         {
                             if (forEmail)
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatForEmail"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatForEmail"); 
                             }
                             else
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatHide"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatHide"); 
                             }
                         }
                         else
                         {
                             if (forEmail)
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatForEmail"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatForEmail"); 
                             }
                             else
                             {
-                                sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormat"); 
+                                sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormat"); 
                             }
                         }
                     }
@@ -225,22 +225,22 @@ namespace Valraria.Data
                     {
                         if (forEmail)
                         {
-                            sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatForEmailDelete"); 
+                            sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatForEmailDelete"); 
                         }
                         else
                         {
-                            sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatHideDelete"); 
+                            sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatHideDelete"); 
                         }
                     }
                     else
                     {
                         if (forEmail)
                         {
-                            sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatForEmailDelete"); 
+                            sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatForEmailDelete"); 
                         }
                         else
                         {
-                            sFormat = AbObj.GetLocalizedString(resxStrings, "LogChangesFormatDelete"); 
+                            sFormat = AbObj.GetStringValue(resxStrings, "LogChangesFormatDelete"); 
                         }
                     }
                 }

@@ -864,6 +864,14 @@ namespace Valraria.Data
             return s;
         }
 
+        /// <summary>The string value of a label (see GetStringValue) without its trailing colon, for
+        /// text that puts its own separator after the label.</summary>
+        internal string GetRidOfColon(ResourceManager native, string stringName)
+        {
+            string s = GetStringValue(native, stringName);
+            return s == null ? s : s.TrimEnd().TrimEnd(':');
+        }
+
         /// <summary>Gets the appropriate collection of customized shared strings given the address book and user ID.</summary>
         /// <param name="addrBookKey">Filter by the given address book.</param>
         /// <param name="userId">Filter by the given User ID.</param>

@@ -191,7 +191,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        maAccessObj.Owner_Id = User.Get_Id(sSearch);
+                        maAccessObj.Owner_Id = User.GetUserIdFromKey(sSearch);
                         maAccessObj.Private = 1;
                     }
                     maAccessObj.SubFilterEnd();
@@ -203,7 +203,7 @@ namespace Valraria.Data
             {
                 if (!bNeg)
                 {
-                    maAccessObj.Creator_Id = User.Get_Id(sSearch);
+                    maAccessObj.Creator_Id = User.GetUserIdFromKey(sSearch);
                     return;
                 }
                 throw new MxVerifyFieldSearchStringException("Invalid operator against field " + sField);
@@ -226,7 +226,7 @@ namespace Valraria.Data
                 {
                     // Opened with false, unlike the Scope block, which opens with true.
                     maAccessObj.SubFilterStart(false, false);
-                    maAccessObj.ReadOnly_Id = User.Get_Id(sSearch);
+                    maAccessObj.ReadOnly_Id = User.GetUserIdFromKey(sSearch);
                     maAccessObj.ReadPriv = 1;
                     maAccessObj.SubFilterEnd();
                     return;

@@ -116,7 +116,7 @@ namespace Valraria.Data
             Name.Mandatory = true;
             DisplayScore.Value = MxCLiterals.kszDefaultDisplayScore;
 
-            int nObjectId = MxObject.GetNextTempObjectId();
+            int nObjectId = MxObject.GetNewArtificialKey();
             OpportunitySuccessFactorId.Value = nObjectId;
 
             SaveKey();
@@ -188,7 +188,7 @@ namespace Valraria.Data
                 if (0 == objectId)
                     return false;
 
-                if (UpdateMaxField(sf.Success_Factor_Id, objectId, ref bDirty))
+                if (FieldPublicEqual(sf.Success_Factor_Id, objectId, ref bDirty))
                     sf.Success_Factor_Id = (int)(OpportunitySuccessFactorId.Value);
             }
             else
@@ -200,13 +200,13 @@ namespace Valraria.Data
                     sf.Orig_SF_Id = nOriginalLibraryId;
             }
             string szValue = Name.Value;
-            if (UpdateMaxField(sf.Name, szValue, ref bDirty))
+            if (FieldPublicEqual(sf.Name, szValue, ref bDirty))
                 sf.Name = Name.Value;
             szValue = Description.Value;
-            if (UpdateMaxField(sf.Description, szValue, ref bDirty))
+            if (FieldPublicEqual(sf.Description, szValue, ref bDirty))
                 sf.Description = Description.Value;
             int nSpecialType = (int)SpecialType.Value;
-            if (UpdateMaxField(sf.Sub_Type, nSpecialType, ref bDirty))
+            if (FieldPublicEqual(sf.Sub_Type, nSpecialType, ref bDirty))
                 sf.Sub_Type = (int)SpecialType.Value;
 
             return true;

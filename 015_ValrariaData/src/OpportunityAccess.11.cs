@@ -16,33 +16,33 @@ namespace Valraria.Data
 			if (fieldName == ar.coe(12696))
 			{
 				opportunity.CloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Last_Modify_Date);
-				return qe(opportunity.CloseDate);
+				return GetFieldDisplayValue(opportunity.CloseDate);
 			}
 			if (fieldName == ar.coe(11438))
 			{
 				opportunity.ParentName.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.AccName);
-				return qe(opportunity.ParentName);
+				return GetFieldDisplayValue(opportunity.ParentName);
 			}
 			if (fieldName == ar.coe(13261))
 			{
 				opportunity.CompletionComment.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Completion_Comment);
-				return qe(opportunity.CompletionComment);
+				return GetFieldDisplayValue(opportunity.CompletionComment);
 			}
 			if (fieldName == ar.coe(8975))
 			{
 				opportunity.ContactName.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Contact_Name);
-				return qe(opportunity.ContactName);
+				return GetFieldDisplayValue(opportunity.ContactName);
 			}
 			if (fieldName == ar.coe(13088))
 			{
 				MxDouble cost = opportunity.Cost;
 				cost.m_dValue = Convert.ToDouble(fieldValue ?? m_oppSearcher.Cost);
-				return qe(cost);
+				return GetFieldDisplayValue(cost);
 			}
 			if (fieldName == ar.coe(25930))
 			{
 				opportunity.CreationDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Create_Date);
-				return qe(opportunity.CreationDate);
+				return GetFieldDisplayValue(opportunity.CreationDate);
 			}
 			if (fieldName == ar.coe(25896))
 			{
@@ -50,7 +50,7 @@ namespace Valraria.Data
 				// then resolved through User.ks before it is shown.
 				string creatorId = fieldValue == null ? m_oppSearcher.Creator_Id : Convert.ToString(fieldValue);
 				opportunity.Creator.m_sValue = User.GetUserKeyFromId(creatorId);
-				return qe(opportunity.Creator);
+				return GetFieldDisplayValue(opportunity.Creator);
 			}
 			if (fieldName == ar.coe(13992))
 			{
@@ -66,38 +66,38 @@ namespace Valraria.Data
 					((IDisposable)currencyKey).Dispose();
 				}
 				opportunity.RevenueCurrencyKey.m_sValue = currencyKeyText;
-				return qe(opportunity.RevenueCurrencyKey);
+				return GetFieldDisplayValue(opportunity.RevenueCurrencyKey);
 			}
 			if (fieldName == ar.coe(15504))
 			{
 				opportunity.Comment.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Comment);
-				return qe(opportunity.Comment);
+				return GetFieldDisplayValue(opportunity.Comment);
 			}
 			if (fieldName == ar.coe(15755))
 			{
 				opportunity.OpportunityId.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Opp_Id);
-				return qe(opportunity.OpportunityId);
+				return GetFieldDisplayValue(opportunity.OpportunityId);
 			}
 			if (fieldName == ar.coe(26080))
 			{
 				opportunity.LastModifyDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Last_Update_Date);
-				return qe(opportunity.LastModifyDate);
+				return GetFieldDisplayValue(opportunity.LastModifyDate);
 			}
 			if (fieldName == ar.coe(25826))
 			{
 				string modifiedById = fieldValue == null ? m_oppSearcher.Updated_By_Id : Convert.ToString(fieldValue);
 				opportunity.ModifiedBy.m_sValue = User.GetUserKeyFromId(modifiedById);
-				return qe(opportunity.ModifiedBy);
+				return GetFieldDisplayValue(opportunity.ModifiedBy);
 			}
 			if (fieldName == ar.coe(14173))
 			{
 				opportunity.NextAction.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.NextAction);
-				return qe(opportunity.NextAction);
+				return GetFieldDisplayValue(opportunity.NextAction);
 			}
 			if (fieldName == ar.coe(15567))
 			{
 				opportunity.Objective.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Objective);
-				return qe(opportunity.Objective);
+				return GetFieldDisplayValue(opportunity.Objective);
 			}
 			if (fieldName == ar.coe(12328))
 			{
@@ -110,7 +110,7 @@ namespace Valraria.Data
 					leaderKeyText = leaderKey.ToString();
 				}
 				opportunity.TeamLeader.m_sValue = leaderKeyText;
-				return qe(opportunity.TeamLeader);
+				return GetFieldDisplayValue(opportunity.TeamLeader);
 			}
 			if (fieldName == ar.coe(12808))
 			{
@@ -121,7 +121,7 @@ namespace Valraria.Data
 			if (fieldName == ar.coe(12645))
 			{
 				opportunity.EstimatedCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Close_Date);
-				return qe(opportunity.EstimatedCloseDate);
+				return GetFieldDisplayValue(opportunity.EstimatedCloseDate);
 			}
 			if (fieldName == ar.coe(11862))
 			{
@@ -144,7 +144,7 @@ namespace Valraria.Data
 						opportunity.Reason.m_iOptionListVariable = 16;
 						break;
 				}
-				return qe(opportunity.Reason);
+				return GetFieldDisplayValue(opportunity.Reason);
 			}
 			if (fieldName == ar.coe(52983))
 			{
@@ -206,17 +206,17 @@ namespace Valraria.Data
 			if (fieldName == ar.coe(85918))
 			{
 				opportunity.SalesProcessName.m_sValue = Convert.ToString(fieldValue ?? m_oppSearcher.Process_Name);
-				return qe(opportunity.SalesProcessName);
+				return GetFieldDisplayValue(opportunity.SalesProcessName);
 			}
 			if (fieldName == ar.coe(2730))
 			{
 				opportunity.StartDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Start_Date);
-				return qe(opportunity.StartDate);
+				return GetFieldDisplayValue(opportunity.StartDate);
 			}
 			if (fieldName == ar.coe(5266))
 			{
 				opportunity.Status.m_iValue = Convert.ToInt32(fieldValue ?? m_oppSearcher.Status);
-				return qe(opportunity.Status);
+				return GetFieldDisplayValue(opportunity.Status);
 			}
 			if (fieldName == ar.coe(85950))
 			{
@@ -255,7 +255,7 @@ namespace Valraria.Data
 				{
 					opportunity.Team.m_sValue = "";
 				}
-				return qe(opportunity.Team);
+				return GetFieldDisplayValue(opportunity.Team);
 			}
 			if (fieldName == ar.coe(52906))
 			{
@@ -269,7 +269,7 @@ namespace Valraria.Data
 				{
 					opportunity.DisplayCloseDate.ValueNoCheck = Convert.ToString(fieldValue ?? m_oppSearcher.Close_Date);
 				}
-				return qe(opportunity.DisplayCloseDate);
+				return GetFieldDisplayValue(opportunity.DisplayCloseDate);
 			}
 			return result;
 		}

@@ -531,7 +531,7 @@ namespace Valraria.Data
                 else
                 {
                     bool changed = false;
-                    if (!opportunityStrategy.__n0c9f7be7687e1dd140a43c90(strategy, false, ref changed))
+                    if (!opportunityStrategy.B_Write_Record(strategy, false, ref changed))
                     {
                         throw new MxSaveObjectPropsException();
                     }
@@ -551,7 +551,7 @@ namespace Valraria.Data
                 {
                     strategy.Clear();
                     bool changed = false;
-                    if (!opportunityStrategy.__n0c9f7be7687e1dd140a43c90(strategy, true, ref changed))
+                    if (!opportunityStrategy.B_Write_Record(strategy, true, ref changed))
                     {
                         throw new MxSaveObjectPropsException();
                     }
@@ -621,7 +621,7 @@ namespace Valraria.Data
                         bool changed = false;
                         // If the properties cannot be written, the role is skipped silently rather
                         // than stopping the save.
-                        if (addedRole.__n0c9f7be7687e1dd140a43c90(blob, true, ref changed))
+                        if (addedRole.WriteToOMSObject(blob, true, ref changed))
                         {
                             if (!blob.Insert())
                             {
@@ -662,7 +662,7 @@ namespace Valraria.Data
                             throw new MxFindObjectException();
                         }
                         bool changed = false;
-                        if (!changedRole.__n0c9f7be7687e1dd140a43c90(blob, false, ref changed))
+                        if (!changedRole.WriteToOMSObject(blob, false, ref changed))
                         {
                             throw new MxSaveObjectPropsException();
                         }
@@ -751,7 +751,7 @@ namespace Valraria.Data
                     {
                         successFactor.Clear();
                         bool changed = false;
-                        if (addedFactor.__n0c9f7be7687e1dd140a43c90(successFactor, true, ref changed))
+                        if (addedFactor.UpdateMaxObject(successFactor, true, ref changed))
                         {
                             if (!successFactor.Insert())
                             {
@@ -777,7 +777,7 @@ namespace Valraria.Data
                             throw new MxFindObjectException();
                         }
                         bool changed = false;
-                        if (!changedFactor.__n0c9f7be7687e1dd140a43c90(successFactor, false, ref changed))
+                        if (!changedFactor.UpdateMaxObject(successFactor, false, ref changed))
                         {
                             throw new MxSaveObjectPropsException();
                         }
@@ -842,7 +842,7 @@ namespace Valraria.Data
                     {
                         blob.Clear();
                         bool changed = false;
-                        if (addedStep.__n0c9f7be7687e1dd140a43c90(blob, true, ref changed))
+                        if (addedStep.WriteTo(blob, true, ref changed))
                         {
                             if (!blob.Insert())
                             {
@@ -867,7 +867,7 @@ namespace Valraria.Data
                             throw new MxFindObjectException();
                         }
                         bool changed = false;
-                        if (!changedStep.__n0c9f7be7687e1dd140a43c90(blob, false, ref changed))
+                        if (!changedStep.WriteTo(blob, false, ref changed))
                         {
                             throw new MxSaveObjectPropsException();
                         }
@@ -907,7 +907,7 @@ namespace Valraria.Data
                     throw new MxFindObjectException();
                 }
                 bool changed = false;
-                if (!standing.__n0c9f7be7687e1dd140a43c90(blob, false, ref changed))
+                if (!standing.WriteToOMSObject(blob, false, ref changed))
                 {
                     throw new MxSaveObjectPropsException();
                 }

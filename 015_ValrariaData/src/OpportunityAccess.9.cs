@@ -370,7 +370,7 @@ namespace Valraria.Data
             pStrategyIntf.Strategy_Id = iStrategyId;
             if (pStrategyIntf.Select(0))
             {
-                pOppStrategy.ReadFromMaAccess(pStrategyIntf);
+                pOppStrategy.B_Read_Record(pStrategyIntf);
                 pStrategyIntf.EndSelect();
                 pStrategyIntf.Clear();
                 // The strategy COM object is released here, before the lists are read, and only on
@@ -423,7 +423,7 @@ namespace Valraria.Data
             pStrategyIntf.Strategy_Id = Int32.Parse(strategyKey.Value);
             if (pStrategyIntf.Select(0))
             {
-                pOppStrategy.ReadFromMaAccess(pStrategyIntf);
+                pOppStrategy.B_Read_Record(pStrategyIntf);
                 pStrategyIntf.EndSelect();
                 pStrategyIntf.Clear();
                 MxAccess.ReleaseComObject( pStrategyIntf );
@@ -508,9 +508,9 @@ namespace Valraria.Data
                         do
                         {
                             OpportunityCompletionReason cReason = new OpportunityCompletionReason( pIntf.Type );
-                            // Rows that ReadFromMaAccess rejects are skipped instead of added, so
+                            // Rows that PopulateFields rejects are skipped instead of added, so
                             // the list can be shorter than the number of rows selected.
-                            if ( cReason.ReadFromMaAccess( pIntf ) )
+                            if ( cReason.PopulateFields( pIntf ) )
                                 respList.Add( cReason );
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
@@ -529,7 +529,7 @@ namespace Valraria.Data
                         do
                         {
                             OpportunityCompletionReason cReason = new OpportunityCompletionReason( pIntf.Type );
-                            if ( cReason.ReadFromMaAccess( pIntf ) )
+                            if ( cReason.PopulateFields( pIntf ) )
                                 respList.Add( cReason );
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
@@ -548,7 +548,7 @@ namespace Valraria.Data
                         do
                         {
                             OpportunityCompletionReason cReason = new OpportunityCompletionReason( pIntf.Type );
-                            if ( cReason.ReadFromMaAccess( pIntf ) )
+                            if ( cReason.PopulateFields( pIntf ) )
                                 respList.Add( cReason );
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
@@ -567,7 +567,7 @@ namespace Valraria.Data
                         do
                         {
                             OpportunityCompletionReason cReason = new OpportunityCompletionReason( pIntf.Type );
-                            if ( cReason.ReadFromMaAccess( pIntf ) )
+                            if ( cReason.PopulateFields( pIntf ) )
                                 respList.Add( cReason );
                         } while ( pIntf.GetNext() );
                         pIntf.EndSelect();
@@ -607,7 +607,7 @@ namespace Valraria.Data
 
                     // The object is read back after the insert, so it picks up the values the
                     // database assigned.
-                    pReason.ReadFromMaAccess( pIntf );
+                    pReason.PopulateFields( pIntf );
                 }
                 pIntf.Clear();
 
@@ -650,7 +650,7 @@ namespace Valraria.Data
                             throw new MxMaAccessInsertException( pIntf.GetLastEventDesc() );
                         }
 
-                        pReason.ReadFromMaAccess( pIntf );
+                        pReason.PopulateFields( pIntf );
                     }
                 }
                 pIntf.Clear();
@@ -779,8 +779,8 @@ namespace Valraria.Data
                 do
                 {
                     OpportunityStage cReason = new OpportunityStage();
-                    // Rows that ReadFromMaAccess rejects are left out of the list.
-                    if ( cReason.ReadFromMaAccess( pIntf ) )
+                    // Rows that PopulateFields rejects are left out of the list.
+                    if ( cReason.PopulateFields( pIntf ) )
                         respList.Add( cReason );
                 } while ( pIntf.GetNext() );
                 pIntf.EndSelect();
@@ -809,7 +809,7 @@ namespace Valraria.Data
                         throw new MxMaAccessInsertException( pIntf.GetLastEventDesc() );
                     }
 
-                    pStage.ReadFromMaAccess( pIntf );
+                    pStage.PopulateFields( pIntf );
                 }
                 pIntf.Clear();
 
@@ -850,7 +850,7 @@ namespace Valraria.Data
                             throw new MxMaAccessInsertException( pIntf.GetLastEventDesc() );
                         }
 
-                        pStage.ReadFromMaAccess( pIntf );
+                        pStage.PopulateFields( pIntf );
                     }
                 }
                 pIntf.Clear();

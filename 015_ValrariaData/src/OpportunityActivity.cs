@@ -107,7 +107,7 @@ namespace Valraria.Data
 
 			Name.m_bMandatory = true;
             // Gives a new object a generated id so its key is unique before it is saved.
-            OpportunityActivityId.m_iValue = MxObject.il();
+            OpportunityActivityId.m_iValue = MxObject.GetNewArtificialKey();
             SetKey();
         }
 
@@ -178,7 +178,7 @@ namespace Valraria.Data
 				pObject.Name = Name.m_sValue;
 			if ( FieldPublicEqual( pObject.Description, Description.m_sValue, ref bChanged ) )
 				pObject.Description = Description.m_sValue;
-			if ( jn( pObject.Cost, Cost.m_dValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Cost, Cost.m_dValue, ref bChanged ) )
 				pObject.Cost = Cost.m_dValue;
 			if ( FieldPublicEqual( pObject.Activity_Cnt, IconType.m_iValue, ref bChanged ) )
 				pObject.Activity_Cnt = IconType.m_iValue;

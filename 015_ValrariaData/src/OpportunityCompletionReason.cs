@@ -161,7 +161,7 @@ namespace Valraria.Data
             Name.m_bMandatory = true; // Set Mandatory.
             
             //SET THE ID TO -1
-            OpportunityCompletionReasonId.m_iValue = MxObject.liNewRecordID;
+            OpportunityCompletionReasonId.m_iValue = MxObject.GetNewArtificialKey();
             
             // The default status of 10 replaces the 0 written just above; the constructor taking a
             // status code overwrites it again.
@@ -192,7 +192,7 @@ namespace Valraria.Data
             //UPDATE ID OR NEW ID
             if (!bClone)
             {
-                // An ID of 0 is treated as not savable; new records carry liNewRecordID instead,
+                // An ID of 0 is treated as not savable; new records carry a new artificial key instead,
                 // and clones skip the ID entirely.
                 if(OpportunityCompletionReasonId.m_iValue == 0) return false;
     

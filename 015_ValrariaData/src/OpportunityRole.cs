@@ -185,7 +185,7 @@ namespace Valraria.Data
 			DisplayScore.m_sValue = ar.coe(68830);
 
 			#region caching information
-			int iKey = MxObject.il();
+			int iKey = MxObject.GetNewArtificialKey();
 			this.OpportunityRoleId.m_iValue = iKey;
 
 			/* Place any initialization in the following function. 

@@ -207,7 +207,7 @@ namespace Valraria.Data
             Name.m_bMandatory = true; // Set Mandatory.
             
             //SET THE ID TO -1
-            OpportunityStageId.m_iValue = MxObject.liNewRecordID;
+            OpportunityStageId.m_iValue = MxObject.GetNewArtificialKey();
             
              // IRRELEVANT WHEN ADDING A NEW OBJECT
              isOverlapping = false;

@@ -20,7 +20,7 @@ namespace Valraria.Data
 		#region field declarations
 
 		/// <summary>
-		/// Holds the Step_Id of the record; Reset gives it a fresh value from MxObject.il(), and it
+		/// Holds the Step_Id of the record; Reset gives it a fresh value from MxObject.GetNewArtificialKey(), and it
 		/// becomes the value part of the record key.
 		/// </summary>
 		internal MxInteger OpportunityStandingId;
@@ -207,7 +207,7 @@ namespace Valraria.Data
 
 			// Even a reset object gets a new id, so its key never matches the record it was
 			// cleared from.
-			int iKey = MxObject.il();
+			int iKey = MxObject.GetNewArtificialKey();
 			this.OpportunityStandingId.m_iValue = iKey;
 
 			#region caching information

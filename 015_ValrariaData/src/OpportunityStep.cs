@@ -86,7 +86,7 @@ namespace Valraria.Data
 			FollowUpTasks = new TaskList();
 
 			Name.m_bMandatory = true;
-            OpportunityStepId.m_iValue = MxObject.il();
+            OpportunityStepId.m_iValue = MxObject.GetNewArtificialKey();
             SetKey();
         }
 
@@ -144,7 +144,7 @@ namespace Valraria.Data
 				pObject.Duration = EffortSeconds.m_iValue;
 			if ( FieldPublicEqual( pObject.Interval, DurationSeconds.m_iValue, ref bChanged ) )
 				pObject.Interval = DurationSeconds.m_iValue;
-			if ( jn( pObject.Cost, Cost.m_dValue, ref bChanged ) )
+			if ( FieldPublicEqual( pObject.Cost, Cost.m_dValue, ref bChanged ) )
 				pObject.Cost = Cost.m_dValue;
 			// A missing start date is set to now on the object itself, after the record fields, so
 			// it is not written to the record in this call.
@@ -169,7 +169,7 @@ namespace Valraria.Data
                 // On a duplicate sort key a generated id is appended until it is unique, so no
                 // step is dropped; ties then order by that suffix.
                 while ( tList.Contains(key.ToString()) )
-                    key.Append(Convert.ToString(MxObject.il()));
+                    key.Append(Convert.ToString(MxObject.GetNewArtificialKey()));
                 tList.Add ( key.ToString(), tStep );
             }
 

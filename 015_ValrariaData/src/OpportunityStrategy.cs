@@ -125,7 +125,7 @@ namespace Valraria.Data {
             Name.m_bMandatory = true;
             // A new strategy gets a negative id so its key cannot clash with a stored record,
             // which has a positive id.
-            OpportunityStrategyId.m_iValue = MxObject.GenerateNegativeId();
+            OpportunityStrategyId.m_iValue = MxObject.GetNewArtificialKey();
             // The key is rebuilt last because it is made from the id set just above.
             S_Make_Key();
         }
@@ -150,7 +150,7 @@ namespace Valraria.Data {
 
             // An empty name goes through the mandatory check before any database field is written.
             if (0 == Name.m_sValue.Length)
-                Name.ValidateMandatory();
+                Name.checkMandatory();
 
             bUpdated = false;
 
@@ -162,7 +162,7 @@ namespace Valraria.Data {
                     return false;
                 // bUpdated is set only when a stored value differs, so unchanged records can be
                 // skipped by the caller.
-                if (IsupdatedInt(pStrategy.Strategy_Id, iStrategyId, ref bUpdated)) {
+                if (FieldPublicEqual(pStrategy.Strategy_Id, iStrategyId, ref bUpdated)) {
                     pStrategy.Strategy_Id = OpportunityStrategyId.m_iValue;
                 }
             } else {
@@ -170,24 +170,24 @@ namespace Valraria.Data {
                 pStrategy.Strat_Type = (short)0;            // Always set to 0 for opportunities.
             }
 
-            if (IsupdatedString(pStrategy.Name, Name.m_sValue, ref bUpdated)) {
+            if (FieldPublicEqual(pStrategy.Name, Name.m_sValue, ref bUpdated)) {
                 pStrategy.Name = Name.m_sValue;
             }
 
-            if (IsupdatedString(pStrategy.Description, Description.m_sValue, ref bUpdated)) {
+            if (FieldPublicEqual(pStrategy.Description, Description.m_sValue, ref bUpdated)) {
                 pStrategy.Description = Description.m_sValue;
             }
 
             // Effort is written from the duration total and Duration from the effort total;
             // changing either side changes what is stored.
-            if (IsupdatedInt(pStrategy.Effort, DisplayDurationSeconds.m_iValue, ref bUpdated)) {
+            if (FieldPublicEqual(pStrategy.Effort, DisplayDurationSeconds.m_iValue, ref bUpdated)) {
                 pStrategy.Effort = DisplayDurationSeconds.m_iValue;
             }
-            if (IsupdatedInt(pStrategy.Duration, DisplayEffortSeconds.m_iValue, ref bUpdated)) {
+            if (FieldPublicEqual(pStrategy.Duration, DisplayEffortSeconds.m_iValue, ref bUpdated)) {
                 pStrategy.Duration = DisplayEffortSeconds.m_iValue;
             }
 
-            if (IsupdatedDouble(pStrategy.Cost, DisplayCost.m_dValue, ref bUpdated)) {
+            if (FieldPublicEqual(pStrategy.Cost, DisplayCost.m_dValue, ref bUpdated)) {
                 pStrategy.Cost = DisplayCost.m_dValue;
             }
             return true;

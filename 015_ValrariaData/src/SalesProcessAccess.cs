@@ -38,7 +38,7 @@ namespace Valraria.Data
                         salesProcess = new SalesProcess();
                         salesProcess.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
 
-                        if (salesProcess.ReadData(m_pSalesProcessTbl))
+                        if (salesProcess.PopulateByPhysicalDataObject(m_pSalesProcessTbl))
                         {
                             salesProcessList.Add(salesProcess);
                         }
@@ -63,7 +63,7 @@ namespace Valraria.Data
             lock (m_pSalesProcessTbl)
             {
                 m_pSalesProcessTbl.Clear();
-                SalesProcess.InitFilterWithIdentityKeys(
+                SalesProcess.PopulatePhysicalDataObjectWithKeys(
                     ref m_pSalesProcessTbl,
                     salesProcessKey);
                 if (m_pSalesProcessTbl.Select(0))
@@ -71,7 +71,7 @@ namespace Valraria.Data
                     salesProcess = new SalesProcess();
                     salesProcess.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
 
-                    salesProcess.ReadData(m_pSalesProcessTbl);
+                    salesProcess.PopulateByPhysicalDataObject(m_pSalesProcessTbl);
                     m_pSalesProcessTbl.EndSelect();
                 }
                 else if (2007 != m_pSalesProcessTbl.GetLastEventCode())
@@ -93,7 +93,7 @@ namespace Valraria.Data
             try
             {
                 m_pSalesProcessTbl.Clear();
-                if (pSalesProcess.SaveObjectProperties(
+                if (pSalesProcess.WriteToPhysicalDataObject(
                     m_pSalesProcessTbl,
                     true,
                     ref IsInserted))
@@ -103,7 +103,7 @@ namespace Valraria.Data
                         throw new MxMaAccessInsertException(
                             m_pSalesProcessTbl.GetLastEventDesc());
                     }
-                    pSalesProcess.ReadData(m_pSalesProcessTbl);
+                    pSalesProcess.PopulateByPhysicalDataObject(m_pSalesProcessTbl);
                 }
                 else
                 {
@@ -127,13 +127,13 @@ namespace Valraria.Data
             try
             {
                 m_pSalesProcessTbl.Clear();
-                SalesProcess.InitFilterWithIdentityKeys(
+                SalesProcess.PopulatePhysicalDataObjectWithKeys(
                     ref m_pSalesProcessTbl,
                     pSalesProcess.m_key.ToString());
 
                 if (m_pSalesProcessTbl.Select(1))
                 {
-                    if (pSalesProcess.SaveObjectProperties(
+                    if (pSalesProcess.WriteToPhysicalDataObject(
                         m_pSalesProcessTbl,
                         false,
                         ref IsUpdated))
@@ -146,7 +146,7 @@ namespace Valraria.Data
                                     m_pSalesProcessTbl.GetLastEventDesc());
                             }
 
-                            pSalesProcess.ReadData(m_pSalesProcessTbl);
+                            pSalesProcess.PopulateByPhysicalDataObject(m_pSalesProcessTbl);
                         }
 
                         m_pSalesProcessTbl.EndSelect();
@@ -182,7 +182,7 @@ namespace Valraria.Data
             {
                 m_pSalesProcessTbl.Clear();
                 m_pSalesProcessStageTbl.Clear();
-                SalesProcess.InitFilterWithIdentityKeys(
+                SalesProcess.PopulatePhysicalDataObjectWithKeys(
                     ref m_pSalesProcessTbl,
                     SalesProcessKey);
 
@@ -255,7 +255,7 @@ namespace Valraria.Data
                             SalesProcessStage aSalesProcessStage = new SalesProcessStage();
                             aSalesProcessStage.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
 
-                            if (aSalesProcessStage.ReadData(m_pSalesProcessStageTbl))
+                            if (aSalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl))
                             {
                                 if (
                                     (oppDefaultEntry != null) &&
@@ -308,7 +308,7 @@ namespace Valraria.Data
                             SalesProcessStage aSalesProcessStage = new SalesProcessStage();
                             aSalesProcessStage.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
 
-                            if (aSalesProcessStage.ReadData(m_pSalesProcessStageTbl))
+                            if (aSalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl))
                             {
                                 SalesProcessStageList.Add(aSalesProcessStage);
                             }
@@ -335,7 +335,7 @@ namespace Valraria.Data
             lock (m_pSalesProcessStageTbl)
             {
                 m_pSalesProcessStageTbl.Clear();
-                SalesProcessStage.InitFilterWithIdentityKeys(
+                SalesProcessStage.PopulatePhysicalDataObjectWithKeys(
                     ref m_pSalesProcessStageTbl,
                     salesProcessStageKey);
 
@@ -344,7 +344,7 @@ namespace Valraria.Data
                     SalesProcessStage = new SalesProcessStage();
                     SalesProcessStage.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
 
-                    SalesProcessStage.ReadData(m_pSalesProcessStageTbl);
+                    SalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl);
 
                     m_pSalesProcessStageTbl.EndSelect();
                 }
@@ -403,7 +403,7 @@ namespace Valraria.Data
                             {
                                 SalesProcessStage salesProcessStage = new SalesProcessStage();
 
-                                if (salesProcessStage.ReadData(m_pSalesProcessStageTbl))
+                                if (salesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl))
                                 {
                                     string spKey = opp.m_key.ToString();
                                     if (!salesProcessStageList.ContainsKey(spKey))
@@ -435,7 +435,7 @@ namespace Valraria.Data
             try
             {
                 m_pSalesProcessStageTbl.Clear();
-                if (pSalesProcessStage.SaveObjectProperties(
+                if (pSalesProcessStage.WriteToPhysicalDataObject(
                     m_pSalesProcessStageTbl,
                     true,
                     ref IsInserted))
@@ -445,7 +445,7 @@ namespace Valraria.Data
                         throw new MxMaAccessInsertException(
                             m_pSalesProcessStageTbl.GetLastEventDesc());
                     }
-                    pSalesProcessStage.ReadData(m_pSalesProcessStageTbl);
+                    pSalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl);
                 }
                 else
                 {
@@ -469,13 +469,13 @@ namespace Valraria.Data
             try
             {
                 m_pSalesProcessStageTbl.Clear();
-                SalesProcessStage.InitFilterWithIdentityKeys(
+                SalesProcessStage.PopulatePhysicalDataObjectWithKeys(
                                   ref m_pSalesProcessStageTbl,
                     pSalesProcessStage.m_key.ToString());
 
                 if (m_pSalesProcessStageTbl.Select(1))
                 {
-                    if (pSalesProcessStage.SaveObjectProperties(
+                    if (pSalesProcessStage.WriteToPhysicalDataObject(
                         m_pSalesProcessStageTbl,
                         false,
                         ref IsUpdated))
@@ -488,7 +488,7 @@ namespace Valraria.Data
                                     m_pSalesProcessStageTbl.GetLastEventDesc());
                             }
 
-                            pSalesProcessStage.ReadData(m_pSalesProcessStageTbl);
+                            pSalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl);
                         }
 
                         m_pSalesProcessStageTbl.EndSelect();
@@ -521,7 +521,7 @@ namespace Valraria.Data
             try
             {
                 m_pSalesProcessStageTbl.Clear();
-                SalesProcessStage.InitFilterWithIdentityKeys(
+                SalesProcessStage.PopulatePhysicalDataObjectWithKeys(
                                   ref m_pSalesProcessStageTbl,
                     SalesProcessStageKey);
                 if (m_pSalesProcessStageTbl.Select(1))

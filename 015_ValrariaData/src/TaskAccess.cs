@@ -289,7 +289,7 @@ namespace Valraria.Data
                                 Task task = new Task();
                                 if (m_bPopulateFieldLabels)
                                 {
-                                    task.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+                                    task.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
                                 }
                                 //
                                 // copy column to property items...
@@ -336,7 +336,7 @@ namespace Valraria.Data
 								Task task = new Task();
 								if (m_bPopulateFieldLabels)
 								{
-									task.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+									task.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 								}
 								//
 								// copy column to property items...
@@ -586,7 +586,7 @@ namespace Valraria.Data
 
                 // Writes every field of the task into m_hotList. A false return means the
                 // properties could not be written, and MxSaveObjectPropsException is thrown.
-                if( pTask.__n0c9f7be7687e1dd140a43c90( m_hotList, true /*writeAll*/
+                if( pTask.WriteField( m_hotList, true /*writeAll*/
                         , ref report_write_SQL_task_table
                         , ref report_write_SQL_udf_table
                         , this ) )
@@ -767,7 +767,7 @@ namespace Valraria.Data
                     int oldCompletedValue = m_hotList.Completed;
 
                     m_storedOwnerId = m_hotList.Owner_Id ;
-                    if ( pTask.__n0c9f7be7687e1dd140a43c90(m_hotList,
+                    if ( pTask.WriteField(m_hotList,
                             false /* updateAll*/,  // on EXISTING db row, only the 'dirty fields' are rewritten
                             ref report_write_SQL_task_table, 
                             ref report_write_SQL_udf_table, 
@@ -1303,7 +1303,7 @@ namespace Valraria.Data
             UdfAccess udfAccess = new UdfAccess( m_pMaHost, m_sLoginString );
             udfAccess.m_oObjectCulture = m_oObjectCulture;
             Task task = new Task();
-            task.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
+            task.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
             string udfKey = udfAccess.ReadUdfDefinitionKey( sortBy );
             string sortColumn;
             if( string.IsNullOrEmpty( udfKey ) )
@@ -1344,7 +1344,7 @@ namespace Valraria.Data
             UdfAccess udfAccess = new UdfAccess( m_pMaHost, m_sLoginString );
             udfAccess.m_oObjectCulture = m_oObjectCulture;
             Task task = new Task();
-            task.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
+            task.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
             string direction;
             if( sortOrder == 0 )
             {
@@ -1542,7 +1542,7 @@ namespace Valraria.Data
         {
             DataTable table = new DataTable();
             Task labelTask = new Task();
-            labelTask.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
+            labelTask.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
             ResourceManager rm = new ResourceManager( ar.coe(30809), GetType().Assembly );
             string[] fieldList = null;
 
@@ -1618,7 +1618,7 @@ namespace Valraria.Data
                             Task task = new Task();
                             if( m_bPopulateFieldLabels )
                             {
-                                task.iv( m_pMaHost, m_sLoginString, fieldNamesResource );
+                                task.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
                             }
                             task.RecordId.m_iValue = m_hotList.Record_Id;
                             task.ClientId.m_sValue = m_hotList.Client_Id;

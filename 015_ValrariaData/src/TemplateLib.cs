@@ -230,7 +230,7 @@ namespace Valraria.Data
             ContactNumber.m_iValue = temp.Contact_Number;
             Description.m_sValue = temp.Description;
             DateTime.ValueNoCheck = temp.DateCol;
-            Creator.m_sValue = User.FixUserId(temp.Creator_Id); // *00132304 do the fix on the getting instead of the setting.
+            Creator.m_sValue = User.GetUserKeyFromId(temp.Creator_Id); // *00132304 do the fix on the getting instead of the setting.
             EntityType.m_iValue = temp.Entity_Type;
             DocumentBytes.m_iValue = temp.Doc_Size;
             Category.m_sValue = temp.Category;
@@ -241,11 +241,11 @@ namespace Valraria.Data
                 Owner.m_sValue = ReadAccess.m_sValue = "";
             else
             {
-                Owner.m_sValue = User.FixUserId(temp.Owner_Id); // *00132304 do the fix on the getting instead of the setting.
+                Owner.m_sValue = User.GetUserKeyFromId(temp.Owner_Id); // *00132304 do the fix on the getting instead of the setting.
                 if (0 == temp.ReadPriv)
                     ReadAccess.m_sValue = "";
                 else
-                    ReadAccess.m_sValue = User.FixUserId(temp.ReadOnly_Id); // *00132304 do the fix on the getting instead of the setting.
+                    ReadAccess.m_sValue = User.GetUserKeyFromId(temp.ReadOnly_Id); // *00132304 do the fix on the getting instead of the setting.
             }
             // The blob is cleared first so a failed or skipped load never leaves text from an
             // earlier record.
@@ -344,8 +344,8 @@ namespace Valraria.Data
             if (0 != strNewOwner.Length)
             {
                 // Owner and ReadAccess keys are converted to ids before storing. FillFromDb
-                // converts them back with FixUserId.
-                String idOwner = User.ConvertToId(Owner.m_sValue);
+                // converts them back with GetUserKeyFromId.
+                String idOwner = User.GetUserIdFromKey(Owner.m_sValue);
                 if (FieldPublicEqual(temp.Private, 1, ref bMarkedModified))
                 {
                     temp.Private = 1;
@@ -358,7 +358,7 @@ namespace Valraria.Data
                 String bIdReadOnly = ReadAccess.m_sValue;
                 if (0 != bIdReadOnly.Length)
                 {
-                    String idReadOnly = User.ConvertToId(ReadAccess.m_sValue);
+                    String idReadOnly = User.GetUserIdFromKey(ReadAccess.m_sValue);
                     if (FieldPublicEqual(temp.ReadPriv, 1, ref bMarkedModified))
                     {
                         temp.ReadPriv = 1;

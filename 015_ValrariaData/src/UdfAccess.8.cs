@@ -119,7 +119,7 @@ namespace Valraria.Data
 			string issue = caseRecord.Subject.m_sValue;
 			string supportCategory = caseAccess.GetSupportCategoryString( resxStrings, false, caseRecord, strCaseNumber, issue, accountName, requestor, specialInstructions, teamleader, productCategoryKey, productKey);
 			string csrBody = caseAccess.GetCsrBodyString( resxStrings, caseRecord, caseRecord.Description.ToString());
-			string csrSubject = caseRecord.GetLocalizedString( resxStrings, "CaseNumber") + " - " + strCaseNumber + " - " + caseRecord.GetLocalizedString( resxStrings, "Subject");
+			string csrSubject = caseRecord.GetStringValue( resxStrings, "CaseNumber") + " - " + strCaseNumber + " - " + caseRecord.GetStringValue( resxStrings, "Subject");
 
 			// Build the HTML body
 			System.Text.StringBuilder body = new System.Text.StringBuilder();
@@ -275,7 +275,7 @@ namespace Valraria.Data
 			string strDescript = oppRecord.Objective.m_sValue;
 			// For example, the subject reads "<Opp Id label> - 123 - <Subject label>:
 			// <objective>".
-			string studentNotesSubject = oppRecord.GetLocalizedString( resxStrings, "Opp Id") + " - " + strOppId + " - " + oppRecord.GetLocalizedString( resxStrings, "Subject") + ": " + strDescript;
+			string studentNotesSubject = oppRecord.GetStringValue( resxStrings, "Opp Id") + " - " + strOppId + " - " + oppRecord.GetStringValue( resxStrings, "Subject") + ": " + strDescript;
 
 			// Build the HTML body
 			StringBuilder body = new StringBuilder();

@@ -175,7 +175,7 @@ namespace Valraria.Data
             }
 
             // Not found in the cache.  Create the list.
-            NameValueCollection pLocalUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(m_pMaHost, m_sLoginString), m_sUserCode);
+            NameValueCollection pLocalUserInfo = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), m_sUserCode);
 
             GroupList pGroupList = GetGroupListForLoggedInUser(m_sLoginString);
 
@@ -743,7 +743,7 @@ namespace Valraria.Data
             {
                 try
                 {
-                    NameValueCollection pUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(m_pMaHost, m_sLoginString), m_sUserCode);
+                    NameValueCollection pUserInfo = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), m_sUserCode);
 
                     pIDetailDefs.Clear();
                     try
@@ -790,7 +790,7 @@ namespace Valraria.Data
         public UdfDefinitionList ReadKeyFieldList(string sKeyFieldListKey, bool bDefaultList)
         {
             // Setting owner column
-            NameValueCollection pLocalUserInfo = MxAbObject.GetLocalUserInfo(MxAbObject.GetCrossDBUtility(m_pMaHost, m_sLoginString), m_sUserCode);
+            NameValueCollection pLocalUserInfo = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), m_sUserCode);
             
             // Get query id
             var pConfigSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);

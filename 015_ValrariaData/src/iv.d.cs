@@ -1072,9 +1072,9 @@ namespace Valraria.Data
             UdfDefinitionList inactiveFolders;
             BridaTix.IDetailDefs pDefinition;
             
-            // The company settings are read once and passed to every folder record that is read
-            // below.
-            NameValueCollection companySettings = MxAbObject.ReadCompanySettingsPosition(MxAbObject.ReadCompanySettings(m_pMaHost, m_sLoginString), m_sUserCode);
+            // The address book's customized labels are read once and passed to every folder record
+            // that is read below.
+            NameValueCollection companySettings = MxAbObject.GetCustomizedSharedStrings(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), m_sUserCode);
 
             inactiveFolders = new UdfDefinitionList();
 

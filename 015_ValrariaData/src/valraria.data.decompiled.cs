@@ -207,7 +207,7 @@ namespace Valraria.Data
 			TerritoryStatus.m_iOptionListId = Convert.ToInt32(OptionListID.OPTIONLIST_TERRITORYSTATUS);
 			// Rebuilds the object key from ClientId and ContactNumber, so it must run after the
 			// base reset has cleared them.
-			__nac604c3ff41ee254e6d5d064();
+			BuildKey();
 		}
 
 		public override void CheckMandatoryFields()
@@ -402,9 +402,9 @@ namespace Valraria.Data
 		/// CompanyName and FullName.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal override bool __n9c9f2ae96c0bbc0f4f78bd46(IAccount a, [MarshalAs(UnmanagedType.U1)] bool b)
+		internal override bool ReadFromAccount(IAccount a, [MarshalAs(UnmanagedType.U1)] bool b)
 		{
-			bool result = base.__n9c9f2ae96c0bbc0f4f78bd46(a, b);
+			bool result = base.ReadFromAccount(a, b);
 			string text = a.Name;
 			if (text == null)
 			{
@@ -417,7 +417,7 @@ namespace Valraria.Data
 			TerritoryStatus.m_iValue = a.Territory_Status;
 			// The key is rebuilt after loading because the base load can change ClientId and
 			// ContactNumber.
-			__nac604c3ff41ee254e6d5d064();
+			BuildKey();
 			return result;
 		}
 
@@ -426,7 +426,7 @@ namespace Valraria.Data
 		/// difference, which also updates the changed flag d.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal override bool __n0c9f7be7687e1dd140a43c90(IAccount a, [MarshalAs(UnmanagedType.U1)] bool b, ref bool d, ref int i)
+		internal override bool WriteToAccount(IAccount a, [MarshalAs(UnmanagedType.U1)] bool b, ref bool d, ref int i)
 		{
 			string text;
 			if (CompanyName.m_sValue != null)
@@ -445,7 +445,7 @@ namespace Valraria.Data
 				// Called only for an empty name, before the base write runs.
 				CompanyName.checkMandatory();
 			}
-			base.__n0c9f7be7687e1dd140a43c90(a, b, ref d, ref i);
+			base.WriteToAccount(a, b, ref d, ref i);
 			if (FieldPublicEqual(a.Record_Type, ar.coe(17502), ref d))
 			{
 				a.Record_Type = ar.coe(17502);
@@ -473,7 +473,7 @@ namespace Valraria.Data
 			return true;
 		}
 
-		internal override void __nac604c3ff41ee254e6d5d064()
+		internal override void BuildKey()
 		{
 			m_key.ObjectName = ar.coe(17532);
 			m_key.Value = ClientId.ToString() + ar.coe(17518) + ContactNumber.ToString();
@@ -482,7 +482,7 @@ namespace Valraria.Data
 		/// <summary>
 		/// Reads using this entry's current key, so the key must be set before this is called.
 		/// </summary>
-		internal override void __nbc07fdc0d074166add6118ab(ref IAccount a)
+		internal override void SeekAccount(ref IAccount a)
 		{
 			ReadCompany(ref a, m_key.ToString());
 		}
@@ -494,7 +494,7 @@ namespace Valraria.Data
 			{
 				throw new MxKeyTypeException(b);
 			}
-			AbEntry.mx(ref a, b);
+			AbEntry.ToAccountKey(ref a, b);
 		}
 
 		/// <summary>
