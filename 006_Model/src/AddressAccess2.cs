@@ -29,8 +29,8 @@ internal class AddressAccess2 : AddressAccessBase, IAddressAccess
     /// </summary>
     public bool Create(IAddressObject o, IScope scope)
     {
-        string validationResult;
-        if (!o.Schema.Validate(o, out validationResult))
+        string validationResult = null;
+        if (!o.Schema.Validate(o, ref validationResult))
         {
             throw new ObjectValidationException(ErrorCode.CreateValidationFail, o.Schema, validationResult);
         }
@@ -105,8 +105,8 @@ internal class AddressAccess2 : AddressAccessBase, IAddressAccess
     /// </summary>
     public bool Update(IAddressObject o, IScope scope)
     {
-        string validationResult;
-        if (!o.Schema.Validate(o, out validationResult))
+        string validationResult = null;
+        if (!o.Schema.Validate(o, ref validationResult))
         {
             throw new ObjectValidationException(ErrorCode.UpdateValidationFail, o.Schema, validationResult, o.Key);
         }

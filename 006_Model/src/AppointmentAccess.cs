@@ -12,6 +12,22 @@ using System.Text;
 
 internal class AppointmentAccess : AppointmentWriter, IAppointmentAccess
 {
+	// Names the appointment access reads: the mapper's trace prefix, the two attendee columns and the
+	// wave-register column, the custom-text property, and the start-text operator.
+	private const string MX_TRIG_DISABLE = "MX_TRIG_DISABLE";
+	private const string MX_TABLE_APPTMAIN = "MX_TABLE_APPTMAIN";
+	private const string MX_TABLE_APPTSUB = "MX_TABLE_APPTSUB";
+	private const string MX_TABLE_WAVEREGISTER = "MX_TABLE_WAVEREGISTER";
+	private const string MX_FIELD_APPT_CUST_TEXT = "MX_FIELD_APPT_CUST_TEXT";
+	private const string MX_FIELD_STARTTEXT = "MX_FIELD_STARTTEXT";
+	// The recurring id is matched by equality, the first of the key operators.
+	private const string MX_COLUMN_RECURRINGID = "EQUAL_TO";
+	private const string MX_COLUMN_ID = AppointmentSchema.MX_COLUMN_ID;
+	private const string MX_COLUMN_NUMBER = AppointmentSchema.MX_COLUMN_NUMBER;
+	private const string MX_PROPERTY_KEY = AppointmentSchema.MX_PROPERTY_KEY;
+	private const string MX_FIELD_STARTDATE = AppointmentSchema.MX_FIELD_STARTDATE;
+	private const string MX_FIELD_APPT_USERS = AppointmentSchema.MX_FIELD_USERS;
+
 	/// <summary>
 	/// Default appointment alarm duration ( lead time)
 	/// </summary>

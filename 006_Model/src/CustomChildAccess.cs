@@ -242,3 +242,17 @@ internal class CustomChildAccess : CustomChildAccessBase, ICustomChildAccess
         return true;
     }
 }
+
+/// <summary>
+/// The names the custom-child access builds its SQL with: the root table's alias (the one the
+/// custom-child reader uses), the operator of its key clause (equality, as in the other key
+/// clauses) and the key field of the custom-child schema.
+/// </summary>
+internal sealed class config
+{
+    public static readonly config Instance = new config();
+
+    public string RootName => StringTableLoader.GetString(23439);
+    public string RootNameAlias => StringTableLoader.GetString(18245);
+    public string RootUinKeyField => StringTableLoader.GetString(16533);
+}

@@ -14,10 +14,16 @@ internal class CustomAccessBase : UdfFieldWriter
     protected string AppIdentifier;
     protected CustomSecHandler CustomSecurity;
 
+    /// <summary>Code of the name field, which is read from the NAME column.</summary>
+    private static class Name
+    {
+        public const string Access = "Access";
+    }
+
     /// <summary>
     /// Created on first use from the session login and released in Dispose.
     /// </summary>
-    protected CustomAccess Access => DataAccess ?? (DataAccess = Session.ValrariaData.CreateCustomAccess(Session.LoginString));
+    protected CustomAccess Access => DataAccess ?? (DataAccess = accessContext.ValrariaData.CreateCustomAccess(accessContext.LoginString));
 
     public CustomAccessBase(AccessContext c) : base(c)
     {
@@ -48,23 +54,23 @@ internal class CustomAccessBase : UdfFieldWriter
             if (f.Code.Any(Name.Access))
                 CopyStringField(src, (o as IMultiValue).Property<StringValue>(key));
             else if (f is StringSchema)
-                CopyStringValue((MxString)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<StringValue>(key));
+                CopyStringField((MxString)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<StringValue>(key));
             else if (f is UidKeySchema)
-                CopyFieldToUidKey((MxString)src.FieldList[f.Code.MaxID], true, (o as IMultiValue).Property<UidKey>(key));
+                ParseUidFromString((MxString)src.FieldList[f.Code.MaxID], true, (o as IMultiValue).Property<UidKey>(key));
             else if (f is DateTimeSchema)
-                CopyDateTimeToField((MxDateTime)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<DateTimeField>(key));
+                CopyFieldToDateTime((MxDateTime)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<DateTimeField>(key));
             else if (f is SecAccess2LvlSchema)
-                CopyFieldsToSecAccess(src.Owner, src.ReadAccess, (o as IMultiValue).Property<ISecAccess2Lvl>(key));
+                ApplySecAccess2Lvl(src.Owner, src.ReadAccess, (o as IMultiValue).Property<ISecAccess2Lvl>(key));
             else if (f is IntegerSchema)
-                CopyFieldToInteger((MxInteger)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<IIntegerValue>(key), scope.GetPropertyScope(key));
+                CopyIntegerField((MxInteger)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<IIntegerValue>(key), scope.GetPropertyScope(key));
             else if (f is CurrencySchema)
-                CopyCurrencyToDouble((MxDouble)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<ICurrency>(key), scope.GetPropertyScope(key));
+                CopyDoubleToCurrency((MxDouble)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<ICurrency>(key), scope.GetPropertyScope(key));
             else if (f is NumericSchema)
-                CopyNumericToDouble((MxDouble)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<NumericField>(key), scope.GetPropertyScope(key));
+                CopyDoubleToNumeric((MxDouble)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<NumericField>(key), scope.GetPropertyScope(key));
             else if (f is BooleanSchema)
-                CopyBooleanToField((MxBoolean)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<BooleanFieldValue>(key), scope.GetPropertyScope(key));
+                CopyFieldToBoolean((MxBoolean)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<BooleanFieldValue>(key), scope.GetPropertyScope(key));
             else if (f is StringEnumSchema)
-                CopyEnumFieldToTable((MxTable)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<StringEnumField>(key));
+                CopyTableToEnumField((MxTable)src.FieldList[f.Code.MaxID], (o as IMultiValue).Property<StringEnumField>(key));
             else if (f is SecStatus2LvlApplSchema)
                 (o as IMultiValue).Property<SecStatus2LvlApplField>(key).Update(CustomSecurity, src.Cast<ISecDescriptor2LvlAppl>(), scope.GetPropertyScope(key));
         }
@@ -96,11 +102,11 @@ internal class CustomAccessBase : UdfFieldWriter
             else if (f is DateTimeSchema)
                 CopyDateTimeToField(src.Property<DateTimeField>(key), (MxDateTime)dest.FieldList[f.Code.MaxID]);
             else if (f is UidKeySchema)
-                CopyUidKeyToField(src.Property<UidKey>(key), (MxString)dest.FieldList[f.Code.MaxID], true);
+                CopyUidToString(src.Property<UidKey>(key), (MxString)dest.FieldList[f.Code.MaxID], true);
             else if (f is SecAccess2LvlSchema)
-                CopySecAccessToFields(src.Property<SecAccess2LvlObject>(key), (MxString)dest.FieldList["OWNER"], (MxString)dest.FieldList["R_ACCESS"]);
+                CopySecAccessKeys(src.Property<SecAccess2LvlObject>(key), (MxString)dest.FieldList["OWNER"], (MxString)dest.FieldList["R_ACCESS"]);
             else if (f is IntegerSchema)
-                CopyIntegerToField(src.Property<IntegerField>(key), (MxInteger)dest.FieldList[f.Code.MaxID]);
+                CopyIntegerValue(src.Property<IntegerField>(key), (MxInteger)dest.FieldList[f.Code.MaxID]);
             else if (f is CurrencySchema)
                 CopyCurrencyToDouble(src.Property<ICurrency>(key), (MxDouble)dest.FieldList[f.Code.MaxID]);
             else if (f is NumericSchema)
@@ -148,7 +154,7 @@ internal class CustomSearcher : CustomAccessBase, ICustomSearcher
     {
         LastErrorCode = ErrorCode.Ok;
 
-        CustomQueryHandler cmd = new CustomQueryHandler(Session, Context);
+        CustomQueryHandler cmd = new CustomQueryHandler(accessContext, dateTimeContext);
         CustomUdfEvaluator qreader = new CustomUdfEvaluator(sch);
         // Collects the UDFs the scope asks for, so their values can be loaded after the main read.
         qreader.Evaluate(scope);
@@ -248,9 +254,9 @@ internal class CustomAccessor : CustomAccessBase, ICustomAccess
         // success sets Ok.
         LastErrorCode = ErrorCode.Unknown2;
 
-        string reason;
+        string reason = null;
         // Validation runs before the rights check. The reason text is discarded.
-        if (!o.Schema.Validate(o, out reason))
+        if (!o.Schema.Validate(o, ref reason))
         {
             LastErrorCode = ErrorCode.CreateValidationFail;
             return false;
@@ -284,12 +290,33 @@ internal class CustomAccessor : CustomAccessBase, ICustomAccess
         return true;
     }
 
+    public ErrorCode Read(ICustomObject o, IScope scope, CustomKey key)
+    {
+        LastErrorCode = ErrorCode.Unknown2;
+
+        CustomUdfEvaluator qreader = new CustomUdfEvaluator(o.Schema);
+        qreader.Evaluate(scope);
+
+        if (!TryLoadExisting(key.Value, qreader, o))
+        {
+            if (LastErrorCode == ErrorCode.Unknown2)
+                LastErrorCode = ErrorCode.ObjectNotFound;
+            return LastErrorCode;
+        }
+
+        o.Key.TryParse(_ci.Key);
+        LoadObjectFields(_ci, scope, o);
+
+        LastErrorCode = ErrorCode.Ok;
+        return ErrorCode.Ok;
+    }
+
     public bool Update(ICustomObject o, IScope scope, CustomAccessOptions opt)
     {
         LastErrorCode = ErrorCode.Unknown2;
 
-        string reason;
-        if (!o.Schema.Validate(o, out reason))
+        string reason = null;
+        if (!o.Schema.Validate(o, ref reason))
         {
             LastErrorCode = ErrorCode.UpdateValidationFail;
             return false;

@@ -67,7 +67,7 @@ internal class DocumentAccessor : DocumentAccessBase, IDocumentAccess, IAccess, 
     public void Create(IDocumentObject o, IScope scope, DocumentAccessOptions options)
     {
         string paramName = (string)null;
-        if (!o.Schema.Validate(o, out paramName))
+        if (!o.Schema.Validate(o, ref paramName))
             throw new ObjectValidationException(ErrorCode.CreateValidationFail, StringTableLoader.GetString(26858), paramName);
         Document document1 = new Document(this.GetParentKey(o as DocumentObject, StringTableLoader.GetString(16529), StringTableLoader.GetString(29348)));
         this.CopyObjectToDocument(o, scope, document1);
@@ -152,7 +152,7 @@ internal class DocumentAccessor : DocumentAccessBase, IDocumentAccess, IAccess, 
     public void Update(IDocumentObject o, IScope scope, DocumentAccessOptions options)
     {
         string paramName = (string)null;
-        if (!o.Schema.Validate(o, out paramName))
+        if (!o.Schema.Validate(o, ref paramName))
             throw new ObjectValidationException(ErrorCode.UpdateValidationFail, (MxFieldSchema)o.Schema, paramName, (MxKey)o.Key);
         if (!this.LoadReadableDocument(o.Key.Value, o))
             throw new ObjectNotFoundException((MxFieldSchema)o.Schema, (MxKey)o.Key);

@@ -50,8 +50,8 @@ class FavoriteListWriter : FavoriteListMapper, IFavoriteListAccess
 
   public bool Create(IFavoriteListObject o, IScope scope)
   {
-    string msg;
-    if (!o.Schema.Validate(o, out msg)) 
+    string msg = null;
+    if (!o.Schema.Validate(o, ref msg)) 
       throw new ObjectValidationException(ErrorCode.CreateValidationFail, R.Model.General.ValidationFailMsg, msg);
 
     // The list's Type property selects the record kind; types other than 1, 2, 3 and 5, or a
@@ -100,8 +100,8 @@ class FavoriteListWriter : FavoriteListMapper, IFavoriteListAccess
   /// </summary>
   public bool Update(IFavoriteListObject o, IScope scope, bool bAppendToList, bool bRemoveFromList)
   {
-    string msg;
-    if (!o.Schema.Validate(o, out msg)) 
+    string msg = null;
+    if (!o.Schema.Validate(o, ref msg)) 
       throw new ObjectValidationException(ErrorCode.UpdateValidationFail, R.Model.General.ValidationFailMsg, msg, o.Key);
     // The exception here carries the message from a validation that passed, so it may be empty.
     if (bAppendToList && bRemoveFromList)

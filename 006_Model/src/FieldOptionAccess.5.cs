@@ -141,5 +141,32 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
         }
     }
 
+	/// <summary>
+	/// The territories that the clause selects, read through the territory searcher.
+	/// </summary>
+	public IEnumerable<ITerritoryObject> ReadTerritory(TerritorySchema schema, IScope scope, Query.Clause q, FieldOption options)
+	{
+		using (var searcher = this.Context.CreateAccess<ITerritorySearcher>())
+		{
+			if (searcher.Read(schema, scope, q, options))
+				foreach (var territory in searcher)
+					yield return territory;
+		}
+	}
+
+	/// <summary>
+	/// The address-book entries that the clause selects, read through the entry searcher under the
+	/// context's security.
+	/// </summary>
+	public IEnumerable<IAbEntryObject> ReadAbEntry(AbEntrySchema schema, IScope scope, Query.Clause q, FieldOption options)
+	{
+		using (var searcher = this.Context.CreateAccess<IAbEntrySearcher>(s => s.SetSecurity(Context.Security)))
+		{
+			if (searcher.Read(schema, scope, q, options))
+				foreach (var entry in searcher)
+					yield return entry;
+		}
+	}
+
     #endregion
 }

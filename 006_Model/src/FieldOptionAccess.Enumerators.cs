@@ -51,6 +51,18 @@ internal partial class FieldOptionAccess
         }
     }
 
+    /// <summary>The case priority values, enumerated lazily by their hand-written iterator.</summary>
+    internal IEnumerable<IIntegerValue> ReadCasePriorities(IntegerSchema schema, FieldOption options)
+    {
+        return new IntegerPrioritiesIterator(-2) { Schema = schema };
+    }
+
+    /// <summary>The case severity values, enumerated lazily by their hand-written iterator.</summary>
+    internal IEnumerable<IIntegerValue> ReadCaseSeverities(IntegerSchema schema, FieldOption options)
+    {
+        return new IntegerSeveritiesIterator(-2) { Schema = schema };
+    }
+
     private sealed partial class IntegerValueEnumerator
     {
         IEnumerator<IIntegerValue> IEnumerable<IIntegerValue>.GetEnumerator()

@@ -299,6 +299,27 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
     }
 
     /// <summary>
+    /// The string options of one list type, read like the string items above: in the comparer's
+    /// order, inactive items only with IncludeDisabled, each option holding the item's name.
+    /// </summary>
+    public IEnumerable<IStringValue> RetrieveStrings(StringSchema schema, int typeId, FieldOption options)
+    {
+        var udfItems = new List<UdfDefinitionRecord>(Context.UdfDefinitionAccess.ReadItemsById(0, typeId));
+        udfItems.Sort(new MxCustomComparer<UdfDefinitionRecord>());
+        List<IStringValue> values = new List<IStringValue>();
+        foreach (var udfItem in udfItems)
+        {
+            if (options.IncludeDisabled || !udfItem.Inactive)
+            {
+                var value = schema.CreateObject<IStringValue>();
+                value.Value = udfItem.Name;
+                values.Add(value);
+            }
+        }
+        return values;
+    }
+
+    /// <summary>
     /// Same flow as ReadUidKeysAll but with the primary user filter. Keys are filtered by access
     /// before returning.
     /// </summary>

@@ -6,6 +6,9 @@ class PayloadObject : MxObject, IPayloadObject
 {
     public PayloadSchema Schema { get; protected set; }
 
+    /// <summary>Name of the address-book entry property that copied notes and documents anchor to.</summary>
+    public const string AbEntry = "AbEntry";
+
     public override string DisplayValue
     {
         get

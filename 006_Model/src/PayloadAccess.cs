@@ -330,7 +330,7 @@ internal class PayloadAccess : IPayloadAccess
       var target = source.CreateObject<NoteObject>();
       var accessor = target.Property<Mutable>(nameof(PayloadObject.AbEntry));
       accessor.Anchor = new MxEntityKey(commonKey);
-      var scope = new Scope(nameof(PayloadObject.AbEntry));
+      var noteScope = new Scope(nameof(PayloadObject.AbEntry));
 
       // The filter selects notes whose AbEntry anchor is the source lead, and the copies get the
       // new record as their anchor.
@@ -340,7 +340,7 @@ internal class PayloadAccess : IPayloadAccess
         Clause.Comparison.Equal,
         accessor.Schema,
         anchor);
-      noteAccess.Copy(source, target, scope, where);
+      noteAccess.Copy(source, target, noteScope, where);
       noteAccess.Dispose();
     }
 
@@ -550,7 +550,7 @@ internal class PayloadAccess : IPayloadAccess
       var schema = new AddressSchema(
         m_AccessContext,
         new FieldCode(nameof(AbentryAddress.Address)));
-      schema.CreateAllProperties(bypassAudit: false);
+      schema.CreateAllProperties(false);
       Clause expr = new MxEntityKeyClause(
         Clause.Comparison.Equal,
         (KeySchema)schema[nameof(AbentryAddress.AbEntry)],

@@ -1596,7 +1596,7 @@ internal abstract class SecureRecordBase : MxDisposable
             Length = length;
         }
 
-        public DataColumn(NamedSource table, string name, int ordinal, SqlDbType? dbType = null, bool allowNull = true, Int32 length = -1)
+        public DataColumn(NamedSource table, string name, int ordinal, SqlDbType? dbType = null, bool allowNull = true, Int32 count = -1)
         {
             Table = table;
             DbName = name;
@@ -1611,7 +1611,7 @@ internal abstract class SecureRecordBase : MxDisposable
             else
                 HasDbType = false;
             AllowNull = allowNull;
-            Length = length;
+            Length = count;
         }
 
         public DataColumn(NamedSource table, string dbName, string alias, Int32 ordinal, SqlDbType? dbType = null, bool allowNull = true, Int32 length = -1)

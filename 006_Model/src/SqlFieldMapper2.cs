@@ -9,6 +9,13 @@ using Valraria.Model.Query;
 
 internal class SqlFieldMapper2 : SqlClauseBuilder
 {
+    /// <summary>The scope property that carries a field's options, and the scope that asks for none.</summary>
+    private static class Schema
+    {
+        public const string PropertyOptions = "PropertyOptions";
+        public static readonly string[] OptionNone = { "OptionNone" };
+    }
+
     private const int SystemUserDefaultValue = 10;
 
     protected override void AppendFieldClause(StringBuilder sql, FieldClause clause)

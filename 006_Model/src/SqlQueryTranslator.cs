@@ -447,6 +447,9 @@ internal class SqlQueryTranslator : SqlClauseBuilder
 	{
 	}
 
+	/// <summary>Counts the columns bound so far, the length of a row laid out by ordinal.</summary>
+	public int CountItems() { return Columns2.Count; }
+
 	/// <inheritdoc />
 	protected override string ResolveColumnName(string c)
 	{

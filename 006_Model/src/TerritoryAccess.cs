@@ -143,6 +143,32 @@ internal class TerritoryAccess2 : TerritoryAccessBase, ITerritoryAccess
     public TerritoryAccess2(IAccessContext c, Action<ITerritoryAccess> d = null) : base(c)
     {
         securityContext = null;
+        if (d != null) d(this);
+    }
+
+    /// <summary>
+    /// Reads one territory by its key, with the scoped columns; null when no row matches.
+    /// </summary>
+    public ITerritoryObject Read(TerritorySchema sch, IScope scope, TerritoryKey key)
+    {
+        using (SqlCommand c = Connection.CreateCommand())
+        {
+            var ser = new TerritoryQueryBuilder(Context, c, StringTableLoader.GetString(77235));
+            ser.OnBeforeBuild(false);
+            columnAccessors = ser.BuildMultiValueProperties(sch, scope);
+            var f = new StringBuilder(0x400);
+            ser.AppendSelect(f);
+            ser.AppendTableHeader(f);
+            ser.AppendBlock2(f, ser.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), (KeySchema)sch[StringTableLoader.GetString(16879)], key)));
+            c.CommandText = f.ToString();
+
+            this.territorySchema = sch;
+            this.scope = scope;
+            using (SqlDataReader r = c.ExecuteReader())
+            {
+                return r.Read() ? CreateFromRecord(r) : null;
+            }
+        }
     }
 
     /// <summary>

@@ -62,6 +62,23 @@ partial class TerritoryAccessor : TerritoryAccessBase2, ITerritoryAccess
     }
 
 
+    // This accessor is read-only: the writes are refused.
+    public bool Create(ITerritoryObject o, IScope scope)
+    {
+        throw new MxNotSupportedException(nameof(Create), GetType().Name);
+    }
+
+    public bool Update(ITerritoryObject o, IScope scope)
+    {
+        throw new MxNotSupportedException(nameof(Update), GetType().Name);
+    }
+
+    public void Delete(ITerritoryObject o)
+    {
+        throw new MxNotSupportedException(nameof(Delete), GetType().Name);
+    }
+
+
     #endregion
     #region Disposable Members
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Valraria.Data;
 using Valraria.Model;
 using Valraria.Model.Access;
+using Valraria.Model.Query;
 
 /// <summary>
 /// Provides a search conduit.
@@ -50,6 +51,42 @@ partial class TerritorySearcher2 : TerritoryAccessBase2, ITerritorySearcher
 
 
     #region ITerritorySearcher Members
+
+    /// <summary>The territories found by the last read, and the schema and scope to load them with.</summary>
+    protected TerritoryList Found;
+    protected TerritorySchema FoundSchema;
+    protected IScope FoundScope;
+
+    public bool Read(TerritorySchema schema, IScope scope, Clause q, int maxRecords)
+    {
+        return Read(schema, scope, q, new ReadOption(maxRecords));
+    }
+
+    public bool Read(TerritorySchema schema, IScope scope, Clause q, ReadOption options)
+    {
+        LastErrorCode = ErrorCode.Unknown;
+        // A null clause passes empty search text.
+        string search = q == null ? "" : new TerritoryQueryHandler(accessContext, dateTimeContext).Do(q);
+        try
+        {
+            Found = DataAccessor.ReadList(search, options.Top);
+        }
+        catch (Exception x)
+        {
+            throw new DataLayerException(ErrorCode.ReadFailValrariaDataLayer, schema, x);
+        }
+        FoundSchema = schema;
+        FoundScope = scope;
+        LastErrorCode = ErrorCode.Ok;
+        return Found != null && Found.Count > 0;
+    }
+
+    public IEnumerator<ITerritoryObject> GetEnumerator()
+    {
+        if (Found == null) yield break;
+        foreach (Territory t in Found)
+            yield return LoadTerritoryObject(t, FoundSchema, FoundScope);
+    }
 
 
     public bool IsPagingSupported()

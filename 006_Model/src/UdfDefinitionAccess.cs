@@ -236,9 +236,9 @@ class SchemaWriter : UdfSetupBuilder, ISchemaAccess
 
     public bool Create(ISchemaObject o, IScope scope)
     {
-        string vme;
+        string vme = null;
 
-        if (o.Schema.Validate((IMultiValue)o, out vme) == false)
+        if (o.Schema.Validate((IMultiValue)o, ref vme) == false)
         {
             throw new ObjectValidationException(
                 ErrorCode.CreateValidationFail,
@@ -330,9 +330,9 @@ class SchemaWriter : UdfSetupBuilder, ISchemaAccess
 
     public bool Update(ISchemaObject o, IScope scope)
     {
-        string vme;
+        string vme = null;
 
-        if (o.Schema.Validate((IMultiValue)o, out vme) == false)
+        if (o.Schema.Validate((IMultiValue)o, ref vme) == false)
         {
             throw new ObjectValidationException(
                 ErrorCode.UpdateValidationFail,

@@ -90,7 +90,7 @@ internal class NoteAccess4 : NoteRepository, INoteAccess
         string error = null;
 
         // verify the user has appropriate fields to execute this operation
-        if (!o.Schema.Validate(o, out error))
+        if (!o.Schema.Validate(o, ref error))
         {
             throw new ObjectValidationException(ErrorCode.CreateValidationFail, XCaption.SchemaError, error);
         }
@@ -155,7 +155,7 @@ internal class NoteAccess4 : NoteRepository, INoteAccess
         string error = null;
 
         // verify the object defintion can be updated by calling validate(~)
-        if (!o.Schema.Validate(o, out error)) throw new ObjectValidationException(ErrorCode.UpdateValidationFail, XCaption.SchemaError, error, o.Key);
+        if (!o.Schema.Validate(o, ref error)) throw new ObjectValidationException(ErrorCode.UpdateValidationFail, XCaption.SchemaError, error, o.Key);
         // Because TryLoadNote rejects unreadable notes, an update needs read rights as well as
         // update rights, and an unreadable note is reported as not found.
         if (!TryLoadNote(o.Key.Value, o)) throw new ObjectNotFoundException(o.Schema, o.Key);

@@ -437,6 +437,9 @@ namespace Valraria.Model {
     /// </summary>
     public MxInvalidCastException(Object source, String targetType, String message = null) : this(ErrorCode.InvalidCast, source, targetType) { this.Msg = message; }
 
+    /// <summary>A cast of source that failed for the given reason, with no target type.</summary>
+    public MxInvalidCastException(Object source, ErrorCode code, String message) : this(code, source, (String)null) { this.Msg = message; }
+
     /// <summary>
     /// For objects, only the runtime type name is recorded, not the value; DBNull.Value is reported
     /// separately from a true null.
@@ -790,6 +793,10 @@ namespace Valraria.Model {
 
     public MxNotSupportedException(string name, string value)
       : base(string.Format(Strings.NotSupportedMethodMessage, name, value), StatusCode.Unsuccessful, ErrorCode.NotSupported) { }
+
+    /// <summary>The operation and the failure named by their error codes, with the value that failed.</summary>
+    public MxNotSupportedException(ErrorCode method, ErrorCode reason, object value)
+      : this(method.ToString(), reason.ToString(), value) { }
   }
 
   // GetFieldOptionsException represents an attempt to obtain options from a field, whose type is not a list or option field.

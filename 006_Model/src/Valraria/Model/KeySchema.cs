@@ -5,6 +5,9 @@ namespace Valraria.Model
 {
     public class KeySchema : MxFieldSchema
     {
+        /// <summary>Code of the key property, read by the appointment recurrence queries.</summary>
+        public const string MX_PROPERTY_KEY = "MX_PROPERTY_KEY";
+
         string _valrariaType;
 
         /// <summary>

@@ -172,6 +172,11 @@ namespace Valraria.Model
 	{
 		/// <summary>Code of the lead key property (the code the schema registers the key under).</summary>
 		public static readonly string Scope_Key = MxValue.ID_CODE;
+		/// <summary>Code of the entity-type property, bound by the recent-entry mapper.</summary>
+		public const string EntityTypeProperty = "EntityTypeProperty";
+		/// <summary>Names of the note and document collections that a converted lead's records are copied from.</summary>
+		public const string Notes = "Notes";
+		public const string Documents = "Documents";
 	}
 
 	public abstract partial class MxObject

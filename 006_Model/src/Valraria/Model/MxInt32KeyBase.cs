@@ -8,6 +8,9 @@ namespace Valraria.Model
 	/// </summary>
 	public abstract class MxInt32KeyBase : MxKeyBase
 	{
+		/// <summary>Keyword between the type and the id of an encoded key, as the currency-exchange key writes it.</summary>
+		protected const string KEYWORD_ID = "{Id=";
+
 		// these basic keys have a pair of ints, which are read-only
 		private int _id;
 		private int _rev;

@@ -6,6 +6,13 @@ namespace Valraria.Model
 {
     public class RecurringPatternSchema : MxObjectSchema
     {
+        /// <summary>Codes of the pattern properties that the appointment access reads from its table.</summary>
+        public const string MX_PROPERTY_RECURRINGPATTERNTYPE = "MX_PROPERTY_RECURRINGPATTERNTYPE";
+        public const string MX_PROPERTY_INTERVAL = "MX_PROPERTY_INTERVAL";
+        public const string MX_PROPERTY_DAYSOFWEEK = "MX_PROPERTY_DAYSOFWEEK";
+        public const string MX_PROPERTY_CALCULATIONDAY = "MX_PROPERTY_CALCULATIONDAY";
+        public const string MX_PROPERTY_HASENDTIME = "MX_PROPERTY_HASENDTIME";
+
         public RecurringPatternSchema(IAccessContext ctx, FieldCode code) : base(ctx, code)
         {
             Version = Version_Current;
