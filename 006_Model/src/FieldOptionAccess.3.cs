@@ -12,18 +12,8 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
         /// <exclude/>
         public IEnumerable<IProcessSetupObject> ReadProcess(ProcessSetupSchema schema, IScope scope, Clause q, FieldOption options)
         {
-            // This is a lazy iterator: nothing is read until enumeration starts. The searcher is
-            // disposed when enumeration ends or the enumerator is disposed.
-            using (IProcessSetupSearcher access = Context.PrivateCreateAccess<IProcessSetupSearcher>(this, Tag))
-            {
-                if (access.Read(schema, scope, q, options))
-                {
-                    foreach (IProcessSetupObject process in access)
-                    {
-                        yield return process;
-                    }
-                }
-            }
+            // Lazy: nothing is read until enumeration starts (the fuller reader in FieldOptionAccess.7.cs).
+            return ReadProcessSetups(schema, scope, q, options);
         }
 
         /// <summary>
@@ -61,17 +51,8 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
         /// <exclude/>
         public IEnumerable<IProcessStageSetupObject> ReadProcessStage(ProcessSetupKey key, ProcessStageSetupSchema schema, IScope scope, Clause q, FieldOption options)
         {
-            // This is lazy like ReadProcess; the searcher stays open while the caller enumerates.
-            using (IProcessStageSetupSearcher access = Context.PrivateCreateAccess<IProcessStageSetupSearcher>(this, Tag))
-            {
-                if (access.Read(key, schema, scope, q, options))
-                {
-                    foreach (IProcessStageSetupObject stage in access)
-                    {
-                        yield return stage;
-                    }
-                }
-            }
+            // Lazy like ReadProcess: only the stages of the given process (FieldOptionAccess.7.cs).
+            return ReadProcessStageSetups(schema, scope, key, q, options);
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ internal class SalesTeamObject : MxObject, ISalesTeamObject
 	{
 		// Shows the id if present, else the description, else "Object.Empty", then the base text.
 		var str = !HasValue ? "Object.Empty" :
-			this.HasPropertyValue(FieldCode.ID) ? "ID: " + this[FieldCode.ID].ToString() :
+			this.HasPropertyValue(MxValue.ID_CODE) ? "ID: " + this[MxValue.ID_CODE].ToString() :
 			(this.HasPropertyValue("description") ? "Desc: " + this["description"].ToString() : "Object.Empty");
 		return str + ", " + base.ToString();
 	}

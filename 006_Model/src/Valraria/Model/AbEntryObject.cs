@@ -24,6 +24,14 @@ namespace Valraria.Model
         public AbEntryKey Key { get { return Property<AbEntryKey>( keyref ); } }
 
         /// <summary>
+        /// The record type (the short labelled string that applies to every record kind), the
+        /// parent company key and the address, as the schema registers them.
+        /// </summary>
+        public StringValue RecType { get { return Property<StringValue>( StringTableLoader.GetString( 16571 ) ); } }
+        public AbEntryKey Company { get { return Property<AbEntryKey>( StringTableLoader.GetString( 16529 ) ); } }
+        public IAddressObject Address { get { return Property<IAddressObject>( StringTableLoader.GetString( 11525 ) ); } }
+
+        /// <summary>
         /// See base.
         /// </summary>
         public override string DisplayValue { get { return Schema.GetDisplayValue( this ); } }

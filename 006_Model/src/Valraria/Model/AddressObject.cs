@@ -11,6 +11,17 @@ namespace Valraria.Model
     public AddressKey     Key          {get {return Property<AddressKey>("id");}}
     public override string DisplayValue{get {return Schema.GetDisplayValue(this);}}
 
+    // The owning entry ("Rf"), city, country ("C"), first line ("L") and area ("Ar") as the schema
+    // registers them; the address, post code and province have no field there and keep their names.
+    public MxEntityKey    AbEntry      {get {return Property<MxEntityKey>("Rf");}}
+    public StringValue    Address      {get {return Property<StringValue>(nameof(Address));}}
+    public StringValue    City         {get {return Property<StringValue>("City");}}
+    public StringValue    Country      {get {return Property<StringValue>("C");}}
+    public StringValue    PostCode     {get {return Property<StringValue>(nameof(PostCode));}}
+    public StringValue    Province     {get {return Property<StringValue>(nameof(Province));}}
+    public StringValue    State        {get {return Property<StringValue>("Ar");}}
+    public StringValue    Street       {get {return Property<StringValue>("L");}}
+
     #region construction
     public AddressObject(AddressSchema schema)
     {
@@ -31,6 +42,12 @@ namespace Valraria.Model
         key.CopyTo(this.Property<AddressKey>("id"));
       else
         this.Property<AddressKey>("id").Clear();
+    }
+
+    /// <summary>Points this address at a stored one: the same as ResetKey.</summary>
+    public void Assign(AddressKey key)
+    {
+      ResetKey(key);
     }
     #endregion
 

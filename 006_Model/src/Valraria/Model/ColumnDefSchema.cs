@@ -24,6 +24,16 @@ namespace Valraria.Model
         }
 
         /// <summary>
+        /// Codes of the template, header, width and flag properties registered in AddProperty,
+        /// joined by their kinds: the unbounded nullable string, the 40-character string, the
+        /// only integer and the 16-character string.
+        /// </summary>
+        public string Template => StringTableLoader.GetString(30332);
+        public string Title => StringTableLoader.GetString(30325);
+        public string Width => StringTableLoader.GetString(30213);
+        public string ColumnFlags => StringTableLoader.GetString(30314);
+
+        /// <summary>
         /// Returns a ColumnDefObject only when T can hold one; any other T gets default(T), which
         /// is null for reference types.
         /// </summary>

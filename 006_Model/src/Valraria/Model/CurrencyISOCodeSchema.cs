@@ -22,6 +22,13 @@ namespace Valraria.Model
         protected IAccessContext context;
 
         /// <summary>
+        /// Codes of the two string fields added in AddProperty: the ISO code (the field the site
+        /// reader sets to the corporate code) and the second string beside it.
+        /// </summary>
+        public static readonly string NameProperty = StringTableLoader.GetString(31494);
+        public static readonly string DescriptionProperty = StringTableLoader.GetString(16462);
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="CurrencyISOCodeSchema"/> class.
         /// </summary>
         /// <param name="ctx">The ctx.</param>

@@ -8,6 +8,14 @@ namespace Valraria.Model
 		/// </summary>
 		protected int emailNo;
 
+		/// <summary>
+		/// Codes of the three properties added in AddProperty, joined by their kinds: the only
+		/// boolean, the 15-character type string and the address (the code IsValid checks).
+		/// </summary>
+		public const string CNTypeCode = "L-17697";
+		public const string TypeCode = "L-18395";
+		public const string AddressCode = "L-11525";
+
 		#region Properties
 
 		public override string ValrariaType

@@ -6,6 +6,15 @@ namespace Valraria.Model
 {
 	public static class Extensions
 	{
+		/// <summary>
+		/// The id of a built-in lead status: its stored number, the inverse of
+		/// LeadStatusSchema.Data2Status.
+		/// </summary>
+		public static string ToId(this LeadStatusSchema.Status s)
+		{
+			return ((int)s).ToString(System.Globalization.CultureInfo.InvariantCulture);
+		}
+
 		public static IEnumerable<T> AsEnumerable<T>(this T one)
 		{
 			yield return one;

@@ -20,7 +20,15 @@ namespace Valraria.Model
         {
             Version = Version_Current;
             Entry = true;
+            Instance = this;
         }
+
+        /// <summary>The schema most recently built, as the access context hands it out.</summary>
+        public static FavoriteListSchema Instance { get; private set; }
+
+        /// <summary>The record-kind property (the EntityTypeSchema) and the member keys (the MxEntityKeyEnum2Schema).</summary>
+        public MxFieldSchema Type => this[StringTableLoader.GetString(31988)];
+        public MxFieldSchema EntityKeys => this[StringTableLoader.GetString(29955)];
 
         public override T CreateObject<T>()
         {

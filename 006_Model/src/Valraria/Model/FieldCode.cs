@@ -187,6 +187,15 @@ namespace Valraria.Model
         }
 
 
+        /// <summary>A code given by field number: the number is the code's text.</summary>
+        public FieldCode(int fieldNumber) : this(fieldNumber.ToString(System.Globalization.CultureInfo.InvariantCulture))
+        {
+        }
+
+        public FieldCode(FieldCode parent, int fieldNumber) : this(parent, fieldNumber.ToString(System.Globalization.CultureInfo.InvariantCulture))
+        {
+        }
+
         public FieldCode(FieldCode parent, string scode, params string[] scodes)
         {
             _parent = parent;

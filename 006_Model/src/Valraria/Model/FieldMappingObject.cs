@@ -169,6 +169,10 @@ namespace Valraria.Model
 
             public FieldMappingSchema.MapSchema Schema { get; protected set; }
 
+            /// <summary>The source and target schema references, the two the MapSchema registers in order.</summary>
+            public ISchemaObject from => Property<ISchemaObject>(@"RowID");
+            public ISchemaObject to => Property<ISchemaObject>(@"CLCode");
+
             public override string DisplayValue
             {
                 get

@@ -28,5 +28,15 @@ namespace Valraria.Model
         /// New ekye
         /// </param>
         void ResetKey(TaskKey key);
+
+        /// <summary>
+        /// Codes of the task's due-date and alarm properties (TaskSchema.AddProperty), joined by
+        /// kind: the nullable date-time sharing the date's name, and the date-time with its own.
+        /// </summary>
+        public static class SchemaPaths
+        {
+            public static readonly string DueDateString = StringTableLoader.GetString(62144);
+            public static readonly string AlarmString = StringTableLoader.GetString(8472);
+        }
     }
 }

@@ -15,6 +15,11 @@ namespace Valraria.Model
 
 		public LeadKey Key => this.Property<LeadKey>(StringTableLoader.GetString(16533));
 
+		/// <summary>The linked account and opportunity keys and the last-modified stamp.</summary>
+		public AbEntryKey AbEntry => this.Property<AbEntryKey>("AccountRefUid");
+		public OpportunityKey Opportunity => this.Property<OpportunityKey>("OpportunityRefUid");
+		public DateTimeField DateStamp => this.Property<DateTimeField>(StringTableLoader.GetString(17713));
+
 		public override string DisplayValue => Schema.GetDisplayValue(this);
 
 		public LeadObject(LeadSchema sch)

@@ -25,6 +25,25 @@ namespace Valraria.Model
 			Schema = schema;
 		}
 
+		/// <summary>
+		/// A status option for the given read scope; the option reader fills it by the members below.
+		/// </summary>
+		public LeadStatus(LeadStatusSchema schema, IScope scope) : this(schema)
+		{
+		}
+
+		/// <summary>The status, held in the schema's "Status" integer field.</summary>
+		public LeadStatusSchema.Status Status
+		{
+			get { return LeadStatusSchema.Data2Status(Property<IntegerField>(@"Status").Value); }
+			set { Property<IntegerField>(@"Status").Value = (int)value; }
+		}
+
+		/// <summary>The option's id, step number and description, as the option reader sets them.</summary>
+		public string Id { get; set; }
+		public int Step { get; set; }
+		public string Description { get; set; }
+
 		public override bool Equals(MxMultiValue o)
 		{
 			// Only another LeadStatus can compare equal, even if a different multi-value holds the

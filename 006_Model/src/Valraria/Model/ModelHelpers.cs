@@ -205,6 +205,12 @@ namespace Valraria.Model
 			return null;
 		}
 
+		/// <summary>The numeric twin of SysString: the comparisons the option readers call.</summary>
+		public static class SysNumeric
+		{
+			public static bool Equal(int n1, int n2) => n1 == n2;
+		}
+
 		public static class SysString
 		{
 			/// <summary>

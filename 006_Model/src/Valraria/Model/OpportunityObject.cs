@@ -10,7 +10,10 @@ namespace Valraria.Model
 	{
 		#region Properties
 		public OpportunitySchema Schema { get;  protected set; }
-		public OpportunityKey Key { get { return this.Property<OpportunityKey>(FieldCodeString.Uid); } }		
+		public OpportunityKey Key { get { return this.Property<OpportunityKey>(FieldCodeString.Uid); } }
+		// The company key ("OPABENTRY") and the contact key (the key whose entry is a contact).
+		public AbEntryKey Company { get { return this.Property<AbEntryKey>("OPABENTRY"); } }
+		public AbEntryKey Contact { get { return this.Property<AbEntryKey>(StringTable.GetString(29347)); } }		
 		public override string DisplayValue
 		{
 			get { return Schema.GetDisplayValue(this); }

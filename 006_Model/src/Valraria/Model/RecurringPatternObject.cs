@@ -74,7 +74,7 @@ namespace Valraria.Model
 
 		public override string ToString()
 		{
-			while (HasPropertyValue(FieldCode.ID)) return FieldCode.ID + ": " + this[FieldCode.ID].ToString() + ", ";
+			while (HasPropertyValue(MxValue.ID_CODE)) return MxValue.ID_CODE + ": " + this[MxValue.ID_CODE].ToString() + ", ";
 			if (HasPropertyValue("nextDate")) return "NextDate: " + ((DateTimeField)this["nextDate"]).ToString() + ", ";
 			if (HasValue)
 			{

@@ -28,6 +28,16 @@ namespace Valraria.Model
             Schema = schema;
         }
 
+        /// <summary>A setup option for the given read scope; the option reader fills the members below.</summary>
+        public SalesProcessSetupObject(SalesProcessSetupSchema schema, IScope scope) : this(schema)
+        {
+        }
+
+        /// <summary>The setup's id, step count and reason, as read by the option reader.</summary>
+        public string Id { get; set; }
+        public int Steps { get; set; }
+        public string Reason { get; set; }
+
         public override MxKey GetKey()
         {
             return Key;

@@ -211,6 +211,9 @@ namespace Valraria.Model {
         }
         // Because AbEntryKey values get copied all over the place in supporting dynamic creation, properly updating a key has to go through this
         void ResetKey(AbEntryKey key);
+        IAddressObject Address {
+            get;
+        }
         /// <summary>
         /// MarkAccessDenied takes a message here, as on leads and product setup. The appointment
         /// version takes no arguments.
@@ -327,6 +330,31 @@ namespace Valraria.Model {
         }
         // Because AddressKey values get copied all over the place in supporting dynamic creation, properly updating a key has to go through this
         void ResetKey(AddressKey key);
+        void Assign(AddressKey key);
+        MxEntityKey AbEntry {
+            get;
+        }
+        StringValue Address {
+            get;
+        }
+        StringValue City {
+            get;
+        }
+        StringValue Country {
+            get;
+        }
+        StringValue PostCode {
+            get;
+        }
+        StringValue Province {
+            get;
+        }
+        StringValue State {
+            get;
+        }
+        StringValue Street {
+            get;
+        }
     }
     /// <summary>
     /// Appointments also carry an appointment-specific security descriptor and a SecStatus field,
@@ -753,6 +781,12 @@ namespace Valraria.Model {
     }
     public interface IFieldMappingMapObject : IMultiValue, IValue, IHasPropertyValue, IScope {
         FieldMappingSchema.MapSchema Schema {
+            get;
+        }
+        ISchemaObject from {
+            get;
+        }
+        ISchemaObject to {
             get;
         }
     }
