@@ -532,7 +532,7 @@ namespace Valraria.Data
         {
             // Time of day is dropped and the invariant culture is used, so the string has the
             // stored format whatever the user's locale.
-            System.DateTime dtCurrent = GetCurrentTime();
+            System.DateTime dtCurrent = GetCurrentDateTime();
             System.DateTime dt = new System.DateTime(dtCurrent.Year, dtCurrent.Month, dtCurrent.Day);
             string sDate = dt.ToString(MxDateTime.MxDatePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
 

@@ -132,7 +132,7 @@ namespace Valraria.Data
       // the sync table and that empty list.
       if ( syncSessionList.Length <= 0 )
       {
-        return this.bkd( syncTable, recKeys );
+        return this.BuildSearchFilter( syncTable, recKeys );
       }
 
       // Look up session ID.
@@ -164,7 +164,7 @@ namespace Valraria.Data
 
       if ( 0 == sessionId )
       {
-        return this.bkd( syncTable, recKeys );
+        return this.BuildSearchFilter( syncTable, recKeys );
       }
 
       // Look up sync rec key identifiers.
@@ -205,7 +205,7 @@ namespace Valraria.Data
         recKeys.Clear();
       }
 
-      return this.bkd( syncTable, recKeys );
+      return this.BuildSearchFilter( syncTable, recKeys );
     }
 
     //------------------------------------------------------------------------

@@ -239,7 +239,7 @@ namespace Valraria.Data {
             Justification = "Checked For Return Values and Exceptions")]
         [return: MarshalAs(UnmanagedType.U1)]
         public bool IsAddingDuplicatesAllowedForLoggedInUser() {
-            string sLoggedInUser = this.ReadLoggedInUser();
+            string sLoggedInUser = this.GetLoggedInUserId();
             bool bDuplicateCheckingEnabled = false;
             bool bFuzzyTryMore = false;
             string sEntityGroupId = "";
@@ -1110,7 +1110,7 @@ namespace Valraria.Data {
         public string ReadDefaultStartupViewOption() {
             string default_StartupView = "";
 
-            string sUserName = this.ReadLoggedInUser();
+            string sUserName = this.GetLoggedInUserId();
             if (this.m_cfgSettingAccess == null)
                 this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
 
@@ -1144,7 +1144,7 @@ namespace Valraria.Data {
         /// The option.
         /// </param>
         public void SetDefaultStartupViewOption(string option) {
-            string sUserName = this.ReadLoggedInUser();
+            string sUserName = this.GetLoggedInUserId();
             if (this.m_cfgSettingAccess == null)
                 this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
 
@@ -1185,7 +1185,7 @@ namespace Valraria.Data {
         /// Set Default Startup View Empty List
         /// </summary>
         public void SetDefaultStartupViewEmptyList() {
-            string sUserName = this.ReadLoggedInUser();
+            string sUserName = this.GetLoggedInUserId();
             if (this.m_cfgSettingAccess == null)
                 this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
 

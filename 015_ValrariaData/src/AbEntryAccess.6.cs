@@ -127,8 +127,8 @@ namespace Valraria.Data
 							this.MergeEmailUdfs(contact, contact2, false);
 							abEntry = contact;
 						}
-						this.bjd(text2, targetKey, "from", false, false);
-						this.bjd(text2, targetKey, "to", false, false);
+						this.CopyUdfFields(text2, targetKey, "from", false, false);
+						this.CopyUdfFields(text2, targetKey, "to", false, false);
 						// The merged field values are saved before the related records move, so
 						// those steps see the filled-in target.
 						this.Update(abEntry);
@@ -138,27 +138,27 @@ namespace Valraria.Data
 							// one gets the target's current values.
 							string key = abEntry.ClientId.m_sValue;
 							int value = abEntry.ContactNumber.m_iValue;
-							this.bje(text2, targetKey, key, value, false, false);
+							this.CopyAppointments(text2, targetKey, key, value, false, false);
 							string key2 = abEntry.ClientId.m_sValue;
 							int value2 = abEntry.ContactNumber.m_iValue;
-							this.bjg(text2, targetKey, key2, value2, false, false);
+							this.CopyTasks(text2, targetKey, key2, value2, false, false);
 							string key3 = abEntry.ClientId.m_sValue;
 							int value3 = abEntry.ContactNumber.m_iValue;
-							this.bjh(text2, targetKey, key3, value3, false, false);
+							this.CopyActionPlanAppointments(text2, targetKey, key3, value3, false, false);
 						}
 						if (flag5)
 						{
-							this.bjm(text2, targetKey, false);
+							this.CopyActivity(text2, targetKey, false);
 						}
 						// This step runs only when merging duplicates, separate from the option
 						// flags.
 						if (isDuplicate)
 						{
-							this.bjr(text2, targetKey, false);
+							this.CopyOpportunity(text2, targetKey, false);
 						}
 						if (flag4)
 						{
-							this.bjq(text2, targetKey, "", false);
+							this.CopyNote(text2, targetKey, "", false);
 						}
 						if (!isContactOfCompInd)
 						{
@@ -169,31 +169,31 @@ namespace Valraria.Data
 							if (flag)
 							{
 								this.CopyOpportunities(text2, targetKey, false, options, false, isDuplicate);
-								this.bjv(text2, targetKey);
+								this.CopyContactOppLink(text2, targetKey);
 							}
 						}
 						else
 						{
 							if (flag2)
 							{
-								this.bjt(text2, targetKey);
+								this.CopyContactLinks(text2, targetKey);
 							}
 							if (flag)
 							{
-								this.bju(text2, targetKey);
-								this.bjv(text2, targetKey);
+								this.CopyContactOpportunity(text2, targetKey);
+								this.CopyContactOppLink(text2, targetKey);
 							}
 						}
 						if (isCreateSub)
 						{
-							this.bjs(text2, targetKey, false);
+							this.CopyCustomChildren(text2, targetKey, false);
 						}
 						this.bjx(text2, targetKey, false);
 						this.bjy(text2, targetKey, false);
 						// deleteSourceEntry reaches only this call; every other step passes false,
 						// so the source stays until this point.
 						this.bjz(text2, targetKey, deleteSourceEntry);
-						this.bjo(text2, targetKey);
+						this.CopySavedQuotes(text2, targetKey);
 					}
 				}
 				// Returns the target's key in its own type's format, or an empty string when

@@ -422,31 +422,31 @@ namespace Valraria.Data
               int num2 = this.m_MaAcctObject.Sequence_Number;
               // The order of these calls is kept as written. The new contact's number is only
               // known after the insert above.
-              this.bkw(58850, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(58852, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(58853, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(58851, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(60030, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(60031, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(57798, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(59900, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkw(58854, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bkx(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.bky(dataMachineId, sequenceNumber, num1, num2, rowLevelRights, false);
-              this.bla(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, oppLink, isMove);
-              this.blb(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, oppLink, isMove);
-              this.blc(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, notes, isMove);
-              this.bld(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, letters, isMove);
+              this.CopyOfSpecialRecordHppData(58850, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(58852, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(58853, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(58851, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(60030, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(60031, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(57798, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(59900, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHppData(58854, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordHpkData(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
+              this.CopyOfSpecialRecordRankStatus(dataMachineId, sequenceNumber, num1, num2, rowLevelRights, false);
+              this.CopyOfSpecialRecordCaseOppLink(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, oppLink, isMove);
+              this.CopyOfSpecialRecordOpportunityOppLink(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, oppLink, isMove);
+              this.CopyOfSpecialRecordNotes(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, notes, isMove);
+              this.CopyOfSpecialRecordLetters(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, letters, isMove);
               MxKey mxKey = new MxKey();
               mxKey.ObjectName = StringLookup.coe(17412);
               // The target client id and contact number are joined into the key used for the
               // appointment copy and the formula recalculation.
               mxKey.Value = targetClientId + StringLookup.coe(17518) + Convert.ToString(targetContactNumber);
-              this.blf(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, mxKey.ToString(), appointments, true);
-              this.blh(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, hotList);
-              this.ble(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, customChild1, customChild2, detail, notes, letters, isMove);
-              this.bli(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, opportunityTbl);
-              this.blj(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, csCase);
+              this.CopyOfSpecialRecordAppointments(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, mxKey.ToString(), appointments, true);
+              this.CopyOfSpecialRecordHotList(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, hotList);
+              this.CopyOfSpecialRecordCustomChild(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, customChild1, customChild2, detail, notes, letters, isMove);
+              this.CopyOfSpecialRecordOpportunityTbl(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, opportunityTbl);
+              this.CopyOfSpecialRecordCSCase(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, csCase);
               udfAccess.CalculateAffectedFormulaUDFs(mxKey.ToString(), new ArrayList());
             }
           }
@@ -557,15 +557,15 @@ namespace Valraria.Data
           int contactNumber = contact1.ContactNumber.m_iValue;
           string clientId = contact1.ClientId.m_sValue;
           this.UpdateTaskParentKeys(sourceKey, contact1.m_key.ToString(), clientId, contactNumber);
-          this.bjm(sourceKey, contact1.m_key.ToString(), false);
-          this.bjn(sourceKey, contact1.m_key.ToString());
-          this.bjr(sourceKey, contact1.m_key.ToString(), false);
-          this.bjo(sourceKey, contact1.m_key.ToString());
+          this.CopyActivity(sourceKey, contact1.m_key.ToString(), false);
+          this.CopyProjects(sourceKey, contact1.m_key.ToString());
+          this.CopyOpportunity(sourceKey, contact1.m_key.ToString(), false);
+          this.CopySavedQuotes(sourceKey, contact1.m_key.ToString());
           string strAdrKey = "";
           if (useMainAddress)
           {
             string sNewParentKey = contact1.m_key.ToString();
-            strAdrKey = this.bjp(sourceKey, sNewParentKey, 0, false);
+            strAdrKey = this.CopyAddress(sourceKey, sNewParentKey, 0, false);
           }
           AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
           addressAccess.m_oObjectCulture = this.m_oObjectCulture;
@@ -585,7 +585,7 @@ namespace Valraria.Data
                 if (addressList[index].m_key.ToString() == str2)
                 {
                   string sNewParentKey = contact1.m_key.ToString();
-                  strAdrKey = this.bjp(sourceKey, sNewParentKey, index, false);
+                  strAdrKey = this.CopyAddress(sourceKey, sNewParentKey, index, false);
                   break;
                 }
               }
@@ -595,25 +595,25 @@ namespace Valraria.Data
           // address step produced a key.
           this.Update((AbEntry) contact1, strAdrKey);
           if (prefixNotes)
-            this.bjq(sourceKey, contact1.m_key.ToString(), prefixText, false);
+            this.CopyNote(sourceKey, contact1.m_key.ToString(), prefixText, false);
           else
-            this.bjq(sourceKey, contact1.m_key.ToString(), "", false);
-          this.bjs(sourceKey, contact1.m_key.ToString(), false);
+            this.CopyNote(sourceKey, contact1.m_key.ToString(), "", false);
+          this.CopyCustomChildren(sourceKey, contact1.m_key.ToString(), false);
           if (maintainAssociation)
           {
-            this.bjt(sourceKey, contact1.m_key.ToString());
-            this.bju(sourceKey, contact1.m_key.ToString());
-            this.bjv(sourceKey, contact1.m_key.ToString());
-            this.bjw(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyContactLinks(sourceKey, contact1.m_key.ToString());
+            this.CopyContactOpportunity(sourceKey, contact1.m_key.ToString());
+            this.CopyContactOppLink(sourceKey, contact1.m_key.ToString());
+            this.CopyContactOppLinkAddress(sourceKey, contact1.m_key.ToString(), true);
           }
           else
           {
             // An empty key is passed instead of the new contact's key when the association is not
             // kept.
-            this.bjt(sourceKey, "");
-            this.bju(sourceKey, "");
-            this.bjv(sourceKey, "");
-            this.bjw(sourceKey, "", true);
+            this.CopyContactLinks(sourceKey, "");
+            this.CopyContactOpportunity(sourceKey, "");
+            this.CopyContactOppLink(sourceKey, "");
+            this.CopyContactOppLinkAddress(sourceKey, "", true);
           }
           if (updateRelatedEntries)
             this.bjx(sourceKey, contact1.m_key.ToString(), true);

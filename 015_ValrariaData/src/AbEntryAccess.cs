@@ -304,7 +304,7 @@ namespace Valraria.Data
                     // The current time is cut down to midnight, so date-based custom field values
                     // are worked out against the whole day: 14:35 on a given day becomes 00:00 of
                     // that day.
-                    DateTime now = this.ps();
+                    DateTime now = this.GetCurrentDateTime();
                     now = new DateTime(now.Year, now.Month, now.Day);
                     // Custom field values for the whole result set are read in one pass before the
                     // row loop and looked up for each entry, rather than queried row by row.
@@ -346,9 +346,9 @@ namespace Valraria.Data
                             company2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
                             if (company2.ReadFromAccount(this.m_MaAcctObject, true))
                             {
-                                this.bkf((AbEntry)company2, false);
-                                this.bkm((AbEntry)company2, dictionary, dictionary3, dictionary4, now);
-                                bool flag4 = this.bkt(loggedInUserLight, (AbEntry)company2);
+                                this.CopyAddressFields((AbEntry)company2, false);
+                                this.AssignUdfStrings((AbEntry)company2, dictionary, dictionary3, dictionary4, now);
+                                bool flag4 = this.CanUserAccessEntry(loggedInUserLight, (AbEntry)company2);
                                 // The account manager stays editable when the user passes the
                                 // check above or when no manager is set yet; otherwise a user who
                                 // fails it cannot change an existing manager.
@@ -371,9 +371,9 @@ namespace Valraria.Data
                             individual3.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
                             if (individual3.ReadFromAccount(this.m_MaAcctObject, true))
                             {
-                                this.bkf((AbEntry)individual3, false);
-                                this.bkm((AbEntry)individual3, dictionary, dictionary3, dictionary4, now);
-                                bool flag4 = this.bkt(loggedInUserLight, (AbEntry)individual3);
+                                this.CopyAddressFields((AbEntry)individual3, false);
+                                this.AssignUdfStrings((AbEntry)individual3, dictionary, dictionary3, dictionary4, now);
+                                bool flag4 = this.CanUserAccessEntry(loggedInUserLight, (AbEntry)individual3);
                                 int num2;
                                 if (!flag4 && !string.IsNullOrEmpty(individual3.AccountManager.m_sValue))
                                     num2 = 0;
@@ -391,8 +391,8 @@ namespace Valraria.Data
                             contact2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
                             if (contact2.ReadFromAccount(this.m_MaAcctObject, true))
                             {
-                                this.bkf((AbEntry)contact2, false);
-                                this.bkm((AbEntry)contact2, dictionary, dictionary3, dictionary4, now);
+                                this.CopyAddressFields((AbEntry)contact2, false);
+                                this.AssignUdfStrings((AbEntry)contact2, dictionary, dictionary3, dictionary4, now);
                                 int num2;
                                 // Contacts use the user's sales-manager right rather than the
                                 // per-entry check, and their territory flag is left unchanged.
@@ -452,7 +452,7 @@ namespace Valraria.Data
             CompanyList companyList = new CompanyList();
             // The entity name is folded into the search string, so the typed cast only expects
             // entries of that type; any other entry would be added as null by the "as" cast.
-            foreach (object entry in (IEnumerable)this.ReadList(this.bks(sSearchString, Resources.EntityName_Company), iMaxRecords))
+            foreach (object entry in (IEnumerable)this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Company), iMaxRecords))
                 companyList.Add(entry as Company);
             return companyList;
         }
@@ -460,7 +460,7 @@ namespace Valraria.Data
         public IndividualList ReadIndividualOnlyList(string sSearchString, int iMaxRecords)
         {
             IndividualList individualList = new IndividualList();
-            foreach (object entry in (IEnumerable)this.ReadList(this.bks(sSearchString, Resources.EntityName_Individual), iMaxRecords))
+            foreach (object entry in (IEnumerable)this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Individual), iMaxRecords))
                 individualList.Add(entry as Individual);
             return individualList;
         }
@@ -468,7 +468,7 @@ namespace Valraria.Data
         public ContactList ReadContactOnlyList(string sSearchString, int iMaxRecords)
         {
             ContactList contactList = new ContactList();
-            foreach (object entry in (IEnumerable)this.ReadList(this.bks(sSearchString, Resources.EntityName_Contact), iMaxRecords))
+            foreach (object entry in (IEnumerable)this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Contact), iMaxRecords))
                 contactList.Add(entry as Contact);
             return contactList;
         }

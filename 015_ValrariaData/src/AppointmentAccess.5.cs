@@ -826,5 +826,16 @@ namespace Valraria.Data
 				throw new MxMaAccessInsertException(m_pAppointments.GetLastEventDesc());
 			}
 		}
+
+		// Line breaks of the appointment texts: a plain new line, and one for the HTML of the e-mail.
+		private static void AppendNewLineString(ref StringBuilder sb)
+		{
+			sb.Append(Environment.NewLine);
+		}
+
+		private static void AppendHtmlLineBreak(ref StringBuilder sb)
+		{
+			sb.Append("<br/>");
+		}
 	}
 }

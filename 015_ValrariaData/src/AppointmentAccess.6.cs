@@ -211,33 +211,33 @@ namespace Valraria.Data
 				pAppointment.AppointmentId.m_sValue = pDbAppointment.Appointment_Id;
 				pAppointment.Type.m_iValue = pDbAppointment.Type;
 
-				idAppointments.Clear();
+				m_pAppointments.Clear();
 				//		if we are converting a recurring instance to a single instance 
 				//			then the recurring instance should be removed from the idx but
 				//			master should be kept
 				//		converting a master to single instance should include the master in the typ=0 break (all should be converted)
-				idAppointments.Type = pDbAppointment.Type;
+				m_pAppointments.Type = pDbAppointment.Type;
 				// The owner filter is only applied for re-saves or single appointments, so a
 				// forced-new recurring master removes index rows for all owners.
 				if (!bForceNew || pDbAppointment.Type == 0)
 				{
-					idAppointments.Owner_Id = pAppointment.OwnerId.m_sValue;
-					idAppointments.Owner_Type = 0;
+					m_pAppointments.Owner_Id = pAppointment.OwnerId.m_sValue;
+					m_pAppointments.Owner_Type = 0;
 				}
 
-				idAppointments.Appointment_Id = pDbAppointment.Appointment_Id;
-				idAppointments.Appointment_Number = pDbAppointment.Appointment_Number;
+				m_pAppointments.Appointment_Id = pDbAppointment.Appointment_Id;
+				m_pAppointments.Appointment_Number = pDbAppointment.Appointment_Number;
 				// Deletes every index row of the original appointment that matches the filter; the
 				// filter fields are cleared first so old values from earlier calls cannot narrow
 				// the selection.
-				if (idAppointments.Select(0))
+				if (m_pAppointments.Select(0))
 				{
 					do
 					{
-						idAppointments.Delete();
-					} while (idAppointments.GetNext());
+						m_pAppointments.Delete();
+					} while (m_pAppointments.GetNext());
 
-					idAppointments.EndSelect();
+					m_pAppointments.EndSelect();
 				}
 			}
 		}
@@ -254,8 +254,8 @@ namespace Valraria.Data
 		/// </summary>
 		void DeleteNotesAndUDFValues(string sClientId, int iContactNum)
 		{
-			INotes pAppNotes = CreateObject(Constants.ktypeNotes) as BridaTix.INotes;
-			BridaTix.IUDFValuesTbl pAppUdfValues = CreateObject(Constants.ktypeUDFValues) as BridaTix.IUDFValuesTbl;
+			INotes pAppNotes = m_pMaHost.CreateObject(Constants.ktypeNotes, m_sLoginString) as BridaTix.INotes;
+			BridaTix.IUDFValuesTbl pAppUdfValues = m_pMaHost.CreateObject(Constants.ktypeUDFValues, m_sLoginString) as BridaTix.IUDFValuesTbl;
 			try
 			{
 				pAppNotes.Clear();
@@ -305,8 +305,8 @@ namespace Valraria.Data
 
 		void AppointmentUpdateNativeLinks(string orgAppointmentId, int orgAppointmentNum, string newAppointmentId, int newAppointmentNum) 
 		{
-			INotes notesConnection = CreateObject(Constants.ktypeNotes) as INotes;
-			IUDFValuesTbl udfValuesConnection = CreateObject(Constants.ktypeUDFValues) as IUDFValuesTbl;
+			INotes notesConnection = m_pMaHost.CreateObject(Constants.ktypeNotes, m_sLoginString) as INotes;
+			IUDFValuesTbl udfValuesConnection = m_pMaHost.CreateObject(Constants.ktypeUDFValues, m_sLoginString) as IUDFValuesTbl;
 
 			try
 			{

@@ -852,18 +852,18 @@ namespace Valraria.Data
                         if (0 < fname.Length)
                         {
                             // Use Person names
-                            sViewFieldValue = sViewFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), fname);
+                            sViewFieldValue = sViewFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), fname);
                             var fsortName = MaFieldName.fFirst_Name;
                             string sortName = pEntry.FieldSortValue(fsortName, true);
-                            sSortFieldValue = sSortFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), sortName);
+                            sSortFieldValue = sSortFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), sortName);
                         }
                         else
                         {
                             // Use Company Name
-                            sViewFieldValue = sViewFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), pEntry.FieldViewValue(MaFieldName.fcompany_name, pCulture));
+                            sViewFieldValue = sViewFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), pEntry.FieldViewValue(MaFieldName.fcompany_name, pCulture));
                             var fsortName = MaFieldName.fcompany_name;
                             string sortName = pEntry.FieldSortValue(fsortName, true);
-                            sSortFieldValue = sSortFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), sortName);
+                            sSortFieldValue = sSortFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), sortName);
                         }
                     }
                     catch (Exception)
@@ -876,10 +876,10 @@ namespace Valraria.Data
                 }
                 else if (sField == MaFieldName.fGroup_Access_Rights)
                 {
-                    sViewFieldValue = sViewFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), pEntry.FieldViewValue(MaFieldName.fOwner, pCulture));
+                    sViewFieldValue = sViewFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), pEntry.FieldViewValue(MaFieldName.fOwner, pCulture));
                     var field = MaFieldName.fOwner;
                     string sField1 = pEntry.FieldSortValue(field, true);
-                    sSortFieldValue = sSortFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), sField1);
+                    sSortFieldValue = sSortFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), sField1);
                 }
                 else if (sField == MaFieldName.FieldIds[MaFieldName.fAddress2])
                 {
@@ -895,9 +895,9 @@ namespace Valraria.Data
                 {
                     if (pAbEntry != null)
                     {
-                        sViewFieldValue = sViewFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), pAbEntry.FieldViewValueByTypeId(sField, pCulture, sCurrencyUnit, pDurationNames, bUseShortDateFormat));
+                        sViewFieldValue = sViewFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), pAbEntry.FieldViewValueByTypeId(sField, pCulture, sCurrencyUnit, pDurationNames, bUseShortDateFormat));
                         string sField1 = pAbEntry.FieldSortValueByTypeId(sField);
-                        sSortFieldValue = sSortFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), sField1);
+                        sSortFieldValue = sSortFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), sField1);
                     }
                     else if (sField == MaFieldName.fEmailAddress && pAssociateEntry != null && pAssociateEntry.GetType() == typeof(Lead))
                     {
@@ -923,14 +923,14 @@ namespace Valraria.Data
                         {
                             string strValue1 = pAssociateEntry.FieldViewValueByTypeId(sField, pCulture, sCurrencyUnit, pDurationNames, bUseShortDateFormat);
                             string sField1 = pAssociateEntry.FieldSortValueByTypeId(sField);
-                            sViewFieldValue = sViewFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), strValue1);
-                            sSortFieldValue = sSortFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), sField1);
+                            sViewFieldValue = sViewFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), strValue1);
+                            sSortFieldValue = sSortFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), sField1);
                         }
                         else
                         {
                             string sField1 = pEntry.FieldSortValueByTypeId(sField);
-                            sViewFieldValue = sViewFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), strValue);
-                            sSortFieldValue = sSortFieldValue.Replace(GetMergeString(MaFieldName.mergeFieldPrefix, sField), sField1);
+                            sViewFieldValue = sViewFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), strValue);
+                            sSortFieldValue = sSortFieldValue.Replace(FormatPair(MaFieldName.mergeFieldPrefix, sField), sField1);
                         }
                     }
 

@@ -106,12 +106,12 @@ namespace Valraria.Data
 		{
             ColumnList list = new ColumnList();
             string userId = MxAbObject.GetLoggedInUserUserID(this.m_pMaHost, this.m_sLoginString );
-            string hackUserId = this.getUserId();
+            string hackUserId = this.GetLoggedInUserId();
 
             Column nextColumn1 = new Column();
             nextColumn1.OwnerAddressBook = userId;
             nextColumn1.OwnerAddressBookUserId = hackUserId;
-            nextColumn1.AgileInitialize( 1, 1, 9, "LEAD", 100, "MXO_CONTACT_CAPTION", AlignmentType.Auto );
+            nextColumn1.Set( 1, 1, 9, "LEAD", 100, "MXO_CONTACT_CAPTION", AlignmentType.Auto );
             // Keys are padded to eight digits so the list orders them numerically. For example,
             // column 12 becomes "00000012" and sorts after "00000009".
             list.Add( nextColumn1.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn1 );
@@ -119,43 +119,43 @@ namespace Valraria.Data
             Column nextColumn2 = new Column();
             nextColumn2.OwnerAddressBook = userId;
             nextColumn2.OwnerAddressBookUserId = hackUserId;
-            nextColumn2.AgileInitialize( 2, 1, 9, "SITUATION", 125, "MXO_SITUATION_CAPTION", AlignmentType.Auto );
+            nextColumn2.Set( 2, 1, 9, "SITUATION", 125, "MXO_SITUATION_CAPTION", AlignmentType.Auto );
             list.Add( nextColumn2.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn2 );
 
             Column nextColumn3 = new Column();
             nextColumn3.OwnerAddressBook = userId;
             nextColumn3.OwnerAddressBookUserId = hackUserId;
-            nextColumn3.AgileInitialize( 3, 1, 9, "POTENTIAL", 100, "MXO_POTENTIAL_CAPTION", AlignmentType.Right );
+            nextColumn3.Set( 3, 1, 9, "POTENTIAL", 100, "MXO_POTENTIAL_CAPTION", AlignmentType.Right );
             list.Add( nextColumn3.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn3 );
 
             Column nextColumn4 = new Column();
             nextColumn4.OwnerAddressBook = userId;
             nextColumn4.OwnerAddressBookUserId = hackUserId;
-            nextColumn4.AgileInitialize( 4, 1, 9, "PROBABILITY", 125, "MXO_PROBABILITY_CAPTION", AlignmentType.Right );
+            nextColumn4.Set( 4, 1, 9, "PROBABILITY", 125, "MXO_PROBABILITY_CAPTION", AlignmentType.Right );
             list.Add( nextColumn4.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn4 );
 
             Column nextColumn5 = new Column();
             nextColumn5.OwnerAddressBook = userId;
             nextColumn5.OwnerAddressBookUserId = hackUserId;
-            nextColumn5.AgileInitialize( 5, 1, 9, "NEXT_STEP_DATE", 125, "MXO_NEXT_STEP_CAPTION", AlignmentType.Right );
+            nextColumn5.Set( 5, 1, 9, "NEXT_STEP_DATE", 125, "MXO_NEXT_STEP_CAPTION", AlignmentType.Right );
             list.Add( nextColumn5.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn5 );
 
             Column nextColumn6 = new Column();
             nextColumn6.OwnerAddressBook = userId;
             nextColumn6.OwnerAddressBookUserId = hackUserId;
-            nextColumn6.AgileInitialize( 6, 1, 9, "NEXT_STEP", 100, "MXO_NEXT_STEP_CAPTION_2", AlignmentType.Right );
+            nextColumn6.Set( 6, 1, 9, "NEXT_STEP", 100, "MXO_NEXT_STEP_CAPTION_2", AlignmentType.Right );
             list.Add( nextColumn6.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn6 );
 
             Column nextColumn7 = new Column();
             nextColumn7.OwnerAddressBook = userId;
             nextColumn7.OwnerAddressBookUserId = hackUserId;
-            nextColumn7.AgileInitialize( 7, 1, 9, "COMPETITOR", 100, "MXO_COMPETITION_CAPTION", AlignmentType.Right );
+            nextColumn7.Set( 7, 1, 9, "COMPETITOR", 100, "MXO_COMPETITION_CAPTION", AlignmentType.Right );
             list.Add( nextColumn7.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn7 );
 
             Column nextColumn8 = new Column();
             nextColumn8.OwnerAddressBook = userId;
             nextColumn8.OwnerAddressBookUserId = hackUserId;
-            nextColumn8.AgileInitialize( 8, 1, 9, "STEP", 75, "MXO_STATUS_CAPTION", AlignmentType.Right );
+            nextColumn8.Set( 8, 1, 9, "STEP", 75, "MXO_STATUS_CAPTION", AlignmentType.Right );
             list.Add( nextColumn8.ColumnId.ToString().PadLeft( 8, '0' ), nextColumn8 );
 
             return list;
@@ -173,7 +173,7 @@ namespace Valraria.Data
             {
                 int selectedColumnSetupId = ColumnSetup.ConvertToId( rSelectedColumnSetupKey );
                 configObj.Clear();
-                configObj.TaskCode = this.getUserId();
+                configObj.TaskCode = this.GetLoggedInUserId();
                 configObj.KeyCode = "LAST USED COL SETUP ID";
                 if ( rObjectType == 1 )
                 {
@@ -242,7 +242,7 @@ namespace Valraria.Data
                     // The config object is reset and its keys set again before Insert, because the
                     // failed Select may have left state on it.
                     configObj.Clear();
-                    configObj.TaskCode = this.getUserId();
+                    configObj.TaskCode = this.GetLoggedInUserId();
                     configObj.KeyCode = "LAST USED COL SETUP ID";
                     if ( rObjectType == 1 )
                     {
@@ -284,7 +284,7 @@ namespace Valraria.Data
             if ( objectType == 1 || objectType == 2 || objectType == 3 || objectType == 4 || objectType == 9 )
             {
                 configObj.Clear();
-                configObj.TaskCode = this.getUserId();
+                configObj.TaskCode = this.GetLoggedInUserId();
                 configObj.KeyCode = "LAST USED COL SETUP ID";
                 if ( objectType == 1 )
                 {
@@ -393,7 +393,7 @@ namespace Valraria.Data
             if ( objectType == 1 || objectType == 2 || objectType == 3 || objectType == 4 || objectType == 9 )
             {
                 configObj.Clear();
-                configObj.TaskCode = this.getUserId();
+                configObj.TaskCode = this.GetLoggedInUserId();
                 configObj.KeyCode = "LAST USED COL SETUP ID";
                 if ( objectType == 1 )
                 {
@@ -866,7 +866,7 @@ namespace Valraria.Data
 
             try
             {
-                string userId = this.getUserId();
+                string userId = this.GetLoggedInUserId();
                 User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
                 bool loggedInUserAllowedToModifyOtherUsers = loggedInUser.Rights.AllowModifyOtherUsersPrivateEntries.Value;
                 this.m_pColumns.Clear();

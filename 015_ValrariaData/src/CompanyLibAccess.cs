@@ -39,7 +39,7 @@ namespace Valraria.Data
 			{
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, key);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, key);
 
 				if (m_maOppLink.Select(1))
 				{
@@ -232,7 +232,7 @@ namespace Valraria.Data
 
 				bool oppAddUpdate = false;
 
-				bool bSaveProps = libDoc.initOrSave(m_maOppLink, true, ref oppAddUpdate);
+				bool bSaveProps = libDoc.Insert(m_maOppLink, true, ref oppAddUpdate);
 
 				if (bSaveProps)
 				{
@@ -242,17 +242,17 @@ namespace Valraria.Data
 					}
 					else
 					{
-						libDoc.GetPropertiesFromCOM(m_maOppLink);
+						libDoc.Read(m_maOppLink);
 
 						if (updateOppLink)
 						{
 							m_maICLLetters.Clear();
 
-							libDoc.initOrSave(m_maICLLetters, true, ref oppAddUpdate);
+							libDoc.Insert(m_maICLLetters, true, ref oppAddUpdate);
 
 							if (m_maICLLetters.Insert())
 							{
-								libDoc.GetPropertiesFromCOM(m_maICLLetters);
+								libDoc.Read(m_maICLLetters);
 							}
 						}
 					}
@@ -292,12 +292,12 @@ namespace Valraria.Data
 				string category = libDoc.Category.m_sValue;
 				string owner = libDoc.Owner.m_sValue;
 
-				m_maICLLetters.AddCompanyLibraryDocEx(documentFilePath, libDoc.ItemId, (isLinkFile ? 1 : 0), displayName, fileExt, owner, category, 0);
+				m_maICLLetters.AddCompanyLibraryDocEx(documentFilePath, libDoc.m_iCompanyLibInfoId, (isLinkFile ? 1 : 0), displayName, fileExt, owner, category, 0);
 
 
 				string readAccess = libDoc.ReadAccess.m_sValue;
 
-				libDoc.GetPropertiesFromCOM(m_maICLLetters);
+				libDoc.Read(m_maICLLetters);
 
 				libDoc.ReadAccess.Value = readAccess;
 
@@ -318,11 +318,11 @@ namespace Valraria.Data
 				string category = libDoc.Category.m_sValue;
 				string owner = libDoc.Owner.m_sValue;
 
-				m_maICLLetters.AddCompanyLibraryDocEx2(data, libDoc.ItemId, (isLinkFile ? 1 : 0), fileName, fileExt, owner, category, 0);
+				m_maICLLetters.AddCompanyLibraryDocEx2(data, libDoc.m_iCompanyLibInfoId, (isLinkFile ? 1 : 0), fileName, fileExt, owner, category, 0);
 
 				string readAccess = libDoc.ReadAccess.m_sValue;
 
-				libDoc.GetPropertiesFromCOM(m_maICLLetters);
+				libDoc.Read(m_maICLLetters);
 
 				libDoc.ReadAccess.Value = readAccess;
 
@@ -386,11 +386,11 @@ namespace Valraria.Data
 				string category = libDoc.Category.m_sValue;
 				string owner = libDoc.Owner.m_sValue;
 
-				m_maICLLetters.AddCompanyLibraryDocEx2(data, libDoc.ItemId, (isLinkFile ? 1 : 0), fileName, fileExt, owner, category, 0);
+				m_maICLLetters.AddCompanyLibraryDocEx2(data, libDoc.m_iCompanyLibInfoId, (isLinkFile ? 1 : 0), fileName, fileExt, owner, category, 0);
 
 				string readAccess = libDoc.ReadAccess.m_sValue;
 
-				libDoc.GetPropertiesFromCOM(m_maICLLetters);
+				libDoc.Read(m_maICLLetters);
 
 				libDoc.ReadAccess.Value = readAccess;
 
@@ -415,7 +415,7 @@ namespace Valraria.Data
 
 				bool oppAddUpdate = false;
 
-				if (libFolder.initOrSave(m_maOppLink, true, ref oppAddUpdate))
+				if (libFolder.Insert(m_maOppLink, true, ref oppAddUpdate))
 				{
 					if (!m_maOppLink.Insert())
 					{
@@ -423,7 +423,7 @@ namespace Valraria.Data
 					}
 					else
 					{
-						libFolder.GetPropertiesFromCOM(m_maOppLink);
+						libFolder.Read(m_maOppLink);
 					}
 				}
 				else
@@ -454,7 +454,7 @@ namespace Valraria.Data
 
 			if (!string.IsNullOrEmpty(libFolderKey))
 			{
-				oppLink.Standing_Id = CompanyLibInfo.convertKeyToInternalReprForType(libFolderKey);
+				oppLink.Standing_Id = CompanyLibInfo.CompanyLibInfoIdOf(libFolderKey);
 			}
 			else
 			{
@@ -470,11 +470,11 @@ namespace Valraria.Data
 				{
 					if (oppLink.Icon_Type == ClosedFolderIcon)
 					{
-						childFolders.Add(CompanyLibInfo.createKeyForType(oppLink.Step_Id));
+						childFolders.Add(CompanyLibInfo.KeyStringOfCompanyLibFolder(oppLink.Step_Id));
 					}
 					else
 					{
-						childEntries.Add(CompanyLibInfo.createKeyForEntry(oppLink.Step_Id));
+						childEntries.Add(CompanyLibInfo.KeyStringOfCompanyLibItem(oppLink.Step_Id));
 					}
 				}
 				while (oppLink.GetNext());
@@ -543,13 +543,13 @@ namespace Valraria.Data
 
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, key);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, key);
 
 				if (m_maOppLink.Select(1))
 				{
 					bool oppAddUpdate = false;
 
-					bool bSaveProps = libDoc.initOrSave(m_maOppLink, false, ref oppAddUpdate);
+					bool bSaveProps = libDoc.Insert(m_maOppLink, false, ref oppAddUpdate);
 
 					if (bSaveProps)
 					{
@@ -561,19 +561,19 @@ namespace Valraria.Data
 							throw new MxMaAccessUpdateException(m_maOppLink.GetLastEventDesc());
 						}
 
-						libDoc.GetPropertiesFromCOM(m_maOppLink);
+						libDoc.Read(m_maOppLink);
 
 
 						m_maICLLetters.Clear();
 
-						CompanyLibInfo.selectLetterByKey(ref m_maICLLetters, libDoc.m_key.ToString());
+						CompanyLibInfo.CopyKeyToLetters(ref m_maICLLetters, libDoc.m_key.ToString());
 
 
 						if (m_maICLLetters.Select(1))
 						{
 							bool libDocAddUpdate = false;
 
-							bSaveProps = libDoc.initOrSave(m_maICLLetters, false, ref libDocAddUpdate);
+							bSaveProps = libDoc.Insert(m_maICLLetters, false, ref libDocAddUpdate);
 
 							if (bSaveProps)
 							{
@@ -584,7 +584,7 @@ namespace Valraria.Data
 										throw new MxMaAccessUpdateException(m_maICLLetters.GetLastEventDesc());
 									}
 
-									libDoc.GetPropertiesFromCOM(m_maICLLetters);
+									libDoc.Read(m_maICLLetters);
 								}
 							}
 							else
@@ -627,13 +627,13 @@ namespace Valraria.Data
 
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, key);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, key);
 
 				if (m_maOppLink.Select(1))
 				{
 					bool oppAddUpdate = false;
 
-					bool bSaveProps = libFolder.initOrSave(m_maOppLink, false, ref oppAddUpdate);
+					bool bSaveProps = libFolder.Insert(m_maOppLink, false, ref oppAddUpdate);
 
 					if (bSaveProps)
 					{
@@ -644,7 +644,7 @@ namespace Valraria.Data
 								throw new MxMaAccessUpdateException(m_maOppLink.GetLastEventDesc());
 							}
 
-							libFolder.GetPropertiesFromCOM(m_maOppLink);
+							libFolder.Read(m_maOppLink);
 						}
 					}
 					else
@@ -677,11 +677,11 @@ namespace Valraria.Data
 
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, key);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, key);
 
 				if (m_maOppLink.Select(1))
 				{
-					int parentFolderId = CompanyLibInfo.convertKeyToInternalReprForType(parentFolderKey);
+					int parentFolderId = CompanyLibInfo.CompanyLibInfoIdOf(parentFolderKey);
 
 					if (m_maOppLink.Standing_Id == parentFolderId)
 					{
@@ -711,7 +711,7 @@ namespace Valraria.Data
 		{
 			Move(libDoc.m_key.ToString(), parentFolderKey);
 
-			libDoc.GetPropertiesFromCOM(m_maOppLink);
+			libDoc.Read(m_maOppLink);
 
 		}
 
@@ -719,7 +719,7 @@ namespace Valraria.Data
 		{
 			Move(libFolder.m_key.ToString(), parentFolderKey);
 
-			libFolder.GetPropertiesFromCOM(m_maOppLink);
+			libFolder.Read(m_maOppLink);
 		}
 		#endregion Update Methods
 
@@ -735,7 +735,7 @@ namespace Valraria.Data
 			{
 				m_maICLLetters.Clear();
 
-				CompanyLibInfo.selectLetterByKey(ref m_maICLLetters, libDocKey);
+				CompanyLibInfo.CopyKeyToLetters(ref m_maICLLetters, libDocKey);
 
 				if (m_maICLLetters.Select(1))
 				{
@@ -750,7 +750,7 @@ namespace Valraria.Data
 
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, libDocKey);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, libDocKey);
 
 				if (m_maOppLink.Select(1))
 				{
@@ -842,9 +842,9 @@ namespace Valraria.Data
 							libInfo = new CompanyLibDocInfo(LibraryDataType.EmbededDocument);
 						}
 
-						libInfo.initFromObject(m_pMaHost, m_sLoginString, fieldNamesResource);
+						libInfo.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
-						if (libInfo.GetPropertiesFromCOM(m_maOppLink))
+						if (libInfo.Read(m_maOppLink))
 						{
 							//verify restricted read access if any
 							string clientId = m_maOppLink.Client_Id;
@@ -854,7 +854,7 @@ namespace Valraria.Data
 							if (m_maOppLink.Icon_Type == ClosedFolderIcon
 								|| (loggedInUser.Rights.AllowModifyOtherUsersPrivateEntries.Value)
 								|| string.IsNullOrEmpty(clientId) || string.Compare(clientId, MxAccess.LibraryAllUsersDbName, true) == 0
-								|| string.Compare(clientId, User.removeSchema(loggedInUser.Key), true) == 0)
+								|| string.Compare(clientId, User.GetUserIdFromKey(loggedInUser.Key), true) == 0)
 							{
 								showEntry = true;
 							}
@@ -862,7 +862,7 @@ namespace Valraria.Data
 							{
 								foreach (Group group in groupList)
 								{
-									if (string.Compare(clientId, User.removeSchema(group.Key), true) == 0)
+									if (string.Compare(clientId, User.GetUserIdFromKey(group.Key), true) == 0)
 									{
 										showEntry = true;
 										break;
@@ -886,14 +886,14 @@ namespace Valraria.Data
 									continue;
 								}
 
-								libDocReadGrant = User.removeSchema(item.ReadAccess.m_sValue);
+								libDocReadGrant = User.GetUserIdFromKey(item.ReadAccess.m_sValue);
 
 								if (!string.IsNullOrEmpty(libDocReadGrant) && string.Compare(libDocReadGrant, MxAccess.LibraryAllUsersDbName, true) != 0
-								&& string.Compare(libDocReadGrant, User.removeSchema(loggedInUser.Key), true) != 0)
+								&& string.Compare(libDocReadGrant, User.GetUserIdFromKey(loggedInUser.Key), true) != 0)
 								{
 									foreach (Group group in groupList)
 									{
-										if (string.Compare(libDocReadGrant, User.removeSchema(group.Key), true) == 0)
+										if (string.Compare(libDocReadGrant, User.GetUserIdFromKey(group.Key), true) == 0)
 										{
 											showEntry = true;
 											break;
@@ -957,7 +957,7 @@ namespace Valraria.Data
 
 						if (readAccessListForKeys.Contains(libInfo.Key) && (libInfo.GetType().Equals(typeof(CompanyLibDocInfo))))
 						{
-							string readAccess = User.addSchema(readAccessListForKeys[libInfo.Key].ToString());
+							string readAccess = User.GetUserKeyFromId(readAccessListForKeys[libInfo.Key].ToString());
 
 							(libInfo as CompanyLibDocInfo).ReadAccess.m_sValue = readAccess;
 						}
@@ -993,7 +993,7 @@ namespace Valraria.Data
 				option = new Option(0);
 
 				option.m_key.ObjectName = MxKey.MxKeyDocumentStr;
-				option.m_key.Value = libDoc.ItemId.ToString();
+				option.m_key.Value = libDoc.m_iCompanyLibInfoId.ToString();
 
 				option.m_sDisplayVal = libDoc.Name.m_sValue;
 
@@ -1030,7 +1030,7 @@ namespace Valraria.Data
 				option = new Option(0);
 
 				option.m_key.ObjectName = MxKey.MxKeyFolderStr;
-				option.m_key.Value = libFolder.ItemId.ToString();
+				option.m_key.Value = libFolder.m_iCompanyLibInfoId.ToString();
 
 				option.m_sDisplayVal = libFolder.Name.m_sValue;
 
@@ -1053,7 +1053,7 @@ namespace Valraria.Data
 			{
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, itemKey);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, itemKey);
 
 				if (m_maOppLink.Select(1))
 				{
@@ -1083,13 +1083,13 @@ namespace Valraria.Data
 
 			m_maICLLetters.Clear();
 
-			CompanyLibInfo.selectLetterByKey(ref m_maICLLetters, libDocKey);
+			CompanyLibInfo.CopyKeyToLetters(ref m_maICLLetters, libDocKey);
 
 			if (m_maICLLetters.Select(1))
 			{
 				libDoc = new CompanyLibDocInfo();
 
-				libDoc.GetPropertiesFromCOM(m_maICLLetters);
+				libDoc.Read(m_maICLLetters);
 			}
 
 			m_maICLLetters.EndSelect();
@@ -1108,13 +1108,13 @@ namespace Valraria.Data
 
 			m_maICLLetters.Clear();
 
-			CompanyLibInfo.selectLetterByKey(ref m_maICLLetters, libDocKey);
+			CompanyLibInfo.CopyKeyToLetters(ref m_maICLLetters, libDocKey);
 
 			if (m_maICLLetters.Select(1))
 			{
 				libDoc = new CompanyLibDocInfo();
 
-				libDoc.GetPropertiesFromCOM(m_maICLLetters);
+				libDoc.Read(m_maICLLetters);
 
 			}
 
@@ -1122,11 +1122,11 @@ namespace Valraria.Data
 			{
 				m_maOppLink.Clear();
 
-				CompanyLibInfo.selectObjByKey(ref m_maOppLink, libDocKey);
+				CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, libDocKey);
 
 				if (m_maOppLink.Select(1))
 				{
-					libDoc.GetPropertiesFromCOM(m_maOppLink);
+					libDoc.Read(m_maOppLink);
 				}
 			}
 
@@ -1144,7 +1144,7 @@ namespace Valraria.Data
 
 			m_maICLLetters.Clear();
 
-			CompanyLibInfo.selectLetterByKey(ref m_maICLLetters, libDocKey);
+			CompanyLibInfo.CopyKeyToLetters(ref m_maICLLetters, libDocKey);
 
 			if (m_maICLLetters.Select(1))
 			{
@@ -1184,7 +1184,7 @@ namespace Valraria.Data
 
 			m_maICLLetters.Clear();
 
-			CompanyLibInfo.selectLetterByKey(ref m_maICLLetters, libDocKey);
+			CompanyLibInfo.CopyKeyToLetters(ref m_maICLLetters, libDocKey);
 
 			if (m_maICLLetters.Select(1))
 			{
@@ -1203,7 +1203,7 @@ namespace Valraria.Data
 
 			m_maOppLink.Clear();
 
-			CompanyLibInfo.selectObjByKey(ref m_maOppLink, libDocKey);
+			CompanyLibInfo.CopyKeyToLinks(ref m_maOppLink, libDocKey);
 
 			if (m_maOppLink.Select(1))
 			{

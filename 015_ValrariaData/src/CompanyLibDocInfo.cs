@@ -165,9 +165,9 @@ namespace Valraria.Data
 		/// <param name="pLetter">MAU letter to pull data from</param>
 		/// <returns>true if successful</returns>
 		[return:MarshalAs(UnmanagedType.U1)]
-		internal override bool Adapt(BridaTix.ILetters pLetter)
+		internal override bool Read(BridaTix.ILetters pLetter)
 		{
-			bool bRet = base.Adapt(pLetter);
+			bool bRet = base.Read(pLetter);
             // A ReadPriv of zero means no read restriction, so ReadOnly_Id is ignored and
             // ReadAccess becomes empty.
             if (0 == pLetter.ReadPriv)
@@ -176,11 +176,11 @@ namespace Valraria.Data
 			}
 			else
 			{
-				ReadAccess.m_sValue = User.FromDatabaseId(pLetter.ReadOnly_Id);
+				ReadAccess.m_sValue = User.GetUserKeyFromId(pLetter.ReadOnly_Id);
 			}
 
 			Category.m_sValue = pLetter.Category;
-            Size.Set(pLetter.Doc_Size);
+            Size.SetCheckedValue(pLetter.Doc_Size);
 			Description.m_sValue = pLetter.Description;
 			OleDocType.m_sValue = pLetter.Ole_Doc_Type;
 			
@@ -200,9 +200,9 @@ namespace Valraria.Data
 		/// <param name="pOleDoc">MAU OLEdocument object</param>
 		/// <returns>true if successful</returns>
 		[return:MarshalAs(UnmanagedType.U1)]
-		internal override bool Adapt(BridaTix.IOppLink pOleDoc)
+		internal override bool Read(BridaTix.IOppLink pOleDoc)
 		{
-			bool bRet = base.Adapt(pOleDoc);
+			bool bRet = base.Read(pOleDoc);
 			// The case-insensitive match against this string-table value marks a record with no
 			// owner. Persist writes the same value back when Owner is empty.
 			if (string.Compare(pOleDoc.Client_Id, StringTable.Get(25247), true) == 0)
@@ -211,9 +211,9 @@ namespace Valraria.Data
 			}
 			else
 			{
-				Owner.m_sValue = User.FromDatabaseId(pOleDoc.Client_Id);
+				Owner.m_sValue = User.GetUserKeyFromId(pOleDoc.Client_Id);
 			}
-			Creator.m_sValue = User.FromDatabaseId(pOleDoc.Creator_Id);
+			Creator.m_sValue = User.GetUserKeyFromId(pOleDoc.Creator_Id);
 			CreationDate.ValueNoCheck = pOleDoc.Create_Date;
 			// If Start_Date cannot be assigned, the current local time is stored instead, so a bad
 			// date never fails the whole read.
@@ -256,9 +256,9 @@ namespace Valraria.Data
 		/// <param name="pRecordDirty">set when a value in the record was changed</param>
 		/// <returns>true if successful</returns>
 		[return:MarshalAs(UnmanagedType.U1)]
-		internal override bool Persist(BridaTix.ILetters pLetter, [MarshalAs(UnmanagedType.U1)] bool bIdIsKey, ref bool pRecordDirty)
+		internal override bool Insert(BridaTix.ILetters pLetter, [MarshalAs(UnmanagedType.U1)] bool bIdIsKey, ref bool pRecordDirty)
         {
-            bool bRet = base.Persist(pLetter, bIdIsKey, ref pRecordDirty);
+            bool bRet = base.Insert(pLetter, bIdIsKey, ref pRecordDirty);
             // Fields of this class are written only after the base class has persisted
             // successfully.
             if (!bRet)
@@ -284,7 +284,7 @@ namespace Valraria.Data
 			// in place.
 			if (Owner.m_sValue.Length != 0)
 			{
-				string sOwner = User.ToDatabaseId(Owner.m_sValue);
+				string sOwner = User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(pLetter.Private, 1, ref pRecordDirty))
 				{
 					pLetter.Private = 1;
@@ -295,7 +295,7 @@ namespace Valraria.Data
 				}
 				if (ReadAccess.m_sValue.Length != 0)
 				{
-					string sReadAccess = User.ToDatabaseId(ReadAccess.m_sValue);
+					string sReadAccess = User.GetUserIdFromKey(ReadAccess.m_sValue);
 					if (FieldPublicEqual(pLetter.ReadPriv, 1, ref pRecordDirty))
 					{
 						pLetter.ReadPriv = 1;
@@ -360,9 +360,9 @@ namespace Valraria.Data
 		/// <param name="pRecordDirty">set when a value in the record was changed</param>
 		/// <returns>true if successful</returns>
 		[return:MarshalAs(UnmanagedType.U1)]
-		internal override bool Persist(BridaTix.IOppLink pOleDoc, [MarshalAs(UnmanagedType.U1)] bool bIdIsKey, ref bool pRecordDirty)
+		internal override bool Insert(BridaTix.IOppLink pOleDoc, [MarshalAs(UnmanagedType.U1)] bool bIdIsKey, ref bool pRecordDirty)
 		{
-			bool bRet = base.Persist(pOleDoc, bIdIsKey, ref pRecordDirty);
+			bool bRet = base.Insert(pOleDoc, bIdIsKey, ref pRecordDirty);
 			if (!bRet)
 			{
 				return bRet;
@@ -421,14 +421,14 @@ namespace Valraria.Data
 			}
 			else
 			{
-				if (FieldPublicEqual(pOleDoc.Client_Id, User.ToDatabaseId(Owner.m_sValue), ref pRecordDirty))
+				if (FieldPublicEqual(pOleDoc.Client_Id, User.GetUserIdFromKey(Owner.m_sValue), ref pRecordDirty))
 				{
-					pOleDoc.Client_Id = User.ToDatabaseId(Owner.m_sValue); 
+					pOleDoc.Client_Id = User.GetUserIdFromKey(Owner.m_sValue); 
 				}
 			}
-            if (FieldPublicEqual(pOleDoc.Creator_Id, User.ToDatabaseId(Creator.m_sValue), ref pRecordDirty))
+            if (FieldPublicEqual(pOleDoc.Creator_Id, User.GetUserIdFromKey(Creator.m_sValue), ref pRecordDirty))
             {
-                pOleDoc.Creator_Id = User.ToDatabaseId(Creator.m_sValue);
+                pOleDoc.Creator_Id = User.GetUserIdFromKey(Creator.m_sValue);
             }
 
 			// When the ID is the key, each save stamps Start_Date with the current time in the

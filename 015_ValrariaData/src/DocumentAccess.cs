@@ -1527,7 +1527,7 @@ namespace Valraria.Data
 					MxInteger iItem = pDocument.ParentContactNumber;
 					MxString sKey = pDocument.ParentClientId;
 					// Touches the parent entry after every successful insert.
-					m_abEntryAccess.TouchAbEntry(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
+					m_abEntryAccess.UpdateParentModifyDate(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
 				}
 				else
 				{
@@ -1576,7 +1576,7 @@ namespace Valraria.Data
 					MxInteger iType = pDocument.ParentEntityType;
 					MxInteger iItem = pDocument.ParentContactNumber;
 					MxString sKey = pDocument.ParentClientId;
-					m_abEntryAccess.TouchAbEntry(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
+					m_abEntryAccess.UpdateParentModifyDate(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
 				}
 				else
 				{
@@ -1641,7 +1641,7 @@ namespace Valraria.Data
 							MxInteger iType = pDocument.ParentEntityType;
 							MxInteger iItem = pDocument.ParentContactNumber;
 							MxString sKey = pDocument.ParentClientId;
-							m_abEntryAccess.TouchAbEntry(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
+							m_abEntryAccess.UpdateParentModifyDate(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
 						}
 						m_ILetters.EndSelect();
 					}
@@ -3430,7 +3430,7 @@ namespace Valraria.Data
 					MxInteger iType = pDocument.ParentEntityType;
 					MxInteger iItem = pDocument.ParentContactNumber;
 					MxString sKey = pDocument.ParentClientId;
-					m_abEntryAccess.TouchAbEntry(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
+					m_abEntryAccess.UpdateParentModifyDate(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
 				}
 				else
 				{
@@ -3504,7 +3504,7 @@ namespace Valraria.Data
 							MxInteger iType = pDocument.ParentEntityType;
 							MxInteger iItem = pDocument.ParentContactNumber;
 							MxString sKey = pDocument.ParentClientId;
-							m_abEntryAccess.TouchAbEntry(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
+							m_abEntryAccess.UpdateParentModifyDate(sKey.m_sValue, iItem.m_iValue, iType.m_iValue);
 						}
 						m_ILetters.EndSelect();
 					}

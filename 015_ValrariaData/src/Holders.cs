@@ -17,7 +17,7 @@ namespace Valraria.Data
 // APP_TYPE: 1 uses in CampaignReason.cs
 	public static class APP_TYPE
 	{
-		public const int CAMPAIGN_REASON = 1;
+		public const int CAMPAIGN_REASON = 17; // CampaignReason.Type and OMSObject.CreateOMSObject take 17-19
 	}
 // AccAdminFields: 43 uses in Individual.Extras.cs
 	public enum AccAdminFields
@@ -159,8 +159,9 @@ namespace Valraria.Data
 // CampaignType: 4 uses in AutomatedCampaign.cs, Campaign.cs
 	public static class CampaignType
 	{
-		public const string FixedDateAutomatedCampaign = "FixedDateAutomatedCampaign";
-		public const string TraditionalCampaign = "TraditionalCampaign";
+		// Type codes of Campaign.GetHardCodedDescOf (0, 10, 15, 20, 30); the automated ones are 10-30.
+		public const int FixedDateAutomatedCampaign = 15;
+		public const int TraditionalCampaign = 0;
 	}
 // ConfigCompanyName: 6 uses in OpportunityAccess.8.cs
 	public static class ConfigCompanyName
@@ -773,7 +774,7 @@ namespace Valraria.Data
 // MaRecord: 3 uses in mxEmailDocHash.cs
 	public static class MaRecord
 	{
-		public const int PROP_RECORD_ID = 1;
+		public const string PROP_RECORD_ID = "PROP_RECORD_ID"; // a DataTable column name (mxEmailDocHash)
 	}
 // MaTableConstants: 2 uses in MandatoryFieldsAccess.cs
 	public static class MaTableConstants
@@ -1166,8 +1167,9 @@ namespace Valraria.Data
 // MxDetailValueType: 2 uses in ColumnSetupAccess.cs
 	public static class MxDetailValueType
 	{
-		public const string SELECTION = "SELECTION";
-		public const string TEXT = "TEXT";
+		// Compared with a detail definition's Client_Type; the values are not in the tree.
+		public const int SELECTION = 2;
+		public const int TEXT = 1;
 	}
 // MxEmail: 4 uses in EMail.cs
 	public static class MxEmail
@@ -1198,13 +1200,14 @@ namespace Valraria.Data
 // MxFieldType: 12 uses in UdfDefinition.cs
 	public static class MxFieldType
 	{
-		public const int MX_FIELD_TYPE_BOOL = 1;
-		public const int MX_FIELD_TYPE_DATE = 2;
-		public const int MX_FIELD_TYPE_DOUBLE = 3;
-		public const int MX_FIELD_TYPE_DURATION = 4;
+		// A UDF's data type, bits 8 to 12 of its style (UdfDefinition's switch: 0 table to 6 duration).
+		public const int MX_FIELD_TYPE_BOOL = 4;
+		public const int MX_FIELD_TYPE_DATE = 1;
+		public const int MX_FIELD_TYPE_DOUBLE = 2;
+		public const int MX_FIELD_TYPE_DURATION = 6;
 		public const int MX_FIELD_TYPE_INT = 5;
-		public const int MX_FIELD_TYPE_STRING = 6;
-		public const int MX_FIELD_TYPE_TABLE = 7;
+		public const int MX_FIELD_TYPE_STRING = 3;
+		public const int MX_FIELD_TYPE_TABLE = 0;
 	}
 // MxForConfigSetting: 9 uses in AbEntryAccess.4.cs
 	public static class MxForConfigSetting
@@ -1243,11 +1246,12 @@ namespace Valraria.Data
 // MxGroupedDataType: 157 uses in Column.4.cs
 	public static class MxGroupedDataType
 	{
-		public const string mxCOUNTER = "mxCOUNTER";
+		// Or-ed together by Column.4.cs: distinct bits (the values are not in the tree).
+		public const int mxCOUNTER = 0x100;
 		public const int mxGroupCounter = 1;
 		public const int mxGroupDate = 2;
-		public const int mxGroupString = 3;
-		public const string mxLONG = "mxLONG";
+		public const int mxGroupString = 4;
+		public const int mxLONG = 0x200;
 	}
 // MxKeywordFields: 5 uses in FavoriteListSearchString.cs
 	public static class MxKeywordFields
@@ -1323,8 +1327,8 @@ namespace Valraria.Data
 		public const string NEXT_ACTIVITY_DATE = "NEXT_ACTIVITY_DATE";
 		public const string OBJECTIVE = "OBJECTIVE";
 		public const string START_DATE = "START_DATE";
-		public const string STATUS_IN_PROGRESS = "STATUS_IN_PROGRESS";
-		public const string STATUS_SUSPENDED = "STATUS_SUSPENDED";
+		public const string STATUS_IN_PROGRESS = "2"; // opportunity status codes of 019 TSearchResultsTable/TEditStatus
+		public const string STATUS_SUSPENDED = "6";
 		public const string STRATEGY = "STRATEGY";
 		public const string USERID = "USERID";
 	}
@@ -1440,10 +1444,11 @@ namespace Valraria.Data
 	{
 		public static class MX_UDF_TYPE
 		{
-			public const int MxUdf_TYPE_ALPHANUMERIC = 1;
-			public const int MxUdf_TYPE_DATETIME = 2;
-			public const int MxUdf_TYPE_NUMERIC = 3;
-			public const int MxUdf_TYPE_TABLE = 4;
+			// The same style bits 8 to 12 as MxFieldType (iv.d.cs decodes them likewise).
+			public const int MxUdf_TYPE_ALPHANUMERIC = 3;
+			public const int MxUdf_TYPE_DATETIME = 1;
+			public const int MxUdf_TYPE_NUMERIC = 2;
+			public const int MxUdf_TYPE_TABLE = 0;
 		}
 	}
 // MxUdfData: 2 uses in OpportunitySearchString.cs
@@ -1563,18 +1568,20 @@ namespace Valraria.Data
 // OppStatusType: 4 uses in OpportunityAccess.9.cs
 	public enum OppStatusType
 	{
-		OST_CANCELLED,
-		OST_DORMANT,
-		OST_LOST,
-		OST_WON,
+		// The opportunity status codes (019 TEditStatus: 3 won, 4 lost, 5 abandoned, 6 suspended).
+		OST_CANCELLED = 5,
+		OST_DORMANT = 6,
+		OST_LOST = 4,
+		OST_WON = 3,
 	}
 // OpportunityCompletionReasonTypeID: 4 uses in OpportunitySearchString.cs
 	public static class OpportunityCompletionReasonTypeID
 	{
-		public const int Cancelled = 1;
-		public const int ChangeInStatus = 2;
-		public const int Lost = 3;
-		public const int Won = 4;
+		// The reason types of OpportunityAccess.GetReasonListForStatus/ReadReasonNameFromId (10, 11, 12, 16).
+		public const int Cancelled = 12;
+		public const int ChangeInStatus = 16;
+		public const int Lost = 11;
+		public const int Won = 10;
 	}
 // OpportunityRes: 1 uses in OpportunityAccess.8.cs
 	public static class OpportunityRes
@@ -1589,67 +1596,69 @@ namespace Valraria.Data
 // OptionListID: 148 uses in _db.cs, AbEntry.cs, actionplan.cs, Appointment.cs
 	public static class OptionListID
 	{
-		public const string OPTIONLIST_AB_ACCOUNTMANAGER = "OPTIONLIST_AB_ACCOUNTMANAGER";
+		// Ids that OptionAccess.ReadList serves (its switch pairs each with what the list holds); the
+		// others (82101 on, and 1-3) are not shown in the tree and are distinct numbers only.
+		public const int OPTIONLIST_AB_ACCOUNTMANAGER = 82101;
 		public const int OPTIONLIST_AB_CITY = 1;
-		public const string OPTIONLIST_AB_COMPANYNAME = "OPTIONLIST_AB_COMPANYNAME";
+		public const int OPTIONLIST_AB_COMPANYNAME = 82102;
 		public const int OPTIONLIST_AB_COUNTRY = 2;
-		public const string OPTIONLIST_AB_DEPARTMENT = "OPTIONLIST_AB_DEPARTMENT";
-		public const string OPTIONLIST_AB_DIVISION = "OPTIONLIST_AB_DIVISION";
-		public const string OPTIONLIST_AB_EMAILDESCRIPTION = "OPTIONLIST_AB_EMAILDESCRIPTION";
-		public const string OPTIONLIST_AB_ENTRYTYPE = "OPTIONLIST_AB_ENTRYTYPE";
-		public const string OPTIONLIST_AB_MRMS = "OPTIONLIST_AB_MRMS";
-		public const string OPTIONLIST_AB_PHONEDESCRIPTION = "OPTIONLIST_AB_PHONEDESCRIPTION";
-		public const string OPTIONLIST_AB_POSITION = "OPTIONLIST_AB_POSITION";
-		public const string OPTIONLIST_AB_SALUTATION = "OPTIONLIST_AB_SALUTATION";
+		public const int OPTIONLIST_AB_DEPARTMENT = 82103;
+		public const int OPTIONLIST_AB_DIVISION = 82104;
+		public const int OPTIONLIST_AB_EMAILDESCRIPTION = 82105;
+		public const int OPTIONLIST_AB_ENTRYTYPE = 82106;
+		public const int OPTIONLIST_AB_MRMS = 82107;
+		public const int OPTIONLIST_AB_PHONEDESCRIPTION = 82108;
+		public const int OPTIONLIST_AB_POSITION = 82109;
+		public const int OPTIONLIST_AB_SALUTATION = 82110;
 		public const int OPTIONLIST_AB_STATEPROVINCE = 3;
-		public const string OPTIONLIST_ACTIVITY_SUBJECT = "OPTIONLIST_ACTIVITY_SUBJECT";
-		public const string OPTIONLIST_APP_PRIORITY = "OPTIONLIST_APP_PRIORITY";
-		public const string OPTIONLIST_APP_REQ_FREQ = "OPTIONLIST_APP_REQ_FREQ";
-		public const string OPTIONLIST_APP_RSVP = "OPTIONLIST_APP_RSVP";
-		public const string OPTIONLIST_ART_EXTENSION = "OPTIONLIST_ART_EXTENSION";
-		public const string OPTIONLIST_ART_OWNER = "OPTIONLIST_ART_OWNER";
-		public const string OPTIONLIST_ART_STATUS = "OPTIONLIST_ART_STATUS";
-		public const string OPTIONLIST_CALENDARHOTLISTACCESS = "OPTIONLIST_CALENDARHOTLISTACCESS";
-		public const string OPTIONLIST_CALENDAR_VIEW = "OPTIONLIST_CALENDAR_VIEW";
-		public const string OPTIONLIST_CAMPREASON = "OPTIONLIST_CAMPREASON";
-		public const string OPTIONLIST_CAMPTEMPLATE = "OPTIONLIST_CAMPTEMPLATE";
-		public const string OPTIONLIST_CAMPTYPE = "OPTIONLIST_CAMPTYPE";
-		public const string OPTIONLIST_CMPA_STATUS = "OPTIONLIST_CMPA_STATUS";
-		public const string OPTIONLIST_CREATOR = "OPTIONLIST_CREATOR";
-		public const string OPTIONLIST_CS_ASSIGNEDTO = "OPTIONLIST_CS_ASSIGNEDTO";
-		public const string OPTIONLIST_CS_CATEGORY = "OPTIONLIST_CS_CATEGORY";
-		public const string OPTIONLIST_CS_FEE_TYPE = "OPTIONLIST_CS_FEE_TYPE";
-		public const string OPTIONLIST_CS_ORIGIN = "OPTIONLIST_CS_ORIGIN";
-		public const string OPTIONLIST_CS_PRIORITY = "OPTIONLIST_CS_PRIORITY";
-		public const string OPTIONLIST_CS_PRODUCT = "OPTIONLIST_CS_PRODUCT";
-		public const string OPTIONLIST_CS_QUEUE = "OPTIONLIST_CS_QUEUE";
-		public const string OPTIONLIST_CS_REASON = "OPTIONLIST_CS_REASON";
-		public const string OPTIONLIST_CS_SEVERITY = "OPTIONLIST_CS_SEVERITY";
-		public const string OPTIONLIST_CS_STATUS = "OPTIONLIST_CS_STATUS";
-		public const string OPTIONLIST_CS_SUBJECT = "OPTIONLIST_CS_SUBJECT";
-		public const string OPTIONLIST_CS_TYPE = "OPTIONLIST_CS_TYPE";
-		public const string OPTIONLIST_CURRENCY = "OPTIONLIST_CURRENCY";
-		public const string OPTIONLIST_DOCUMENTCATEGORY = "OPTIONLIST_DOCUMENTCATEGORY";
-		public const string OPTIONLIST_MODIFYCURRENTLISTOPTION = "OPTIONLIST_MODIFYCURRENTLISTOPTION";
-		public const string OPTIONLIST_NEWS_LINKTYPE = "OPTIONLIST_NEWS_LINKTYPE";
-		public const string OPTIONLIST_NEWS_TOPIC = "OPTIONLIST_NEWS_TOPIC";
-		public const string OPTIONLIST_NOTECATEGORY = "OPTIONLIST_NOTECATEGORY";
-		public const string OPTIONLIST_NOTETYPE = "OPTIONLIST_NOTETYPE";
-		public const string OPTIONLIST_OPPOBJECTIVE = "OPTIONLIST_OPPOBJECTIVE";
-		public const string OPTIONLIST_OPPREASON = "OPTIONLIST_OPPREASON";
-		public const string OPTIONLIST_OPPSTATUS = "OPTIONLIST_OPPSTATUS";
-		public const string OPTIONLIST_OPPTEAMNAME = "OPTIONLIST_OPPTEAMNAME";
-		public const string OPTIONLIST_OPP_NEXTACTION = "OPTIONLIST_OPP_NEXTACTION";
-		public const string OPTIONLIST_OPP_PROCESS = "OPTIONLIST_OPP_PROCESS";
-		public const string OPTIONLIST_OPP_RATING = "OPTIONLIST_OPP_RATING";
-		public const string OPTIONLIST_OPP_STAGE = "OPTIONLIST_OPP_STAGE";
-		public const string OPTIONLIST_OPP_STRATEGY = "OPTIONLIST_OPP_STRATEGY";
-		public const string OPTIONLIST_OWNER = "OPTIONLIST_OWNER";
-		public const string OPTIONLIST_READACCESS = "OPTIONLIST_READACCESS";
-		public const string OPTIONLIST_TERRITORY = "OPTIONLIST_TERRITORY";
-		public const string OPTIONLIST_TERRITORYSTATUS = "OPTIONLIST_TERRITORYSTATUS";
-		public const string OPTIONLIST_USERS_WHO_CAN_SEE_CALENDAR_OF_LOGGED_IN_USER = "OPTIONLIST_USERS_WHO_CAN_SEE_CALENDAR_OF_LOGGED_IN_USER";
-		public const string OPTIONLIST_USER_PEGBOARD_STATUS_OVERRIDE = "OPTIONLIST_USER_PEGBOARD_STATUS_OVERRIDE";
+		public const int OPTIONLIST_ACTIVITY_SUBJECT = 82111;
+		public const int OPTIONLIST_APP_PRIORITY = 82112;
+		public const int OPTIONLIST_APP_REQ_FREQ = 82113;
+		public const int OPTIONLIST_APP_RSVP = 82028;
+		public const int OPTIONLIST_ART_EXTENSION = 82031;
+		public const int OPTIONLIST_ART_OWNER = 82114;
+		public const int OPTIONLIST_ART_STATUS = 82030;
+		public const int OPTIONLIST_CALENDARHOTLISTACCESS = 82002;
+		public const int OPTIONLIST_CALENDAR_VIEW = 82115;
+		public const int OPTIONLIST_CAMPREASON = 82116;
+		public const int OPTIONLIST_CAMPTEMPLATE = 82012;
+		public const int OPTIONLIST_CAMPTYPE = 82011;
+		public const int OPTIONLIST_CMPA_STATUS = 82033;
+		public const int OPTIONLIST_CREATOR = 82117;
+		public const int OPTIONLIST_CS_ASSIGNEDTO = 82024;
+		public const int OPTIONLIST_CS_CATEGORY = 82118;
+		public const int OPTIONLIST_CS_FEE_TYPE = 82119;
+		public const int OPTIONLIST_CS_ORIGIN = 82120;
+		public const int OPTIONLIST_CS_PRIORITY = 82121;
+		public const int OPTIONLIST_CS_PRODUCT = 82122;
+		public const int OPTIONLIST_CS_QUEUE = 82123;
+		public const int OPTIONLIST_CS_REASON = 82124;
+		public const int OPTIONLIST_CS_SEVERITY = 82125;
+		public const int OPTIONLIST_CS_STATUS = 82126;
+		public const int OPTIONLIST_CS_SUBJECT = 82127;
+		public const int OPTIONLIST_CS_TYPE = 82128;
+		public const int OPTIONLIST_CURRENCY = 82055;
+		public const int OPTIONLIST_DOCUMENTCATEGORY = 82129;
+		public const int OPTIONLIST_MODIFYCURRENTLISTOPTION = 82130;
+		public const int OPTIONLIST_NEWS_LINKTYPE = 82131;
+		public const int OPTIONLIST_NEWS_TOPIC = 82132;
+		public const int OPTIONLIST_NOTECATEGORY = 82133;
+		public const int OPTIONLIST_NOTETYPE = 82134;
+		public const int OPTIONLIST_OPPOBJECTIVE = 82135;
+		public const int OPTIONLIST_OPPREASON = 82136;
+		public const int OPTIONLIST_OPPSTATUS = 82137;
+		public const int OPTIONLIST_OPPTEAMNAME = 82138;
+		public const int OPTIONLIST_OPP_NEXTACTION = 82139;
+		public const int OPTIONLIST_OPP_PROCESS = 82140;
+		public const int OPTIONLIST_OPP_RATING = 82007;
+		public const int OPTIONLIST_OPP_STAGE = 82141;
+		public const int OPTIONLIST_OPP_STRATEGY = 82052;
+		public const int OPTIONLIST_OWNER = 82001;
+		public const int OPTIONLIST_READACCESS = 82142;
+		public const int OPTIONLIST_TERRITORY = 82058;
+		public const int OPTIONLIST_TERRITORYSTATUS = 82143;
+		public const int OPTIONLIST_USERS_WHO_CAN_SEE_CALENDAR_OF_LOGGED_IN_USER = 82003;
+		public const int OPTIONLIST_USER_PEGBOARD_STATUS_OVERRIDE = 82144;
 	}
 // OptionSetValue: 2 uses in OpportunityAccess.10.cs
 	public static class OptionSetValue
@@ -2234,7 +2243,7 @@ namespace Valraria.Data
 // UdfStyleFlags: 1 uses in UdfAccess.5.cs
 	public static class UdfStyleFlags
 	{
-		public const byte Duration = 1;
+		public const byte Duration = 6; // style bits 8 to 12, as MxFieldType.MX_FIELD_TYPE_DURATION
 	}
 // UserData: 4 uses in User.CalendarClass.cs
 	public static class UserData
@@ -2254,7 +2263,7 @@ namespace Valraria.Data
 // ValrariaErrorMessages: 2 uses in AutoCampaignEmailActivity.cs
 	public static class ValrariaErrorMessages
 	{
-		public const string IDS_NONE_SELECTED_RAD = "IDS_NONE_SELECTED_RAD";
+		public const int IDS_NONE_SELECTED_RAD = 99001; // an id of the hidden table (Utilities.LoadString(int)); value not in the tree
 	}
 // ValrariaSR: 2 uses in Column.5.cs
 	public static class ValrariaSR

@@ -408,7 +408,7 @@ namespace Valraria.Data
         internal const string GROUP_TAG = "GROUP_TAG";
         internal const string IND_KEY = "IND_KEY";
         internal const string LEAD_KEY = "LEAD_KEY";
-        internal const int MULTIPLE_KEY_DELIMITER = 1000;
+        internal const string MULTIPLE_KEY_DELIMITER = DELIM; // keys built with it are read back by Value1..Value4
         internal const string MX_KEY_SEP_2 = DELIM;
         internal const string MxKeyDocumentStr = "MxKeyDocumentStr";
         internal const string MxKeyFolderStr = "MxKeyFolderStr";

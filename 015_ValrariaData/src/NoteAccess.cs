@@ -629,7 +629,7 @@ namespace Valraria.Data
 				int iEntityType = pNote.EntityType.m_iValue;
 				int iContactNumber = pNote.ContactNumber.m_iValue;
 				string sClientId = pNote.ClientId.m_sValue;
-				m_pAbEntryAccess.SetAbEntryLastModifyDate(sClientId, iContactNumber, iEntityType);
+				m_pAbEntryAccess.UpdateParentModifyDate(sClientId, iContactNumber, iEntityType);
 				if (5 == m_pNotes.Entity_Type)
 				{
 					CSCase case2 = this.ReadCaseForNote(pNote);
@@ -756,7 +756,7 @@ namespace Valraria.Data
 					string value1 = key.Value1;
 					int num2 = int.Parse(key.Value2);
 					int num = pNote.EntityType.m_iValue;
-					m_pAbEntryAccess.SetAbEntryLastModifyDate(value1, num2, num);
+					m_pAbEntryAccess.UpdateParentModifyDate(value1, num2, num);
 				}
 			}
 			catch (COMException exception3)
@@ -1123,7 +1123,7 @@ namespace Valraria.Data
 					int iEntityType = pNote.EntityType.m_iValue;
 					int iContactNumber = pNote.ContactNumber.m_iValue;
 					string sClientId = pNote.ClientId.m_sValue;
-					m_pAbEntryAccess.SetAbEntryLastModifyDate(sClientId, iContactNumber, iEntityType);
+					m_pAbEntryAccess.UpdateParentModifyDate(sClientId, iContactNumber, iEntityType);
 				}
 				if (5 == m_pNotes.Entity_Type && 0 == m_pNotes.Type)
 				{

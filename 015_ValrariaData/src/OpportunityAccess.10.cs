@@ -184,7 +184,7 @@ namespace Valraria.Data
 			bool bFoundInSalesTeam = false;
 			bool bEditable = false;
 			bool bCanModifyOpportunity = false;
-			string sIndividual = GetCurrentUserId();
+			string sIndividual = GetLoggedInUserId();
 
 			MxKey sst = new MxKey(sSalesTeamKey);
 			int iTeamOrContactManagerId = 0;

@@ -594,8 +594,8 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    OpportunityRoleList savedRoles = this.bek(strategy.Key);
-                    this.bgq(savedRoles, strategy.Roles, ref addedIds, ref removedIds, ref changedIds);
+                    OpportunityRoleList savedRoles = this.ReadOpportunityRoleList(strategy.Key);
+                    this.MigrateList(savedRoles, strategy.Roles, ref addedIds, ref removedIds, ref changedIds);
                 }
                 string text = "";
                 IEnumerator removedEnumerator = removedIds.GetEnumerator();
@@ -707,8 +707,8 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    OpportunitySuccessFactorList savedFactors = this.bej(strategy.Key);
-                    this.bgp(savedFactors, strategy.SuccessFactors, ref addedIds, ref removedIds, ref changedIds);
+                    OpportunitySuccessFactorList savedFactors = this.ReadOpportunitySuccessFactorList(strategy.Key);
+                    this.MigrateList(savedFactors, strategy.SuccessFactors, ref addedIds, ref removedIds, ref changedIds);
                 }
                 string text = "";
                 IEnumerator removedEnumerator = removedIds.GetEnumerator();
@@ -823,8 +823,8 @@ namespace Valraria.Data
                 }
                 else
                 {
-                    OpportunityStepList savedSteps = this.bel(strategy.Key);
-                    this.bgo(savedSteps, strategy.Steps, ref addedIds, ref removedIds, ref changedIds);
+                    OpportunityStepList savedSteps = this.ReadOpportunityStepList(strategy.Key);
+                    this.MigrateList(savedSteps, strategy.Steps, ref addedIds, ref removedIds, ref changedIds);
                 }
                 string text = "";
                 IEnumerator removedEnumerator = removedIds.GetEnumerator();

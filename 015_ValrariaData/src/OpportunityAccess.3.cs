@@ -29,7 +29,7 @@ namespace Valraria.Data
 			{
 				// RolesAnd DriversStandings
 
-				BridaTix.IOMSObject oms = MaAccess.CreateObject("MaConfig.OmsObject", m_sLoginString) as BridaTix.IOMSObject;
+				BridaTix.IOMSObject oms = m_pMaHost.CreateObject("MaConfig.OmsObject", m_sLoginString) as BridaTix.IOMSObject;
 
 				driverStandingIds = new ArrayList();
 				roleStandingIds = new ArrayList();
@@ -209,7 +209,7 @@ namespace Valraria.Data
 			ArrayList actsToUpdate;
 			try
 			{
-				BridaTix.IOMSObject oms = MaAccess.CreateObject("MaConfig.OmsObject", m_sLoginString) as BridaTix.IOMSObject;
+				BridaTix.IOMSObject oms = m_pMaHost.CreateObject("MaConfig.OmsObject", m_sLoginString) as BridaTix.IOMSObject;
 
 				decideStepIds = new ArrayList();
 				actsToUpdate = new ArrayList();
@@ -311,7 +311,7 @@ namespace Valraria.Data
 		/// </summary>
 		private void UpdateStrategyLinks(OpportunityStrategy strategy, int deleteAll)
 		{
-			BridaTix.IStrategyLink strategyLink = MaAccess.CreateObject("MaConfig.StrategyLink", m_sLoginString) as BridaTix.IStrategyLink;
+			BridaTix.IStrategyLink strategyLink = m_pMaHost.CreateObject("MaConfig.StrategyLink", m_sLoginString) as BridaTix.IStrategyLink;
 			UpdateRoleLinks(strategyLink, strategy, deleteAll);
 			UpdateSuccessFactorLinks(strategyLink, strategy, deleteAll);
 			UpdateStepLinks(strategyLink, strategy, deleteAll);
@@ -547,7 +547,7 @@ namespace Valraria.Data
 							return;
 						}
 					}
-					string user = this.GetCurrentUserId();
+					string user = this.GetLoggedInUserId();
 					// The updater and an empty owner are set only when a current user id is known.
 					if (0 < user.Length)
 					{

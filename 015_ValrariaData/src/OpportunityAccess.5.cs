@@ -108,7 +108,7 @@ namespace Valraria.Data
                     NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString) { m_oObjectCulture = m_oObjectCulture };
                     // One timestamp is taken so the opportunity note and the client note carry the
                     // same time.
-                    string noteDateTime = ps().ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
+                    string noteDateTime = GetCurrentDateTime().ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
 
                     try
                     {
@@ -156,7 +156,7 @@ namespace Valraria.Data
                 try
                 {
                     Note journalNote = new Note();
-                    DateTime now = ps();
+                    DateTime now = GetCurrentDateTime();
                     journalNote.DateTime.Value = now.ToString(MxDateTime.MxDateTimePattern);
                     NoteAccess journalAccess = new NoteAccess(m_pMaHost, m_sLoginString) { m_oObjectCulture = m_oObjectCulture };
                     string journalUserId = current.UserId.ToString();
@@ -530,7 +530,7 @@ namespace Valraria.Data
             string to = string.Empty;
             string partnerTo = to;
             string accountManagerCc = to;
-            foreach (User user in bgs(opportunity, true))
+            foreach (User user in GetNotificationUserList(opportunity, true))
             {
                 string emailAddress = user.Details.EmailAddress.m_sValue;
                 Email.AddToEmailAddressString(ref to, user.DisplayName, emailAddress, ar.coe(52669));

@@ -87,7 +87,7 @@ namespace Valraria.Data
                     {
                         if (null != osOpportunitySearchString)
                         {
-                            bResult = m_oppSearcher.SelectWithList(osOpportunitySearchString.m_oOppFilters);
+                            bResult = m_oppSearcher.SelectWithList(osOpportunitySearchString.m_listIndexFilter);
                         }
                         else
                         {
@@ -126,7 +126,7 @@ namespace Valraria.Data
                     OpportunitySearchString osOpportunitySearchString = new OpportunitySearchString(m_pMaHost, m_sLoginString, sSearchString);
                     //predefined flags
                     osOpportunitySearchString.SetFilters(ref m_oppSearcher);
-                    bResult = m_oppSearcher.SelectFromFavoriteList(osOpportunitySearchString.m_nFavoriteList);
+                    bResult = m_oppSearcher.SelectFromFavoriteList(osOpportunitySearchString.iFavoriteListKey);
                     osOpportunitySearchString.Dispose();
                 }
 
@@ -209,7 +209,7 @@ namespace Valraria.Data
                     if (null != sSearchString && 0 < sSearchString.Length)
                     {
                         AbEntryAccess AbEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
-                        AbEntryAccess.m_pFormatter = m_pFormatter;
+                        AbEntryAccess.m_oObjectCulture = m_oObjectCulture;
                         sLastName = sFirstName = "";
                         AbEntryAccess.SplitAddressBookSearchStringFromCompound(sSearchString, ref sFirstName, ref sLastName);
                         AbEntryAccess.Dispose();
@@ -240,7 +240,7 @@ namespace Valraria.Data
                     {
                         if (null != osOpportunitySearchString)
                         {
-                            bResult = m_oppSearcher.SelectWithList(osOpportunitySearchString.m_oOppFilters);
+                            bResult = m_oppSearcher.SelectWithList(osOpportunitySearchString.m_listIndexFilter);
                         }
                         else
                         {
@@ -275,7 +275,7 @@ namespace Valraria.Data
                     OpportunitySearchString osOpportunitySearchString = new OpportunitySearchString(m_pMaHost, m_sLoginString, sSearchString);
                     //predefined flags
                     osOpportunitySearchString.SetFilters(ref m_oppSearcher);
-                    bResult = m_oppSearcher.SelectFromFavoriteList(osOpportunitySearchString.m_nFavoriteList);
+                    bResult = m_oppSearcher.SelectFromFavoriteList(osOpportunitySearchString.iFavoriteListKey);
                     osOpportunitySearchString.Dispose();
                 }
 
@@ -293,7 +293,7 @@ namespace Valraria.Data
                     {
                         List<int> validTypeIds = new List<int>();
                         var oUdfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
-                        oUdfAccess.m_pFormatter = m_pFormatter;
+                        oUdfAccess.m_oObjectCulture = m_oObjectCulture;
                         // Keeps only the valid requested type ids and fills the definition and
                         // label maps that SetExceptions uses for each row.
                         GetAndValidateIncludedUdfList(oUdfAccess, new Opportunity().Key, TableID.MX_ENT_TYPE_OPPORTUNITY, pUdfTypeIdList, validTypeIds, _udfDefnsById, oppKeysAndLabels);
@@ -302,9 +302,9 @@ namespace Valraria.Data
 
                     Opportunity pOpportunity;
                     string sOwnerAddressBook = MxAbObject.ISGetDefaultOwnerAddressBook(m_pMaHost, m_sLoginString);
-                    string sOwnerAddressBookId = GetCurrentUserId();
+                    string sOwnerAddressBookId = GetLoggedInUserId();
 
-                    dtToday = GetCurrentTime();
+                    dtToday = GetCurrentDateTime();
                     // Truncated to midnight so age and exception checks compare whole days; one
                     // value is shared by every row in this read.
                     dtToday = new DateTime(dtToday.Year, dtToday.Month, dtToday.Day, 0, 0, 0);
@@ -665,7 +665,7 @@ namespace Valraria.Data
                             // carried over from an earlier call.
                             m_sStrategyMessage = "";
                             LogOpportunityHistory(pOpportunity);
-                            LogOpportunityLink(0, pOpportunity, sProductStringToLog, sCategoryStringToLog, partnerKeys, "", m_pFormatter, true);
+                            NotifyOpportunityChange(0, pOpportunity, sProductStringToLog, sCategoryStringToLog, partnerKeys, "", m_oObjectCulture, true);
                             //log the opportunity created activity
                             LogOpportunityStatusChange(pOpportunity, 1);    //metric = opportunity created!
 
@@ -752,7 +752,7 @@ namespace Valraria.Data
                     {
                         ResourceManager oFieldResourceManager = new ResourceManager(SharedConstants.SharedConstant_ResourceManager_UI, GetType().Assembly);
                         pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
-                        pOpportunity.OwnerAddressBookUserId = GetCurrentUserId();
+                        pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
                         switch (pOpportunity.Status.m_iValue)
                         {
                             case (int)Opportunity.StatusEnum.Lost:
@@ -826,7 +826,7 @@ namespace Valraria.Data
                         // logs may be written.
                         if (true == bDoNotify)
                         {
-                            string sCurrenUserId = GetCurrentUserId();
+                            string sCurrenUserId = GetLoggedInUserId();
                             //If the current user id is not empty
                             if (0 < sCurrenUserId.Length)
                             {
@@ -871,7 +871,7 @@ namespace Valraria.Data
                                         }
                                         m_sStrategyMessage = "";
                                         LogOpportunityHistory(pOpportunity);
-                                        LogOpportunityLink(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_pFormatter, bSendNotificationEmail);
+                                        NotifyOpportunityChange(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_oObjectCulture, bSendNotificationEmail);
                                     }
                                     m_oppSearcher.EndSelect();
                                     m_oppSearcher.Clear();
@@ -895,13 +895,13 @@ namespace Valraria.Data
                         {
                             m_sStrategyMessage = "";
                             LogOpportunityHistory(pOpportunity);
-                            LogOpportunityLink(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_pFormatter, bSendNotificationEmail);
+                            NotifyOpportunityChange(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_oObjectCulture, bSendNotificationEmail);
                         }
                         else if (!string.IsNullOrEmpty(pOpportunity.m_NotesToBeLogged.ToString()) || 0 != string.Compare(pOpportunity.m_sNewContactKey, pOpportunity.m_sPrevContactKey))
                         {
                             m_sStrategyMessage = "";
                             LogOpportunityHistory(pOpportunity);
-                            LogOpportunityLink(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_pFormatter, bSendNotificationEmail);
+                            NotifyOpportunityChange(1, pOpportunity, sProductStringToLog, sCategoryStringToLog, null, sUdfStringToLog, m_oObjectCulture, bSendNotificationEmail);
                         }
 
                     }

@@ -43,7 +43,7 @@ namespace Valraria.Data
             // text is built, which suggests the event check uses them.
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
             pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
-            pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
+            pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
 
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             // The event check runs before the link is deleted, so it runs even when the delete
@@ -192,7 +192,7 @@ namespace Valraria.Data
             // text is built, the same as in the partner delete.
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
             pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
-            pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
+            pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
 
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
 
@@ -231,7 +231,7 @@ namespace Valraria.Data
         {
             ResourceManager rm = new ResourceManager("ValrariaWebAccess.resources.SharedResources", this.GetType().Assembly);
             pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
-            pOpportunity.OwnerAddressBookUserId = GetAddressBookUserId();
+            pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
 
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             // The event check runs before the delete, so it runs even when the link does not
@@ -928,7 +928,7 @@ namespace Valraria.Data
                                            MxSearchString.MakeEQ( "config.subkey_code", 
                                                                    "5" ), 
                                            MxSearchString.MakeEQ( "config.task_code", 
-                                                                   GetAddressBookUserId() ) );
+                                                                   GetLoggedInUserId() ) );
 
             ConfigSettingAccess aObjSet = new ConfigSettingAccess( m_pMaHost, m_sLoginString );
             IEnumerator pListEnum = aObjSet.ReadList( sConfigSearch, 0 ).GetEnumerator();
@@ -969,7 +969,7 @@ namespace Valraria.Data
                                            MxSearchString.MakeEQ( "config.subkey_code", 
                                                                    "5" ), 
                                            MxSearchString.MakeEQ( "config.task_code", 
-                                                                   GetAddressBookUserId() ) );
+                                                                   GetLoggedInUserId() ) );
 
                 ConfigSettingAccess aObjSet = new ConfigSettingAccess( m_pMaHost, m_sLoginString );
                 ConfigSettingList pList = aObjSet.ReadList( sConfigSearch, 0 );
@@ -992,7 +992,7 @@ namespace Valraria.Data
                     ConfigSetting pSetting = new ConfigSetting();
                     pSetting.KeyCode.Value = KeyFieldConfigKeyCode();
                     pSetting.SubKeyCode.Value = "5";
-                    pSetting.TaskCode.Value = GetAddressBookUserId();
+                    pSetting.TaskCode.Value = GetLoggedInUserId();
                     int iValue = Convert.ToInt32( key.Value );
                     pSetting.IntegerValue.m_iValue = iValue;
                     aObjSet.Insert( pSetting );

@@ -94,7 +94,7 @@ namespace Valraria.Data
 		private void InsertDefaultNotes(string clientId, int contactNumber)
 		{
 			string defaultEntryKey = DefaultOpportunityEntry.GetDefaultEntryKey(GetLoggedInUserKey());
-			DateTime rightNow = ps();
+			DateTime rightNow = GetCurrentDateTime();
 			string dateText = rightNow.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
 			NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
 			noteAccess.m_oObjectCulture = m_oObjectCulture;

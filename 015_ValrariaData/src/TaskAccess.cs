@@ -294,7 +294,7 @@ namespace Valraria.Data
                                 //
                                 // copy column to property items...
                                 //
-                                if (task.bbc(m_hotList))
+                                if (task.FromHotlist(m_hotList))
                                 {
                                     task.IsModifiable = false;
                                     string owner = User.GetUserKeyFromId(m_hotList.Owner_Id.ToUpper());
@@ -550,7 +550,7 @@ namespace Valraria.Data
 	        try
 	        {
                 m_hotList.Clear();
-                Task.bbl(ref m_hotList, taskKey);
+                Task.UpdateHotlist(ref m_hotList, taskKey);
                 if(m_hotList.Select(1))
                 {
                     // Returns the address book key built from Client_Id and Contact_Number, or
@@ -721,7 +721,7 @@ namespace Valraria.Data
                     }
                     // Reloads the task from the inserted row, so generated values such as the
                     // record id are visible to the caller.
-                    pTask.bbc( m_hotList);
+                    pTask.FromHotlist( m_hotList);
                     UpdateParentEntry( pTask );
 
                     // Tasks with RelatedTo 3 are never logged as scheduled.
@@ -756,7 +756,7 @@ namespace Valraria.Data
             try
             {
                 m_hotList.Clear();
-                Task.bbl(ref m_hotList, pTask.m_key.ToString());
+                Task.UpdateHotlist(ref m_hotList, pTask.m_key.ToString());
 
                 if( m_hotList.Select( 1 ) )
                 {
@@ -781,7 +781,7 @@ namespace Valraria.Data
                                 throw new MxMaAccessUpdateException( m_hotList.GetLastEventDesc() );
                             }
                         
-                            pTask.bbc( m_hotList);
+                            pTask.FromHotlist( m_hotList);
                             UpdateParentEntry( pTask );
 
                             // Only one action is logged, in this priority: completion change, then
@@ -839,7 +839,7 @@ namespace Valraria.Data
 				}
 
                 m_hotList.Clear();
-                Task.bbl(ref m_hotList, pTask.m_key.ToString());
+                Task.UpdateHotlist(ref m_hotList, pTask.m_key.ToString());
 
                 if( m_hotList.Select( 1 ) )
                 {
@@ -856,7 +856,7 @@ namespace Valraria.Data
                         {
                             throw new MxMaAccessUpdateException( m_hotList.GetLastEventDesc() );
                         }
-                        pTask.bbc( m_hotList);
+                        pTask.FromHotlist( m_hotList);
                         UpdateParentEntry( pTask );
                         LogTaskToNote(pTask, 1); // 1, AssignTask
                     }
@@ -1196,7 +1196,7 @@ namespace Valraria.Data
 			try
 			{
 				Note note = new Note();
-				DateTime dt = ps();
+				DateTime dt = GetCurrentDateTime();
 				note.DateTime.Value = dt.ToString(MxDateTime.MxDateTimePattern);
 				if(isOpportunity)
 				{
@@ -1314,7 +1314,7 @@ namespace Valraria.Data
             {
                 // A sort field that names a UDF maps to its UDF column name. Any other field maps
                 // to its localized label.
-                sortColumn = qg( task.m_key.ToString(), udfKey );
+                sortColumn = GetUdfLabel( task.m_key.ToString(), udfKey );
             }
             string direction;
             if( sortOrder == 0 )
@@ -1376,7 +1376,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        sortColumn = qg( task.m_key.ToString(), sortUdfKey );
+                        sortColumn = GetUdfLabel( task.m_key.ToString(), sortUdfKey );
                     }
                     rows = table.Select( "", sortColumn + ar.coe(23521) + direction );
                 }
@@ -1398,7 +1398,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        sortColumn = qg( task.m_key.ToString(), sortUdfKey );
+                        sortColumn = GetUdfLabel( task.m_key.ToString(), sortUdfKey );
                     }
                     // When the sort column is missing from the grouped table, the rows are sorted
                     // by the group column.
@@ -1416,7 +1416,7 @@ namespace Valraria.Data
                         }
                         else
                         {
-                            groupColumn = qg( task.m_key.ToString(), groupUdfKey );
+                            groupColumn = GetUdfLabel( task.m_key.ToString(), groupUdfKey );
                         }
                         rows = table.Select( "", groupColumn + ar.coe(23521) + direction );
                     }
@@ -1431,7 +1431,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        groupColumn = qg( task.m_key.ToString(), groupUdfKey );
+                        groupColumn = GetUdfLabel( task.m_key.ToString(), groupUdfKey );
                     }
                     rows = table.Select( "", groupColumn + ar.coe(23521) + direction );
                 }
@@ -1751,7 +1751,7 @@ namespace Valraria.Data
                     throw new MxKeyTypeException( sKey );
                 }
                 m_hotList.Clear();
-                Task.bbl( ref m_hotList, sKey );
+                Task.UpdateHotlist( ref m_hotList, sKey );
                 if( m_hotList.Select( 1 ) )
                 {
                     if( !m_hotList.Delete() )
@@ -1775,7 +1775,7 @@ namespace Valraria.Data
             try
             {
                 m_hotList.Clear();
-                Task.bbl( ref m_hotList, pTask.m_key.ToString() );
+                Task.UpdateHotlist( ref m_hotList, pTask.m_key.ToString() );
                 if( m_hotList.Select( 1 ) )
                 {
                     if( !m_hotList.Delete() )
@@ -1840,7 +1840,7 @@ namespace Valraria.Data
             // from the clamped start, and each value produces at most five occurrences.
             DateTime rangeStart = Convert.ToDateTime( dateFrom );
             DateTime rangeEnd = Convert.ToDateTime( dateTo );
-            DateTime now = ps();
+            DateTime now = GetCurrentDateTime();
             DateTime earliest = now.AddYears( -1 );
             if( rangeStart < earliest )
             {

@@ -17,7 +17,7 @@ namespace Valraria.Data
 namespace Valraria.Data
 {
     // Members the campaign, lead and news classes call on classes of other areas that declare none (User,
-    // Utilities, MxAccess, MxInteger, MxString). Written here as extension members until their owners move them in.
+    // MxAccess, MxInteger, MxString). Written here as extension members until their owners move them in.
     internal static class CampaignAreaMembers
     {
         extension(User)
@@ -30,12 +30,6 @@ namespace Valraria.Data
 
             /// <summary>A user id read from a record as text; a missing value gives "".</summary>
             public static string Stringfy(string sUserId) { return sUserId ?? ""; }
-        }
-
-        extension(Utilities)
-        {
-            /// <summary>A string of a name-keyed resource (Holders.cs holds the id by its name): the name stands for its text.</summary>
-            public static string LoadString(string sId) { return sId; }
         }
 
         extension(MxAccess)
