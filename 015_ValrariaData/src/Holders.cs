@@ -505,18 +505,20 @@ namespace Valraria.Data
 // FiscalYearStartMonth: 13 uses in MxAbAccessFiscal.cs
 	public enum FiscalYearStartMonth
 	{
-		April,
-		August,
-		December,
-		February,
-		January,
-		July,
-		June,
-		March,
-		May,
-		November,
-		October,
-		September,
+		// Stored values 0 to 11 (MxAbAccessFiscal.ReadFiscalYearStartMonth, GetMonthName adds 1).
+		NotSet = -1,
+		April = 3,
+		August = 7,
+		December = 11,
+		February = 1,
+		January = 0,
+		July = 6,
+		June = 5,
+		March = 2,
+		May = 4,
+		November = 10,
+		October = 9,
+		September = 8,
 	}
 // Format: 3 uses in ColumnList.cs
 	public static class Format
@@ -644,7 +646,7 @@ namespace Valraria.Data
 	{
 		EmbededDocument,
 		Folder,
-		Hyperlink,
+		Hyperlink = 12, // a letter's Table_Id (DocumentAccess stores hyperlinks in table 12)
 		Note,
 	}
 // Link: 10 uses in CompanyLibInfo.cs

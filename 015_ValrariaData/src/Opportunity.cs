@@ -18,6 +18,12 @@ namespace Valraria.Data
         // The object names of opportunity keys (see ReconstructMainKey); the secondary form's name isn't in the tree.
         internal static string KeyName { get { return ar.coe(19326); } }
         internal const string SecondaryKeyName = "SecondaryKeyName";
+        // Statuses from won (3) on are closed; below it an opportunity is still open.
+        internal const int Status_NOTOPEN = (int)OppStatusType.OST_WON;
+        // An open opportunity is saved as in progress (2); see SaveToMaAccessObject.
+        internal const int Status_OPEN = 2;
+        // NotifyFlag values: 2 notifies the record's own MonitoringUsers list by e-mail.
+        internal enum NotifyFlagEnum { EMAIL = 2 }
 		/// <summary>
 		/// Nothing is held here that needs explicit release. Dispose calls this inside a try so the
 		/// base cleanup still runs.

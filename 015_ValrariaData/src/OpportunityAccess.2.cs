@@ -256,7 +256,7 @@ namespace Valraria.Data
                         // to 99,999,999 entries.
                         SortedList sortedList = new SortedList();
                         int index = 0;
-                        foreach (object current in this.bed(strategyId).Values)
+                        foreach (object current in this.ReadStepIds(strategyId).Values)
                         {
                             int id = 0;
                             try
@@ -275,7 +275,7 @@ namespace Valraria.Data
                                 // example, parent 5 with children 7 and 9 gives 00000000=5,
                                 // 00000001=7, 00000002=9.
                                 sortedList.Add(Convert.ToString(index++).PadLeft(8, '0'), Convert.ToString(id));
-                                IEnumerator childEnumerator = this.bec(id).GetEnumerator();
+                                IEnumerator childEnumerator = this.ReadActivityIds(id).Values.GetEnumerator();
                                 while (childEnumerator.MoveNext())
                                 {
                                     int childId = 0;
@@ -294,7 +294,7 @@ namespace Valraria.Data
                                 }
                             }
                         }
-                        foreach (object current in this.bee(strategyId).Values)
+                        foreach (object current in this.ReadSuccessFactorIds(strategyId).Values)
                         {
                             int id = 0;
                             try
@@ -308,7 +308,7 @@ namespace Valraria.Data
                             if (0 != id)
                             {
                                 sortedList.Add(Convert.ToString(index++).PadLeft(8, '0'), Convert.ToString(id));
-                                IEnumerator childEnumerator = this.beg(id).GetEnumerator();
+                                IEnumerator childEnumerator = this.ReadSuccessFactorStandingIds(id).Values.GetEnumerator();
                                 while (childEnumerator.MoveNext())
                                 {
                                     int childId = 0;
@@ -327,7 +327,7 @@ namespace Valraria.Data
                                 }
                             }
                         }
-                        foreach (object current in this.bef(strategyId).Values)
+                        foreach (object current in this.ReadRoleIds(strategyId).Values)
                         {
                             int id = 0;
                             try
@@ -341,7 +341,7 @@ namespace Valraria.Data
                             if (0 != id)
                             {
                                 sortedList.Add(Convert.ToString(index++).PadLeft(8, '0'), Convert.ToString(id));
-                                IEnumerator childEnumerator = this.beh(id).GetEnumerator();
+                                IEnumerator childEnumerator = this.ReadRoleStandingIds(id).Values.GetEnumerator();
                                 while (childEnumerator.MoveNext())
                                 {
                                     int childId = 0;

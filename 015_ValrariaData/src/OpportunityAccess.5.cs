@@ -272,7 +272,7 @@ namespace Valraria.Data
             opportunity.OwnerAddressBook = ownerAddressBook;
             string ownerUserId = user.UserId.m_sValue;
             opportunity.OwnerAddressBookUserId = ownerUserId;
-            opportunity.zr(resourceManager);
+            opportunity.SetStatusName(resourceManager);
             // Ids that start with this prefix are the owner-team records built in ResetOwnerTeam,
             // so they never trigger notifications. With sendEmail false, a type 1 change still
             // runs through to write its log notes, but no mail is queued.
@@ -288,7 +288,7 @@ namespace Valraria.Data
         /// <summary>
         /// Builds log notes, subjects and bodies and queues up to two mails. One goes to the team,
         /// team leader and assigned user; the other goes to partners, with account managers on Cc.
-        /// It also clears bdr and bds when done.
+        /// It also clears m_sStatusSubject_OppStatusChanged and m_OldOwnerId when done.
         /// </summary>
         private void SendOpportunityNotification(ResourceManager resourceManager, int notificationType, Opportunity opportunity, string product, string category, List<string> partnerKeys, string additionalText, CultureInfo culture, [MarshalAs(UnmanagedType.U1)] bool sendEmail)
         {
@@ -385,7 +385,7 @@ namespace Valraria.Data
             // one is given, the other stays empty.
             if (0 == product.Length && 0 == category.Length)
             {
-                this.ReadProductAndCategory(opportunity.m_key.ToString(), out productName, out categoryName);
+                this.ReadProductAndCategory(opportunity.m_key.ToString(), ref productName, ref categoryName);
             }
             else
             {
@@ -398,8 +398,8 @@ namespace Valraria.Data
             this.LogOpportunityNote(opportunity, notificationType);
             this.LogContactChangeNote(resourceManager, opportunity);
             string objectiveName = opportunity.Objective.m_sValue;
-            string details = this.bgu(resourceManager, opportunity, opportunityId, objectiveName, parentName, contactName, teamLeaderName, teamName, categoryName, productName);
-            string comment = this.bgv(resourceManager, opportunity, opportunity.Comment.m_sValue);
+            string details = this.BuildNotificationDetails(resourceManager, opportunity, opportunityId, objectiveName, parentName, contactName, teamLeaderName, teamName, categoryName, productName);
+            string comment = this.BuildNotificationComment(resourceManager, opportunity, opportunity.Comment.m_sValue);
             int primaryTemplateId = 0;
             int secondaryTemplateId = 0;
             // Each case picks a pair of template ids: the first for the team mail, the second for
@@ -417,21 +417,21 @@ namespace Valraria.Data
                     }
 
                 case 1:
-                    // bdr holds a preset subject. It selects the template pair by matching one of
+                    // m_sStatusSubject_OppStatusChanged holds a preset subject. It selects the template pair by matching one of
                     // three formatted standing texts; anything else uses 13/18.
-                    if (0 < this.bdr.Length)
+                    if (0 < this.m_sStatusSubject_OppStatusChanged.Length)
                     {
-                        if (this.bdr == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66152)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
+                        if (this.m_sStatusSubject_OppStatusChanged == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66152)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
                         {
                             primaryTemplateId = 9;
                             secondaryTemplateId = 14;
                         }
-                        else if (this.bdr == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66056)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
+                        else if (this.m_sStatusSubject_OppStatusChanged == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66056)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
                         {
                             primaryTemplateId = 11;
                             secondaryTemplateId = 16;
                         }
-                        else if (this.bdr == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66083)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
+                        else if (this.m_sStatusSubject_OppStatusChanged == string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66083)), opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue))
                         {
                             primaryTemplateId = 12;
                             secondaryTemplateId = 17;
@@ -442,7 +442,7 @@ namespace Valraria.Data
                             secondaryTemplateId = 18;
                         }
 
-                        subject = this.bdr;
+                        subject = this.m_sStatusSubject_OppStatusChanged;
                         body = string.Concat(details, ar.coe(31526), comment);
                     }
                     else
@@ -467,7 +467,7 @@ namespace Valraria.Data
                 case 2:
                     {
                         subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(66215))));
-                        body = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(66122)), ar.coe(23521)), this.bdp, ar.coe(31526), string.Concat(details, ar.coe(31526), comment));
+                        body = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(66122)), ar.coe(23521)), this.m_sNotifyFromAddress, ar.coe(31526), string.Concat(details, ar.coe(31526), comment));
                         break;
                     }
             }
@@ -512,7 +512,7 @@ namespace Valraria.Data
                     configSettingAccess.akq(primaryTemplateId, out template, out primaryHtml, false);
                     if (0 < template.Length)
                     {
-                        body = Opportunity.zt(template, opportunity, loggedInUser, company, individual, contact, userList, productName, categoryName, udfText, culture);
+                        body = Opportunity.MergeTemplate(template, opportunity, loggedInUser, company, individual, contact, userList, productName, categoryName, udfText, culture);
                     }
                 }
 
@@ -522,7 +522,7 @@ namespace Valraria.Data
                     configSettingAccess.akq(secondaryTemplateId, out template, out secondaryHtml, false);
                     if (0 < template.Length)
                     {
-                        secondaryBody = Opportunity.zt(template, opportunity, loggedInUser, company, individual, contact, userList, productName, categoryName, udfText, culture);
+                        secondaryBody = Opportunity.MergeTemplate(template, opportunity, loggedInUser, company, individual, contact, userList, productName, categoryName, udfText, culture);
                     }
                 }
             }
@@ -555,7 +555,7 @@ namespace Valraria.Data
             if (partnerKeys == null)
             {
                 string opportunityKey = opportunity.m_key.ToString();
-                partnerList = this.ReadPartnerList(opportunityKey, out hashtable);
+                partnerList = this.ReadPartnerList(opportunityKey, ref hashtable);
             }
             else if (partnerKeys.Count > 0)
             {
@@ -609,9 +609,9 @@ namespace Valraria.Data
                 }
             }
 
-            if (assignedUserEnabled && !string.IsNullOrEmpty(this.bds))
+            if (assignedUserEnabled && !string.IsNullOrEmpty(this.m_OldOwnerId))
             {
-                UserList assignedUserList = userAccess.ReadList(MxSearchString.MakeEQ(ar.coe(22800), this.bds), 1);
+                UserList assignedUserList = userAccess.ReadList(MxSearchString.MakeEQ(ar.coe(22800), this.m_OldOwnerId), 1);
                 if (assignedUserList.Count > 0)
                 {
                     User assignedUser = assignedUserList[0];
@@ -630,7 +630,7 @@ namespace Valraria.Data
                     try
                     {
                         EmailAccess emailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
-                        email.From.Value = this.bdp;
+                        email.From.Value = this.m_sNotifyFromAddress;
                         email.To.Value = to;
                         email.Subject.Value = subject;
                         email.Body.Value = body;
@@ -663,7 +663,7 @@ namespace Valraria.Data
                     try
                     {
                         EmailAccess emailAccess2 = new EmailAccess(m_pMaHost, m_sLoginString);
-                        email2.From.Value = this.bdp;
+                        email2.From.Value = this.m_sNotifyFromAddress;
                         email2.To.Value = partnerTo;
                         email2.Cc.Value = accountManagerCc;
                         email2.Subject.Value = subject;
@@ -687,9 +687,45 @@ namespace Valraria.Data
                 }
             }
 
-            // bdr and bds apply to a single notification and are reset here for the next call.
-            this.bdr = string.Empty;
-            this.bds = string.Empty;
+            // m_sStatusSubject_OppStatusChanged and m_OldOwnerId apply to a single notification and are reset here for the next call.
+            this.m_sStatusSubject_OppStatusChanged = string.Empty;
+            this.m_OldOwnerId = string.Empty;
+        }
+
+        /// <summary>
+        /// The details part of an opportunity notification: a "label: value" line for each
+        /// non-empty value, labelled like the opportunity's own field for it.
+        /// </summary>
+        private string BuildNotificationDetails(ResourceManager resourceManager, Opportunity opportunity, string opportunityId, string objective, string parentName, string contactName, string teamLeaderName, string teamName, string categoryName, string productName)
+        {
+            System.Text.StringBuilder details = new System.Text.StringBuilder();
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.OpportunityId, opportunityId);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.Objective, objective);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.ParentName, parentName);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.ContactName, contactName);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.TeamLeader, teamLeaderName);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.Team, teamName);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.Category, categoryName);
+            AppendNotificationLine(details, resourceManager, opportunity, opportunity.Product, productName);
+            return details.ToString();
+        }
+
+        /// <summary>The comment part of an opportunity notification, labelled like the Comment field; empty without a comment.</summary>
+        private string BuildNotificationComment(ResourceManager resourceManager, Opportunity opportunity, string comment)
+        {
+            System.Text.StringBuilder text = new System.Text.StringBuilder();
+            AppendNotificationLine(text, resourceManager, opportunity, opportunity.Comment, comment);
+            return text.ToString();
+        }
+
+        private static void AppendNotificationLine(System.Text.StringBuilder text, ResourceManager resourceManager, Opportunity opportunity, MxField field, string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return;
+            string label = string.IsNullOrEmpty(field.ResourceId) ? field.FieldLabel : opportunity.GetRidOfColon(resourceManager, field.ResourceId);
+            if (string.IsNullOrEmpty(label))
+                label = field.FieldName;
+            text.Append(label).Append(": ").Append(value).Append("\r\n");
         }
 
         /// <summary>

@@ -127,7 +127,7 @@ namespace Valraria.Data
         {
             // Works only when both cached strings are empty. If either has been filled by an
             // earlier call, nothing is rebuilt.
-            if (0 != bdp.Length || 0 != bdq.Length)
+            if (0 != m_sNotifyFromAddress.Length || 0 != m_sNotifyToList.Length)
                 return;
 
             IOppLink pOppLink = m_pMaHost.CreateObject(m_sMOB_OppLink, m_sLoginString) as IOppLink;
@@ -137,12 +137,12 @@ namespace Valraria.Data
             try
             {
                 // Always true once the early return above has passed. The logged-in user's address
-                // is put into bdp first.
-                if ((0 == bdp.Length))
+                // is put into m_sNotifyFromAddress first.
+                if ((0 == m_sNotifyFromAddress.Length))
                 {
                         l_user = GetLoggedInUser(m_sLoginString);
                         string l_sLoggedInUserEmailAddr = l_user.Details.EmailAddress.m_sValue;
-                        Email.AddToEmailAddressString(ref bdp, l_user.DisplayName, l_sLoggedInUserEmailAddr);
+                        Email.AddToEmailAddressString(ref m_sNotifyFromAddress, l_user.DisplayName, l_sLoggedInUserEmailAddr);
                 }
 
                 int iType = 0;
@@ -160,13 +160,13 @@ namespace Valraria.Data
                     default:
                         // With no notification, or an unknown flag, the recipient string is
                         // cleared and the link object is released before returning.
-                        bdq = "";
+                        m_sNotifyToList = "";
                         MxAccess.ReleaseComObject(pOppLink);
                         return;
                 }
                 // Type 25 first takes recipients from the record's own MonitoringUsers list. The
                 // link table is queried only if that list produced no address.
-                if (25 == iType && (0 == bdq.Length))
+                if (25 == iType && (0 == m_sNotifyToList.Length))
                 {
                     foreach (string sPpltUserID in oppRecord.MonitoringUsers)
                     {
@@ -178,12 +178,12 @@ namespace Valraria.Data
                             {
                                 l_user = l_userList[0];
                                 string l_sEmailAddress = l_user.Details.EmailAddress.m_sValue;
-                                Email.AddToEmailAddressString(ref bdq, l_user.DisplayName, l_sEmailAddress, TYPE_DISPLAYNAME );
+                                Email.AddToEmailAddressString(ref m_sNotifyToList, l_user.DisplayName, l_sEmailAddress, TYPE_DISPLAYNAME );
                             }
                     }
                 }
 
-                if ((0 == bdq.Length))
+                if ((0 == m_sNotifyToList.Length))
                 {
                     pOppLink.Clear();
                     pOppLink.Type = iType;
@@ -211,7 +211,7 @@ namespace Valraria.Data
                             {
                                 l_user = l_userList[0];
                                 string l_sEmailAddress = l_user.Details.EmailAddress.m_sValue;
-                                Email.AddToEmailAddressString(ref bdq, l_user.DisplayName, l_sEmailAddress, TYPE_DISPLAYNAME);
+                                Email.AddToEmailAddressString(ref m_sNotifyToList, l_user.DisplayName, l_sEmailAddress, TYPE_DISPLAYNAME);
                             }
                         } while (pOppLink.GetNext());
                         pOppLink.EndSelect();
@@ -406,12 +406,12 @@ namespace Valraria.Data
                 
                 m_opportunityTable = pMaHost.CreateObject(m_sMOB_OpportunityTbl, sLoginString) as BridaTix.IOpportunityTbl;
 
-                // These must start empty. GetNotificationEmailList fills bdp and bdq only while
+                // These must start empty. GetNotificationEmailList fills m_sNotifyFromAddress and m_sNotifyToList only while
                 // both are empty.
-                bdp = "";
-                bdq = "";
-                bdr = "";
-                bds = "";
+                m_sNotifyFromAddress = "";
+                m_sNotifyToList = "";
+                m_sStatusSubject_OppStatusChanged = "";
+                m_OldOwnerId = "";
 
                 bCallBaseDispose = true;
            }

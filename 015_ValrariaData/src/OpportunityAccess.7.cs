@@ -52,7 +52,7 @@ namespace Valraria.Data
                     // Matches any stored status ending in the sort-append character plus the shown
                     // text for Open, so the sort prefix stored in front of the status does not
                     // matter.
-                    m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
+                    m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + new Opportunity().GetStatusName(Opportunity.Status_OPEN), true, false);
                     m_oppSearcher.Opp_Type = 0; //exclude "Transactions"
 
                     OpportunitySearchString osOpportunitySearchString = null;
@@ -201,7 +201,7 @@ namespace Valraria.Data
 
                 if (false ==bIsFavoriteList)
                 {
-                    m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
+                    m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + new Opportunity().GetStatusName(Opportunity.Status_OPEN), true, false);
                     m_oppSearcher.Opp_Type = 0; //exclude "Transactions"
 
                     OpportunitySearchString osOpportunitySearchString = null;
@@ -449,7 +449,7 @@ namespace Valraria.Data
                 m_oppSearcher.Clear();
                 // The lookup is limited to open, non-transaction opportunities, so a closed
                 // opportunity returns null rather than a contact.
-                m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + Opportunity.StatusAsShownText(Opportunity.Status_OPEN), true, false);
+                m_oppSearcher.SetFilterLike(MxSchemaConstants.S_REALNAME_OPPROOT_OPP_STATUS, "*" + SharedConstants.SORT_APPEND_CHAR + new Opportunity().GetStatusName(Opportunity.Status_OPEN), true, false);
                 m_oppSearcher.Opp_Type = 0; //exclude "Transactions"
 
 				MxKey pKey = new MxKey(opportunityKey);
@@ -755,28 +755,28 @@ namespace Valraria.Data
                         pOpportunity.OwnerAddressBookUserId = GetLoggedInUserId();
                         switch (pOpportunity.Status.m_iValue)
                         {
-                            case (int)Opportunity.StatusEnum.Lost:
+                            case (int)OppStatusType.OST_LOST:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
                                     m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_LOST_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
-                            case (int)Opportunity.StatusEnum.Won:
+                            case (int)OppStatusType.OST_WON:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
                                     m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_WON_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
-                            case (int)Opportunity.StatusEnum.Cancelled:
+                            case (int)OppStatusType.OST_CANCELLED:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
                                     m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_CANCELLED_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
-                            case (int)Opportunity.StatusEnum.Deleted:
+                            case (int)OppStatusType.OST_DORMANT:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;

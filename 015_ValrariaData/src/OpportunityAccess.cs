@@ -26,6 +26,16 @@ namespace Valraria.Data
 		internal string m_sQuery3;
 		internal string m_sQuery4;
 
+		// Notification state: the sender's and the monitoring users' addresses (filled once by
+		// GetNotificationEmailList), and the status-change subject and previous owner that
+		// Update sets for the next NotifyOpportunityChange, which clears them.
+		private string m_sNotifyFromAddress;
+		private string m_sNotifyToList;
+		private string m_sStatusSubject_OppStatusChanged;
+		private string m_OldOwnerId;
+		// Strategy text added to the next history entry; reset before each LogOpportunityHistory.
+		private string m_sStrategyMessage;
+
 		#endregion
 
 		#region Private Methods
