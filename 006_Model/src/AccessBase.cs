@@ -138,9 +138,14 @@ internal abstract class AccessBase : MxDisposable
 	/// </summary>
 	public static bool AllocateDefaultIdRange(SqlTransaction transaction, int fileNumber, out long dataMachineId, out long sequenceNumber)
 	{
+		return AllocateId(transaction.Connection, transaction, fileNumber, out dataMachineId, out sequenceNumber);
+	}
+
+	private static bool AllocateId(SqlConnection connection, SqlTransaction transaction, int fileNumber, out long dataMachineId, out long sequenceNumber)
+	{
 		dataMachineId = 0;
 		sequenceNumber = 0;
-		using (var cmd = transaction.Connection.CreateCommand())
+		using (var cmd = connection.CreateCommand())
 		{
 			cmd.Transaction = transaction;
 			cmd.CommandText =
@@ -204,25 +209,9 @@ internal abstract class AccessBase : MxDisposable
 	public static long NextIdentifierForType(SqlCommand command, int fileNumber)
 	{
 		long dataMachineId, sequenceNumber;
-		using (var cmd = command.Connection.CreateCommand())
-		{
-			cmd.Transaction = command.Transaction;
-			cmd.CommandText =
-				"UPDATE MX_ID_ALLOC WITH (UPDLOCK, HOLDLOCK) SET SEQUENCE_NUMBER = SEQUENCE_NUMBER + 1 " +
-				"OUTPUT inserted.SEQUENCE_NUMBER WHERE FILE_NUMBER = @file; " +
-				"IF @@ROWCOUNT = 0 INSERT INTO MX_ID_ALLOC (FILE_NUMBER, DATA_MACHINE_ID, SEQUENCE_NUMBER) " +
-				"OUTPUT inserted.SEQUENCE_NUMBER VALUES (@file, 1, 1);";
-			cmd.Parameters.AddWithValue("@file", fileNumber);
-			using (var reader = cmd.ExecuteReader())
-			{
-				do
-				{
-					if (reader.Read())
-						return Convert.ToInt64(reader[0]);
-				} while (reader.NextResult());
-			}
-		}
-		throw new AccessSqlException(ErrorCode.AccessInvalidNewMaxId, fileNumber.ToString());
+		if (!AllocateId(command.Connection, command.Transaction, fileNumber, out dataMachineId, out sequenceNumber))
+			throw new AccessSqlException(ErrorCode.AccessInvalidNewMaxId, fileNumber.ToString());
+		return sequenceNumber;
 	}
 
 	private static long lastTimestamp;
