@@ -20,7 +20,7 @@ namespace Valraria.Data
         internal const string SecondaryKeyName = "SecondaryKeyName";
         // Statuses from won (3) on are closed; below it an opportunity is still open.
         internal const int Status_NOTOPEN = (int)OppStatusType.OST_WON;
-        // An open opportunity is saved as in progress (2); see SaveToMaAccessObject.
+        // An open opportunity is saved as in progress (2); see CompareOpportunity.
         internal const int Status_OPEN = 2;
         // NotifyFlag values: 2 notifies the record's own MonitoringUsers list by e-mail.
         internal enum NotifyFlagEnum { EMAIL = 2 }
@@ -495,7 +495,7 @@ namespace Valraria.Data
 				// object is available to reach the server.
 				if(NotifyFlag.m_iValue == 2 && opportunityAccess != null)
 				{
-					UserAccess userAccess = new UserAccess(opportunityAccess.Navigator, opportunityAccess.Server);
+					UserAccess userAccess = new UserAccess(opportunityAccess.m_pMaHost, opportunityAccess.m_sLoginString);
 					UserList userList = userAccess.ReadOppMonitoringUserList(defaultOpportunityEntry);
 					// The list is cleared first, so users from earlier defaults do not stay on.
 					MonitoringUsers.Clear();
@@ -1438,8 +1438,8 @@ namespace Valraria.Data
 				// Cost is always formatted with the corporate prefix. The revenue fields below use
 				// the source prefix for the old value and the target prefix for the new one.
 				ReplaceSpecialCharacters(resourceManager, Cost.m_sFieldName, Cost.m_sFieldLabel,
-										   MxDouble.ToCurrencyString(Convert.ToDouble(refData.Cost), oppAccess.USC, corporateCurrencyPrefix),
-										   MxDouble.ToCurrencyString(Convert.ToDouble(Cost.m_dValue), oppAccess.USC, corporateCurrencyPrefix) );
+										   MxDouble.ToCurrencyString(Convert.ToDouble(refData.Cost), oppAccess.m_oObjectCulture, corporateCurrencyPrefix),
+										   MxDouble.ToCurrencyString(Convert.ToDouble(Cost.m_dValue), oppAccess.m_oObjectCulture, corporateCurrencyPrefix) );
 			}
 
 			if (FieldPublicEqual(refData.Cost, Cost.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
@@ -1471,8 +1471,8 @@ namespace Valraria.Data
 			{
 				m_ChangedFieldIdList.Add(ActualRevenue.m_iOptionListId);
 				ReplaceSpecialCharacters(resourceManager, ActualRevenue.m_sFieldName, ActualRevenue.m_sFieldLabel,
-										 MxDouble.ToCurrencyString(Convert.ToDouble(refData.Actual_Revenue), oppAccess.USC, sourceCurrencyPrefix),
-										 MxDouble.ToCurrencyString(Convert.ToDouble(ActualRevenue.m_dValue), oppAccess.USC, destinationCurrencyPrefix));
+										 MxDouble.ToCurrencyString(Convert.ToDouble(refData.Actual_Revenue), oppAccess.m_oObjectCulture, sourceCurrencyPrefix),
+										 MxDouble.ToCurrencyString(Convert.ToDouble(ActualRevenue.m_dValue), oppAccess.m_oObjectCulture, destinationCurrencyPrefix));
 			}
 
 			if (FieldPublicEqual(refData.Actual_Revenue, ActualRevenue.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
@@ -1484,8 +1484,8 @@ namespace Valraria.Data
 			{
 				m_ChangedFieldIdList.Add(ForecastRevenue.m_iOptionListId);
 				ReplaceSpecialCharacters(resourceManager, ForecastRevenue.m_sFieldName, ForecastRevenue.m_sFieldLabel,
-										 MxDouble.ToCurrencyString(Convert.ToDouble(refData.Forecast_Revenue), oppAccess.USC, sourceCurrencyPrefix),
-										 MxDouble.ToCurrencyString(Convert.ToDouble(ForecastRevenue.m_dValue), oppAccess.USC, destinationCurrencyPrefix) );
+										 MxDouble.ToCurrencyString(Convert.ToDouble(refData.Forecast_Revenue), oppAccess.m_oObjectCulture, sourceCurrencyPrefix),
+										 MxDouble.ToCurrencyString(Convert.ToDouble(ForecastRevenue.m_dValue), oppAccess.m_oObjectCulture, destinationCurrencyPrefix) );
 			}
 
 			if (FieldPublicEqual(refData.Forecast_Revenue, ForecastRevenue.m_dValue, ref _bModificationCurrentStageOrModifiedDt))
@@ -1527,7 +1527,7 @@ namespace Valraria.Data
 			}
 
 			String sOldTeamStr = "", sNewSmartGroupsStr = "";
-			UserAccess userAccess = new UserAccess(oppAccess.Navigator, oppAccess.Server);
+			UserAccess userAccess = new UserAccess(oppAccess.m_pMaHost, oppAccess.m_sLoginString);
 
 			// The old notify users are listed from the stored flag. Flag 1 reads the general
 			// monitoring list, and flag 2 computes the copy list from the stored record.
@@ -1639,7 +1639,7 @@ namespace Valraria.Data
             if (!_bModificationCurrentStageOrModifiedDt && !_bDetectChangeCurrentStageAndModifiedDt && 
 				(NotifyFlag.m_iValue == 2))
 			{
-				UserList newAssociatedUsers = new UserAccess(oppAccess.Navigator, oppAccess.Server).CalculateOppNotificationUsersForCopy(refData);
+				UserList newAssociatedUsers = new UserAccess(oppAccess.m_pMaHost, oppAccess.m_sLoginString).CalculateOppNotificationUsersForCopy(refData);
 	
 				if(newAssociatedUsers.Count != MonitoringUsers.Count)
 				{
@@ -1703,7 +1703,7 @@ namespace Valraria.Data
 			if (OpportunityId.m_sValue.IndexOf(ar.coe(17437)) > 0)
 				return;
 
-            System.Globalization.CultureInfo cultureInfo = oppAccess.USC;
+            System.Globalization.CultureInfo cultureInfo = oppAccess.m_oObjectCulture;
 
 			string sNewDisplayValue = sNewValue;
 			string sOldDisplayValue = sOldValue;

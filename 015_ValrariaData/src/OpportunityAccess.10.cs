@@ -408,7 +408,7 @@ namespace Valraria.Data
 			bool successful = true;
 
 			this.m_opportunity.Clear();
-			Opportunity.SetDatabaseKey(ref this.m_opportunity, key);
+			Opportunity.ReconstructMainKey(ref this.m_opportunity, key);
 			if (this.m_opportunity.Select(1)) {
 				object lockingUserIdObject;
 				successful = this.m_opportunity.LockRecord(out lockingUserIdObject);
@@ -427,7 +427,7 @@ namespace Valraria.Data
 		public void UnlockRecord(string key)
 		{
 			this.m_opportunity.Clear();
-			Opportunity.SetDatabaseKey(ref this.m_opportunity, key);
+			Opportunity.ReconstructMainKey(ref this.m_opportunity, key);
 			if (this.m_opportunity.Select(1)) {
 				this.m_opportunity.UnlockRecord();
 			}

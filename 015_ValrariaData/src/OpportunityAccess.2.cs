@@ -224,7 +224,7 @@ namespace Valraria.Data
             return result;
         }
         /// <summary>
-        /// Removes the data left by a replaced strategy. An empty opportunity id does nothing. bgc
+        /// Removes the data left by a replaced strategy. An empty opportunity id does nothing. DeleteOppLinks
         /// always runs for a non-empty id, but the deletions that follow run only for a positive
         /// strategy id of a dynamic strategy.
         /// </summary>
@@ -232,7 +232,7 @@ namespace Valraria.Data
         {
             if (0 < opportunityId.Length)
             {
-                this.bgc(opportunityId);
+                this.DeleteOppLinks(opportunityId);
                 if (0 < strategyId)
                 {
                     BridaTix.IStrategy strategy = this.m_pMaHost.CreateObject("Valraria.Strategy", this.m_sLoginString) as BridaTix.IStrategy;
@@ -361,7 +361,7 @@ namespace Valraria.Data
                             }
                         }
                         // All links of this strategy are deleted before the collected ids are
-                        // handed to bdw.
+                        // handed to JoinValues.
                         BridaTix.IStrategyLink strategyLink = this.m_pMaHost.CreateObject(ar.coe(66494), this.m_sLoginString) as BridaTix.IStrategyLink;
                         strategyLink.Clear();
                         strategyLink.Strategy_Id = strategyId;
@@ -393,13 +393,13 @@ namespace Valraria.Data
                             hotList.EndSelect();
                         }
                         MxAccess.ReleaseComObject(hotList);
-                        string text = this.bdw(sortedList);
-                        // The blob delete runs only when bdw produced text. An empty result leaves
+                        string text = JoinValues(sortedList);
+                        // The blob delete runs only when JoinValues produced text. An empty result leaves
                         // the stored blobs untouched.
                         if (0 < text.Length)
                         {
                             BridaTix.IOMSObject blob = this.m_pMaHost.CreateObject("OMS.Blob", this.m_sLoginString) as BridaTix.IOMSObject;
-                            this.bfp(blob, text, "OLPStrategy");
+                            this.DeleteStrategyItems(blob, text, "OLPStrategy");
                             blob.Clear();
                             MxAccess.ReleaseComObject(blob);
                         }
@@ -433,7 +433,7 @@ namespace Valraria.Data
         {
             if (bIsPreviouslySetStrategyUnscheduled)
             {
-                this.bgc(pOpportunity.OpportunityId.m_sValue);
+                this.DeleteOppLinks(pOpportunity.OpportunityId.m_sValue);
             }
             else
             {
@@ -477,15 +477,15 @@ namespace Valraria.Data
                     int templateStrategyId = this.bfb(pOpportunityStrategy);
                     this.bfc(pOpportunityStrategy, templateStrategyId);
                     this.bfd(pOpportunityStrategy, templateStrategyId);
-                    // bfg runs between the success factors and the steps. The order of these calls
+                    // The standings run between the success factors and the steps. The order of these calls
                     // is kept as shown.
-                    this.bfg(pOpportunityStrategy, templateStrategyId);
+                    this.UpdateStrategyStandings(pOpportunityStrategy, templateStrategyId);
                     this.bfe(pOpportunityStrategy, templateStrategyId);
-                    this.bfi(pOpportunityStrategy, templateStrategyId);
+                    this.UpdateStrategyActivities(pOpportunityStrategy, templateStrategyId);
                     this.bfj(pOpportunity, pOpportunityStrategy, templateStrategyId);
-                    this.bfk(pOpportunityStrategy, templateStrategyId);
-                    this.bfl(pOpportunity, pOpportunityStrategy, templateStrategyId);
-                    this.bfm(pOpportunity, pOpportunityStrategy, templateStrategyId);
+                    this.UpdateStrategyLinks(pOpportunityStrategy, templateStrategyId);
+                    this.SaveOpportunityStrategyData(pOpportunity, pOpportunityStrategy, templateStrategyId);
+                    this.UpdateOpportunityFromStrategy(pOpportunity, pOpportunityStrategy, templateStrategyId);
                 }
             }
         }
@@ -541,7 +541,7 @@ namespace Valraria.Data
                         {
                             throw new MxMaAccessUpdateException(strategy.GetLastEventDesc());
                         }
-                        opportunityStrategy.yu(strategy);
+                        opportunityStrategy.B_Read_Record(strategy);
                     }
                 }
                 // The select is ended before the insert so that the cleared object starts a new
@@ -560,7 +560,7 @@ namespace Valraria.Data
                     {
                         throw new MxMaAccessInsertException(strategy.GetLastEventDesc());
                     }
-                    opportunityStrategy.yu(strategy);
+                    opportunityStrategy.B_Read_Record(strategy);
                 }
                 strategy.Clear();
                 MxAccess.ReleaseComObject(strategy);
@@ -604,8 +604,8 @@ namespace Valraria.Data
                     text = text + ";" + removedEnumerator.Current.ToString();
                 }
                 // Removed ids are joined with semicolons. For example, 3, 8 gives "3;8". The text
-                // goes to bfp even when it is empty.
-                this.bfp(blob, text.TrimStart(";".ToCharArray()), "OLPRoles");
+                // goes to DeleteStrategyItems even when it is empty.
+                this.DeleteStrategyItems(blob, text.TrimStart(";".ToCharArray()), "OLPRoles");
                 IEnumerator addedEnumerator = addedIds.GetEnumerator();
                 while (addedEnumerator.MoveNext())
                 {
@@ -627,7 +627,7 @@ namespace Valraria.Data
                             {
                                 throw new MxMaAccessInsertException(blob.GetLastEventDesc());
                             }
-                            addedRole.bcx(blob);
+                            addedRole.ReadFromOMSObject(blob);
                             IEnumerator stepEnumerator = strategy.Steps.GetEnumerator();
                             while (stepEnumerator.MoveNext())
                             {
@@ -672,7 +672,7 @@ namespace Valraria.Data
                             {
                                 throw new MxMaAccessUpdateException(blob.GetLastEventDesc());
                             }
-                            changedRole.bcx(blob);
+                            changedRole.ReadFromOMSObject(blob);
                         }
                         blob.EndSelect();
                     }
@@ -757,7 +757,7 @@ namespace Valraria.Data
                             {
                                 throw new MxMaAccessInsertException(successFactor.GetLastEventDesc());
                             }
-                            addedFactor.bde(successFactor);
+                            addedFactor.PopulateFromMaxObject(successFactor);
                         }
                     }
                 }
@@ -787,7 +787,7 @@ namespace Valraria.Data
                             {
                                 throw new MxMaAccessUpdateException(successFactor.GetLastEventDesc());
                             }
-                            changedFactor.bde(successFactor);
+                            changedFactor.PopulateFromMaxObject(successFactor);
                         }
                         successFactor.EndSelect();
                     }
@@ -832,12 +832,12 @@ namespace Valraria.Data
                 {
                     text = text + ";" + removedEnumerator.Current.ToString();
                 }
-                this.bfp(blob, text.TrimStart(";".ToCharArray()), "OLPSteps");
+                this.DeleteStrategyItems(blob, text.TrimStart(";".ToCharArray()), "OLPSteps");
                 IEnumerator addedEnumerator = addedIds.GetEnumerator();
                 while (addedEnumerator.MoveNext())
                 {
                     int stepId = int.Parse(addedEnumerator.Current.ToString());
-                    OpportunityStep addedStep = OpportunityStep.bca(strategy.Steps, stepId);
+                    OpportunityStep addedStep = OpportunityStep.GetStep(strategy.Steps, stepId);
                     if (addedStep != null)
                     {
                         blob.Clear();
@@ -848,7 +848,7 @@ namespace Valraria.Data
                             {
                                 throw new MxMaAccessInsertException(blob.GetLastEventDesc());
                             }
-                            addedStep.bbw(blob);
+                            addedStep.ReadFrom(blob);
                         }
                     }
                 }
@@ -856,7 +856,7 @@ namespace Valraria.Data
                 while (changedEnumerator.MoveNext())
                 {
                     int stepId = int.Parse(changedEnumerator.Current.ToString());
-                    OpportunityStep changedStep = OpportunityStep.bca(strategy.Steps, stepId);
+                    OpportunityStep changedStep = OpportunityStep.GetStep(strategy.Steps, stepId);
                     if (changedStep != null)
                     {
                         blob.Clear();
@@ -877,7 +877,7 @@ namespace Valraria.Data
                             {
                                 throw new MxMaAccessUpdateException(blob.GetLastEventDesc());
                             }
-                            changedStep.bbw(blob);
+                            changedStep.ReadFrom(blob);
                         }
                         blob.EndSelect();
                     }
@@ -917,7 +917,7 @@ namespace Valraria.Data
                     {
                         throw new MxMaAccessUpdateException(blob.GetLastEventDesc());
                     }
-                    standing.bcr(blob);
+                    standing.ReadFromOMSObject(blob);
                 }
                 blob.EndSelect();
                 // The blob is cleared before returning, so the caller gets it without the selected

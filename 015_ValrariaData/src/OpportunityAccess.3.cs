@@ -68,8 +68,8 @@ namespace Valraria.Data
 					OpportunityStandingList dbNewDriverStandings = new OpportunityStandingList();
 					OpportunityStandingList newDriverStandings = new OpportunityStandingList();
 
-					OpportunityRoleList dbRoles = getRoles(strategy.Key);
-					OpportunitySuccessFactorList dbDrivers = getSuccessFactors(strategy.Key);
+					OpportunityRoleList dbRoles = ReadOpportunityRoleList(strategy.Key);
+					OpportunitySuccessFactorList dbDrivers = ReadOpportunitySuccessFactorList(strategy.Key);
 
 					foreach (OpportunityRole role in dbRoles)
 					{
@@ -106,10 +106,10 @@ namespace Valraria.Data
 					// Stored role standings are compared with the new ones. The same removed and
 					// changed lists are shared by the role and the success factor comparison, so
 					// both calls add to one delete batch and one update batch.
-					CompareStandings(dbNewRoleStandings, newRoleStandings, ref driverStandingIds, ref roleAndDriverStandingIds, ref changedStandingIds);
+					CompareStandingLists(dbNewRoleStandings, newRoleStandings, ref driverStandingIds, ref roleAndDriverStandingIds, ref changedStandingIds);
 
 
-					CompareStandings(dbNewDriverStandings, newDriverStandings, ref roleStandingIds, ref roleAndDriverStandingIds, ref changedStandingIds);
+					CompareStandingLists(dbNewDriverStandings, newDriverStandings, ref roleStandingIds, ref roleAndDriverStandingIds, ref changedStandingIds);
 				}
 
 
@@ -131,15 +131,15 @@ namespace Valraria.Data
 					// Ids are kept as strings in the lists, so they are parsed back here.
 					// int.Parse throws on any id that is not numeric.
 					int success_factor_id = int.Parse(id.ToString());
-					OpportunityStanding standing = strategy.FindStandingById(success_factor_id);
+					OpportunityStanding standing = strategy.GetStandingById(success_factor_id);
 
-					// A standing that FindStandingById cannot find reaches InsertStanding as null.
+					// A standing that GetStandingById cannot find reaches InsertStanding as null.
 					InsertStanding(ref standing, oms, 7);
 				}
 				foreach (object id in roleStandingIds)
 				{
 					int role_id = int.Parse(id.ToString());
-					OpportunityStanding standing = strategy.FindStandingById(role_id);
+					OpportunityStanding standing = strategy.GetStandingById(role_id);
 
 					InsertStanding(ref standing, oms, 6);
 				}
@@ -147,7 +147,7 @@ namespace Valraria.Data
 				foreach (object id in changedStandingIds)
 				{
 					int both_id = int.Parse(id.ToString());
-					OpportunityStanding standing = strategy.FindStandingById(both_id);
+					OpportunityStanding standing = strategy.GetStandingById(both_id);
 
 					UpdateStanding(ref standing, oms);
 				}
@@ -163,7 +163,7 @@ namespace Valraria.Data
 		}
 		/// <summary>
 		/// Writes one existing activity back. It is looked up by its id and must exist. The record
-		/// is stored and reloaded only when SaveObjectProps reports a change through bNewAct. A
+		/// is stored and reloaded only when WriteTo reports a change through bNewAct. A
 		/// null activity is skipped.
 		/// </summary>
 		private void UpdateActivity(ref OpportunityActivity _activity, BridaTix.IOMSObject omsObject)
@@ -180,13 +180,13 @@ namespace Valraria.Data
 				if (oms.Select(1))
 				{
 					bool bNewAct = false;
-					if (_activity.SaveObjectProps(omsObject, false, ref bNewAct))
+					if (_activity.WriteTo(omsObject, false, ref bNewAct))
 					{
 						if (bNewAct)
 						{
 							if (false == oms.Update())
 								throw new MxMaAccessUpdateException(oms.GetLastEventDesc());
-							_activity.LoadFromObject(oms);
+							_activity.ReadFrom(oms);
 						}
 					}
 					else
@@ -218,7 +218,7 @@ namespace Valraria.Data
 				{
 					// With deleteAll set, every activity is inserted. When two activities share an
 					// id, each later copy gets a fresh negative id (-1, -2, and so on). For
-					// example, two activities with id 5 become 5 and -1, so that FindActivityById
+					// example, two activities with id 5 become 5 and -1, so that GetActivityById
 					// below can tell them apart.
 					ArrayList stepDupIdList = new ArrayList();
 					int newParamId = -1;
@@ -247,7 +247,7 @@ namespace Valraria.Data
 					OpportunityActivityList haveActs = new OpportunityActivityList();
 					OpportunityActivityList newActs = new OpportunityActivityList();
 
-					OpportunityStepList dbSteps = getSteps(strategy.Key);
+					OpportunityStepList dbSteps = ReadOpportunityStepList(strategy.Key);
 
 					foreach (OpportunityStep step in dbSteps)
 					{
@@ -267,7 +267,7 @@ namespace Valraria.Data
 
 					// Fills decideStepIds with activities to insert, actsToRemove with ids to
 					// delete, and actsToUpdate with ids to rewrite.
-					CompareActivities(haveActs, newActs, ref decideStepIds, ref actsToRemove, ref actsToUpdate);
+					CompareActivityLists(haveActs, newActs, ref decideStepIds, ref actsToRemove, ref actsToUpdate);
 				}
 
 				string toDelete = "";
@@ -285,14 +285,14 @@ namespace Valraria.Data
 				foreach (object id in decideStepIds)
 				{
 					int act_id = int.Parse(id.ToString());
-					OpportunityActivity act = strategy.FindActivityById(act_id);
+					OpportunityActivity act = strategy.GetActivityById(act_id);
 
 					InsertActivity(ref act, oms);
 				}
 				foreach (object id in actsToUpdate)
 				{
 					int act_id = int.Parse(id.ToString());
-					OpportunityActivity act = strategy.FindActivityById(act_id);
+					OpportunityActivity act = strategy.GetActivityById(act_id);
 
 					UpdateActivity(ref act, oms);
 				}
@@ -354,7 +354,7 @@ namespace Valraria.Data
 				InsertOppRole(opp.OpportunityId.m_sValue,
 					role.OpportunityRoleId.m_iValue,
 					standingId,
-					role.GetSelectedStandingValue());
+					role.GetSelectedScore());
 
 				foreach (AbEntry e in role.Contacts)
 				{
@@ -586,7 +586,7 @@ namespace Valraria.Data
 		}
 		/// <summary>
 		/// Inserts one standing with the given type and reloads it, so it picks up the values
-		/// assigned on insert. When SaveObjectProps returns false, nothing is inserted and no error
+		/// assigned on insert. When the write returns false, nothing is inserted and no error
 		/// is raised.
 		/// </summary>
 		private void InsertStanding(ref OpportunityStanding standing, BridaTix.IOMSObject omsRole, int iType)
@@ -595,13 +595,13 @@ namespace Valraria.Data
 			oms.Clear();
 
 			bool bModified = false;
-			if (standing.SaveObjectProps(omsRole, true, ref bModified))
+			if (standing.WriteToOMSObject(omsRole, true, ref bModified))
 			{
 				omsRole.Type = iType;
 				if (false == omsRole.Insert())
 					throw new MxMaAccessInsertException(omsRole.GetLastEventDesc());
 
-				standing.LoadFromObject(omsRole);
+				standing.ReadFromOMSObject(omsRole);
 			}
 		}
 		private void InsertActivity(ref OpportunityActivity _activity, BridaTix.IOMSObject omsObject)
@@ -610,13 +610,13 @@ namespace Valraria.Data
 			oms.Clear();
 
 			bool bModified = false;
-			if (_activity.SaveObjectProps(omsObject, true, ref bModified))
+			if (_activity.WriteTo(omsObject, true, ref bModified))
 			{
 				omsObject.Type = 1;
 				if (false == omsObject.Insert())
 					throw new MxMaAccessInsertException(omsObject.GetLastEventDesc());
 
-				_activity.LoadFromObject(omsObject);
+				_activity.ReadFrom(omsObject);
 			}
 		}
 		/// <summary>
@@ -768,7 +768,7 @@ namespace Valraria.Data
 				{
 					do
 					{
-						OpportunityStep step = OpportunityStep.GetOpportunityStepById(strategy.Steps, strategyLink.Step_Role_Id);
+						OpportunityStep step = OpportunityStep.GetStep(strategy.Steps, strategyLink.Step_Role_Id);
 						if (step == null)
 							strategyLink.Delete();
 						else
@@ -827,7 +827,7 @@ namespace Valraria.Data
 				{
 					do
 					{
-						OpportunityActivity activity = strategy.FindActivityById(strategyLink.Step_Role_Id);
+						OpportunityActivity activity = strategy.GetActivityById(strategyLink.Step_Role_Id);
 						if (activity == null)
 							strategyLink.Delete();
 						else

@@ -130,7 +130,7 @@ namespace Valraria.Data
             if (0 != m_sNotifyFromAddress.Length || 0 != m_sNotifyToList.Length)
                 return;
 
-            IOppLink pOppLink = m_pMaHost.CreateObject(m_sMOB_OppLink, m_sLoginString) as IOppLink;
+            IOppLink pOppLink = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as IOppLink;
             UserAccess l_ua = new UserAccess(m_pMaHost, m_sLoginString);
             User l_user;
 
@@ -249,7 +249,7 @@ namespace Valraria.Data
             try
             {
                 UserAccess l_ua = new UserAccess(m_pMaHost, m_sLoginString);
-                IOppLink pOppLink = m_pMaHost.CreateObject(m_sMOB_OppLink, m_sLoginString) as IOppLink;
+                IOppLink pOppLink = m_pMaHost.CreateObject(ar.coe(82891), m_sLoginString) as IOppLink;
 
                 pOppLink.Clear();
                 if (oppRecord.NotifyFlag.m_iValue == (int)Email.NoteNotification.Notify_Monitored_Individuals)
@@ -397,14 +397,14 @@ namespace Valraria.Data
             { 
                 this.InitAbFields(ref pMaHost, sLoginString); 
 			
-                m_opportunity = pMaHost.CreateObject(m_sMOB_Opp, sLoginString) as BridaTix.IOpportunity;
+                m_opportunity = pMaHost.CreateObject(ar.coe(19326), sLoginString) as BridaTix.IOpportunity;
                 m_oppSearcher = pMaHost.CreateObject(m_sMOB_OppSearcher, sLoginString) as BridaTix.IOppSearcher;
-                m_oppLink = pMaHost.CreateObject(m_sMOB_OppLink, sLoginString) as BridaTix.IOppLink;
-                m_account = pMaHost.CreateObject(m_sMOB_Account, sLoginString) as BridaTix.IAccount;
+                m_oppLink = pMaHost.CreateObject(ar.coe(82891), sLoginString) as BridaTix.IOppLink;
+                m_account = pMaHost.CreateObject(ar.coe(52448), sLoginString) as BridaTix.IAccount;
 
                 m_partnerSearcher = pMaHost.CreateObject(m_sMOB_PartnerSearcher, sLoginString) as BridaTix.IPartnerSearcher;
                 
-                m_opportunityTable = pMaHost.CreateObject(m_sMOB_OpportunityTbl, sLoginString) as BridaTix.IOpportunityTbl;
+                m_opportunityTable = pMaHost.CreateObject(ar.coe(65662), sLoginString) as BridaTix.IOpportunityTbl;
 
                 // These must start empty. GetNotificationEmailList fills m_sNotifyFromAddress and m_sNotifyToList only while
                 // both are empty.
@@ -604,7 +604,7 @@ namespace Valraria.Data
 					entryBuffer = null;
 			}
 
-			BridaTix.IAccount pAccount = m_pMaHost.CreateObject(m_sMOB_Account, m_sLoginString) as BridaTix.IAccount;
+			BridaTix.IAccount pAccount = m_pMaHost.CreateObject(ar.coe(52448), m_sLoginString) as BridaTix.IAccount;
 			foreach (EntryIdentityBuf buffer in entryBuffers)
 			{
 				pAccount.Clear();

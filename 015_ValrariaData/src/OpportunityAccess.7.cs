@@ -287,7 +287,7 @@ namespace Valraria.Data
                     Dictionary<int, UdfDefinition> _udfDefnsById = new Dictionary<int, UdfDefinition>();
                     DateTime dtToday;
                     // UDF descriptions are loaded only when UDF type ids were requested; otherwise
-                    // udfDescList stays null and is passed to SetExceptions as null. A null
+                    // udfDescList stays null and is passed to AddFieldsAndDurations as null. A null
                     // pUdfTypeIdList throws here.
                     if (0 < pUdfTypeIdList.Count)
                     {
@@ -295,13 +295,13 @@ namespace Valraria.Data
                         var oUdfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
                         oUdfAccess.m_oObjectCulture = m_oObjectCulture;
                         // Keeps only the valid requested type ids and fills the definition and
-                        // label maps that SetExceptions uses for each row.
+                        // label maps that AddFieldsAndDurations uses for each row.
                         GetAndValidateIncludedUdfList(oUdfAccess, new Opportunity().Key, TableID.MX_ENT_TYPE_OPPORTUNITY, pUdfTypeIdList, validTypeIds, _udfDefnsById, oppKeysAndLabels);
                         udfDescList = oUdfAccess.GetUdfDescription(m_oppSearcher, validTypeIds);
                     }
 
                     Opportunity pOpportunity;
-                    string sOwnerAddressBook = MxAbObject.ISGetDefaultOwnerAddressBook(m_pMaHost, m_sLoginString);
+                    string sOwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
                     string sOwnerAddressBookId = GetLoggedInUserId();
 
                     dtToday = GetCurrentDateTime();
@@ -315,7 +315,7 @@ namespace Valraria.Data
                     {
                         pOpportunity = new Opportunity(m_sUserId);
 
-                        pOpportunity.SetFieldNamesResourceManager(sOwnerAddressBook, sOwnerAddressBookId, fieldNamesResource, null);
+                        pOpportunity.SetFieldLabels(sOwnerAddressBook, sOwnerAddressBookId, fieldNamesResource, null);
 
                         // Rows that fail to initialize are skipped rather than failing the whole
                         // list.
@@ -339,7 +339,7 @@ namespace Valraria.Data
                                 pOpportunity.RevenueCurrencyKey.m_sValue = sCorporateCurrencyKey;
                             }
 
-                            SetExceptions(pOpportunity, udfDescList, oppKeysAndLabels, _udfDefnsById, dtToday);
+                            AddFieldsAndDurations(pOpportunity, udfDescList, oppKeysAndLabels, _udfDefnsById, dtToday);
 
                             oOpportunityList.Add(pOpportunity);
 
@@ -630,13 +630,13 @@ namespace Valraria.Data
                 bool bDoNotify = false;
                 // The record is inserted only when the object's fields were written successfully;
                 // otherwise a save-props exception is thrown.
-                if (pOpportunity.SaveToMaAccessObject(m_opportunity, true, ref bDoNotify, this))
+                if (pOpportunity.CompareOpportunity(m_opportunity, true, ref bDoNotify, this))
                 {
                     // The sales process and stage are set only when both keys are given; the
                     // shorter overloads pass null and skip this.
                     if (!string.IsNullOrEmpty(sSalesProcessDefinitionKey) && !string.IsNullOrEmpty(sSalesStageKey))
                     {
-                        SetSalesProcessAndSalesStage(pOpportunity, sSalesProcessDefinitionKey, sSalesStageKey);
+                        UpdateStage(pOpportunity, sSalesProcessDefinitionKey, sSalesStageKey);
                     }
 					if (!m_opportunity.Insert())
 					{
@@ -740,7 +740,7 @@ namespace Valraria.Data
             try
             {
                 m_opportunity.Clear();
-                pOpportunity.SetMaAccessObjectKey(ref m_opportunity);
+                pOpportunity.ReconstructMainKey(ref m_opportunity);
                 // The stored row is loaded first so its status, owner and projected next action
                 // can be compared with the incoming values.
                 if (m_opportunity.Select(1))
@@ -759,28 +759,28 @@ namespace Valraria.Data
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
-                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_LOST_SUBJECT), sOppNo, sObjective);
+                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetStringValue(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_LOST_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
                             case (int)OppStatusType.OST_WON:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
-                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_WON_SUBJECT), sOppNo, sObjective);
+                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetStringValue(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_WON_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
                             case (int)OppStatusType.OST_CANCELLED:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
-                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_CANCELLED_SUBJECT), sOppNo, sObjective);
+                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetStringValue(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_CANCELLED_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
                             case (int)OppStatusType.OST_DORMANT:
                                 {
                                     string sObjective = pOpportunity.Objective.m_sValue;
                                     string sOppNo = pOpportunity.OpportunityId.m_sValue;
-                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetText(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_DELETED_SUBJECT), sOppNo, sObjective);
+                                    m_sStatusSubject_OppStatusChanged = string.Format(pOpportunity.GetStringValue(oFieldResourceManager, SharedConstants.S_OPP_STATUS_CHANGED_DELETED_SUBJECT), sOppNo, sObjective);
                                     break;
                                 }
                             default:
@@ -815,13 +815,13 @@ namespace Valraria.Data
                     }
 
                     bool bDoNotify = false;
-                    if (pOpportunity.SaveToMaAccessObject( m_opportunity, false, ref bDoNotify, this ) == true)
+                    if (pOpportunity.CompareOpportunity( m_opportunity, false, ref bDoNotify, this ) == true)
                     {
                         if (false == string.IsNullOrEmpty(pOpportunity.m_sChangedFieldsNote))
                         {
                             pOpportunity.m_NotesToBeLogged.Append(pOpportunity.m_sChangedFieldsNote);
                         }
-                        // The record is written to the database only when SaveToMaAccessObject
+                        // The record is written to the database only when CompareOpportunity
                         // reported a change that needs notify; otherwise only the history and link
                         // logs may be written.
                         if (true == bDoNotify)

@@ -456,10 +456,10 @@ namespace Valraria.Data
 				{
 					do {
 						OpportunitySuccessFactor successFactor = new OpportunitySuccessFactor();
-						successFactor.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
+						successFactor.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						// Only records that bde accepts are added, so the list can be shorter than
 						// the linked ids.
-						if (successFactor.bde(successFactorObject))
+						if (successFactor.PopulateFromMaxObject(successFactorObject))
 						{
 							string successFactorKey = successFactor.m_key.ToString();
 							// Standings are read per factor while the outer select is still open.
@@ -515,8 +515,8 @@ namespace Valraria.Data
 				{
 					do {
 						OpportunityRole role = new OpportunityRole();
-						role.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if (role.bcx(roleObject))
+						role.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if (role.ReadFromOMSObject(roleObject))
 						{
 							string roleKey = role.m_key.ToString();
 							role.Standings = ReadRoleStandingList(roleKey, sOpportunityKey);
@@ -574,8 +574,8 @@ namespace Valraria.Data
 				{
 					do {
 						OpportunityStep step = new OpportunityStep();
-						step.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if (step.bbw(stepObject))
+						step.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if (step.ReadFrom(stepObject))
 						{
 							string stepKey = step.m_key.ToString();
 							step.Activities = ReadOpportunityActivityList(stepKey, sOpportunityKey);
@@ -636,8 +636,8 @@ namespace Valraria.Data
 				{
 					do {
 						activity = new OpportunityActivity();
-						activity.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if (activity.bbq(activityObject))
+						activity.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if (activity.ReadFrom(activityObject))
 						{
 							activities.Add(activity);
 						}
@@ -737,8 +737,8 @@ namespace Valraria.Data
 				{
 					do {
 						standing = new OpportunityStanding();
-						standing.iv(m_pMaHost, m_sLoginString, fieldNamesResource);
-						if (standing.bcr(standingObject))
+						standing.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if (standing.ReadFromOMSObject(standingObject))
 						{
 							bool isSelected = false;
 							string standingKey = standing.m_key.ToString();
