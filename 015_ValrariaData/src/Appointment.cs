@@ -1157,7 +1157,7 @@ namespace Valraria.Data {
                 // Convert.ToInt32 throws if the key's second part is not numeric.
                 int num3 = Convert.ToInt32(key.Value2);
                 this.MasterNumber.m_iValue = num3;
-                int data = MxAbObject.jr(sParentKey, false);
+                int data = MxAbObject.GetEntityTypeFromKey(sParentKey, false);
                 this.EntityType.m_iValue = data;
             }
             else if (key.IsForObject("LeadBook"))
@@ -1178,7 +1178,7 @@ namespace Valraria.Data {
                 this.PlanId.m_sValue = str9;
                 // A new template activity takes its PlanNumber from ActionPlanAccess and rebuilds
                 // its key, which then has the ACTIVITYKEY form.
-                int num5 = ActionPlanAccess.btg();
+                int num5 = ActionPlanAccess.GetUniqueIntegerNumber();
                 this.PlanNumber.m_iValue = num5;
                 this.IsActionPlanTemplateActivity = true;
                 this.IsTemplated = true;
@@ -1836,7 +1836,7 @@ namespace Valraria.Data {
             }
             else
             {
-                this.EntityType.m_iValue = MxAbObject.jr(this.ParentKey.m_sValue, false);
+                this.EntityType.m_iValue = MxAbObject.GetEntityTypeFromKey(this.ParentKey.m_sValue, false);
             }
         }
 
@@ -2052,6 +2052,23 @@ namespace Valraria.Data {
         }
 
         /// <summary>
+        /// Sets bDateChanged when the stored date and the new date fall on different days.
+        /// </summary>
+        internal void CheckDateChanged(string sStoredDate, string sNewDate, ref bool bDateChanged)
+        {
+            System.DateTime dStored;
+            System.DateTime dNew;
+            if (System.DateTime.TryParse(sStoredDate, out dStored) && System.DateTime.TryParse(sNewDate, out dNew))
+            {
+                bDateChanged = dStored.Date != dNew.Date;
+            }
+            else
+            {
+                bDateChanged = sStoredDate != sNewDate;
+            }
+        }
+
+        /// <summary>
         /// Adds the owner of one template row to the matching member list according to Owner_Type:
         /// 0 user, 1 location, 2 resource, 0x65 free-text location. It returns true in every case,
         /// including duplicates.
@@ -2067,7 +2084,7 @@ namespace Valraria.Data {
                 {
                     string localName = pATable.Owner_Id;
                     member.Id = localName;
-                    Hashtable users = Accessor.tz();
+                    Hashtable users = Accessor.GetColorTable();
                     if (users.ContainsKey(localName))
                     {
                         member2 = users[localName] as AppMember;
@@ -2201,7 +2218,7 @@ namespace Valraria.Data {
                     string data = pATable.Owner_Id;
                     string localName = data;
                     member.Id = data;
-                    Hashtable users = Accessor.tz();
+                    Hashtable users = Accessor.GetColorTable();
                     if (users.ContainsKey(data))
                     {
                         member2 = users[data] as AppMember;

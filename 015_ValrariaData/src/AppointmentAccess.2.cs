@@ -240,7 +240,7 @@ namespace Valraria.Data
         public bool CarryForward
         {
             [param: MarshalAs(UnmanagedType.U1)]
-            set { tl = value; }
+            set { m_bIncludeOverdue = value; }
         }
         /// <summary>
         /// Builds one dashboard figure as "metricID|result)". Meetings and tasks are each counted,
@@ -440,7 +440,7 @@ namespace Valraria.Data
         public string GetApptCustomString(string strID, string OwnerAddressBookKey, string OwnerAddressBookUserId)
         {
             ResourceManager CustomStringResourceManager = new ResourceManager("Valraria.Data.MaxCustomStringResource", this.GetType().Assembly);
-            NameValueCollection thisCustomStringTable = MxAbObject.GetCustomAbStrings(OwnerAddressBookKey, OwnerAddressBookUserId);
+            NameValueCollection thisCustomStringTable = MxAbObject.GetCustomizedSharedStrings(OwnerAddressBookKey, OwnerAddressBookUserId);
             string strResult;
             if (thisCustomStringTable[strID] != null)
             {
@@ -470,7 +470,7 @@ namespace Valraria.Data
             UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
             TimeZoneInfo objTimeZoneInfo = null;
             bool bValue = true;
-            userAccess.GetUserTimeZoneInfo(User.GetUserNumber(sFullUserId), ref objTimeZoneInfo, ref bValue);
+            userAccess.GetUserTimeZoneInfo(User.GetUserKeyFromId(sFullUserId), ref objTimeZoneInfo, ref bValue);
 
             TimeZoneInfo theTimeZoneInfo = null;
 

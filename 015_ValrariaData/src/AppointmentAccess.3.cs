@@ -162,16 +162,60 @@ namespace Valraria.Data
 			return -1;
 		}
 
-		internal AppMemberList GetOblisticUsers()
+		public AppMemberList GetAllLocations()
 		{
-			SetDBPermissions();
+			AddMasterUsers();
 			return m_pLocationMembers;
 		}
 
 		internal Hashtable GetColorTable()
 		{
-			SetDBPermissions();
+			AddMasterUsers();
 			return m_pUserTable;
+		}
+
+		public AppMemberList GetAllResources()
+		{
+			AddUsers();
+			return m_pResourceMembers;
+		}
+
+		/// <summary>
+		/// Returns the memo of the appointment row the key names, or "" when there is none.
+		/// </summary>
+		public string GetDescription(string sAppointmentKey)
+		{
+			string sDescription = "";
+			m_pAppointments.Clear();
+			Appointment.ApplyKeyToRecord(ref m_pAppointments, sAppointmentKey);
+			if (m_pAppointments.Select(1))
+			{
+				object Obj;
+				if (m_pAppointments.GetDescription(out Obj) && null != Obj)
+				{
+					sDescription = Obj.ToString();
+				}
+				m_pAppointments.EndSelect();
+			}
+			m_pAppointments.Clear();
+			return sDescription;
+		}
+
+		/// <summary>
+		/// Writes the memo of the appointment row the key names; with bAppend the text is added to
+		/// the memo already there.
+		/// </summary>
+		public void SetDescription(string sAppointmentKey, string sDescription, bool bAppend)
+		{
+			string sText = bAppend ? GetDescription(sAppointmentKey) + sDescription : sDescription;
+			m_pAppointments.Clear();
+			Appointment.ApplyKeyToRecord(ref m_pAppointments, sAppointmentKey);
+			if (m_pAppointments.Select(1))
+			{
+				m_pAppointments.SetDescription(sText);
+				m_pAppointments.EndSelect();
+			}
+			m_pAppointments.Clear();
 		}
 
 		/// <summary>
@@ -181,7 +225,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal void SetColorTable(AppMemberList pUsers)
 		{
-			UpdateConfigPermissions();
+			GetDefaultCalendarName();
 
 			char[] tokens = { ',', ';' };
 			IEnumerator ie = m_sOwnerFilter.Split(tokens).GetEnumerator();
@@ -248,6 +292,32 @@ namespace Valraria.Data
 			{
 				sText = sText.TrimEnd("\r".ToCharArray()) + "<BR>";
 				pUserList = new StringBuilder(sText);
+			}
+		}
+
+		// The date part of an appointment time for the change e-mail, in the object's culture; callers append the time.
+		private string FormatDateTimeForAppEmail(DateTime pDate)
+		{
+			return pDate.ToString("D", m_oObjectCulture);
+		}
+
+		// Sorts the members alphabetically by display name.
+		private static void ArraySORT(AppMemberList pMembers)
+		{
+			ArrayList pSorted = new ArrayList(pMembers);
+			pSorted.Sort(new AppMemberNameComparer());
+			pMembers.Clear();
+			foreach (AppMember pMember in pSorted)
+			{
+				pMembers.Add(pMember);
+			}
+		}
+
+		private class AppMemberNameComparer : IComparer
+		{
+			public int Compare(object x, object y)
+			{
+				return string.Compare(((AppMember)x).DisplayName, ((AppMember)y).DisplayName, StringComparison.CurrentCultureIgnoreCase);
 			}
 		}
 
@@ -375,11 +445,11 @@ namespace Valraria.Data
 				pMessage.Append(".");
 				pMessage.Append(pAppThis.GetStringValue(pResource, "rpt_from"));
 				pMessage.Append(" ");
-				pMessage.Append(pAppThis.RecurringStartDate.ToFriendlyString(m_pCulture));
+				pMessage.Append(pAppThis.RecurringStartDate.ToFriendlyString(m_oObjectCulture));
 				pMessage.Append(" ");
 				pMessage.Append(pAppThis.GetStringValue(pResource, "varto"));
 				pMessage.Append(" ");
-				pMessage.Append(pAppThis.RecurringEndDate.ToFriendlyString(m_pCulture));
+				pMessage.Append(pAppThis.RecurringEndDate.ToFriendlyString(m_oObjectCulture));
 				pMessage.Append(".");
 
 				// Format start time

@@ -56,7 +56,7 @@ namespace Valraria.Data
 		{
 			ResourceManager resourceManager = new ResourceManager(ar.coe(30809), GetType().Assembly);
 			_pAppointment.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
-			_pAppointment.OwnerAddressBookUserId = GetCurrentLoggedInUserId();
+			_pAppointment.OwnerAddressBookUserId = GetLoggedInUserId();
 			m_sContextKey = "";
 			bool bLogEntries = true;
 			// A new appointment (op code 0) that carries a plan id is not logged as notes or
@@ -89,19 +89,19 @@ namespace Valraria.Data
 			switch(_iOpCode)
 			{
 				case 0:
-					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5889)));
+					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5889)));
 					flag = true;
 					break;
 				case 1:
-					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5906)));
+					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5906)));
 					flag2 = true;
 					break;
 				case 2:
-					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5924)));
+					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5924)));
 					flag3 = true;
 					break;
 				case 3:
-					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5941)));
+					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5941)));
 					flag4 = true;
 					break;
 			}
@@ -114,7 +114,7 @@ namespace Valraria.Data
 				string prStrEmail = text;
 				ArrayList list = new ArrayList();
 				Note note = new Note();
-				note.DateTime.Value = ConvertToUserTimeZone().ToString(MxDateTime.MxDateTimePattern);
+				note.DateTime.Value = GetUserLocalTime().ToString(MxDateTime.MxDateTimePattern);
 				NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
 				noteAccess.m_oObjectCulture = m_oObjectCulture;
 				UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
@@ -147,11 +147,11 @@ namespace Valraria.Data
 				AppendNewLineString(ref stringBuilder3);
 				if(!string.IsNullOrEmpty(_strPort))
 				{
-					stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5838)) + ar.coe(31526));
+					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5838)) + ar.coe(31526));
 					stringBuilder3.Append(_strPort);
 					AppendNewLineString(ref stringBuilder3);
 				}
-				stringBuilder3.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5852)));
+				stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
 				stringBuilder3.Append(ar.coe(31526));
 				stringBuilder3.Append(FormatAppointmentDesc(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
 				stringBuilder3.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
@@ -160,7 +160,7 @@ namespace Valraria.Data
 				stringBuilder3.Append(ar.coe(31526));
 				stringBuilder3.Append(FormatParentDesc(resourceManager, _pAppointment));
 				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(FormatUsersDesc(resourceManager, _pAppointment, ref prStrEmail, false, ref list));
+				stringBuilder3.Append(GetContacts(resourceManager, _pAppointment, ref prStrEmail, false, ref list));
 				stringBuilder3.Append(ar.coe(31526));
 				stringBuilder3.Append(FormatResourceDesc(resourceManager, _pAppointment, _pOldAppt, ref message, false, ref list, _isSuntimeTimeZone, true));
 				stringBuilder3.Append(ar.coe(31526));
@@ -172,7 +172,7 @@ namespace Valraria.Data
 				message = text2;
 				AppendNewLineString(ref stringBuilder4);
 				stringBuilder4.Append(ar.coe(5869));
-				stringBuilder4.Append(_pAppointment.GetHtmlResourceStringValue(resourceManager, ar.coe(5852)));
+				stringBuilder4.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
 				stringBuilder4.Append(ar.coe(31526));
 				stringBuilder4.Append(FormatAppointmentDesc(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
 				stringBuilder4.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
@@ -183,8 +183,8 @@ namespace Valraria.Data
 				AppendNewLineString(ref stringBuilder4);
 				stringBuilder4.Append(FormatTaskId(resourceManager, _pAppointment, true));
 				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(FormatUsersDesc(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
-				stringBuilder4.Append(FormatNewEmailUsersDesc(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
+				stringBuilder4.Append(GetContacts(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
+				stringBuilder4.Append(GetLeads(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
 				AppendNewLineString(ref stringBuilder4);
 				stringBuilder4.Append(FormatResourceDesc(resourceManager, _pAppointment, _pOldAppt, ref message, true, ref list, _isSuntimeTimeZone, false));
 				AppendNewLineString(ref stringBuilder4);
@@ -418,7 +418,7 @@ namespace Valraria.Data
 		/// </summary>
 		private bool IsThereIsAmbiguousOwnerIdentity(string _sOwnerId)
 		{
-			string valueN = GetCurrentLoggedInUserId();
+			string valueN = GetLoggedInUserId();
 			if(User.ParseUserId(valueN) == _sOwnerId)
 			{
 				return true;
@@ -482,8 +482,8 @@ namespace Valraria.Data
 			{
 				do
 				{
-					AppointmentNativeRecord appointmentNativeRecord2 = GetEngage(m_pAppointments);
-					if(pAppt.ContainsOwnerOf(appointmentNativeRecord2))
+					AppointmentNativeRecord appointmentNativeRecord2 = AddAppToNativeRecord(m_pAppointments);
+					if(pAppt.IsOwnedBy(appointmentNativeRecord2))
 					{
 						// An owner-type row (Owner_Type 0) is kept as the owner record if none was
 						// found yet, or replaces an earlier one when its owner id matches the
@@ -671,12 +671,12 @@ namespace Valraria.Data
 					{
 						if(m_pAppointments.Owner_Type == 0 && appt.OwnerId.m_sValue.ToUpper() == m_pAppointments.Owner_Id.ToUpper())
 						{
-							status = appt.CopyToTable(m_pAppointments, false, null);
+							status = appt.UpdateAppointmentsTblRecord(m_pAppointments, false, null);
 						}
 					}
 					else
 					{
-						status = appt.CopyToTable(m_pAppointments, false, keepOwnerKey);
+						status = appt.UpdateAppointmentsTblRecord(m_pAppointments, false, keepOwnerKey);
 					}
 					if(appt.Type.m_iValue != m_pAppointments.Type)
 					{
@@ -724,7 +724,7 @@ namespace Valraria.Data
 			{
 				do
 				{
-					appointmentNativeRecordList.Add(GetEngage(m_pAppointments));
+					appointmentNativeRecordList.Add(AddAppToNativeRecord(m_pAppointments));
 				}
 				while(m_pAppointments.GetNext());
 				m_pAppointments.EndSelect();
@@ -788,7 +788,7 @@ namespace Valraria.Data
 				return;
 			}
 			m_pAppointments.Clear();
-			_pAppt.CopyToTable(m_pAppointments, true, null);
+			_pAppt.UpdateAppointmentsTblRecord(m_pAppointments, true, null);
 			// For type 101 the owner id is a fixed resource value and the given id is kept in
 			// Text.
 			if(_iType == 101)

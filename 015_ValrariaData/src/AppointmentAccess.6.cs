@@ -17,7 +17,7 @@ namespace Valraria.Data
 		{
 			//if the appointment needs to be saved as a brand new appointment or
 			//the date has changed then a re-save of the existing appointment detaled
-			AppointmentNativeRecord pDbAppointment = CreateMxAccessAppointment(pAppointment);
+			AppointmentNativeRecord pDbAppointment = UpdateAppointmentNativeRecordTable(pAppointment);
 			// With no users left the appointment keeps no index rows, so only its notes and custom
 			// field values are removed and nothing is written.
 			if (pAppointment.m_pUsers.Count == 0)
@@ -45,12 +45,12 @@ namespace Valraria.Data
 			//all details to be saved for a new appointment or when the date is unchanged
 			if (bForceNew || !bAppDateChanged)
 			{
-				SaveClientData(pAppointment);
+				MaybeAddLeadandorEntityRelations(pAppointment);
 
 				// Existing details are kept only on a re-save, never when the appointment is
 				// forced new.
 				bool bKeepDetails = !bForceNew;
-				AppointmentNativeRecordList appMemberDecoder = CreateAppMemberEnumerator(pAppointment, bKeepDetails, pDbAppointment, bAppDateChanged, iKeepTimeZone);
+				AppointmentNativeRecordList appMemberDecoder = RemoveAndMaybeAddAppointmentNativeRecord(pAppointment, bKeepDetails, pDbAppointment, bAppDateChanged, iKeepTimeZone);
 				string sEntryNumber = "";
 				int iEntryNumber = 0;
 				// Only the first linked contact and the first lead are used; resources and the
@@ -86,7 +86,7 @@ namespace Valraria.Data
 							do
 							{
 								MxKey appMemberAbKey = new MxKey(appMembKeyEnum.Current.ToString());
-								AddDataToIndexTbl(pAppointment, appMemberDecoder, pAppointment.m_pUsers[i].m_key.Value, 0, appMemberAbKey.Value1, int.Parse(appMemberAbKey.Value2), "", 0, bKeepPrivacyDetails);
+								AddAppointmentOwner(pAppointment, appMemberDecoder, pAppointment.m_pUsers[i].m_key.Value, 0, appMemberAbKey.Value1, int.Parse(appMemberAbKey.Value2), "", 0, bKeepPrivacyDetails);
 							}
 							while (appMembKeyEnum.MoveNext());
 						}
@@ -101,7 +101,7 @@ namespace Valraria.Data
 							do
 							{
 								MxKey appMemberAbKey = new MxKey(appMembKeyEnum.Current.ToString());
-								AddDataToIndexTbl(pAppointment, appMemberDecoder, pAppointment.m_pUsers[i].m_key.Value, 0, "", 0, appMemberAbKey.Value1, int.Parse(appMemberAbKey.Value2), bKeepPrivacyDetails);
+								AddAppointmentOwner(pAppointment, appMemberDecoder, pAppointment.m_pUsers[i].m_key.Value, 0, "", 0, appMemberAbKey.Value1, int.Parse(appMemberAbKey.Value2), bKeepPrivacyDetails);
 							}
 							while (appMembKeyEnum.MoveNext());
 						}
@@ -109,14 +109,14 @@ namespace Valraria.Data
 					else
 					{
 						string sEmpty = "";
-						AddDataToIndexTbl(pAppointment, appMemberDecoder, pAppointment.m_pUsers[i].m_key.Value, 0, sEmpty, 0, sEmpty, 0, bKeepPrivacyDetails);
+						AddAppointmentOwner(pAppointment, appMemberDecoder, pAppointment.m_pUsers[i].m_key.Value, 0, sEmpty, 0, sEmpty, 0, bKeepPrivacyDetails);
 					}
 				}
 
 				for (int i = 0; i < pAppointment.m_pResources.Count; i++)
 				{
 					// Member type 2 marks a resource row.
-					AddDataToIndexTbl(pAppointment, appMemberDecoder, pAppointment.m_pResources[i].m_key.Value, 2, sEntryNumber, iEntryNumber, sLeadId, iLeadCn, false);
+					AddAppointmentOwner(pAppointment, appMemberDecoder, pAppointment.m_pResources[i].m_key.Value, 2, sEntryNumber, iEntryNumber, sLeadId, iLeadCn, false);
 				}
 
 				if (pAppointment.m_pLocations.Count > 0)
@@ -126,11 +126,11 @@ namespace Valraria.Data
 					AppMember pTmpLocation = pAppointment.m_pLocations[0] as AppMember;
 					if (pTmpLocation != null)
 					{
-						AddDataToIndexTbl(pAppointment, appMemberDecoder, pTmpLocation.m_key.Value, 1, sEntryNumber, iEntryNumber, sLeadId, iLeadCn, false);
+						AddAppointmentOwner(pAppointment, appMemberDecoder, pTmpLocation.m_key.Value, 1, sEntryNumber, iEntryNumber, sLeadId, iLeadCn, false);
 					}
 					else
 					{
-						AddDataToIndexTbl(pAppointment, appMemberDecoder, pAppointment.m_pLocations[0].ToString(), 101, sEntryNumber, iEntryNumber, sLeadId, iLeadCn, false);
+						AddAppointmentOwner(pAppointment, appMemberDecoder, pAppointment.m_pLocations[0].ToString(), 101, sEntryNumber, iEntryNumber, sLeadId, iLeadCn, false);
 					}
 				}
 
@@ -193,9 +193,9 @@ namespace Valraria.Data
 				MxKey key = new MxKey();
 				key.ObjectName = Constants.ktypeAppointment;
 				key.Value = pAppointment.AppointmentId.m_sValue + "." + pAppointment.AppointmentNumber.m_iValue + "." + pAppointment.OwnerId.m_sValue;
-				if (!appointment_hash.ContainsKey(key.ToString()))
+				if (!m_pCache.ContainsKey(key.ToString()))
 				{
-					appointment_hash.Add(key.ToString(), key.ToString());
+					m_pCache.Add(key.ToString(), key.ToString());
 				}
 				string sDescription = GetDescription(pDbAppointment.ComposeKey());
 				SetDescription(key.ToString(), sDescription, false);
@@ -245,7 +245,7 @@ namespace Valraria.Data
 		//Generate a new appointment Id for the appointment
 		private string CreateNewAppointmentId()
 		{
-			return appointmentsInt.CreateAppId();
+			return m_pAppointments.CreateAppId();
 		}
 		
 		/// <summary>
@@ -378,8 +378,8 @@ namespace Valraria.Data
 				try
 				{
 					// Pending changes are flushed before the base release; base.Dispose runs even
-					// if Flush throws.
-					Flush();
+					// if UpdateDefaultCalendarName throws.
+					UpdateDefaultCalendarName();
 				}
 				finally
 				{
