@@ -7,6 +7,7 @@ using BridaTix;
 using Valraria.Authentication;
 using System.Runtime.InteropServices;
 using System.Data;
+using Valraria.SharedUtilities;
 
 
 
@@ -396,7 +397,7 @@ namespace Campaigns
 					bResult = ((IMaHost)maHost).UpdateCampaignStatistics(sToken, nPrmProgId, nPrmActId, sPrmCliId, nPrmContNum, nPrmRequest, nPrmURLIndex, ref sReturn);
 					sRedirectURL = (string)sReturn;
 				}
-				if (Marshal.IsComObject(maHost)) Marshal.ReleaseComObject(maHost);			
+				ComObjects.Release(maHost);			
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
@@ -450,7 +451,7 @@ namespace Campaigns
 				NameTxt.Text = (string)name;
 				EmailTxt.Text = sPrmEmailAddress + (emailAddresDes != "" ? emailAddresDes : "");
 
-				if (Marshal.IsComObject(maHost)) Marshal.ReleaseComObject(maHost);	
+				ComObjects.Release(maHost);	
 			}
 			catch
 			{
@@ -516,7 +517,7 @@ namespace Campaigns
 			catch 
 			{
 			}
-			if (Marshal.IsComObject(maHost)) Marshal.ReleaseComObject(maHost);
+			ComObjects.Release(maHost);
 			return success;
 		}
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using BridaTix;
+using Valraria.SharedUtilities;
 
 class AccessRecord
 {
@@ -208,27 +209,27 @@ class AccessRecord
 
         if (Clients != null)
         {
-            int result = Marshal.IsComObject(Clients) ? Marshal.ReleaseComObject(Clients) : 0;
+            int result = ComObjects.Release(Clients);
         }
 
         if (Cases != null)
         {
-            if (Marshal.IsComObject(Cases)) Marshal.ReleaseComObject(Cases);
+            ComObjects.Release(Cases);
         }
 
         if (Opportunities != null)
         {
-            if (Marshal.IsComObject(Opportunities)) Marshal.ReleaseComObject(Opportunities);
+            ComObjects.Release(Opportunities);
         }
 
         if (CampaignData != null)
         {
-            if (Marshal.IsComObject(CampaignData)) Marshal.ReleaseComObject(CampaignData);
+            ComObjects.Release(CampaignData);
         }
 
         if (Details != null)
         {
-            if (Marshal.IsComObject(Details)) Marshal.ReleaseComObject(Details);
+            ComObjects.Release(Details);
         }
 
     }

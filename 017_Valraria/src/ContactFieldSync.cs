@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading;
 using BridaTix;
 using Valraria.SharedUtilities.Calculation;
+using Valraria.SharedUtilities;
 
 internal class ContactFieldSync
 {
@@ -87,7 +88,7 @@ internal class ContactFieldSync
 			this.styleId = style;
 		}
 		detailDefs.EndSelect();
-		if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
+		ComObjects.Release(detailDefs);
 	}
 
 	/// <summary>
@@ -379,7 +380,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		if (Marshal.IsComObject(territory)) Marshal.ReleaseComObject(territory);
+		ComObjects.Release(territory);
 		return flag;
 	}
 
@@ -744,27 +745,27 @@ internal class ContactFieldSync
 		bool flag44 = iomsobject != null;
 		if (flag44)
 		{
-			if (Marshal.IsComObject(iomsobject)) Marshal.ReleaseComObject(iomsobject);
+			ComObjects.Release(iomsobject);
 		}
 		bool flag45 = team != null;
 		if (flag45)
 		{
-			if (Marshal.IsComObject(team)) Marshal.ReleaseComObject(team);
+			ComObjects.Release(team);
 		}
 		bool flag46 = strategy != null;
 		if (flag46)
 		{
-			if (Marshal.IsComObject(strategy)) Marshal.ReleaseComObject(strategy);
+			ComObjects.Release(strategy);
 		}
 		bool flag47 = clients != null;
 		if (flag47)
 		{
-			if (Marshal.IsComObject(clients)) Marshal.ReleaseComObject(clients);
+			ComObjects.Release(clients);
 		}
 		bool flag48 = currencyRate != null;
 		if (flag48)
 		{
-			if (Marshal.IsComObject(currencyRate)) Marshal.ReleaseComObject(currencyRate);
+			ComObjects.Release(currencyRate);
 		}
 		return flag;
 	}
@@ -890,11 +891,11 @@ internal class ContactFieldSync
 		}
 		if (iomsobject != null)
 		{
-			if (Marshal.IsComObject(iomsobject)) Marshal.ReleaseComObject(iomsobject);
+			ComObjects.Release(iomsobject);
 		}
 		if (team != null)
 		{
-			if (Marshal.IsComObject(team)) Marshal.ReleaseComObject(team);
+			ComObjects.Release(team);
 		}
 		return flag;
 	}
@@ -1531,27 +1532,27 @@ internal class ContactFieldSync
 			bool flag69 = clients != null;
 			if (flag69)
 			{
-				if (Marshal.IsComObject(clients)) Marshal.ReleaseComObject(clients);
+				ComObjects.Release(clients);
 			}
 			bool flag70 = opportunity != null;
 			if (flag70)
 			{
-				if (Marshal.IsComObject(opportunity)) Marshal.ReleaseComObject(opportunity);
+				ComObjects.Release(opportunity);
 			}
 			bool flag71 = iCSCase != null;
 			if (flag71)
 			{
-				if (Marshal.IsComObject(iCSCase)) Marshal.ReleaseComObject(iCSCase);
+				ComObjects.Release(iCSCase);
 			}
 			bool flag72 = campaignData != null;
 			if (flag72)
 			{
-				if (Marshal.IsComObject(campaignData)) Marshal.ReleaseComObject(campaignData);
+				ComObjects.Release(campaignData);
 			}
 			bool flag73 = detail != null;
 			if (flag73)
 			{
-				if (Marshal.IsComObject(detail)) Marshal.ReleaseComObject(detail);
+				ComObjects.Release(detail);
 			}
 		}
 	}

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Valraria.SharedUtilities;
 
 /// <summary>
 /// Per-database cache of formula programs and their reverse lookups, keyed by the connection key
@@ -262,7 +263,7 @@ static class FormulaCache
             } while (formulaTbl.GetNext());
         }
         formulaTbl.EndSelect();
-        if (Marshal.IsComObject(formulaTbl)) Marshal.ReleaseComObject(formulaTbl);
+        ComObjects.Release(formulaTbl);
 
         IDetailDefs detailDefs = (IDetailDefs)host.CreateObject(ResourceStringDecoder.LookupString(26285), sToken);
         detailDefs.Clear();
@@ -328,7 +329,7 @@ static class FormulaCache
             } while (detailDefs.GetNext());
         }
         detailDefs.EndSelect();
-        if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
+        ComObjects.Release(detailDefs);
 
         // Indexes stored in the lookups are positions in valuedUdfs / conditions. Those lists must
         // not be reordered after Load, or SelectUdfs returns the wrong programs.

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 
 using BridaTix;
 using Valraria.SharedUtilities.Calculation;
+using Valraria.SharedUtilities;
 
 
 
@@ -495,7 +496,7 @@ internal static class LookupCache
         detailDefs.EndSelect();
         // The COM object is released explicitly so the host row set is not held until
         // finalization; it must not be used after this.
-        if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
+        ComObjects.Release(detailDefs);
 
         return result;
 
@@ -537,7 +538,7 @@ internal static class LookupCache
             while (resources.GetNext());
 
         // EndSelect is not called for this query, unlike the detail queries.
-        if (Marshal.IsComObject(resources)) Marshal.ReleaseComObject(resources);
+        ComObjects.Release(resources);
 
 
     }
@@ -834,12 +835,12 @@ internal static class LookupCache
         // leaves them to the finalizer.
         if (customStrings != null)
         {
-            if (Marshal.IsComObject(customStrings)) Marshal.ReleaseComObject(customStrings);
+            ComObjects.Release(customStrings);
         }
 
         if (detailDefs != null)
         {
-            if (Marshal.IsComObject(detailDefs)) Marshal.ReleaseComObject(detailDefs);
+            ComObjects.Release(detailDefs);
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 
 using Valraria.SharedUtilities.Calculation;
 using BridaTix;
+using Valraria.SharedUtilities;
 
 /// <summary>
 /// Describes a field reference by table and record number or by version, plus the principal allowed
@@ -108,7 +109,7 @@ internal class MetadataToken
       groupMembers.EndSelect();
       // Each COM object is released before returning so the host object is not held until
       // finalization.
-      if (System.Runtime.InteropServices.Marshal.IsComObject((object) groupMembers)) System.Runtime.InteropServices.Marshal.ReleaseComObject((object) groupMembers);
+      ComObjects.Release((object) groupMembers);
       return result;
     }
     IUsers users = (IUsers) host.CreateObject(ResourceStringDecoder.LookupString(26503), database);
@@ -119,7 +120,7 @@ internal class MetadataToken
     if (users.Select(1) && (users.Rights_Client & 512) == 512)
       result = true;
     users.EndSelect();
-    if (System.Runtime.InteropServices.Marshal.IsComObject((object) users)) System.Runtime.InteropServices.Marshal.ReleaseComObject((object) users);
+    ComObjects.Release((object) users);
     return result;
   }
 }

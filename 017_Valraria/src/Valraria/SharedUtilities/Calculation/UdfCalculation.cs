@@ -602,7 +602,7 @@ namespace Valraria.SharedUtilities.Calculation
 				postfixFormula = forTbl.Formula_Text;
 			}
 			forTbl.EndSelect();
-			if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
+			ComObjects.Release(forTbl);
 
 			// Both a missing row and a row with empty text give false.
 			if (postfixFormula.Length <= 0)
@@ -669,7 +669,7 @@ namespace Valraria.SharedUtilities.Calculation
 					modified = true;
 				}
 				forTbl.EndSelect();
-				if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
+				ComObjects.Release(forTbl);
 			}
 			else if (errorCode == UdfCalculation.ErrorConstant.NO_ERROR)
 			{
@@ -732,7 +732,7 @@ namespace Valraria.SharedUtilities.Calculation
 					modified = true;
 				}
 				forTbl.EndSelect();
-				if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
+				ComObjects.Release(forTbl);
 			}
 
 			//	only bump if we have actually modified
@@ -788,7 +788,7 @@ namespace Valraria.SharedUtilities.Calculation
 				deleted = forTbl.Delete();
 			}
 			forTbl.EndSelect();
-			if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
+			ComObjects.Release(forTbl);
 
 			if (modified)
 			{
@@ -911,8 +911,8 @@ namespace Valraria.SharedUtilities.Calculation
 					recordType = TableID.OPP_TABLE;
 			}
 			udfTbl.EndSelect();
-			if (Marshal.IsComObject(forTbl)) Marshal.ReleaseComObject(forTbl);
-			if (Marshal.IsComObject(udfTbl)) Marshal.ReleaseComObject(udfTbl);
+			ComObjects.Release(forTbl);
+			ComObjects.Release(udfTbl);
 
 			LookupCache.EnsureCacheLoaded(loginString, MaHost);
 
