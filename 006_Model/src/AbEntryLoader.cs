@@ -194,11 +194,11 @@ internal class AbEntryLoader : UdfFieldWriter
         MxString coName = abAccess.FieldList[StringTableLoader.GetString(12221)] as MxString;
         // A company name is formatted from the company name alone, with empty person-name parts.
         if (abAccess is Company)
-            iAbbrev.Value = AbEntryQuery.NameFormatter.FormatName("", "", "", coName.Value);
+            iAbbrev.Value = AbEntryQuery.DisplayNameBinding.FormatName("", "", "", coName.Value);
         else if (abAccess is Individual)
-            iAbbrev.Value = AbEntryQuery.NameFormatter.FormatName(middleName.Value, lastName.Value, firstName.Value, coName.Value);
+            iAbbrev.Value = AbEntryQuery.DisplayNameBinding.FormatName(lastName.Value, firstName.Value, middleName.Value, coName.Value);
         else if (abAccess is Contact)
-            iAbbrev.Value = AbEntryQuery.NameFormatter.FormatName(middleName.Value, lastName.Value, firstName.Value, coName.Value);
+            iAbbrev.Value = AbEntryQuery.DisplayNameBinding.FormatName(lastName.Value, firstName.Value, middleName.Value, coName.Value);
         else
             iAbbrev.Value = StringTableLoader.GetString(55482);
     }

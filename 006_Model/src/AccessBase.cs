@@ -12,13 +12,13 @@ using Valraria.Model.Access;
 /// connection to the context's database on first use and closes it on Dispose, answers the paging
 /// contract of the searchers, and carries the shared helpers that number new records.
 /// </summary>
-internal abstract class AccessBase : MxDisposable
+internal class AccessBase : MxDisposable
 {
 	private DatabaseConnection database;
 
 	public IAccessContext Context { get; protected set; }
 
-	protected AccessBase(IAccessContext context)
+	public AccessBase(IAccessContext context)
 	{
 		Context = context;
 	}
@@ -228,6 +228,12 @@ internal abstract class AccessBase : MxDisposable
 			if (Interlocked.CompareExchange(ref lastTimestamp, next, last) == last)
 				return next;
 		}
+	}
+
+	/// <summary>A key unique within this process: the prefix followed by a unique timestamp.</summary>
+	protected static string GenerateUniqueKey(string prefix)
+	{
+		return prefix + GetUniqueTimestamp().ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>

@@ -320,6 +320,10 @@ internal class AccessContext2 : MxDisposable, IAccessContext
       yield return Version;
    }
 
+   /// <summary>The schemas of ModelHelpers.GetSchemas by type name; the first of a name wins, as in AccessContext.</summary>
+   public System.Collections.Generic.IReadOnlyDictionary<string, MxFieldSchema> Schema => schemaByType ?? (schemaByType = System.Linq.Enumerable.ToDictionary(System.Linq.Enumerable.GroupBy(ModelHelpers.GetSchemas(this), s => s.ValrariaType), g => g.Key, g => System.Linq.Enumerable.First(g)));
+   private System.Collections.Generic.Dictionary<string, MxFieldSchema> schemaByType;
+
    public string CorporateCurrencyCode
    {
       get

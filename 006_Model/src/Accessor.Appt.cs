@@ -801,7 +801,7 @@ internal class AppointmentSqlMapper : UdfFieldQueryBase
             return null;
         }
         AbEntryQuery query = new AbEntryQuery(Context, null, null) { ClientType = ClientType.Unknown, SearchMode = true };
-        return query.CreateAbEntryQueryCore(this, StringTableLoader.GetString(53096), schema, scope, StringTableLoader.GetString(43079), StringTableLoader.GetString(85598),
+        return query.CreateEntityById(this, StringTableLoader.GetString(53096), schema, scope, StringTableLoader.GetString(43079), StringTableLoader.GetString(85598),
             string.Format(StringTableLoader.GetString(70682), ClauseContext.AliasOrName, StringTableLoader.GetString(85598)),
             false, StringTableLoader.GetString(46210), StringTableLoader.GetString(46228), null);
     }

@@ -19,7 +19,8 @@ internal class AddressAccessBase : FieldMapper
     protected Valraria.Data.AbEntryAccess AbEntryAccessCache;
     #endregion
 
-    // Codes of the address schema's owning-entry key, default flag and description.
+    // Codes of the address schema's own key, owning-entry key, default flag and description.
+    protected const string AddressFieldName = "Id";
     protected const string AbEntryFieldName = "Rf";
     protected const string IsDefaultAddressFieldName = "Cu";
     protected const string AddressDescriptionFieldName = "Description";
@@ -35,7 +36,7 @@ internal class AddressAccessBase : FieldMapper
         IScope aix,
         Valraria.Data.AbEntry apar = null)
     {
-        if (aix.Contains(aaddrx.FieldSchema.Code.ID))
+        if (aix.Contains(aaddrx.Schema.Code.ID))
         {
             if (!aaddrx.Key.TryParse(addr.Key))
             {
@@ -60,7 +61,7 @@ internal class AddressAccessBase : FieldMapper
         foreach (var v in aix.GetScope())
         {
             // The key field is skipped because PopulateAddress has already set it.
-            if (ModelHelpers.CaselessSysEqual(aaddrx.FieldSchema.Code.ID, v))
+            if (ModelHelpers.CaselessSysEqual(aaddrx.Schema.Code.ID, v))
             {
                 continue;
             }
@@ -124,7 +125,7 @@ internal class AddressAccessBase : FieldMapper
     {
         foreach (var v in aix.GetScope())
         {
-            if (v == aaddrx.FieldSchema.Code.ID)
+            if (v == aaddrx.Schema.Code.ID)
             {
                 continue;
             }

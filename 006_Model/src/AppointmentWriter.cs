@@ -92,7 +92,7 @@ internal class AppointmentWriter : AccessBase
     {
         record.Clear();
 
-        foreach (var r in data.GetAbEntryRecords(field.ClientID.Ordinal, field.ContactNumber.Ordinal))
+        foreach (var r in data.GetAbEntryRecords(field.idColumn.Ordinal, field.indexColumn.Ordinal))
         {
             var item = record.Schema.CreateObject<AbEntryObject>();
             field.ReadInto(i => r.Columns[i], item);

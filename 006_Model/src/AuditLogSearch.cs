@@ -441,7 +441,7 @@ internal class AuditLogSearch : AccessBase, IAuditLogSearcher, ISearcher<IAuditL
         result.ApplyModified(fact.Property<Mutable>(name), scope.GetPropertyScope(name));
 
       else if (field == StringTableLoader.GetString(1533))
-        result.ApplyChanges(fact.Property<Mutable>(name), scope.GetPropertyScope(name));
+        result.Populate(fact.Property<Mutable>(name), scope.GetPropertyScope(name));
     }
 
     // The entry is handed to the object so it can be processed after the object is built.

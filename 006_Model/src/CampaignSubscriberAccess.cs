@@ -6,6 +6,7 @@ using System.Text;
 using Valraria.Model;
 using Valraria.Model.Access;
 using Valraria.Model.Query;
+using static SearchForm;
 
 /// <summary>
 /// Writes and reads one subscriber row identified by the pair Key and ParentKey; each write runs

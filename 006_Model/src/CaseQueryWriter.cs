@@ -187,7 +187,7 @@ internal class CaseQueryWriter : UdfFieldQueryBase
     {
         if (!SearchMode)
             return null;
-        return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }.CreateEntryLinkColumn(this, msch, scope,
+        return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }.CreateEntity(this, msch, scope,
             StringTableLoader.GetString(43079), StringTableLoader.GetString(85598),
             string.Format(StringTableLoader.GetString(67471), ClauseContext.AliasOrName, StringTableLoader.GetString(85598)),
             !Context.ImGod, StringTableLoader.GetString(36249), StringTableLoader.GetString(35875), null);
@@ -200,7 +200,7 @@ internal class CaseQueryWriter : UdfFieldQueryBase
     {
         if (!SearchMode)
             return null;
-        return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }.CreateEntryLinkColumn(this, msch, scope,
+        return new AbEntryQuery(Context, null, StringTableLoader.GetString(17144)) { SearchMode = true }.CreateEntity(this, msch, scope,
             StringTableLoader.GetString(43079), StringTableLoader.GetString(85539),
             string.Format(StringTableLoader.GetString(67408), ClauseContext.AliasOrName, StringTableLoader.GetString(85539)),
             !Context.ImGod, StringTableLoader.GetString(35889), StringTableLoader.GetString(36259), null);

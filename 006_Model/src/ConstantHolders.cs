@@ -4,7 +4,7 @@
 
 internal static class AccessType
 {
-	public const int None = 1;
+	public const int None = Valraria.Model.DateTimePart.Off;
 }
 
 internal static class AppointmentObjectSchema
@@ -55,7 +55,11 @@ internal static class CodeName
 
 internal static class ColumnSetupSet
 {
-	public const string Members = "Members";
+	/// <summary>Property codes of the column setup schema: its key is "kS".</summary>
+	public static class Members
+	{
+		public const string Key = "kS";
+	}
 }
 
 internal static class ConstField
@@ -71,7 +75,7 @@ internal static class DataIndex
 
 internal static class DateTimeComponents
 {
-	public const int None = 1;
+	public const int None = Valraria.Model.DateTimePart.Off;
 }
 
 internal static class DateTimeunit
@@ -132,6 +136,12 @@ internal static class Localized
 internal static class LockModeType
 {
 	public const string NoLock = "NoLock";
+}
+
+/// <summary>Record limit of the address-book list reads: the full list, with no limit (0).</summary>
+internal static class MaSearchViewOption
+{
+	public const int FullInfo = 0;
 }
 
 internal static class MAXID
@@ -443,9 +453,12 @@ internal static class SubscribedListSchema
 	public const string SubscribedPropertyID = "SubscribedPropertyID";
 }
 
-internal static class SystemTypes
+namespace Valraria.Model
 {
-	public const int Udf = 1;
+	internal static class SystemTypes
+	{
+		public const int Udf = 1;
+	}
 }
 
 internal static class TXMProviderKeys
@@ -468,7 +481,14 @@ internal static class UIDStrings
 
 internal static class V2_0
 {
-	public const string Core = "Core";
+	public static class Core
+	{
+		/// <summary>The applies-to value that stands for every kind at once.</summary>
+		public static class Restrict
+		{
+			public const string All = "All";
+		}
+	}
 }
 
 internal static class ValrariaTypes
@@ -480,6 +500,18 @@ internal static class ValueTypes
 {
 	public const int MxListUdf = 1;
 	public const int MxMultiSelectUdf = 2;
+}
+
+/// <summary>Resource names of the model's general messages.</summary>
+internal static class R
+{
+	public static class Model
+	{
+		public static class General
+		{
+			public const string ValidationFailMsg = "ValidationFailMsg";
+		}
+	}
 }
 
 internal static class XCaption
@@ -521,12 +553,12 @@ internal enum UdfDataType : short
 }
 
 /// <summary>Data types of the custom-object fields.</summary>
-internal enum MxUdfDataType
+internal static class MxUdfDataType
 {
-	Yn = 1,
-	Integer,
-	Decimal,
-	String,
+	public const int Yn = 1;
+	public const int Integer = 2;
+	public const int Decimal = 3;
+	public const int String = 4;
 }
 
 /// <summary>Alert kinds of an appointment (its AlertFlag).</summary>
@@ -550,6 +582,10 @@ internal static class AppointmentFlag
 	internal enum Attendee
 	{
 		User = (int)Valraria.Model.Appointment.OwnerType.User,
+		Resource = (int)Valraria.Model.Appointment.OwnerType.Resource,
+		Location = (int)Valraria.Model.Appointment.OwnerType.Location,
+		/// <summary>The organisation's location, which the appointment writer stores as a division.</summary>
+		OrgLoc = (int)Valraria.Model.Appointment.OwnerType.Division,
 	}
 }
 
@@ -648,10 +684,12 @@ internal static class codeAttributes
 	public const string fieldMin = "fieldMin";
 }
 
-/// <summary>Field codes of the note object: its subject is the schema's "Topic" field.</summary>
+/// <summary>Field codes of the note object (its subject is the schema's "Topic" field) and of the opportunity object.</summary>
 internal static class Fields
 {
 	public const string SubjectCode = "Topic";
+	/// <summary>The opportunity schema's description field.</summary>
+	public const string DescriptionCode = "DESCRIPTION";
 }
 
 /// <summary>

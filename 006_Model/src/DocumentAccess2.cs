@@ -70,7 +70,7 @@ class DocumentAccess2 : AccessBase, IDisposable, IDocumentAccess, IAccess
                         // into it.
                         doc.EnsureRecord();
 
-                        doc.DataDescriptor.FixColumns(o.Schema[StringTableLoader.GetString(18395)]);
+                        doc.DataDescriptor.AddField(o.Schema[StringTableLoader.GetString(18395)]);
 
                         // Loads the stored row for this match into the copy, which
                         // CopyFromDocument then overwrites with the fields of o.
@@ -287,6 +287,20 @@ class DocumentAccess2 : AccessBase, IDisposable, IDocumentAccess, IAccess
     /// <param name="key"></param>
     /// <param name="scope"></param>
     /// <returns></returns>
+    /// <summary>Reads the document of this key into a new object; null when no row matches.</summary>
+    public IDocumentObject ReadById(DocumentKey key, DocumentSchema schema, IScope scope)
+    {
+        IDocumentObject o = schema.CreateObject<IDocumentObject>();
+        Read(o, key, scope);
+        return o.HasValue ? o : null;
+    }
+
+    /// <summary>There is no default document, as in DocumentAccessor.</summary>
+    public IDocumentObject ReadDefault(UidKey uid, DocumentSchema sch, IScope scope)
+    {
+        return null;
+    }
+
     public ErrorCode Read(IDocumentObject o, DocumentKey key, IScope scope)
     {                                       
         // Runs without a transaction or lock, so it can see only committed data.

@@ -78,7 +78,7 @@ internal class DocumentAccessBase : FieldMapper
     {
         MxString mxString1 = c;
         if (mxString1 != null && !((MxField)c).IsNull)
-            d.Value = ((MxField)c).Value;
+            d.Value = c.Value;
         else
             d.Value = "";
     }

@@ -171,7 +171,7 @@ internal class FavoriteListSaver2 : MxDisposable
 
             i.UseCommand(c);
 
-            var j = new ReadOption(ReadOptions.None);
+            var j = new ReadOption(ReadOption.None);
             // Top = 1 limits the read to the one row expected for a key.
             j.Top = 1;
 

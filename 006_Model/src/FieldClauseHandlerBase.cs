@@ -103,8 +103,8 @@ internal abstract class FieldClauseHandlerBase : IQueryHandler
         if (c.Count == 2) { throw new NotImplementedException(); }
         // The condition compares against the anchor value of the editable value, not the wrapper
         // object.
-        if (string.Compare(c.OP, StringTableLoader.GetString(18245), StringComparison.OrdinalIgnoreCase) == 0){ AddEqualsCondition(field, c.Value.Anchor.Value); }
-        else if (string.Compare(c.OP, StringTableLoader.GetString(18241), StringComparison.OrdinalIgnoreCase) == 0){ AddNotEqualsCondition(field, c.Value.Anchor.Value); }
+        if (string.Compare(c.OP, StringTableLoader.GetString(18245), StringComparison.OrdinalIgnoreCase) == 0){ AddEqualsCondition(field, ((Valraria.Model.MxKey)c.Value.Anchor).Value); }
+        else if (string.Compare(c.OP, StringTableLoader.GetString(18241), StringComparison.OrdinalIgnoreCase) == 0){ AddNotEqualsCondition(field, ((Valraria.Model.MxKey)c.Value.Anchor).Value); }
         else { throw new MaAccessFieldQueryException(ErrorCode.QueryInvalidOperator, c); }
     }
 

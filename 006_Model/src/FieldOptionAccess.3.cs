@@ -141,6 +141,9 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
             return uidKeys;
         }
 
+        /// <summary>Uid of the system user that the user lists may leave out.</summary>
+        protected const string MasterUserUId = UidKey.MasterUid;
+
         /// <exclude/>
         internal List<UidKey> GetFilteredUserKeys(UidKeySchema c, bool includeMaster)
         {
@@ -178,7 +181,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
 
                 IScope scope = new Scope(StringTableLoader.GetString(163647));
                 // int.Parse throws when q is not an integer, before any query runs.
-                Clause clause = new MxInt32KeyClause(StringTableLoader.GetString(18245), keySchema, keySchema.CreateObject<MxInt32KeyBase>((MxInt32KeyBase x) => x.Value == int.Parse(q)));
+                Clause clause = new MxInt32KeyClause(StringTableLoader.GetString(18245), keySchema, keySchema.CreateObject<MxInt32KeyBase>((MxInt32KeyBase x) => { x.Assign(int.Parse(q)); return true; }));
                 using (var access = Context.CreateAccess<ISalesTeamSearcher>(null, StringTableLoader.GetString(2463)))
                 {
                     if (access.Read(teamSchema, scope, clause, new ReadOption(0)))

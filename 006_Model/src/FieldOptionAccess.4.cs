@@ -167,7 +167,7 @@ partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAccess, IDisp
 						if (fieldValue == null)
 							continue;
 
-						var fsch7 = new CurrencyISOCode();
+						var fsch7 = new CurrencyISOCode(fsch);
 						fsch7.RegionName = fieldValue;
 						fsch7.CurrencySymbol = SecureRecordBase.DataColumn.ToStringOrDefault(reader[1], null);
 						fsch7.ISOSymbol = SecureRecordBase.DataColumn.ToStringOrDefault(reader[2], null);
@@ -192,7 +192,7 @@ partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAccess, IDisp
 			.Select(lcid => new RegionInfo(lcid))
 			.GroupBy(region => region.ISOCurrencySymbol)
 			.Select(group => group.First())
-			.Select(region => new CurrencyISOCode
+			.Select(region => new CurrencyISOCode(fsch)
 			{
 				RegionName = region.EnglishName,
 				CurrencySymbol = region.CurrencySymbol,

@@ -37,7 +37,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess
 		// of that process are read.
 		LogicalClause where = new LogicalClause(StringTableLoader.GetString(39371));
 		where.Clauses.Add(clause);
-		where.Clauses.Add(new MxEntityKeyClause(StringTableLoader.GetString(18245), schema[StringTableLoader.GetString(46708)], parentKey));
+		where.Clauses.Add(new MxEntityKeyClause(StringTableLoader.GetString(18245), (KeySchema)schema[StringTableLoader.GetString(46708)], parentKey));
 		if (!options.HasSortOrder)
 		{
 			options.SortOrder.Add(new ReadOption.FieldSortOrder(StringTableLoader.GetString(26345), StringTableLoader.GetString(89514)));

@@ -163,7 +163,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
         }
         else if (schema.Match(StringTableLoader.GetString(148780)))
         {
-            return this.ReadFieldStrings(schema);
+            return this.ReadStringFieldValues(schema);
         }
         else if (schema.Match(StringTableLoader.GetString(148785)))
         {
@@ -200,7 +200,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
     {
         if (schema.Match(StringTableLoader.GetString(148709)) || schema.Match(StringTableLoader.GetString(148720)))
         {
-            return this.ReadIntegerFields(schema, options);
+            return this.ReadIntegerFieldValues(schema, options);
         }
         if (schema.Match(StringTableLoader.GetString(148618)) || schema.Match(StringTableLoader.GetString(148638)))
         {
@@ -216,7 +216,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
         }
         if (schema.Match(StringTableLoader.GetString(148545)))
         {
-            return this.ReadIntegerValues(schema, options);
+            return this.ReadIntegerFieldValues(schema, options);
         }
         if (schema is CasePrioritySchema)
         {
@@ -519,10 +519,9 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
         List<IIntegerValue> result = new List<IIntegerValue>();
         Action<LeadStatusSchemaV1.Status> a = X => result.Add(schema.CreateObject<IntegerField>(x =>
             {
-                // The option key is the enum's numeric value, so reordering or renumbering
-                // LeadStatusSchemaV1.Status changes stored keys.
-                x.Key.Id = (int)X;
-                x.Value = schema.Status2DisplayValue(X);
+                // The option value is the enum's numeric value, so reordering or renumbering
+                // LeadStatusSchemaV1.Status changes stored values; the schema gives its label.
+                x.Value = (int)X;
             })
         );
 

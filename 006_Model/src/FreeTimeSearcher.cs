@@ -295,7 +295,7 @@ internal class FreeTimeSearcher : MxDisposable, IFreeTimeSearcher, ISearcher<IFr
             DateTimeClause dateTimeClause = (DateTimeClause)query;
             if (dateTimeClause.Code.Equals(StringTableLoader.GetString(16539)) || dateTimeClause.Code.Equals(StringTableLoader.GetString(32044)))
             {
-                result = new DateTimeClause(dateTimeClause.OP, (DateTimeSchema)schema[dateTimeClause.Code.ID], dateTimeClause.Items, dateTimeClause.IgnoreYear);
+                result = new DateTimeClause(dateTimeClause.OP, (DateTimeSchema)schema[dateTimeClause.Code.ID], dateTimeClause.Items, dateTimeClause.IgnoreYear, dateTimeClause.OrNull);
             }
             else
             {

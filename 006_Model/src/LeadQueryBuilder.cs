@@ -1368,8 +1368,8 @@ internal class LeadQueryBuilder : UdfFieldQueryBase
 
         var entity = new AbEntryQuery.AbEntryEntity(id, null)
         {
-            OwnerIdColumn = GetOrAddField(StringTableLoader.GetString(72809), true),
-            OwnerNumberColumn = GetOrAddField(StringTableLoader.GetString(72817), true)
+            idColumn = GetOrAddField(StringTableLoader.GetString(72809), true),
+            indexColumn = GetOrAddField(StringTableLoader.GetString(72817), true)
         };
 
         var bindings = new List<SecureRecordBase.ColumnBinding>();
@@ -1424,8 +1424,8 @@ internal class LeadQueryBuilder : UdfFieldQueryBase
         // against the outer alias of the subquery.
         bindings.ForEach(binding => binding.Remap(this, source, null));
         entity.Items.AddRange(bindings);
-        entity.IdColumn = FindFieldByName(StringTableLoader.GetString(76970));
-        entity.NumberColumn = FindFieldByName(StringTableLoader.GetString(76868));
+        entity.entryIdColumn = FindFieldByName(StringTableLoader.GetString(76970));
+        entity.entryIndexColumn = FindFieldByName(StringTableLoader.GetString(76868));
 
         return entity;
     }

@@ -110,7 +110,7 @@ using Valraria.Model.Security;
             innerSearcher = Context.CreateAccess<ILeadSearcher>(null,null);
             // The inner read always uses the lead query scope, with the Default property only in
             // default mode; the caller's scope is kept only for building objects.
-            if (!innerSearcher.Read(schema, new Scope(LeadSchema.QueryType, (options.DefaultMode ? LeadSchema.DefaultProperty : null)), q, options))
+            if (!innerSearcher.Read(schema, new Scope(LeadSchema.QueryType, (options.DefaultMode ? schema.DefaultProperty : null)), q, options))
             {
                 // In default mode a failed read is not an error; enumeration then yields one
                 // default lead instead of results.

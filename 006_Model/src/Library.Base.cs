@@ -197,6 +197,22 @@ internal class FieldMapper : MxDisposable
 		foreach (Option opt in field.Items)
 			value.Add(new StringItemKey(opt.FieldValue));
 	}
+	/// <summary>
+	/// Replaces the field's options with the chosen keys of the list; keys that the schema's items
+	/// don't hold are skipped. The reverse of CopyTableToEnumField.
+	/// </summary>
+	public virtual void CopyEnumFieldToTable(StringEnumField value, MxTable field)
+	{
+		if (field == null)
+			return;
+		field.Items.Clear();
+		foreach (StringItemKey key in value)
+		{
+			StringItem item;
+			if (value.Schema.Items.TryGetValue(key, out item))
+				field.Items.Add(new Option(field.OptionListId, item.Value, key.Value));
+		}
+	}
 	public virtual void CopyBooleanToField(BooleanFieldValue value, MxField field)
 	{
 		if (field == null) return;

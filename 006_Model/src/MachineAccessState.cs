@@ -1,3 +1,4 @@
+using Valraria.Model;
 /// <summary>
 /// Holds the sharing rows of one data machine, grouped by master table id: 1001 holds account
 /// managers, 1 holds view and edit rights.

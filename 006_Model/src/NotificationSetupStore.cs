@@ -327,6 +327,31 @@ internal class NotificationSetupStore : NotificationSetupLoader, INotificationSe
 	}
 
 	/// <summary>
+	/// Deletes every record that the clause matches, in one transaction after the delete
+	/// permission check.
+	/// </summary>
+	public void Delete(Clause q)
+	{
+		var NotificationSetupSecHandler = new Security.NotificationSetupSecHandler(securityContext);
+		if (!NotificationSetupSecHandler.CanDelete())
+			throw new MxAccessDeniedException(ErrorCode.DeleteAccessDenied, "NotificationSetup");
+
+		using (new AccessBase.ProcessLock(Connection, GetType().FullName))
+		using (var tr = Connection.BeginTransaction())
+		using (var cmd = new SqlCommand("", Connection, tr))
+		{
+			var sql = new StringBuilder(1024);
+			var query = new SchemaColumnMapper(Context, cmd, null);
+			query.AppendAlias(sql);
+			query.AppendTableHeader(sql);
+			query.AppendBlock2(sql, query.ToSql(q));
+			cmd.CommandText = sql.ToString();
+			cmd.ExecuteNonQuery();
+			tr.Commit();
+		}
+	}
+
+	/// <summary>
 	/// Returns the raw column values of the first matching row in reader order, or null when no row
 	/// matches.
 	/// </summary>

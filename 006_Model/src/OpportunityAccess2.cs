@@ -75,8 +75,8 @@ internal class OpportunityAccess2 : OpportunityAccess3, IOpportunityAccess, IAcc
             // into the writer before the caller's values are applied, so those values win.
             var defaultKey = ModelHelpers.GetSchema<OpportunityDefaultSchema>(Context)["Key"].CreateObject<OpportunityDefaultKey>(_ => _.Assign(Context.CurrentUserId, 0));
             writer.EnsureRecord();
-            writer.Partner.SetUserField(Schema["User"]);
-            writer.Udf.Reset();
+            writer.Partner.AddAbEntryPartner(Schema["User"]);
+            writer.Udf.InitializeValues();
             writer.LoadRecord(trans.Connection, trans, defaultKey, new ReadOption(1) { DefaultMode = true });
           }
           writer.InitializeDefaults(trans);

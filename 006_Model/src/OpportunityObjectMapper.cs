@@ -1137,7 +1137,7 @@ internal class OpportunityObjectMapper : UdfFieldWriter
 
         try
         {
-            asysList = base.AUdf.ReadUdfDefinitionAndUdfList(clientId, false);
+            asysList = base.UdfHelper.ReadUdfDefinitionAndUdfList(clientId, false);
             aList = this.ASysUdf.ReadUdfDefinitionAndUdfList(clientId, false);
         }
         catch (Exception e)

@@ -117,7 +117,7 @@ internal class PhoneLogAccess : PhoneLogSearcherBase, IPhoneLogAccess
             access.BuildFieldMap(o);
             // If the row is no longer there, nothing is saved and the transaction is rolled back
             // on dispose, but the method still returns true.
-            if (access.TryReadRow(trans.Connection, trans, o.Key, new ReadOption(ReadOptions.None)))
+            if (access.TryReadRow(trans.Connection, trans, o.Key, new ReadOption(ReadOption.None)))
             {
                 PhoneLogRecord original = new PhoneLogRecord(Context, o.Schema);
                 // Takes a snapshot of the stored row before the new values go in, so SaveRow can

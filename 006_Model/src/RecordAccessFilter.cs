@@ -137,7 +137,7 @@ internal class RecordAccessFilter : SqlClauseBuilder
                 Int32 key = SecureRecordBase.DataColumn.ReadInt32(dataReader, ColumnKey, 0);
                 // A negative result from SelectRecord means no record was selected, so the
                 // resolver's own column definitions are added instead.
-                if(dex.SelectRecord(dex.ReadRows(AccessContext, key), defs) < 0)
+                if(dex.BuildColumnDefs(dex.ReadRows(AccessContext, key), defs) < 0)
                 {
                     dex.AddColumnDefs(defs);
                 }

@@ -1,3 +1,4 @@
+using Valraria.Model;
 /// <summary>
 /// A list of sharing rows compared by owner id only.
 /// </summary>

@@ -1003,7 +1003,7 @@ internal class SqlFieldMapper3 : UdfFieldQueryBase
             w = new EmailQueryBuilder.LookupFieldClause(this, q.Schema[StringTableLoader.GetString(54347)], 60056);
         }
 
-        b.Append(w.oaw(qua));
+        b.Append(w.GetClause(qua));
     }
 
     #endregion

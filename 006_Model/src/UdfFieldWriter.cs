@@ -704,7 +704,7 @@ internal partial class UdfFieldWriter : FieldMapper
             {
                 // If neither definition list holds this type id, udfDefinition is still null here
                 // and this line throws a NullReferenceException.
-                field = udfDefinition.NewEmptyField(addToList: false);
+                field = udfDefinition.NewEmptyField(false);
                 target.FieldList.Add(field);
                 lastTypeKey = typeKey;
             }
@@ -826,6 +826,21 @@ internal partial class UdfFieldWriter : FieldMapper
             }
             return UdfAccessor;
         }
+    }
+
+    /// <summary>
+    /// A new empty field of the code's definition, read from the UDF or, for a system field, the
+    /// detail-field definitions of the code's key; null when no definition holds the code's type
+    /// or its field is not a T. (The name is the one the callers use.)
+    /// </summary>
+    protected T __nffdd50dda2e596e1a951fe52<T>(UdfFieldCode code) where T : MxField
+    {
+        UdfDefinitionList list = code.isSystemUdf ? ASysUdf.ReadUdfDefinitionList(code.Key) : UdfHelper.ReadUdfDefinitionList(code.Key);
+        UdfDefinition definition = null;
+        foreach (UdfDefinition item in list)
+            if (item.TypeId == code.TypeId)
+                definition = item;
+        return definition == null ? null : definition.NewEmptyField(false) as T;
     }
 
     protected DetailFieldAccess ASysUdf

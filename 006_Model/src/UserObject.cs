@@ -6,6 +6,9 @@ internal class UserObject : MxObject, IUserObject
 {
 	#region Properties
 
+	/// <summary>Code of the user schema's name property.</summary>
+	private const string NameFieldName = MAXID.NAME;
+
 	public UserSchema Schema { get; protected set; }
 	public UserKey Key { get { return Property<UserKey>(KeyFieldName); } }
 	/// <summary>

@@ -23,6 +23,11 @@ internal class FolderSearcher : FolderReaderBase, IFolderSearcher, IDisposable, 
         protected set { _lastErrorCode = value; }
     }
 
+    /// <summary>Folder reads apply no record rights here, so the context is not kept.</summary>
+    public void SetSecurity(Valraria.Model.Security.ISecContext ctx)
+    {
+    }
+
     /// <summary>
     /// Unlike SecGroupSearcher, this constructor never invokes action.
     /// </summary>

@@ -50,7 +50,7 @@ internal class CaseAccess2 : AccessBase, ICaseAccess, IAccess, IDisposable {
                         // key Update builds when a default entry is addressed as the current user.
                         defaultKey = ModelHelpers.GetSchema<CaseDefaultSchema>(Context)[StringTableLoader.GetString(16533)].CreateObject<CaseDefaultKey>(key => key.Assign(Context.CurrentUserId, 0));
                         current.EnsureValues();
-                        current.Udf.pkh();
+                        current.DcUdf.InitializeValues();
                         // The default row is read into the record before PrepareInsert and
                         // CopyFieldsTo, so the steps that follow start from a record that already
                         // holds the defaults. With IgnoreDefault set, or with no options, this

@@ -203,6 +203,9 @@ namespace Valraria.Data
             set { m_databaseOverrideForUser = value; }
         }
 
+        /// <summary>The three duplicate checking lists, in the order of DuplicateCheckList1..3.</summary>
+        public List<AbDupCheckList> DuplicateCheckLists { get { return mv_dupCheckList; } }
+
         internal List<AbDupCheckList> mv_dupCheckList;
         private bool m_allowPartialMacth;
         private bool m_enabled;

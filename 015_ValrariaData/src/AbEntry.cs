@@ -11,6 +11,19 @@ namespace Valraria.Data
 	{
 		// The object name of address-book entry keys.
 		internal static string KeyName { get { return Valraria.Data.MxObject.GetClassName(MxObjectType.MX_AB_ENTRY); } }
+		// Field names of the account and detail objects, used in their filters and sort orders.
+		internal const string m_sFLD_CLIENTID = "Client_Id";
+		internal const string m_sFLD_CONTACTNUMBER = "Contact_Number";
+		internal const string m_sFLD_DETAIL_CLIENTID = "Client_Id";
+		internal const string m_sFLD_ALPHANUMERICCOL = "AlphaNumericCol";
+		// Column names of the entry tables the e-mail hash builds, and the record type of companies.
+		internal const string PROP_ENTRY_KEY = "EntryKey";
+		internal const string PROP_SEARCH_NAME = "SearchName";
+		internal const string PROP_COMPANY = "Company";
+		internal const string PROP_FIRST_NAME = "FirstName";
+		internal const string PROP_LAST_NAME = "LastName";
+		internal const string PROP_EMAIL = "Email";
+		internal static readonly string RECORD_TYPE_ORGANIZATION = ar.coe(17502);
 		internal EntityRights m_FullReadAccessRights;
 		public MxString FullName;
 		public MxString ClientId;
@@ -1172,8 +1185,8 @@ namespace Valraria.Data
 		}
 
         /// <summary>
-        /// Walks s from the last character to the first and keeps only the characters found at
-        /// position 0 of the "#( +-)" test. An empty s gives an empty string; a null s throws.
+        /// The characters of s in reverse order without the phone separators "#( +-)", as phone
+        /// numbers are searched. An empty s gives an empty string; a null s throws.
         /// </summary>
         internal static string Reverse(string s)
         {
@@ -1184,7 +1197,7 @@ namespace Valraria.Data
             for (i = s.Length - 1; i >= 0; i--)
             {
                 ch = s.Substring(i, 1);
-                if (ch.IndexOfAny("#( +-)".ToCharArray()) == 0)
+                if (ch.IndexOfAny("#( +-)".ToCharArray()) < 0)
                     rv.Append(ch);
             }
 
@@ -1946,6 +1959,37 @@ namespace Valraria.Data
 			else
 			{
 				base.Dispose(disposing);
+			}
+		}
+		/// <summary>
+		/// Fills the fields of a new entry that are still empty from the default entry of the
+		/// logged-in user: the phone and e-mail labels and the city, state, zip code and country of
+		/// the current address. fieldNames labels the default entry read.
+		/// </summary>
+		internal void PopulateDefaultsMax61(BridaTix.IMaHost pMaHost, string sLoginString, System.Resources.ResourceManager fieldNames)
+		{
+			AbEntryAccess access = new AbEntryAccess(pMaHost, sLoginString);
+			try
+			{
+				access.SetFieldNamesResource(fieldNames);
+				DefaultEntry defaults = access.ReadDefaultEntry(User.GetUserKeyFromId(access.GetLoggedInUserId()));
+				MxString[] to = { Phone1Description, Phone2Description, Phone3Description, Phone4Description, EmailAddress1Description,
+					EmailAddress2Description, EmailAddress3Description, CurrentAddress == null ? null : CurrentAddress.City,
+					CurrentAddress == null ? null : CurrentAddress.StateProvince, CurrentAddress == null ? null : CurrentAddress.ZipCode,
+					CurrentAddress == null ? null : CurrentAddress.Country };
+				MxString[] from = { defaults.Phone1Description, defaults.Phone2Description, defaults.Phone3Description, defaults.Phone4Description,
+					defaults.EmailAddress1Description, defaults.EmailAddress2Description, defaults.EmailAddress3Description,
+					defaults.CurrentAddress == null ? null : defaults.CurrentAddress.City, defaults.CurrentAddress == null ? null : defaults.CurrentAddress.StateProvince,
+					defaults.CurrentAddress == null ? null : defaults.CurrentAddress.ZipCode, defaults.CurrentAddress == null ? null : defaults.CurrentAddress.Country };
+				for (int i = 0; i < to.Length; i++)
+				{
+					if (to[i] != null && from[i] != null && string.IsNullOrEmpty(to[i].m_sValue))
+						to[i].m_sValue = from[i].m_sValue;
+				}
+			}
+			finally
+			{
+				((IDisposable)access).Dispose();
 			}
 		}
 	}

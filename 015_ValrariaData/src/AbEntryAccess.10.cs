@@ -29,7 +29,7 @@ namespace Valraria.Data
 			{
 				// A missing contact or key is treated as having no stored user fields; the
 				// exception is swallowed so the duration fields below are still added.
-				key = mxContact.Client_Id + ACCESS_SEP + Convert.ToString(mxContact.Contact_Number);
+				key = this.m_MaAcctObject.Client_Id + ACCESS_SEP + Convert.ToString(this.m_MaAcctObject.Contact_Number);
 				if (xContactUdfDict != null && xContactUdfDict.ContainsKey(key))
 					udfValues = xContactUdfDict[key];
 			}
@@ -169,7 +169,7 @@ namespace Valraria.Data
 			{
 				AbEntry partnerEntry = oPartnerEntryList[0] as AbEntry;
 				UdfAccess partnerEntryUdfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
-				partnerEntryUdfAccess.CultureInfo = CultureInfo;
+				partnerEntryUdfAccess.m_oObjectCulture = m_oObjectCulture;
 				string partnerEmailaddress = partnerEntryUdfAccess.GetBestEmailAddress(xPartnerString, true, false);
 				// No notification is sent when the partner has no usable e-mail address; when the
 				// partner entry is not found, the recipient stays empty.
@@ -319,7 +319,7 @@ namespace Valraria.Data
 			// Only settings whose condition is AbEntryMatch and whose Settings text contains an
 			// enabled flag are read, so disabled match rules leave their outputs empty.
 			string sMatchesWhere = MxSearchString.MakeAND(MxSearchString.MakeEQ("Condition", "AbEntryMatch"), MxSearchString.MakeLIKE("Settings", "<Enable>yes"));
-			AbstractList<ConfigSetting> matchesWhere = m_cfgSettingAccess.ReadList(sMatchesWhere, 0);
+			ConfigSettingList matchesWhere = m_cfgSettingAccess.ReadList(sMatchesWhere, 0);
 			foreach (ConfigSetting oSetting in matchesWhere)
 			{
 				// Criteria are rebuilt from scratch for each setting so that one setting's fields
@@ -976,5 +976,23 @@ namespace Valraria.Data
 			return reVal;
 		}
         #endregion METHODS
+		/// <summary>
+		/// The account manager the customer (an entry key) is assigned to, by user id; isTransferred
+		/// tells whether that is another user than the logged-in one. An opportunity or an entry
+		/// with no manager gives "".
+		/// </summary>
+		private string GetAssignedResource(string xCustomerString, ref bool isTransferred)
+		{
+			isTransferred = false;
+			MxKey customerKey = new MxKey(xCustomerString);
+			if (customerKey.IsForObject("Opportunity"))
+				return "";
+			List<string> managers = ReadAccountManagers(xCustomerString);
+			if (0 == managers.Count)
+				return "";
+			string sManagerId = User.GetUserIdFromKey(managers[0]);
+			isTransferred = 0 != string.Compare(sManagerId, GetLoggedInUserId(), true);
+			return sManagerId;
+		}
     }
 }

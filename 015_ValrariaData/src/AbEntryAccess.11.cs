@@ -97,7 +97,7 @@ namespace Valraria.Data
             // Returned unchanged when no string setting is read. nValue keeps the caller's value
             // when no integer setting is found.
             string[] values = new string[0];
-            string sUserKey = GetCurrentUserKey();
+            string sUserKey = User.GetUserKeyFromId(GetLoggedInUserId());
             // The ConfigSettingAccess in bit is created once and reused on later calls.
             if (m_cfgSettingAccess == null)
             {
@@ -555,7 +555,7 @@ namespace Valraria.Data
             {
                 // The field at index 0 is taken as Last Contact. An empty list means the record
                 // has no such field yet, and one is inserted below.
-                MxFieldList cFields = vDET.Read(abEntryKey, 60059, false, null);
+                MxFieldList cFields = vDET.ReadUdfValues(abEntryKey, 60059, false, null);
 
                 if (cFields.Count > 0)
                 {
@@ -590,7 +590,7 @@ namespace Valraria.Data
                 // contact number 0. The recursive call passes false, so it stops after one level.
                 if (nContactNumber != 0 && bUpdateParent)
                 {
-                    string sCompanyKey = AbEntry.MakeObjectKey(sClientId, 0);
+                    string sCompanyKey = AbEntry.ToAbEntryKey(sClientId, 0);
                     SetContactDateField(sCompanyKey, false, vDET, sDate, bAlwaysUpdateDate);
                 }
             }
@@ -715,7 +715,7 @@ namespace Valraria.Data
                     int childGroupId = this.m_MaAcctObject.Data_Machine_Id;
                     int childGroupSeq = this.m_MaAcctObject.Sequence_Number;
                     IRowLevelRights vRower = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.ROWLEVELRIGHTS_ACCE, this.m_sLoginString) as IRowLevelRights;
-                    ConvertFromContactToIndividual(parentCompanyGrpId, parentCompanyGrpSeq, childGroupId, childGroupSeq, vRower, false);
+                    CopyOfSpecialRecordRankStatus(parentCompanyGrpId, parentCompanyGrpSeq, childGroupId, childGroupSeq, vRower, false);
                     MxAccess.ReleaseComObject(vRower);
                     return true; // individual record created
                 }
@@ -770,7 +770,7 @@ namespace Valraria.Data
                     int childGroupId = this.m_MaAcctObject.Data_Machine_Id;
                     int childGroupSeq = this.m_MaAcctObject.Sequence_Number;
                     // The individual's rights are copied to the new company.
-                    ConvertFromContactToIndividual(parentIndividualGrpId, parentIndividualGrpSeq, childGroupId, childGroupSeq, vPuggy, false);
+                    CopyOfSpecialRecordRankStatus(parentIndividualGrpId, parentIndividualGrpSeq, childGroupId, childGroupSeq, vPuggy, false);
 
                     // copy the individual's addresses to the new company
                     BridaTix.IAddress vADR = this.m_pMaHost.CreateObject(mx.ACCESS_LIB_ID + mx.ADDRESS_ACCE, this.m_sLoginString) as BridaTix.IAddress;
@@ -815,7 +815,7 @@ namespace Valraria.Data
                         int childContactGroupDataMachnId = this.m_MaAcctObject.Data_Machine_Id;
                         int childContactGroupSeqNumber = this.m_MaAcctObject.Sequence_Number;
 
-                        ConvertFromContactToIndividual(parentIndividualGrpId,
+                        CopyOfSpecialRecordRankStatus(parentIndividualGrpId,
                                                         parentIndividualGrpSeq,
                                                         childContactGroupDataMachnId,
                                                         childContactGroupSeqNumber,
@@ -884,7 +884,7 @@ namespace Valraria.Data
                 int childGroupSeq = this.m_MaAcctObject.Sequence_Number;
 
                 if (queryRec)
-                    ConvertFromContactToIndividual(parentIndividualGrpId,
+                    CopyOfSpecialRecordRankStatus(parentIndividualGrpId,
                                     parentIndividualGrpSeq,
                                     childGroupId,
                                     childGroupSeq,
@@ -897,6 +897,17 @@ namespace Valraria.Data
 
             return isSuccessful;
         }
-
+        /// <summary>
+        /// The type ids, as text, of the user-defined fields of the address book, so a compound
+        /// search string can tell the address-book conditions from those of other objects.
+        /// </summary>
+        private ArrayList ReadUdfTypeIdsFromAllMappedAddressBooks()
+        {
+            ArrayList typeIds = new ArrayList();
+            UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
+            foreach (UdfDefinition definition in udfAccess.ReadUdfDefinitionList(new AbEntry().Key))
+                typeIds.Add(Convert.ToString(definition.m_iTypeId));
+            return typeIds;
+        }
     } // end class AbEntryAccess
 }

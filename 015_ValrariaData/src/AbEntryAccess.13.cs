@@ -26,7 +26,7 @@ namespace Valraria.Data
         // even if biy throws.
         try
         {
-          this.biy();
+          this.ClearMaAccessObjects();
         }
         finally
         {
@@ -859,7 +859,7 @@ namespace Valraria.Data
           // do not.
           if ( type == 1 )
           {
-            this.bkj( opportunityIds,
+            this.BuildPartnerNotification( opportunityIds,
                       accountIds );
           }
           UpdateParentModifyDate( opportunityIds );
@@ -1007,7 +1007,7 @@ namespace Valraria.Data
           oppLinkIdBuffer = new EntryIdentityBuf();
           oppLinkIdBuffers.Add( oppLinkIdBuffer );
         }
-        oppLinkIdBuffer.im( idList[i].ID, idList[i].Number );
+        oppLinkIdBuffer.Add( idList[i].ID, idList[i].Number );
         // Identity buffers are capped at 512 entries, so each opportunity-link select filters on
         // at most 512 ids; dropping the reference makes the next id start a new buffer. For
         // example, 1,100 ids give buffers of 512, 512 and 76.
@@ -1089,7 +1089,7 @@ namespace Valraria.Data
           oppLinkCliBuffer = new EntryIdentityBuf();
           oppLinkCliBuffers.Add( oppLinkCliBuffer );
         }
-        oppLinkCliBuffer.io( cli );
+        oppLinkCliBuffer.Add( cli );
 
         // Client buffers use the same 512-entry cap as the id buffers, so one SelectWithList call
         // gets at most 512 client identities.
@@ -1108,7 +1108,7 @@ namespace Valraria.Data
         accountPart.Clear();
         // The buffer is serialized to the byte list that SelectWithList expects, and one select is
         // run per buffer.
-        byte[] cliIdList = cliBuf.ip();
+        byte[] cliIdList = cliBuf.ToArray();
         if ( accountPart.SelectWithList( cliIdList ) )
         {
           string cliIdNumKeyAsSingle;
@@ -1229,5 +1229,162 @@ namespace Valraria.Data
       return retString.ToString();
     }
     #endregion Account
+    //------------------------------------------------------------------------
+    /// <summary>
+    /// Values of address-book entries for list views, keyed like the entries' own keys:
+    /// "Parent" maps each entry to its display name, "OutsideContact" to its record type, first
+    /// name, initial and name (in that order).
+    /// </summary>
+    internal static ValueDataSet GetAbEntryValues( List<EntryIdentity> entries,
+                                                   BridaTix.IMaHost host,
+                                                   string loginString )
+    {
+      Dictionary<string, List<string>> names = new Dictionary<string, List<string>>();
+      Dictionary<string, List<string>> details = new Dictionary<string, List<string>>();
+      foreach ( List<string> row in ReadEntryRows( entries, host, loginString ).Values )
+      {
+        if ( names.ContainsKey( row[0] ) )
+        {
+          continue;
+        }
+        names.Add( row[0], new List<string> { row[5] } );
+        details.Add( row[0], row.GetRange( 1, 4 ) );
+      }
+      ValueDataSet retSet = new ValueDataSet();
+      retSet.AddSingleRowDictionary( "Parent", names );
+      retSet.AddSingleRowDictionary( "OutsideContact", details );
+      return retSet;
+    }
+
+    //------------------------------------------------------------------------
+    /// <summary>
+    /// The partners of address-book entries for list views: "PartnerOf" maps each entry (keyed
+    /// like its own key) to the display names of the entries linked to it as partners (links of
+    /// type 23).
+    /// </summary>
+    internal static ValueDataSet GetAbEntryPartnerDataSet( List<EntryIdentity> entries,
+                                                           BridaTix.IMaHost host,
+                                                           string loginString )
+    {
+      Dictionary<string, List<EntryIdentity>> partnersOf = new Dictionary<string, List<EntryIdentity>>();
+      List<EntryIdentity> partners = new List<EntryIdentity>();
+      BridaTix.IOppLink oppLink = host.CreateObject( ar.coe( 82891 ), loginString ) as BridaTix.IOppLink;
+      foreach ( EntryIdentity entry in entries )
+      {
+        string id = entry.ID + ":" + Convert.ToString( entry.Number );
+        if ( partnersOf.ContainsKey( id ) )
+        {
+          continue;
+        }
+        List<EntryIdentity> linked = new List<EntryIdentity>();
+        partnersOf.Add( id, linked );
+        oppLink.Clear();
+        oppLink.Opp_Id = entry.ID;
+        oppLink.Opp_Number = entry.Number;
+        oppLink.Type = 23;
+        if ( oppLink.Select( 0 ) )
+        {
+          do
+          {
+            EntryIdentity partner = new EntryIdentity( oppLink.Client_Id, oppLink.Contact_Number );
+            linked.Add( partner );
+            partners.Add( partner );
+          }
+          while ( oppLink.GetNext() );
+          oppLink.EndSelect();
+        }
+      }
+      MxAccess.ReleaseComObject( oppLink );
+
+      Dictionary<string, List<string>> entryRows = ReadEntryRows( entries, host, loginString );
+      Dictionary<string, List<string>> partnerRows = ReadEntryRows( partners, host, loginString );
+      Dictionary<string, List<string>> result = new Dictionary<string, List<string>>();
+      foreach ( KeyValuePair<string, List<EntryIdentity>> pair in partnersOf )
+      {
+        if ( !entryRows.ContainsKey( pair.Key ) || result.ContainsKey( entryRows[pair.Key][0] ) )
+        {
+          continue;
+        }
+        List<string> names = new List<string>();
+        foreach ( EntryIdentity partner in pair.Value )
+        {
+          string partnerId = partner.ID + ":" + Convert.ToString( partner.Number );
+          if ( partnerRows.ContainsKey( partnerId ) )
+          {
+            names.Add( partnerRows[partnerId][5] );
+          }
+        }
+        result.Add( entryRows[pair.Key][0], names );
+      }
+      ValueDataSet retSet = new ValueDataSet();
+      retSet.AddSingleRowDictionary( "PartnerOf", result );
+      return retSet;
+    }
+
+    // The account rows of the entries, read in buffers of at most 512 entries, by "id:number":
+    // the entry's key, record type, first name, initial, name and display name.
+    private static Dictionary<string, List<string>> ReadEntryRows( List<EntryIdentity> entries,
+                                                                  BridaTix.IMaHost host,
+                                                                  string loginString )
+    {
+      Dictionary<string, List<string>> rows = new Dictionary<string, List<string>>();
+      BridaTix.IAccount account = host.CreateObject( ar.coe( 52448 ), loginString ) as BridaTix.IAccount;
+      for ( int start = 0; start < entries.Count; start += 512 )
+      {
+        EntryIdentityBuf buffer = new EntryIdentityBuf();
+        for ( int i = start; i < entries.Count && i < start + 512; i++ )
+        {
+          buffer.Add( entries[i] );
+        }
+        account.Clear();
+        if ( account.SelectWithList( buffer.ToArray() ) )
+        {
+          do
+          {
+            string id = account.Client_Id + ":" + Convert.ToString( account.Contact_Number );
+            if ( rows.ContainsKey( id ) )
+            {
+              continue;
+            }
+            string name = 0 == account.Record_Type.CompareTo( Resources.EntryType_Company )
+                          ? account.Name
+                          : AbEntry.ConstructFullName( account.First_Name, account.Initial, account.Name );
+            rows.Add( id, new List<string> { EntryKeyOf( account.Record_Type, account.Client_Id, account.Contact_Number ),
+                                             account.Record_Type, account.First_Name, account.Initial, account.Name, name } );
+          }
+          while ( account.GetNext() );
+          account.EndSelect();
+        }
+      }
+      MxAccess.ReleaseComObject( account );
+      return rows;
+    }
+
+    // The key an entry of the record type gets (company, individual or contact key), as
+    // ReadListFull builds the entries; the generic entry key for any other type.
+    private static string EntryKeyOf( string recordType, string clientId, int contactNumber )
+    {
+      AbEntry entry;
+      if ( 0 == recordType.CompareTo( Resources.EntryType_Company ) )
+      {
+        entry = new Company();
+      }
+      else if ( 0 == recordType.CompareTo( Resources.EntryType_Individual ) )
+      {
+        entry = new Individual();
+      }
+      else if ( 0 == recordType.CompareTo( Resources.EntryType_Contact ) || 0 == recordType.CompareTo( Resources.EntryType_Inactive_Contact ) )
+      {
+        entry = new Contact();
+      }
+      else
+      {
+        return AbEntry.ToAbEntryKey( clientId, contactNumber );
+      }
+      entry.ClientId.m_sValue = clientId;
+      entry.ContactNumber.m_iValue = contactNumber;
+      entry.BuildKey();
+      return entry.m_key.ToString();
+    }
   }
 }

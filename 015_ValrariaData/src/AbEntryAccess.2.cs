@@ -83,7 +83,7 @@ namespace Valraria.Data
 			// Builds (RECORD_TYPE = IND AND KEYWORDS = k1 OR k2 ...). With keys a and b this gives
 			// LP, type EQ, AND, a EQ, OR, b EQ, RP.
 			queryString.Append(MxSearchString.LP);
-			queryString.Append(MxSearchString.MakeEQ(AbEntry.RECORD_TYPE, MxKey.IND_KEY));
+			queryString.Append(MxSearchString.MakeEQ(MxSort.RECORD_TYPE, MxKey.IND_KEY));
 			queryString.Append(MxSearchString.ANDT);
 			int count = 0;
 			foreach (var parent in parentKeys)
@@ -94,7 +94,7 @@ namespace Valraria.Data
 					key.IsForObject(MxKey.IND_KEY) ||
 					key.IsForObject(MxKey.CON_KEY))
 				{
-					queryString.Append(MxSearchString.MakeEQ(AbEntry.KEYWORDS, key.Value1));
+					queryString.Append(MxSearchString.MakeEQ(MxSort.KEYWORDS, key.Value1));
 					++count;
 					// The separator is left off after the last key. This depends on every key
 					// being valid, since any invalid key throws before then.
@@ -368,7 +368,7 @@ namespace Valraria.Data
 			{
 				throw new MxKeyTypeException(parentKey);
 			}
-			return MxSearchString.MakeAND(MxSearchString.MakeEQ(AbEntry.KEYWORDS, key.Value1), MxSearchString.MakeEQ(AbEntry.RECORD_TYPE, MxKey.IND_KEY));
+			return MxSearchString.MakeAND(MxSearchString.MakeEQ(MxSort.KEYWORDS, key.Value1), MxSearchString.MakeEQ(MxSort.RECORD_TYPE, MxKey.IND_KEY));
 		}
 
 		public CampaignList ReadCampaignList(String sParentKey, int iMaxRecords)
@@ -420,8 +420,8 @@ namespace Valraria.Data
                             Campaign campaign = new AutomatedCampaign();
                             // The host context is set before the row data, because setData(data)
                             // runs on an already initialised campaign.
-                            campaign.setData(m_pMaHost, m_sLoginString, fieldNamesResource);
-                            if (campaign.setData(data))
+                            campaign.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+                            if (campaign.ReadViaCommand(data))
                                 list.Add(campaign);
                         } while (data.GetNext());
                         data.EndSelect();
@@ -448,7 +448,7 @@ namespace Valraria.Data
 				throw new MxKeyTypeException(sUserKey);
 			}
 			var defaultEntry = new DefaultEntry();
-			defaultEntry.setData(m_pMaHost, m_sLoginString, fieldNamesResource);
+			defaultEntry.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 			// The phone and email labels come from resources. They are set before the user row is
 			// read, so they remain when no row is found.
 			var resourceManager = new System.Resources.ResourceManager("Valraria.Data.Resource.Strings", GetType().Assembly);
@@ -476,7 +476,7 @@ namespace Valraria.Data
 				if (m_MaAcctObject.Select(0))
 				{
 					// setPhoneEmailData runs only when the row loaded into the entry.
-					if (((Individual)defaultEntry).setData(m_MaAcctObject, true))
+					if (((Individual)defaultEntry).ReadFromAccount(m_MaAcctObject, true))
 					{
 						setPhoneEmailData(defaultEntry);
 					}
@@ -499,7 +499,7 @@ namespace Valraria.Data
 		public string GetSearchStringForMeciSyncIds(String deviceId, System.Collections.ArrayList deviceRecordIds)
 		{
 			var fieldName = MxSort.PRIVATE_FIELD_1;
-			return GetSearchStringForDeviceIds(deviceId, fieldName, deviceRecordIds);
+			return GetAccounts(deviceId, fieldName, deviceRecordIds);
 		}
 
 		public List<string> ReadAccountManagers(string abEntryKey)
@@ -510,7 +510,7 @@ namespace Valraria.Data
 			{
 				account = m_pMaHost.CreateObject("Valraria.TempResult", m_sLoginString) as IAccount;
 				account.Clear();
-				AbEntry.setMaAccount(ref account, abEntryKey);
+				AbEntry.ToAccountKey(ref account, abEntryKey);
 				if (account.Select(1))
 				{
 					// A single named manager is stored directly. The system user name marks
@@ -571,7 +571,7 @@ namespace Valraria.Data
 			try
 			{
 				m_MaAcctObject.Clear();
-				AbEntry.setMaAccount(ref m_MaAcctObject, abEntryKey);
+				AbEntry.ToAccountKey(ref m_MaAcctObject, abEntryKey);
 				if (m_MaAcctObject.Select(1))
 				{
 					m_MaRowLevelRightsObject.Clear();
@@ -733,7 +733,7 @@ namespace Valraria.Data
 				entryPromptType += MxKey.IND_KEY;
 			if( pAbEntry.LeadStatus.m_iValue != 0 )
 				entryPromptType += MxKey.LEAD_KEY;
-			string userId = getOurUserId();
+			string userId = GetLoggedInUserId();
 			ConfigSettingList configSettingList;
 			if (m_cfgSettingAccess == null)
 			{
@@ -764,6 +764,16 @@ namespace Valraria.Data
 				return "";
 			}
 			return "";
+		}
+		/// <summary>
+		/// Completes a default entry just read from the current account row: its first e-mail
+		/// address and its current address.
+		/// </summary>
+		private void setPhoneEmailData(DefaultEntry defaultEntry)
+		{
+			defaultEntry.EmailAddress1.m_sValue = m_MaAcctObject.Email1;
+			if (defaultEntry.CurrentAddress != null)
+				defaultEntry.CurrentAddress.FromAccountObject(m_MaAcctObject);
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace Valraria.Data
 		{
 			string sLSCondition = "";
 			// Settings are stored per login, so each user keeps separate key field settings.
-			string sTaskCode = GetLoginId();
+			string sTaskCode = GetLoggedInUserId();
 
 			MxKey maxiKey = new MxKey(entryKey);
 			// The key code combines the entry type with a lead prefix when leadStatus is non-zero;
@@ -96,7 +96,7 @@ namespace Valraria.Data
 		public void AddPartnerLink(string pParentKey, string sPartnerKey, bool bReplace, string sDescription)
 		{
 			// These overloads pass 1 as the fourth argument.
-			AddPartnerLink(pParentKey, sPartnerKey, bReplace, 1, sDescription); 
+			CreateLink(pParentKey, sPartnerKey, bReplace, 1, sDescription); 
 		}
 
 		/// <summary>Adds a partner link.</summary>
@@ -157,7 +157,7 @@ namespace Valraria.Data
 		/// <param name="sPartnerKey">The key for the partner.</param>
 		public void DeletePartnerLink(string pParentKey, string sPartnerKey)
 		{
-			DeletePartnerLink(pParentKey, sPartnerKey, 1);
+			DeleteLink(pParentKey, sPartnerKey, 1);
 		}
 
 		/// <summary>Deletes the specified partner link.</summary>
@@ -217,7 +217,7 @@ namespace Valraria.Data
 				string sEntryTask = mxkRecent.Value1.ToString();
 				int iEntryNumber = Convert.ToInt32(mxkRecent.Value2.ToString());
 				int iSelectSize = 50;
-				string sTaskCode = GetLoginId(); 
+				string sTaskCode = GetLoggedInUserId(); 
 				if (m_cfgSettingAccess == null)
 					m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 				ArrayList slNewRecentEntries = new ArrayList();
@@ -503,7 +503,7 @@ namespace Valraria.Data
 				double dLat = addrTemp.Latitude.m_dValue;
 				double dLon = addrTemp.Longitude.m_dValue;
 				
-				if (pAbEntry.UpdateUserSym(m_MaAcctObject, true/*new*/, ref bIgnoreAddressInformation, ref iObjectAddressContactNumber))
+				if (pAbEntry.WriteToAccount(m_MaAcctObject, true/*new*/, ref bIgnoreAddressInformation, ref iObjectAddressContactNumber))
 				{
 					// BEGIN defaults handling
 					if (iCurrentAddressContactNumber > -1
@@ -526,7 +526,7 @@ namespace Valraria.Data
 					// Address Dtls mgmt
 					AddressAccess dtlsAAcc = new AddressAccess(m_pMaHost, m_sLoginString);
 
-					pAbEntry.InsertObjectProps(m_MaAcctObject, false);
+					pAbEntry.ReadFromAccount(m_MaAcctObject, false);
 					SetLocalDatasetDuplicationState(iObjectAddressContactNumber, true/*inserting, not overwriting any existing Address Dtls record*/, pAbEntry);
 
 					string sNewDtlsClientId = pAbEntry.CurrentAddress.ClientId.m_sValue;
@@ -644,7 +644,7 @@ namespace Valraria.Data
 			bool bAddressSaved = false;
 			try
 			{
-				string sLoginId = GetLoginId();
+				string sLoginId = GetLoggedInUserId();
 				AddressAccess dtlsAAcc = new AddressAccess(m_pMaHost, m_sLoginString);
 				// Unlike Insert, there is no overwrite choice here; any non-empty key must be an
 				// address key or MxKeyTypeException is thrown.
@@ -658,7 +658,7 @@ namespace Valraria.Data
 				}
 				m_MaAcctObject.Clear();
 
-				pAbEntry.UpdateUserSym(ref m_MaAcctObject);
+				pAbEntry.SeekAccount(ref m_MaAcctObject);
 				// The first select only switches Address_Id; the record is cleared and selected
 				// again so UpdateUserSym compares against the saved row.
 				if (m_MaAcctObject.Select(1/*current*/))
@@ -696,11 +696,11 @@ namespace Valraria.Data
 
 					int iObjectCurrentAddressContactNumber = 0;
 					m_MaAcctObject.Clear();
-					pAbEntry.UpdateUserSym(ref m_MaAcctObject);
+					pAbEntry.SeekAccount(ref m_MaAcctObject);
 					if (m_MaAcctObject.Select(1/*current*/))
 					{
 						bool bModifiedProp = false;
-						if (pAbEntry.UpdateUserSym(m_MaAcctObject, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
+						if (pAbEntry.WriteToAccount(m_MaAcctObject, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
 						{
 							if (bModifiedProp)
 							{
@@ -762,9 +762,9 @@ namespace Valraria.Data
 							// for it.
 							bool bAddressDifferent = bAddressSaved && pAbEntry.CurrentAddress.ContactNumber.m_iValue != pAbEntry.ContactNumber.m_iValue;
 							if (!bDatasetModified && (bAddressDifferent || pAbEntry.LastModifyDateUpdated))
-								UpdateLastModifyDate(pAbEntry.Key);
+								UpdateParentModifyDate(pAbEntry.Key);
 
-							pAbEntry.InsertObjectProps(m_MaAcctObject, false);
+							pAbEntry.ReadFromAccount(m_MaAcctObject, false);
 							((IDisposable)dtlsAAcc).Dispose();
 
 							if (entityRights != null)
@@ -853,7 +853,7 @@ namespace Valraria.Data
 							if (m_MaAcctObject.Select(1/*current*/))
 							{
 								bool bModifiedProp = false;
-								if (((Individual)pDefaultEntry).UpdateUserSym(m_MaAcctObject, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
+								if (((Individual)pDefaultEntry).WriteToAccount(m_MaAcctObject, false/* new*/, ref bModifiedProp, ref iObjectCurrentAddressContactNumber))
 								{
 									if (bModifiedProp)
 									{
@@ -873,7 +873,7 @@ namespace Valraria.Data
 									}
 									// END defaults handling
 									dtlsAAcc.Update(pDefaultEntry.CurrentAddress);
-									((Individual)pDefaultEntry).InsertObjectProps(m_MaAcctObject, false/*insert*/);
+									((Individual)pDefaultEntry).ReadFromAccount(m_MaAcctObject, false/*insert*/);
 									m_MaAcctObject.EndSelect();
 								}
 								else
@@ -891,14 +891,14 @@ namespace Valraria.Data
 								string sState = addr.StateProvince.m_sValue;
 								string sZip = addr.ZipCode.m_sValue;
 								string sCountry = addr.Country.m_sValue;
-								if (((Individual)pDefaultEntry).UpdateUserSym(m_MaAcctObject, true/*new*/, ref bIgnoreAddressInformation, ref iCurrentAddressContactNumber))
+								if (((Individual)pDefaultEntry).WriteToAccount(m_MaAcctObject, true/*new*/, ref bIgnoreAddressInformation, ref iCurrentAddressContactNumber))
 								{
 									m_MaAcctObject.Client_Id = Enums.g_sLDC_INVIDUALS_RECORD_PREFIX + sOwnerUserKey;
 									m_MaAcctObject.Contact_Number = 0;
 									m_MaAcctObject.Record_Type = Enums.g_sRECORDTYPE_INDIVIDUAL;
 									if (!m_MaAcctObject.Insert())
 										throw new MxMaAccessInsertException(m_MaAcctObject.GetLastEventDesc());
-									((Individual)pDefaultEntry).InsertObjectProps(m_MaAcctObject, false/*insert*/);
+									((Individual)pDefaultEntry).ReadFromAccount(m_MaAcctObject, false/*insert*/);
 									SetLocalDatasetDuplicationState(iCurrentAddressContactNumber, true/*inserting, not overwriting any existing Address Dtls record*/, pDefaultEntry);
 									string sNewDtlsClientId = pDefaultEntry.CurrentAddress.ClientId.m_sValue;
 									if (0 == sNewDtlsClientId.Length)
@@ -944,6 +944,64 @@ namespace Valraria.Data
 			{
 				throw new MxMaAccessComException(e.ToString());
 			}
+		}
+
+		/// <summary>
+		/// The stored recent entries of the logged-in user, newest first: one "LAST_USED_ENTRY_LIST"
+		/// setting (see ConfigSettingAccess.SaveRecentEntryList). At most iSelectSize entries are
+		/// returned; iSelectSize is lowered to the number returned when fewer are stored.
+		/// </summary>
+		private string[] ReadRecentEntryList(ref int iSelectSize)
+		{
+			if (m_cfgSettingAccess == null)
+				m_cfgSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
+			string sSearch = MxSearchString.MakeAND(MxSearchString.MakeEQ(ConfigSetting.KEY_CODE, "LAST_USED_ENTRY_LIST"),
+								   MxSearchString.MakeEQ(ConfigSetting.TASK_CODE, GetLoggedInUserId()));
+			ArrayList entries = new ArrayList();
+			foreach (ConfigSetting oSetting in m_cfgSettingAccess.ReadList(sSearch, 0))
+			{
+				foreach (string sEntry in oSetting.StringValue.ToString().Split(FavoriteList.bna.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
+				{
+					if (entries.Count < iSelectSize)
+						entries.Add(sEntry.Trim());
+				}
+			}
+			if (entries.Count < iSelectSize)
+				iSelectSize = entries.Count;
+			return (string[])entries.ToArray(typeof(string));
+		}
+
+		/// <summary>
+		/// Binds the entry's current address to the address row the account write reported
+		/// (iAddressContactNumber; 0 or less keeps the entry's own number). A new address loses
+		/// its client id, so the caller binds it to the written account row.
+		/// </summary>
+		private void SetLocalDatasetDuplicationState(int iAddressContactNumber, bool bNewAddress, AbEntry pAbEntry)
+		{
+			Address addr = pAbEntry.CurrentAddress;
+			if (bNewAddress)
+				addr.ClientId.m_sValue = "";
+			if (0 < iAddressContactNumber)
+				addr.ContactNumber.m_iValue = iAddressContactNumber;
+			addr.BuildKey();
+		}
+
+		/// <summary>Adds the entry of a client id and contact number to the recent entry list.</summary>
+		private void AddLDCKeyToRecentEntryList(string sClientId, int iContactNumber)
+		{
+			MxKey key = new MxKey();
+			key.ObjectName = Enums.g_sEnumerator_AbEntry;
+			key.Value = sClientId + MxKey.SEPARATOR_KEY + Convert.ToString(iContactNumber);
+			AddToRecentEntryList(key.ToString());
+		}
+
+		/// <summary>
+		/// A contact belongs to the company that shares its client id; linking it touches that
+		/// company's record (contact number iCompanyContactNumber) so its modify date shows the change.
+		/// </summary>
+		private void LinkContactToCompany(string sClientId, int iCompanyContactNumber)
+		{
+			UpdateOppParentModifyDate(sClientId, iCompanyContactNumber);
 		}
 	}
 }

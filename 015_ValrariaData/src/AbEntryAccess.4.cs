@@ -350,7 +350,7 @@ namespace Valraria.Data {
                                                            0,
                                                            pIDetail, true);
 
-            this.ReassignRecordsByClientIdContactNoRowLevelRights(
+            this.CopyOfSpecialRecordHpkData(
                 sClientId,
                 iContactNumber,
                 sNewIndividualsClientId,
@@ -362,27 +362,27 @@ namespace Valraria.Data {
             ILetters pILetters;
             pIOppLink = this.m_pMaHost.CreateObject(MaxTable.ipOppLinks, this.m_sLoginString) as IOppLink;
 
-            this.ReassignOppLinksByClientIdContactNo(sClientId,
+            this.CopyOfSpecialRecordOpportunityOppLink(sClientId,
                                                      iContactNumber,
                                                      sNewIndividualsClientId,
                                                      0,
                                                      pIOppLink, true);
 
-            this.ReassignAction_By_Key(sClientId,
+            this.CopyOfSpecialRecordCaseOppLink(sClientId,
                                        iContactNumber,
                                        sNewIndividualsClientId,
                                        0,
                                        pIOppLink, true);
 
             pINotes = this.m_pMaHost.CreateObject(MaxTable.ipNotes, this.m_sLoginString) as INotes;
-            this.ReassignNotesClientIdContactNo(sClientId,
+            this.CopyOfSpecialRecordNotes(sClientId,
                                                 iContactNumber,
                                                 sNewIndividualsClientId,
                                                 0,
                                                 pINotes, true);
 
             pILetters = this.m_pMaHost.CreateObject(MaxTable.ipLetters, this.m_sLoginString) as ILetters;
-            this.ReassignLettersClientIdContactNo(sClientId,
+            this.CopyOfSpecialRecordLetters(sClientId,
                                                   iContactNumber,
                                                   sNewIndividualsClientId,
                                                   0,
@@ -396,14 +396,14 @@ namespace Valraria.Data {
             IHotList pIHotList;
             pIAppointments = this.m_pMaHost.CreateObject(MaxTable.ipAppointments, this.m_sLoginString) as IAppointments;
 
-            this.ReassignAppointmentsClientIdContactNo(sClientId,
+            this.CopyOfSpecialRecordAppointments(sClientId,
                                                        iContactNumber,
                                                        sNewIndividualsClientId,
                                                        0,
                                                        pNewContactKey.ToString(), pIAppointments, false);
 
             pIHotList = this.m_pMaHost.CreateObject(MaxTable.ipHotList, this.m_sLoginString) as IHotList;
-            this.ReassignHotListByClientIdContactNo(sClientId,
+            this.CopyOfSpecialRecordHotList(sClientId,
                                                     iContactNumber,
                                                     sNewIndividualsClientId,
                                                     0,
@@ -420,7 +420,7 @@ namespace Valraria.Data {
             pCustomChildOfIndividualRecordsOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
             pCustomChildOfCompanyRecordOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
-            this.ReassignCustomChildsByParentChildKeys(sClientId, iContactNumber, sNewIndividualsClientId, 0,
+            this.CopyOfSpecialRecordCustomChild(sClientId, iContactNumber, sNewIndividualsClientId, 0,
                                                        pCustomChildOfIndividualRecordsOnly,
                                                        pCustomChildOfCompanyRecordOnly,
                                                        pIDetail, pINotes, pILetters, true);
@@ -544,7 +544,7 @@ namespace Valraria.Data {
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsByClientIdContactNoRowLevelRights(pKey.Value1,
+            this.CopyOfSpecialRecordHpkData(pKey.Value1,
                                                                   0,
                                                                   sClientId,
                                                                   iContactNumber,
@@ -555,26 +555,26 @@ namespace Valraria.Data {
             ILetters pILetters;
             pIOppLink = this.m_pMaHost.CreateObject(MaxTable.ipOppLinks, this.m_sLoginString) as IOppLink;
 
-            this.ReassignOppLinksByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordOpportunityOppLink(pKey.Value1,
                                                      0,
                                                      sClientId,
                                                      iContactNumber,
                                                      pIOppLink, true);
-            this.ReassignAction_By_Key(pKey.Value1,
+            this.CopyOfSpecialRecordCaseOppLink(pKey.Value1,
                                        0,
                                        sClientId,
                                        iContactNumber,
                                        pIOppLink, true);
 
             pINotes = this.m_pMaHost.CreateObject(MaxTable.ipNotes, this.m_sLoginString) as INotes;
-            this.ReassignNotesClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordNotes(pKey.Value1,
                                                 0,
                                                 sClientId,
                                                 iContactNumber,
                                                 pINotes, true);
 
             pILetters = this.m_pMaHost.CreateObject(MaxTable.ipLetters, this.m_sLoginString) as ILetters;
-            this.ReassignLettersClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordLetters(pKey.Value1,
                                                   0,
                                                   sClientId,
                                                   iContactNumber,
@@ -584,7 +584,7 @@ namespace Valraria.Data {
 
             var pCustomChildOfCompanyRecordOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
-            this.ReassignCustomChildsByParentChildKeys(pKey.Value1, 0, sClientId, iContactNumber,
+            this.CopyOfSpecialRecordCustomChild(pKey.Value1, 0, sClientId, iContactNumber,
                                                        pCustomChildOfIndividualRecordsOnly,
                                                        pCustomChildOfCompanyRecordOnly,
                                                        pIDetail, pINotes, pILetters, true);
@@ -612,7 +612,7 @@ namespace Valraria.Data {
 
             pIOpportunityTblWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipOpportunityTbl, this.m_sLoginString) as IOpportunityTbl;
 
-            this.ReassignOpportunitiesByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordOpportunities(pKey.Value1,
                                                           0,
                                                           sClientId,
                                                           "",
@@ -629,7 +629,7 @@ namespace Valraria.Data {
 
             pISCaseWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipSCase, this.m_sLoginString) as ICSCase;
 
-            this.ReassignTechSupportCaseByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordCases(pKey.Value1,
                                                             0,
                                                             sClientId,
                                                             "",
@@ -647,13 +647,13 @@ namespace Valraria.Data {
 
             this.RemoveRecordFromSynchData(pKey.ToString(), pNewContactKey.ToString(), true);
 
-            this.ReassignAppointmentsClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordAppointments(pKey.Value1,
                                                        0,
                                                        sClientId,
                                                        iContactNumber,
                                                        pNewCompanyKey.ToString(), pIAppointments, false);
 
-            this.ReassignHotListByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordHotList(pKey.Value1,
                                                     0,
                                                     sClientId,
                                                     iContactNumber,
@@ -674,7 +674,7 @@ namespace Valraria.Data {
                 do {
                     // retrieve the contact number
                     int newContactNumber = -1;
-                    this.CreateContactFromIndividualKeepingTheTasksActions(pIAccount.Client_Id,
+                    this.CopyContactRecords(pIAccount.Client_Id,
                                                                            pIAccount.Contact_Number,
                                                                            sClientId,
                                                                            ref newContactNumber,
@@ -831,7 +831,7 @@ namespace Valraria.Data {
                                                            iContactNumber,
                                                            pIDetail, true);
 
-            this.ReassignRecordsByClientIdContactNoRowLevelRights(
+            this.CopyOfSpecialRecordHpkData(
                 pKey.Value1,
                 0,
                 sClientId,
@@ -843,27 +843,27 @@ namespace Valraria.Data {
             ILetters pILetters;
             pIOppLink = this.m_pMaHost.CreateObject(MaxTable.ipOppLinks, this.m_sLoginString) as IOppLink;
 
-            this.ReassignOppLinksByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordOpportunityOppLink(pKey.Value1,
                                                      0,
                                                      sClientId,
                                                      iContactNumber,
                                                      pIOppLink, true);
 
-            this.ReassignAction_By_Key(pKey.Value1,
+            this.CopyOfSpecialRecordCaseOppLink(pKey.Value1,
                                        0,
                                        sClientId,
                                        iContactNumber,
                                        pIOppLink, true);
 
             pINotes = this.m_pMaHost.CreateObject(MaxTable.ipNotes, this.m_sLoginString) as INotes;
-            this.ReassignNotesClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordNotes(pKey.Value1,
                                                 0,
                                                 sClientId,
                                                 iContactNumber,
                                                 pINotes, true);
 
             pILetters = this.m_pMaHost.CreateObject(MaxTable.ipLetters, this.m_sLoginString) as ILetters;
-            this.ReassignLettersClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordLetters(pKey.Value1,
                                                   0,
                                                   sClientId,
                                                   iContactNumber,
@@ -879,7 +879,7 @@ namespace Valraria.Data {
             pCustomChildOfIndividualRecordsOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
             pCustomChildOfCompanyRecordOnly = this.m_pMaHost.CreateObject(MaxTable.ipCustomChild, this.m_sLoginString) as ICustomChild;
 
-            this.ReassignCustomChildsByParentChildKeys(pKey.Value1, 0, sClientId, iContactNumber,
+            this.CopyOfSpecialRecordCustomChild(pKey.Value1, 0, sClientId, iContactNumber,
                                                        pCustomChildOfIndividualRecordsOnly,
                                                        pCustomChildOfCompanyRecordOnly,
                                                        pIDetail, pINotes, pILetters, true);
@@ -887,7 +887,7 @@ namespace Valraria.Data {
             ICSCase pISCaseWithNoParentRecord;
             IOpportunityTbl pIOpportunityTblWithNoParentRecord;
             pIOpportunityTblWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipOpportunityTbl, this.m_sLoginString) as IOpportunityTbl;
-            this.ReassignOpportunitiesByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordOpportunities(pKey.Value1,
                                                           0,
                                                           sClientId,
                                                           pCompanyKey.Value1.ToString(),
@@ -904,7 +904,7 @@ namespace Valraria.Data {
 
             pISCaseWithNoParentRecord = this.m_pMaHost.CreateObject(MaxTable.ipSCase, this.m_sLoginString) as ICSCase;
 
-            this.ReassignTechSupportCaseByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordCases(pKey.Value1,
                                                             0,
                                                             sClientId,
                                                             pCompanyKey.Value1.ToString(),
@@ -938,7 +938,7 @@ namespace Valraria.Data {
                 do {
                     // retrieve the contact number
                     int newContactNumber = -1;
-                    this.CreateContactFromIndividualKeepingTheTasksActions(pIAccount.Client_Id,
+                    this.CopyContactRecords(pIAccount.Client_Id,
                                                                            pIAccount.Contact_Number,
                                                                            sClientId,
                                                                            ref newContactNumber,
@@ -964,12 +964,12 @@ namespace Valraria.Data {
             pNewContactKey.Value = pCompanyKey.Value1 + MxKey.SEPARATOR_KEY + Convert.ToString(iContactNumber);
 
             int individualContactNo = Convert.ToInt32(pKey.Value2);
-            this.ReassignAppointmentsClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordAppointments(pKey.Value1,
                                                        individualContactNo,
                                                        sClientId,
                                                        iContactNumber,
                                                        pNewContactKey.ToString(), pIAppointments, false);
-            this.ReassignHotListByClientIdContactNo(pKey.Value1,
+            this.CopyOfSpecialRecordHotList(pKey.Value1,
                                                     individualContactNo,
                                                     sClientId,
                                                     iContactNumber,
@@ -1067,7 +1067,7 @@ namespace Valraria.Data {
                 this.RemoveRelatedLinkInSession(sKey);
 
                 this.m_MaAcctObject.Clear();
-                AbEntry.SetAddressBookKeyFields(ref this.m_MaAcctObject, sKey);
+                AbEntry.ToAccountKey(ref this.m_MaAcctObject, sKey);
                 if (this.m_MaAcctObject.Select(1)) {
                     if (!this.m_MaAcctObject.Delete()) {
                         throw new MxMaAccessDeleteException();
@@ -1222,6 +1222,164 @@ namespace Valraria.Data {
             catch (Exception) {
                 this.m_cfgSettingAccess.Insert(pConfigSettingOption);
             }
+        }
+
+        /// <summary>
+        /// Points the mobile sync records of the entry oldKey at the entry newKey (newId, newNumber),
+        /// so a device that synchronised the old record keeps it under the new one. The sync records
+        /// name a record by its data machine id and sequence number.
+        /// </summary>
+        internal void AddNewRecordToSynchData(string oldKey, string newKey, string newId, int newNumber, bool bOpportunity, bool bMove) {
+            string sOldRecId = this.GetSyncRecId(oldKey);
+            string sNewRecId = this.GetSyncRecId(AbEntry.ToAbEntryKey(newId, newNumber));
+            if (!bMove || 0 == sOldRecId.Length || 0 == sNewRecId.Length || sOldRecId == sNewRecId) return;
+            IMECISyncRecTbl syncRec = this.m_pMaHost.CreateObject(ar.coe(72764), this.m_sLoginString) as IMECISyncRecTbl;
+            syncRec.Clear();
+            syncRec.SyncTable = bOpportunity ? MaConstants.TABLE_OPP : MaConstants.TABLE_ENTITY;
+            syncRec.MaxRecId = sOldRecId;
+            if (syncRec.Select(0)) {
+                do {
+                    syncRec.MaxRecId = sNewRecId;
+                    syncRec.Update();
+                }
+                while (syncRec.GetNext());
+                syncRec.EndSelect();
+            }
+            MxAccess.ReleaseComObject(syncRec);
+        }
+
+        /// <summary>Removes the mobile sync records that still name the entry oldKey once it is replaced by newKey.</summary>
+        internal void RemoveRecordFromSynchData(string oldKey, string newKey, bool bEntity) {
+            string sOldRecId = this.GetSyncRecId(oldKey);
+            if (0 == sOldRecId.Length || oldKey == newKey) return;
+            IMECISyncRecTbl syncRec = this.m_pMaHost.CreateObject(ar.coe(72764), this.m_sLoginString) as IMECISyncRecTbl;
+            syncRec.Clear();
+            syncRec.SyncTable = bEntity ? MaConstants.TABLE_ENTITY : MaConstants.TABLE_OPP;
+            syncRec.MaxRecId = sOldRecId;
+            if (syncRec.Select(0)) {
+                do syncRec.Delete();
+                while (syncRec.GetNext());
+                syncRec.EndSelect();
+            }
+            MxAccess.ReleaseComObject(syncRec);
+        }
+
+        // The sync record id of an entry: its data machine id and sequence number joined as
+        // BuildSearchFilter splits them; "" when the entry is not found.
+        private string GetSyncRecId(string sKey) {
+            int iDataMachineId = 0, iSequenceNumber = 0;
+            if (!this.ReadRecordIds(sKey, ref iDataMachineId, ref iSequenceNumber)) return "";
+            return Convert.ToString(iDataMachineId) + ListSeparator.Tilda + Convert.ToString(iSequenceNumber);
+        }
+
+        /// <summary>
+        /// Copies the phone numbers, e-mail addresses and (with bCopyAddress) the current address of
+        /// source into target and saves target. bOnlyEmpty keeps the target values that are set.
+        /// </summary>
+        internal void CopyAllPhoneEmailAddressFax(AbEntry target, AbEntry source, bool bCopyAddress, bool bOnlyEmpty) {
+            MxString[] to = { target.Phone1, target.Phone2, target.Phone3, target.Phone4, target.Phone1Extension, target.Phone2Extension,
+                              target.Phone3Extension, target.Phone4Extension, target.Phone1Description, target.Phone2Description,
+                              target.Phone3Description, target.Phone4Description, target.EmailAddress1, target.EmailAddress1Description, target.EmailAddress2Description, target.EmailAddress3Description };
+            MxString[] from = { source.Phone1, source.Phone2, source.Phone3, source.Phone4, source.Phone1Extension, source.Phone2Extension,
+                                source.Phone3Extension, source.Phone4Extension, source.Phone1Description, source.Phone2Description,
+                                source.Phone3Description, source.Phone4Description, source.EmailAddress1, source.EmailAddress1Description, source.EmailAddress2Description, source.EmailAddress3Description };
+            for (int i = 0; i < to.Length; i++) {
+                if (to[i] == null || from[i] == null || (bOnlyEmpty && !string.IsNullOrEmpty(to[i].m_sValue))) continue;
+                to[i].m_sValue = from[i].m_sValue;
+            }
+            string sAddressKey = "";
+            if (bCopyAddress && source.CurrentAddress != null) {
+                sAddressKey = this.CopyAddress(source.m_key.ToString(), target.m_key.ToString(), 0, false);
+            }
+            this.Update(target, sAddressKey ?? "");
+        }
+
+        /// <summary>
+        /// Drops an entry that is being deleted from the data kept across sessions: the recent entry
+        /// list of the logged-in user.
+        /// </summary>
+        internal void RemoveRelatedLinkInSession(string sKey) {
+            MxKey key = new MxKey(sKey);
+            string sEntry = key.Value1 + Enums.g_sEnumerator_Entry + key.Value2;
+            int iSelectSize = 50;
+            ArrayList remaining = new ArrayList();
+            foreach (string sRecent in this.ReadRecentEntryList(ref iSelectSize)) {
+                if (sRecent != sEntry) remaining.Add(sRecent);
+            }
+            if (remaining.Count == iSelectSize) return;
+            if (this.m_cfgSettingAccess == null)
+                this.m_cfgSettingAccess = new ConfigSettingAccess(this.m_pMaHost, this.m_sLoginString);
+            this.m_cfgSettingAccess.SaveRecentEntryList(this.GetLoggedInUserId(), remaining);
+        }
+        /// <summary>
+        /// The duplicate checking rule in short: whether checking is on, whether partial (fuzzy)
+        /// matches are tried when no exact match is found, and the id of the user or group allowed
+        /// to add duplicates ("0" for none).
+        /// </summary>
+        internal void ReadAttributeDuplicateCheckList(ref bool bEnabled, ref bool bTryPartialMatches, ref string sOverrideId) {
+            AbDuplicateCheckingRule rule = this.ReadDuplicateCheckingRule();
+            bEnabled = rule.Enabled;
+            bTryPartialMatches = rule.AllowPartialMatch;
+            sOverrideId = string.IsNullOrEmpty(rule.OverwriteUser) ? "0" : User.ParseKey(rule.OverwriteUser);
+        }
+
+        /// <summary>
+        /// The field codes of the duplicate checking lists, each list's codes joined by "," and the
+        /// lists by ";", and the field names of the second and third e-mail address, which an
+        /// e-mail code in a list is also matched against.
+        /// </summary>
+        internal void BuildFilterConditionStringOfDuplicateDetection(ref string sFieldLists, ref string sEmail2Field, ref string sEmail3Field) {
+            List<string> lists = new List<string>();
+            foreach (AbDuplicateCheckingRule.AbDupCheckList list in this.ReadDuplicateCheckingRule().DuplicateCheckLists) {
+                List<string> codes = new List<string>();
+                foreach (string code in new string[] { list.FirstFieldCode, list.SecondFieldCode, list.ThirdFieldCode }) {
+                    if (!string.IsNullOrEmpty(code)) codes.Add(code);
+                }
+                if (0 < codes.Count) lists.Add(string.Join(",", codes.ToArray()));
+            }
+            sFieldLists = string.Join(";", lists.ToArray());
+            sEmail2Field = StringLookup.GetString(15356);
+            sEmail3Field = "EmailAddress4";
+        }
+
+        internal List<string> GetExactMatchSearchStrings(AbEntry pAbEntry, string sEmailAddress2, string sEmailAddress3, string sFieldLists,
+                                                         string sEmail2Field, string sEmail3Field, string sPhoneDest) {
+            return this.GetDuplicateSearchStrings(pAbEntry, sEmailAddress2, sEmailAddress3, sFieldLists, sEmail2Field, sEmail3Field, sPhoneDest, false);
+        }
+
+        internal List<string> GetFuzzyMatchSearchStrings(AbEntry pAbEntry, string sEmailAddress2, string sEmailAddress3, string sFieldLists,
+                                                         string sEmail2Field, string sEmail3Field, string sPhoneDest) {
+            return this.GetDuplicateSearchStrings(pAbEntry, sEmailAddress2, sEmailAddress3, sFieldLists, sEmail2Field, sEmail3Field, sPhoneDest, true);
+        }
+
+        // One search string per duplicate checking list: every field of the list that the entry
+        // fills must match (exactly, or as LIKE when bFuzzy), and sPhoneDest, when given, keeps the
+        // entry itself out. A list none of whose fields the entry fills gives no search string.
+        private List<string> GetDuplicateSearchStrings(AbEntry pAbEntry, string sEmailAddress2, string sEmailAddress3, string sFieldLists,
+                                                       string sEmail2Field, string sEmail3Field, string sPhoneDest, bool bFuzzy) {
+            List<string> result = new List<string>();
+            foreach (string sList in sFieldLists.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries)) {
+                List<string> terms = new List<string>();
+                foreach (string sCode in sList.Split(',')) {
+                    string sValue = this.GetAbEntryFieldValue(pAbEntry, sCode, null);
+                    if (string.IsNullOrEmpty(sValue)) continue;
+                    string sTerm = bFuzzy ? MxSearchString.MakeLIKE(sCode, sValue) : MxSearchString.MakeEQ(sCode, sValue);
+                    // An e-mail address also matches the entries that hold it as their second or third address.
+                    if (sCode == "EmailAddress1") {
+                        sTerm = MxSearchString.MakeOR(sTerm, MxSearchString.MakeEQ(sEmail2Field, sValue), MxSearchString.MakeEQ(sEmail3Field, sValue));
+                        foreach (string sOther in new string[] { sEmailAddress2, sEmailAddress3 }) {
+                            if (!string.IsNullOrEmpty(sOther))
+                                sTerm = MxSearchString.MakeOR(sTerm, MxSearchString.MakeEQ(sCode, sOther), MxSearchString.MakeEQ(sEmail2Field, sOther), MxSearchString.MakeEQ(sEmail3Field, sOther));
+                        }
+                    }
+                    terms.Add(sTerm);
+                }
+                if (0 == terms.Count) continue;
+                if (!string.IsNullOrEmpty(sPhoneDest)) terms.Add(sPhoneDest);
+                string sSearch = 1 == terms.Count ? terms[0] : MxSearchString.MakeAND(terms.ToArray());
+                if (!result.Contains(sSearch)) result.Add(sSearch);
+            }
+            return result;
         }
     }
 }

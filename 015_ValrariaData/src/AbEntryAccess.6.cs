@@ -800,5 +800,138 @@ namespace Valraria.Data
 			}
 			return "";
 		}
+		/// <summary>
+		/// Moves the relationships (links of type 14, on either side) of the entry sourceKey to the
+		/// entry targetKey. An empty targetKey copies nothing; deleteSource removes the source's links.
+		/// </summary>
+		internal void bjx(string sourceKey, string targetKey, bool deleteSource)
+		{
+			MxKey source = new MxKey(sourceKey);
+			BridaTix.IOppLink oppLink = this.m_pMaHost.CreateObject(ar.coe(82891), this.m_sLoginString) as BridaTix.IOppLink;
+			if (0 < targetKey.Length)
+			{
+				MxKey target = new MxKey(targetKey);
+				this.CopyOfSpecialRecordOpportunityOppLink(source.Value1, Convert.ToInt32(source.Value2), target.Value1, Convert.ToInt32(target.Value2), oppLink, deleteSource);
+			}
+			else if (deleteSource)
+			{
+				foreach (bool bClientSide in new bool[] { false, true })
+				{
+					oppLink.Clear();
+					oppLink.Type = 14;
+					if (bClientSide) { oppLink.Client_Id = source.Value1; oppLink.Contact_Number = Convert.ToInt32(source.Value2); }
+					else { oppLink.Opp_Id = source.Value1; oppLink.Opp_Number = Convert.ToInt32(source.Value2); }
+					if (oppLink.Select(0))
+					{
+						do oppLink.Delete();
+						while (oppLink.GetNext());
+						oppLink.EndSelect();
+					}
+				}
+			}
+			MxAccess.ReleaseComObject(oppLink);
+		}
+
+		/// <summary>
+		/// Puts the entry targetKey into every favourite list that holds the entry sourceKey (an
+		/// empty targetKey adds nothing); deleteSource takes sourceKey out of those lists.
+		/// </summary>
+		internal void bjy(string sourceKey, string targetKey, bool deleteSource)
+		{
+			int iSourceMachine = 0, iSourceSequence = 0, iTargetMachine = 0, iTargetSequence = 0;
+			if (!this.ReadRecordIds(sourceKey, ref iSourceMachine, ref iSourceSequence))
+				return;
+			bool bCopy = 0 < targetKey.Length && this.ReadRecordIds(targetKey, ref iTargetMachine, ref iTargetSequence);
+			BridaTix.IFavoritesData favorites = this.m_pMaHost.CreateObject("MaUtilServer.WinFavoritesData", this.m_sLoginString) as BridaTix.IFavoritesData;
+			if (bCopy)
+			{
+				favorites.Clear();
+				favorites.Data_Machine_Id_Ref = iSourceMachine;
+				favorites.Sequence_Number_Ref = iSourceSequence;
+				if (favorites.Select(0))
+				{
+					do
+					{
+						favorites.Data_Machine_Id_Ref = iTargetMachine;
+						favorites.Sequence_Number_Ref = iTargetSequence;
+						favorites.Insert();
+					}
+					while (favorites.GetNext());
+					favorites.EndSelect();
+				}
+			}
+			if (deleteSource)
+			{
+				favorites.Clear();
+				favorites.Data_Machine_Id_Ref = iSourceMachine;
+				favorites.Sequence_Number_Ref = iSourceSequence;
+				if (favorites.Select(0))
+				{
+					do favorites.Delete();
+					while (favorites.GetNext());
+					favorites.EndSelect();
+				}
+			}
+			MxAccess.ReleaseComObject(favorites);
+		}
+
+		/// <summary>
+		/// Makes the entry targetKey a member of every campaign the entry sourceKey belongs to (an
+		/// empty targetKey adds nothing); deleteSource takes sourceKey out of those campaigns.
+		/// </summary>
+		internal void bjz(string sourceKey, string targetKey, bool deleteSource)
+		{
+			MxKey source = new MxKey(sourceKey);
+			BridaTix.ICampaignAccounts members = this.m_pMaHost.CreateObject(MxCampaignAccount.CAMPAIGNACCOUNT_INTERFACE_NAME, this.m_sLoginString) as BridaTix.ICampaignAccounts;
+			if (0 < targetKey.Length)
+			{
+				MxKey target = new MxKey(targetKey);
+				members.Clear();
+				members.ClientID = source.Value1;
+				members.ContactNo = Convert.ToInt32(source.Value2);
+				if (members.Select(0))
+				{
+					do
+					{
+						members.ClientID = target.Value1;
+						members.ContactNo = Convert.ToInt32(target.Value2);
+						members.Insert();
+					}
+					while (members.GetNext());
+					members.EndSelect();
+				}
+			}
+			if (deleteSource)
+			{
+				members.Clear();
+				members.ClientID = source.Value1;
+				members.ContactNo = Convert.ToInt32(source.Value2);
+				if (members.Select(0))
+				{
+					do members.Delete();
+					while (members.GetNext());
+					members.EndSelect();
+				}
+			}
+			MxAccess.ReleaseComObject(members);
+		}
+
+		// The data machine id and sequence number of an entry's account row; false when not found.
+		private bool ReadRecordIds(string sKey, ref int iDataMachineId, ref int iSequenceNumber)
+		{
+			bool bFound = false;
+			BridaTix.IAccount account = this.m_pMaHost.CreateObject(ar.coe(52448), this.m_sLoginString) as BridaTix.IAccount;
+			account.Clear();
+			AbEntry.ToAccountKey(ref account, sKey);
+			if (account.Select(1))
+			{
+				iDataMachineId = account.Data_Machine_Id;
+				iSequenceNumber = account.Sequence_Number;
+				bFound = true;
+				account.EndSelect();
+			}
+			MxAccess.ReleaseComObject(account);
+			return bFound;
+		}
 	}
 }

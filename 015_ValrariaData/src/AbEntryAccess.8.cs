@@ -55,7 +55,7 @@ namespace Valraria.Data
                         int Doc_Size = ActivityObj.Doc_Size;
                         string DateCol = ActivityObj.DateCol, OleDocType = ActivityObj.Ole_Doc_Type;
                         string Creator_Id = ActivityObj.Creator_Id; int Entity_Type = ActivityObj.Entity_Type;
-                        object TextCol = ActivityObj.TextCol;
+                        byte[] TextCol = ActivityObj.TextCol;
                         string Category = ActivityObj.Category;
                         
                         string strDetail = "";
@@ -413,7 +413,7 @@ namespace Valraria.Data
             BridaTix.IOppLink oppLinkObj = this.m_pMaHost.CreateObject("IOppLink", this.m_sLoginString) as BridaTix.IOppLink;
             // The keys are parsed with Int32.Parse outside any try, so a malformed key number
             // throws to the caller.
-            OppLinkCopy(fromMxKey.Value1, Int32.Parse(fromMxKey.Value2), toMxKey.Value1, Int32.Parse(toMxKey.Value2), oppLinkObj, bDeleteSource);
+            CopyOfSpecialRecordOpportunityOppLink(fromMxKey.Value1, Int32.Parse(fromMxKey.Value2), toMxKey.Value1, Int32.Parse(toMxKey.Value2), oppLinkObj, bDeleteSource);
         }
 
         /// <summary>
@@ -1100,5 +1100,96 @@ namespace Valraria.Data
         }
 
         #endregion
+        // The texts the address copy gives a copied address (see CopyAddress).
+        private readonly System.Resources.ResourceManager _rm = new System.Resources.ResourceManager("Valraria.Data.DataResources", typeof(AbEntryAccess).Assembly);
+
+        /// <summary>
+        /// Copies the document links of the record fromKey to the record toKey. sLinkColumn names
+        /// the column of the link that holds the record: "DocLinks.Id2=?" is the owner of the
+        /// document (its letters row), which is copied; "DocLinks.Id3=?" is the document's own id,
+        /// which a record copy leaves as it is. bDeleteSource removes the source's documents.
+        /// </summary>
+        internal void CopyDocLinks(string fromKey, string toKey, string sLinkColumn, bool bSkipPrivate, bool bDeleteSource)
+        {
+            if (sLinkColumn.IndexOf("Id2", StringComparison.Ordinal) < 0)
+                return;
+            MxKey fromMxKey = new MxKey(fromKey);
+            MxKey toMxKey = new MxKey(toKey);
+            this.CopyOfSpecialRecordLetters(fromMxKey.Value1, ToLinkNumber(fromMxKey), toMxKey.Value1, ToLinkNumber(toMxKey), null, bDeleteSource);
+        }
+
+        /// <summary>Copies the primary-entry links (type 1) of fromKey to toKey, pointed at clientId/contactNumber when bSetClient.</summary>
+        internal void CopyPrimaryLinks(string fromKey, string toKey, string clientId, int contactNumber, bool bSetClient, bool bDeleteSource)
+        {
+            CopyTypedLinks(1, fromKey, toKey, clientId, contactNumber, bSetClient, bDeleteSource);
+        }
+
+        /// <summary>Copies the contact links (type 2) of fromKey to toKey, pointed at clientId/contactNumber when bSetClient.</summary>
+        internal void CopyContactsLinks(string fromKey, string toKey, string clientId, int contactNumber, bool bSetClient, bool bDeleteSource)
+        {
+            CopyTypedLinks(2, fromKey, toKey, clientId, contactNumber, bSetClient, bDeleteSource);
+        }
+
+        /// <summary>Copies the address links (type 3) of fromKey to toKey, pointed at clientId/contactNumber when bSetClient.</summary>
+        internal void CopyAddressLinks(string fromKey, string toKey, string clientId, int contactNumber, bool bSetClient, bool bDeleteSource)
+        {
+            CopyTypedLinks(3, fromKey, toKey, clientId, contactNumber, bSetClient, bDeleteSource);
+        }
+
+        /// <summary>Copies the links of one type (8 competitors, 20 partners) of fromKey to toKey, keeping their entries.</summary>
+        internal void CopySalesProcessLinks(string fromKey, string toKey, int linkType)
+        {
+            CopyTypedLinks(linkType, fromKey, toKey, "", 0, false, false);
+        }
+
+        // The number part of a key; records keyed by id alone (cases) give 0.
+        private static int ToLinkNumber(MxKey key)
+        {
+            int number;
+            return int.TryParse(key.Value2, out number) ? number : 0;
+        }
+
+        private void CopyTypedLinks(int linkType, string fromKey, string toKey, string clientId, int contactNumber, bool bSetClient, bool bDeleteSource)
+        {
+            MxKey fromMxKey = new MxKey(fromKey);
+            MxKey toMxKey = new MxKey(toKey);
+            BridaTix.IOppLink oppLink = this.m_pMaHost.CreateObject(ar.coe(82891), this.m_sLoginString) as BridaTix.IOppLink;
+            oppLink.Clear();
+            oppLink.Opp_Id = fromMxKey.Value1;
+            oppLink.Opp_Number = ToLinkNumber(fromMxKey);
+            oppLink.Type = linkType;
+            if (oppLink.Select(0))
+            {
+                do
+                {
+                    oppLink.Opp_Id = toMxKey.Value1;
+                    oppLink.Opp_Number = ToLinkNumber(toMxKey);
+                    if (bSetClient)
+                    {
+                        oppLink.Client_Id = clientId;
+                        oppLink.Contact_Number = contactNumber;
+                    }
+                    oppLink.Data_Machine_Id = 0;
+                    oppLink.Sequence_Number = 0;
+                    oppLink.Insert();
+                }
+                while (oppLink.GetNext());
+                oppLink.EndSelect();
+            }
+            if (bDeleteSource)
+            {
+                oppLink.Clear();
+                oppLink.Opp_Id = fromMxKey.Value1;
+                oppLink.Opp_Number = ToLinkNumber(fromMxKey);
+                oppLink.Type = linkType;
+                if (oppLink.Select(0))
+                {
+                    do oppLink.Delete();
+                    while (oppLink.GetNext());
+                    oppLink.EndSelect();
+                }
+            }
+            MxAccess.ReleaseComObject(oppLink);
+        }
     }
 }

@@ -146,7 +146,7 @@ namespace Valraria.Data
 					Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 					
 					Column columnProc = new Column();
-					String ownerStr = columnProc.GetPrivateItemValue(
+					String ownerStr = columnProc.GetConfidentialRightsUsers(
 						entry.m_FullReadAccessRights, UsersAndGroups);
 
 					// An empty or null private-item value falls back to the Owner display set
@@ -226,7 +226,7 @@ namespace Valraria.Data
 						Hashtable UsersAndGroups = m_csAccess.GetUsersAndGroupsHash();
 	
 						Column columnProc = new Column();
-						String ownerStr = columnProc.GetSelectypeItemValue(
+						String ownerStr = columnProc.GetReadOnlyRightsUsers(
 							entry.m_FullReadAccessRights, UsersAndGroups);
 
 						returnString = (null != ownerStr) ?
@@ -823,7 +823,7 @@ namespace Valraria.Data
 		/// </summary>
 		private void CopyAddressFields(AbEntry aMxEntry, bool cleanMode)
 		{
-			aMxEntry.CurrentAddress.IsDefaultValue(m_MaAcctObject);
+			aMxEntry.CurrentAddress.FromAccountObject(m_MaAcctObject);
 
         // In clean mode, defaults are filled in after the default check and before the fields are
         // copied, so the copied fields carry the defaults.
@@ -887,13 +887,13 @@ namespace Valraria.Data
 
 			// The timestamp comes from Get_DB_Time rather than the local clock. It is formatted
 			// with the invariant culture, so the stored text does not depend on ProgramCulture.
-			DateTime now = Get_DB_Time();
+			DateTime now = GetCurrentDateTime();
 
 			String dateTimeStr = now.ToString(MxDateTime.MxDateTimePattern, 
 				System.Globalization.DateTimeFormatInfo.InvariantInfo);
 
 			NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
-			noteAccess.ProgramCulture = ProgramCulture;	
+			noteAccess.m_oObjectCulture = m_oObjectCulture;	
 			
 			try
 			{
@@ -917,6 +917,42 @@ namespace Valraria.Data
 			catch(Exception)
 			{
 			}
+		}
+		/// <summary>
+		/// The text of the entry's detail row of type iTypeId, or sDefault when it has none.
+		/// pDetail is used when given, otherwise a detail object is created for the call.
+		/// </summary>
+		private String GetDetailFieldValue(AbEntry entry, int iTypeId, String sDefault, BridaTix.IDetail pDetail)
+		{
+			String returnString = sDefault;
+			BridaTix.IDetail detail = pDetail ?? m_pMaHost.CreateObject(ar.coe(82899), m_sLoginString) as BridaTix.IDetail;
+			detail.Clear();
+			detail.Client_Id = entry.ClientId.m_sValue;
+			detail.Contact_Number = entry.ContactNumber.m_iValue;
+			detail.Type_Id = iTypeId;
+			if (detail.Select(1))
+			{
+				returnString = detail.AlphaNumericCol;
+				detail.EndSelect();
+			}
+			if (pDetail == null)
+				MxAccess.ReleaseComObject(detail);
+			return returnString;
+		}
+
+		/// <summary>The data machine id of this database, as text.</summary>
+		private String ReadMyDataMachineId()
+		{
+			String myDataMC = "";
+			ISystem vSYS = this.m_pMaHost.CreateObject(MxConstants.ACCESS_LIB_ID + MxConstants.SYSTEM_ACCE, this.m_sLoginString) as ISystem;
+			vSYS.Clear();
+			if (vSYS.Select(1))
+			{
+				myDataMC = Convert.ToString(vSYS.Data_Machine_Id);
+				vSYS.EndSelect();
+			}
+			MxAccess.ReleaseComObject(vSYS);
+			return myDataMC;
 		}
 	}
 }

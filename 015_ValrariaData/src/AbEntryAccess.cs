@@ -104,7 +104,7 @@ namespace Valraria.Data
                 {
                     AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     asc.SetFilters(ref this.m_MaAcctObject);
-                    flag1 = this.m_MaAcctObject.SelectFromFavoriteList(asc.FavoriteId);
+                    flag1 = this.m_MaAcctObject.SelectFromFavoriteList(asc.m_incListLength);
                     if (asc != null)
                         asc.Dispose();
                 }
@@ -112,7 +112,7 @@ namespace Valraria.Data
                 {
                     AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     asc.SetFilters(ref this.m_MaAcctObject);
-                    flag1 = this.m_MaAcctObject.SelectWithList((object)asc.ResultListCode);
+                    flag1 = this.m_MaAcctObject.SelectWithList(asc.m_incList);
                     if (asc != null)
                         asc.Dispose();
                 }
@@ -145,13 +145,13 @@ namespace Valraria.Data
 
                     // When the search string names a partner file, the select is delegated to the
                     // partner and the record limit is not passed on.
-                    if (string.IsNullOrEmpty(asc.PartnerFileName))
+                    if (string.IsNullOrEmpty(asc.PartnerClientID))
                     {
                         flag1 = this.m_MaAcctObject.Select(iMaxRecords);
                     }
                     else
                     {
-                        flag1 = this.m_MaAcctObject.SelectByPartner(asc.PartnerFileName, asc.PartnerCommandLine);
+                        flag1 = this.m_MaAcctObject.SelectByPartner(asc.PartnerClientID, asc.PartnerContactNumber);
                     }
                 }
 
@@ -240,7 +240,7 @@ namespace Valraria.Data
                     flag2 = iMaxRecords <= -1;
                     AbEntrySearchString absEntrySearchString3 = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     absEntrySearchString3.SetFilters(ref this.m_MaAcctObject);
-                    flag = this.m_MaAcctObject.SelectFromFavoriteList(absEntrySearchString3.FavoriteId);
+                    flag = this.m_MaAcctObject.SelectFromFavoriteList(absEntrySearchString3.m_incListLength);
                     if (absEntrySearchString3 != null)
                         absEntrySearchString3.Dispose();
                 }
@@ -248,7 +248,7 @@ namespace Valraria.Data
                 {
                     AbEntrySearchString absEntrySearchString5 = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     absEntrySearchString5.SetFilters(ref this.m_MaAcctObject);
-                    flag = this.m_MaAcctObject.SelectWithList((object)absEntrySearchString5.ResultListCode);
+                    flag = this.m_MaAcctObject.SelectWithList(absEntrySearchString5.m_incList);
                     if (absEntrySearchString5 != null)
                         absEntrySearchString5.Dispose();
                 }
@@ -285,13 +285,13 @@ namespace Valraria.Data
                         this.m_MaAcctObject.SetSortOrder(Resources.Sort_AbEntry_Common);
                     }
 
-                    if (string.IsNullOrEmpty(absEntrySearchString.PartnerFileName))
+                    if (string.IsNullOrEmpty(absEntrySearchString.PartnerClientID))
                     {
                         flag = this.m_MaAcctObject.Select(iMaxRecords);
                     }
                     else
                     {
-                        flag = this.m_MaAcctObject.SelectByPartner(absEntrySearchString.PartnerFileName, absEntrySearchString.PartnerCommandLine);
+                        flag = this.m_MaAcctObject.SelectByPartner(absEntrySearchString.PartnerClientID, absEntrySearchString.PartnerContactNumber);
                     }
                 }
 
@@ -312,12 +312,12 @@ namespace Valraria.Data
                     {
                         List<int> iFieldMasks = new List<int>();
                         UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
-                        udfAccess.fieldNamesResource = this.fieldNamesResource;
-                        udfAccess.alternateFieldNamesResource = this.alternateFieldNamesResource;
+                        udfAccess.SetFieldNamesResource(this.fieldNamesResource);
+                        udfAccess.SetAlternateFieldNamesResource(this.alternateFieldNamesResource);
                         udfAccess.m_oObjectCulture = this.m_oObjectCulture;
                         udfAccess.m_bPopulateFieldLabels = false;
-                        this.qn(udfAccess, new AbEntry().Key, TableID.AbEntry, pUdfTypeIdList, iFieldMasks, dictionary4, dictionary3);
-                        dictionary = udfAccess.avl(this.m_MaAcctObject, iFieldMasks);
+                        this.ExpandDurationUdfs(udfAccess, new AbEntry().Key, TableID.AbEntry, pUdfTypeIdList, iFieldMasks, dictionary4, dictionary3);
+                        dictionary = udfAccess.GetUdfFromAccountCondition(this.m_MaAcctObject, iFieldMasks);
                     }
                     // Rights records for the whole result are fetched in one batch and then
                     // matched to rows by their machine id and sequence number key.
@@ -326,9 +326,11 @@ namespace Valraria.Data
                         dictionary2 = this.m_entityRightsAccess.btp(this.m_MaAcctObject);
                     }
                     int num = 0;
-                    string localDataPath = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
+                    string localDataPath = this.m_sOwnerAddressBook ?? MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
                     do
                     {
+                        if (this._bReadViewCancelled)
+                            break;
                         // With a cap, the counter is checked before the row is read, so at most
                         // iMaxRecords rows are built. A cap of 0 still stops at the first row
                         // because the check comes first.
@@ -343,7 +345,7 @@ namespace Valraria.Data
                         if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Company))
                         {
                             Company company2 = new Company(this.m_bPopulateFieldLabels);
-                            company2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
+                            company2.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
                             if (company2.ReadFromAccount(this.m_MaAcctObject, true))
                             {
                                 this.CopyAddressFields((AbEntry)company2, false);
@@ -368,7 +370,7 @@ namespace Valraria.Data
                         else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Individual))
                         {
                             Individual individual3 = new Individual(this.m_bPopulateFieldLabels);
-                            individual3.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
+                            individual3.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
                             if (individual3.ReadFromAccount(this.m_MaAcctObject, true))
                             {
                                 this.CopyAddressFields((AbEntry)individual3, false);
@@ -388,7 +390,7 @@ namespace Valraria.Data
                         else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Contact) || 0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Inactive_Contact))
                         {
                             Contact contact2 = new Contact(this.m_bPopulateFieldLabels);
-                            contact2.iw(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, (object)null);
+                            contact2.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
                             if (contact2.ReadFromAccount(this.m_MaAcctObject, true))
                             {
                                 this.CopyAddressFields((AbEntry)contact2, false);
@@ -685,7 +687,7 @@ namespace Valraria.Data
         /// </summary>
         public AbEntryList ReadPartnerList(string sParentKey, ref Hashtable arrDescriptions)
         {
-            return this.bls(sParentKey, 1, ref arrDescriptions);
+            return this.ReadLinkedList(sParentKey, 1, ref arrDescriptions);
         }
 
         public AbEntryList ReadPartnerList(Opportunity pOpportunity, ref Hashtable arrDescriptions)
@@ -698,6 +700,233 @@ namespace Valraria.Data
         {
             string sParentKey = pAbEntry.m_key.ToString();
             return this.ReadPartnerList(sParentKey, ref arrDescriptions);
+        }
+        // Set by a list view to stop a running read between two rows.
+        internal bool _bReadViewCancelled;
+        // Whether the search strings given to this object may use the alias operators; a caller
+        // that builds a plain quoted key list turns it off.
+        internal bool m_bCanUseAliasOperator = true;
+        // The address book the entries read are labelled for (SetOwnerAddressBook); null for the
+        // address book of the login.
+        private string m_sOwnerAddressBook;
+
+        /// <summary>Makes the entries read label their fields for the address book sOwnerAddressBook.</summary>
+        internal void SetOwnerAddressBook(string sOwnerAddressBook)
+        {
+            this.m_sOwnerAddressBook = string.IsNullOrEmpty(sOwnerAddressBook) ? null : sOwnerAddressBook;
+        }
+
+        /// <summary>
+        /// The entries linked to the record sParentKey by links of linkType (1 partners, 2
+        /// competitors; the numbering of CreateLink), with each link's description in
+        /// arrDescriptions under the entry's key. An entry no longer found is left out.
+        /// </summary>
+        public AbEntryList ReadLinkedList(string sParentKey, int linkType, ref Hashtable arrDescriptions)
+        {
+            MxKey parentKey = new MxKey(sParentKey);
+            bool keyIsForOpp = parentKey.IsForObject(ar.coe(19326));
+            int opplinkType = 1 == linkType ? (keyIsForOpp ? 20 : 23) : (2 == linkType ? 8 : -84);
+            if (arrDescriptions == null)
+                arrDescriptions = new Hashtable();
+            arrDescriptions.Clear();
+            List<string> keys = new List<string>();
+            Dictionary<string, string> descriptions = new Dictionary<string, string>();
+            BridaTix.IOppLink oppLink = this.m_pMaHost.CreateObject(ar.coe(82891), this.m_sLoginString) as BridaTix.IOppLink;
+            oppLink.Clear();
+            oppLink.Opp_Id = parentKey.Value1;
+            oppLink.Opp_Number = Convert.ToInt32(parentKey.Value2);
+            oppLink.Type = opplinkType;
+            if (oppLink.Select(0))
+            {
+                do
+                {
+                    string sId = oppLink.Client_Id + ":" + Convert.ToString(oppLink.Contact_Number);
+                    if (!descriptions.ContainsKey(sId))
+                    {
+                        descriptions.Add(sId, oppLink.Description);
+                        MxKey key = new MxKey();
+                        key.ObjectName = MxKey.CON_KEY;
+                        key.Value = oppLink.Client_Id + MxKey.DELIM + Convert.ToString(oppLink.Contact_Number);
+                        keys.Add(key.ToString());
+                    }
+                } while (oppLink.GetNext());
+                oppLink.EndSelect();
+            }
+            MxAccess.ReleaseComObject(oppLink);
+            if (0 == keys.Count)
+                return new AbEntryList();
+            AbEntryList entries = this.ReadList(MxSearchString.MakeLIST(keys), 0);
+            // The descriptions are keyed by each entry's own key.
+            foreach (AbEntry entry in entries)
+            {
+                string sId = entry.ClientId.m_sValue + ":" + Convert.ToString(entry.ContactNumber.m_iValue);
+                if (descriptions.ContainsKey(sId) && !arrDescriptions.ContainsKey(entry.m_key.ToString()))
+                    arrDescriptions.Add(entry.m_key.ToString(), descriptions[sId]);
+            }
+            return entries;
+        }
+
+        /// <summary>
+        /// The key object name of the record the id and number name: that of the address-book
+        /// entry (company, individual or contact), else of the opportunity, else of the case;
+        /// "" for none of them.
+        /// </summary>
+        public string GetAbEntryType(string sClientId, int iContactNumber)
+        {
+            AbEntryList entries = this.ReadList(MxSearchString.MakeKEY(AbEntry.ToAbEntryKey(sClientId, iContactNumber)), 1);
+            if (0 < entries.Count)
+                return entries[0].m_key.ObjectName;
+            string sType = "";
+            BridaTix.IOpportunity opp = this.m_pMaHost.CreateObject(ar.coe(19326), this.m_sLoginString) as BridaTix.IOpportunity;
+            opp.Clear();
+            opp.Opp_Id = sClientId;
+            opp.Opp_Number = iContactNumber;
+            if (opp.Select(1))
+            {
+                sType = ar.coe(19326);
+                opp.EndSelect();
+            }
+            MxAccess.ReleaseComObject(opp);
+            if (0 < sType.Length)
+                return sType;
+            BridaTix.ICSCase csCase = this.m_pMaHost.CreateObject(ar.coe(19219), this.m_sLoginString) as BridaTix.ICSCase;
+            csCase.Clear();
+            csCase.Case_Id = sClientId;
+            if (csCase.Select(1))
+            {
+                sType = ar.coe(19219);
+                csCase.EndSelect();
+            }
+            MxAccess.ReleaseComObject(csCase);
+            return sType;
+        }
+
+        /// <summary>
+        /// Records an activity scheduled with the entry of the id and number: a lead among them
+        /// gets its last contact date set.
+        /// </summary>
+        internal void AddLeadEntityRelation(string sClientId, int iContactNumber)
+        {
+            string sKey = AbEntry.ToAbEntryKey(sClientId, iContactNumber);
+            AbEntryList entries = this.ReadList(MxSearchString.MakeKEY(sKey), 1);
+            if (0 < entries.Count && 0 != entries[0].LeadStatus.m_iValue)
+                this.UpdateLastContactDate(sKey, false);
+        }
+        /// <summary>
+        /// The value of a dashboard metric over the entries the saved search selects, as
+        /// "metricID||Value|v|": v is their number (COUNT), the average (AVERAGE) or the sum (any
+        /// other function) of primaryField, or empty for an unknown search. With groupBy, v is
+        /// that of the first group in the order of sortBy (sortOrder 0 ascending).
+        /// </summary>
+        public string GetSearchMetricValue(string metricID, string savedSearchToUse, string function, string primaryField, string groupBy, string sortBy, int sortOrder)
+        {
+            string sValue = "";
+            DataTable table = this.GetSearchMetricValueForListControl(savedSearchToUse, function, primaryField,
+                                                                      string.IsNullOrEmpty(groupBy) ? null : groupBy, 0, "", sortBy, sortOrder);
+            if (!string.IsNullOrEmpty(groupBy))
+            {
+                if (0 < table.Rows.Count)
+                    sValue = Convert.ToString(table.Rows[0][1], System.Globalization.CultureInfo.InvariantCulture);
+            }
+            else if (table.ExtendedProperties.ContainsKey("Total"))
+            {
+                sValue = Convert.ToString(table.ExtendedProperties["Total"], System.Globalization.CultureInfo.InvariantCulture);
+            }
+            return metricID + "||Value|" + sValue + "|";
+        }
+
+        /// <summary>
+        /// At most numberOfRows rows (0: all) of the entries the saved search selects, sorted by
+        /// sortBy (sortOrder 0 ascending). With groupBy: one row per value of groupBy with the
+        /// primaryField of its entries counted (COUNT), averaged (AVERAGE) or summed (any other
+        /// function). Without: one row per entry of the fields (',' or ';' separated); the
+        /// function's value over all entries is kept in the table's "Total" property. Columns are
+        /// named by the fields; an unknown search gives an empty table.
+        /// </summary>
+        public DataTable GetSearchMetricValueForListControl(string savedSearchToUse, string function, string primaryField, string groupBy, int numberOfRows, string fields, string sortBy, int sortOrder)
+        {
+            DataTable table = new DataTable();
+            SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(this.m_pMaHost, this.m_sLoginString);
+            string sCatalogKey = searchCatalogAccess.ReadSearchCatalogKey(savedSearchToUse);
+            if (string.IsNullOrEmpty(sCatalogKey))
+                return table;
+            AbEntryList entries = this.ReadList(searchCatalogAccess.ReadFullSearchString(sCatalogKey), 0);
+            if (!string.IsNullOrEmpty(groupBy))
+            {
+                table.Columns.Add(groupBy, typeof(string));
+                table.Columns.Add(string.IsNullOrEmpty(primaryField) || primaryField == groupBy ? groupBy + " " : primaryField, typeof(double));
+                Dictionary<string, List<double>> groups = new Dictionary<string, List<double>>();
+                foreach (AbEntry entry in entries)
+                {
+                    string sGroup = ReadEntryFieldText(entry, groupBy);
+                    if (!groups.ContainsKey(sGroup))
+                        groups.Add(sGroup, new List<double>());
+                    groups[sGroup].Add(ReadEntryFieldNumber(entry, primaryField));
+                }
+                foreach (KeyValuePair<string, List<double>> group in groups)
+                    table.Rows.Add(group.Key, Aggregate(function, group.Value));
+            }
+            else
+            {
+                string[] fieldList = (fields ?? "").Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string field in fieldList)
+                {
+                    string sColumn = field;
+                    while (table.Columns.Contains(sColumn))
+                        sColumn = sColumn + " ";
+                    table.Columns.Add(sColumn, typeof(string));
+                }
+                List<double> values = new List<double>();
+                foreach (AbEntry entry in entries)
+                {
+                    DataRow row = table.NewRow();
+                    for (int i = 0; i < fieldList.Length; i++)
+                        row[i] = ReadEntryFieldText(entry, fieldList[i]);
+                    table.Rows.Add(row);
+                    values.Add(ReadEntryFieldNumber(entry, primaryField));
+                }
+                table.ExtendedProperties["Total"] = Aggregate(function, values);
+            }
+            DataRow[] rows = !string.IsNullOrEmpty(sortBy) && table.Columns.Contains(sortBy)
+                             ? table.Select("", "[" + sortBy + "] " + (sortOrder == 0 ? "ASC" : "DESC")) : table.Select();
+            DataTable result = table.Clone();
+            foreach (DataRow row in rows)
+            {
+                if (numberOfRows > 0 && result.Rows.Count >= numberOfRows)
+                    break;
+                result.ImportRow(row);
+            }
+            foreach (object key in table.ExtendedProperties.Keys)
+                result.ExtendedProperties[key] = table.ExtendedProperties[key];
+            return result;
+        }
+
+        private static double Aggregate(string function, List<double> values)
+        {
+            if (function == "COUNT")
+                return values.Count;
+            double dSum = 0;
+            foreach (double d in values)
+                dSum += d;
+            return function == "AVERAGE" ? (0 == values.Count ? 0 : dSum / values.Count) : dSum;
+        }
+
+        private string ReadEntryFieldText(AbEntry entry, string fieldName)
+        {
+            foreach (MxField field in entry.FieldList)
+            {
+                if (field.FieldName == fieldName)
+                    return this.GetFieldDisplayValue(field) ?? "";
+            }
+            return "";
+        }
+
+        private double ReadEntryFieldNumber(AbEntry entry, string fieldName)
+        {
+            double dValue;
+            double.TryParse(ReadEntryFieldText(entry, fieldName ?? ""), System.Globalization.NumberStyles.Any,
+                            this.m_oObjectCulture ?? System.Globalization.CultureInfo.CurrentCulture, out dValue);
+            return dValue;
         }
     }
 }

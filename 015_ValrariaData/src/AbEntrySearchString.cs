@@ -1007,7 +1007,7 @@ namespace Valraria.Data
 
 		protected override void DoKeyFilter(string sKeyValue)
 		{
-			AbEntry.mx(ref maAccessObj, sKeyValue);
+			AbEntry.ToAccountKey(ref maAccessObj, sKeyValue);
 		}
 		#region Methods Handling UDFs
 		protected override void DoEqualFilterUDF(string sFieldKey, string sSearch, bool bNeg)
@@ -1553,7 +1553,7 @@ namespace Valraria.Data
 
 		private string GetPhoneSearchItem(string sPhone)
 		{
-			return AbEntry.my(sPhone);
+			return AbEntry.Reverse(sPhone);
 		}
 
 		private void DoStateFilter(string sSearch, bool bNeg)
@@ -1628,5 +1628,58 @@ namespace Valraria.Data
 		}
 		#endregion
 		#endregion Private Methods
+		/// <summary>
+		/// The ids, joined by ",", of the items of the table field iTypeId whose text is one of the
+		/// ","-separated names in sSearch (case-insensitive); "" when none is.
+		/// </summary>
+		private string GetTableItemIds(int iTypeId, string sSearch)
+		{
+			List<string> names = new List<string>();
+			foreach (string sName in sSearch.Split(','))
+				if (0 < sName.Trim().Length)
+					names.Add(sName.Trim().ToUpperInvariant());
+			List<string> ids = new List<string>();
+			UdfAccess udfAccess = new UdfAccess(maHost, loginString);
+			foreach (UdfDefinition definition in udfAccess.ReadUdfDefinitionList(new AbEntry().Key, false, true, new List<int> { iTypeId }))
+			{
+				foreach (Option item in definition.m_pItems)
+				{
+					if (names.Contains(item.m_sDisplayVal.Trim().ToUpperInvariant()) && !ids.Contains(item.m_sFieldVal))
+						ids.Add(item.m_sFieldVal);
+				}
+			}
+			return string.Join(",", ids.ToArray());
+		}
+
+		/// <summary>
+		/// Turns a range of durations, in days, into the range of dates they were computed from:
+		/// a duration of n days means a date n days before today, so the larger duration gives
+		/// the earlier bound. A bound that is not a number stays open. The length byte is kept for
+		/// the date flags of DoRangeFilterUDF; durations count whole days.
+		/// </summary>
+		private void pl(int udfLength, string sMin, string sMax, ref string udfMin, ref string udfMax)
+		{
+			DateTime today = DateTime.Today;
+			double days;
+			udfMin = double.TryParse(sMax, NumberStyles.Float, CultureInfo.InvariantCulture, out days)
+				? today.AddDays(-days).ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo) : "";
+			udfMax = double.TryParse(sMin, NumberStyles.Float, CultureInfo.InvariantCulture, out days)
+				? today.AddDays(-days).ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo) : "";
+		}
+
+		/// <summary>
+		/// The date range of an age search: the given date bounds when there are any, else the
+		/// dates of an age of sSearch days (see pl).
+		/// </summary>
+		private void pk(int udfLength, string sSearch, string sDateMin, string sDateMax, ref string udfMin, ref string udfMax)
+		{
+			if (!string.IsNullOrEmpty(sDateMin) || !string.IsNullOrEmpty(sDateMax))
+			{
+				udfMin = sDateMin ?? "";
+				udfMax = sDateMax ?? "";
+				return;
+			}
+			pl(udfLength, sSearch, sSearch, ref udfMin, ref udfMax);
+		}
 	}
 }

@@ -30,6 +30,10 @@ namespace Valraria.Data
     BridaTix.IUDFValuesTbl m_pUDFValuesTbl;
     BridaTix.INotes m_pNotesTbl;
     internal ArrayList m_pSortedUserList = null;
+    // Owner id of the template rows that hold a free-text location (Owner_Type tAuto); the text
+    // itself is in Activity.
+    const string m_pfOtherActionsKey = "";
+    internal User m_pLoggedInUser = null;
     #region Publicly supported methods
     /// <summary>
     /// Constructor.  It is important to call the Dispose() method
@@ -358,7 +362,7 @@ namespace Valraria.Data
               pAppointment = new Appointment();
               
               //set from template activities
-              if (pAppointment.SetFromActionTemplateTbl(m_pActionTemplateTbl,pAppointmentUtility,true, false))
+              if (pAppointment.FindIActionTemplateRecord(m_pActionTemplateTbl,pAppointmentUtility,true, false))
               {
                 if (forSchedule)
                 { pAppointment.RecordId.m_iValue = 0; }
@@ -374,7 +378,7 @@ namespace Valraria.Data
             else if (pAppointment != null)
             {
               //add additional attendees
-              pAppointment.SetFromActionTemplateTbl(m_pActionTemplateTbl,pAppointmentUtility,true,false);
+              pAppointment.FindIActionTemplateRecord(m_pActionTemplateTbl,pAppointmentUtility,true,false);
               
               if (forSchedule)
               { pAppointment.RecordId.m_iValue = 0; }
@@ -493,7 +497,7 @@ namespace Valraria.Data
       // The plan gets a fresh id from the appointment id generator, then its key is rebuilt from
       // it.
       Plan.PlanId.m_sValue = s;
-      Plan.ReviseId();
+      Plan.UpdateKey();
     }
     #endregion
     
@@ -568,7 +572,7 @@ namespace Valraria.Data
             }
             pActionPlan.unpack(m_pActionPlanTbl);
             pActionPlan.PlanNumber.m_iValue = iPlanNumber;
-            pActionPlan.ReviseId();
+            pActionPlan.UpdateKey();
           }
           else
           {
@@ -1003,6 +1007,69 @@ namespace Valraria.Data
     }
     
 
+    /// <summary>
+    /// Schedules a plan: the plan is stored as a scheduled (not template) plan under a new plan
+    /// number, then each appointment and task is stored under it, with the generic current user
+    /// (and, for a task, no owner) standing for sUserKey and, without a parent of its own, the
+    /// plan's parent. When scheduledKeys is given, it receives each activity's former key mapped
+    /// to its scheduled key.
+    /// </summary>
+    public void Schedule(ActionPlan pActionPlan, AppointmentList a, TaskList t, string sUserKey, Dictionary<string, string> scheduledKeys)
+    {
+      pActionPlan.IsTemplate = false;
+      Insert(pActionPlan);
+      string sUserId = new MxKey(sUserKey).Value;
+
+      AppointmentAccess pAppointmentDb = new AppointmentAccess(m_pMaHost, m_sLoginString);
+      foreach (Appointment pAppointment in a)
+      {
+        string sFormerKey = pAppointment.m_key.ToString();
+        pAppointment.PlanId.m_sValue = pActionPlan.PlanId.m_sValue;
+        pAppointment.PlanNumber.m_iValue = pActionPlan.PlanNumber.m_iValue;
+        pAppointment.IsActionPlanTemplateActivity = false;
+        pAppointment.RecordId.m_iValue = 0;
+        pAppointment.AppointmentId.m_sValue = "";
+        if (0 == pAppointment.ParentKey.m_sValue.Length)
+        {
+          pAppointment.ParentKey.m_sValue = pActionPlan.ParentKey.m_sValue;
+        }
+        foreach (AppMember member in pAppointment.m_pUsers)
+        {
+          if (ActionPlan.IsGenericCurrentUser(member.Key))
+          {
+            member.Id = sUserId;
+            member.ComposeKey("USER", sUserId);
+          }
+        }
+        if (0 == pAppointment.OwnerId.m_sValue.Length || ActionPlan.IsGenericCurrentUser(pAppointment.OwnerId.m_sValue))
+        {
+          pAppointment.OwnerId.m_sValue = sUserId;
+        }
+        pAppointmentDb.Insert(pAppointment);
+        if (scheduledKeys != null) scheduledKeys[sFormerKey] = pAppointment.m_key.ToString();
+      }
+
+      TaskAccess pTaskDb = new TaskAccess(m_pMaHost, m_sLoginString);
+      foreach (Task pTask in t)
+      {
+        string sFormerKey = pTask.m_key.ToString();
+        pTask.PlanId.m_sValue = pActionPlan.PlanId.m_sValue;
+        pTask.PlanNumber.m_iValue = pActionPlan.PlanNumber.m_iValue;
+        pTask.IsTemplated = false;
+        pTask.RecordId.m_iValue = 0;
+        if (0 == pTask.ParentKey.m_sValue.Length)
+        {
+          pTask.ParentKey.m_sValue = pActionPlan.ParentKey.m_sValue;
+        }
+        if (0 == pTask.Owner.m_sValue.Length || ActionPlan.IsGenericCurrentUser(pTask.Owner.m_sValue))
+        {
+          pTask.Owner.m_sValue = sUserId;
+        }
+        pTaskDb.Insert(pTask);
+        if (scheduledKeys != null) scheduledKeys[sFormerKey] = pTask.m_key.ToString();
+      }
+    }
+
     #endregion
 
     #region Activity Dependency implementation
@@ -1100,6 +1167,51 @@ namespace Valraria.Data
       }
 
       return keys;
+    }
+
+    /// <summary>
+    /// The activities of the plan that start at or after the given start (the activity itself
+    /// left out) are its dependents, returned sorted by start; an incomplete activity starting
+    /// before it is a preceding incomplete activity.
+    /// </summary>
+    private void GetDependentActivities(
+      string planId, int planNumber, string activityKey,
+      System.ValueType dtStartDateTime, System.ValueType dtEndDateTime,
+      ref bool bHasPrecedingIncompleteActivity,
+      ref bool bHasOneOrMoreDependentActivities,
+      ref AppointmentList pAppointmentArchives,
+      ref TaskList pTaskArchives
+      )
+    {
+      DateTime dtStart = (DateTime)dtStartDateTime;
+      ArrayList planKeys = new ArrayList();
+      planKeys.Add(ActionPlan.ComposeKey(planId, planNumber));
+      string s = "";
+      List<Appointment> appointments = new List<Appointment>();
+      foreach (Appointment pAppointment in new AppointmentAccess(m_pMaHost, m_sLoginString).ReadListSpecial(s, s, s, planKeys, s, s, false, false, 0))
+      {
+        if (pAppointment.Key == activityKey) continue;
+        if (DateTime.Parse(pAppointment.DateTime.Value, CultureInfo.InvariantCulture) < dtStart)
+        {
+          if (pAppointment.Completed.m_iValue == 0) bHasPrecedingIncompleteActivity = true;
+        }
+        else appointments.Add(pAppointment);
+      }
+      List<Task> tasks = new List<Task>();
+      foreach (Task pTask in new TaskAccess(m_pMaHost, m_sLoginString).ReadList(s, planKeys, 0))
+      {
+        if (pTask.Key == activityKey) continue;
+        if (DateTime.Parse(pTask.DateTime.Value, CultureInfo.InvariantCulture) < dtStart)
+        {
+          if (pTask.Completed.m_iValue == 0) bHasPrecedingIncompleteActivity = true;
+        }
+        else tasks.Add(pTask);
+      }
+      foreach (Appointment pAppointment in appointments.OrderBy(x => DateTime.Parse(x.DateTime.Value, CultureInfo.InvariantCulture)))
+        pAppointmentArchives.Add(pAppointment);
+      foreach (Task pTask in tasks.OrderBy(x => DateTime.Parse(x.DateTime.Value, CultureInfo.InvariantCulture)))
+        pTaskArchives.Add(pTask);
+      bHasOneOrMoreDependentActivities = (appointments.Count + tasks.Count) > 0;
     }
 
     private void GetDependentActivities(

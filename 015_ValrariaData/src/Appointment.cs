@@ -96,7 +96,7 @@ namespace Valraria.Data {
                 // Record keys join their parts with a quoted "#" separator. The readers split on
                 // the same form through Value1, Value2 and Value3, so the format must stay the
                 // same in every Compose method.
-                key.Value = sClientId + "\"#\"" + Convert.ToString(sContactNumber);
+                key.Value = sClientId + MxKey.DELIM + Convert.ToString(sContactNumber);
                 string item = key.ToString();
                 if (this.m_pAbEntryKeys.Contains(item))
                 {
@@ -1072,7 +1072,7 @@ namespace Valraria.Data {
                 this.PlanId.m_sValue = Plan.PlanId.m_sValue;
                 MxKey key = new MxKey();
                 key.ObjectName = "ACTIVITYKEY";
-                key.Value = this.PlanId.ToString() + "\"#\"" + this.PlanNumber.ToString() + "\"#\"" + this.OwnerId.ToString();
+                key.Value = this.PlanId.ToString() + MxKey.DELIM + this.PlanNumber.ToString() + MxKey.DELIM + this.OwnerId.ToString();
                 return key.ToString();
             }
             return this.m_key.ToString();
@@ -1872,7 +1872,7 @@ namespace Valraria.Data {
             {
                 MxKey key = new MxKey();
                 key.ObjectName = "LeadBook";
-                key.Value = this.LeadId.ToString() + "\"#\"" + this.LeadNumber.ToString();
+                key.Value = this.LeadId.ToString() + MxKey.DELIM + this.LeadNumber.ToString();
                 this.LeadKey.m_sValue = key.ToString();
             }
         }
@@ -1881,7 +1881,7 @@ namespace Valraria.Data {
         {
             MxKey key = new MxKey();
             key.ObjectName = objectName;
-            key.Value = this.MasterId.ToString() + "\"#\"" + this.MasterNumber.ToString();
+            key.Value = this.MasterId.ToString() + MxKey.DELIM + this.MasterNumber.ToString();
             return key.ToString();
         }
 
@@ -1889,7 +1889,7 @@ namespace Valraria.Data {
         {
             MxKey key = new MxKey();
             key.ObjectName = "APPOINTMENT";
-            key.Value = sAppointmentId + "\"#\"" + Convert.ToString(iAppointmentNumber) + "\"#\"" + sOwnerId;
+            key.Value = sAppointmentId + MxKey.DELIM + Convert.ToString(iAppointmentNumber) + MxKey.DELIM + sOwnerId;
             return key.ToString();
         }
 
@@ -1898,12 +1898,12 @@ namespace Valraria.Data {
             if (this.IsActionPlanTemplateActivity)
             {
                 this.m_key.ObjectName = "ACTIVITYKEY";
-                this.m_key.Value = this.PlanId.ToString() + "\"#\"" + this.PlanNumber.ToString() + "\"#\"" + this.OwnerId.ToString();
+                this.m_key.Value = this.PlanId.ToString() + MxKey.DELIM + this.PlanNumber.ToString() + MxKey.DELIM + this.OwnerId.ToString();
             }
             else
             {
                 this.m_key.ObjectName = "APPOINTMENT";
-                this.m_key.Value = this.AppointmentId.ToString() + "\"#\"" + this.AppointmentNumber.ToString() + "\"#\"" + this.OwnerId.ToString();
+                this.m_key.Value = this.AppointmentId.ToString() + MxKey.DELIM + this.AppointmentNumber.ToString() + MxKey.DELIM + this.OwnerId.ToString();
             }
         }
 
@@ -1911,7 +1911,7 @@ namespace Valraria.Data {
         {
             MxKey key = new MxKey();
             key.ObjectName = ar.coe(2410);
-            key.Value = sPlanId + "\"#\"" + sPlanNumber;
+            key.Value = sPlanId + MxKey.DELIM + sPlanNumber;
             return key.ToString();
         }
 
@@ -1923,7 +1923,7 @@ namespace Valraria.Data {
             if (iEntityType == 1)
             {
                 MxKey key = new MxKey();
-                key.Value = sMasterId + "\"#\"" + sMasterNumber.ToString();
+                key.Value = sMasterId + MxKey.DELIM + sMasterNumber.ToString();
                 key.ObjectName = "ADDRESSBOOK";
                 return key.ToString();
             }

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using BridaTix;
 using System.Collections;
+using System.Collections.Generic;
 using System.Resources;
 using System.Data;
 using System.Collections.Specialized;
@@ -79,9 +80,9 @@ namespace Valraria.Data
                         sTempAppointmentId = m_pAppointments.Appointment_Id;
                         iTempAppointmentNumber = m_pAppointments.Appointment_Number;
                         sTempOwnerId = m_pAppointments.Owner_Id;
-                        // Returned keys use the same "id:number:owner" form that is parsed above,
+                        // Returned keys use the same id, number and owner form (MxKey.DELIM between) that is parsed above,
                         // so they can be passed back to this method.
-                        thisAffecedApptMxKey.Value = sTempAppointmentId+":"+Convert.ToString(iTempAppointmentNumber)+":"+sTempOwnerId;
+                        thisAffecedApptMxKey.Value = sTempAppointmentId+MxKey.DELIM+Convert.ToString(iTempAppointmentNumber)+MxKey.DELIM+sTempOwnerId;
                         co_ReturnKeys.Add(thisAffecedApptMxKey.ToString());
                     } while(m_pAppointments.GetNext());
                     m_pAppointments.EndSelect();
@@ -106,7 +107,7 @@ namespace Valraria.Data
                             sTempAppointmentId = m_pAppointments.Appointment_Id;
                             iTempAppointmentNumber = m_pAppointments.Appointment_Number;
                             sTempOwnerId = m_pAppointments.Owner_Id;
-                            thisAffecedApptMxKey.Value = sTempAppointmentId+":"+Convert.ToString(iTempAppointmentNumber)+":"+sTempOwnerId;
+                            thisAffecedApptMxKey.Value = sTempAppointmentId+MxKey.DELIM+Convert.ToString(iTempAppointmentNumber)+MxKey.DELIM+sTempOwnerId;
                             co_ReturnKeys.Add(thisAffecedApptMxKey.ToString());
                         } while(m_pAppointments.GetNext());
                         m_pAppointments.EndSelect();
@@ -130,7 +131,7 @@ namespace Valraria.Data
                                 sTempAppointmentId = m_pAppointments.Appointment_Id;
                                 iTempAppointmentNumber = m_pAppointments.Appointment_Number;
                                 sTempOwnerId = m_pAppointments.Owner_Id;
-                                thisAffecedApptMxKey.Value = sTempAppointmentId+":"+Convert.ToString(iTempAppointmentNumber)+":"+sTempOwnerId;
+                                thisAffecedApptMxKey.Value = sTempAppointmentId+MxKey.DELIM+Convert.ToString(iTempAppointmentNumber)+MxKey.DELIM+sTempOwnerId;
                                 co_ReturnKeys.Add(thisAffecedApptMxKey.ToString());
                             } while(m_pAppointments.GetNext());
                             m_pAppointments.EndSelect();
@@ -260,7 +261,7 @@ namespace Valraria.Data
             {
                 TaskAccess tskAccess;
                 tskAccess = new TaskAccess(m_pMaHost,m_sLoginString);
-                tskAccess.fieldNamesResource = this.fieldNamesResource;
+                tskAccess.SetFieldNamesResource(this.fieldNamesResource);
 
                  apptTable = tskAccess.GetSearchMetricValue(completionStatus, user, subjectActivities, priority, dateRange, primaryField, groupBy, sortBy, sortOrder, true);
             }
@@ -269,7 +270,7 @@ namespace Valraria.Data
                 DataTable apptMetricResult = ApptSearchToDataTable(GetApptSearchMetricValueQueryString(completionStatus, user, subjectActivities, productsServices, categories, priority, location, resources, dateRange, primaryField, groupBy, string.Empty));
                 TaskAccess tskAccess;
                 tskAccess = new TaskAccess(m_pMaHost,m_sLoginString);
-                tskAccess.fieldNamesResource = this.fieldNamesResource;
+                tskAccess.SetFieldNamesResource(this.fieldNamesResource);
                 //the rows of the combined dt are not in the right order, so it is sorted afterwards.
 
                 DataTable tskMetricResult = tskAccess.GetSearchMetricValue(completionStatus, user, subjectActivities, priority, dateRange, primaryField, groupBy, sortBy, sortOrder, false);
@@ -279,8 +280,8 @@ namespace Valraria.Data
             if (!string.IsNullOrEmpty(sortBy) && activities != "Tasks Only")
             {
                 Appointment tempItem = new Appointment();
-                tempItem.InitializeData(m_pMaHost, m_sLoginString, fieldNamesResource);
-                string fieldName = GetDataBaseFieldName(tempItem, sortBy);
+                tempItem.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+                string fieldName = GetFieldLabel(tempItem, sortBy);
                 string strsortDirection;
                 if (sortOrder == 0)
                 {
@@ -293,11 +294,11 @@ namespace Valraria.Data
                 DataRow[] selectRows = apptTable.Select("", fieldName + " " + strsortDirection);
 
                 //end sort
-                groupByResult = DataTableToUngroupByApptSearchMetricStringValue(selectRows, groupBy);
+                groupByResult = GetDashboardIndicatorValue(selectRows, groupBy);
             }
             else
             {
-                groupByResult = DataTableToGroupByApptSearchMetricStringValue(apptTable, groupBy);
+                groupByResult = GetDashboardIndicatorValue(apptTable, groupBy);
             }
 
             return metricID + "|" + groupByResult + ")";
@@ -316,12 +317,12 @@ namespace Valraria.Data
 
             DataTable tempTable = new DataTable();
             TaskAccess tempTaskAccess = new TaskAccess(m_pMaHost, m_sLoginString);
-            tempTaskAccess.fieldNamesResource = this.fieldNamesResource;
+            tempTaskAccess.SetFieldNamesResource(this.fieldNamesResource);
 
             apptTemp = new Appointment();
-            apptTemp.InitializeData(m_pMaHost, m_sLoginString, fieldNamesResource);
+            apptTemp.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
             Task taskTemp = new Task();
-            taskTemp.InitializeData(m_pMaHost, m_sLoginString, fieldNamesResource);
+            taskTemp.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
             bool bTasksOnly = false;
 
             string strsortDirection;
@@ -359,7 +360,7 @@ namespace Valraria.Data
                 }
                 if (!bTasksOnly && !string.IsNullOrEmpty(sortBy))
                 {
-                    string fieldName = GetDataBaseFieldName(apptTemp, sortBy);
+                    string fieldName = GetFieldLabel(apptTemp, sortBy);
 
                     if (dataTable.Columns.Contains(fieldName))
                     {
@@ -368,13 +369,13 @@ namespace Valraria.Data
 
                     else
                     {
-                        string groupByfieldName = GetDataBaseFieldName(apptTemp, groupBy);
+                        string groupByfieldName = GetFieldLabel(apptTemp, groupBy);
                         selectRows = dataTable.Select("", groupByfieldName + " " + strsortDirection);
                     }
                 }
                 else
                 {
-                    string fieldName = GetDataBaseFieldName(apptTemp, groupBy);
+                    string fieldName = GetFieldLabel(apptTemp, groupBy);
                     selectRows = dataTable.Select("", fieldName + " " + strsortDirection);
                 }
 
@@ -403,7 +404,7 @@ namespace Valraria.Data
                     // Unlike the grouped case, merged rows keep duplicates here.
                     dataTable = MergeDataTable(tempApptTable, tempTaskTable);
                 }
-                string fieldName = GetDataBaseFieldName(apptTemp, sortBy);
+                string fieldName = GetFieldLabel(apptTemp, sortBy);
                 selectRows = dataTable.Select("", fieldName + " " + strsortDirection);
 
             }
@@ -851,6 +852,126 @@ namespace Valraria.Data
             }
             return returnValue;
         }
+        /// <summary>
+        /// The metric rows of the appointments the arguments select, in the form TaskAccess gives
+        /// its tasks: without fields one row per appointment holding its groupBy value (the count
+        /// column left empty, to be counted by ApptSearchToDataTable); with fields (';'-separated)
+        /// one row of those fields' values. Subject, priority, location and resources match like
+        /// LikeStringCompare (a trailing "%" added when there is none).
+        /// </summary>
+        private DataTable GetApptSearchMetricValueQueryString(string completionStatus, string user, string subjectActivities, string productsServices, string categories, string priority, string location, string resources, string dateRange, string primaryField, string groupBy, string fields)
+        {
+            Appointment labelItem = new Appointment();
+            labelItem.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+            DataTable table = new DataTable();
+            string[] fieldList = string.IsNullOrEmpty(fields) ? new string[] { groupBy ?? "" } : fields.Split(';');
+            foreach (string field in fieldList)
+            {
+                string label = string.IsNullOrEmpty(field) ? "" : GetFieldLabel(labelItem, field);
+                while (table.Columns.Contains(label)) label = label + " ";
+                table.Columns.Add(label, typeof(string)).AllowDBNull = true;
+            }
+            if (string.IsNullOrEmpty(fields))
+            {
+                ResourceManager rm = new ResourceManager(ar.coe(30809), GetType().Assembly);
+                table.Columns.Add(rm.GetString(ar.coe(7212)), typeof(int)).AllowDBNull = true;
+            }
+
+            string sOwnerKey = "";
+            if (!string.IsNullOrEmpty(user))
+                sOwnerKey = (user == MxSearchString.UserCurrentCode) ? GetLoggedInUserKey() : User.GetUserKeyFromId(user);
+            string sStart = "", sEnd = "";
+            if (!string.IsNullOrEmpty(dateRange))
+            {
+                string startDate = "", endDate = "";
+                GetSearchRangeDates(dateRange, ref startDate, ref endDate);
+                sStart = startDate.Length > 0 ? DateTime.Parse(startDate).ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo) : DateTime.MinValue.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
+                sEnd = DateTime.Parse(endDate).AddDays(1).AddSeconds(-1).ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
+            }
+
+            foreach (Appointment appt in ReadListSpecial("", sOwnerKey, "", new ArrayList(), sStart, sEnd, false, false, 0))
+            {
+                if (!string.IsNullOrEmpty(completionStatus) && appt.Completed.m_iValue.ToString() != completionStatus) continue;
+                if (!IsLike(appt.Text.m_sValue, subjectActivities) || !IsLike(appt.Priority.m_sValue, priority)) continue;
+                if (!string.IsNullOrEmpty(location) && !AnyLike(appt.m_pLocations, location)) continue;
+                if (!string.IsNullOrEmpty(resources) && !AnyLike(appt.m_pResources, resources)) continue;
+                DataRow row = table.NewRow();
+                for (int column = 0; column < fieldList.Length; column++)
+                {
+                    string value = ReadFieldValue(appt, fieldList[column]);
+                    row[column] = string.IsNullOrEmpty(value) ? (object)DBNull.Value : value;
+                }
+                table.Rows.Add(row);
+            }
+            return table;
+        }
+
+        private bool IsLike(string value, string filter)
+        {
+            if (string.IsNullOrEmpty(filter)) return true;
+            return LikeStringCompare(value ?? "", filter.EndsWith("%") ? filter : filter + "%");
+        }
+
+        private bool AnyLike(IEnumerable members, string filter)
+        {
+            foreach (object member in members)
+            {
+                AppMember appMember = member as AppMember;
+                if (IsLike(appMember != null ? appMember.DisplayName : Convert.ToString(member), filter)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>The display text of the appointment's field of that name; empty when it has none.</summary>
+        private string ReadFieldValue(Appointment appt, string fieldName)
+        {
+            foreach (MxField field in appt.FieldList)
+            {
+                if (field.FieldName == fieldName) return GetFieldDisplayValue(field);
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Groups metric rows by their first column: one row per value, its count (second column)
+        /// the sum of the rows' counts, a row with an empty count counting one. Already grouped
+        /// rows therefore keep their counts. A table of other than two columns is returned as is.
+        /// </summary>
+        internal static DataTable ApptSearchToDataTable(DataTable rawTable)
+        {
+            if (rawTable.Columns.Count != 2) return rawTable;
+            DataTable grouped = rawTable.Clone();
+            Dictionary<string, DataRow> groups = new Dictionary<string, DataRow>();
+            foreach (DataRow row in rawTable.Rows)
+            {
+                string name = Convert.ToString(row[0]);
+                long count = row.IsNull(1) ? 1 : Convert.ToInt64(row[1]);
+                DataRow target;
+                if (!groups.TryGetValue(name, out target))
+                {
+                    target = grouped.NewRow();
+                    target[0] = row[0];
+                    target[1] = Convert.ChangeType(0, grouped.Columns[1].DataType);
+                    grouped.Rows.Add(target);
+                    groups.Add(name, target);
+                }
+                target[1] = Convert.ChangeType(Convert.ToInt64(target[1]) + count, grouped.Columns[1].DataType);
+            }
+            return grouped;
+        }
+
+        /// <summary>A copy of the table without the rows that repeat an earlier row value for value.</summary>
+        private DataTable DeleteDuplicateWithDataRow(DataTable table)
+        {
+            DataTable result = table.Clone();
+            HashSet<string> seen = new HashSet<string>();
+            foreach (DataRow row in table.Rows)
+            {
+                if (seen.Add(string.Join("\u0001", row.ItemArray))) result.ImportRow(row);
+            }
+            return result;
+        }
+
         /// <summary>
         /// Rows of the second table are imported into a copy of the first table's columns; columns
         /// only in the second table are dropped, and duplicates are kept.

@@ -404,6 +404,21 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
+		/// Adds the appointments of the day dDate to alAppointments: only the logged-in user's with
+		/// bOwnOnly, completed ones left out with bDontShowCompleted.
+		/// </summary>
+		private void ReadAppointments(ArrayList alAppointments, bool bDontShowCompleted, bool bIncludeContactAppointments, DateTime dDate, bool bOwnOnly, int iMaxRecords)
+		{
+			string sStart = dDate.Date.ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
+			string sEnd = dDate.Date.AddDays(1).AddSeconds(-1).ToString(MxDateTime.MxDateTimePattern, System.Globalization.DateTimeFormatInfo.InvariantInfo);
+			string sOwnerKey = bOwnOnly ? GetLoggedInUserKey() : "";
+			foreach (Appointment pAppointment in ReadListSpecial("", sOwnerKey, "", new ArrayList(), sStart, sEnd, bDontShowCompleted, bIncludeContactAppointments, iMaxRecords))
+			{
+				alAppointments.Add(pAppointment);
+			}
+		}
+
+		/// <summary>
 		/// Moves the appointment of the first attendee to the attendee given in resources
 		/// and removes the appointments of the other attendees.
 		/// </summary>

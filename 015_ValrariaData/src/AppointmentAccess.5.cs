@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Resources;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Net;
 using System.Web;
 using Dart.PowerTCP.Mail;
 using BridaTix;
@@ -153,7 +154,7 @@ namespace Valraria.Data
 				}
 				stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
 				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(FormatAppointmentDesc(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
+				stringBuilder3.Append(VerifyDateTimesRecurring(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
 				stringBuilder3.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
 				stringBuilder3.Append(ar.coe(31526));
 				stringBuilder3.Append(FormatOwnerDesc(resourceManager, _pAppointment));
@@ -162,7 +163,7 @@ namespace Valraria.Data
 				stringBuilder3.Append(ar.coe(31526));
 				stringBuilder3.Append(GetContacts(resourceManager, _pAppointment, ref prStrEmail, false, ref list));
 				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(FormatResourceDesc(resourceManager, _pAppointment, _pOldAppt, ref message, false, ref list, _isSuntimeTimeZone, true));
+				stringBuilder3.Append(VerifyNewUsersEx(resourceManager, _pAppointment, _pOldAppt, ref message, false, ref list, _isSuntimeTimeZone, true));
 				stringBuilder3.Append(ar.coe(31526));
 				stringBuilder3.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
 				// The address accumulators are reset so the second text collects addresses afresh,
@@ -174,7 +175,7 @@ namespace Valraria.Data
 				stringBuilder4.Append(ar.coe(5869));
 				stringBuilder4.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
 				stringBuilder4.Append(ar.coe(31526));
-				stringBuilder4.Append(FormatAppointmentDesc(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
+				stringBuilder4.Append(VerifyDateTimesRecurring(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
 				stringBuilder4.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
 				AppendNewLineString(ref stringBuilder4);
 				stringBuilder4.Append(FormatOwnerDesc(resourceManager, _pAppointment));
@@ -186,7 +187,7 @@ namespace Valraria.Data
 				stringBuilder4.Append(GetContacts(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
 				stringBuilder4.Append(GetLeads(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
 				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(FormatResourceDesc(resourceManager, _pAppointment, _pOldAppt, ref message, true, ref list, _isSuntimeTimeZone, false));
+				stringBuilder4.Append(VerifyNewUsersEx(resourceManager, _pAppointment, _pOldAppt, ref message, true, ref list, _isSuntimeTimeZone, false));
 				AppendNewLineString(ref stringBuilder4);
 				stringBuilder4.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
 				AppendHtmlLineBreak(ref stringBuilder4);
@@ -828,6 +829,98 @@ namespace Valraria.Data
 		}
 
 		// Line breaks of the appointment texts: a plain new line, and one for the HTML of the e-mail.
+		/// <summary>
+		/// The end of an appointment that ends on a later day than it starts, as " - " and its date
+		/// and time; empty for an all-day appointment or one ending on its start day.
+		/// </summary>
+		private string FormatEndTimeDesc(ResourceManager rm, Appointment appt)
+		{
+			DateTime start, end;
+			if (1 == appt.IsAllDay.m_iValue || !DateTime.TryParse(appt.DateTime.Value, out start) || !DateTime.TryParse(appt.EndDateTime.Value, out end) || end.Date == start.Date)
+			{
+				return "";
+			}
+			return " - " + FormatDateTimeForAppEmail(end) + " " + end.ToShortTimeString();
+		}
+
+		/// <summary>The owner line: the owner's display name, or the owner id when no user has it.</summary>
+		private string FormatOwnerDesc(ResourceManager rm, Appointment appt)
+		{
+			string sOwner = appt.OwnerId.m_sValue;
+			UserList users = new UserAccess(m_pMaHost, m_sLoginString).ReadListLight(MxSearchString.MakeKEY(User.GetUserKeyFromId(sOwner)), 1);
+			if (users.Count > 0 && users[0].DisplayName.Length > 0)
+			{
+				sOwner = users[0].DisplayName;
+			}
+			return appt.GetStringValue(rm, "Owner") + ": " + sOwner;
+		}
+
+		/// <summary>The parent line: the name of the address-book entry the appointment hangs off; empty without one.</summary>
+		private string FormatParentDesc(ResourceManager rm, Appointment appt)
+		{
+			if (string.IsNullOrEmpty(appt.ParentKey.m_sValue))
+			{
+				return "";
+			}
+			string sName = "";
+			try
+			{
+				AbEntryList entries = new AbEntryAccess(m_pMaHost, m_sLoginString).ReadList(MxSearchString.MakeKEY(appt.ParentKey.m_sValue), 1);
+				if (entries.Count > 0)
+				{
+					if (entries[0] is Individual) sName = (entries[0] as Individual).FullName.m_sValue;
+					else if (entries[0] is Contact) sName = (entries[0] as Contact).FullName.m_sValue;
+					else if (entries[0] is Company) sName = (entries[0] as Company).FullName.m_sValue;
+				}
+			}
+			catch (MxException)
+			{
+			}
+			return sName.Length == 0 ? "" : appt.GetStringValue(rm, "Parent") + ": " + sName;
+		}
+
+		/// <summary>The activity id line, its value HTML-encoded with bHtml.</summary>
+		private string FormatTaskId(ResourceManager rm, Appointment appt, bool bHtml)
+		{
+			string sId = appt.AppointmentId.m_sValue + "." + appt.AppointmentNumber.m_iValue;
+			return appt.GetStringValue(rm, "ActivityId") + ": " + (bHtml ? WebUtility.HtmlEncode(sId) : sId);
+		}
+
+		/// <summary>The plan block: the description (or name) of the action plan the appointment belongs to; empty without a plan.</summary>
+		private string FormatPlanDesc(ResourceManager rm, Appointment appt, string sUserName, string sPassword)
+		{
+			string sPlan = "";
+			if (!string.IsNullOrEmpty(appt.PlanId.m_sValue) && 0 != appt.PlanNumber.m_iValue)
+			{
+				ArrayList planKeys = new ArrayList();
+				planKeys.Add(ActionPlan.ComposeKey(appt.PlanId.m_sValue, appt.PlanNumber.m_iValue));
+				try
+				{
+					ActionPlanList plans = new ActionPlanAccess(m_pMaHost, m_sLoginString).ActionPlanReadList(planKeys);
+					if (plans.Count > 0)
+					{
+						sPlan = plans[0].Description.m_sValue.Length > 0 ? plans[0].Description.m_sValue : plans[0].Name.m_sValue;
+					}
+				}
+				catch (MxException)
+				{
+				}
+			}
+			return AppendNoteIfPresent(rm, appt, sPlan, "");
+		}
+
+		/// <summary>The details block: the appointment's description, then the invitees found without an e-mail address.</summary>
+		private string FormatDetails(ResourceManager rm, Appointment appt, ArrayList alUsersWithNoEmail)
+		{
+			StringBuilder details = new StringBuilder(GetDescription(appt.m_key.ToString()));
+			foreach (object name in alUsersWithNoEmail)
+			{
+				if (details.Length > 0) details.Append("\r\n");
+				details.Append(name);
+			}
+			return AppendNoteIfPresent(rm, appt, "", details.ToString());
+		}
+
 		private static void AppendNewLineString(ref StringBuilder sb)
 		{
 			sb.Append(Environment.NewLine);

@@ -10,6 +10,133 @@ namespace Valraria.Data
 	#region persistable
 	public partial class AppointmentAccess : MxAbAccessFiscal
 	{
+		#region public methods
+
+		/// <summary>
+		/// Stores a new appointment: a fresh id when it has none, the index rows of its users,
+		/// resources and location, then the schedule note (op code 0).
+		/// </summary>
+		public void Insert(Appointment pAppointment)
+		{
+			if (0 == pAppointment.AppointmentId.m_sValue.Length)
+			{
+				pAppointment.AppointmentId.m_sValue = CreateNewAppointmentId();
+			}
+			if (0 == pAppointment.OwnerId.m_sValue.Length)
+			{
+				pAppointment.OwnerId.m_sValue = m_sCurrentUserId;
+			}
+			SetOwnerAsMember(pAppointment);
+			AppointmentSave(pAppointment, true, true, false, 0);
+			pAppointment.ComposeKeyString();
+			_GetPersonalMessage(0, pAppointment);
+		}
+
+		/// <summary>
+		/// Saves a changed appointment over its stored rows, then the modification note (op code
+		/// 1). With bForAllGroup or bForAllRecurring the text, priority and completion are also
+		/// written to the other rows GetAppointmentKeysAffected names (other attendees' copies,
+		/// other occurrences).
+		/// </summary>
+		public void Update(Appointment pAppointment, bool bForAllGroup, bool bForAllRecurring)
+		{
+			SetOwnerAsMember(pAppointment);
+			AppointmentSave(pAppointment, false, true, true, 0);
+			pAppointment.ComposeKeyString();
+			if (bForAllGroup || bForAllRecurring)
+			{
+				string sOwnKey = pAppointment.m_key.ToString();
+				foreach (string sKey in GetAppointmentKeysAffected(sOwnKey, bForAllGroup, bForAllRecurring))
+				{
+					if (IsTheSameAppointment(sKey, sOwnKey)) continue;
+					m_pAppointments.Clear();
+					Appointment.ApplyKeyToRecord(ref m_pAppointments, sKey);
+					if (m_pAppointments.Select(0))
+					{
+						do
+						{
+							m_pAppointments.Text = pAppointment.Text.m_sValue;
+							m_pAppointments.Priority = pAppointment.Priority.m_sValue;
+							m_pAppointments.Completed = pAppointment.Completed.m_iValue;
+							if (!m_pAppointments.Update())
+							{
+								throw new MxMaAccessUpdateException(m_pAppointments.GetLastEventDesc());
+							}
+						} while (m_pAppointments.GetNext());
+						m_pAppointments.EndSelect();
+					}
+				}
+				m_pAppointments.Clear();
+			}
+			_GetPersonalMessage(1, pAppointment);
+		}
+
+		/// <summary>
+		/// Removes the index rows of the appointment the key names (and, with bForAllGroup or
+		/// bForAllRecurring, of the rows GetAppointmentKeysAffected adds); an appointment left with
+		/// no row loses its notes and user-defined field values too.
+		/// </summary>
+		public void Delete(string sAppointmentKey, bool bForAllGroup, bool bForAllRecurring)
+		{
+			ArrayList keys = GetAppointmentKeysAffected(sAppointmentKey, bForAllGroup, bForAllRecurring);
+			if (0 == keys.Count)
+			{
+				keys.Add(sAppointmentKey);
+			}
+			foreach (string sKey in keys)
+			{
+				MxKey key = new MxKey(sKey);
+				string sId = key.Value1;
+				int iNumber = int.Parse(key.Value2);
+				m_pAppointments.Clear();
+				m_pAppointments.Appointment_Id = sId;
+				m_pAppointments.Appointment_Number = iNumber;
+				m_pAppointments.Owner_Id = key.Value3;
+				if (m_pAppointments.Select(0))
+				{
+					do
+					{
+						m_pAppointments.Delete();
+					} while (m_pAppointments.GetNext());
+					m_pAppointments.EndSelect();
+				}
+				m_pAppointments.Clear();
+				m_pAppointments.Appointment_Id = sId;
+				m_pAppointments.Appointment_Number = iNumber;
+				bool bRowsLeft = m_pAppointments.Select(1);
+				if (bRowsLeft)
+				{
+					m_pAppointments.EndSelect();
+				}
+				else
+				{
+					DeleteNotesAndUDFValues(sId, iNumber);
+				}
+			}
+			m_pAppointments.Clear();
+		}
+
+		/// <summary>Sets the e-mail address of each member that is a user to the address stored for that user.</summary>
+		public void PopulateUserEmailAddresses(AppMemberList pUsers)
+		{
+			Hashtable addresses = new Hashtable();
+			foreach (User user in new UserAccess(m_pMaHost, m_sLoginString).ReadList("", 0))
+			{
+				addresses[user.Key.ToUpper()] = user.Details.EmailAddress.m_sValue;
+				addresses[user.UserId.m_sValue.ToUpper()] = user.Details.EmailAddress.m_sValue;
+			}
+			foreach (AppMember member in pUsers)
+			{
+				string sAddress = (addresses[(member.Key ?? "").ToUpper()] ?? addresses[(member.Id ?? "").ToUpper()]) as string;
+				if (null != sAddress)
+				{
+					member.EmailAddress = sAddress;
+				}
+			}
+		}
+
+		#endregion
+
 		#region private methods
 
 		//Save the Appointment to the database, both appointments and appointments_idx tables are maintained

@@ -575,12 +575,12 @@ namespace Valraria.Data {
         appointmentList = userList;
       }
 
-      // rn and rv run only on the appointments that survived the owner filtering.
+      // ProcessOptionList and ComposeParentKeys run only on the appointments that survived the owner filtering.
       for (int i = 0; i < appointmentList.Count; i++)
       {
         Appointment current = appointmentList[i];
-        current.rn();
-        current.rv();
+        current.ProcessOptionList();
+        current.ComposeParentKeys();
       }
 
       //

@@ -58,7 +58,7 @@ namespace Valraria.Data
 
 		protected override void DoKeyFilter(string sKeyValue)
 		{
-			Appointment.SetFilterAppointmentId(ref maAccessObj, sKeyValue);
+			Appointment.ApplyKeyToRecord(ref maAccessObj, sKeyValue);
 		}
 
 		protected override string VerifyField(string sField, int iOpCode, ref MxFieldInfo fldInfo)

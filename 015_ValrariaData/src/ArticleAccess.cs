@@ -16,6 +16,19 @@ namespace Valraria.Data
 	{
 		// The article field names, an integer-indexed table that is not in the tree (hidden strings).
 		internal static readonly HiddenStringTable ms_arsaFieldNames = new HiddenStringTable();
+		// The documents table (ProgID and key object name) and the friendly names of the searchable
+		// fields: entries of the same hidden tables, in the order ArticleSearchString registers them.
+		internal static readonly string ms_arabAbTable = StringLookup.coe(84485);
+		internal static readonly string ms_miFieldArticleNameName = ms_arsaFieldNames[0];
+		internal static readonly string ms_miFieldArticleKeywordsName = ms_arsaFieldNames[30];
+		internal static readonly string ms_miFieldArticleNumberName = ms_arsaFieldNames[10];
+		internal static readonly string ms_miFieldArticleStatusName = ms_arsaFieldNames[36];
+		internal static readonly string ms_miFieldArticleCreatorName = ms_arsaFieldNames[7];
+		internal static readonly string ms_miFieldArticleTypeName = ms_arsaFieldNames[19];
+		internal static readonly string ms_miFieldArticleOwnerName = ms_arsaFieldNames[6];
+		internal static readonly string ms_miFieldDateAndTimeName = ms_arsaFieldNames[24];
+		internal static readonly string ms_miFieldTextName = ms_arsaFieldNames[15];
+		internal static readonly string ms_miFieldCommentsName = ms_arsaFieldNames[21];
 
 		private IDocuments maAccessObj_;
 
@@ -119,8 +132,8 @@ namespace Valraria.Data
 							var article = new Article();
 
 							article.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
-							// Only records that Initialize accepts are added to the list.
-							if (article.Initialize(maAccessObj_, this))
+							// Only records that Load accepts are added to the list.
+							if (article.Load(maAccessObj_, this))
 							{
 								aRetVal.Add(article);
 							}
@@ -176,7 +189,7 @@ namespace Valraria.Data
 
 				maAccessObj_.Clear();
 
-				if (pArticle.SetObjectProps(maAccessObj_, true, ref bNewKey))
+				if (pArticle.Save(maAccessObj_, true, ref bNewKey))
 				{
 					// Store object data
 					SetBinaryData(sFilename, pData);
@@ -186,7 +199,7 @@ namespace Valraria.Data
 						throw new MxMaAccessInsertException(maAccessObj_.GetLastEventDesc());
 					}
 
-					pArticle.Initialize(maAccessObj_, this);
+					pArticle.Load(maAccessObj_, this);
 				}
 				else
 				{
@@ -211,7 +224,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// The record is reselected by the article's keys. It is written only when SetObjectProps
+		/// The record is reselected by the article's keys. It is written only when Save
 		/// reports bNewKey; otherwise Update returns without writing and without an error.
 		/// </summary>
 		public void Update(Article pArticle)
@@ -222,11 +235,11 @@ namespace Valraria.Data
 
 				maAccessObj_.Clear();
 					
-				pArticle.SetKeysForObjectRead(ref maAccessObj_);
+				pArticle.FilterDocument(ref maAccessObj_);
 
 				if (maAccessObj_.Select(1))
 				{
-					if (pArticle.SetObjectProps(maAccessObj_, false, ref bNewKey))
+					if (pArticle.Save(maAccessObj_, false, ref bNewKey))
 					{
 						if (bNewKey)
 						{
@@ -244,7 +257,7 @@ namespace Valraria.Data
 								throw new MxMaAccessUpdateException(maAccessObj_.GetLastEventDesc());
 							}
 
-							pArticle.Initialize(maAccessObj_, this);
+							pArticle.Load(maAccessObj_, this);
 						}
 					}
 					else
@@ -440,7 +453,7 @@ namespace Valraria.Data
 			try
 			{
 				maAccessObj_.Clear();
-				pArticle.SetKeysForObjectRead(ref maAccessObj_);
+				pArticle.FilterDocument(ref maAccessObj_);
 
 				if (maAccessObj_.Select(1))
 				{

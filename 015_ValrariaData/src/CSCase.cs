@@ -1400,7 +1400,7 @@ namespace Valraria.Data
                 if (!bSkipLog) EmailNotificationLogHelper(rm, NotifyFlag, Convert.ToString(NotifyFlag.m_iValue), Convert.ToString(pICSCase.Notify_Flag), pCSCaseAccess);
                 pICSCase.Notify_Flag = NotifyFlag.m_iValue;
             }
-            if (IsDoubleChanged(pICSCase.Fee, Fee.m_dValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.Fee, Fee.m_dValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, Fee, Convert.ToString(Fee.m_dValue), Convert.ToString(pICSCase.Fee), pCSCaseAccess);
                 pICSCase.Fee = Fee.m_dValue;
@@ -1440,12 +1440,12 @@ namespace Valraria.Data
                 if (!bSkipLog) EmailNotificationLogHelper(rm, ResolvedDate, ResolvedDate.Value, pICSCase.Case_Resolved_Date, pCSCaseAccess);
                 pICSCase.Case_Resolved_Date = ResolvedDate.Value;
             }
-            if (IsDoubleChanged(pICSCase.BillRate, BillingRate.m_dValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.BillRate, BillingRate.m_dValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, BillingRate, Convert.ToString(BillingRate.m_dValue), Convert.ToString(pICSCase.BillRate), pCSCaseAccess);
                 pICSCase.BillRate = BillingRate.m_dValue;
             }
-            if (IsDoubleChanged(pICSCase.BillableTime, BillableTime.m_dValue, ref bModified))
+            if (FieldPublicEqual(pICSCase.BillableTime, BillableTime.m_dValue, ref bModified))
             {
                 if (!bSkipLog) EmailNotificationLogHelper(rm, BillableTime, Convert.ToString(BillableTime.m_dValue), Convert.ToString(pICSCase.BillableTime), pCSCaseAccess);
                 pICSCase.BillableTime = BillableTime.m_dValue;
@@ -2963,7 +2963,10 @@ namespace Valraria.Data
             /// <summary>
             /// indicate the email partner on notify customer option
             /// </summary>
-            EmailPartnerOnNotifyCustomer = 1
+            EmailPartnerOnNotifyCustomer = 1,
+            // The names the preference pages use for the two options.
+            NotifyAddressBook = EmailAbEntryOnCaseCreation,
+            CopyPartner = EmailPartnerOnNotifyCustomer
         }
 
         public enum NotificationActionType

@@ -1,5 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.Resources;
+using System.Text;
 using System.Runtime.InteropServices;
 using BridaTix;
 
@@ -174,6 +179,48 @@ namespace Valraria.Data
 			}
 		}
 
+		/// <summary>
+		/// Writes the case back like Update(CSCase). With bSendNotificationEmail the users to be
+		/// told of the case are mailed its details and description, followed by the product and
+		/// category text and the user-defined field text of the change when given.
+		/// </summary>
+		public void Update(CSCase pCase, string sProductCategoryStringToLog, string sUdfStringToLog, bool bSendNotificationEmail)
+		{
+			Update(pCase);
+			if (!bSendNotificationEmail)
+			{
+				return;
+			}
+			SetupDataReaderForRecipientEmailNotifications(pCase);
+			string sRecipients = "";
+			foreach (User user in ReadRecipientEmailInfoFromDataReader(pCase, true))
+			{
+				Email.AddToEmailAddressString(ref sRecipients, user.DisplayName, user.Details.EmailAddress.m_sValue, "");
+			}
+			Email email = new Email();
+			if (0 == sRecipients.Length || email.To.m_iMaximumLength <= sRecipients.Length)
+			{
+				return;
+			}
+			ResourceManager rm = new ResourceManager("Valraria.Data.CSCaseNotificationPlainTxtEmail", GetType().Assembly);
+			StringBuilder body = new StringBuilder();
+			body.Append(CreateNotificationSubject(rm, false, pCase, pCase.CaseNumber.m_sValue, pCase.Subject.m_sValue, pCase.ParentName.m_sValue, "", pCase.AssignedTo.m_sValue, pCase.CaseOwner.m_sValue, "", ""));
+			body.Append(CreateNotificationDescription(rm, pCase, pCase.Description.m_sValue));
+			foreach (string sText in new string[] { sProductCategoryStringToLog, sUdfStringToLog })
+			{
+				if (!string.IsNullOrEmpty(sText)) body.Append(sText).Append("\r\n");
+			}
+			email.From.Value = m_sDefaultFromAddress;
+			email.To.Value = sRecipients;
+			email.Subject.Value = pCase.CaseNumber.m_sValue + ": " + pCase.Subject.m_sValue;
+			email.Body.Value = body.ToString();
+			email.Type.Value = 0;
+			using (EmailAccess emailAccess = new EmailAccess(m_pMaHost, m_sLoginString))
+			{
+				emailAccess.Insert(email);
+			}
+		}
+
 		/// <summary>The solution note of a stored case.</summary>
 		public string GetSolutionNote(CSCase pCase)
 		{
@@ -301,6 +348,169 @@ namespace Valraria.Data
 			}
 		}
 
+		/// <summary>Drops the stored availability of the status the setup table item key names.</summary>
+		public void RemoveStatusAvbailability(string sStatusItemKey)
+		{
+			string sStatusCode;
+			using (OptionAccess optionAccess = new OptionAccess(m_pMaHost, m_sLoginString))
+			{
+				sStatusCode = Convert.ToString(optionAccess.UdfSetupTableItemKeyToInt(sStatusItemKey));
+			}
+			using (ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString))
+			{
+				ConfigSetting pSetting = configAccess.GetConfigSetting("", "", STATUS_AVAILABILITY_KEY_CODE, sStatusCode);
+				if (null != pSetting)
+				{
+					configAccess.Delete(pSetting);
+				}
+			}
+		}
+
+		#region case settings
+
+		// Configuration rows of the case settings below: one per sub key (an action or option
+		// number where there are several).
+		internal const string RESPONSE_TIME_KEY_CODE = "CSCASE / DEFAULT RESPONSE TIME";
+		internal const string ASSIGNED_TO_KEY_CODE = "CSCASE / ASSIGNED TO";
+		internal const string CUSTOMER_TEMPLATE_KEY_CODE = "CSCASE / CUSTOMER EMAIL TEMPLATE";
+		internal const string USER_TEMPLATE_KEY_CODE = "CSCASE / USER EMAIL TEMPLATE";
+		internal const string NOTIFICATION_OPTION_KEY_CODE = "CSCASE / NOTIFICATION OPTION";
+
+		private ConfigSetting ReadCaseSetting(string sKeyCode, string sSubKeyCode)
+		{
+			using (ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString))
+			{
+				return configAccess.GetConfigSetting("", "", sKeyCode, sSubKeyCode);
+			}
+		}
+
+		/// <summary>Writes the row of the key and sub key, creating it when there is none.</summary>
+		private void WriteCaseSetting(string sKeyCode, string sSubKeyCode, int iValue, string sValue, string sName)
+		{
+			using (ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString))
+			{
+				ConfigSetting pSetting = configAccess.GetConfigSetting("", "", sKeyCode, sSubKeyCode);
+				bool bNew = null == pSetting;
+				if (bNew)
+				{
+					pSetting = new ConfigSetting();
+					pSetting.ApplicationCode.Value = "";
+					pSetting.TaskCode.Value = "";
+					pSetting.KeyCode.Value = sKeyCode;
+					pSetting.SubKeyCode.Value = sSubKeyCode;
+					pSetting.KeyDescription.Value = "";
+					pSetting.Flag.m_iValue = 0;
+				}
+				pSetting.IntegerValue.m_iValue = iValue;
+				pSetting.StringValue.Value = sValue ?? "";
+				pSetting.KeyName.Value = sName ?? "";
+				if (bNew) configAccess.Insert(pSetting);
+				else configAccess.Update(pSetting);
+			}
+		}
+
+		/// <summary>The default response time of a new case and, in sUnit, its unit code (W, D, H or I); 0 and "D" when none is set.</summary>
+		public int GetCSCaseDefaultResponseTime(ref string sUnit)
+		{
+			ConfigSetting pSetting = ReadCaseSetting(RESPONSE_TIME_KEY_CODE, "");
+			sUnit = (null == pSetting || 0 == pSetting.StringValue.m_sValue.Length) ? "D" : pSetting.StringValue.m_sValue;
+			return null == pSetting ? 0 : pSetting.IntegerValue.m_iValue;
+		}
+
+		public void SetCSCaseDefaultResponseTime(int iTime, string sUnit)
+		{
+			WriteCaseSetting(RESPONSE_TIME_KEY_CODE, "", iTime, sUnit, "");
+		}
+
+		/// <summary>The status a new case starts with (0 when none is set), as CSCase reads it.</summary>
+		public int GetCSCaseDefaultStatus()
+		{
+			using (ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString))
+			{
+				return configAccess.GetDefaultCaseStatus();
+			}
+		}
+
+		public void SetCSCaseDefaultStatus(int iStatus)
+		{
+			WriteCaseSetting(ConfigSettingAccess.KEY_CASE_STATUS, ConfigSettingAccess.SUBKEY_DEFAULT, iStatus, "", "");
+		}
+
+		/// <summary>Whether the status of a new case may be changed, as CSCase reads it.</summary>
+		public bool GetCSCaseStatusModifiable()
+		{
+			using (ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString))
+			{
+				return configAccess.IsCaseStatusModifiable();
+			}
+		}
+
+		public void SetCSCaseStatusModifiable(bool bModifiable)
+		{
+			WriteCaseSetting(ConfigSettingAccess.KEY_CASE_STATUS, ConfigSettingAccess.SUBKEY_MODIFIABLE, bModifiable ? 1 : 0, "", "");
+		}
+
+		/// <summary>Whether the assignee of a new case may be changed (yes unless set off).</summary>
+		public bool GetCSCaseAssignedToModifiable()
+		{
+			ConfigSetting pSetting = ReadCaseSetting(ASSIGNED_TO_KEY_CODE, ConfigSettingAccess.SUBKEY_MODIFIABLE);
+			return null == pSetting || 0 != pSetting.IntegerValue.m_iValue;
+		}
+
+		public void SetCSCaseAssignedModifiable(bool bModifiable)
+		{
+			WriteCaseSetting(ASSIGNED_TO_KEY_CODE, ConfigSettingAccess.SUBKEY_MODIFIABLE, bModifiable ? 1 : 0, "", "");
+		}
+
+		/// <summary>The template the customer is mailed with for the action; a template with no id (disabled) when none is set.</summary>
+		public CSCase.NotificationEmailTemplate GetCustomerEmailTemplate(CSCase.NotificationActionType actionType)
+		{
+			return ReadEmailTemplate(CUSTOMER_TEMPLATE_KEY_CODE, actionType, false);
+		}
+
+		/// <summary>The template users are mailed with for the action; the default template when none is set.</summary>
+		public CSCase.NotificationEmailTemplate GetUserEmailTemplate(CSCase.NotificationActionType actionType)
+		{
+			return ReadEmailTemplate(USER_TEMPLATE_KEY_CODE, actionType, true);
+		}
+
+		public void SetCustomerEmailTemplate(CSCase.NotificationActionType actionType, CSCase.NotificationEmailTemplate template)
+		{
+			WriteCaseSetting(CUSTOMER_TEMPLATE_KEY_CODE, Convert.ToString((int)actionType), template.ItemNumber, template.ItemId, template.Name);
+		}
+
+		public void SetUserEmailTemplate(CSCase.NotificationActionType actionType, CSCase.NotificationEmailTemplate template)
+		{
+			WriteCaseSetting(USER_TEMPLATE_KEY_CODE, Convert.ToString((int)actionType), template.ItemNumber, template.ItemId, template.Name);
+		}
+
+		private CSCase.NotificationEmailTemplate ReadEmailTemplate(string sKeyCode, CSCase.NotificationActionType actionType, bool bUserTemplate)
+		{
+			CSCase.NotificationEmailTemplate template = new CSCase.NotificationEmailTemplate(bUserTemplate);
+			ConfigSetting pSetting = ReadCaseSetting(sKeyCode, Convert.ToString((int)actionType));
+			if (null != pSetting)
+			{
+				template.ItemId = pSetting.StringValue.m_sValue;
+				template.ItemNumber = pSetting.IntegerValue.m_iValue;
+				template.Name = pSetting.KeyName.m_sValue;
+			}
+			return template;
+		}
+
+		/// <summary>Whether the notification option is on (off when never set).</summary>
+		public bool GetNotificationOptionSetting(CSCase.NotificationOption option)
+		{
+			ConfigSetting pSetting = ReadCaseSetting(NOTIFICATION_OPTION_KEY_CODE, Convert.ToString((int)option));
+			return null != pSetting && 0 != pSetting.IntegerValue.m_iValue;
+		}
+
+		public void SetNotificationOptionSetting(CSCase.NotificationOption option, bool bOn)
+		{
+			WriteCaseSetting(NOTIFICATION_OPTION_KEY_CODE, Convert.ToString((int)option), bOn ? 1 : 0, "", "");
+		}
+
+		#endregion
+
 		/// <summary>The options of the case status list whose stored availability has the flag.</summary>
 		internal OptionList ReadStatusOptionList(int iFlag)
 		{
@@ -333,6 +543,224 @@ namespace Valraria.Data
 			}
 			return result;
 		}
+
+		/// <summary>The culture values are read and written in; the same as m_oObjectCulture.</summary>
+		internal CultureInfo currentCultureInfo
+		{
+			get { return m_oObjectCulture; }
+			set { m_oObjectCulture = value; }
+		}
+
+		/// <summary>
+		/// Like ReadList, and each case also carries the values of the user-defined fields whose
+		/// type ids pUdfTypeIdList holds, under their type ids.
+		/// </summary>
+		public CSCaseList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, int iMaxRecords)
+		{
+			CSCaseList list = ReadList(sSearchString, iMaxRecords);
+			if (pUdfTypeIdList == null || pUdfTypeIdList.Count == 0 || list.Count == 0)
+			{
+				return list;
+			}
+			List<int> typeIds = new List<int>();
+			foreach (object typeId in pUdfTypeIdList)
+			{
+				int id;
+				if (int.TryParse(Convert.ToString(typeId), out id)) typeIds.Add(id);
+			}
+			m_pCase.Clear();
+			if (sSearchString != null && sSearchString.Length > 0)
+			{
+				new CSCaseSearchString(m_pMaHost, m_sLoginString, sSearchString).SetFilters(ref m_pCase);
+			}
+			UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
+			udfAccess.m_oObjectCulture = m_oObjectCulture;
+			Dictionary<string, MxFieldList> udfs = udfAccess.GetUdfFromCSCaseCondition(m_pCase, typeIds);
+			foreach (CSCase pCase in list)
+			{
+				MxFieldList fields;
+				if (udfs.TryGetValue(pCase.CaseId.m_sValue + Consts.AllowDot + "0", out fields))
+				{
+					foreach (MxField field in fields) pCase.FieldList.Add(field);
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// At most numberOfRows rows (0: all) of the cases the saved search selects, sorted by sortBy
+		/// (sortOrder 0 ascending) when the table has that column. With groupBy: one row per value
+		/// of groupBy with the primaryField of its cases counted (COUNT), averaged (AVERAGE) or
+		/// summed (any other function). Without: one row per case of the fields (',' or ';'
+		/// separated). Columns are named by the fields' labels; an unknown search gives an empty table.
+		/// </summary>
+		public DataTable GetSearchMetricValueForListControl(string savedSearchToUse, string function, string primaryField, string groupBy, int numberOfRows, string fields, string sortBy, int sortOrder)
+		{
+			DataTable table = new DataTable();
+			SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
+			string sCatalogKey = searchCatalogAccess.ReadSearchCatalogKey(savedSearchToUse);
+			if (string.IsNullOrEmpty(sCatalogKey))
+			{
+				return table;
+			}
+			CSCaseList cases = ReadList(searchCatalogAccess.ReadFullSearchString(sCatalogKey), 0);
+			CSCase labels = new CSCase();
+			labels.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+			if (!string.IsNullOrEmpty(groupBy))
+			{
+				table.Columns.Add(GetFieldLabel(labels, groupBy), typeof(string));
+				table.Columns.Add(GetFieldLabel(labels, primaryField ?? ""), typeof(double));
+				Dictionary<string, List<double>> groups = new Dictionary<string, List<double>>();
+				foreach (CSCase pCase in cases)
+				{
+					string sGroup = ReadCaseFieldValue(pCase, groupBy);
+					double dValue;
+					double.TryParse(ReadCaseFieldValue(pCase, primaryField ?? ""), NumberStyles.Any, m_oObjectCulture ?? CultureInfo.CurrentCulture, out dValue);
+					if (!groups.ContainsKey(sGroup)) groups.Add(sGroup, new List<double>());
+					groups[sGroup].Add(dValue);
+				}
+				foreach (KeyValuePair<string, List<double>> group in groups)
+				{
+					double dResult = 0;
+					foreach (double d in group.Value) dResult += d;
+					if (function == "COUNT") dResult = group.Value.Count;
+					else if (function == "AVERAGE") dResult = dResult / group.Value.Count;
+					table.Rows.Add(group.Key, dResult);
+				}
+			}
+			else
+			{
+				string[] fieldList = (fields ?? "").Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+				foreach (string field in fieldList)
+				{
+					string label = GetFieldLabel(labels, field);
+					while (table.Columns.Contains(label)) label = label + " ";
+					table.Columns.Add(label, typeof(string));
+				}
+				foreach (CSCase pCase in cases)
+				{
+					DataRow row = table.NewRow();
+					for (int i = 0; i < fieldList.Length; i++) row[i] = ReadCaseFieldValue(pCase, fieldList[i]);
+					table.Rows.Add(row);
+				}
+			}
+			string sSortColumn = string.IsNullOrEmpty(sortBy) ? "" : GetFieldLabel(labels, sortBy);
+			DataRow[] rows = table.Columns.Contains(sSortColumn) ? table.Select("", "[" + sSortColumn + "] " + (sortOrder == 0 ? "ASC" : "DESC")) : table.Select();
+			DataTable result = table.Clone();
+			foreach (DataRow row in rows)
+			{
+				if (numberOfRows > 0 && result.Rows.Count >= numberOfRows) break;
+				result.ImportRow(row);
+			}
+			return result;
+		}
+
+		private string ReadCaseFieldValue(CSCase pCase, string fieldName)
+		{
+			foreach (MxField field in pCase.FieldList)
+			{
+				if (field.FieldName == fieldName) return GetFieldDisplayValue(field) ?? "";
+			}
+			return "";
+		}
+
+		#region notifications
+
+		// The sender of case notifications (the logged-in user) and the users to be told, both set
+		// by SetupDataReaderForRecipientEmailNotifications.
+		internal string m_sDefaultFromAddress = "";
+		private List<string> m_NotifyUserKeys = new List<string>();
+
+		/// <summary>The display texts of the product and the category of the case the key names; both stay as given when there is no such case.</summary>
+		internal void ReadProductAndCategory(string sCaseKey, ref string sProduct, ref string sCategory)
+		{
+			CSCaseList list = ReadList(MxSearchString.MakeKEY(sCaseKey), 1);
+			if (list.Count > 0)
+			{
+				sProduct = GetFieldDisplayValue(list[0].Product);
+				sCategory = GetFieldDisplayValue(list[0].Category);
+			}
+		}
+
+		/// <summary>
+		/// The details part of a case notification: a "label: value" line for each non-empty value,
+		/// labelled like the case's own field for it; lines end in a break with bHtml.
+		/// </summary>
+		internal string CreateNotificationSubject(ResourceManager rm, bool bHtml, CSCase pCase, string sCaseNumber, string sSubject, string sParentName, string sContactName, string sAssignedTo, string sCaseOwner, string sCategory, string sProduct)
+		{
+			StringBuilder text = new StringBuilder();
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.CaseNumber, sCaseNumber);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.Subject, sSubject);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.ParentName, sParentName);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.ContactKey, sContactName);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.AssignedTo, sAssignedTo);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.CaseOwner, sCaseOwner);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.Category, sCategory);
+			AppendNotificationLine(text, rm, bHtml, pCase, pCase.Product, sProduct);
+			return text.ToString();
+		}
+
+		/// <summary>The description part of a case notification, labelled like the Description field; empty without a description.</summary>
+		internal string CreateNotificationDescription(ResourceManager rm, CSCase pCase, string sDescription)
+		{
+			StringBuilder text = new StringBuilder();
+			AppendNotificationLine(text, rm, false, pCase, pCase.Description, sDescription);
+			return text.ToString();
+		}
+
+		private static void AppendNotificationLine(StringBuilder text, ResourceManager rm, bool bHtml, CSCase pCase, MxField field, string value)
+		{
+			if (string.IsNullOrEmpty(value))
+				return;
+			string label = string.IsNullOrEmpty(field.ResourceId) ? field.FieldLabel : pCase.GetRidOfColon(rm, field.ResourceId);
+			if (string.IsNullOrEmpty(label))
+				label = field.FieldName;
+			text.Append(label).Append(": ").Append(bHtml ? System.Net.WebUtility.HtmlEncode(value) : value).Append(bHtml ? "<br />" : "\r\n");
+		}
+
+		/// <summary>
+		/// Sets the sender (the logged-in user) and collects who is told of a change of the case:
+		/// its assignee and its owner, once each; nobody when the case asks for no notification.
+		/// </summary>
+		internal void SetupDataReaderForRecipientEmailNotifications(CSCase pCase)
+		{
+			User loggedInUser = GetLoggedInUser(m_sLoginString);
+			m_sDefaultFromAddress = "";
+			Email.AddToEmailAddressString(ref m_sDefaultFromAddress, loggedInUser.DisplayName, loggedInUser.Details.EmailAddress.m_sValue);
+			m_NotifyUserKeys = new List<string>();
+			if (pCase.NotifyFlag.m_iValue == (int)Email.NoteNotification.No_Notification)
+				return;
+			foreach (string sUserKey in new string[] { pCase.AssignedTo.m_sValue, pCase.CaseOwner.m_sValue })
+			{
+				if (!string.IsNullOrEmpty(sUserKey) && !m_NotifyUserKeys.Contains(sUserKey))
+					m_NotifyUserKeys.Add(sUserKey);
+			}
+		}
+
+		/// <summary>
+		/// The users collected by SetupDataReaderForRecipientEmailNotifications that are to be told.
+		/// Without a monitoring rule a user is told; with one, the rule decides: by the changed
+		/// fields with bAutoUpdateReportsAndNotifications, else by its note-change flag.
+		/// </summary>
+		internal List<User> ReadRecipientEmailInfoFromDataReader(CSCase pCase, bool bAutoUpdateReportsAndNotifications)
+		{
+			List<User> users = new List<User>();
+			MonitoringRuleAccess monitoringRuleAccess = new MonitoringRuleAccess(m_pMaHost, m_sLoginString);
+			UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
+			foreach (string sUserKey in m_NotifyUserKeys)
+			{
+				MonitoringRule rule = monitoringRuleAccess.Read(sUserKey, MonitoringRuleType.CSCase);
+				bool bNotify = rule == null || (bAutoUpdateReportsAndNotifications ? MonitoringRule.HasMonitoredChanges(rule, pCase) : rule.RecvNotificationOnNoteChanges.Value);
+				if (!bNotify)
+					continue;
+				UserList userList = userAccess.ReadList(MxSearchString.MakeKEY(sUserKey), 1);
+				if (userList != null && userList.Count > 0)
+					users.Add(userList[0]);
+			}
+			return users;
+		}
+
+		#endregion
 
 		private void ReleaseCase()
 		{

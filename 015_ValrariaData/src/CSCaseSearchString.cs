@@ -540,7 +540,7 @@ namespace Valraria.Data
 			DoKeyFilter(string
 			sKeyValue)
 		{
-			CSCase.xs(ref this.maAccessObj, sKeyValue);
+			CSCase.SetKeyToICSCase(ref this.maAccessObj, sKeyValue);
 		}
 
 		protected override void
@@ -1217,7 +1217,7 @@ namespace Valraria.Data
 					{
 						string sMin2, sMax2, actualFieldName;
 						sMin2 = sMax2 = string.Empty;
-						this.pl(iFieldId, sSearch, sSearch, ref sMin2, ref sMax2);
+						this.GetDurationRange(iFieldId, sSearch, sSearch, ref sMin2, ref sMax2);
 						
 						actualFieldName = DurationFields[0];	// This can be a field.
 						if (actualFieldName.StartsWith(ar.coe(29698)))
@@ -1437,7 +1437,7 @@ namespace Valraria.Data
 							string sMin2_, sMax2_, actualFieldName;
 							sMin2_ = sMin;
 							sMax2_ = sMax;
-							this.pl(iFieldId, sMin, sMax, ref sMin2_, ref sMax2_);
+							this.GetDurationRange(iFieldId, sMin, sMax, ref sMin2_, ref sMax2_);
 			
 							actualFieldName = DurationFields[0];	// This can be a field.
 							if (actualFieldName.StartsWith(ar.coe(29698)))
@@ -1554,7 +1554,7 @@ namespace Valraria.Data
 					{
 						string sMinDate, sMaxDate, actualFieldName;
 						sMinDate = sMaxDate = string.Empty;
-						this.pk(iFieldId, sSearch, sDateMin, sDateMax, ref sMinDate, ref sMaxDate);
+						this.GetAgeDurationRange(iFieldId, sSearch, sDateMin, sDateMax, ref sMinDate, ref sMaxDate);
 						actualFieldName = DurationFields[0];	// This can be a field.
 						if (actualFieldName.StartsWith(ar.coe(29698)))
 						{

@@ -710,7 +710,7 @@ namespace Valraria.Data
 
             // The column is created empty and used only to read the native field setup. Each
             // field's type icon is stored as the alternate sort value.
-            foreach (var val in column.GetColumnSetupNativeFields(nMergeFieldType, addrBookKey, userId, true).Values)
+            foreach (var val in column.Set(nMergeFieldType, addrBookKey, userId, true).Values)
             {
                 var nativeFieldInfo = val as ColumnSetupNativeFieldInfo;
 
@@ -992,5 +992,95 @@ namespace Valraria.Data
             }
         }
         #endregion
+    }
+
+    public partial class Column : MxAbObject
+    {
+        // A data-set marker: "@@" and the name of a dictionary the view loaded into the
+        // ValueDataSet, optionally followed by "[Field]" or ".Field", e.g.
+        // "@@EntrPartCentNo[Client_entry_number]" or "@@StatusWords.Won".
+        private static readonly Regex dataSetMarkerRegex = new Regex(@"@@(\w+)(?:\[(\w+)\]|\.(\w+))?", RegexOptions.Compiled);
+
+        /// <summary>Merges the address book values that the view read into the data set.</summary>
+        private void MergeABEntryData(MergeParameters mp, ref string sViewFieldValue, ref string sSortFieldValue)
+        {
+            MergeDataSetMarkers(mp, ref sViewFieldValue, ref sSortFieldValue);
+        }
+
+        /// <summary>Merges the opportunity values that the view read into the data set.</summary>
+        private void MergeOpportunityData(MergeParameters mp, ref string sViewFieldValue, ref string sSortFieldValue, bool foreCorporateCurrency)
+        {
+            MergeDataSetMarkers(mp, ref sViewFieldValue, ref sSortFieldValue);
+        }
+
+        /// <summary>Merges the case values that the view read into the data set.</summary>
+        private void MergeCSCaseData(MergeParameters mp, ref string sViewFieldValue, ref string sSortFieldValue)
+        {
+            MergeDataSetMarkers(mp, ref sViewFieldValue, ref sSortFieldValue);
+        }
+
+        /// <summary>Merges the campaign values that the view read into the data set.</summary>
+        private void MergeCampaignData(MergeParameters mp, ref string sViewFieldValue, ref string sSortFieldValue)
+        {
+            MergeDataSetMarkers(mp, ref sViewFieldValue, ref sSortFieldValue);
+        }
+
+        /// <summary>Merges the task and appointment values that the view read into the data set.</summary>
+        private void MergeTaskData(MergeParameters mp, ref string sViewFieldValue, ref string sSortFieldValue)
+        {
+            MergeDataSetMarkers(mp, ref sViewFieldValue, ref sSortFieldValue);
+        }
+
+        /// <summary>
+        /// Replaces each data-set marker with the entry's value: the field of a two-level
+        /// dictionary, a single value, or a row of user keys and values shown as names joined by
+        /// "; ". A marker whose dictionary or entry is missing becomes empty.
+        /// </summary>
+        private void MergeDataSetMarkers(MergeParameters mp, ref string sViewFieldValue, ref string sSortFieldValue)
+        {
+            if (sViewFieldValue.IndexOf("@@", System.StringComparison.Ordinal) < 0 && sSortFieldValue.IndexOf("@@", System.StringComparison.Ordinal) < 0)
+                return;
+            // The data sets are keyed by address book entries as well as by the records
+            // themselves, so the associate and address book entries are tried after the entry.
+            List<string> entryKeys = new List<string>();
+            foreach (MxAbObject keyed in new MxAbObject[] { mp.pEntry, mp.pAssociateEntry, mp.pAbEntry })
+            {
+                if (keyed != null)
+                    entryKeys.Add(keyed.m_key.ToString());
+            }
+            ValueDataSet ds = mp.ds;
+            MatchEvaluator evaluator = delegate (Match m)
+            {
+                if (ds == null)
+                    return "";
+                string name = m.Groups[1].Value;
+                string field = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
+                Dictionary<string, Dictionary<string, string>> twoLevel = ds.GetTwoLevelDictionary(name);
+                Dictionary<string, string> single = ds.GetSingleValueDictionary(name);
+                Dictionary<string, List<string>> row = ds.GetSingleRowDictionary(name);
+                foreach (string entryKey in entryKeys)
+                {
+                    if (twoLevel != null && twoLevel.ContainsKey(entryKey) && twoLevel[entryKey].ContainsKey(field))
+                        return twoLevel[entryKey][field];
+                    if (single != null && single.ContainsKey(entryKey))
+                        return single[entryKey];
+                    if (row == null || !row.ContainsKey(entryKey))
+                        continue;
+                    StringBuilder sb = new StringBuilder();
+                    foreach (string value in row[entryKey])
+                    {
+                        string userKey = User.GetUserKeyFromId(value);
+                        string text = mp.pUsersAndGroupsHash != null && mp.pUsersAndGroupsHash.ContainsKey(userKey) ? mp.pUsersAndGroupsHash[userKey].ToString() : value;
+                        if (sb.Length > 0)
+                            sb.Append("; ");
+                        sb.Append(text);
+                    }
+                    return sb.ToString();
+                }
+                return "";
+            };
+            sViewFieldValue = dataSetMarkerRegex.Replace(sViewFieldValue, evaluator);
+            sSortFieldValue = dataSetMarkerRegex.Replace(sSortFieldValue, evaluator);
+        }
     }
 }

@@ -6,6 +6,9 @@ namespace Valraria.Data {
   /// </summary>
   [Serializable]
   public class ColumnSetup : MxAbObject {
+    /// <summary>Activity kinds a column setup is for (its Entry_Type); NonSpecificTypes when none is named.</summary>
+    public enum Type { NonSpecificTypes = 0, Task = 1, CallRecord = 2, Activity = 3, Event = 4, All = 5 }
+
   #region Variables
 
     public MxString Name;

@@ -13,7 +13,7 @@ namespace Valraria.Data
         /// by each distinct ParentKey string; a value becomes an AbEntry only where
         /// AbEntry.CreateKey yields that same string.
         /// </summary>
-        internal Valraria.Data.ValueDataSet GetAbEntryValues( OpportunityList rOpportunityList, ArrayList rArrayListColumnTypes, OpportunityAccess rOpportunityAccess, ref Hashtable rAlreadyCompleteSet, bool rReadForEntryIdentityList )
+        internal ValueDataSet GetAbEntryValues( OpportunityList rOpportunityList, ArrayList rArrayListColumnTypes, OpportunityAccess rOpportunityAccess, ref Hashtable rAlreadyCompleteSet, bool rReadForEntryIdentityList )
         {
             // The caller's table is replaced, not cleared, so any table passed in is left
             // untouched.
@@ -51,7 +51,7 @@ namespace Valraria.Data
                 {
                     int contactNumber1     = nextAbEntry.ContactNumber.m_iValue;
                     string clientId         = nextAbEntry.ClientId.ToString();
-                    string abEntryKey      = AbEntry.CreateKey( clientId, contactNumber1 );
+                    string abEntryKey      = nextAbEntry.m_key.ToString();
                     // Only entries whose built key matches a ParentKey collected above are
                     // recorded. Other rows returned by the clause are ignored here, though they
                     // still go into the identity list below.
@@ -662,12 +662,12 @@ namespace Valraria.Data
                     while ( columnReadNext )
                     {
                         readColumn = new Column();
-                        readColumn.populateFieldLabels = this.populateFieldLabels;
-                        readColumn.SetAbFields( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
+                        readColumn.populateFieldLabels = this.m_bPopulateFieldLabels;
+                        readColumn.SetFieldLabels( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
                         // ReadColumnData reports whether another record follows, so the loop
                         // advances through the selection via the column itself. It also sets
                         // lastNeedFieldLabels.
-                        columnReadNext = readColumn.ReadColumnData( columnDataObj, setupId, ref lastNeedFieldLabels );
+                        columnReadNext = readColumn.Get( columnDataObj, setupId, ref lastNeedFieldLabels );
                         temporaryColumnList.Add( readColumn.ColumnId.ToString().PadLeft( 8, '0' ), readColumn );
                     }
                     columnDataObj.EndSelect();
@@ -706,7 +706,7 @@ namespace Valraria.Data
             {
                 // Problem columns are removed only when the caller asks for it. The overload below
                 // never asks.
-                this.ProcessLoadedColumns( ref temporaryColumnList, this.ShouldRemoveColumn( temporaryColumnList ) );
+                this.FilterDetailFieldColumns( ref temporaryColumnList, this.GetSortedColumns( temporaryColumnList ) );
             }
 			return temporaryColumnList;
 		}
@@ -749,7 +749,7 @@ namespace Valraria.Data
             }
             // Stored widths for the object type feed SetupNativeRecordList along with the filter
             // sizes.
-            Hashtable columnSizeHash = new Column().ReadOriginalEntityColumnList( ObjectType, null, null, false );
+            Hashtable columnSizeHash = new Column().Set( ObjectType, null, null, false );
             try
             {
                 bool changed = false;
@@ -777,8 +777,8 @@ namespace Valraria.Data
                 {
                     throw new MxMaAccessReadException( columnDataObj.GetLastEventDesc() );
                 }
-                Hashtable filterSizeHash = this.GetFilterSizeHash( pColumnList );
-                foreach ( ColumnSetupNativeRecord columnRecord in pColumnList.SetupNativeRecordList( SetupId, columnSizeHash, filterSizeHash ) )
+                Hashtable filterSizeHash = this.GetTypeIdHashTable( pColumnList );
+                foreach ( ColumnSetupNativeRecord columnRecord in pColumnList.GetNativeCollection( SetupId, columnSizeHash, filterSizeHash ) )
                 {
                     // For object type 4, type ids 58850 to 58853 are rewritten to fixed field ids
                     // before storage. Field type 18 is also stored as 16385 for these ids. For
@@ -838,7 +838,7 @@ namespace Valraria.Data
                 // setup saved with an empty list leaves it unchanged.
                 if ( changed )
                 {
-                    this.UpdateColumnRecordCount( SetupId );
+                    this.UpdateColumnSetup( SetupId );
                 }
             }
             catch (System.Runtime.InteropServices.COMException comf)
@@ -948,9 +948,9 @@ namespace Valraria.Data
                         ColumnSetup nextColumnSetupRecord = new ColumnSetup();
                         if ( !skipSetFieldLabels )
                         {
-                            nextColumnSetupRecord.SetAbFields( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
+                            nextColumnSetupRecord.SetFieldLabels( this.m_pMaHost, this.m_sLoginString, fieldNamesResource );
                         }
-                        if ( nextColumnSetupRecord.ReadColumnSetup( this.m_pColumns ) )
+                        if ( nextColumnSetupRecord.LoadFromMxAccess( this.m_pColumns ) )
                         {
                             columnSetupList.Add( nextColumnSetupRecord );
                         }

@@ -20,16 +20,16 @@ namespace Valraria.Data{
 			m_oObjectCulture = MxField.createCulture(sCultureString);
 			bool bIsMaxRecordsExceeded;
 			int counter = 0;
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			// With no columns there is nothing to select or display, so no records are read.
 			if(columnList.Count == 0){
 				return new DataTable();
 			}
-			ArrayList fieldList = GetColumnFieldList(columnList);
-			AddRequiredColumns(ref columnList, fieldList);
-			DataTable opportunityView = CreateViewTable(columnList);
+			ArrayList fieldList = GetSortedColumns(columnList);
+			FilterDetailFieldColumns(ref columnList, fieldList);
+			DataTable opportunityView = CreateDataTable(columnList);
 			Hashtable inputUserHash = pUsersAndGroupsHash;
 			if(null == pUsersAndGroupsHash){
 				inputUserHash = GetUsersAndGroupsHash();
@@ -74,7 +74,7 @@ namespace Valraria.Data{
 			// the lookups built after the read.
 			for(int columnsCounter = 0; columnsCounter < columnList.Count; columnsCounter++){
 				var column = columnList.GetByIndex(columnsCounter) as Column;
-				column.UpdateInfo();
+				column.FindMergePatterns();
 				var text = column.Text.m_sValue;
 				mentionsEntryPartner |= text.IndexOf("@@EntrPartCentNo[Client_entry_number]", StringComparison.Ordinal) > -1;
 				containsStatusWords |= text.Contains("@@StatusWords.") || text.Contains("@@StatusChange.");
@@ -129,7 +129,7 @@ namespace Valraria.Data{
 			}
 			// oParentHash is filled through ref by this call. The parent lookups below depend on
 			// it, so this call must come before them.
-			resultSet = GetValueFromSqlDataSet(opportunities, fieldList, oppAccess, ref oParentHash, mentionsEntryPartner);
+			resultSet = GetAbEntryValues(opportunities, fieldList, oppAccess, ref oParentHash, mentionsEntryPartner);
 			// The access object is passed into the data set read above, so it is disposed only
 			// after that read.
 			if(oppAccess != null){
@@ -161,7 +161,7 @@ namespace Valraria.Data{
 
 				string rowKey = oOpportunity.m_key.ToString();
 
-				AddTheDataRow(opportunityView, oOpportunity, oAbEntryItem, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, resultSet, forceCorporateCurrency);
+				FillDataTable(opportunityView, oOpportunity, oAbEntryItem, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, resultSet, forceCorporateCurrency);
 				// The callback runs once per added row. It gets the running row count, the table
 				// built so far and the over-limit flag.
 				if(onReadViewDelegatebool != null){
@@ -184,7 +184,7 @@ namespace Valraria.Data{
 			m_oObjectCulture = MxField.createCulture(sCultureString);
 			FiscalYearStartMonth fiscalYearStartMonth = ReadFiscalYearStartMonth();
 			QuotaList quotas = null;
-			DataTable quotaView = CreateQuotaViewTable(8);
+			DataTable quotaView = CreateTempDataTable(8);
 			if(null == pUsersAndGroupsHash)
 				GetUsersAndGroupsHash();
 			Hashtable oCurrencyInfoHash = GetCurrencyInfoHash();
@@ -255,8 +255,8 @@ namespace Valraria.Data{
 							// Monthly row key: "Mth", the two-digit month, then the quota key.
 							// Month 3 gives "Mth03" followed by the key.
 							rowKey = ("Mth" + (System.Convert.ToString(quotaObj.MonthNumber).PadLeft(2, '0')) + quotaHash[Convert.ToString(quotaObj.Record_Id)].ToString());
-							description = GetFiscalMonthYearDisplayValue(0, quotaObj);
-							fiscalYear = System.Convert.ToString(quotaObj.FiscalYear) + System.Convert.ToString(GetFiscalMonthPosition(fiscalYearStartMonth, quotaObj.MonthNumber)).PadLeft(2, '0');
+							description = getFirstMonthName(0, quotaObj);
+							fiscalYear = System.Convert.ToString(quotaObj.FiscalYear) + System.Convert.ToString(getMonthNumberFromMonthNumber(fiscalYearStartMonth, quotaObj.MonthNumber)).PadLeft(2, '0');
 							quota = quotaObj.Quota;
 							closedSales = quotaObj.ClosedSales;
 							double progressBar = 0;
@@ -267,7 +267,7 @@ namespace Valraria.Data{
 								progressBar = (closedSales / quota) * 100;
 							}
 							integerValue = (int) Math.Round(progressBar, 0);
-							AddQuotaViewRow(quotaView,
+							AddDataRow(quotaView,
 								rowKey,
 								"Quota",
 								quotaObj.Name,
@@ -328,7 +328,7 @@ namespace Valraria.Data{
 										if(quForecastVal != 0){
 											integerValue = (int) Math.Round(quClosedVal / quForecastVal * 100, 0);
 										}
-										AddQuotaViewRow(quotaView,
+										AddDataRow(quotaView,
 											rowKey,
 											"Quota",
 											quotaObj.Name,
@@ -378,7 +378,7 @@ namespace Valraria.Data{
 								if(quForecastVal != 0){
 									integerValue = (int) Math.Round(quClosedVal / quForecastVal * 100, 0);
 								}
-								AddQuotaViewRow(quotaView,
+								AddDataRow(quotaView,
 									rowKey,
 									"Quota",
 									quotaObj.Name,
@@ -430,14 +430,14 @@ namespace Valraria.Data{
 					parentList.Add(csEntry.ParentKey.ToString());
 				}
 			}
-			return AbEntryAccess.GetValueFromSqlDataSet(entries, m_pMaHost, m_sLoginString);
+			return AbEntryAccess.GetAbEntryValues(entries, m_pMaHost, m_sLoginString);
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash){
 			return ReadCSCaseView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
 			m_oObjectCulture = MxField.createCulture(sCultureString);
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			if(columnList.Count == 0){
@@ -445,9 +445,9 @@ namespace Valraria.Data{
 			}
 			bool bIsMaxRecordsExceeded;
 			int counter = 0;
-			ArrayList fieldList = GetColumnFieldList(columnList);
-			AddRequiredColumns(ref columnList, fieldList);
-			DataTable csCaseView = CreateViewTable(columnList);
+			ArrayList fieldList = GetSortedColumns(columnList);
+			FilterDetailFieldColumns(ref columnList, fieldList);
+			DataTable csCaseView = CreateDataTable(columnList);
 			Hashtable inputUserHash = pUsersAndGroupsHash;
 			if(null == pUsersAndGroupsHash){
 				inputUserHash = GetUsersAndGroupsHash();
@@ -511,7 +511,7 @@ namespace Valraria.Data{
 					abEntries = abEntryAccess.ReadListFull(whereClause.ToString(), fieldList, true, 0);
 					foreach(AbEntry abEntry in abEntries){
 						int contactNo = abEntry.ContactNumber.m_iValue;
-						string clientId = AbEntry.GetEntryIdInternalRep(abEntry.ClientId.ToString(), contactNo);
+						string clientId = abEntry.m_key.ToString();
 						// Hashtable.Add throws if the same key is added twice.
 						entryHash.Add(clientId, abEntry);
 					}
@@ -526,7 +526,7 @@ namespace Valraria.Data{
 			if(0 < columnList.Count){
 				do{
 					var column = columnList.GetByIndex(columnSize) as Column;
-					column.UpdateInfo();
+					column.FindMergePatterns();
 					string text = column.Text.m_sValue;
 					// The entry partner data set is built at most once, however many columns
 					// mention the partner.
@@ -590,7 +590,7 @@ namespace Valraria.Data{
 				}
 				var rowSecurityType = rowSecurityTypeBuilder.ToString();
 				var rowKey = csEntry.m_key.ToString();
-				AddTheDataRow(csCaseView, csEntry, abEntry, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, csEntryResultSet, false);
+				FillDataTable(csCaseView, csEntry, abEntry, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, csEntryResultSet, false);
 				if(onReadViewDelegate != null){
 					counter++;
 					onReadViewDelegate(counter, csCaseView, bIsMaxRecordsExceeded);
@@ -609,10 +609,10 @@ namespace Valraria.Data{
 			if(columnList.Count == 0){
 				return new DataTable();
 			}
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetCultureInfo());
-			ArrayList fieldList = GetColumnFieldList(columnList);
-			AddRequiredColumns(ref columnList, fieldList);
-			DataTable campaignView2 = CreateViewTable(columnList);
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+			ArrayList fieldList = GetSortedColumns(columnList);
+			FilterDetailFieldColumns(ref columnList, fieldList);
+			DataTable campaignView2 = CreateDataTable(columnList);
 			Hashtable inputUserHash = pUsersAndGroupsHash;
 			if(null == pUsersAndGroupsHash) {
 				inputUserHash = GetUsersAndGroupsHash();
@@ -652,7 +652,7 @@ namespace Valraria.Data{
 					var campaign2 = campaignEnumerator.Current as Campaign;
 					string rowSecurityType = campaign2.GetType().ToString().Replace("Valraria.", "") + "â" + campaign2.StatusName.m_sValue.Replace("”", "");
 					string rowKey = campaign2.Key;
-					AddTheDataRow(campaignView2, campaign2, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, null, false);
+					FillDataTable(campaignView2, campaign2, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, null, false);
 					if(onReadViewDelegate != null){
 						counter++;
 						onReadViewDelegate(counter, campaignView2, bIsMaxRecordsExceeded);

@@ -35,8 +35,8 @@ namespace Valraria.Data
 
     public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, string sExtraCondition, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate, ArrayList PhoneNumbers)
     {
-      _cultureInfo = MxField.GetCultureInfoFromCode(sCultureString);
-      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(m_pMaHost, m_sLoginString), GetCalendarStartDateFormat());
+      m_oObjectCulture = MxField.GetCultureInfoFromCode(sCultureString);
+      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(m_pMaHost, m_sLoginString), GetLoggedInUserId());
       bue.Clear();
       _bReadViewCancelled = false;
       ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
@@ -45,10 +45,10 @@ namespace Valraria.Data
       {
         return new DataTable();
       }
-      ArrayList columnNameList = ReadViewColumnToAbEntryColumnContent(columnList);
-      ReadViewSetColumnToReadOnly(ref columnList, columnNameList);
-      bool bIncludeEmailType = ReadViewHasEmailTypeColumn(ref columnNameList);
-      DataTable dataTable = CreateAbEntryDataTable(columnList);
+      ArrayList columnNameList = GetSortedColumns(columnList);
+      FilterDetailFieldColumns(ref columnList, columnNameList);
+      bool bIncludeEmailType = ReadViewHasEmailTypeColumn(columnList);
+      DataTable dataTable = CreateDataTable(columnList);
       // Callers may pass a prebuilt users-and-groups table to skip the lookup; null means it is
       // built here for this call.
       Hashtable userAndGroupHash = pUsersAndGroupsHash;
@@ -120,7 +120,7 @@ namespace Valraria.Data
         for (; ; )
         {
           Column column = columnList.GetByIndex(index) as Column;
-          column.PopulateDotNetObject();
+          column.FindMergePatterns();
           string sAbType = column.Text.m_sValue;
           if (sAbType.IndexOf("PartnerOf", StringComparison.Ordinal) > -1)
             bSetValue = true;
@@ -165,7 +165,7 @@ namespace Valraria.Data
 
         string pRecordKey = abEntry.m_key.ToString();
 
-        SetAbEntryTable(dataTable, abEntry, null, userAndGroupHash, currencyHash, territoryHash, columnList, durationNames, pRecordKey, text, _cultureInfo, valueDataSet, false);
+        FillDataTable(dataTable, abEntry, null, userAndGroupHash, currencyHash, territoryHash, columnList, durationNames, pRecordKey, text, m_oObjectCulture, valueDataSet, false);
 
         // The row counter only advances when a callback is set; it is the 1-based number of rows
         // added so far, passed with the more-rows flag.
@@ -233,9 +233,23 @@ namespace Valraria.Data
     /// Builds a user table with a fixed layout; each display column has a matching _Sort column
     /// holding the same value.
     /// </summary>
+    /// <summary>
+    /// True when a column shows the e-mail types of the entry's address (the "@@EmailTypeContent"
+    /// data-set marker), so the view has to read them.
+    /// </summary>
+    private bool ReadViewHasEmailTypeColumn(ColumnList columnList)
+    {
+      foreach (Column column in columnList.Values)
+      {
+        if (column.Text.m_sValue.IndexOf("@@EmailTypeContent", StringComparison.Ordinal) > -1)
+          return true;
+      }
+      return false;
+    }
+
     public DataTable ReadUserView(string columnSetupKey, string sSearchString, int maxRecords, string cultureString)
     {
-      _cultureInfo = MxField.GetCultureInfoFromCode(cultureString);
+      m_oObjectCulture = MxField.GetCultureInfoFromCode(cultureString);
       DataTable dataTable = new DataTable("o_user");
       dataTable.Columns.Add("UserId", typeof(string));
       dataTable.Columns.Add("DataTable", typeof(string));

@@ -26,7 +26,7 @@ namespace Valraria.Data
 		/// (list key and two range values) or a comma list of keys to refresh; any other shape
 		/// reads nothing.
 		/// </summary>
-		private DataTable bvh(string keyString, string reserved, System.Data.DataTable table, Hashtable lookup1, Hashtable lookup2, Hashtable lookup3, ColumnList columns, System.Globalization.CultureInfo culture, System.Collections.ArrayList fields, int maxCount, ref AppointmentList appointments, [MarshalAs(UnmanagedType.U1)] bool carryForward, [MarshalAs(UnmanagedType.U1)] bool specialFlag, ColumnSetupAccess.OnReadViewDelegate onReadView, [MarshalAs(UnmanagedType.U1)] bool includePlans, [MarshalAs(UnmanagedType.U1)] bool includeAccountManagers, HashSet<string> shownKeys)
+		private DataTable addAppointmentsToTable(string keyString, string reserved, System.Data.DataTable table, Hashtable lookup1, Hashtable lookup2, Hashtable lookup3, ColumnList columns, System.Globalization.CultureInfo culture, System.Collections.ArrayList fields, int maxCount, ref AppointmentList appointments, [MarshalAs(UnmanagedType.U1)] bool carryForward, [MarshalAs(UnmanagedType.U1)] bool specialFlag, ColumnSetupAccess.OnReadViewDelegate onReadView, [MarshalAs(UnmanagedType.U1)] bool includePlans, [MarshalAs(UnmanagedType.U1)] bool includeAccountManagers, HashSet<string> shownKeys)
 		{
 			AppointmentAccess appointmentAccess = new AppointmentAccess(m_pMaHost, m_sLoginString);
 			ResourceAccess resourceAccess = new ResourceAccess(m_pMaHost, m_sLoginString);
@@ -110,7 +110,7 @@ namespace Valraria.Data
 				// remember plan.
 				if (includePlans && appointment.PlanId.m_sValue.Length != 0)
 				{
-					string planKey = ActionPlan.qx(appointment.PlanId.m_sValue, appointment.PlanNumber.m_iValue);
+					string planKey = ActionPlan.ComposeKey(appointment.PlanId.m_sValue, appointment.PlanNumber.m_iValue);
 					if (!planKeys.Contains(planKey))
 					{
 						planKeys.Add(planKey);
@@ -155,7 +155,7 @@ namespace Valraria.Data
 				// rows are still added, just without the linked record.
 				try
 				{
-					caseAccess.nu = false;
+					caseAccess.OpenDB = false;
 					cases = caseAccess.ReadListFull(MxSearchString.MakeLIST(caseSearch), fields, 0);
 				}
 				catch (Exception)
@@ -221,7 +221,7 @@ namespace Valraria.Data
 				{
 					ActionPlanAccess planAccess = new ActionPlanAccess(m_pMaHost, m_sLoginString);
 					planAccess.m_bPopulateFieldLabels = false;
-					plans = planAccess.bti(planKeys);
+					plans = planAccess.ActionPlanReadList(planKeys);
 				}
 				catch (Exception)
 				{
@@ -423,7 +423,7 @@ namespace Valraria.Data
 				{
 					if (appointment.PlanId.m_sValue.Length > 0)
 					{
-						string planKey = ActionPlan.qx(appointment.PlanId.m_sValue, appointment.PlanNumber.m_iValue);
+						string planKey = ActionPlan.ComposeKey(appointment.PlanId.m_sValue, appointment.PlanNumber.m_iValue);
 						if (planTable.ContainsKey(planKey))
 						{
 							actionPlan = planTable[planKey] as ActionPlan;
@@ -499,7 +499,7 @@ namespace Valraria.Data
 				{
 					if (appointmentLead != null)
 					{
-						buk(table, appointment, appointmentLead, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, multipleLeads, false, resourceAccess, accountManagers);
+						FillDataTable(table, appointment, appointmentLead, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, multipleLeads, false, resourceAccess, accountManagers);
 					}
 					else
 					{
@@ -520,11 +520,11 @@ namespace Valraria.Data
 
 						if (multipleLeads)
 						{
-							buk(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, culture, multipleAbEntries, multipleLeads, false, resourceAccess, accountManagers);
+							FillDataTable(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, culture, multipleAbEntries, multipleLeads, false, resourceAccess, accountManagers);
 						}
 						else
 						{
-							buk(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, culture, multipleAbEntries, false, false, resourceAccess, accountManagers);
+							FillDataTable(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, culture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 						}
 					}
 				}
@@ -542,7 +542,7 @@ namespace Valraria.Data
 							company = (AbEntry) abEntryTable[companyKey];
 						}
 
-						buk(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						FillDataTable(table, appointment, company, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 					else if (parent.IsForObject(ar.coe(19326)))
 					{
@@ -552,7 +552,7 @@ namespace Valraria.Data
 							opportunity = (Opportunity) opportunityTable[parentKey];
 						}
 
-						buk(table, appointment, opportunity, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						FillDataTable(table, appointment, opportunity, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 					else if (parent.IsForObject(ar.coe(19210)))
 					{
@@ -562,7 +562,7 @@ namespace Valraria.Data
 							campaign = (Campaign) campaignTable[parentKey];
 						}
 
-						buk(table, appointment, campaign, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						FillDataTable(table, appointment, campaign, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 					else if (parent.IsForObject(ar.coe(19219)))
 					{
@@ -572,7 +572,7 @@ namespace Valraria.Data
 							csCase = (CSCase) caseTable[parentKey];
 						}
 
-						buk(table, appointment, csCase, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
+						FillDataTable(table, appointment, csCase, abEntry, actionPlan, lookup1, lookup2, lookup3, columns, durationNames, typeInfo, m_oObjectCulture, multipleAbEntries, false, false, resourceAccess, accountManagers);
 					}
 				}
 
@@ -597,12 +597,12 @@ namespace Valraria.Data
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
 		{
 			// Both the local clean-up and the base dispose run on explicit disposal; the finally
-			// keeps the base call even if bvg throws.
+			// keeps the base call even if ClearColumnsCBO throws.
 			if (A_0)
 			{
 				try
 				{
-					bvg();
+					ClearColumnsCBO();
 				}
 				finally
 				{

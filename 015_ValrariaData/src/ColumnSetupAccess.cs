@@ -33,11 +33,15 @@ namespace Valraria.Data
       private Hashtable bue;
       private string bug;
 
+      public delegate void ColumnSetup_FieldMergingHandler(Column column, MxAbObject entry, ref string sViewFieldValue, ref string sSortFieldValue);
+
       //Add the Delegate for DataTable Merger
       public ColumnSetup_FieldMergingHandler OnColFieldMerging;
 
       public bool skipSetFieldLabels = false;
       public bool doEmptySortValues = false;
+      // Set when a view read starts; a caller may set it to stop the read.
+      internal bool _bReadViewCancelled;
 
 		#endregion	
 
@@ -200,7 +204,7 @@ namespace Valraria.Data
             MxString mxString = new MxString(TraceTable.TRACE_NOTIFICATION_COLUMN, ConstColumnText.kWITH_STRING, 0, 255, false);
             try
             {
-               string emailText = entryRelationshipAccess.GetRelationship(m_sColumnType, entry.Key).EmailText;
+               string emailText = entryRelationshipAccess.GetRelationship(m_sColumnType, entry.Key).Description;
                mxString.m_sValue = emailText;
             }
             catch (MxRelationshipDoesntExist)
@@ -254,6 +258,56 @@ namespace Valraria.Data
          // differs from the one used by CreateDataTable throws here.
          dataRow.ItemArray = dataArray;
 
+         dataTable.Rows.Add(dataRow);
+      }
+
+      private void FillDataTable(DataTable dataTable, MxAbObject entry,
+                                                      MxAbObject associateEntry,
+                                                      MxAbObject associateAssociateEntry,
+                                                      MxAbObject associateAssociateAssociateEntry,
+                                                      Hashtable pUsersAndGroupsHash,
+                                                      Hashtable pCurrencyInfoHash,
+                                                      Hashtable pTerritoryHash,
+                                                      ColumnList columns,
+                                                      MxDurationNames pDurationNames,
+                                                      string userCurrencyKey,
+                                                      CultureInfo culture,
+                                                      bool bDoBooleanDateMerge,
+                                                      bool bDoBusinessCardMrgCheck,
+                                                      bool bForceCorporateCurrency,
+                                                      ResourceAccess resourceAccess,
+                                                      Dictionary<string, List<string>> userUsedResourcesDict)
+      {
+         // Same row layout as the overload above; the second and third associates fill the
+         // address book and action plan slots of the merge.
+         object[] dataArray = new object[columns.Count * 2 + 2];
+         dataArray[0] = userCurrencyKey;
+         dataArray[1] = "";
+         MergeParameters mergeParameters = new MergeParameters();
+         mergeParameters.pEntry = entry;
+         mergeParameters.pAssociateEntry = associateEntry;
+         mergeParameters.pAbEntry = associateAssociateEntry;
+         mergeParameters.pApEntry = associateAssociateAssociateEntry;
+         mergeParameters.pUsersAndGroupsHash = pUsersAndGroupsHash;
+         mergeParameters.pCurrencyInfoHash = pCurrencyInfoHash;
+         mergeParameters.pTerritoryHash = pTerritoryHash;
+         mergeParameters.pTotalsHash = m_pPartnerTerritoryHasTerritoryHash;
+         mergeParameters.pCulture = culture;
+         mergeParameters.pDurationNames = pDurationNames;
+         mergeParameters.csAccess = this;
+         mergeParameters.bUseShortDateFormat = GetLoggedInUser(m_sLoginString).Calendar.UseShortDateFormat.Value;
+         int count = 2;
+         foreach (Column column in columns.Values)
+         {
+            string text = "";
+            string sortText = "";
+            column.doEmptySortValues = this.doEmptySortValues;
+            column.MergeData(mergeParameters, ref text, ref sortText, bForceCorporateCurrency);
+            dataArray[count++] = text;
+            dataArray[count++] = sortText;
+         }
+         DataRow dataRow = dataTable.NewRow();
+         dataRow.ItemArray = dataArray;
          dataTable.Rows.Add(dataRow);
       }
 
@@ -587,14 +641,14 @@ namespace Valraria.Data
          // currency's entry.
          if (0 < _corporateCurrencyKey.Length)
          {
-            string val = Column.ahl(table, _corporateCurrencyKey);
+            string val = Column.TranslateMergeFieldValue(table, _corporateCurrencyKey);
 
             if (0 < key.Length)
             {
                MxKey mxKey = new MxKey();
                mxKey.ObjectName = MxTableNames.CURRENCY;
                mxKey.Value = key;
-               val = Column.ahl(table, mxKey.ToString());
+               val = Column.TranslateMergeFieldValue(table, mxKey.ToString());
             }
             temp = val;
          }
@@ -609,7 +663,7 @@ namespace Valraria.Data
 
          if (0 < _corporateCurrencyKey.Length)
          {
-            text = Column.ahl(table, _corporateCurrencyKey);
+            text = Column.TranslateMergeFieldValue(table, _corporateCurrencyKey);
 
             if (0 < key.Length)
             {
@@ -617,7 +671,7 @@ namespace Valraria.Data
                mxKey.ObjectName = MxTableNames.CURRENCY;
                mxKey.Value = key;
 
-               text = Column.ahl(table, mxKey.ToString());
+               text = Column.TranslateMergeFieldValue(table, mxKey.ToString());
             }
          }
          else
@@ -848,7 +902,7 @@ namespace Valraria.Data
          OpportunityAccess oppAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
          oppAccess.shouldFillTotals = false;
 
-         return PopulatePartnerCompetitorColumnDataSet(oppEntryList, new System.Collections.ArrayList(), oppAccess, ref pPartnerTerritoryHasTerritoryHash, true);
+         return GetAbEntryValues(oppEntryList, new System.Collections.ArrayList(), oppAccess, ref pPartnerTerritoryHasTerritoryHash, true);
       }
 
 		#endregion

@@ -25,6 +25,19 @@ namespace Valraria.Data
 		private const int NoteIcon = 4;
 		private const int HyperlinkIcon = 16;
 		private const int NoRecordsFoundEventCode = 2007;
+
+		// The texts of the library: the search strings ReadList combines and the option values of
+		// notes and links (CompanyLibrarySearchString reads the fields).
+		private static class SR
+		{
+			internal const string CompanyLibInfoSubItemsNotAllowed = "The folder holds sub-folders; only a recursive delete removes it.";
+			internal const string CompanyLibInfoReadCriteria = "{{EQ \"" + CompanyLibrarySearchString.ParentFolderField + "\" \"{0}\"}}";
+			internal const string CompanyLibInfoReadWithTextSearchCriteria = MxSearchString.LP + "{0}" + MxSearchString.ANDT + "{1}" + MxSearchString.RP;
+			internal const string CompanyLibInfoReadFoldersCriteria = "{EQ \"" + CompanyLibrarySearchString.ItemKindField + "\" \"" + CompanyLibrarySearchString.FolderKind + "\"}";
+			internal const string CompanyLibInfoReadDocumentsCriteria = "{NEQ \"" + CompanyLibrarySearchString.ItemKindField + "\" \"" + CompanyLibrarySearchString.FolderKind + "\"}";
+			internal const string TextNote = "Note";
+			internal const string Hyperlink = "Hyperlink";
+		}
 		#endregion Private Properties
 
 		#region Private Support Methods
@@ -196,8 +209,8 @@ namespace Valraria.Data
 			{
 				InitAbFields(ref maHost, loginString);
 
-				m_maOppLink		= maHost.CreateObject(MaHost.MaxOppLink, loginString) as IOppLink;
-				m_maICLLetters	= maHost.CreateObject(MaHost.MaxLetters, loginString) as ILetters;
+				m_maOppLink		= maHost.CreateObject("MxOppLink", loginString) as IOppLink;
+				m_maICLLetters	= maHost.CreateObject("Letters", loginString) as ILetters;
 
 				maHost.GetConnectionDatabase(loginString, out connDSN);
 				m_maDatabaseName = connDSN.ToString();
@@ -446,7 +459,7 @@ namespace Valraria.Data
 				throw new MxDeleteRightException();
 			}
 
-			IOppLink oppLink = m_pMaHost.CreateObject(MaHost.MaxOppLink, m_sLoginString) as IOppLink;
+			IOppLink oppLink = m_pMaHost.CreateObject("MxOppLink", m_sLoginString) as IOppLink;
 
 			oppLink.Clear();
 
@@ -809,13 +822,13 @@ namespace Valraria.Data
 				m_maOppLink.Clear();
 				m_maOppLink.Type = CompanyLibraryLinkType;
 
-				SearchQuery query = null;
+				CompanyLibrarySearchString query = null;
 
 				if (!string.IsNullOrEmpty(searchString))
 				{
-					query = new SearchQuery(searchString);
+					query = new CompanyLibrarySearchString(m_pMaHost, m_sLoginString, searchString);
 
-					query.Fill(ref m_maOppLink);
+					query.SetFilters(ref m_maOppLink);
 				}
 
 

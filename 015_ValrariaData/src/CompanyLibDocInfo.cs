@@ -156,7 +156,7 @@ namespace Valraria.Data
 			ReadAccess.m_iOptionListId = Convert.ToInt32(OptionListID.OPTIONLIST_READACCESS);
 			ReadAccess.m_bOptionListExclusive = true;
 
-			CompleteReset();
+			ResetKeyFromProperties();
 		}
 
 		/// <summary>

@@ -19,6 +19,8 @@ namespace Valraria.Data
 		
 		internal int m_iCompanyLibInfoId;
 		internal int m_iParentFolderId;
+		// The id a link holds when it has none (Reset's "0 means no ID").
+		internal const int mxc_intNoValue = 0;
 		
 		public LibraryDataType m_DataType;
 

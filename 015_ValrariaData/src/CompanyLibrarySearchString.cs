@@ -11,6 +11,12 @@ namespace Valraria.Data
     {
         protected IOppLink maAccessObj;
 
+        // The fields CompanyLibAccess reads its lists by: the folder the items sit right under
+        // (a folder key, empty for the root) and the kind of item (FOLDER; NEQ for the others).
+        internal const string ParentFolderField = "PARENTFOLDER";
+        internal const string ItemKindField = "ITEMKIND";
+        internal const string FolderKind = "FOLDER";
+
         /// <summary>
         /// If InitString throws, the finally block disposes the half-built object before the
         /// exception leaves the constructor.
@@ -69,6 +75,20 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoEqualFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
         {
+            if (0 == string.Compare(sFriendlyField, ParentFolderField, true) && !bNeg)
+            {
+                this.maAccessObj.Standing_Id = (0 < sSearch.Length) ? CompanyLibInfo.CompanyLibInfoIdOf(sSearch) : 0;
+                return;
+            }
+            if (0 == string.Compare(sFriendlyField, ItemKindField, true) && 0 == string.Compare(sSearch, FolderKind, true))
+            {
+                // Folders carry the closed-folder icon (0); any other icon is a document, a note
+                // or a link.
+                this.maAccessObj.SubFilterStart(false, bNeg);
+                this.maAccessObj.Icon_Type = 0;
+                this.maAccessObj.SubFilterEnd();
+                return;
+            }
             bool flag = bNeg;
             if (flag)
             {
@@ -86,6 +106,12 @@ namespace Valraria.Data
                     this.maAccessObj.Creator_Id = key.Value;
                 }
             }
+        }
+
+        /// <summary>One library item, folder or document, by its key.</summary>
+        protected override void DoKeyFilter(string sKeyValue)
+        {
+            CompanyLibInfo.CopyKeyToLinks(ref this.maAccessObj, sKeyValue);
         }
 
         protected override void DoLikeFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)

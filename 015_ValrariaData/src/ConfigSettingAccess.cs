@@ -20,6 +20,10 @@ namespace Valraria.Data
 		private bool m_bSortOrdersRead;
 		// Whether read settings resolve their string values (on unless a method turns it off).
 		internal bool ResolveStringValue = true;
+		// Set off by callers around a read and on again after. This access class reads the rows as
+		// they are stored, with no write-level check and no cache, so neither changes a read.
+		internal bool IsCheckWriteLevel = true;
+		internal bool UseCache = true;
 		private int m_nDashboardOption;
 		private Boolean m_bDashboardAnnouncements;
 		private Boolean m_bDashboardTasksAndAppointments;
@@ -1314,6 +1318,38 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
+		/// Deletes the audit log entries created before the purge date (the days before it).
+		/// </summary>
+		public void PurgeAuditLog(DateTime purgeDate)
+		{
+			IAuditLogTbl auditLog = m_pMaHost.CreateObject("WAuditTbl", m_sLoginString) as IAuditLogTbl;
+			try
+			{
+				auditLog.Clear();
+				auditLog.SetRange("Create_Date", MxDateTime.MinValue,
+					purgeDate.AddDays(-1).ToString(MxDateTime.MxDatePattern, System.Globalization.CultureInfo.InvariantCulture) + MxDateTime.m_strEndOfDayTime);
+				if (auditLog.Select(0))
+				{
+					do
+					{
+						if (!auditLog.Delete())
+							throw new MxMaAccessDeleteException();
+					}
+					while (auditLog.GetNext());
+					auditLog.EndSelect();
+				}
+			}
+			catch (COMException ex)
+			{
+				throw new MxMaAccessComException(ex.ToString());
+			}
+			finally
+			{
+				MxAccess.ReleaseComObject(auditLog);
+			}
+		}
+
+		/// <summary>
 		/// Returns the amount of data currently storing in the Audit Log (Field AL_C_Action = 'D')
 		/// </summary>
 		/// <returns>int</returns>
@@ -2123,6 +2159,59 @@ namespace Valraria.Data
                 return configSettingList[0];
             }
         }
+
+		// Key and sub key codes of the settings read below (values not in the tree: each holds its
+		// own name).
+		internal const string KEY_OPP_NOTIFY_TEMPLATE = "KEY_OPP_NOTIFY_TEMPLATE";
+		internal const string KEY_OPP_NOTIFY_RECIPIENTS = "KEY_OPP_NOTIFY_RECIPIENTS";
+		internal const string SUBKEY_TEAM_LEADER = "SUBKEY_TEAM_LEADER";
+		internal const string SUBKEY_ACCOUNT_MANAGER = "SUBKEY_ACCOUNT_MANAGER";
+		internal const string SUBKEY_ASSIGNED_USER = "SUBKEY_ASSIGNED_USER";
+		internal const string KEY_CASE_STATUS = "KEY_CASE_STATUS";
+		internal const string SUBKEY_DEFAULT = "SUBKEY_DEFAULT";
+		internal const string SUBKEY_MODIFIABLE = "SUBKEY_MODIFIABLE";
+
+		// The integer value of a global setting; iDefault when there is none.
+		private int ReadIntegerSetting(string keyCode, string subKeyCode, int iDefault)
+		{
+			ConfigSetting config = GetConfigSetting("", "", keyCode, subKeyCode);
+			return null == config ? iDefault : config.IntegerValue.m_iValue;
+		}
+
+		/// <summary>
+		/// The text of an opportunity notification template (sub key: the template id) and whether
+		/// it is HTML (its integer value 1). With no template stored the text is empty.
+		/// bResolveStringValue reads the stored text resolved, as ReadList does.
+		/// </summary>
+		internal void akq(int templateId, out string template, out bool isHtml, bool bResolveStringValue)
+		{
+			bool bSaved = ResolveStringValue;
+			ResolveStringValue = bResolveStringValue;
+			ConfigSetting config = GetConfigSetting("", "", KEY_OPP_NOTIFY_TEMPLATE, Convert.ToString(templateId));
+			ResolveStringValue = bSaved;
+			template = null == config ? string.Empty : config.StringValue.m_sValue;
+			isHtml = null != config && 1 == config.IntegerValue.m_iValue;
+		}
+
+		/// <summary>Which users besides the team get the opportunity notifications (integer value 1: on).</summary>
+		internal void aks(out bool teamLeaderEnabled, out bool accountManagerEnabled, out bool assignedUserEnabled)
+		{
+			teamLeaderEnabled = 1 == ReadIntegerSetting(KEY_OPP_NOTIFY_RECIPIENTS, SUBKEY_TEAM_LEADER, 0);
+			accountManagerEnabled = 1 == ReadIntegerSetting(KEY_OPP_NOTIFY_RECIPIENTS, SUBKEY_ACCOUNT_MANAGER, 0);
+			assignedUserEnabled = 1 == ReadIntegerSetting(KEY_OPP_NOTIFY_RECIPIENTS, SUBKEY_ASSIGNED_USER, 0);
+		}
+
+		// The status a new case starts with (0 when none is set).
+		internal int GetDefaultCaseStatus()
+		{
+			return ReadIntegerSetting(KEY_CASE_STATUS, SUBKEY_DEFAULT, 0);
+		}
+
+		// Whether the status of a new case may be changed (yes unless the setting is 0).
+		internal bool IsCaseStatusModifiable()
+		{
+			return 0 != ReadIntegerSetting(KEY_CASE_STATUS, SUBKEY_MODIFIABLE, 1);
+		}
 
 		/// <summary>
 		/// Set the value of the configuration setting. Currently this function will only allow one configuration setting

@@ -505,6 +505,46 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
+		/// Reads the list of currencies that match the search string (all of them for an empty
+		/// one), at most iMaxRecords of them (0: no limit).
+		/// </summary>
+		public CurrencyList ReadList(string sSearchString, int iMaxRecords)
+		{
+			CurrencyList pCurrencyList = new CurrencyList();
+			try
+			{
+				m_pCurrencyInterface.Clear();
+				if (!string.IsNullOrEmpty(sSearchString))
+				{
+					new CurrencySearchString(m_pMaHost, m_sLoginString, sSearchString).SetFilters(ref m_pCurrencyInterface);
+				}
+				if (m_pCurrencyInterface.Select(iMaxRecords))
+				{
+					do
+					{
+						Currency pCurrency = new Currency();
+						pCurrency.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
+						if (pCurrency.LoadFromRecord(m_pCurrencyInterface))
+						{
+							pCurrencyList.Add(pCurrency);
+						}
+					}
+					while (m_pCurrencyInterface.GetNext());
+					m_pCurrencyInterface.EndSelect();
+				}
+				else if (2007 != m_pCurrencyInterface.GetLastEventCode())
+				{
+					throw new MxMaAccessReadException(m_pCurrencyInterface.GetLastEventDesc());
+				}
+			}
+			catch (COMException ex)
+			{
+				throw new MxMaAccessComException(ex.ToString());
+			}
+			return pCurrencyList;
+		}
+
+		/// <summary>
 		/// Reads the list of currencies.
 		/// </summary>
 		/// <param name="sSearchString">The search query to filter the Currency list.</param>

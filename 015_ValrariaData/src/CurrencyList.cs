@@ -33,7 +33,7 @@ namespace Valraria.Data
       {
         // An index outside 0..Count-1 raises OverflowException rather than the
         // ArgumentOutOfRangeException that List.RemoveAt would throw.
-        throw new System.OverflowException(Environment.GetString(SharedString.stArrayIndexOverflow));
+        throw new System.OverflowException(ar.coe(22930));
       }
 
     }

@@ -72,7 +72,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(String sKeyValue)
         {
-            CustomChild.SetKeyFilter(ref this.maAccessObj, sKeyValue);
+            CustomChild.FillRecordFromKeyString(ref this.maAccessObj, sKeyValue);
         }
 
         /// <summary>

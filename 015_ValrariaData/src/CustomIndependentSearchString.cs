@@ -15,6 +15,9 @@ namespace Valraria.Data
 		protected ICustomIndependent maAccessObj;
 		// The integer-keyed table of the field names this class searches on.
 		private static readonly HiddenStringTable fieldNames = new HiddenStringTable();
+		// Prefixes of the messages for a rejected negation and for a field that takes no range.
+		private readonly string NOT_NEGOTIABLE = "NOT_NEGOTIABLE";
+		private readonly string VALID_RANGE_FIELDS_ARE = "VALID_RANGE_FIELDS_ARE";
 
 		/// <summary>
 		/// If initialising fails, the instance is disposed and the exception rethrown, so no
@@ -65,8 +68,8 @@ namespace Valraria.Data
 
 		protected override void DoKeyFilter( string sKeyValue )
 		{
-			// A key search sets the open mode instead of adding a field filter.
-			CustomIndependent.SetOpenMode( ref this.maAccessObj, sKeyValue );
+			// A key search filters on the two key columns.
+			CustomIndependent.FillRecordFromKeyString( ref this.maAccessObj, sKeyValue );
 			return;
 		}
 		

@@ -16,6 +16,8 @@ namespace Valraria.Data
 		private ICustomization			m_pCustomization;
 		private ICustomizationString	m_pCustomizationStr;
 		private	ICustomizationLink		m_pCustomizationLink;
+		// User_Id of the customization link shared by all users.
+		private const string mxc_strSharedUser = "mxc_strSharedUser";
 	
 	
 	
@@ -80,7 +82,7 @@ namespace Valraria.Data
 			{
 				m_pCustomization.Clear();
 				bool bTooLong = false;
-				if(!customization.Insert(m_pCustomization,true, ref bTooLong))
+				if(!customization.PutProperties(m_pCustomization,true, ref bTooLong))
 					throw new MxSaveObjectPropsException(); 
 			
 				if(!m_pCustomization.Insert())
@@ -88,7 +90,7 @@ namespace Valraria.Data
 			
 				// Reads the inserted record back so the caller's object picks up values the insert
 				// assigned, such as its new ID and key.
-				customization.Read(m_pCustomization);
+				customization.GetProperties(m_pCustomization);
 			}
 			catch(COMException ex)
 			{
@@ -111,21 +113,21 @@ namespace Valraria.Data
 			
 				// Loads the key fields from the key string; Select(1) then finds that single
 				// record.
-				Customization.FieldOf(m_pCustomization, customization.m_key.ToString());
+				Customization.SaveObjectKey(m_pCustomization, customization.m_key.ToString());
 			
 				if(m_pCustomization.Select(1))
 				{
 					bool bTooLong = false;
-					if(!customization.Insert(m_pCustomization, false, ref bTooLong))
+					if(!customization.PutProperties(m_pCustomization, false, ref bTooLong))
 						throw new MxSaveObjectPropsException(); 
 				
 					// Records the current user as modifier on every update of a customization.
-					m_pCustomization.Modified_By_Id = GetUID();
+					m_pCustomization.Modified_By_Id = GetLoggedInUserId();
 				
 					if(!m_pCustomization.Update())
 						throw new MxMaAccessUpdateException(m_pCustomization.GetLastEventDesc()); 
 				
-					customization.Read(m_pCustomization);
+					customization.GetProperties(m_pCustomization);
 				
 					// EndSelect is reached only on success; any throw above leaves the selection
 					// open until the next Clear().
@@ -163,7 +165,7 @@ namespace Valraria.Data
 					m_pCustomization.Clear();
 					// Fills Customization_Id from the key so the child rows below can be filtered
 					// by it.
-					Customization.FieldOf(m_pCustomization, customizationKey);
+					Customization.SaveObjectKey(m_pCustomization, customizationKey);
 			
 					m_pCustomizationStr.Clear();
 					m_pCustomizationStr.Customization_Id = m_pCustomization.Customization_Id;
@@ -217,13 +219,13 @@ namespace Valraria.Data
 			{
 				m_pCustomizationStr.Clear();
 				bool bTooLong = false;
-				if(!customizationStr.Insert(m_pCustomizationStr , true, ref bTooLong))
+				if(!customizationStr.PutProperties(m_pCustomizationStr , true, ref bTooLong))
 					throw new MxSaveObjectPropsException(); 
 		   
 				if(!m_pCustomizationStr.Insert())
 					throw new MxMaAccessInsertException(m_pCustomizationStr.GetLastEventDesc()); 		
 			
-				customizationStr.Read(m_pCustomizationStr);
+				customizationStr.GetProperties(m_pCustomizationStr);
 			}
 			catch(COMException ex)
 			{
@@ -244,7 +246,7 @@ namespace Valraria.Data
 			{
 				m_pCustomizationStr.Clear();
 			
-				CustomizationString.FieldOf(m_pCustomizationStr, customizationStr.m_key.ToString());
+				CustomizationString.SaveObjectKey(m_pCustomizationStr, customizationStr.m_key.ToString());
 			
 				// Filters on the four identifying columns together with the key, so only a string
 				// matching all of them is updated.
@@ -259,18 +261,18 @@ namespace Valraria.Data
 													   m_pCustomizationStr.Default_Value + "\n" + 
 													   m_pCustomizationStr.Value);
 					bool bTooLong = false;
-					if(!customizationStr.Insert(m_pCustomizationStr, false, ref bTooLong))
+					if(!customizationStr.PutProperties(m_pCustomizationStr, false, ref bTooLong))
 						throw new MxSaveObjectPropsException(); 
 			
 					// The modifier ID is set only when Insert reported bTooLong; other updates
 					// leave Modified_By_Id unchanged.
 					if (bTooLong)
-						m_pCustomizationStr.Modified_By_Id = GetUID();			
+						m_pCustomizationStr.Modified_By_Id = GetLoggedInUserId();			
 			
 					if(!m_pCustomizationStr.Update())
 						throw new MxMaAccessUpdateException(m_pCustomizationStr.GetLastEventDesc()); 		
 			
-					customizationStr.Read(m_pCustomizationStr);
+					customizationStr.GetProperties(m_pCustomizationStr);
 				
 					m_pCustomizationStr.EndSelect();
 				}	
@@ -381,7 +383,7 @@ namespace Valraria.Data
 			{
 				m_pCustomizationLink.Clear();
 				bool               bTooLong = false;
-				if (!customizationLink.Insert(m_pCustomizationLink, true, ref bTooLong))
+				if (!customizationLink.PutProperties(m_pCustomizationLink, true, ref bTooLong))
 				{
 					throw new MxSaveObjectPropsException();
 				}
@@ -391,7 +393,7 @@ namespace Valraria.Data
 					throw new MxMaAccessInsertException(m_pCustomizationLink.GetLastEventDesc());
 				}
 
-				customizationLink.Read(m_pCustomizationLink);
+				customizationLink.GetProperties(m_pCustomizationLink);
 			}
 			catch (COMException ex)
 			{
@@ -409,7 +411,7 @@ namespace Valraria.Data
 		///<returns>A <see cref="CustomizationList"/> object.</returns> 
 		public CustomizationList ReadCustomizationList()
 		{
-			string                 userId = GetUID();
+			string                 userId = GetLoggedInUserId();
 			// -1 means no link was found; the select below then has no ID filter and returns every
 			// customization.
 			int                    customizationId = -1;
@@ -446,7 +448,7 @@ namespace Valraria.Data
 					{
 						Customization customization = new Customization();
 
-						if (customization.Read(m_pCustomization))
+						if (customization.GetProperties(m_pCustomization))
 							customizationList.Add(customization);
 					} while (m_pCustomization.GetNext());
 
@@ -496,7 +498,7 @@ namespace Valraria.Data
 					do
 					{
 						CustomizationLink customizationLink = new CustomizationLink();
-						if(customizationLink.Read(m_pCustomizationLink))
+						if(customizationLink.GetProperties(m_pCustomizationLink))
 							customizationLinkList.Add(customizationLink);
 					}while(m_pCustomizationLink.GetNext());
 				
@@ -539,7 +541,7 @@ namespace Valraria.Data
 					do
 					{
 						CustomizationString customizationStr = new CustomizationString();
-						if(customizationStr.Read(m_pCustomizationStr))
+						if(customizationStr.GetProperties(m_pCustomizationStr))
 							customizationStrList.Add(customizationStr);
 					}while(m_pCustomizationStr.GetNext());					
 					m_pCustomizationStr.EndSelect();				
@@ -578,7 +580,7 @@ namespace Valraria.Data
 				if(m_pCustomization.Select(1))
 				{
 					customization = new Customization();  
-					customization.Read(m_pCustomization);
+					customization.GetProperties(m_pCustomization);
 					m_pCustomization.EndSelect();
 				}
 				else
@@ -615,7 +617,7 @@ namespace Valraria.Data
 				if(m_pCustomizationStr.Select(1))
 				{
 					customizationStr = new CustomizationString();  
-					customizationStr.Read(m_pCustomizationStr);
+					customizationStr.GetProperties(m_pCustomizationStr);
 					m_pCustomizationStr.EndSelect();
 				}
 				else

@@ -33,5 +33,25 @@ namespace Valraria.Data
             // Return the object string from the Key object we just initialized.
             return pKey.ToString();
         }
+
+        // Other versions' names for the reads and the write of the opportunity record.
+        internal void ReadFromDb(BridaTix.IMaHost ma, string conId, System.Resources.ResourceManager theFieldNamesResource)
+        {
+            SetFieldLabels(ma, conId, theFieldNamesResource);
+        }
+        internal bool ReadFromDb(BridaTix.IOppSearcher refData, bool bModifiable) { return GetOpportunity(refData, bModifiable); }
+        internal bool ReadMaAccessProps(BridaTix.IOpportunity refData) { return GetOpportunity(refData); }
+
+        /// <summary>
+        /// Copies the changed values into the record (CompareOpportunity); bChanged is set when any
+        /// field changed (a new record always counts as changed).
+        /// </summary>
+        internal bool WriteMaAccessProps(BridaTix.IOpportunity refData, bool bNew, ref bool bChanged, OpportunityAccess oppAccess)
+        {
+            bool bStageChanged = false;
+            bool ok = CompareOpportunity(refData, false, ref bStageChanged, oppAccess);
+            bChanged = bChanged || bNew || bStageChanged || 0 < m_sChangedFieldsNote.Length;
+            return ok;
+        }
 	}
 }

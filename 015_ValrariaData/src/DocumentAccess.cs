@@ -747,7 +747,7 @@ namespace Valraria.Data
 					else
 					{
 						AbEntryAccess pWork = new AbEntryAccess(m_pMaHost, m_sLoginString);
-						string sType = pWork.GetEntryType(sSearchKey, iContactNbr);
+						string sType = pWork.GetAbEntryType(sSearchKey, iContactNbr);
 
 						if(sType.CompareTo(ar.coe(19318)) == 0 ||
 							sType.CompareTo(ar.coe(17532)) == 0 ||
@@ -1005,6 +1005,31 @@ namespace Valraria.Data
 			return ReplaceMaxMergeFields(sInput, bContent, pAbEntryUdfDefs, pCaseUdfDefs, pOppoUdfDefs, false);
 		}
 
+		/// <summary>
+		/// Rewrites the user-defined merge fields of a template between the form the editor shows
+		/// (bContent true: after a read) and the form that is stored (bContent false: before a
+		/// write). Before a write the markup an editor leaves inside a field is dropped, and so are
+		/// the line breaks of the text unless bSkipRemoveLineBreaks is set.
+		/// </summary>
+		private string ReplaceMaxMergeFields(string sInput, [MarshalAs(UnmanagedType.U1)] bool bContent, UdfDefinitionList pAbEntryUdfDefs, UdfDefinitionList pCaseUdfDefs, UdfDefinitionList pOppoUdfDefs, [MarshalAs(UnmanagedType.U1)] bool bSkipRemoveLineBreaks)
+		{
+			if(sInput == null || sInput.Length == 0)
+				return "";
+			string sResult = sInput;
+			if(!bContent)
+			{
+				sResult = PreprocessSimpleMaxMergeFields(sResult);
+				if(!bSkipRemoveLineBreaks)
+					sResult = sResult.Replace("\r", "").Replace("\n", "");
+			}
+			foreach(UdfDefinitionList pUdfDefs in new UdfDefinitionList[] { pAbEntryUdfDefs, pCaseUdfDefs, pOppoUdfDefs })
+			{
+				if(pUdfDefs != null)
+					UnCorruptUdfNames(ref sResult, pUdfDefs, !bContent);
+			}
+			return sResult;
+		}
+
 		private string ReplaceMaxMergeFields(string sInput, [MarshalAs(UnmanagedType.U1)] bool bContent, [MarshalAs(UnmanagedType.U1)] bool bSkipRemoveLineBreaks)
 		{
 			// Loads user-defined field definitions for the three record types, which are needed to
@@ -1035,7 +1060,6 @@ namespace Valraria.Data
 				if(0 == curOption.m_sFieldVal.CompareTo(ar.coe(53587)))
 				{
 					DetailFieldAccess pDetail = new DetailFieldAccess(m_pMaHost, m_sLoginString);
-					pDetail.m_SessionContext = m_SessionContext;
 					Option newOption = new Option(curOption.OptionListId, pDetail.ReadMaxExchangeDistributionFieldName(), ar.coe(53587), ar.coe(38057));
 					pList.RemoveAt(i);
 					pList.Add(newOption);
@@ -2329,7 +2353,7 @@ namespace Valraria.Data
 					do
 					{
 						pTemplateDocument = new TemplateDocument();
-						pTemplateDocument.populateFieldLabels = populateFieldLabels;
+						pTemplateDocument.populateFieldLabels = PopulateFieldLabels;
 						pTemplateDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						if(pTemplateDocument.OverwriteFromExternalObject(m_ILetters))
 						{
@@ -2449,7 +2473,7 @@ namespace Valraria.Data
 					do
 					{
 						pTemplateDocument = new TemplateDocument();
-						pTemplateDocument.populateFieldLabels = populateFieldLabels;
+						pTemplateDocument.populateFieldLabels = PopulateFieldLabels;
 						pTemplateDocument.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 						pTemplateDocument.mergeFields = mergeFields;
 						if(pTemplateDocument.OverwriteFromExternalObject(m_ILetters))
@@ -2791,7 +2815,7 @@ namespace Valraria.Data
 				{
 					TemplateDocument pTempDocument = new TemplateDocument();
 					pTempDocument.OverwriteFromExternalObject(m_ILetters);
-					string sUserId = User.GetUserIdFromKey(GetSessionUserKey());
+					string sUserId = User.GetUserIdFromKey(GetLoggedInUserKey());
 					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 					string sType = pTempDocument.TemplateType.m_sValue;
 					TemplateDocument pDefaultTemplate = configAccess.GetDefaultEmailTemplate(sUserId, sType);
@@ -2837,7 +2861,7 @@ namespace Valraria.Data
 				pDocument.CreateObjectKey(ref m_ILetters);
 				if(m_ILetters.Select(1))
 				{
-					string sUserId = User.GetUserIdFromKey(GetSessionUserKey());
+					string sUserId = User.GetUserIdFromKey(GetLoggedInUserKey());
 					ConfigSettingAccess configAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 					string sType = pTemplateDocument.TemplateType.m_sValue;
 					TemplateDocument pDefaultTemplate = configAccess.GetDefaultEmailTemplate(sUserId, sType);

@@ -485,6 +485,8 @@ namespace Valraria.Data
 		public static int PriorityLow = 0;
 		public static int TypeText = 0;
 		public static int TypeHtml = 1;
+		// The notify flag of a case or opportunity (0 none, 1 all users, 2 selected users).
+		public enum NoteNotification { No_Notification = 0, Notify_Group = 1, Notify_Monitored_Individuals = 2 }
 
         #endregion
     }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using BridaTix;
 
 namespace Valraria.Data
@@ -53,6 +56,185 @@ namespace Valraria.Data
 			catch (COMException exception)
 			{
 				throw new MxMaAccessComException(exception.ToString());
+			}
+		}
+
+		/// <summary>True when the signed-in user has an e-mail address to send from.</summary>
+		public bool IsEmailAddressDefinedForLoggedInUser()
+		{
+			User loggedInUser = GetLoggedInUser(m_sLoginString);
+			return loggedInUser != null && 0 < loggedInUser.Details.EmailAddress.m_sValue.Trim().Length;
+		}
+
+		// The src of each <img> tag of an HTML text (group 2), quoted or not.
+		private static readonly Regex ImageSrc = new Regex("(<img\\b[^>]*?\\ssrc\\s*=\\s*)(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+))", RegexOptions.IgnoreCase);
+
+		/// <summary>
+		/// The folder the graphics of e-mail templates are kept in: "Email Templates" under the
+		/// configured server path, where the template files themselves are imported from.
+		/// </summary>
+		internal virtual string GetEmailTemplateGraphicsFolder()
+		{
+			string sServerPath = new GlobalAccess().GetMaConfigString("", "Global Settings", "Server Path UNC");
+			if (sServerPath == null || sServerPath.Length == 0)
+			{
+				throw new MxException("The server path of the e-mail template graphics is not configured.");
+			}
+			return Path.Combine(sServerPath, "Email Templates");
+		}
+
+		private static string SourceOf(Match m)
+		{
+			return m.Groups[2].Success ? m.Groups[2].Value : (m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value);
+		}
+
+		private static List<string> GetImageSources(string sHTML)
+		{
+			List<string> sources = new List<string>();
+			if (sHTML != null)
+			{
+				foreach (Match m in ImageSrc.Matches(sHTML))
+				{
+					sources.Add(SourceOf(m));
+				}
+			}
+			return sources;
+		}
+
+		// Gives each <img> tag whose src is in the map the mapped source instead.
+		private static string ReplaceImageSources(string sHTML, Dictionary<string, string> map)
+		{
+			if (map.Count == 0)
+			{
+				return sHTML;
+			}
+			return ImageSrc.Replace(sHTML, delegate(Match m)
+			{
+				string sTo;
+				return map.TryGetValue(SourceOf(m), out sTo) ? m.Groups[1].Value + "\"" + sTo + "\"" : m.Value;
+			});
+		}
+
+		// Stores one graphic in the graphics folder and gives the path that stands in the template
+		// for it. With bUniqueName a new name is made, so graphics of other templates are never
+		// overwritten; otherwise the graphic keeps its own file name.
+		private string StoreTemplateGraphic(string sFolder, string sFileName, byte[] data, bool bUniqueName)
+		{
+			System.IO.Directory.CreateDirectory(sFolder);
+			string sName = Path.GetFileName(sFileName);
+			if (bUniqueName || sName.Length == 0)
+			{
+				sName = Guid.NewGuid().ToString("N") + Path.GetExtension(sName);
+			}
+			string sPath = Path.Combine(sFolder, sName);
+			File.WriteAllBytes(sPath, data);
+			return sPath;
+		}
+
+		private static bool IsInFolder(string sPath, string sFolder)
+		{
+			try
+			{
+				string sDir = Path.GetDirectoryName(Path.GetFullPath(sPath));
+				return string.Compare(sDir, Path.GetFullPath(sFolder).TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase) == 0;
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
+			catch (NotSupportedException)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// The graphics an e-mail embeds (attachments its HTML names as "cid:...") are stored in
+		/// the graphics folder, and each reference is replaced by the stored graphic's path.
+		/// </summary>
+		public string UploadEmailTemplateGraphics(string sHTML, Email email, [MarshalAs(UnmanagedType.U1)] bool bUniqueNames)
+		{
+			if (sHTML == null || email == null || email.Attachments == null || email.Attachments.Count == 0)
+			{
+				return sHTML;
+			}
+			string sFolder = null;
+			Dictionary<string, string> stored = new Dictionary<string, string>();
+			foreach (string src in GetImageSources(sHTML))
+			{
+				if (!src.StartsWith("cid:", StringComparison.OrdinalIgnoreCase) || stored.ContainsKey(src))
+				{
+					continue;
+				}
+				string cid = src.Substring(4);
+				foreach (Attachment attachment in email.Attachments)
+				{
+					if (attachment.Data != null && string.Compare(attachment.CID.m_sValue, cid, true) == 0)
+					{
+						if (sFolder == null)
+						{
+							sFolder = GetEmailTemplateGraphicsFolder();
+						}
+						stored[src] = StoreTemplateGraphic(sFolder, attachment.Filename.m_sValue, attachment.Data.ToArray(), bUniqueNames);
+						break;
+					}
+				}
+			}
+			return ReplaceImageSources(sHTML, stored);
+		}
+
+		/// <summary>
+		/// The graphics the user selected for a template (files the HTML names by a path relative
+		/// to the application folder) are copied to the graphics folder, and each reference is
+		/// replaced by the stored graphic's path. Graphics already in that folder stay as they are.
+		/// </summary>
+		public string ModifyTemplateHTMLToUploadSelectedAttachments(string sHTML, string applicationFolderPath, [MarshalAs(UnmanagedType.U1)] bool bUniqueNames)
+		{
+			if (sHTML == null || applicationFolderPath == null || applicationFolderPath.Length == 0)
+			{
+				return sHTML;
+			}
+			string sFolder = null;
+			Dictionary<string, string> stored = new Dictionary<string, string>();
+			foreach (string src in GetImageSources(sHTML))
+			{
+				if (src.Length == 0 || src.IndexOf(':') >= 0 || Path.IsPathRooted(src) || stored.ContainsKey(src))
+				{
+					continue;
+				}
+				string sFile = Path.Combine(applicationFolderPath, Uri.UnescapeDataString(src).Replace('/', Path.DirectorySeparatorChar));
+				if (!File.Exists(sFile))
+				{
+					continue;
+				}
+				if (sFolder == null)
+				{
+					sFolder = GetEmailTemplateGraphicsFolder();
+				}
+				stored[src] = StoreTemplateGraphic(sFolder, sFile, File.ReadAllBytes(sFile), bUniqueNames);
+			}
+			return ReplaceImageSources(sHTML, stored);
+		}
+
+		/// <summary>
+		/// Deletes the stored graphics the old HTML of a template uses and the new one no longer
+		/// does; files outside the graphics folder are never touched.
+		/// </summary>
+		public void DeleteUnusedEmailTemplateGraphics(string sOldHTML, string sNewHTML)
+		{
+			List<string> oldSources = GetImageSources(sOldHTML);
+			if (oldSources.Count == 0)
+			{
+				return;
+			}
+			List<string> newSources = GetImageSources(sNewHTML);
+			string sFolder = GetEmailTemplateGraphicsFolder();
+			foreach (string src in oldSources)
+			{
+				if (!newSources.Contains(src) && IsInFolder(src, sFolder) && File.Exists(src))
+				{
+					File.Delete(src);
+				}
 			}
 		}
 

@@ -98,7 +98,7 @@ namespace Valraria.Data
 
 		protected override void DoKeyFilter(string sKeyValue)
 		{
-			EmailProfile.EmailProfileFilterByKey(ref maAccessObj, sKeyValue);
+			EmailProfile.LinkEmailKey(ref maAccessObj, sKeyValue);
 		}
 		protected override void DoEqualFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
 		{

@@ -135,6 +135,21 @@ namespace Valraria.Data
 		/// updated, owners not yet stored are inserted, and stored owners that appear in either
 		/// list are kept. Rights value 1 means full access and 2 means read access.
 		/// </summary>
+		// Other versions' names for the reads and the write of the rights records.
+		internal static void StoreFullaReadLevelSecurityForTaskRecord(IRowLevelRights rowLevelRights, int entityType, int entityMachineId, int entitySequenceNumber, StringCollection fullAccessList, StringCollection readAccessList)
+		{
+			UpdateEntityRightsRecords(rowLevelRights, (EntityTypes)entityType, entityMachineId, entitySequenceNumber, fullAccessList, readAccessList);
+		}
+		internal Dictionary<string, List<EntityRightsRecord>> btp(IAccount objAccount) { return ReadAllEntityRightsRecords(objAccount); }
+		internal EntityRights btq(List<EntityRightsRecord> entityRightsRecords, int entityType, int entityId, int entitySeq, int ownerOnlyPrivate, string entityOwner, int usePrivateRights, string ownerId)
+		{
+			return ReadEntityRightsRecords(entityRightsRecords, entityType, entityId, entitySeq, ownerOnlyPrivate, entityOwner, usePrivateRights, ownerId);
+		}
+		internal EntityRights HasFullReadAccess_Specified(int entityType, int entityId, int entitySeq, int ownerOnlyPrivate, string entityOwner, int usePrivateRights, string ownerId)
+		{
+			return ReadEntityRightsRecords(entityType, entityId, entitySeq, ownerOnlyPrivate, entityOwner, usePrivateRights, ownerId);
+		}
+
 		internal static void UpdateEntityRightsRecords(IRowLevelRights rowLevelRights, EntityTypes entityType, int entityMachineId, int entitySequenceNumber, StringCollection fullAccessList, StringCollection readAccessList)
 		{
 			rowLevelRights.Clear();

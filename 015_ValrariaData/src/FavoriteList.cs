@@ -234,6 +234,10 @@ namespace Valraria.Data
 		/// </summary>
 		/// <param name="pFavoriteList"></param>
 		/// <returns></returns>
+		// Other versions' names for getFavoriteListProperties and SetFieldLabels.
+		internal bool Read(BridaTix.IFavorites pFavoriteList) { return getFavoriteListProperties(pFavoriteList); }
+		internal void Initialize(BridaTix.IMaHost ma, string conId, System.Resources.ResourceManager theFieldNamesResource) { SetFieldLabels(ma, conId, theFieldNamesResource); }
+
 		internal bool getFavoriteListProperties(BridaTix.IFavorites pFavoriteList)
 		{
 			object oTmp = null;
@@ -488,6 +492,9 @@ namespace Valraria.Data
 		/// Returns the favorite list id held in a key.
 		/// </summary>
 		/// <param name="sKey"></param>
+        // Other version's name for convertKeyToCode.
+        internal static int bmt(string sKey) { return convertKeyToCode(sKey); }
+
         internal static int convertKeyToCode(string sKey)
 		{
 			MxKey key = new MxKey(sKey);

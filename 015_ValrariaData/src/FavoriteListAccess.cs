@@ -209,6 +209,9 @@ namespace Valraria.Data
         #region access methods
 
         /// <summary>Write a description of ReadList(string, int) here.</summary>    
+        // The user whose rights ReadList reads with; null: the signed-in user.
+        internal User ReadUserContext;
+
         public FavoriteListList ReadList(string sSearchString, int iMaxRecords)
 		{
 			FavoriteListList eventList = new FavoriteListList();
@@ -232,7 +235,7 @@ namespace Valraria.Data
                 }
 
                 // find user rights
-                User loggedInUser = GetLoggedInUserLight(m_sLoginString);
+                User loggedInUser = ReadUserContext ?? GetLoggedInUserLight(m_sLoginString);
 
                 // create users and group ids array
                 ArrayList userAndGroupIds = new ArrayList();

@@ -158,11 +158,22 @@ namespace Valraria.Data
         {
             // The entity type comes from the parent key, so one call works for both contacts and
             // companies.
-            return ComposeFieldList(MxAbObject.GetEntityTypeFromKey(parentEntityKey, false), addrBookKey, userId);
+            return ComposeFieldList((MxAbEntityType)MxAbObject.GetEntityTypeFromKey(parentEntityKey, false), addrBookKey, userId);
         }
 
 
 
+
+        // The opportunity fields (ids 66xx, the ids the opportunity monitoring rules pick) under
+        // other versions' names.
+        internal static System.Collections.Generic.List<MxFieldDef> GetOpportunityMonitoringFields(String sAddrBookKey, String sUserId) { return ComposeCompanyFieldList(sAddrBookKey, sUserId); }
+        internal static System.Collections.Generic.List<MxFieldDef> alj(String sAddrBookKey, String sUserId) { return ComposeCompanyFieldList(sAddrBookKey, sUserId); }
+        internal static System.Collections.Generic.List<MxFieldDef> GetMxFields(String sAddrBookKey, String sUserId) { return ComposeCompanyFieldList(sAddrBookKey, sUserId); }
+        // The case fields (ids 67xx, the ids the case monitoring rules pick) under other versions'
+        // names.
+        internal static System.Collections.Generic.List<MxFieldDef> GetCaseMonitoringFields(String sAddrBookKey, String sUserId) { return ComposeContactFieldList(sAddrBookKey, sUserId); }
+        internal static System.Collections.Generic.List<MxFieldDef> ali(String sAddrBookKey, String sUserId) { return ComposeContactFieldList(sAddrBookKey, sUserId); }
+        internal static System.Collections.Generic.List<MxFieldDef> ReadFieldDefinitions(String sAddrBookKey, String sUserId) { return ComposeContactFieldList(sAddrBookKey, sUserId); }
 
         internal static System.Collections.Generic.List<MxFieldDef> ComposeContactFieldList(String sAddrBookKey, String sUserId)
         {

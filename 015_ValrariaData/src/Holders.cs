@@ -76,7 +76,8 @@ namespace Valraria.Data
 // ActionPlanSys: 5 uses in ActionPlanAccess.cs
 	public static class ActionPlanSys
 	{
-		public const string eType = "eType";
+		// The entity a plan hangs off, as actionplan.cs packs it into Entity_Type.
+		public enum eType { typeAbClientUnlinked = 0, typeAbClientLinked = 1, typeClient = 2, typeOpp = 3, typeCampaign = 5 }
 	}
 // AddressRights: 1 uses in EntityRightsAccess.cs
 	public static class AddressRights
@@ -166,7 +167,7 @@ namespace Valraria.Data
 // ConfigCompanyName: 6 uses in OpportunityAccess.8.cs
 	public static class ConfigCompanyName
 	{
-		public static readonly System.Collections.ArrayList OpportunityTbl;
+		public const string OpportunityTbl = "OpportunityTbl";
 		public const string SalesProcessStageTbl = "SalesProcessStageTbl";
 		public const string SalesProcessTbl = "SalesProcessTbl";
 	}
@@ -432,7 +433,9 @@ namespace Valraria.Data
 // EntityRightsDataType: 3 uses in AbEntryAccess.3.cs
 	public static class EntityRightsDataType
 	{
-		public const string AbEntry = "AbEntry";
+		// The rights rows of address book entries are kept under master table 1 (AbEntryAccess.12,
+		// and the entity type AbEntryAccess.9 reads them with).
+		public const int AbEntry = 1;
 	}
 // EntryGroup: 2 uses in ColumnSetupAccess.cs
 	public static class EntryGroup
@@ -648,6 +651,12 @@ namespace Valraria.Data
 		Folder,
 		Hyperlink = 12, // a letter's Table_Id (DocumentAccess stores hyperlinks in table 12)
 		Note,
+		CLib_DocType_WebPage,
+		DataTypeBlog,
+		// The names the wireless site (019) uses.
+		CLib_DocType_HyperLink = Hyperlink,
+		DataTypeDocument = EmbededDocument,
+		Web = CLib_DocType_WebPage,
 	}
 // Link: 10 uses in CompanyLibInfo.cs
 	public static class Link
@@ -690,7 +699,9 @@ namespace Valraria.Data
 // MaFieldName: 47 uses in Column.5.cs
 	public static class MaFieldName
 	{
-		public const string FieldIds = "FieldIds";
+		// The merge field id of a field name (each holds its own name).
+		public static readonly System.Collections.Generic.Dictionary<string, string> FieldIds =
+			new System.Collections.Generic.Dictionary<string, string> { { "fAddress2", "fAddress2" } };
 		public const string fAddress2 = "fAddress2";
 		public const string fContactWebSite = "fContactWebSite";
 		public const string fDash = "fDash";
@@ -865,6 +876,21 @@ namespace Valraria.Data
 // MaxFossilKeys: 2 uses in ActionPlanAccess.cs
 	public static class MaxFossilKeys
 	{
+		// Whether the day of a date is one of the user's working days (the calendar preferences).
+		public static bool bDayInUserWorkWeek(User pUser, DateTime date)
+		{
+			User.CalendarClass calendar = pUser.Calendar;
+			switch (date.DayOfWeek)
+			{
+				case DayOfWeek.Sunday: return calendar.WorkSunday.Value;
+				case DayOfWeek.Monday: return calendar.WorkMonday.Value;
+				case DayOfWeek.Tuesday: return calendar.WorkTuesday.Value;
+				case DayOfWeek.Wednesday: return calendar.WorkWednesday.Value;
+				case DayOfWeek.Thursday: return calendar.WorkThursday.Value;
+				case DayOfWeek.Friday: return calendar.WorkFriday.Value;
+				default: return calendar.WorkSaturday.Value;
+			}
+		}
 	}
 // MaxTable: 33 uses in AbEntryAccess.4.cs
 	public static class MaxTable
@@ -901,8 +927,12 @@ namespace Valraria.Data
 // MonitoringRuleType: 9 uses in MonitoringRule.cs, OpportunityAccess.6.cs, QuotaSearchString.cs
 	public enum MonitoringRuleType
 	{
-		CSCase,
-		Opportunity,
+		// The catalog Type codes MonitoringRule stores and tests (HasMonitoredChanges: 15, 16).
+		CSCase = 16,
+		Opportunity = 15,
+		// The notification rules of a user (018 copies them with a user's preferences).
+		NotifyOnScheduling = 0,
+		NotifyOnServer = 1,
 	}
 // Msg: 25 uses in Attachment.cs, EMail.cs
 	public static class Msg
@@ -925,8 +955,10 @@ namespace Valraria.Data
 // MxAbEntityType: 2 uses in FieldDef.cs
 	public enum MxAbEntityType
 	{
-		MXABENTITYCOMPANY,
-		MXABENTITYCONTACT,
+		// The entity type numbers of MxAbObject.GetEntityTypeFromKey whose field lists
+		// MxFieldDef.ComposeFieldList builds: the 66xx list is the opportunity's, the 67xx the case's.
+		MXABENTITYCOMPANY = 2,
+		MXABENTITYCONTACT = 5,
 	}
 // MxAbHotListMarshaler: 1 uses in OpportunityAccess.4.cs
 	public static class MxAbHotListMarshaler
@@ -1198,6 +1230,14 @@ namespace Valraria.Data
 		String,
 		Table,
 		Unknown,
+		Currency,
+		OptionField,
+		UserField,
+		// The names the web pages use.
+		Date = DateTime,
+		Numeric = Double,
+		Unsigned = Integer,
+		Alpha = String,
 	}
 // MxFieldType: 12 uses in UdfDefinition.cs
 	public static class MxFieldType
@@ -1559,8 +1599,9 @@ namespace Valraria.Data
 // OppLinkType: 7 uses in OpportunityAccess.9.cs
 	public static class OppLinkType
 	{
-		public const int CPASS_LINK_TYPE_COMPETITOR = 1;
-		public const int CPASS_LINK_TYPE_PARTNER = 2;
+		// The link types of AbEntryAccess.CreateLink/DeleteLink/ReadLinkedList: 1 partner, 2 competitor.
+		public const int CPASS_LINK_TYPE_COMPETITOR = 2;
+		public const int CPASS_LINK_TYPE_PARTNER = 1;
 	}
 // OppRatingType: 3 uses in OpportunityAccess.9.cs
 	public static class OppRatingType
@@ -1665,17 +1706,22 @@ namespace Valraria.Data
 // OptionSetValue: 2 uses in OpportunityAccess.10.cs
 	public static class OptionSetValue
 	{
-		public const string eEnum_UdfType = "eEnum_UdfType";
+		public enum eEnum_UdfType
+		{
+			UdfType_String,
+			UdfType_List,
+		}
 	}
 // PrefixRuleType: 2 uses in Column.5.cs
-	public static class PrefixRuleType
+	public enum PrefixRuleType
 	{
-		public static class Multivalue
-		{
-		}
-		public static class UsersAndGroups
-		{
-		}
+		Multivalue,
+		UsersAndGroups,
+	}
+	public static class PrefixRuleTypeNames
+	{
+		// The name of the value data set dictionary of a rule type (its own name).
+		public static string ToJetColName(this PrefixRuleType t) { return t.ToString(); }
 	}
 // Properties: 112 uses in User.7.cs
 	public static class Properties
@@ -1932,6 +1978,26 @@ namespace Valraria.Data
 		aemTransaction,
 		aemTransactionArchive,
 		aemUser,
+		SEC_LIB_COMPETITOR,
+		SEC_KB_FILES,
+		SEC_UDF_MAP,
+		SEC_NOTES,
+		SEC_DOCS,
+		SEC_MAIL_ADDR,
+		SEC_ORD,
+		SEC_OPP,
+		SEC_LIB_STRATEGY,
+		SEC_CAMP,
+		SEC_KB,
+		SEC_LIB_ACTIONPLAN,
+		SEC_QUOTA,
+		SEC_DASHBOARD,
+		// The names the web pages use for the kinds above.
+		SEC_CONTACTS = aemContact,
+		SEC_LEADS = aemProspect,
+		SEC_UDF = aemExtendedField,
+		SEC_CS = aemIncident,
+		SEC_USERGROUP = aemGroup,
 	}
 // RightCodePrintings: 35 uses in MaOLESecurity.cs, RightAccess.cs
 	public enum RightCodePrintings
@@ -1950,6 +2016,14 @@ namespace Valraria.Data
 		aetpMergeModule,
 		aetpRemoveExistingPrintOptions,
 		aetpReportsModule,
+		// The names the web pages use.
+		SEC_PRINT_PRINTER = Printer,
+		SEC_PRINT_FILE_RTF = RTFWithRTE,
+		SEC_PRINT_PDF = PDFWithRTE,
+		SEC_PRINT_EMAIL = EmailWithRTE,
+		SEC_PRINT_HTML = HtmlEmail,
+		SEC_PRINT_WINDOW = PrintPreview,
+		SEC_PRINT_CUSTOM_REPORT = CrystalMaxPrinted,
 	}
 // RightCodePrivileges: 85 uses in MaOLESecurity.cs, RightAccess.cs
 	public enum RightCodePrivileges
@@ -1988,6 +2062,30 @@ namespace Valraria.Data
 		aeprViewAlarms,
 		aeprViewArchive,
 		aeprViewGroupCalendars,
+		AllowDelete,
+		Bypass_Data_Access_for_Deleting_Items,
+		// The names the web pages use.
+		AllowPublicEntries = EntriesSeeingPublic,
+		Public_Item = EntriesSeeingPublic,
+		PRIV_PUBLIC = EntriesSeeingPublic,
+		AllowPrivateEntries = EntriesSeeingPrivate,
+		Private_Item = EntriesSeeingPrivate,
+		PRIV_PRIVATE = EntriesSeeingPrivate,
+		PRIV_GLOBAL_EDIT = GlobalEdit,
+		PRIV_TRANSFER = NewTransferOtherUsers,
+		PRIV_IMPORT = Import,
+		PRIV_EXPORT = Export,
+		PRIV_SYNC = Sync,
+		PRIV_SYS_EDIT = EditSysTables,
+		PRIV_NOTE_PROP = ModifyNoteProperties,
+		PRIV_EMAIL_TEMPLATE = EditEmailTemplates,
+		PRIV_KEY_TEMPLATE = EditKeyFields,
+		PRIV_DISTRIBUTION_FLD = EditDistFld,
+		PRIV_AUDITLOG = ReadAuditLog,
+		SITEADMIN_SEC_OTHERNOTE = EditNotes,
+		SITEADMIN_SEC_PRIVENTRY = EditPrivateFld,
+		SITEADMIN_GENINFO = EditInfoOtherUsers,
+		SITEADMIN_MANAGE_CURRENCY = EditCurOtherUsers,
 	}
 // RightCodeUserRoles: 30 uses in MaOLESecurity.cs, RightAccess.cs
 	public enum RightCodeUserRoles
@@ -2004,6 +2102,13 @@ namespace Valraria.Data
 		aettSystemAdministrator,
 		aettUser,
 		aettWebUser,
+		// The names the web pages use.
+		SEC_ADMIN = Administrator,
+		SEC_CS_MGR = CSManager,
+		SEC_CS_REP = CSRepresentative,
+		SEC_LIB_APPROVER = KBAppreciator,
+		SEC_SALES_MGR = SalesManager,
+		SEC_SALES_REP = SalesRepresentative,
 	}
 // RightValues: 55 uses in MaOLESecurity.cs, RightAccess.cs, SecurityPermissions.cs, User.6.cs
 	public enum RightValues
@@ -2016,6 +2121,14 @@ namespace Valraria.Data
 		Inherit,
 		True,
 		Unchanged,
+		// The names the web pages use: never, yes, as before (tri-state boxes), on, off.
+		Disallow = Deny,
+		NEV = Deny,
+		YESV = Allow,
+		PREV = Unchanged,
+		None = Default,
+		On = True,
+		Off = False,
 	}
 // RmClientRight: 2 uses in OpportunityAccess.10.cs
 	public static class RmClientRight
@@ -2348,10 +2461,11 @@ namespace Valraria.Data
 // eOwnerType: 17 uses in ActionPlanAccess.cs
 	public enum eOwnerType
 	{
-		tAuto,
-		tOther,
-		tResource,
-		tUser,
+		// The Owner_Type codes Appointment.Organize reads: 0 user, 1 location, 2 resource, 0x65 text location.
+		tAuto = 0x65,
+		tOther = 1,
+		tResource = 2,
+		tUser = 0,
 	}
 // eUdfDataTypes: 4 uses in CSCaseSearchString.cs
 	public enum eUdfDataTypes
@@ -2377,5 +2491,42 @@ namespace Valraria.Data
 		PEOPLE,
 		TASKS,
 		UDFS,
+	}
+// EntryTypeEnum: the kinds of entry whose key fields 018 lists.
+	public enum EntryTypeEnum
+	{
+		Company,
+		Individual,
+		Contact,
+		CompanyLead,
+		IndividualLead,
+		ContactLead,
+		Opportunity,
+		Campaign,
+		CSCase,
+	}
+// ConfigSettingType: 018 passes SYSTEM (0: no record limit) to ConfigSettingAccess.ReadList.
+	public enum ConfigSettingType
+	{
+		SYSTEM,
+	}
+// CustomizationAction: how AddressBookMaster.ImportXmlToDb applies a customization (018).
+	public enum CustomizationAction
+	{
+		Reset,
+		Append,
+	}
+// OptionListType: option lists 018 reads with OptionAccess.ReadList (ids not in the tree: distinct
+// from the OptionListID ones).
+	public static class OptionListType
+	{
+		public const int ABDupCheckingMatchFields = 82201;
+		public const int ABDupCheckingModifierField = 82202;
+	}
+// AccessModeTypes: the entry type argument of UdfAccess.ReadKeyFieldDefinitionList /
+// ModifyKeyFieldDefinitionList that 018 passes.
+	public static class AccessModeTypes
+	{
+		public const int Create = 0;
 	}
 }

@@ -22,12 +22,12 @@ namespace Valraria.Data
 				// from an earlier call do not carry over.
 				m_maaMisc.Clear();
 				bool bDummyPropsSet=false;
-				if(objectData.WriteToMisc(m_maaMisc, true, ref bDummyPropsSet)==false)
+				if(objectData.CopyToObject(m_maaMisc, true, ref bDummyPropsSet)==false)
 					throw new MxSaveObjectPropsException();
 				if(m_maaMisc.Insert()==false)
 					throw new MxMaAccessInsertException(StringLookup.coe(125887));
 				// The mapping is read back so that it matches the row as stored.
-				objectData.ReadFromMisc(m_maaMisc);
+				objectData.GetDataFrom(m_maaMisc);
 			}
 			catch(COMException comEx)
 			{
@@ -40,11 +40,11 @@ namespace Valraria.Data
 			try
 			{
 				m_maaMisc.Clear();
-				objectData.ApplyKeyToMisc(ref m_maaMisc);
+				objectData.GetKeyColumns(ref m_maaMisc);
 				if(m_maaMisc.Select(1)==true)
 				{
 					bool bPropertiesSet=false;
-					if(objectData.WriteToMisc(m_maaMisc, false, ref bPropertiesSet)==false)
+					if(objectData.CopyToObject(m_maaMisc, false, ref bPropertiesSet)==false)
 						throw new MxSaveObjectPropsException();
 					// Update is issued only when a field differed from the selected row. An
 					// unchanged mapping causes no write.
@@ -53,7 +53,7 @@ namespace Valraria.Data
 						if(m_maaMisc.Update()==false)
 							throw new MxMaAccessUpdateException(StringLookup.coe(125814));
 						else
-							objectData.ReadFromMisc(m_maaMisc);
+							objectData.GetDataFrom(m_maaMisc);
 					}
 
 					m_maaMisc.EndSelect();
@@ -82,7 +82,7 @@ namespace Valraria.Data
 					throw new MxKeyTypeException(sKey);
 
 				m_maaMisc.Clear();
-				ImportMapping.SetMiscFromKey(ref m_maaMisc, sKey);
+				ImportMapping.GetKeyColumns(ref m_maaMisc, sKey);
 				if(m_maaMisc.Select(1)==true)
 				{
 					if(m_maaMisc.Delete()==false)
@@ -159,7 +159,7 @@ namespace Valraria.Data
 				if(m_maaMisc.Select(1)==true)
 				{
 					mapping=new ImportMapping();
-					mapping.ReadFromMisc(m_maaMisc);
+					mapping.GetDataFrom(m_maaMisc);
 				}
 				else
 					mapping=null;

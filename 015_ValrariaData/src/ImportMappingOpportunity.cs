@@ -43,7 +43,7 @@ namespace Valraria.Data
 		/// Key format is "&lt;Table_Id&gt;.&lt;Type_Id&gt;", e.g. table 12 and type 3 give "12.3";
 		/// lists look entries up by this string.
 		/// </summary>
-		internal override void InitializeKey()
+		internal override void __ResetKey()
 		{
 			// The key containing table information, looks like
 			// '[Table Id].[Type Id]'

@@ -11,6 +11,8 @@ namespace Valraria.Data
     [Serializable]
     public class Individual : AbEntry // lowest level entry on the AddressBook tree
     {
+        // The record-type field of the account object, used in its filters.
+        internal const string m_iFLD_RECORD_TYPE = "Record_Type";
         public MxString MrMs;
         public MxString FirstName;
         public MxString MiddleName;

@@ -19,6 +19,22 @@ namespace Valraria.Data
         {
         }
 
+        /// <summary>True for a user-defined field column, false for a plain field of the list.</summary>
+        public bool IsUdfField
+        {
+            get { return m_IsUdfField; }
+            set { m_IsUdfField = value; }
+        }
+
+        /// <summary>The column's position among the key fields, as a number in text.</summary>
+        public string KeyFieldSortValue { get; set; }
+
+        /// <summary>Key of the user-defined field the column stands for, while the layout is edited.</summary>
+        public string KeyFieldFakeKey { get; set; }
+
+        /// <summary>The label shown for the column.</summary>
+        public string KeyFieldDescriptionValue { get; set; }
+
         // Takes a udf column's settings from its detail definition row; the saved layout, the
         // upper 16 bits of the display sequence, keeps the column on the right.
         internal void SetAttributesFromStudioApi(IDetailDefs pRs, string sDisplaySequence, NameValueCollection udfs)

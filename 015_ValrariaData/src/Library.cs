@@ -4,6 +4,23 @@ using MaConfigLib;
 
 namespace Valraria.Data
 {
+	// The kinds of library item (the Item_Type column of the server's library table), as the
+	// dashboard generator (008) numbers them too: e-mail attachments are 0, campaign message
+	// bodies 1 and message body templates 3.
+	public enum LibraryItemType
+	{
+		Attachment = 0,
+		Template = 1,
+		Attachment_In_Library = 2,
+		Template_In_Library = 3,
+		Temporary_Attachment = 4,
+		KeyIndicator_Metric_Template = 5,
+		KeyIndicator_DashBoard_Template = 6,
+		Template_CS_Notify_Customer = 7,
+		Template_CS_Notify_User = 8,
+		KeyIndicator_Indicator_Template = 9,
+	}
+
 	/// <summary>
 	/// Summary description for Library.
 	/// </summary>

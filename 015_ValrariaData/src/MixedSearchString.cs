@@ -331,6 +331,10 @@ namespace Valraria.Data
 			TackOnFilter(ref filterString, sb.ToString());
 		}
 
+		// The criteria searched on the address book itself, and those searched on the other objects.
+		public string AddressBookSearchString { get { return bliString; } }
+		public string OtherObjectSearchString { get { return filterString; } }
+
 		/// <summary>
 		/// Must run before any filter is added, because both strings start out null.
 		/// </summary>

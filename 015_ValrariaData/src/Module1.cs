@@ -28,6 +28,44 @@ internal partial class Module1
 		return Module1.dh(user, value, ref code, 1.0);
 	}
 
+	// Whether the day of the date is one of the user's working days.
+	internal static bool df(User user, DateTime date)
+	{
+		return MaxFossilKeys.bDayInUserWorkWeek(user, date);
+	}
+
+	/// <summary>
+	/// A value as text in the current culture: a date in the Valraria date-and-time pattern, a
+	/// number multiplied by factor. code is 0, or -1 (and the text empty) for a value that is
+	/// neither.
+	/// </summary>
+	internal static string dh(User user, ValueType value, ref int code, double factor)
+	{
+		code = 0;
+		if (value is DateTime)
+			return ((DateTime)value).ToString(MxDateTime.MxDateTimePattern, System.Globalization.CultureInfo.InvariantCulture);
+		try
+		{
+			return (Convert.ToDouble(value) * factor).ToString(System.Globalization.CultureInfo.CurrentCulture);
+		}
+		catch (Exception)
+		{
+			code = -1;
+			return "";
+		}
+	}
+
+	// Other versions' names for the appointment key and column scans below.
+	internal static void dm(Appointment appointment, ArrayList abEntryKeys) { AddAbEntryKey(appointment, abEntryKeys); }
+	internal static void dn(Appointment appointment, ArrayList contactKeys, ArrayList caseKeys, ArrayList organizationKeys, ArrayList propertyKeys, ArrayList leadKeys)
+	{
+		SortAppointmentKeys(appointment, contactKeys, caseKeys, organizationKeys, propertyKeys, leadKeys);
+	}
+	internal static void DetermineJoinedTables(ColumnList columns, ref bool actPlanViewTable, ref bool oppViewTable, ref bool caseViewTable, ref bool chkBoxMappedToTaskTable, ref bool accountManagerViewTable)
+	{
+		ScanColumnWildcards(columns, ref actPlanViewTable, ref oppViewTable, ref caseViewTable, ref chkBoxMappedToTaskTable, ref accountManagerViewTable);
+	}
+
 	/// <summary>
 	/// Maps an ASCII hex character to its value, in either case: '7' (55) gives 7, 'C' (67) and 'c'
 	/// (99) both give 12. Any other byte, including a negative one, gives 0, the same as '0', so

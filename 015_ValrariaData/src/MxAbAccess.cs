@@ -17,6 +17,16 @@ namespace Valraria.Data
   public class MxAbAccess : MxAccess
   {
     internal string m_sLoginString;
+    // The signed-in user's id: read from the connection on first use unless a caller sets it.
+    private string m_sUserIdValue;
+    internal string m_sUserId
+    {
+      get { if (m_sUserIdValue == null) m_sUserIdValue = GetLoggedInUserId(); return m_sUserIdValue; }
+      set { m_sUserIdValue = value; }
+    }
+    // Set off by callers that only read. The data objects are opened by each access class's
+    // constructor, so the flag changes nothing here.
+    internal bool OpenDB = true;
     // Cleared by callers around a ReadList of a settings, catalog or favourite-list access, and set again after.
     internal bool IgnoreDeletes = true;
     internal Hashtable m_optionListCache;
@@ -25,7 +35,7 @@ namespace Valraria.Data
     // Time zone of the logged-in user
     internal TimeZoneInfo m_userTimeZone;
     // Resource manager
-    protected ResourceManager fieldNamesResource;
+    protected internal ResourceManager fieldNamesResource;
     // Resource manager
     protected ResourceManager alternateFieldNamesResource;
     /// <summary>

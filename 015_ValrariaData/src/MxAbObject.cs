@@ -345,6 +345,18 @@ namespace Valraria.Data
             return 0;
         }
 
+        // Other versions' names for the helpers above (Column totals).
+        internal bool FieldIsFloat(string sourceFieldName) { return IsDoubleIntegerFieldType(sourceFieldName); }
+        internal double FieldFloatValue(string sourceFieldName) { return GetFieldDoubleValue(sourceFieldName); }
+        internal int FieldCurrencyUnitId(string sourceFieldName) { return GetCurrencyFieldType(sourceFieldName); }
+
+        /// <summary>1 for a duration field (an exact MxDuration), 0 otherwise, including a missing field.</summary>
+        internal int FieldDurationId(string sourceFieldName)
+        {
+            MxField sourceField = FieldList[sourceFieldName];
+            return (sourceField != null && sourceField.GetType().Equals(typeof(MxDuration))) ? 1 : 0;
+        }
+
         #endregion Common helper methods
 
         private void Cleanup()
@@ -1367,6 +1379,45 @@ namespace Valraria.Data
             ma.GetConnectionDbServer(conId, out server);
             return AddressBook.GenerateAddressBookKey(Convert.ToString(database), Convert.ToString(server));
         }
+
+        // Other versions' names for the address book key of a connection.
+        internal static string GetSessionLanguageID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
+        internal static string GetAbDateFormatForCompany(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
+        internal static string iu(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
+        internal static string MakeDbKey(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
+        internal static string GetDatabaseName(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
+        internal static string GetLoggedInUserUserID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
+
+        // Other versions' name for the customized shared strings of an address book and user.
+        internal static NameValueCollection GetCustomLabels(string addrBookKey, string userId) { return GetCustomizedSharedStrings(addrBookKey, userId); }
+
+        /// <summary>
+        /// The entity type number of the record a parent key points at, the inverse of
+        /// Appointment.ComposeParentKeys: 1 address book entry, 2 opportunity, 3 campaign, 5 case,
+        /// 19 lead. A key of any other kind gives 0, or 1 when bDefaultToAddressBook is set.
+        /// </summary>
+        internal static int GetEntityTypeFromKey(string sKey, bool bDefaultToAddressBook)
+        {
+            MxKey key = new MxKey(sKey ?? "");
+            if (key.IsForObject("ADDRESSBOOK") || key.IsForObject("ClientBook") || key.IsForObject("ProspectBook") || key.IsForObject("EmployeeBook")
+                || key.IsForObject(GetClassName(MxObjectType.MX_CONTACT)) || key.IsForObject(GetClassName(MxObjectType.MX_AB_ENTRY))
+                || key.IsForObject(GetClassName(MxObjectType.MX_ADDRESS)) || key.IsForObject(GetClassName(MxObjectType.MX_INDIVIDUALCONTACT)))
+                return 1;
+            if (key.IsForObject(ar.coe(19326)))
+                return 2;
+            if (key.IsForObject(ar.coe(19210)))
+                return 3;
+            if (key.IsForObject(ar.coe(19219)))
+                return 5;
+            if (key.IsForObject("LeadBook"))
+                return 19;
+            return bDefaultToAddressBook ? 1 : 0;
+        }
+        // Other versions' names for GetEntityTypeFromKey.
+        internal static int GetEntityTypeFromMxKey(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
+        internal static int RelationTypeFromKey(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
+        internal static int WidgetKeyToForeignAccessTypeForAddressBook(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
+        internal static int jr(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
 
         internal const string AddressBookKeyObjectName = "AddressBook";
 

@@ -111,6 +111,18 @@ namespace Valraria.Data
             get { return m_bPopulateFieldLabels; }
             set { this.m_bPopulateFieldLabels = value; }
         }
+        // Other versions' name for PopulateFieldLabels.
+        internal bool populateFieldLabels
+        {
+            get { return m_bPopulateFieldLabels; }
+            set { this.m_bPopulateFieldLabels = value; }
+        }
+        // Other versions' name for the culture of the data (m_oObjectCulture), as written to the database.
+        internal CultureInfo m_eCultureToUseForDbWrites
+        {
+            get { return m_oObjectCulture; }
+            set { m_oObjectCulture = value; }
+        }
         #region Attributes
         internal CultureInfo m_oObjectCulture;
         internal User m_CurrentUser;

@@ -319,6 +319,61 @@ namespace Valraria.Data
 			}
 		}
 
+		// The time appended to the last day of a date range so that the whole day is included
+		// (ZeroTime appends the start of a day the same way).
+		internal const string m_strEndOfDayTime = " 23:59";
+
+		// A date that compares unequal to every real date.
+		internal const string MxNoneDate = "MxNoneDate";
+
+		// Today's date, formatted as DateTime.ToString() formats it.
+		internal static string MxToday { get { return DateTime.Today.ToString (); } }
+
+		/// <summary>
+		/// The upper bound of a date range as the data objects compare it: a date with no time gets
+		/// the end of the day, a date with a time keeps it; both in "yyyy-MM-dd HH:mm". An empty or
+		/// unparsable value is returned unchanged.
+		/// </summary>
+		internal static string ConvertFromSQLTimestamp (string DateValue)
+		{
+			if (string.IsNullOrEmpty (DateValue))
+				return DateValue;
+			DateTime date;
+			if (!DateTime.TryParse (DateValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+				return DateValue;
+			if (DateValue.IndexOf (':') < 0)
+				return date.ToString (MxDatePattern, CultureInfo.InvariantCulture) + m_strEndOfDayTime;
+			return date.ToString ("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+		}
+		// Other versions' names for ConvertFromSQLTimestamp.
+		internal static string DBDateFixup (string DateValue) { return ConvertFromSQLTimestamp (DateValue); }
+		internal static string ParseDateTime (string DateValue) { return ConvertFromSQLTimestamp (DateValue); }
+		internal static string Parse (string DateValue) { return ConvertFromSQLTimestamp (DateValue); }
+
+		/// <summary>
+		/// A date typed in the user's culture, as "yyyy-MM-dd"; an empty or unparsable value is
+		/// returned unchanged.
+		/// </summary>
+		internal static string ConvertFromLocaleToACTDateFormat (string DateValue)
+		{
+			DateTime date;
+			if (string.IsNullOrEmpty (DateValue) || !DateTime.TryParse (DateValue, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
+				return DateValue;
+			return date.ToString (MxDatePattern, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// A date and time typed in the user's culture, as "yyyy-MM-dd HH:mm" with its time kept;
+		/// an empty or unparsable value is returned unchanged.
+		/// </summary>
+		internal static string FormattedDateRetainTime (string DateValue)
+		{
+			DateTime date;
+			if (string.IsNullOrEmpty (DateValue) || !DateTime.TryParse (DateValue, CultureInfo.CurrentCulture, DateTimeStyles.None, out date))
+				return DateValue;
+			return date.ToString ("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+		}
+
 		// Summary:
 		//     Appends a zero time value to a date.
 		//
@@ -483,6 +538,9 @@ namespace Valraria.Data
 			DateTime date = DateTime.Parse (DateValue, CultureInfo.InvariantCulture);
 			return date.AddMinutes (Minutes).ToString (MxDateTimePattern, CultureInfo.InvariantCulture);
 		}
+
+		// Other version's name for ib.
+		internal static string ToSearchString (string DateValue) { return ib (DateValue); }
 
 		// A date value as the database compares it in searches, in MxDatePattern; an empty value
 		// stays empty.

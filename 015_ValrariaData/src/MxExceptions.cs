@@ -30,6 +30,187 @@ namespace Valraria.Data
     }
 
     [Serializable]
+    public class MxRelationshipDoesntExist : MxException
+    {
+        public MxRelationshipDoesntExist() : this("") { }
+
+        public MxRelationshipDoesntExist(string sDetail)
+        {
+            this.key = "RelationshipDoesntExist";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxRelationshipAlreadyExists : MxException
+    {
+        public MxRelationshipAlreadyExists() : this("") { }
+
+        public MxRelationshipAlreadyExists(string sDetail)
+        {
+            this.key = "RelationshipAlreadyExists";
+            base.Init(sDetail);
+        }
+    }
+
+    // The address book database exceptions the web site (018) catches and throws.
+    [Serializable]
+    public class MxDbServerRunningException : MxException
+    {
+        public MxDbServerRunningException() : this("") { }
+
+        public MxDbServerRunningException(string sDetail)
+        {
+            this.key = "DbServerRunningException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxCheckLoginDbException : MxException
+    {
+        public MxCheckLoginDbException() : this("") { }
+
+        public MxCheckLoginDbException(string sDetail)
+        {
+            this.key = "CheckLoginDbException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxLoginWithoutAdminException : MxException
+    {
+        public MxLoginWithoutAdminException() : this("") { }
+
+        public MxLoginWithoutAdminException(string sDetail)
+        {
+            this.key = "LoginWithoutAdminException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxLoginBySAException : MxException
+    {
+        public MxLoginBySAException() : this("") { }
+
+        public MxLoginBySAException(string sDetail)
+        {
+            this.key = "LoginBySAException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxEmployDbException : MxException
+    {
+        public MxEmployDbException() : this("") { }
+
+        public MxEmployDbException(string sDetail)
+        {
+            this.key = "EmployDbException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxRemoveDbException : MxException
+    {
+        public MxRemoveDbException() : this("") { }
+
+        public MxRemoveDbException(string sDetail)
+        {
+            this.key = "RemoveDbException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxCreateDbException : MxException
+    {
+        public MxCreateDbException() : this("") { }
+
+        public MxCreateDbException(string sDetail)
+        {
+            this.key = "CreateDbException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxAdministratorRoleException : MxException
+    {
+        public MxAdministratorRoleException() : this("") { }
+
+        public MxAdministratorRoleException(string sDetail)
+        {
+            this.key = "AdministratorRoleException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxCompatibleDbVersionException : MxException
+    {
+        public MxCompatibleDbVersionException() : this("") { }
+
+        public MxCompatibleDbVersionException(string sDetail)
+        {
+            this.key = "CompatibleDbVersionException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxNtAuthenticationException : MxException
+    {
+        public MxNtAuthenticationException() : this("") { }
+
+        public MxNtAuthenticationException(string sDetail)
+        {
+            this.key = "NtAuthenticationException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxLoginABException : MxException
+    {
+        public MxLoginABException() : this("") { }
+
+        public MxLoginABException(string sDetail)
+        {
+            this.key = "LoginABException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxDbPasswordPolicyException : MxException
+    {
+        public MxDbPasswordPolicyException() : this("") { }
+
+        public MxDbPasswordPolicyException(string sDetail)
+        {
+            this.key = "DbPasswordPolicyException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxDbPasswordCaseSensitivityException : MxException
+    {
+        public MxDbPasswordCaseSensitivityException() : this("") { }
+
+        public MxDbPasswordCaseSensitivityException(string sDetail)
+        {
+            this.key = "DbPasswordCaseSensitivityException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
     public class MxCreateObjectException : MxException
     {
         public MxCreateObjectException() : this("") { }
@@ -339,6 +520,10 @@ namespace Valraria.Data
             this.key = "RescheduleDependentException";
             base.Init(sDetail);
         }
+
+        /// <summary>How many of the dependent appointments and tasks were moved, out of how many.</summary>
+        public MxRescheduleDependentException(int iAppointmentsDone, int iAppointments, int iTasksDone, int iTasksCount)
+            : this(iAppointmentsDone + "/" + iAppointments + ", " + iTasksDone + "/" + iTasksCount) { }
     }
 
     [Serializable]

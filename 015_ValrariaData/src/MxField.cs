@@ -225,6 +225,16 @@ namespace Valraria.Data
             return culture;
         }
 
+        // Other versions' names for createCulture.
+        internal static CultureInfo CreateCI(string sCultureString) { return createCulture(sCultureString); }
+        internal static CultureInfo GetCultureInfoFromCode(string sCultureString) { return createCulture(sCultureString); }
+
+        // Other versions' name for InternalOptionListId (setter).
+        internal int OptionListID { set { m_iOptionListId = value; } }
+
+        // The text of the value, for callers that hold the field as an MxField.
+        internal string m_sValue { get { return ToString(); } }
+
         internal void checkModifiable()
         {
             if (!m_bModifiable)

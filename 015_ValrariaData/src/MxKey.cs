@@ -396,6 +396,14 @@ namespace Valraria.Data
 
         #endregion
 
+        /// <summary>true for a null or empty key string, and for a key that carries no value.</summary>
+        public static bool IsEmpty(string sKey)
+        {
+            if (string.IsNullOrEmpty(sKey))
+                return true;
+            return 0 == new MxKey(sKey).Value.Length;
+        }
+
         private static Regex keyValidator = new Regex(@"FX#{1}[0-9A-Fa-f]{20,}", RegexOptions.Compiled);
         // Constants the callers use whose values are not in the tree: each holds its own name. The
         // separators between the parts of a key value are the delimiter Value1..Value4 split on.

@@ -158,6 +158,16 @@ namespace Valraria.Data
 		//     Returns a negative random integer greater than than -999,999,999.
 		internal static int GetNewArtificialKey () { return MxObject.GetRandom(-999999999, -1); }
 
+		// Other versions' names for the random ids above.
+		internal static int GetRandomNumber (int min, int max) { return GetRandom (min, max); }
+		internal static int RandomInt (int min, int max) { return GetRandom (min, max); }
+		internal static int MaTimeStamp () { return GetRandom (); }
+		internal static int ij () { return GetRandom (); }
+		internal static int ZeroLimit () { return GetRandom (); }
+
+		// The value of a string column that is left as it is stored.
+		internal const string Missing = "";
+
 		// The object name a key carries for an object type (an MxObjectType constant).
 		internal static string GetClassName (string objectType) { return objectType; }
 		

@@ -459,6 +459,10 @@ namespace Valraria.Data
 		protected virtual bool SetBasicUdfFieldNoValue(string fieldName, string searchCondition, bool isNot) { return false; }
 		protected virtual bool SetBasicFieldNoValue(string fieldName, int fieldType, string searchCondition, bool isNot) { return false; }
 		public virtual void ResetKey(string sKey) { }
+		// Whether the parser is reading a search for use (true) or, as the catalog parser, keeping
+		// the search constants as they are written (false).
+		protected virtual bool IsParsingSearchConstant => true;
+
 
 		#endregion
 

@@ -194,6 +194,17 @@ namespace Valraria.Data
             set { m_sValue = value; }
         }
 
+        /// <summary>Puts the value back to the empty string the constructor starts with.</summary>
+        internal void Initialize()
+        {
+            m_sValue = "";
+        }
+
+        /// <summary>A plain string has no composite parts to copy: the value is saved as it is.</summary>
+        internal void PrepareForSave()
+        {
+        }
+
         private void doFinalize() { }
 
         /// <summary>

@@ -461,9 +461,9 @@ namespace Valraria.Data
 			string sCategory = "";
 			access.ReadProductAndCategory(pOpp.m_key.ToString(), ref sProduct, ref sCategory);
 			string sObjective = pOpp.Objective.m_sValue;
-			string s = access.CreateNotificationSubject(manager, pOpp, sOppId, sObjective, sParentName, sContactName, sTeamLeader, sTeamName, sCategory, sProduct);
+			string s = access.BuildNotificationDetails(manager, pOpp, sOppId, sObjective, sParentName, sContactName, sTeamLeader, sTeamName, sCategory, sProduct);
 			string sComment = pOpp.Comment.m_sValue;
-			string str20 = access.CreateNotificationDescription(manager, pOpp, sComment);
+			string str20 = access.BuildNotificationComment(manager, pOpp, sComment);
 			switch (iNotificationType)
 			{
 			    case 0:
@@ -489,8 +489,8 @@ namespace Valraria.Data
 			builder.Append("\r\n");
 			builder.Append(sNoteHistAndLog);
 			string sMailContent = builder.ToString();
-			access.SetupDataReaderForRecipientEmailNotifications(pOpp);
-			List<User> list4 = access.ReadRecipientEmailInfoFromDataReader(pOpp, false);
+			access.GetNotificationEmailList(pOpp);
+			List<User> list4 = access.GetNotificationUserList(pOpp, false);
 			string sRecipients = string.Empty;
 			foreach (User user in list4)
 			{
@@ -509,7 +509,7 @@ namespace Valraria.Data
 			try
 			{
 				access4 = new EmailAccess(m_pMaHost, m_sLoginString);
-				email.From.Value = access.m_sDefaultFromAddress;
+				email.From.Value = access.m_sNotifyFromAddress;
 				email.To.Value = sRecipients;
 				email.Subject.Value = sSubject;
 				email.Body.Value = sMailContent;

@@ -113,7 +113,7 @@ namespace Valraria.Data
 
             Standings = new OpportunityStandingList();
 
-            Name.Mandatory = true;
+            Name.InternalMandatory = true;
             DisplayScore.Value = MxCLiterals.kszDefaultDisplayScore;
 
             int nObjectId = MxObject.GetNewArtificialKey();

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.ExceptionServices;
 using BridaTix;
+using Valraria.Data;
 
 /// <summary>
 /// Search-string parser that turns field filters into calls on an IOppLink; SetOppLink must be

@@ -5,7 +5,6 @@ using System.Resources;
 using System.Text;
 using BridaTix;
 using System.Collections.Generic;
-using Valraria.SharedUtilities.Constants;
 
 namespace Valraria.Data
 {
@@ -1756,7 +1755,7 @@ namespace Valraria.Data
 
 				if (OptionListId > 0)
 				{
-					OptionList optionList = oppAccess.GetOpportunityOptions(OptionListId);
+					OptionList optionList = oppAccess.ReadOptionList(OptionListId);
 
 					// Only an MxInteger field can be looked up this way. For other field types,
 					// the cast or a non-numeric value throws. The catch then keeps the raw values.
@@ -1821,6 +1820,16 @@ namespace Valraria.Data
 				}
 			} 
 		}
+
+        /// <summary>
+        /// A notification heading (see GetStringValue) in a block that runs in the writing
+        /// direction of the current UI culture, so right-to-left texts read correctly in e-mails.
+        /// </summary>
+        internal string CreateBidiNotification(ResourceManager resourceManager, string stringName)
+        {
+            string direction = CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft ? "rtl" : "ltr";
+            return "<div dir=\"" + direction + "\">" + GetStringValue(resourceManager, stringName) + "</div>";
+        }
 
         /// <summary>
         /// Return the status name of the idx-th status

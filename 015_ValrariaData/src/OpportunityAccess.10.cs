@@ -482,7 +482,7 @@ namespace Valraria.Data
 						UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
 						udfAccess.m_oObjectCulture = this.m_oObjectCulture;
 						Opportunity opportunity = new Opportunity();
-						opportunity.OrderFields(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
+						opportunity.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
 						string syncKey = udfAccess.ReadUdfDefinitionKey(sortBy);
 						string syncHeading;
 						if (string.IsNullOrEmpty(syncKey))
@@ -510,11 +510,11 @@ namespace Valraria.Data
 
 						DataRow[] dataRows = dtAggregationResults.Select("", syncHeading + MxConstants.MX_STRING_SPACE + sortBySelectDirection);
 
-						returnValue = FindFirstNonNullNonEmptyValueInDataRows(dataRows, groupBy);
+						returnValue = GetDashboardIndicatorValue(dataRows, groupBy);
 					}
 					else
 					{
-						returnValue = FindFirstNonNullNonEmptyValueInDataTable(dtAggregationResults, groupBy);
+						returnValue = GetDashboardIndicatorValue(dtAggregationResults, groupBy);
 					}
 				}
 			}
@@ -541,7 +541,7 @@ namespace Valraria.Data
 				UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
 				udfAccess.m_oObjectCulture = this.m_oObjectCulture;
 				Opportunity opportunity = new Opportunity();
-				opportunity.OrderFields(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
+				opportunity.SetFieldLabels(this.m_pMaHost, this.m_sLoginString, this.fieldNamesResource);
 
 				string sortBySelectDirection;
 				if (sortOrder == 0)

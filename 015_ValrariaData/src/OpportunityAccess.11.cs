@@ -337,7 +337,7 @@ namespace Valraria.Data
 				// The finally block runs base.Dispose(true) even if bha throws.
 				try
 				{
-					bha();
+					DisposeMaAccessResources();
 				}
 				finally
 				{

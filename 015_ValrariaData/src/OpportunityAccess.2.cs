@@ -19,7 +19,7 @@ namespace Valraria.Data
                 taskAccess.m_oObjectCulture = this.m_oObjectCulture;
                 ArrayList filters = new ArrayList();
                 // The same empty list is passed for both filter arguments.
-                TaskList items = taskAccess.bhx(MxSearchString.MakeKEY(opportunityId), filters, filters, 0, false);
+                TaskList items = taskAccess.ReadTaskList(MxSearchString.MakeKEY(opportunityId), filters, filters, 0, false);
                 result = items;
                 if (taskAccess != null)
                 {
@@ -482,7 +482,7 @@ namespace Valraria.Data
                     this.UpdateStrategyStandings(pOpportunityStrategy, templateStrategyId);
                     this.bfe(pOpportunityStrategy, templateStrategyId);
                     this.UpdateStrategyActivities(pOpportunityStrategy, templateStrategyId);
-                    this.bfj(pOpportunity, pOpportunityStrategy, templateStrategyId);
+                    this.UpdateDBStrategy(pOpportunity.OpportunityId.m_sValue, pOpportunityStrategy);
                     this.UpdateStrategyLinks(pOpportunityStrategy, templateStrategyId);
                     this.SaveOpportunityStrategyData(pOpportunity, pOpportunityStrategy, templateStrategyId);
                     this.UpdateOpportunityFromStrategy(pOpportunity, pOpportunityStrategy, templateStrategyId);

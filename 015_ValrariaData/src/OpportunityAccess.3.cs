@@ -149,7 +149,7 @@ namespace Valraria.Data
 					int both_id = int.Parse(id.ToString());
 					OpportunityStanding standing = strategy.GetStandingById(both_id);
 
-					UpdateStanding(ref standing, oms);
+					bff(ref standing, oms);
 				}
 				oms.Clear();
 				MxAccess.ReleaseComObject(oms);
@@ -316,7 +316,7 @@ namespace Valraria.Data
 			UpdateSuccessFactorLinks(strategyLink, strategy, deleteAll);
 			UpdateStepLinks(strategyLink, strategy, deleteAll);
 			UpdateActivityLinks(strategyLink, strategy, deleteAll);
-			UpdateRemainingLinks(strategyLink, strategy, deleteAll);
+			UpdateStrategyOpp(strategyLink, strategy, deleteAll);
 			strategyLink.Clear();
 			MxAccess.ReleaseComObject(strategyLink);
 		}
@@ -333,7 +333,7 @@ namespace Valraria.Data
 
 			// The opportunity's previous strategy data is removed first, so every row below is a
 			// fresh insert.
-			DeleteOppStrategyData(opp.OpportunityId.m_sValue, strategy);
+			UpdateDBStrategy(opp.OpportunityId.m_sValue, strategy);
 
 			entryIdHash = new Hashtable();
 			foreach (OpportunityRole r in strategy.Roles)
@@ -351,7 +351,7 @@ namespace Valraria.Data
 						standingId = int.Parse(standKey.Value);
 				}
 
-				InsertOppRole(opp.OpportunityId.m_sValue,
+				UpdateLinkStepStanding(opp.OpportunityId.m_sValue,
 					role.OpportunityRoleId.m_iValue,
 					standingId,
 					role.GetSelectedScore());
@@ -367,7 +367,7 @@ namespace Valraria.Data
 					int roleId = role.OpportunityRoleId.m_iValue;
 					string oppId = opp.OpportunityId.m_sValue;
 
-					InsertOppRoleContact( oppId,
+					UpdateContact( oppId,
 						roleId,
 						selClientId,
 						selContNumId,
@@ -383,15 +383,15 @@ namespace Valraria.Data
 			foreach (OpportunityStep s in strategy.Steps)
 			{
 				step = s;
-				int weight = GetStepWeight(ref step);
-				string stepType = GetStepType(ref step);
+				int weight = bez(ref step);
+				string stepType = bey(ref step);
 
 				double dStepCost = step.Cost.m_dValue;
 				int iDuration = step.DurationSeconds.m_iValue;
 				int iStepId = step.OpportunityStepId.m_iValue;
 				string oppId = opp.OpportunityId.m_sValue;
 
-				InsertOppStep(oppId,
+				UpdateMilestone(oppId,
 					iStepId,
 					weight,
 					iDuration,
@@ -430,7 +430,7 @@ namespace Valraria.Data
 					dActCost = activity.Cost.m_dValue;
 					int actId = activity.OpportunityActivityId.m_iValue;
 
-					InsertOppActivity(opp.OpportunityId.m_sValue,
+					UpdateOppStep(opp.OpportunityId.m_sValue,
 						iStepId,
 						actId,
 						iIconType,
@@ -463,7 +463,7 @@ namespace Valraria.Data
 				}
 
 				// Insert success_factor data
-				InsertOppSuccessFactor(opp.OpportunityId.m_sValue,
+				UpdateLinkFactorStanding(opp.OpportunityId.m_sValue,
 					driver.OpportunitySuccessFactorId.m_iValue,
 					standingId,
 					driver.GetSelectedStandingScore());
@@ -493,7 +493,7 @@ namespace Valraria.Data
 				dateCriterion = oldestDate.ToString("M-d-yyyy");
 				m_opportunity.Clear();
 
-				opp.SetSearchKey(ref m_opportunity);
+				opp.ReconstructMainKey(ref m_opportunity);
 				if (m_opportunity.Select(1))
 				{
 					bool bModified = false;
@@ -533,7 +533,7 @@ namespace Valraria.Data
 						double val = opp.Cost.m_dValue;
 						// The change note is recorded with the new cost first and the stored cost
 						// second.
-						opp.AddChangedFieldNote(rm, opp.Cost, System.Convert.ToString(val), System.Convert.ToString(m_opportunity.Cost), this);
+						opp.UpdateBuffer(rm, opp.Cost, System.Convert.ToString(val), System.Convert.ToString(m_opportunity.Cost), this);
 						val = opp.Cost.m_dValue;
 						m_opportunity.Cost = val;
 						bModified = true;
@@ -561,17 +561,17 @@ namespace Valraria.Data
 						throw new MxMaAccessUpdateException(m_opportunity.GetLastEventDesc());
 
 					// The opportunity is re-read after the update so the in-memory object matches
-					// the database before the strategy is saved with UpdateOpportunityStrategy.
+					// the database before its changed-fields note (the cost change) is logged.
 					m_oppSearcher.Clear();
 					m_oppSearcher.Opp_Id = m_opportunity.Opp_Id;
 
 					if (m_oppSearcher.Select(1))
 					{
-						opp.LoadFromSearcher(m_oppSearcher);
+						opp.GetOpportunity(m_oppSearcher);
 						ApplyPermissions(ref opp);
 						m_oppSearcher.EndSelect();
 						m_oppSearcher.Clear();
-						UpdateOpportunityStrategy(opp, 1);
+						LogOpportunityNote(opp, 1);
 					}
 					else
 						throw new MxFindObjectException();
@@ -700,7 +700,7 @@ namespace Valraria.Data
 			{
 				if (roleTODList.Contains(role.OpportunityRoleId.ToString()))
 					continue;
-				SaveStrategyLink(strategyLink, strategy.OpportunityStrategyId.m_iValue, role.OpportunityRoleId.m_iValue, LinkTypeRole, role.Weight.m_iValue);
+				UpdateStrategyOppRSL(strategyLink, strategy.OpportunityStrategyId.m_iValue, role.OpportunityRoleId.m_iValue, LinkTypeRole, role.Weight.m_iValue);
 			}
 			strategyLink.Clear();
 		}
@@ -748,7 +748,7 @@ namespace Valraria.Data
 			{
 				if (successFactorTODList.Contains(successFactor.OpportunitySuccessFactorId.ToString()))
 					continue;
-				SaveStrategyLink(strategyLink, strategy.OpportunityStrategyId.m_iValue, successFactor.OpportunitySuccessFactorId.m_iValue, LinkTypeSuccessFactor, successFactor.Weight.m_iValue);
+				UpdateStrategyOppRSL(strategyLink, strategy.OpportunityStrategyId.m_iValue, successFactor.OpportunitySuccessFactorId.m_iValue, LinkTypeSuccessFactor, successFactor.Weight.m_iValue);
 			}
 			strategyLink.Clear();
 		}
@@ -797,7 +797,7 @@ namespace Valraria.Data
 			{
 				if (stepTODList.Contains(step.OpportunityStepId.ToString()))
 					continue;
-				SaveStrategyLink(strategyLink, strategy.OpportunityStrategyId.m_iValue, step.OpportunityStepId.m_iValue, LinkTypeStep, step.Order.m_iValue);
+				UpdateStrategyOppRSL(strategyLink, strategy.OpportunityStrategyId.m_iValue, step.OpportunityStepId.m_iValue, LinkTypeStep, step.Order.m_iValue);
 			}
 			strategyLink.Clear();
 		}
@@ -851,7 +851,7 @@ namespace Valraria.Data
 						continue;
 					// An activity link stores the step id where the other link types store the
 					// strategy id, and its order is always 0.
-					SaveStrategyLink(strategyLink, step.OpportunityStepId.m_iValue, activity.OpportunityActivityId.m_iValue, LinkTypeActivity, 0);
+					UpdateStrategyOppRSL(strategyLink, step.OpportunityStepId.m_iValue, activity.OpportunityActivityId.m_iValue, LinkTypeActivity, 0);
 				}
 			}
 			strategyLink.Clear();

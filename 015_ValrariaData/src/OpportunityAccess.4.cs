@@ -35,7 +35,7 @@ namespace Valraria.Data
                 // Find existing responses in database
                 rslStrategyLink.Clear();
                 rslStrategyLink.Dynamic_Strat = 1;
-                rslStrategyLink.SetEnumValue("Opp_Number", nSourceOppNumber);
+                rslStrategyLink.SetEnumValue("Opp_Number", nSourceOppNumber.ToString());
                 // The comma-separated id list goes in as an enumerated value, so one Select
                 // matches every role and factor id at once.
                 rslStrategyLink.SetEnumValue("Step_Role_Id", sSQL);
@@ -46,7 +46,7 @@ namespace Valraria.Data
                         // A link whose Step_Role_Id maps to no standing in the strategy is stale
                         // and is deleted. Links that still match are recorded so the insert pass
                         // below does not add them a second time.
-                        OpportunityStanding currStanding = (OpportunityStanding)strategy.GetStandingObject(rslStrategyLink.Step_Role_Id);
+                        OpportunityStanding currStanding = (OpportunityStanding)strategy.GetStandingById(rslStrategyLink.Step_Role_Id);
                         if (currStanding == null)
                         {
                             rslStrategyLink.Delete();
@@ -644,8 +644,8 @@ namespace Valraria.Data
             if (0 < asActivities.Count && 0 < asSteps.Count)
             {
                 m_oppLink.SubFilterStart(true, true);
-                m_oppLink.SetEnumValue("Step_Id", ConvertArrayListTo_In_Operator(asSteps));
-                m_oppLink.SetEnumValue("Activity_Id", ConvertArrayListTo_In_Operator(asActivities));
+                m_oppLink.SetEnumValue("Step_Id", JoinItems(asSteps));
+                m_oppLink.SetEnumValue("Activity_Id", JoinItems(asActivities));
                 m_oppLink.SubFilterEnd();
             }
             m_oppLink.SubFilterEnd();		// Step Activity Link
@@ -736,7 +736,7 @@ namespace Valraria.Data
             try
             {
                 // One hot-list object is created and used for the search.
-                IHotList plsAppts = GetAccess().CreateObject(MxAbHotListMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as IHotList;
+                IHotList plsAppts = m_pMaHost.CreateObject(MxAbHotListMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as IHotList;
 
                 while (true)
                 {
@@ -778,7 +778,7 @@ namespace Valraria.Data
                 while (true)
                 {
                     // Remove appointments for step and milestone links
-                    IAppointmentsTbl pFindAppts = GetAccess().CreateObject(MxAbApptTblMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as IAppointmentsTbl;
+                    IAppointmentsTbl pFindAppts = m_pMaHost.CreateObject(MxAbApptTblMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as IAppointmentsTbl;
                     pFindAppts.Master_Id = m_opportunity.Opp_Id;
                     pFindAppts.Master_Number = m_opportunity.Opp_Number;
                     pFindAppts.Entity_Type = 2;
@@ -822,14 +822,14 @@ namespace Valraria.Data
         private void UpdateStageAverageAge(Opportunity opportunity)
         {
             // This object is released only on the normal path at the end of the method.
-            ISalesProcessStageTbl pStage = GetAccess().CreateObject(MxAbStageTblMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as ISalesProcessStageTbl;
+            ISalesProcessStageTbl pStage = m_pMaHost.CreateObject(MxAbStageTblMarshaler.CLSID.OBJECT_NAME, m_sLoginString) as ISalesProcessStageTbl;
 
             try
             {
                 m_opportunity.Clear();
                 // The opportunity's key fields are copied into bdj so that Select(1) can find its
                 // stored record.
-                opportunity.ReadToAbEntry(ref m_opportunity);
+                opportunity.ReconstructMainKey(ref m_opportunity);
 
                 // A missing opportunity record throws MxFindObjectException.
                 if (m_opportunity.Select(1))
@@ -850,7 +850,7 @@ namespace Valraria.Data
 
                             double dDaysIn = 0.0;
 
-                            DateTime dtToday = this.Now;
+                            DateTime dtToday = GetUserLocalTime();
 
                             // If the opp is open (not Won, Lost or Abandoned), we adjust the start-in for the current selling-method stage
                             if (m_opportunity.Status < 3)

@@ -696,7 +696,7 @@ namespace Valraria.Data
         /// The details part of an opportunity notification: a "label: value" line for each
         /// non-empty value, labelled like the opportunity's own field for it.
         /// </summary>
-        private string BuildNotificationDetails(ResourceManager resourceManager, Opportunity opportunity, string opportunityId, string objective, string parentName, string contactName, string teamLeaderName, string teamName, string categoryName, string productName)
+        internal string BuildNotificationDetails(ResourceManager resourceManager, Opportunity opportunity, string opportunityId, string objective, string parentName, string contactName, string teamLeaderName, string teamName, string categoryName, string productName)
         {
             System.Text.StringBuilder details = new System.Text.StringBuilder();
             AppendNotificationLine(details, resourceManager, opportunity, opportunity.OpportunityId, opportunityId);
@@ -711,7 +711,7 @@ namespace Valraria.Data
         }
 
         /// <summary>The comment part of an opportunity notification, labelled like the Comment field; empty without a comment.</summary>
-        private string BuildNotificationComment(ResourceManager resourceManager, Opportunity opportunity, string comment)
+        internal string BuildNotificationComment(ResourceManager resourceManager, Opportunity opportunity, string comment)
         {
             System.Text.StringBuilder text = new System.Text.StringBuilder();
             AppendNotificationLine(text, resourceManager, opportunity, opportunity.Comment, comment);

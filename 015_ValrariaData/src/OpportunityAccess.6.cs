@@ -282,7 +282,7 @@ namespace Valraria.Data
                             // Otherwise the rule's note-change flag alone decides.
                             if (autoUpdateReportsAndNotifications)
                             {
-                                sendNotification = MonitoringRule.IsOpportunityMatch(rule, oppRecord);
+                                sendNotification = MonitoringRule.HasMonitoredChanges(rule, oppRecord);
                             }
                             else
                             {
@@ -608,7 +608,7 @@ namespace Valraria.Data
 			foreach (EntryIdentityBuf buffer in entryBuffers)
 			{
 				pAccount.Clear();
-				byte[] abEntryList = buffer.ToByteArray();
+				byte[] abEntryList = buffer.ToArray();
 				if (pAccount.SelectWithList(abEntryList))
 				{
 					do
@@ -689,7 +689,7 @@ namespace Valraria.Data
          if (!bGetTeamOfCurrentUserOnly && !l_user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
          {
             if (0 < htLookup.Values.Count)
-               pTeam.SetEnumValue(Team.m_sPOpp_TeamId_Field, InList(htLookup));
+               pTeam.SetEnumValue(Team.m_sPOpp_TeamId_Field, JoinValues(htLookup));
             else
                pTeam.Team_Id = -5;
                
@@ -728,7 +728,7 @@ namespace Valraria.Data
 
 			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("Valraria.Data.Resources.AfxStr", this.GetType().Assembly);
 
-			System.DateTime transactionDateUtc = GetTransactionDateTime();
+			System.DateTime transactionDateUtc = GetCurrentUtcTimeAsDateTime();
 
 			MxKey myMxKey = new MxKey(specificStageDivision);
 			// The stage key must be a sales-process-stage key. Any other key throws
@@ -743,7 +743,7 @@ namespace Valraria.Data
 
 				// Get Target Process Description etc...
 				pSalesProcessTbl.Clear();
-				SalesProcess.SetEnumLocked(ref pSalesProcessTbl, stageDivisionTitle);
+				SalesProcess.PopulatePhysicalDataObjectWithKeys(ref pSalesProcessTbl, stageDivisionTitle);
 				pSalesProcessTbl.Type = 0;  // IProcess::kTGetProcess
 				if (pSalesProcessTbl.Select(0))
 				{
@@ -820,7 +820,7 @@ namespace Valraria.Data
 								SalesProcessStage s = new SalesProcessStage();
 								// Only stages that build from the buffer are copied or can become
 								// the target stage.
-								if (s.CreateFromMarshalBufferObject(pSalesProcessStageTbl))
+								if (s.PopulateByPhysicalDataObject(pSalesProcessStageTbl))
 								{
 									pSalesProcessStageList.Add(s);
 
@@ -884,14 +884,14 @@ namespace Valraria.Data
 					// description is stamped onto the Rating field.
 					if (!string.IsNullOrEmpty(sSourceProcessDescription))
 					{
-						targetRecord.StampLastModifiedWithTransum(
+						targetRecord.UpdateBuffer(
 							rm, 
 							targetRecord.SalesProcessName,
 							sSourceProcessDescription,
 							"",
 							this);
 
-						targetRecord.StampLastModifiedWithTransum(
+						targetRecord.UpdateBuffer(
 							rm,
 							targetRecord.Rating,
 							pTargetStageDescriptionIfMissing,

@@ -296,8 +296,8 @@ namespace Valraria.Data
                         oUdfAccess.m_oObjectCulture = m_oObjectCulture;
                         // Keeps only the valid requested type ids and fills the definition and
                         // label maps that AddFieldsAndDurations uses for each row.
-                        GetAndValidateIncludedUdfList(oUdfAccess, new Opportunity().Key, TableID.MX_ENT_TYPE_OPPORTUNITY, pUdfTypeIdList, validTypeIds, _udfDefnsById, oppKeysAndLabels);
-                        udfDescList = oUdfAccess.GetUdfDescription(m_oppSearcher, validTypeIds);
+                        ExpandDurationUdfs(oUdfAccess, new Opportunity().Key, TableID.MX_ENT_TYPE_OPPORTUNITY, pUdfTypeIdList, validTypeIds, _udfDefnsById, oppKeysAndLabels);
+                        udfDescList = oUdfAccess.GetUdfFromOppCondition(m_oppSearcher, validTypeIds);
                     }
 
                     Opportunity pOpportunity;
@@ -325,7 +325,7 @@ namespace Valraria.Data
 
                             pOpportunity.OwnerAddressBook = sOwnerAddressBook;
                             pOpportunity.OwnerAddressBookUserId = sOwnerAddressBookId;
-                            pOpportunity.SetUIResourceManager(uiResource);
+                            pOpportunity.SetStatusName(uiResource);
                             // Formula UDFs are calculated before the currency default and
                             // exceptions, so those steps see calculated values.
                             CalculateFormulaUdfs(ref pOpportunity);

@@ -49,7 +49,7 @@ namespace Valraria.Data
         // The stage key is checked before any table work. A key for another object type throws
         // MxKeyTypeException before anything is modified.
         MxKey objSalesStageKey = new MxKey(sSalesStageKey);
-        if(objSalesStageKey.IsForObject(MxObject.SalesProcessStage))
+        if(objSalesStageKey.IsForObject(MxObjectIdValue.SALES_PROCESS_STAGE))
           iSalesStageRecordId = Convert.ToInt32(objSalesStageKey.Value);
         else
           throw new MxKeyTypeException(sSalesStageKey);
@@ -77,7 +77,7 @@ namespace Valraria.Data
           pSalesProcessTbl.Clear();
           // Type is set to Definition, so only a library definition can be assigned here. A key
           // that resolves to an opportunity's private copy throws MxFindObjectException.
-          SalesProcess.InitPrimaryKeyFields(ref pSalesProcessTbl, sSalesProcessDefinitionKey);
+          SalesProcess.PopulatePhysicalDataObjectWithKeys(ref pSalesProcessTbl, sSalesProcessDefinitionKey);
           pSalesProcessTbl.Type = (int)ESalesProcessType.Definition;
           if(pSalesProcessTbl.Select((int)ESelectType.First))
           {
@@ -95,7 +95,7 @@ namespace Valraria.Data
 
         // Reset current sales process information.
         m_opportunity.Clear();
-        pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
+        pOpportunity.ReconstructMainKey(ref m_opportunity);
         if(m_opportunity.Select((int)ESelectType.Exact))
         {
           string strOldOpportunitySalesProcessName = m_opportunity.Process_Name;
@@ -209,7 +209,7 @@ namespace Valraria.Data
                     strOpportunityCurrentStageDescription = pSalesProcessStageTbl.Description;
 
                   SalesProcessStage oSalesProcessStage = new SalesProcessStage();
-                  if(oSalesProcessStage.ReadFromDb(pSalesProcessStageTbl))
+                  if(oSalesProcessStage.PopulateByPhysicalDataObject(pSalesProcessStageTbl))
                   {
                     oSalesProcessStageList.Add(oSalesProcessStage);
                     if(pSalesProcessStageTbl.Record_Id == iSalesStageRecordId)
@@ -277,7 +277,7 @@ namespace Valraria.Data
 
             if(!String.IsNullOrEmpty(strOpportunitySalesProcessName) || !String.IsNullOrEmpty(strOldOpportunitySalesProcessName))
             {
-              pOpportunity.Audit(pResourceManager, pOpportunity.SalesProcessName, strOpportunitySalesProcessName, strOldOpportunitySalesProcessName, this);
+              pOpportunity.UpdateBuffer(pResourceManager, pOpportunity.SalesProcessName, strOpportunitySalesProcessName, strOldOpportunitySalesProcessName, this);
               bDirty = true;
             }
           }
@@ -292,7 +292,7 @@ namespace Valraria.Data
             {
               // The arguments are passed in the order (stage being assigned, previous stage).
               // UpdateSalesStage passes them in the same order.
-              pOpportunity.Audit(pResourceManager, pOpportunity.Rating, strOriginalSalesStageDescription, strOpportunityCurrentStageDescription, this);
+              pOpportunity.UpdateBuffer(pResourceManager, pOpportunity.Rating, strOriginalSalesStageDescription, strOpportunityCurrentStageDescription, this);
               bDirty = true;
             }
 
@@ -354,7 +354,7 @@ namespace Valraria.Data
         pSalesProcessTbl.Clear();
 
         string strSalesProcessKey = pSourceOpportunity.SalesProcessKey.m_sValue;
-        SalesProcess.InitPrimaryKeyFields(ref pSalesProcessTbl, strSalesProcessKey);
+        SalesProcess.PopulatePhysicalDataObjectWithKeys(ref pSalesProcessTbl, strSalesProcessKey);
         if (pSalesProcessTbl.Select((int)ESelectType.First))
         {
           strOpportunitySalesProcessName = pSalesProcessTbl.Description;
@@ -369,7 +369,7 @@ namespace Valraria.Data
 
           // Reset current sales process information.
           m_opportunity.Clear();
-          pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
+          pOpportunity.ReconstructMainKey(ref m_opportunity);
           if (m_opportunity.Select((int)ESelectType.Exact))
           {
             if (!String.IsNullOrEmpty(m_opportunity.Process_Id))
@@ -424,7 +424,7 @@ namespace Valraria.Data
               do
               {
                 SalesProcessStage oSalesProcessStage = new SalesProcessStage();
-                if (oSalesProcessStage.ReadFromDb(pSalesProcessStageTbl))
+                if (oSalesProcessStage.PopulateByPhysicalDataObject(pSalesProcessStageTbl))
                 {
                   oSalesProcessStageList.Add(oSalesProcessStage);
                 }
@@ -508,7 +508,7 @@ namespace Valraria.Data
       bool bDirty = false;
       int iSalesStageRecordId = 0;
       MxKey objSalesStageKey = new MxKey(sSalesStageKey);
-      if(objSalesStageKey.IsForObject(MxObject.SalesProcessStage))
+      if(objSalesStageKey.IsForObject(MxObjectIdValue.SALES_PROCESS_STAGE))
         iSalesStageRecordId = Convert.ToInt32(objSalesStageKey.Value);
       else
         throw new MxKeyTypeException(sSalesStageKey);
@@ -516,7 +516,7 @@ namespace Valraria.Data
       try
       {
         m_opportunity.Clear();
-        pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
+        pOpportunity.ReconstructMainKey(ref m_opportunity);
 
         if(m_opportunity.Select((int)ESelectType.Exact))
         {
@@ -604,7 +604,7 @@ namespace Valraria.Data
             {
               if(strOpportunityCurrentStageId != strOpportunityNewStageId)
               {
-                pOpportunity.Audit(pResourceManager, pOpportunity.Rating, strOpportunityNewStageDescription, strOpportunityCurrentStageDescription, this);
+                pOpportunity.UpdateBuffer(pResourceManager, pOpportunity.Rating, strOpportunityNewStageDescription, strOpportunityCurrentStageDescription, this);
                 bDirty = true;
               }
 
@@ -654,7 +654,7 @@ namespace Valraria.Data
         bool bIsOpportunityKey;
         using(MxKey key = new MxKey(sKey))
         {
-          bIsOpportunityKey = key.IsForObject(MxObject.Opportunity);
+          bIsOpportunityKey = key.IsForObject(Opportunity.KeyName);
         }
         if(!bIsOpportunityKey)
           throw new MxKeyTypeException(sKey);
@@ -662,14 +662,14 @@ namespace Valraria.Data
         m_opportunity.Clear();
         // The key is checked and the row is read before the delete event is written, so a missing
         // opportunity produces neither an event nor a delete.
-        Opportunity.InitPrimaryKeyFields(ref m_opportunity, sKey);
+        Opportunity.ReconstructMainKey(ref m_opportunity, sKey);
         if(m_opportunity.Select((int)ESelectType.Exact))
         {
           // Both security checks run before the deleted event is written, so a refused delete
           // leaves no event behind.
           DoSecurityForOppKey();
           Opportunity oOpportunity = new Opportunity();
-          oOpportunity.ReadFromDb(m_opportunity);
+          oOpportunity.GetOpportunity(m_opportunity);
           DoSecurityForPreUpdatedOpp(oOpportunity);
           string strEmpty = "";
           // The event is written before the row is deleted. If the delete then fails, the event
@@ -697,7 +697,7 @@ namespace Valraria.Data
       try
       {
         m_opportunity.Clear();
-        pOpportunity.WriteToDbForPrimaryKeyOnly(ref m_opportunity);
+        pOpportunity.ReconstructMainKey(ref m_opportunity);
 
         if(m_opportunity.Select((int)ESelectType.Exact))
         {
@@ -813,7 +813,7 @@ namespace Valraria.Data
     public DefaultOpportunityEntry ReadDefaultOpportunityEntry(string sUserKey, bool bEditOppDefaultEntry)
     {
       MxKey userUserKey = new MxKey(sUserKey);
-      if(!userUserKey.IsForObject(MxObject.User))
+      if(!userUserKey.IsForObject(User.KEY_OBJECT_NAME_USER))
         throw new MxKeyTypeException(sUserKey);
 
       DefaultOpportunityEntry oOpportunityEntry = new DefaultOpportunityEntry();
@@ -999,7 +999,7 @@ namespace Valraria.Data
         if (m_opportunity.Select((int)ESelectType.Exact))
         {
           MxKey oppKey = new MxKey();
-          oppKey.ObjectName = MxObject.Opportunity;
+          oppKey.ObjectName = Opportunity.KeyName;
           oppKey.Value = m_opportunity.Opp_Id + MxKey.DivString + MxKey.OppString;
           key = oppKey.ToString();
         }
@@ -1019,7 +1019,7 @@ namespace Valraria.Data
     {
       AbEntryAccess pExternalRefAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 
-      return pExternalRefAccess.GetSearchStringForMeciSyncIds(deviceId, ConfigCompanyName.OpportunityTbl, deviceRecordIds);
+      return pExternalRefAccess.GetAccounts(deviceId, ConfigCompanyName.OpportunityTbl, deviceRecordIds);
     }
 
     /// <summary>
@@ -1034,9 +1034,8 @@ namespace Valraria.Data
     /// </remarks>
     public AbEntryList ReadPartnerList(string sParentKey, ref Hashtable arrDescriptions)
     {
-      AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_pMaHost, m_sLoginString);
-      // Passing OpportunityPartnerLinkFlag limits the links to those of opportunities.
-      return pAbAccessExternal.ReadPartnerList(sParentKey, OpportunityPartnerLinkFlag, ref arrDescriptions);
+      // Partner links are link type 20 (competitors are 8), read like ReadFullPartnerList.
+      return ReadPartnerEntries(sParentKey, 20, ref arrDescriptions);
     }
 
     /// <summary>
@@ -1064,7 +1063,7 @@ namespace Valraria.Data
     public void AddPartnerLink(string pParentKey, string sPartnerKey, bool bReplace, string sDescription)
     {
       AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_pMaHost, m_sLoginString); 
-      pAbAccessExternal.AddPartnerLink(pParentKey, sPartnerKey, bReplace, OpportunityPartnerLinkFlag, sDescription);
+      pAbAccessExternal.CreateLink(pParentKey, sPartnerKey, bReplace, OpportunityPartnerLinkFlag, sDescription);
     }
 
     public void AddPartnerLink(Opportunity pOpportunity, string sPartnerKey, bool bReplace, string sDescription)
@@ -1073,16 +1072,16 @@ namespace Valraria.Data
       // linking fails.
       pOpportunity.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 
-      pOpportunity.OwnerAddressBookUserId = GetCurrentUserKey();
+      pOpportunity.OwnerAddressBookUserId = GetLoggedInUserKey();
 
       AbEntryAccess pAbAccessExternal = new AbEntryAccess(m_pMaHost, m_sLoginString);
       string sKey = pOpportunity.m_key.ToString();
       // An audit entry is written only if AddPartnerLink reports success.
-      if(pAbAccessExternal.AddPartnerLink(sKey, sPartnerKey, bReplace, OpportunityPartnerLinkFlag, sDescription))
+      if(pAbAccessExternal.CreateLink(sKey, sPartnerKey, bReplace, OpportunityPartnerLinkFlag, sDescription))
       {
         ResourceManager pResourceManager = new ResourceManager(ResourceNames.FennoRex, GetType().Assembly);
-        string strAuditDesc = pOpportunity.GetAuditChangeDescFromResource(pResourceManager, OpportunityRes.ID_PARTNER_ADDED);
-        AuditPartnerAdded(pOpportunity, sPartnerKey, strAuditDesc);
+        string strAuditDesc = pOpportunity.GetStringValue(pResourceManager, OpportunityRes.ID_PARTNER_ADDED);
+        LogChangedContact(pOpportunity, sPartnerKey, strAuditDesc);
       }
     }
   }

@@ -48,7 +48,7 @@ namespace Valraria.Data
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             // The event check runs before the link is deleted, so it runs even when the delete
             // then finds no link.
-            oppResouceStringCheck(pOpportunity, sPartnerKey, pOpportunity.GetEventDescForOpp(rm, "OppPartnerLinkUnlink"));
+            LogChangedContact(pOpportunity, sPartnerKey, pOpportunity.GetStringValue(rm, "OppPartnerLinkUnlink"));
             ac.DeleteLink(pOpportunity.m_key.ToString(), sPartnerKey, (int)OppLinkType.CPASS_LINK_TYPE_PARTNER);
         }
 
@@ -84,7 +84,7 @@ namespace Valraria.Data
             // and is empty.
             try
             {
-                StrategyStepList stepList = this.ReadLibraryOpportunityStrategyStepList(Int32.Parse(strategyKey.Value));
+                SortedList stepList = this.ReadStepIds(Int32.Parse(strategyKey.Value));
                 iStepCount = stepList.Values.Count;
             }
             catch (Exception)
@@ -180,7 +180,7 @@ namespace Valraria.Data
         public void AddCompetitorLink(string pParentKey, string sCompetitorKey, [MarshalAs(UnmanagedType.U1)] bool bReplace, string sDescription)
         {
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
-            ac.AddLink(pParentKey, sCompetitorKey, bReplace, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, sDescription);
+            ac.CreateLink(pParentKey, sCompetitorKey, bReplace, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, sDescription);
         }
 
         // Adds a link between the opportunity pOpportunity and the 
@@ -198,8 +198,8 @@ namespace Valraria.Data
 
             // The event check runs only when AddLink returns true, so a failed or unchanged link
             // records nothing.
-            if (ac.AddLink(pOpportunity.m_key.ToString(), sCompetitorKey, bReplace, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, sDescription))
-                oppResouceStringCheck(pOpportunity, sCompetitorKey, pOpportunity.GetEventDescForOpp(rm, "OppCompetitorLinkUnlink"));
+            if (ac.CreateLink(pOpportunity.m_key.ToString(), sCompetitorKey, bReplace, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR, sDescription))
+                LogChangedContact(pOpportunity, sCompetitorKey, pOpportunity.GetStringValue(rm, "OppCompetitorLinkUnlink"));
         }
 
         public void AddCompetitorLink(string sParentKey, AbEntry pCompetitor, [MarshalAs(UnmanagedType.U1)] bool bReplace, string sDescription)
@@ -236,7 +236,7 @@ namespace Valraria.Data
             AbEntryAccess ac = new AbEntryAccess(m_pMaHost, m_sLoginString);
             // The event check runs before the delete, so it runs even when the link does not
             // exist.
-            oppResouceStringCheck(pOpportunity, sCompetitorKey, pOpportunity.GetEventDescForOpp(rm, "OppCompetitorLinkUnlink"));
+            LogChangedContact(pOpportunity, sCompetitorKey, pOpportunity.GetStringValue(rm, "OppCompetitorLinkUnlink"));
             ac.DeleteLink(pOpportunity.m_key.ToString(), sCompetitorKey, (int)OppLinkType.CPASS_LINK_TYPE_COMPETITOR);
         }
 
@@ -262,14 +262,14 @@ namespace Valraria.Data
         {
             // Reads the list through ReadTaskEntryList with the value 8, and the partner list
             // below uses 20.
-            return ReadTaskEntryList(parentKey, 8, ref arrDescs ); 
+            return ReadPartnerEntries(parentKey, 8, ref arrDescs ); 
         }
 
 
 
         public AbEntryList ReadFullPartnerList( string parentKey, ref Hashtable arrDescs )
         {
-            return ReadTaskEntryList(parentKey, 20, ref arrDescs ); 
+            return ReadPartnerEntries(parentKey, 20, ref arrDescs ); 
         }
 
 
@@ -383,11 +383,11 @@ namespace Valraria.Data
 
                 // Tasks are read after the steps are built, because AssignOpportunityTasks
                 // attaches the tasks to those steps by reference.
-                TaskList ctlSteps = ReadOpportunityTaskList( sOpportunityKey );
-                AssignOpportunityTasks( ref pOppStrategy.Steps, ctlSteps );
+                TaskList ctlSteps = bev( sOpportunityKey );
+                bew( ref pOppStrategy.Steps, ctlSteps );
 
                 // Close dates are worked out only after the tasks are assigned to the steps.
-                this.CalculateStepCloseDates(ref pOppStrategy, opportKey.Value1);
+                this.bex(ref pOppStrategy, opportKey.Value1);
             }
             else
             {
@@ -428,9 +428,9 @@ namespace Valraria.Data
                 pStrategyIntf.Clear();
                 MxAccess.ReleaseComObject( pStrategyIntf );
 
-                pOppStrategy.SuccessFactors = this.ReadLibraryOpportunitySuccessFactorList(pOppStrategy.m_key.ToString());
-                pOppStrategy.Roles = ReadLibraryOpportunityRoleList(pOppStrategy.m_key.ToString());
-                pOppStrategy.Steps = ReadLibraryOpportunityStepList(pOppStrategy.m_key.ToString());
+                pOppStrategy.SuccessFactors = this.ReadOpportunitySuccessFactorList(pOppStrategy.m_key.ToString());
+                pOppStrategy.Roles = ReadOpportunityRoleList(pOppStrategy.m_key.ToString());
+                pOppStrategy.Steps = ReadOpportunityStepList(pOppStrategy.m_key.ToString());
             }
             else
             {
@@ -597,7 +597,7 @@ namespace Valraria.Data
                 bool bDummy = false;
                 // When SaveToMaAccess returns false, nothing is inserted and no error is raised,
                 // so the caller cannot tell this apart from success.
-                if ( pReason.SaveToMaAccess( pIntf, true, ref bDummy ) )
+                if ( pReason.PrepareForSave( pIntf, true, ref bDummy ) )
                 {
                     // Set the object properties based on the properties that were read in
                     if ( !pIntf.Insert() )
@@ -637,7 +637,7 @@ namespace Valraria.Data
                 if (pIntf.Select(0))
                 {
                     bool bDummy = false;
-                    if ( !pReason.SaveToMaAccess( pIntf, true, ref bDummy ) )
+                    if ( !pReason.PrepareForSave( pIntf, true, ref bDummy ) )
                         throw new MxSaveObjectPropsException();
 
                     // In this method bDummy acts as a changed flag. An update runs only when
@@ -801,7 +801,7 @@ namespace Valraria.Data
 
                 pIntf.Clear();
                 bool bDummy = false;
-                if ( pStage.SaveToMaAccess( pIntf, true, ref bDummy ) )
+                if ( pStage.PrepareForSave( pIntf, true, ref bDummy ) )
                 {
                     // Set the object properties based on the properties that were read in
                     if ( !pIntf.Insert() )
@@ -838,7 +838,7 @@ namespace Valraria.Data
                 if (pIntf.Select(0))
                 {
                     bool bDummy = false;
-                    if ( !pStage.SaveToMaAccess( pIntf, true, ref bDummy ) )
+                    if ( !pStage.PrepareForSave( pIntf, true, ref bDummy ) )
                         throw new MxSaveObjectPropsException();
 
                     // An update runs only when SaveToMaAccess reports a change.

@@ -29,7 +29,7 @@ namespace Valraria.Data
 		// Notification state: the sender's and the monitoring users' addresses (filled once by
 		// GetNotificationEmailList), and the status-change subject and previous owner that
 		// Update sets for the next NotifyOpportunityChange, which clears them.
-		private string m_sNotifyFromAddress;
+		internal string m_sNotifyFromAddress;
 		private string m_sNotifyToList;
 		private string m_sStatusSubject_OppStatusChanged;
 		private string m_OldOwnerId;
@@ -881,5 +881,362 @@ namespace Valraria.Data
 
 		#endregion
 
+	}
+}
+
+// Members of OpportunityAccess that the other pieces and classes call and that no piece holds:
+// written from their callers. Names that only stand for members another piece already has are
+// forwarded to those.
+namespace Valraria.Data
+{
+	using System.Resources;
+
+	public partial class OpportunityAccess : MxAbAccessFiscal
+	{
+		// Object names of the COM row sets and of the keys this class builds.
+		private const string m_sMOB_OppSearcher = "MAData.OppSearcher";
+		private const string m_sMOB_PartnerSearcher = "MAData.PartnerSearcher";
+		private readonly string m_sMOB_Team = "MAData.Team";
+		private readonly string m_sMOB_TeamMember = "MAData.TeamMember";
+		private const string m_sMOB_SalesProcessTbl = "MAData.SalesProcessTbl";
+		private const string m_sMOB_SalesProcessStageTbl = "MAData.SalesProcessStageTbl";
+		private const string m_sMOB_SalesProcessStage = MxObjectIdValue.SALES_PROCESS_STAGE;
+		private const string m_sMOB_Person = User.KEY_OBJECT_NAME_USER;
+		private static string m_sMOB_SalesTeam { get { return new MxKey(Team.BuildKey(0, 0)).ObjectName; } }
+		// The notification recipients go to the To field, so they are held to its length.
+		private const string TYPE_DISPLAYNAME = MxEmail.TO;
+		// Default opportunity entries are stored under the internal record owner prefix.
+		private const string OppUpdId = MxConstants.MX_TOKEN_INTERNAL_RECORD_OWNER;
+
+		/// <summary>Set false when only the partner and competitor columns are read.</summary>
+		internal bool shouldFillTotals = true;
+
+		/// <summary>
+		/// The linked entries of the opportunities (see ReadOpportunityLinkedEntries) plus a
+		/// "Parent" section: each distinct parent key with the parent's name.
+		/// </summary>
+		internal ValueDataSet OpportunityValues(OpportunityList opportunities)
+		{
+			ValueDataSet result = ReadOpportunityLinkedEntries(opportunities);
+			Dictionary<string, List<string>> parents = new Dictionary<string, List<string>>();
+			foreach (Opportunity opportunity in opportunities)
+			{
+				string parentKey = opportunity.ParentKey.ToString();
+				if (!parents.ContainsKey(parentKey))
+					parents.Add(parentKey, new List<string> { opportunity.ParentName.m_sValue });
+			}
+			result.AddSingleRowDictionary("Parent", parents);
+			return result;
+		}
+
+		/// <summary>
+		/// Options for a drop-down of opportunities: the objective shown, the key as value. With the
+		/// security filter, opportunities owned by other users are left out unless the user may
+		/// change other users' private entries.
+		/// </summary>
+		internal OptionList bgy(bool bSecurityFilter)
+		{
+			OptionList result = new OptionList();
+			User user = GetLoggedInUser(m_sLoginString);
+			bool bAll = !bSecurityFilter || user.Rights.AllowModifyOtherUsersPrivateEntries.Value;
+			foreach (Opportunity opportunity in ReadList())
+			{
+				string owner = opportunity.Owner.m_sValue;
+				if (bAll || 0 == owner.Length || 0 == string.Compare(owner, user.UserId.m_sValue, true))
+					result.Add(new Option(0, opportunity.Objective.m_sValue, opportunity.m_key.ToString()));
+			}
+			return result;
+		}
+
+		private DateTime GetCurrentUtcTimeAsDateTime()
+		{
+			return DateTime.UtcNow;
+		}
+
+		/// <summary>The config key code under which each user's key-field list is saved.</summary>
+		private static string KeyFieldConfigKeyCode()
+		{
+			return "OPPKEYFIELDLIST";
+		}
+
+		/// <summary>Recalculates the formula UDFs stored for the opportunity.</summary>
+		private void CalculateFormulaUdfs(ref Opportunity opportunity)
+		{
+			UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
+			udfAccess.m_oObjectCulture = m_oObjectCulture;
+			udfAccess.CalculateAffectedFormulaUDFs(opportunity.Key, new ArrayList());
+		}
+
+		/// <summary>
+		/// Opportunities that were added or deleted (iAction 0 or 1) change the lists cached for the
+		/// logged-in user; the cached user list is dropped so it is read again.
+		/// </summary>
+		private void CacheId_OppRoot_OpportunityAddedOrDeleted(string opportunityId, int iAction)
+		{
+			m_userList = null;
+			m_optionListCache = null;
+		}
+
+		/// <summary>
+		/// Fields of another user's opportunity are read-only for a user who may not change other
+		/// users' private entries.
+		/// </summary>
+		private void ApplyPermissions(ref Opportunity opportunity)
+		{
+			User user = GetLoggedInUser(m_sLoginString);
+			string owner = opportunity.Owner.m_sValue;
+			if (0 < owner.Length && 0 != string.Compare(owner, user.UserId.m_sValue, true) && !user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
+			{
+				foreach (MxField field in opportunity.FieldList)
+					field.m_bModifiable = false;
+			}
+		}
+
+		/// <summary>The selected row may be deleted by its owner or by a user allowed to change other users' entries.</summary>
+		private void DoSecurityForOppKey()
+		{
+			CheckDeleteRight(m_opportunity.Owner_Id);
+		}
+
+		private void DoSecurityForPreUpdatedOpp(Opportunity opportunity)
+		{
+			CheckDeleteRight(opportunity.Owner.m_sValue);
+		}
+
+		private void CheckDeleteRight(string ownerId)
+		{
+			User user = GetLoggedInUser(m_sLoginString);
+			if (!string.IsNullOrEmpty(ownerId) && 0 != string.Compare(ownerId, user.UserId.m_sValue, true) && !user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
+				throw new MxDeleteRightException(ownerId);
+		}
+
+		/// <summary>
+		/// Logs a deleted record: the text goes to the opportunity's notes and, for a delete, to its
+		/// client's notes (see FinishUnifiedNoteLogging).
+		/// </summary>
+		private void WriteDeletedEvent(string sObjectName, Opportunity opportunity, string sOldValue, string sNewValue, ResourceManager rm, string sDescription, object culture, bool bLogToContact)
+		{
+			string text = string.Format("{0} {1}: {2}", sObjectName, opportunity.OpportunityId.m_sValue, opportunity.Objective.m_sValue);
+			if (0 < sDescription.Length)
+				text = text + " " + sDescription;
+			opportunity.m_NoteTextLogInsert.Append(text);
+			FinishUnifiedNoteLogging(opportunity, bLogToContact ? EventInteractionActionType.Delete : 0, GetCurrentUtcTimeAsDateTime());
+		}
+
+		/// <summary>
+		/// A user without a default opportunity of his own gets a copy of the system one, if there
+		/// is one. Returns whether the user's default now exists.
+		/// </summary>
+		private bool CheckForUpdateDefaultOpp(string sUserId)
+		{
+			bool bCopied = false;
+			m_opportunity.Clear();
+			m_opportunity.Opp_Id = OppUpdId + OBSYSTEM;
+			if (m_opportunity.Select(1))
+			{
+				m_opportunity.Opp_Id = OppUpdId + sUserId;
+				bCopied = m_opportunity.Insert();
+				m_opportunity.EndSelect();
+			}
+			m_opportunity.Clear();
+			return bCopied;
+		}
+
+		/// <summary>
+		/// Writes the history of a save: a new opportunity gets its creation summary, a changed one
+		/// its changed-fields note (with the strategy text of this save) and its contact change.
+		/// </summary>
+		private void LogOpportunityHistory(Opportunity opportunity)
+		{
+			if (opportunity.CreationDate.Value == opportunity.LastModifyDate.Value && 0 == opportunity.m_sChangedFieldsNote.Length)
+			{
+				LogOpportunityNote(opportunity, 0);
+				return;
+			}
+			if (!string.IsNullOrEmpty(m_sStrategyMessage))
+				opportunity.m_sChangedFieldsNote = opportunity.m_sChangedFieldsNote + m_sStrategyMessage;
+			LogOpportunityNote(opportunity, 1);
+			if (0 != string.Compare(opportunity.m_sNewContactKey, opportunity.m_sPrevContactKey))
+				LogContactChangeNote(new ResourceManager(ar.coe(30809), GetType().Assembly), opportunity);
+		}
+
+		/// <summary>
+		/// Records a status interaction for the opportunity (iMetric 1: it was created), with its
+		/// status name.
+		/// </summary>
+		private void LogOpportunityStatusChange(Opportunity opportunity, int iMetric = 0)
+		{
+			InsertStatusInteraction(opportunity, opportunity.GetStatusName(opportunity.Status.m_iValue));
+		}
+
+		/// <summary>Records a stage-change interaction with the process name and the new stage.</summary>
+		private void CreateInteractionForStageChanged(Opportunity opportunity, int iChangeType)
+		{
+			InsertStatusInteraction(opportunity, opportunity.SalesProcessName.m_sValue + ": " + opportunity.Rating.m_sValue);
+		}
+
+		private void InsertStatusInteraction(Opportunity opportunity, string text)
+		{
+			if (string.IsNullOrEmpty(text))
+				return;
+			NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString) { m_oObjectCulture = m_oObjectCulture };
+			Note note = new Note();
+			note.ClientId.m_sValue = opportunity.OpportunityId.m_sValue;
+			note.EntityType.m_iValue = (int)EClientType.Opportunity;
+			note.Type.m_iValue = (int)EInteractionType.InternalNote;
+			note.Attr.m_iValue = (int)EInteractionAttr.Status;
+			note.Creator.m_sValue = GetLoggedInUserKey();
+			note.DateTime.ValueNoCheck = GetCurrentUtcTimeAsDateTime().ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
+			note.Text.m_sValue = text;
+			noteAccess.Insert(note);
+		}
+
+		#region Search metrics
+
+		// The weight column BuildAndRunSearch adds: the probability of closing, in percent.
+		private const string MetricWeightColumn = "ProbabilityClosing";
+
+		/// <summary>
+		/// Runs the saved search and returns one row per opportunity: the group-by value (when one
+		/// is given), the primary field, the listed fields and the probability of closing. Columns
+		/// are named by their sync headings.
+		/// </summary>
+		private DataTable BuildAndRunSearch(string searchString, string primaryField, string groupBy, string fields)
+		{
+			UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
+			udfAccess.m_oObjectCulture = m_oObjectCulture;
+			List<string> names = new List<string>();
+			if (!string.IsNullOrEmpty(groupBy))
+				names.Add(groupBy);
+			names.Add(primaryField);
+			if (!string.IsNullOrEmpty(fields))
+			{
+				foreach (string field in fields.Split(','))
+				{
+					if (0 < field.Trim().Length && !names.Contains(field.Trim()))
+						names.Add(field.Trim());
+				}
+			}
+			DataTable table = new DataTable();
+			OpportunityList opportunities = ReadList(searchString);
+			Opportunity template = new Opportunity();
+			List<string> udfKeys = new List<string>();
+			foreach (string name in names)
+			{
+				string udfKey = udfAccess.ReadUdfDefinitionKey(name);
+				udfKeys.Add(udfKey);
+				string heading = string.IsNullOrEmpty(udfKey) ? GetAttachedFieldSyncHeading(template, name) : GetUDFSyncHeading(template.m_key.ToString(), udfKey);
+				if (!table.Columns.Contains(heading))
+					table.Columns.Add(heading, typeof(string));
+			}
+			table.Columns.Add(MetricWeightColumn, typeof(double));
+			foreach (Opportunity opportunity in opportunities)
+			{
+				DataRow row = table.NewRow();
+				for (int i = 0; i < names.Count && i < table.Columns.Count - 1; i++)
+				{
+					MxField field = opportunity.FieldList[names[i]];
+					row[i] = string.IsNullOrEmpty(udfKeys[i]) ? (field == null ? "" : field.ToString()) : GetUdfValue(opportunity, udfKeys[i]);
+				}
+				row[MetricWeightColumn] = (double)opportunity.ProbabilityClosing.m_iValue;
+				table.Rows.Add(row);
+			}
+			return table;
+		}
+
+		private string GetAttachedFieldSyncHeading(Opportunity opportunity, string fieldName)
+		{
+			MxField field = opportunity.FieldList[fieldName];
+			return field == null ? fieldName : field.m_sFieldName;
+		}
+
+		private string GetUDFSyncHeading(string parentObjectName, string udfDefinitionKey)
+		{
+			string heading = GetUdfLabel(parentObjectName, udfDefinitionKey);
+			return string.IsNullOrEmpty(heading) ? udfDefinitionKey : heading;
+		}
+
+		private DataTable GetAverageActionPlanMetricValues(DataTable table)
+		{
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count == 0 ? 0 : Sum(v, null) / v.Count; });
+		}
+
+		private DataTable GetCountActionPlanMetricValues(DataTable table)
+		{
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count; });
+		}
+
+		// The threshold functions take only the values above zero.
+		private DataTable GetThresholdAverageActionPlanMetricValues(DataTable table)
+		{
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { List<double> p = v.FindAll(x => x > 0); return p.Count == 0 ? 0 : Sum(p, null) / p.Count; });
+		}
+
+		private DataTable GetThresholdTotalActionPlanMetricValues(DataTable table)
+		{
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return Sum(v.FindAll(x => x > 0), null); });
+		}
+
+		// The weighted functions weigh each value by its probability of closing (percent).
+		private DataTable GetWeightedAverageActionPlanMetricValues(DataTable table)
+		{
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count == 0 ? 0 : Sum(v, w) / v.Count; });
+		}
+
+		private DataTable GetWeightedSumActionPlanMetricValues(DataTable table)
+		{
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return Sum(v, w); });
+		}
+
+		private static double Sum(List<double> values, List<double> weights)
+		{
+			double sum = 0;
+			for (int i = 0; i < values.Count; i++)
+				sum += weights == null ? values[i] : values[i] * weights[i] / 100.0;
+			return sum;
+		}
+
+		/// <summary>
+		/// Groups the rows by their first column (when the table has a group-by column) and
+		/// aggregates the value column. Values that are not numbers count as 0.
+		/// </summary>
+		private static DataTable AggregateMetric(DataTable table, Func<List<double>, List<double>, double> aggregate)
+		{
+			int valueColumns = table.Columns.Count - (table.Columns.Contains(MetricWeightColumn) ? 1 : 0);
+			bool grouped = valueColumns > 1;
+			int valueIndex = grouped ? 1 : 0;
+			DataTable result = new DataTable();
+			if (grouped)
+				result.Columns.Add(table.Columns[0].ColumnName, typeof(string));
+			result.Columns.Add(table.Columns[valueIndex].ColumnName, typeof(double));
+			List<string> groups = new List<string>();
+			Dictionary<string, List<double>> values = new Dictionary<string, List<double>>();
+			Dictionary<string, List<double>> weights = new Dictionary<string, List<double>>();
+			foreach (DataRow row in table.Rows)
+			{
+				string group = grouped ? Convert.ToString(row[0]) : "";
+				if (!values.ContainsKey(group))
+				{
+					groups.Add(group);
+					values.Add(group, new List<double>());
+					weights.Add(group, new List<double>());
+				}
+				double value;
+				double.TryParse(Convert.ToString(row[valueIndex]), NumberStyles.Any, CultureInfo.InvariantCulture, out value);
+				values[group].Add(value);
+				weights[group].Add(table.Columns.Contains(MetricWeightColumn) && row[MetricWeightColumn] != DBNull.Value ? Convert.ToDouble(row[MetricWeightColumn]) : 100.0);
+			}
+			foreach (string group in groups)
+			{
+				DataRow row = result.NewRow();
+				if (grouped)
+					row[0] = group;
+				row[grouped ? 1 : 0] = aggregate(values[group], weights[group]);
+				result.Rows.Add(row);
+			}
+			return result;
+		}
+
+		#endregion
 	}
 }

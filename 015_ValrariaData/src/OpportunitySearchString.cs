@@ -2,12 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 using System.Collections;
 using System.Collections.Generic;
-using MaxDataLocal = Valraria.SharedUtilities.ValrariaLocalizer;
 using System.Globalization;
-using Valraria.SharedUtilities.Filters;
 using Valraria.SharedUtilities;
 using Valraria.SharedUtilities.Calculation;
-using static Valraria.SharedUtilities.ValrariaLocalizer;
 
 namespace Valraria.Data
 {
@@ -27,6 +24,12 @@ namespace Valraria.Data
 		internal int m_srtFieldTypeID;
 		internal string m_srtSecondFieldName;
 		internal int m_srtSecondFieldTypeID;
+		// A partner or competitor condition is not a searcher filter: the access class runs it
+		// with SelectByPartner/SelectByCompetitor. The flags tell whether the value is an entry key.
+		internal string m_sPartnerManager;
+		internal string m_sPartnerType;
+		internal bool m_bKeyContactFlag;
+		internal bool m_bKeyCompetitorFlag;
 
 		#endregion
 
@@ -627,7 +630,7 @@ namespace Valraria.Data
 		/// <param name="sKeyValue"></param>
 		protected override void DoKeyFilter(string sKeyValue)
 		{
-			Opportunity.Filter(ref maAccessObj, sKeyValue);
+			Opportunity.ReconstructMainSearchKey(ref maAccessObj, sKeyValue);
 		}
 
 		/// <summary>
@@ -666,7 +669,7 @@ namespace Valraria.Data
 				BridaTix.IOMSObject objReasonList = maHost.CreateObject(MaxDataLocal.GetString(ResourceNameConstants.BridaTixObject_OpportunityCompletionReason), loginString) as BridaTix.IOMSObject;
 				objReasonList.Clear();
 
-				objReasonList.SubFilterStart(false);
+				objReasonList.SubFilterStart(false, false);
 				// The four type assignments inside one OR group select reasons of any of these
 				// types.
 				objReasonList.Type = (int)OpportunityCompletionReasonTypeID.Won;
@@ -681,7 +684,7 @@ namespace Valraria.Data
 					do
 					{
 						OpportunityCompletionReason comp = new OpportunityCompletionReason(objReasonList.Type);
-						if (comp.LoadFromDatabase(objReasonList))
+						if (comp.PopulateFields(objReasonList))
 							compList.Add(comp);
 					} while (objReasonList.GetNext());
 					objReasonList.EndSelect();
@@ -1178,6 +1181,16 @@ namespace Valraria.Data
 				maAccessObj.Close_Date = sSearch;
 				maAccessObj.Last_Modify_Date = sSearch;
 				maAccessObj.SubFilterEnd();
+			}
+			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_Partner)))
+			{
+				m_sPartnerManager = sSearch;
+				m_bKeyContactFlag = 0 < new MxKey(sSearch).ObjectName.Length;
+			}
+			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_Competitor)))
+			{
+				m_sPartnerType = sSearch;
+				m_bKeyCompetitorFlag = 0 < new MxKey(sSearch).ObjectName.Length;
 			}
 			else
 			{
@@ -1686,7 +1699,7 @@ namespace Valraria.Data
 							{
 								// The min and max flags turn the duration bounds into date bounds
 								// before any filter is set.
-								SearchDurationRange(iMinFlags, sMin, sMax, ref strMin, ref strMax);
+								GetDurationRange(iMinFlags, sMin, sMax, ref strMin, ref strMax);
 
 								string strDurationField = durationFields[0];
 
@@ -1793,7 +1806,7 @@ namespace Valraria.Data
 						// The bounds start as empty strings so SearchAgeDurationRange receives
 						// non-null refs to fill.
 						strDateMinAgeRange = strDateMaxAgeRange = "";
-						SearchAgeDurationRange(iMinFlags, sSearch, sDateMin, sDateMax, ref strDateMinAgeRange, ref strDateMaxAgeRange);
+						GetAgeDurationRange(iMinFlags, sSearch, sDateMin, sDateMax, ref strDateMinAgeRange, ref strDateMaxAgeRange);
 
 						string strDurationField = durationFields[0];
 

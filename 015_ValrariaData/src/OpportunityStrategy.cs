@@ -235,7 +235,7 @@ namespace Valraria.Data {
             // Reweight observed roles within the insight box.
             foreach (OpportunityRole oRole in Roles) {
 
-                int iNumDeciding = oRole.GetNumDeciding();
+                int iNumDeciding = oRole.GetSelectedScore();
                 int iWeight = oRole.Weight.m_iValue;
 
                 // With no role factor, role scores are shown against the role's own weight and add

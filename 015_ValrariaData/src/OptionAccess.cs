@@ -3985,6 +3985,42 @@ namespace Valraria.Data
          return pList;
       }
 
+      // Other versions' names for the members above.
+      internal User m_pLoggedInUser
+      {
+         get { return m_CurrentUser; }
+         set { m_CurrentUser = value; }
+      }
+      internal static void boh(OptionList a, int ID, string sDisplayVal, string sFieldVal) { AddOptionValue(a, ID, sDisplayVal, sFieldVal); }
+      internal void boj(OptionList aOptionList, int optionListId, int aUdfGroups, bool bReference, bool bIgnoreDefaultInUse) { AddDetailDefOptionList(aOptionList, optionListId, aUdfGroups, bReference, bIgnoreDefaultInUse); }
+      internal void ReadOptionList(OptionList aOptionList, int optionListId, int iOptionFilterType) { AddStrategyOptions(aOptionList, optionListId, iOptionFilterType); }
+      internal OptionList ReadOptionsForList(int iOptionListId) { return ReadList(iOptionListId); }
+      internal void getLookupOptionsHelper(OptionList aOptionList, int iOptionListId, bool bUseKeys, bool bIncludeGroups, bool bIncludeSpecialUsers, bool bIncludeSelectedUser)
+      {
+         AddUsersAndGroupsBasic(aOptionList, iOptionListId, bUseKeys, bIncludeGroups, bIncludeSpecialUsers, bIncludeSelectedUser);
+      }
+      // The key field lists of an entry type (-10: all types); the type code already tells the
+      // lead lists apart, so bNoLead selects nothing more.
+      internal OptionList getFieldOptionList(int iOwnerCode, bool bNoLead) { return ReadFavoriteOptions(iOwnerCode); }
+
+      /// <summary>Sorts the options by their display text (culture order), as the lists are shown.</summary>
+      internal void SortOptionArray(ref OptionList aOptionList)
+      {
+         ArrayList options = new ArrayList(aOptionList);
+         options.Sort(new OptionDisplayComparer());
+         OptionList sorted = new OptionList();
+         foreach (Option pOption in options)
+            sorted.Add(pOption);
+         aOptionList = sorted;
+      }
+      private sealed class OptionDisplayComparer : IComparer
+      {
+         public int Compare(object x, object y)
+         {
+            return string.Compare(((Option)x).m_sDisplayVal, ((Option)y).m_sDisplayVal, StringComparison.CurrentCulture);
+         }
+      }
+
       internal OptionList ReadStrategyOptions(int aType, int aSelectMethod)
       {
          OptionList pList = new OptionList();
@@ -4023,6 +4059,36 @@ namespace Valraria.Data
          else
          {
             base.Dispose(false);
+         }
+      }
+
+      //-----------------------------------------------------------------------------------------
+      /// <summary>
+      /// Adds the user-defined fields that a condition on the Udf table selects (the column-setup
+      /// merge fields). The server's row sets take no such condition, so they are read from the
+      /// database of this login: the field's name is shown, its code is the value.
+      /// </summary>
+      internal void FillList(int iOptionListId, OptionList pOptionList, int iParentId, string sWhere, string sOrderBy, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bSorted)
+      {
+         object server, database;
+         m_pMaHost.GetConnectionDbServer(m_sLoginString, out server);
+         m_pMaHost.GetConnectionDatabase(m_sLoginString, out database);
+         var builder = new System.Data.SqlClient.SqlConnectionStringBuilder { DataSource = Convert.ToString(server), InitialCatalog = Convert.ToString(database), IntegratedSecurity = true };
+         string sql = "SELECT Udf.Name, Udf.Code FROM Udf " + sWhere + (string.IsNullOrEmpty(sOrderBy) ? "" : " ORDER BY " + sOrderBy);
+         using (var connection = new System.Data.SqlClient.SqlConnection(builder.ConnectionString))
+         using (var command = new System.Data.SqlClient.SqlCommand(sql, connection))
+         {
+            connection.Open();
+            using (var reader = command.ExecuteReader())
+            {
+               while (reader.Read())
+               {
+                  if (bSorted)
+                     AddOptionSorted(pOptionList, iOptionListId, Convert.ToString(reader[0]), Convert.ToString(reader[1]), Convert.ToString(reader[0]));
+                  else
+                     AddOptionValue(pOptionList, iOptionListId, Convert.ToString(reader[0]), Convert.ToString(reader[1]));
+               }
+            }
          }
       }
 

@@ -1029,6 +1029,9 @@ namespace Valraria.Data
         /// <para>from the Valraria database and after certain other events</para>
         /// </summary>
 
+        /// <summary>The quota's id as the quota view (MaQuotaView) sorts and filters its rows by it.</summary>
+        internal MxString SortString { get { return m_xQuotaId; } }
+
         internal void InitKey()
         {
             m_key.ObjectName = "Quota";

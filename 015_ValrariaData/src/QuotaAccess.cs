@@ -901,6 +901,42 @@ namespace Valraria.Data
             return metricID + MxConstants.Strings.METRIC_SEPERATOR + result + MxConstants.Strings.METRIC_DELIM;
         }
 
+        /// <summary>
+        /// Fills the metric table (group column, value column) from the quotas of the team or
+        /// territory (by its key, or by its leader's id) and, when dateRange is a year, of that
+        /// fiscal year: the count of quotas per group, or the sum of the primary field.
+        /// </summary>
+        private DataTable ComputeMetricForRecords(DataTable dataTable, string teamTerritoryLeader, string teamTerritoryLeaderID,
+            string dateRange, string function, string primaryField, string groupBy)
+        {
+            int fiscalYear;
+            bool byYear = int.TryParse(dateRange, out fiscalYear);
+            bool count = function == ((int)MxConstants.IExpressChartFunctions.COUNT).ToString() || string.IsNullOrEmpty(primaryField);
+            foreach (Quota quota in ReadList(""))
+            {
+                if (!string.IsNullOrEmpty(teamTerritoryLeader) && quota.ParentKey.m_sValue != teamTerritoryLeader)
+                    continue;
+                if (!string.IsNullOrEmpty(teamTerritoryLeaderID) && string.Compare(quota.Owner.m_sValue, teamTerritoryLeaderID, true) != 0)
+                    continue;
+                if (byYear && quota.FiscalYear.m_iValue != fiscalYear)
+                    continue;
+                MxField groupField = string.IsNullOrEmpty(groupBy) ? null : quota.FieldList[groupBy];
+                string groupName = groupField == null ? null : groupField.ToString();
+                if (count)
+                {
+                    AggregateDataForCount(ref dataTable, groupName);
+                }
+                else
+                {
+                    double value;
+                    MxField valueField = quota.FieldList[primaryField];
+                    double.TryParse(valueField == null ? "" : valueField.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out value);
+                    AggregateDataForSum(dataTable, groupName, value);
+                }
+            }
+            return dataTable;
+        }
+
         private String GetSortMetricFieldName(String fieldName)
         {
             string strGroupFieldType = null;

@@ -274,6 +274,12 @@ namespace Valraria.Data
         /// from the lookup table; any other id is looked up as a user-defined field, and ids found
         /// in neither place are dropped.
         /// </summary>
+        /// <summary>The language of the field names: that of the object culture, else of the UI.</summary>
+        private string GetLanguageCode()
+        {
+            return (m_oObjectCulture ?? System.Globalization.CultureInfo.CurrentUICulture).TwoLetterISOLanguageName;
+        }
+
         private List<MxFieldDef> GetMonitoredFields(string monitoringRuleKey, MonitoringRuleType monitoringRuleType)
         {
             BridaTix.IUDFDefsTbl objUDFDefsTbl = m_pMaHost.CreateObject("AbExpressObjName.cMiscDefsTbl", m_sLoginString) as BridaTix.IUDFDefsTbl;

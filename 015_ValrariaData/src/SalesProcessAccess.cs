@@ -36,7 +36,7 @@ namespace Valraria.Data
                     do
                     {
                         salesProcess = new SalesProcess();
-                        salesProcess.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
+                        salesProcess.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                         if (salesProcess.PopulateByPhysicalDataObject(m_pSalesProcessTbl))
                         {
@@ -69,7 +69,7 @@ namespace Valraria.Data
                 if (m_pSalesProcessTbl.Select(0))
                 {
                     salesProcess = new SalesProcess();
-                    salesProcess.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
+                    salesProcess.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                     salesProcess.PopulateByPhysicalDataObject(m_pSalesProcessTbl);
                     m_pSalesProcessTbl.EndSelect();
@@ -253,7 +253,7 @@ namespace Valraria.Data
                         do
                         {
                             SalesProcessStage aSalesProcessStage = new SalesProcessStage();
-                            aSalesProcessStage.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
+                            aSalesProcessStage.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                             if (aSalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl))
                             {
@@ -306,7 +306,7 @@ namespace Valraria.Data
                         do
                         {
                             SalesProcessStage aSalesProcessStage = new SalesProcessStage();
-                            aSalesProcessStage.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
+                            aSalesProcessStage.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                             if (aSalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl))
                             {
@@ -342,7 +342,7 @@ namespace Valraria.Data
                 if (m_pSalesProcessStageTbl.Select(0))
                 {
                     SalesProcessStage = new SalesProcessStage();
-                    SalesProcessStage.InitializeProviders(m_pCurrencyOptions, m_pLocalizedStringsProvider, fieldNamesResource);
+                    SalesProcessStage.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
 
                     SalesProcessStage.PopulateByPhysicalDataObject(m_pSalesProcessStageTbl);
 
@@ -388,7 +388,7 @@ namespace Valraria.Data
             }
             if (uniqueOpps.Count > 0)
             {
-                if (m_pSalesProcessStageTbl.SelectWithList(clOppSelect(uniqueOpps)))
+                if (m_pSalesProcessStageTbl.SelectWithList(GetCriteriaSearchProcessListFromOpportunityList(uniqueOpps)))
                 {
                     do
                     {
@@ -683,7 +683,7 @@ namespace Valraria.Data
         /// number, low byte first. For example, 300 gives 44 then 1. A number of 65536 or more, or
         /// below zero, makes Convert.ToByte throw.
         /// </summary>
-        internal static byte[] clOppSelect(OpportunityList oppList)
+        internal static byte[] GetCriteriaSearchProcessListFromOpportunityList(OpportunityList oppList)
         {
             string sProcNum;
             int period = 26;

@@ -2168,7 +2168,7 @@ namespace Valraria.Data
                                             }
                                         }
 
-                                        int iNext = ActionPlanAccess.GetNextTemplateNumber();
+                                        int iNext = ActionPlanAccess.GetUniqueIntegerNumber();
                                         PlanNumber.m_iValue = iNext;
                                        
                                         Task_NotificationFieldsReset();
@@ -2527,6 +2527,17 @@ namespace Valraria.Data
         /// <param name="field"></param>
         /// <param name="prevValue"></param>
         /// <param name="currValue"></param>
+        /// <summary>
+        /// The same note line for an MxField, named by its label as the caller labels it (by
+        /// the field's own label without a caller).
+        /// </summary>
+        private void WriteFieldNote(System.Resources.ResourceManager resMgr,
+            MxField field, string prevValue, string currValue, TaskAccess caller)
+        {
+            string name = (null != caller) ? caller.GetFieldLabel(this, field.FieldName) : field.FieldLabel;
+            WriteFieldNote(resMgr, string.IsNullOrEmpty(name) ? field.FieldName : name, prevValue, currValue);
+        }
+
         private void WriteFieldNote(System.Resources.ResourceManager resMgr, 
             string field, string prevValue, string currValue)
         {

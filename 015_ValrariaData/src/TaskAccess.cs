@@ -168,7 +168,7 @@ namespace Valraria.Data
 					TaskSearchString myOwner = new TaskSearchString( m_pMaHost, m_sLoginString, p_SearchString);
 					var myCallback = new TaskSearchStringHelper();
 					myOwner.OnParamProcessed = new MxSearchString_ProcessHandler( myCallback.OnSearchStringParamProcessed);
-					myOwner.bip = m_carryForward;
+					myOwner.bEnableNotForCompletionTasks = m_carryForward;
 					if( true == o_forModify )
 					{
 						myOwner.SetFilters( ref m_hotList);
@@ -341,7 +341,7 @@ namespace Valraria.Data
 								//
 								// copy column to property items...
 								//
-								if( task.bbb( r_td) )
+								if( task.FromHotlist( r_td) )
 								{
 									task.IsModifiable = false;
 									string owner = User.GetUserKeyFromId(r_td.Owner_Id.ToUpper());
@@ -493,7 +493,7 @@ namespace Valraria.Data
                     var  mySearchString = new TaskSearchString( m_pMaHost, m_sLoginString, sSearchString);
                     var myCallback = new TaskSearchStringHelper();
                     mySearchString.OnParamProcessed = new MxSearchString_ProcessHandler( myCallback.OnSearchStringParamProcessed);
-                    mySearchString.bip = m_carryForward;
+                    mySearchString.bEnableNotForCompletionTasks = m_carryForward;
                     mySearchString.SetFilters( ref m_hotList);
 
                     if (!string.IsNullOrEmpty(myCallback.DateTimeFrom) && !string.IsNullOrEmpty(myCallback.DateTimeTo))
@@ -1292,9 +1292,9 @@ namespace Valraria.Data
         {
             string searchString = PrepareSearchString( completionStatus, user, subjectActivities, priority, dateRange );
             DataTable rawTable = ReadMetricTable( searchString, primaryField, groupBy, "" );
-            DataTable table = qb( rawTable );
+            DataTable table = AppointmentAccess.ApptSearchToDataTable( rawTable );
 
-            // Without sorting, the grouped table is returned as produced by qb.
+            // Without sorting, the grouped table is returned as produced by ApptSearchToDataTable.
             if( !doSort || string.IsNullOrEmpty( sortBy ) )
             {
                 return table;
@@ -1383,7 +1383,7 @@ namespace Valraria.Data
             }
             else
             {
-                table = qb( ReadMetricTable( searchString, primaryField, groupBy, "" ) );
+                table = AppointmentAccess.ApptSearchToDataTable( ReadMetricTable( searchString, primaryField, groupBy, "" ) );
                 if( !doSort )
                 {
                     return table;
@@ -1538,6 +1538,25 @@ namespace Valraria.Data
             return GetFieldLabel( task, fieldName, ref dbName, ref fieldType, ref exists );
         }
 
+        /// <summary>
+        /// The display text of the task's field of that name for a metric row; a name that is no
+        /// field of the task is read as a user-defined field, labelled in rm's terms.
+        /// </summary>
+        private string ReadFieldValue( Task task, string fieldName, ResourceManager rm )
+        {
+            foreach( MxField field in task.FieldList )
+            {
+                if( field.FieldName == fieldName )
+                {
+                    return GetFieldDisplayValue( field );
+                }
+            }
+            UdfAccess udfAccess = new UdfAccess( m_pMaHost, m_sLoginString );
+            udfAccess.m_oObjectCulture = m_oObjectCulture;
+            string udfKey = udfAccess.ReadUdfDefinitionKey( fieldName );
+            return string.IsNullOrEmpty( udfKey ) ? "" : GetUdfValue( task, udfKey );
+        }
+
         private DataTable ReadMetricTable( string p_SearchString, string primaryField, string groupBy, string fields )
         {
             DataTable table = new DataTable();
@@ -1601,7 +1620,7 @@ namespace Valraria.Data
                     TaskSearchString mySearchString = new TaskSearchString( m_pMaHost, m_sLoginString, p_SearchString );
                     TaskSearchStringHelper myCallback = new TaskSearchStringHelper();
                     mySearchString.OnParamProcessed = new MxSearchString_ProcessHandler( myCallback.OnSearchStringParamProcessed );
-                    mySearchString.bip = m_carryForward;
+                    mySearchString.bEnableNotForCompletionTasks = m_carryForward;
                     mySearchString.SetFilters( ref m_hotList );
                     if( !string.IsNullOrEmpty( myCallback.DateTimeFrom ) && !string.IsNullOrEmpty( myCallback.DateTimeTo ) )
                     {
@@ -1630,15 +1649,15 @@ namespace Valraria.Data
                             task.LeadId.m_sValue = m_hotList.Lead_Id;
                             task.LeadNumber.m_iValue = m_hotList.Lead_Number;
                             task.RelatedTo.m_iValue = m_hotList.Related_To;
-                            task.bbf();
-                            task.bbh();
+                            task.Task_NonMxObjectReset();
+                            task.Task_NotificationFieldsReset();
 
                             if( string.IsNullOrEmpty( fields ) )
                             {
                                 string value = "";
                                 if( !string.IsNullOrEmpty( groupBy ) )
                                 {
-                                    value = bie( task, groupBy, rm );
+                                    value = ReadFieldValue( task, groupBy, rm );
                                 }
                                 // This tests the type of the DataColumn object, not its data type,
                                 // so the check is always true. Empty values become null.
@@ -1656,7 +1675,7 @@ namespace Valraria.Data
                                     string field = fieldList[column];
                                     if( !string.IsNullOrEmpty( field ) )
                                     {
-                                        string value = bie( task, field, rm );
+                                        string value = ReadFieldValue( task, field, rm );
                                         if( string.IsNullOrEmpty( value ) && table.Columns[column].GetType() != Type.GetType( ar.coe(29765) ) )
                                         {
                                             row[column] = DBNull.Value;
@@ -1813,7 +1832,7 @@ namespace Valraria.Data
             if( 0 < parentId.Length )
             {
                 AbEntryAccess abEntryAccess = new AbEntryAccess( m_pMaHost, m_sLoginString );
-                abEntryAccess.blp( parentId, parentNumber );
+                abEntryAccess.UpdateOppParentModifyDate( parentId, parentNumber );
                 ((IDisposable)abEntryAccess).Dispose();
             }
         }

@@ -5,6 +5,9 @@ using BridaTix;
 
 namespace Valraria.Data
 {
+	/// <summary>Told of each search condition a search string hands on: its operator, the whole string and its values.</summary>
+	public delegate void MxSearchString_ProcessHandler(string opr, string searchString, ArrayList paramList);
+
 	/// <summary>
 	/// Summary description for TaskSearchString.
 	/// </summary>
@@ -17,6 +20,9 @@ namespace Valraria.Data
         private BridaTix.IHotList mTaskMaAccess;
         private BridaTix.IHotlistTbl mTaskTblAccess;
         internal bool bEnableNotForCompletionTasks;
+        /// <summary>When set, told of each range condition with the field, the minimum and the maximum.</summary>
+        public MxSearchString_ProcessHandler OnParamProcessed;
+        private string m_sSearchText = "";
 
 		/// <summary>
 		/// constructor including search filter
@@ -29,6 +35,7 @@ namespace Valraria.Data
             // GetContactNamesB uses maHost and loginString to create its account object.
             maHost = pMaHost;
             loginString = sLoginString;
+            m_sSearchText = s;
             this.InitString(s);
             //This default to false. When set to true, it allows/disallows tasks 
             //not for completion using the searching constant "NotForCompletion". 
@@ -222,9 +229,9 @@ namespace Valraria.Data
         protected override void DoKeyFilter(string sKeyValue)
         {
             if (mTaskMaAccess != null)
-                Task.DoKeyFilter(ref mTaskMaAccess, sKeyValue);
+                Task.UpdateHotlist(ref mTaskMaAccess, sKeyValue);
             else
-                Task.DoKeyFilter(ref mTaskTblAccess, sKeyValue);
+                Task.UpdateHotlist(ref mTaskTblAccess, sKeyValue);
         }
 
         /// <summary>
@@ -235,6 +242,10 @@ namespace Valraria.Data
         {
           // sMin already in YYYY-MM-DD hh:mm:ss format
           // sMax is SQL timestamp - need to convert to YYYY-MM-DD hh:mm:ss when passing into MaAccess
+          if (null != OnParamProcessed)
+          {
+            OnParamProcessed("RANGE", m_sSearchText, new ArrayList { sFriendlyField, sMin, sMax });
+          }
 
           if (0 == sFriendlyField.CompareTo(ar.coe(52468)))
           {

@@ -7,6 +7,9 @@ namespace Valraria.Data
 {
    public abstract class Team : MxAbObject
    {
+        // The column of the team id, for an IN list of ids (the column Team_Id stands for).
+        internal const string m_sPOpp_TeamId_Field = "Team_Id";
+
       internal Int32 TeamNumber;
       internal Int32 RecordId;
       public MxString Name;

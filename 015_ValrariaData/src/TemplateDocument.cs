@@ -20,6 +20,8 @@ namespace Valraria.Data
         internal MxInteger EntityType;
 
         internal Boolean LoadLongDescription;
+        // Set by DocumentAccess.ReadTemplateDocumentList when it rewrites the merge fields of the text.
+        internal Boolean mergeFields;
 
         public MxInteger RecordId;
         public MxString Owner;

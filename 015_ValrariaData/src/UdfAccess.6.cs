@@ -213,6 +213,54 @@ namespace Valraria.Data
             }
         }
 
+        /// <summary>
+        /// A historied setup keeps its calculated values stored, so after its row is saved they
+        /// are calculated again for every record. Setups without both formula ids are skipped and
+        /// failures are ignored, as for the formula text above.
+        /// </summary>
+        private void UdfSetupHistoricalInsert(UdfSetup udfSetup)
+        {
+            uint id1 = 0;
+            uint id2 = 0;
+            try
+            {
+                string[] keyParts = udfSetup.AlternateId.ToString().Split(new char[] { '/' });
+                id1 = (uint)long.Parse(keyParts[0]);
+                id2 = (uint)long.Parse(keyParts[1]);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            if (0 < id1 && 0 < id2)
+            {
+                try
+                {
+                    new Valraria.SharedUtilities.Calculation.UdfCalculation().RecalculateFormula(id1, id2, m_sLoginString, m_pMaHost as BridaTix.IMaHost, 0, 0);
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// The year, month and day units of an age setup live in its style; once they are saved the
+        /// cached age and duration calculations are reloaded so that they take effect.
+        /// </summary>
+        private void UdfSetupAgeUnitsInsert(UdfSetupAge udfSetup)
+        {
+            if (udfSetup == null)
+                return;
+            try
+            {
+                new Valraria.SharedUtilities.Calculation.UdfCalculation().RefreshForDurationUDFUpdate(m_sLoginString, m_pMaHost as BridaTix.IMaHost);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         private void InternalManageUdfDependencies(int type_id,
             int code_id)
         {

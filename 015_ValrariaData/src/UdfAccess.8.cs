@@ -117,8 +117,8 @@ namespace Valraria.Data
 			caseAccess.ReadProductAndCategory( caseRecord.m_key.ToString(), ref productKey, ref productCategoryKey);
 
 			string issue = caseRecord.Subject.m_sValue;
-			string supportCategory = caseAccess.GetSupportCategoryString( resxStrings, false, caseRecord, strCaseNumber, issue, accountName, requestor, specialInstructions, teamleader, productCategoryKey, productKey);
-			string csrBody = caseAccess.GetCsrBodyString( resxStrings, caseRecord, caseRecord.Description.ToString());
+			string supportCategory = caseAccess.CreateNotificationSubject( resxStrings, false, caseRecord, strCaseNumber, issue, accountName, requestor, specialInstructions, teamleader, productCategoryKey, productKey);
+			string csrBody = caseAccess.CreateNotificationDescription( resxStrings, caseRecord, caseRecord.Description.ToString());
 			string csrSubject = caseRecord.GetStringValue( resxStrings, "CaseNumber") + " - " + strCaseNumber + " - " + caseRecord.GetStringValue( resxStrings, "Subject");
 
 			// Build the HTML body
@@ -136,9 +136,9 @@ namespace Valraria.Data
 			csrBody = body.ToString();
 
 			// Read addresses and create target string
-			caseAccess.ReadAddressBookData( caseRecord);
+			caseAccess.SetupDataReaderForRecipientEmailNotifications( caseRecord);
 			string toString = "";
-			foreach( User u in caseAccess.GetNotificators( caseRecord, false))
+			foreach( User u in caseAccess.ReadRecipientEmailInfoFromDataReader( caseRecord, false))
 			{
 				string notEmail = u.Details.EmailAddress.m_sValue;
 				Email.AddToEmailAddressString( ref toString, u.DisplayName, notEmail, ";");
@@ -154,7 +154,7 @@ namespace Valraria.Data
 					try
 					{
 						EmailAccess emailAccess = new EmailAccess( m_pMaHost, m_sLoginString);
-						email.From.Value = caseAccess.m_sEmailAddress;
+						email.From.Value = caseAccess.m_sDefaultFromAddress;
 						email.To.Value = toString;
 						email.Subject.Value = csrSubject;
 						email.Body.Value = csrBody;
@@ -269,9 +269,9 @@ namespace Valraria.Data
 			oppAccess.ReadProductAndCategory( oppRecord.m_key.ToString(), ref productKey, ref productCategoryKey);
 
 			string strSubject = oppRecord.Objective.m_sValue;
-			string oppTeamMember = oppAccess.GetOpportunityTeamMemberString( resxStrings, oppRecord, strOppId, strSubject, accountName, requestor, teamLeader, teamName, productCategoryKey, productKey);
+			string oppTeamMember = oppAccess.BuildNotificationDetails( resxStrings, oppRecord, strOppId, strSubject, accountName, requestor, teamLeader, teamName, productCategoryKey, productKey);
 			string strComment = oppRecord.Comment.m_sValue;
-			string studentNotes = oppAccess.GetStudentNoteString( resxStrings, oppRecord, strComment);
+			string studentNotes = oppAccess.BuildNotificationComment( resxStrings, oppRecord, strComment);
 			string strDescript = oppRecord.Objective.m_sValue;
 			// For example, the subject reads "<Opp Id label> - 123 - <Subject label>:
 			// <objective>".
@@ -291,9 +291,9 @@ namespace Valraria.Data
 			studentNotes = body.ToString();
 
 			// Read addresses and create target string
-			oppAccess.ReadAddressBookData( oppRecord);
+			oppAccess.GetNotificationEmailList( oppRecord);
 			string toString = "";
-			foreach( User u in oppAccess.GetNotificators( oppRecord, false))
+			foreach( User u in oppAccess.GetNotificationUserList( oppRecord, false))
 			{
 				string notEmail = u.Details.EmailAddress.m_sValue;
 				Email.AddToEmailAddressString( ref toString, u.DisplayName, notEmail, ";");
@@ -306,7 +306,7 @@ namespace Valraria.Data
 					try
 					{
 						EmailAccess emailAccess = new EmailAccess( m_pMaHost, m_sLoginString);
-						email.From.Value = oppAccess.m_sEmailAddress;
+						email.From.Value = oppAccess.m_sNotifyFromAddress;
 						email.To.Value = toString;
 						email.Subject.Value = studentNotesSubject;
 						email.Body.Value = studentNotes;

@@ -306,6 +306,42 @@ namespace Valraria.Data
             return key.Value;
         }
 
+        // Other versions' names for GetUserIdFromKey and GetUserKeyFromId.
+        internal static string KeyToId(string userKey) { return GetUserIdFromKey(userKey); }
+        internal static string ParseKey(string userKey) { return GetUserIdFromKey(userKey); }
+        internal static string ISGetUserIdFromName(string userKey) { return GetUserIdFromKey(userKey); }
+        internal static string MakeKey(string userId) { return GetUserKeyFromId(userId); }
+        internal static string CreateRecordKey(string userId) { return GetUserKeyFromId(userId); }
+        // A stored user id kept as a user key, as the other records keep Creator (the display name
+        // is made from the key with GetDisplayName).
+        internal static string Name(string userId) { return GetUserKeyFromId(userId); }
+        internal static string ReplaceUserIdWithFriendlyName(string userId) { return GetUserKeyFromId(userId); }
+
+        /// <summary>
+        /// A user id as the connection reports it (GetLoggedInUserId upper-cases it): the value of a
+        /// user key, or the id itself, trimmed and upper-cased; null gives "".
+        /// </summary>
+        internal static string ParseUserId(string userIdOrKey)
+        {
+            if (string.IsNullOrEmpty(userIdOrKey))
+                return "";
+            MxKey mxKey = new MxKey(userIdOrKey);
+            string userId = mxKey.IsForObject(KEY_OBJECT_NAME_USER) ? mxKey.Value : userIdOrKey;
+            return userId.Trim().ToUpper();
+        }
+        internal static string GetUserCodeForOwnerComparisonAndChecking(string userId) { return ParseUserId(userId); }
+
+        /// <summary>The id of the account manager (row owner) rights read: a user key gives its id, an id stays.</summary>
+        internal static string FixUserIdForGetMAR(string userIdOrKey)
+        {
+            if (string.IsNullOrEmpty(userIdOrKey))
+                return "";
+            MxKey mxKey = new MxKey(userIdOrKey);
+            return mxKey.IsForObject(KEY_OBJECT_NAME_USER) ? mxKey.Value : userIdOrKey;
+        }
+        /// <summary>An owner id read from the account manager rights, as the user key the entries hold.</summary>
+        internal static string FixUserIdFromGetMAR(string userId) { return GetUserKeyFromId(userId); }
+
         /// <summary>Converts key to manager name</summary>
         internal static string GetManagerFromReportToKey(string reportToKey)
         {

@@ -2598,6 +2598,11 @@ namespace Valraria.Data
 		}
 
 
+		// Other versions' names for ReadOppMonitoringUserList and SaveUserIdsToOppLinkTable.
+		internal UserList CalculateOppNotificationUsersForCopy(IOpportunity pOpp) { return ReadOppMonitoringUserList(pOpp); }
+		internal void CacheUserList(ArrayList userArrayList, Opportunity pOpp) { SaveUserIdsToOppLinkTable(userArrayList, pOpp); }
+		internal void LogUserProfileActivity(ArrayList userArrayList, Opportunity pOpp) { SaveUserIdsToOppLinkTable(userArrayList, pOpp); }
+
 		/// <summary>
 		/// A null opportunity writes the shared list. One with notify off returns without writing.
 		/// </summary>

@@ -329,16 +329,16 @@ namespace Valraria.Data
 
 
             //set up the info we know about any given field.
-            Name.Mandatory = true;
+            Name.InternalMandatory = true;
 
             // Owner and Creator must hold a user or group key and take values only from their
             // exclusive option lists.
-            Owner.MustBeUserOrGroupKey = true;
+            Owner.m_bMustBeUserOrGroupKey = true;
             int id = Convert.ToInt32(OptionListID.OPTIONLIST_ART_OWNER);
             Owner.OptionListID = id;
             Owner.InternalOptionListExclusive = true;
 
-            Creator.MustBeUserOrGroupKey = true;
+            Creator.m_bMustBeUserOrGroupKey = true;
             id = Convert.ToInt32(OptionListID.OPTIONLIST_CREATOR);
             Creator.OptionListID = id;
             Creator.InternalOptionListExclusive = true;
@@ -417,7 +417,7 @@ namespace Valraria.Data
                 bool bIsStatusApproved = (2 == iStatus);
 
                 //might be approver and have special rights
-                pArticleAccess.azc(this, ref bHasRight, ref bIsApprover);
+                pArticleAccess.SetOwnerAndPrivacyFilters(this, ref bHasRight, ref bIsApprover);
 
                 // Editable when the status is draft or approved, or the user is an approver; in
                 // approval (1) and obsolete (3) lock non-approvers out. Example: status 1 with

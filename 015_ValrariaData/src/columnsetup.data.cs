@@ -156,6 +156,20 @@ namespace Valraria.Data
 			return optList;
 		}
 
+		/// <summary>
+		/// Search string that selects exactly the given records: an address book key list, or
+		/// one KEY term per record joined by OR for the other views.
+		/// </summary>
+		private static string GetCriteriaSearchFromKeys( ArrayList keys, bool bAbEntryKeys )
+		{
+			if( bAbEntryKeys )
+				return MxSearchString.MakeLIST( keys );
+			string[] terms = new string[ keys.Count ];
+			for( int i = 0; i < keys.Count; i++ )
+				terms[ i ] = MxSearchString.MakeKEY( keys[ i ].ToString() );
+			return MxSearchString.MakeOR( terms );
+		}
+
 		public Hashtable GetAbEntryRunningTotals( string colSetupKey, ArrayList Keys, string sCultureString  )
 		{
 			// bue is shared state that ReadAbEntryView fills. Its contents are cleared first and
@@ -320,7 +334,7 @@ namespace Valraria.Data
 					Opportunity currentOpp = null;
 					Dictionary<string, string> currentVals = null;
 
-					System.DateTime serverNow = GetTime();
+					System.DateTime serverNow = GetCurrentDateTime();
 
 					do
 					{
@@ -528,7 +542,7 @@ namespace Valraria.Data
 
 				search.SetFilters( ref odaValrariaOwner );
 
-				if( odaValrariaOwner.SelectWithList( search.SearchFilter ) )
+				if( odaValrariaOwner.SelectWithList( search.m_incList ) )
 				{
 					do
 					{
@@ -884,9 +898,9 @@ namespace Valraria.Data
 							{
 								if( sb.Length > 0 ) 
 								{
-									// Descriptions are separated by m_szProfileDaeRetVal. An entry
+									// Descriptions are separated by the list separator. An entry
 									// whose codes all lack text still gets an empty string.
-									sb.Append( m_szProfileDaeRetVal );
+									sb.Append( ListSeparator.SemiColon );
 								}
 
 								sb.Append( format );
@@ -921,7 +935,7 @@ namespace Valraria.Data
 
 			odaGridAccount.Clear();
 
-			odaGridAccount.SubFilterStart( cbFirstEntry: false, cbStart: false );
+			odaGridAccount.SubFilterStart( false, false );
 
 			bool bHasReportTo = false;
 

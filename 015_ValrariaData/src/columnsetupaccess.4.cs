@@ -90,7 +90,7 @@ namespace Valraria.Data
 #endif
 
 			//Create a fresh hashtable
-			buc = new Hashtable();
+			bue = new Hashtable();
 
 			//Convert the lcidString into a CultureInfo object; use it 
 			//to set the access objects' CultureInfo objects
@@ -105,7 +105,7 @@ namespace Valraria.Data
 			//columns to be read!
 			if(cols.Count == 0) return (new DataTable());
 
-			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.MakeDbKey(m_pMaHost, m_sLoginString), GetUserLanguage());
+			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.MakeDbKey(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
 #if DEBUG
 			//Show elapsed time spent
@@ -117,7 +117,7 @@ namespace Valraria.Data
 
 			//Initialize the columns
 			for (int i = 0; i < cols.Count; ++i)
-				(cols.GetByIndex(i) as Column).Initialize();
+				(cols.GetByIndex(i) as Column).FindMergePatterns();
 
 #if DEBUG
 			//Show elapsed time spent
@@ -128,7 +128,7 @@ namespace Valraria.Data
 #endif
 
 			//determine the fields that have to be retrieved
-			ArrayList requiredFields = GetRequiredFields(cols);
+			ArrayList requiredFields = GetSortedColumns(cols);
 #if DEBUG
 			//Show elapsed time spent
 			ts = stopwatch.Elapsed;
@@ -139,8 +139,8 @@ namespace Valraria.Data
 
 			//Prepare ColumnSetup for view (returns a datatable, updates the source data
 			//table with information in cols)
-			ApplyRequiredFields(ref cols, requiredFields);
-			DataTable dataTable = PrepareColumnSetup(cols);
+			FilterDetailFieldColumns(ref cols, requiredFields);
+			DataTable dataTable = CreateDataTable(cols);
 
 			// Use the caller's users and groups table if one was passed in,
 			// otherwise read it from the database.
@@ -175,7 +175,7 @@ namespace Valraria.Data
 			if (iMaxRecords > 0)
 				iMaxRecords++;
 
-			pTaskList = taskAccess.ReadTaskUsingSearchString(sSearchString, requiredFields, null, iMaxRecords);
+			pTaskList = taskAccess.ReadTaskList(sSearchString, requiredFields, null, iMaxRecords, false);
 
 			TaskList taskList = new TaskList();
 			//Only show uncompleted tasks
@@ -317,7 +317,7 @@ namespace Valraria.Data
 					if (task.PlanId.m_sValue.Length != 0)
 					{
 						int actSubPlan = task.PlanNumber.m_iValue;
-						string actPlanId = ActionPlan.MakePlanId(task.PlanId.m_sValue, actSubPlan);
+						string actPlanId = ActionPlan.ComposeKey(task.PlanId.m_sValue, actSubPlan);
 						if (!actPlanIdArray.Contains(actPlanId))
 							actPlanIdArray.Add(actPlanId);
 					}
@@ -549,7 +549,7 @@ namespace Valraria.Data
 				try
 				{
 					ActionPlanAccess actPlanAccess = new ActionPlanAccess(m_pMaHost, m_sLoginString);
-					plans = actPlanAccess.GetAllActPlanById(actPlanIdArray);
+					plans = actPlanAccess.ActionPlanReadList(actPlanIdArray);
 				}
 				catch (Exception)
 				{
@@ -820,7 +820,7 @@ namespace Valraria.Data
 				if (actPlanViewTable && task.PlanId.m_sValue.Length != 0)
 				{
 					int actSubPlan = task.PlanNumber.m_iValue;
-					string actPlanId = ActionPlan.MakePlanId(task.PlanId.m_sValue, actSubPlan);
+					string actPlanId = ActionPlan.ComposeKey(task.PlanId.m_sValue, actSubPlan);
 					if (planhash.ContainsKey(actPlanId))
 						referencedAs.Add(planhash[actPlanId]);
 					else
@@ -868,28 +868,28 @@ namespace Valraria.Data
 					if(abKey.IsForObject(StringTable.GetString(17532)) || abKey.IsForObject(StringTable.GetString(17420)))
 					{
 						AbEntry abEntry = (referencedAb[count] as AbEntry);
-						addToTable(dataTable, task, null, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
+						FillDataTable(dataTable, task, null, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 					//contact type
 					else if(abKey.IsForObject(StringTable.GetString(17412)))
 					{
 						AbEntry abEntry = (referencedAb[count] as AbEntry);
 						AbEntry parentAbEntry = (referencedParentAb[count] as AbEntry);
-						addToTable(dataTable, task, parentAbEntry, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);					
+						FillDataTable(dataTable, task, parentAbEntry, abEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);					
 					}
 					//CSCase type
 					else if(abKey.IsForObject(StringTable.GetString(19219)))
 					{
 						CSCase occase = (referencedAb[count] as CSCase);
 						AbEntry parentAbEntry = (referencedParentAb[count] as AbEntry);
-						addToTable(dataTable, task, occase, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
+						FillDataTable(dataTable, task, occase, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 					//Opporunity type
 					else if(abKey.IsForObject(StringTable.GetString(19326)))
 					{
 						Opportunity references = (referencedAb[count] as Opportunity);
 						AbEntry parentAbEntry = (referencedParentAb[count] as AbEntry);
-						addToTable(dataTable, task, references, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
+						FillDataTable(dataTable, task, references, parentAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 					//Lead type
 					else if (abKey.IsForObject(StringTable.GetString(22913)))
@@ -902,25 +902,25 @@ namespace Valraria.Data
 						type += StringTable.GetString(81344) + alarm;
 						Lead lead = (referencedAb[count] as Lead);
 						AbEntry leadOwnerAbEntry = (referencedParentAb[count] as AbEntry);		
-						addToTable(dataTable, task, lead, leadOwnerAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
+						FillDataTable(dataTable, task, lead, leadOwnerAbEntry, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 					}
 				}
 				else if(actPlanObject != null)
 				{
-					addToTable(dataTable, task, null, null, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
+					FillDataTable(dataTable, task, null, null, actPlanObject, pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture, mResourceAccess, abEntryAccountManagerHash);
 				}
 				else
 				{
 					if(!String.IsNullOrEmpty(task.ParentContactKey.m_sValue))
 					{
-						addToTableNonApp(dataTable, task, null, null, null,
+						FillDataTable(dataTable, task, null, null, null,
 							pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames, type, m_oObjectCulture,
 							false, false, false, mResourceAccess, abEntryAccountManagerHash);
 					}
 					else
 					{
 						String refKey = task.m_key.ToString();
-						addToTableNoRef(dataTable, task, null,
+						FillDataTable(dataTable, task, null,
 							pUsersAndGroupsHashTable, pCorporateCurrencyHashTable, pCurrencyPrefixHashTable, cols, durationNames,
 							refKey, type, m_oObjectCulture, null, false);
 					}

@@ -8,6 +8,10 @@ using BridaTix;
 
 namespace Valraria.Data
 {
+	// What a hash record's HashValue holds (its Record_Type): the reserved document hashes and
+	// the hashes of external e-mail addresses.
+	internal enum EmailDocumnetHashType { Reserved = 0, ExternalEmailAddress = 4 }
+
 	[Serializable]
 	class EmailDocumentHash : MxAbObject
 	{
@@ -270,7 +274,7 @@ namespace Valraria.Data
 			}
 			// HashValue is written on every call without a change check, so it never sets changed;
 			// a null array clears the stored hash.
-			r.HashValue = (object) HashValue;
+			r.HashValue = HashValue;
 			
 			return true;
 		}
@@ -591,7 +595,7 @@ namespace Valraria.Data
 
 						// If no account matched, client_id stays "" and contact_num stays 0, and
 						// the key is built from those defaults.
-						keyStr = AbEntry.CreateContactKey(client_id, contact_num);
+						keyStr = AbEntry.ToAbEntryKey(client_id, contact_num);
 
 						//make sure that this is not the same client contact repeated
 						newRow = users.Rows.Find(keyStr);
@@ -671,7 +675,7 @@ namespace Valraria.Data
                         // entity type are passed over and add nothing to the result.
                         if (this.m_rEmailDocumentHash.Entity_Type == CONTACT_ENTITY_TYPE)
                         {
-                            keyStr = AbEntry.CreateContactKey(this.m_rEmailDocumentHash.Client_Id, this.m_rEmailDocumentHash.Contact_Number);
+                            keyStr = AbEntry.ToAbEntryKey(this.m_rEmailDocumentHash.Client_Id, this.m_rEmailDocumentHash.Contact_Number);
                         }
 
                         if (keyStr != null)
@@ -737,7 +741,7 @@ namespace Valraria.Data
                             // one.
                             pAccount.Clear();
 
-                            keyStr = AbEntry.CreateContactKey(client_id, contact_num);
+                            keyStr = AbEntry.ToAbEntryKey(client_id, contact_num);
 
                             if (keyStr != null)
                             {

@@ -119,7 +119,7 @@ namespace Valraria.Data
 					string text2 = "";
 					companyNameLabel = text2;
 				}
-				companyName = new MxString(ar.coe(31529), companyNameLabel, 0, 79, m_bMandatory: true);
+				companyName = new MxString(ar.coe(31529), companyNameLabel, 0, 79, true);
 				CompanyName = companyName;
 				companyName.m_PhysicalName = ar.coe(31036);
 				FieldList.Add(CompanyName);
@@ -142,7 +142,7 @@ namespace Valraria.Data
 					string text4 = "";
 					fullNameLabel = text4;
 				}
-				fullName = new MxString(ar.coe(31611), fullNameLabel, 0, 60, m_bMandatory: false);
+				fullName = new MxString(ar.coe(31611), fullNameLabel, 0, 60, false);
 				FullName = fullName;
 				fullName.m_PhysicalName = ar.coe(31351);
 				FieldList.Add(FullName);
@@ -165,7 +165,7 @@ namespace Valraria.Data
 					string text6 = "";
 					territoryLabel = text6;
 				}
-				MxString mxString = new MxString(ar.coe(30946), territoryLabel, 0, 500, m_bMandatory: true);
+				MxString mxString = new MxString(ar.coe(30946), territoryLabel, 0, 500, true);
 				Territory = mxString;
 				mxString.m_PhysicalName = ar.coe(30956);
 				FieldList.Add(Territory);

@@ -411,16 +411,16 @@ public class UdfSaveWorkerClass
                 UdfSetupList uList = accessOne.ReadAbEntryUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
                 udf = uList[0];
              } else if (Session["UdfClient"].ToString().CompareTo("OPP") == 0) {
-               OpportunityUdfSetupList uList = accessOne.ReadOpportunityUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
+               UdfSetupList uList = accessOne.ReadOpportunityUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
                 udf = uList[0];
              } else if (Session["UdfClient"].ToString().CompareTo("CS") == 0) {
-                CSCaseUdfSetupList uList = accessOne.ReadCSCaseUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
+                UdfSetupList uList = accessOne.ReadCSCaseUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
                 udf = uList[0];
              } else if (Session["UdfClient"].ToString().CompareTo("CAM") == 0) {
-                CampaignUdfSetupList uList = accessOne.ReadCampaignUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
+                UdfSetupList uList = accessOne.ReadCampaignUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
                 udf = uList[0];
              } else if (Session["UdfClient"].ToString().CompareTo("USER") == 0) {
-                UserUdfSetupList uList = accessOne.ReadUserUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
+                UdfSetupList uList = accessOne.ReadUserUdfSetupList(MxSearchString.MakeKEY(udfSetupKey));
                 udf = uList[0];
              }
         }  catch {}

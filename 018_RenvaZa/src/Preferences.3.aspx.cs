@@ -706,7 +706,7 @@ public partial class Content_Preferences: MaxAdminContentPage
 
         RootNode[] rootNodes = {
                                    new RootNode(m_StrResMgr.GetString("GEN_PREF_PROCESSES_AND_STAGES"), "Processes", (CollectionBase)CreateSalesProcessAccess().ReadSalesProcessDefinitions()),
-                                   new RootNode(this.CreateUdfAccess().ReadOpportunityConfidenceRatingUdfSetup()),
+                                   new RootNode((UdfSetupTable)this.CreateUdfAccess().ReadOpportunityConfidenceRatingUdfSetup()),
                                    new RootNode(m_StrResMgr.GetString("GEN_PREF_COMPLETE_REASON"), "Reasons", lsStatuses)
 
                                 };

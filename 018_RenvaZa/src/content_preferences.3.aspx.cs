@@ -293,13 +293,13 @@ public partial class Content_Preferences : MaxAdminContentPage
         CSFieldsTreeView.NodeStyle.CssClass = "itemnode";
 
         UdfAccess oUdfAccess = CreateUdfAccess();
-        UdfSetupTable FeeTypeUdfSetup = oUdfAccess.ReadCSCaseBillingTypeUdfSetup();
-        UdfSetupTable SubjectUdfSetup = oUdfAccess.ReadCSCaseSubjectUdfSetup();
-        UdfSetupTable OriginUdfSetup = oUdfAccess.ReadCSCaseOriginUdfSetup();
-        UdfSetupTable QueueUdfSetup = oUdfAccess.ReadCSCaseQueueUdfSetup();
-        UdfSetupTable ReasonUdfSetup = oUdfAccess.ReadCSCaseReasonUdfSetup();
-        UdfSetupTable StatusUdfSetup = oUdfAccess.ReadCSCaseStatusUdfSetup();
-        UdfSetupTable TypeUdfSetup = oUdfAccess.ReadCSCaseTypeUdfSetup();
+        UdfSetupTable FeeTypeUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseBillingTypeUdfSetup();
+        UdfSetupTable SubjectUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseSubjectUdfSetup();
+        UdfSetupTable OriginUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseOriginUdfSetup();
+        UdfSetupTable QueueUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseQueueUdfSetup();
+        UdfSetupTable ReasonUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseReasonUdfSetup();
+        UdfSetupTable StatusUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseStatusUdfSetup();
+        UdfSetupTable TypeUdfSetup = (UdfSetupTable)oUdfAccess.ReadCSCaseTypeUdfSetup();
 
         RootNode[] RootNodes = new RootNode[] 
             {new RootNode(FeeTypeUdfSetup), 

@@ -61,16 +61,29 @@ namespace BridaTix.Server
     {
         private static readonly string[] configKeys = { "AppCode", "TaskCode", "KeyCode", "SubKeyCode" };
 
-        /// <summary>The calls that are not plain row-set operations: Config values and Library.GetDescription.</summary>
+        /// <summary>The calls that are not plain row-set operations: Config values, text read and written through
+        /// Get/Set methods (description, header) and the last event: 2007 after a Select that found nothing.</summary>
         private bool CallMore(string name, object[] args, out object result)
         {
             result = null;
             switch (name)
             {
                 case "GetDescription":
-                    object description;
-                    values.TryGetValue("Description", out description);
-                    args[0] = description ?? "";
+                case "GetHeader":
+                    object text;
+                    values.TryGetValue(name.Substring(3), out text);
+                    args[0] = text ?? "";
+                    result = Positioned;
+                    return true;
+                case "SetDescription":
+                case "SetHeader":
+                    values[name.Substring(3)] = args[0];
+                    return true;
+                case "GetLastEventCode":
+                    result = lastEventCode;
+                    return true;
+                case "GetLastEventDesc":
+                    result = lastEventCode == 0 ? "" : table.Name + ": event " + lastEventCode;
                     return true;
                 case "GetConfigValueStr":
                     Dictionary<string, object> found = table.rows.Find(r => IsConfig(r, args));

@@ -2,6 +2,7 @@
 // "new MaHostClass()" and "new MaHost()" give a host on the one in-memory server of this process (see
 // BridaTix.Server.MaHost), as every instance of the real server works on the same databases; its data and logins are
 // set up through MaHostClass.Server.
+using System.Diagnostics;
 using System.Runtime.InteropServices;
 
 namespace BridaTix
@@ -18,6 +19,12 @@ namespace BridaTix
 
         public MaHostClass() : base(Server)
         {
+        }
+
+        public bool GetFileVersionString(out object version)
+        {
+            version = FileVersionInfo.GetVersionInfo(typeof(MaHostClass).Assembly.Location).FileVersion;
+            return version != null;
         }
     }
 }

@@ -21,6 +21,8 @@ namespace BridaTix.Server
         private readonly List<KeyValuePair<string, bool>> sortOrder = new List<KeyValuePair<string, bool>>();
         private List<Dictionary<string, object>> selection;
         private int position = -1;
+        private const int NoRecordsFound = 2007;
+        private int lastEventCode;
 
         public RowSet(Table table) : base(typeof(MarshalByRefObject))
         {
@@ -177,6 +179,7 @@ namespace BridaTix.Server
             }
             List<Dictionary<string, object>> rows = (sorted ?? found).ToList();
             selection = maxRows > 0 ? rows.Take(maxRows).ToList() : rows;
+            lastEventCode = selection.Count == 0 ? NoRecordsFound : 0;
             return Move(0);
         }
 

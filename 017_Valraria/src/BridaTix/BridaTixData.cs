@@ -81,6 +81,9 @@ namespace BridaTix
         void SetDetailIn(int iTopicListId, int udfDataType, string sTopicListIds, bool bNeg);
         void SetDetailLike(int p0, string sSearch, bool bNeg);
         void SetDetailRange(int udfTypeId, int udfDataType, string udfMindouble, string udfMaxdouble, bool bNeg);
+        void SetDetailRange(int udfTypeId, int udfDataType, object udfMin, object udfMax, bool bNeg);
+        void SetFilterRange(string sField, string sMin, string sMax, bool bNeg, bool p4);
+        void SetMaxValue(string fieldName, object p1, bool p2);
         void SetDocFilter2(string sStartDate, string endDate, string docName, string sDocText, string sCategory, int minSizeKB, string sqlCreator, string sqlOwner, int searchType, bool p9, bool p10, bool bNeg);
         void SetEmailProfileFilter(string sSearch, string p1, bool bNeg, bool p3);
         void SetExactDetailIn(int udfTypeId, string sSearch, bool bNeg);
@@ -239,8 +242,11 @@ namespace BridaTix
         string Zip_Code { get; set; }
     }
 
-    public interface IAppointments
+    // The view over the appointment rows: the table's members and more, so it goes where the table is taken.
+    public interface IAppointments : IAppointmentsTbl
     {
+        bool GetDescription(out object p0);
+        void SetDescription(string description);
         int Alert_Flag { get; set; }
         string App_Date { get; set; }
         string Appointment_Id { get; set; }
@@ -372,7 +378,9 @@ namespace BridaTix
         string Data_New { get; set; }
         string Data_Org { get; set; }
         string Data_Source { get; set; }
+        bool Delete();
         void Enable(string sqlTableName, int p1, bool p2);
+        void EndSelect();
         int Entity_Type { get; set; }
         bool GetNext();
         bool IsEnabled(string sqlTableName, object p1);
@@ -673,6 +681,7 @@ namespace BridaTix
         bool Delete();
         void EndSelect();
         string Format_String { get; set; }
+        int GetLastEventCode();
         string GetLastEventDesc();
         bool GetNext();
         bool Insert();
@@ -729,6 +738,7 @@ namespace BridaTix
         void SetDetailIn(int iTypeID, int iDataType, string sSearch, bool bNeg);
         void SetDetailLike(int p0, string sSearch, bool bNeg);
         void SetDetailRange(int iTypeID, int index, string sMin, string nlsMax, bool bNeg);
+        void SetDetailRange(int iTypeID, int index, object min, object max, bool bNeg);
         void SetExactDetailIn(int iTypeID, string sSearch, bool bNeg);
         void SetFilterRange(string fieldName, object p1, object p2, bool p3, bool p4);
         bool SetLikeValue(string FieldName, string LikeValue);
@@ -789,6 +799,8 @@ namespace BridaTix
         void SetDetailIn(int iOffset, int iType, string sSearch, bool bNeg);
         void SetDetailLike(int p0, string sSearch, bool bNeg);
         void SetDetailRange(int iOffset, int iType, double dMin, double dMax, bool bNeg);
+        void SetDetailRange(int iOffset, int iType, object min, object max, bool bNeg);
+        void SetMaxValue(string fieldName, object p1, bool p2);
         void SetExactDetailIn(int p0, string sLocalSearch, bool bNeg);
         void SetFilterRange(string fieldName, string p1, string p2, bool bNot, bool p4);
         bool SetLikeValue(string FieldName, string LikeValue);
@@ -1346,7 +1358,7 @@ namespace BridaTix
         int Probability_Closing { get; set; }
         string Process_Id { get; set; }
         string Process_Name { get; set; }
-        string Process_Number { get; set; }
+        int Process_Number { get; set; }
         string Rating { get; set; }
         int Reason_Id { get; set; }
         string Revenue_Currency_Id { get; set; }
@@ -1355,13 +1367,13 @@ namespace BridaTix
         int Sequence_Number { get; set; }
         void SetDetailIn(int iDetailID, int iDetailDataTypeID, string sSearch, bool bNeg);
         void SetDetailLike(int iDetailID, string sSearch, bool bNeg);
-        void SetDetailRange(int iDetailID, int iDetailDataTypeID, string dMinI, string dMaxI, bool bNeg);
+        void SetDetailRange(int iDetailID, int iDetailDataTypeID, object dMinI, object dMaxI, bool bNeg);
         void SetDocFilter2(string sStartDate, string strEndDateTime, string strTemp, string sDocText, string sCategory, int iMinSize, string strCreator, string strOwner, int p8, bool p9, bool bNeg);
         void SetEnumValue(object p0, string strNewIn);
         void SetExactDetailIn(int iDetailID, string sSearch, bool bNeg);
         void SetFilterLike(string sField, string sSearch, bool bNeg, bool p3);
         void SetFilterRange(string strBasicDurationField, string sMin, string p2, bool bNeg, bool p4);
-        void SetMaxValue(string fieldName, string p1, bool p2);
+        void SetMaxValue(string fieldName, object p1, bool p2);
         bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
         void SetNoteFilter3(string sStartDate, string strTemp3, string sTypes, string p3, string strCreator, string strOwner, int p6, string sCategory, bool bIsAll, bool bNeg);
         void SetPhraseFilter(string sSearchText, int p1);
@@ -1697,7 +1709,7 @@ namespace BridaTix
         bool GetNext();
         bool Insert();
         bool Select(int lMaxRowCount = 0);
-        void SetEnumValue(string p0, string inClause);
+        void SetEnumValue(object p0, string inClause);
         int Step_Role_Id { get; set; }
         int Strategy_Id { get; set; }
         int Type_Id { get; set; }
@@ -1826,6 +1838,8 @@ namespace BridaTix
         int SessionId { get; set; }
         void SetEnumValue(object p0, object p1);
         string SyncTable { get; set; }
+        bool Update();
+        bool Delete();
     }
 
     public interface IMECISyncSessionTbl
@@ -1928,6 +1942,14 @@ namespace BridaTix
         public const string NOTES = "NOTES";
         public const string LETTERS = "LETTERS";
         public const string DETAIL = "DETAIL";
+    }
+
+    // The server's modules as its audit tables number them (in the order ConfigSettingAccess.SetAuditEnabled lists them).
+    public enum eMaModule
+    {
+        MM_ModuleAB = 0,
+        MM_ModuleSales = 3,
+        MM_ModuleCustomer = 4,
     }
 
     public static class MaObjectType

@@ -415,7 +415,7 @@ namespace BridaTix
         int Interval { get; set; }
         int Orig_Step_Id { get; set; }
         int Rec_Type { get; set; }
-        void SetEnumValue(string p0, string roleIds);
+        void SetEnumValue(object p0, string roleIds);
         bool SetSortOrder(string SortOrder);
         int Sub_Type { get; set; }
         bool Update();

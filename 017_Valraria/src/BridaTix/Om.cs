@@ -324,7 +324,7 @@ namespace BridaTix
         string Opp_Campaign_Name { get; set; }
         int Opportunity_Age { get; set; }
         string Process_Id { get; set; }
-        string Process_Number { get; set; }
+        int Process_Number { get; set; }
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         bool Update();
 

@@ -126,12 +126,12 @@ namespace BridaTix
         int Sequence_Number { get; set; }
         void SetDetailIn(int iUdfId, int iDataType, string sSearch, bool bNeg);
         void SetDetailLike(int iUdfId, string sSearch, bool bNeg);
-        void SetDetailRange(int actualUdfID, int iDataType, string sMin2, string sMax2, bool bNeg);
+        void SetDetailRange(int actualUdfID, int iDataType, object sMin2, object sMax2, bool bNeg);
         void SetDocFilter(string sStartDate, string sDsp, string sDocNameWild, string sDocText, string sCategory, int iMinSize, string sCId, string sOId, int iOwnerType, bool p9, bool bNeg);
         void SetExactDetailIn(int iUdfId, string sSearch, bool bNeg);
         void SetFilterLike(string sField, string sSearch, bool bNeg, bool p3);
-        void SetFilterRange(string fieldName, string sVirginNonNull, string sVirginNonNull2, bool bIsNot, bool p4);
-        void SetMaxValue(string fieldName, string p1, bool p2);
+        void SetFilterRange(string fieldName, object sVirginNonNull, object sVirginNonNull2, bool bIsNot, bool p4);
+        void SetMaxValue(string fieldName, object p1, bool p2);
         void SetNoteFilter3(string sStartDate, string sDsp, string sTypes, string p3, string sCId, string sOId, int iOwnerType, string sCat, bool bPhrase, bool bNeg);
         void SetPhraseFilter(string sSearchText, int p1);
         bool SetRange(string FieldName, object MinValue, object MaxValue);

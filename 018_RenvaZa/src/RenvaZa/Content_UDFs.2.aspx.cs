@@ -508,36 +508,36 @@ namespace RenvaZa
             // Free note and profile dates are not available to client.
             UdfSetupFor setupFor = (UdfSetupFor)0;
             if (udfSetup.ForAbEntry)
-                setupFor = UdfSetupFor.ForAbEntry;
+                setupFor = UdfSetupFor.AbEntry;
             else if (udfSetup.ForOpportunity)
-                setupFor = UdfSetupFor.ForOpportunity;
+                setupFor = UdfSetupFor.Opportunity;
             else if (udfSetup.ForCSCase)
-                setupFor = UdfSetupFor.ForCSCase;
+                setupFor = UdfSetupFor.CSCase;
             else if (udfSetup.ForCampaign)
-                setupFor = UdfSetupFor.ForCampaign;
+                setupFor = UdfSetupFor.Campaign;
             else if (udfSetup.ForUser)
-                setupFor = UdfSetupFor.ForUser;
+                setupFor = UdfSetupFor.User;
             else if (udfSetup.ForCustom)
-                setupFor = UdfSetupFor.ForCustom;
+                setupFor = UdfSetupFor.Custom;
 
             if (udfSetup is UdfSetupAge)
             {
                 fieldModule = TableID.AB_TABLE;
                 switch (setupFor)
                 {
-                    case UdfSetupFor.ForAbEntry:
+                    case UdfSetupFor.AbEntry:
                         MergeFieldList.SetupFields(out BasicFields, out UdfFields, (int)TableID.AB_TABLE, 0, "date", null, false, this.m_StrResMgr);
                         fieldModule = TableID.AB_TABLE;
                         break;
-                    case UdfSetupFor.ForOpportunity:
+                    case UdfSetupFor.Opportunity:
                         MergeFieldList.SetupFields(out BasicFields, out UdfFields, (int)TableID.OPP_TABLE, 0, "date", null, false, this.m_StrResMgr);
                         fieldModule = TableID.OPP_TABLE;
                         break;
-                    case UdfSetupFor.ForCSCase:
+                    case UdfSetupFor.CSCase:
                         MergeFieldList.SetupFields(out BasicFields, out UdfFields, (int)TableID.CS_TABLE, 0, "date", null, false, this.m_StrResMgr);
                         fieldModule = TableID.CS_TABLE;
                         break;
-                    case UdfSetupFor.ForCampaign:
+                    case UdfSetupFor.Campaign:
                         MergeFieldList.SetupFields(out BasicFields, out UdfFields, (int)TableID.CAMPAIGN_TABLE, 0, "date", null, false, this.m_StrResMgr);
                         fieldModule = TableID.CAMPAIGN_TABLE;
                         break;

@@ -363,26 +363,26 @@ namespace RenvaZa
         /// </summary>
         private Valraria.Data.UdfSetupFor GetUdfSetupFor()
         {
-            Valraria.Data.UdfSetupFor fieldsFor = Valraria.Data.UdfSetupFor.ForContact;
+            Valraria.Data.UdfSetupFor fieldsFor = Valraria.Data.UdfSetupFor.AbEntry;
             if (Session["UdfClient"].ToString().CompareTo("AB") == 0)
             {
-                fieldsFor = Valraria.Data.UdfSetupFor.ForContact;
+                fieldsFor = Valraria.Data.UdfSetupFor.AbEntry;
             }
             else if (Session["UdfClient"].ToString().CompareTo("OPP") == 0)
             {
-                fieldsFor = Valraria.Data.UdfSetupFor.ForOpportunity;
+                fieldsFor = Valraria.Data.UdfSetupFor.Opportunity;
             }
             else if (Session["UdfClient"].ToString().CompareTo("CS") == 0)
             {
-                fieldsFor = Valraria.Data.UdfSetupFor.ForIncident;
+                fieldsFor = Valraria.Data.UdfSetupFor.CSCase;
             }
             else if (Session["UdfClient"].ToString().CompareTo("CAM") == 0)
             {
-                fieldsFor = Valraria.Data.UdfSetupFor.ForCampaign;
+                fieldsFor = Valraria.Data.UdfSetupFor.Campaign;
             }
             else if (Session["UdfClient"].ToString().CompareTo("USER") == 0)
             {
-                fieldsFor = Valraria.Data.UdfSetupFor.ForUser;
+                fieldsFor = Valraria.Data.UdfSetupFor.User;
             }
             return fieldsFor;
         }

@@ -137,7 +137,7 @@ namespace RenvaZa
         private void InitPage_DBMNew()
         {
             StringCollection loginDbs = null, restDbs = null;
-            AddressBookMaster.GetDBList("", Session["DBAdminUser"].ToString(), Session["DBAdminPwd"].ToString(), ref loginDbs, ref restDbs);
+            AddressBookMaster.GetDBList("", Session["DBAdminUser"].ToString(), Session["DBAdminPwd"].ToString(), out loginDbs, out restDbs);
 
             ArrayList arrayList = new ArrayList();
             foreach (String item in restDbs)
@@ -198,7 +198,7 @@ namespace RenvaZa
             if (rdDBMNewCreate.Checked)
             {
                 StringCollection loginDbs = null; StringCollection restDbs = null;
-                AddressBookMaster.GetDBList(null, loginName, loginPwd, ref loginDbs, ref restDbs);
+                AddressBookMaster.GetDBList(null, loginName, loginPwd, out loginDbs, out restDbs);
 
                 if (this.StringCollectionContains(loginDbs, txtDBMNewDbName.Text))
                 {

@@ -445,7 +445,7 @@ namespace RenvaZa
                 {
                     // bypass redundant checking of supplied AB name; just verify that supplied AB credentials are admin
                     bool adminUser = false;
-                    if (AddressBookMaster.ValidateCredential(null, null, LoginAs, pw, ref adminUser))
+                    if (AddressBookMaster.ValidateCredential(null, null, LoginAs, pw, out adminUser))
                     {
                         if (!adminUser)
                         {

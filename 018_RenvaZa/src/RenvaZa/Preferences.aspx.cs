@@ -4,7 +4,6 @@ using System.Text;
 using System.Web.UI.WebControls;
 using RenvaZa.Comparers;
 using Valraria.Data;
-using Valraria.Data.Import.Settings.Jobs;
 using Control=System.Web.UI.Control;
 
 namespace RenvaZa {

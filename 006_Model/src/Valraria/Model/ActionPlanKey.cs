@@ -13,11 +13,11 @@ namespace Valraria.Model
         /// Constructor for ActionPlanKey type.
         /// </summary>
         /// <param name="schema">Field schema used as context for the key.</param>
-        public ActionPlanKey( KeySchema schema ) : base( schema, ValrariaKeyBase ) { EntityType = EntityType.ActionPlan; }
+        public ActionPlanKey( KeySchema schema ) : base( schema, EntityName ) { EntityType = EntityType.ActionPlan; }
         /// <summary>
         /// Constructor for ActionPlanKey type.
         /// </summary>
-        public ActionPlanKey() : base( ValrariaKeyBase ) { EntityType = EntityType.ActionPlan; }
+        public ActionPlanKey() : base( EntityName ) { EntityType = EntityType.ActionPlan; }
 		/// <summary>
 		/// See base.
 		/// </summary>

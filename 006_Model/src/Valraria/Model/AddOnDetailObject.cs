@@ -24,6 +24,12 @@ namespace Valraria.Model
             Schema = sch;
         }
 
+        /// <summary>An add-on detail has no key field in its schema, so it has no key.</summary>
+        public override MxKey GetKey()
+        {
+            return null;
+        }
+
         /// 
         /// Copy Object to another and take into account the AddOnDetailObject members
         /// 

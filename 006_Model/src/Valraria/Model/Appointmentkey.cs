@@ -23,12 +23,12 @@ namespace Valraria.Model
         /// <summary>
         /// Constructor for AppointmentKey type.
         /// </summary>
-        public AppointmentKey() : base(AppointmentAlt) { EntityType = EntityType.Appointment; Uid = null; }
+        public AppointmentKey() : base(ObjectName) { EntityType = EntityType.Appointment; Uid = null; }
         /// <summary>
         /// Constructor for AppointmentKey type.
         /// </summary>
         /// <param name="schema">Field schema used as context for the key.</param>
-        public AppointmentKey( MxFieldSchema schema ) : base( schema, AppointmentAlt ) { EntityType = EntityType.Appointment; Uid = null; }
+        public AppointmentKey( MxFieldSchema schema ) : base( schema, ObjectName ) { EntityType = EntityType.Appointment; Uid = null; }
         /// <summary>
         /// See base.
         /// </summary>

@@ -35,6 +35,8 @@ namespace Valraria.Model
 			Schema = schema;
 		}
 
+		public override void Compact(IValue o) { }
+
 		public override void Clear()
 		{
 			values.Clear();

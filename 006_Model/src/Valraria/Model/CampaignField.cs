@@ -61,6 +61,9 @@ namespace Valraria.Model
   }
   public class CampaignObject : MxObject, ICampaignObject
   {
+        /// <summary>Codes of the first and last name that ToString shows first.</summary>
+        private const string FN_FIRSTNAME = "FirstName";
+        private const string FN_LASTNAME = "LastName";
         /// <summary>Code of the key property: CampaignSchema's key field (FieldCodes.UId).</summary>
         private const string BCKey = FieldCodes.UId;
 

@@ -35,6 +35,23 @@ namespace Valraria.Model
             Schema = schema;
         }
 
+        /// <summary>The ISO code, held in the schema's name field.</summary>
+        public string ISOSymbol
+        {
+            get { return Property<IStringValue>(CurrencyISOCodeSchema.NameProperty).Value; }
+            set { Property<IStringValue>(CurrencyISOCodeSchema.NameProperty).Value = value; }
+        }
+
+        /// <summary>The name of the region whose currency this is, held in the schema's description field.</summary>
+        public string RegionName
+        {
+            get { return Property<IStringValue>(CurrencyISOCodeSchema.DescriptionProperty).Value; }
+            set { Property<IStringValue>(CurrencyISOCodeSchema.DescriptionProperty).Value = value; }
+        }
+
+        /// <summary>The currency's own symbol, which the schema has no field for.</summary>
+        public string CurrencySymbol { get; set; }
+
         /// 
         /// Equals override
         /// 

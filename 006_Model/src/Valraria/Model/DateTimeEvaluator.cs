@@ -602,6 +602,12 @@ namespace Valraria.Model
 		    return dt.AddDays( -1 * x ).Date;
 		}
 
+		/// <summary>The last day of the week that GetStartOfWeek begins.</summary>
+		protected DateTime GetEndOfWeek( DateTime dt )
+		{
+			return GetStartOfWeek( dt ).AddDays( 6 );
+		}
+
 		protected DateTime GetStartOfFiscalYear(DateTime dt)
 		{
 			var start = this.GetFirstQuarterStartDate( dt );
@@ -636,6 +642,12 @@ namespace Valraria.Model
             if (next.Ticks < dt.Ticks) qtr = qtr.AddMonths(3);
 
 			return qtr.Date;
+		}
+
+		/// <summary>The last day of the fiscal quarter that GetStartOfFiscalQuarter begins.</summary>
+		protected DateTime GetEndOfFiscalQuarter(DateTime dt)
+		{
+			return GetStartOfFiscalQuarter( dt ).AddMonths( 3 ).AddDays( -1 );
 		}
 
 		/// <summary>

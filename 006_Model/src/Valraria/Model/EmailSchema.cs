@@ -106,7 +106,7 @@ namespace Valraria.Model
 		{
 			return !
 				e.HasPropertyValue( "L-11525" ) ||
-				Data.Email.IsValidEmailAddress( e.Property<StringValue>( "L-11525" ).Value );
+				Valraria.Data.Email.IsValidEmailAddress( e.Property<StringValue>( "L-11525" ).Value );
 		}
 
 		public override string[] GetDefaultOperators()

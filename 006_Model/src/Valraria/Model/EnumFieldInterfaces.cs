@@ -6,6 +6,8 @@ namespace Valraria.Model
 	public interface IMxEnum2List<S, SItem, T> : IValue, IEnumerable<T> where S : MxEnum2Schema<SItem> where SItem : MxFieldSchema where T : IValue
 	{
 		S Schema { get; }
+		int Count { get; }
+		T this[int idx] { get; }
 		bool Add(T item);
 		bool AddRange(IEnumerable<T> items);
 	}

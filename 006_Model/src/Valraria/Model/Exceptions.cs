@@ -383,6 +383,8 @@ namespace Valraria.Model {
       this.KeyVal = null;
     }
 
+    public InvalidKeyException(string keyType) : this(keyType, null) { }
+
     public InvalidKeyException(string keyType, string keyVal) : base(StatusCode.Unsuccessful, ErrorCode.InvalidKey) {
       this.keyType = keyType;
       this.KeyVal = keyVal;

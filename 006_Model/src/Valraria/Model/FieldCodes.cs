@@ -39,7 +39,11 @@ namespace Valraria.Model
 		public const string SecStatus = "SecStatus";
 		public const string StartDate = "StartDate";
 		public const string Status = "Status";
-		public const string StdCode = "StdCode";
+		/// <summary>Codes of the standard item fields of a list, by the type of their value.</summary>
+		public static class StdCode
+		{
+			public const string Int32 = "Int32";
+		}
 		public const string TooltipInteractionType = "TooltipInteractionType";
 		public const string TooltipManager = "TooltipManager";
 		public const string TypeEntityKey = "EntityKey";

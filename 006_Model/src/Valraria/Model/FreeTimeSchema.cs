@@ -44,8 +44,8 @@ namespace Valraria.Model
 			Add(new FieldCode(Code, "ftname"), (fieldCode) => new StringSchema(AContext, fieldCode), propertyName);
 			Add(new FieldCode(Code, "osql"), (fieldCode) => new StringSchema(AContext, fieldCode), propertyName);
 			// Start and end accept a date only, with no time part, so an entry covers whole days.
-			Add(new FieldCode(Code, "ftstart"), (fieldCode) => new DateTimeSchema(dtc, AContext, fieldCode) { AllowDate = Date.Date, AllowTime = Time.None }, propertyName);
-			Add(new FieldCode(Code, "ftend"), (fieldCode) => new DateTimeSchema(dtc, AContext, fieldCode) { AllowDate = Date.Date, AllowTime = Time.None }, propertyName);
+			Add(new FieldCode(Code, "ftstart"), (fieldCode) => new DateTimeSchema(dtc, AContext, fieldCode) { AllowDate = DateTimePart.On, AllowTime = DateTimePart.Off }, propertyName);
+			Add(new FieldCode(Code, "ftend"), (fieldCode) => new DateTimeSchema(dtc, AContext, fieldCode) { AllowDate = DateTimePart.On, AllowTime = DateTimePart.Off }, propertyName);
 			// The security status cannot be assigned through this schema.
 			Add(new FieldCode(Code, "ftsecstatus"), (fieldCode) => new ApptSecStatusSchema(AContext, fieldCode) { Assignable = false }, propertyName);
 		}

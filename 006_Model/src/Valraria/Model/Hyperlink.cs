@@ -5,6 +5,8 @@ namespace Valraria.Model
 {
 	public class Hyperlink : MxValue, IHyperlink
 	{
+		/// <summary>Joins the URL and the text; Assign(string) splits them again at the first space.</summary>
+		private const string ValueDelimiter = " ";
 		#region Properties
 		protected string _url;
 		protected string _text;

@@ -27,6 +27,6 @@ namespace Valraria.Model
         /// <summary>
         /// Gets login user
         /// </summary>
-        IUser LoginUser { get; }
+        IUserObject LoginUser { get; }
     }
 }

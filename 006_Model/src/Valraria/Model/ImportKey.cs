@@ -2,12 +2,12 @@ namespace Valraria.Model
 {
     public class ImportKey : MxEntityKeyBase
     {
-        public ImportKey() : base(IMPORT_FLD_ORDER)
+        public ImportKey() : base(ObjectName)
         {
             EntityType = EntityType.Import;
         }
 
-        public ImportKey(KeySchema schema) : base(schema, IMPORT_FLD_ORDER)
+        public ImportKey(KeySchema schema) : base(schema, ObjectName)
         {
             EntityType = EntityType.Import;
         }

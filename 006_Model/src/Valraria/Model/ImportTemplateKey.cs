@@ -4,6 +4,8 @@ namespace Valraria.Model
 {
 	public class ImportTemplateKey : MxInt32KeyBase
 	{
+        /// <summary>Name written before the id of an encoded import template key.</summary>
+        private const string _SKeyName = "ImportTemplate";
         public ImportTemplateKey() : base(EntityType.ImportTemplate) { }
         public ImportTemplateKey(KeySchema schema) : base(schema, EntityType.ImportTemplate) {}
         public void Assign(ImportTemplateKey key) { Value = key.Value; Id = key.Id; }

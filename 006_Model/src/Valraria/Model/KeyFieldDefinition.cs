@@ -69,6 +69,10 @@ namespace Valraria.Model
 					return (T)(object)new KeyFieldDefinitionObject.GroupObject(this);
 				return default(T);
 			}
+			public override bool Validate(IValue v, ref string msg)
+			{
+				return v is KeyFieldDefinitionObject.GroupObject && DoValidate(v as MxMultiValue, ref msg);
+			}
 			protected override void AddProperty(string propertyName, bool includeLabels)
 			{
 				Add(new FieldCode(Code, "7%1"), c => new StringSchema(AContext, c) { Queryable = new string[] { } }, propertyName);

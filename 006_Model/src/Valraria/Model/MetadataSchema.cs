@@ -6,6 +6,10 @@ namespace Valraria.Model
 {
     public class MetadataSchema : MxObjectSchema
     {
+        /// <summary>Code of the metadata field that a value creates for itself, as Hyperlink names it.</summary>
+        public const string MxId = "_METADATA";
+        /// <summary>Code of the security-status property registered below (a hidden string).</summary>
+        public static readonly string EntityPropertyName = StringTable.GetString(32052);
         #region Constructors
         /// <summary>
         /// The version comes from the context's stored compatibility when ChangeCompatibility

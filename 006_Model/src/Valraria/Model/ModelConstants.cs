@@ -134,12 +134,29 @@ namespace Valraria.Model
 		public const string MX_PROPERTY_KEY = "MX_PROPERTY_KEY";
 	}
 
+	/// <summary>Scope codes and entity names that the metadata searcher reads: the label and formula
+	/// pre-reads, the user entity and the key sort field.</summary>
+	public static class IValrariaSchemaObject
+	{
+		public const string CustomizationLabel = "CustomizationLabel";
+		public const string Formula = "Formula";
+		public const string User = "User";
+		public const string Key = "Key";
+	}
+
+	/// <summary>Type names that the field schemas give as their ValrariaType.</summary>
+	public static class MxDataType
+	{
+		public const string Role = "Role";
+	}
+
 	public partial class GeoLocationSchema
 	{
 		public const string FN_LONGITUDE = "FN_LONGITUDE";
 		public const string FN_LATITUDE = "FN_LATITUDE";
 		public const string FN_AUTOSUMMARY = "FN_AUTOSUMMARY";
 		public const string FN_DISPLAYVALUE = "FN_DISPLAYVALUE";
+		public const string FN_METADATA = FieldCodes.Metadata;
 	}
 
 	public partial class AuditLogSchema
@@ -174,6 +191,8 @@ namespace Valraria.Model
 		public static readonly string Scope_Key = MxValue.ID_CODE;
 		/// <summary>Code of the entity-type property, bound by the recent-entry mapper.</summary>
 		public const string EntityTypeProperty = "EntityTypeProperty";
+		/// <summary>Code of the property that the lead searcher's inner read always takes into its scope.</summary>
+		public const string QueryType = "QueryType";
 		/// <summary>Names of the note and document collections that a converted lead's records are copied from.</summary>
 		public const string Notes = "Notes";
 		public const string Documents = "Documents";
@@ -196,6 +215,10 @@ namespace Valraria.Model
 		/// <summary>Registry keys of the searchers that list every group and every user: the default ones.</summary>
 		public static readonly string Query4GroupsSym = typeof(Access.ISecGroupSearcher).FullName;
 		public static readonly string Query4UsersSym = typeof(Access.IUserSearcher).FullName;
+
+		/// <summary>The system user, who sees and changes everything (the data layer's "MASTER"), and its key.</summary>
+		public const string MasterUid = "MASTER";
+		public static readonly UidKey Administrator = new UidKey(MasterUid);
 
 		/// <summary>Display text of a uid whose name is not known: the uid itself.</summary>
 		public const string GetUid = "{0}";

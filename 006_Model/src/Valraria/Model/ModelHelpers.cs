@@ -390,7 +390,7 @@ namespace Valraria.Model
 		/// example, GetSchema&lt;AbEntrySchema&gt; returns the general address book entry schema
 		/// yielded first, never the company, individual or contact one listed after it.
 		/// </summary>
-		public static T GetSchema<T>(IAccessContext ctx) where T : MxFieldSchema => GetSchemas(ctx).Where(c => typeof(T).IsAssignableFrom(c.GetType())).FirstOrDefault() as T;
+		public static T GetSchema<T>(this IAccessContext ctx) where T : MxFieldSchema => GetSchemas(ctx).Where(c => typeof(T).IsAssignableFrom(c.GetType())).FirstOrDefault() as T;
 
 		/// <summary>
 		/// Builds a new set of schema objects for the given context on every enumeration, so

@@ -14,7 +14,7 @@ namespace Valraria.Model
         public bool HasEntityType { get { return EntityType != EntityType.None; } }
         public bool HasId { get { return !string.IsNullOrEmpty(Id); } }
         public bool HasNumber { get { return number.HasValue; } }
-        public string Id { get; protected set; }
+        public string Id { get; protected internal set; }
         /// <summary>
         /// Reading Number when no number is held throws InvalidOperationException from the
         /// nullable, so check HasNumber before reading it.

@@ -699,7 +699,7 @@ namespace Valraria.Model
             Version = new VersionInfo(1, 0);
             this.Name = def.Name;
             this.Path = def.Path;
-            this.AppliesTo = Util.ClientName.ClientType2ClientName(def.ClientType);
+            this.AppliesTo = ClientName.ClientType2ClientName(def.ClientType);
             this.Hidden = def.Inactive;
             this.Nullable = true;
             if (def.Formula)

@@ -6,6 +6,8 @@ namespace Valraria.Model
 		internal const string SEPARATOR = "\t";
 		public const string Separator = SEPARATOR;
 		public const string Seperator = SEPARATOR;
+		public const string KeySeparator = SEPARATOR;
+		public const string KeyValueSeperator = SEPARATOR;
 
 		/// <summary>
 		/// Type tags of the event, notification-target and notification-message keys: slots 50, 51 and 58

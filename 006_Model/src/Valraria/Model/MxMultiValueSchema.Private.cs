@@ -95,6 +95,8 @@ namespace Valraria.Model
 
     public class LocationSchema : MxMultiValueSchema
     {
+        /// <summary>Entity name written as the first token of a location key.</summary>
+        public const string EntityName = "Location";
         public static VersionInfo CurrentVersion = new VersionInfo(0, 2);
 
         public override string ValrariaType => StringTable.GetString(8529);
@@ -212,6 +214,8 @@ namespace Valraria.Model
 
     public class ResourceSchema : MxMultiValueSchema
     {
+        /// <summary>Entity name written as the first token of a resource key.</summary>
+        public const string EntityName = "Resource";
         public static VersionInfo CurrentVersion = new VersionInfo(0, 2);
 
         public override string ValrariaType => StringTable.GetString(8566);

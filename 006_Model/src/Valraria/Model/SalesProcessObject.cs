@@ -85,8 +85,8 @@ namespace Valraria.Model
             if (this.HasPropertyValue(MxValue.DISPLAYVALUE_CODE))
                 return ("<" + this[MxValue.DISPLAYVALUE_CODE].ToString() + ">");
 
-            else if (this.HasPropertyValue(Name_SCode))
-                return ("<" + this[Name_SCode].ToString() + ">");
+            else if (this.HasPropertyValue(SalesProcessSetupObject.Name_SCode))
+                return ("<" + this[SalesProcessSetupObject.Name_SCode].ToString() + ">");
 
             else if (HasValue)
             {

@@ -8,7 +8,7 @@ namespace Valraria.Model
     public class SalesProcessSetupObject : MxObject, ISalesProcessSetupObject
     {
         /// <summary>Code of the setup's name field (the sortable text field of SalesProcessSetupSchema).</summary>
-        private const string Name_SCode = "6149";
+        internal const string Name_SCode = "6149";
         private SalesProcessSetupSchema salesProcessSchema;
 
         #region  IValrariaObject

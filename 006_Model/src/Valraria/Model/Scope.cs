@@ -55,6 +55,14 @@ namespace Valraria.Model
 			}
 		}
 
+		/// <summary>Adds a code together with the scope of its properties.</summary>
+		public void Add(string scode, IScope propertyScope)
+		{
+			Add(scode);
+			if (!string.IsNullOrEmpty(scode) && propertyScope != null)
+				properties[scode] = new Scope(propertyScope);
+		}
+
 		public void Remove(string scode)
 		{
 			codes.RemoveAll(c => string.Equals(c, scode, StringComparison.OrdinalIgnoreCase));

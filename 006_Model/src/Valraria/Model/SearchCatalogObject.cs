@@ -8,6 +8,8 @@ namespace Valraria.Model
     /// </summary>
     public class SearchCatalogObject : MxObject, ISearchCatalogObject
     {
+        /// <summary>Code of the first street line shown when the entry has no display value.</summary>
+        private const string Street1_SCode = "Street1";
         private SearchCatalogSchema searchCatalogSchema;
 
         #region IValrariaObject

@@ -25,7 +25,7 @@ namespace Valraria.Model
             get { return true; }
         }
 
-        public IUser LoginUser
+        public IUserObject LoginUser
         {
             get { return null; }
         }

@@ -28,6 +28,9 @@ namespace Valraria.Model
 	/// </summary>
 	public class TaskSecStatusField : SecStatusField
 	{
+		/// <summary>Lower-case codes of the update and delete rights in a scope.</summary>
+		private const string KEYWORD_UPDATE = "update";
+		private const string KEYWORD_DELETE = "delete";
 		/// <summary>
 		/// Constructor.
 		/// </summary>

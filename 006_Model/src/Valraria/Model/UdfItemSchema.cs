@@ -9,6 +9,8 @@ namespace Valraria.Model
 
   public class UdfItemSchema : MxMultiValueSchema
   {
+    /// <summary>Name of the key property.</summary>
+    private const string Key = "Key";
     public override string ValrariaType { get { return nameof (UdfItem); } }
 
     public int                        TypeId { get; protected set; }

@@ -86,7 +86,7 @@ namespace Valraria.Model
             List<string> l = new List<string>();
             // The result contains "Contact" only when the Contact bit is set in clientType, and is
             // empty otherwise.
-            if (0 != (clientType & Model.ClientType.Contact)) l.Add(M._T("Contact"));
+            if (0 != (clientType & (int)Model.ClientType.Contact)) l.Add(M._T("Contact"));
             return l;
         }
 
@@ -207,7 +207,7 @@ namespace Valraria.Model
         public override List<string> GetAppliesTo(int clientType)
         {
             List<string> l = new List<string>();
-            if (0 != (clientType & Model.ClientType.Contact)) l.Add(M._T("Contact"));
+            if (0 != (clientType & (int)Model.ClientType.Contact)) l.Add(M._T("Contact"));
             return l;
         }
 

@@ -8,6 +8,11 @@ namespace Valraria.Model
     /// </summary>
     public class ViewSetupSchema : MxMultiValueSchema
     {
+        public override bool Validate(IValue v, ref string msg)
+        {
+            return v is ViewSetup && DoValidate(v as MxMultiValue, ref msg);
+        }
+
         #region Constructor
 
         public override string ValrariaType
@@ -72,6 +77,11 @@ namespace Valraria.Model
     /// </summary>
     public class ViewSetupItemSchema : MxMultiValueSchema
     {
+        public override bool Validate(IValue v, ref string msg)
+        {
+            return v is ViewSetupItem && DoValidate(v as MxMultiValue, ref msg);
+        }
+
         #region Constructor
 
         public override string ValrariaType
@@ -124,6 +134,11 @@ namespace Valraria.Model
     /// </summary>
     public class ColumnViewSchema : MxMultiValueSchema
     {
+        public override bool Validate(IValue v, ref string msg)
+        {
+            return v is ColumnView && DoValidate(v as MxMultiValue, ref msg);
+        }
+
         #region Constructor
 
         public override string ValrariaType
@@ -176,6 +191,11 @@ namespace Valraria.Model
     /// </summary>
     public class ColumnViewItemSchema : MxMultiValueSchema
     {
+        public override bool Validate(IValue v, ref string msg)
+        {
+            return v is ColumnViewItem && DoValidate(v as MxMultiValue, ref msg);
+        }
+
         #region Constructor
 
         public override string ValrariaType

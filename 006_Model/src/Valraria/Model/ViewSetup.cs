@@ -7,6 +7,12 @@ namespace Valraria.Model
     /// </summary>
     public class ViewSetup : MxMultiValue
     {
+        protected override string ResolvePropertyCode(ref string fcode)
+        {
+            fcode = FieldCode.ParseRelative(fcode, Schema.Code.ID);
+            return FieldCode.ParseScode(ref fcode);
+        }
+
         #region Constructors
 
         private ViewSetupSchema schema;
@@ -51,6 +57,12 @@ namespace Valraria.Model
     /// </summary>
     public class ViewSetupItem : MxMultiValue
     {
+        protected override string ResolvePropertyCode(ref string fcode)
+        {
+            fcode = FieldCode.ParseRelative(fcode, Schema.Code.ID);
+            return FieldCode.ParseScode(ref fcode);
+        }
+
         #region Constructors
 
         private ViewSetupItemSchema schema;
@@ -94,6 +106,12 @@ namespace Valraria.Model
     /// </summary>
     public class ColumnView : MxMultiValue
     {
+        protected override string ResolvePropertyCode(ref string fcode)
+        {
+            fcode = FieldCode.ParseRelative(fcode, Schema.Code.ID);
+            return FieldCode.ParseScode(ref fcode);
+        }
+
         #region Constructors
 
         private ColumnViewSchema schema;
@@ -137,6 +155,12 @@ namespace Valraria.Model
     /// </summary>
     public class ColumnViewItem : MxMultiValue
     {
+        protected override string ResolvePropertyCode(ref string fcode)
+        {
+            fcode = FieldCode.ParseRelative(fcode, Schema.Code.ID);
+            return FieldCode.ParseScode(ref fcode);
+        }
+
         #region Constructors
 
         private ColumnViewItemSchema schema;

@@ -108,10 +108,7 @@ namespace Valraria.Model
         {
             if (null == v)
                 return false;
-            // The type test here is against CustomizationItem, not the CustomizationObject that
-            // CreateObject returns, so an object created by this schema passes only if
-            // CustomizationObject is assignable to CustomizationItem.
-            if (!typeof(CustomizationItem).IsAssignableFrom(v.GetType()))
+            if (!typeof(CustomizationObject).IsAssignableFrom(v.GetType()))
                 return false;
             return DoValidate(v as MxMultiValue, ref msg);
         }

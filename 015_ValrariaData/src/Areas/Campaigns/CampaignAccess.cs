@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data;
 using System.Runtime.InteropServices;
 using BridaTix;
 
@@ -112,6 +113,73 @@ namespace Valraria.Data
                 MxAccess.ReleaseComObject(progLib);
             }
             return pList;
+        }
+
+        // The entry type the key field lists of campaigns are saved for (the admin site numbers
+        // the entry types 0 to 8: the six address book types, opportunity, campaign, case).
+        private const int CampaignKeyFieldOwnerCode = 7;
+
+        /// <summary>The key field lists of campaigns, for the drop downs; a null campaign gives none.</summary>
+        public OptionList ReadKeyFieldListList(Campaign pCampaign, OptionAccess optAccess)
+        {
+            OptionList sFields = new OptionList();
+            if (null != pCampaign)
+            {
+                sFields = optAccess.ReadFavoriteOptions(CampaignKeyFieldOwnerCode);
+            }
+            return sFields;
+        }
+
+        /// <summary>
+        /// The campaigns a saved search finds, one row each with a column for every field named in fields (the
+        /// primary and group-by fields when fields is empty), sorted by sortBy (sortOrder 0 ascending, else
+        /// descending) and cut to numberOfRows when that is above 0. A field is named by its field or column name.
+        /// The metric's function is applied by the caller (DashboardAccess) over these rows. An unknown saved
+        /// search gives an empty table.
+        /// </summary>
+        public DataTable GetSearchMetricValueForListControl(string savedSearchToUse, string function, string primaryField, string groupBy, int numberOfRows, string fields, string sortBy, int sortOrder)
+        {
+            DataTable table = new DataTable();
+            SearchCatalogAccess searchCatalogAccess = new SearchCatalogAccess(m_pMaHost, m_sLoginString);
+            string sCatalogKey = searchCatalogAccess.ReadSearchCatalogKey(savedSearchToUse);
+            if (string.IsNullOrEmpty(sCatalogKey))
+                return table;
+            string sColumns = string.IsNullOrEmpty(fields) ? (string.IsNullOrEmpty(groupBy) ? primaryField : primaryField + "," + groupBy) : fields;
+            foreach (string sColumn in (sColumns ?? "").Split(','))
+            {
+                if (sColumn.Trim().Length > 0 && !table.Columns.Contains(sColumn.Trim()))
+                    table.Columns.Add(sColumn.Trim(), typeof(object));
+            }
+            foreach (Campaign pCampaign in ReadList(searchCatalogAccess.ReadFullSearchString(sCatalogKey), 0))
+            {
+                DataRow row = table.NewRow();
+                foreach (DataColumn column in table.Columns)
+                {
+                    foreach (MxField field in pCampaign.FieldList)
+                    {
+                        if (string.Equals(field.FieldName, column.ColumnName, StringComparison.OrdinalIgnoreCase)
+                            || string.Equals(field.FieldDbName, column.ColumnName, StringComparison.OrdinalIgnoreCase))
+                        {
+                            if (field is MxInteger)
+                                row[column] = ((MxInteger)field).m_iValue;
+                            else if (field is MxDouble)
+                                row[column] = ((MxDouble)field).m_dValue;
+                            else
+                                row[column] = field.ToString();
+                            break;
+                        }
+                    }
+                }
+                table.Rows.Add(row);
+            }
+            if (!string.IsNullOrEmpty(sortBy) && table.Columns.Contains(sortBy))
+            {
+                table.DefaultView.Sort = "[" + sortBy + "]" + (sortOrder == 0 ? " ASC" : " DESC");
+                table = table.DefaultView.ToTable();
+            }
+            while (numberOfRows > 0 && table.Rows.Count > numberOfRows)
+                table.Rows.RemoveAt(table.Rows.Count - 1);
+            return table;
         }
 
         /// <summary>The campaign reasons of one type (won, lost or abandoned).</summary>

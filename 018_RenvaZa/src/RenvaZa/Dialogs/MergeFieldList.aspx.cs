@@ -6,10 +6,12 @@ using RenvaZa.Comparers;
 using System.Web;
 using System.Web.UI.WebControls;
 
+using RenvaZa.Utilities;
 using Valraria.Data; 
 using Valraria.Portal.Shared;
 using Valraria.Web;
 using OptionsComparer = RenvaZa.Comparers.OptionsComparer;
+using FieldDataType = RenvaZa.Utilities.UdfDef.FieldDataType;
 using Page = System.Web.UI.Page;
 
 namespace RenvaZa.Dialogs

@@ -34,7 +34,7 @@ namespace Valraria.Model.Access
 
             // An IN clause needs both a value and a lower item, otherwise it throws; any other
             // operator adds nothing and returns empty text.
-            if ( obj.OP == SP.IN )
+            if ( obj.OP == Clause.IN )
             {
                 if ( !obj.HasValue )
                 {
@@ -78,7 +78,7 @@ namespace Valraria.Model.Access
       {
         switch(obj.OP)
         {
-          case SP.IN:
+          case Clause.IN:
           {
             return String.Format("{0} {1}", GetValrariaDataOp(obj), obj.Schema.Code.MaxID, obj.LowerItem.Value);
           }

@@ -218,7 +218,7 @@ internal class MetadataSearch : MxDisposable, IMetadataSearcher
         IMetadataObject fo = schema.CreateObject<IMetadataObject>();
 
         //Populating a generic object with specific designation of property in the table.
-        field.UpdateMetadata(fo, scope, table.TriState(schema[IMetadataObject.EntityPropertyName] as SecStatusSchema, field, security), null, parent);
+        field.UpdateMetadata(fo, scope, table.CreatePropertySecStatus(schema[MetadataSchema.EntityPropertyName] as SecStatusSchema, field, security), null, parent);
 
         //Manage maintaining differences
         AddObject(ref master, fo);

@@ -88,6 +88,15 @@ namespace Valraria.Model.Access
             Top = top;
         }
 
+        /// <summary>A read with no options set; each call gives a new instance.</summary>
+        public static ReadOption None => new ReadOption();
+
+        /// <summary>Record limits by display mode: a limited display reads one record.</summary>
+        public static class DisplayModes
+        {
+            public const int Limited = 1;
+        }
+
         /// <summary>
         /// Copy constructor. The lists are copied into new lists, so changing the copy's lists
         /// leaves the source unchanged, but FieldSortOrder entries are shared. DefaultMode is reset

@@ -12,7 +12,7 @@ namespace Valraria.Model.Access
         /// </summary>
         /// <param name="task">Task object to init with.</param>
         public static ISecDataDescriptor GetSecDescriptor(
-            this Data.Task task)
+            this Valraria.Data.Task task)
         {
             return new SecDescriptor(task);
         }
@@ -37,7 +37,7 @@ namespace Valraria.Model.Access
             ///  Takes the full-access user ID from the task owner.
             /// </summary>
             /// <param name="task"></param>
-            public SecDescriptor(Data.Task task)
+            public SecDescriptor(Valraria.Data.Task task)
             {
                 // Full access goes to the task owner's user ID, taken from the owner key.
                 FullAccess = 

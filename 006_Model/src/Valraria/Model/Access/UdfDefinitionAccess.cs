@@ -203,6 +203,17 @@ namespace Valraria.Model.Access
             return nPreread;
         }
 
+        /// <summary>Loads the list items of these definitions into the cache; returns how many were read.</summary>
+        public int PreReadItemsByIds(IEnumerable<int> typeIds)
+        {
+            if (typeIds == null)
+                return 0;
+            int n = 0;
+            foreach (var typeId in new HashSet<int>(typeIds))
+                n += ReadItemsById(this.UdfDefsTbl, 0, typeId, this.Cache).Count;
+            return n;
+        }
+
         public bool ItemsInScope { get; set; } = true;
 
         public List<UdfDefinitionRecord> ReadItemsById(int clientType, int id)

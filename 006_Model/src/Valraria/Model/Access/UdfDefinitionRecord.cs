@@ -31,7 +31,7 @@ namespace Valraria.Model.Access
         public string CreateDate;
         public string Path;
 
-        public static UdfDefinitionRecord CreateFrom(IUDFDefsTbl d, string path)
+        public static UdfDefinitionRecord CreateFrom(IUDFDefsTbl d, string path = "")
         {
             return new UdfDefinitionRecord()
             {

@@ -9,6 +9,8 @@ namespace Valraria.Model.Appointment
 		User = 0,
 		Location = 1,
 		Resource = 2,
+		/// <summary>The organisation's own location (the division), kept apart from other locations.</summary>
+		Division = 3,
 		FreeForm = 101
 	}
 }

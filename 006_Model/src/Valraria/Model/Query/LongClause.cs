@@ -135,7 +135,7 @@ namespace Valraria.Model.Query
             LowerValue.Value = lb;
 			LongValue UpperValue = sch.CreateObject<LongValue>();
             UpperValue.Value = ub;
-			SetValues(LowerValue, UpperValue);
+			SetValues(new ILongValue[] { LowerValue, UpperValue });
 
 		}// LongClause
 

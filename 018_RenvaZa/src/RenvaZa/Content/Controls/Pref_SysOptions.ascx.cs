@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Valraria.Data;
 using Valraria.Portal.Shared;
+using static Valraria.Data.AddressBook;
 using Valraria.Web;
 
 namespace RenvaZa.Content.Controls
@@ -329,7 +330,7 @@ namespace RenvaZa.Content.Controls
             if (!Editions.IsGroupEdition() && !Editions.IsTeamEdtion())
             {
               // The dropdown index is the enum value cast to int. Item order filled in Page_Load
-              // (NotSet, January..November) must stay aligned with FiscalYearStartMonth.
+              // (January..December) must stay aligned with FiscalYearStartMonth.
               ddlFiscalYear.SelectedIndex = (int)abSetting.FiscalYearStart;
 
               OptionAccess optionAccess = AbMaster.CreateOptionAccess(LoginString);
@@ -892,7 +893,6 @@ namespace RenvaZa.Content.Controls
                 if (!Editions.IsGroupEdition() && !Editions.IsTeamEdtion())
                 {
                     ddlFiscalYear.Items.Clear();
-                    ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.NotSet)));
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.January)));
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.February)));
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.March)));
@@ -903,8 +903,9 @@ namespace RenvaZa.Content.Controls
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.August)));
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.September)));
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.October)));
-                    // Twelve entries: NotSet followed by January through November.
+                    // Twelve entries: January through December.
                     ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.November)));
+                    ddlFiscalYear.Items.Add(new ListItem(quotaAccess.GetMonthName(FiscalYearStartMonth.December)));
                 }
                 // Fill the currencies into the combo box (Corporate Currency)
                 panelCurrencyMgr.Visible = CurrentUser.Rights.AllowManageCurrencies.Value;
