@@ -63,7 +63,7 @@ internal class CustomChildAccess2 : CustomChildAccessHandler, ICustomChildAccess
         #endregion
 
         CurrentChild = new Valraria.Data.CustomChild(GetParentKey(o as CustomChildObject, StringTableLoader.GetString(16529), StringTableLoader.GetString(29348)));
-        TransferObjectFieldDisplayValues(o, o, CurrentChild);
+        PopulateHelper3(o, o, CurrentChild);
 
         CustomChildUdfEvaluator f = new CustomChildUdfEvaluator(o.Schema);
         f.Evaluate(o);
@@ -125,7 +125,7 @@ internal class CustomChildAccess2 : CustomChildAccessHandler, ICustomChildAccess
             return false;
         }
         #endregion
-        TransferObjectFieldDisplayValues(o, o, CurrentChild);
+        PopulateHelper3(o, o, CurrentChild);
         PersistChild(
             createNewRec: false,
             f: f,

@@ -532,6 +532,15 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
             throw new GetFieldOptionsException(schema, schema.Code.ID);
         return items;
     }
+    /// <summary>
+    /// The users (no groups) that an object's owner field may take outside a global edit, as the
+    /// login user's access allows them; the object and the default mode don't change the list.
+    /// </summary>
+    internal List<UidKey> ReadUidKeysForObject(UidKeySchema c, bool defaultMode, bool includeDisabled, IObject o)
+    {
+        return ReadUserUidKeys(c, includeDisabled);
+    }
+
     protected List<UidKey> ReadUserUidKeys(UidKeySchema c, bool includeDisabled)
     {
         // User and group keys are filtered by the login user's access before they are returned, so

@@ -7,6 +7,7 @@ namespace Valraria.Data.Entities { }
 namespace Valraria.Data.Records { }
 namespace Valraria.Data.Schema.Extensions { }
 namespace Valraria.Data.Types { }
+namespace Valraria.Security { }
 namespace Valraria.Enums { }
 namespace Valraria.Extensions { }
 namespace Valraria.Model.Collections { }

@@ -113,9 +113,9 @@ internal class NoteAccess4 : NoteRepository, INoteAccess
         }
         catch (Exception e) { throw new DataLayerException(ErrorCode.CreateFailValrariaDataLayer, o.Schema, e); }
 
-        // The record id exists only after the insert, so it must be assigned here, before the
+        // The sequence number exists only after the insert, so it must be assigned here, before the
         // write-back.
-        o.Key.Assign(note.RecordId.Value);
+        o.Key.Assign(note.SequenceNumber.Value);
 
         // copy updates from the Valraria data object back to the model object
         WriteScopedFields(note, scope, o);

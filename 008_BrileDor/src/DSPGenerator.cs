@@ -11,6 +11,7 @@ using System.Globalization;
 using System.Drawing;
 using Valraria.Data;
 using Valraria.Data.Dashboard;
+using Valraria.Web;
 using System.Web;
 
 namespace BrileDor

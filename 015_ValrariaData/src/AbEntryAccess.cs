@@ -773,6 +773,8 @@ namespace Valraria.Data
         /// </summary>
         public string GetAbEntryType(string sClientId, int iContactNumber)
         {
+            if (string.IsNullOrEmpty(sClientId))
+                return ""; // a library template's letter row: linked to no entry
             AbEntryList entries = this.ReadList(MxSearchString.MakeKEY(AbEntry.ToAbEntryKey(sClientId, iContactNumber)), 1);
             if (0 < entries.Count)
                 return entries[0].m_key.ObjectName;
@@ -927,6 +929,29 @@ namespace Valraria.Data
             double.TryParse(ReadEntryFieldText(entry, fieldName ?? ""), System.Globalization.NumberStyles.Any,
                             this.m_oObjectCulture ?? System.Globalization.CultureInfo.CurrentCulture, out dValue);
             return dValue;
+        }
+        // The entry kinds a user-defined field of the address book applies to: bits of its client
+        // type (1 company, 2 individual, 4 contact; 4096 marks the lead variant of the same kinds).
+        private const int UDF_CLIENT_TYPE_COMPANY = 1;
+        private const int UDF_CLIENT_TYPE_INDIVIDUAL = 2;
+        private const int UDF_CLIENT_TYPE_CONTACT = 4;
+
+        /// <summary>Whether the user-defined field applies to companies.</summary>
+        public static bool UdfDefinitionAppliesToCompany(UdfDefinition definition)
+        {
+            return 0 != (definition.ClientType & UDF_CLIENT_TYPE_COMPANY);
+        }
+
+        /// <summary>Whether the user-defined field applies to individuals.</summary>
+        public static bool UdfDefinitionAppliesToIndividual(UdfDefinition definition)
+        {
+            return 0 != (definition.ClientType & UDF_CLIENT_TYPE_INDIVIDUAL);
+        }
+
+        /// <summary>Whether the user-defined field applies to contacts.</summary>
+        public static bool UdfDefinitionAppliesToContact(UdfDefinition definition)
+        {
+            return 0 != (definition.ClientType & UDF_CLIENT_TYPE_CONTACT);
         }
     }
 }

@@ -136,6 +136,7 @@ namespace Valraria.Data
         #region Access classes
 
         public AbEntryAccess CreateAbEntryAccess(string sLoginString) { return new AbEntryAccess(m_pMaHost, sLoginString); }
+        public AddressAccess CreateAddressAccess(string sLoginString) { return new AddressAccess(m_pMaHost, sLoginString); }
         public AppointmentAccess CreateAppointmentAccess(string sLoginString) { return new AppointmentAccess(m_pMaHost, sLoginString); }
         public ArticleAccess CreateArticleAccess(string sLoginString) { return new ArticleAccess(m_pMaHost, sLoginString); }
         public CampaignAccess CreateCampaignAccess(string sLoginString) { return new CampaignAccess(m_pMaHost, sLoginString); }
@@ -144,6 +145,7 @@ namespace Valraria.Data
         public ConfigSettingAccess CreateConfigSettingAccess(string sLoginString) { return new ConfigSettingAccess(m_pMaHost, sLoginString); }
         public CSCaseAccess CreateCSCaseAccess(string sLoginString) { return new CSCaseAccess(m_pMaHost, sLoginString); }
         public CurrencyAccess CreateCurrencyAccess(string sLoginString) { return new CurrencyAccess(m_pMaHost, sLoginString); }
+        public CustomAccess CreateCustomAccess(string sLoginString) { return new CustomAccess(m_pMaHost, sLoginString); }
         public CustomizationAccess CreateCustomizationAccess(string sLoginString) { return new CustomizationAccess(m_pMaHost, sLoginString); }
         public DetailFieldAccess CreateDetailFieldAccess(string sLoginString) { return new DetailFieldAccess(m_pMaHost, sLoginString); }
         public DocumentAccess CreateDocumentAccess(string sLoginString) { return new DocumentAccess(m_pMaHost, sLoginString); }
@@ -155,6 +157,7 @@ namespace Valraria.Data
         public LeadAccess CreateLeadAccess(string sLoginString) { return new LeadAccess(m_pMaHost, sLoginString); }
         public MandatoryFieldsAccess CreateMandatoryFieldsAccess(string sLoginString) { return new MandatoryFieldsAccess(m_pMaHost, sLoginString); }
         public MonitoringRuleAccess CreateMonitoringRuleAccess(string sLoginString) { return new MonitoringRuleAccess(m_pMaHost, sLoginString); }
+        public NoteAccess CreateNoteAccess(string sLoginString) { return new NoteAccess(m_pMaHost, sLoginString); }
         public OpportunityAccess CreateOpportunityAccess(string sLoginString) { return new OpportunityAccess(m_pMaHost, sLoginString); }
         public OptionAccess CreateOptionAccess(string sLoginString) { return new OptionAccess(m_pMaHost, sLoginString); }
         public QuotaAccess CreateQuotaAccess(string sLoginString) { return new QuotaAccess(m_pMaHost, sLoginString); }
@@ -167,6 +170,9 @@ namespace Valraria.Data
         public TerritoryAccess CreateTerritoryAccess(string sLoginString) { return new TerritoryAccess(m_pMaHost, sLoginString); }
         public UdfAccess CreateUdfAccess(string sLoginString) { return new UdfAccess(m_pMaHost, sLoginString); }
         public UserAccess CreateUserAccess(string sLoginString) { return new UserAccess(m_pMaHost, sLoginString); }
+
+        /// <summary>The login in the encrypted form that the reporter's sign-in URL carries as its password.</summary>
+        public string AnalyzeString(string sLoginString) { return new Valraria.SharedUtilities.WebEncryption.Encryptor().Encrypt(sLoginString); }
 
         #endregion
         #region Sessions
@@ -408,7 +414,8 @@ namespace Valraria.Data
 
         /// <summary>
         /// Sets the new password of the user a forced password change was issued for (the token
-        /// of that change), once it meets the address book's password rules; the token then ends.
+        /// of that change), once it meets the address book's password rules
+        /// (MxValidPasswordPolicyTokenException otherwise); the token then ends.
         /// </summary>
         public void CompleteForcedPasswordChange(string sToken, string sNewPassword)
         {
@@ -418,9 +425,9 @@ namespace Valraria.Data
             if (string.IsNullOrEmpty(userId))
                 throw new MxLoginException();
             if (!LoginManagerSQL.ValidatePassword(tokens, database, sNewPassword))
-                throw new MxDbPasswordPolicyException();
+                throw new MxValidPasswordPolicyTokenException();
             if (!LoginManagerSQL.ChangePasswordAsAdmin(tokens, database, server, userId, sNewPassword, true, false))
-                throw new MxChangePasswordException();
+                throw new MxUserChangePasswordException();
             tokens.RevokeToken(MxToken.RemoveCookieWrapper(sToken));
         }
 

@@ -25,6 +25,8 @@ namespace Valraria.Data {
         public MxString Priority;
         public MxInteger Completed;
         public MxInteger Email;
+        /// <summary>The values of Email: who gets the e-mail reminder.</summary>
+        public enum EmailSetting { None = 0, EmailToOrganizer = 1, EmailToOrganizerAndAttendees = 2 }
         public MxInteger Alarm;
         public MxInteger IconType;
         public MxString Text;

@@ -32,6 +32,27 @@ namespace Valraria.Data
 			_GetPersonalMessage(0, pAppointment);
 		}
 
+		/// <summary>The key of the same appointment in <paramref name="sUserId"/>'s calendar: an appointment key's
+		/// value is id, number and owner (Appointment.ComposeKeyString); the owner part is replaced.</summary>
+		public string TranslateKeyForUser(string sKey, string sUserId)
+		{
+			MxKey key = new MxKey(sKey);
+			key.Value = key.Value1 + MxKey.DELIM + key.Value2 + MxKey.DELIM + sUserId;
+			return key.ToString();
+		}
+
+		/// <summary>Marks the appointment <paramref name="sKey"/> names complete (or not), with the other attendees'
+		/// copies when <paramref name="bForAllGroup"/> is set.</summary>
+		public void MarkCompleteFull(string sKey, bool bForAllGroup, bool bComplete)
+		{
+			AppointmentList list = ReadListSpecial(sKey, "", "", "", "", false, 0);
+			if (list == null || list.Count == 0)
+				throw new MxFindObjectException();
+			Appointment appointment = list[0];
+			appointment.Completed.m_iValue = bComplete ? 1 : 0;
+			Update(appointment, bForAllGroup, false);
+		}
+
 		/// <summary>
 		/// Saves a changed appointment over its stored rows, then the modification note (op code
 		/// 1). With bForAllGroup or bForAllRecurring the text, priority and completion are also

@@ -90,6 +90,73 @@ namespace Valraria.Data
 			return ReadList(sSearchString, 0);
 		}
 
+		/// <summary>
+		/// The user's default case: the stored case whose id is the user's default-entry key value
+		/// (DefaultCSCaseEntry.GetDefaultEntryKey), else an empty one; either carries that key.
+		/// </summary>
+		public DefaultCSCaseEntry ReadDefaultCSCaseEntry(string sUserKey)
+		{
+			if (!new MxKey(sUserKey).IsForObject(User.KEY_OBJECT_NAME_USER))
+			{
+				throw new MxKeyTypeException(sUserKey);
+			}
+			DefaultCSCaseEntry entry = new DefaultCSCaseEntry();
+			MxKey defaultKey = new MxKey(DefaultCSCaseEntry.GetDefaultEntryKey(sUserKey));
+			try
+			{
+				m_pCase.Clear();
+				m_pCase.Case_Id = defaultKey.Value;
+				if (m_pCase.Select(1))
+				{
+					entry.Reset(m_pCase, ReadStatusOptionListForResolve());
+					m_pCase.EndSelect();
+				}
+			}
+			catch (COMException exception)
+			{
+				throw new MxMaAccessComException(exception.ToString());
+			}
+			entry.m_key = defaultKey;
+			return entry;
+		}
+
+		/// <summary>
+		/// Saves the text logged on the case since the last save as one note of the case (entity
+		/// type 5, client id the case id), dated dtnow; as OpportunityAccess.FinishUnifiedNoteLogging.
+		/// The action (0 create, 1 update) doesn't change the note. Failures are swallowed.
+		/// </summary>
+		public void FinishUnifiedNoteLogging(CSCase pCase, int action, DateTime dtnow)
+		{
+			string sText = pCase.m_NoteTextLogInsert.ToString();
+			pCase.m_NoteTextLogInsert.Clear();
+			if (0 == sText.Length)
+			{
+				return;
+			}
+			if (9215 < sText.Length)
+			{
+				sText = sText.Substring(0, 9212) + "...";
+			}
+			try
+			{
+				Note data = new Note();
+				data.ClientId.m_sValue = pCase.CaseId.m_sValue;
+				data.EntityType.m_iValue = 5;
+				data.Type.m_iValue = EInteractionType.InternalNote;
+				data.Creator.m_sValue = GetLoggedInUserKey();
+				data.DateTime.ValueNoCheck = dtnow.ToString(MxDateTime.MxDateTimePattern, CultureInfo.InvariantCulture);
+				data.Text.m_sValue = sText;
+				data.Attr.m_iValue = EInteractionAttr.Status;
+				using (NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString))
+				{
+					noteAccess.Insert(data);
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
 		/// <summary>Writes a new case and reads its stored values (id, dates) back into it.</summary>
 		public void Insert(CSCase pCase)
 		{
@@ -507,6 +574,49 @@ namespace Valraria.Data
 		public void SetNotificationOptionSetting(CSCase.NotificationOption option, bool bOn)
 		{
 			WriteCaseSetting(NOTIFICATION_OPTION_KEY_CODE, Convert.ToString((int)option), bOn ? 1 : 0, "", "");
+		}
+
+		/// <summary>The templates in the library the customer may be mailed with (library items of type Template_CS_Notify_Customer).</summary>
+		public List<CSCase.NotificationEmailTemplate> GetCustomerEmailTemplateList()
+		{
+			return ReadEmailTemplateList(LibraryItemType.Template_CS_Notify_Customer, false);
+		}
+
+		/// <summary>The templates in the library users may be mailed with (library items of type Template_CS_Notify_User).</summary>
+		public List<CSCase.NotificationEmailTemplate> GetUserEmailTemplateList()
+		{
+			return ReadEmailTemplateList(LibraryItemType.Template_CS_Notify_User, true);
+		}
+
+		private List<CSCase.NotificationEmailTemplate> ReadEmailTemplateList(LibraryItemType itemType, bool bUserTemplate)
+		{
+			List<CSCase.NotificationEmailTemplate> templates = new List<CSCase.NotificationEmailTemplate>();
+			object oLibrary = m_pMaHost.CreateObject("Library", m_sLoginString);
+			ILibrary oItem = (ILibrary)oLibrary;
+			BridaTix.Library oRows = (BridaTix.Library)oLibrary;
+			oItem.Clear();
+			oItem.Item_Type = (int)itemType;
+			if (oItem.Select(0))
+			{
+				do
+				{
+					CSCase.NotificationEmailTemplate template = new CSCase.NotificationEmailTemplate(bUserTemplate);
+					template.ItemId = oItem.Item_Id;
+					template.ItemNumber = oItem.Item_Number;
+					template.Name = oItem.Name;
+					templates.Add(template);
+				}
+				while (oRows.GetNext());
+				oItem.EndSelect();
+			}
+			MxAccess.ReleaseComObject(oItem);
+			return templates;
+		}
+
+		/// <summary>The key field lists of cases, for the drop downs (the admin site's entry type 8); a null case gives none.</summary>
+		public OptionList ReadKeyFieldListList(CSCase pCase, OptionAccess optAccess)
+		{
+			return null == pCase ? new OptionList() : optAccess.ReadFavoriteOptions(8);
 		}
 
 		#endregion

@@ -36,6 +36,20 @@ namespace Valraria.Data
 			Reset();
 		}
 
+		/// <summary>
+		/// A new document for the record whose key is given: its client id, contact number and
+		/// entity type (as Note(string sParentKey) takes them).
+		/// </summary>
+		public Document(string sParentKey) : base()
+		{
+			Reset();
+			MxKey parent = new MxKey(sParentKey);
+			ParentClientId.m_sValue = parent.Value1;
+			int number;
+			ParentContactNumber.m_iValue = int.TryParse(parent.Value2, out number) ? number : 0;
+			ParentEntityType.m_iValue = GetEntityTypeFromKey(sParentKey, false);
+		}
+
 		public virtual void Reset()
 		{
 			RecordId = ResetInteger(RecordId, "Record_Id", false);

@@ -37,6 +37,15 @@ namespace Valraria.Data
 			}
 		}
 
+		/// <summary>The best e-mail address of the entry <paramref name="sParentKey"/> names (UdfAccess.GetBestEmailAddress).</summary>
+		public string GetBestEmailAddress(string sParentKey, bool bCheckAll, bool bInherit)
+		{
+			using (UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString))
+			{
+				return udfAccess.GetBestEmailAddress(sParentKey, bCheckAll, bInherit);
+			}
+		}
+
 		/// <summary>Queues an e-mail: its fields are written as a new row.</summary>
 		public void Insert(Email pEmail)
 		{

@@ -592,9 +592,9 @@ namespace Valraria.Data
 		public const string ErrorResourceFile = "ErrorResourceFile";
 		public const string PAD_CHAR = "PAD_CHAR";
 		public const string POSSIBLE_SUITCASE_BUILDER_INVALID_GROUP_IDS = "POSSIBLE_SUITCASE_BUILDER_INVALID_GROUP_IDS";
-		public const string sOBJTYPE_GROUPS = "sOBJTYPE_GROUPS";
+		public const string sOBJTYPE_GROUPS = MxKey.GROUP_TAG;
 		public const string sOBJTYPE_RIGHTSTBL = "sOBJTYPE_RIGHTSTBL";
-		public const string sOBJTYPE_USERS = "sOBJTYPE_USERS";
+		public const string sOBJTYPE_USERS = MxKey.USER_TAG;
 	}
 // GlobalValue: 10 uses in columnsetup.data.cs
 	public static class GlobalValue
@@ -744,7 +744,7 @@ namespace Valraria.Data
 		}
 		public static class StandardObjectKeys
 		{
-			public const string OBJECT_USER = "OBJECT_USER";
+			public const string OBJECT_USER = MxKey.USER_TAG; // the object name user keys are built with (User.GetUserKeyFromId)
 		}
 	}
 // MaKeyKind: 26 uses in ActionPlanAccess.cs
@@ -818,6 +818,10 @@ namespace Valraria.Data
 		Contact,
 		Individual,
 		Opportunity,
+		// owners the admin site hides in some editions; no fields are built for them (MandatoryFields.InitMe)
+		TeamInternalContact,
+		ActivityWithAccount,
+		CompanySales,
 	}
 // MarketingActivityStatus: 11 uses in AutoCampaignActivity.cs
 	public enum MarketingActivityStatus
@@ -2354,6 +2358,14 @@ namespace Valraria.Data
 		Opportunity,
 		Result,
 		User,
+		// The names the object model (006 UdfSetupFolderAccess) gives the same folder kinds.
+		AE_ANY = AbEntry,
+		AE_OPPORTUNITY_TYPE = Opportunity,
+		CAMPAIGN_TYPE = Campaign,
+		CASE_TYPE = CSCase,
+		MX_USER = User,
+		// Area and exchange folders: no record kind of their own, so no client type (0).
+		AEAREA = User + 1,
 	}
 // UdfStyleFlags: 1 uses in UdfAccess.5.cs
 	public static class UdfStyleFlags

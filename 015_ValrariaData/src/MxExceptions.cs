@@ -899,6 +899,44 @@ namespace Valraria.Data
     }
 
     [Serializable]
+    public class MxValidPasswordPolicyTokenException : MxException
+    {
+        public MxValidPasswordPolicyTokenException() : this("") { }
+
+        public MxValidPasswordPolicyTokenException(string sDetail)
+        {
+            this.key = "ValidPasswordPolicyTokenException";
+            base.Init(sDetail);
+        }
+    }
+
+    [Serializable]
+    public class MxAppointmentLinkFromPersonalException : MxException
+    {
+        public MxAppointmentLinkFromPersonalException() : this("") { }
+
+        public MxAppointmentLinkFromPersonalException(string sDetail)
+        {
+            this.key = "AppointmentLinkFromPersonalException";
+            base.Init(sDetail);
+        }
+    }
+
+    /// <summary>A value the user typed that can't be saved; the message says why.</summary>
+    [Serializable]
+    public class InputDataException : Exception
+    {
+        public InputDataException(string message) : base(message) { }
+    }
+
+    /// <summary>The record a key names is not there (any more).</summary>
+    [Serializable]
+    public class EntryNotFoundException : Exception
+    {
+        public EntryNotFoundException() : base("Entry not found") { }
+    }
+
+    [Serializable]
     public class MxUserChangePasswordException : MxException
     {
         public MxUserChangePasswordException() : this("") { }

@@ -338,6 +338,8 @@ namespace Valraria.Data
             bool ret;
             // The two keys are equal only when both the object name and the value compare equal
             // under culture-sensitive CompareTo.
+            if ((object)left == null || (object)right == null)
+                return (object)left == (object)right;
             compareTo = left.m_sObjectName.CompareTo(right.m_sObjectName);
             ret = (0 == compareTo) ? (0 == left.m_sValue.CompareTo(right.m_sValue) ? true : false) : false;
 
@@ -349,6 +351,8 @@ namespace Valraria.Data
         {
             int compareTo;
             bool ret;
+            if ((object)left == null || (object)right == null)
+                return (object)left != (object)right;
             compareTo = left.m_sObjectName.CompareTo(right.m_sObjectName);
             ret = (0 == compareTo) ? (0 == left.m_sValue.CompareTo(right.m_sValue) ? false : true) : true;
 
@@ -404,7 +408,7 @@ namespace Valraria.Data
             return 0 == new MxKey(sKey).Value.Length;
         }
 
-        private static Regex keyValidator = new Regex(@"FX#{1}[0-9A-Fa-f]{20,}", RegexOptions.Compiled);
+        private static Regex keyValidator = new Regex(@"^[0-9A-Za-z/\-]+={0,2}$", RegexOptions.Compiled); // the form keyEncode writes
         // Constants the callers use whose values are not in the tree: each holds its own name. The
         // separators between the parts of a key value are the delimiter Value1..Value4 split on.
         internal const string ACC_KEY = "ACC_KEY";
@@ -413,7 +417,7 @@ namespace Valraria.Data
         internal const string ColumnObjectName = "ColumnObjectName";
         internal const string DELIM = "@";
         internal const string DivString = DELIM;
-        internal const string GROUP_TAG = "GROUP_TAG";
+        internal const string GROUP_TAG = "HC"; // the tags MxString.checkAndSetValue tests
         internal const string IND_KEY = "IND_KEY";
         internal const string LEAD_KEY = "LEAD_KEY";
         internal const string MULTIPLE_KEY_DELIMITER = DELIM; // keys built with it are read back by Value1..Value4
@@ -427,7 +431,7 @@ namespace Valraria.Data
         internal const string RELATION_KEY = "RELATION_KEY";
         internal const string SEPARATOR = DELIM;
         internal const string SEPARATOR_KEY = DELIM;
-        internal const string USER_TAG = "USER_TAG";
+        internal const string USER_TAG = "US";
         internal const string USR_KEY = "USR_KEY";
         internal const string m_Seperator = DELIM;
         internal const string m_strKeyPrefix = "m_strKeyPrefix";

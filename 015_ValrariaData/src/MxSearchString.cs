@@ -27,6 +27,7 @@ namespace Valraria.Data
 		public const string ANDT = " AND ";
 		public const string ORIT = " OR ";
 		public const string m_strWildCard = "%";
+		public const string KEY_DELIMINATOR = ","; // between the KEY(...) items of a search string
 		public const string START_UDF_KEY = "UDF:";
 		public const string START_UDF_KEY_BLI1 = "BLI1:";
 		public const string START_UDF_KEY_BLI2 = "BLI2:";
@@ -267,6 +268,36 @@ namespace Valraria.Data
 				Node group = new Node { Op = inner.Op };
 				group.Children.AddRange(inner.Children);
 				return group;
+			}
+			// The callers' written form: OP(field, value, ...), each argument bare or in double quotes.
+			int opEnd = pos;
+			while (opEnd < m_sSearchString.Length && char.IsLetter(m_sSearchString[opEnd]))
+				opEnd++;
+			if (opEnd > pos && opEnd < m_sSearchString.Length && m_sSearchString[opEnd] == '(')
+			{
+				Node call = new Node { Op = m_sSearchString.Substring(pos, opEnd - pos).ToUpperInvariant() };
+				pos = opEnd + 1;
+				do
+				{
+					SkipBlanks(ref pos);
+					if (call.Values.Count == 0 && string.CompareOrdinal(m_sSearchString, pos, START_UDF_KEY, 0, START_UDF_KEY.Length) == 0)
+					{
+						call.Udf = true;
+						pos += START_UDF_KEY.Length;
+					}
+					int start0 = pos;
+					if (pos < m_sSearchString.Length && m_sSearchString[pos] == '"')
+						call.Values.Add(ReadQuoted(ref pos));
+					else
+					{
+						while (pos < m_sSearchString.Length && m_sSearchString[pos] != ',' && m_sSearchString[pos] != ')')
+							pos++;
+						call.Values.Add(m_sSearchString.Substring(start0, pos - start0).Trim());
+					}
+				} while (TakeWord(ref pos, ","));
+				if (!TakeWord(ref pos, RP))
+					throw new MxProcessSearchStringException(m_sSearchString);
+				return call;
 			}
 			if (!TakeWord(ref pos, "{"))
 				throw new MxProcessSearchStringException(m_sSearchString);

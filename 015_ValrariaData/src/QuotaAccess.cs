@@ -902,6 +902,24 @@ namespace Valraria.Data
         }
 
         /// <summary>
+        /// The quota metric's rows for the dashboard's list control: the group column and the value column, sorted on
+        /// sortBy (sortOrder 0 descending) and cut to numberOfRows (0: all).
+        /// </summary>
+        public DataTable GetSearchMetricValueForListControl(string teamTerritoryLeader, string teamTerritoryLeaderID, string dateRange,
+            string function, string primaryField, string groupBy, int numberOfRows, string fields, string sortBy, int sortOrder)
+        {
+            DataTable dataTable = new DataTable();
+            dataTable.Columns.Add(string.IsNullOrEmpty(groupBy) ? "Group" : groupBy, typeof(string));
+            dataTable.Columns.Add(string.IsNullOrEmpty(primaryField) ? "Value" : primaryField, typeof(double));
+            dataTable = ComputeMetricForRecords(dataTable, teamTerritoryLeader, teamTerritoryLeaderID, dateRange, function, primaryField, groupBy);
+            DataRow[] rows = dataTable.Select("", string.IsNullOrEmpty(sortBy) ? "" : "[" + GetSortMetricFieldName(sortBy) + "] " + (sortOrder == 0 ? "DESC" : "ASC"));
+            DataTable result = dataTable.Clone();
+            for (int i = 0; i < rows.Length && (numberOfRows <= 0 || i < numberOfRows); i++)
+                result.ImportRow(rows[i]);
+            return result;
+        }
+
+        /// <summary>
         /// Fills the metric table (group column, value column) from the quotas of the team or
         /// territory (by its key, or by its leader's id) and, when dateRange is a year, of that
         /// fiscal year: the count of quotas per group, or the sum of the primary field.

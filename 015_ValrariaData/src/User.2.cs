@@ -449,6 +449,9 @@ namespace Valraria.Data
         // Key object names and ids; a user key and a group key carry MxKey's tags, so that
         // User.GetDisplayName tells them apart.
         internal const string KEY_OBJECT_NAME_USER = MxKey.USER_TAG;
+        /// <summary>Codes of the user's key and name properties in the object model (Valraria.Model).</summary>
+        public const string Code_Key = "REFID";
+        public const string Code_Name = "NAME";
         internal const string KEY_OBJECT_NAME_GROUP = MxKey.GROUP_TAG;
         internal const string KEY_OBJECT_NAME_MEMBER = "KEY_OBJECT_NAME_MEMBER";
         internal const string USER_ID_ALL = "USER_ID_ALL";

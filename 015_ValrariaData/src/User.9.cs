@@ -743,14 +743,14 @@ namespace Valraria.Data
             ContactNumber.m_bModifiable = false;
         } // Address::SetValrariaKey
 
-        /* Simple key builder: "ADDRESS" with "clientId/contactNumber" */
+        /* Simple key builder: "ADDRESS" with "clientId@contactNumber" */
         internal static string BuildMxKey(string clientId, int contactNumber)
         {
-            // Example: clientId "C100" with contactNumber 60001 gives the value "C100/60001" under
+            // Example: clientId "C100" with contactNumber 60001 gives the value "C100@60001" under
             // object name ADDRESS. A null clientId throws at ToString.
             var key = new MxKey();
             key.ObjectName = "ADDRESS";
-            key.Value = clientId.ToString() + "/" + Convert.ToString(contactNumber);
+            key.Value = clientId.ToString() + MxKey.DELIM + Convert.ToString(contactNumber);
             return key.ToString();
         }
 
@@ -760,9 +760,9 @@ namespace Valraria.Data
         internal void BuildKey()
         {
             m_key.ObjectName = "ADDRESS";
-            // The same "clientId/number" layout as BuildMxKey, so keys built by either method
+            // The same "clientId@number" layout as BuildMxKey, so keys built by either method
             // compare equal in GetItem.
-            m_key.Value = ClientId.ToString() + "/" + ContactNumber.ToString();
+            m_key.Value = ClientId.ToString() + MxKey.DELIM + ContactNumber.ToString();
         } // Address::BuildKey
 
         /*-------------------------------------------------------------------------
@@ -968,7 +968,7 @@ namespace Valraria.Data
             for (int i = 0; i < List.Count; i++)
             {
                 Address pItem = List[i] as Address;
-                // Keys are compared in BuildKey's "clientId/number" form under ADDRESS. Every
+                // Keys are compared in BuildKey's "clientId@number" form under ADDRESS. Every
                 // element must be non-null, and the first match wins.
                 if (pItem.m_key.ToString().CompareTo(sKey) == 0)
                 {

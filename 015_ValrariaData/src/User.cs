@@ -538,7 +538,8 @@ namespace Valraria.Data
 	    // a real id stays as it is.
 	    internal static string ConvertMaExporterNullRecToInQItem(string sId)
 	    {
-	        return sId ?? "";
+	        // The group search reads it as a users key (Group.Read).
+	        return GetUserKeyFromId(sId ?? "");
 	    }
 
 	    // Constants the callers use whose values are not in the tree: each holds its own name.

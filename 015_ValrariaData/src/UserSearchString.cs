@@ -86,6 +86,8 @@ namespace Valraria.Data
                     // Only NAME can be matched exactly. Any other field fails here, before a
                     // sub-filter is opened, so no sub-filter is left open.
                     throw new MxVerifyFieldSearchStringException("User does not recognize " + sField);
+                case "UserId":
+                case "User_Id":
                 case "NAME":
                     if (bNeg)
                     {

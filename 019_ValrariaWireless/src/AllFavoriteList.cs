@@ -156,7 +156,7 @@ namespace Valraria.Wireless
 
 			// fvList stays null unless the session flag is AB, OPP or CS, and the sort below then
 			// receives null.
-			MxObjectList fvList = null;
+			System.Collections.CollectionBase fvList = null;
 			// Reads the session flag without a null check; a missing flag throws here, before the
 			// null check done later in Page_Load.
 			if (SessionManagement.GetSessionItem(this,"__flag_favorite_master__").ToString() == "AB")

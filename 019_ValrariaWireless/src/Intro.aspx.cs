@@ -11,6 +11,7 @@ namespace Valraria.Wireless
 	using System.Web.UI.MobileControls;
 	using Data = Valraria.Data;
 	using Portal = Valraria.Portal;
+	using BrileDor;
 
 	/// <summary>
 	/// Summary description for Intro.

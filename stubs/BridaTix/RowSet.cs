@@ -106,9 +106,30 @@ namespace BridaTix.Server
                     case "SetMinValue":
                         groups.Peek().Items.Add(new Condition { Column = (string)args[0], Kind = (bool)args[2] ? ">=" : ">", Low = args[1] });
                         return true;
+                    case "SetMaxValue":
+                        groups.Peek().Items.Add(new Condition { Column = Convert.ToString(args[0]), Kind = (bool)args[2] ? "<=" : "<", Low = args[1] });
+                        return returnType == typeof(bool) ? (object)true : null;
                     case "SetLikeValue":
                         groups.Peek().Items.Add(new Condition { Column = (string)args[0], Kind = "like", Low = args[1] });
                         return true;
+                    // The older filter calls: BeginSelectFilter(AND?)/EndSelectFilter group as SubFilterStart/End do,
+                    // SetFilterLike(column, pattern, not) and SetFilterRange(column, low, high, not) test one column.
+                    case "BeginSelectFilter":
+                        Condition filter = new Condition { And = args.Length == 0 || (bool)args[0] };
+                        groups.Peek().Items.Add(filter);
+                        groups.Push(filter);
+                        return null;
+                    case "EndSelectFilter":
+                        if (groups.Count > 1)
+                        {
+                            groups.Pop();
+                        }
+                        return null;
+                    case "SetFilterLike":
+                    case "SetFilterRange":
+                        Condition test = new Condition { Column = (string)args[0], Kind = name == "SetFilterLike" ? "like" : "range", Low = args[1], High = name == "SetFilterLike" ? null : args[2] };
+                        groups.Peek().Items.Add((bool)args[name == "SetFilterLike" ? 2 : 3] ? new Condition { And = true, Not = true, Items = { test } } : test);
+                        return null;
                     case "SetSortOrder":
                         foreach (string part in ((string)args[0]).Split(','))
                         {
@@ -222,6 +243,8 @@ namespace BridaTix.Server
                     case "=": return Values.Compare(value, Low) == 0;
                     case ">=": return Values.Compare(value, Low) >= 0;
                     case ">": return Values.Compare(value, Low) > 0;
+                    case "<=": return Values.Compare(value, Low) <= 0;
+                    case "<": return Values.Compare(value, Low) < 0;
                     case "range": return Values.Compare(value, Low) >= 0 && Values.Compare(value, High) <= 0;
                     default:
                         string pattern = "^" + Regex.Escape(Convert.ToString(Low, CultureInfo.InvariantCulture)).Replace("%", ".*").Replace("_", ".") + "$";

@@ -32,18 +32,6 @@ namespace RenvaZa
             Both
         };
 
-        internal class KeyFieldGroupTitle
-        {
-            public int Index;
-            public string Text;
-
-            public KeyFieldGroupTitle(int index, string text)
-            {
-                this.Index = index;
-                this.Text = text;
-            }
-        }
-
         /// <summary>
         /// Fills one branch of a preferences tree under the given root node.
         /// </summary>

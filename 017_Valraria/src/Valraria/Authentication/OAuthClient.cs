@@ -73,6 +73,13 @@ namespace Valraria.Authentication
         }
     }
 
+    /// <summary>Names of the OAuth 2 sign-in store.</summary>
+    public static class OAuth2Authorization
+    {
+        /// <summary>The store of the REST client applications, the name the sites hand SAMLStateManager.</summary>
+        public const string RestClientAppTableName = "OAuth2Authorization";
+    }
+
     /// <summary>The single sign-on (SAML 2) side of the identity providers of an address book.</summary>
     public class SAMLStateManager
     {

@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Valraria.Data;
+using Valraria.Web;
 using RenvaZa;
 using Valraria.Authentication;
 

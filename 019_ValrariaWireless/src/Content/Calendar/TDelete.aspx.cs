@@ -306,7 +306,7 @@ namespace Valraria.Wireless.Content.Calendar
 
                         // The appointment is deleted only after its linked contacts are collected,
                         // because the keys come from the record read above.
-                        appAccess.Delete(appList[0], true, false);
+                        appAccess.Delete(appList[0].Key, true, false);
                     }
                 }
 

@@ -16,6 +16,8 @@ using System.Globalization;
 using Valraria.Wireless;
 using Valraria;
 using Valraria.Portal.Shared;
+using Valraria.Web;
+using RenvaZa;
 using Wireless.UserControls;
 using System.Collections.Generic;
 using System.Web.Services;

@@ -494,7 +494,7 @@ namespace Valraria.Wireless.Content.Opportunities
 					if (ss != null)
 					{
 						this.SortColumnIndex = ss.ColumnIndex;
-						this.SortDirection = (ss.Order == SortSettings.SortOrder.Asc ? true : false);
+						this.SortDirection = (ss.Order == SortSettings.SortOrder.Ascending ? true : false);
 					}
 					// The view table holds two leading columns (key, status) and then a pair per
 					// configured column, so column index n sorts on table column n * 2 + 2; with

@@ -40,3 +40,16 @@ namespace Valraria.Web
 		}
 	}
 }
+
+namespace Valraria.Web
+{
+	/// <summary>The owners a record's owner key names (Valraria.Data.ObjectType.GetObjectType).</summary>
+	public static class ValrariaSessionManager
+	{
+		public enum ObjectType
+		{
+			User = Valraria.Data.ObjectType.User,
+			Group = Valraria.Data.ObjectType.Group
+		}
+	}
+}

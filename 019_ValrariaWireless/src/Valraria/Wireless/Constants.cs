@@ -60,4 +60,22 @@ namespace Valraria.Wireless
 		LeadsAndNot,
 		My_Leads
 	}
+
+	/// <summary>Code ids of the field libraries the details page skips (the id of the user-name library is not in
+	/// the tree; it is set here apart from the option-list codes 60001-60004 that Valraria.Data names).</summary>
+	public enum UdfLibCode
+	{
+		Usernames = 60010
+	}
+
+	/// <summary>The address book entry types the details page tells apart by the entry's key
+	/// (Valraria.Data.ObjectType.GetObjectType).</summary>
+	public static class ABookConstants
+	{
+		public enum ObjectTypes
+		{
+			Company = Valraria.Data.ObjectType.COMPANYOBJECT,
+			Individual = Valraria.Data.ObjectType.INDIVIDUALOBJECT
+		}
+	}
 }
