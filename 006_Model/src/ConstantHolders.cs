@@ -227,7 +227,7 @@ internal static class MaxApiDefines
 
 internal static class MinorType
 {
-	public const string AutoId = "AutoId";
+	public const string AutoId = "__id"; // the key property code of the schemas (FolderSchema, ImportSchema, ...)
 	public const string Current = "Current";
 	public const string FormulaExpression = "FormulaExpression";
 	public const string Guid = "Guid";

@@ -1,13 +1,17 @@
 // Drives the dashboard generator as its pages do (DSPGenerator.LoadDashboardPage without the BridaTix library
 // table and the metric queries): reads a dashboard definition (INI-style text), writes it back as text and as XML,
 // loads each indicator section into an IndicatorImg, hands in metric values and click-through links, and writes the
-// dashboard's HTML and each indicator's PNG.
+// dashboard's HTML and each indicator's PNG; then opens DSPGenerator as the pages do.
 //   mono BrileDor.Example.exe [definition.kin] [output folder]
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using BrileDor;
+using System.Web;
+using System.Web.SessionState;
+using Valraria.Data;
+using Valraria.Web;
 
 internal static class Program
 {
@@ -78,6 +82,24 @@ internal static class Program
         string html = generator.GenerateHTMLPage(dashboard.Dashboard_ID, DashboardPageType.DSPType_WebAccess, 5, "", "");
         File.WriteAllText(Path.Combine(output, "dashboard.html"), "<!DOCTYPE html>\n<html><body>\n" + html + "\n</body></html>\n");
         Console.WriteLine("{0}: {1} indicators; wrote {2}", dashboard.Dashboard_Name, dashboard.GetNumberOfKeyIndicators(), Path.GetFullPath(output));
+
+        // The generator itself, opened as the pages open it: in a request whose session holds the signed-in address
+        // book. It starts its BridaTix host with the product's access key, which the stand-in refuses (no licence is
+        // kept here), so the library table, the metric queries and the click-throughs stay behind that check.
+        HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard/Default.aspx", ""), new HttpResponse(TextWriter.Null));
+        SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("example",
+            new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+        ValrariaSession.AbMaster = new AddressBookMaster(AddressBook.GenerateAddressBookKey("DEMO", "127.0.0.1"));
+        try
+        {
+            string server, message;
+            new DSPGenerator().Open("DEMO", "U1", "example-login", out server, out message);
+            Console.WriteLine("DSPGenerator.Open: {0}", message);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("DSPGenerator.Open: {0}", e.Message);
+        }
         return 0;
     }
 }

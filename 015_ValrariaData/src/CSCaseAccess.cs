@@ -96,10 +96,6 @@ namespace Valraria.Data
 		/// </summary>
 		public DefaultCSCaseEntry ReadDefaultCSCaseEntry(string sUserKey)
 		{
-			if (!new MxKey(sUserKey).IsForObject(User.KEY_OBJECT_NAME_USER))
-			{
-				throw new MxKeyTypeException(sUserKey);
-			}
 			DefaultCSCaseEntry entry = new DefaultCSCaseEntry();
 			MxKey defaultKey = new MxKey(DefaultCSCaseEntry.GetDefaultEntryKey(sUserKey));
 			try
@@ -482,6 +478,16 @@ namespace Valraria.Data
 			ConfigSetting pSetting = ReadCaseSetting(RESPONSE_TIME_KEY_CODE, "");
 			sUnit = (null == pSetting || 0 == pSetting.StringValue.m_sValue.Length) ? "D" : pSetting.StringValue.m_sValue;
 			return null == pSetting ? 0 : pSetting.IntegerValue.m_iValue;
+		}
+
+		/// <summary>The deadline of a case opened at <paramref name="dtNow"/>: the default response time later
+		/// (unit D days, H hours, I minutes), as a date-time value.</summary>
+		public string GenerateDeadlineDateByResponseTimePreference(DateTime dtNow)
+		{
+			string sUnit = "";
+			int iTime = GetCSCaseDefaultResponseTime(ref sUnit);
+			DateTime deadline = "H" == sUnit ? dtNow.AddHours(iTime) : "I" == sUnit ? dtNow.AddMinutes(iTime) : dtNow.AddDays(iTime);
+			return deadline.ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public void SetCSCaseDefaultResponseTime(int iTime, string sUnit)

@@ -28,7 +28,7 @@ namespace Valraria.Data
 			set 
 			{ 
 				// campaign reason types
-				if (m_Type.m_iValue >= 17 && m_Type.m_iValue <= 19)
+				if ((int)value >= 17 && (int)value <= 19)
 					m_Type.m_iValue = (int)value;
 				else
 					throw(new Exception("Invalid APP_TYPE value in CampaignReason.Type"));

@@ -636,7 +636,7 @@ namespace Valraria.Data
 // KeyType: 3 uses in FavoriteListAccess.cs
 	public static class KeyType
 	{
-		public const string ID_FAVORITES = "ID_FAVORITES";
+		public const string ID_FAVORITES = "FAVLST"; // the object name favourite-list keys are built with (FavoriteList.setKey)
 	}
 // LeadAction: 4 uses in iv.d.cs
 	public static class LeadAction
@@ -1106,19 +1106,19 @@ namespace Valraria.Data
 		}
 		public static class Resources
 		{
-			public const string Name = "Name";
+			public const string Name = "Valraria.Data"; // the root namespace of the assembly's resources
 		}
 		public static class SmallStrings
 		{
-			public const string ASCENDING = "ASCENDING";
-			public const string DESCENDING = "DESCENDING";
+			public const string ASCENDING = "ASC"; // DataTable.Select sort keywords
+			public const string DESCENDING = "DESC";
 		}
 		public static class Strings
 		{
 			public const string COLLECTION_KEY_DELIMITER = "COLLECTION_KEY_DELIMITER";
 			public const string GET_ALL_PRIVATE = "GET_ALL_PRIVATE";
-			public const string METRIC_DELIM = "METRIC_DELIM";
-			public const string METRIC_SEPERATOR = "METRIC_SEPERATOR";
+			public const string METRIC_DELIM = ";"; // a metric value is "id=value;", as DashboardAccess writes it
+			public const string METRIC_SEPERATOR = "=";
 		}
 		public static class TablesNames
 		{
@@ -1145,10 +1145,10 @@ namespace Valraria.Data
 		}
 		public static class Types
 		{
-			public const string TYPE_DOUBLE = "TYPE_DOUBLE";
-			public const string TYPE_INTEGER = "TYPE_INTEGER";
-			public const string TYPE_MX_DATE = "TYPE_MX_DATE";
-			public const string TYPE_STRING = "TYPE_STRING";
+			public const string TYPE_DOUBLE = "System.Double"; // Type.GetType names (QuotaAccess)
+			public const string TYPE_INTEGER = "System.Int32";
+			public const string TYPE_MX_DATE = "System.DateTime";
+			public const string TYPE_STRING = "System.String";
 		}
 		public const string AB_DUP_CHECK_FIELD_CFG_KEYCODE_BASE = "AB_DUP_CHECK_FIELD_CFG_KEYCODE_BASE";
 		public const string AB_DUP_CHECK_FIELD_CFG_SEQUENCE1_SUFFIX = "AB_DUP_CHECK_FIELD_CFG_SEQUENCE1_SUFFIX";
@@ -1161,9 +1161,9 @@ namespace Valraria.Data
 		public const string NAME_TYPE_COMPANY = "NAME_TYPE_COMPANY";
 		public const string NAME_TYPE_UNKNOWN = "NAME_TYPE_UNKNOWN";
 		public const string OBJ_ABQUERYGROUPNODE = "OBJ_ABQUERYGROUPNODE";
-		public const string OBJ_COMPANY = "OBJ_COMPANY";
-		public const string OBJ_CONTACT = "OBJ_CONTACT";
-		public const string OBJ_INDIVIDUAL = "OBJ_INDIVIDUAL";
+		public static readonly string OBJ_COMPANY = ar.coe(17532); // the object names the entries build their keys with (BuildKey)
+		public const string OBJ_CONTACT = "ContactView";
+		public const string OBJ_INDIVIDUAL = "Individual";
 		public const string RECORD_TYPE_COMPANY = "RECORD_TYPE_COMPANY";
 		public const string RECORD_TYPE_CONTACT = "RECORD_TYPE_CONTACT";
 		public const string RECORD_TYPE_INDIVIDUAL = "RECORD_TYPE_INDIVIDUAL";

@@ -529,14 +529,14 @@ namespace Valraria.Data
 			return 0;
 		}
 
-		// A date value moved by a number of minutes, in MxDateTimePattern; an empty value stays
-		// empty.
+		// A date value moved by a number of minutes, in the "date time" form Value gives and
+		// SetValue reads back; an empty value stays empty.
 		internal static string hx (string DateValue, int Minutes)
 		{
 			if (null == DateValue || 0 == DateValue.Length)
 				return "";
 			DateTime date = DateTime.Parse (DateValue, CultureInfo.InvariantCulture);
-			return date.AddMinutes (Minutes).ToString (MxDateTimePattern, CultureInfo.InvariantCulture);
+			return date.AddMinutes (Minutes).ToString (MxDatePattern + " " + MxTimePattern, CultureInfo.InvariantCulture);
 		}
 
 		// Other version's name for ib.

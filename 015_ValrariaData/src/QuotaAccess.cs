@@ -939,7 +939,8 @@ namespace Valraria.Data
                 if (byYear && quota.FiscalYear.m_iValue != fiscalYear)
                     continue;
                 MxField groupField = string.IsNullOrEmpty(groupBy) ? null : quota.FieldList[groupBy];
-                string groupName = groupField == null ? null : groupField.ToString();
+                // "" rather than null: the Aggregate* methods find a row's group by comparing its stored text.
+                string groupName = groupField == null ? "" : groupField.ToString();
                 if (count)
                 {
                     AggregateDataForCount(ref dataTable, groupName);

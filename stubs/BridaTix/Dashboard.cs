@@ -60,9 +60,11 @@ namespace BridaTix.Server
     internal partial class RowSet
     {
         private static readonly string[] configKeys = { "AppCode", "TaskCode", "KeyCode", "SubKeyCode" };
+        // The text of Get/SetDescription and Get/SetHeader is its own column, apart from a Description property.
+        private const string TextColumn = "_Text";
 
         /// <summary>The calls that are not plain row-set operations: Config values, text read and written through
-        /// Get/Set methods (description, header) and the last event: 2007 after a Select that found nothing.</summary>
+        /// Get/Set methods (description, header; Set writes the current or just-inserted record) and the last event: 2007 after a Select that found nothing.</summary>
         private bool CallMore(string name, object[] args, out object result)
         {
             result = null;
@@ -71,13 +73,19 @@ namespace BridaTix.Server
                 case "GetDescription":
                 case "GetHeader":
                     object text;
-                    values.TryGetValue(name.Substring(3), out text);
+                    values.TryGetValue(name.Substring(3) + TextColumn, out text);
                     args[0] = text ?? "";
                     result = Positioned;
                     return true;
                 case "SetDescription":
                 case "SetHeader":
-                    values[name.Substring(3)] = args[0];
+                    // The text is kept with the current record at once: the one selected, else the one just inserted.
+                    values[name.Substring(3) + TextColumn] = args[0];
+                    Dictionary<string, object> record = Positioned ? selection[position] : inserted;
+                    if (record != null)
+                    {
+                        record[name.Substring(3) + TextColumn] = args[0];
+                    }
                     return true;
                 case "GetLastEventCode":
                     result = lastEventCode;

@@ -21,6 +21,8 @@ namespace BridaTix.Server
         private static readonly Dictionary<string, string> identities = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "Favorites", "Type_Id" },
+            { "WinFavorites", "Type_Id" },
+            { "Library", "Item_Id" },
         };
 
         /// <summary>Registers a login string and the user, database and server it connects as.</summary>
@@ -114,7 +116,7 @@ namespace BridaTix.Server
 
         public string Name { get; private set; }
 
-        /// <summary>The column Insert numbers when it is 0 or unset; null when the table has none.</summary>
+        /// <summary>The column Insert numbers when it is 0, empty or unset; null when the table has none.</summary>
         public string Identity { get; private set; }
 
         public IList<Dictionary<string, object>> Rows
@@ -145,7 +147,7 @@ namespace BridaTix.Server
                 if (Identity != null)
                 {
                     object id;
-                    if (!row.TryGetValue(Identity, out id) || Values.Compare(id, 0) == 0)
+                    if (!row.TryGetValue(Identity, out id) || "".Equals(id) || Values.Compare(id, 0) == 0)
                     {
                         row[Identity] = ++lastIdentity;
                     }

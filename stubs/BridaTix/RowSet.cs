@@ -23,6 +23,7 @@ namespace BridaTix.Server
         private int position = -1;
         private const int NoRecordsFound = 2007;
         private int lastEventCode;
+        private Dictionary<string, object> inserted; // the record the last Insert wrote, until Clear or Select
 
         public RowSet(Table table) : base(typeof(MarshalByRefObject))
         {
@@ -151,6 +152,7 @@ namespace BridaTix.Server
                     case "Insert":
                         Dictionary<string, object> row = new Dictionary<string, object>(values, StringComparer.OrdinalIgnoreCase);
                         table.Insert(row);
+                        inserted = row;
                         values = new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase);
                         return true;
                     case "Update":
@@ -182,6 +184,7 @@ namespace BridaTix.Server
             groups = new Stack<Condition>();
             groups.Push(root);
             sortOrder.Clear();
+            inserted = null;
             selection = null;
             position = -1;
         }
@@ -199,6 +202,7 @@ namespace BridaTix.Server
                     : (key.Value ? sorted.ThenByDescending(read, Values.Comparer) : sorted.ThenBy(read, Values.Comparer));
             }
             List<Dictionary<string, object>> rows = (sorted ?? found).ToList();
+            inserted = null;
             selection = maxRows > 0 ? rows.Take(maxRows).ToList() : rows;
             lastEventCode = selection.Count == 0 ? NoRecordsFound : 0;
             return Move(0);

@@ -21,6 +21,11 @@ namespace EmailTemplateHelper.Tests
         private readonly string share = Path.Combine(Path.GetTempPath(), "001-share-" + Guid.NewGuid().ToString("N"));
         private readonly AddressBookMaster abMaster;
 
+        static ImportTests()
+        {
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "MASTER", Max_UD_Rights = new short[] { 0 } });
+        }
+
         public ImportTests()
         {
             Directory.CreateDirectory(Path.Combine(share, "Email Templates"));
@@ -56,12 +61,13 @@ namespace EmailTemplateHelper.Tests
         [Fact]
         public void ImpAddsTheEmailTemplateAsHtml()
         {
+            int others = Letters("Meeting reminder").Length;
             new EmailTemplateImporter(abMaster, LoginString).ImportXML(Example());
 
             Dictionary<string, object> row = Letters("Welcome").Single();
             Assert.Equal(".html", row["Ole_Doc_Type"]);
             Assert.Equal(99, row["Table_Id"]);
-            Assert.Empty(Letters("Meeting reminder"));
+            Assert.Equal(others, Letters("Meeting reminder").Length);
         }
 
         [Fact]

@@ -21,6 +21,11 @@ namespace ExcelReportHelper.Tests
         private readonly string share = Path.Combine(Path.GetTempPath(), "014-share-" + Guid.NewGuid().ToString("N"));
         private readonly AddressBookMaster abMaster;
 
+        static ImportTests()
+        {
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "MASTER", Max_UD_Rights = new short[] { 0 } });
+        }
+
         public ImportTests()
         {
             Directory.CreateDirectory(Path.Combine(share, "Excel Report Templates"));
@@ -59,11 +64,12 @@ namespace ExcelReportHelper.Tests
         [Fact]
         public void ImpAddsTheExcelReportTemplate()
         {
+            int others = Letters("Quotation").Length;
             new ExcelReportTemplateImporter(abMaster, LoginString).ImportXML(Xml(null));
 
             Dictionary<string, object> row = Letters("Sales by region").Single();
             Assert.Equal(".xlsx", row["Ole_Doc_Type"]);
-            Assert.Empty(Letters("Quotation"));
+            Assert.Equal(others, Letters("Quotation").Length);
         }
 
         [Fact]

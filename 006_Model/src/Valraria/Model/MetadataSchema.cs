@@ -245,8 +245,8 @@ namespace Valraria.Model
             public const string aeIssueType = "aeIssueType";
             public const string aeUser = "aeUser";
 
-            /// <summary>Code of the applies-to field of a folder (the "linkto" field of MetadataSchema).</summary>
-            public const string TYPE_NAME = "linkto";
+            /// <summary>Code of the applies-to field of a folder (FolderSchema's "foldtype" field).</summary>
+            public const string TYPE_NAME = FolderSchema.AppliesToProperty;
 
             public AppliesToEnumSchema(IAccessContext ctx, FieldCode code)
                 : base(ctx, code)

@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.SessionState;
+using System.Web.UI;
+using BridaTix;
+using Valraria.Data;
+using Valraria.Web;
+using Valraria.Wireless;
+using Valraria.Wireless.mvc.Dialogs;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Valraria.Wireless.Tests
+{
+    /// <summary>
+    /// The mobile site's pages, each run by ASP.NET's own ProcessRequest (the MVC controller by its action), against the
+    /// BridaTix server stand-in. SQL Server (the token store the content pages refresh their sign-in with) can't be
+    /// had, so the signed-in cases start from the session a sign-in leaves.
+    /// </summary>
+    public class SiteTests
+    {
+        private const string Login = "login-wireless";
+        private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
+
+        static SiteTests()
+        {
+            AppDomain.CurrentDomain.SetData(".appPath", Folder);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            // the configuration store lists two address books (one alone would first ask the token store for its
+            // single sign-on providers)
+            string store = Path.Combine(Folder, "MaConfig.ini");
+            File.WriteAllText(store, "[AddressBooks]\nWorkspaces=DEMO\u0017SALES\n" +
+                "[DEMO]\ndbServer=DEMO\nsqlServer=SRV\ndbType=dbMSsql\nsqlDisplayName=Demo\n" +
+                "[SALES]\ndbServer=SALES\nsqlServer=SRV\ndbType=dbMSsql\nsqlDisplayName=Sales\n");
+            Environment.SetEnvironmentVariable("MACONFIG_FILE", store);
+            MaHostClass.Server.AddLogin(Login, "ADMIN", "DEMO", "SRV");
+        }
+
+        private class Request : SimpleWorkerRequest
+        {
+            public Request(string page, string query) : base("/", Folder, page, query, new StringWriter())
+            {
+            }
+
+            public override string MapPath(string path) => Path.Combine(Folder, path.TrimStart('/'));
+        }
+
+        /// <summary>A context for one request with a session; signed in, it holds what the sign-in leaves there.</summary>
+        private static HttpContext Context(string page, bool signedIn)
+        {
+            HttpContext context = new HttpContext(new Request(page, ""));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("S1",
+                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies,
+                SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            if (signedIn)
+            {
+                ValrariaSession.AbMaster = new AddressBookMaster(AddressBook.GenerateAddressBookKey("DEMO", "SRV"));
+                context.Session[SessionManagement.SI_LOGINSTRING] = Login;
+                User user = new User();
+                user.ResetKey(User.GetUserKeyFromId("ADMIN"));
+                context.Session[SessionManagement.SI_CURRENTUSER] = user;
+            }
+            return context;
+        }
+
+        /// <summary>Runs the page for one request, each control field of its class given a control, as its markup would.</summary>
+        private static T Run<T>(T page, HttpContext context) where T : Page
+        {
+            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (typeof(Control).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.GetValue(page) == null
+                    && field.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    field.SetValue(page, Activator.CreateInstance(field.FieldType));
+                }
+            }
+            page.ProcessRequest(context);
+            return page;
+        }
+
+        private static T Field<T>(object page, string name) =>
+            (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
+
+        [Fact]
+        public void TheSignInStaysShutWhileTheSubscriptionIsExpired()
+        {
+            HttpContext context = Context("Default.aspx", signedIn: false);
+            Default page = Run(new Default(), context);
+
+            Assert.False(Field<System.Web.UI.HtmlControls.HtmlAnchor>(page, "ALogin").Visible);
+            Assert.Contains("The configuration store can't be reached.", Field<System.Web.UI.WebControls.Literal>(page, "erMsg").Text);
+        }
+
+        [Fact]
+        public void APageBehindTheSignInSendsASessionWithoutSignInBackToIt()
+        {
+            HttpContext context = Context("TPortNav.aspx", signedIn: false);
+
+            Assert.ThrowsAny<Exception>(() => Run(new TPortNav(), context));
+            Assert.Equal("/Default.aspx?sessionTimeout=true", context.Response.RedirectLocation);
+        }
+
+        [Fact]
+        public void SigningOutEndsTheSessionAndReturnsToTheSignIn()
+        {
+            HttpContext context = Context("Logout.aspx", signedIn: true);
+
+            Run(new Logout(), context);
+
+            Assert.Null(context.Session[SessionManagement.SI_LOGINSTRING]);
+            Assert.Equal("/default.aspx?logout=true", context.Response.RedirectLocation);
+        }
+
+        [Fact]
+        public void TheSearchPromptSendsASessionWithoutSignInToTheSignIn()
+        {
+            Context("mvc/Dialogs/SearchCatalogPromptForValues", signedIn: false);
+            var controller = new SearchCatalogPromptForValuesController();
+            controller.ControllerContext = new ControllerContext(new HttpContextWrapper(HttpContext.Current), new RouteData(), controller);
+
+            RedirectResult result = (RedirectResult)controller.Index("catalog", "AB", "false");
+
+            Assert.Equal("~/Default.aspx?sessionTimeout=true", result.Url);
+        }
+
+        [Fact]
+        public void TheHomeMenusQuickSearchKeepsTheAddressBookSearchForTheList()
+        {
+            HttpContext context = Context("TPortNav.aspx", signedIn: true);
+            context.Session["__ab_contactsearch"] = true;
+
+            Assert.Equal("", TPortNav.DoQuickSearch("Acme"));
+
+            Assert.Contains("Acme", (string)context.Session["__ab_srchstr"]);
+            Assert.Null(context.Session["__ab_contactsearch"]);
+        }
+
+        [Fact]
+        public void TheCaseSearchForMyCasesKeepsASearchOnTheSignedInUser()
+        {
+            HttpContext context = Context("Content/CSCases/TDefault.aspx", signedIn: true);
+
+            Assert.Equal("", Valraria.Wireless.Content.CSCases.TDefault.DoCSCasesSearch("1", "Assign", "-1", ""));
+
+            Assert.Contains(((User)context.Session[SessionManagement.SI_CURRENTUSER]).Key, (string)context.Session["__cscase_srchstr"]);
+        }
+
+        [Fact]
+        public void KeysTellTheKindOfRecordThePagesSwitchOn()
+        {
+            Assert.Equal(ObjectType.CSCASEOBJECT, ObjectType.GetObjectType(new CSCase().Key));
+            Assert.Equal(8, ObjectType.GetObjectType(new Appointment().Key));
+            Assert.Equal(ObjectType.UNDEFINEDOBJECT, ObjectType.GetObjectType(""));
+        }
+    }
+}
