@@ -1105,15 +1105,15 @@ namespace Valraria.Data
 
 
 		/// <summary>
-		/// Builds the key text as "&lt;clientId&gt;:&lt;contactNumber&gt;" under the address-book
-		/// entry class name. For example, client "ACME" and contact 3 give the value "ACME:3". The
+		/// Builds the key text as "&lt;clientId&gt;@&lt;contactNumber&gt;" under the address-book
+		/// entry class name. For example, client "ACME" and contact 3 give the value "ACME@3". The
 		/// clientId argument must not be null.
 		/// </summary>
 		internal static string PopulateAbEntryKey(string pClientId, int pContactNumber)
 		{
 			MxKey m_key = new MxKey();
 			m_key.ObjectName = Valraria.Data.MxObject.GetClassName(MxObjectType.MX_AB_ENTRY);
-			m_key.Value = pClientId.ToString() + ':' + System.Convert.ToString(pContactNumber);
+			m_key.Value = pClientId.ToString() + MxKey.DELIM + System.Convert.ToString(pContactNumber);
 
 			return m_key.ToString();
 		}
@@ -1121,7 +1121,7 @@ namespace Valraria.Data
 		internal virtual void BuildKey()
 		{
 			m_key.ObjectName = Valraria.Data.MxObject.GetClassName(MxObjectType.MX_AB_ENTRY);
-			m_key.Value = ClientId.ToString() + ':' + ContactNumber.ToString();
+			m_key.Value = ClientId.ToString() + MxKey.DELIM + ContactNumber.ToString();
 		}
 
 		internal virtual void SeekAccount(ref BridaTix.IAccount pAccount)
@@ -1331,7 +1331,7 @@ namespace Valraria.Data
 		    return sFullName;
 		}
 
-		/// <summary>build & return key composed of 'client id, ':', 'contact num'</summary>
+		/// <summary>build & return key composed of 'client id, MxKey.DELIM, 'contact num'</summary>
 		public static string ToAbEntryKey(string clientId, int contactNumber)
 		{
             return PopulateAbEntryKey(clientId, contactNumber);
@@ -1471,7 +1471,7 @@ namespace Valraria.Data
 		
 		/// <summary>
 		/// Turns a contact or entry key into its parent address key by replacing the contact number
-		/// with MxConstants.NONE. For example, "ACME:3" becomes "ACME:" followed by the NONE value.
+		/// with MxConstants.NONE. For example, "ACME@3" becomes "ACME@" followed by the NONE value.
 		/// Other types, empty input and parse failures return null.
 		/// </summary>
 		public static string GetContactParentKey(string contactKey)
@@ -1486,7 +1486,7 @@ namespace Valraria.Data
 					{
 						if ((key.IsForObject(Valraria.Data.MxObject.GetClassName(MxObjectType.MX_CONTACT))) || (key.IsForObject(Valraria.Data.MxObject.GetClassName(MxObjectType.MX_AB_ENTRY))))
 						{
-							key.Value = key.Value1 + ":" + MxConstants.NONE;
+							key.Value = key.Value1 + MxKey.DELIM + MxConstants.NONE;
 							parentKeyStr = key.ToString();
 						}
 						break;
@@ -1833,7 +1833,7 @@ namespace Valraria.Data
 		{
 			MxKey mxKey = new MxKey();
 			mxKey.ObjectName = MxObject.GetClassName(MxObjectType.MX_AB_ENTRY);
-			mxKey.Value = clientId.ToString() + ":" + System.Convert.ToString(contactNumber);
+			mxKey.Value = clientId.ToString() + MxKey.DELIM + System.Convert.ToString(contactNumber);
             return mxKey.ToString();
 		}
 

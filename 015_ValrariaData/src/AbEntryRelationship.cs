@@ -37,9 +37,9 @@ namespace Valraria.Data
         MxKey key = new MxKey();
 
         key.ObjectName = "Entry";
-        // Produces "clientId:number", for example "ABC:12"; the setter reads the same two parts
+        // Produces "clientId@number", for example "ABC@12"; the setter reads the same two parts
         // back from Value1 and Value2.
-        key.Value = entryClientId.ToString() + ":" + Convert.ToString(entryContactNumber);
+        key.Value = entryClientId.ToString() + MxKey.DELIM + Convert.ToString(entryContactNumber);
 
         return key;
       }
@@ -61,7 +61,7 @@ namespace Valraria.Data
         MxKey key = new MxKey();
 
         key.ObjectName = "Entry";
-        key.Value = relatedClientId.ToString() + ":" + Convert.ToString(relatedContactNumber);
+        key.Value = relatedClientId.ToString() + MxKey.DELIM + Convert.ToString(relatedContactNumber);
 
         return key;
       }

@@ -251,7 +251,7 @@ namespace Valraria.Data {
 				//		properties.  We add the private and ReadOnly filters
 				//		even when we don't have a search string.
 				//
-				string sAction = GetRuleAction();
+				string sAction = GetLoggedInUserId();
 				User user = GetLoggedInUser(m_sLoginString);
 				//
 				// Can the user modify other people's private entries?

@@ -41,7 +41,7 @@ namespace Valraria.Data
 				temp_MxKey.IsForObject( "ContactView" ) || temp_MxKey.IsForObject( "VenueEntry" ) )
 			{
 				// ClientId is taken from the parent key and locked. ContactNumber starts at 0 and
-				// is locked too, so the key built in Reset reads "clientId,0".
+				// is locked too, so the key built in Reset reads "clientId@0".
 				ClientId.m_sValue = temp_MxKey.Value1;
 				ClientId.m_bModifiable = false;
 				ContactNumber.m_iValue = 0;
@@ -815,22 +815,22 @@ namespace Valraria.Data
 			Parent.m_sValue = ac.Company_Name;
 			string temp_string = "";
 			// A ReportsTo key is built only for a positive contact number. For client "A1" and
-			// number 3 it is a ContactView key with value "A1,3". Zero or a negative number leaves
+			// number 3 it is a ContactView key with value "A1@3". Zero or a negative number leaves
 			// ReportsTo empty.
 			if ( 0 < ac.Reports_To_Contact_Number )
 			{
 				MxKey temp_MxKey = new MxKey();
 				temp_MxKey.ObjectName = "ContactView";
-				temp_MxKey.Value = ac.Client_Id + "," + System.Convert.ToString(ac.Reports_To_Contact_Number);
+				temp_MxKey.Value = ac.Client_Id + MxKey.DELIM + System.Convert.ToString(ac.Reports_To_Contact_Number);
 				temp_string = temp_MxKey.ToString();
 			}
 			ReportsTo.m_sValue = temp_string;
 
 			// The parent key always points at contact number 0 of the same client: OrgView for
-			// record type "C", ContactClientView otherwise. For client "A1" the value is "A1,0".
+			// record type "C", ContactClientView otherwise. For client "A1" the value is "A1@0".
 			MxKey temp_MxKey2 = new MxKey();
 			temp_MxKey2.ObjectName = (0 == ac.Record_Type.CompareTo("C")) ? "OrgView" : "ContactClientView";
-			temp_MxKey2.Value = ac.Client_Id + "," + "0";
+			temp_MxKey2.Value = ac.Client_Id + MxKey.DELIM + "0";
 			temp_string = temp_MxKey2.ToString();
 			ParentKey.m_sValue = temp_string;
 
@@ -894,13 +894,13 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// The key value is "ClientId,ContactNumber", for example "A1,0" for a contact not yet
+		/// The key value is "ClientId@ContactNumber", for example "A1@0" for a contact not yet
 		/// numbered.
 		/// </summary>
 		internal override void BuildKey()
 		{
 			m_key.ObjectName = "ContactView";
-			m_key.Value = ClientId.ToString() + "," + ContactNumber.ToString();
+			m_key.Value = ClientId.ToString() + MxKey.DELIM + ContactNumber.ToString();
 		}
 
 		internal override void SeekAccount(ref BridaTix.IAccount ac)

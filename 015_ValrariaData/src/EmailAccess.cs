@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -73,6 +74,118 @@ namespace Valraria.Data
 		{
 			User loggedInUser = GetLoggedInUser(m_sLoginString);
 			return loggedInUser != null && 0 < loggedInUser.Details.EmailAddress.m_sValue.Trim().Length;
+		}
+
+		// The signed-in user's full record: the preferences (signature, logging) are not in the light one.
+		private User ReadLoggedInUserWithPreferences()
+		{
+			using (UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString))
+			{
+				return userAccess.ReadLoggedInUser();
+			}
+		}
+
+		/// <summary>The signed-in user's automatic e-mail signature; "" when it is switched off or empty.</summary>
+		public string GetEmailSignatureText()
+		{
+			User user = ReadLoggedInUserWithPreferences();
+			if (user.HiddenFields.Email_No_Auto_Signature != 0 || user.HiddenFields.Email_Auto_Signature == null)
+			{
+				return "";
+			}
+			return user.HiddenFields.Email_Auto_Signature;
+		}
+
+		/// <summary>True when the signed-in user logs sent e-mails as notes.</summary>
+		public bool IsEmailLoggingNoteDefinedForLoggedInUser()
+		{
+			return ReadLoggedInUserWithPreferences().Logging.EmailToNote.Value;
+		}
+
+		/// <summary>True when the signed-in user logs sent e-mails in the journal.</summary>
+		public bool IsEmailLoggingJournalDefinedForLoggedInUser()
+		{
+			return ReadLoggedInUserWithPreferences().Logging.EmailToJournal.Value;
+		}
+
+		private static string JoinAddresses(ArrayList addresses)
+		{
+			List<string> parts = new List<string>();
+			if (addresses != null)
+			{
+				foreach (object address in addresses)
+				{
+					string sAddress = Convert.ToString(address).Trim();
+					if (sAddress.Length > 0)
+						parts.Add(sAddress);
+				}
+			}
+			return string.Join(";", parts.ToArray());
+		}
+
+		/// <summary>
+		/// Queues an e-mail from the signed-in user to the given addresses, with its attachments and
+		/// importance (Email.PriorityLow to PriorityHigh); sIncludeData, when given, follows the body.
+		/// bHtml sends the body as HTML; bSendSeparately queues one e-mail per To address (the Cc and
+		/// Bcc addresses go with each).
+		/// </summary>
+		public void SendTextEmail(ArrayList alTo, ArrayList alCc, ArrayList alBcc, string sSubject, string sBody, AttachmentList attachments, int iImportance, [MarshalAs(UnmanagedType.U1)] bool bHtml, string sIncludeData, [MarshalAs(UnmanagedType.U1)] bool bSendSeparately)
+		{
+			User user = GetLoggedInUser(m_sLoginString);
+			string sFrom = "";
+			Email.AddToEmailAddressString(ref sFrom, user.DisplayName, user.Details.EmailAddress.m_sValue);
+			string sText = string.IsNullOrEmpty(sIncludeData) ? sBody : sBody + "\r\n" + sIncludeData;
+			List<string> recipients = new List<string>();
+			if (bSendSeparately && alTo != null)
+			{
+				foreach (object address in alTo)
+					recipients.Add(Convert.ToString(address));
+			}
+			else
+			{
+				recipients.Add(JoinAddresses(alTo));
+			}
+			foreach (string sTo in recipients)
+			{
+				Email email = new Email();
+				email.From.Value = sFrom;
+				email.To.Value = sTo;
+				email.Cc.Value = JoinAddresses(alCc);
+				email.Bcc.Value = JoinAddresses(alBcc);
+				email.Subject.Value = sSubject ?? "";
+				email.Body.Value = sText ?? "";
+				email.Priority.Value = iImportance;
+				email.Type.Value = bHtml ? Email.TypeHtml : Email.TypeText;
+				if (attachments != null)
+					email.Attachments = attachments;
+				Insert(email);
+			}
+		}
+
+		/// <summary>
+		/// Logs a sent e-mail as a note of the record sParentKey names: its addresses and subject,
+		/// the body when bIncludeBody is set, the user's own note text, and whether a copy was saved
+		/// as a document.
+		/// </summary>
+		public void InsertEmailNote(string sParentKey, string sTo, string sCc, string sBcc, string sSubject, string sBody, [MarshalAs(UnmanagedType.U1)] bool bIncludeBody, string sNote, [MarshalAs(UnmanagedType.U1)] bool bSavedAsDocument)
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			text.Append("To: ").Append(sTo).Append("\r\n");
+			if (!string.IsNullOrEmpty(sCc))
+				text.Append("Cc: ").Append(sCc).Append("\r\n");
+			if (!string.IsNullOrEmpty(sBcc))
+				text.Append("Bcc: ").Append(sBcc).Append("\r\n");
+			text.Append("Subject: ").Append(sSubject).Append("\r\n");
+			if (bSavedAsDocument)
+				text.Append("A copy of the e-mail is saved in the documents.\r\n");
+			if (!string.IsNullOrEmpty(sNote))
+				text.Append("\r\n").Append(sNote).Append("\r\n");
+			if (bIncludeBody && !string.IsNullOrEmpty(sBody))
+				text.Append("\r\n").Append(sBody);
+			using (NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString))
+			{
+				noteAccess.InsertJournalNote(sParentKey, (Note.JournalType)EInteractionType.InternalNote, text.ToString());
+			}
 		}
 
 		// The src of each <img> tag of an HTML text (group 2), quoted or not.

@@ -380,8 +380,8 @@ namespace Valraria.Data
         internal override void BuildKey()
         {
             m_key.ObjectName = "Individual";
-            // The key is client id and contact number joined by a colon, for example "120:3".
-            m_key.Value=this.ClientId.ToString()+":"+this.ContactNumber.ToString();
+            // The key is client id and contact number joined by MxKey.DELIM, for example "120@3".
+            m_key.Value=this.ClientId.ToString()+MxKey.DELIM+this.ContactNumber.ToString();
         }
 
         internal override void SeekAccount(ref BridaTix.IAccount pMaIIndividual)

@@ -106,7 +106,7 @@ internal class OppLinkSearchString : Valraria.Data.MxSearchString
 		{
 			if (!string.IsNullOrEmpty(sSearch))
 			{
-				m_oppLink.Standing_Id = Valraria.Data.CompanyLibInfo.cez(sSearch);
+				m_oppLink.Standing_Id = Valraria.Data.CompanyLibInfo.CompanyLibInfoIdOf(sSearch);
 				return;
 			}
 			// An empty search value maps to Standing_Id 0 rather than being converted.
@@ -119,7 +119,7 @@ internal class OppLinkSearchString : Valraria.Data.MxSearchString
 
 	protected override void DoKeyFilter(string sKeyValue)
 	{
-		Valraria.Data.CompanyLibInfo.cfh(ref m_oppLink, sKeyValue);
+		Valraria.Data.CompanyLibInfo.CopyKeyToLinks(ref m_oppLink, sKeyValue);
 	}
 
 	protected override void DoStartFilter(int iType)
