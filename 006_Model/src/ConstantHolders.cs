@@ -321,7 +321,7 @@ internal static class PredicateCode
 
 internal static class PropertyCode
 {
-	public const string APK = "APK";
+	public const string APK = "Id";
 	public const string Code = "Code";
 	public const string Company = "Company";
 	public const string Contact = "Contact";

@@ -15,7 +15,7 @@ internal class ImportObject : MxObject, IImportObject
 
     public ImportKey Key
     {
-        get { return Property<ImportKey>("Key"); }
+        get { return Property<ImportKey>(MinorType.AutoId); }
     }
 
     public override string DisplayValue
@@ -49,9 +49,9 @@ internal class ImportObject : MxObject, IImportObject
     public void ResetKey(ImportKey key)
     {
         if (key != null)
-            key.CopyTo(Property<ImportKey>("Key"));
+            key.CopyTo(Property<ImportKey>(MinorType.AutoId));
         else
-            Property<ImportKey>("Key").Clear();
+            Property<ImportKey>(MinorType.AutoId).Clear();
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ internal class ImportTemplateObject : MxObject, IImportTemplateObject
     /// <summary>
     /// A convenience method to get the key.
     /// </summary>
-    public ImportTemplateKey Key { get { return Property<ImportTemplateKey>("_key"); } }
+    public ImportTemplateKey Key { get { return Property<ImportTemplateKey>(MinorType.AutoId); } }
     /// <summary>
     /// <see cref="IMxObject.DisplayValue"/>
     /// </summary>
@@ -46,9 +46,9 @@ internal class ImportTemplateObject : MxObject, IImportTemplateObject
     /// <param name="key"></param>
     public void ResetKey(ImportTemplateKey key)
     {
-        // The supplied key is copied into the existing "_key" value.
-        if (key != null) { key.CopyTo(Property<ImportTemplateKey>("_key")); }
-        else { Property<ImportTemplateKey>("_key").Clear(); }
+        // The supplied key is copied into the existing key value.
+        if (key != null) { key.CopyTo(Property<ImportTemplateKey>(MinorType.AutoId)); }
+        else { Property<ImportTemplateKey>(MinorType.AutoId).Clear(); }
     }
     /// <summary>
     /// Copies the properties from this object to the destination object with the given scope.

@@ -51,6 +51,29 @@ namespace Valraria.Data
         /// </summary>
         private int m_RsvpValue;
 
+        public AppMember()
+        {
+        }
+
+        /// <summary>
+        /// A member for the user, resource or location whose key is given: the key's value is its Id.
+        /// </summary>
+        public AppMember(string sKey) : this(sKey, "")
+        {
+        }
+
+        /// <summary>
+        /// A member for the key given, shown with the name given.
+        /// </summary>
+        public AppMember(string sKey, string sDisplayName)
+        {
+            this.Reset();
+            MxKey key = new MxKey(sKey);
+            this.ComposeKey(key.ObjectName, key.Value);
+            this.Id = key.Value;
+            this.m_DisplayName = sDisplayName ?? "";
+        }
+
         /// <summary>
         /// Free other resources
         /// </summary>

@@ -93,6 +93,21 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
+		/// Saves a changed appointment as Update(pAppointment, bForAllGroup, false) does. sKeyOldDC and
+		/// sValueOldDC are the primary contact (entry key, name) before the change: when
+		/// bPrimaryContactChanged, the old contact is no longer linked to the appointment. The note
+		/// (sNote) is the caller's to store (SetDescription).
+		/// </summary>
+		public void Update(Appointment pAppointment, string sKeyOldDC, string sValueOldDC, string sNote, bool bForAllGroup, bool bPrimaryContactChanged)
+		{
+			if (bPrimaryContactChanged && !string.IsNullOrEmpty(sKeyOldDC))
+			{
+				pAppointment.m_pAbEntryKeys.Remove(sKeyOldDC);
+			}
+			Update(pAppointment, bForAllGroup, false);
+		}
+
+		/// <summary>
 		/// Removes the index rows of the appointment the key names (and, with bForAllGroup or
 		/// bForAllRecurring, of the rows GetAppointmentKeysAffected adds); an appointment left with
 		/// no row loses its notes and user-defined field values too.

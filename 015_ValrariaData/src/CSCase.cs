@@ -1157,7 +1157,7 @@ namespace Valraria.Data
                 using (MxKey pMxKey = new MxKey())
                 {
                     pMxKey.ObjectName = StringRes.GetString("FIELD_VALUE_ABENTRY");
-                    pMxKey.Value = pICSCase.Contact_Id + StringRes.GetString("FIELD_VALUE_SEPARATER") + Convert.ToString(pICSCase.Contact_Number);
+                    pMxKey.Value = pICSCase.Contact_Id + MxKey.DELIM + Convert.ToString(pICSCase.Contact_Number);
                     sContactKey = pMxKey.ToString();
                 }
             }
@@ -1570,14 +1570,14 @@ namespace Valraria.Data
         {
             MxKey caseKey = new MxKey();
             caseKey.ObjectName = StringRes.GetString("FIELD_VALUE_CSC");
-            caseKey.Value = caseId.ToString() + StringRes.GetString("FIELD_VALUE_SEPARATER") + Convert.ToString(number);
+            caseKey.Value = caseId.ToString() + MxKey.DELIM + Convert.ToString(number);
             return caseKey.ToString();
         }
 
         internal void UpdateKeyEquivalent()
         {
             m_key.ObjectName = StringRes.GetString("FIELD_VALUE_CSC");
-            m_key.Value = CaseId.ToString() + StringRes.GetString("FIELD_VALUE_SEPARATER") + StringRes.GetString("FIELD_VALUE_BLANK");
+            m_key.Value = CaseId.ToString() + MxKey.DELIM + StringRes.GetString("FIELD_VALUE_BLANK");
         }
 
         internal void SetKeyToICSCase(ref ICSCase pICSCase)
@@ -1797,7 +1797,7 @@ namespace Valraria.Data
         {
             MxKey m_key = new MxKey();
             m_key.ObjectName = StringRes.GetString("FIELD_VALUE_CSC");
-            m_key.Value = caseId.ToString() + StringRes.GetString("FIELD_VALUE_SEPARATER") + StringRes.GetString("FIELD_VALUE_BLANK");
+            m_key.Value = caseId.ToString() + MxKey.DELIM + StringRes.GetString("FIELD_VALUE_BLANK");
             return m_key.ToString();
         }
 
@@ -2314,7 +2314,7 @@ namespace Valraria.Data
             {
                 MxKey parentKey = new MxKey();
                 parentKey.ObjectName = StringRes.GetString("FIELD_VALUE_ABENTRY");
-                parentKey.Value = ClientId.ToString() + StringRes.GetString("FIELD_VALUE_SEPARATER") + ClientNumber.ToString();
+                parentKey.Value = ClientId.ToString() + MxKey.DELIM + ClientNumber.ToString();
                 return parentKey.ToString();
             }
             // The setter does nothing when ClientId is locked by a parent key. A key whose second
@@ -2649,7 +2649,7 @@ namespace Valraria.Data
                 {
                     MxKey pKeyEmailTemplate = new MxKey();
                     pKeyEmailTemplate.ObjectName = StringRes.GetString("MANDATORY_FIELD_OBJECT_NAME_EMAIL_TEMPLATE");
-                    pKeyEmailTemplate.Value = m_sExtendedID + StringRes.GetString("FIELD_VALUE_SEPARATER") + Convert.ToString(m_iExtendedPID);
+                    pKeyEmailTemplate.Value = m_sExtendedID + MxKey.DELIM + Convert.ToString(m_iExtendedPID);
                     return pKeyEmailTemplate.ToString();
                 }
                 // Only template keys are accepted, and other key types throw. A second value that

@@ -284,6 +284,24 @@ namespace Valraria.Data
 			}
 		}
 
+		/// <summary>
+		/// Assigns the case: sAssignTo (a user key) becomes its assignee and iStatus its status, the
+		/// case is written back (with bSendNotificationEmail the users to be told are mailed, as
+		/// Update(pCase, "", "", true) does) and sNote is logged as a note of the case. The four
+		/// further flags (other notices of the assignment) are not used by this data layer.
+		/// </summary>
+		public void Assign(CSCase pCase, bool bSendNotificationEmail, int iStatus, string sAssignTo, string sNote, bool bFlag1, bool bFlag2, bool bFlag3, bool bFlag4)
+		{
+			pCase.AssignedTo.Value = sAssignTo;
+			pCase.Status.Value = iStatus;
+			Update(pCase, "", "", bSendNotificationEmail);
+			if (!string.IsNullOrEmpty(sNote))
+			{
+				pCase.m_NoteTextLogInsert.Append(sNote);
+				FinishUnifiedNoteLogging(pCase, 1, DateTime.Now);
+			}
+		}
+
 		/// <summary>The solution note of a stored case.</summary>
 		public string GetSolutionNote(CSCase pCase)
 		{
@@ -345,7 +363,7 @@ namespace Valraria.Data
 					using (MxKey caseKey = new MxKey())
 					{
 						caseKey.ObjectName = CSCase.KeyName;
-						caseKey.Value = m_pCase.Case_Id + StringRes.GetString("FIELD_VALUE_SEPARATER") + StringRes.GetString("FIELD_VALUE_BLANK");
+						caseKey.Value = m_pCase.Case_Id + MxKey.DELIM + StringRes.GetString("FIELD_VALUE_BLANK");
 						key = caseKey.ToString();
 					}
 					m_pCase.EndSelect();

@@ -2103,49 +2103,18 @@ namespace Valraria.Data
         /// <returns>The configuration setting.  A null config setting is returned if no configuration setting was found.</returns>
         public ConfigSetting GetConfigSetting(string appCode, string taskCode, string keyCode, string subKeyCode)
         {
-            StringBuilder options = new StringBuilder();
-
-            // The filter string is built in a fixed order. For example, appCode "", taskCode "U1",
-            // keyCode "TIME ZONE" and subKeyCode "" give "CONFIG APP / TASK / U1  KEY / TIME ZONE
-            // SUBKEY /  ;".
-            options.Append("CONFIG");
-
-            // A null or empty app or task code gives a bare "APP /" or "TASK /" segment with no
-            // value, instead of omitting the segment.
-            if (appCode != null &&
-                appCode.Length > 0)
-            {
-                options.Append(" APP / ");
-                options.Append(appCode);
-                options.Append(" ");
-            }
-            else
-            {
-                options.Append(" APP /");
-            }
-            if (taskCode != null &&
-                taskCode.Length > 0)
-            {
-                options.Append(" TASK / ");
-                options.Append(taskCode);
-                options.Append(" ");
-            }
-            else
-            {
-                options.Append(" TASK /");
-            }
-            options.Append(" KEY / ");
-            options.Append(keyCode);
-            options.Append(" SUBKEY / ");
-            options.Append(subKeyCode);
-            options.Append(" ;");
+            // One exact match per code; a null or empty app or task code matches the settings
+            // stored without one. For example, appCode "", taskCode "U1", keyCode "TIME ZONE" and
+            // subKeyCode "" match the user U1's time zone row.
+            string options = MxSearchString.MakeAND(MxSearchString.MakeEQ("ApplicationCode", appCode ?? ""), MxSearchString.MakeEQ("TaskCode", taskCode ?? ""),
+                                                    MxSearchString.MakeEQ("KeyCode", keyCode), MxSearchString.MakeEQ("SubKeyCode", subKeyCode));
 
             ConfigSettingList configSettingList;
             // The caller's ResolveStringValue is saved, forced off for this one lookup, then
             // restored. The returned setting therefore carries the raw stored string.
             bool bResolveStringValue = ResolveStringValue;
             ResolveStringValue = false;
-            configSettingList = ReadList(options.ToString(), 1);
+            configSettingList = ReadList(options, 1);
             ResolveStringValue = bResolveStringValue;
 
             // Only the first matching row is returned, and null means no match. Callers test for
@@ -2612,9 +2581,9 @@ namespace Valraria.Data
 			{
 				MxKey key = new MxKey(sKey);
 				bool bKeyValid = false;
-				// Only keys for the CONFIG object are accepted. The parsed key is disposed before
+				// Only configuration setting keys are accepted. The parsed key is disposed before
 				// the type check throws, so an invalid key does not keep the MxKey alive.
-				if (key.IsForObject("CONFIG"))
+				if (key.IsForObject(StringResourceManager.GetString("MxF3668_ConfigSetting")))
 				{
 					bKeyValid = true;
 				}

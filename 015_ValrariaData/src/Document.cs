@@ -30,6 +30,8 @@ namespace Valraria.Data
 		public MxInteger IsANote;
 		public MxInteger IsAHyperlink;
 		public MxString NoteText;
+		/// <summary>The kind of document: the row's table (1 note, 3 stored e-mail, 12 hyperlink, ...).</summary>
+		public MxInteger Type;
 
 		public Document() : base()
 		{
@@ -67,6 +69,7 @@ namespace Valraria.Data
 			IsANote = ResetInteger(IsANote, "IsANote", false);
 			IsAHyperlink = ResetInteger(IsAHyperlink, "IsAHyperlink", false);
 			NoteText = ResetString(NoteText, "NoteText", int.MaxValue, true);
+			Type = ResetInteger(Type, "Table_Id", false);
 			if (DateTime == null)
 			{
 				DateTime = new MxDateTime("DateCol", populateFieldLabels ? "DateCol" : "", true, true);
@@ -131,6 +134,7 @@ namespace Valraria.Data
 			Category.m_sValue = letters.Category;
 			DocumentType.m_sValue = letters.Ole_Doc_Type;
 			DocumentBytes.m_iValue = letters.Doc_Size;
+			Type.m_iValue = letters.Table_Id;
 			Owner.m_sValue = 0 == letters.Private ? "" : letters.Owner_Id;
 			ReadAccess.m_sValue = 0 == letters.Private || 0 == letters.ReadPriv ? "" : letters.ReadOnly_Id;
 			IsANote.m_iValue = (0 == letters.DType && 5 == letters.Table_Id) ? 1 : 0;

@@ -1944,6 +1944,29 @@ namespace Valraria.Data
 		public void SetData(string sKey, string sFilename, byte[] pArray)
 			=> SetData(sKey, sFilename, new MemoryStream(pArray));
 
+		// Stores a saved e-mail (EmailAccess.SaveEmailAsDocument) as the content of document sKey:
+		// table 3 and the e-mail document type, as WriteCompressedStream gives an e-mail file.
+		internal void SetEmailData(string sKey, byte[] data)
+		{
+			try
+			{
+				m_ILetters.Clear();
+				m_ILetters.SkipBlobs = false;
+				Document.LocateDocument(ref m_ILetters, sKey);
+				if(!m_ILetters.Select(1))
+					throw new MxFindObjectException();
+				WriteCompressedStream(3, new MemoryStream(data));
+				m_ILetters.Ole_Doc_Type = ar.coe(50827);
+				if(!m_ILetters.Update())
+					throw new MxMaAccessUpdateException(m_ILetters.GetLastEventDesc());
+				m_ILetters.EndSelect();
+			}
+			catch(System.Runtime.InteropServices.COMException e)
+			{
+				throw new MxMaAccessComException(e.ToString());
+			}
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool IsFullTextSearchingSupported() => IsFullTextSearchingSupportedForCode(3);
 

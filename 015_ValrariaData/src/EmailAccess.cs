@@ -188,6 +188,104 @@ namespace Valraria.Data
 			}
 		}
 
+		/// <summary>
+		/// Saves a sent e-mail as a document of the record sParentKey names (ReadEmailFromDocument
+		/// reads it back): named sDocName, dated dtDate, with the given owner and category;
+		/// bWriteNote also logs it as a note (InsertEmailNote).
+		/// </summary>
+		public void SaveEmailAsDocument(string sParentKey, DateTime dtDate, string sFrom, string sTo, string sCc, string sBcc, string sSubject, string sBody, [MarshalAs(UnmanagedType.U1)] bool bHtml, AttachmentList attachments, int iImportance, string sDocName, string sOwner, string sCategory, [MarshalAs(UnmanagedType.U1)] bool bWriteNote)
+		{
+			MemoryStream stream = new MemoryStream();
+			using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(stream))
+			{
+				writer.WriteStartElement("Email");
+				writer.WriteElementString("From", sFrom ?? "");
+				writer.WriteElementString("To", sTo ?? "");
+				writer.WriteElementString("CC", sCc ?? "");
+				writer.WriteElementString("BCC", sBcc ?? "");
+				writer.WriteElementString("Subject", sSubject ?? "");
+				writer.WriteElementString("Body", sBody ?? "");
+				writer.WriteElementString("EmailDate", dtDate.ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture));
+				writer.WriteElementString("BodyIsHTML", bHtml ? "true" : "false");
+				writer.WriteElementString("Priority", iImportance.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				writer.WriteStartElement("Attachments");
+				if (attachments != null)
+				{
+					foreach (Attachment attachment in attachments)
+					{
+						byte[] data = attachment.Data == null ? new byte[0] : attachment.Data.ToArray();
+						writer.WriteStartElement("Attachment");
+						writer.WriteElementString("DisplayName", attachment.Filename.m_sValue);
+						writer.WriteElementString("CID", attachment.CID.m_sValue);
+						writer.WriteStartElement("Data");
+						writer.WriteBase64(data, 0, data.Length);
+						writer.WriteEndElement();
+						writer.WriteEndElement();
+					}
+				}
+				writer.WriteEndElement();
+				writer.WriteEndElement();
+			}
+			string sName = sDocName ?? "";
+			Document document = new Document(sParentKey);
+			document.Description.m_sValue = sName.Length > 128 ? sName.Substring(0, 128) : sName;
+			document.LongDescription.m_sValue = sName;
+			document.DateTime.ValueNoCheck = dtDate.ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
+			document.Owner.m_sValue = sOwner ?? "";
+			document.Category.m_sValue = sCategory ?? "";
+			using (DocumentAccess documentAccess = new DocumentAccess(m_pMaHost, m_sLoginString))
+			{
+				documentAccess.Insert(document);
+				documentAccess.SetEmailData(document.Key, stream.ToArray());
+			}
+			if (bWriteNote)
+			{
+				InsertEmailNote(sParentKey, sTo, sCc, sBcc, sSubject, sBody, true, "", true);
+			}
+		}
+
+		/// <summary>The e-mail a document saved by SaveEmailAsDocument holds, with its attachments.</summary>
+		public Email ReadEmailFromDocument(Document pDocument)
+		{
+			byte[] data = null;
+			using (DocumentAccess documentAccess = new DocumentAccess(m_pMaHost, m_sLoginString))
+			{
+				documentAccess.DownloadBytes(pDocument, ref data);
+			}
+			if (data == null || data.Length == 0)
+			{
+				throw new MxFindObjectException(pDocument.Key);
+			}
+			System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+			xml.XmlResolver = null;
+			xml.Load(new MemoryStream(data));
+			System.Xml.XmlElement root = xml.DocumentElement;
+			Func<string, string> text = name => root[name] == null ? "" : root[name].InnerText;
+			Email email = new Email();
+			email.From.m_sValue = text("From");
+			email.To.m_sValue = text("To");
+			email.Cc.m_sValue = text("CC");
+			email.Bcc.m_sValue = text("BCC");
+			email.Subject.m_sValue = text("Subject");
+			email.Body.m_sValue = text("Body");
+			email.DateTime.ValueNoCheck = text("EmailDate");
+			email.Type.m_iValue = text("BodyIsHTML") == "true" ? Email.TypeHtml : Email.TypeText;
+			int iPriority;
+			email.Priority.m_iValue = int.TryParse(text("Priority"), out iPriority) ? iPriority : Email.PriorityMedium;
+			if (root["Attachments"] != null)
+			{
+				foreach (System.Xml.XmlElement item in root["Attachments"].GetElementsByTagName("Attachment"))
+				{
+					Attachment attachment = new Attachment();
+					attachment.Filename.m_sValue = item["DisplayName"].InnerText;
+					attachment.CID.m_sValue = item["CID"].InnerText;
+					attachment.Data = new MemoryStream(Convert.FromBase64String(item["Data"].InnerText));
+					email.Attachments.Add(attachment);
+				}
+			}
+			return email;
+		}
+
 		// The src of each <img> tag of an HTML text (group 2), quoted or not.
 		private static readonly Regex ImageSrc = new Regex("(<img\\b[^>]*?\\ssrc\\s*=\\s*)(?:\"([^\"]*)\"|'([^']*)'|([^\\s>]+))", RegexOptions.IgnoreCase);
 

@@ -191,18 +191,18 @@ namespace Valraria.Data
 		public const string RESOURCES_RESOURCE = "RESOURCES_RESOURCE";
 		public const string USERS_RESOURCE = "USERS_RESOURCE";
 		public const string AllUsers = "AllUsers";
-		public const string KEY_ACCOUNT = "KEY_ACCOUNT";
+		public const string KEY_ACCOUNT = MxObjectType.MX_AB_ENTRY; // the object names the record keys are built with (AbEntry/Contact/CSCase/Opportunity keys)
 		public const string KEY_CAMPAIGN_REC = "KEY_CAMPAIGN_REC";
 		public const string KEY_CAMP_CONTACTS = "KEY_CAMP_CONTACTS";
-		public const string KEY_CASE = "KEY_CASE";
-		public const string KEY_CONTACT = "KEY_CONTACT";
+		public static readonly string KEY_CASE = CSCase.KeyName;
+		public const string KEY_CONTACT = MxConstants.OBJ_CONTACT;
 		public const string KEY_CUSTOM_CAMPAIGN_REC = "KEY_CUSTOM_CAMPAIGN_REC";
 		public const string KEY_CUST_CAMPAIGN_LEAD = "KEY_CUST_CAMPAIGN_LEAD";
 		public const string KEY_CUST_OPPORTUNITY = "KEY_CUST_OPPORTUNITY";
 		public const string KEY_CUST_OPP_CONTACT = "KEY_CUST_OPP_CONTACT";
 		public const string KEY_INBOX = "KEY_INBOX";
 		public const string KEY_LEADS = "KEY_LEADS";
-		public const string KEY_OPPORTUNITY = "KEY_OPPORTUNITY";
+		public static readonly string KEY_OPPORTUNITY = Opportunity.KeyName;
 		public const string KEY_OPP_CONTACTS = "KEY_OPP_CONTACTS";
 		public const string KEY_PROCESS = "KEY_PROCESS";
 		public const string KEY_SEARCH_SUFFIX = "KEY_SEARCH_SUFFIX";
@@ -1011,9 +1011,9 @@ namespace Valraria.Data
 		public const string FORMULATBL = "FORMULATBL";
 		public const string UDFDEFSTBL = "UDFDEFSTBL";
 		public const string UDFDEPENDENCY = "UDFDEPENDENCY";
-		public const string sxMxcAddrbook = "sxMxcAddrbook";
+		public const string sxMxcAddrbook = MxObjectType.MX_AB_ENTRY; // the object names the parent keys are built with (AbEntry/Contact/Opportunity/CSCase/User keys)
 		public const string sxMxcCompetitor = "sxMxcCompetitor";
-		public const string sxMxcContact = "sxMxcContact";
+		public const string sxMxcContact = MxConstants.OBJ_CONTACT;
 		public const string sxMxcContactPool = "sxMxcContactPool";
 		public const string sxMxcCtDetDef = "sxMxcCtDetDef";
 		public const string sxMxcDetDef = "sxMxcDetDef";
@@ -1023,15 +1023,15 @@ namespace Valraria.Data
 		public const string sxMxcKeyfield = "sxMxcKeyfield";
 		public const string sxMxcLeadList = "sxMxcLeadList";
 		public const string sxMxcMisc = "sxMxcMisc";
-		public const string sxMxcOpportunity = "sxMxcOpportunity";
+		public static readonly string sxMxcOpportunity = ar.coe(19326);
 		public const string sxMxcProblem = "sxMxcProblem";
 		public const string sxMxcSalesGroup = "sxMxcSalesGroup";
 		public const string sxMxcSalesTeam = "sxMxcSalesTeam";
 		public const string sxMxcSchedule = "sxMxcSchedule";
 		public const string sxMxcSearch = "sxMxcSearch";
 		public const string sxMxcServiceItem = "sxMxcServiceItem";
-		public const string sxMxcServiceRequest = "sxMxcServiceRequest";
-		public const string sxMxcUser = "sxMxcUser";
+		public static readonly string sxMxcServiceRequest = CSCase.KeyName;
+		public const string sxMxcUser = MxKey.USER_TAG;
 	}
 // MxConst: 6 uses in AppointmentAccess.4.cs
 	public static class MxConst
@@ -1345,8 +1345,8 @@ namespace Valraria.Data
 	{
 		public const string MX_AB_ENTRY = "MX_AB_ENTRY";
 		public const string MX_ADDRESS = "MX_ADDRESS";
-		public const string MX_CONTACT = "MX_CONTACT";
-		public const string MX_INDIVIDUALCONTACT = "MX_INDIVIDUALCONTACT";
+		public const string MX_CONTACT = MxConstants.OBJ_CONTACT; // the names Contact/Individual.BuildKey give the keys they hand to AbEntry.ToAccountKey
+		public const string MX_INDIVIDUALCONTACT = MxConstants.OBJ_INDIVIDUAL;
 	}
 // MxOppLinkConstants: 1 uses in OpportunityAccess.7.cs
 	public static class MxOppLinkConstants
@@ -1947,7 +1947,7 @@ namespace Valraria.Data
 		public const string EntityName_Contact = "EntityName_Contact";
 		public const string EntityName_Individual = "EntityName_Individual";
 		public const string EntityName_Note = "EntityName_Note";
-		public const string EntryType_Company = "EntryType_Company";
+		public static readonly string EntryType_Company = AbEntry.RECORD_TYPE_ORGANIZATION; // the record type Company.WriteToAccount writes
 		public const string EntryType_Contact = "EntryType_Contact";
 		public const string EntryType_Inactive_Contact = "EntryType_Inactive_Contact";
 		public const string EntryType_Individual = "EntryType_Individual";

@@ -277,6 +277,14 @@ namespace Valraria.Data
 			{
 				Node call = new Node { Op = m_sSearchString.Substring(pos, opEnd - pos).ToUpperInvariant() };
 				pos = opEnd + 1;
+				if (call.Op == "AND" || call.Op == "OR")
+				{
+					// AND(t1, t2, ...) / OR(...): each argument is a search term of its own
+					do { SkipBlanks(ref pos); call.Children.Add(ParseOr(ref pos)); } while (TakeWord(ref pos, ","));
+					if (!TakeWord(ref pos, RP))
+						throw new MxProcessSearchStringException(m_sSearchString);
+					return call;
+				}
 				do
 				{
 					SkipBlanks(ref pos);

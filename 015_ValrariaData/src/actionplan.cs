@@ -727,7 +727,7 @@ namespace Valraria.Data
 					ClientKey.m_sValue = tmpKey.ToString();
 					tmpKey = new MxKey();
 					tmpKey.ObjectName = ar.coe( 19326 );
-					tmpKey.Value = MasterId.ToString() + ar.coe( 17518 ) + MasterNumber.ToString();
+					tmpKey.Value = MasterId.ToString() + MxKey.DELIM + MasterNumber.ToString();
 					ParentKey.m_sValue = tmpKey.ToString();
 					break;
 

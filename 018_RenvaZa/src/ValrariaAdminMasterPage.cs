@@ -96,7 +96,7 @@ public partial class ValrariaAdminMasterPage : System.Web.UI.MasterPage
 		Valraria.Web.ValrariaSession.PopActivationContext(PushedActivationContext);
 
         // The help source is read per user. A null or empty result is stored as an empty string.
-        string installLocation = GlobalSettings.GetMaConfigString("", "HelpContentSource", ((Valraria.Data.User)Session["loggedInUser"]).UserId.Value);
+        string installLocation = GlobalSettings.GetMaConfigString("", "Config", ((Valraria.Data.User)Session["loggedInUser"]).UserId.Value);
         if (String.IsNullOrEmpty(installLocation))
             hidHelpSourceSet.Value = "";
         else

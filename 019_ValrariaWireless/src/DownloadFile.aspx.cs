@@ -200,7 +200,7 @@ namespace Valraria.Wireless
                 if (docs.Count > 0)
                 {
                     Document document = docs[0];
-                    if (document.Type.Value != Resources.DocTypeWeb)
+                    if (document.Type.Value != (int)LibraryDataType.CLib_DocType_WebPage)
                     {
                         byte[] data = new byte[document.DocumentBytes.Value];
                         int count = documentAccess.DownloadBytes(document, ref data);
@@ -302,7 +302,7 @@ namespace Valraria.Wireless
 						}
 						else if (oCOLibInfo.m_DataType == Valraria.Data.LibraryDataType.DataTypeDocument)
 						{
-							if (document.Type.Value != Resources.DocTypeWeb)
+							if (document.Type.Value != (int)LibraryDataType.CLib_DocType_WebPage)
 							{
 								try
 								{

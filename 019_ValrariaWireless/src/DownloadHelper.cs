@@ -78,7 +78,7 @@ namespace Valraria.Wireless
 		public static void DownloadInMemory(Document document, byte[] binaryData)
 		{
 			string filename = document.Description.Value.Trim();
-			string extension = document.TypeName.Value;
+			string extension = document.DocumentType.Value;
 
 			// Type 1 documents are notes in the mxd format; forcing .mxd makes the overload below
 			// convert them to RTF.

@@ -23,6 +23,7 @@ namespace BridaTix.Server
             { "Favorites", "Type_Id" },
             { "WinFavorites", "Type_Id" },
             { "Library", "Item_Id" },
+            { "Letters", "Record_Id" },
         };
 
         /// <summary>Registers a login string and the user, database and server it connects as.</summary>

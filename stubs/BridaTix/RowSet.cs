@@ -73,7 +73,8 @@ namespace BridaTix.Server
                 {
                     string column = name.Substring(4);
                     values[column] = args[0];
-                    if (!Positioned)
+                    // SkipBlobs is a setting of the cursor (leave the blob columns unread), no column to filter on.
+                    if (!Positioned && !string.Equals(column, "SkipBlobs", StringComparison.OrdinalIgnoreCase))
                     {
                         // While no row is current, a value is also a filter: one more alternative inside a
                         // sub-filter, the one value of its column outside.

@@ -26,6 +26,17 @@ namespace Valraria.Model.Tests
                 "CRMDB", Login, "Tests", "ADMIN", false, new VersionInfo(3, 0));
         }
 
+        /// <summary>A context for another user of the same address book, the row added to Users the first time.</summary>
+        protected static AccessContext ContextAs(string userId, Func<object> row)
+        {
+            if (!Table("Users").Rows.Any(r => Equals(r["User_Id"], userId)))
+                Table("Users").Add(row());
+            string login = "CRMDB;user=" + userId + ";" + Guid.NewGuid().ToString("N");
+            BridaTix.MaHostClass.Server.AddLogin(login, userId, "CRMDB", "localhost");
+            return new AccessContext(new Clock(), new ValrariaDataSecurityContext(login, "Tests", "CRMDB", userId),
+                "CRMDB", login, "Tests", userId, false, new VersionInfo(3, 0));
+        }
+
         protected static BridaTix.Server.Table Table(string name)
         {
             return BridaTix.MaHostClass.Server.Table(name);

@@ -88,6 +88,42 @@ namespace RenvaZa.Tests
         private static void Call(object page, string method, params object[] args) =>
             page.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(page, args);
 
+        /// <summary>A content page of the signed-in session, its controls given and its string manager set as its load step would.</summary>
+        private static T SignedInPage<T>(HttpContext context) where T : new()
+        {
+            T page = new T();
+            Controls(page, typeof(T));
+            FieldInfo strings = typeof(T).GetField("m_StrResMgr", BindingFlags.Instance | BindingFlags.NonPublic)
+                ?? typeof(T).GetField("m_strResMgr", BindingFlags.Instance | BindingFlags.NonPublic);
+            strings?.SetValue(page, context.Session["StringResourceManager"]);
+            if (page is MaxAdminContentPage)
+            {
+                // what MaxAdminContentPage's load step takes from the session
+                typeof(MaxAdminContentPage).GetField("ABMaster", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, ValrariaSession.AbMaster);
+                typeof(MaxAdminContentPage).GetField("LoginString", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, Login);
+                typeof(MaxAdminContentPage).GetField("CurrentUser", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, context.Session["loggedInUser"]);
+            }
+            return page;
+        }
+
+        /// <summary>A grid cell holding the check box and hidden key of a row, as the page's markup gives them.</summary>
+        private class Cell : ITemplate
+        {
+            private readonly string check, key;
+
+            public Cell(string check, string key)
+            {
+                this.check = check;
+                this.key = key;
+            }
+
+            public void InstantiateIn(Control container)
+            {
+                container.Controls.Add(new CheckBox { ID = check });
+                container.Controls.Add(new HiddenField { ID = key });
+            }
+        }
+
         private static LoginPage SignInPage()
         {
             LoginPage page = new LoginPage();
@@ -230,6 +266,184 @@ namespace RenvaZa.Tests
             var names = ((System.Collections.Generic.List<CSCase.NotificationEmailTemplate>)grid.DataSource).Select(t => t.Name).ToArray();
             Assert.Equal(new[] { "Case opened" }, names);
             Assert.Equal("True", Field<HiddenField>(control, "hdfForCustomer").Value);
+        }
+
+        [Fact]
+        public void GroupListShowsTheAddressBooksSecurityGroups()
+        {
+            HttpContext context = Context("Content/Groups.aspx", session: true, signedIn: true);
+            Group group = new Group();
+            group.Id.Value = "SALES";
+            group.Name.Value = "Sales staff";
+            ValrariaSession.AbMaster.CreateGroupAccess(Login).Insert(group);
+            Content_Groups page = SignedInPage<Content_Groups>(context);
+            StateBag state = (StateBag)typeof(Control).GetProperty("ViewState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            state["SortDirection"] = "ASC";
+            state["SortField"] = "Name";
+            GridView grid = Field<GridView>(page, "gdvGroups");
+            grid.AutoGenerateColumns = false;
+            grid.Columns.Add(new TemplateField { ItemTemplate = new Cell("chkSelect", "hdfGroupKey") });
+
+            Call(page, "BindGrid");
+
+            Assert.Contains(((System.Collections.ArrayList)grid.DataSource).Cast<Group>(), g => g.Name.Value == "Sales staff");
+        }
+
+        [Fact]
+        public void NewTeamIsSaved()
+        {
+            HttpContext context = Context("Content/TeamDetails.aspx", session: true, signedIn: true);
+            Content_TeamDetails page = SignedInPage<Content_TeamDetails>(context);
+            page.GetType().GetField("m_State", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, RenvaZa.Content.Controls.PageState.AddNew);
+            Field<TextBox>(page, "txtTeamName").Text = "East";
+            Field<DropDownList>(page, "ddlTeamType").Items.Add(new ListItem("Sales", "0") { Selected = true });
+
+            Record.Exception(() => Call(page, "btnSave_Click", page, EventArgs.Empty)); // its redirect needs a running request
+
+            Assert.Equal("", Field<Label>(page, "lblErrMsg").Text);
+            Assert.Contains(ValrariaSession.AbMaster.CreateTeamAccess(Login).ReadList().Cast<Team>(), t => t.Name.Value == "East");
+        }
+
+        [Fact]
+        public void LicenceStatusCountsThePortalUsersOverTheRefusedLicences()
+        {
+            Context("LicenseStatus.aspx", session: true, signedIn: true);
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "PORTAL1", User_DisplayName = "Portal One", Max_UD_Rights = new short[] { 0 } });
+
+            var result = LicenseStatus.EnableUserLogin(User.GetUserKeyFromId("PORTAL1"), true);
+
+            Assert.Equal("0", result["Status"]);
+            Assert.Equal(Resources.RenvaZa.GEN_LICENSE_STATUS_ERROR_DESCRIPTION, result["Message"]);
+        }
+
+        [Fact]
+        public void OpeningAnAddressBookWithoutChoosingOneSaysSo()
+        {
+            HttpContext context = Context("Content/DBManagement.aspx", session: true, signedIn: true);
+            Content_DBManagement page = SignedInPage<Content_DBManagement>(context);
+            Field<DropDownList>(page, "ddlDBMOpenAddrBook").Items.Add(new ListItem("", "") { Selected = true });
+
+            Call(page, "btnDBMOpenLogin_Click", page, EventArgs.Empty);
+
+            Assert.Equal(Resources.RenvaZa.MSG_DBM_SEL_AB_TO_LOGIN, Field<CustomValidator>(page, "vcmDBMOpenExtra").ErrorMessage);
+        }
+
+        [Fact]
+        public void HelpSourceChosenIsOfferedNextTime()
+        {
+            HttpContext context = Context("Dialogs/HelpContentSelection.aspx", session: true, signedIn: true);
+            var chooser = SignedInPage<RenvaZa.Dialogs.HelpContentSelection>(context);
+            chooser.GetType().GetField("m_CfgSettingAccess", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(chooser, ValrariaSession.AbMaster.CreateConfigSettingAccess(Login));
+            chooser.GetType().GetField("m_currentUser", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(chooser, context.Session["loggedInUser"]);
+            RadioButtonList choices = Field<RadioButtonList>(chooser, "rbtnListSelection");
+            choices.Items.Add("hosted");
+            choices.Items.Add(new ListItem("local") { Selected = true });
+            Call(chooser, "btnOk_Click", chooser, EventArgs.Empty);
+
+            var reopened = SignedInPage<RenvaZa.Dialogs.HelpContentSelection>(context);
+            reopened.GetType().GetField("m_currentUser", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(reopened, context.Session["loggedInUser"]);
+            Call(reopened, "LoadOptionList");
+
+            Assert.Equal(1, Field<RadioButtonList>(reopened, "rbtnListSelection").SelectedIndex);
+        }
+
+        [Fact]
+        public void MobileLicencesAreNoneWhileTheLicenceServerRefuses()
+        {
+            HttpContext context = Context("Content/MaxMobile.aspx", session: true, signedIn: true);
+            Content_MaxMobile page = SignedInPage<Content_MaxMobile>(context);
+            page.GetType().GetField("m_LicenseCtrl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, new Valraria.License.LicenseControl());
+            page.GetType().GetField("m_MobileLicenseDef", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page,
+                page.GetType().GetMethod("GetMaxMobileLicenseDef", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null));
+
+            Call(page, "UpdateMaxMobileLicenseInformation");
+
+            Assert.Equal(0, context.Session["__SessionVar_Edit_TotalLicense__"]);
+            Assert.Equal("", context.Session["__SessionVar_Edit_sTotalLicense__"]);
+        }
+
+        [Fact]
+        public void UdfFolderNamedWithASlashIsRefused()
+        {
+            HttpContext context = Context("Content/UDFs.aspx", session: true, signedIn: true);
+            context.Session["UdfSetupEdit"] = new UdfSetup();
+            Content_UDFs page = SignedInPage<Content_UDFs>(context);
+            Field<System.Web.UI.HtmlControls.HtmlInputHidden>(page, "CurrentSelectedTreeNodeValuePath").Value = "ROOT";
+            Field<TextBox>(page, "UdfFolderName").Text = "Sales/Service";
+            var form = new System.Web.UI.HtmlControls.HtmlForm();
+            page.Controls.Add(form);
+            form.Controls.Add(Field<TextBox>(page, "UdfFolderName")); // the page focuses it, inside its form
+            typeof(Control).GetMethod("OnInit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
+            int setups = MaHostClass.Server.Table(MaxTypes.UdfSetupLib).Rows.Count;
+
+            Call(page, "UdfFolderSubmitButton_Click", page, EventArgs.Empty);
+
+            Assert.Equal(Resources.RenvaZa.MSG_UDF_NAME_CONTAINS_INVALID_CHAR, Field<Label>(page, "UdfFolderDuplicateNameWarning").Text);
+            Assert.Equal(setups, MaHostClass.Server.Table(MaxTypes.UdfSetupLib).Rows.Count);
+        }
+
+        [Fact]
+        public void UserPreferencesRefuseAnAlarmLeadOutOfRange()
+        {
+            HttpContext context = Context("Content/UserPreferences.aspx", session: true, signedIn: true);
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "PREFS", User_DisplayName = "Prefs User", Max_UD_Rights = new short[] { 0 } });
+            Content_UserPreferences page = SignedInPage<Content_UserPreferences>(context);
+            Field<HiddenField>(page, "hdfUserKey").Value = User.GetUserKeyFromId("PREFS");
+            Field<TextBox>(page, "txtCHAlarmLead").Text = "1000";
+
+            Call(page, "btnSave_Click", page, EventArgs.Empty);
+
+            Assert.Equal(Resources.RenvaZa.MSG_PREF_ALARM_LEAD_TIME_RANGE, Field<Label>(page, "lblErrMsg").Text);
+        }
+
+        [Fact]
+        public void LastContactSettingsAreReadBackAsSaved()
+        {
+            Context("Content/Preferences.aspx", session: true, signedIn: true);
+            var saved = new RenvaZa.Content.Controls.Pref_AbLastContact();
+            Controls(saved, saved.GetType());
+            saved.Page = new Page();
+            Field<CheckBox>(saved, "ckManualNote").Checked = true;
+            saved.SaveSettings();
+
+            var loaded = new RenvaZa.Content.Controls.Pref_AbLastContact();
+            Controls(loaded, loaded.GetType());
+            loaded.Page = new Page();
+            loaded.LoadSettings();
+
+            Assert.True(Field<CheckBox>(loaded, "ckManualNote").Checked);
+            Assert.False(Field<CheckBox>(loaded, "ckCompletedAppointment").Checked);
+        }
+
+        [Fact]
+        public void NewUserWithAMalformedEmailAddressIsRefused()
+        {
+            HttpContext context = Context("Content/UserDetails.aspx", session: true, signedIn: true);
+            Content_UserDetails page = SignedInPage<Content_UserDetails>(context);
+            page.GetType().GetField("m_State", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, RenvaZa.Content.Controls.PageState.AddNew);
+            Controls(Field<Controls_PageTabs>(page, "pgtUserPropTabs"), typeof(Controls_PageTabs));
+            Field<MultiView>(page, "mtvUserProperties").Views.Add(Field<View>(page, "vueUserGeneral"));
+            Field<TextBox>(page, "txtUserId").Text = "NEWUSER";
+            Field<TextBox>(page, "txtEmail1").Text = "new.user-at-example.test";
+
+            Call(page, "btnUserSave_Click", page, EventArgs.Empty);
+
+            Assert.Equal(Resources.RenvaZa.MSG_USER_NEW_USER_EMAIL_INVALID, Field<CustomValidator>(page, "emlGeneral").ErrorMessage);
+            Assert.DoesNotContain(MaHostClass.Server.Table("Users").Rows, r => Equals(r["User_Id"], "NEWUSER"));
+        }
+
+        [Fact]
+        public void MergeFieldSelectorOpensTheListOfTheChosenOwnerForAnEntry()
+        {
+            HttpContext context = Context("Dialogs/SelectMergeFieldsDlg.aspx", session: true, signedIn: true, query: "ownertype=3&targ=date&abentrykey=K1");
+            var dialog = new RenvaZa.Dialogs.SelectMergeFieldsDlg();
+            Controls(dialog, dialog.GetType());
+
+            dialog.ProcessRequest(context);
+
+            Assert.Equal("3", Field<RadioButtonList>(dialog, "rblOwnerType").SelectedValue);
+            string frame = ((LiteralControl)Field<PlaceHolder>(dialog, "IFramePlaceHolder").Controls[0]).Text;
+            Assert.Contains("src=\"MergeFieldList.aspx?targ=date&amp;ownertype=3&amp;abentrykey=K1\"", frame);
         }
     }
 }

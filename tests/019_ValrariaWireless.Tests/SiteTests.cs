@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
@@ -8,6 +9,7 @@ using System.Web.Routing;
 using System.Web.SessionState;
 using System.Web.UI;
 using BridaTix;
+
 using Valraria.Data;
 using Valraria.Web;
 using Valraria.Wireless;
@@ -40,11 +42,13 @@ namespace Valraria.Wireless.Tests
                 "[SALES]\ndbServer=SALES\nsqlServer=SRV\ndbType=dbMSsql\nsqlDisplayName=Sales\n");
             Environment.SetEnvironmentVariable("MACONFIG_FILE", store);
             MaHostClass.Server.AddLogin(Login, "ADMIN", "DEMO", "SRV");
+            // the signed-in user, as the server's user table holds it
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "ADMIN", User_DisplayName = "Administrator", User_Email_Address = "admin@example.com", Rights_Letters = 271, Max_UD_Rights = new short[] { 0 } });
         }
 
         private class Request : SimpleWorkerRequest
         {
-            public Request(string page, string query) : base("/", Folder, page, query, new StringWriter())
+            public Request(string page, string query, TextWriter output) : base("/", Folder, page, query, output)
             {
             }
 
@@ -52,9 +56,9 @@ namespace Valraria.Wireless.Tests
         }
 
         /// <summary>A context for one request with a session; signed in, it holds what the sign-in leaves there.</summary>
-        private static HttpContext Context(string page, bool signedIn)
+        private static HttpContext Context(string page, bool signedIn, string query = "", TextWriter output = null)
         {
-            HttpContext context = new HttpContext(new Request(page, ""));
+            HttpContext context = new HttpContext(new Request(page, query, output ?? new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("S1",
                 new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies,
                 SessionStateMode.InProc, false));
@@ -66,6 +70,8 @@ namespace Valraria.Wireless.Tests
                 User user = new User();
                 user.ResetKey(User.GetUserKeyFromId("ADMIN"));
                 context.Session[SessionManagement.SI_CURRENTUSER] = user;
+                context.Session["StringResourceManager"] = new RenvaZa.StrResourceMgr(RenvaZa.CustomizationModuleType.Wireless,
+                    Resources.PortalShared.ResourceManager, Resources.Wireless.ResourceManager, context);
             }
             return context;
         }
@@ -158,6 +164,69 @@ namespace Valraria.Wireless.Tests
             Assert.Equal(ObjectType.CSCASEOBJECT, ObjectType.GetObjectType(new CSCase().Key));
             Assert.Equal(8, ObjectType.GetObjectType(new Appointment().Key));
             Assert.Equal(ObjectType.UNDEFINEDOBJECT, ObjectType.GetObjectType(""));
+        }
+
+        /// <summary>An individual of the address book, and an e-mail sent to it saved with it as the compose page does.</summary>
+        private static Document SaveEMailWithNewEntry(string clientId, string subject, string body)
+        {
+            MaHostClass.Server.Table("AccountOfAddressBook").Add(new { Client_Id = clientId, Contact_Number = 0, Record_Type = "EntryType_Individual",
+                Account_FieldName_EntryType = "EntryType_Individual", Last_Name = "Buyer " + clientId });
+            string entryKey = ValrariaSession.AbMaster.CreateAbEntryAccess(Login).ReadList().OfType<Individual>().Single(c => c.ClientId.Value == clientId).Key;
+            AttachmentList attachments = new AttachmentList();
+            Valraria.Data.Attachment quote = new Valraria.Data.Attachment();
+            quote.Filename.Value = "quote.txt";
+            quote.Data = new MemoryStream(new byte[] { 65, 66, 67 });
+            attachments.Add(quote);
+            ValrariaSession.AbMaster.CreateEmailAccess(Login).SaveEmailAsDocument(entryKey, new DateTime(2026, 12, 14, 9, 30, 0),
+                "admin@example.com", "buyer@acme.test", "", "", subject, body, false, attachments, Email.PriorityMedium, subject, "", "", false);
+            return ValrariaSession.AbMaster.CreateDocumentAccess(Login).ReadList(Search.KEY(entryKey)).Cast<Document>().Single();
+        }
+
+        [Fact]
+        public void AnEMailSentToAnEntryIsKeptWithItAndShownInTheDocumentView()
+        {
+            Context("Content/Documents/TDetails.aspx", signedIn: true);
+
+            Document stored = SaveEMailWithNewEntry("AC1", "Your quote", "Please find the quote attached.");
+            string shown = Valraria.Wireless.Content.Documents.TDetails.GetEmailContent(stored.Key);
+
+            Assert.Equal(3, stored.Type.Value);
+            Assert.Contains("buyer@acme.test", shown);
+            Assert.Contains("Please find the quote attached.", shown);
+            Assert.Contains("quote.txt", shown);
+        }
+
+        [Fact]
+        public void ADocumentDownloadsWithItsContent()
+        {
+            StringWriter output = new StringWriter();
+            Context("Content/DownloadFile.aspx", signedIn: true, "", output);
+            Document stored = SaveEMailWithNewEntry("AC2", "Delivery dates", "Week 51 for all items.");
+            byte[] data = new byte[stored.DocumentBytes.Value];
+
+            // as the download page does with a document key
+            Assert.Equal(stored.DocumentBytes.Value, ValrariaSession.AbMaster.CreateDocumentAccess(Login).DownloadBytes(stored, ref data));
+            DownloadHelper.DownloadInMemory(stored, data);
+
+            Assert.Contains("Week 51 for all items.", output.ToString());
+        }
+
+        [Fact]
+        public void AnAssignedCaseKeepsItsNewAssigneeAndStatus()
+        {
+            Context("Content/CSCases/AssignCase.aspx", signedIn: true);
+            CSCaseAccess cases = ValrariaSession.AbMaster.CreateCSCaseAccess(Login);
+            CSCase item = new CSCase();
+            item.Subject.Value = "Scanner offline";
+            cases.Insert(item);
+            string assignee = User.GetUserKeyFromId("ADMIN");
+
+            // as the assign page does without a follow-up action
+            cases.Assign(item, false, 2, assignee, "Taken over from the help desk", false, false, false, false);
+
+            CSCase stored = cases.ReadList(Search.KEY(item.Key)).Cast<CSCase>().Single();
+            Assert.Equal(assignee, stored.AssignedTo.Value);
+            Assert.Equal(2, stored.Status.Value);
         }
     }
 }

@@ -85,9 +85,9 @@ namespace Valraria.Model
                 return false;
             if (!base.Assign(EntityType, id, number))
                 return false;
-            // The key string is the key type, id and number joined by colons, then URL-safe
+            // The key string is the key type, id and number joined by MxKey.Seperator, then URL-safe
             // base64-encoded; TryParse expects exactly these three tokens.
-            Value = MxKey.EncodeUrlSafeBase64(keyType + ":" + id + ":" + Convert.ToString(number));
+            Value = MxKey.EncodeUrlSafeBase64(keyType + MxKey.Seperator + id + MxKey.Seperator + Convert.ToString(number));
             return true;
         }
 

@@ -83,7 +83,7 @@ namespace RenvaZa.Dialogs
             
             // A stored value other than "0" or "1" throws: Convert fails on non-numbers and
             // Items[iOption] fails on any other index.
-            string strOption = ga.GetMaConfigString("", "HelpContentSource", 
+            string strOption = ga.GetMaConfigString("", "Config", 
                 m_currentUser.UserId.Value);
 
             if (!String.IsNullOrEmpty(strOption))

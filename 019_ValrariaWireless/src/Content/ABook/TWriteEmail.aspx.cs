@@ -854,7 +854,7 @@ namespace Valraria.Wireless.Content.ABook
 									}
 									else
 									{
-										filename = library.Name.Value.Trim() + docListAll[0].TypeName;
+										filename = library.Name.Value.Trim() + docListAll[0].DocumentType;
 									}
 								}
 							}
@@ -862,7 +862,7 @@ namespace Valraria.Wireless.Content.ABook
 							{
 								docAccess.DownloadBytes(docListAll[0], ref docBytes);
 
-								filename = docListAll[0].Description.Value.Trim() + docListAll[0].TypeName;
+								filename = docListAll[0].Description.Value.Trim() + docListAll[0].DocumentType;
 
 								// Type 1 gets an ".mxd" extension in place of its TypeName.
 								if (docListAll[0].Type.Value == 1)

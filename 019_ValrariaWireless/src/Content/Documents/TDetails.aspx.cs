@@ -287,7 +287,7 @@ namespace Valraria.Wireless.Content.Documents
                 }
 
                 string content = theMsg.Body.Value;
-                string bodyType = theMsg.Type.Value;
+                string bodyType = theMsg.Type.ToString();
                 content = ImapUtility.ProcessLink(content);
                 content = content.Replace("\r\n", "<br/>")
                         .Replace("<select", "&lt;select")
@@ -430,7 +430,7 @@ namespace Valraria.Wireless.Content.Documents
                 return;
             }
 
-            string extension = CurrentEntry.TypeName.Value.ToLower();
+            string extension = CurrentEntry.DocumentType.Value.ToLower();
             foreach (string extnToCheck in videoExtensions)
             {
                 if (extnToCheck == extension)

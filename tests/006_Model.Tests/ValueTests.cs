@@ -1,0 +1,38 @@
+using System.Linq;
+using Valraria.Model;
+using Xunit;
+
+namespace Valraria.Model.Tests
+{
+    /// <summary>The rules the model's value types apply before anything is written.</summary>
+    public class ValueTests : OnContext
+    {
+        [Fact]
+        public void Currency_SortValuesPutDebtsFirstLargestDebtFirst()
+        {
+            var schema = new CurrencySchema(Context, new FieldCode("Amount"));
+            var amounts = new[] { 50.0, -5.0, 5.0, -500.0 }.Select(v =>
+            {
+                var c = schema.CreateObject<Currency>();
+                c.Value = v;
+                c.CurrencyCode = "USD";
+                return c;
+            });
+
+            var sorted = amounts.OrderBy(c => c.SortValue, System.StringComparer.Ordinal).Select(c => c.Value);
+
+            Assert.Equal(new[] { -500.0, -5.0, 5.0, 50.0 }, sorted);
+        }
+
+        [Fact]
+        public void AddressGeoLocation_OutOfRangeCoordinatesAreRefusedAndTheOldValueKept()
+        {
+            var location = new GeoLocationSchema(Context, new FieldCode("GL")).CreateObject<GeoLocation>();
+
+            Assert.True(location.TryParse("51.5, -0.25"));
+            Assert.False(location.TryParse("91,0"));
+            Assert.False(location.TryParse("10,-180.5"));
+            Assert.Equal("51.5,-0.25", location.DisplayValue);
+        }
+    }
+}
