@@ -14,6 +14,7 @@ using Valraria.Data;
 using Valraria.Web;
 using Valraria.Wireless;
 using Valraria.Wireless.mvc.Dialogs;
+using Valraria.Wireless.mvc.Classes.SearchField;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -227,6 +228,51 @@ namespace Valraria.Wireless.Tests
             CSCase stored = cases.ReadList(Search.KEY(item.Key)).Cast<CSCase>().Single();
             Assert.Equal(assignee, stored.AssignedTo.Value);
             Assert.Equal(2, stored.Status.Value);
+        }
+
+        [Fact]
+        public void TheChosenStartPageIsKeptForTheUser()
+        {
+            Context("MobilePreferences.aspx", signedIn: true);
+
+            Assert.Equal("OK", TPreferences.SaveStartupOption("Calendar"));
+
+            ConfigSetting stored = ValrariaSession.AbMaster.CreateConfigSettingAccess(Login).GetConfigSetting("", "ADMIN", "Mobile StartUp Option", "Option");
+            Assert.Equal("Calendar", stored.StringValue.Value);
+        }
+
+        [Fact]
+        public void TheSearchPromptBindsEachPostedFieldToItsOwnKind()
+        {
+            var form = new System.Collections.Specialized.NameValueCollection {
+                { "SearchFieldIndex", "0,2" }, { "Module", "AB" },
+                { "Fields[0].FieldType", typeof(SearchAlphanumericField).AssemblyQualifiedName }, { "Fields[0].Id", "LAST_NAME" }, { "Fields[0].PromptValue", "Smith" },
+                { "Fields[2].FieldType", typeof(SearchNumericField).AssemblyQualifiedName }, { "Fields[2].Id", "ZIP" } };
+            var controller = new SearchCatalogPromptForValuesController();
+            controller.ControllerContext = new ControllerContext(new FormContext(form), new RouteData(), controller);
+
+            // as MVC binds the DoSearch action's model
+            var model = (SearchCatalogPromptValuesModel)new SearchCatalogPromptValuesModelBinder().BindModel(controller.ControllerContext, new ModelBindingContext {
+                ModelName = "model", FallbackToEmptyPrefix = true, ValueProvider = new NameValueCollectionValueProvider(form, System.Globalization.CultureInfo.InvariantCulture),
+                ModelMetadata = ModelMetadataProviders.Current.GetMetadataForType(null, typeof(SearchCatalogPromptValuesModel)) });
+
+            Assert.Equal("AB", model.Module);
+            Assert.Equal("Smith", Assert.IsType<SearchAlphanumericField>(model.Fields[0]).PromptValue);
+            Assert.Equal("ZIP", Assert.IsType<SearchNumericField>(model.Fields[1]).Id);
+        }
+
+        private class FormContext : HttpContextBase
+        {
+            private readonly FormRequest request;
+            public FormContext(System.Collections.Specialized.NameValueCollection form) { request = new FormRequest(form); }
+            public override HttpRequestBase Request => request;
+        }
+
+        private class FormRequest : HttpRequestBase
+        {
+            private readonly System.Collections.Specialized.NameValueCollection form;
+            public FormRequest(System.Collections.Specialized.NameValueCollection form) { this.form = form; }
+            public override System.Collections.Specialized.NameValueCollection Form => form;
         }
     }
 }
