@@ -860,13 +860,13 @@ namespace Valraria.Data
                 Dictionary<string, List<double>> groups = new Dictionary<string, List<double>>();
                 foreach (AbEntry entry in entries)
                 {
-                    string sGroup = ReadEntryFieldText(entry, groupBy);
+                    string sGroup = ReadFieldText(entry, groupBy);
                     if (!groups.ContainsKey(sGroup))
                         groups.Add(sGroup, new List<double>());
-                    groups[sGroup].Add(ReadEntryFieldNumber(entry, primaryField));
+                    groups[sGroup].Add(ReadFieldNumber(entry, primaryField));
                 }
                 foreach (KeyValuePair<string, List<double>> group in groups)
-                    table.Rows.Add(group.Key, Aggregate(function, group.Value));
+                    table.Rows.Add(group.Key, AggregateMetric(function, group.Value));
             }
             else
             {
@@ -883,52 +883,13 @@ namespace Valraria.Data
                 {
                     DataRow row = table.NewRow();
                     for (int i = 0; i < fieldList.Length; i++)
-                        row[i] = ReadEntryFieldText(entry, fieldList[i]);
+                        row[i] = ReadFieldText(entry, fieldList[i]);
                     table.Rows.Add(row);
-                    values.Add(ReadEntryFieldNumber(entry, primaryField));
+                    values.Add(ReadFieldNumber(entry, primaryField));
                 }
-                table.ExtendedProperties["Total"] = Aggregate(function, values);
+                table.ExtendedProperties["Total"] = AggregateMetric(function, values);
             }
-            DataRow[] rows = !string.IsNullOrEmpty(sortBy) && table.Columns.Contains(sortBy)
-                             ? table.Select("", "[" + sortBy + "] " + (sortOrder == 0 ? "ASC" : "DESC")) : table.Select();
-            DataTable result = table.Clone();
-            foreach (DataRow row in rows)
-            {
-                if (numberOfRows > 0 && result.Rows.Count >= numberOfRows)
-                    break;
-                result.ImportRow(row);
-            }
-            foreach (object key in table.ExtendedProperties.Keys)
-                result.ExtendedProperties[key] = table.ExtendedProperties[key];
-            return result;
-        }
-
-        private static double Aggregate(string function, List<double> values)
-        {
-            if (function == "COUNT")
-                return values.Count;
-            double dSum = 0;
-            foreach (double d in values)
-                dSum += d;
-            return function == "AVERAGE" ? (0 == values.Count ? 0 : dSum / values.Count) : dSum;
-        }
-
-        private string ReadEntryFieldText(AbEntry entry, string fieldName)
-        {
-            foreach (MxField field in entry.FieldList)
-            {
-                if (field.FieldName == fieldName)
-                    return this.GetFieldDisplayValue(field) ?? "";
-            }
-            return "";
-        }
-
-        private double ReadEntryFieldNumber(AbEntry entry, string fieldName)
-        {
-            double dValue;
-            double.TryParse(ReadEntryFieldText(entry, fieldName ?? ""), System.Globalization.NumberStyles.Any,
-                            this.m_oObjectCulture ?? System.Globalization.CultureInfo.CurrentCulture, out dValue);
-            return dValue;
+            return SortAndCut(table, sortBy, sortOrder, numberOfRows);
         }
         // The entry kinds a user-defined field of the address book applies to: bits of its client
         // type (1 company, 2 individual, 4 contact; 4096 marks the lead variant of the same kinds).

@@ -747,20 +747,12 @@ namespace Valraria.Data
 				Dictionary<string, List<double>> groups = new Dictionary<string, List<double>>();
 				foreach (CSCase pCase in cases)
 				{
-					string sGroup = ReadCaseFieldValue(pCase, groupBy);
-					double dValue;
-					double.TryParse(ReadCaseFieldValue(pCase, primaryField ?? ""), NumberStyles.Any, m_oObjectCulture ?? CultureInfo.CurrentCulture, out dValue);
+					string sGroup = ReadFieldText(pCase, groupBy);
 					if (!groups.ContainsKey(sGroup)) groups.Add(sGroup, new List<double>());
-					groups[sGroup].Add(dValue);
+					groups[sGroup].Add(ReadFieldNumber(pCase, primaryField));
 				}
 				foreach (KeyValuePair<string, List<double>> group in groups)
-				{
-					double dResult = 0;
-					foreach (double d in group.Value) dResult += d;
-					if (function == "COUNT") dResult = group.Value.Count;
-					else if (function == "AVERAGE") dResult = dResult / group.Value.Count;
-					table.Rows.Add(group.Key, dResult);
-				}
+					table.Rows.Add(group.Key, AggregateMetric(function, group.Value));
 			}
 			else
 			{
@@ -774,28 +766,11 @@ namespace Valraria.Data
 				foreach (CSCase pCase in cases)
 				{
 					DataRow row = table.NewRow();
-					for (int i = 0; i < fieldList.Length; i++) row[i] = ReadCaseFieldValue(pCase, fieldList[i]);
+					for (int i = 0; i < fieldList.Length; i++) row[i] = ReadFieldText(pCase, fieldList[i]);
 					table.Rows.Add(row);
 				}
 			}
-			string sSortColumn = string.IsNullOrEmpty(sortBy) ? "" : GetFieldLabel(labels, sortBy);
-			DataRow[] rows = table.Columns.Contains(sSortColumn) ? table.Select("", "[" + sSortColumn + "] " + (sortOrder == 0 ? "ASC" : "DESC")) : table.Select();
-			DataTable result = table.Clone();
-			foreach (DataRow row in rows)
-			{
-				if (numberOfRows > 0 && result.Rows.Count >= numberOfRows) break;
-				result.ImportRow(row);
-			}
-			return result;
-		}
-
-		private string ReadCaseFieldValue(CSCase pCase, string fieldName)
-		{
-			foreach (MxField field in pCase.FieldList)
-			{
-				if (field.FieldName == fieldName) return GetFieldDisplayValue(field) ?? "";
-			}
-			return "";
+			return SortAndCut(table, string.IsNullOrEmpty(sortBy) ? "" : GetFieldLabel(labels, sortBy), sortOrder, numberOfRows);
 		}
 
 		#region notifications

@@ -190,6 +190,57 @@ namespace Valraria.Data
       string dbName = fieldName;
       return GetFieldLabel(entry, fieldName, ref dbName, ref fieldType, ref exists);
     }
+    /// <summary>The shown text of the record's field of that name; "" when it has none.</summary>
+    internal string ReadFieldText(MxAbObject entry, string fieldName)
+    {
+      foreach (MxField field in entry.FieldList)
+      {
+        if (field.FieldName == fieldName)
+          return GetFieldDisplayValue(field) ?? "";
+      }
+      return "";
+    }
+
+    /// <summary>The record's field of that name as a number in this accessor's culture; 0 when it reads as none.</summary>
+    internal double ReadFieldNumber(MxAbObject entry, string fieldName)
+    {
+      double dValue;
+      double.TryParse(ReadFieldText(entry, fieldName ?? ""), System.Globalization.NumberStyles.Any,
+                      m_oObjectCulture ?? System.Globalization.CultureInfo.CurrentCulture, out dValue);
+      return dValue;
+    }
+
+    /// <summary>A search metric's function over values: COUNT their number, AVERAGE their mean (0 for none), any other their sum.</summary>
+    internal static double AggregateMetric(string function, List<double> values)
+    {
+      if (function == "COUNT")
+        return values.Count;
+      double dSum = 0;
+      foreach (double d in values)
+        dSum += d;
+      return function == "AVERAGE" ? (0 == values.Count ? 0 : dSum / values.Count) : dSum;
+    }
+
+    /// <summary>
+    /// A metric's list rows sorted by sortColumn (sortOrder 0 ascending, else descending; unsorted when the
+    /// table has no such column) and cut to numberOfRows when that is above 0; the table's extended properties kept.
+    /// </summary>
+    internal static DataTable SortAndCut(DataTable table, string sortColumn, int sortOrder, int numberOfRows)
+    {
+      DataRow[] rows = !string.IsNullOrEmpty(sortColumn) && table.Columns.Contains(sortColumn)
+                       ? table.Select("", "[" + sortColumn + "] " + (sortOrder == 0 ? "ASC" : "DESC")) : table.Select();
+      DataTable result = table.Clone();
+      foreach (DataRow row in rows)
+      {
+        if (numberOfRows > 0 && result.Rows.Count >= numberOfRows)
+          break;
+        result.ImportRow(row);
+      }
+      foreach (object key in table.ExtendedProperties.Keys)
+        result.ExtendedProperties[key] = table.ExtendedProperties[key];
+      return result;
+    }
+
     /// <summary>
     /// Builds the text shown for a field. Option-list fields are resolved through the option list,
     /// then through user or group keys, then fall back to the raw value. Plain fields are formatted

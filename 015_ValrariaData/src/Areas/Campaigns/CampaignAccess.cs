@@ -172,14 +172,7 @@ namespace Valraria.Data
                 }
                 table.Rows.Add(row);
             }
-            if (!string.IsNullOrEmpty(sortBy) && table.Columns.Contains(sortBy))
-            {
-                table.DefaultView.Sort = "[" + sortBy + "]" + (sortOrder == 0 ? " ASC" : " DESC");
-                table = table.DefaultView.ToTable();
-            }
-            while (numberOfRows > 0 && table.Rows.Count > numberOfRows)
-                table.Rows.RemoveAt(table.Rows.Count - 1);
-            return table;
+            return SortAndCut(table, sortBy, sortOrder, numberOfRows);
         }
 
         /// <summary>The campaign reasons of one type (won, lost or abandoned).</summary>
