@@ -82,10 +82,11 @@ namespace Valraria.Data
 	}
 
 	// Name-keyed string tables (CSCase, TemplateDocument, ConfigSetting): absent as well; a
-	// key stands for its own text.
+	// key stands for its own text unless StringRes.resx holds it.
 	internal static class StringRes
 	{
-		internal static string GetString(string key) { return key; }
+		static readonly System.Resources.ResourceManager s_rm = new System.Resources.ResourceManager("Valraria.Data.StringRes", typeof(StringRes).Assembly);
+		internal static string GetString(string key) { return s_rm.GetString(key) ?? key; }
 	}
 
 	internal static class StringResourceManager

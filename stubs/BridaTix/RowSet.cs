@@ -298,7 +298,7 @@ namespace BridaTix.Server
             return double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out number);
         }
 
-        /// <summary>A stored value as the type a property returns; an unset one as empty text or 0.</summary>
+        /// <summary>A stored value as the type a property returns; an unset one as empty text, no bytes or 0.</summary>
         public static object ConvertTo(object value, Type type)
         {
             if (type == typeof(void))
@@ -307,7 +307,7 @@ namespace BridaTix.Server
             }
             if (value == null)
             {
-                return type == typeof(string) ? "" : type.IsValueType ? Activator.CreateInstance(type) : null;
+                return type == typeof(string) ? "" : type == typeof(byte[]) ? new byte[0] : type.IsValueType ? Activator.CreateInstance(type) : null;
             }
             if (type.IsInstanceOfType(value) || type == typeof(object))
             {
