@@ -138,7 +138,7 @@ namespace Valraria.Data
 			Owner.m_sValue = 0 == letters.Private ? "" : letters.Owner_Id;
 			ReadAccess.m_sValue = 0 == letters.Private || 0 == letters.ReadPriv ? "" : letters.ReadOnly_Id;
 			IsANote.m_iValue = (0 == letters.DType && 5 == letters.Table_Id) ? 1 : 0;
-			IsAHyperlink.m_iValue = (0 == letters.DType && 13 == letters.Table_Id) ? 1 : 0;
+			IsAHyperlink.m_iValue = (0 == letters.DType && 12 == letters.Table_Id) ? 1 : 0;
 			BuildKey();
 			return true;
 		}

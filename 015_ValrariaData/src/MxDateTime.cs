@@ -664,7 +664,8 @@ namespace Valraria.Data
 		
 			int iValueLength = Value.Length;
 			int iDateLength, iTimeLength;
-			int iDateAt = Value.IndexOf (" ", StringComparison.Ordinal);
+			// The date ends at a space, or at the comma of MxDateTimePattern.
+			int iDateAt = Value.IndexOfAny (new char[] { ' ', ',' });
 		
 			// Get the portion of the input string that is associated with the date.
 			if (CheckDate || CheckFull) {
@@ -697,7 +698,7 @@ namespace Valraria.Data
 					// just as they do for YYYY-MM-DD.
 					Value = "0000-" + Value;
 					iValueLength = Value.Length;
-					iDateAt = Value.IndexOf (" ", StringComparison.Ordinal);
+					iDateAt = Value.IndexOfAny (new char[] { ' ', ',' });
 				}
 				else if ((4 == iDateLength && 7 == iDateLength2)) {
 					// YYYY-MM-DD as ValueLength may not be 10 if time is null.

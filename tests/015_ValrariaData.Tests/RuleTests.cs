@@ -60,6 +60,9 @@ namespace Valraria.Data.Tests
             // A date moved by minutes (lead and end times) reads back as a date.
             date.ValueNoCheck = MxDateTime.hx("2026-12-14 09:00", -15);
             Assert.Equal("2026-12-14 08:45:00", date.Value);
+            // Notes are dated in the mail-merge pattern.
+            date.Value = new DateTime(2026, 12, 14, 10, 5, 0).ToString(MxDateTime.MxDateTimePattern);
+            Assert.Equal("2026-12-14 10:05:00", date.Value);
 
             // A task needs its date.
             Task task = new Task();

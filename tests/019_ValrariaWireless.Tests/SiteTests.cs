@@ -167,12 +167,18 @@ namespace Valraria.Wireless.Tests
             Assert.Equal(ObjectType.UNDEFINEDOBJECT, ObjectType.GetObjectType(""));
         }
 
-        /// <summary>An individual of the address book, and an e-mail sent to it saved with it as the compose page does.</summary>
-        private static Document SaveEMailWithNewEntry(string clientId, string subject, string body)
+        /// <summary>The key of a new individual of the address book.</summary>
+        private static string NewEntry(string clientId)
         {
             MaHostClass.Server.Table("AccountOfAddressBook").Add(new { Client_Id = clientId, Contact_Number = 0, Record_Type = "EntryType_Individual",
                 Account_FieldName_EntryType = "EntryType_Individual", Last_Name = "Buyer " + clientId });
-            string entryKey = ValrariaSession.AbMaster.CreateAbEntryAccess(Login).ReadList().OfType<Individual>().Single(c => c.ClientId.Value == clientId).Key;
+            return ValrariaSession.AbMaster.CreateAbEntryAccess(Login).ReadList().OfType<Individual>().Single(c => c.ClientId.Value == clientId).Key;
+        }
+
+        /// <summary>An individual of the address book, and an e-mail sent to it saved with it as the compose page does.</summary>
+        private static Document SaveEMailWithNewEntry(string clientId, string subject, string body)
+        {
+            string entryKey = NewEntry(clientId);
             AttachmentList attachments = new AttachmentList();
             Valraria.Data.Attachment quote = new Valraria.Data.Attachment();
             quote.Filename.Value = "quote.txt";
@@ -210,6 +216,22 @@ namespace Valraria.Wireless.Tests
             DownloadHelper.DownloadInMemory(stored, data);
 
             Assert.Contains("Week 51 for all items.", output.ToString());
+        }
+
+        [Fact]
+        public void AHyperlinkDocumentIsReadBackAsAHyperlinkToItsAddress()
+        {
+            Context("Content/Documents/TEditHyperlinkDoc.aspx", signedIn: true);
+            string entryKey = NewEntry("AC3");
+            Document link = new Document(entryKey);
+            link.Description.Value = "Price list";
+
+            // as the hyperlink page saves a new one; the download page redirects to what it reads back
+            ValrariaSession.AbMaster.CreateDocumentAccess(Login).InsertHyperlinkDocument(link, "www.acme.test/prices");
+            Document stored = ValrariaSession.AbMaster.CreateDocumentAccess(Login).ReadList(Search.KEY(entryKey)).Cast<Document>().Single();
+
+            Assert.Equal(1, stored.IsAHyperlink.Value);
+            Assert.Equal("www.acme.test/prices", stored.NoteText.Value);
         }
 
         [Fact]
