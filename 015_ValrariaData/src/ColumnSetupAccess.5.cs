@@ -367,6 +367,15 @@ namespace Valraria.Data
         // COM failures are wrapped so callers only handle the library's own exception type.
         throw new MxMaAccessComException(ex.ToString());
       }
+      // The pages read the record key as Key, the user id as DATA0001 and each shown column after it, in order,
+      // as DATA0002... with its sort column as SORT0002...
+      dataTable.Columns[0].ColumnName = "Key";
+      dataTable.Columns[2].ColumnName = "DATA0001";
+      for (int i = 4; i < dataTable.Columns.Count; i += 2)
+      {
+        dataTable.Columns[i].ColumnName = "DATA" + (i / 2).ToString("0000");
+        dataTable.Columns[i + 1].ColumnName = "SORT" + (i / 2).ToString("0000");
+      }
       dataTable.CaseSensitive = true;
       return dataTable;
     }

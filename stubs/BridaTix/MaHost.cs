@@ -32,10 +32,15 @@ namespace BridaTix.Server
             logins[loginString] = new[] { userId, database, server };
         }
 
-        /// <summary>The table behind an object name, created empty on first use.</summary>
+        /// <summary>The table behind an object name ("Users", "BridaTix.Users", "MaAccess.Users" and "MaUsers" are one),
+        /// created empty on first use.</summary>
         public Table Table(string objectName)
         {
             string name = objectName.Substring(objectName.LastIndexOf('.') + 1);
+            if (name.Length > 2 && name.StartsWith("Ma", StringComparison.Ordinal) && char.IsUpper(name[2]))
+            {
+                name = name.Substring(2);
+            }
             lock (tables)
             {
                 Table table;

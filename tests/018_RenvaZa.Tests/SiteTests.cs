@@ -416,6 +416,27 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void UserListShowsEachUserByNameWithTheColumnsThePagesRead()
+        {
+            HttpContext context = Context("Content/Users.aspx", session: true, signedIn: true);
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "LISTED", User_DisplayName = "Listed User", Department = "Sales",
+                User_Email_Address = "listed@example.test", Max_UD_Rights = new short[] { 0 } });
+            Content_Users page = SignedInPage<Content_Users>(context);
+            // as the page's first load sets them
+            page.GetType().GetField("m_LicenseCtrl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, new Valraria.License.LicenseControl());
+            page.GetType().GetField("m_ExtraLicCols", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page,
+                page.GetType().GetMethod("GetExtraModuleLoginList", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null));
+
+            var users = (System.Data.DataTable)page.GetType().GetMethod("LoadUserListTable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, null);
+
+            System.Data.DataRow row = users.Rows.Find(User.GetUserKeyFromId("LISTED"));
+            Assert.Equal("LISTED", row["DATA0001"]);
+            Assert.Equal("Sales", row["DATA0005"]);
+            Assert.Equal("listed@example.test", row["DATA0008"]);
+            Assert.Equal(row["DATA0002"], row["DisplayName"]);
+        }
+
+        [Fact]
         public void NewUserWithAMalformedEmailAddressIsRefused()
         {
             HttpContext context = Context("Content/UserDetails.aspx", session: true, signedIn: true);
