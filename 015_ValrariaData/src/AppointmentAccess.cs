@@ -261,7 +261,7 @@ namespace Valraria.Data {
         if (0 < sAppointmentKey.Length)
         {
           MxKey mxKey = new MxKey(sAppointmentKey);
-          if (mxKey.IsForObject("Action"))
+          if (mxKey.IsForObject("APPOINTMENT"))
           {
             string appointmentId = mxKey.Value1;
             // Convert.ToInt32 throws if Value2 is not numeric.

@@ -62,9 +62,10 @@ namespace BridaTix.Server
         private static readonly string[] configKeys = { "AppCode", "TaskCode", "KeyCode", "SubKeyCode" };
         // The text of Get/SetDescription and Get/SetHeader is its own column, apart from a Description property.
         private const string TextColumn = "_Text";
+        private static long lastAppId;
 
         /// <summary>The calls that are not plain row-set operations: Config values, text read and written through
-        /// Get/Set methods (description, header; Set writes the current or just-inserted record) and the last event: 2007 after a Select that found nothing.</summary>
+        /// Get/Set methods (description, header; Set writes the current or just-inserted record), new appointment ids and the last event: 2007 after a Select that found nothing.</summary>
         private bool CallMore(string name, object[] args, out object result)
         {
             result = null;
@@ -86,6 +87,10 @@ namespace BridaTix.Server
                     {
                         record[name.Substring(3) + TextColumn] = args[0];
                     }
+                    return true;
+                case "CreateAppId":
+                    // a new appointment id, numbered on from the last one this server gave
+                    result = System.Threading.Interlocked.Increment(ref lastAppId).ToString("D10", System.Globalization.CultureInfo.InvariantCulture);
                     return true;
                 case "GetLastEventCode":
                     result = lastEventCode;

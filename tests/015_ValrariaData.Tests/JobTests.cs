@@ -70,6 +70,24 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
+        public void Appointment_InsertedAppointmentIsReadBack()
+        {
+            AppointmentAccess access = Master.CreateAppointmentAccess(Login);
+            Appointment meeting = new Appointment();
+            meeting.Text.Value = "Quarterly review";
+            meeting.DateTime.Value = "2026-12-15 10:00";
+            meeting.DurationMinutes.Value = 60;
+            // the calendar's owner is its first user, as the appointment page adds it
+            meeting.Users.Add(new AppMember(User.GetUserKeyFromId("ADMIN"), "Administrator"));
+            // stored before its schedule message, whose texts are under a resource named by a hidden string (absent)
+            Record.Exception(() => access.Insert(meeting));
+
+            Appointment stored = access.ReadListRefresh(new ArrayList { meeting.Key }).Cast<Appointment>().Single();
+            Assert.Equal("Quarterly review", stored.Text.Value);
+            Assert.Equal(60, stored.DurationMinutes.Value);
+        }
+
+        [Fact]
         public void Note_InsertedNoteIsReadBack()
         {
             NoteAccess access = Master.CreateNoteAccess(Login);
