@@ -233,7 +233,7 @@ namespace Valraria.Data
 		public const string UNIT_SEPARATOR = "UNIT_SEPARATOR";
 		public const string ktypeAppointment = "ktypeAppointment";
 		public const string ktypeNotes = "ktypeNotes";
-		public const string ktypeUDFValues = "ktypeUDFValues";
+		public const string ktypeUDFValues = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 	}
 // Consts: 55 uses in UdfAccess.7.cs
 	public static class Consts
@@ -241,8 +241,8 @@ namespace Valraria.Data
 		public const string AllowDot = "AllowDot";
 		public const string DetailTbl_Name = "DetailTbl_Name";
 		public const string FormulaTbl_Name = "FormulaTbl_Name";
-		public const string UDFDefsTbl_Name = "UDFDefsTbl_Name";
-		public const string UDFValsTbl_Name = "UDFValsTbl_Name";
+		public const string UDFDefsTbl_Name = "MAAccess.UDFDefsTbl"; // the UDF definitions object, by the name AbEntryRelationshipAccess creates it with
+		public const string UDFValsTbl_Name = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 		public static class Errors
 		{
 			public const string UnknownUdfType = "UnknownUdfType";
@@ -568,7 +568,7 @@ namespace Valraria.Data
 		public const string CONST_UdfDefault = "CONST_UdfDefault";
 		public const string CONST_UdfDefaultCSCase = "CONST_UdfDefaultCSCase";
 		public const string CONST_UdfDefaultOpportunity = "CONST_UdfDefaultOpportunity";
-		public const string CONST_UdfDefs = "CONST_UdfDefs";
+		public const string CONST_UdfDefs = "MAAccess.UDFDefsTbl"; // the UDF definitions object, by the name AbEntryRelationshipAccess creates it with
 		public const string CONST_UdfDependency = "CONST_UdfDependency";
 		public const string CONST_UdfSetup = "CONST_UdfSetup";
 		public const string CONST_UdfSetupDef = "CONST_UdfSetupDef";
@@ -676,8 +676,8 @@ namespace Valraria.Data
 	{
 		public const string MACLSID_MaDetail = "MACLSID_MaDetail";
 		public const string MACLSID_MaDetailDefs = "MACLSID_MaDetailDefs";
-		public const string MACLSID_MaUDFDefsTbl = "MACLSID_MaUDFDefsTbl";
-		public const string MACLSID_MaUDFValuesTbl = "MACLSID_MaUDFValuesTbl";
+		public const string MACLSID_MaUDFDefsTbl = "MAAccess.UDFDefsTbl"; // the UDF definitions object, by the name AbEntryRelationshipAccess creates it with
+		public const string MACLSID_MaUDFValuesTbl = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 	}
 // MaConstants: 27 uses in AbEntryAccess.9.cs, SalesProcessAccess.cs, UserAccess.cs
 	public static class MaConstants
@@ -776,7 +776,7 @@ namespace Valraria.Data
 		public const string omActionPlanTemplateTbl = "omActionPlanTemplateTbl";
 		public const string omActionTemplateTbl = "omActionTemplateTbl";
 		public const string omNotesTbl = "omNotesTbl";
-		public const string omUDFValuesTbl = "omUDFValuesTbl";
+		public const string omUDFValuesTbl = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 	}
 // MaOmViewClsid: 2 uses in ActionPlanAccess.cs
 	public static class MaOmViewClsid
@@ -922,7 +922,7 @@ namespace Valraria.Data
 		public const string ReferralCommentAcct = "ReferralCommentAcct";
 		public const string ReferralCommentCon = "ReferralCommentCon";
 		public const string Task = "Task";
-		public const string UdfSetupLib = "UdfSetupLib";
+		public const string UdfSetupLib = "MAAccess.UDFDefsTbl"; // the UDF definitions object, by the name AbEntryRelationshipAccess creates it with
 		public const string UdfValue = "UdfValue";
 		public const string UdtItem = "UdtItem";
 		public const string UdtList = "UdtList";
