@@ -1,7 +1,9 @@
 // Stand-in for the BridaTix MaHost COM server, a native server in front of SQL Server that can't be had here.
-// It keeps each object's table in memory, per host instance. CreateObject(name, login) opens the table named by the
-// part of the name after its last dot ("MxPvt.FormulaTbl" and "FormulaTbl" open the same table) for a login that was
-// added with AddLogin; the object it returns answers to whatever BridaTix interface the caller casts it to, and works
+// It keeps each object's table in memory, per host instance. CreateObject(name, login) opens, for a login that was
+// added with AddLogin, the table named after the first BridaTix interface the caller casts the object to (the code
+// names one object in several ways: "Letters", "MxLetterDocRW" ... cast to ILetters all open Letters); an object never
+// cast opens the table named by the part of its name after its last dot. The object answers to whatever BridaTix
+// interface the caller casts it to, and works
 // as the server's row sets do: Clear, then property sets filter (SubFilterStart/End group them, SetRange, SetMinValue
 // and SetLikeValue add bounds), Select/GetNext walk the matching rows, and Insert/Update/Delete write the current values.
 // It is not a COM object: Marshal.IsComObject is false for what it hands out.
@@ -32,15 +34,10 @@ namespace BridaTix.Server
             logins[loginString] = new[] { userId, database, server };
         }
 
-        /// <summary>The table behind an object name ("Users", "BridaTix.Users", "MaAccess.Users" and "MaUsers" are one),
-        /// created empty on first use.</summary>
+        /// <summary>The table behind an object name, created empty on first use.</summary>
         public Table Table(string objectName)
         {
             string name = objectName.Substring(objectName.LastIndexOf('.') + 1);
-            if (name.Length > 2 && name.StartsWith("Ma", StringComparison.Ordinal) && char.IsUpper(name[2]))
-            {
-                name = name.Substring(2);
-            }
             lock (tables)
             {
                 Table table;
@@ -61,7 +58,7 @@ namespace BridaTix.Server
             {
                 throw new COMException("Not logged in: " + sLoginStr, unchecked((int)0x80070005));
             }
-            return new RowSet(Table(sObjName)).GetTransparentProxy();
+            return new RowSet(this, Table(sObjName)).GetTransparentProxy();
         }
 
         private bool Connection(string sLoginStr, int part, out object value)

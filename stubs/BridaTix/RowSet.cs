@@ -14,7 +14,9 @@ namespace BridaTix.Server
 {
     internal partial class RowSet : RealProxy, IRemotingTypeInfo
     {
-        private readonly Table table;
+        private Table table;
+        private readonly MaHost server;
+        private bool bound; // the table is the one of the first BridaTix interface asked for
         private Dictionary<string, object> values = Table.NewRow();
         private Condition root;
         private Stack<Condition> groups;
@@ -25,17 +27,26 @@ namespace BridaTix.Server
         private int lastEventCode;
         private Dictionary<string, object> inserted; // the record the last Insert wrote, until Clear or Select
 
-        public RowSet(Table table) : base(typeof(MarshalByRefObject))
+        public RowSet(MaHost server, Table table) : base(typeof(MarshalByRefObject))
         {
+            this.server = server;
             this.table = table;
             Clear();
         }
 
         public string TypeName { get; set; }
 
-        /// <summary>As a COM object answers QueryInterface: any interface may be asked for.</summary>
+        /// <summary>As a COM object answers QueryInterface: any interface may be asked for. The server knows one object
+        /// under several names: its table is the one named after the first BridaTix interface asked for (ILetters:
+        /// Letters), whatever name created it.</summary>
         public bool CanCastTo(Type fromType, object o)
         {
+            if (!bound && fromType.IsInterface && fromType.Namespace == "BridaTix")
+            {
+                bound = true;
+                string name = fromType.Name;
+                table = server.Table(name.Length > 1 && name[0] == 'I' && char.IsUpper(name[1]) ? name.Substring(1) : name);
+            }
             return fromType.IsInterface;
         }
 

@@ -14,8 +14,8 @@ namespace Valraria.Data.Tests
         {
             // A company and an individual as the server's account table holds them (record type and entry-type column
             // by their names).
-            Table(Resources.AccountOfAddressBook).Add(new { Client_Id = "BW3", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Account_FieldName_EntryType = Resources.EntryType_Company, Name = "Brightwater Ltd" });
-            Table(Resources.AccountOfAddressBook).Add(new { Client_Id = "JS1", Contact_Number = 0, Record_Type = Resources.EntryType_Individual, Account_FieldName_EntryType = Resources.EntryType_Individual, Last_Name = "Smith" });
+            Table("Account").Add(new { Client_Id = "BW3", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Account_FieldName_EntryType = Resources.EntryType_Company, Name = "Brightwater Ltd" });
+            Table("Account").Add(new { Client_Id = "JS1", Contact_Number = 0, Record_Type = Resources.EntryType_Individual, Account_FieldName_EntryType = Resources.EntryType_Individual, Last_Name = "Smith" });
             AbEntryAccess access = Master.CreateAbEntryAccess(Login);
 
             AbEntryList entries = access.ReadList();
@@ -61,8 +61,8 @@ namespace Valraria.Data.Tests
         [Fact]
         public void Task_StoredTaskIsReadBack()
         {
-            // A personal task as the server's hot list holds it (the table of the hidden name TaskAccess opens).
-            Table(ar.coe(85493)).Add(new { Record_Id = 41, Text = "Call back about the quote", Schedule_Date = "2026-12-14 09:00:00", Lead_Date = "2026-12-14 08:45:00", Snooze_End_Date = "2026-12-14 10:00:00", Owner_Id = "ADMIN", Creator_Id = "ADMIN" });
+            // A personal task as the server's hot list holds it.
+            Table("HotList").Add(new { Record_Id = 41, Text = "Call back about the quote", Schedule_Date = "2026-12-14 09:00:00", Lead_Date = "2026-12-14 08:45:00", Snooze_End_Date = "2026-12-14 10:00:00", Owner_Id = "ADMIN", Creator_Id = "ADMIN" });
             TaskAccess access = Master.CreateTaskAccess(Login);
 
             Task task = access.ReadList().Cast<Task>().Single(t => t.Text.Value == "Call back about the quote");
