@@ -417,7 +417,7 @@ namespace Valraria.Data
         internal const string ColumnObjectName = "ColumnObjectName";
         internal const string DELIM = "@";
         internal const string DivString = DELIM;
-        internal const string GROUP_TAG = "HC"; // the tags MxString.checkAndSetValue tests
+        internal const string GROUP_TAG = "HC"; // the group tag MxString.checkAndSetValue tests
         internal const string IND_KEY = "IND_KEY";
         internal const string LEAD_KEY = "LEAD_KEY";
         internal const string MULTIPLE_KEY_DELIMITER = DELIM; // keys built with it are read back by Value1..Value4
@@ -431,7 +431,7 @@ namespace Valraria.Data
         internal const string RELATION_KEY = "RELATION_KEY";
         internal const string SEPARATOR = DELIM;
         internal const string SEPARATOR_KEY = DELIM;
-        internal const string USER_TAG = "US";
+        internal const string USER_TAG = "User"; // the user key name the appointment, quota and admin-site readers test
         internal const string USR_KEY = "USR_KEY";
         internal const string m_Seperator = DELIM;
         internal const string m_strKeyPrefix = "m_strKeyPrefix";

@@ -130,7 +130,7 @@ namespace Valraria.Data
                 if (m_bMustBeUserKey || m_bMustBeUserOrGroupKey)
                 {
                     oKey = new MxKey(sNewValue);
-                    bIsUserKey = oKey.IsForObject("US");
+                    bIsUserKey = oKey.IsForObject(MxKey.USER_TAG);
                     bIsGroupKey = oKey.IsForObject("HC");
                     bKeyValid = true;
                     // Fails when a user key is required and this is not one, or when a

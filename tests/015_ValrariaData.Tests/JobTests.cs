@@ -85,6 +85,8 @@ namespace Valraria.Data.Tests
             Appointment stored = access.ReadListRefresh(new ArrayList { meeting.Key }).Cast<Appointment>().Single();
             Assert.Equal("Quarterly review", stored.Text.Value);
             Assert.Equal(60, stored.DurationMinutes.Value);
+            // the owner's calendar lists it
+            Assert.Contains(access.ReadListSpecial("", User.GetUserKeyFromId("ADMIN"), "", "", "", false, 0).Cast<Appointment>(), a => a.Text.Value == "Quarterly review");
         }
 
         [Fact]
