@@ -570,9 +570,9 @@ namespace Valraria.Data
 		public const string CONST_UdfDefaultOpportunity = "CONST_UdfDefaultOpportunity";
 		public const string CONST_UdfDefs = "MAAccess.UDFDefsTbl"; // the UDF definitions object, by the name AbEntryRelationshipAccess creates it with
 		public const string CONST_UdfDependency = "CONST_UdfDependency";
-		public const string CONST_UdfSetup = "CONST_UdfSetup";
+		public const string CONST_UdfSetup = "CODDEF"; // the setup key UdfSetup writes
 		public const string CONST_UdfSetupDef = "CONST_UdfSetupDef";
-		public const string CONST_UdfSetupTableItem = "CONST_UdfSetupTableItem";
+		public const string CONST_UdfSetupTableItem = MxUdfRes.MxRefNameKey;
 		public const string CONST_User1 = "CONST_User1";
 	}
 // GetMergeFieldType: 12 uses in Column.5.cs
@@ -1330,8 +1330,8 @@ namespace Valraria.Data
 		public const string COMPANY = "COMPANY";
 		public const string IDENT_NUM = "IDENT_NUM";
 		public const string IDENT_NUM_OLD = "IDENT_NUM_OLD";
-		public const string SALES_PROCESS = "SALES_PROCESS";
-		public const string SALES_PROCESS_STAGE = "SALES_PROCESS_STAGE";
+		public const string SALES_PROCESS = "SalesProcess"; // the key names the admin site's option tree reads
+		public const string SALES_PROCESS_STAGE = "SalesProcessStage";
 	}
 // MxObjectNames: 6 uses in FavoriteListSearchString.cs
 	public static class MxObjectNames
@@ -1507,7 +1507,7 @@ namespace Valraria.Data
 	public static class MxUdfRes
 	{
 		public const string LookupBaseName = "LookupBaseName";
-		public const string MxRefNameKey = "MxRefNameKey";
+		public const string MxRefNameKey = "UdfSetupTableItem"; // the table-item key name the admin site's option tree reads
 		public const string MxUdfAlternateKey = "MxUdfAlternateKey";
 		public const string MxUdfSysKey = "MxUdfSysKey";
 		public const string idsFieldLabel_ALTERNATE_ID = "idsFieldLabel_ALTERNATE_ID";

@@ -437,6 +437,24 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void CheckedCompletionReasonIsDeletedFromTheOpportunityOptions()
+        {
+            HttpContext context = Context("Content/Preferences.aspx", session: true, signedIn: true);
+            OpportunityAccess opportunities = ValrariaSession.AbMaster.CreateOpportunityAccess(Login);
+            OpportunityCompletionReason reason = new OpportunityCompletionReason(11);
+            reason.Name.Value = "Budget cut";
+            opportunities.InsertOpportunityCompletionReason(reason);
+            Content_Preferences page = SignedInPage<Content_Preferences>(context);
+            // the tree's checked node, its branch code and the reason's key, as the delete button stores it
+            var viewState = (StateBag)typeof(Control).GetProperty("ViewState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(page);
+            viewState["!_CheckedNodes"] = "11," + reason.Key;
+
+            Call(page, "DeleteTreeItems", new System.Collections.ArrayList(), new TreeView(), null);
+
+            Assert.DoesNotContain(opportunities.ReadOpportunityCompletionReasonList(11).Cast<OpportunityCompletionReason>(), r => r.Name.Value == "Budget cut");
+        }
+
+        [Fact]
         public void NewUserWithAMalformedEmailAddressIsRefused()
         {
             HttpContext context = Context("Content/UserDetails.aspx", session: true, signedIn: true);

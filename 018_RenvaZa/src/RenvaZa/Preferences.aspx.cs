@@ -258,14 +258,14 @@ namespace RenvaZa {
 						// for refresh below and the failure is otherwise silent.
 						nodeCode = string.Empty;
 					}
-				} else if (key.IsForObject("OpportunityStage")) {
+				} else if (key.IsForObject("OppStage")) {
 					foreach (OpportunityStage item in CreateOpportunityAccess().ReadOpportunityStageList()) {
 						if (item.Key == value) {
 							CreateOpportunityAccess().DeleteOpportunityStage(item);
 							break;
 						}
 					}
-				} else if (key.IsForObject("OpportunityCompletionReason")) {
+				} else if (key.IsForObject("OppCompRe")) {
 					foreach (OpportunityCompletionReason item in
 						CreateOpportunityAccess().ReadOpportunityCompletionReasonList(int.Parse(nodeCode))) {
 						if (item.Key == value) {
@@ -273,7 +273,7 @@ namespace RenvaZa {
 							break;
 						}
 					}
-				} else if (key.IsForObject("OMSCampaignReason")) {
+				} else if (key.IsForObject("MxResponseReason")) {
 					CampaignAccess campaignAccess = CreateCampaignAccess();
 					foreach (
 						CampaignReason item in campaignAccess.ReadCampaignReasonList((CampaignReasonType) Convert.ToInt32(nodeCode))) {
