@@ -252,7 +252,7 @@ namespace Valraria.Data {
           {
             // Only User, UserGroup and UserTeam owner keys are accepted. Any other key type
             // throws.
-            if (!mxKey.IsForObject("UserGroup") && !mxKey.IsForObject("UserTeam"))
+            if (!mxKey.IsForObject(MxKey.GROUP_TAG) && !mxKey.IsForObject("UserTeam"))
               throw new MxKeyTypeException(sOwnerKey);
             isGroupOwner = true;
             ownerGroupId = mxKey.Value;
@@ -518,7 +518,7 @@ namespace Valraria.Data {
       {
         MxKey ownerKey = new MxKey(sOwnerKey);
         AppointmentList groupList = new AppointmentList();
-        if (ownerKey.IsForObject("UserGroup"))
+        if (ownerKey.IsForObject(MxKey.GROUP_TAG))
         {
           for (int i = 0; i < appointmentList.Count; i++)
           {
@@ -755,7 +755,7 @@ namespace Valraria.Data {
 					if (omxkey.IsForObject("User")) {
             ownerId = omxkey.Value;
 					}
-          else if (omxkey.IsForObject("UserGroup")) {
+          else if (omxkey.IsForObject(MxKey.GROUP_TAG)) {
             ownerId = omxkey.Value;
           }
           else if (omxkey.IsForObject("UserTeam")) {

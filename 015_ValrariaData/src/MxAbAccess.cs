@@ -306,7 +306,7 @@ namespace Valraria.Data
               fldValue = User.ComposeDeletedUserDisplayName(userOrGroupKey);
             }
           }
-          else if (key.IsForObject("GROUPS")) {
+          else if (key.IsForObject(MxKey.GROUP_TAG)) {
             if (m_groupList == null) {
               GroupAccess groupAccess = new GroupAccess(this.m_pMaHost, this.m_sLoginString);
               m_groupList = groupAccess.ReadList("", 0);

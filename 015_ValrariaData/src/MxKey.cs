@@ -417,7 +417,7 @@ namespace Valraria.Data
         internal const string ColumnObjectName = "ColumnObjectName";
         internal const string DELIM = "@";
         internal const string DivString = DELIM;
-        internal const string GROUP_TAG = "HC"; // the group tag MxString.checkAndSetValue tests
+        internal const string GROUP_TAG = "GRP"; // the group key name GroupAccess.Delete tests
         internal const string IND_KEY = "IND_KEY";
         internal const string LEAD_KEY = "LEAD_KEY";
         internal const string MULTIPLE_KEY_DELIMITER = DELIM; // keys built with it are read back by Value1..Value4

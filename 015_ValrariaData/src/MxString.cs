@@ -131,7 +131,7 @@ namespace Valraria.Data
                 {
                     oKey = new MxKey(sNewValue);
                     bIsUserKey = oKey.IsForObject(MxKey.USER_TAG);
-                    bIsGroupKey = oKey.IsForObject("HC");
+                    bIsGroupKey = oKey.IsForObject(MxKey.GROUP_TAG);
                     bKeyValid = true;
                     // Fails when a user key is required and this is not one, or when a
                     // user-or-group key is required and this is neither. A key that does not parse

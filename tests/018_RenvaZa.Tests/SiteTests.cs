@@ -269,7 +269,7 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
-        public void GroupListShowsTheAddressBooksSecurityGroups()
+        public void GroupListShowsTheAddressBooksSecurityGroupsAndDeletesTheCheckedOne()
         {
             HttpContext context = Context("Content/Groups.aspx", session: true, signedIn: true);
             Group group = new Group();
@@ -287,6 +287,16 @@ namespace RenvaZa.Tests
             Call(page, "BindGrid");
 
             Assert.Contains(((System.Collections.ArrayList)grid.DataSource).Cast<Group>(), g => g.Name.Value == "Sales staff");
+
+            // checked in its row, as the list's markup binds the key, and deleted
+            Group listed = ((System.Collections.ArrayList)grid.DataSource).Cast<Group>().Single(g => g.Name.Value == "Sales staff");
+            GridViewRow row = grid.Rows.Cast<GridViewRow>().Single(r => ((System.Collections.ArrayList)grid.DataSource)[r.DataItemIndex] == listed);
+            ((HiddenField)row.FindControl("hdfGroupKey")).Value = listed.Key;
+            ((CheckBox)row.FindControl("chkSelect")).Checked = true;
+            Call(page, "btnDelMsgYes_Click", page, EventArgs.Empty);
+
+            Assert.Equal("", Field<Label>(page, "lblErrMsg").Text);
+            Assert.DoesNotContain(ValrariaSession.AbMaster.CreateGroupAccess(Login).ReadList("", 0).Cast<Group>(), g => g.Name.Value == "Sales staff");
         }
 
         [Fact]
