@@ -236,6 +236,13 @@ namespace Valraria.Data
          mergeParameters.pEntry = entry;
          mergeParameters.bUseShortDateFormat = GetLoggedInUser(m_sLoginString).Calendar.UseShortDateFormat.Value;
 
+         AddMergedRow(dataTable, dataRow, enumerator, count, dataArray, mergeParameters, bDoBooleanDateMerge);
+      }
+
+      /// <summary>Merges each column's text and sort text into the cells after the leading ones and adds the row.</summary>
+      private void AddMergedRow(DataTable dataTable, DataRow dataRow, IEnumerator enumerator, int count, object[] dataArray,
+                                MergeParameters mergeParameters, bool bForceCorporateCurrency)
+      {
          while (enumerator.MoveNext())
          {
             Column column = enumerator.Current as Column;
@@ -246,7 +253,7 @@ namespace Valraria.Data
             // Each column copies the shared setting before merging because the flag lives on the
             // column.
             column.doEmptySortValues = this.doEmptySortValues;
-            column.MergeData(mergeParameters, ref text, ref sortText, bDoBooleanDateMerge);
+            column.MergeData(mergeParameters, ref text, ref sortText, bForceCorporateCurrency);
 
             dataArray[count] = text;
             count++;
@@ -296,19 +303,7 @@ namespace Valraria.Data
          mergeParameters.pDurationNames = pDurationNames;
          mergeParameters.csAccess = this;
          mergeParameters.bUseShortDateFormat = GetLoggedInUser(m_sLoginString).Calendar.UseShortDateFormat.Value;
-         int count = 2;
-         foreach (Column column in columns.Values)
-         {
-            string text = "";
-            string sortText = "";
-            column.doEmptySortValues = this.doEmptySortValues;
-            column.MergeData(mergeParameters, ref text, ref sortText, bForceCorporateCurrency);
-            dataArray[count++] = text;
-            dataArray[count++] = sortText;
-         }
-         DataRow dataRow = dataTable.NewRow();
-         dataRow.ItemArray = dataArray;
-         dataTable.Rows.Add(dataRow);
+         AddMergedRow(dataTable, dataTable.NewRow(), columns.Values.GetEnumerator(), 2, dataArray, mergeParameters, bForceCorporateCurrency);
       }
 
       private void FillTempDataTable(DataTable dataTable, MxAbObject entry, 
