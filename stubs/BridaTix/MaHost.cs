@@ -3,9 +3,9 @@
 // added with AddLogin, the table named after the first BridaTix interface the caller casts the object to (the code
 // names one object in several ways: "Letters", "MxLetterDocRW" ... cast to ILetters all open Letters); an object never
 // cast opens the table named by the part of its name after its last dot. The object answers to whatever BridaTix
-// interface the caller casts it to, and works
-// as the server's row sets do: Clear, then property sets filter (SubFilterStart/End group them, SetRange, SetMinValue
-// and SetLikeValue add bounds), Select/GetNext walk the matching rows, and Insert/Update/Delete write the current values.
+// interface the caller casts it to, and works as the server's row sets do: Clear, then property sets filter
+// (SubFilterStart/End group them, SetRange, SetMinValue and SetLikeValue add bounds), Select/GetNext walk the matching
+// rows, and Insert/Update/Delete write the current values.
 // It is not a COM object: Marshal.IsComObject is false for what it hands out.
 using System;
 using System.Collections.Generic;
