@@ -1941,7 +1941,7 @@ namespace Valraria.Data
 	{
 		public const string AbEntryCustomStringsBaseName = "AbEntryCustomStringsBaseName";
 		public const string AccountOfAddressBook = "AccountOfAddressBook";
-		public const string Account_FieldName_EntryType = "Account_FieldName_EntryType";
+		public const string Account_FieldName_EntryType = "Record_Type"; // the column the entry-type filter tests against the record types
 		public const string CdMoneyToStringFormat = "CdMoneyToStringFormat";
 		public const string EntityName_Company = "EntityName_Company";
 		public const string EntityName_Contact = "EntityName_Contact";

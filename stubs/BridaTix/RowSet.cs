@@ -163,6 +163,10 @@ namespace BridaTix.Server
                         return null;
                     case "Insert":
                         Dictionary<string, object> row = new Dictionary<string, object>(values, StringComparer.OrdinalIgnoreCase);
+                        if (table.Name == "Account")
+                        {
+                            AddAccount(row);
+                        }
                         table.Insert(row);
                         inserted = row;
                         values = new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase);
@@ -186,6 +190,25 @@ namespace BridaTix.Server
                     return more;
                 }
                 throw new NotSupportedException(table.Name + "." + name + " is not served by this stand-in.");
+            }
+        }
+
+        /// <summary>A new entry of the address book: the server gives it a client id when it has none, and its default
+        /// address row (contact number 0).</summary>
+        private void AddAccount(Dictionary<string, object> row)
+        {
+            object clientId;
+            if (!row.TryGetValue("Client_Id", out clientId) || "".Equals(clientId ?? ""))
+            {
+                row["Client_Id"] = clientId = Guid.NewGuid().ToString("N").Substring(0, 20).ToUpperInvariant();
+            }
+            Table addresses = server.Table("Address");
+            if (!addresses.rows.Any(a => Values.Compare(a.ContainsKey("Client_Id") ? a["Client_Id"] : null, clientId) == 0))
+            {
+                Dictionary<string, object> address = Table.NewRow();
+                address["Client_Id"] = clientId;
+                address["Contact_Number"] = 0;
+                addresses.Insert(address);
             }
         }
 

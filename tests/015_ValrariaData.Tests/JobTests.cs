@@ -12,14 +12,16 @@ namespace Valraria.Data.Tests
         [Fact]
         public void AbEntry_ListedByTheirType()
         {
-            // A company and an individual as the server's account table holds them (record type and entry-type column
-            // by their names).
-            Table("Account").Add(new { Client_Id = "BW3", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Account_FieldName_EntryType = Resources.EntryType_Company, Name = "Brightwater Ltd" });
-            Table("Account").Add(new { Client_Id = "JS1", Contact_Number = 0, Record_Type = Resources.EntryType_Individual, Account_FieldName_EntryType = Resources.EntryType_Individual, Last_Name = "Smith" });
             AbEntryAccess access = Master.CreateAbEntryAccess(Login);
+            // A company added (the server gives it its client id and default address), and an individual as the
+            // server's account table holds it.
+            Company company = new Company();
+            company.CompanyName.Value = "Brightwater Ltd";
+            access.Insert(company);
+            Table("Account").Add(new { Client_Id = "JS1", Contact_Number = 0, Record_Type = Resources.EntryType_Individual, Last_Name = "Smith" });
 
             AbEntryList entries = access.ReadList();
-            Assert.Contains(entries.OfType<Company>(), c => c.ClientId.Value == "BW3");
+            Assert.Contains(entries.OfType<Company>(), c => c.CompanyName.Value == "Brightwater Ltd");
             Assert.Contains(entries.OfType<Individual>(), c => c.ClientId.Value == "JS1");
         }
 

@@ -32,8 +32,8 @@ namespace Valraria.Data.Tests
         [Fact]
         public void AbEntry_DuplicateClientIdAndManagedEntriesAreGuarded()
         {
-            Table("Account").Add(new { Client_Id = "BW5", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Account_FieldName_EntryType = Resources.EntryType_Company, Name = "Open Ltd" });
-            Table("Account").Add(new { Client_Id = "BW6", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Account_FieldName_EntryType = Resources.EntryType_Company, Name = "Managed Ltd", Assigned_To = "JDOE" });
+            Table("Account").Add(new { Client_Id = "BW5", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Name = "Open Ltd" });
+            Table("Account").Add(new { Client_Id = "BW6", Contact_Number = 0, Record_Type = Resources.EntryType_Company, Name = "Managed Ltd", Assigned_To = "JDOE" });
             AbEntryAccess access = Master.CreateAbEntryAccess(Login);
 
             Company duplicate = new Company();

@@ -171,7 +171,7 @@ namespace Valraria.Wireless.Tests
         private static string NewEntry(string clientId)
         {
             MaHostClass.Server.Table("Account").Add(new { Client_Id = clientId, Contact_Number = 0, Record_Type = "EntryType_Individual",
-                Account_FieldName_EntryType = "EntryType_Individual", Last_Name = "Buyer " + clientId });
+                Last_Name = "Buyer " + clientId });
             return ValrariaSession.AbMaster.CreateAbEntryAccess(Login).ReadList().OfType<Individual>().Single(c => c.ClientId.Value == clientId).Key;
         }
 
