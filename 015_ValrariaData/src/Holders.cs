@@ -1950,7 +1950,7 @@ namespace Valraria.Data
 		public static readonly string EntryType_Company = AbEntry.RECORD_TYPE_ORGANIZATION; // the record type Company.WriteToAccount writes
 		public const string EntryType_Contact = "EntryType_Contact";
 		public const string EntryType_Inactive_Contact = "EntryType_Inactive_Contact";
-		public const string EntryType_Individual = "EntryType_Individual";
+		public const string EntryType_Individual = "N"; // the record type Individual.WriteToAccount writes
 		public const string FirstLevelDelim = "FirstLevelDelim";
 		public static string GetString(int p0) { return HiddenString.Get(p0); }
 		public const string RowLevelRights = "RowLevelRights";

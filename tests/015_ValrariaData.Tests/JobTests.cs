@@ -13,16 +13,18 @@ namespace Valraria.Data.Tests
         public void AbEntry_ListedByTheirType()
         {
             AbEntryAccess access = Master.CreateAbEntryAccess(Login);
-            // A company added (the server gives it its client id and default address), and an individual as the
-            // server's account table holds it.
+            // A company and an individual added (the server gives each its client id and default address).
             Company company = new Company();
             company.CompanyName.Value = "Brightwater Ltd";
             access.Insert(company);
-            Table("Account").Add(new { Client_Id = "JS1", Contact_Number = 0, Record_Type = Resources.EntryType_Individual, Last_Name = "Smith" });
+            Individual individual = new Individual();
+            individual.LastName.Value = "Smith";
+            access.Insert(individual);
 
             AbEntryList entries = access.ReadList();
             Assert.Contains(entries.OfType<Company>(), c => c.CompanyName.Value == "Brightwater Ltd");
-            Assert.Contains(entries.OfType<Individual>(), c => c.ClientId.Value == "JS1");
+            Assert.Contains(entries.OfType<Individual>(), c => c.LastName.Value == "Smith");
+            Assert.DoesNotContain(entries.OfType<Individual>(), c => c.LastName.Value == "Brightwater Ltd");
         }
 
         [Fact]

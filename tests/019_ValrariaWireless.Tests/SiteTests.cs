@@ -170,7 +170,7 @@ namespace Valraria.Wireless.Tests
         /// <summary>The key of a new individual of the address book.</summary>
         private static string NewEntry(string clientId)
         {
-            MaHostClass.Server.Table("Account").Add(new { Client_Id = clientId, Contact_Number = 0, Record_Type = "EntryType_Individual",
+            MaHostClass.Server.Table("Account").Add(new { Client_Id = clientId, Contact_Number = 0, Record_Type = "N",
                 Last_Name = "Buyer " + clientId });
             return ValrariaSession.AbMaster.CreateAbEntryAccess(Login).ReadList().OfType<Individual>().Single(c => c.ClientId.Value == clientId).Key;
         }
