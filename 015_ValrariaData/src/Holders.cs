@@ -466,7 +466,7 @@ namespace Valraria.Data
 		public const string g_sRECORDTYPE_ANSWERINGMACHINE = "g_sRECORDTYPE_ANSWERINGMACHINE";
 		public const string g_sRECORDTYPE_CONTACT = "g_sRECORDTYPE_CONTACT";
 		public const string g_sRECORDTYPE_HOMEPAGE = "g_sRECORDTYPE_HOMEPAGE";
-		public const string g_sRECORDTYPE_INDIVIDUAL = "g_sRECORDTYPE_INDIVIDUAL";
+		public const string g_sRECORDTYPE_INDIVIDUAL = Resources.EntryType_Individual; // the record type Individual.WriteToAccount writes
 		public const string g_sRECORDTYPE_WEBPAGE = "g_sRECORDTYPE_WEBPAGE";
 		public const string g_sSEARCH_CLOSE = "g_sSEARCH_CLOSE";
 		public const string g_sSEARCH_ITEM_OPEN = "g_sSEARCH_ITEM_OPEN";
@@ -1164,9 +1164,9 @@ namespace Valraria.Data
 		public static readonly string OBJ_COMPANY = ar.coe(17532); // the object names the entries build their keys with (BuildKey)
 		public const string OBJ_CONTACT = "ContactView";
 		public const string OBJ_INDIVIDUAL = "Individual";
-		public const string RECORD_TYPE_COMPANY = "RECORD_TYPE_COMPANY";
-		public const string RECORD_TYPE_CONTACT = "RECORD_TYPE_CONTACT";
-		public const string RECORD_TYPE_INDIVIDUAL = "RECORD_TYPE_INDIVIDUAL";
+		public static readonly string RECORD_TYPE_COMPANY = AbEntry.RECORD_TYPE_ORGANIZATION; // the record types the entries write
+		public const string RECORD_TYPE_CONTACT = Valraria.Data.Resources.EntryType_Contact;
+		public const string RECORD_TYPE_INDIVIDUAL = Valraria.Data.Resources.EntryType_Individual;
 		public const string ROWLEVELRIGHTS_ACCE = "ROWLEVELRIGHTS_ACCE";
 		public const string SYSTEM_ACCE = "SYSTEM_ACCE";
 	}
@@ -1319,7 +1319,7 @@ namespace Valraria.Data
 		public const string MX_CONFIG_DATATYPE_INT = "MX_CONFIG_DATATYPE_INT";
 		public const string MX_RECTYPE_ACC = "MX_RECTYPE_ACC";
 		public const string MX_RECTYPE_COM = "MX_RECTYPE_COM";
-		public const string MX_RECTYPE_CON = "MX_RECTYPE_CON";
+		public const string MX_RECTYPE_CON = Resources.EntryType_Contact; // the contact record type the entry list filters on
 		public const string MX_RECTYPE_IC = "MX_RECTYPE_IC";
 		public const string MX_RECTYPE_USR = "MX_RECTYPE_USR";
 		public const string USER_NAME_SYSTEM = "USER_NAME_SYSTEM";
