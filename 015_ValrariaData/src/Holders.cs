@@ -1055,7 +1055,7 @@ namespace Valraria.Data
 		public const string MX_TOKEN_PLXSALESTEAM = "MX_TOKEN_PLXSALESTEAM";
 		public const string MX_TOKEN_SORT_ORDER_ASCENDING = "MX_TOKEN_SORT_ORDER_ASCENDING";
 		public const string MX_TOKEN_SORT_ORDER_DESCENDING = "MX_TOKEN_SORT_ORDER_DESCENDING";
-		public const string MX_USER_CLASS = "MX_USER_CLASS";
+		public const string MX_USER_CLASS = MxKey.USER_TAG; // user keys, as User writes them
 		public const string MX_USER_CRM_ADMIN = "MX_USER_CRM_ADMIN";
 		public const string MX_USER_CRM_MGR = "MX_USER_CRM_MGR";
 		public const string NONE = "NONE";
@@ -1482,7 +1482,7 @@ namespace Valraria.Data
 // MxTableNames: 4 uses in ColumnSetupAccess.cs
 	public static class MxTableNames
 	{
-		public const string CURRENCY = "CURRENCY";
+		public const string CURRENCY = "Currency"; // currency keys, as Currency writes them
 		public const string DETAIL_DEFS = "DETAIL_DEFS";
 	}
 // MxUdf: 8 uses in iv.d.cs
