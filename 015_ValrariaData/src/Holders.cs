@@ -450,12 +450,12 @@ namespace Valraria.Data
 		public const string g_sEMAIL_MATCH_PREFIX = "g_sEMAIL_MATCH_PREFIX";
 		public const string g_sEMAIL_MATCH_SUFFIX = "g_sEMAIL_MATCH_SUFFIX";
 		public const string g_sENTRY_CHOICE_NEW_ADDRESS_OVERWRITE = "g_sENTRY_CHOICE_NEW_ADDRESS_OVERWRITE";
-		public const string g_sEnumerator_AbEntry = "g_sEnumerator_AbEntry";
-		public const string g_sEnumerator_Address = "g_sEnumerator_Address";
-		public const string g_sEnumerator_Company = "g_sEnumerator_Company";
-		public const string g_sEnumerator_Contact = "g_sEnumerator_Contact";
+		public const string g_sEnumerator_AbEntry = MxObjectType.MX_AB_ENTRY; // the entry key names, as the entries write them
+		public const string g_sEnumerator_Address = "ADDRESS"; // address keys, as Address writes them
+		public static readonly string g_sEnumerator_Company = MxConstants.OBJ_COMPANY;
+		public const string g_sEnumerator_Contact = MxConstants.OBJ_CONTACT;
 		public const string g_sEnumerator_Entry = "g_sEnumerator_Entry";
-		public const string g_sEnumerator_Individual = "g_sEnumerator_Individual";
+		public const string g_sEnumerator_Individual = MxConstants.OBJ_INDIVIDUAL;
 		public const string g_sEnumerator_Journal = "g_sEnumerator_Journal";
 		public const string g_sEnumerator_LeadPrefix = "g_sEnumerator_LeadPrefix";
 		public const string g_sLDC_INVIDUALS_RECORD_PREFIX = "g_sLDC_INVIDUALS_RECORD_PREFIX";
