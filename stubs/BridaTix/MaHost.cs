@@ -159,11 +159,6 @@ namespace BridaTix.Server
                         lastIdentity = Math.Max(lastIdentity, Convert.ToInt32(id));
                     }
                 }
-                // A group added keeps the id it was added with as its original id, which its key is made of.
-                if (Name == "SysGroups" && !row.ContainsKey("Original_Group_Id"))
-                {
-                    row["Original_Group_Id"] = row.ContainsKey("Group_Id") ? row["Group_Id"] : null;
-                }
                 rows.Add(row);
             }
         }

@@ -163,10 +163,7 @@ namespace BridaTix.Server
                         return null;
                     case "Insert":
                         Dictionary<string, object> row = new Dictionary<string, object>(values, StringComparer.OrdinalIgnoreCase);
-                        if (table.Name == "Account")
-                        {
-                            AddAccount(row);
-                        }
+                        FillServerColumns(row);
                         table.Insert(row);
                         inserted = row;
                         values = new Dictionary<string, object>(row, StringComparer.OrdinalIgnoreCase);
@@ -193,10 +190,19 @@ namespace BridaTix.Server
             }
         }
 
-        /// <summary>A new entry of the address book: the server gives it a client id when it has none, and its default
+        /// <summary>What the server fills in for a new row itself: a group keeps the id it was added with as its original
+        /// id, which its key is made of; an entry of the address book gets a client id when it has none, and its default
         /// address row (contact number 0).</summary>
-        private void AddAccount(Dictionary<string, object> row)
+        private void FillServerColumns(Dictionary<string, object> row)
         {
+            if (table.Name == "SysGroups" && !row.ContainsKey("Original_Group_Id"))
+            {
+                row["Original_Group_Id"] = row.ContainsKey("Group_Id") ? row["Group_Id"] : null;
+            }
+            if (table.Name != "Account")
+            {
+                return;
+            }
             object clientId;
             if (!row.TryGetValue("Client_Id", out clientId) || "".Equals(clientId ?? ""))
             {
