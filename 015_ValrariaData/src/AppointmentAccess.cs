@@ -250,7 +250,7 @@ namespace Valraria.Data {
           }
           else
           {
-            // Only User, UserGroup and UserTeam owner keys are accepted. Any other key type
+            // Only user, group and UserTeam owner keys are accepted. Any other key type
             // throws.
             if (!mxKey.IsForObject(MxKey.GROUP_TAG) && !mxKey.IsForObject("UserTeam"))
               throw new MxKeyTypeException(sOwnerKey);

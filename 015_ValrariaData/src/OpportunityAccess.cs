@@ -1158,41 +1158,41 @@ namespace Valraria.Data
 
 		private DataTable GetAverageActionPlanMetricValues(DataTable table)
 		{
-			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count == 0 ? 0 : Sum(v, null) / v.Count; });
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return AggregateMetric("AVERAGE", v); });
 		}
 
 		private DataTable GetCountActionPlanMetricValues(DataTable table)
 		{
-			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count; });
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return AggregateMetric("COUNT", v); });
 		}
 
 		// The threshold functions take only the values above zero.
 		private DataTable GetThresholdAverageActionPlanMetricValues(DataTable table)
 		{
-			return AggregateMetric(table, delegate (List<double> v, List<double> w) { List<double> p = v.FindAll(x => x > 0); return p.Count == 0 ? 0 : Sum(p, null) / p.Count; });
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return AggregateMetric("AVERAGE", v.FindAll(x => x > 0)); });
 		}
 
 		private DataTable GetThresholdTotalActionPlanMetricValues(DataTable table)
 		{
-			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return Sum(v.FindAll(x => x > 0), null); });
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return AggregateMetric("SUM", v.FindAll(x => x > 0)); });
 		}
 
 		// The weighted functions weigh each value by its probability of closing (percent).
 		private DataTable GetWeightedAverageActionPlanMetricValues(DataTable table)
 		{
-			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count == 0 ? 0 : Sum(v, w) / v.Count; });
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return v.Count == 0 ? 0 : WeightedSum(v, w) / v.Count; });
 		}
 
 		private DataTable GetWeightedSumActionPlanMetricValues(DataTable table)
 		{
-			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return Sum(v, w); });
+			return AggregateMetric(table, delegate (List<double> v, List<double> w) { return WeightedSum(v, w); });
 		}
 
-		private static double Sum(List<double> values, List<double> weights)
+		private static double WeightedSum(List<double> values, List<double> weights)
 		{
 			double sum = 0;
 			for (int i = 0; i < values.Count; i++)
-				sum += weights == null ? values[i] : values[i] * weights[i] / 100.0;
+				sum += values[i] * weights[i] / 100.0;
 			return sum;
 		}
 
