@@ -113,14 +113,17 @@ namespace Microsoft.Office.Core
             return enabled == null || enabled == "true";
         }
 
-        /// <summary>The user clicks a button: its onAction callback runs.</summary>
+        /// <summary>The user clicks a button: its onAction callback runs; a check box's gets its new state, the opposite of getPressed.</summary>
         public void Click(string id)
         {
             XElement e = Find(id);
             string onAction = (string)e.Attribute("onAction");
             if (onAction == null)
                 throw new InvalidOperationException("Control " + id + " has no onAction");
-            Call(onAction, ControlOf(e));
+            if (e.Name.LocalName == "checkBox")
+                Call(onAction, ControlOf(e), !(bool)Call((string)e.Attribute("getPressed"), ControlOf(e)));
+            else
+                Call(onAction, ControlOf(e));
         }
 
         /// <summary>The user picks an item of a drop-down: onAction(control, itemId, index).</summary>
