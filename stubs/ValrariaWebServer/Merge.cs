@@ -25,7 +25,8 @@ namespace ValrariaWebServer
         {
             { "FieldListAbEntry", new[] { "C.MrMs", "Mr/Ms", "C.FirstName", "First Name", "C.LastName", "Last Name", "C.CompanyName", "Company",
                 "C.AddressLine1", "Address Line 1", "C.AddressLine2", "Address Line 2", "C.City", "City", "C.StateProvince", "State/Province",
-                "C.ZipCode", "Zip Code", "C.Country", "Country", "C.Phone1", "Phone 1", "C.Phone2", "Phone 2", "C.EmailAddress", "E-mail" } },
+                "C.ZipCode", "Zip Code", "C.Country", "Country", "C.Phone1", "Phone 1", "C.Phone2", "Phone 2", "C.EmailAddress", "E-mail",
+                "C.NameAndAddress", "Name and Address" } },
             { "FieldListUser", new[] { "UC.Name", "User Name", "UC.UserId", "User ID", "UC.schrxfbkEmailschrx0020Address", "User E-mail" } },
             { "FieldListOpportunity", new[] { "O.Objective", "Objective", "O.StatusName", "Status", "O.Stage", "Stage", "O.CloseDate", "Close Date" } },
             { "FieldListCSCase", new[] { "S.CaseNumber", "Case Number", "S.Subject", "Subject", "S.StatusName", "Status", "S.Deadline", "Deadline" } },
@@ -125,6 +126,7 @@ namespace ValrariaWebServer
                 case "S.Subject": return cs == null ? null : cs.Subject;
                 case "S.StatusName": return cs == null ? null : cs.StatusName;
                 case "S.Deadline": return cs == null ? null : cs.Deadline.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                case "C.NameAndAddress": return entry == null ? null : Address(entry.Key);
                 default: return entry == null ? null : entry.Field(field.Substring(2));
             }
         }
