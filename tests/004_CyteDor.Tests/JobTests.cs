@@ -117,6 +117,35 @@ namespace CyteDor.Tests
         }
 
         [Fact]
+        public void PrintCurrent_WithMergeAndSaveTicked_AlsoSavesThePrintedPreviewToTheRecord()
+        {
+            Crm.UseClient(TalkToBrowser.CLIENT.WEB);
+            Letter("Reminder");
+            Crm.Ribbon.Click("Preview");
+            Crm.Answering = f =>
+            {
+                SaveDocumentDlg d = f as SaveDocumentDlg;
+                if (d != null)
+                    d.DocName = "Reminder";
+                f.DialogResult = DialogResult.OK;
+            };
+
+            Crm.Ribbon.Click("MergeAndSave");
+            try
+            {
+                Crm.Ribbon.Click("PrintCurrent");
+            }
+            finally
+            {
+                Crm.Ribbon.Click("MergeAndSave");
+            }
+
+            ValrariaWebServer.Document saved = Crm.Server.Crm.Documents.Last(d => d.Name == "Reminder");
+            Assert.Equal(new[] { Crm.WebKey(0) }, saved.Keys);
+            Assert.StartsWith("Hello Ada", new Aspose.Words.Document(new MemoryStream(saved.Data)).ToString(Aspose.Words.SaveFormat.Text));
+        }
+
+        [Fact]
         public void SaveDocument_UploadsTheMergedDocument()
         {
             Crm.UseClient(TalkToBrowser.CLIENT.WEB);
