@@ -692,11 +692,11 @@ namespace Valraria.Data
                     CopyOfSpecialRecordCopyOfSpecialRecordHotList(oldId, 0, newId, 0, oldOppId, newOppId, hl);
                     MxKey planKey = new MxKey();
                     planKey.ObjectName = ar.coe(19326);
-                    // The plan key is the new Opp_Id, MxKey.DELIM and the new Opp_Number, read
+                    // The plan key is the new Opp_Id, ar.coe(17518) and the new Opp_Number, read
                     // after Insert. The appointment call always passes deleteOldRow true, so each
                     // matching appointment is updated with this master plan. The empty newId
                     // leaves its client unchanged.
-                    planKey.Value = newOppId.ToString() + MxKey.DELIM + Convert.ToString(opportunityTable.Opp_Number);
+                    planKey.Value = newOppId.ToString() + ar.coe(17518) + Convert.ToString(opportunityTable.Opp_Number);
                     CopyOfSpecialRecordAppointments(oldId, oldNumber, "", 0, planKey.ToString(), appts, true);
                     CopyOfSpecialRecordCustomChild(oldOppId, 0, newOppId, 0, ec, customChildEx, hppdet, nt, lt, deleteOldRow);
                 }

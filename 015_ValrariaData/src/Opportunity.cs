@@ -2085,7 +2085,7 @@ namespace Valraria.Data
             key.ObjectName = ar.coe(19326);
             // The same key shape as ReconstructMainKey, so the result matches m_key for the same
             // ID.
-            key.Value = opportunityId.ToString() + MxKey.DELIM + ar.coe(17500);
+            key.Value = opportunityId.ToString() + ar.coe(17518) + ar.coe(17500);
             return key.ToString();
         }
 
@@ -2132,7 +2132,7 @@ namespace Valraria.Data
         {
 			MxKey key = new MxKey();
             key.ObjectName = ar.coe(19326);
-            key.Value = Id.ToString() + MxKey.DELIM + Convert.ToString(number);
+            key.Value = Id.ToString() + ar.coe(17518) + Convert.ToString(number);
             return key.ToString();
         }
 
@@ -2335,7 +2335,7 @@ namespace Valraria.Data
         internal void ReconstructMainKey()
         {
             // The key's second part is fixed, so the key depends only on OpportunityId.
-            m_key.ObjectName = ar.coe(19326); m_key.Value = OpportunityId.ToString() + MxKey.DELIM + ar.coe(17500);
+            m_key.ObjectName = ar.coe(19326); m_key.Value = OpportunityId.ToString() + ar.coe(17518) + ar.coe(17500);
         }
 
         /// <summary>

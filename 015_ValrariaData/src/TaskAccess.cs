@@ -1008,7 +1008,7 @@ namespace Valraria.Data
 				{
 					MxKey oppKey = new MxKey();
 					oppKey.ObjectName = ar.coe(19326);
-					oppKey.Value = string.Concat(pTask.OpportunityId.m_sValue, MxKey.DELIM, ar.coe(17500));
+					oppKey.Value = string.Concat(pTask.OpportunityId.m_sValue, ar.coe(17518), ar.coe(17500));
 					OpportunityAccess oppAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
 					OpportunityList opportunities = oppAccess.ReadList(MxSearchString.MakeKEY(oppKey.ToString()), 0);
 					if(opportunities.Count > 0)
