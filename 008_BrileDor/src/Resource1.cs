@@ -8,7 +8,7 @@ namespace BrileDor
 {
     /// <summary>
     /// The part's resources: the strings of Resource1.resx, the frame, gauge and chart bitmaps (embedded PNGs,
-    /// Resources/*.png, plain placeholders: the drawn originals are not in the tree) and the LCD digit font
+    /// Resources/*.png, plain placeholders) and the LCD digit font
     /// (DejaVu Sans Mono Bold from Debian's fonts-dejavu-core, embedded at build time in place of the original font).
     /// </summary>
     internal class Resource1
@@ -29,18 +29,18 @@ namespace BrileDor
 
         internal static CultureInfo Culture { get; set; }
 
-        internal static string MSG_ERROR_SERVER_LOGIN_FAILED => ResourceManager.GetString("MSG_ERROR_SERVER_LOGIN_FAILED", Culture);
-        internal static string MSG_ERROR_FAILED_INIT_MAACCESS => ResourceManager.GetString("MSG_ERROR_FAILED_INIT_MAACCESS", Culture);
-        internal static string MSG_ERROR_DASHBOARD_NOT_AVAILABLE => ResourceManager.GetString("MSG_ERROR_DASHBOARD_NOT_AVAILABLE", Culture);
-        internal static string MSG_ERROR_DASHBOARD_NOT_AVAILABLE_FOR_WIRELESS => ResourceManager.GetString("MSG_ERROR_DASHBOARD_NOT_AVAILABLE_FOR_WIRELESS", Culture);
-        internal static string Error_Page_HTML => ResourceManager.GetString("Error_Page_HTML", Culture);
-        internal static string DashboardPageTemplate_MobileAccess => ResourceManager.GetString("DashboardPageTemplate_MobileAccess", Culture);
+        internal static string MSG_ERROR_SERVER_LOGIN_FAILED { get { return ResourceManager.GetString("MSG_ERROR_SERVER_LOGIN_FAILED", Culture); } }
+        internal static string MSG_ERROR_FAILED_INIT_MAACCESS { get { return ResourceManager.GetString("MSG_ERROR_FAILED_INIT_MAACCESS", Culture); } }
+        internal static string MSG_ERROR_DASHBOARD_NOT_AVAILABLE { get { return ResourceManager.GetString("MSG_ERROR_DASHBOARD_NOT_AVAILABLE", Culture); } }
+        internal static string MSG_ERROR_DASHBOARD_NOT_AVAILABLE_FOR_WIRELESS { get { return ResourceManager.GetString("MSG_ERROR_DASHBOARD_NOT_AVAILABLE_FOR_WIRELESS", Culture); } }
+        internal static string Error_Page_HTML { get { return ResourceManager.GetString("Error_Page_HTML", Culture); } }
+        internal static string DashboardPageTemplate_MobileAccess { get { return ResourceManager.GetString("DashboardPageTemplate_MobileAccess", Culture); } }
 
-        internal static Bitmap linearBandBg => (Bitmap)ResourceManager.GetObject("linearBandBg", Culture);
-        internal static Bitmap thermo_bgTop => (Bitmap)ResourceManager.GetObject("thermo_bgTop", Culture);
-        internal static Bitmap thermo_alarm => (Bitmap)ResourceManager.GetObject("thermo_alarm", Culture);
-        internal static Bitmap thermo_bgBottom => (Bitmap)ResourceManager.GetObject("thermo_bgBottom", Culture);
-        internal static byte[] DS_DIGIB => (byte[])ResourceManager.GetObject("DS_DIGIB", Culture);
+        internal static Bitmap linearBandBg { get { return (Bitmap)ResourceManager.GetObject("linearBandBg", Culture); } }
+        internal static Bitmap thermo_bgTop { get { return (Bitmap)ResourceManager.GetObject("thermo_bgTop", Culture); } }
+        internal static Bitmap thermo_alarm { get { return (Bitmap)ResourceManager.GetObject("thermo_alarm", Culture); } }
+        internal static Bitmap thermo_bgBottom { get { return (Bitmap)ResourceManager.GetObject("thermo_bgBottom", Culture); } }
+        internal static byte[] DS_DIGIB { get { return (byte[])ResourceManager.GetObject("DS_DIGIB", Culture); } }
 
         /// <summary>Strings from the compiled resx; a bitmap or the font from the embedded file of that name.</summary>
         private class Manager : ResourceManager

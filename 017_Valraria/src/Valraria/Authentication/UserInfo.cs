@@ -43,6 +43,6 @@ namespace Valraria.Authentication
     /// <summary>The identity providers of an address book, read as a list or as an array.</summary>
     public class IdPList : List<IdPInfo>
     {
-        public static implicit operator IdPInfo[](IdPList list) => list.ToArray();
+        public static implicit operator IdPInfo[](IdPList list) { return list.ToArray(); }
     }
 }
