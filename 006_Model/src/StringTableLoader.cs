@@ -1,6 +1,6 @@
 /// <summary>
 /// Integer-keyed string tables of this assembly. The program hides its own strings (SQL table and column names,
-/// operators, key prefixes, messages) behind these keys; the tables are not in the tree and stay absent, and
+/// operators, key prefixes, messages) behind these keys; the tables are absent, and
 /// nothing here decodes them. Each look-up hands back the key itself, marked with '#' (e.g. "#26624"), never the
 /// text it stands for.
 /// </summary>

@@ -2,7 +2,7 @@ namespace Valraria.Data
 {
 	// Names the AbEntryAccess pieces use bare. The key object names are those the entry classes
 	// write into their keys (Individual, Contact, Company); the config-setting fields are those
-	// ConfigSettingAccess searches by. The rest are values not in the tree: each holds its own name.
+	// ConfigSettingAccess searches by. The rest each hold their own name.
 	public partial class AbEntryAccess
 	{
 		internal const string TABLEINDIVIDUAL = "Individual";

@@ -14,7 +14,7 @@ namespace Valraria.Data
 	/// </summary>
 	public class ArticleAccess : MxAbAccess
 	{
-		// The article field names, an integer-indexed table that is not in the tree (hidden strings).
+		// The article field names, an integer-indexed table (hidden strings).
 		internal static readonly HiddenStringTable ms_arsaFieldNames = new HiddenStringTable();
 		// The documents table (ProgID and key object name) and the friendly names of the searchable
 		// fields: entries of the same hidden tables, in the order ArticleSearchString registers them.

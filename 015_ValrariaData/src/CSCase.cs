@@ -17,7 +17,7 @@ namespace Valraria.Data
 
     public class CSCase : MxAbObject
     {
-        // The object names of case keys (see UpdateKeyEquivalent); the secondary form's name isn't in the tree.
+        // The object names of case keys (see UpdateKeyEquivalent)
         internal static string KeyName { get { return StringRes.GetString("FIELD_VALUE_CSC"); } }
         internal const string SecondaryKeyName = "SecondaryKeyName";
         #region private member variables

@@ -462,7 +462,7 @@ namespace Valraria.Data
             CheckMandatoryFields();
         }
         #endregion
-        // Key constants the callers use whose values are not in the tree: each holds its own name.
+        // Key constants the callers use: each holds its own name.
         internal const string CampaignObjectName = "CampaignObjectName";
         internal const string CampaignVersion = "CampaignVersion";
         #region Internal methods

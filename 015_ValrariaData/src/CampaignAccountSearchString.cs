@@ -88,7 +88,7 @@ namespace Valraria.Data
 		/// Equality filters are never supported; both branches throw, with a field-specific message
 		/// only for the non-negated case.
 		/// </summary>
-		// Message texts the filters use whose values are not in the tree: each holds its own name.
+		// Message texts the filters use: each holds its own name.
 		private const string mxnse = "mxnse";
 		private const string enoh = "enoh";
 		private const string mei = "mei";

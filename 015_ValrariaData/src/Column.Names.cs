@@ -4,7 +4,7 @@ namespace Valraria.Data
 	// (ColumnSetupAccess.UpdateColumnList) and with a GetMergeFieldType value (GetNativeMergeFieldList), so
 	// the address book set is the address book merge type; the other sets are distinct numbers of their own.
 	// Each column name is the internal name a column text refers to (the MAX... key and merge field) or
-	// the field reference stored for it; their values are not in the tree: each holds its own name.
+	// the field reference stored for it: each holds its own name.
 	public partial class Column
 	{
 		internal const int ValrariaAddressBookColumnSet = GetMergeFieldType.AbEntryMetaStructure;

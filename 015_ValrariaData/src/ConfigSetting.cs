@@ -16,12 +16,11 @@ namespace Valraria.Data
         // Search field names of the key and task codes.
         internal const string KEY_CODE = "KeyCode";
         internal const string TASK_CODE = "TaskCode";
-        // Other versions' names for the search field names.
+        // The search field names under the names their callers use.
         internal const string m_sFLD_KEYCODE = KEY_CODE;
         internal const string m_sFLD_TASKCODE = TASK_CODE;
         internal const string m_sFLD_SUBKEYCODE = "SubKeyCode";
-        // Sub key of the key field setting of an address book list (value not in the tree: it
-        // holds its own name).
+        // Sub key of the key field setting of an address book list (it holds its own name).
         internal const string m_sSUBKEYCODE_AB_KEY_FIELD = "m_sSUBKEYCODE_AB_KEY_FIELD";
         public MxInteger RecordId;
         public MxString ApplicationCode;

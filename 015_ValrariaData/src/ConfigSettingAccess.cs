@@ -2129,8 +2129,7 @@ namespace Valraria.Data
             }
         }
 
-		// Key and sub key codes of the settings read below (values not in the tree: each holds its
-		// own name).
+		// Key and sub key codes of the settings read below (each holds its own name).
 		internal const string KEY_OPP_NOTIFY_TEMPLATE = "KEY_OPP_NOTIFY_TEMPLATE";
 		internal const string KEY_OPP_NOTIFY_RECIPIENTS = "KEY_OPP_NOTIFY_RECIPIENTS";
 		internal const string SUBKEY_TEAM_LEADER = "SUBKEY_TEAM_LEADER";

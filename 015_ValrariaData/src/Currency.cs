@@ -360,7 +360,7 @@ namespace Valraria.Data
         /// Throws MxKeyTypeException for a key of another object type and leaves the record's
         /// currency id untouched.
         /// </summary>
-        // Other versions' name for SetCurrencyIdFromKey (the key filter of CurrencySearchString).
+        // Forwards to SetCurrencyIdFromKey (the key filter of CurrencySearchString).
         static internal void SetKeyFilter(ref BridaTix.ICurrency pCurrency, string keyString) { SetCurrencyIdFromKey(ref pCurrency, keyString); }
 
         static internal void SetCurrencyIdFromKey(ref BridaTix.ICurrency pCurrency, string keyString)

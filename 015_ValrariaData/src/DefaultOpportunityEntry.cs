@@ -34,7 +34,7 @@ namespace Valraria.Data
             return pKey.ToString();
         }
 
-        // Other versions' names for the reads and the write of the opportunity record.
+        // These forward to the reads and the write of the opportunity record.
         internal void ReadFromDb(BridaTix.IMaHost ma, string conId, System.Resources.ResourceManager theFieldNamesResource)
         {
             SetFieldLabels(ma, conId, theFieldNamesResource);

@@ -26,7 +26,7 @@ namespace Valraria.Data
         // shared owner marker).
         internal const string EntityRightsProgId = "EntityRightsProgId";
         internal static string MaxpropOwnerAccess { get { return My.g("E"); } }
-        // Other version's name for the member that stands for every user (public).
+        // The member that stands for every user (public).
         internal static string PublicKey { get { return MaxpropOwnerAccess; } }
         /// <summary>
         /// The entity ID of the entity that these rights pertain to

@@ -135,7 +135,7 @@ namespace Valraria.Data
 		/// updated, owners not yet stored are inserted, and stored owners that appear in either
 		/// list are kept. Rights value 1 means full access and 2 means read access.
 		/// </summary>
-		// Other versions' names for the reads and the write of the rights records.
+		// These forward to the reads and the write of the rights records.
 		internal static void StoreFullaReadLevelSecurityForTaskRecord(IRowLevelRights rowLevelRights, int entityType, int entityMachineId, int entitySequenceNumber, StringCollection fullAccessList, StringCollection readAccessList)
 		{
 			UpdateEntityRightsRecords(rowLevelRights, (EntityTypes)entityType, entityMachineId, entitySequenceNumber, fullAccessList, readAccessList);

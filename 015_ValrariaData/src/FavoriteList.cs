@@ -234,7 +234,7 @@ namespace Valraria.Data
 		/// </summary>
 		/// <param name="pFavoriteList"></param>
 		/// <returns></returns>
-		// Other versions' names for getFavoriteListProperties and SetFieldLabels.
+		// These forward to getFavoriteListProperties and SetFieldLabels.
 		internal bool Read(BridaTix.IFavorites pFavoriteList) { return getFavoriteListProperties(pFavoriteList); }
 		internal void Initialize(BridaTix.IMaHost ma, string conId, System.Resources.ResourceManager theFieldNamesResource) { SetFieldLabels(ma, conId, theFieldNamesResource); }
 
@@ -492,7 +492,7 @@ namespace Valraria.Data
 		/// Returns the favorite list id held in a key.
 		/// </summary>
 		/// <param name="sKey"></param>
-        // Other version's name for convertKeyToCode.
+        // Forwards to convertKeyToCode.
         internal static int bmt(string sKey) { return convertKeyToCode(sKey); }
 
         internal static int convertKeyToCode(string sKey)
@@ -654,7 +654,7 @@ namespace Valraria.Data
 
 		// Separates the list ids kept in one config value ("5,7,3").
 		internal const string bna = ",";
-		// The search field of a list's type description; its name is not in the tree.
+		// The search field of a list's type description (it holds its own name).
 		internal const string TYPE_DESC = "TYPE_DESC";
 	};
 

@@ -311,8 +311,7 @@ namespace Valraria.Data
             return String.Compare(x.m_sFieldLabel, y.m_sFieldLabel);
         }
 
-        // Field names and label resource ids of the lists above; their values are not in the tree:
-        // each holds its own name.
+        // Field names and label resource ids of the lists above: each holds its own name.
         internal const string COMPANY_FIELD__COMPANY_NAME_LABEL = "COMPANY_FIELD__COMPANY_NAME_LABEL";
         internal const string COMPANY_FIELD__COMPANY_NAME_NAME = "COMPANY_FIELD__COMPANY_NAME_NAME";
         internal const string COMPANY_FIELD__CONTACT_LABEL = "COMPANY_FIELD__CONTACT_LABEL";

@@ -4,8 +4,7 @@ using System.Globalization;
 namespace Valraria.Data
 {
 	// The integer-keyed string tables the code reads its texts from (field names, object names,
-	// ProgIDs, labels). The tables are not in the tree: the accessors are declared as the callers
-	// call them, and each gives its id as text, so the same id always gives the same string.
+	// ProgIDs, labels). The tables are absent: each accessor gives its id as text, so the same id always gives the same string.
 	internal static class HiddenString
 	{
 		internal static string Get(int id)

@@ -2,24 +2,20 @@ using System;
 
 namespace Valraria.Data
 {
-	// Constant holders and enums that the files use and that are not in the tree, declared from
-	// their callers with the members called. Their values are not in the tree either: a string
+	// Constant holders and enums that the files use, with the members called: a string
 	// constant holds its own name, numbers are distinct, enum members count from zero. Accessors of
 	// the integer-keyed string tables give the id as text (see HiddenStrings.cs); a name-keyed one
 	// gives the key.
-// AB: 4 uses in CustomizationAccess.cs
 	public static class AB
 	{
 		public const string CUSTOMIZATION = "CUSTOMIZATION";
 		public const string CUSTOMIZATION_LINK = "CUSTOMIZATION_LINK";
 		public const string CUSTOMIZATION_STRING = "CUSTOMIZATION_STRING";
 	}
-// APP_TYPE: 1 uses in CampaignReason.cs
 	public static class APP_TYPE
 	{
 		public const int CAMPAIGN_REASON = 17; // CampaignReason.Type and OMSObject.CreateOMSObject take 17-19
 	}
-// AccAdminFields: 43 uses in Individual.Extras.cs
 	public enum AccAdminFields
 	{
 		ACCOUNT_MANAGER,
@@ -66,25 +62,21 @@ namespace Valraria.Data
 		WEBSITE,
 		ZIP_CODE,
 	}
-// ActionPlanRes: 4 uses in ActionPlanAccess.cs
 	public static class ActionPlanRes
 	{
 		public const string sActionPlanKey = "sActionPlanKey";
 		public const string sActionPlanKeyList = "sActionPlanKeyList";
 		public const string sPlanKeyEmpty = "sPlanKeyEmpty";
 	}
-// ActionPlanSys: 5 uses in ActionPlanAccess.cs
 	public static class ActionPlanSys
 	{
 		// The entity a plan hangs off, as actionplan.cs packs it into Entity_Type.
 		public enum eType { typeAbClientUnlinked = 0, typeAbClientLinked = 1, typeClient = 2, typeOpp = 3, typeCampaign = 5 }
 	}
-// AddressRights: 1 uses in EntityRightsAccess.cs
 	public static class AddressRights
 	{
 		public const string MaxpropAddressKeyPrefix = "MaxpropAddressKeyPrefix";
 	}
-// AlignmentType: 11 uses in Column.6.cs, ColumnSetupAccess.2.cs
 	public enum AlignmentType
 	{
 		Auto,
@@ -92,12 +84,10 @@ namespace Valraria.Data
 		Left,
 		Right,
 	}
-// AppResource: 42 uses in UdfSetupTableItem.cs
 	public static class AppResource
 	{
 		public static string GetString(object p0) { return Convert.ToString(p0); }
 	}
-// AppResources: 35 uses in Task.cs
 	public static class AppResources
 	{
 		public const string aaUser = "aaUser";
@@ -133,19 +123,16 @@ namespace Valraria.Data
 		public const string apDateOffset = "apDateOffset";
 		public const string apDateOffsetUnit = "apDateOffsetUnit";
 	}
-// ApplicationStrings: 2 uses in SalesProcess.cs, SalesProcessStage.cs
 	public static class ApplicationStrings
 	{
 		public const string INDEX_OUT_OF_RANGE = "INDEX_OUT_OF_RANGE";
 	}
-// CampaignSearchType: 3 uses in AutomatedCampaign.cs
 	public static class CampaignSearchType
 	{
 		public const int SearchTypeDateRange = 1;
 		public const int SearchTypeDateRange1 = 2;
 		public const int SearchTypeDateRange2 = 3;
 	}
-// CampaignStatus: 26 uses in AutomatedCampaign.cs, Campaign.cs, OptionAccess.cs
 	public enum CampaignStatus
 	{
 		Abandoned,
@@ -157,32 +144,27 @@ namespace Valraria.Data
 		Suspended,
 		Updated,
 	}
-// CampaignType: 4 uses in AutomatedCampaign.cs, Campaign.cs
 	public static class CampaignType
 	{
 		// Type codes of Campaign.GetHardCodedDescOf (0, 10, 15, 20, 30); the automated ones are 10-30.
 		public const int FixedDateAutomatedCampaign = 15;
 		public const int TraditionalCampaign = 0;
 	}
-// ConfigCompanyName: 6 uses in OpportunityAccess.8.cs
 	public static class ConfigCompanyName
 	{
 		public const string OpportunityTbl = "OpportunityTbl";
 		public const string SalesProcessStageTbl = "SalesProcessStageTbl";
 		public const string SalesProcessTbl = "SalesProcessTbl";
 	}
-// ConstColumnText: 5 uses in ColumnSetupAccess.cs
 	public static class ConstColumnText
 	{
 		public const string kWITH_STRING = "kWITH_STRING";
 	}
-// ConstString: 6 uses in ColumnSetupAccess.cs
 	public static class ConstString
 	{
 		public const string PRIVATE_COLUMN_SETUP = "PRIVATE_COLUMN_SETUP";
 		public const string kSPACE = "kSPACE";
 	}
-// Constants: 5 uses in AppointmentAccess.4.cs, ColumnSetup.cs
 	public static class Constants
 	{
 		public const string AddBookColumnSetupIdForQuotas = "AddBookColumnSetupIdForQuotas";
@@ -235,7 +217,6 @@ namespace Valraria.Data
 		public const string ktypeNotes = "ktypeNotes";
 		public const string ktypeUDFValues = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 	}
-// Consts: 55 uses in UdfAccess.7.cs
 	public static class Consts
 	{
 		public const string AllowDot = "AllowDot";
@@ -291,17 +272,14 @@ namespace Valraria.Data
 			public const string ServiceTicket = "ServiceTicket";
 		}
 	}
-// ContactRights: 1 uses in EntityRightsAccess.cs
 	public static class ContactRights
 	{
 		public const string MaxpropContactKeyPrefix = "MaxpropContactKeyPrefix";
 	}
-// CorporationRights: 1 uses in EntityRightsAccess.cs
 	public static class CorporationRights
 	{
 		public const string MaxpropCorporationKeyPrefix = "MaxpropCorporationKeyPrefix";
 	}
-// CustomizationResType: 15 uses in Customization.cs
 	public enum CustomizationResType
 	{
 		Common,
@@ -313,32 +291,27 @@ namespace Valraria.Data
 		String,
 		Unknown,
 	}
-// DBStateFlags: 8 uses in OpportunitySearchString.cs
 	public static class DBStateFlags
 	{
 		public const int ARCHIVED = 1;
 		public const int CLOSED = 2;
 	}
-// DataAccess: 6 uses in ColumnSetupAccess.cs
 	public static class DataAccess
 	{
 		public const string Column_SortValue = "Column_SortValue";
 		public const string Column_Text = "Column_Text";
 		public const string TYPE_ID = "TYPE_ID";
 	}
-// DataConst: 3 uses in SalesProcessAccess.cs
 	public static class DataConst
 	{
 		public const string cSALES_PROCESS_STAGE_Tbl = "cSALES_PROCESS_STAGE_Tbl";
 		public const string cSALES_PROCESS_Tbl = "cSALES_PROCESS_Tbl";
 		public const string cSEPARATOR = "cSEPARATOR";
 	}
-// DateFieldNames: 5 uses in OpportunitySearchString.cs
 	public static class DateFieldNames
 	{
 		public const string DUEDATE = "DUEDATE";
 	}
-// Dictionaries: 34 uses in AutoCampaignEmailAttachment.cs, CampaignMessage.cs, Library.cs
 	public static class Dictionaries
 	{
 		public static class Iso
@@ -368,7 +341,6 @@ namespace Valraria.Data
 			public const string File = "File";
 		}
 	}
-// DurationFieldNames: 8 uses in OpportunitySearchString.cs
 	public static class DurationFieldNames
 	{
 		public const string DURATION17 = "DURATION17";
@@ -376,73 +348,60 @@ namespace Valraria.Data
 		public const string DURATION4 = "DURATION4";
 		public const string DURATION5 = "DURATION5";
 	}
-// EClientType: 2 uses in OpportunityAccess.8.cs
 	public static class EClientType
 	{
 		public const int Opportunity = 1;
 	}
-// EEventCode: 3 uses in OpportunityAccess.8.cs
 	public static class EEventCode
 	{
 		public const int NotFound = 1;
 	}
-// EInteractionAttr: 2 uses in OpportunityAccess.8.cs
 	public static class EInteractionAttr
 	{
 		public const int Status = 1;
 		public const int To = 2;
 	}
-// EInteractionType: 2 uses in OpportunityAccess.8.cs
 	public static class EInteractionType
 	{
 		public const int InternalNote = 1;
 		public const int NoteToContact = 2;
 	}
-// ENotifyFlag: 1 uses in OpportunityAccess.8.cs
 	public static class ENotifyFlag
 	{
 		public const int Others = 1;
 	}
-// EOopportunityStatus: 3 uses in OpportunityAccess.8.cs
 	public static class EOopportunityStatus
 	{
 		public const int Closed = 1;
 	}
-// ESalesProcessType: 3 uses in OpportunityAccess.8.cs
 	public static class ESalesProcessType
 	{
 		public const int Definition = 1;
 		public const int Opportunity = 2;
 	}
-// ESelectType: 19 uses in OpportunityAccess.8.cs
 	public static class ESelectType
 	{
 		public const int Exact = 1;
 		public const int First = 2;
 	}
-// EStatusIntChangeType: 2 uses in OpportunityAccess.8.cs
 	public static class EStatusIntChangeType
 	{
 		public const int Auto = 1;
 	}
-// Entity: 2 uses in CampaignSearchString.cs
 	public static class Entity
 	{
 		public const string MX_CONTACT_MANAGER_OBJ_CODE = "MX_CONTACT_MANAGER_OBJ_CODE";
 	}
-// EntityRightsDataType: 3 uses in AbEntryAccess.3.cs
 	public static class EntityRightsDataType
 	{
 		// The rights rows of address book entries are kept under master table 1 (AbEntryAccess.12,
 		// and the entity type AbEntryAccess.9 reads them with).
 		public const int AbEntry = 1;
 	}
-// EntryGroup: 2 uses in ColumnSetupAccess.cs
 	public static class EntryGroup
 	{
 		public const int ENTRY = 1;
 	}
-// Enums: 48 uses in AbEntryAccess.3.cs
 	public static class Enums
 	{
 		public const string g_sAccServerDetail = "g_sAccServerDetail";
@@ -473,17 +432,14 @@ namespace Valraria.Data
 		public const string g_sSEARCH_LIST_EMPTY = "g_sSEARCH_LIST_EMPTY";
 		public const string g_sSEARCH_LIST_OPEN = "g_sSEARCH_LIST_OPEN";
 	}
-// EventInteractionActionType: 1 uses in OpportunityAccess.8.cs
 	public static class EventInteractionActionType
 	{
 		public const int Delete = 1;
 	}
-// FieldId: 1 uses in UdfAccess.2.cs
 	public static class FieldId
 	{
 		public const int NamesDistributionMethodOut = 1;
 	}
-// Fields: 33 uses in ColumnSetup.cs
 	public static class Fields
 	{
 		public const string FIELD_CREATOR_ID = "FIELD_CREATOR_ID";
@@ -505,7 +461,6 @@ namespace Valraria.Data
 		public const string KEY_Id_Objtype_Separator = "KEY_Id_Objtype_Separator";
 		public const string OBJECT_COLUMN_SETUP = "OBJECT_COLUMN_SETUP";
 	}
-// FiscalYearStartMonth: 13 uses in MxAbAccessFiscal.cs
 	public enum FiscalYearStartMonth
 	{
 		// Stored values 0 to 11 (MxAbAccessFiscal.ReadFiscalYearStartMonth, GetMonthName adds 1).
@@ -523,13 +478,11 @@ namespace Valraria.Data
 		October = 9,
 		September = 8,
 	}
-// Format: 3 uses in ColumnList.cs
 	public static class Format
 	{
 		public const int Header = 1;
 		public const int Icon = 2;
 	}
-// G0GMYA08XPFxfHIBBEMZ0oMg: 24 uses in AutoCampaignTemplate.cs, AutomatedCampaign.cs
 	public static class G0GMYA08XPFxfHIBBEMZ0oMg
 	{
 		public const string ID13721 = "ID13721";
@@ -554,7 +507,6 @@ namespace Valraria.Data
 		public const string ID7452 = "ID7452";
 		public const string ID7521 = "ID7521";
 	}
-// GeneralLib: 37 uses in UdfAccess.4.cs
 	public static class GeneralLib
 	{
 		public const string CONST_AbEntry = "CONST_AbEntry";
@@ -575,7 +527,6 @@ namespace Valraria.Data
 		public const string CONST_UdfSetupTableItem = MxUdfRes.MxRefNameKey;
 		public const string CONST_User1 = "CONST_User1";
 	}
-// GetMergeFieldType: 12 uses in Column.5.cs
 	public static class GetMergeFieldType
 	{
 		public const int AbEntryMetaStructure = 1;
@@ -586,7 +537,6 @@ namespace Valraria.Data
 		public const int TaskMetaStructure = 6;
 		public const int UserInfoMetaStructure = 7;
 	}
-// GlobalDefines: 12 uses in Group.cs, GroupMember.cs, SecurityPermissions.cs
 	public static class GlobalDefines
 	{
 		public const string ErrorResourceFile = "ErrorResourceFile";
@@ -596,7 +546,6 @@ namespace Valraria.Data
 		public const string sOBJTYPE_RIGHTSTBL = "sOBJTYPE_RIGHTSTBL";
 		public const string sOBJTYPE_USERS = MxKey.USER_TAG;
 	}
-// GlobalValue: 10 uses in columnsetup.data.cs
 	public static class GlobalValue
 	{
 		public const string kColumnViewTypeABEntryGrid = "kColumnViewTypeABEntryGrid";
@@ -610,7 +559,6 @@ namespace Valraria.Data
 		public const string kUdfOpportunityType = "kUdfOpportunityType";
 		public const string kUdfTaskType = "kUdfTaskType";
 	}
-// IndicatorHelpers: 11 uses in QuotaAccess.cs
 	public static class IndicatorHelpers
 	{
 		public const string labelFieldValue = "labelFieldValue";
@@ -623,28 +571,23 @@ namespace Valraria.Data
 		public const string labelFinancialSummaryStageTwoActual = "labelFinancialSummaryStageTwoActual";
 		public const string labelFinancialSummaryStageTwoProbability = "labelFinancialSummaryStageTwoProbability";
 	}
-// KeyFlags: 1 uses in UdfAccess.5.cs
 	public static class KeyFlags
 	{
 		public const int FlagKeyObject = 1;
 	}
-// KeyLiterals: 2 uses in ActionPlanAccess.cs
 	public static class KeyLiterals
 	{
 		public const string sAll = "sAll";
 	}
-// KeyType: 3 uses in FavoriteListAccess.cs
 	public static class KeyType
 	{
 		public const string ID_FAVORITES = "FAVLST"; // the object name favourite-list keys are built with (FavoriteList.setKey)
 	}
-// LeadAction: 4 uses in iv.d.cs
 	public static class LeadAction
 	{
 		public const string KeyName = "KeyName";
 		public const string SecondaryKeyName = "SecondaryKeyName";
 	}
-// LibraryDataType: 17 uses in CompanyLibAccess.cs, CompanyLibDocInfo.cs, CompanyLibInfo.cs
 	public enum LibraryDataType
 	{
 		EmbededDocument,
@@ -658,20 +601,17 @@ namespace Valraria.Data
 		DataTypeDocument = EmbededDocument,
 		Web = CLib_DocType_WebPage,
 	}
-// Link: 10 uses in CompanyLibInfo.cs
 	public static class Link
 	{
 		public const string CompositeName = "CompositeName";
 		public const string HistoryName = "HistoryName";
 		public const string LinkName = "LinkName";
 	}
-// ListSeparator: 5 uses in AbEntryAccess.9.cs
 	public static class ListSeparator
 	{
 		public const string SemiColon = "SemiColon";
 		public const string Tilda = "Tilda";
 	}
-// MaAccess: 8 uses in iv.d.cs, OpportunityAccess.3.cs
 	public static class MaAccess
 	{
 		public const string MACLSID_MaDetail = "MACLSID_MaDetail";
@@ -679,7 +619,6 @@ namespace Valraria.Data
 		public const string MACLSID_MaUDFDefsTbl = "MAAccess.UDFDefsTbl"; // the UDF definitions object, by the name AbEntryRelationshipAccess creates it with
 		public const string MACLSID_MaUDFValuesTbl = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 	}
-// MaConstants: 27 uses in AbEntryAccess.9.cs, SalesProcessAccess.cs, UserAccess.cs
 	public static class MaConstants
 	{
 		public const string CASENOTIFY_CASEID_TO_READ_ALL_CCGROUP = "CASENOTIFY_CASEID_TO_READ_ALL_CCGROUP";
@@ -696,7 +635,6 @@ namespace Valraria.Data
 		public const string TABLE_OPP = "TABLE_OPP";
 		public const string cmOCSalesProcess = "cmOCSalesProcess";
 	}
-// MaFieldName: 47 uses in Column.5.cs
 	public static class MaFieldName
 	{
 		// The merge field id of a field name (each holds its own name).
@@ -725,7 +663,6 @@ namespace Valraria.Data
 		public const string vContactEmailAddress1 = "vContactEmailAddress1";
 		public const string vContactWebsite = "vContactWebsite";
 	}
-// MaGlobal: 29 uses in UserAccess.cs
 	public static class MaGlobal
 	{
 		public static class CaseLinkPrimaryTypes
@@ -747,7 +684,6 @@ namespace Valraria.Data
 			public const string OBJECT_USER = MxKey.USER_TAG; // the object name user keys are built with (User.GetUserKeyFromId)
 		}
 	}
-// MaKeyKind: 26 uses in ActionPlanAccess.cs
 	public static class MaKeyKind
 	{
 		public const string ab = "ab";
@@ -764,12 +700,10 @@ namespace Valraria.Data
 		public const string task = "task";
 		public const string taskTemplate = "taskTemplate";
 	}
-// MaObjects: 2 uses in AddressAccess.cs
 	public static class MaObjects
 	{
 		public const string Addresses = "Addresses";
 	}
-// MaOmDirectAccessClsid: 5 uses in ActionPlanAccess.cs
 	public static class MaOmDirectAccessClsid
 	{
 		public const string omActionPlanTbl = "omActionPlanTbl";
@@ -778,37 +712,31 @@ namespace Valraria.Data
 		public const string omNotesTbl = "omNotesTbl";
 		public const string omUDFValuesTbl = "MAAccess.UDFValuesTbl"; // the UDF values object, by the name AbEntryRelationshipAccess creates it with
 	}
-// MaOmViewClsid: 2 uses in ActionPlanAccess.cs
 	public static class MaOmViewClsid
 	{
 		public const string omAppointments = "omAppointments";
 		public const string omHotList = "omHotList";
 	}
-// MaRecord: 3 uses in mxEmailDocHash.cs
 	public static class MaRecord
 	{
 		public const string PROP_RECORD_ID = "PROP_RECORD_ID"; // a DataTable column name (mxEmailDocHash)
 	}
-// MaTableConstants: 2 uses in MandatoryFieldsAccess.cs
 	public static class MaTableConstants
 	{
 		public const string ConfigTable = "ConfigTable";
 		public const string DetailDefTable = "DetailDefTable";
 	}
-// MaTables: 2 uses in MxAbAccess.cs
 	public static class MaTables
 	{
 		public const string ActivityId = "ActivityId";
 		public const string RegardingID = "RegardingID";
 	}
-// MandatoryDefinition: 165 uses in MandatoryFieldDef.cs, MandatoryFields.cs
 	public enum MandatoryDefinition
 	{
 		AlwaysMandatory,
 		Mandatory,
 		Optional,
 	}
-// MandatoryFieldsOwner: 14 uses in MandatoryFields.cs, MandatoryFieldsAccess.cs
 	public enum MandatoryFieldsOwner
 	{
 		CS,
@@ -823,7 +751,6 @@ namespace Valraria.Data
 		ActivityWithAccount,
 		CompanySales,
 	}
-// MarketingActivityStatus: 11 uses in AutoCampaignActivity.cs
 	public enum MarketingActivityStatus
 	{
 		Aborted,
@@ -835,19 +762,16 @@ namespace Valraria.Data
 		Processing,
 		Unknown,
 	}
-// MarketingPlanActivityType: 3 uses in AutoCampaignEmailActivity.cs, AutoCampaignFaxActivity.cs, AutoCampaignPrintActivity.cs
 	public enum MarketingPlanActivityType
 	{
 		Email,
 		Fax,
 		Print,
 	}
-// MaxDataLocal: 143 uses in OpportunitySearchString.cs
 	public static class MaxDataLocal
 	{
 		public static string GetString(object p0) { return Convert.ToString(p0); }
 	}
-// MaxDef: 35 uses in User.2.cs
 	public static class MaxDef
 	{
 		public const string FIELD_ADDRESS1 = "FIELD_ADDRESS1";
@@ -877,7 +801,6 @@ namespace Valraria.Data
 		public const string FIELD_WEBSITE = "FIELD_WEBSITE";
 		public const string FIELD_ZIPCODE = "FIELD_ZIPCODE";
 	}
-// MaxFossilKeys: 2 uses in ActionPlanAccess.cs
 	public static class MaxFossilKeys
 	{
 		// Whether the day of a date is one of the user's working days (the calendar preferences).
@@ -896,7 +819,6 @@ namespace Valraria.Data
 			}
 		}
 	}
-// MaxTable: 33 uses in AbEntryAccess.4.cs
 	public static class MaxTable
 	{
 		public const string ipAccount = "ipAccount";
@@ -912,7 +834,6 @@ namespace Valraria.Data
 		public const string ipRowLevelRights = "ipRowLevelRights";
 		public const string ipSCase = "ipSCase";
 	}
-// MaxTypes: 25 uses in UdfAccess.3.cs
 	public static class MaxTypes
 	{
 		public const string BbAcct = "BbAcct";
@@ -928,7 +849,6 @@ namespace Valraria.Data
 		public const string UdtList = "UdtList";
 		public const string UdtSetup = "UdtSetup";
 	}
-// MonitoringRuleType: 9 uses in MonitoringRule.cs, OpportunityAccess.6.cs, QuotaSearchString.cs
 	public enum MonitoringRuleType
 	{
 		// The catalog Type codes MonitoringRule stores and tests (HasMonitoredChanges: 15, 16).
@@ -938,12 +858,10 @@ namespace Valraria.Data
 		NotifyOnScheduling = 0,
 		NotifyOnServer = 1,
 	}
-// Msg: 25 uses in Attachment.cs, EMail.cs
 	public static class Msg
 	{
 		public static string get_LDS(string p0) { return Convert.ToString(p0); }
 	}
-// MxAbApptTblMarshaler: 1 uses in OpportunityAccess.4.cs
 	public static class MxAbApptTblMarshaler
 	{
 		public static class CLSID
@@ -951,12 +869,10 @@ namespace Valraria.Data
 			public const string OBJECT_NAME = "OBJECT_NAME";
 		}
 	}
-// MxAbConstants: 4 uses in OpportunityAccess.4.cs
 	public static class MxAbConstants
 	{
 		public const string EMPTY_KEY = "EMPTY_KEY";
 	}
-// MxAbEntityType: 2 uses in FieldDef.cs
 	public enum MxAbEntityType
 	{
 		// The entity type numbers of MxAbObject.GetEntityTypeFromKey whose field lists
@@ -964,7 +880,6 @@ namespace Valraria.Data
 		MXABENTITYCOMPANY = 2,
 		MXABENTITYCONTACT = 5,
 	}
-// MxAbHotListMarshaler: 1 uses in OpportunityAccess.4.cs
 	public static class MxAbHotListMarshaler
 	{
 		public static class CLSID
@@ -972,13 +887,11 @@ namespace Valraria.Data
 			public const string OBJECT_NAME = "OBJECT_NAME";
 		}
 	}
-// MxAbLookupItemList: 3 uses in UdfAccess.2.cs
 	public static class MxAbLookupItemList
 	{
 		public const string OPTION_LIST_IN = "OPTION_LIST_IN";
 		public const string sm_sLookupListIdSep = "sm_sLookupListIdSep";
 	}
-// MxAbStageTblMarshaler: 1 uses in OpportunityAccess.4.cs
 	public static class MxAbStageTblMarshaler
 	{
 		public static class CLSID
@@ -986,7 +899,6 @@ namespace Valraria.Data
 			public const string OBJECT_NAME = "OBJECT_NAME";
 		}
 	}
-// MxCLiterals: 9 uses in OPPORTUNITYSUCCESSFACTOR.CS
 	public static class MxCLiterals
 	{
 		public const string kszDefaultDisplayScore = "kszDefaultDisplayScore";
@@ -999,13 +911,11 @@ namespace Valraria.Data
 		public const string kszText = "kszText";
 		public const string kszWeightDesc = "kszWeightDesc";
 	}
-// MxCampaignAccount: 2 uses in CampaignAccountAccess.cs
 	public static class MxCampaignAccount
 	{
 		public const string CAMPAIGNACCOUNT_INTERFACE_NAME = "CAMPAIGNACCOUNT_INTERFACE_NAME";
 		public const string CAMPAIGNACCOUNT_OBJECT_NAME = "CAMPAIGNACCOUNT_OBJECT_NAME";
 	}
-// MxClass: 38 uses in UdfAccess.6.cs, UdfAccess.cs
 	public static class MxClass
 	{
 		public const string FORMULATBL = "FORMULATBL";
@@ -1033,13 +943,11 @@ namespace Valraria.Data
 		public static readonly string sxMxcServiceRequest = CSCase.KeyName;
 		public const string sxMxcUser = MxKey.USER_TAG;
 	}
-// MxConst: 6 uses in AppointmentAccess.4.cs
 	public static class MxConst
 	{
 		public const string APPT_DATACODE = "APPT_DATACODE";
 		public const string APPT_DEFAULT_CALENDAR_NAME = "APPT_DEFAULT_CALENDAR_NAME";
 	}
-// MxConstants: 126 uses in AbEntry.cs, OpportunityAccess.10.cs, QuotaAccess.cs
 	public static class MxConstants
 	{
 		public const string MX_OPP_CLASS = "MX_OPP_CLASS";
@@ -1170,7 +1078,6 @@ namespace Valraria.Data
 		public const string ROWLEVELRIGHTS_ACCE = "ROWLEVELRIGHTS_ACCE";
 		public const string SYSTEM_ACCE = "SYSTEM_ACCE";
 	}
-// MxConsts: 21 uses in UdfAccess.2.cs
 	public static class MxConsts
 	{
 		public const string EntryTypeCSCase = "EntryTypeCSCase";
@@ -1185,13 +1092,11 @@ namespace Valraria.Data
 		public const string SiteSettingFieldKeyCode = "SiteSettingFieldKeyCode";
 		public const string SiteSettingFieldTaskCode = "SiteSettingFieldTaskCode";
 	}
-// MxCursorType: 17 uses in UdfAccess.2.cs
 	public static class MxCursorType
 	{
 		public const int ctFwd = 1;
 		public const int ctKeyset = 2;
 	}
-// MxDataType: 142 uses in Column.4.cs
 	public static class MxDataType
 	{
 		public const int mxDATE = 1;
@@ -1202,14 +1107,12 @@ namespace Valraria.Data
 		public const int mxSHORT = 6;
 		public const int mxSTR = 7;
 	}
-// MxDetailValueType: 2 uses in ColumnSetupAccess.cs
 	public static class MxDetailValueType
 	{
-		// Compared with a detail definition's Client_Type; the values are not in the tree.
+		// Compared with a detail definition's Client_Type.
 		public const int SELECTION = 2;
 		public const int TEXT = 1;
 	}
-// MxEmail: 4 uses in EMail.cs
 	public static class MxEmail
 	{
 		public const string ATTACHMENT_REF_TYPE_SUFFIX = "ATTACHMENT_REF_TYPE_SUFFIX";
@@ -1217,7 +1120,6 @@ namespace Valraria.Data
 		public const string CC = "CC";
 		public const string TO = "TO";
 	}
-// MxError: 2 uses in OpportunityAccess.7.cs
 	public static class MxError
 	{
 		public static class Code
@@ -1225,7 +1127,6 @@ namespace Valraria.Data
 			public const uint FRCODE_E_TARGET_NOT_FOUND = 1;
 		}
 	}
-// MxFieldDataType: 62 uses in FieldDef.cs
 	public enum MxFieldDataType
 	{
 		DateTime,
@@ -1243,7 +1144,6 @@ namespace Valraria.Data
 		Unsigned = Integer,
 		Alpha = String,
 	}
-// MxFieldType: 12 uses in UdfDefinition.cs
 	public static class MxFieldType
 	{
 		// A UDF's data type, bits 8 to 12 of its style (UdfDefinition's switch: 0 table to 6 duration).
@@ -1255,51 +1155,43 @@ namespace Valraria.Data
 		public const int MX_FIELD_TYPE_STRING = 3;
 		public const int MX_FIELD_TYPE_TABLE = 0;
 	}
-// MxForConfigSetting: 9 uses in AbEntryAccess.4.cs
 	public static class MxForConfigSetting
 	{
 		public const string s_ApplicationCode = "ApplicationCode";
 		public const string s_KeyCode = "KeyCode";
 		public const string s_TaskCode = "TaskCode";
 	}
-// MxForContact: 2 uses in AbEntryAccess.4.cs
 	public static class MxForContact
 	{
 		public const string s_contact_number = "s_contact_number";
 	}
-// MxForDefaultStartupView: 6 uses in AbEntryAccess.4.cs
 	public static class MxForDefaultStartupView
 	{
 		public const string s_CONTENT = "s_CONTENT";
 		public const string s_EXPRS = "s_EXPRS";
 		public const string s_REQUESTTYPE = "s_REQUESTTYPE";
 	}
-// MxForDetailDefs: 1 uses in AbEntryAccess.4.cs
 	public static class MxForDetailDefs
 	{
 		public const string s_DetailDefType = "s_DetailDefType";
 	}
-// MxForDetailDefsOption: 1 uses in AbEntryAccess.4.cs
 	public static class MxForDetailDefsOption
 	{
 		public const string s_RCContact = "s_RCContact";
 	}
-// MxForRelatedListType: 2 uses in AbEntryAccess.4.cs
 	public static class MxForRelatedListType
 	{
 		public const string s_Individual = "s_Individual";
 	}
-// MxGroupedDataType: 157 uses in Column.4.cs
 	public static class MxGroupedDataType
 	{
-		// Or-ed together by Column.4.cs: distinct bits (the values are not in the tree).
+		// Or-ed together by Column.4.cs: distinct bits.
 		public const int mxCOUNTER = 0x100;
 		public const int mxGroupCounter = 1;
 		public const int mxGroupDate = 2;
 		public const int mxGroupString = 4;
 		public const int mxLONG = 0x200;
 	}
-// MxKeywordFields: 5 uses in FavoriteListSearchString.cs
 	public static class MxKeywordFields
 	{
 		public const string sFavListDataMachineId = "sFavListDataMachineId";
@@ -1307,12 +1199,10 @@ namespace Valraria.Data
 		public const string sFavListRelatedTo = "sFavListRelatedTo";
 		public const string sFavListType = "sFavListType";
 	}
-// MxLocalize: 1 uses in UdfAccess.6.cs
 	public static class MxLocalize
 	{
 		public const string IDS_ACCESS_ERR_NOUFDEFFLDR = "IDS_ACCESS_ERR_NOUFDEFFLDR";
 	}
-// MxMa: 14 uses in AbEntryAccess.2.cs
 	public static class MxMa
 	{
 		public const string CLIENT_ID_PREFIX = "CLIENT_ID_PREFIX";
@@ -1324,7 +1214,6 @@ namespace Valraria.Data
 		public const string MX_RECTYPE_USR = "MX_RECTYPE_USR";
 		public const string USER_NAME_SYSTEM = "USER_NAME_SYSTEM";
 	}
-// MxObjectIdValue: 17 uses in EmailProfileSearchString.cs, SalesProcess.cs, SalesProcessStage.cs
 	public static class MxObjectIdValue
 	{
 		public const string COMPANY = "COMPANY";
@@ -1333,14 +1222,12 @@ namespace Valraria.Data
 		public const string SALES_PROCESS = "SalesProcess"; // the key names the admin site's option tree reads
 		public const string SALES_PROCESS_STAGE = "SalesProcessStage";
 	}
-// MxObjectNames: 6 uses in FavoriteListSearchString.cs
 	public static class MxObjectNames
 	{
 		public const string sCase = "sCase";
 		public const string sOppSearcher = "sOppSearcher";
 		public const string sOpportunity = "sOpportunity";
 	}
-// MxObjectType: 38 uses in AbEntry.cs
 	public static class MxObjectType
 	{
 		public const string MX_AB_ENTRY = "MX_AB_ENTRY";
@@ -1348,12 +1235,10 @@ namespace Valraria.Data
 		public const string MX_CONTACT = MxConstants.OBJ_CONTACT; // the names Contact/Individual.BuildKey give the keys they hand to AbEntry.ToAccountKey
 		public const string MX_INDIVIDUALCONTACT = MxConstants.OBJ_INDIVIDUAL;
 	}
-// MxOppLinkConstants: 1 uses in OpportunityAccess.7.cs
 	public static class MxOppLinkConstants
 	{
 		public const int CO_CON = 1;
 	}
-// MxOpportunityData: 53 uses in OpportunitySearchString.cs
 	public static class MxOpportunityData
 	{
 		public const string ACTUAL_REVENUE = "ACTUAL_REVENUE";
@@ -1378,14 +1263,12 @@ namespace Valraria.Data
 		public const string STRATEGY = "STRATEGY";
 		public const string USERID = "USERID";
 	}
-// MxPartialKeys: 15 uses in AbEntryAccess.5.cs
 	public static class MxPartialKeys
 	{
 		public const string CONTACT_2 = "CONTACT_2";
 		public const string FAVORITE_LIST_2 = "FAVORITE_LIST_2";
 		public const string SEARCH_CATALOG_2 = "SEARCH_CATALOG_2";
 	}
-// MxRefs: 4 uses in UdfSetupTableItem.cs
 	public static class MxRefs
 	{
 		// The localized name of a reference item from the lookup resources.
@@ -1401,7 +1284,6 @@ namespace Valraria.Data
 			}
 		}
 	}
-// MxRes: 13 uses in UdfSetupTableItem.cs
 	public static class MxRes
 	{
 		public const string MxGroupKeyNew = "MxGroupKeyNew";
@@ -1413,55 +1295,46 @@ namespace Valraria.Data
 		public const string idsFieldSqlTableData_SYSTEM = "idsFieldSqlTableData_SYSTEM";
 		public const string idsMobjectItemRightOptionKey = "idsMobjectItemRightOptionKey";
 	}
-// MxSalesProcessField: 2 uses in SalesProcess.cs
 	public static class MxSalesProcessField
 	{
 		public const string DESCRIPTION = "DESCRIPTION";
 	}
-// MxSalesProcessLabel: 1 uses in SalesProcess.cs
 	public static class MxSalesProcessLabel
 	{
 		public const string DESCRIPTION = "DESCRIPTION";
 	}
-// MxSalesProcessStageField: 6 uses in SalesProcessStage.cs
 	public static class MxSalesProcessStageField
 	{
 		public const string DESCRIPTION = "DESCRIPTION";
 		public const string PROBABILITY_OF_CLOSE = "PROBABILITY_OF_CLOSE";
 		public const string TARGET_AGE = "TARGET_AGE";
 	}
-// MxSalesProcessStageLabel: 3 uses in SalesProcessStage.cs
 	public static class MxSalesProcessStageLabel
 	{
 		public const string DESCRIPTION = "DESCRIPTION";
 		public const string PROBABILITY_OF_CLOSE = "PROBABILITY_OF_CLOSE";
 		public const string TARGET_AGE = "TARGET_AGE";
 	}
-// MxSchemaConstants: 4 uses in OpportunityAccess.7.cs
 	public static class MxSchemaConstants
 	{
 		public const string S_REALNAME_OPPLINK_OPPLINK_OPP_ID = "S_REALNAME_OPPLINK_OPPLINK_OPP_ID";
 		public const string S_REALNAME_OPPROOT_OPP_STATUS = "S_REALNAME_OPPROOT_OPP_STATUS";
 	}
-// MxSearchLexer: 1 uses in AbEntryAccess.11.cs
 	public static class MxSearchLexer
 	{
 		public const string FIELDID_SEQ = "FIELDID_SEQ";
 	}
-// MxSearchStringErrors: 5 uses in EmailProfileSearchString.cs
 	public static class MxSearchStringErrors
 	{
 		public const string INVALID_FIELD = "INVALID_FIELD";
 		public const string NOT_SEARCHABLE = "NOT_SEARCHABLE";
 	}
-// MxSearchStringValue: 3 uses in EmailProfileSearchString.cs
 	public static class MxSearchStringValue
 	{
 		public const string EMAIL_COMPANY = "EMAIL_COMPANY";
 		public const string EMAIL_PROFILE_ADDRESS = "EMAIL_PROFILE_ADDRESS";
 		public const string EMAIL_TYPE = "EMAIL_TYPE";
 	}
-// MxSort: 9 uses in AbEntryAccess.2.cs
 	public static class MxSort
 	{
 		public const string CAMPAIGN_ID = "CAMPAIGN_ID";
@@ -1469,23 +1342,19 @@ namespace Valraria.Data
 		public const string PRIVATE_FIELD_1 = "PRIVATE_FIELD_1";
 		public const string RECORD_TYPE = "RECORD_TYPE";
 	}
-// MxSortOrder: 2 uses in UdfAccess.6.cs
 	public static class MxSortOrder
 	{
 		public const string CODEID = "CODEID";
 		public const string TYPEID = "TYPEID";
 	}
-// MxStringFormatter: 33 uses in AbEntry.cs
 	public static class MxStringFormatter
 	{
 	}
-// MxTableNames: 4 uses in ColumnSetupAccess.cs
 	public static class MxTableNames
 	{
 		public const string CURRENCY = "Currency"; // currency keys, as Currency writes them
 		public const string DETAIL_DEFS = "DETAIL_DEFS";
 	}
-// MxUdf: 8 uses in iv.d.cs
 	public static class MxUdf
 	{
 		public static class MX_UDF_TYPE
@@ -1497,13 +1366,11 @@ namespace Valraria.Data
 			public const int MxUdf_TYPE_TABLE = 0;
 		}
 	}
-// MxUdfData: 2 uses in OpportunitySearchString.cs
 	public static class MxUdfData
 	{
 		public const string CURRENT_STAGE_AGE = "CURRENT_STAGE_AGE";
 		public const string ORIGINAL_PROCESS = "ORIGINAL_PROCESS";
 	}
-// MxUdfRes: 39 uses in UdfSetupTableItem.cs
 	public static class MxUdfRes
 	{
 		public const string LookupBaseName = "LookupBaseName";
@@ -1533,15 +1400,12 @@ namespace Valraria.Data
 		public const string idsFieldSqlTableData_REQUESTOR_ID = "idsFieldSqlTableData_REQUESTOR_ID";
 		public const string idsFieldSqlTableData_TYPE_ID = "idsFieldSqlTableData_TYPE_ID";
 	}
-// MxUtilities: 17 uses in TemplateLib.cs
 	public static class MxUtilities
 	{
 	}
-// MxUtils: 9 uses in OpportunityCompletionReason.cs, OpportunityStage.cs
 	public static class MxUtils
 	{
 	}
-// MxdCLiterals: 10 uses in OPPORTUNITYSUCCESSFACTOR.CS
 	public static class MxdCLiterals
 	{
 		public const string kszDisplayScore = "kszDisplayScore";
@@ -1553,33 +1417,27 @@ namespace Valraria.Data
 		public const string kszSuccessFactorSpecialType = "kszSuccessFactorSpecialType";
 		public const string kszWeight = "kszWeight";
 	}
-// My: 27 uses in EntityRights.cs
 	public static class My
 	{
 		// A hidden string keyed by a short text (see HiddenStrings.cs): the key is given as the text.
 		internal static string g(string id) { return id; }
 	}
-// MyMaxContactData: 2 uses in Column.4.cs
 	public static class MyMaxContactData
 	{
 		public const string MAXMAILING_ADDRESS_COMPANYORCONTACT_COLUMN_NAME = "MAXMAILING_ADDRESS_COMPANYORCONTACT_COLUMN_NAME";
 	}
-// NeMxFields: 27 uses in OMSObject.cs
 	public static class NeMxFields
 	{
 	}
-// NormalFieldNames: 1 uses in OpportunitySearchString.cs
 	public static class NormalFieldNames
 	{
 		public const string QUOTE_3 = "QUOTE_3";
 	}
-// NoteFieldNames: 3 uses in OpportunitySearchString.cs
 	public static class NoteFieldNames
 	{
 		public const string MODE_ALL_TEXT_CAPS = "MODE_ALL_TEXT_CAPS";
 		public const string OPTION_ALL_CAPS = "OPTION_ALL_CAPS";
 	}
-// OBJTYPE: 4 uses in ExcelReportLib.cs
 	public static class OBJTYPE
 	{
 		public const int OBJTYPE_ADDRESSBOOK = 1;
@@ -1587,7 +1445,6 @@ namespace Valraria.Data
 		public const int OBJTYPE_CASE = 3;
 		public const int OBJTYPE_OPPORTUNITY = 4;
 	}
-// OPTIONLISTCATEGORY: 4 uses in ExcelReportLib.cs
 	public static class OPTIONLISTCATEGORY
 	{
 		public const int OPTIONLISTCATEGORY_ADDRESSBOOK = 1;
@@ -1595,24 +1452,20 @@ namespace Valraria.Data
 		public const int OPTIONLISTCATEGORY_CASE = 3;
 		public const int OPTIONLISTCATEGORY_OPPORTUNITY = 4;
 	}
-// OPTIONLIST_SYSTEM_IDS: 1 uses in OpportunityAccess.9.cs
 	public static class OPTIONLIST_SYSTEM_IDS
 	{
 		public const int OPTIONLIST_OPPLISTSETTING = 1;
 	}
-// OppLinkType: 7 uses in OpportunityAccess.9.cs
 	public static class OppLinkType
 	{
 		// The link types of AbEntryAccess.CreateLink/DeleteLink/ReadLinkedList: 1 partner, 2 competitor.
 		public const int CPASS_LINK_TYPE_COMPETITOR = 2;
 		public const int CPASS_LINK_TYPE_PARTNER = 1;
 	}
-// OppRatingType: 3 uses in OpportunityAccess.9.cs
 	public static class OppRatingType
 	{
 		public const int OPP_RATING = 1;
 	}
-// OppStatusType: 4 uses in OpportunityAccess.9.cs
 	public enum OppStatusType
 	{
 		// The opportunity status codes (019 TEditStatus: 3 won, 4 lost, 5 abandoned, 6 suspended).
@@ -1621,7 +1474,6 @@ namespace Valraria.Data
 		OST_LOST = 4,
 		OST_WON = 3,
 	}
-// OpportunityCompletionReasonTypeID: 4 uses in OpportunitySearchString.cs
 	public static class OpportunityCompletionReasonTypeID
 	{
 		// The reason types of OpportunityAccess.GetReasonListForStatus/ReadReasonNameFromId (10, 11, 12, 16).
@@ -1630,21 +1482,18 @@ namespace Valraria.Data
 		public const int Lost = 11;
 		public const int Won = 10;
 	}
-// OpportunityRes: 1 uses in OpportunityAccess.8.cs
 	public static class OpportunityRes
 	{
 		public const string ID_PARTNER_ADDED = "ID_PARTNER_ADDED";
 	}
-// OpportunityRights: 1 uses in EntityRightsAccess.cs
 	public static class OpportunityRights
 	{
 		public const string MaxpropMaxpropOpportunityKeyPrefix = "MaxpropMaxpropOpportunityKeyPrefix";
 	}
-// OptionListID: 148 uses in _db.cs, AbEntry.cs, actionplan.cs, Appointment.cs
 	public static class OptionListID
 	{
 		// Ids that OptionAccess.ReadList serves (its switch pairs each with what the list holds); the
-		// others (82101 on, and 1-3) are not shown in the tree and are distinct numbers only.
+		// others (82101 on, and 1-3) are distinct numbers only.
 		public const int OPTIONLIST_AB_ACCOUNTMANAGER = 82101;
 		public const int OPTIONLIST_AB_CITY = 1;
 		public const int OPTIONLIST_AB_COMPANYNAME = 82102;
@@ -1707,7 +1556,6 @@ namespace Valraria.Data
 		public const int OPTIONLIST_USERS_WHO_CAN_SEE_CALENDAR_OF_LOGGED_IN_USER = 82003;
 		public const int OPTIONLIST_USER_PEGBOARD_STATUS_OVERRIDE = 82144;
 	}
-// OptionSetValue: 2 uses in OpportunityAccess.10.cs
 	public static class OptionSetValue
 	{
 		public enum eEnum_UdfType
@@ -1716,7 +1564,6 @@ namespace Valraria.Data
 			UdfType_List,
 		}
 	}
-// PrefixRuleType: 2 uses in Column.5.cs
 	public enum PrefixRuleType
 	{
 		Multivalue,
@@ -1727,7 +1574,6 @@ namespace Valraria.Data
 		// The name of the value data set dictionary of a rule type (its own name).
 		public static string ToJetColName(this PrefixRuleType t) { return t.ToString(); }
 	}
-// Properties: 112 uses in User.7.cs
 	public static class Properties
 	{
 		public static class Resources
@@ -1800,25 +1646,21 @@ namespace Valraria.Data
 			public const string IDS_org_WorkingHoursTo = "IDS_org_WorkingHoursTo";
 		}
 	}
-// QRYTYPE_flags: 2 uses in CampaignAccountSearchString.cs
 	public static class QRYTYPE_flags
 	{
 		public const int QRY_NOTNOTEQUAL = 1;
 		public const int QRY_NOTPARTIAL = 2;
 	}
-// RS: 3 uses in CompanyLibInfo.cs
 	public static class RS
 	{
 		public const string OBJECT_NOT_FOUND = "OBJECT_NOT_FOUND";
 		public const string TITLE = "TITLE";
 	}
-// RelatedTo: 2 uses in AbEntryAccess.5.cs
 	public static class RelatedTo
 	{
 		public const int Contact = 1;
 		public const int Organization = 2;
 	}
-// ResourceNameConstants: 145 uses in OpportunitySearchString.cs
 	public static class ResourceNameConstants
 	{
 		public const string BridaTixObject_OpportunityCompletionReason = "BridaTixObject_OpportunityCompletionReason";
@@ -1923,19 +1765,16 @@ namespace Valraria.Data
 		public const string USearchField_UserID = "USearchField_UserID";
 		public const string UdfDateRangePrefix = "UdfDateRangePrefix";
 	}
-// ResourceNames: 3 uses in OpportunityAccess.8.cs
 	public static class ResourceNames
 	{
 		public const string FennoRex = "FennoRex";
 	}
-// ResourceType: 3 uses in Resource.cs
 	public enum ResourceType
 	{
 		Equipment,
 		Money,
 		Person,
 	}
-// Resources: 87 uses in AbEntryAccess.cs, EmailProfile.cs, EmailProfileAccess.cs, EmailProfileList.cs
 // Internal: the web sites have their own Resources classes, which a public one here would hide.
 	internal static class Resources
 	{
@@ -1959,7 +1798,6 @@ namespace Valraria.Data
 		public const string SearchType_FavoriteOnly = "SearchType_FavoriteOnly";
 		public const string Sort_AbEntry_Common = "Sort_AbEntry_Common";
 	}
-// RightCodePermissions: 39 uses in RightAccess.cs
 	public enum RightCodePermissions
 	{
 		aemActivity,
@@ -2003,7 +1841,6 @@ namespace Valraria.Data
 		SEC_CS = aemIncident,
 		SEC_USERGROUP = aemGroup,
 	}
-// RightCodePrintings: 35 uses in MaOLESecurity.cs, RightAccess.cs
 	public enum RightCodePrintings
 	{
 		CrystalMaxPrinted,
@@ -2029,7 +1866,6 @@ namespace Valraria.Data
 		SEC_PRINT_WINDOW = PrintPreview,
 		SEC_PRINT_CUSTOM_REPORT = CrystalMaxPrinted,
 	}
-// RightCodePrivileges: 85 uses in MaOLESecurity.cs, RightAccess.cs
 	public enum RightCodePrivileges
 	{
 		EditCurOtherUsers,
@@ -2091,7 +1927,6 @@ namespace Valraria.Data
 		SITEADMIN_GENINFO = EditInfoOtherUsers,
 		SITEADMIN_MANAGE_CURRENCY = EditCurOtherUsers,
 	}
-// RightCodeUserRoles: 30 uses in MaOLESecurity.cs, RightAccess.cs
 	public enum RightCodeUserRoles
 	{
 		Administrator,
@@ -2114,7 +1949,6 @@ namespace Valraria.Data
 		SEC_SALES_MGR = SalesManager,
 		SEC_SALES_REP = SalesRepresentative,
 	}
-// RightValues: 55 uses in MaOLESecurity.cs, RightAccess.cs, SecurityPermissions.cs, User.6.cs
 	public enum RightValues
 	{
 		Allow,
@@ -2134,20 +1968,17 @@ namespace Valraria.Data
 		On = True,
 		Off = False,
 	}
-// RmClientRight: 2 uses in OpportunityAccess.10.cs
 	public static class RmClientRight
 	{
 		public const int ClientRightAdministrator = 1;
 		public const int ClientRightModifyAllRecords = 2;
 	}
-// SearchNoteType: 6 uses in OpportunitySearchString.cs
 	public enum SearchNoteType
 	{
 		All,
 		Competitor,
 		NotApplicable,
 	}
-// ServerLib: 5 uses in Attachment.cs
 	public static class ServerLib
 	{
 		public static class Msg
@@ -2155,7 +1986,6 @@ namespace Valraria.Data
 			public static string get_LDS(string p0) { return Convert.ToString(p0); }
 		}
 	}
-// SharedConstants: 42 uses in OpportunityAccess.7.cs
 	public static class SharedConstants
 	{
 		public const string CONTACT_CONTACTNUMBER_LEFT = "CONTACT_CONTACTNUMBER_LEFT";
@@ -2181,7 +2011,6 @@ namespace Valraria.Data
 		public const string S_TEXT_STRATEGY_ALERT = "S_TEXT_STRATEGY_ALERT";
 		public const string SharedConstant_ResourceManager_UI = "SharedConstant_ResourceManager_UI";
 	}
-// SharedString: 5 uses in Column.5.cs, CurrencyList.cs
 	public static class SharedString
 	{
 		public const string CurrencyUnitId = "CurrencyUnitId";
@@ -2190,12 +2019,10 @@ namespace Valraria.Data
 		public const string UserExpressionSplitter = "UserExpressionSplitter";
 		public const string stArrayIndexOverflow = "stArrayIndexOverflow";
 	}
-// SharedUtil: 3 uses in OpportunitySearchString.cs
 	public static class SharedUtil
 	{
 		public const string NoValueAssignedCode = "NoValueAssignedCode";
 	}
-// SharedUtilityDefinitions: 4 uses in OpportunitySearchString.cs
 	public static class SharedUtilityDefinitions
 	{
 		public static class DatabaseConstants
@@ -2203,7 +2030,6 @@ namespace Valraria.Data
 			public const string LIST_SEPERATOR = "LIST_SEPERATOR";
 		}
 	}
-// SprequeryDef: 20 uses in ConfigSettingSearchString.cs
 	public static class SprequeryDef
 	{
 		public const string COL_NAME__CONFIG_SETTING_APPCODE = "COL_NAME__CONFIG_SETTING_APPCODE";
@@ -2222,12 +2048,10 @@ namespace Valraria.Data
 		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_TASKCODE = "TaskCode";
 		public const string CstrFRIENDLY_FIELD__CONFIG_SETTING_VALUE = "CstrFRIENDLY_FIELD__CONFIG_SETTING_VALUE";
 	}
-// StrategyType: 2 uses in OpportunityAccess.9.cs
 	public static class StrategyType
 	{
 		public const int STRATEGYTYPE_LIBRARY = 1;
 	}
-// StringResources: 75 uses in CampaignSearchStringEx.cs, UdfSetupAlphanumeric.cs, UdfSetupAlphanumericFormula.cs, UdfSetupNumeric.cs
 	public static class StringResources
 	{
 		public static string Get(int p0) { return HiddenString.Get(p0); }
@@ -2239,12 +2063,10 @@ namespace Valraria.Data
 		public const string LABEL_USE_CURRENCY_SYMBOL = "LABEL_USE_CURRENCY_SYMBOL";
 		public const string LENGTH = "LENGTH";
 	}
-// StringTableItem: 26 uses in UdfSetupAge.cs, UdfSetupDate.cs, UdfSetupDateFormula.cs, UdfSetupTable.cs
 	public static class StringTableItem
 	{
 		public static string GetAt(int p0) { return HiddenString.Get(p0); }
 	}
-// StringTableItemStringId: 26 uses in UdfSetupAge.cs, UdfSetupDate.cs, UdfSetupDateFormula.cs, UdfSetupTable.cs
 	public static class StringTableItemStringId
 	{
 		public const int kUDFSingleSelection = 1;
@@ -2258,7 +2080,6 @@ namespace Valraria.Data
 		public const int kUDF_IncludeInHotlist = 9;
 		public const int kUDF_RoundYearsExcludeMonthDay = 10;
 	}
-// Strings: 18 uses in OMSObject.cs, UdfAccess.cs
 	public static class Strings
 	{
 		public static string GetString(object p0) { return Convert.ToString(p0); }
@@ -2283,7 +2104,6 @@ namespace Valraria.Data
 			public const string PRIMARY_KEY = "PRIMARY_KEY";
 		}
 	}
-// SystemFieldNames: 26 uses in OpportunitySearchString.cs
 	public static class SystemFieldNames
 	{
 		public const string CLOSEDATE = "CLOSEDATE";
@@ -2293,7 +2113,6 @@ namespace Valraria.Data
 		public const string STATUS = "STATUS";
 		public const string TYPE = "TYPE";
 	}
-// TeamMemberRights: 12 uses in TeamAccess.cs, TeamMember.cs
 	public enum TeamMemberRights
 	{
 		Audit,
@@ -2302,36 +2121,30 @@ namespace Valraria.Data
 		Read,
 		Standard,
 	}
-// TeamMemberRoles: 6 uses in TeamAccess.cs
 	public enum TeamMemberRoles
 	{
 		Leader,
 		Member,
 	}
-// TeamType: 2 uses in MarketingTeam.cs, SalesTeam.cs
 	public static class TeamType
 	{
 		public const int Marketing = 1;
 		public const int Sales = 2;
 	}
-// TeamTypes: 2 uses in TeamAccess.cs
 	public static class TeamTypes
 	{
 		public const int Sales = 1;
 	}
-// Tokens: 3 uses in MixedSearchString.cs
 	public static class Tokens
 	{
 		public const string UDFFmtAddressBook1 = "UDFFmtAddressBook1";
 		public const string UDFFmtAddressBook2 = "UDFFmtAddressBook2";
 		public const string UDFP2FmtAddressBook = "UDFP2FmtAddressBook";
 	}
-// TraceTable: 1 uses in ColumnSetupAccess.cs
 	public static class TraceTable
 	{
 		public const string TRACE_NOTIFICATION_COLUMN = "TRACE_NOTIFICATION_COLUMN";
 	}
-// UDefs: 12 uses in UdfSetupAlphanumeric.cs, UdfSetupAlphanumericFormula.cs, UdfSetupNumeric.cs, UdfSetupNumericFormula.cs
 	public static class UDefs
 	{
 		public static string get_UDF_AFLD_SIZE() { return "UDF_AFLD_SIZE"; }
@@ -2341,12 +2154,10 @@ namespace Valraria.Data
 		public static string get_UDF_NFLD_PLACES() { return "UDF_NFLD_PLACES"; }
 		public static string get_USE_REAL_CURRENCY_SIGN() { return "USE_REAL_CURRENCY_SIGN"; }
 	}
-// UdfFkeyTypeConverter: 3 uses in ActionPlanAccess.cs
 	public static class UdfFkeyTypeConverter
 	{
 		public const string sNullFieldEncodedRep = "sNullFieldEncodedRep";
 	}
-// UdfSetupFor: 9 uses in UdfSetup.cs
 	public enum UdfSetupFor
 	{
 		AbEntry,
@@ -2367,32 +2178,26 @@ namespace Valraria.Data
 		// Area and exchange folders: no record kind of their own, so no client type (0).
 		AEAREA = User + 1,
 	}
-// UdfStyleFlags: 1 uses in UdfAccess.5.cs
 	public static class UdfStyleFlags
 	{
 		public const byte Duration = 6; // style bits 8 to 12, as MxFieldType.MX_FIELD_TYPE_DURATION
 	}
-// UserData: 4 uses in User.CalendarClass.cs
 	public static class UserData
 	{
 		public const string UnchangedLabel = "UnchangedLabel";
 	}
-// VContact: 1 uses in Column.5.cs
 	public static class VContact
 	{
 		public const string IndividualContactsGuideKeyCompanyViewValue = "IndividualContactsGuideKeyCompanyViewValue";
 	}
-// VOption: 1 uses in Column.5.cs
 	public static class VOption
 	{
 		public const string ProductOptionsKey = "ProductOptionsKey";
 	}
-// ValrariaErrorMessages: 2 uses in AutoCampaignEmailActivity.cs
 	public static class ValrariaErrorMessages
 	{
-		public const int IDS_NONE_SELECTED_RAD = 99001; // an id of the hidden table (Utilities.LoadString(int)); value not in the tree
+		public const int IDS_NONE_SELECTED_RAD = 99001; // an id of the hidden table (Utilities.LoadString(int))
 	}
-// ValrariaSR: 2 uses in Column.5.cs
 	public static class ValrariaSR
 	{
 		public static class User2
@@ -2400,12 +2205,10 @@ namespace Valraria.Data
 			public static string GetString(string p0) { return Convert.ToString(p0); }
 		}
 	}
-// WriteEventObject: 2 uses in OpportunityAccess.8.cs
 	public static class WriteEventObject
 	{
 		public const string Opportunity = "Opportunity";
 	}
-// cResourceStrings: 40 uses in TemplateLib.cs
 	public static class cResourceStrings
 	{
 		public static class MacroLib
@@ -2458,19 +2261,16 @@ namespace Valraria.Data
 			public const string idReportIdInfo = "idReportIdInfo";
 		}
 	}
-// eActionTemplateType: 3 uses in ActionPlanAccess.cs
 	public static class eActionTemplateType
 	{
 		public const int tActivity = 1;
 		public const int tTask = 2;
 	}
-// eMxTableId: 4 uses in ImportMappingAccess.cs, WebFormMappingAccess.cs
 	public static class eMxTableId
 	{
 		public const int eMxTableId_Cat = 1;
 		public const int eMxTableId_WebFormMapping = 2;
 	}
-// eOwnerType: 17 uses in ActionPlanAccess.cs
 	public enum eOwnerType
 	{
 		// The Owner_Type codes Appointment.Organize reads: 0 user, 1 location, 2 resource, 0x65 text location.
@@ -2479,7 +2279,6 @@ namespace Valraria.Data
 		tResource = 2,
 		tUser = 0,
 	}
-// eUdfDataTypes: 4 uses in CSCaseSearchString.cs
 	public enum eUdfDataTypes
 	{
 		eUdfCurrency,
@@ -2487,7 +2286,6 @@ namespace Valraria.Data
 		eUdfInteger,
 		eUdfText,
 	}
-// enumAbTableName: 13 uses in MxAbObject.cs
 	public enum enumAbTableName
 	{
 		ADDRESSES,
@@ -2528,8 +2326,8 @@ namespace Valraria.Data
 		Reset,
 		Append,
 	}
-// OptionListType: option lists 018 reads with OptionAccess.ReadList (ids not in the tree: distinct
-// from the OptionListID ones).
+// OptionListType: option lists 018 reads with OptionAccess.ReadList (ids distinct from the
+// OptionListID ones).
 	public static class OptionListType
 	{
 		public const int ABDupCheckingMatchFields = 82201;

@@ -55,7 +55,7 @@ internal partial class Module1
 		}
 	}
 
-	// Other versions' names for the appointment key and column scans below.
+	// These forward to the appointment key and column scans below.
 	internal static void dm(Appointment appointment, ArrayList abEntryKeys) { AddAbEntryKey(appointment, abEntryKeys); }
 	internal static void dn(Appointment appointment, ArrayList contactKeys, ArrayList caseKeys, ArrayList organizationKeys, ArrayList propertyKeys, ArrayList leadKeys)
 	{

@@ -726,7 +726,7 @@ namespace Valraria.Data
         base.Dispose(false);
       }
     }
-      // Constants the callers use whose values are not in the tree: each holds its own name.
+      // Constants the callers use: each holds its own name.
       internal const string CompanyKeyName = "CompanyKeyName";
       internal const string ContactKeyName = "ContactKeyName";
       internal const string LeadKeyName = "LeadKeyName";

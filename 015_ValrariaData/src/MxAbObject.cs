@@ -345,7 +345,7 @@ namespace Valraria.Data
             return 0;
         }
 
-        // Other versions' names for the helpers above (Column totals).
+        // These forward to the helpers above (Column totals).
         internal bool FieldIsFloat(string sourceFieldName) { return IsDoubleIntegerFieldType(sourceFieldName); }
         internal double FieldFloatValue(string sourceFieldName) { return GetFieldDoubleValue(sourceFieldName); }
         internal int FieldCurrencyUnitId(string sourceFieldName) { return GetCurrencyFieldType(sourceFieldName); }
@@ -1380,7 +1380,7 @@ namespace Valraria.Data
             return AddressBook.GenerateAddressBookKey(Convert.ToString(database), Convert.ToString(server));
         }
 
-        // Other versions' names for the address book key of a connection.
+        // Each answers the address book key of a connection.
         internal static string GetSessionLanguageID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetAbDateFormatForCompany(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string iu(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
@@ -1388,7 +1388,7 @@ namespace Valraria.Data
         internal static string GetDatabaseName(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetLoggedInUserUserID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
 
-        // Other versions' name for the customized shared strings of an address book and user.
+        // The customized shared strings of an address book and user.
         internal static NameValueCollection GetCustomLabels(string addrBookKey, string userId) { return GetCustomizedSharedStrings(addrBookKey, userId); }
 
         /// <summary>
@@ -1413,7 +1413,7 @@ namespace Valraria.Data
                 return 19;
             return bDefaultToAddressBook ? 1 : 0;
         }
-        // Other versions' names for GetEntityTypeFromKey.
+        // These forward to GetEntityTypeFromKey.
         internal static int GetEntityTypeFromMxKey(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
         internal static int RelationTypeFromKey(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
         internal static int WidgetKeyToForeignAccessTypeForAddressBook(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
@@ -1421,7 +1421,7 @@ namespace Valraria.Data
 
         internal const string AddressBookKeyObjectName = "AddressBook";
 
-        // Constants the callers use whose values are not in the tree: each holds its own name.
+        // Constants the callers use: each holds its own name.
         internal const string MX_DEFAULT_ID = "MX_DEFAULT_ID";
         internal const string MX_KEY_SEPARATOR = MxKey.DELIM;
         internal const string NEVER_PUBLISHED_FIELD_LABEL = "NEVER_PUBLISHED_FIELD_LABEL";

@@ -111,13 +111,13 @@ namespace Valraria.Data
             get { return m_bPopulateFieldLabels; }
             set { this.m_bPopulateFieldLabels = value; }
         }
-        // Other versions' name for PopulateFieldLabels.
+        // PopulateFieldLabels under the name its callers use.
         internal bool populateFieldLabels
         {
             get { return m_bPopulateFieldLabels; }
             set { this.m_bPopulateFieldLabels = value; }
         }
-        // Other versions' name for the culture of the data (m_oObjectCulture), as written to the database.
+        // The culture of the data (m_oObjectCulture), as written to the database.
         internal CultureInfo m_eCultureToUseForDbWrites
         {
             get { return m_oObjectCulture; }
@@ -193,7 +193,7 @@ namespace Valraria.Data
         }
         #endregion
         #endregion
-        // Constants the callers use whose values are not in the tree: each holds its own name.
+        // Constants the callers use: each holds its own name.
         internal const string DEFAULT_LABEL = "DEFAULT_LABEL";
         internal const string IndividualKeyName = "IndividualKeyName";
         internal const string LibraryAllUsersDbName = "LibraryAllUsersDbName";

@@ -116,7 +116,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal static string MinValue = "1900-01-01";
 		internal static string MaxValue = "2050-12-31";
-		// The stored form of "no date" (value not in the tree: it holds its own name).
+		// The stored form of "no date" (it holds its own name).
 		internal const string NO_DATE_CHR2 = "NO_DATE_CHR2";
 		
 		#endregion
@@ -345,7 +345,7 @@ namespace Valraria.Data
 				return date.ToString (MxDatePattern, CultureInfo.InvariantCulture) + m_strEndOfDayTime;
 			return date.ToString ("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
 		}
-		// Other versions' names for ConvertFromSQLTimestamp.
+		// These forward to ConvertFromSQLTimestamp.
 		internal static string DBDateFixup (string DateValue) { return ConvertFromSQLTimestamp (DateValue); }
 		internal static string ParseDateTime (string DateValue) { return ConvertFromSQLTimestamp (DateValue); }
 		internal static string Parse (string DateValue) { return ConvertFromSQLTimestamp (DateValue); }
@@ -539,7 +539,7 @@ namespace Valraria.Data
 			return date.AddMinutes (Minutes).ToString (MxDatePattern + " " + MxTimePattern, CultureInfo.InvariantCulture);
 		}
 
-		// Other version's name for ib.
+		// Forwards to ib.
 		internal static string ToSearchString (string DateValue) { return ib (DateValue); }
 
 		// A date value as the database compares it in searches, in MxDatePattern; an empty value

@@ -225,11 +225,11 @@ namespace Valraria.Data
             return culture;
         }
 
-        // Other versions' names for createCulture.
+        // These forward to createCulture.
         internal static CultureInfo CreateCI(string sCultureString) { return createCulture(sCultureString); }
         internal static CultureInfo GetCultureInfoFromCode(string sCultureString) { return createCulture(sCultureString); }
 
-        // Other versions' name for InternalOptionListId (setter).
+        // Sets InternalOptionListId.
         internal int OptionListID { set { m_iOptionListId = value; } }
 
         // The text of the value, for callers that hold the field as an MxField.
@@ -301,7 +301,7 @@ namespace Valraria.Data
         #endregion
 
         private void doFinalize() { }
-        // Constants the callers use whose values are not in the tree: each holds its own name.
+        // Constants the callers use: each holds its own name.
         internal const string ALTERNATESORT = "ALTERNATESORT";
         internal const string CODEID = "CODEID";
         internal const string PARENTFOLDER = "PARENTFOLDER";

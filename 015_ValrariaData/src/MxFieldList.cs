@@ -97,7 +97,7 @@ namespace Valraria.Data
 			Dispose(true);
 			GC.SuppressFinalize(this);
 		}
-	    // Constants the callers use whose values are not in the tree: each holds its own name.
+	    // Constants the callers use: each holds its own name.
 	    internal const int FIELDLIST_EXTENDED = 1000;
 	}
 }

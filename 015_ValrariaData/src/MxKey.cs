@@ -409,7 +409,7 @@ namespace Valraria.Data
         }
 
         private static Regex keyValidator = new Regex(@"^[0-9A-Za-z/\-]+={0,2}$", RegexOptions.Compiled); // the form keyEncode writes
-        // Constants the callers use whose values are not in the tree: each holds its own name. The
+        // Constants the callers use: each holds its own name. The
         // separators between the parts of a key value are the delimiter Value1..Value4 split on.
         internal const string ACC_KEY = "ACC_KEY";
         internal const string COM_KEY = "COM_KEY";

@@ -158,7 +158,7 @@ namespace Valraria.Data
 		//     Returns a negative random integer greater than than -999,999,999.
 		internal static int GetNewArtificialKey () { return MxObject.GetRandom(-999999999, -1); }
 
-		// Other versions' names for the random ids above.
+		// These forward to the random ids above.
 		internal static int GetRandomNumber (int min, int max) { return GetRandom (min, max); }
 		internal static int RandomInt (int min, int max) { return GetRandom (min, max); }
 		internal static int MaTimeStamp () { return GetRandom (); }

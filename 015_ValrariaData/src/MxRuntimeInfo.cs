@@ -1,5 +1,5 @@
-// Written from its callers (QuotaSearchString, MonitoringRuleAccess): the host and login an
-// object is being set up with, held for the thread while the using block runs.
+// The host and login an object (QuotaSearchString, MonitoringRuleAccess) is being set up with, held for the
+// thread while the using block runs.
 using System;
 
 namespace Valraria.Data

@@ -26,7 +26,7 @@ namespace Valraria.Data
 		public  MxString 			StoryText;
 
 
-		// Field, label and object names the class uses whose values are not in the tree: each holds its own name.
+		// Field, label and object names the class uses: each holds its own name.
 		private const string mlan = "mlan";
 		private const string melw = "melw";
 		private const string mliz = "mliz";

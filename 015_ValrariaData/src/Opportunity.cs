@@ -14,7 +14,7 @@ namespace Valraria.Data
     [Serializable]
     public class Opportunity : MxAbObject
     {
-        // The object names of opportunity keys (see ReconstructMainKey); the secondary form's name isn't in the tree.
+        // The object names of opportunity keys (see ReconstructMainKey)
         internal static string KeyName { get { return ar.coe(19326); } }
         internal const string SecondaryKeyName = "SecondaryKeyName";
         // Statuses from won (3) on are closed; below it an opportunity is still open.

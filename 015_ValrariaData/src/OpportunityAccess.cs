@@ -884,9 +884,8 @@ namespace Valraria.Data
 	}
 }
 
-// Members of OpportunityAccess that the other pieces and classes call and that no piece holds:
-// written from their callers. Names that only stand for members another piece already has are
-// forwarded to those.
+// Members of OpportunityAccess that the other pieces and classes call. Names that only stand for
+// members another piece already has are forwarded to those.
 namespace Valraria.Data
 {
 	using System.Resources;

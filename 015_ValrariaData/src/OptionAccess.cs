@@ -3985,7 +3985,7 @@ namespace Valraria.Data
          return pList;
       }
 
-      // Other versions' names for the members above.
+      // The members above under the names their callers use.
       internal User m_pLoggedInUser
       {
          get { return m_CurrentUser; }

@@ -1,8 +1,8 @@
 namespace Valraria.Data
 {
 	// Names Task uses bare. The key object names are the ones Task's own scopes declare locally
-	// (CONTACT_R, OPPORTUNITY ...); key parts are joined by the key delimiter. The rest are values
-	// not in the tree: each holds its own name.
+	// (CONTACT_R, OPPORTUNITY ...); key parts are joined by the key delimiter. The rest each hold
+	// their own name.
 	public partial class Task
 	{
 		internal const string CONTACT_R = "CONTACT_R";

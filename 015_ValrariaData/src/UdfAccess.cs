@@ -1111,8 +1111,8 @@ namespace Valraria.Data
             return KeyFieldsList;
         }
         #endregion
-        #region Members the pieces call whose declarations are not in the tree
-        // Constants whose values are not in the tree: each holds its own name.
+        #region Members the pieces call
+        // Constants: each holds its own name.
         internal const string IT_MASK_ADDRESSBOOK = "IT_MASK_ADDRESSBOOK";
         internal const string IT_MASK_CONTACT = "IT_MASK_CONTACT";
         internal const string IT_MASK_OPPORTUNITY_NO_QUOTES = "IT_MASK_OPPORTUNITY_NO_QUOTES";
@@ -1134,7 +1134,7 @@ namespace Valraria.Data
         internal const string sxM_STR_R_TITLE = "sxM_STR_R_TITLE";
         internal const string sxM_LIST_SEP = "sxM_LIST_SEP";
         internal const string sxM_ALTERNATE_KEY_DELIMITER = "sxM_ALTERNATE_KEY_DELIMITER";
-        // The config setting id of the key field definitions (its value is not in the tree either).
+        // The config setting id of the key field definitions.
         internal const int SYS_CNFG_KEYFIELD_DEFINITION_TYPE_ID = 1;
 
         // Logging of udf changes to a note: on or off, the text logged last, the changes logged

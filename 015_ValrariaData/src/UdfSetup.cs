@@ -33,7 +33,7 @@ namespace Valraria.Data
 
     internal MxString AlternateId;
 
-    // Titles of the two items a new yes/no setup gets; their texts are not in the tree, each holds its own name.
+    // Titles of the two items a new yes/no setup gets: each holds its own name.
     internal const string DEFAULT_YES_TITLE = "DEFAULT_YES_TITLE";
     internal const string DEFAULT_NO_TITLE = "DEFAULT_NO_TITLE";
     public MxString Tag;

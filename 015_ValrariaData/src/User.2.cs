@@ -306,7 +306,7 @@ namespace Valraria.Data
             return key.Value;
         }
 
-        // Other versions' names for GetUserIdFromKey and GetUserKeyFromId.
+        // These forward to GetUserIdFromKey and GetUserKeyFromId.
         internal static string KeyToId(string userKey) { return GetUserIdFromKey(userKey); }
         internal static string ParseKey(string userKey) { return GetUserIdFromKey(userKey); }
         internal static string ISGetUserIdFromName(string userKey) { return GetUserIdFromKey(userKey); }

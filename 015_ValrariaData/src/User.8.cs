@@ -95,8 +95,8 @@ namespace Valraria.Data {
         /// </summary>
         [Serializable]
         public class HiddenFieldsClass {
-            // The dialer and typeface defaults are hidden strings (a pair of ids each); the table
-            // is not in the tree, so the pair stands for itself.
+            // The dialer and typeface defaults are hidden strings (a pair of ids each); the pair
+            // stands for itself.
             private static string Decode(int first, int second) {
                 return HiddenString.Get(first) + "." + HiddenString.Get(second);
             }

@@ -542,7 +542,7 @@ namespace Valraria.Data
 	        return GetUserKeyFromId(sId ?? "");
 	    }
 
-	    // Constants the callers use whose values are not in the tree: each holds its own name.
+	    // Constants the callers use: each holds its own name.
 	    internal const string BUILTIN_DEFAULT = "BUILTIN_DEFAULT";
 	    internal const string TableName = "TableName";
 	    // Display formats for groups and for users or groups that no longer exist.

@@ -2598,7 +2598,7 @@ namespace Valraria.Data
 		}
 
 
-		// Other versions' names for ReadOppMonitoringUserList and SaveUserIdsToOppLinkTable.
+		// These forward to ReadOppMonitoringUserList and SaveUserIdsToOppLinkTable.
 		internal UserList CalculateOppNotificationUsersForCopy(IOpportunity pOpp) { return ReadOppMonitoringUserList(pOpp); }
 		internal void CacheUserList(ArrayList userArrayList, Opportunity pOpp) { SaveUserIdsToOppLinkTable(userArrayList, pOpp); }
 		internal void LogUserProfileActivity(ArrayList userArrayList, Opportunity pOpp) { SaveUserIdsToOppLinkTable(userArrayList, pOpp); }

@@ -1,6 +1,6 @@
 /// <summary>
 /// Integer-keyed string table of this assembly. The program hides its own strings behind these keys; the table is
-/// not in the tree and stays absent, and nothing here decodes it. LookupString hands back the key itself, marked
+/// absent, and nothing here decodes it. LookupString hands back the key itself, marked
 /// with '#' (e.g. "#26624"), never the text it stands for, so code built on these strings sees a value that
 /// matches nothing.
 /// </summary>

@@ -1,7 +1,7 @@
 // BridaTix interfaces that Valraria.Data calls and that BridaTixInterface.cs, Om.cs and
 // SharedUtilitiesInterfaces.cs lack, with the enums and constants of the type library it names.
-// Declared from their callers: only the members called. The server's interface ids and DispIds are not
-// in the tree, so these carry no ComImport/Guid; the stand-in of the server (stubs/BridaTix) implements them.
+// Only the members called are declared. They carry no ComImport/Guid: the stand-in of the server (stubs/BridaTix)
+// implements them.
 namespace BridaTix
 {
     using System;

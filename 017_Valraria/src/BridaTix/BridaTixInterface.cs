@@ -66,7 +66,6 @@ namespace BridaTix
         [DispId(0x7e)]
         string Table_Item { [return: MarshalAs(UnmanagedType.BStr)] get; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int Code_Id { get; set; }
         string CustomSort { get; set; }
         int DataType { get; set; }
@@ -129,7 +128,6 @@ namespace BridaTix
         [DispId(0x76)]
         string Description { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int CustomSort { get; set; }
         void EndSearch();
         int GetLastEventCode();
@@ -177,7 +175,6 @@ namespace BridaTix
         [DispId(0x72)]
         string ReadOnly_Id { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string Creator_Id { get; set; }
         bool Delete();
         void EndSelect();
@@ -251,7 +248,6 @@ namespace BridaTix
         [DispId(0x65)]
         string User_Id { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         bool Delete();
         bool GetNext();
         bool Insert();
@@ -308,7 +304,6 @@ namespace BridaTix
         [DispId(0x75)]
         string ExtExtraInfo { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         void EndSelect();
         bool GetNext();
         int Record_Id { get; set; }
@@ -344,16 +339,13 @@ namespace BridaTix
         [DispId(50)]
         bool GetConnectionDatabase([In, MarshalAs(UnmanagedType.BStr)] string sLoginStr, [MarshalAs(UnmanagedType.Struct)] out object pDatabase);
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         bool CheckFulltextIndexSupport(string p0, string szFieldList);
         bool DBLoginCheck(string p0, string p1, string sNewPassword, out object pvtReason);
         void GetDatabaseEntitySize(string p0, string p1, out int nSize);
         void RefreshConnection(string p0);
 
-        // Called by the dashboard generator (008); its DispId is not in the tree.
         int ExecuteSQL(string sSQL, string sLoginStr);
 
-        // Called by the campaign site and the security upgrade command; their DispIds are not in the tree.
         void Init(string sAppName, string sAbKey, int nMode, string sProduct, string sAccessKey);
         string OperationStart(string sLoginStr);
         void OperationEnd(string sLoginStr, string sStamp);
@@ -364,7 +356,6 @@ namespace BridaTix
         void GetMaxUserUpgrade(int nEncryption, ref object pUser, ref object pPassword);
         void GetMaxUserDowngrade(int nEncryption, ref object pUser, ref object pPassword);
 
-        // Called by Valraria.Model; their DispIds are not in the tree.
         bool RetrieveDataMachineName(string sLoginStr, int nDataMachineId, out string pName);
         void EnableTimeZoneConversion(bool bEnable);
     }
@@ -400,7 +391,6 @@ namespace BridaTix
         [DispId(110)]
         string Name { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int Activity_Cnt { get; set; }
         double Cost { get; set; }
         string Create_Date { get; set; }

@@ -312,7 +312,6 @@ namespace BridaTix
             set;
         }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string Client_Id { get; set; }
         string Comp_Client_Id { get; set; }
         int Comp_Cont_No { get; set; }
@@ -328,7 +327,6 @@ namespace BridaTix
         void SubFilterStart(bool bAndConcatenation, bool bNot);
         bool Update();
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string Current_Stage_Change_Date { get; set; }
         string Current_Stage_Id { get; set; }
         int Current_Stage_Number { get; set; }
@@ -340,7 +338,6 @@ namespace BridaTix
         int Sequence_Number { get; set; }
         void UnlockRecord();
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string NextAction_Projected { get; set; }
     }
 
@@ -389,14 +386,12 @@ namespace BridaTix
             set;
         }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         bool Delete();
         void EndSelect();
         string GetLastEventDesc();
         bool Insert();
         bool Update();
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int GetLastEventCode();
     }
 
@@ -445,7 +440,6 @@ namespace BridaTix
             set;
         }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         double Cost { get; set; }
         bool Delete();
         string Description { get; set; }
@@ -481,7 +475,6 @@ namespace BridaTix
         [DispId(100)]
         int Data_Machine_Id { get; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string AllowedToOverride_Id { get; set; }
         string Corporate_Currency_Id { get; set; }
         int DupKeyCheck1 { get; set; }
@@ -548,7 +541,6 @@ namespace BridaTix
             set;
         }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         bool Delete();
         int Dynamic_Team { get; set; }
         int GetLastEventCode();
@@ -602,7 +594,6 @@ namespace BridaTix
             set;
         }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int Catalog_Id { get; set; }
         string Create_Date { get; set; }
         string Creator_Id { get; set; }
@@ -713,7 +704,6 @@ namespace BridaTix
             set;
         }
 
-        // Read by the MaxMobile deployment; its DispId is not in the tree.
         string Password
         {
             [return: MarshalAs(UnmanagedType.BStr)]
@@ -722,7 +712,6 @@ namespace BridaTix
             set;
         }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int Active_Prefix { get; set; }
         int Active_Suffix { get; set; }
         int Alarm_Lead_Time { get; set; }

@@ -3,8 +3,8 @@ namespace BridaTix
     using System.Runtime.InteropServices;
 
     // BridaTix interfaces that this assembly's own code calls and that BridaTixInterface.cs/Om.cs lack.
-    // Only the members the callers use are declared. The server's interface ids are not in the tree, so these carry
-    // no ComImport/Guid: they bind to a managed implementation of the server (a stand-in), not to its type library.
+    // Only the members the callers use are declared. They carry no ComImport/Guid: they bind to a managed
+    // implementation of the server (a stand-in), not to its type library.
 
     public interface IClients
     {
@@ -101,7 +101,6 @@ namespace BridaTix
         string Modified_By_Id { get; set; }
         string Last_Modify_Date { get; set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int Area { get; set; }
         string Area_Name { get; set; }
         int Class { get; set; }
@@ -177,7 +176,6 @@ namespace BridaTix
         string Updated_By_Id { get; set; }
         string Last_Modify_Date { get; set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         double Forecast_Revenue { get; set; }
         string Last_Update_Date { get; set; }
         int ProgID { get; set; }
@@ -201,7 +199,6 @@ namespace BridaTix
         double Rate { get; set; }
         string Effective_Date { get; set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         bool Delete();
         string GetLastEventDesc();
         bool Insert();
@@ -222,7 +219,6 @@ namespace BridaTix
         string Resource_Id { get; set; }
         string Value { get; set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string Comment { get; set; }
         int Customization_Id { get; set; }
         string Customization_Type { get; set; }
@@ -249,7 +245,6 @@ namespace BridaTix
         string SubKeyCode { get; set; }
         string CharValue { get; set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         string Create_Date { get; set; }
         bool Delete();
         void EndSelect();
@@ -291,7 +286,6 @@ namespace BridaTix
         int Reference_Number { get; set; }
         string Attachment_Id { get; set; }
 
-        // Called by Valraria.Data; their DispIds are not in the tree.
         int Attachment_Ref_Type { get; set; }
     }
 }

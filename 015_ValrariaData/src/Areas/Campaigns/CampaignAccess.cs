@@ -8,8 +8,8 @@ namespace Valraria.Data
 {
     /// <summary>
     /// Data access for campaigns (traditional and automated), the automated-campaign templates and the campaign
-    /// reasons. Written from its callers (ColumnSetupAccess, OptionAccess, the admin and mobile sites): they create it
-    /// with the COM host and the login string, as the other access classes.
+    /// reasons. Created with the COM host and the login string, as the other access classes (by ColumnSetupAccess,
+    /// OptionAccess, the admin and mobile sites).
     /// </summary>
     public class CampaignAccess : MxAbAccess
     {

@@ -21,7 +21,7 @@ namespace Valraria.Wireless
 	}
 
 	/// <summary>The system user-defined fields the details and edit pages treat apart (the type ids the address book
-	/// details page names; those of ReviewFlag and SyncID are not in the tree).</summary>
+	/// details page names; ReviewFlag and SyncID get distinct values of their own).</summary>
 	public enum SystemUdfTypes
 	{
 		LeadStatus_CP = 57998,

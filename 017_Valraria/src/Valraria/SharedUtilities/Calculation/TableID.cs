@@ -17,9 +17,9 @@ namespace Valraria.SharedUtilities.Calculation
         Campaign = CAMPAIGN_TABLE, TABLE_CAMPAIGN = CAMPAIGN_TABLE,
         Opportunity = OPP_TABLE, TABLE_OPPORTUNITY = OPP_TABLE, MX_ENT_TYPE_OPPORTUNITY = OPP_TABLE,
 
-        // Another version's names (015 UdfAccess.3): account (ORG) and contact (CON) parents are
+        // The names 015's UdfAccess.3 uses: account (ORG) and contact (CON) parents are
         // address book entries, opportunity and referral parents (REF) opportunities. Tasks and
-        // "no table" (ERROR) have no code in the tree: distinct values.
+        // "no table" (ERROR) get distinct values.
         ORG = AB_TABLE, CON = AB_TABLE, REF = OPP_TABLE, TASK = 0x10000, ERROR = 0
     };
 }
