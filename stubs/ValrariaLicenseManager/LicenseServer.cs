@@ -16,7 +16,7 @@ namespace Valraria.License
     /// <summary>The licence server's trial states.</summary>
     public enum TrialMode
     {
-        ERROR = -1,
+        ERROR = 0,
         TRIAL = 1,
         GRACE_PERIOD = 2
     }

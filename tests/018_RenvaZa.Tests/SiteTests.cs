@@ -124,13 +124,31 @@ namespace RenvaZa.Tests
             }
         }
 
+        /// <summary>
+        /// The sign-in page behind its licence check: its first request stops at the check, and the test's own calls
+        /// take the steps past it (the main panel, the address book list).
+        /// </summary>
         private static LoginPage SignInPage()
         {
             LoginPage page = new LoginPage();
             Controls(page, typeof(LoginPage));
-            HttpContext context = Context("Default.aspx", session: true);
-            page.ProcessRequest(context);
+            page.ProcessRequest(Context("Default.aspx", session: true));
+            typeof(LoginPage).GetField("oGlobalAccess", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, new GlobalAccess());
+            Call(page, "SetPanel", 0);
+            Call(page, "DisplayList");
             return page;
+        }
+
+        [Fact]
+        public void TheSignInPageSendsItsFirstRequestToTheTrialPageWhileTheLicenceServerRefuses()
+        {
+            LoginPage page = new LoginPage();
+            Controls(page, typeof(LoginPage));
+            HttpContext context = Context("Default.aspx", session: true);
+
+            page.ProcessRequest(context);
+
+            Assert.Equal("/TrialStatus.aspx", context.Response.RedirectLocation);
         }
 
         [Fact]
