@@ -9,13 +9,23 @@ using ExcelDataReader;
 namespace GemBox.Spreadsheet
 {
     /// <summary>
-    /// The caller's licence key: this stand-in can verify no key, so it accepts none and keeps none; it runs
-    /// unlicensed, as the Aspose.Words stand-in does.
+    /// The caller's licence key: this stand-in keeps no licence and makes no key, so it refuses every key but the one
+    /// a test's own call hands it through AcceptLicenseKey.
     /// </summary>
     public static class SpreadsheetInfo
     {
+        private static string acceptedLicenseKey;
+
+        /// <summary>For tests only: the key SetLicense accepts from now on (null: none).</summary>
+        public static void AcceptLicenseKey(string licenseKey)
+        {
+            acceptedLicenseKey = licenseKey;
+        }
+
         public static void SetLicense(string licenseKey)
         {
+            if (licenseKey == null || licenseKey != acceptedLicenseKey)
+                throw new System.InvalidOperationException("The license key is not valid.");
         }
     }
 

@@ -64,6 +64,8 @@ namespace Valraria.Import.CSVImport.Tests
             service = new DataService(new DataStore(file), port);
             service.Start();
 
+            // Behind GemBox's licence check: the test hands the stand-in the import's placeholder key.
+            GemBox.Spreadsheet.SpreadsheetInfo.AcceptLicenseKey("YOUR-GEMBOX-LICENSE-KEY");
             plugin.Init(null);
             // the service opens on the plug-in's own thread
             WaitFor(() => { try { new TcpClient("127.0.0.1", 5518).Close(); return "open"; } catch (SocketException) { return null; } });
