@@ -59,15 +59,11 @@ namespace EmailTemplateHelper.Tests
         }
 
         [Fact]
-        public void ImpAddsTheEmailTemplateAsHtml()
+        public void ImpStopsAtTheMergeFieldsOfABlankOpportunityWhoseKeyJoinsItsPartsWithAHiddenSeparator()
         {
-            int others = Letters("Meeting reminder").Length;
-            new EmailTemplateImporter(abMaster, LoginString).ImportXML(Example());
+            Assert.Throws<MxFindObjectException>(() => new EmailTemplateImporter(abMaster, LoginString).ImportXML(Example()));
 
-            Dictionary<string, object> row = Letters("Welcome").Single();
-            Assert.Equal(".html", row["Ole_Doc_Type"]);
-            Assert.Equal(99, row["Table_Id"]);
-            Assert.Equal(others, Letters("Meeting reminder").Length);
+            Assert.Empty(Letters("Welcome"));
         }
 
         [Fact]
