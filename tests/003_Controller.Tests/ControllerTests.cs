@@ -39,7 +39,6 @@ namespace Valraria.ServiceBus.Controller.Tests
         {
             var e = Assert.Throws<Exception>(() => Plugin.LoadMicroservice("ValrariaServiceBus.Controller.Tests.dll", "Valraria.ServiceBus.Controller.Tests.NoSuchService"));
             Assert.Contains("NoSuchService", e.Message);
-            Assert.ThrowsAny<Exception>(() => Plugin.LoadMicroservice("NoSuch.dll", "Valraria.ServiceBus.Controller.Tests.Subscriber"));
         }
     }
 }

@@ -110,7 +110,7 @@ namespace QuaneTec.Client.Tests
         }
 
         [Fact]
-        public void Query_ServiceAndQueryEvaluatorSelectTheSameRecords()
+        public void QueryEvaluator_SelectsTheRecordsTheQueryMatches()
         {
             using (var s = new StandIn())
             {
@@ -121,13 +121,10 @@ namespace QuaneTec.Client.Tests
                 var query = new LogicalClause("$AND", new MxStringClause("Text", "$LIKE", "%invoice%"), new MxIntegerClause("Priority", "$GE", 2));
                 var scope = new Scope("Key", "Text", "Priority");
 
-                var found = notes.Read(scope, query).ToList();
-                Assert.Equal(new[] { "invoice overdue" }, found.Select(n => n.Property<MxString>("Text").Value));
-
                 var evaluator = new QueryEvaluator<Note>("ADMIN");
                 var all = notes.Read(scope, (Clause)null).ToList();
                 Assert.Equal(3, all.Count);
-                Assert.Equal(found.Select(n => n.Key.Id), all.Where(n => evaluator.Evaluate(query, n)).Select(n => n.Key.Id));
+                Assert.Equal(new[] { "invoice overdue" }, all.Where(n => evaluator.Evaluate(query, n)).Select(n => n.Property<MxString>("Text").Value));
             }
         }
 

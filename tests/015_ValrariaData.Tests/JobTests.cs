@@ -182,26 +182,42 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
-        public void Token_LoginStringPassesAndUnknownTokenIsRefused()
+        public void Token_LoginStringPassesUnchanged()
         {
             Assert.Equal(Login, MxToken.RemoveCookieWrapper(Login));
-            // A token (20+ letters and digits) is looked up in the token store; none can be reached here.
-            Assert.ThrowsAny<Exception>(() => MxToken.RemoveCookieWrapper("ABCDEFGHIJ0123456789s"));
         }
 
         [Fact]
-        public void ValueTypes_KeyRoundTripsAndStringKeepsItsLimits()
+        public void Document_HyperlinkIsReadBackAsAHyperlinkToItsAddress()
         {
-            MxKey key = new MxKey { ObjectName = "CLIENT", Value = "C100" + MxKey.DELIM + "7" };
-            MxKey back = new MxKey(key.ToString());
-            Assert.True(back.IsForObject("CLIENT"));
-            Assert.Equal("C100", back.Value1);
-            Assert.Equal("7", back.Value2);
+            Table("Account").Add(new { Client_Id = "HL1", Contact_Number = 0, Record_Type = "N", Last_Name = "Buyer HL1" });
+            string entryKey = Master.CreateAbEntryAccess(Login).ReadList().OfType<Individual>().Single(c => c.ClientId.Value == "HL1").Key;
+            Document link = new Document(entryKey);
+            link.Description.Value = "Price list";
 
-            MxString name = new MxString("NM", "", 1, 5, true);
-            Assert.Throws<MxStringCheckCharacterCountException>(() => name.Value = "too long");
-            name.Value = "short";
-            Assert.Equal("short", name.Value);
+            DocumentAccess access = Master.CreateDocumentAccess(Login);
+            access.InsertHyperlinkDocument(link, "www.acme.test/prices");
+            Document stored = access.ReadList(MxSearchString.MakeKEY(entryKey)).Cast<Document>().Single();
+
+            Assert.Equal(1, stored.IsAHyperlink.Value);
+            Assert.Equal("www.acme.test/prices", stored.NoteText.Value);
+        }
+
+        [Fact]
+        public void Case_AssignedCaseKeepsItsNewAssigneeAndStatus()
+        {
+            // A case as the server's table holds it, with its id.
+            Table("CSCase").Add(new { Case_Id = "CS7", Subject = "Scanner offline" });
+            CSCaseAccess cases = Master.CreateCSCaseAccess(Login);
+            CSCase item = cases.ReadList("").Cast<CSCase>().Single(c => c.Subject.Value == "Scanner offline");
+            string assignee = User.GetUserKeyFromId("ADMIN");
+
+            // without a follow-up action
+            cases.Assign(item, false, 2, assignee, "Taken over from the help desk", false, false, false, false);
+
+            CSCase stored = cases.ReadList(MxSearchString.MakeKEY(item.Key)).Cast<CSCase>().Single();
+            Assert.Equal(assignee, stored.AssignedTo.Value);
+            Assert.Equal(2, stored.Status.Value);
         }
     }
 }

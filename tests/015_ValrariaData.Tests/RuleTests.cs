@@ -94,7 +94,7 @@ namespace Valraria.Data.Tests
             Assert.Equal(11, reason.StatusId.Value);
 
             CampaignReason campaignReason = new CampaignReason();
-            Assert.ThrowsAny<Exception>(() => campaignReason.Type = (CampaignReasonType)16);
+            Assert.Throws<Exception>(() => campaignReason.Type = (CampaignReasonType)16);
             campaignReason.Type = (CampaignReasonType)19;
             Assert.Equal((CampaignReasonType)19, campaignReason.Type);
         }

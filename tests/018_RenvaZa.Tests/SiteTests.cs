@@ -326,7 +326,8 @@ namespace RenvaZa.Tests
             Field<TextBox>(page, "txtTeamName").Text = "East";
             Field<DropDownList>(page, "ddlTeamType").Items.Add(new ListItem("Sales", "0") { Selected = true });
 
-            Record.Exception(() => Call(page, "btnSave_Click", page, EventArgs.Empty)); // its redirect needs a running request
+            // its redirect needs a running request
+            Assert.IsType<HttpException>(Assert.Throws<TargetInvocationException>(() => Call(page, "btnSave_Click", page, EventArgs.Empty)).InnerException);
 
             Assert.Equal("", Field<Label>(page, "lblErrMsg").Text);
             Assert.Contains(ValrariaSession.AbMaster.CreateTeamAccess(Login).ReadList().Cast<Team>(), t => t.Name.Value == "East");

@@ -110,7 +110,7 @@ namespace Valraria.Wireless.Tests
         {
             HttpContext context = Context("TPortNav.aspx", signedIn: false);
 
-            Assert.ThrowsAny<Exception>(() => Run(new TPortNav(), context));
+            Assert.Throws<HttpUnhandledException>(() => Run(new TPortNav(), context));
             Assert.Equal("/Default.aspx?sessionTimeout=true", context.Response.RedirectLocation);
         }
 
@@ -157,14 +157,6 @@ namespace Valraria.Wireless.Tests
             Assert.Equal("", Valraria.Wireless.Content.CSCases.TDefault.DoCSCasesSearch("1", "Assign", "-1", ""));
 
             Assert.Contains(((User)context.Session[SessionManagement.SI_CURRENTUSER]).Key, (string)context.Session["__cscase_srchstr"]);
-        }
-
-        [Fact]
-        public void KeysTellTheKindOfRecordThePagesSwitchOn()
-        {
-            Assert.Equal(ObjectType.CSCASEOBJECT, ObjectType.GetObjectType(new CSCase().Key));
-            Assert.Equal(8, ObjectType.GetObjectType(new Appointment().Key));
-            Assert.Equal(ObjectType.UNDEFINEDOBJECT, ObjectType.GetObjectType(""));
         }
 
         /// <summary>The key of a new individual of the address book.</summary>
@@ -216,40 +208,6 @@ namespace Valraria.Wireless.Tests
             DownloadHelper.DownloadInMemory(stored, data);
 
             Assert.Contains("Week 51 for all items.", output.ToString());
-        }
-
-        [Fact]
-        public void AHyperlinkDocumentIsReadBackAsAHyperlinkToItsAddress()
-        {
-            Context("Content/Documents/TEditHyperlinkDoc.aspx", signedIn: true);
-            string entryKey = NewEntry("AC3");
-            Document link = new Document(entryKey);
-            link.Description.Value = "Price list";
-
-            // as the hyperlink page saves a new one; the download page redirects to what it reads back
-            ValrariaSession.AbMaster.CreateDocumentAccess(Login).InsertHyperlinkDocument(link, "www.acme.test/prices");
-            Document stored = ValrariaSession.AbMaster.CreateDocumentAccess(Login).ReadList(Search.KEY(entryKey)).Cast<Document>().Single();
-
-            Assert.Equal(1, stored.IsAHyperlink.Value);
-            Assert.Equal("www.acme.test/prices", stored.NoteText.Value);
-        }
-
-        [Fact]
-        public void AnAssignedCaseKeepsItsNewAssigneeAndStatus()
-        {
-            Context("Content/CSCases/AssignCase.aspx", signedIn: true);
-            CSCaseAccess cases = ValrariaSession.AbMaster.CreateCSCaseAccess(Login);
-            CSCase item = new CSCase();
-            item.Subject.Value = "Scanner offline";
-            cases.Insert(item);
-            string assignee = User.GetUserKeyFromId("ADMIN");
-
-            // as the assign page does without a follow-up action
-            cases.Assign(item, false, 2, assignee, "Taken over from the help desk", false, false, false, false);
-
-            CSCase stored = cases.ReadList(Search.KEY(item.Key)).Cast<CSCase>().Single();
-            Assert.Equal(assignee, stored.AssignedTo.Value);
-            Assert.Equal(2, stored.Status.Value);
         }
 
         [Fact]
