@@ -124,13 +124,31 @@ namespace RenvaZa.Tests
             }
         }
 
+        /// <summary>
+        /// The sign-in page behind its licence check: its first request stops at the check, and the test's own calls
+        /// take the steps past it (the main panel, the address book list).
+        /// </summary>
         private static LoginPage SignInPage()
         {
             LoginPage page = new LoginPage();
             Controls(page, typeof(LoginPage));
-            HttpContext context = Context("Default.aspx", session: true);
-            page.ProcessRequest(context);
+            page.ProcessRequest(Context("Default.aspx", session: true));
+            typeof(LoginPage).GetField("oGlobalAccess", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, new GlobalAccess());
+            Call(page, "SetPanel", 0);
+            Call(page, "DisplayList");
             return page;
+        }
+
+        [Fact]
+        public void TheSignInPageSendsItsFirstRequestToTheTrialPageWhileTheLicenceServerRefuses()
+        {
+            LoginPage page = new LoginPage();
+            Controls(page, typeof(LoginPage));
+            HttpContext context = Context("Default.aspx", session: true);
+
+            page.ProcessRequest(context);
+
+            Assert.Equal("/TrialStatus.aspx", context.Response.RedirectLocation);
         }
 
         [Fact]
@@ -308,7 +326,8 @@ namespace RenvaZa.Tests
             Field<TextBox>(page, "txtTeamName").Text = "East";
             Field<DropDownList>(page, "ddlTeamType").Items.Add(new ListItem("Sales", "0") { Selected = true });
 
-            Record.Exception(() => Call(page, "btnSave_Click", page, EventArgs.Empty)); // its redirect needs a running request
+            // its redirect needs a running request
+            Assert.IsType<HttpException>(Assert.Throws<TargetInvocationException>(() => Call(page, "btnSave_Click", page, EventArgs.Empty)).InnerException);
 
             Assert.Equal("", Field<Label>(page, "lblErrMsg").Text);
             Assert.Contains(ValrariaSession.AbMaster.CreateTeamAccess(Login).ReadList().Cast<Team>(), t => t.Name.Value == "East");
