@@ -22,7 +22,7 @@
       <asp:Label ID="txtAbHardcode" runat="server"></asp:Label>
       <input type="hidden" id="ntAbHardCodeKey" runat="server" />
       <asp:TextBox ID="LoginName" runat="server"></asp:TextBox>
-      <asp:TextBox ID="LoginPassword" runat="server"></asp:TextBox>
+      <asp:TextBox ID="LoginPassword" runat="server" TextMode="Password"></asp:TextBox>
       <asp:CheckBox ID="cbRememberMe" runat="server"></asp:CheckBox>
       <asp:DropDownList ID="GoToPage" runat="server"></asp:DropDownList>
       <asp:ImageButton ID="btnLogin" runat="server"></asp:ImageButton>
@@ -32,7 +32,7 @@
       <asp:Panel ID="panelNT" runat="server"></asp:Panel>
       <asp:Label ID="NtLoginMessage" runat="server"></asp:Label>
       <asp:TextBox ID="LoginNameNt" runat="server"></asp:TextBox>
-      <asp:TextBox ID="LoginPasswordNt" runat="server"></asp:TextBox>
+      <asp:TextBox ID="LoginPasswordNt" runat="server" TextMode="Password"></asp:TextBox>
       <asp:ImageButton ID="btnLoginNt" runat="server"></asp:ImageButton>
       <asp:ImageButton ID="btnCancelNt" runat="server"></asp:ImageButton>
       <asp:Label ID="ErrorLabelNt" runat="server"></asp:Label>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" Inherits="RenvaZa.Content.Controls.Content_TeamDetails" MasterPageFile="~/LeftPanelMenu.master" %>
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="RenvaZa.Content_TeamDetails" MasterPageFile="~/LeftPanelMenu.master" %>
 <%@ Register Src="~/Controls/GroupTeamListCtrl.ascx" TagPrefix="uc" TagName="Controls_GroupTeamListCtrl" %>
 <%@ Register Src="~/Controls/PageTabs.ascx" TagPrefix="uc" TagName="Controls_PageTabs" %>
 <%@ Register Src="~/Controls/UserTreeCtrl.ascx" TagPrefix="uc" TagName="Controls_UserTreeCtrl" %>

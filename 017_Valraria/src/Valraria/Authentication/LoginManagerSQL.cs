@@ -15,7 +15,7 @@ namespace Valraria.Authentication
     {
         private const int HASH_ITERATIONS = 10000;
 
-        /// <summary>Logs in with user id and password; gives the token, or null when the password is wrong.</summary>
+        /// <summary>Logs in with user id and password; gives the token, or throws LoginException when the password is wrong.</summary>
         public static string Login(TokenManager tokenManager, string database, string userId, string password,
                                    string applicationToken, string vendorToken, LoginManager.AppType appType)
         {
@@ -24,7 +24,7 @@ namespace Valraria.Authentication
             if (!VerifyPassword(tokenManager, database, userId, password))
             {
                 RecordFailure(tokenManager, database, userId);
-                return null;
+                throw new LoginException("Wrong user id or password for " + database);
             }
             LoginManager.DeleteFailureAttemptUserInfo(false, database, userId);
             return tokenManager.GetToken(userId, database, info.Server, AppId(applicationToken, appType), vendorToken, false);
