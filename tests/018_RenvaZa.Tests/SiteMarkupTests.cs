@@ -10,17 +10,19 @@ using Xunit;
 namespace RenvaZa.Tests
 {
     /// <summary>
-    /// Every page, user control, master page and web service of the admin and mobile sites, parsed and compiled by
-    /// ASP.NET's BuildManager in an application domain set up for the site as Mono's ASP.NET host sets one up.
+    /// The markup of the admin and mobile sites as ASP.NET serves it, each site in an application domain set up as Mono's
+    /// ASP.NET host sets one up: every page, user control, master page and web service compiles, and the admin sign-in
+    /// renders its passwords as password fields.
     /// </summary>
-    public class PageCompileTests
+    public class SiteMarkupTests
     {
-        /// <summary>Compiles the site's markup inside its application domain; gives each file that fails with its error.</summary>
+        /// <summary>Works inside the site's application domain.</summary>
         public class SiteHost : MarshalByRefObject
         {
-            public string[] Compile(string site)
+            /// <summary>Has BuildManager compile each markup file of the site; gives each file that fails with its error.</summary>
+            public string[] Compile()
             {
-                Directory.CreateDirectory(AppDomain.CurrentDomain.DynamicDirectory);
+                string site = HttpRuntime.AppDomainAppPath;
                 var errors = new List<string>();
                 foreach (string file in new[] { "*.aspx", "*.ascx", "*.master", "*.asmx" }
                     .SelectMany(pattern => Directory.GetFiles(site, pattern, SearchOption.AllDirectories)).OrderBy(f => f))
@@ -41,9 +43,17 @@ namespace RenvaZa.Tests
                 }
                 return errors.ToArray();
             }
+
+            /// <summary>The page as the site serves it to a GET.</summary>
+            public string Get(string page)
+            {
+                var output = new StringWriter();
+                HttpRuntime.ProcessRequest(new SimpleWorkerRequest(page, "", output));
+                return output.ToString();
+            }
         }
 
-        private static string[] CompileSite(string folder)
+        private static T InSite<T>(string folder, Func<SiteHost, T> job)
         {
             string site = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../..", folder)) + "/";
             var setup = new AppDomainSetup
@@ -52,13 +62,14 @@ namespace RenvaZa.Tests
                 ApplicationName = "site", DynamicBase = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())
             };
             AppDomain domain = AppDomain.CreateDomain(folder, null, setup);
+            Directory.CreateDirectory(domain.DynamicDirectory);
             try
             {
                 domain.SetData(".appPath", site);
                 domain.SetData(".appVPath", "/");
                 domain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
                 var host = (SiteHost)domain.CreateInstanceFromAndUnwrap(typeof(SiteHost).Assembly.Location, typeof(SiteHost).FullName);
-                return host.Compile(site);
+                return job(host);
             }
             finally
             {
@@ -70,8 +81,17 @@ namespace RenvaZa.Tests
         [Fact]
         public void EveryPageOfBothSitesCompiles()
         {
-            string[] errors = CompileSite("018_RenvaZa/src").Concat(CompileSite("019_ValrariaWireless/src")).ToArray();
+            string[] errors = InSite("018_RenvaZa/src", host => host.Compile())
+                .Concat(InSite("019_ValrariaWireless/src", host => host.Compile())).ToArray();
             Assert.True(errors.Length == 0, string.Join("\n", errors));
+        }
+
+        [Fact]
+        public void SignInPasswordsArePasswordFields()
+        {
+            string page = InSite("018_RenvaZa/src", host => host.Get("Default.aspx"));
+            Assert.Contains("<input type=\"password\" name=\"LoginPassword\"", page);
+            Assert.Contains("<input type=\"password\" name=\"LoginPasswordNt\"", page);
         }
     }
 }
