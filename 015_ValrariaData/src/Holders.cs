@@ -926,7 +926,7 @@ namespace Valraria.Data
 		public const string UdfValue = "UdfValue";
 		public const string UdtItem = "UdtItem";
 		public const string UdtList = "UdtList";
-		public const string UdtSetup = "UdtSetup";
+		public const string UdtSetup = "CODDEF"; // the object name UdfSetup keys are written with
 	}
 // MonitoringRuleType: 9 uses in MonitoringRule.cs, OpportunityAccess.6.cs, QuotaSearchString.cs
 	public enum MonitoringRuleType

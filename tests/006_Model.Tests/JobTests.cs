@@ -56,11 +56,31 @@ namespace Valraria.Model.Tests
         {
             var folder = new FolderSchema(Context, new FieldCode("Folder")).CreateObject<IFolderObject>();
             folder.Property<IStringValue>(FolderSchema.NameProperty).Value = "Regional managers";
-            int rows = Table("UDFDefs").Rows.Count;
+            int rows = Table("UDFDefsTbl").Rows.Count;
 
             using (var access = Context.CreateAccess<IFolderAccess>())
                 Assert.Throws<ObjectValidationException>(() => access.Create(folder));
-            Assert.Equal(rows, Table("UDFDefs").Rows.Count);
+            Assert.Equal(rows, Table("UDFDefsTbl").Rows.Count);
+        }
+
+        [Fact]
+        public void UdfFolder_CreatedGetsTheKeyOfItsRowAndIsDeletedByIt()
+        {
+            var folder = new FolderSchema(Context, new FieldCode("Folder")).CreateObject<IFolderObject>();
+            folder.Property<IStringValue>(FolderSchema.NameProperty).Value = "Key accounts";
+            folder.Property<AppliesToEnumSchema.AppliesToEnum>(FolderSchema.AppliesToProperty).Add(AppliesToEnumSchema.aeAll);
+
+            int rows = Table("UDFDefsTbl").Rows.Count;
+
+            using (var access = Context.CreateAccess<IFolderAccess>())
+            {
+                Assert.True(access.Create(folder));
+                var row = Table("UDFDefsTbl").Rows.Last();
+                Assert.Equal(new object[] { rows + 1, folder.Key.Id }, new[] { Table("UDFDefsTbl").Rows.Count, row["Type_Id"] });
+
+                Assert.True(access.Delete(folder));
+                Assert.Equal(rows, Table("UDFDefsTbl").Rows.Count);
+            }
         }
     }
 }

@@ -34,9 +34,9 @@ namespace Valraria.Model
         /// <param name="typeId"></param>
         public override void Assign(int typeId)
         {
-            // The encoded form is "Folder|" followed by the id, e.g. "Folder|7"; TryParse expects
-            // exactly two tokens.
-            Value = MxKey.EncodeUrlSafeBase64("Folder" + "|" + typeId);
+            // The value is the data layer's key of the UDF setup folder with this type id, the key
+            // UdfSetupFolder writes and the setup folder access reads and deletes by.
+            Value = Valraria.Data.UdfSetup.ToUdfSetupKey(typeId);
             Id = typeId;
         }
         /// <summary>
@@ -48,14 +48,9 @@ namespace Valraria.Model
         {
             try
             {
-                if (!MxKey.TryDecodeTokens(out string[] parts, key)) { return false; }
-                // Folder keys have no revision token, so any other token count is rejected.
-                if (parts.Length != 2) { return false; }
-                if (!MxKey.FirstKeyEquals(parts, "Folder")) { return false; }
-                // Id 0 is accepted here; it is the id Root uses.
-                Id = System.Convert.ToInt32(parts[1]);
-                // Id may already be changed when this line is reached; an exception just before it
-                // leaves Id updated but Value not.
+                // A key of another object or without a number throws, and is rejected. Id 0 is
+                // accepted here; it is the id Root uses.
+                Id = Valraria.Data.UdfSetup.GetTypeIdFromKey(key);
                 Value = key;
             }
             catch (System.Exception) { return false; }
