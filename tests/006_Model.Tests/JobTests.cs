@@ -59,7 +59,7 @@ namespace Valraria.Model.Tests
             int rows = Table("UDFDefsTbl").Rows.Count;
 
             using (var access = Context.CreateAccess<IFolderAccess>())
-                Assert.Throws<ObjectValidationException>(() => access.Create(folder));
+                Assert.StartsWith("Cannot create ", Assert.Throws<ObjectValidationException>(() => access.Create(folder)).Message);
             Assert.Equal(rows, Table("UDFDefsTbl").Rows.Count);
         }
 

@@ -347,7 +347,7 @@ namespace Valraria.Model {
           return Strings.OVEUpdateStatus;
 
         case ErrorCode.CreateValidationFailed:
-          return Strings.DataLayerActionDelete;
+          return Strings.DataLayerActionCreate;
 
         default:
           return Strings.OVEDefaultStatus;
