@@ -315,6 +315,7 @@ namespace Valraria.Notification.EventWorker
             auditSchema.AddProperty("Creator", (code) => new MxUidObjectSchema(auditSchema.Environment, code));
             auditSchema.AddProperty("Application", (code) => new MxStringSchema(auditSchema.Environment, code));
             auditSchema.AddProperty("Type", (code) => new MxStringSchema(auditSchema.Environment, code));
+            auditSchema.AddProperty("Source", (code) => new MxStringSchema(auditSchema.Environment, code));
             auditSchema.AddProperty("Org", mutableOrg);
             auditSchema.AddProperty("New", mutableNew);
             auditSchema.AddProperty("Info", mutableInfo);

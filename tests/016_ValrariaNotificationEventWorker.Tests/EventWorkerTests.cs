@@ -62,7 +62,7 @@ namespace Valraria.Notification.EventWorker.Tests
                 host.Halt();
 
                 // insert rule 7 fires for the new Smith (both targets), update rule 8 only where the change makes the
-                // name Smith, and its disabled e-mail target is skipped; the creator ADMIN is not told
+                // name Smith, and its disabled e-mail target is skipped; the creator ADMIN is not told; the note entry is not read
                 var events = Recorder.Received.Select(e => e.ExtendedProperties)
                     .Select(p => p["SetupKey"] + "/" + p["TargetKey"] + "/" + p["EntryKeyID"] + "/" + string.Join(",", (List<string>)p["Recipients"]));
                 Assert.Equal(new[] { "7/60000/5/RNS", "7/60001/5/RNS", "8/60000/6/RNS" }, events);
