@@ -1946,7 +1946,7 @@ namespace Valraria.Data
 		public const string EntityName_Company = "EntityName_Company";
 		public const string EntityName_Contact = "EntityName_Contact";
 		public const string EntityName_Individual = "EntityName_Individual";
-		public const string EntityName_Note = "EntityName_Note";
+		public const string EntityName_Note = "Note"; // the object name NoteAccess.Delete tests
 		public static readonly string EntryType_Company = AbEntry.RECORD_TYPE_ORGANIZATION; // the record type Company.WriteToAccount writes
 		public const string EntryType_Contact = "EntryType_Contact";
 		public const string EntryType_Inactive_Contact = "EntryType_Inactive_Contact";

@@ -26,6 +26,7 @@ namespace BridaTix.Server
             { "WinFavorites", "Type_Id" },
             { "Library", "Item_Id" },
             { "Letters", "Record_Id" },
+            { "Notes", "Sequence_Number" },
         };
 
         /// <summary>Registers a login string and the user, database and server it connects as.</summary>

@@ -1,0 +1,26 @@
+using System.Linq;
+using Valraria.Data;
+using Xunit;
+
+namespace Valraria.Data.Tests
+{
+    /// <summary>Notes of one entry, kept apart by their keys.</summary>
+    public class NoteTests : OnServer
+    {
+        [Fact]
+        public void Note_EachNoteOfAnEntryHasItsOwnKeyAndIsDeletedByIt()
+        {
+            NoteAccess access = Master.CreateNoteAccess(Login);
+            Note called = new Note(), wrote = new Note();
+            called.ClientId.Value = wrote.ClientId.Value = "NOTES1";
+            called.Text.Value = "Called about the invoice";
+            wrote.Text.Value = "Wrote back";
+            access.Insert(called);
+            access.Insert(wrote);
+            Assert.NotEqual(called.Key, wrote.Key);
+
+            access.Delete(called.Key);
+            Assert.Equal(new object[] { "Wrote back" }, Table("Notes").Rows.Where(r => Equals(r["Client_Id"], "NOTES1")).Select(r => r["Text"]));
+        }
+    }
+}
