@@ -58,6 +58,11 @@ public class IndicatorTests
             Assert.True(image.Width > 200 && image.Height > 200);
         }
         Assert.NotEqual(low, high);
+
+        // without a size it is drawn at the default size (162 by 100), not as the failure picture
+        generator = Load(DefinitionTests.Definition.Replace("IndicatorWidth=200\r\nIndicatorHeight=200\r\n", ""), "G1=20", DashboardPageType.DSPType_WebAccess);
+        using (Bitmap image = Png(generator.GetIndicatorImgBytesStream("R_G1")))
+            Assert.Equal(162 + 8, image.Width);   // the failure picture is 300 wide; the frame adds 8
     }
 
     [Fact]
