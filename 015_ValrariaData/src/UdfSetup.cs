@@ -83,9 +83,9 @@ namespace Valraria.Data
       this.InactiveMaster.m_iValue = recordset.Inactive;
       uint machineId = (uint)recordset.Data_Machine_Id;
       uint sequenceNumber = (uint)recordset.Sequence_Number;
-      // The alternate id is the machine id, fifteen literal zeros, then the sequence number;
-      // machine 3 and sequence 42 give "3" + "000000000000000" + "42" = "300000000000000042".
-      this.AlternateId.m_sValue = Convert.ToString(machineId) + "000000000000000" + sequenceNumber;
+      // The alternate id is the machine id and the sequence number, as the formula calls split
+      // it: machine 3 and sequence 42 give "3/42".
+      this.AlternateId.m_sValue = Convert.ToString(machineId) + "/" + sequenceNumber;
       string sTag = recordset.Tag;
       // A null Tag from the record is stored as an empty string, so later Length checks and
       // comparisons never meet null.

@@ -27,6 +27,13 @@ namespace BridaTix.Server
             { "Library", "Item_Id" },
             { "Letters", "Record_Id" },
             { "Notes", "Sequence_Number" },
+            { "DetailDefs", "Sequence_Number" },
+        };
+
+        /// <summary>Objects the server keeps in another object's table: the UDF definitions and items of UDFDefsTbl are DetailDefs.</summary>
+        private static readonly Dictionary<string, string> sameTables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "UDFDefsTbl", "DetailDefs" },
         };
 
         /// <summary>Registers a login string and the user, database and server it connects as.</summary>
@@ -38,7 +45,11 @@ namespace BridaTix.Server
         /// <summary>The table behind an object name, created empty on first use.</summary>
         public Table Table(string objectName)
         {
-            string name = objectName.Substring(objectName.LastIndexOf('.') + 1);
+            string name = objectName.Substring(objectName.LastIndexOf('.') + 1), same;
+            if (sameTables.TryGetValue(name, out same))
+            {
+                name = same;
+            }
             lock (tables)
             {
                 Table table;

@@ -191,13 +191,17 @@ namespace BridaTix.Server
         }
 
         /// <summary>What the server fills in for a new row itself: a group keeps the id it was added with as its original
-        /// id, which its key is made of; an entry of the address book gets a client id when it has none, and its default
+        /// id, which its key is made of; a UDF definition gets this machine's data machine id (1); an entry of the address book gets a client id when it has none, and its default
         /// address row (contact number 0).</summary>
         private void FillServerColumns(Dictionary<string, object> row)
         {
             if (table.Name == "SysGroups" && !row.ContainsKey("Original_Group_Id"))
             {
                 row["Original_Group_Id"] = row.ContainsKey("Group_Id") ? row["Group_Id"] : null;
+            }
+            if (table.Name == "DetailDefs" && Values.Compare(row.ContainsKey("Data_Machine_Id") ? row["Data_Machine_Id"] : null, 0) == 0)
+            {
+                row["Data_Machine_Id"] = 1;
             }
             if (table.Name != "Account")
             {
