@@ -1472,8 +1472,8 @@ namespace Valraria.Data
 // MxSortOrder: 2 uses in UdfAccess.6.cs
 	public static class MxSortOrder
 	{
-		public const string CODEID = "CODEID";
-		public const string TYPEID = "TYPEID";
+		public const string CODEID = "Code_Id DESC"; // highest first, the order the next free id is read in
+		public const string TYPEID = "Type_Id DESC";
 	}
 // MxStringFormatter: 33 uses in AbEntry.cs
 	public static class MxStringFormatter

@@ -303,10 +303,10 @@ namespace Valraria.Data
         private void doFinalize() { }
         // Constants the callers use whose values are not in the tree: each holds its own name.
         internal const string ALTERNATESORT = "ALTERNATESORT";
-        internal const string CODEID = "CODEID";
+        internal const string CODEID = "Code_Id"; // the column the next free code id is looked up by
         internal const string PARENTFOLDER = "PARENTFOLDER";
         internal const string TEXTA = "TEXTA";
-        internal const string TYPEID = "TYPEID";
+        internal const string TYPEID = "Type_Id"; // the column the next free type id is looked up by
         internal const string sxM_IF_ENUM_TABLE = "sxM_IF_ENUM_TABLE";
         internal const string sxM_IF_ENUM_TYPE = "sxM_IF_ENUM_TYPE";
         internal const string sxM_IF_READONLY_ID = "sxM_IF_READONLY_ID";
