@@ -847,7 +847,7 @@ namespace Valraria.Data
 		public const string UdfValue = "UdfValue";
 		public const string UdtItem = "UdtItem";
 		public const string UdtList = "UdtList";
-		public const string UdtSetup = "UdtSetup";
+		public const string UdtSetup = "CODDEF"; // the object name UdfSetup keys are written with
 	}
 	public enum MonitoringRuleType
 	{
@@ -1344,8 +1344,8 @@ namespace Valraria.Data
 	}
 	public static class MxSortOrder
 	{
-		public const string CODEID = "CODEID";
-		public const string TYPEID = "TYPEID";
+		public const string CODEID = "Code_Id DESC"; // highest first, the order the next free id is read in
+		public const string TYPEID = "Type_Id DESC";
 	}
 	public static class MxStringFormatter
 	{
@@ -1785,7 +1785,7 @@ namespace Valraria.Data
 		public const string EntityName_Company = "EntityName_Company";
 		public const string EntityName_Contact = "EntityName_Contact";
 		public const string EntityName_Individual = "EntityName_Individual";
-		public const string EntityName_Note = "EntityName_Note";
+		public const string EntityName_Note = "Note"; // the object name NoteAccess.Delete tests
 		public static readonly string EntryType_Company = AbEntry.RECORD_TYPE_ORGANIZATION; // the record type Company.WriteToAccount writes
 		public const string EntryType_Contact = "EntryType_Contact";
 		public const string EntryType_Inactive_Contact = "EntryType_Inactive_Contact";
