@@ -15,6 +15,7 @@
       <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
+    <asp:Label id="ErrorMessage" runat="server" />
   </form>
 </body>
 </html>
