@@ -27,7 +27,7 @@ namespace Valraria.Wireless
         /// Falls back to Home ("0") when the user has no saved startup option, so the page always
         /// has a selection.
         /// </summary>
-        protected string SelectedStartupOption = StartUpOption.OptionValue.Home.ToString();
+        protected string SelectedStartupOption = ((int)StartUpOption.OptionValue.Home).ToString();
         
         private RenvaZa.StrResourceMgr m_StrMgr;
 
