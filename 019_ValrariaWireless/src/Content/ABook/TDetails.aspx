@@ -17,6 +17,43 @@
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
     <uc:Overlay id="idOverlay" runat="server" />
+    <h1><%= HttpUtility.HtmlEncode(Title) %></h1>
+    <div class="warning"><%= strWarnMsg %></div>
+    <div><a href="<%= strMapUrl %>"><%= HttpUtility.HtmlEncode(strAddress) %></a></div>
+    <% if (!string.IsNullOrEmpty(webSite)) { %><div><%= strWebSite %> <a href="<%= HttpUtility.HtmlAttributeEncode(webSite) %>"><%= HttpUtility.HtmlEncode(webSite) %></a></div><% } %>
+    <div><a href="<%= strUdfUrl %>">User-defined fields</a> <a href="<%= strActivityUrl %>">Activities</a>
+      <a href="<%= strNoteUrl %>">Notes</a> <a href="<%= strDocsUrl %>">Documents</a></div>
+    <div><%= interfaceStringABAction %><ul id="actionMenu"></ul></div>
+    <h2><%= strKeyFields %></h2>
+    <select id="keyFieldSet" onchange="loadKeyFields();">
+      <% if (keyFieldDropdownList != null) foreach (System.Collections.ArrayList item in keyFieldDropdownList) { %>
+      <option value="<%= HttpUtility.HtmlAttributeEncode((string)item[1]) %>" <%= (string)item[1] == initKeyFieldKey ? "selected=\"selected\"" : "" %>><%= item[0] %></option>
+      <% } %>
+    </select>
+    <label><input type="checkbox" id="showBlank" onclick="loadKeyFields();" <%= showblank == "1" ? "checked=\"checked\"" : "" %> /><%= interfaceStringShowBlankItem %></label>
+    <div id="keyFields"></div>
+    <script type="text/javascript">
+      // the entry's actions, as the code-behind writes them (quotes escaped for a script string)
+      document.getElementById('actionMenu').innerHTML = '<%= strActionMenuList %>';
+      // GetKeyFields keeps the chosen key-field set and answers its two columns of rows: label, value, mandatory
+      // mark, then the field's edit page when it may be changed.
+      function loadKeyFields() {
+        var set = document.getElementById('keyFieldSet').value;
+        if (set == '') return;
+        PageMethods.GetKeyFields(set, document.getElementById('showBlank').checked ? '1' : '0', function (columns) {
+          if (columns == null) { location.href = '<%= strAppPath %>/SessionTimeout.aspx'; return; }
+          var box = document.getElementById('keyFields');
+          box.innerHTML = '';
+          for (var c = 0; c < columns.length; c++) for (var r = 0; r < columns[c].length; r++) {
+            var row = columns[c][r], div = document.createElement(row.length > 3 && row[row.length - 1] ? 'a' : 'div');
+            if (div.tagName == 'A') div.href = row[row.length - 1];
+            div.textContent = row[0] + row[2] + ': ' + row[1];
+            box.appendChild(div); box.appendChild(document.createElement('br'));
+          }
+        });
+      }
+      loadKeyFields();
+    </script>
     <% if (phoneList != null) { %><table id="phoneList"><% foreach (object row in phoneList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
     <% if (emailList != null) { %><table id="emailList"><% foreach (object row in emailList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
     <% if (keyFieldList != null) { %><table id="keyFieldList"><% foreach (object row in keyFieldList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
