@@ -45,8 +45,8 @@
           var box = document.getElementById('keyFields');
           box.innerHTML = '';
           for (var c = 0; c < columns.length; c++) for (var r = 0; r < columns[c].length; r++) {
-            var row = columns[c][r], div = document.createElement(row.length > 3 && row[row.length - 1] ? 'a' : 'div');
-            if (div.tagName == 'A') div.href = row[row.length - 1];
+            var row = columns[c][r], div = document.createElement(row[3] ? 'a' : 'div');
+            if (row[3]) div.href = row[3];
             div.textContent = row[0] + row[2] + ': ' + row[1];
             box.appendChild(div); box.appendChild(document.createElement('br'));
           }
