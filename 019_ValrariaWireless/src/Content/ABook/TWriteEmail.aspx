@@ -32,6 +32,11 @@
     <textarea id="tNote" rows="4" cols="30" runat="server"></textarea><br />
     <input type="checkbox" id="saveCopyJ" runat="server" /><br />
     <input type="hidden" id="textEmailToLocalStorageKey" runat="server" />
+    <asp:LinkButton id="btnTo" runat="server" OnClick="btnTo_OnClick"><%= interfaceStringEmailTo %></asp:LinkButton>
+    <asp:LinkButton id="btnCc" runat="server" OnClick="btnCc_OnClick"><%= interfaceStringEmailCC %></asp:LinkButton>
+    <asp:LinkButton id="btnBcc" runat="server" OnClick="btnBcc_OnClick"><%= interfaceStringEmailBCC %></asp:LinkButton>
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringSend %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="btnCancel_OnClick"><%= interfaceStringCancel %></asp:LinkButton>
   </form>
 </body>
 </html>

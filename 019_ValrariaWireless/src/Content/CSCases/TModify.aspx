@@ -26,6 +26,8 @@
     <input type="hidden" id="textSelectedBillRate" runat="server" />
     <input type="hidden" id="textSelectedBillFee" runat="server" />
     <mobile:Image id="mainLink" runat="server" ImageUrl="~/images/blank.png" />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringOk %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="btnCancel_OnClick"><%= interfaceStringCancel %></asp:LinkButton>
   </form>
 </body>
 </html>

@@ -19,6 +19,7 @@
     <input type="radio" id="radiochoice_accept" name="radiochoice" runat="server" /><br />
     <input type="radio" id="radiochoice_decline" name="radiochoice" runat="server" /><br />
     <input type="radio" id="radiochoice_tentative" name="radiochoice" runat="server" /><br />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringOk %></asp:LinkButton>
   </form>
 </body>
 </html>

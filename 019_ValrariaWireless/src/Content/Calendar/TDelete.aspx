@@ -19,6 +19,8 @@
     <label id="labelcheckboxEmailNotification" runat="server"></label>
     <a id="app_delete_ok" href="#" runat="server">app_delete_ok</a>
     <a id="app_delete_cancel" href="#" runat="server">app_delete_cancel</a>
+    <asp:LinkButton id="btnOk" runat="server" OnClick="ok_onclick"><%= interfaceStringDelOk %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="cancel_onclick">Cancel</asp:LinkButton>
   </form>
 </body>
 </html>

@@ -44,6 +44,11 @@
     <input type="hidden" id="textABKeys" runat="server" />
     <input type="hidden" id="textUserKeys" runat="server" />
     <input type="hidden" id="textAllDay" runat="server" />
+    <asp:LinkButton id="lblUser" runat="server" OnClick="lblUser_OnClick"><%= interfaceStringOtherUsersAttend %></asp:LinkButton>
+    <asp:LinkButton id="lblABs" runat="server" OnClick="lblABs_OnClick"><%= interfaceStringInviteABAttend %></asp:LinkButton>
+    <asp:LinkButton id="lblAvailable" runat="server" OnClick="lblAvailable_OnClick"><%= interfaceStringViewAvailable %></asp:LinkButton>
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringOk %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="btnCancel_OnClick"><%= interfaceStringCancel %></asp:LinkButton>
   </form>
 </body>
 </html>

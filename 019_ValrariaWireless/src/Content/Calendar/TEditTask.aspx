@@ -28,6 +28,8 @@
     <input type="hidden" id="textSelectedPriority" runat="server" />
     <input type="hidden" id="textSelectedAssignTo" runat="server" />
     <input type="hidden" id="textSelectedNotification" runat="server" />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringOk %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="btnCancel_OnClick"><%= interfaceStringCancel %></asp:LinkButton>
   </form>
 </body>
 </html>

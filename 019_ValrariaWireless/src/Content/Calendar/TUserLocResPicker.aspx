@@ -19,6 +19,8 @@
     <input type="hidden" id="textSelectedLocation" runat="server" />
     <input type="hidden" id="textSelectedUsers" runat="server" />
     <input type="hidden" id="textSelectedResources" runat="server" />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick">OK</asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="btnCancel_OnClick">Cancel</asp:LinkButton>
   </form>
 </body>
 </html>

@@ -18,6 +18,8 @@
     </div>
     <a id="Ae" href="#" runat="server">Ae</a>
     <a id="Ad" href="#" runat="server">Ad</a>
+    <asp:LinkButton id="btnSendEmail" runat="server" OnClick="SendEmailDoc"><%= interfaceStringEmail %></asp:LinkButton>
+    <asp:LinkButton id="btnDelete" runat="server" OnClick="DeleteDoc"><%= interfaceStringDelete %></asp:LinkButton>
   </form>
 </body>
 </html>

@@ -23,6 +23,7 @@
     <asp:Literal id="erMsg" runat="server" />
     <asp:FileUpload id="selectFile" runat="server" /><br />
     <textarea id="tDesc" rows="4" cols="30" runat="server"></textarea><br />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick">OK</asp:LinkButton>
   </form>
 </body>
 </html>

@@ -25,6 +25,7 @@
     <input type="hidden" id="textSelectedDate" runat="server" />
     <input type="hidden" id="textSelectedTime" runat="server" />
     <input type="hidden" id="textSelectedCategory" runat="server" />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringSave %></asp:LinkButton>
   </form>
 </body>
 </html>

@@ -17,6 +17,8 @@
     </div>
     <a id="opp_delete_ok" href="#" runat="server">opp_delete_ok</a>
     <a id="opp_delete_cancel" href="#" runat="server">opp_delete_cancel</a>
+    <asp:LinkButton id="btnOk" runat="server" OnClick="ok_onclick"><%= interfaceStringOk %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="cancel_onclick"><%= interfaceStringcancel %></asp:LinkButton>
   </form>
 </body>
 </html>

@@ -23,6 +23,7 @@
     <input type="hidden" id="strSelectDate" runat="server" />
     <input type="hidden" id="strSelectLostTo" runat="server" />
     <input type="hidden" id="strSelectRevenue" runat="server" />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick">OK</asp:LinkButton>
   </form>
 </body>
 </html>

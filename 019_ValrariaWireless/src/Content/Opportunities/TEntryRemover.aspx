@@ -17,6 +17,7 @@
     </div>
     <asp:Literal id="erMsg" runat="server" />
     <input type="hidden" id="strSelectUnassign" runat="server" />
+    <asp:LinkButton id="btnUnassign" runat="server" OnClick="btnUnassign_OnClick"><%= interfaceStringUnassign %></asp:LinkButton>
   </form>
 </body>
 </html>

@@ -23,6 +23,8 @@
     <input type="hidden" id="textSelectedStage" runat="server" />
     <input type="hidden" id="textSelectedProcess" runat="server" />
     <input type="hidden" id="textSelectedConfidence" runat="server" />
+    <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringOk %></asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="btnCancel_OnClick"><%= interfaceStringCancel %></asp:LinkButton>
   </form>
 </body>
 </html>
