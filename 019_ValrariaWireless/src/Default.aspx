@@ -15,7 +15,7 @@
     <div id="loginMessage"><asp:Literal id="erMsg" runat="server" /></div>
     <div id="loginSection" style="<%= strIsResetPassword == "1" ? "display:none" : "" %>">
       <div><%= interfaceStringLoginTo %>
-        <select id="abSelect" onchange="document.getElementById('textSelectedAB').value = this.value;">
+        <select id="abSelect" onchange="abChanged(this.value);">
           <% if (abList != null) for (int i = 0; i < abList.Count; i++) { %>
           <option value="<%= i %>" <%= i.ToString() == strselectedABIndex ? "selected=\"selected\"" : "" %>><%= HttpUtility.HtmlEncode(abList[i].DisplayName) %></option>
           <% } %>
@@ -23,7 +23,8 @@
       </div>
       <div><%= interfaceStringUserID %> <input type="text" id="textUserid" runat="server" /></div>
       <div><%= interfaceStringPswd %> <asp:TextBox id="textPassword" runat="server" TextMode="Password" /></div>
-      <div><input type="checkbox" id="chkRememberMe" runat="server" /> <%= interfaceStringRememberMe %></div>
+      <div id="rememberRow"><input type="checkbox" id="chkRememberMe" runat="server" /> <%= interfaceStringRememberMe %></div>
+      <div id="ssoProviders"></div>
       <a id="ALogin" href="javascript:doLogin();" runat="server"><%= interfaceStringEnter %></a>
       <div><%= interfaceStringSSOSection %> <asp:Button id="smalbtn" runat="server" Text="SSO" OnClick="SMALButton_Click" /></div>
     </div>
@@ -50,6 +51,29 @@
       document.getElementById('textIsJavascriptEnabled').value = 'true';
       if (document.getElementById('textSelectedAB').value == '')
         document.getElementById('textSelectedAB').value = '<%= strselectedABIndex %>';
+      // The address book chosen: getIsHideUserIDEncrPasswordByAB answers whether its remembered sign-in is hidden
+      // ("true") and the user id and password remembered for it; ReadDatabaseName its single sign-on providers (JSON).
+      function abChanged(index) {
+        document.getElementById('textSelectedAB').value = index;
+        PageMethods.getIsHideUserIDEncrPasswordByAB(index, function (saved) {
+          document.getElementById('rememberRow').style.display = saved[0] == 'true' ? 'none' : '';
+          if (saved[1] != '') {
+            document.getElementById('textUserid').value = saved[1];
+            document.getElementById('textPassword').value = saved[2];
+            document.getElementById('chkRememberMe').checked = true;
+          }
+        });
+        PageMethods.ReadDatabaseName(index, function (json) {
+          var box = document.getElementById('ssoProviders');
+          box.innerHTML = '';
+          JSON.parse(json).forEach(function (idp) {
+            if (idp.Status != 1 || !idp.LoginURL) return;
+            var link = document.createElement('a');
+            link.href = idp.LoginURL; link.textContent = idp.Name;
+            box.appendChild(link);
+          });
+        });
+      }
       // Signs in through the page method ajLogin: "" opens the home menu, "_Max_Redir_URL_<path>" the start-up
       // page, anything else is the error to show.
       function doLogin() {
