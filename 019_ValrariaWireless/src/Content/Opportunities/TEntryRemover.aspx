@@ -16,8 +16,22 @@
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
     <asp:Literal id="erMsg" runat="server" />
+    <h1><%= interfaceStringTitle %></h1>
+    <div><%= strTitleLabel %></div>
+    <% foreach (System.Collections.ArrayList entry in selectionList) { %>
+    <div><label><input type="checkbox" name="unassign" value="<%= HttpUtility.HtmlAttributeEncode((string)entry[entry.Count - 1]) %>" /><%= HttpUtility.HtmlEncode(entry[0]) %></label></div>
+    <% } %>
     <input type="hidden" id="strSelectUnassign" runat="server" />
-    <asp:LinkButton id="btnUnassign" runat="server" OnClick="btnUnassign_OnClick"><%= interfaceStringUnassign %></asp:LinkButton>
+    <asp:LinkButton id="btnUnassign" runat="server" OnClick="btnUnassign_OnClick" OnClientClick="copyChoices();"><%= interfaceStringUnassign %></asp:LinkButton>
+    <a href="<%= strBackUrl %>"><%= interfaceStringCancel %></a>
+    <script type="text/javascript">
+      // the entries ticked go to the hidden field the code-behind reads ("key1|key2|")
+      function copyChoices() {
+        var keys = '', boxes = document.getElementsByName('unassign');
+        for (var i = 0; i < boxes.length; i++) if (boxes[i].checked) keys += boxes[i].value + '|';
+        document.getElementById('strSelectUnassign').value = keys;
+      }
+    </script>
   </form>
 </body>
 </html>
