@@ -15,10 +15,10 @@
       <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
-    <input type="radio" id="radiochoice_empty" name="radiochoice" runat="server" /><br />
-    <input type="radio" id="radiochoice_accept" name="radiochoice" runat="server" /><br />
-    <input type="radio" id="radiochoice_decline" name="radiochoice" runat="server" /><br />
-    <input type="radio" id="radiochoice_tentative" name="radiochoice" runat="server" /><br />
+    <div><input type="radio" id="radiochoice_empty" name="radiochoice" runat="server" />-</div>
+    <div><input type="radio" id="radiochoice_accept" name="radiochoice" runat="server" /><%= interfaceStringAccepted %></div>
+    <div><input type="radio" id="radiochoice_decline" name="radiochoice" runat="server" /><%= interfaceStringDeclined %></div>
+    <div><input type="radio" id="radiochoice_tentative" name="radiochoice" runat="server" /><%= interfaceStringTentative %></div>
     <asp:LinkButton id="btnOk" runat="server" OnClick="btnOk_OnClick"><%= interfaceStringOk %></asp:LinkButton>
   </form>
 </body>

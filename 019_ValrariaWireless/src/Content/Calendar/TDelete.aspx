@@ -15,12 +15,11 @@
       <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
-    <input type="checkbox" id="checkboxEmailNotification" runat="server" /><br />
-    <label id="labelcheckboxEmailNotification" runat="server"></label>
+    <div><input type="checkbox" id="checkboxEmailNotification" runat="server" /><label id="labelcheckboxEmailNotification" runat="server"></label></div>
     <a id="app_delete_ok" href="#" runat="server">app_delete_ok</a>
     <a id="app_delete_cancel" href="#" runat="server">app_delete_cancel</a>
     <asp:LinkButton id="btnOk" runat="server" OnClick="ok_onclick"><%= interfaceStringDelOk %></asp:LinkButton>
-    <asp:LinkButton id="btnCancel" runat="server" OnClick="cancel_onclick">Cancel</asp:LinkButton>
+    <asp:LinkButton id="btnCancel" runat="server" OnClick="cancel_onclick"><%= interfaceStringDelNo %></asp:LinkButton>
   </form>
 </body>
 </html>

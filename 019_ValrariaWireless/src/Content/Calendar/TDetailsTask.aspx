@@ -16,6 +16,14 @@
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
     <uc:Overlay id="idOverlay" runat="server" />
+    <h1><%= strTitle %></h1>
+    <div><%= strTaskDate %> <%= strTaskTime %></div>
+    <div><%= strActivity %></div>
+    <div><%= interfaceStringTaskWith %> <a href="<%= strTaskWithUrl %>"><%= strTaskWith %></a></div>
+    <div><a href="<%= strParentUrl %>"><%= strParent %></a></div>
+    <% if (canModifyAll) { %><div><%= interfaceStringTaskAction %>
+      <a href="<%= strActionModifyUrl %>"><%= interfaceModify %></a> <a href="<%= strActionDeleteUrl %>"><%= interfaceDelete %></a>
+      <a href="<%= strCompleteUrl %>"><%= interfaceComplete %></a></div><% } %>
   </form>
 </body>
 </html>
