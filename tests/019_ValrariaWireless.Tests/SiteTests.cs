@@ -28,7 +28,7 @@ namespace Valraria.Wireless.Tests
     /// </summary>
     public class SiteTests
     {
-        private const string Login = "login-wireless";
+        internal const string Login = "login-wireless";
         private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
         static SiteTests()
@@ -57,7 +57,7 @@ namespace Valraria.Wireless.Tests
         }
 
         /// <summary>A context for one request with a session; signed in, it holds what the sign-in leaves there.</summary>
-        private static HttpContext Context(string page, bool signedIn, string query = "", TextWriter output = null)
+        internal static HttpContext Context(string page, bool signedIn, string query = "", TextWriter output = null)
         {
             HttpContext context = new HttpContext(new Request(page, query, output ?? new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("S1",
@@ -257,10 +257,11 @@ namespace Valraria.Wireless.Tests
         {
             Context("MobilePreferences.aspx", signedIn: true);
 
-            Assert.Equal("OK", TPreferences.SaveStartupOption("Calendar"));
+            // the preferences page offers the start pages by the id the sign-in reads
+            Assert.Equal("OK", TPreferences.SaveStartupOption(((int)StartUpOption.OptionValue.Cal).ToString()));
 
             ConfigSetting stored = ValrariaSession.AbMaster.CreateConfigSettingAccess(Login).GetConfigSetting("", "ADMIN", "Mobile StartUp Option", "Option");
-            Assert.Equal("Calendar", stored.StringValue.Value);
+            Assert.Equal("4", stored.StringValue.Value);
         }
 
         [Fact]
