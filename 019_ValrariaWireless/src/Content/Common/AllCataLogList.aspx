@@ -15,7 +15,12 @@
       <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
-    <% if (CatListList != null) { %><table id="CatListList"><% foreach (object row in CatListList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
+    <h1><%= interfaceStringAllCatalogList %></h1>
+    <%-- each saved search: its key and name and "True" when it asks for values, else its id, name and "False" --%>
+    <% string module = strResultPath == strNavOppUrl ? "opp" : strResultPath == strNavCSUrl ? "cs" : "ab"; %>
+    <% if (CatListList != null) foreach (System.Collections.ArrayList item in CatListList) { %>
+    <div><a href="<%= (string)item[2] == "True" ? strAppPath + "/mvc/Dialogs/SearchCatalogPromptForValues?key=" + HttpUtility.UrlEncode((string)item[0]) + "&module=" + module + "&fromAllCategories=true" : strResultPath + "?CatalogsSearch=" + HttpUtility.UrlEncode((string)item[0]) %>"><%= HttpUtility.HtmlEncode(item[1]) %></a></div>
+    <% } %>
   </form>
 </body>
 </html>

@@ -15,7 +15,10 @@
       <a href="<%= strNavCSUrl %>"><%= strInterfaceNavCS %></a>
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
-    <% if (FavListList != null) { %><table id="FavListList"><% foreach (object row in FavListList) { %><tr><% foreach (object cell in (row is System.Collections.ArrayList ? (System.Collections.IEnumerable)row : new object[] { row })) { %><td><%= HttpUtility.HtmlEncode(Convert.ToString(cell)) %></td><% } %></tr><% } %></table><% } %>
+    <h1><%= interfaceStringAllFavoriteList %></h1>
+    <% if (FavListList != null) foreach (string item in FavListList) { %>
+    <div><a href="<%= strResultPath %>?FavoriteSearch=<%= HttpUtility.UrlEncode(item.Split(' ')[0]) %>"><%= HttpUtility.HtmlEncode(item.Substring(item.IndexOf(' ') + 1)) %></a></div>
+    <% } %>
   </form>
 </body>
 </html>
