@@ -98,6 +98,8 @@ namespace ValrariaWebServer
         public readonly object Lock = new object();
         public readonly List<User> Users = new List<User>();
         public readonly Dictionary<string, User> Tokens = new Dictionary<string, User>();
+        /// <summary>The Windows accounts ("account" or "domain\account") that sign in as a user.</summary>
+        public readonly Dictionary<string, User> WindowsAccounts = new Dictionary<string, User>(StringComparer.OrdinalIgnoreCase);
         public readonly List<Entry> Entries = new List<Entry>();
         public readonly List<Opportunity> Opportunities = new List<Opportunity>();
         public readonly List<Case> Cases = new List<Case>();
@@ -118,12 +120,16 @@ namespace ValrariaWebServer
             return prefix + (++m_NextKey).ToString("D6");
         }
 
-        /// <summary>A CRM with one address book "Demo", its user ADMIN (password admin) and three entries.</summary>
+        /// <summary>
+        /// A CRM with one address book "Demo", its user ADMIN (password admin, and the Windows account this server runs
+        /// under) and three entries.
+        /// </summary>
         public static Crm Demo()
         {
             Crm crm = new Crm();
             crm.Users.Add(new User { AddressBook = "Demo", UserId = "ADMIN", Password = "admin", Key = crm.NewKey("US"), Name = "Administrator",
                 Email = "admin@valraria.example" });
+            crm.WindowsAccounts[Environment.UserName] = crm.Users[0];
             Entry company = crm.AddEntry("Company", "", "", "Smith Trading", "info@smith.example", "");
             crm.AddEntry("Contact", "Ann", "Smith", "Smith Trading", "ann.smith@example.com", company.Key);
             foreach (Entry e in crm.Entries)

@@ -15,7 +15,7 @@ namespace ValrariaWebServer
             using (WebServer server = new WebServer(Crm.Demo()))
             {
                 server.Start(prefix);
-                Console.WriteLine("Listening on " + prefix + " (address book Demo, user ADMIN, password admin)");
+                Console.WriteLine("Listening on " + prefix + " (address book Demo, user ADMIN, password admin, or the Windows account " + Environment.UserName + ")");
                 Thread.Sleep(Timeout.Infinite);
             }
         }

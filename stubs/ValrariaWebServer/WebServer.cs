@@ -89,7 +89,7 @@ namespace ValrariaWebServer
                         answer = Encoding.UTF8.GetBytes("<html><body>" + HttpUtility.HtmlEncode(ctx.Request.QueryString["LoginString"]) + "</body></html>");
                     }
                     else if (path.EndsWith("/Search.aspx", StringComparison.OrdinalIgnoreCase) || path.EndsWith("/Import.aspx", StringComparison.OrdinalIgnoreCase))
-                        answer = Request(ctx.Request.QueryString, body, out status);
+                        answer = Request(ctx.Request.QueryString, body, ctx.Request.Headers["Authorization"], out status);
                     else
                     {
                         status = 404;
@@ -106,6 +106,8 @@ namespace ValrariaWebServer
             try
             {
                 ctx.Response.StatusCode = status;
+                if (status == 401)
+                    ctx.Response.AddHeader("WWW-Authenticate", "Basic realm=\"Valraria\"");
                 ctx.Response.ContentType = contentType;
                 ctx.Response.ContentLength64 = answer.Length;
                 ctx.Response.OutputStream.Write(answer, 0, answer.Length);
@@ -121,7 +123,7 @@ namespace ValrariaWebServer
             return Encoding.UTF8.GetBytes(e.ToString(SaveOptions.DisableFormatting));
         }
 
-        private byte[] Request(System.Collections.Specialized.NameValueCollection q, byte[] body, out int status)
+        private byte[] Request(System.Collections.Specialized.NameValueCollection q, byte[] body, string authorization, out int status)
         {
             status = 200;
             string request = (q["request"] ?? "").ToUpperInvariant();
@@ -136,7 +138,7 @@ namespace ValrariaWebServer
                     return Xml(new XElement("SearchResults", Crm.Users.Select(u => u.AddressBook).Distinct()
                         .Select(ab => new XElement("SearchResult", new XAttribute("B.Name", ab), new XAttribute("B.AlternateDisplayName", ab)))));
                 case "TOKEN":
-                    return Encoding.UTF8.GetBytes(Login(Encoding.UTF8.GetString(body)));
+                    return Encoding.UTF8.GetBytes(Login(Encoding.UTF8.GetString(body), authorization, out status));
             }
 
             // Everything else acts for the user of the token (the Word add-in sends the web client's as LoginString).
@@ -156,12 +158,30 @@ namespace ValrariaWebServer
             return Xml(result);
         }
 
-        /// <summary>"addressbook|user|password": a new token, "disabled", or nothing for wrong credentials.</summary>
-        private string Login(string credentials)
+        /// <summary>
+        /// "addressbook|user|password": a new token, "disabled", or nothing for wrong credentials. "addressbook||" signs in
+        /// the Windows account of the request as the user it is mapped to; with no account given it is asked for (401,
+        /// HTTP Basic "account:password"; checking the account's password is Windows' part).
+        /// </summary>
+        private string Login(string credentials, string authorization, out int status)
         {
+            status = 200;
             string[] parts = credentials.Split('|');
             User user = parts.Length == 3 ? Crm.Users.FirstOrDefault(u => string.Equals(u.AddressBook, parts[0], StringComparison.OrdinalIgnoreCase)
                 && string.Equals(u.UserId, parts[1], StringComparison.OrdinalIgnoreCase) && u.Password == parts[2]) : null;
+            if (parts.Length == 3 && parts[1] == "" && parts[2] == "")
+            {
+                string account = authorization != null && authorization.StartsWith("Basic ")
+                    ? Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6))).Split(':')[0] : "";
+                if (account == "")
+                {
+                    status = 401;
+                    return "";
+                }
+                Crm.WindowsAccounts.TryGetValue(account, out user);
+                if (user != null && !string.Equals(user.AddressBook, parts[0], StringComparison.OrdinalIgnoreCase))
+                    user = null;
+            }
             if (user == null)
                 return "";
             if (user.Disabled)
