@@ -299,36 +299,38 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
-        public void SetupWizard_OnFirstStart_LogsInAndKeepsTheSettings()
+        public void SetupWizard_OnFirstStart_SignsInWithTheWindowsAccountAndKeepsTheSettings()
         {
             using (AddIn addIn = new AddIn(setUp: false))
             {
+                addIn.Crm.WindowsAccounts["ann"] = addIn.Crm.Users[0];
                 int steps = 0;
                 addIn.Answer = form =>
                 {
-                    if (!(form is OptionsWizard))
-                        return false;
-                    // The user enters the server, the address book, the user id and password, then goes on.
+                    // The user enters the server and ticks "Windows credentials"; asked for the Windows account, gives it.
+                    if (form is ServerPasswordAsker)
+                        form.Controls[0].Controls.OfType<TextBox>().First().Text = "ann";
+                    if (!(form is OptionsWizard) || System.Windows.Forms.Application.OpenForms.OfType<ServerPasswordAsker>().Any())
+                        return form is OptionsWizard;
                     Func<string, Control> find = name => form.Controls.Find(name, true)[0];
                     if (find("textBoxWebAccessURL").Visible)
                     {
                         find("textBoxWebAccessURL").Text = addIn.Url;
                         ((CheckBox)find("checkBoxConfirmDefaultCreds")).Checked = true;
                     }
-                    find("textBoxUsername").Text = "admin";
-                    find("textBoxPassword").Text = "admin";
                     Button next = (Button)find("buttonNext"), finish = (Button)find("buttonFinish");
-                    (++steps > 20 ? (Button)find("buttonCancel") : finish.Visible && finish.Enabled ? finish : next).PerformClick();
+                    Button button = ++steps > 20 ? (Button)find("buttonCancel") : finish.Visible && finish.Enabled ? finish : next;
+                    form.BeginInvoke((Action)button.PerformClick);
                     return true;
                 };
 
                 addIn.Start();
 
-                Assert.NotEmpty(addIn.Crm.Tokens);
+                Assert.Contains(addIn.Crm.Tokens.Values, u => u.UserId == "ADMIN");
                 using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Valraria Software\Valraria\Modules\BrivoRia"))
                 {
                     Assert.Equal(addIn.Url, key.GetValue("OptionBaseURL"));
-                    Assert.Equal("admin", key.GetValue("OptionUserID"));
+                    Assert.Equal("", key.GetValue("OptionUserID"));
                 }
             }
         }
