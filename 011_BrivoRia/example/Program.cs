@@ -112,7 +112,7 @@ namespace BrivoRia.Example
                 if (enabled)
                     windows.Ribbon.Click(id);
             }
-            windows.Open("Microsoft.Outlook.Explorer");
+            windows.Open(OutlookWindows.Explorer);
             // The add-in's auto-save of tracked e-mails runs on its timer, every TrackInterval minutes.
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SettingsKey + @"\EmailTracking"))
             {
