@@ -107,7 +107,9 @@ namespace BrivoRia.Example
                     continue;
                 }
                 windows.Open(windows.RibbonOf(id));
-                bool enabled = windows.Ribbon.IsEnabled(id);
+                bool enabled;
+                try { enabled = windows.Ribbon.IsEnabled(id); }
+                catch (ArgumentException) { Console.WriteLine("{0}: not a button of this ribbon", id); continue; }
                 Console.WriteLine("{0}: {1}", id, enabled ? "clicked" : "disabled");
                 if (enabled)
                     windows.Ribbon.Click(id);

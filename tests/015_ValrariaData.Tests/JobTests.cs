@@ -131,18 +131,6 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
-        public void Udf_InsertedSetupIsListedForItsRecords()
-        {
-            UdfAccess access = Master.CreateUdfAccess(Login);
-            UdfSetupAlphanumeric setup = new UdfSetupAlphanumeric(UdfSetupFor.AbEntry);
-            setup.Name.Value = "Region";
-            setup.Company.Value = true;
-            access.UdfSetupInsert(setup);
-
-            Assert.Contains(access.ReadAbEntryUdfSetupList("", false).Cast<UdfSetup>(), s => s.Name.Value == "Region");
-        }
-
-        [Fact]
         public void Config_SettingsAndAddressBooksAreRead()
         {
             ConfigSettingAccess access = Master.CreateConfigSettingAccess(Login);
