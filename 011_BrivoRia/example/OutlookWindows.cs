@@ -40,10 +40,10 @@ namespace BrivoRia.Example
         /// <summary>The mail of the last compose window.</summary>
         public Outlook.MailItem Reply { get; private set; }
 
-        /// <summary>The ribbon that holds the control.</summary>
+        /// <summary>The ribbon that holds the control; null when none does.</summary>
         public string RibbonOf(string id)
         {
-            return m_Xml.Keys.FirstOrDefault(r => m_Xml[r].Contains("id=\"" + id + "\"")) ?? Explorer;
+            return m_Xml.Keys.FirstOrDefault(r => m_Xml[r].Contains("id=\"" + id + "\""));
         }
 
         /// <summary>

@@ -106,10 +106,14 @@ namespace BrivoRia.Example
                     Console.WriteLine(id + ": picked");
                     continue;
                 }
-                windows.Open(windows.RibbonOf(id));
-                bool enabled;
-                try { enabled = windows.Ribbon.IsEnabled(id); }
-                catch (ArgumentException) { Console.WriteLine("{0}: not a button of this ribbon", id); continue; }
+                string ribbon = windows.RibbonOf(id);
+                if (ribbon == null)
+                {
+                    Console.WriteLine("{0}: not a button of a ribbon", id);
+                    continue;
+                }
+                windows.Open(ribbon);
+                bool enabled = windows.Ribbon.IsEnabled(id);
                 Console.WriteLine("{0}: {1}", id, enabled ? "clicked" : "disabled");
                 if (enabled)
                     windows.Ribbon.Click(id);
