@@ -1,4 +1,4 @@
-// Constant holders that the files read and that no file of the tree declares. Each constant names
+// Constant holders that the files read. Each constant names
 // the property, column, key or token it stands for: its value is its own name; the numeric ones
 // (option and type codes) number their members from 1.
 

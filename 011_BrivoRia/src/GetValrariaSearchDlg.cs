@@ -91,7 +91,8 @@ namespace BrivoRia
 		}
 		private void lvSearchResults_LostFocus(object sender, EventArgs e)
 		{
-			DoEnableDisable(false);
+			// Checked once the focus has reached the control that takes it.
+			BeginInvoke(new MethodInvoker(delegate { DoEnableDisable(false); }));
 		}
 		/// <summary>
 		/// The widths are in pixels. Each row from the default search has three cells that match

@@ -195,6 +195,58 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void AddMaxAddress_TakesTheEntryFoundAndPickedWithOk()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Start();
+                Outlook.MailItem mail = (Outlook.MailItem)addIn.Outlook.CreateItem(Outlook.OlItemType.olMailItem);
+                mail.Subject = "Invitation";
+                mail.Body = "Join us.";
+                mail.To = "Ann Smith <ann.smith@example.com>";
+                Outlook.Inspector window = addIn.Outlook.Display(mail);
+                RibbonHost compose = null;
+                addIn.Run(() => compose = new RibbonHost(addIn.Connect, "Microsoft.Outlook.Mail.Compose", window));
+                bool okWithNothingFound = true;
+                // The user searches a name with no entry, then the last name, selects the row found,
+                // moves to OK and clicks it.
+                addIn.Answer = form =>
+                {
+                    if (!(form is GetValrariaSearchDlg))
+                        return false;
+                    ListView list = (ListView)form.Controls.Find("lvSearchResults", true)[0];
+                    Button ok = (Button)form.Controls.Find("btnOk", true)[0];
+                    if (list.Items.Count == 0)
+                    {
+                        form.Controls.Find("editLastName", true)[0].Text = "Nobody";
+                        form.AcceptButton.PerformClick();
+                        list.Focus();
+                        okWithNothingFound = ok.Enabled;
+                        form.Controls.Find("editLastName", true)[0].Text = "Lovelace";
+                        form.AcceptButton.PerformClick();
+                        list.Focus();
+                        list.Items[0].Selected = true;
+                        ok.Focus();
+                    }
+                    else if (ok.Enabled)
+                        ok.PerformClick();
+                    else
+                        form.DialogResult = DialogResult.Cancel;
+                    return true;
+                };
+
+                addIn.Run(() => compose.Click("AddMaxAddress"));
+                addIn.Run(() => compose.Click("SendAndSave2ABEntry"));
+
+                Assert.False(okWithNothingFound);
+                Assert.Equal("Ann Smith; ada@lovelace.example", mail.To);
+                string[] keys = addIn.Crm.Documents.Single(d => d.Subject == "Invitation").Keys.ToArray();
+                Assert.Contains(addIn.Crm.Entries.Single(e => e.FirstName == "Ann").Key, keys);
+                Assert.Contains(addIn.Crm.Entries.Single(e => e.FirstName == "Ada").Key, keys);
+            }
+        }
+
+        [Fact]
         public void ViewContact_OpensTheSendersEntryInTheWebClient()
         {
             // The browser: Mono opens a URL through xdg-open, here a script that writes down what it is given.
