@@ -216,13 +216,14 @@ namespace BrivoRia.Tests
                         return false;
                     ListView list = (ListView)form.Controls.Find("lvSearchResults", true)[0];
                     Button ok = (Button)form.Controls.Find("btnOk", true)[0];
+                    Control lastName = form.Controls.Find("editLastName", true)[0];
                     if (list.Items.Count == 0)
                     {
-                        form.Controls.Find("editLastName", true)[0].Text = "Nobody";
+                        lastName.Text = "Nobody";
                         form.AcceptButton.PerformClick();
                         list.Focus();
                         okWithNothingFound = ok.Enabled;
-                        form.Controls.Find("editLastName", true)[0].Text = "Lovelace";
+                        lastName.Text = "Lovelace";
                         form.AcceptButton.PerformClick();
                         list.Focus();
                         list.Items[0].Selected = true;
