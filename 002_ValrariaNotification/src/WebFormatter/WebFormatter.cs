@@ -111,16 +111,16 @@ namespace Valraria.Notification.WebFormatter
                 }
                 else
                 {
-                    // TransportCredentialOnly sends the credentials over plain HTTP when the URL
-                    // is not https.
+                    // TransportCredentialOnly authenticates over plain HTTP, without encrypting
+                    // the messages, when the URL is not https.
                     binding.Security.Mode = BasicHttpSecurityMode.TransportCredentialOnly;
                 }
 
                 // use username and password for credentials
-                if (!String.IsNullOrEmpty(userPassword))
+                if (!String.IsNullOrEmpty(userPassword) && isWebDataAPIHTTPS)
                 {
-                    // A non-empty password selects Basic auth; an empty one falls back to Windows
-                    // auth.
+                    // A non-empty password selects Basic auth over https; otherwise Windows
+                    // auth is used.
                     binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
                 } // use NTUA as credentials
                 else
@@ -145,7 +145,7 @@ namespace Valraria.Notification.WebFormatter
 
             if (useCredential)
             {
-                if (!String.IsNullOrEmpty(userPassword))
+                if (!String.IsNullOrEmpty(userPassword) && isWebDataAPIHTTPS)
                 {
                     client.ClientCredentials.UserName.UserName = Environment.UserDomainName + "\\" + Environment.UserName;
                     client.ClientCredentials.UserName.Password = userPassword;
