@@ -2682,7 +2682,7 @@ namespace CyteDor.Data
 						}
 					}
 					// Short rows are skipped when the height is variable.
-					else if (bHasVariableHeight && table.Rows[rowIdx].Height == heightMin)
+					else if (bHasVariableHeight && rowIdx <= table.Rows.Count && table.Rows[rowIdx].Height == heightMin)
 					{
 						if (!variableRows.Contains(rowIdx))
 							variableRows.Add(rowIdx);
