@@ -1522,11 +1522,13 @@ RESULT:
 
 		public bool SaveDocument(ArrayList SaveToKeys, string sDataFileName, string sFileName, string sName, string sDescription, string  sOwner, string sReadAccess, string sCategory)
 		{
-			FileStream fs = new FileStream(sDataFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+			byte[] data;
+			using (FileStream fs = new FileStream(sDataFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+			{
+				data = new byte[fs.Length];
 
-			byte[] data = new byte[fs.Length];
-
-			fs.Read(data, 0, data.Length);
+				fs.Read(data, 0, data.Length);
+			}
 
 			return SaveDocument(SaveToKeys, data, sFileName, sName, sDescription,  sOwner, sReadAccess, sCategory);
 		}
