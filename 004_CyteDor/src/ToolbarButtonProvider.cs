@@ -26,6 +26,8 @@ namespace CyteDor
             string IconResource = "CyteDor.imagesSolid." + iconbase + ".bmp";
             string MaskResource = "CyteDor.imagesSolid." + iconbase + "_mask.bmp";
             CommandBarButton ret = ToolbarButtonProvider.AddButton(id, name, caption, IconResource, MaskResource, false);
+            if (ret == null)
+                return null;
             ret.Click += handler;
             buttons.Add(ret);
             return ret;
@@ -37,6 +39,8 @@ namespace CyteDor
             string IconResource = "CyteDor.imagesSolid." + iconbase + ".bmp";
             // An empty mask means the icon is drawn without a transparency mask.
             CommandBarButton ret = ToolbarButtonProvider.AddButton(id, name, caption, IconResource, "", true);
+            if (ret == null)
+                return null;
             ret.Click += handler;
             buttons.Add(ret);
             return ret;
