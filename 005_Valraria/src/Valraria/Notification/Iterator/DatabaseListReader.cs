@@ -176,10 +176,9 @@ namespace Valraria.Notification.Iterator
                                 maConfig.GetConfigString("", databaseId, "DB_NAME", out dbName);
                                 string WinAuth;
                                 maConfig.GetConfigString("", databaseId, "USE_NT_AUTHENTICATION", out WinAuth);
-                                // WinAuth is used without a null check, so a missing
-                                // USE_NT_AUTHENTICATION setting that comes back as null throws
-                                // here.
-                                Boolean WindowsAuthentication = "YES" == WinAuth.ToUpperInvariant();
+                                // A missing USE_NT_AUTHENTICATION setting that comes back as null
+                                // counts as not using Windows authentication.
+                                Boolean WindowsAuthentication = "YES" == (WinAuth ?? "").ToUpperInvariant();
                                 string sPassword = "";
 
                                 string basicAuthenticationPassword = null;
