@@ -71,11 +71,11 @@ namespace Valraria.Notification.Iterator
                 }
                 else
                 {
-                    // Without SSL, TransportCredentialOnly still lets credentials be sent over
-                    // plain HTTP.
+                    // Without SSL, TransportCredentialOnly authenticates over plain HTTP without
+                    // encrypting the messages.
                     binding.Security.Mode = BasicHttpSecurityMode.TransportCredentialOnly;
                 }
-                if (!string.IsNullOrEmpty(basicAuthenticationPassword))
+                if (!string.IsNullOrEmpty(basicAuthenticationPassword) && useSSL)
                 {
                     binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
                 }
@@ -99,7 +99,7 @@ namespace Valraria.Notification.Iterator
             var client = new QuaneTec.DataClient(binding, endpoint);
             if (useWinAuth)
             {
-                if (!string.IsNullOrEmpty(basicAuthenticationPassword))
+                if (!string.IsNullOrEmpty(basicAuthenticationPassword) && useSSL)
                 {
                     // Basic authentication sends the service account's domain and user name
                     // together with the configured password.
