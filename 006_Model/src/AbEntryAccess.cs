@@ -97,7 +97,7 @@ internal class AbEntryAccess2 : AccessBase, IAbEntryAccess
                 {
                     dst.BindFields(o);
                     // If the entry is not found nothing is written, the transaction is never
-                    // committed and disposing it rolls it back, yet the method still returns true.
+                    // committed and disposing it rolls it back, and the method returns false.
                     if (dst.LoadEntry(t.Connection, t, o.Key, new ReadOption(1)))
                     {
                         // The general right is checked a second time against the loaded row, since
@@ -116,6 +116,10 @@ internal class AbEntryAccess2 : AccessBase, IAbEntryAccess
                         dst.ApplyAbEntryValues(o);
                         dst.SaveEntry(t, org);
                         t.Commit();
+                    }
+                    else
+                    {
+                        return false;
                     }
                 }
             }
