@@ -601,6 +601,8 @@ internal class AbEntryAccessor : AbEntryLoader, IAbEntryAccess
 		CurrentEntry = null;
 		AccountManagers = tempAccountManagers = null;
 		SecurityRights = ModifiedRights = null;
+		Address = null;
+		PartnerKey = NewPartnerKey = null;
 	}
 
 	protected void OnAfterSave()
@@ -785,8 +787,10 @@ internal class AbEntryAccessor : AbEntryLoader, IAbEntryAccess
 						bc.Assign(Address.Key.Id, Address.Key.Number);
 						bb = FindEntry(bc.Value, null, e.Schema);
 
-						// bb is dereferenced here before the null check below, so a missing entry
-						// surfaces as a NullReferenceException.
+						// A missing entry is reported as not found before its rights are checked.
+						if (bb == null)
+							throw new ObjectNotFoundException(Address.Schema, Address.Key);
+
 						if (!abEntrySecHandler.CanUpdate(bb.GetSecDescriptor(accessContext)))
 							throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, Address.Schema, Address.Key);
 
