@@ -59,7 +59,7 @@ internal class AbEntryAuditChange : AuditEntry
             // right here, so callers must not read it a second time.
             if ((source == StringTableLoader.GetString(34677)) || (source == StringTableLoader.GetString(36298)) || (source == StringTableLoader.GetString(34565)))
             {
-                r = ((record.KeyId == KeyId) && (record.KeyNumber == KeyNumber));
+                r = ((record.KeyId == KeyId) && (record.KeyNumber == KeyNumber) && (record.OperationId == OperationId));
             }
         }
         if (r)
