@@ -112,6 +112,7 @@ internal class AbEntryCache : UdfCacheBase
     if (HasData)
     {
       dataCopy = new object[data.Length];
+      Array.Copy(data, dataCopy, data.Length);
     }
 
     if (HasArData)
