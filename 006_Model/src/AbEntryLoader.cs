@@ -541,6 +541,7 @@ internal class AbEntryLoader : UdfFieldWriter
 
     public void SetSecurity(ISecContext ctx)
     {
+        addressSecHandler = null;
         switch (ctx)
         {
             // A null context removes both the entry and the user-defined-field security handlers.
