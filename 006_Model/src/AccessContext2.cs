@@ -460,7 +460,8 @@ internal class AccessContext2 : MxDisposable, IAccessContext
             else
             {
                //Speeds up performance by requering user list once if the requested uid is not found in the first place.
-               mUid2Name.Add(uid, string.Format(StringTableLoader.GetString(16811), uid));
+               if (!mUid2Name.ContainsKey(uid))
+                  mUid2Name.Add(uid, string.Format(StringTableLoader.GetString(16811), uid));
             }
          }
 
