@@ -281,7 +281,7 @@ internal class AppointmentSqlMapper : UdfFieldQueryBase
     {
         DateTime start = reminder.StartDate;
 
-        if (apt.LeadDate.HasValue)
+        if (apt.LeadDate.HasValue && reminder.LeadDate.HasValue)
         {
             DateTime date = apt.LeadDate.Value;
             DateTime time = reminder.LeadDate.Value;
@@ -293,7 +293,7 @@ internal class AppointmentSqlMapper : UdfFieldQueryBase
             reminder.LeadDate = reminder.StartDate - timeSpan;
         }
 
-        if (apt.SnoozeDate.HasValue)
+        if (apt.SnoozeDate.HasValue && reminder.SnoozeDate.HasValue)
         {
             DateTime date = apt.SnoozeDate.Value;
             DateTime time = reminder.SnoozeDate.Value;
@@ -305,7 +305,7 @@ internal class AppointmentSqlMapper : UdfFieldQueryBase
             reminder.SnoozeDate = reminder.StartDate - timeSpan;
         }
 
-        if (apt.EmailDate.HasValue)
+        if (apt.EmailDate.HasValue && reminder.EmailDate.HasValue)
         {
             DateTime date = apt.EmailDate.Value;
             DateTime time = reminder.EmailDate.Value;
