@@ -241,7 +241,7 @@ class ActivityRecord : AccessFilter
     /// </summary>
     public object GetAbEntryPartnerValue(int column)
     {
-        if (!rowSets.TryGetValue(AbEntryRelatedType, out var rowSet))
+        if (rowSets == null || !rowSets.TryGetValue(AbEntryRelatedType, out var rowSet))
         {
             return SecureRecordBase.DbNullValue;
         }
