@@ -40,7 +40,7 @@ internal class ActivityVisibilityMapper : AccessBase
     public ActivityVisibilityObject FillFromRecord(ActivityVisibilityObject instance, IScope scope, IDataRecord rs, int offset = 0)
     {
         if (scope != null)
-            FillFields(i => rs[i], scope, instance);
+            FillFields(i => rs[i + offset], scope, instance);
         return instance;
     }
 
