@@ -32,7 +32,7 @@ internal class ActivityVisibilitySqlBuilder : SqlClauseBuilder
 
     public SecureRecordBase.ColumnBinding CreateActivityKeyField(UidKeySchema fdef)
     {
-        return CreateKeyAccessor<ActivityVisibilityKey>(Context, fdef, GetOrAddField(StringTableLoader.GetString(68011), true));
+        return CreateKeyAccessor<ActivityVisibilityKey>(Context, fdef, GetOrAddField(StringTableLoader.GetString(67935), true));
     }
 
     /// <summary>
