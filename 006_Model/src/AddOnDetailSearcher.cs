@@ -101,7 +101,9 @@ internal class AddOnDetailSearcher : AddOnDetailAccessBase, IAddOnDetailSearcher
         else
             dir = System.Environment.GetEnvironmentVariable(StringTableLoader.GetString(87490));
 
-        var doc = XDocument.Load(new FileStream(dir + @"\Valraria Software\altaddons.xml", FileMode.Open, FileAccess.Read));
+        XDocument doc;
+        using (var stream = new FileStream(dir + @"\Valraria Software\altaddons.xml", FileMode.Open, FileAccess.Read))
+            doc = XDocument.Load(stream);
         // Only ADDON elements whose VISIBILITY is NORMAL are kept; each has no id, and one without
         // a LOADPATH becomes an uninstalled entry.
         return doc.Descendants("ADDON").Where(c => Valraria.Model.ModelHelpers.SysString.Equals((string)c.Element("VISIBILITY"), "NORMAL"))
