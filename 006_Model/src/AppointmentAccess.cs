@@ -151,7 +151,7 @@ internal class AppointmentAccess : AppointmentWriter, IAppointmentAccess
 				// the new appointment joins the stored series: it takes the series id and the next
 				// number after the master's, for example master number 4 gives 5. A changed
 				// pattern on an already keyed series is rejected.
-				if ( orig.EqualsSubset( rpo ) )
+				if ( ( orig != null ) && orig.EqualsSubset( rpo ) )
 				{
 					// only the appointment key has changed (ie. they are cut/pasting).. the key needs to be changed to that of the recurring appt.
 					eid = ekey.Id;
