@@ -216,7 +216,7 @@ internal class AppointmentAuditEntry : AuditEntry {
       {
         if (type == 1 || type == 101)
         {
-          AddObjectValue(ref Changes, StringTableLoader.GetString(17688), i.InnerText, org, status);
+          AddStringValue(ref Changes, StringTableLoader.GetString(17688), i.InnerText, org, status);
         }
         else if (type == 2)
         {
@@ -605,7 +605,7 @@ internal class AppointmentAuditEntry : AuditEntry {
     public void Compact(IValue o) { }
     public override int GetHashCode()
     {
-      return HasValue ? Value.GetHashCode() : 0;
+      return HasValue && Value != null ? Value.GetHashCode() : 0;
     }
     public override bool Equals(object obj)
     {
