@@ -41,10 +41,9 @@ internal class AppointmentClauseApplier : FieldClauseHandlerBase
             case Names.APP_BEGINDATE:
                 Table.App_Date = (string)o;
                 break;
-            // The assigned-to value is written to App_Date, the same table property used for begin
-            // date.
+            // The assigned-to value is applied as a range whose bounds are both the value.
             case AssignedToIdFieldName:
-                Table.App_Date = (string)o;
+                result = Table.SetRange(qProp, o, o);
                 break;
             default:
                 result = false;
