@@ -50,7 +50,7 @@ class AttachmentObject : MxObject, IAttachmentObject
 	{
 		if (o == null)
 			return false;
-		if (typeof(DocumentObject).IsAssignableFrom(o.GetType()) == false)
+		if (typeof(AttachmentObject).IsAssignableFrom(o.GetType()) == false)
 			return false;
 		return base.Equals((MxMultiValue)o);
 	}
