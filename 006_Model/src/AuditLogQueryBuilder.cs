@@ -105,7 +105,7 @@ class AuditLogQueryBuilder : FieldClauseHandlerBase
             CaseKey case_key = new CaseKey();
             OpportunityKey opp_key = new OpportunityKey(); 
             // A key is tried as a contact, then a case, then an opportunity; the first parse that
-            // succeeds wins, and a key matching none adds no filter but still returns true.
+            // succeeds wins, and a key matching none adds no filter and returns false.
             if (ab_key.TryParse((string)data))
             {
                 // Type, id and number go in one sub-filter so that they must all match together.
@@ -134,6 +134,8 @@ class AuditLogQueryBuilder : FieldClauseHandlerBase
                 AuditLogTable.SubFilterEnd();
                 opp_key = null;
             }
+            else
+                ret = false;
             break;
         }
         case "Entity.Type":
