@@ -115,6 +115,7 @@ internal class AuditLogSearch : AccessBase, IAuditLogSearcher, ISearcher<IAuditL
       }
       catch (Exception)
       {
+        throw;
       }
 
       var it = objects.GetEnumerator();
