@@ -22,8 +22,7 @@ internal class CalendarLegendWriter : CalendarLegendAccessBase, ICalendarLegendA
     }
 
     /// <summary>
-    /// Throws when item is null. Always returns false, even after a successful insert, so callers
-    /// cannot use the result to detect success.
+    /// Throws when item is null. Returns true after a successful insert.
     /// </summary>
     public bool Create(ICalendarLegendObject item, IScope scope)
     {
@@ -74,7 +73,7 @@ internal class CalendarLegendWriter : CalendarLegendAccessBase, ICalendarLegendA
         // Post command actions
         item.Key.Assign(SecureRecordBase.DataColumn.ToStringValue(pValues[4], ""));
 
-        return false;
+        return true;
     }
 
     /// <summary>
