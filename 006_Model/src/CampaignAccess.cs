@@ -140,8 +140,8 @@ internal class CampaignAccess : CampaignSearchBase, ICampaignAccess, IAccess, ID
 				})
 				{
 					writer.BindScope(o);
-					// When no record is found for the key, nothing is saved or committed, yet the
-					// method still returns true.
+					// When no record is found for the key, nothing is saved or committed and the
+					// method returns false.
 					if (writer.TryLoad(t.Connection, t, o.Key, new ReadOption(ReadOption.DisplayModes.Limited)))
 					{
 						// Take a copy of the original record
@@ -155,6 +155,10 @@ internal class CampaignAccess : CampaignSearchBase, ICampaignAccess, IAccess, ID
 						writer.Save(t, original);
 
 						t.Commit();
+					}
+					else
+					{
+						return false;
 					}
 				}
 			}
