@@ -475,8 +475,9 @@ internal class CampaignDocument : AccessFilter, ISecDescriptor2Lvl
 		var data = LoadBinary(c, BinaryFileName);
 		if (data != null)
 		{
+			var previousContent = row.TextCol;
 			WriteBinary(FilePath, data);
-			if (clearBinary)
+			if (clearBinary && object.ReferenceEquals(previousContent, row.TextCol) == false)
 			{
 				ClearBinary(c, BinaryFileName);
 			}
