@@ -202,9 +202,9 @@ internal class CampaignFieldMap : SqlClauseBuilder
 	{
 		if (schema.Code.Any(StringTableLoader.GetString(16879)))
 		{
-			return FormatOrderTerm(FindOrAddField(StringTableLoader.GetString(42748)), order.Direction)
+			return FormatOrderTerm(FindOrAddField(StringTableLoader.GetString(42591)), order.Direction)
 				+ StringTableLoader.GetString(30457)
-				+ FormatOrderTerm(FindOrAddField(StringTableLoader.GetString(42629)), order.Direction);
+				+ FormatOrderTerm(FindOrAddField(StringTableLoader.GetString(42675)), order.Direction);
 		}
 		if (schema.Code.Any(StringTableLoader.GetString(52191)))
 		{
