@@ -41,6 +41,8 @@ class CampaignSubscriberAccess : CampaignSubscriberBase, ICampaignSubscriberAcce
         using (var crad = new CampaignSubscriberRecord(Context, k.Schema) { Creator = () => new SearchForm(Context, false) })
         {
             crad.LoadFields(k);
+            crad.Key.Assign(k.Key);
+            crad.ParentKey.Assign(k.ParentKey);
 
             // Called before field values are applied; its body is empty here, so the order only
             // matters if it gains work.
