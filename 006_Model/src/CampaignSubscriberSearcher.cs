@@ -113,14 +113,15 @@ class CampaignSubscriberSearch : CampaignSubscriberBase, ICampaignSubscriberSear
 
     /// <summary>
     /// Can be enumerated only once per Read, because the reader moves forward only. RowsRead counts
-    /// a row only after the caller has taken it.
+    /// a row as it is handed to the caller.
     /// </summary>
     public IEnumerator<ICampaignSubscriberObject> GetEnumerator()
     {
         while (DataReader != null && DataReader.Read())
         {
-            yield return CreateSubscriber(DataReader);
+            var row = CreateSubscriber(DataReader);
             RowsRead++;
+            yield return row;
         }
     }
 
