@@ -83,7 +83,7 @@ internal class CaseSearcher : CaseReaderBase2, ISearcher<ICaseObject>, ICaseSear
 		LastErrorCode = ErrorCode.Ok;
 
 		// This is false when both the query and the default entries come back empty.
-		return caseList.Count > 0;
+		return caseList != null && caseList.Count > 0;
 	}
 
 	public bool IsPagingSupported() {
