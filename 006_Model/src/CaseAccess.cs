@@ -242,7 +242,7 @@ internal class CaseAccess : CaseReaderBase2, ICaseAccess
 			
 			// Recursion continues into nested multi-value scopes, extending the trace with ".id"
 			// for each level, so a nested field yields a path such as ".a.b".
-			MxMultiValueSchema parent = (MxMultiValueSchema)o.Schema[id];
+			MxMultiValueSchema parent = scope;
 			foreach(var i in o.GetPropertyScope(id).GetScope())
 				CollectMandatoryChecks(o, parent, ref v, mand, trace + '.' + id, i, evaluated);
 		}
