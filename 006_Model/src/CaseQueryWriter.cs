@@ -638,7 +638,7 @@ internal class CaseQueryWriter : UdfFieldQueryBase
         if (FieldCode.Equals(item.Field.Code.FID, StringTableLoader.GetString(80607))
             || FieldCode.Equals(item.Field.Code.FID, StringTableLoader.GetString(81542)))
         {
-            AppendLinkFilter(expression, item, FindOrAddField(StringTableLoader.GetString(46210)).Name, FindOrAddField(StringTableLoader.GetString(46228)).Name);
+            AppendLinkFilter(expression, item, FindOrAddField(StringTableLoader.GetString(46210)).Name, FindOrAddField(StringTableLoader.GetString(67551)).Name);
             return;
         }
         if (FieldCode.Equals(item.Field.Code.FID, StringTableLoader.GetString(80616))
