@@ -96,6 +96,8 @@ class
 
 			// The inner search asks only for the "Case" scope to get keys; the caller's scope is
 			// applied later per record.
+			if (this.searcher != null) { this.searcher.Dispose(); this.searcher = null; }
+			if (this.mData != null) { this.mData.Dispose(); this.mData = null; }
 			this.searcher = this.Context.CreateAccess<Valraria.Model.Access.ICaseSearcher>((e) => { e.SetSecurity(c.security); }, "scasear");
 			if (!this.searcher.Read(schema, new Valraria.Model.Scope("Case"), q, d))
 			{
