@@ -87,7 +87,7 @@ internal class CatalogClauseBuilder : AccessBase
 				// adds nothing.
 				if (this.subClauses.Count > 1)
 					this.AddClause(this.IsExistsMode, this.SimplifyFieldClause(((FieldClause)this.subClauses.First()).GetSchema(),
-						new LogicalClause(this.UseOrLogic ? StringTableLoader.GetString(39371) : StringTableLoader.GetString(39376), this.subClauses)));
+						new LogicalClause(this.UseOrLogic ? StringTableLoader.GetString(39376) : StringTableLoader.GetString(39371), this.subClauses)));
 				else if (this.subClauses.Count == 1)
 					this.AddClause(this.IsExistsMode, this.subClauses.First());
 				// The group list is cleared and grouping is switched off so later rows are added
@@ -1114,7 +1114,7 @@ internal class CatalogClauseBuilder : AccessBase
 		else if (block == StringTableLoader.GetString(170227)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169876), step); }
 		else if (block == StringTableLoader.GetString(170161)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169910), step); }
 		else if (block == StringTableLoader.GetString(170089)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169810), step); }
-		else if (block == StringTableLoader.GetString(170017)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169855), step); p2 = string.Format(StringTableLoader.GetString(170721), step); }
+		else if (block == StringTableLoader.GetString(170017)) { queryOperator = betweenOperator; p1 = string.Format(StringTableLoader.GetString(169855), step); p2 = string.Format(StringTableLoader.GetString(170721), step); }
 		else if (block == StringTableLoader.GetString(171993)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169758), step); }
 		else if (block == StringTableLoader.GetString(171933)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169758), step - 1); }
 		else if (block == StringTableLoader.GetString(171851)) { queryOperator = equalOperator; p1 = string.Format(StringTableLoader.GetString(169758), step + 1); }
