@@ -73,7 +73,9 @@ internal class ClauseReader : AccessBase, IEnumerable<KeyValuePair<long, Clause>
     // values widened to long.
     Xid readerMid = SecureRecordBase.DataColumn.ToInt32Value(Reader[1], null);
     Xid readerL2 = SecureRecordBase.DataColumn.ToInt32Value(Reader[2], null);
-    if (ReadNestedClauses(root, readerMid, readerL2) < 0)
+    int r;
+    while ((r = ReadNestedClauses(root, readerMid, readerL2)) > 0) { }
+    if (r < 0)
     {
       Exhausted = true;
     }
@@ -114,10 +116,10 @@ internal class ClauseReader : AccessBase, IEnumerable<KeyValuePair<long, Clause>
       Xid l2 = SecureRecordBase.DataColumn.ToInt32Value(Reader[0], null);
       if (!Reader.Read()) return -1;
       int rl = ReadNestedClauses((LogicalClause)clause, currentL1, l2);
-      // Children are read while each call consumes one; a 0 or -1 ends this level and passes
-      // upward.
+      // Children are read while each call consumes one; a 0 or -1 ends this level, and only -1
+      // passes upward.
       for (; rl > 0; rl = ReadNestedClauses((LogicalClause)clause, currentL1, l2));
-      return rl;
+      return rl < 0 ? -1 : 1;
     }
 
     return !Reader.Read()
