@@ -190,7 +190,8 @@ class ColumnSetupGroup
         return object.Equals(l.FieldCode, r.FieldCode) &&
                 object.Equals(l.ColumnHeader, r.ColumnHeader) &&
                 object.Equals(l.ColumnWidth, r.ColumnWidth) &&
-                object.Equals(l.ColumnTemplate, r.ColumnTemplate);
+                object.Equals(l.ColumnTemplate, r.ColumnTemplate) &&
+                object.Equals(l.ColumnFlags, r.ColumnFlags);
     }
 
     public void ApplyProperties(IColumnDefObject cd, ColumnSetupStore.ColumnSetupRow fdef)
