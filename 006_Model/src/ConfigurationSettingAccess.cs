@@ -91,8 +91,8 @@ internal class ConfigurationSettingWriter : ConfigurationSettingMapper, IAccessO
 	}
 
     /// <summary>
-    /// Inserts a new row under a process lock and a transaction; always returns false even on
-    /// success.
+    /// Inserts a new row under a process lock and a transaction; returns true once the insert
+    /// commits.
     /// </summary>
     public bool Create( IConfigurationSettingObject o, IScope scope )
     {
@@ -133,7 +133,7 @@ internal class ConfigurationSettingWriter : ConfigurationSettingMapper, IAccessO
 		// Key is assigned from slots 3 to 6 only after commit, so a failed insert leaves the
 		// object's key untouched.
 		o.Key.Assign( SecureRecordBase.DataColumn.ToStringValue( parms[ 3 ], "" ), SecureRecordBase.DataColumn.ToStringValue( parms[ 4 ], "" ), SecureRecordBase.DataColumn.ToStringValue( parms[ 5 ], "" ), SecureRecordBase.DataColumn.ToStringValue( parms[ 6 ], "" ) );
-        return false;
+        return true;
     }
 
     /// <summary>
