@@ -8,6 +8,7 @@ internal class CurrencyAccess2 : AccessBase, ICurrencyAccess
 {
 	public CurrencyAccess2(IAccessContext accessContext, Action<ICurrencyAccess> initialize = null) : base(accessContext)
 	{
+		initialize?.Invoke(this);
 	}
 
 	public void SetSecurity(ISecContext sctx) { }
