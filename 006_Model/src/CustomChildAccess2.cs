@@ -321,6 +321,15 @@ internal class CustomChildAccess2 : CustomChildAccessHandler, ICustomChildAccess
         if (custLst.Count < 1) return;
         
         o.Key.TryParse(CurrentChild.Key);
+        if (f.HasUdfs)
+        {
+            LoadUdfValues(
+                custLst[0],
+                custLst[0].CustomId.Value,
+                custLst[0].CustomNumber.Value,
+                f.Udfs.Cast<int>(),
+                new Valraria.Data.CustomChild().Key);
+        }
         FillFromChild(custLst[0], scope, o);
     }
     #endregion
