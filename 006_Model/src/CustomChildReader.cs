@@ -48,6 +48,9 @@ internal class CustomChildReader : CustomChildAccessBase, ICustomChildSearcher
                 return false;
             }
 
+            reader?.Dispose();
+            reader = null;
+
             using (var cmd = Connection.CreateCommand())
             {
                 // Stays zero when paging falls back to a plain top-N query.
