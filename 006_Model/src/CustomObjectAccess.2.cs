@@ -81,7 +81,7 @@ internal class CustomObjectAccess : RecordMapper, ICustomAccess, IAccess, IDispo
 			QueryFieldBuilder builder = new QueryFieldBuilder(Context, sqlCommand, "Custom");
 			builder.OnBeforeBuild(true);
 			Fields = builder.BuildMultiValueProperties(o.Schema, scope);
-			string fieldExpression = builder.ToSql(new MxEntityKeyClause("Customs", o.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxEntityKey)o.Key));
+			string fieldExpression = builder.ToSql(new MxEntityKeyClause("Customs", o.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxEntityKey)key));
 			builder.AppendSelect(stringBuilder);
 			builder.AppendTableHeader(stringBuilder);
 			builder.AppendBlock2(stringBuilder, fieldExpression);
