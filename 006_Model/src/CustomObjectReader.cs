@@ -71,6 +71,11 @@ internal class CustomObjectReader : RecordMapper, ICustomSearcher, ISearcher<ICu
             command.CommandText = sql.ToString();
             // The command is disposed when the using block ends, while the reader it returned
             // stays open for enumeration.
+            if (reader != null)
+            {
+                reader.Dispose();
+                reader = null;
+            }
             reader = command.ExecuteReader();
         }
         Schema = schema;
