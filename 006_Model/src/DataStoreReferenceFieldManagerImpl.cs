@@ -42,7 +42,7 @@ internal class ListLookupSchema : UdfFieldQueryBase
 				return ("LAST_COMBO_ACT_DATE");
 
 			case "last_combo_mod_by_id":
-				return ("CREATED_BY_ID");
+				return ("LAST_COMBO_MOD_BY_ID");
 
 			case "last_combo_mod_date":
 				return ("LAST_COMBO_MOD_DATE");
@@ -114,6 +114,7 @@ internal class ListLookupSchema : UdfFieldQueryBase
 				return new SecureRecordBase.DataColumn( ClauseContext, name, index, System.Data.SqlDbType.Decimal, false, -1);
 
 			case "CREATED_BY_ID":
+			case "LAST_COMBO_MOD_BY_ID":
 			case "DATAREF_ID":
 			case "MODIFIED_DATE":
 				return new SecureRecordBase.DataColumn( ClauseContext, name, index, System.Data.SqlDbType.VarChar, true, 12);
