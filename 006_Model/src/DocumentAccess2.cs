@@ -321,7 +321,7 @@ class DocumentAccess2 : AccessBase, IDisposable, IDocumentAccess, IAccess
             // interleave with another query on this instance.
             ColumnMappings = cmdHelper.BuildMultiValueProperties(o.Schema, scope);
 
-            string strWhere = cmdHelper.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
+            string strWhere = cmdHelper.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16879)] as KeySchema, key));
 
             cmdHelper.AppendSelect(sb);
             cmdHelper.AppendTableHeader(sb);
