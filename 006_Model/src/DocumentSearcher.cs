@@ -70,7 +70,11 @@ internal class DocumentSearcher : AccessBase, IDocumentSearcher, ISearcher<IDocu
       looper.AppendClause(builder, od);
       looper.AppendIndentedLine(builder, pg, options.PageSize, offset);
       command.CommandText = builder.ToString();
-      // The reader outlives the command's using block and is closed only in Dispose.
+      // The reader outlives the command's using block; a previous reader is closed before the new query runs.
+      if (this.Reader != null) {
+        this.Reader.Dispose();
+        this.Reader = null;
+      }
       this.Reader = command.ExecuteReader();
     }
     this.Schema = schema;
