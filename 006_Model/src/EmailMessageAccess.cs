@@ -33,7 +33,7 @@ internal class EmailMessageAccess: EmailMessageAccessBase, IEmailMessageAccess
 				EmailAccountMapper qb = new EmailAccountMapper(this.Context, cmd, null);
 				qb.OnBeforeBuild(true);
 				List<SecureRecordBase.ColumnBinding> fields = qb.BuildMultiValueProperties(o.Schema, scope);
-				string strWhere = qb.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
+				string strWhere = qb.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
 				qb.AppendSelect(strSql);
 				qb.AppendTableHeader(strSql);
 				qb.AppendBlock2(strSql, strWhere);
