@@ -158,8 +158,8 @@ internal class EmailQueryBuilder : SqlClauseBuilder
     }
 
     /// <summary>
-    /// The key is lowered before matching, so "Addr" and "DefAdd" are compared against a lowered
-    /// string. A name that is not listed returns null.
+    /// The key is lowered before matching, so "Addr" and "DefAdd" are matched in lower case. A
+    /// name that is not listed returns null.
     /// </summary>
     protected override string ResolveColumnName(string name)
     {
@@ -171,8 +171,8 @@ internal class EmailQueryBuilder : SqlClauseBuilder
         if (key == StringTableLoader.GetString(90875)) return StringTableLoader.GetString(34304);
         if (key == StringTableLoader.GetString(98779)) return StringTableLoader.GetString(98785);
         if (key == StringTableLoader.GetString(30242)) return StringTableLoader.GetString(98793);
-        if (key == "Addr") return StringTableLoader.GetString(98800);
-        if (key == "DefAdd") return StringTableLoader.GetString(98810);
+        if (key == "addr") return StringTableLoader.GetString(98800);
+        if (key == "defadd") return StringTableLoader.GetString(98810);
         return null;
     }
 
