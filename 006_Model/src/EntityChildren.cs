@@ -98,7 +98,7 @@ internal class EntityChildren : AccessFilter
                 {
                     foreach (var row in pair.Value.Rows)
                     {
-                        row.ParentNumber = key.Id;
+                        row.ParentId = key.Id;
                         row.ParentNumber = key.Number;
                         row.EntityType = (int)key.EntityType;
                     }
