@@ -65,8 +65,8 @@ class EntityDataSet : AccessFilter
                 if (null != fs.Value)
                     foreach (EntityTableAccess.EntityRow r in fs.Value.Rows)
                     {
-                        // ParentNumber is set twice; only the second value, k.Number, is kept.
-                        r.ParentNumber = k.Id;
+                        // ParentId takes k.Id and ParentNumber takes k.Number.
+                        r.ParentId = k.Id;
                         r.ParentNumber = k.Number;
                         r.EntityType = (int)k.EntityType;
                     }
