@@ -340,7 +340,7 @@ internal class EntityRowCache : AccessFilter
 
 	/// <summary>
 	/// 	Sets the field provided in the link list with code value 1.
-	/// 	If the list has no row yet, one is created; a null value removes the list.
+	/// 	If the list has no row yet, one is created; a null value empties the list.
 	/// </summary>
 	/// <param name="key">The key to set within the dataset.</param>
 	/// <param name="value">The value to set for the field.</param>
@@ -348,16 +348,20 @@ internal class EntityRowCache : AccessFilter
 	{
 		if ( SecureRecordBase.IsNullValue( value ) )
 		{
-			// This drops the whole set and all its rows, not just this field. Later calls for code
-			// 1 will then find no set.
-			this.rowSets.Remove( 1 );
+			// This empties the whole set of all its rows, not just this field. The set itself
+			// stays registered for later calls for code 1.
+			EntityRowCache.RowSet rowList;
+			if ( this.rowSets.TryGetValue( 1, out rowList ) )
+			{
+				rowList.Rows.Clear();
+			}
 		}
 		else
 		{
 			EntityRowCache.RowSet rowList;
 			this.rowSets.TryGetValue( 1, out rowList );
 
-			// Code 1 must have been added first; if it was removed or never added, rowList is null
+			// Code 1 must have been added first; if it was never added, rowList is null
 			// here and this throws.
 			if ( rowList.Rows.Count == 0 )
 			{
@@ -404,7 +408,7 @@ internal class EntityRowCache : AccessFilter
 
 	/// <summary>
 	/// 	Sets the field provided in the link list with code value 2.
-	/// 	If the list has no row yet, one is created; a null value removes the list.
+	/// 	If the list has no row yet, one is created; a null value empties the list.
 	/// </summary>
 	/// <param name="key">The key to set within the dataset.</param>
 	/// <param name="value">The value to set for the field.</param>
@@ -412,8 +416,12 @@ internal class EntityRowCache : AccessFilter
 	{
 		if ( SecureRecordBase.IsNullValue( value ) )
 		{
-			// This drops the whole code 2 set and every row in it.
-			this.rowSets.Remove( 2 );
+			// This empties the whole code 2 set of every row in it.
+			EntityRowCache.RowSet rowList;
+			if ( this.rowSets.TryGetValue( 2, out rowList ) )
+			{
+				rowList.Rows.Clear();
+			}
 		}
 		else
 		{
@@ -465,7 +473,7 @@ internal class EntityRowCache : AccessFilter
 
 	/// <summary>
 	/// 	Sets the field provided in the link list for type 27.
-	/// 	If the list has no row yet, one is created; a null value removes the list.
+	/// 	If the list has no row yet, one is created; a null value empties the list.
 	/// </summary>
 	/// <param name="key">The key to set within the dataset.</param>
 	/// <param name="value">The value to set for the field.</param>
@@ -473,7 +481,11 @@ internal class EntityRowCache : AccessFilter
 	{
 		if ( SecureRecordBase.IsNullValue( value ) )
 		{
-			this.rowSets.Remove( m_typeRowSetCode );
+			EntityRowCache.RowSet rowList;
+			if ( this.rowSets.TryGetValue( m_typeRowSetCode, out rowList ) )
+			{
+				rowList.Rows.Clear();
+			}
 		}
 		else
 		{
