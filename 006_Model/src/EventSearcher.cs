@@ -319,9 +319,10 @@ class EventClauseExpander
 
     protected void SetDateTimeValue(int y, DateTimeField field)
     {
-        // Keeps month, day and time and changes only the year. For example, 29 Feb moved to 2023
-        // throws, because that date does not exist.
-        field.SetDateTime(new DateTime(y, field.Value.Month, field.Value.Day, field.Value.Hour, field.Value.Minute, field.Value.Second, field.Value.Kind));
+        // Keeps month, day and time and changes only the year. A day that does not exist in that
+        // year, such as 29 Feb in 2023, becomes the last day of the month.
+        int day = Math.Min(field.Value.Day, DateTime.DaysInMonth(y, field.Value.Month));
+        field.SetDateTime(new DateTime(y, field.Value.Month, day, field.Value.Hour, field.Value.Minute, field.Value.Second, field.Value.Kind));
     }
 
     protected void SetKeyYear(int y, IEventObject t)
@@ -360,6 +361,7 @@ class EventClauseExpander
 
         if ((temp as IMultiValue).Property<DateTimeField>(StringTableLoader.GetString(16539)).Value < min)
         {
+            temp = this.CreateEvent();
             this.SetYear(min.Year + 1, temp);
         }
 
