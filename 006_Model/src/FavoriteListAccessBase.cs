@@ -39,12 +39,12 @@ internal class FavoriteListAccessBase
     }
 
     /// <summary>
-    /// The null check uses the Scope field, while the scope parameter is what gets passed on to
+    /// The null check uses the scope parameter, which is also what gets passed on to
     /// ApplyFieldValues.
     /// </summary>
     public bool FillKey(IFavoriteListObject instance, IDataRecord record, IScope scope)
     {
-        if (Scope != null)
+        if (scope != null)
         {
             this.ApplyFieldValues(i => record[i], scope, instance);
         }
@@ -56,7 +56,7 @@ internal class FavoriteListAccessBase
 
     public bool FillFromRecord(IFavoriteListObject instance, IDataRecord record, IScope scope)
     {
-        if (Scope != null)
+        if (scope != null)
         {
             this.ApplyFieldValues(i => record[i], scope, instance);
         }
