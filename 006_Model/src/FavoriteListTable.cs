@@ -122,7 +122,7 @@ internal class FavoriteListTable : SqlClauseBuilder
                 break;
 
             case "FLId":
-                r = new SecureRecordBase.TablelessDataColumn(string.Format("co.CoId", ClauseContext.AliasOrName), c, d, SqlDbType.Int, true, -1);
+                r = new SecureRecordBase.TablelessDataColumn(string.Format("{0}.AId", ClauseContext.AliasOrName), c, d, SqlDbType.Int, true, -1);
                 break;
 
             case "SecAccess2Lvl":
@@ -315,11 +315,11 @@ internal class FavoriteListTable : SqlClauseBuilder
 or ({0}.Owner = 0x01 And {0}.Creator = '{1}' and {0}.Creator  <> 0x1 )
 or {0}.Private = 0x00
 or {0}.AId in (
-		Select fl.AId from {0} fl Where fl.Private in (0x02,0x03) and fl.AId In (select flo.FLId from FavoriteListObject flo with (NoLock) where flo.FLId = fl.AId and flo.ObjectType = 1 and flo.ObjectId = 0x80)
+		Select fl.AId from FavoriteLists fl Where fl.Private in (0x02,0x03) and fl.AId In (select flo.FLId from FavoriteListObject flo with (NoLock) where flo.FLId = fl.AId and flo.ObjectType = 1 and flo.ObjectId = 0x80)
 		union 
-		Select fl.AId from {0} fl Where fl.Private in (0x02,0x03) and Exists(select 1 from FavoriteListObject flo with (noLock) Where flo.FLId = AId and ObjectId = '{1}' and ObjectType = 1) 
+		Select fl.AId from FavoriteLists fl Where fl.Private in (0x02,0x03) and Exists(select 1 from FavoriteListObject flo with (noLock) Where flo.FLId = AId and ObjectId = '{1}' and ObjectType = 1) 
 		union 
-		Select fl.Aid from {0} fl, ListGrouping lg Where fl.Private in (0x02,0x03) and lg.IdGroup = fl.Owner and lg.UPId = '{1}'
+		Select fl.Aid from FavoriteLists fl, ListGrouping lg Where fl.Private in (0x02,0x03) and lg.IdGroup = fl.Owner and lg.UPId = '{1}'
 	)
 or {0}.Creator = {0}.Owner
 ) ", ClauseContext.AliasOrName, userId);
@@ -327,7 +327,7 @@ or {0}.Creator = {0}.Owner
 
     private SecureRecordBase.TypedAliasedName CreateAssigneeReference(string c)
     {
-        return CreateFieldReference(c, "Creator");
+        return CreateFieldReference(c, "1");
     }
 
     internal class EntityKeyLoader : SecureRecordBase.ColumnBinding
@@ -407,6 +407,7 @@ or {0}.Creator = {0}.Owner
                 }
                 catch
                 {
+                    throw;
                 }
             }
         }
