@@ -107,7 +107,15 @@ class FavoriteListWriter : FavoriteListMapper, IFavoriteListAccess
     if (bAppendToList && bRemoveFromList)
       throw new ObjectValidationException(ErrorCode.UpdateValidationFail, o.Schema, msg, o.Key);
 
-    Valraria.Data.FavoriteListList lstFav = DataAccess.ReadList(string.Format("FAVID = '{0}'", o.Key.Value));
+    Valraria.Data.FavoriteListList lstFav;
+    try
+    {
+      lstFav = DataAccess.ReadList(Valraria.Data.MxSearchString.MakeKEY(o.Key.Value));
+    }
+    catch (System.Exception exc)
+    {
+      throw new DataLayerException(ErrorCode.UpdateFailValrariaDataLayer, o.Schema, exc);
+    }
     if (lstFav == null || lstFav.Count == 0)
       throw new ObjectNotFoundException(o.Schema, o.Key);
 
