@@ -17,6 +17,7 @@ internal class FavoriteListSaver : MxDisposable
 	protected Func<RecordLinkTable> descriptionCrudFactory;
 	protected RecordLinkTable.RecordLinkRow descriptionData;
 	protected RecordLinkTable.RecordLinkRow descriptionSnapshot;
+	private bool descriptionLoaded;
 	protected KeyFieldEditor favoritesCrudCache;
 	protected Func<KeyFieldEditor> favoritesCrudFactory;
 	protected KeyFieldEditor.KeyFieldRecord favoriteData;
@@ -116,6 +117,8 @@ internal class FavoriteListSaver : MxDisposable
 		descriptionData = default(RecordLinkTable.RecordLinkRow);
 
 		descriptionSnapshot = default(RecordLinkTable.RecordLinkRow);
+
+		descriptionLoaded = false;
 
 		favoriteData = default(KeyFieldEditor.KeyFieldRecord);
 	}
@@ -252,6 +255,7 @@ internal class FavoriteListSaver : MxDisposable
 				DescriptionCrud.UseCommand(cmd);
 
 				var dset = DescriptionCrud.FindRows(criteria, string.Empty).ToList();
+				descriptionLoaded = dset.Count() != 0;
 				// When no description row exists yet, a fresh one is created with the ids just
 				// read. Its snapshot stays unset, so SaveDescription will insert it.
 				if(dset.Count() == 0)
@@ -380,10 +384,10 @@ internal class FavoriteListSaver : MxDisposable
 
 			dcr.UseCommand(descCmd);
 
-			// A missing snapshot, or a snapshot whose description was DBNull, is treated as "no
-			// description row yet" and inserts. Otherwise the row is updated only when the
+			// A missing snapshot, or a description row that was not found on load, is treated as
+			// "no description row yet" and inserts. Otherwise the row is updated only when the
 			// description value differs.
-			if(descriptionSnapshot == null || descriptionSnapshot.Description == DBNull.Value)
+			if(descriptionSnapshot == null || !descriptionLoaded)
 			{
 				DescriptionCrud.BuildInsert();
 				DescriptionCrud.Insert(descriptionData);
