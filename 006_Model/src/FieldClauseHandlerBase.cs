@@ -64,8 +64,8 @@ internal abstract class FieldClauseHandlerBase : IQueryHandler
     }
 
     /// <summary>
-    /// This returns false, meaning the condition was not added. The date path turns false into
-    /// NotSupportedValue, while the other handlers ignore the result.
+    /// This returns false, meaning the condition was not added. The date and text paths turn false
+    /// into NotSupportedValue, while the other handlers ignore the result.
     /// </summary>
     protected virtual bool AddNotEqualsCondition(string field, object values)
     {
@@ -90,7 +90,7 @@ internal abstract class FieldClauseHandlerBase : IQueryHandler
         if (c.Count == 2) { throw new NotImplementedException(); }
 
         if (string.Compare(c.OP, StringTableLoader.GetString(18245), StringComparison.OrdinalIgnoreCase) == 0){ AddEqualsCondition(field, c.Value); }
-        else if (string.Compare(c.OP, StringTableLoader.GetString(18241), StringComparison.OrdinalIgnoreCase) == 0){ AddNotEqualsCondition(field, c.Value); } 
+        else if (string.Compare(c.OP, StringTableLoader.GetString(18241), StringComparison.OrdinalIgnoreCase) == 0){ if (!AddNotEqualsCondition(field, c.Value)) { throw new MaAccessFieldQueryException(ErrorCode.NotSupportedValue, c); } } 
         else { throw new MaAccessFieldQueryException(ErrorCode.QueryInvalidOperator, c); }
     }
 
@@ -102,8 +102,8 @@ internal abstract class FieldClauseHandlerBase : IQueryHandler
         if (!c.HasValue) { throw new NotImplementedException(); }
         if (c.Count == 2) { throw new NotImplementedException(); }
         // The condition compares against the anchor value of the editable value, not the wrapper
-        // object.
-        if (string.Compare(c.OP, StringTableLoader.GetString(18245), StringComparison.OrdinalIgnoreCase) == 0){ AddEqualsCondition(field, ((Valraria.Model.MxKey)c.Value.Anchor).Value); }
+        // object. An equals condition that is not added is refused as NotSupportedValue.
+        if (string.Compare(c.OP, StringTableLoader.GetString(18245), StringComparison.OrdinalIgnoreCase) == 0){ if (!AddEqualsCondition(field, ((Valraria.Model.MxKey)c.Value.Anchor).Value)) { throw new MaAccessFieldQueryException(ErrorCode.NotSupportedValue, c); } }
         else if (string.Compare(c.OP, StringTableLoader.GetString(18241), StringComparison.OrdinalIgnoreCase) == 0){ AddNotEqualsCondition(field, ((Valraria.Model.MxKey)c.Value.Anchor).Value); }
         else { throw new MaAccessFieldQueryException(ErrorCode.QueryInvalidOperator, c); }
     }
