@@ -112,7 +112,7 @@ internal class FieldMapping2
         }
         else foreach (var kv in others)
             {
-                if (kv.Value.HasMappedValue(kv.Value.Row))
+                if (kv.Value.Row != null && kv.Value.HasMappedValue(kv.Value.Row))
                     EnsureList(ref add).Add(kv.Value.Row);
             }
     }
