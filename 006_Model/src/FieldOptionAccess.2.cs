@@ -295,7 +295,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
             {
                 var matcher = new EntityKeyMatcher();
                 matcher.EntityKey = value as MxEntityKey;
-                key = ModelHelpers.Keys.FirstOrDefault(matcher.MatchesEntityKey).Value;
+                key = ModelHelpers.Keys.FirstOrDefault(matcher.MatchesEntityKey)?.Value;
             }
         }
         else if (value is MxObject)
