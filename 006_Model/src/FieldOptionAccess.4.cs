@@ -184,12 +184,12 @@ partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAccess, IDisp
 	public IEnumerable<CurrencyISOCode> ReadCurrencyISOCodes(CurrencyISOCodeSchema fsch, FieldOption options)
 	{
 		// One option per distinct ISO currency symbol; when several regions share a currency, the
-		// first region met in culture order supplies the name and symbol. Distinct on LCID first
-		// avoids building the same RegionInfo twice.
+		// first region met in culture order supplies the name and symbol. Distinct on culture name
+		// first avoids building the same RegionInfo twice.
 		return CultureInfo.GetCultures(CultureTypes.SpecificCultures)
-			.Select<CultureInfo, int>(ci => ci.LCID)
+			.Select<CultureInfo, string>(ci => ci.Name)
 			.Distinct()
-			.Select(lcid => new RegionInfo(lcid))
+			.Select(name => new RegionInfo(name))
 			.GroupBy(region => region.ISOCurrencySymbol)
 			.Select(group => group.First())
 			.Select(region => new CurrencyISOCode(fsch)
