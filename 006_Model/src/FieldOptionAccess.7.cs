@@ -119,8 +119,8 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess
 			{
 				while (reader.Read())
 				{
-					string isoCode = SecureRecordBase.DataColumn.ToStringOrDefault(reader.GetString(0), null);
-					string symbol = SecureRecordBase.DataColumn.ToStringValue(reader.GetString(1), "");
+					string isoCode = SecureRecordBase.DataColumn.ToStringOrDefault(reader.IsDBNull(0) ? null : reader.GetString(0), null);
+					string symbol = SecureRecordBase.DataColumn.ToStringValue(reader.IsDBNull(1) ? "" : reader.GetString(1), "");
 					// Skipping the corporate code here keeps it from appearing a second time after
 					// the entry already yielded first.
 					if (!string.IsNullOrEmpty(isoCode) && !ModelHelpers.SysString.Equal(isoCode, corporateCode))
