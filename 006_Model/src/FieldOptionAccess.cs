@@ -35,6 +35,8 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
     public FieldOptionAccess(IAccessContext c, Action<IFieldOptionAccess> OnCreation)
         : base(c)
     {
+        if (OnCreation != null)
+            OnCreation(this);
     }
 
 
