@@ -229,10 +229,10 @@ using Valraria.Model.Security;
                     return false;
             }
 
-            // The check is on NameProperty, but the value written is DescriptionProperty.
+            // The folder name is stored in the Description column.
             if (o.HasProperty(FolderSchema.NameProperty))
             {
-                folder.Description = o.Property<IStringValue>(FolderSchema.DescriptionProperty).Value;
+                folder.Description = o.Property<IStringValue>(FolderSchema.NameProperty).Value;
             }
 
             if (o.HasPropertyValue(FolderSchema.AppliesToSubFolderProperty))
@@ -346,9 +346,13 @@ using Valraria.Model.Security;
                         // Create runtime structure for this object to be created in database.
                         folder = new UdfDefinitionEditor.UdfDefinitionRow();
 
-                        // The result is not checked, so an unmappable AppliesTo still leads to an
-                        // insert.
-                        PersistFolder(folder, o, Crud, trans);
+                        // An unmappable AppliesTo stops the create; the transaction is disposed
+                        // without a commit.
+                        if (!PersistFolder(folder, o, Crud, trans))
+                        {
+                            LastErrorCode = ErrorCode.InvalidFolderAppliesTo;
+                            return false;
+                        }
 
                         //do the insert
                         Crud.ExecuteInsert(folder, trans);
