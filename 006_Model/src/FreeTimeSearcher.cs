@@ -53,6 +53,7 @@ internal class FreeTimeSearcher : MxDisposable, IFreeTimeSearcher, ISearcher<IFr
         LastErrorCode = ErrorCode.Unknown;
         freeTimeSchema = schema;
         this.scope = scope;
+        freeTimeKeys.Clear();
         // Free-time entries are built from appointments, so the caller's free-time schema is only
         // kept for creating result objects. The query itself runs against an appointment schema.
         AppointmentSchema schema2 = new AppointmentSchema(accessContext, new FieldCode(StringTableLoader.GetString(25917)));
