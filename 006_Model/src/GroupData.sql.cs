@@ -41,6 +41,7 @@ internal class RecordDataAccess : ListLookupSchema
 		AddAuditParameters( record , true ) ;
 		// The insert's single scalar result becomes the row's id. If the command fails, the row
 		// still keeps the allocated machine and sequence numbers.
+		Command.Transaction = transaction ;
 		record.RecordId = Command.ExecuteScalar();
 	}
 
