@@ -33,7 +33,7 @@ internal class ImportTemplateAccess : ImportTemplateAccessBase, IImportTemplateA
 			query.OnBeforeBuild(true);
 			Columns = query.BuildMultiValueProperties(obj.Schema, scope);
 
-			var whereClause = query.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), obj.Schema[StringTableLoader.GetString(16533)] as KeySchema, obj.Key));
+			var whereClause = query.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), obj.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
 
 			query.AppendSelect(sqlStat);
 			query.AppendTableHeader(sqlStat);
