@@ -86,7 +86,7 @@ internal class KeyFieldListQueryBuilder : QueryBuilderBase
         else if (s == "Label")
             return new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>("Label", (x) => CreateCodeError(x, StringTableLoader.GetString(33485))), "Label1", pidx, SqlDbType.VarChar, false, 80);
         else if (s == "[Group]")
-            return new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>("Group", (x) => CreateCodeError(x, StringTableLoader.GetString(107402))), "Label1", pidx, SqlDbType.VarChar, false, 80);
+            return new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>("Group", (x) => CreateCodeError(x, StringTableLoader.GetString(107402))), "[Group]", pidx, SqlDbType.VarChar, false, 80);
         return base.CreateField(s, pidx);
     }
 
