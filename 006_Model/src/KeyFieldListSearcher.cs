@@ -54,7 +54,10 @@ internal class KeyFieldListSearcher : KeyFieldListReaderBase, IKeyFieldListSearc
 
             cmd.CommandText = sb.ToString();
 
-            // The reader outlives the command's using block and is released only in Dispose.
+            // The reader outlives the command's using block and is released by the next Read or in
+            // Dispose.
+            if (dataReader != null)
+                dataReader.Dispose();
             dataReader = cmd.ExecuteReader();
         }
 
