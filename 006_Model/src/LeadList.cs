@@ -562,7 +562,7 @@ internal class LeadList : LeadQueryBuilder
             // Seed 19, multiply by 31 per slot. For slot hashes 1 and 2 this gives (19*31+1)*31+2
             // = 18292. Overflow wraps in the default unchecked context.
             int hc = 19;
-            foreach (var value in values) hc = hc*31 + value.GetHashCode();
+            foreach (var value in values) hc = hc*31 + (value == null ? 0 : value.GetHashCode());
             return hc;
         }
         
