@@ -740,11 +740,10 @@ internal class LeadQueryBuilder : UdfFieldQueryBase
         else if (FieldCode.Equals(code, StringTableLoader.GetString(11545)))
             index = 3;
 
-        // Codes at index 0 and index 1 both get alias suffix 1, so the first two e-mail codes
-        // share one joined source. Index 2 gives suffix 2 and index 3 gives suffix 3.
-        GetOrCreateField<SecureRecordBase.NamedSource>(StringTableLoader.GetString(11533) + (index == 0 ? 1 : index),
+        // Each e-mail code gets alias suffix index + 1, so every slot has its own joined source.
+        GetOrCreateField<SecureRecordBase.NamedSource>(StringTableLoader.GetString(11533) + (index + 1),
             alias => CreateIndexedRef(alias, index));
-        var emailBuilder = new EmailQueryBuilder(Context, Command, StringTableLoader.GetString(159664) + (index == 0 ? 1 : index));
+        var emailBuilder = new EmailQueryBuilder(Context, Command, StringTableLoader.GetString(159664) + (index + 1));
 
         string condition;
         bool negated = ClauseVisitor.HasPrefix(clause.OP);
@@ -1622,7 +1621,9 @@ internal class LeadQueryBuilder : UdfFieldQueryBase
             if (status == 1 && !string.IsNullOrEmpty(stageId))
             {
                 int stageNumber = SecureRecordBase.DataColumn.ReadInt32(getValue, ProcessNumberColumn, null);
-                string stageName = SecureRecordBase.DataColumn.ToStringValue(getValue(StageKeyColumn.Ordinal), null);
+                string stageName = StageKeyColumn != null
+                    ? SecureRecordBase.DataColumn.ToStringValue(getValue(StageKeyColumn.Ordinal), null)
+                    : null;
 
                 SetStatusValue(status, new ProcessStageSetupKey(stageId, stageNumber), stageName, leadStatus);
                 return;
