@@ -221,7 +221,7 @@ internal class AttachmentAccess : DataRecordMapper, IAttachmentAccess
             // generated.
             builder.OnBeforeBuild(true);
             List<SecureRecordBase.ColumnBinding> columns = builder.BuildMultiValueProperties(attachment.Schema, scope);
-            where = builder.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), attachment.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxEntityKey)attachment.Key));
+            where = builder.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), attachment.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxEntityKey)key));
             // Select, table header and where block are appended in this order to form one
             // statement.
             builder.AppendSelect(sql);
