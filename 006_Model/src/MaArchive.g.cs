@@ -70,6 +70,7 @@ internal class DocumentTable : ExtendedFieldSqlMapper
         this.AssignIdentifiers (row, transaction);
         this.AddParameters (row);
         
+        this.Command.Transaction = transaction;
         row.RecordId = this.Command.ExecuteScalar ();
         
         return;
