@@ -65,7 +65,7 @@ internal abstract class UdfPhraseBuilder<T> : PhraseQueryBuilder<T>
 					    AppendTextUdf(t, item.Item2, ref clauses);
 					break;
 				case MxUdfDataType.Integer:
-					AppendDateUdf(t, item.Item2, ref clauses);
+					AppendNumericUdf(t, item.Item2, ref clauses);
 					break;
 				case MxUdfDataType.Decimal:
 					AppendNumericUdf(t, item.Item2, ref clauses);
@@ -119,7 +119,7 @@ internal abstract class UdfPhraseBuilder<T> : PhraseQueryBuilder<T>
 			// after it: "10 TO 20" gives d1 = 10 and d2 = 20.
 			if (!double.TryParse(wordValue.Substring(i + @"TO".Length + 1), out var tmp2))
 				return false;
-			cast = @"DECIMAL";
+			cast = @"FLOAT";
 			d1 = tmp1;
 			d2 = tmp2;
 		}
@@ -127,7 +127,7 @@ internal abstract class UdfPhraseBuilder<T> : PhraseQueryBuilder<T>
 		{
 			if (!double.TryParse(wordValue, out var tmp1))
 				return false;
-			cast = @"DECIMAL";
+			cast = @"FLOAT";
 			d1 = tmp1;
 			d2 = null;
 		}
@@ -368,9 +368,8 @@ internal class ProductAccess : ProductAccessBase, IProductAccess
 			ProductSqlMapper mapper = new ProductSqlMapper(Context, cmd, @"Product");
 			mapper.OnBeforeBuild(true);
 			ProductColumns = mapper.BuildMultiValueProperties(o.Schema, scope);
-			// The key clause uses the object's own key, not the key argument, so the record read
-			// is the one o already points at.
-			string phrase = mapper.ToSql(new MxHybridEntityKeyClause(@"1", o.Schema[@"ID"] as KeySchema, o.Key as MxHybridEntityKey));
+			// The key clause uses the key argument.
+			string phrase = mapper.ToSql(new MxHybridEntityKeyClause(@"1", o.Schema[@"ID"] as KeySchema, key as MxHybridEntityKey));
 
 			mapper.AppendSelect(sb);
 			mapper.AppendTableHeader(sb);
@@ -379,11 +378,11 @@ internal class ProductAccess : ProductAccessBase, IProductAccess
 			cmd.CommandText = sb.ToString();
 			using (SqlDataReader dr = cmd.ExecuteReader())
 			{
-				// Only the first row is used, and assigning o replaces just the local reference,
-				// so the caller's object is not filled from this read.
+				// Only the first row is used; its columns are read into the caller's object.
 				if (dr.HasRows && dr.Read())
 				{
-					o = CreateProductObject(dr, 0);
+					foreach (var i in ProductColumns)
+						i.ReadInto(idx => dr[idx], o[i.ID]);
 					return true;
 				}
 			}
@@ -423,7 +422,8 @@ internal class ProductAccess : ProductAccessBase, IProductAccess
 				SetProductDefaults(tx, null, fields);
 				ReadProductValues(o, scope, fields);
 
-				updCols.Add(mapper.FindOrAddField(@"PARENT_TYPE"));
+				if (o.Contains(@"PARENT_TYPE"))
+					updCols.Add(mapper.FindOrAddField(@"PARENT_TYPE"));
 				updCols.Add(mapper.FindFirstField(itm => itm.Name.EqualCaseless(@"FIRST_NAME")));
 				updCols.Add(mapper.FindFirstField(itm => itm.Name.EqualCaseless(@"RESULT_TEXT")));
 				updCols.Add(mapper.FindFirstField(itm => itm.Name.EqualCaseless(@"mDATE")));
