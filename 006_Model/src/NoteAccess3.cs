@@ -135,8 +135,13 @@ internal class NoteAccess3 : NoteLoader, INoteSearcher, IEnumerable<INoteObject>
 			builder.AppendIndentedLine(sb, paging, options.PageSize, prePagesCount);
 
 			command.CommandText = sb.ToString();
-			// The reader outlives the disposed command; it is held on the instance and released in
-			// Dispose.
+			// The reader outlives the disposed command; it is held on the instance and released by
+			// the next Read or in Dispose.
+			if (reader != null)
+			{
+				reader.Dispose();
+				reader = null;
+			}
 			reader = command.ExecuteReader();
 		}
 		this.Schema = schema;
