@@ -173,7 +173,7 @@ class NoteAuditLogEntry : AuditEntry
 
 	public override void Populate(Mutable data, IScope scope)
 	{
-		if( OperationType == "U" )
+		if( OperationType == "D" )
 			return;
 
 		MutableTarget target;
