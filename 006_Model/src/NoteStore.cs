@@ -217,14 +217,15 @@ internal class NoteStore : SqlQueryBuilder
         /// </summary>
         public Record2()
         {
-            // Twenty slots, 0 to 19, all starting as DBNull so that unset columns are sent to SQL
+            // Twenty-one slots, 0 to 20, all starting as DBNull so that unset columns are sent to SQL
             // as NULL.
             values = new object[]
             {
                 DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
                 DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
                 DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
-                DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value
+                DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
+                DBNull.Value
             };
         }
 
@@ -242,7 +243,8 @@ internal class NoteStore : SqlQueryBuilder
                 DBNull.Value, entType, inNumber, DBNull.Value, DBNull.Value,
                 DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
                 DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
-                DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value
+                DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value,
+                DBNull.Value
             };
         }
 
