@@ -18,13 +18,13 @@ internal partial class NotificationSetupSchema2 : SqlClauseBuilder {
         if (name == StringTableLoader.GetString(34304)) return new SecureRecordBase.DataColumn(ClauseContext, name, value, SqlDbType.SmallInt, true, -1);
         if (name == StringTableLoader.GetString(189590)) return new SecureRecordBase.DataColumn(ClauseContext, name, value, SqlDbType.VarChar, true, 24);
         if (name == StringTableLoader.GetString(189599)) return new SecureRecordBase.DataColumn(ClauseContext, name, value, SqlDbType.Int, true, -1);
-        // The two lookup columns are not read from this table. Each goes through an aliased lookup
-        // source that is shared by name and created on first use, and each selects the same named
+        // The two lookup columns are not read from this table. Each goes through its own aliased
+        // lookup source, created on first use, and each selects the same named
         // column with a width of 80.
         if (name == StringTableLoader.GetString(43960))
             return new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(43150), CreatePrimaryLookupOption), StringTableLoader.GetString(43152), value, SqlDbType.VarChar, false, 80);
         if (name == StringTableLoader.GetString(189612))
-            return new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(43150), CreateSecondaryLookupOption), StringTableLoader.GetString(43152), value, SqlDbType.VarChar, false, 80);
+            return new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(43150) + "2", CreateSecondaryLookupOption), StringTableLoader.GetString(43152), value, SqlDbType.VarChar, false, 80);
 
         // The columns below exist only when the context table name matches this value, compared
         // without case. For any other table, naming one of them throws, just like an unknown name.
