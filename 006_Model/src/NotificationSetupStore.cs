@@ -113,8 +113,8 @@ internal class NotificationSetupStore : NotificationSetupLoader, INotificationSe
 
 		// The key is assigned only after the commit succeeds.
 		o.Key.Assign(id);
-		// Create always returns false.
-		return false;
+		// Create returns true once the record is committed.
+		return true;
 	}
 
 	public bool Read(INotificationSetupObject o, IScope scope, NotificationSetupKey key)
