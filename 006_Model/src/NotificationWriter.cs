@@ -156,10 +156,8 @@ internal class NotificationWriter : AccessBase
         // command object.
         var targets = new List<INotificationTargetObject>(
             ReadRecords(id, Create));
-        // Contains uses the objects' own equality, while matching below is by key id; freshly read
-        // objects are never the caller's instances, so whether they count as equal depends on that
-        // equality.
-        DeleteNotifications(id, targets.Where(result => !objects.Contains(result)));
+        // Stored rows are matched to the given objects by key id, the same as the matching below.
+        DeleteNotifications(id, targets.Where(result => !objects.Any(o => o.Key.Id == result.Key.Id)));
 
         foreach (var obj in objects)
         {
