@@ -212,7 +212,7 @@ internal class OpportunityAuditProcessor : AuditEntry
 
 		if (operationType == StringTableLoader.GetString(36342))
 		{
-			if (!string.IsNullOrEmpty(primaryContact.AsNew<StringValue>().Value) && primaryContact2 != null)
+			if (primaryContact != null && !string.IsNullOrEmpty(primaryContact.AsNew<StringValue>().Value) && primaryContact2 != null)
 			{
 				auditRecord.New = new ContactKey(primaryContact.AsNew<StringValue>().Value, primaryContact2.AsNew<IntegerValue>().Value);
 				_entries.Add(StringTableLoader.GetString(16762), auditRecord);
@@ -223,12 +223,12 @@ internal class OpportunityAuditProcessor : AuditEntry
 			if (primaryContact == null && primaryContact2 == null) return;
 
 			// Only the integer part changed, so both sides reuse the original string part.
-			if (primaryContact.New == null && primaryContact2 != null && primaryContact2.New != null)
+			if (primaryContact != null && primaryContact.New == null && primaryContact2 != null && primaryContact2.New != null)
 			{
 				auditRecord.Org = new ContactKey(primaryContact.AsOrg<StringValue>().Value, primaryContact2.AsOrg<IntegerValue>().Value);
 				auditRecord.New = new ContactKey(primaryContact.AsOrg<StringValue>().Value, primaryContact2.AsNew<IntegerValue>().Value);
 			}
-			else if (primaryContact.New != null && !string.IsNullOrEmpty(primaryContact.AsNew<StringValue>().Value))
+			else if (primaryContact != null && primaryContact.New != null && !string.IsNullOrEmpty(primaryContact.AsNew<StringValue>().Value) && primaryContact2 != null)
 			{
 				// When the integer field has no new value, the original integer is paired with the
 				// new string.
@@ -249,7 +249,7 @@ internal class OpportunityAuditProcessor : AuditEntry
 					auditRecord.New = new ContactKey(primaryContact.AsNew<StringValue>().Value, primaryContact2.AsOrg<IntegerValue>().Value);
 				}
 			}
-			else if (primaryContact.New != null && string.IsNullOrEmpty(primaryContact.AsNew<StringValue>().Value) && primaryContact2 != null && primaryContact2.AsNew<IntegerValue>().Value == 0)
+			else if (primaryContact != null && primaryContact.New != null && string.IsNullOrEmpty(primaryContact.AsNew<StringValue>().Value) && primaryContact2 != null && primaryContact2.AsNew<IntegerValue>().Value == 0)
 			{
 				auditRecord.Org = new ContactKey(primaryContact.AsOrg<StringValue>().Value, primaryContact2.AsOrg<IntegerValue>().Value);
 			}
@@ -384,7 +384,7 @@ internal class OpportunityAuditProcessor : AuditEntry
 			// Both results start out null. key becomes the new code and modCurCurrencyCodeNewValue
 			// becomes the original code. With only an original code present, both get that code,
 			// so the code is seen as unchanged.
-			if (!string.IsNullOrEmpty(modCur.AsOrg<StringValue>().Value) || modCur.New != null)
+			if (modCur != null && (!string.IsNullOrEmpty(modCur.AsOrg<StringValue>().Value) || modCur.New != null))
 			{
 				if (string.IsNullOrEmpty(modCur.AsOrg<StringValue>().Value) && modCur.New != null && modCur.New.HasValue)
 				{
