@@ -186,8 +186,8 @@ internal class PhoneAccess : AccessBase
 
         if (o == null || !o.HasValue || o.IsEmpty())
         {
-            // o is dereferenced here even when the condition above was met because o is null.
-            DeletePhoneRecord(leadId, orderNo, o.Schema.Index);
+            // A null o takes its index from the phone schema of this access.
+            DeletePhoneRecord(leadId, orderNo, o != null ? o.Schema.Index : Schema.Index);
             return;
         }
 
