@@ -153,8 +153,8 @@ internal class PhoneEntry
                 if (!original.TryGetValue(pair.Key, out PhoneEntry other))
                 {
                     // The entry exists only on the current side, so it is inserted when it carries
-                    // contact details. This line throws if the current entry has no row.
-                    if (pair.Value.HasContactDetails(pair.Value.Row))
+                    // contact details. An entry that has no row is skipped.
+                    if (pair.Value.Row != null && pair.Value.HasContactDetails(pair.Value.Row))
                         EnsureList(ref insert).Add(pair.Value.Row);
                 }
                 else
@@ -175,7 +175,7 @@ internal class PhoneEntry
         {
             foreach (var pair in current)
             {
-                if (pair.Value.HasContactDetails(pair.Value.Row))
+                if (pair.Value.Row != null && pair.Value.HasContactDetails(pair.Value.Row))
                     EnsureList(ref insert).Add(pair.Value.Row);
             }
         }
