@@ -39,7 +39,7 @@ class ProcessSetupBase : AccessBase
         if (scope != null)
         {
             foreach (var fieldBinder in processSetupFields)
-                fieldBinder.ReadInto(ordinal => reader[ordinal], obj[fieldBinder.ID]);
+                fieldBinder.ReadInto(ordinal => reader[firstOrdinal + ordinal], obj[fieldBinder.ID]);
         }
         return obj;
     }
