@@ -84,13 +84,13 @@ internal class ProcessSetupSearchBuilder : SqlClauseBuilder
             return (new SecureRecordBase.DataColumn(ClauseContext, schemaID, ordinal, SqlDbType.VarChar, false, 12));
         if (schemaID == StringTableLoader.GetString(26307))
             return (new SecureRecordBase.DataColumn(ClauseContext, schemaID, ordinal, SqlDbType.VarChar, true, 255));
-        // These two columns are not read from the table directly. Each is an expression over a
-        // shared field, built once through GetOrCreateField and tested against a different bit
-        // value.
+        // These two columns are not read from the table directly. Each comes from its own joined
+        // source, built through GetOrCreateField under its own alias and joined on a different
+        // column.
         if (schemaID == StringTableLoader.GetString(43960))
             return (new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(43150), x => CreateError(x, StringTableLoader.GetString(33485))), StringTableLoader.GetString(43152), ordinal, SqlDbType.VarChar, false, 80));
         if (schemaID == StringTableLoader.GetString(43850))
-            return (new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(43150), x => CreateError(x, StringTableLoader.GetString(70255))), StringTableLoader.GetString(43152), ordinal, SqlDbType.VarChar, false, 80));
+            return (new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(43162), x => CreateError(x, StringTableLoader.GetString(70255))), StringTableLoader.GetString(43152), ordinal, SqlDbType.VarChar, false, 80));
 
         throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), schemaID));
     }
