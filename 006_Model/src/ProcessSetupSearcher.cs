@@ -76,6 +76,10 @@ internal class ProcessSetupSearcher : ProcessSetupBase
 
             cmd.CommandText = stm.ToString();
 
+            if (Reader != null)
+            {
+                Reader.Dispose();
+            }
             Reader = cmd.ExecuteReader();
         }
 
