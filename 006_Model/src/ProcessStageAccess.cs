@@ -33,7 +33,7 @@ internal class ProcessStageAccess : ProcessStageAccess2, IProcessStageAccess, IA
 
             Fields = q.BuildMultiValueProperties(o.Schema, scope);
 
-            filter = q.ToSql(new MxEntityKeyClause("any", o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
+            filter = q.ToSql(new MxEntityKeyClause("any", o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
 
             q.AppendSelect(sb);
             q.AppendTableHeader(sb);
