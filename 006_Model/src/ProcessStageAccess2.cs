@@ -35,7 +35,7 @@ if(this.Scope!=null)
 {
 // Values are read only when Scope is set; otherwise the object comes back with schema defaults and
 // no database values.
-foreach(SecureRecordBase.ColumnBinding p in this.Fields) p.ReadInto((ordinal)=>{return r[ordinal];}, o[p.ID]);
+foreach(SecureRecordBase.ColumnBinding p in this.Fields) p.ReadInto((ordinal)=>{return r[ordinal + offset];}, o[p.ID]);
 }
 
 return o;
