@@ -67,6 +67,7 @@ class ProcessStore : SalesProcessMapper
         AssignProcessNumber(row, transaction);
 
 		this.AddProcessDetailParameters(row);
+		Command.Transaction = transaction;
 		Command.ExecuteNonQuery();
 	}
 
