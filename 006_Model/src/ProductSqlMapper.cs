@@ -206,10 +206,10 @@ internal class ProductSqlMapper : SqlClauseBuilder
 		stwc.ProcessClause(phrase);
 		string clause = stwc.GetHandlerKey();
 
-		// An empty phrase result becomes the literal NULL, which SQL treats as not true in a WHERE
-		// clause, so the phrase matches no rows.
+		// An empty phrase result becomes a condition that is always false, so the phrase matches
+		// no rows.
 		if (String.IsNullOrEmpty(clause))
-			return "NULL";
+			return "(1=0)";
 
 		// The phrase builder gives a subquery of product codes, which is then matched against the
 		// product code column.
