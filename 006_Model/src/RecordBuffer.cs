@@ -135,7 +135,7 @@ class RecordBuffer
 			{
 				foreach (KeyValuePair<int, RecordBuffer> current in currents)
 				{
-					if (current.Value.HasAddressOrDescription(current.Value.Row))
+					if (current.Value.Row != null && current.Value.HasAddressOrDescription(current.Value.Row))
 						EnsureList(ref adds).Add(current.Value.Row);
 				}
 				return;
