@@ -282,11 +282,11 @@ internal class RecordSharingStore : MachineQueryBuilder {
 		}
 
 		/// <summary>
-		/// Matches on owner only, unlike Equals(object), which compares every slot; IEquatable
-		/// callers and object.Equals callers can disagree. The cast throws if OwnerId holds DBNull.
+		/// Compares every slot, the same as Equals(object), so IEquatable callers and object.Equals
+		/// callers agree.
 		/// </summary>
 		public bool Equals(SharedRecord other) {
-			return ModelHelpers.SysString.Equals( (string)OwnerId, (string)other.OwnerId );
+			return Equals( (object)other );
 		}
 
 		/// <summary>
