@@ -151,7 +151,8 @@ internal class SamlConfigSearcher : SamlConfigMapper, ISAML2ConfigSearcher, ISea
             command.CommandText = builder.ToString();
 
             // The reader outlives the command's using block and stays open for enumeration; it is
-            // released in Dispose.
+            // released when Read runs again or in Dispose.
+            if (reader != null) { reader.Dispose(); reader = null; }
             reader = command.ExecuteReader();
         }
 
