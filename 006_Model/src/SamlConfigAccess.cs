@@ -139,6 +139,9 @@ internal class SamlConfigAccess : SamlConfigMapper, ISAML2ConfigAccess, IAccess,
 
     public ErrorCode Read(ISAML2Config o, SAML2ConfigKey key, IScope scope)
     {
+        if (!Context.Security.Role.Administrator)
+            throw new MxAccessDeniedException(ErrorCode.ReadAccessDenied, o.Schema);
+
         using (SqlCommand command = Connection.CreateCommand())
         {
             StringBuilder sb = new StringBuilder(1024);
