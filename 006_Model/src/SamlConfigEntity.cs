@@ -262,7 +262,7 @@ internal class SamlConfigEntity : AccessFilter
 
                 // Values end up in a fresh object from the schema, so the passed entity is never
                 // modified.
-                value.CopyTo(publicEntity.Property2(kv.Value.ID));
+                value.CopyTo(publicEntity.Property2(kv.Key.Code.ID));
             }
         }
 
