@@ -305,10 +305,9 @@ internal class SchemaColumnMapper : SqlClauseBuilder {
 			// key. So reading never yields more than one entry, which matches the single-key rule
 			// enforced on write.
 			var key = SecureRecordBase.DataColumn.ToStringValue( data( Column.Ordinal ), null );
+			v.Clear();
 			if( !string.IsNullOrEmpty( key ) )
 				v.AddKey( key, false );
-			else
-				v.Clear();
 		}
 
 		public override void WriteFrom( Action<int, object> updateFn, IValue value ) {
