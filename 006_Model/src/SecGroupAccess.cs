@@ -120,7 +120,7 @@ internal class SecGroupAccess : SecGroupReaderBase, ISecGroupAccess
             transaction.Commit();
         }
 
-        return false;
+        return true;
     }
 
     /// <summary>
