@@ -58,12 +58,11 @@ internal class SecGroupMemberAccess : SecGroupRecordBase, ISecGroupMemberAccess 
 
 				sql.AppendBlock2(sb, sql.ToSql(
 					new UidKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16879)] as KeySchema, o.Key)));
+				cmd.CommandText = sb.ToString();
+				Convert.ToInt32(cmd.ExecuteScalar());
 			}
 
-			cmd.CommandText = sb.ToString();
-			Convert.ToInt32(cmd.ExecuteScalar());
-
-			return false;
+			return true;
 		}
 	}
 	#endregion
