@@ -393,8 +393,10 @@ internal abstract class SecureRecordBase : MxDisposable
 
         public static void GetBinaryValue(IBinaryField field, int ordinal, Action<RecordHolderType, object> Setter)
         {
-            if (!field.Schema.Nullable && field.HasValue)
+            if (field.HasValue)
                 Setter(ordinal, field.Value);
+            else if (field.Schema.Nullable)
+                Setter(ordinal, DbNullValue);
             else
                 throw new SqlAccessException(ErrorCode.FieldSetNullInvalidAccess, field.Schema.Code);
         }
@@ -1762,7 +1764,7 @@ internal abstract class SecureRecordBase : MxDisposable
 
         public static string ToStringOrFallback(object v, DataColumn c, string defaultValue = null)
         {
-            return ToStringValue(v, null) ?? defaultValue;
+            return ToStringOrDefault(v, null) ?? defaultValue;
         }
 
         public static string ReadString(Func<RecordHolderType, object> fn, DataColumn c, string defaultValue = null)
