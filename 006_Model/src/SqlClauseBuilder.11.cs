@@ -730,7 +730,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                 string.Format(StringTableLoader.GetString(187429), ct));
             owner.SetFooterSql(string.Format(StringTableLoader.GetString(187438), ct));
 
-            if (excludeNumber)
+            if (excludeNumber || NumberColumn == null)
             {
                 return string.Format(StringTableLoader.GetString(187454), ct, IdColumn.Name);
             }
