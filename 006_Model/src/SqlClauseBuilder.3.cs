@@ -115,13 +115,18 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 					if (!clause.Schema.Nullable)
 						throw new Valraria.Model.SqlFieldQueryException(ErrorCode.QueryNullValue, clause);
 
-					buffer.Append(StringTableLoader.GetString(17877));
-					buffer.Append(FormatIntervalPredicate(StringTableLoader.GetString(18245), ((UdfFieldCode)clause.Schema.Code).TypeId, ref code));
-					buffer.Append(StringTableLoader.GetString(145147));
-					// With items null, AppendIntegerList sets NotSupportedValue and the throw at
-					// the end fires, even though the group text was already appended.
-					AppendIntegerList(buffer, clause.OP, ((UdfFieldCode)clause.Schema.Code).TypeId, items, PredicateCache.Instance.ToIntOne, ref code);
-					buffer.Append(StringTableLoader.GetString(17879));
+					if (items == null || !items.Any())
+						end = FormatIntervalPredicate(StringTableLoader.GetString(18245), ((UdfFieldCode)clause.Schema.Code).TypeId, ref code);
+					else
+					{
+						buffer.Append(StringTableLoader.GetString(17877));
+						buffer.Append(FormatIntervalPredicate(StringTableLoader.GetString(18245), ((UdfFieldCode)clause.Schema.Code).TypeId, ref code));
+						buffer.Append(StringTableLoader.GetString(145147));
+						// Only reached with set items, so AppendIntegerList writes a complete list
+						// inside the group.
+						AppendIntegerList(buffer, clause.OP, ((UdfFieldCode)clause.Schema.Code).TypeId, items, PredicateCache.Instance.ToIntOne, ref code);
+						buffer.Append(StringTableLoader.GetString(17879));
+					}
 				}
 				else
 					AppendIntegerList(buffer, clause.OP, ((UdfFieldCode)clause.Schema.Code).TypeId, items, PredicateCache.Instance.ToIntTwo, ref code);
@@ -138,13 +143,18 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 					if (!clause.Schema.Nullable)
 						throw new Valraria.Model.SqlFieldQueryException(ErrorCode.QueryNullValue, clause);
 
-					buffer.Append(StringTableLoader.GetString(17877));
-					buffer.Append(FormatIntervalPredicate(StringTableLoader.GetString(18241), ((UdfFieldCode)clause.Schema.Code).TypeId, ref code));
-					// The negated form uses a different joining text from the positive branch
-					// above.
-					buffer.Append(StringTableLoader.GetString(20756));
-					AppendIntegerList(buffer, clause.OP, ((UdfFieldCode)clause.Schema.Code).TypeId, items, PredicateCache.Instance.ToIntThree, ref code);
-					buffer.Append(StringTableLoader.GetString(17879));
+					if (items == null || !items.Any())
+						end = FormatIntervalPredicate(StringTableLoader.GetString(18241), ((UdfFieldCode)clause.Schema.Code).TypeId, ref code);
+					else
+					{
+						buffer.Append(StringTableLoader.GetString(17877));
+						buffer.Append(FormatIntervalPredicate(StringTableLoader.GetString(18241), ((UdfFieldCode)clause.Schema.Code).TypeId, ref code));
+						// The negated form uses a different joining text from the positive branch
+						// above.
+						buffer.Append(StringTableLoader.GetString(20756));
+						AppendIntegerList(buffer, clause.OP, ((UdfFieldCode)clause.Schema.Code).TypeId, items, PredicateCache.Instance.ToIntThree, ref code);
+						buffer.Append(StringTableLoader.GetString(17879));
+					}
 				}
 				else
 					AppendIntegerList(buffer, clause.OP, ((UdfFieldCode)clause.Schema.Code).TypeId, items, PredicateCache.Instance.ToIntFour, ref code);
@@ -168,7 +178,8 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
 		// the clause.
 		if (code != 0)
 			throw new Valraria.Model.SqlFieldQueryException(code, clause);
-		// end is set only by the null-test branch; the list branches write straight to the buffer.
+		// end is set by the null-test branch and by a list branch holding only nil; other list
+		// output goes straight to the buffer.
 		if (end != null)
 			buffer.Append(end);
 	}
