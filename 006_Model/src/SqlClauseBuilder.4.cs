@@ -291,14 +291,21 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                     throw new SqlFieldQueryException(ErrorCode.QueryNullValue, clause);
                 }
 
-                headerText.Append(StringTableLoader.GetString(17877));
-                headerText.Append(FormatNullComparison(clause.OP, csField.Name, ref code));
-                // The null test and the value list are joined inside one bracketed group, so a
-                // clause holding both empty and set items matches rows that are null or carry one
-                // of the listed values.
-                headerText.Append(StringTableLoader.GetString(145147));
-                AppendValueList(headerText, clause.OP, csField, allitems, getValue, ref code);
-                headerText.Append(StringTableLoader.GetString(17879));
+                if (allitems == null || !allitems.Any())
+                {
+                    text = FormatNullComparison(op == StringTableLoader.GetString(18253) ? StringTableLoader.GetString(18245) : StringTableLoader.GetString(18241), csField.Name, ref code);
+                }
+                else
+                {
+                    headerText.Append(StringTableLoader.GetString(17877));
+                    headerText.Append(FormatNullComparison(clause.OP, csField.Name, ref code));
+                    // The null test and the value list are joined inside one bracketed group, so a
+                    // clause holding both empty and set items matches rows that are null or carry one
+                    // of the listed values.
+                    headerText.Append(StringTableLoader.GetString(145147));
+                    AppendValueList(headerText, clause.OP, csField, allitems, getValue, ref code);
+                    headerText.Append(StringTableLoader.GetString(17879));
+                }
             }
             else
             {
@@ -317,7 +324,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
             throw new SqlFieldQueryException(code, clause);
         }
 
-        // Text stays null on the list operators because those branches append directly to
+        // Text stays null on the list operators when those branches append directly to
         // headerText.
         if (text != null)
         {
