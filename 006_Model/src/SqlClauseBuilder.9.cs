@@ -192,7 +192,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                 if (!string.IsNullOrEmpty(cv))
                 {
 
-                    result += String.Format("({0}.{1} = {2})",
+                    result += String.Format("({1} {0} {2})",
                                            op,
                                            colDescription.Name,
                                            parentBuilder.AddFieldParameter(colDescription, cv, null));
@@ -213,7 +213,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                 string cv = field.Property<IStringValue>("Address").Value;
                 if (!string.IsNullOrEmpty(cv))
                 {
-                    result += String.Format("({0}.{1} = {2})",
+                    result += String.Format("({1} {0} {2})",
                                                     op,
                                                     colAddress.Name,
                                                     parentBuilder.AddFieldParameter(colAddress, cv, null));
@@ -425,7 +425,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                     // Each number test binds two parameters, one for the number and one for its
                     // reversed form. The two are joined with AND inside a single parenthesised
                     // group.
-                    clauseSQLPart = string.Format("({0} {1} {2} AND {3}{1} {4})",
+                    clauseSQLPart = string.Format("({1} {0} {2} AND {3} {0} {4})",
                         phoneOP,
                         this.PhoneNumberColumn.Name,
                         parentBuilder.AddFieldParameter(this.PhoneNumberColumn, stringValue, null),
@@ -450,7 +450,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                     string clauseSQLPart;
                     if (!string.IsNullOrEmpty(stringValue))
                     {
-                        clauseSQLPart = string.Format("({0} {1} {2})",
+                        clauseSQLPart = string.Format("({0} {2} {1})",
                             this.PhoneExtionsColumn.Name,
                             parentBuilder.AddFieldParameter(this.PhoneExtionsColumn, stringValue, null),
                             phoneOP);
@@ -472,7 +472,7 @@ internal abstract partial class SqlClauseBuilder : SecureRecordBase
                     string clauseSQLPart;
                     if (!string.IsNullOrEmpty(stringValue))
                     {
-                        clauseSQLPart = string.Format("({0} {1} {2})",
+                        clauseSQLPart = string.Format("({0} {2} {1})",
                             this.PhoneDescriptionColumn.Name,
                             parentBuilder.AddFieldParameter(this.PhoneDescriptionColumn, stringValue, null),
                             phoneOP);
