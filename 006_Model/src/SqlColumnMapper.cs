@@ -345,6 +345,7 @@ internal class SqlColumnMapper : SqlClauseBuilder
             Valraria.Model.MetadataSchema.AppliesToEnumSchema.AppliesToEnum appliesToEnums = container as Valraria
                 .Model.MetadataSchema.AppliesToEnumSchema.AppliesToEnum;
             if (list.Count > 0) {
+                appliesToEnums.Clear();
                 appliesToEnums.AddRange(list);
                 return;
             }
