@@ -1147,7 +1147,7 @@ internal class SqlFieldMapper3 : UdfFieldQueryBase
         }
 
         /// <summary>
-        /// Only the administrator column is resolved with transform; the other three pass null.
+        /// Each bound column is resolved with transform.
         /// </summary>
         public override void Remap(SqlClauseBuilder builder, SecureRecordBase.NamedSource source, Func<string, string> transform = null)
         {
@@ -1157,15 +1157,15 @@ internal class SqlFieldMapper3 : UdfFieldQueryBase
             }
             if (CustomerServiceColumn != null)
             {
-                this.CustomerServiceColumn = builder.ResolveFieldReference(source, this.CustomerServiceColumn, null);
+                this.CustomerServiceColumn = builder.ResolveFieldReference(source, this.CustomerServiceColumn, transform);
             }
             if (KnowledgeBaseColumn != null)
             {
-                this.KnowledgeBaseColumn = builder.ResolveFieldReference(source, this.KnowledgeBaseColumn, null);
+                this.KnowledgeBaseColumn = builder.ResolveFieldReference(source, this.KnowledgeBaseColumn, transform);
             }
             if (SalesColumn != null)
             {
-                this.SalesColumn = builder.ResolveFieldReference(source, this.SalesColumn, null);
+                this.SalesColumn = builder.ResolveFieldReference(source, this.SalesColumn, transform);
             }
         }
     }
