@@ -58,7 +58,7 @@ internal class SqlFieldMapping : UdfFieldQueryBase
         RequireField(StringTableLoader.GetString(33634));
         RequireField(StringTableLoader.GetString(70255));
         RequireField(StringTableLoader.GetString(34304));
-        RequireField(StringTableLoader.GetString(148390));
+        RequireField(StringTableLoader.GetString(98793));
         RequireField(StringTableLoader.GetString(26307));
     }
 
