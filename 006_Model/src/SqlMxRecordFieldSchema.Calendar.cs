@@ -200,7 +200,7 @@ internal class FieldBinder : SqlClauseBuilder
     SecureRecordBase.DataColumn l = FindOrAddField(ModelHelpers.calendar_wfinstance_FIELD);
     e.Add(string.Format("{0}={1}", l.Name, AddParameterForField(Command, l, NoParentKey.NoParent, null)));
 
-    AppendJoinedClauses(c, ModelHelpers.calendar_colour_FIELD, false, e);
+    AppendJoinedClauses(c, " AND ", false, e);
   }
 
   internal class CalendarLegendUserBinding : SecureRecordBase.BindingCollection
