@@ -75,9 +75,9 @@ internal class SqlOpportunityReader : OpportunityAccess3, IOpportunitySearcher
         if (reader != null)
         {
             reader.Dispose();
+            reader = null;
         }
-        // A permission failure returns false without touching the reader field, which may then
-        // refer to a disposed reader.
+        // A permission failure returns false and leaves the reader field empty.
         if (!CanReadOpportunity())
         {
             LastErrorCode = ErrorCode.ReadAccessDenied;
