@@ -399,7 +399,7 @@ internal class SqlQueryBuilder : SqlClauseBuilder {
 		AppendTableHeader(queryText);
 		// The row is looked up by two parameters, the note Id and its Number, joined into one
 		// condition.
-		this.AppendBlock2(queryText, AddParameterThenFormat(Command, FindOrAddField(StringTableLoader.GetString(91753)), note.Id, (column, expr) => string.Format(StringTableLoader.GetString(93424), column.AliasOrName, expr)) + StringTableLoader.GetString(20756) + AddParameterThenFormat(Command, FindOrAddField(StringTableLoader.GetString(46228)), note.Number, (column, expr) => string.Format(StringTableLoader.GetString(93424), column.AliasOrName, expr))
+		this.AppendBlock2(queryText, AddParameterThenFormat(Command, FindOrAddField(StringTableLoader.GetString(46210)), note.Id, (column, expr) => string.Format(StringTableLoader.GetString(93424), column.AliasOrName, expr)) + StringTableLoader.GetString(20756) + AddParameterThenFormat(Command, FindOrAddField(StringTableLoader.GetString(46228)), note.Number, (column, expr) => string.Format(StringTableLoader.GetString(93424), column.AliasOrName, expr))
 		);
 
 		Command.CommandText = queryText.ToString();
