@@ -372,7 +372,7 @@ internal class SqlQueryTranslator : SqlClauseBuilder
 		{
 			Value = GetOrAddField(StringTableLoader.GetString(70652), true),
 			DateFlag = GetOrAddField(StringTableLoader.GetString(8472), true),
-			TimeFlag = GetOrAddField(StringTableLoader.GetString(165341), true)
+			TimeFlag = GetOrAddField(StringTableLoader.GetString(165429), true)
 		};
 	}
 
