@@ -64,8 +64,8 @@ internal class StringEnumOption : IStringEnumOption, IValue
     public bool IsSameOption(StringEnumOption c)
     {
         if (c == null) return false;
-        // Throws when this option's Key is null.
-        if (!Key.Equals(c.Key)) return false;
+        if ((Key != null) && (Key.Equals(c.Key) == false)) return false;
+        if ((Key == null) && (c.Key != null)) return false;
         if (DisplayValue != c.DisplayValue) return false;
         return true;
     }
