@@ -250,10 +250,14 @@ class TaskAccess2 : TaskMapper, ITaskAccess
         // Loading first means updates only touch existing tasks the user may read.
         if (!TryLoadTask(o.Key.Value, o))
             throw new ObjectNotFoundException(o.Schema, o.Key);
+
+        if (!securityHandler.CanUpdate(CurrentTask.GetSecDescriptor()))
+            throw new MxAccessDeniedException(
+                ErrorCode.UpdateAccessDenied, o.Schema, o.Key);
         
         MapToTask(o, scope, CurrentTask);
 
-        // Update rights are checked after mapping, so the descriptor reflects the new owner;
+        // Update rights are also checked after mapping, so the descriptor reflects the new owner;
         // changing to an owner the user cannot update is refused.
         if (!securityHandler.CanUpdate(CurrentTask.GetSecDescriptor()))
             throw new MxAccessDeniedException(
