@@ -266,6 +266,8 @@ internal class TerritoryAccess2 : TerritoryAccessBase, ITerritoryAccess
         // The current row is read before the lock is taken. It is the baseline for spotting
         // changed columns, and null means no row was found for the key.
         var a = this.ReadValues(o.Schema, o.Key);
+        if (a == null)
+            throw new ObjectNotFoundException(o.Schema, o.Key);
         using (new AccessBase.ProcessLock(Connection, GetType().FullName))
         {
             using (SqlTransaction t = Connection.BeginTransaction())
