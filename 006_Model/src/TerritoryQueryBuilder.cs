@@ -49,8 +49,6 @@ internal class TerritoryQueryBuilder : SqlClauseBuilder
 
         var queryBuilder = new StringBuilder(1024);
 
-        queryBuilder.AppendLine("IdCodeSourceType");
-
         AppendSelect(queryBuilder);
         AppendTableHeader(queryBuilder);
         // The WHERE opens with an always-true condition so later predicates can each be appended
@@ -237,7 +235,7 @@ internal class TerritoryQueryBuilder : SqlClauseBuilder
         public SecureRecordBase.DataColumn TerritoryColumn;
         public SecureRecordBase.DataColumn ObjectColumn;
 
-        public TerritoryItemGroup(TerritorySchema schema) : base(schema.Code.ID)
+        public TerritoryItemGroup(TerritorySchema schema) : base(schema?.Code.ID)
         {
         }
 
