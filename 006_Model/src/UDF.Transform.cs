@@ -171,10 +171,8 @@ internal class UdfSetupBuilder : FieldMapper
             {
                 return "";
             }
-            // Reads the formula from the cached access object directly, not through UdfAccessor.
-            // This assumes UdfAccessor has already created it; if it has not, this dereference
-            // fails.
-            String set_ = CachedUdfAccess.ReadMandatoryFormula(c);
+            // Reads the formula through UdfAccessor, which creates the access object on first use.
+            String set_ = UdfAccessor.ReadMandatoryFormula(c);
             if (!String.IsNullOrEmpty(set_))
             {
                 return set_;
