@@ -508,6 +508,7 @@ internal class UdfDefinitionAccess2 : AccessBase, IUdfDefinitionAccess2
 					// against stored; the original row is mapped afterwards so later refreshes see
 					// the new values.
 					var updRecItem = recItem.Clone ();
+					sbUpd.Clear ();
 					// First throws if no item carries this code id; callers only pass records
 					// whose code ids came from the keyed items.
 					var newItem = newUdfItems.Where (c => c.Key != null && c.Key.Value == recItem.CodeId.ToString ()).First ();
