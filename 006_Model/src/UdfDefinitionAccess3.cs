@@ -139,12 +139,12 @@ internal partial class UdfDefinitionAccess3
        if (filter.Count == 0)
          return null;
 
-       return SqlClauseBuilder.JoinNonEmpty(" or ", filter);
+       return "(" + SqlClauseBuilder.JoinNonEmpty(" or ", filter) + ")";
    }
    
    /// <summary>
    /// Reads by position in the order of the select lists above. The Plus list has Creator at the
-   /// end, so it is not read here in that order.
+   /// end, so it is read last, only when that column is present.
    /// </summary>
    protected UdfDefinitionRecord MapRecord(IDataRecord dr)
    {
@@ -153,19 +153,17 @@ internal partial class UdfDefinitionAccess3
      record.DbMachId = dr.GetValue<long>(column++, v => Convert.ToInt64(v));
      record.SeqNo = dr.GetValue<long>(column++, v => Convert.ToInt64(v));
      record.TableId = dr.GetValue<int>(column++, v => Convert.ToInt32(v));
+     record.ClientType = dr.GetValue<int>(column++, v => Convert.ToInt32(v));
      record.TypeId = dr.GetValue<int>(column++, v => Convert.ToInt32(v));
      record.CodeId = dr.GetValue<int>(column++, v => Convert.ToInt32(v));
      record.Tag = dr.GetValueOrDefault<string>(column++, (string)null);
      record.StyleId = dr.GetValue<UInt32>(column++, v => Convert.ToUInt32(v));
 
-     record.ClientType = dr.GetValue<int>(column++, v => Convert.ToInt32(v));
      record.Private = dr.GetValueOrDefault<Int16>(column++, v => Convert.ToInt16(v), (short)0);
      record.Owner_Id = dr.GetValueOrDefault<string>(column++, (string)null);
-     // Skips ReadWrite_Id; the next read takes CreateDate into Creator and the following one takes
-     // Read_Level as the date, in the order this method uses.
+     // Skips ReadWrite_Id.
      column++;
-     record.Creator = dr.GetValueOrDefault<string>(column++, (string)null);
-     record.CreateDate = dr.GetValueOrDefault<DateTime>(column++, DateTime.MinValue).ToString("yyyy-MM-dd");
+     record.CreateDate = dr.GetValueOrDefault<DateTime>(column++, v => Convert.ToDateTime(v), DateTime.MinValue).ToString("yyyy-MM-dd");
      record.ReadPriv = dr.GetValueOrDefault<Int16>(column++, v => Convert.ToInt16(v), (short)0);
      record.ReadOnly_Id = dr.GetValueOrDefault<string>(column++, (string)null);
      record.Mandatory = dr.GetValueOrDefault<Int16>(column++, v => Convert.ToInt16(v), (short)0);
@@ -185,6 +183,8 @@ internal partial class UdfDefinitionAccess3
        record.Path = null;
        record.Name = dr.GetValue<string>(column++);
      }
+     if (dr.FieldCount > column)
+       record.Creator = dr.GetValueOrDefault<string>(column++, (string)null);
 
      return record;
    }
