@@ -700,10 +700,15 @@ internal partial class UdfFieldWriter : FieldMapper
                     }
                 }
             }
+            // A row whose type id is in neither definition list cannot be read and is skipped.
+            if (udfDefinition == null)
+            {
+                hasRow = valuesTable.GetNext();
+                continue;
+            }
             if (lastTypeKey != typeKey)
             {
-                // If neither definition list holds this type id, udfDefinition is still null here
-                // and this line throws a NullReferenceException.
+                // udfDefinition is known to be set here, since rows without one were skipped above.
                 field = udfDefinition.NewEmptyField(false);
                 target.FieldList.Add(field);
                 lastTypeKey = typeKey;
