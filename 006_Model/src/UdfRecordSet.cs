@@ -102,6 +102,7 @@ internal class UdfRecordSet : AccessFilter {
       foreach (ClientCodeRecord row in Crud.ReadRecords(sel, ord)) {
         if (curTypeId != (int)row.TypeId) {
           curTypeId = (int)row.TypeId;
+          InitializeValues();
           // A type id met for the first time in the data gets a descriptor built from the schema,
           // so loading can add types that were never registered.
           if (descriptorsByTypeId.TryGetValue(curTypeId, out ur) == false) {
