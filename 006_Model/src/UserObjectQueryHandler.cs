@@ -63,7 +63,9 @@ class UserObjectQueryHandler : ValrariaDataQueryHandler<IUserObject>
 
         if (c.OP == Clause.Equal || c.OP == StringTableLoader.GetString(18241))
         {
-            GetValrariaDataOp(c);
+            // The base integer build formats the mapped operator with the field's MaxID and the
+            // clause value, so the fragment keeps the field and value as well as the operator.
+            s = base.Build(c);
         }
         else
         {
