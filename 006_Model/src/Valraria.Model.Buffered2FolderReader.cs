@@ -29,12 +29,13 @@ internal class FolderSearcher : FolderReaderBase, IFolderSearcher, IDisposable, 
     }
 
     /// <summary>
-    /// Unlike SecGroupSearcher, this constructor never invokes action.
+    /// Like SecGroupSearcher, this constructor invokes action when one is given.
     /// </summary>
     public FolderSearcher(AccessContext c, Action<IFolderSearcher> action = null) : base(c)
     {
         // Set default to unknown error.
         LastErrorCode = ErrorCode.Unknown2;
+        action?.Invoke(this);
     }
 
     public bool Read(FolderSchema schema, IScope scope, Clause query, ReadOption options)
