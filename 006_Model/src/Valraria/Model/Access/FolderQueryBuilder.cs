@@ -80,7 +80,7 @@ namespace Valraria.Model.Access
         {
           case Clause.IN:
           {
-            return String.Format("{0} {1}", GetValrariaDataOp(obj), obj.Schema.Code.MaxID, obj.LowerItem.Value);
+            return String.Format("{0} {1} {2}", GetValrariaDataOp(obj), obj.Schema.Code.MaxID, obj.LowerItem.Value);
           }
 
           default:    {
