@@ -532,7 +532,7 @@ namespace Valraria.Model.Access
                 string patternT = System.Text.RegularExpressions.Regex.Replace(
                     toFind.Value.ToLower(),
                     @"(?<!\[)(\\|\?|\*|\[|\[\]|\^|-|\(|\)|\+|\|)(?!\])",
-                    match => { return @"\" + match; }).Replace('_', '.').Replace("?", ".");
+                    match => { return @"\" + match; }).Replace('_', '.').Replace(@"\?", ".").Replace("%", ".*");
                 // Anchoring at both ends makes the pattern match the whole value rather than any
                 // substring. Singleline lets '.' match a newline as well.
                 string pattern = '^' + patternT + '$';
@@ -602,7 +602,7 @@ namespace Valraria.Model.Access
             }
             else if (op == OPs.NOT_IN)
             {
-                result = (o != null) && (o2 != null) ? o.All(str => o2.Contains(str)) : false;
+                result = (o != null) && (o2 != null) ? !o.Any(str => o2.Contains(str)) : false;
             }
             else
             {
