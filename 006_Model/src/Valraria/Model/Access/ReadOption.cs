@@ -28,7 +28,7 @@ namespace Valraria.Model.Access
 
         public class FieldSortOrder
         {
-            public bool IsAscending => !ModelHelpers.CaselessSysEqual(Direction, "ASC");
+            public bool IsAscending => !ModelHelpers.CaselessSysEqual(Direction, "DESC");
 
             public string Field;
             public string Direction;
