@@ -338,10 +338,10 @@ namespace Valraria.Model.Access.Sql
             public bool Equals(Record x, Record y) => string.Compare(x.OwnerId, y.OwnerId, StringComparison.OrdinalIgnoreCase) == 0;
 
             /// <summary>
-            /// Hashing with a case-sensitive string hash means owners that differ only by case can
-            /// fall into different buckets, so Distinct may not treat them as duplicates.
+            /// Hashing ignores case, so owners that differ only by case share a bucket and Distinct
+            /// treats them as duplicates.
             /// </summary>
-            public int GetHashCode(Record o)=> o.OwnerId.GetHashCode();
+            public int GetHashCode(Record o)=> StringComparer.OrdinalIgnoreCase.GetHashCode(o.OwnerId);
         }
 
         public class AbEntryComparer : System.Collections.Generic.IEqualityComparer<AppointmentData.Record>
@@ -373,9 +373,9 @@ namespace Valraria.Model.Access.Sql
                 string cIdx = SecureRecordBase.DataColumn.ToStringValue(o.Columns[ordClientId], null);
                 int cNum = SecureRecordBase.DataColumn.ToInt32Value(o.Columns[ordContactNumber], 0);
 
-                // Combines both key parts with XOR. Calling cIdx.GetHashCode requires a non-null
+                // Combines both key parts with XOR. Hashing cIdx requires a non-null
                 // ClientId, which holds for rows already filtered on a non-empty value.
-                return cIdx.GetHashCode() ^ cNum.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(cIdx) ^ cNum.GetHashCode();
             }
         }
 
@@ -408,7 +408,7 @@ namespace Valraria.Model.Access.Sql
                 string cIdx = SecureRecordBase.DataColumn.ToStringValue(o.Columns[ordLeadId], null);
                 int cNum = SecureRecordBase.DataColumn.ToInt32Value(o.Columns[ordLeadNumber], 0);
 
-                return cIdx.GetHashCode() ^ cNum.GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(cIdx) ^ cNum.GetHashCode();
             }
         }
 
