@@ -705,11 +705,12 @@ namespace Valraria.Model.Access
                 }
             }
             // Shared type ids are read with client type 0, so they skip the client filter;
-            // Dictionary.Add throws if one of them was already loaded by the loop above.
+            // one already loaded by the loop above keeps its first row.
             if (sharedTypeIds != null) // Force load of shared parent fields
             {
                 foreach (var def in this.ReadByIds(tbl, 0, sharedTypeIds))
-                    defs.Add(def.TypeId, def);
+                    if (!defs.ContainsKey(def.TypeId))
+                        defs.Add(def.TypeId, def);
             }
 
             // Paths are built only after every row is loaded, because a folder can sort after the
