@@ -396,9 +396,9 @@ namespace Valraria.Model.Access
         // returns a fullname code argument
         public static string Name2Code(string path, string name)
         {
-            // This puts name before path, unlike FullName, which is path then name.
+            // This puts path before name, like FullName.
             return !string.IsNullOrEmpty(path) 
-                ? string.Format("$(f '{0}\\{1}')", name, path) 
+                ? string.Format("$(f '{0}\\{1}')", path, name) 
                 : Name2Code(name);
         }
 
@@ -440,10 +440,10 @@ namespace Valraria.Model.Access
 
                 if (index >= 0)
                 {
-                    // Offset 10 passes "$(f" and the rest of the prefix up to the name, and the
-                    // text after it is kept up to the last ")", so quotes are not stripped here.
-                    scode = scode.Substring(index + 10);
-                    scode = scode.Remove(scode.LastIndexOf(')'));
+                    // Offset 5 passes "$(f '" up to the name, and the text after it is kept up to
+                    // the closing quote.
+                    scode = scode.Substring(index + 5);
+                    scode = scode.Remove(scode.LastIndexOf('\''));
                     if (scode.Length > 0)
                     {
                         fname = scode;
