@@ -831,13 +831,12 @@ namespace Valraria.Model.Access
                 {
                     // Enum fields only accept the list forms, so any operator matching string
                     // 18241 or 18249 becomes string 18249, and everything else becomes string
-                    // 18253. The reassigned op then carries over to every later field in the scope
-                    // loop.
-                    op = op == StringTableLoader.GetString(18241)
+                    // 18253. The rewritten operator applies only to this enum field.
+                    var enumOp = op == StringTableLoader.GetString(18241)
                          || op == StringTableLoader.GetString(18249)
                         ? StringTableLoader.GetString(18249)
                         : StringTableLoader.GetString(18253);
-                    ops.Add(Build(new StringEnumClause(op, ((StringEnumField)item).Schema,
+                    ops.Add(Build(new StringEnumClause(enumOp, ((StringEnumField)item).Schema,
                         (IEnumerable<StringItemKey>)(StringEnumField)item)));
                 }
                 else if (typeName == StringTableLoader.GetString(34553))
@@ -899,18 +898,18 @@ namespace Valraria.Model.Access
                         (IEnumerable<IStringValue>)items.ConvertAll(c => (StringValue)c[key]))));
                 else if (typeName == StringTableLoader.GetString(45801))
                 {
-                    // As in the single-object handler, this reassignment changes op for the
-                    // remaining fields in the loop, not only for this enum field.
-                    op = op == StringTableLoader.GetString(18241)
+                    // As in the single-object handler, the rewritten operator applies only to
+                    // this enum field.
+                    var enumOp = op == StringTableLoader.GetString(18241)
                          || op == StringTableLoader.GetString(18249)
                         ? StringTableLoader.GetString(18249)
                         : StringTableLoader.GetString(18253);
-                    ops.Add(Build(new StringEnumClause(op, ((StringEnumField)item0).Schema,
+                    ops.Add(Build(new StringEnumClause(enumOp, ((StringEnumField)item0).Schema,
                         (IEnumerable<StringItemKey>)items.ConvertAll(c => ((StringEnumField)c[key]).First()))));
                 }
                 else if (typeName == StringTableLoader.GetString(34553))
                     ops.Add(Build(new UidKeyClause(op, (MxFieldSchema)((UidKeyEnum)item0).Schema,
-                        (IEnumerable<UidKey>)items.ConvertAll(c => (UidKey)c[key]))));
+                        (IEnumerable<UidKey>)items.SelectMany(c => (IEnumerable<UidKey>)(UidKeyEnum)c[key]).ToList())));
                 else if (typeName == StringTableLoader.GetString(26799))
                     ops.Add(Build(new UidKeyClause(op, ((UidKey)item0).Schema,
                         (IEnumerable<UidKey>)items.ConvertAll(c => (UidKey)c[key]))));
