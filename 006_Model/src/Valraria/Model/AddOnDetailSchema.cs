@@ -22,8 +22,8 @@ namespace Valraria.Model
 
             // The description is read only when it has been set; otherwise the result is an empty
             // string rather than null.
-            if (o.HasPropertyValue("Description"))
-                return ((IMultiValue)o).Property<IStringValue>("Description").Value;
+            if (o.HasPropertyValue("D"))
+                return ((IMultiValue)o).Property<IStringValue>("D").Value;
 
             return "";
         }
