@@ -32,12 +32,12 @@ namespace Valraria.Notification.EventWorker
 
             if (isIntegratedSecurity)
             {
-                // Without https, TransportCredentialOnly still sends credentials in HTTP headers
-                // but does not encrypt the message.
+                // Without https, TransportCredentialOnly authenticates in HTTP headers but does
+                // not encrypt the message.
                 if (useHttps) binding.Security.Mode = BasicHttpSecurityMode.Transport;
                 else binding.Security.Mode = BasicHttpSecurityMode.TransportCredentialOnly;
 
-                if (!string.IsNullOrEmpty(auth))
+                if (!string.IsNullOrEmpty(auth) && useHttps)
                 {   // client credential
                     binding.Security.Transport.ClientCredentialType = System.ServiceModel.HttpClientCredentialType.Basic;
                 }
@@ -60,7 +60,7 @@ namespace Valraria.Notification.EventWorker
             if (isIntegratedSecurity)
             {
 
-                if (!string.IsNullOrEmpty(auth))
+                if (!string.IsNullOrEmpty(auth) && useHttps)
                 { // user/password is specified
                     // With basic credentials, the user name comes from the account the worker runs
                     // under, and the password comes from the message.
