@@ -113,10 +113,11 @@ internal class CaseSearch2 : CaseReaderBase, ICaseSearcher, ISearcher<ICaseObjec
     if (DataReader != null)
       while (DataReader.Read())
       {
-        yield return ReadCase(DataReader);
-        // Counted only after the caller resumes the iterator, so a row that was yielded but never
-        // moved past is not counted.
+        var row = ReadCase(DataReader);
+        // Counted before the row is yielded, so a row the caller has taken is counted in the
+        // next page key.
         this.RowsRead++;
+        yield return row;
       }
   }
 
