@@ -156,7 +156,7 @@ internal class CaseAccess2 : AccessBase, ICaseAccess, IAccess, IDisposable {
                 using (CaseRecord current = record) {
                     current.ApplyScope(o);
                     // If the record cannot be read, nothing is saved or committed. The transaction
-                    // is disposed without a commit, and the method still returns true.
+                    // is disposed without a commit, and the method returns false.
                     if (current.TryRead(transaction.Connection, transaction, o.Key, new ReadOption(1))) {
                         // Original is filled from the record as it was read, before the object's
                         // fields are applied, and is then passed to Save together with the changed
@@ -166,6 +166,9 @@ internal class CaseAccess2 : AccessBase, ICaseAccess, IAccess, IDisposable {
                         current.CopyFieldsTo(o);
                         current.Save(transaction, original);
                         transaction.Commit();
+                    }
+                    else {
+                        return false;
                     }
                 }
             }
