@@ -115,8 +115,8 @@ internal class PhoneLogAccess : PhoneLogSearcherBase, IPhoneLogAccess
         using (PhoneLogRecord access = new PhoneLogRecord(Context, o.Schema) { Creator = () => new PhoneLogList(Context, true) })
         {
             access.BuildFieldMap(o);
-            // If the row is no longer there, nothing is saved and the transaction is rolled back
-            // on dispose, but the method still returns true.
+            // If the row is no longer there, nothing is saved, the transaction is rolled back
+            // on dispose, and the method returns false.
             if (access.TryReadRow(trans.Connection, trans, o.Key, new ReadOption(ReadOption.None)))
             {
                 PhoneLogRecord original = new PhoneLogRecord(Context, o.Schema);
@@ -126,6 +126,10 @@ internal class PhoneLogAccess : PhoneLogSearcherBase, IPhoneLogAccess
                 access.SetFieldValues(o);
                 access.SaveRow(trans, original);
                 trans.Commit();
+            }
+            else
+            {
+                return false;
             }
         }
 
