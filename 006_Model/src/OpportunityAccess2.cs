@@ -136,7 +136,7 @@ internal class OpportunityAccess2 : OpportunityAccess3, IOpportunityAccess, IAcc
           SalesStageCreator = () => new ProcessStageAccess3(Context)
         }) {
           writer.LoadFieldValues(o);
-          // When no stored row matches the key nothing is saved or committed, and true is still
+          // When no stored row matches the key nothing is saved or committed, and false is
           // returned.
           if (writer.LoadRecord(trans.Connection, trans, o.Key, new ReadOption(1))) {
             // beforeWriter gets a copy of the stored state before the new values are applied, so
@@ -146,6 +146,8 @@ internal class OpportunityAccess2 : OpportunityAccess3, IOpportunityAccess, IAcc
             writer.ApplyValues(o);
             writer.SaveChanges(trans, beforeWriter);
             trans.Commit();
+          } else {
+            return false;
           }
         }
       }
