@@ -68,8 +68,10 @@ class AttachmentSearcher : DataRecordMapper, IAttachmentSearcher
       sql.AppendBlock2(stringBuilder, filter);
       sql.AppendBlock(stringBuilder, order);
       sqlCommand.CommandText = stringBuilder.ToString();
+      if (this.dataReader != null)
+        this.dataReader.Dispose();
       // The reader outlives the command's using block; it stays open for GetEnumerator and is
-      // released in Dispose.
+      // released by the next Read or in Dispose.
       this.dataReader = sqlCommand.ExecuteReader();
     }
     this.LastErrorCode = ErrorCode.Ok;
