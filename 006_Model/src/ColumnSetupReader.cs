@@ -59,6 +59,8 @@ internal class ColumnSetupReader : ColumnSetupMapper, IColumnSetupSearcher, IEnu
       filter.AppendBlock(sql, orderBy);
 
       command.CommandText = sql.ToString();
+      if (dataReader != null)
+        dataReader.Dispose();
       // The command is disposed when the using block ends, while the reader it returned stays open
       // and is read later.
       dataReader = command.ExecuteReader();
