@@ -64,8 +64,10 @@ internal class EmailMessageSearcher : EmailMessageAccessBase, IEmailMessageSearc
 			qb.AppendBlock2(strSql, strWhere);
 			qb.AppendBlock(strSql, strOrderBy);
 			cmd.CommandText = strSql.ToString();
+			if(this.reader != null)
+				this.reader.Dispose();
 			// The reader outlives the command and is kept open for enumeration, so it is released
-			// only in Dispose.
+			// by the next Read or in Dispose.
 			this.reader = cmd.ExecuteReader();
 		}
 		LastErrorCode = ErrorCode.Ok;
