@@ -68,6 +68,8 @@ internal class FavoriteListReader
             q1.AppendBlock(sb, sOrder);
 
             cmd.CommandText = sb.ToString();
+            if (this.Reader != null)
+                this.Reader.Dispose();
             // The command is disposed at the end of the using block, but the reader it opened
             // stays in the field and is read later by GetEnumerator.
             this.Reader = cmd.ExecuteReader();
