@@ -61,6 +61,8 @@ internal class ImportSearcher : AccessBase, IImportSearcher
             param.AppendBlock(csb, sortClause);
             cmd.CommandText = csb.ToString();
 
+            if (null != this.Reader)
+                this.Reader.Dispose();
             // The reader outlives the command's using block. It stays valid because it depends on
             // the connection, not the command object.
             this.Reader = cmd.ExecuteReader();
