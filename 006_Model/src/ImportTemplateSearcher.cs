@@ -54,6 +54,8 @@ internal class ImportTemplateSearcher : AccessBase, IImportTemplateSearcher, IEn
 
 			command.CommandText = sqlStat.ToString();
 
+			if (Reader != null)
+				Reader.Dispose();
 			// The reader outlives the disposed command and is consumed by GetEnumerator.
 			Reader = command.ExecuteReader();
 		}
