@@ -56,6 +56,8 @@ internal class KeyFieldDefinitionSearcher : KeyFieldDefinitionReaderBase, IKeyFi
 
             cmd.CommandText = sb.ToString();
 
+            if (dataReader != null)
+                dataReader.Dispose();
             // The command is disposed when the using block ends, but the reader stays open and is
             // used by GetEnumerator and Dispose.
             dataReader = cmd.ExecuteReader();
