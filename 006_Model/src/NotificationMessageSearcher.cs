@@ -42,8 +42,10 @@ using Valraria.Model.Query;
                 helper.AppendBlock(sb, srt);
 
                 command.CommandText = sb.ToString();
+                if (reader != null)
+                    reader.Dispose();
                 // The command is disposed at the end of the using block while the reader stays
-                // open; the reader is disposed only in Dispose.
+                // open; the reader is disposed by the next Read or in Dispose.
                 reader = command.ExecuteReader();
             }
 
