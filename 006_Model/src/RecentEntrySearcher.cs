@@ -45,6 +45,8 @@ internal class RecentEntrySearcher : RecentEntryAccessBase, IRecentEntrySearcher
 			a.AppendBlock(sb, ord);
 			// run query
 			c.CommandText = sb.ToString();
+			if(Reader != null)
+				Reader.Dispose();
 			// The command is disposed when its using block ends, but the reader stays open. The
 			// connection must remain open until enumeration finishes or the searcher is disposed.
 			Reader = c.ExecuteReader();
