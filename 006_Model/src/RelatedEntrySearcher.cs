@@ -110,7 +110,9 @@ using Valraria.Model.Security;
 				query.AppendBlock2(sql, condition);
 				query.AppendBlock(sql, orderBy);
 				command.CommandText = sql.ToString();
-				// The reader outlives the command's using block and is closed in Dispose.
+				if (this.reader != null)
+					this.reader.Dispose();
+				// The reader outlives the command's using block and is closed by the next Read or in Dispose.
 				this.reader = command.ExecuteReader();
 			}
 			this.schema = schema;
