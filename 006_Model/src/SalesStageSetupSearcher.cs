@@ -63,7 +63,9 @@ internal class SalesStageSetupSearcher : AccessBase, ISalesStageSetupSearcher
             thisAccessor.AppendBlock(sb, orderBy);
             cmd.CommandText = sb.ToString();
 
-            // The reader stays open after the command is disposed and is closed in Dispose;
+            if (this.DataReader != null)
+                this.DataReader.Dispose();
+            // The reader stays open after the command is disposed and is closed by the next Read or in Dispose;
             // enumerating it a second time yields nothing.
             this.DataReader = cmd.ExecuteReader();
 
