@@ -49,8 +49,10 @@ internal class SalesTeamReader2 : SalesTeamReader, ISalesTeamSearcher
             sc.AppendBlock(sb, sqlselect);
 
             command.CommandText = sb.ToString();
-            // The reader outlives the using block that disposes the command, and it is only
-            // released in Dispose.
+            if (Reader != null)
+                Reader.Dispose();
+            // The reader outlives the using block that disposes the command, and it is
+            // released by the next Read or in Dispose.
             Reader = command.ExecuteReader();
         }
         SalesTeamSchema = schema;
