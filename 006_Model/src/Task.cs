@@ -146,7 +146,9 @@ internal class TaskSearcher : TaskRecordBase, ITaskSearcher
             thisAccessor.AppendIndentedLine(sb, orderBy, options.PageSize, pageOffset);
 
             cmd.CommandText = sb.ToString();
-            // The reader outlives the disposed command and is released only in Dispose.
+            if (this.DataReader != null)
+                this.DataReader.Dispose();
+            // The reader outlives the disposed command and is released by the next Read or in Dispose.
             this.DataReader = cmd.ExecuteReader();
         }
         this.Schema = schema;
