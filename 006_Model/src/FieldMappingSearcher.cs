@@ -43,7 +43,8 @@ internal class FieldMappingSearcher : FieldMappingAccessBase, IFieldMappingSearc
             fieldMapping.AppendBlock2(stringBuilder, where);
             fieldMapping.AppendBlock(stringBuilder, option2);
             sqlCommand.CommandText = stringBuilder.ToString();
-            // The reader stays open after the command's using block ends. Dispose closes it.
+            reader?.Dispose();
+            // The reader stays open after the command's using block ends. The next Read or Dispose closes it.
             reader = sqlCommand.ExecuteReader();
         }
 
