@@ -47,8 +47,9 @@ internal class UserSearcher : UserLoader, IUserSearcher, IDisposable
             values.AppendBlock(sql, sortfilter);
             cmd.CommandText = sql.ToString();
 
-            // The reader is kept past the command's using block. It stays open until this searcher
-            // is disposed.
+            Reader?.Dispose();
+            // The reader is kept past the command's using block. It stays open until the next Read
+            // or until this searcher is disposed.
             Reader = cmd.ExecuteReader();
         }
 
