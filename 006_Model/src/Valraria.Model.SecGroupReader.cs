@@ -69,6 +69,7 @@ internal class SecGroupSearcher : SecGroupReaderBase, ISecGroupSearcher, IDispos
 
             cmd.CommandText = whereClause.ToString();
 
+            reader?.Dispose();
             reader = cmd.ExecuteReader();
         }
         finally
