@@ -43,8 +43,9 @@ class WidgetLayoutSearcher : WidgetLayoutAccessBase, IWidgetLayoutSearcher, IEnu
             bldr.AppendBlock(sql, o);
             cmd.CommandText = sql.ToString();
 
-            // The reader outlives the disposed command and stays open until this searcher is
-            // disposed, keeping the connection busy.
+            if (Reader != null) Reader.Dispose();
+            // The reader outlives the disposed command and stays open until the next Read or
+            // until this searcher is disposed, keeping the connection busy.
             Reader = cmd.ExecuteReader();
         }
 
