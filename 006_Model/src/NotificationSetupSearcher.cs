@@ -90,6 +90,7 @@ class NotificationSetupSearcher : AccessBase, INotificationSetupSearcher
 
             c.CommandText = s.ToString();
 
+            if (reader != null) reader.Dispose();
             reader = c.ExecuteReader();
 
             if (reader.HasRows && scope.Contains(StringTableLoader.GetString(189244)))
