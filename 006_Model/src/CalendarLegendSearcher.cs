@@ -63,8 +63,10 @@ internal class CalendarLegendSearcher : AccessBase, ICalendarLegendSearcher, ISe
 
             cmd.CommandText = sb.ToString();
 
-            // The reader outlives this using block. Only Dispose releases it, so the searcher must
-            // be disposed even when its results are not enumerated.
+            if (reader != null)
+                reader.Dispose();
+            // The reader outlives this using block. Only the next Read or Dispose releases it, so the
+            // searcher must be disposed even when its results are not enumerated.
             reader = cmd.ExecuteReader();
         }
 
