@@ -51,8 +51,10 @@ internal class ConfigurationSettingReader : AccessBase, IConfigurationSettingSea
 			sqlb.AppendBlock2(sb, where);
 			sqlb.AppendBlock(sb, optsql);
 			cmd.CommandText = sb.ToString();
+			if (reader != null)
+				reader.Dispose();
 			// The reader outlives this command block and is consumed later by GetEnumerator; it is
-			// released only in Dispose.
+			// released by the next Read or in Dispose.
 			reader = cmd.ExecuteReader();
 		}
 		this.schema = schema;
