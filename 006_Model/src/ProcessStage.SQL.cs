@@ -98,6 +98,8 @@ internal class ProcessStageSearcher : ProcessStageAccess2, IProcessStageSearcher
 
             cmd.CommandText = builder.ToString();
 
+            if (this.dataReader != null)
+                this.dataReader.Dispose();
             // The reader outlives the command's using block, and rows are pulled later through
             // GetEnumerator.
             this.dataReader = cmd.ExecuteReader();
