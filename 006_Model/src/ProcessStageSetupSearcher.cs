@@ -78,8 +78,10 @@ internal class ProcessStageSetupSearcher : ProcessStageSetupAccessBase, IProcess
             f.AppendIndentedLine(sb, sort, options.PageSize, i);
 
             cmd.CommandText = sb.ToString();
+            if (reader != null)
+                reader.Dispose();
             // The reader stays open after the command is disposed; it is consumed by GetEnumerator
-            // and closed in Dispose.
+            // and closed by the next Read or in Dispose.
             reader = cmd.ExecuteReader();
         }
 
