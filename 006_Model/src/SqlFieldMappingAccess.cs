@@ -27,7 +27,7 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
 
             // ReadObject reads mappedFields, so it is set before the reader is opened.
             mappedFields = fieldMapping.BuildMultiValueProperties(o.Schema, scope);
-            string where = fieldMapping.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
+            string where = fieldMapping.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
             fieldMapping.AppendSelect(stringBuilder);
             fieldMapping.AppendTableHeader(stringBuilder);
             fieldMapping.AppendBlock2(stringBuilder, where);
