@@ -38,7 +38,7 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
             this.Columns = param.BuildMultiValueProperties(o.Schema, scope);
             // The key clause takes its schema from the object, so the schema must hold that key
             // field as a KeySchema. If it does not, the 'as' cast yields null.
-            string whereClause = param.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
+            string whereClause = param.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
             param.AppendSelect(csb);
             param.AppendTableHeader(csb);
             param.AppendBlock2(csb, whereClause);
