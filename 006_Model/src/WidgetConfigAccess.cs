@@ -131,7 +131,7 @@ class WidgetConfigAccess : WidgetConfigAccessBase, IWidgetConfigAccess
             // run two operations at once.
             FieldMappings = bldr.BuildMultiValueProperties(o.Schema, scope);
 
-            var w = bldr.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxInt32KeyBase)o.Key));
+            var w = bldr.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxInt32KeyBase)key));
             bldr.AppendSelect(sql);
 
             bldr.AppendTableHeader(sql);
