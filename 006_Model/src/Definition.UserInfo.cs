@@ -23,7 +23,7 @@ internal class RecentEntryAccess : RecentEntryAccessBase, IRecentEntryAccess
 	#region IRecentEntryAccess implementations
 
 	/// <summary>
-	/// Builds a single-row select on the object's key. Returns true only when a row comes back, and
+	/// Builds a single-row select on the given key. Returns true only when a row comes back, and
 	/// false when no row matches.
 	/// </summary>
 	public bool Read(IRecentEntryObject o, IScope scope, RecentEntryKey key)
@@ -37,7 +37,7 @@ internal class RecentEntryAccess : RecentEntryAccessBase, IRecentEntryAccess
 			Columns = a.BuildMultiValueProperties(o.Schema, scope);
 			// build where clause
 			string w = a.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245),
-				o.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxInt32KeyBase)o.Key));
+				o.Schema[StringTableLoader.GetString(16533)] as KeySchema, (MxInt32KeyBase)key));
 			a.AppendSelect(sb);
 			a.AppendTableHeader(sb);
 			a.AppendBlock2(sb, w);
