@@ -35,7 +35,7 @@ internal class RecentEntryAccessBase : AccessBase
 		if(Scope != null)
 		{
 			foreach(var t in Columns)
-				t.ReadInto(i => c[i], o[t.ID]);
+				t.ReadInto(i => c[d + i], o[t.ID]);
 		}
 		return o;
 	}
