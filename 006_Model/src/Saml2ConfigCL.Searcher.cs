@@ -29,8 +29,8 @@ internal class SamlConfigMapper : AccessBase
     }
 
     /// <summary>
-    /// With a scope the bound columns are read; without one only the key is taken from the first
-    /// column.
+    /// With a scope the bound columns are read from offset on; without one only the key is taken
+    /// from the column at offset.
     /// </summary>
     public SAML2ConfigObject ReadObject(IDataRecord record, int offset = 0)
     {
@@ -38,11 +38,11 @@ internal class SamlConfigMapper : AccessBase
 
         if (scope != null)
         {
-            ApplyFields(i => record[i], scope, entity);
+            ApplyFields(i => record[offset + i], scope, entity);
         }
         else
         {
-            entity.Key.Assign(SecureRecordBase.DataColumn.ToInt32Value(record[0], null));
+            entity.Key.Assign(SecureRecordBase.DataColumn.ToInt32Value(record[offset], null));
         }
 
         return entity;
