@@ -61,6 +61,8 @@ class CurrencyExchangeSearch : CurrencyExchangeSearchBase, ICurrencyExchangeSear
 
             reader.Dispose();
 
+            reader = null;
+
         } while (false);
 
         do
