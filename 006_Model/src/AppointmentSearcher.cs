@@ -159,6 +159,10 @@ internal class AppointmentSearcher : AppointmentWriter,
             mapper.AppendBlock(sb, outerOrderBy);
 
             cmd.CommandText = sb.ToString();
+            if (this.rd != null)
+            {
+                this.rd.Dispose();
+            }
             this.rd = cmd.ExecuteReader();
         }
 
