@@ -381,8 +381,7 @@ internal class ProductAccess : ProductAccessBase, IProductAccess
 				// Only the first row is used; its columns are read into the caller's object.
 				if (dr.HasRows && dr.Read())
 				{
-					foreach (var i in ProductColumns)
-						i.ReadInto(idx => dr[idx], o[i.ID]);
+					FillProductObject(idx => dr[idx], scope, o);
 					return true;
 				}
 			}
