@@ -257,7 +257,7 @@ internal class FavoriteListSaver : MxDisposable
 				var dset = DescriptionCrud.FindRows(criteria, string.Empty).ToList();
 				descriptionLoaded = dset.Count() != 0;
 				// When no description row exists yet, a fresh one is created with the ids just
-				// read. Its snapshot stays unset, so SaveDescription will insert it.
+				// read. descriptionLoaded stays false, so SaveDescription will insert it.
 				if(dset.Count() == 0)
 				{
 					descriptionData = new RecordLinkTable.RecordLinkRow(1,entityId,relatedId);
