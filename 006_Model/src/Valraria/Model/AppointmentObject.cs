@@ -199,6 +199,8 @@ namespace Valraria.Model
       {
         startDate = new DateTime(startDate.Ticks, DateTimeKind.Local);
         DateTimeSchema.ConvertToUtc(ref startDate);
+        oldStartDate = new DateTime(oldStartDate.Ticks, DateTimeKind.Local);
+        DateTimeSchema.ConvertToUtc(ref oldStartDate);
       }
       
       foreach(ApptUserObject user in this.Property<ApptUserEnumField>("attached_org"))
