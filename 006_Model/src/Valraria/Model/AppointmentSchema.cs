@@ -68,7 +68,7 @@ namespace Valraria.Model
 
 
 			// Scan user defined fields.
-			if (propertyName != null && propertyName.IndexOf("u_") < 0) {
+			if (propertyName != null && propertyName.IndexOf("u_") >= 0) {
 				switch (propertyName.ToSysLower()) {
 					case "u_appointment":	propertyName = UdfDefinitionRecord.TypeId2Code(60025); break;
 					case "u_activity":		propertyName = UdfDefinitionRecord.TypeId2Code(60028); break;
@@ -109,9 +109,9 @@ namespace Valraria.Model
 				foreach (var r in AContext.UdfDefinitionAccess.Read((int)clientType, new[] { 60025, 60028 }))
 					define(r);
 			}
-			else if (ModelHelpers.SysString.Contains(propertyName, "u_")) {
-				// These two codes are looked up under type 33248 rather than this schema's client
-				// type.
+			else if (ModelHelpers.SysString.Contains(propertyName, "u_") || UdfDefinitionRecord.IsUdfCode(propertyName)) {
+				// An alias mapped above arrives as its type code. These two codes are looked up
+				// under type 33248 rather than this schema's client type.
 				if (propertyName == "u_s2l" || propertyName == "u_hb")
 					define(AContext.UdfDefinitionAccess.ReadByCode(33248, propertyName));
 				else
