@@ -217,7 +217,7 @@ namespace Valraria.Model
             if (false_true == 1 && true_false < 0)
                 return 0;
             if (true_false == 0)
-                return 1;
+                return 0;
 
             return 0;
         }
