@@ -20,7 +20,7 @@ namespace Valraria.Model
         {
             get
             {
-                return this.Hit == 0 ? "0" : ((float)(this.Hit - this.Miss) / (float)this.Hit).ToString("F3");
+                return this.Hit == 0 ? "0" : (((float)this.Hit - (float)this.Miss) / (float)this.Hit).ToString("F3");
             }
         }
 
