@@ -199,9 +199,9 @@ namespace Valraria.Model
             }
             else
             {
-                // A name that still lacks the marker after mapping is neither a UDF nor an alias,
-                // so nothing further is loaded for it.
-                if (ModelHelpers.SysString.Contains(propertyName, "CA_"))
+                // A name without the marker is loaded only as a type code (an alias after mapping)
+                // or as one of the two shared-type codes; any other is neither a UDF nor an alias.
+                if (ModelHelpers.SysString.Contains(propertyName, "CA_") || UdfDefinitionRecord.IsUdfCode(propertyName) || propertyName == "cassu" || propertyName == "cawinloss")
                 {
                     switch (propertyName)
                     {
