@@ -104,9 +104,9 @@ namespace Valraria.Model
          if (ModelHelpers.SysString.Equals("Case", cname) && (ctype & ClientType.Case) != 0) return true;
          if (ModelHelpers.SysString.Equals("Lead", cname) && (ctype & ClientType.Lead) != 0) return true;
          if (ModelHelpers.SysString.Equals("AddOnDetail", cname) && (ctype & ClientType.AddOnDetail) != 0) return true;
-         // Only the literal ".\PhoneLog" matches here, not the ClientName.PhoneLog constant.
+         // PhoneLog matches the ClientName.PhoneLog constant.
          // Process and ProcessStage have no check, so they always give false.
-         if (ModelHelpers.SysString.Equals(".\\PhoneLog", cname) && (ctype & ClientType.PhoneLog) != 0) return true;
+         if (ModelHelpers.SysString.Equals("PhoneLog", cname) && (ctype & ClientType.PhoneLog) != 0) return true;
          if (ModelHelpers.SysString.Equals("CurrencyExchange", cname) && (ctype & ClientType.CurrencyExchange) != 0) return true;
 
          return false;
