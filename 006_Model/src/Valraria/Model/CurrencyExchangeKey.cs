@@ -11,10 +11,10 @@ namespace Valraria.Model
 
         public CurrencyExchangeKey() : base(EntityType.CurrencyExchange){}
         /// <summary>
-        /// This overload tags the key with EntityType.Document, whereas the parameterless
-        /// constructor uses EntityType.CurrencyExchange.
+        /// This overload tags the key with EntityType.CurrencyExchange, as does the parameterless
+        /// constructor.
         /// </summary>
-        public CurrencyExchangeKey(KeySchema schema) : base(schema, EntityType.Document) {}
+        public CurrencyExchangeKey(KeySchema schema) : base(schema, EntityType.CurrencyExchange) {}
 
         /// 
         /// Assign the specified key
