@@ -58,7 +58,7 @@ namespace Valraria.Model
             // Descriptions are limited to 7999 characters and names to 255.
             Add(new FieldCode(Code, "Description") { MaxID = StringTableLoader.GetString(53318) }, c => new StringSchema(AContext, c) { ResourceId = "Column1156", Name = "Description", MaxLength = 7999 }, propertyName);
             Add(new FieldCode(Code, "VersionNumber") { MaxID = StringTableLoader.GetString(53330) }, c => new StringSchema(AContext, c) { ResourceId = "DocumentRelationshipType", Name = "VersionNumber", MaxLength = 60 }, propertyName);
-            Add(new FieldCode(Code, "ClientDbNo"), c => new DocumenTypeSchema(AContext, c) { ResourceId = "DocumentRelationshipType", Name = "VersionNumber", Assignable = false }, propertyName);
+            Add(new FieldCode(Code, "ClientDbNo"), c => new DocumenTypeSchema(AContext, c) { ResourceId = "DocumentRelationshipType", Name = "ClientDbNo", Assignable = false }, propertyName);
             Add(new FieldCode(Code, "Rating"), c => new IntegerSchema(AContext, c) { ResourceId = "DocumentRating", Name = "Rating", Assignable = false }, propertyName);
             Add(new FieldCode(Code, "VersionName"), c => new StringSchema(AContext, c) { ResourceId = "DocumentVersionName", Name = "VersionName", MaxLength = 60, HasOption = true }, propertyName);
             // "userkey" and "UserKey" are two separate registrations that differ only by case.
