@@ -435,7 +435,7 @@ namespace Valraria.Model
 				}
 				else if (elements.Length == 3 && elements[0] == @"DateOver")
 				{
-					return ResolveFormulaField(parent, f) as DateTimeSchema;
+					return ResolveFormulaField(parent, elements[1]) as DateTimeSchema;
 				}
 			}
 			catch { }
@@ -453,11 +453,11 @@ namespace Valraria.Model
 				case @"FirstBirthDateTime":
 					return parent.GetProperty(@"FirstBirthDateTime");
 				case @"FirstStartDate":
-					return parent.GetProperty(@"FirstBirthDateTime");
-				case @"FirstWentToDate":
 					return parent.GetProperty(@"FirstStartDate");
+				case @"FirstWentToDate":
+					return parent.GetProperty(@"FirstWentToDate");
 				case @"LastBirthDateTime":
-					return parent.GetProperty(@"LastStartDate");
+					return parent.GetProperty(@"LastBirthDateTime");
 				case @"LastWentToDate":
 					return parent.GetProperty(@"LastWentToDate");
 				case @"SecondLastStartDate":
