@@ -218,7 +218,7 @@ namespace Valraria.Model
         {
             return string.IsNullOrEmpty(DisplayName)
                 ? Address
-                : string.Format(@"{0} <{1}>", Address, DisplayName);
+                : string.Format(@"{0} <{1}>", DisplayName, Address);
         }
 
         /// <summary>
