@@ -219,7 +219,7 @@ namespace Valraria.Model
 			// index 2 hash the same.
 			int v = 19;
 			foreach (var p in Items.Where(x => x != null))
-				v = v * 31 + p.GetHashCode();
+				v = v * 31 + p.GetETag();
 
 			return v;
 		}
