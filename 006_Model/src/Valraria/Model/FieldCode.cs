@@ -677,9 +677,9 @@ namespace Valraria.Model
 
         public string ParseSubProperty(string scode)
         {
-            // For an absolute scode the path elements are concatenated with no separator; the
-            // leading delimiter element supplies the first slash.
-            var fn = ModelHelpers.SysString.StartWith(scode, Constants.SCODE_DELIMIT) ? string.Concat(Path) : null;
+            // For an absolute scode the path elements after the first are joined with the
+            // delimiter; the leading delimiter element supplies the first slash.
+            var fn = ModelHelpers.SysString.StartWith(scode, Constants.SCODE_DELIMIT) ? string.Concat(Path.Take(1)) + string.Join(Constants.SCODE_DELIMIT, Path.Skip(1)) : null;
 
             var ids = GetIDs();
             foreach(var id in ids)
