@@ -132,9 +132,9 @@ namespace Valraria.Model
 			// callers can tell the two apart.
 			if (o != null)
 			{
-				if (o.HasPropertyValue("fn"))
+				if (o.HasPropertyValue("foldname"))
 				{
-					return ((IMultiValue)o).Property<IStringValue>("fn").Value;
+					return ((IMultiValue)o).Property<IStringValue>("foldname").Value;
 				}
 				return "";
 			}
