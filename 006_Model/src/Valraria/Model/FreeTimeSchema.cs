@@ -59,11 +59,11 @@ namespace Valraria.Model
 		{
 			if (o != null)
 			{
-				// The name is read from "fn", so an entry whose name is only in "ftname" shows as
+				// The name is read from "ftname"; an entry without a name shows as
 				// an empty string.
-				if (o.HasPropertyValue("fn"))
+				if (o.HasPropertyValue("ftname"))
 				{
-					return ((IMultiValue)o).Property<IStringValue>("fn").Value;
+					return ((IMultiValue)o).Property<IStringValue>("ftname").Value;
 				}
 				return "";
 			}
@@ -80,8 +80,8 @@ namespace Valraria.Model
 		{
 			if (v != null)
 			{
-				// This check accepts AppointmentObject values, not FreeTimeObject values.
-				if (typeof(AppointmentObject).IsAssignableFrom(v.GetType()))
+				// This check accepts FreeTimeObject values.
+				if (typeof(FreeTimeObject).IsAssignableFrom(v.GetType()))
 				{
 					return DoValidate(v as MxMultiValue, ref msg);
 				}
