@@ -2,6 +2,7 @@ using Valraria.Data;
 using Valraria.Model.Data;
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Reflection;
 
 namespace Valraria.Model
@@ -96,11 +97,11 @@ protected set{ _schema = value;}
       if (parts.Length != 2)
         return false;
       double x;
-      // The current culture is used for parsing. The first number is taken as latitude.
-      if (!double.TryParse(parts[0].Trim(), out x))
+      // The invariant culture is used for parsing. The first number is taken as latitude.
+      if (!double.TryParse(parts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out x))
         return false;
       double y;
-      if (!double.TryParse(parts[1].Trim(), out y))
+      if (!double.TryParse(parts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out y))
         return false;
       // Out-of-range values return false and leave the current value unchanged.
       return this.Assign(x, y);
@@ -122,7 +123,7 @@ protected set{ _schema = value;}
     public override string ToString()
     {
       if (HasValue)
-        return string.Format("{0},{1}", Property<INumeric>(GeoLocationSchema.FN_LATITUDE).Value, Property<INumeric>(GeoLocationSchema.FN_LONGITUDE).Value);
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1}", Property<INumeric>(GeoLocationSchema.FN_LATITUDE).Value, Property<INumeric>(GeoLocationSchema.FN_LONGITUDE).Value);
       return "";
     }
     protected override string ResolvePropertyCode(ref string fcode)
