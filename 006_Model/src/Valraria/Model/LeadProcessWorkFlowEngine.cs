@@ -37,6 +37,11 @@ namespace Valraria.Model
             if (ModelHelpers.HasValue(currentkey) && ModelHelpers.HasValue(currentSetupKey))
             {
                 this.SetProcess(currentkey, currentSetupKey, parentKey);
+                if (currentStatus == LeadStatusSchema.Status.Converted || currentStatus == LeadStatusSchema.Status.Archived)
+                {
+                    // stage state must be read from database
+                    Status = ProcessStatus.Unknown;
+                }
             }
             else
             {
@@ -52,7 +57,7 @@ namespace Valraria.Model
         {
             bool isComplete = false;
             if ((orgStatus == LeadStatusSchema.Status.Empty && requestedStatus == LeadStatusSchema.Status.Empty)
-                || (orgStatus == LeadStatusSchema.Status.Active && requestedStatus == LeadStatusSchema.Status.Active && CurrentStageKey.Equals(requestedStage))
+                || (orgStatus == LeadStatusSchema.Status.Active && requestedStatus == LeadStatusSchema.Status.Active && Equals(CurrentStageKey, requestedStage))
                 || (orgStatus != LeadStatusSchema.Status.Empty && orgStatus != LeadStatusSchema.Status.Active && requestedStatus != LeadStatusSchema.Status.Active))
                 return isComplete; //only status is active,can process different stage
             if (Status != ProcessStatus.Active)
@@ -120,7 +125,7 @@ namespace Valraria.Model
                 else if (requestedStatus == LeadStatusSchema.Status.Active)
                 {
                     // 修改流程及其流程环节
-                    if (ModelHelpers.HasValue(requestedStage) && !CurrentStageKey.Equals(requestedStage))
+                    if (ModelHelpers.HasValue(requestedStage) && !Equals(CurrentStageKey, requestedStage))
                     {
                         Do(t, requestedStage);
                         isComplete = Status == ProcessStatus.Active || Status == ProcessStatus.New;
