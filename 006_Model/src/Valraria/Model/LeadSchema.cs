@@ -446,7 +446,7 @@ namespace Valraria.Model
 			// clauses to the same OR. Every indexed name must exist in the schema.
 			or.Clauses.Add(new StringClause("Leads.BusAddress.Org", fsch["Org"] as StringSchema, "Acc.Org"));
 
-			this["BusAddress"].AddLabelFilter(or, fsch);
+			this["Address"].AddLabelFilter(or, fsch);
 			this["BusPhone"].AddLabelFilter(or, fsch);
 			this["BusFax"].AddLabelFilter(or, fsch);
 			this["AssociationDescription"].AddLabelFilter(or, fsch);
