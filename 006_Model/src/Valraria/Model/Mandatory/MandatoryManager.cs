@@ -64,16 +64,16 @@ namespace Valraria.Model.Mandatory
 			}
 			// These fixed entries are added after the settings are read, so they are present after
 			// every load; an empty string marks the field required with no further rule.
-			this.cache.Add(new Tuple<int, int>(4096, 4), "");
-			this.cache.Add(new Tuple<int, int>(1, 9), "");
-			this.cache.Add(new Tuple<int, int>(4, 4), "");
-			this.cache.Add(new Tuple<int, int>(2, 4), "");
-			this.cache.Add(new Tuple<int, int>(32, 327696), "");
-			this.cache.Add(new Tuple<int, int>(32, 327707), "");
-			this.cache.Add(new Tuple<int, int>(32, 327698), "");
-			this.cache.Add(new Tuple<int, int>(32, 327681), "");
-			this.cache.Add(new Tuple<int, int>(32768, 15), "");
-			this.cache.Add(new Tuple<int, int>(32768, 16), "");
+			this.cache[new Tuple<int, int>(4096, 4)] = "";
+			this.cache[new Tuple<int, int>(1, 9)] = "";
+			this.cache[new Tuple<int, int>(4, 4)] = "";
+			this.cache[new Tuple<int, int>(2, 4)] = "";
+			this.cache[new Tuple<int, int>(32, 327696)] = "";
+			this.cache[new Tuple<int, int>(32, 327707)] = "";
+			this.cache[new Tuple<int, int>(32, 327698)] = "";
+			this.cache[new Tuple<int, int>(32, 327681)] = "";
+			this.cache[new Tuple<int, int>(32768, 15)] = "";
+			this.cache[new Tuple<int, int>(32768, 16)] = "";
 			return true;
 		}
 		private bool ReadMandatoryTable()
