@@ -23,6 +23,8 @@ namespace Valraria.Model
 				return ClientType.Individual;
 			if(entity == ClientType.Contact.ToString())
 				return ClientType.Contact;
+			if(entity == "Sales Order")
+				return ClientType.Order;
 			if(entity == ClientType.Case.ToString())
 				return ClientType.Case;
 			// Both string-table names map to Custom, matching the pair ClientType2Entity emits for
