@@ -215,7 +215,7 @@ namespace Valraria.Model
 		{
 			/// <summary>
 			/// Equality follows SysString.Equal, which is ordinal and ignores case. Hashing
-			/// lowercases first so that strings differing only in case get the same hash.
+			/// uses the same ordinal case folding so that equal strings get the same hash.
 			/// </summary>
 			internal class CaseInsensitiveComparer : IEqualityComparer<string>
 			{
@@ -226,7 +226,7 @@ namespace Valraria.Model
 
 				public int GetHashCode(string o)
 				{
-					return ModelHelpers.SysString.ToLower(o).GetHashCode();
+					return StringComparer.OrdinalIgnoreCase.GetHashCode(o);
 				}
 			}
 			public static int Compare(string s1, string s2) => string.Compare(s1, s2, StringComparison.OrdinalIgnoreCase);
@@ -354,6 +354,8 @@ namespace Valraria.Model
 				key.Assign(EntityType.CustomerService, arry[1], Convert.ToInt32(arry[2]));
 			else if (name == StringTable.GetString(16650))
 				key.Assign(EntityType.Opportunity, arry[1], Convert.ToInt32(arry[2]));
+			else
+				return false;
 			return key != null;
 		}
 
