@@ -24,10 +24,16 @@ namespace Valraria.Model
          AddressBookMaster abMaster;
 
          // The claim runs inside the pushed activation context, and the context is popped before
-         // the caller uses the master. An exception in the claim skips the pop.
+         // the caller uses the master. The context is popped even when the claim throws.
          IntPtr activationCookie = RegFreeCOM.PushActivationContext();
-         abMaster = ClaimAddressBookMaster(LoginString, AddressBookKey);
-         RegFreeCOM.PopActivationContext(activationCookie);
+         try
+         {
+            abMaster = ClaimAddressBookMaster(LoginString, AddressBookKey);
+         }
+         finally
+         {
+            RegFreeCOM.PopActivationContext(activationCookie);
+         }
 
          // Time zone conversion is turned off on every call, both for a new master and for a
          // cached one.
