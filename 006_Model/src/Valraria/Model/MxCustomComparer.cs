@@ -17,7 +17,8 @@ namespace Valraria.Model
 
 		public Int32 GetHashCode(T x)
 		{
-			return x.GetHashCode();
+			var s = x.GetComparableString();
+			return x.GetComparableNumber().GetHashCode() ^ (s == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(s));
 		}
 	}
 
