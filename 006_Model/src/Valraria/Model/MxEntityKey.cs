@@ -340,23 +340,15 @@ namespace Valraria.Model
         }
 
         /// <summary>
-        /// Keeps the precedence of Equals for full parts and text. Keys that Equals matches on type
-        /// alone can still hash differently when only one of them holds an id.
+        /// Keys holding full parts or text share one hash, since Equals can match either form. Keys
+        /// that Equals matches on type alone can still hash differently when only one of them holds an id.
         /// </summary>
         public override int GetHashCode()
         {
             int h = 19;
 
-            if (HasEntityType && HasId && HasNumber)
-            {
-                h = h * 31 + (int)EntityType;
-                h = h * 31 + Id.GetHashCode();
-                h = h * 31 + Number;
+            if (HasKey || (HasEntityType && HasId && HasNumber))
                 return h;
-            }
-
-            if (HasKey)
-                return h * 31 + Value.GetHashCode();
 
             if (HasEntityType)
                 h = h * 31 + (int)EntityType;
