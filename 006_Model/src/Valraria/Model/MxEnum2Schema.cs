@@ -464,7 +464,7 @@ namespace Valraria.Model
             if (this.Count>0) 
             {
                 int hashCode = 19;
-                foreach (TItem i in this) hashCode = hashCode * 31 + i.GetHashCode();
+                foreach (TItem i in this) hashCode = hashCode * 31 + (i == null ? 0 : i.GetHashCode());
                 return hashCode;
             }
             return 0;
@@ -485,7 +485,7 @@ namespace Valraria.Model
         /// <returns></returns>
         public override string ToString()
         {
-            if (HasValue)
+            if (HasValue && Count > 0)
             {
                 // One or two items are shown in full. Longer lists show the first item and the
                 // count.
@@ -573,8 +573,8 @@ namespace Valraria.Model
             {
                 int hashCode = 19;
                 // Uses each item's ETag rather than its hash, and folds them with the same 19/31
-                // scheme as GetHashCode.
-                foreach (TItem i in this) hashCode = hashCode * 31 + i.GetETag();
+                // scheme as GetHashCode; a null placeholder adds 0.
+                foreach (TItem i in this) hashCode = hashCode * 31 + (i == null ? 0 : i.GetETag());
                 return hashCode;
             }
             return 0;
