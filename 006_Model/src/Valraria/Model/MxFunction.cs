@@ -865,11 +865,12 @@ namespace Valraria.Model
 				}
 
 				SecureRecordBase.DataColumn token;
-				// Only DateTime columns pass this step. DateTime2 and Date columns make the
-				// funclet refuse, even though the schema accepted them.
+				// Only DateTime, DateTime2 and Date columns pass this step.
 				switch (token0.DbType)
 				{
 					case SqlDbType.DateTime:
+					case SqlDbType.DateTime2:
+					case SqlDbType.Date:
 						token = new SecureRecordBase.TablelessDataColumn(sql, name, count, SqlDbType.Int, token0.AllowNull, -1);
 						break;
 					default:
@@ -1222,12 +1223,12 @@ namespace Valraria.Model
 					var isConvert = ModelHelpers.SysString.Equal(Verb, "@DISTANCE");
 					if (isConvert)
 					{
-						// Body form is "location#lat#lon". The point is parsed with the current
-						// culture, but it is written to SQL with the invariant culture.
+						// Body form is "location#lat#lon". The point is parsed and written to SQL
+						// with the invariant culture.
 						var balanced = body.LastIndexOf('#');
 						if (balanced > 0 && balanced < (body.Length - 1))
 						{
-							if (!double.TryParse(body.Substring(balanced + 1), out var val))
+							if (!double.TryParse(body.Substring(balanced + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var val))
 							{
 								return false;
 							}
@@ -1238,7 +1239,7 @@ namespace Valraria.Model
 						var balance0 = body.LastIndexOf('#', balanced - 1);
 						if (balance0 > 0 && balance0 < (body.Length - 1))
 						{
-							if (!double.TryParse(body.Substring(balance0 + 1, balanced - balance0 - 1), out var val))
+							if (!double.TryParse(body.Substring(balance0 + 1, balanced - balance0 - 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var val))
 							{
 								return false;
 							}
