@@ -42,13 +42,13 @@ namespace Valraria.Model
 
         /// <summary>
         /// Each field is registered under its own code. The Notes field reuses the Topic resource
-        /// id and name.
+        /// id.
         /// </summary>
         protected override void AddProperty(string propertyName, bool includeLabels)
         {
             Add(new FieldCode(Code, "Key"), c => new MxInt32KeySchema("Key", AContext, c, e => new NoteKey(e)) { Sortable = true }, propertyName);
             Add(new FieldCode(Code, "Topic"), c => new StringSchema(AContext, c) { ResourceId = "Topic", Name = "Topic", MaxLength = 50000 }, propertyName);
-            Add(new FieldCode(Code, "Notes"), c => new StringSchema(AContext, c) { ResourceId = "Topic", Name = "Topic", MaxLength = 50000 }, propertyName);
+            Add(new FieldCode(Code, "Notes"), c => new StringSchema(AContext, c) { ResourceId = "Topic", Name = "Notes", MaxLength = 50000 }, propertyName);
             Add(new FieldCode(Code, "Type"), c => new StringSchema(AContext, c) { ResourceId = "NoteType", Name = "Type", MaxLength = 60, HasOption = true }, propertyName);
             Add(new FieldCode(Code, "Private"), c => new BooleanSchema(AContext, c) { ResourceId = "Private", Name = "Private", Sortable = true }, propertyName);
             Add(new FieldCode(Code, "NoteType"), c => new NoteTypeSchema(AContext, c) { ResourceId = "NoteObjectType", Name = "NoteType" }, propertyName);
