@@ -109,7 +109,7 @@ namespace Valraria.Model
 
 			searchScope = scope;
 			LastErrorCode = ErrorCode.Ok;
-			return opportunityList.Count > 0;
+			return opportunityList != null && opportunityList.Count > 0;
 		}
 
 		public bool IsPagingSupported()
