@@ -133,9 +133,9 @@ namespace Valraria.Model
 				// if begin if
 				if (parsed.StartsWith("@if"))
 				{
-					// Substring(2) keeps "if" text past "@i"; only the operator and left operand
+					// Substring(3) keeps the text past "@if"; only the operator and left operand
 					// are checked.
-					if (ValideIfStatement(parsed.Substring(2)))
+					if (ValideIfStatement(parsed.Substring(3)))
 					{
 						type = SequenceType.BeginIf;
 						return;
@@ -146,7 +146,7 @@ namespace Valraria.Model
 				// if else if
 				if(parsed.StartsWith("@elseif"))
 				{
-					if(ValideIfStatement(parsed.Substring(6)))
+					if(ValideIfStatement(parsed.Substring(7)))
 					{
 						type = SequenceType.ElseIf;
 						return;
@@ -272,10 +272,6 @@ namespace Valraria.Model
 						// On failure, rewind and emit the opening text so the rest is scanned
 						// again from the next character.
 						i = initial;
-						if (template[i + 1] == '%')
-							builder.Append("{");
-						else if (template[i + 1] == '@')
-							builder.Append("@{");
 						builder.Append(template[i]);
 					}
 					else
@@ -350,7 +346,7 @@ namespace Valraria.Model
 
 		public bool IsStatement(string s)
 		{
-			if (s.StartsWith("@{") && s.EndsWith("}"))
+			if (s.StartsWith("{@") && s.EndsWith("}"))
 				return true;
 
 			return false;
