@@ -264,12 +264,12 @@ namespace Valraria.Model.Query
             {
                 var l = Items[0];
 
-                if (!l.Equals(item.Items[0]))
+                if (!object.Equals(l, item.Items[0]))
                     return false;
 
                 l = Items[1];
 
-                return l.Equals(item.Items[1]);
+                return object.Equals(l, item.Items[1]);
             }
             else
             {
