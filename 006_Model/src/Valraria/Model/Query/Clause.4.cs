@@ -271,11 +271,11 @@ namespace Valraria.Model.Query
             }
             else
             {
-                // "<>" is built as an OR of equalities over all items, so it matches when the key
-                // equals any listed value; with no items it stays false.
+                // "<>" is built as an AND of inequalities over all items, so it matches when the key
+                // differs from every listed value; with no items it stays true.
                 if (ops.OP == "<>")
                 {
-                    var e1 = PredicateBuilder.False<T>();
+                    var e1 = PredicateBuilder.True<T>();
 
                     foreach (var item in ops.Items)
                     {
@@ -284,8 +284,8 @@ namespace Valraria.Model.Query
 
                         ConstantExpression val = Expression.Constant(item.Value);
 
-                        var ex = Expression.Equal(prop, val);
-                        e1 = e1.Or(Expression.Lambda<Func<T, bool>>(ex, parameterExpression));
+                        var ex = Expression.NotEqual(prop, val);
+                        e1 = e1.And(Expression.Lambda<Func<T, bool>>(ex, parameterExpression));
                     }
                     return e1;
                 }
