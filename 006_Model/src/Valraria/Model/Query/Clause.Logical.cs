@@ -158,7 +158,8 @@ namespace Valraria.Model.Query
                     {
                         if (c != null)
                         {
-                            lq.Clauses.Add(Simplify(c));
+                            var s = Simplify(c);
+                            if (s != null) lq.Clauses.Add(s);
                         }
                     }
                     if (lq.Clauses.Count == csq.Clauses.Count)
@@ -228,7 +229,8 @@ namespace Valraria.Model.Query
                             }
                             else
                             {
-                                lq.Clauses.Add(Simplify<C, T>(c));
+                                var s = Simplify<C, T>(c);
+                                if (s != null) lq.Clauses.Add(s);
                             }
                         }
                     }
