@@ -115,7 +115,7 @@ namespace Valraria.Model.Query
         {
             var d = Schema.CreateObject<Numeric>();
             if (!c.IsEmpty)
-                d.Value = Convert.ToDouble(c.Value);
+                d.Value = (double)c;
             return d;
         }
     }
