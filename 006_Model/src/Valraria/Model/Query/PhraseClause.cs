@@ -232,9 +232,8 @@ namespace Valraria.Model.Query {
         v = p.Substring(xx + 2);
       } else if (!((xx = p.IndexOf("<>")) < 0)) {
         op = "<>";
-        // Skips only one character, so the value for "<>" begins with '>': "x<>5" gives "<>" and
-        // ">5".
-        v = p.Substring(xx + 1);
+        // Skips both operator characters: "x<>5" gives "<>" and "5".
+        v = p.Substring(xx + 2);
       } else if (!((xx = p.IndexOf(">=")) < 0)) {
         op = ">=";
         v = p.Substring(xx + 2);
@@ -258,12 +257,11 @@ namespace Valraria.Model.Query {
       op = null;
       lb = ub = null;
 
-      // Range form "lb>=<ub": "1>=<9" gives op "=", lb "1", ub "<9", because only two characters
-      // are skipped.
+      // Range form "lb>=<ub": "1>=<9" gives op "=", lb "1", ub "9".
       if (!((xx = p.IndexOf(">=<")) < 0)) {
         op = "=";
         lb = p.Substring(0, xx);
-        ub = p.Substring(xx + 2);
+        ub = p.Substring(xx + 3);
       } else {
         return false;
       }
