@@ -1009,8 +1009,8 @@ namespace Valraria.Model.Query
                         // must match the lower bound.
                         if (OP.Contains("R"))
                         {
-                            // There are only two items in the range operation.
-                            return items[0].Equals(c.items[0]) && items[1].Equals(c.items[1]);
+                            // A range operation holds one or two items.
+                            return items[0].Equals(c.items[0]) && (items.Count < 2 || items[1].Equals(c.items[1]));
                         }
                         else
                         {
