@@ -248,20 +248,22 @@ namespace Valraria.Model
             public override IEnumerator<DateTime> GetEnumerator()
             {
                 var d = this.StartDate;
+                // An Occurence of zero or less would never move the cursor past EndDate, so
+                // such a pattern yields nothing.
+                if (this.Occurence <= 0)
+                    yield break;
                 // The loop tests the unaligned cursor, so an aligned date later in the week can
-                // fall after EndDate. Example: end on a Monday, target Friday, yields that Friday.
+                // fall after EndDate. Example: end on a Monday, target Friday, drops that Friday.
                 while (d <= this.EndDate)
                 {
                     var dow = this.AlignToDayOfWeek(d, this.Every);
                     // Aligning can move backwards before the first cursor date. Example: start on
                     // a Wednesday, target Monday, gives the Monday two days earlier, which is
                     // dropped.
-                    if (dow >= this.StartDate)
+                    if (dow >= this.StartDate && dow <= this.EndDate)
                     {
                         yield return dow;
                     }
-                    // An Occurence of zero or less never moves the cursor past EndDate, so
-                    // enumeration does not end.
                     d = d.AddDays(7 * this.Occurence);
                 }
             }
