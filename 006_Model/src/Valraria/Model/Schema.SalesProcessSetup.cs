@@ -13,7 +13,7 @@ namespace Valraria.Model
         public SalesProcessSetupSchema(IAccessContext ctx, FieldCode code) : base(ctx, code)
         {
             Entry = true;
-            Version = new VersionInfo(0, 2);
+            Version = Version_Current;
         }
 
         protected override void AddProperty(string propertyName, bool includeLabels)
