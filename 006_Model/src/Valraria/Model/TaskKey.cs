@@ -77,9 +77,11 @@ namespace Valraria.Model
             if (vals.Length != 2 || !MxKey.FirstKeyEquals(vals, ObjectName))
                 return false;
 
-            // Convert.ToInt32 throws on a non-numeric or out-of-range token; unlike
-            // TerritoryKey.TryParse, nothing here catches it, so the exception reaches the caller.
-            int id = System.Convert.ToInt32(vals[1]);
+            // A non-numeric or out-of-range token is refused, so TryParse returns false
+            // instead of throwing.
+            int id;
+            if (!int.TryParse(vals[1], out id))
+                return false;
             // An id of zero is refused because Assign treats zero or less as an empty key.
             if (id == 0)
                 return false;
