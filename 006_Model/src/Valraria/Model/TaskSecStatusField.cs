@@ -28,7 +28,8 @@ namespace Valraria.Model
 	/// </summary>
 	public class TaskSecStatusField : SecStatusField
 	{
-		/// <summary>Lower-case codes of the update and delete rights in a scope.</summary>
+		/// <summary>Lower-case codes of the read, update and delete rights in a scope.</summary>
+		private const string KEYWORD_READ = "read";
 		private const string KEYWORD_UPDATE = "update";
 		private const string KEYWORD_DELETE = "delete";
 		/// <summary>
@@ -52,7 +53,7 @@ namespace Valraria.Model
 				var fc = fcode.ToLower();
 				switch (fc)
 				{
-					case TaskKey.ObjectName:
+					case KEYWORD_READ:
 						CanRead = sh.CanRead(sd);
 						break;
 					case KEYWORD_UPDATE:
