@@ -111,7 +111,7 @@ namespace Valraria.Model
         /// </summary>
         public string GetDisplayValue(ITerritoryObject o)
         {
-            return o == null ? null : o.HasPropertyValue("F16875") ? o.Property<IStringValue>("F16875").Value : "";
+            return o == null ? null : o.HasPropertyValue("F16462") ? o.Property<IStringValue>("F16462").Value : "";
         }
 
         /// <summary>
