@@ -52,10 +52,10 @@ namespace Valraria.Model
         }
 
         /// <summary>
-        /// This overload always passes "ZEntityKey" as the key type and a null context, whatever
-        /// ctx is given.
+        /// This overload always passes "ZEntityKey" as the key type, together with the given
+        /// ctx.
         /// </summary>
-        public MxEntityKeySchema(IAccessContext ctx, FieldCode code, Func<MxEntityKey> creator) : base("ZEntityKey", null,
+        public MxEntityKeySchema(IAccessContext ctx, FieldCode code, Func<MxEntityKey> creator) : base("ZEntityKey", ctx,
             code, creator)
         {
         }
