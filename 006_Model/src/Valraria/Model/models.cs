@@ -243,10 +243,11 @@ namespace Valraria.Model
 
         public override T CreateObject<T>()
         {
-            // Only a T that IProductObject can be assigned to gets an object. Asking for the
-            // concrete ProductObject returns null, unlike EventSchema, which also checks the
-            // concrete type.
+            // A T that IProductObject or the concrete ProductObject can be assigned to gets an
+            // object, as in EventSchema, which also checks the concrete type.
             if (typeof(T).IsAssignableFrom(typeof(IProductObject)))
+                return new ProductObject(this) as T;
+            if (typeof(T).IsAssignableFrom(typeof(ProductObject)))
                 return new ProductObject(this) as T;
             return null;
         }
