@@ -203,7 +203,7 @@ class AbEntrySearch : AbEntryLoader,IAbEntrySearcher
 		Scope=scope;
 		LastErrorCode=ErrorCode.Ok;
 		// This is true only when at least one entry or default entry was found.
-		return Entries.Count > 0;
+		return Entries!=null && Entries.Count > 0;
 	}
 	
 	/// <summary>
