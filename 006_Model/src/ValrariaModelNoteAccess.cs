@@ -276,7 +276,7 @@ internal class NoteSearcher : NoteRepository, INoteSearcher
         ResultScope = scope;
 
         LastErrorCode = ErrorCode.Ok;
-        return ResultList.Count > 0;
+        return ResultList != null && ResultList.Count > 0;
     }
 
     /// <summary>
