@@ -538,7 +538,6 @@ internal class PhoneLogSearcher : PhoneLogSearcherBase, IPhoneLogSearcher, ISear
             string groupBy = builder.BuildGroupByList(schema, options);
             string orderBy = builder.BuildOrderByClause(schema, options);
             StringBuilder stringBuilder = new StringBuilder(1024);
-            builder.AppendSelectWithOptions(stringBuilder, options);
             builder.AppendHeaderSql(stringBuilder);
             builder.AppendSelectWithOptions(stringBuilder, options);
             builder.AppendTableHeader(stringBuilder);
