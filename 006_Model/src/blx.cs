@@ -297,7 +297,7 @@ internal class SecGroupFieldMapper : SqlClauseBuilder
 
         /// <summary>
         /// If the value is not a UidKeyEnum, securityGroup is null, and the exception raised when
-        /// rows are applied is swallowed below.
+        /// rows are applied is passed on to the caller below.
         /// </summary>
         public override void ReadInto(Func<int, object> reader, IValue mxValue)
         {
@@ -319,6 +319,7 @@ internal class SecGroupFieldMapper : SqlClauseBuilder
                     }
                     catch
                     {
+                        throw;
                     }
                 }
             }
