@@ -284,12 +284,12 @@ internal class CaseQueryHandler : ValrariaDataQueryHandler<ICaseObject>
     				}else{
     					if (o.Items.Exists((MxEntityKey t) =>
     					{
-    						return t.Id.StartsWith(StringTableLoader.GetString(30486));
+    						return t.HasId && t.Id.StartsWith(StringTableLoader.GetString(30486));
     					}))
     					{
     						defaultEntryUserKeys.AddRange(from t in o.Items.FindAll((MxEntityKey t) =>
     						{
-    							return t.Id.StartsWith(StringTableLoader.GetString(30486));
+    							return t.HasId && t.Id.StartsWith(StringTableLoader.GetString(30486));
     						})
     												   select new UidKey(t.Id.Substring(1,t.Id.Length - 4),false).Value);
     					}
