@@ -54,7 +54,9 @@ using Valraria.Model.Security;
 					// Only the first matching row is used. An empty result makes the method return
 					// false.
 					if (r.HasRows && r.Read ()) {
-						o = CreateObjectFromRecord (r, 0);
+						foreach (SecureRecordBase.ColumnBinding t in columns) {
+							t.ReadInto (p => r[p], o.Property<IValue> (t.ID));
+						}
 						return true;
 					}
 				}
