@@ -89,13 +89,15 @@ internal partial class UdfDefinitionAccess3 : AccessBase, IUdfDefinitionAccess
     UdfDefinitionRecord folder = null;
 
     string[] segnemts = path.Split('\\');
+    string fullPath = null;
 
     foreach (var iter in segnemts)
     {
       if (string.IsNullOrEmpty(iter))
         return null;
 
-      folder = FindParentFolderByName(clientType, folder, iter);
+      fullPath = fullPath == null ? iter : fullPath + "\\" + iter;
+      folder = FindParentFolderByName(clientType, null, fullPath);
 
       if (folder == null)
         break;
