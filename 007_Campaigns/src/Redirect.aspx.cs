@@ -498,24 +498,30 @@ namespace Campaigns
 			{
 				emailProfile.Add(Convert.ToInt32(EmailType.Items[i].Value), EmailType.Items[i].Selected);
 			}
-			updateEmailProfile(emailProfile);
+			if (!updateEmailProfile(emailProfile))
+			{
+				panelUnsubscribe.Visible = true;
+				MessageText.Text = "Unable to save email preferences.";
+				return;
+			}
 			Response.Redirect("Redirect.aspx?Request=preferenceUpdate");
 		}
 
 		private bool updateEmailProfile(Dictionary<int, bool> emailProfile)
 		{
-			bool success = false;
+			bool success = true;
 			MaHost maHost = new MaHostClass();
 			maHost.Init("", "", 2, "Campaign Manager", "MAHOST_LICENSE_KEY_PLACEHOLDER");
 			try
 			{
 				foreach(KeyValuePair<int, bool> entry in emailProfile) 
 				{
-					success = maHost.SaveEmailProfile(sToken, sPrmCliId, nPrmContNum, sPrmEmailAddress, entry.Key, entry.Value);
+					success = maHost.SaveEmailProfile(sToken, sPrmCliId, nPrmContNum, sPrmEmailAddress, entry.Key, entry.Value) && success;
 				}
 			}
 			catch 
 			{
+				success = false;
 			}
 			ComObjects.Release(maHost);
 			return success;
