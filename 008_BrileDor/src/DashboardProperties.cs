@@ -439,7 +439,8 @@ namespace BrileDor
 			}
 			foreach(KeyIndicatorProperties indicator in deleteArray)
             {
-				DeleteKeyIndicator(DsbG, sDB, sUID, loginString, dashboardPageType, indicator.IndicatorID);
+				if (GetKeyIndicatorByID(indicator.IndicatorID) != null)
+					DeleteKeyIndicator(DsbG, sDB, sUID, loginString, dashboardPageType, indicator.IndicatorID);
 			}
 		}
 
