@@ -116,6 +116,16 @@ namespace BrileDor
                     {
                         if (sharedDashboardIndicators[i].Value == sIndicatorID)
                         {
+                            string sOldRuntimeID = sharedDashboardIndicators[i].Key;
+                            if (sOldRuntimeID != sRuntimeID && m_listIndicatorImgs.ContainsKey(sOldRuntimeID))
+                            {
+                                IndicatorImg oldimg = m_listIndicatorImgs[sOldRuntimeID];
+                                if (oldimg != null && oldimg != newimg)
+                                {
+                                    oldimg.Clear();
+                                }
+                                m_listIndicatorImgs.Remove(sOldRuntimeID);
+                            }
                             sharedDashboardIndicators.RemoveAt(i);
                             break;
                         }
