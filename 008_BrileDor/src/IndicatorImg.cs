@@ -821,7 +821,7 @@ namespace BrileDor
 								case "IndicatorMinValue":
 								{
 									if (szMetricValue.Length <= 0) szMetricValue = "0";
-									m_fMinValue = double.Parse("0");
+									m_fMinValue = double.Parse(szMetricValue);
 									break;
 								}
 								case "IndicatorMaxValue":
@@ -1298,6 +1298,8 @@ namespace BrileDor
 			{
 				m_sActualValue = sValue;
 				m_fActualValue = double.Parse(sValue, System.Globalization.NumberStyles.Currency);
+				if (m_fScalingUnit != 0)
+					m_fActualValue /= m_fScalingUnit;
 				RenderImg();
 			}
 
@@ -2444,8 +2446,10 @@ namespace BrileDor
 			}
 			else
 			{
-				string sImgName = sBgImgName.ToLower().Replace(".jpg", "").Replace(".bmp", "");
+				string sImgName = sBgImgName.ToLower().Replace(".jpg", "").Replace(".bmp", "").Replace(".png", "");
 				obj = Resource1.ResourceManager.GetObject(sImgName, Resource1.Culture);
+				if (obj == null)
+					obj = Resource1.ResourceManager.GetObject("colorbar_1", Resource1.Culture);
 			}
 
 			if (m_nWidth <= 10) m_nWidth = 162;
