@@ -334,7 +334,7 @@ namespace BrileDor
                                     if (val.Length <= 0) continue;
                                     // Placeholders are replaced back with '=', CR LF and square
                                     // brackets.
-                                    IndicatorTitle = val.Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]"); ;
+                                    IndicatorTitle = val.Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]").Replace(szEqual, "=").Replace(szNewLine, "\r\n"); ;
                                     break;
                                 case "IndicatorDescription":
                                     if (val.Length <= 0) val = IndicatorTitle;
@@ -692,8 +692,8 @@ namespace BrileDor
                 IndicatorDisplayType != (int)KeyIndicatorProperties.IndicatorType.ListControl)
             {
                 // FromHtml accepts the "0x" prefix as a hex number, giving an opaque white whose
-                // Name is stored.
-                IndicatorColorBackground = ColorTranslator.FromHtml("0xFFFFFFFF").Name;
+                // HTML form is stored.
+                IndicatorColorBackground = ColorTranslator.ToHtml(ColorTranslator.FromHtml("0xFFFFFFFF"));
             }
         }		// Read()
 
@@ -847,7 +847,7 @@ namespace BrileDor
             // The XML text uses the same '=', line break and bracket placeholders as the INI
             // format, so both formats share one escaped form.
             IndicatorTitle = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorTitle").
-                Replace(this.szEqual, "=").Replace(this.szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]");
+                Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]").Replace(this.szEqual, "=").Replace(this.szNewLine, "\r\n");
             IndicatorDescription = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorDescription").
                 Replace(this.szEqual, "=").Replace(this.szNewLine, "\r\n");
             IndicatorWidth = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorWidth", 150);
@@ -881,6 +881,7 @@ namespace BrileDor
             IndicatorFixTotal = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorFixTotal", 0);
             IndicatorMinValue = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorMinValue", 0);
             IndicatorMaxValue = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorMaxValue", 0);
+            IndicatorTicDelta = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorTicDelta", 0);
             // Colour defaults are given as Win32 integers. For example, Convert.ToInt32("FFDCC8",
             // 16) is 16768200.
             IndicatorColorBackground = DashboardProperties.ReadColorPropertyElement(xmlElem, "IndicatorColorBackground", Convert.ToInt32("FFDCC8", 16));
@@ -898,17 +899,17 @@ namespace BrileDor
             ReadAccess = DashboardProperties.ReadPropertyElement(xmlElem, "ReadAccess");
             IndicatorTicDeltaMinor = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorTicDeltaMinor", 0);
             CompoundIndicator3D = DashboardProperties.ReadPropertyElement(xmlElem, "CompoundIndicator3D", false);
-            CompoundIndicatorBarHorizontal = DashboardProperties.ReadPropertyElement(xmlElem, "", false);
-            CompoundIndicatorDisplayLegend = DashboardProperties.ReadPropertyElement(xmlElem, "", true);
+            CompoundIndicatorBarHorizontal = DashboardProperties.ReadPropertyElement(xmlElem, "CompoundIndicatorBarHorizontal", false);
+            CompoundIndicatorDisplayLegend = DashboardProperties.ReadPropertyElement(xmlElem, "CompoundIndicatorDisplayLegend", true);
             IndicatorNumberOfRows = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorNumberOfRows", (short)10);
             IndicatorFields = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorFields");
             IndicatorSortBy = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorSortBy");
             IndicatorSortOrder = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorSortOrder", (short)0);
-            IndicatorDisplayBorder = DashboardProperties.ReadPropertyElement(xmlElem, "", false);
+            IndicatorDisplayBorder = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorDisplayBorder", false);
             IndicatorColorBorder = DashboardProperties.ReadColorPropertyElement(xmlElem, "IndicatorColorBorder", 0);
             IndicatorColorTextRow = DashboardProperties.ReadColorPropertyElement(xmlElem, "IndicatorColorTextRow", 0);
             IndicatorTextRowFontSize = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorTextRowFontSize", TEXTSIZE[2]);
-            IndicatorTextRowFontBold = DashboardProperties.ReadPropertyElement(xmlElem, "", false);
+            IndicatorTextRowFontBold = DashboardProperties.ReadPropertyElement(xmlElem, "IndicatorTextRowFontBold", false);
             // 12632256 is 0xC0C0C0, where all three bytes are equal, so the Win32 and RGB byte
             // orders give the same grey.
             IndicatorColorRowBackground = DashboardProperties.ReadColorPropertyElement(xmlElem, "IndicatorColorRowBackground", 12632256);
