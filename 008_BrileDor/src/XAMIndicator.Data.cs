@@ -176,6 +176,7 @@ namespace BrileDor
             this.Function = mp.Function;
             this.PrimaryField = mp.PrimaryField;
             this.GroupBy = mp.GroupBy;
+            this.GroupByBehavior = mp.GroupByBehavior;
             this.Activities = mp.Activities;
             this.CompletionStatus = mp.CompletionStatus;
             this.User = mp.User;
@@ -726,9 +727,9 @@ namespace BrileDor
             IndicatorVisible = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorVisible", false);
             IndicatorEnableScale = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorEnableScale", true);
             IndicatorOrder = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorOrder", 0);
-            // The trailing CRLF that Write(XmlElement) appends to the title is not removed here,
-            // so it stays at the end of the loaded title.
-            IndicatorTitle = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorTitle").Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]"); ;
+            // The trailing CRLF that Write(XmlElement) appends to the title is removed here,
+            // so it does not stay at the end of the loaded title.
+            IndicatorTitle = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorTitle").TrimEnd('\r', '\n').Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]"); ;
             IndicatorWidth = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorWidth", 150);
             IndicatorHeight = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorHeight", 100);
             IndicatorShowCurrency = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorShowCurrency", false);
@@ -788,7 +789,7 @@ namespace BrileDor
             Resources = DashboardProperties.ReadPropertyElement(xmlDbElem, "Resources").Replace(szEqual, "=");
             DateRange = DashboardProperties.ReadPropertyElement(xmlDbElem, "DateRange");
             TeamTerritoryLeader = DashboardProperties.ReadPropertyElement(xmlDbElem, "TeamTerritoryLeader");
-            TeamTerritoryLeaderID = DashboardProperties.ReadPropertyElement(xmlDbElem, "TeamTerritoryLeaderID").Replace(szEqual, "=");
+            TeamTerritoryLeaderID = DashboardProperties.ReadPropertyElement(xmlDbElem, "TeamTerritoryLeaderID").TrimEnd('\r', '\n').Replace(szEqual, "=");
             Owner = DashboardProperties.ReadPropertyElement(xmlDbElem, "Owner");
             ReadAccess = DashboardProperties.ReadPropertyElement(xmlDbElem, "ReadAccess");
 
@@ -827,7 +828,7 @@ namespace BrileDor
             DashboardProperties.WritePropertyElement(xmlDbElem, "IndicatorEnableScale", IndicatorEnableScale ? "1" : "0");
             DashboardProperties.WritePropertyElement(xmlDbElem, "IndicatorOrder", IndicatorOrder.ToString());
             // This is the only field whose square brackets are escaped. A CRLF is added after the
-            // escaped text and comes back as part of the title on read.
+            // escaped text and is removed again on read.
             DashboardProperties.WritePropertyElement(xmlDbElem, "IndicatorTitle", IndicatorTitle.Replace("=", szEqual).Replace("\r\n", szNewLine).Replace("[", squareLeftBracket).Replace("]", squareRightBracket) + "\r\n");
             DashboardProperties.WritePropertyElement(xmlDbElem, "IndicatorWidth", IndicatorWidth.ToString());
             DashboardProperties.WritePropertyElement(xmlDbElem, "IndicatorHeight", IndicatorHeight.ToString());
@@ -890,7 +891,7 @@ namespace BrileDor
             DashboardProperties.WritePropertyElement(xmlDbElem, "Resources", Resources.Replace("=", szEqual));
             DashboardProperties.WritePropertyElement(xmlDbElem, "DateRange", DateRange);
             DashboardProperties.WritePropertyElement(xmlDbElem, "TeamTerritoryLeader", TeamTerritoryLeader);
-            // A CRLF is added after the escaped ID and is not removed by Read(XmlElement).
+            // A CRLF is added after the escaped ID and is removed by Read(XmlElement).
             DashboardProperties.WritePropertyElement(xmlDbElem, "TeamTerritoryLeaderID", TeamTerritoryLeaderID.Replace("=", szEqual) + "\r\n");
             DashboardProperties.WritePropertyElement(xmlDbElem, "Owner", Owner);
             DashboardProperties.WritePropertyElement(xmlDbElem, "ReadAccess", ReadAccess);
