@@ -130,8 +130,14 @@ namespace QuaneTec.Client
             bool h = true;
             try
             {
-                // Only a MemoryStream passes through; any other stream type becomes null here.
+                // A MemoryStream passes through; any other stream type is copied into one here.
                 MemoryStream mm = iss as MemoryStream;
+                if (mm == null && iss != null)
+                {
+                    mm = new MemoryStream();
+                    iss.CopyTo(mm);
+                    mm.Position = 0;
+                }
                 h = client.UploadFile(client.Token,doc.Key.Value,fileName,
                                   mm);
             }
