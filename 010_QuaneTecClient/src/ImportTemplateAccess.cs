@@ -74,7 +74,7 @@ namespace QuaneTec.Client
             var x = new ImportTemplateReadOperation(this.Transformer, this.Schema, scope, new MxInt32KeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }
             QuaneTecClient.Result res = this.client.Execute(this.client.Read, x);
-            if (res.Code != 0) { ReturnWith1<ImportTemplate>(null, res.Msg); }
+            if (res.Code != 0) { return ReturnWith1<ImportTemplate>(null, res.Msg); }
             return ReturnWith1(x.GetData(), res.Msg);
         }
 
