@@ -130,9 +130,9 @@ namespace QuaneTec.Client.Object
 		public bool Assign(int Id)
 		{
 			// The codes are set to empty strings, not null, so that parsed and assigned keys
-			// compare the same way. For example, Id 5 packs "CfgSetting\t5\t\t\t\t\t". That string
-			// has a trailing tab, which the other overloads do not add.
-			Value = MxKey.Pack("CfgSetting" + "\t" + Id + "\t" + "" + "\t" + "" + "\t" + "" + "\t" + "" + "\t");
+			// compare the same way. For example, Id 5 packs "CfgSetting\t5\t\t\t\t". That string
+			// has the same six-part layout that the other overloads use.
+			Value = MxKey.Pack("CfgSetting" + "\t" + Id + "\t" + "" + "\t" + "" + "\t" + "" + "\t" + "");
 			this.Id = Id;
 			this.Code1 = ""; this.Code2 = ""; this.Code3 = ""; this.Code4 = "";
 			return true;
@@ -252,9 +252,18 @@ namespace QuaneTec.Client.Object
 		/// <returns>Hash value.</returns>
 		public override int GetHashCode()
 		{
-			// GetHashCode is delegated to the base and does not use the Id or code rules that
-			// Equals applies.
-			return base.GetHashCode();
+			// GetHashCode follows the rules that Equals applies: the Id when it is set, otherwise
+			// the four codes without regard to case.
+			if (Id != 0) return Id.GetHashCode();
+			unchecked
+			{
+				int h = 17;
+				h = h * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(Code1 ?? "");
+				h = h * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(Code2 ?? "");
+				h = h * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(Code3 ?? "");
+				h = h * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(Code4 ?? "");
+				return h;
+			}
 		}
 
 		public override string ToString()
