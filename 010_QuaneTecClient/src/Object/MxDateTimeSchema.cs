@@ -241,9 +241,9 @@ namespace QuaneTec.Client.Object
 			};
 
 		/// <summary>
-		/// For zones other than UTC and Local, any offset after the "T" is removed so the time is
-		/// read as wall-clock; "2020-01-02T10:00+02:00" parses as 10:00 unspecified. A "Z" is not
-		/// removed and gives a UTC value.
+		/// For zones other than UTC and Local, a time without a designator is read as wall-clock,
+		/// while an offset after the "T" gives a UTC value; "2020-01-02T10:00+02:00" parses as 08:00
+		/// UTC. A "Z" also gives a UTC value.
 		/// </summary>
 		internal static bool ParseIso(out DateTime dt, string iso, TimeZoneInfo tzi)
 		{
@@ -270,7 +270,9 @@ namespace QuaneTec.Client.Object
 					i = iso.IndexOfAny(new[] { '+', '-' }, i);
 					if (i > 0)
 					{
-						iso = iso.Remove(i);
+						return DateTime.TryParseExact(
+							iso, supportedIsoDateTimeFormats, CultureInfo.InvariantCulture,
+							dts | DateTimeStyles.AdjustToUniversal, out dt);
 					}
 				}
 				success = DateTime.TryParseExact(
