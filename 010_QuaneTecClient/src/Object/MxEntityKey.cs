@@ -116,10 +116,10 @@ namespace QuaneTec.Client.Object {
 
 			// Compares id without regard to case, plus number; entity type and packed value are
 			// ignored.
-			return MX.CaselessSysEqual(Id, t.Id) && Number == t.Number;
+			return MX.CaselessSysEqual(Id, t.Id) && number == t.number;
 		}
 
-		public override int GetHashCode() => base.GetHashCode();
+		public override int GetHashCode() => number.GetHashCode();
 
 		public override string ToString() {
 			if (HasValue) {
@@ -404,8 +404,8 @@ namespace QuaneTec.Client.Object {
 		/// </summary>
 		/// <returns>An int representing the key value</returns>
 		public override int GetHashCode() {
-			// Mixes only the parts that are present, with seed 19 and factor 31. Id hashing keeps
-			// case, though Equals ignores it.
+			// Mixes only the parts that are present, with seed 19 and factor 31. Id hashing ignores
+			// case, as Equals does.
 			var hash = 19;
 
 			if (HasKey) {
@@ -416,7 +416,7 @@ namespace QuaneTec.Client.Object {
 			}
 
 			if (HasId) {
-				hash = (hash * 31) + Id.GetHashCode();
+				hash = (hash * 31) + StringComparer.OrdinalIgnoreCase.GetHashCode(Id);
 			}
 
 			if (HasNumber) {
@@ -506,6 +506,7 @@ namespace QuaneTec.Client.Object {
 		public override void Clear() {
 			RecordId = 0;
 			base.Clear();
+			EntityType = MX.EntityType.Product;
 		}
 
 		/// <summary>
@@ -521,8 +522,8 @@ namespace QuaneTec.Client.Object {
 				return false;
 			}
 
-			// A zero record id is rejected. The record id is kept but is not packed into Value,
-			// which TryParse reads with four parts.
+			// A zero record id is rejected. The record id is kept and packed into Value, which
+			// TryParse reads with four parts.
 			if (recordId == 0) {
 				return false;
 			}
@@ -531,7 +532,7 @@ namespace QuaneTec.Client.Object {
 				return false;
 			}
 
-			Value = MxKey.Pack(keyType + "\t" + id + "\t" + Convert.ToString(number));
+			Value = MxKey.Pack(keyType + "\t" + id + "\t" + Convert.ToString(number) + "\t" + Convert.ToString(recordId));
 			RecordId = recordId;
 			return true;
 		}
