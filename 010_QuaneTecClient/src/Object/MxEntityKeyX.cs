@@ -310,6 +310,9 @@ namespace QuaneTec.Client.Object
 						Clear();
 					}
 
+				} else if (jt.Type == JTokenType.String) {
+					Clear();
+					this.Value = Json.ToString(jt);
 				} else {
 					Clear();
 				}
