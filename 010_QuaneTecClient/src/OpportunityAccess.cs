@@ -76,7 +76,7 @@ namespace QuaneTec.Client
             var x = new OpportunityReadOperation(this.Transformer, this.Schema, scope, new MxEntityKeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }
             QuaneTecClient.Result res = this.client.Execute(this.client.Read, x);
-            if (res.Code != 0) { ReturnWith1<Opportunity>(null, res.Msg); }
+            if (res.Code != 0) { return ReturnWith1<Opportunity>(null, res.Msg); }
             return ReturnWith1(x.GetData(), res.Msg);
         }
 
