@@ -623,7 +623,7 @@ namespace QuaneTec.Client.Query
             // Negation is applied after the loop, so $NAND is true when any child is false and
             // $NOR is true when every child is false. With no children, $AND gives true and $OR
             // gives false, and the negated forms flip those results.
-            if (c.OP.StartsWith("$N"))
+            if (c.OP.StartsWith("$N", StringComparison.OrdinalIgnoreCase))
             { return !rs; }
 
             return rs;
