@@ -58,7 +58,7 @@ namespace QuaneTec.Client
 		}
 
 		/// <summary>
-		/// A non-object response is ignored; the parsed Data is read into a local and not kept.
+		/// A non-object response is ignored; the parsed Data replaces the held object when present.
 		/// </summary>
 		internal override void ParseJson(JToken jt)
 		{
@@ -69,6 +69,9 @@ namespace QuaneTec.Client
 
 			T orsp;
 			Json.ToObject<T>(out orsp, jobj["Data"]);
+			if (orsp != null) {
+				this.O = orsp;
+			}
 		}
 
 		protected override bool BuildJsonOptions(ref JObject jopt)
