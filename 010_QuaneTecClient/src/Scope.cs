@@ -52,7 +52,7 @@ namespace QuaneTec.Client
 				data = Create();
 				foreach (string c in scp.GetScope()) {
 					Scope s;
-					if (scp.TryGetScope(c, out s)) {
+					if (scp.TryGetScope(c, out s) && s != null) {
 						data.Add(c, new Scope(s));
 					} else {
 						data.Add(c, null);
