@@ -52,9 +52,8 @@ namespace QuaneTec.Client.TJson
             var ok = true;
 
             var strval = (string)null;
-            // The ID is read into an int?, so incoming IDs go through the same integer conversion
-            // as the Int32 key.
-            int? intval = null;
+            // The ID is read into a long?, so incoming IDs keep their full 64-bit range.
+            long? intval = null;
 
             if (!Json.IsNull(from))
             {
@@ -69,7 +68,7 @@ namespace QuaneTec.Client.TJson
                         }
                         else if (MX.CaselessSysEqual("ID", keyVal.Key))
                         {
-                            intval = Json.ToInteger(keyVal.Value);
+                            intval = (long?)keyVal.Value;
                         }
                     }
                 }
@@ -91,7 +90,7 @@ namespace QuaneTec.Client.TJson
                 {
                     if (MX.CaselessSysEqual("ID", code))
                     {
-                        intval = Json.ToInteger(from);
+                        intval = (long?)from;
                     }
                     else
                     {
