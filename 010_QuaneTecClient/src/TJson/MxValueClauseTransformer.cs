@@ -80,8 +80,8 @@ namespace QuaneTec.Client.TJson
 					if (kv.Key.StartsWith("$"))
 					{ 
 						// it could be {"$begins-with": or even {"=", &2543  etc
-						var c = CreateClause(sch, sch.Code.FullID, kv.Key.ToUpper()) as MxValueClause;
-						if (DeserializeBody(vcode, kv.Value, ref c)) 
+						var c = CreateClause(sch, sch != null ? sch.Code.FullID : null, kv.Key.ToUpper()) as MxValueClause;
+						if (c != null && DeserializeBody(vcode, kv.Value, ref c)) 
 						{
 							to = c;
 							return true;
