@@ -312,7 +312,10 @@ namespace BrivoRia
                 {
                     object item = inspector.CurrentItem;
                   
-                    SaveMailItem.Save();                  
+                    if (SaveMailItem != null)
+                    {
+                        SaveMailItem.Save();
+                    }
 
                     StaticCondition.Conditions.SetEmailSaved(true);
                 }        
@@ -437,7 +440,10 @@ namespace BrivoRia
                             }
                         }
 
-                        folder.Items.Remove(CheckIndex);
+                        if (CheckIndex > 0)
+                        {
+                            folder.Items.Remove(CheckIndex);
+                        }
                         Index = 0;
                         CheckIndex = 0;
                         Outlook.Folder deletedfolder = m_Inspector.Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderDeletedItems) as Outlook.Folder;
