@@ -219,12 +219,14 @@ namespace BrivoRia
                     Attachment attachment = new Attachment();
                     // Reads the whole file from the path the helper returns into memory. DataSize
                     // is the file length, cast to Int32.
-                    System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open);
-                    attachment.CID = cid;
-                    attachment.DisplayName = fileName;
-                    attachment.Data = new byte[fs.Length];
-                    attachment.DataSize = (Int32)fs.Length;
-                    fs.Read(attachment.Data, (Int32)0, (Int32)fs.Length);
+                    using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open))
+                    {
+                        attachment.CID = cid;
+                        attachment.DisplayName = fileName;
+                        attachment.Data = new byte[fs.Length];
+                        attachment.DataSize = (Int32)fs.Length;
+                        fs.Read(attachment.Data, (Int32)0, (Int32)fs.Length);
+                    }
                     attachmentList.Add(attachment);
                 }
                 mh.GetAttachmentStop();
@@ -257,12 +259,14 @@ namespace BrivoRia
                     if (IsEmbeddedAttachment(item, fileName, cid))
                     {
                         Attachment attachment = new Attachment();
-                        System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open);
-                        attachment.CID = cid;
-                        attachment.DisplayName = fileName;
-                        attachment.Data = new byte[fs.Length];
-                        attachment.DataSize = (Int32)fs.Length;
-                        fs.Read(attachment.Data, (Int32)0, (Int32)fs.Length);
+                        using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open))
+                        {
+                            attachment.CID = cid;
+                            attachment.DisplayName = fileName;
+                            attachment.Data = new byte[fs.Length];
+                            attachment.DataSize = (Int32)fs.Length;
+                            fs.Read(attachment.Data, (Int32)0, (Int32)fs.Length);
+                        }
                         attachmentList.Add(attachment);
                     }
                 }
@@ -890,16 +894,17 @@ namespace BrivoRia
                             {
                                 System.Collections.ArrayList dlgResultsAttachment = new System.Collections.ArrayList();
                                 // The whole attachment list and its body links are rebuilt for
-                                // each address. Note that body is rewritten in place each time.
+                                // each address, each time from a fresh copy of body.
+                                string thisBody = body;
                                 if (sending_emails_excludes_attachments == true)
                                 {
                                     AddAllAttachments(mh, item.EntryID, ref dlgResultsAttachment);
-                                    LinkAttachmentCIDs(ref body, ref dlgResultsAttachment);
+                                    LinkAttachmentCIDs(ref thisBody, ref dlgResultsAttachment);
                                 }
                                 else if (hasEmbeddedAttachment)
                                 {
                                     AddEmbeddedAttachments(item, mh, item.EntryID, ref dlgResultsAttachment);
-                                    LinkAttachmentCIDs(ref body, ref dlgResultsAttachment);
+                                    LinkAttachmentCIDs(ref thisBody, ref dlgResultsAttachment);
                                 }
 
                                 bool emailSaveOK = false;
@@ -917,7 +922,7 @@ namespace BrivoRia
                                 }
                                 // Log the details of the email to the server
                                 retVal = m_TalkToServer.SaveEmailAsDocument(abKeys, toSender, receivedTime,
-                                    from, to, cc, bcc, subject, body, isHtml, dlgResultsAttachment, WriteNote,
+                                    from, to, cc, bcc, subject, thisBody, isHtml, dlgResultsAttachment, WriteNote,
                                     bTrackIt, DoTrackByEmail, emailSaved, selectedOwner, selectedCategory,
                                     selectedReadAccess, ref emailSaveOK, thisEmail, strName, strDescription) && emailSaveOK;
 
@@ -1053,10 +1058,9 @@ namespace BrivoRia
 
                             if (abEntryList.Count == 0)			// create an address entry
                             {
-                                // The prompt always names the first address, and the new contact
-                                // is made from senderName and senderAddress, not from the address
-                                // being searched.
-                                String msgClient = String.Format(UtilitiesResString.ResString("NO_AB_ENTRY_WITH_ADDRESS"), emails[0]);
+                                // The prompt names the address being searched, and the new contact
+                                // is made from that address and its name.
+                                String msgClient = String.Format(UtilitiesResString.ResString("NO_AB_ENTRY_WITH_ADDRESS"), thisEmail);
 
                                 DialogResult dialogResult = MessageBox.Show(msgClient, UtilitiesResString.ResString("VALRARIA_CRM"), MessageBoxButtons.YesNo);
                                 if (dialogResult == DialogResult.Yes)
@@ -1066,7 +1070,7 @@ namespace BrivoRia
                                     cs.m_bPopExistsMessage = false;		// no need to see if the contact exists, they just told us it does not.
                                     bool bBeenModified = false;
 
-                                    Microsoft.Office.Interop.Outlook.ContactItem aCI = UtilitiesMakeContactItemFromNameAndAddress.MakeContactItemFromNameAndAddress(Session, senderAddress, senderName, ref bBeenModified);
+                                    Microsoft.Office.Interop.Outlook.ContactItem aCI = UtilitiesMakeContactItemFromNameAndAddress.MakeContactItemFromNameAndAddress(Session, thisEmail, emailsName[emails.IndexOf(thisEmail)].ToString(), ref bBeenModified);
                                     if (cs.SaveContactToValraria(Session, aCI, out aContact))
                                     {
                                         abEntryList.Add(aContact);
@@ -1261,6 +1265,7 @@ namespace BrivoRia
                 {
                     senderName = Session.CurrentUser.Name;
                     senderAddress = GetSenderSMTPAddress(Session, Session.CurrentUser.Address);
+                    from = MakeNameAddress(senderName, senderAddress);
                 }
                 ParseNameAddress(to, ref senderName, ref senderAddress);
             }
@@ -2703,8 +2708,8 @@ namespace BrivoRia
                 strName = subject;
             }
 
-            // With no addresses there is nothing to save, and this counts as success.
-            if (namesToShowInDialog.Count == 0)
+            // With no lead selected there is nothing to save, and this counts as success.
+            if (dlgResults.Count == 0)
                 return true;
 
             System.Collections.ArrayList leadKeys = new System.Collections.ArrayList();
