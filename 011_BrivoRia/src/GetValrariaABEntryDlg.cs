@@ -1115,6 +1115,7 @@ namespace BrivoRia
             lvSearchResults.Sorting = SortOrder.Ascending;
             // Recreates the 20-pixel check box column at index 0, ahead of the setup columns.
             lvSearchResults.Columns.Add("", 20, HorizontalAlignment.Center);
+            this.ColumnList.Clear();
 
             foreach (KeyValuePair<string, string> column in columnList)
             {
