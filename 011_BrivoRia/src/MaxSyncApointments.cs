@@ -133,9 +133,12 @@ namespace BrivoRia
 
             Outlook.MAPIFolder folder = m_Application.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderCalendar);
             // ToString("g") formats with the current culture, which the filter string relies on
-            // Outlook parsing the same way.
+            // Outlook parsing the same way. A recurring series is listed once, by its master,
+            // whose Start is the first occurrence: series that began before the window are kept
+            // too, so their occurrences inside it are synced.
             string filter = "[Start]>='" +
                     startTimeLocal.ToString("g") + "' AND [Start]<'" +
+                    endTimeLocal.ToString("g") + "' OR [IsRecurring]='True' AND [Start]<'" +
                     endTimeLocal.ToString("g") + "'";
 
             Logger.Log("Appointment filter string in local time: " + filter);
