@@ -132,7 +132,7 @@ namespace BrivoRia
                 // after it and must stay after it.
                 Init(exception.AppointmentItem);
                 this.OriginalTime = exception.OriginalDate.ToUniversalTime();
-                this.OriginalEndTime = this.OriginalTime.AddMinutes(exception.AppointmentItem.Duration);
+                this.OriginalEndTime = this.OriginalTime + (MasterInstance.EndTime - MasterInstance.StartTime);
             }
         }
 
