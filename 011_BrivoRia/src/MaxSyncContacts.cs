@@ -293,8 +293,12 @@ namespace BrivoRia
                     }
                     else
                     {
-                        // Clearing Categories removes every category, not only the sync one.
-                        outCont.Categories = "";
+                        // Only the sync category is removed; any other categories are kept.
+                        outCont.Categories = string.Join(", ", (outCont.Categories ?? "")
+                            .Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries)
+                            .Select(c => c.Trim())
+                            .Where(c => c.Length > 0 && !string.Equals(c, sSyncCategory, StringComparison.OrdinalIgnoreCase))
+                            .ToArray());
                         outCont.Save();
                     }
                     Logger.Log(String.Format("Delete contact '{0}' from Outlook", FirstName + " " + LastName));
