@@ -366,7 +366,7 @@ namespace BrivoRia
             catch (System.Exception exc)
             {
                 MessageBox.Show(exc.Message, UtilitiesResString.ResString("VALRARIA"));
-                return true;
+                return false;
             }
             finally
             {
