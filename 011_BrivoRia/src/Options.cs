@@ -278,7 +278,7 @@ namespace BrivoRia
                     rkey.DeleteValue("OptionPassword", false);
                 }
             }
-            else
+            else if (password != null)
             {
                 m_sPassword = password;
                 rkey.SetValue("OptionPassword", Encrypt(m_sPassword));
