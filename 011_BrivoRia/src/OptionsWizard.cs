@@ -998,6 +998,7 @@ namespace BrivoRia
                     m_MaxSync.SyncCriteria.ContactCriteria.Enabled &&
                     m_MaxSync.SyncCriteria.ContactCriteria.SelectedFavoriteList != null;
                 // The list items must be bound before the saved list can be selected.
+                cbSyncFavoriteList.Sorted = false;
                 cbSyncFavoriteList.DataSource = m_MaxSync.SyncCriteria.ContactCriteria.FavoriteLists;
                 cbSyncFavoriteList.SelectedItem = m_MaxSync.SyncCriteria.ContactCriteria.SelectedFavoriteList;
                 chbDeleteOutlookContact.Checked = m_MaxSync.SyncCriteria.ContactCriteria.DeleteOutlookContact;
