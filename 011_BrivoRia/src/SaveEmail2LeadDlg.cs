@@ -58,6 +58,7 @@ namespace BrivoRia
         private ArrayList iEmails;
         private ArrayList iNames;
         private bool hasAttachment;
+        private bool ownerHidden;
         public bool includAttach;
         public string NameString = "";
 
@@ -201,7 +202,7 @@ namespace BrivoRia
             EnableControls();
             // Dialogs whose caption was set to the task or case title hide the document
             // properties. This relies on the caller setting Text before the form loads.
-            if (this.Text.Equals(UtilitiesResString.ResString("CONFIRM_DIALOG_CAPTION_TASK")) || this.Text.Equals(UtilitiesResString.ResString("CONFIRM_DIALOG_CAPTION_CASE")))
+            if (!ownerHidden && (this.Text.Equals(UtilitiesResString.ResString("CONFIRM_DIALOG_CAPTION_TASK")) || this.Text.Equals(UtilitiesResString.ResString("CONFIRM_DIALOG_CAPTION_CASE"))))
             {
                 hideOwnerCatgory();
             }
@@ -237,6 +238,7 @@ namespace BrivoRia
 
         void hideOwner()
         {
+            ownerHidden = true;
             gboxDocProperties.Visible = false;
             chkIncAttach.Visible = false;
             
