@@ -31,9 +31,9 @@ namespace BrivoRia
                     szRequest = System.Text.Encoding.UTF8.GetBytes(Request);
                     String sTmp = "Sending request to browser: " +  System.Text.Encoding.UTF8.GetString(szRequest, 0, Request.Length);
                     Logger.Log(sTmp);
-                    // Sends and receives through one call with a 1000 ms timeout. Both buffers are
-                    // 8192 bytes, which caps the reply size.
-                    if (NamedPipeNative.CallNamedPipe(@"\\.\pipe\ValrariaThinIEActiveX", szRequest, BufferSize, szResponse, BufferSize, lpBytesRead, 1000) == true)
+                    // Sends and receives through one call with a 1000 ms timeout. The response buffer
+                    // is 8192 bytes, which caps the reply size.
+                    if (NamedPipeNative.CallNamedPipe(@"\\.\pipe\ValrariaThinIEActiveX", szRequest, (uint)szRequest.Length, szResponse, BufferSize, lpBytesRead, 1000) == true)
                     {
                         int byteReadCount = BitConverter.ToInt32(lpBytesRead, 0);
                         // The last byte read is dropped as a terminator. For example, 6 bytes read
