@@ -2214,7 +2214,7 @@ namespace BrivoRia
                         uid = attrib.Value;
                     }
 
-                    users.Add(name, key + "|" + uid);
+                    users[name] = key + "|" + uid;
                 }
             }
             return users;
@@ -3295,7 +3295,7 @@ namespace BrivoRia
                         bServerRetryValid = false;
                         continue;
                     }
-                    else if ((WebExceptionStatus.ProtocolError == ex.Status) && (ex.Message.Contains("(407)")))
+                    else if ((WebExceptionStatus.ProtocolError == ex.Status) && (ex.Message.Contains("(407)")) && (pProxy != null))
                     {
                         Logger.Log("HTTP error 407 was received");
                         nProxyAttempt++;
@@ -4992,13 +4992,13 @@ namespace BrivoRia
                     }
                     else if (How == SearchClientsHow.BySubject)
                     {
-                        string sSubjectBase = SearchValues[0].ToString();
+                        string sSubjectBase = SearchValues[i].ToString();
                         sSubjectBase = sSubjectBase.Replace("*", "%");
-                        sSearchString = String.Format("LIKE(Subject,\"{0}\"%)", sSubjectBase);
+                        sSearchString = sSearchString + String.Format("LIKE(Subject,\"{0}\"%)", sSubjectBase);
                     }
                     else if (How == SearchClientsHow.ByCaseNumber)
                     {
-                        sSearchString = String.Format("LIKE(CaseNumber,\"{0}\"%)", SearchValues[0]);
+                        sSearchString = sSearchString + String.Format("LIKE(CaseNumber,\"{0}\"%)", SearchValues[i]);
                     }
 
                 }
