@@ -582,6 +582,7 @@ namespace BrivoRia
             {
                 // NOTE: must go further to the parent address book
                 string displayName = c.DisplayName;
+                sABName = "";
                 // get its parent
                 ArrayList arrKeyCmp1 = new ArrayList();
                 ArrayList arrKeyCmp2 = new ArrayList();
@@ -601,11 +602,15 @@ namespace BrivoRia
                         }
                     }
                 }
-                // The ref value comes in from the caller. In the multi-entry loop it can still
-                // hold the previous entry's name when the lookup fails.
+                // The ref value is cleared above, so it holds only this entry's parent name when
+                // the lookup succeeds.
                 if (sABName != null && sABName.Length > 0)
                 {
                     sABName = displayName + " - " + sABName;
+                }
+                else
+                {
+                    sABName = displayName;
                 }
             }
             else
