@@ -132,9 +132,9 @@ namespace BrivoRia
                     string s;
                     pos = (de.Value as ToolbarPosition);
                     s = String.Format("{0},{1},{2},{3},{4},{5}", pos.Position, pos.RowIndex, pos.Top, pos.Left, pos.Height, pos.Width);
-                    // The registry value name comes from pos.Name, not the cache key, so an entry
-                    // whose Name was never set is written under an empty value name.
-                    WriteRegString(pos.Name, s);
+                    // The registry value name comes from the cache key, so an entry whose Name
+                    // was never set is still written under its toolbar name.
+                    WriteRegString((string)de.Key, s);
                 }
                 catch (Exception)
                 {
