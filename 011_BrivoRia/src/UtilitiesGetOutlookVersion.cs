@@ -20,8 +20,18 @@ namespace BrivoRia
                 {
                     MailItem N = Application.CreateItem(OlItemType.olMailItem) as MailItem;
                     N.Save();
-                    m_dVersion = Convert.ToDouble(N.OutlookVersion);
-                    N.Delete();
+                    try
+                    {
+                        string sVersion = N.OutlookVersion;
+                        int iDot = sVersion.IndexOf('.', sVersion.IndexOf('.') + 1);
+                        if (iDot > 0)
+                            sVersion = sVersion.Substring(0, iDot);
+                        m_dVersion = Convert.ToDouble(sVersion, System.Globalization.CultureInfo.InvariantCulture);
+                    }
+                    finally
+                    {
+                        N.Delete();
+                    }
                 }
             }
             catch (Exception Ex)
