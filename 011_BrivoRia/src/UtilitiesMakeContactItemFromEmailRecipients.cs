@@ -24,6 +24,11 @@ namespace BrivoRia
             ArrayList EmailAddresses = new ArrayList();
 
             helper = UtilitiesGetMAPIHelper.GetMAPIHelper();
+            if (helper == null)
+            {
+                Logger.Leave("MakeContactItemFromEmailRecipients");
+                return itemsArrayList;
+            }
             helper.GetRecipients(EmailEntryId, out ToAddresses, out CCAddresses, out BCCAddresses);
 
             // All three calls append to the same two lists, so index i of one list pairs with
