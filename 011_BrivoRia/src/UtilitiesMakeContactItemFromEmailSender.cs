@@ -15,6 +15,11 @@ namespace BrivoRia
             string SenderEmail = "";
 
             helper = UtilitiesGetMAPIHelper.GetMAPIHelper();
+            if (helper == null)
+            {
+                Logger.Leave("MakeContactItemFromEmailSender");
+                return null;
+            }
             helper.GetSenderNameAndAddress(EmailEntryId, out SenderName, out SenderEmail);
 
             Logger.Leave("MakeContactItemFromEmailSender");
