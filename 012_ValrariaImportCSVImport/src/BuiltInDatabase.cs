@@ -166,7 +166,7 @@ namespace Valraria.Import.CSVImport
 			Scope cols = new Scope { "Address/Key" };
 			Clause criteria = new MxEntityKeyClause("Key", "$EQ", leadKey);
 			LeadReadOperation leadReadOp = new LeadReadOperation(new LeadTransformer(schema), schema, cols, criteria);
-			QuaneTecClient.Result r = m_client.Execute(m_client.AbEntryRead, leadReadOp);
+			QuaneTecClient.Result r = m_client.Execute(m_client.LeadRead, leadReadOp);
 			if (r.Code == 0)
 			{
 				leads = leadReadOp.GetData();
