@@ -136,9 +136,9 @@ namespace Valraria.Import.CSVImport
                 {
                     foreach (RunningImport runningImport in importsRunning)
                     {
-                        // Only threads in the Running state count; a worker blocked or sleeping
-                        // inside an import is not waited for.
-                        if ((!runningImport.bClosed) && (runningImport.workerThread.ThreadState == ThreadState.Running))
+                        // Every live worker counts, including one blocked or sleeping inside an
+                        // import.
+                        if ((!runningImport.bClosed) && runningImport.workerThread.IsAlive)
                         {
                             bWaiting = true;
                         }
