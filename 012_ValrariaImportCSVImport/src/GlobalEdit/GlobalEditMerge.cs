@@ -366,7 +366,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
                             MxNumeric fillMxNumeric = (MxNumeric)fieldToFill;
                             // Parsing uses the invariant culture, so "1.5" is read as 1.5 whatever
                             // the machine locale is, and "1,5" fails and is ignored.
-                            fillMxNumeric.Value = Double.Parse((string)fillValue, System.Globalization.CultureInfo.InvariantCulture);
+                            fillMxNumeric.Value = Double.Parse((string)fillValue, NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
                             bFieldModified = true;
                         }
                         catch { }
@@ -744,7 +744,10 @@ namespace Valraria.Import.CSVImport.GlobalEdit
                     if (fieldKey == "Leader")
                     {
                         var fillMxUid = (MxUidKey)fieldToFill;
-                        fillMxUid.TryParse(val);
+                        if (fillMxUid.TryParse(val) == true)
+                        {
+                            bFieldModified = true;
+                        }
                     }
                     else
                     {
@@ -868,11 +871,10 @@ namespace Valraria.Import.CSVImport.GlobalEdit
                             bFoundItem = true;
                         }
                     }
-                    // When no team matches, the caller's flag is set to false. For opportunities,
-                    // cases and leads this overwrites any change already reported for the record.
+                    // When no team matches, the caller's flag is left as it was, so any change
+                    // already reported for the record is kept.
                     if (bFoundItem == false)
                     {
-                        bFieldModified = false;
                         return;
                     }
                     else
