@@ -1068,8 +1068,8 @@ namespace Valraria.Import.CSVImport
                 foreach (var rule in matchingRules)
                 {
                     // Rules are tried in list order until one yields something other than Skip. A
-                    // rule whose Match0 is Skip moves on to the next rule, and the row stays
-                    // failed unless a later rule gives Insert or Update.
+                    // rule whose Match0 is Skip moves on to the next rule, and the row fails
+                    // there only when no later rule is left to give Insert or Update.
                     if (action == ImportMatchingAction.Skip)
                     {
                         string clause;
@@ -1226,7 +1226,7 @@ namespace Valraria.Import.CSVImport
                             action = rule.Action.Match0;
                             // When no rule finds a record and the action is Skip, the row fails
                             // with the "no record to update" reason.
-                            if (action == ImportMatchingAction.Skip)
+                            if (action == ImportMatchingAction.Skip && rule.Equals(matchingRules[matchingRules.Count - 1]))
                             {
                                 r.bFailed = true;
                                 r.logMessages.Add(modulePrefix + ImportString.FAIL_REASON_UPDATE_NONE);
@@ -1293,7 +1293,7 @@ namespace Valraria.Import.CSVImport
                     {
                         var moduleName = String.Format(ImportString.HEADER_MODULEPREFIX, ImportString.MODULE_NOTE);
                         row.logMessages.Add(moduleName + String.Format(ImportString.FAIL_REASON_INSERT_ERROR, insertResultMessage));
-                        row.bFailed = false;
+                        row.bFailed = true;
                     }
                 }
             }
