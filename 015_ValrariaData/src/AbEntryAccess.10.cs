@@ -195,7 +195,9 @@ namespace Valraria.Data
 					var company = partnerEntry as Company;
 					sPartnerFullName = company.CompanyName.ToString();
 				}
-				Email.AddToEmailAddressString(ref sPartnerFullName, sPartnerFullName, partnerEmailaddress, ";");
+				string sPartnerName = sPartnerFullName;
+				sPartnerFullName = "";
+				Email.AddToEmailAddressString(ref sPartnerFullName, sPartnerName, partnerEmailaddress, ";");
 			}
 
 			bool isTransferred = false;
@@ -336,11 +338,10 @@ namespace Valraria.Data
 							string sNone = "";
 							const string OPEN_TOKEN = "<Field>";
 							const string CLOSE_TOKEN = "</Field>";
-							const string EMPTY = "";
 							// The element text is parsed as a one-based field number and shifted
 							// to zero-based, so "<Field>1</Field>" selects case 0 (Company); any
 							// parse failure is caught below and empties this setting's criteria.
-							int switchOnValue = int.Parse(sXmlElement.Replace(OPEN_TOKEN, sNone).Replace(CLOSE_TOKEN, sNone).Replace(EMPTY, sNone)) - 1;
+							int switchOnValue = int.Parse(sXmlElement.Replace(OPEN_TOKEN, sNone).Replace(CLOSE_TOKEN, sNone)) - 1;
 							switch (switchOnValue)
 							{
 								case 0:
