@@ -488,15 +488,15 @@ namespace Valraria.Data
       {
         lookupSucceeded = true;
 
-        if ( client.Record_Type.CompareTo( ar.coe( 17502 ) ) != 0 )
+        if ( client.Record_Type.CompareTo( ar.coe( 17502 ) ) == 0 )
         {
           returnType = ar.coe( 17532 );
         }
-        else if ( client.Record_Type.CompareTo( ar.coe( 17504 ) ) != 0 )
+        else if ( client.Record_Type.CompareTo( ar.coe( 17504 ) ) == 0 )
         {
           returnType = ar.coe( 17420 );
         }
-        else if ( (client.Record_Type.CompareTo( ar.coe( 32361 ) ) == 0) &&
+        else if ( (client.Record_Type.CompareTo( ar.coe( 32361 ) ) == 0) ||
                   (client.Record_Type.CompareTo( ar.coe( 32364 ) ) == 0) )
         {
           returnType = ar.coe( 19318 );
