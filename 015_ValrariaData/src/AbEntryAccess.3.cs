@@ -324,6 +324,15 @@ namespace Valraria.Data
 			return aelRecentEntries;
 		}
 
+		/// <summary>Returns the key of the map that equals the value ignoring case, or the upper-cased value when none does.</summary>
+		private static string FindMatchingKey(Hashtable map, string sValue)
+		{
+			foreach (object oKey in map.Keys)
+				if (string.Compare(oKey.ToString(), sValue, true) == 0)
+					return oKey.ToString();
+			return sValue.ToUpper();
+		}
+
 		/// <summary>
 		/// Maps each AcctMgrKeyCol in the AbEntry* table to an AccountAlpha in the Detail table. ie. an AccountAlpha
 		/// Detail could be in a different order in the list than the AbEntry*'s.  Therefore, the AccountAlpha Detail 
@@ -424,7 +433,7 @@ namespace Valraria.Data
 						sEntryOut = "";
 						string sWhere = m_MaAcctObject.Client_Id + Enums.g_sPUNCTUATION_SLASH + Convert.ToString(m_MaAcctObject.Contact_Number);
 						if (mapKeyToIDetail.ContainsKey(sWhere))
-							sEntryOut = mapKeyToIDetail[sWhere].ToString().ToUpper();
+							sEntryOut = FindMatchingKey(mapAbEntry, mapKeyToIDetail[sWhere].ToString());
 						string sName = m_MaAcctObject.Name;
 						// For record types other than the contact type, a non-empty first name is
 						// appended after a comma and space.
