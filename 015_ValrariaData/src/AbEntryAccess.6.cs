@@ -401,7 +401,7 @@ namespace Valraria.Data
 		/// <summary>
 		/// Moves every address of abEntry2 onto abEntry1 by rewriting its owner keys, and skips one
 		/// that matches a target address on all six lines. Any exception stops the rest of the loop
-		/// without being reported.
+		/// and is passed on to the caller.
 		/// </summary>
 		internal void MergeAddresses(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doCopy, [MarshalAs(UnmanagedType.U1)] bool isDuplicate)
 		{
@@ -508,6 +508,7 @@ namespace Valraria.Data
 				}
 				catch (Exception)
 				{
+					throw;
 				}
 			}
 		}
