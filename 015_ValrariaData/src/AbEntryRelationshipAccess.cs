@@ -400,13 +400,13 @@ namespace Valraria.Data
                 myUdfValueAcc.Type_Id = 60017;
                 if(myUdfValueAcc.Select(0))
                 {
-                    // Unlike DeleteRelationship, the cursor is released here before Delete is
+                    // As in DeleteRelationship, the cursor is released here after Delete is
                     // called.
-                    myUdfValueAcc.EndSelect(); // Release cursor before potential delete
                     if(!myUdfValueAcc.Delete())
                     {
                         throw new MxMaAccessDeleteException(myUdfValueAcc.GetLastEventDesc());
                     }
+                    myUdfValueAcc.EndSelect(); // Release cursor
                 }
             }
 
