@@ -155,7 +155,7 @@ namespace Valraria.Data
       if ((0<FromDate.Length) && (0<UntilDate.Length))
       {
         //start & end date
-        object objFromDate = FromDate;
+        object objFromDate = MxDateTime.Parse(FromDate);
         object objUntilDate = MxDateTime.Parse(UntilDate);
         m_pActionPlanTbl.SetRange("Start_Date",objFromDate,objUntilDate);
       }
@@ -691,6 +691,10 @@ namespace Valraria.Data
 
                                 //append the keys to keep
                                 sUsersKey = iTheNumber.ToString() + location.ToString();
+                                if (PlanLocationThatStay.ContainsKey(sUsersKey))
+                                {
+                                  continue;
+                                }
                                 PlanLocationThatStay.Add(sUsersKey,true);
                                 bUserExists = true;
                             
