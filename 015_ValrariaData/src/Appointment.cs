@@ -2799,8 +2799,8 @@ namespace Valraria.Data {
 
                 case 4:
                     // Yearly series with move-to-weekday set push a weekend date forward. Sunday
-                    // becomes Monday. Saturday becomes Sunday after the first check, so the second
-                    // check is skipped and the result is Sunday.
+                    // becomes Monday. Saturday is pushed two days by the second check, so it also
+                    // becomes Monday.
                     if (this.RecurringMoveToWeekday.m_iValue != 0)
                     {
                         if (AppTime.DayOfWeek == DayOfWeek.Sunday)
@@ -2809,7 +2809,7 @@ namespace Valraria.Data {
                         }
                         if (AppTime.DayOfWeek == DayOfWeek.Saturday)
                         {
-                            AppTime = AppTime.AddDays(1.0);
+                            AppTime = AppTime.AddDays(2.0);
                         }
                     }
                     break;
@@ -2854,7 +2854,9 @@ namespace Valraria.Data {
                 }
                 else
                 {
-                    if (this.RecurringOccurrences.m_iValue != 31)
+                    // No month has more than 23 weekdays, so any index from 23 upwards, including
+                    // the 31 marker, uses the last-weekday case below.
+                    if (this.RecurringOccurrences.m_iValue < 23)
                     {
                         int count = 0;
                         int month = AppTime.Month;
