@@ -531,7 +531,7 @@ namespace Valraria.Data
             else if (String.Compare(searchRange, MxSearchString.DateBeforeTomorrowCode, ignoreCase: true) == 0)
             {
                 start_Date = DateTime.MinValue;
-                endDateRange = dtCurrentDate.AddDays(1d);
+                endDateRange = dtCurrentDate;
             }
             else if (String.Compare(searchRange, MxSearchString.DateYesterdayCode, ignoreCase: true) == 0)
             {
@@ -839,7 +839,7 @@ namespace Valraria.Data
                 //search criteria might be some string like:prod200Test,which always try to get exactly string.
                 else
                 {
-                    if (!dataValue.ToUpper().StartsWith(Filter.ToUpper()))
+                    if (dataValue.ToUpper() != Filter.ToUpper())
                     {
                         returnValue = false;
                     }
