@@ -298,6 +298,7 @@ namespace Valraria.Data
                 }
             }
 
+            uAccess.Dispose();
             return sOwners.ToString();
         }
 
@@ -777,10 +778,9 @@ namespace Valraria.Data
 							app.Master_Number = nativeRecord.Master_Number;
 
 							app.Entity_Type = nativeRecord.Entity_Type;
-							// Lead_Id and Lead_Number are taken from Master_Id and Master_Number,
-							// not from the record's own lead fields.
-							app.Lead_Id = nativeRecord.Master_Id;
-							app.Lead_Number = nativeRecord.Master_Number;
+							// Lead_Id and Lead_Number are taken from the record's own lead fields.
+							app.Lead_Id = nativeRecord.Lead_Id;
+							app.Lead_Number = nativeRecord.Lead_Number;
 
 							app.Appointment_Id = nativeRecord.Appointment_Id;
 							app.Appointment_Number = nativeRecord.Appointment_Number;
