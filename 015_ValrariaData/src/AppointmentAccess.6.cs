@@ -498,10 +498,10 @@ namespace Valraria.Data
 				}
 				//Update UDF Values
 				udfValuesConnection.Clear();
-				// Custom field values are selected by the new appointment id, not the original
-				// one, and inserted again under that same key.
-				udfValuesConnection.Client_Id = newAppointmentId;
-				udfValuesConnection.Contact_Number = newAppointmentNum;
+				// Custom field values are selected by the original appointment id and inserted
+				// again under the new key.
+				udfValuesConnection.Client_Id = orgAppointmentId;
+				udfValuesConnection.Contact_Number = orgAppointmentNum;
 				if (udfValuesConnection.Select(0))
 				{
 					do
