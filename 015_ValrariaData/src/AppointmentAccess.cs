@@ -934,9 +934,9 @@ namespace Valraria.Data {
             {
               key = new MxKey();
               key.ObjectName = "AbLead";
-              // Rows are picked by Lead_Id, but the key value is built from Master_Id and
-              // Master_Number.
-              key.Value = string.Concat(this.m_pAppointmentsTbl.Master_Id, "^", Convert.ToString(this.m_pAppointmentsTbl.Master_Number));
+              // Rows are picked by Lead_Id, and the key value is built from Lead_Id and
+              // Lead_Number.
+              key.Value = string.Concat(this.m_pAppointmentsTbl.Lead_Id, "^", Convert.ToString(this.m_pAppointmentsTbl.Lead_Number));
               if (ret.Contains(key.ToString())) continue;
               ret.Add(key.ToString());
             }
