@@ -528,14 +528,14 @@ namespace Valraria.Data
 		// Gets the rest of the data from the data field.
 		private void GetBinaryDataOut(ArticleList pArticle)
 		{
-			// Second pass that loads file data only for articles whose extension is "ZIP", in any
-			// case. All their record ids are set inside one subfilter so that a single Select
-			// returns them.
+			// Second pass that loads file data only for articles whose extension is "ZIP", with or
+			// without its leading dot, in any case. All their record ids are set inside one
+			// subfilter so that a single Select returns them.
 			var ids = new ArrayList();
 
 			foreach (Article _article in pArticle)
 			{
-				if (_article.Extension.ToString().ToUpper().CompareTo("ZIP") == 0)
+				if (_article.Extension.ToString().TrimStart('.').ToUpper().CompareTo("ZIP") == 0)
 				{
 					// insert into the ids
 					ids.Add(_article.RecordId.ToString());
