@@ -253,9 +253,9 @@ namespace Valraria.Data
 					maAccessObj.SubFilterStart(false, false);
 	
 					// The characters + * % ? all become "|". Trailing bars are trimmed and one bar
-					// is added back. Only a comma closes a keyword, and each closed keyword is
-					// wrapped in "*". For example, "net+web,sql" becomes "net|web,sql|", which
-					// sets one like value, "*net|web*".
+					// is added back. A comma or the end of the text closes a keyword, and each closed
+					// keyword is wrapped in "*". For example, "net+web,sql" becomes "net|web,sql|",
+					// which sets two like values, "*net|web*" and "*sql*".
 					var parser = sSearch.Replace("+", "|").Replace("*", "|").Replace("%", "|").Replace("?", "|");
 					parser = parser.TrimEnd("|".ToCharArray()) + "|";
 	
@@ -271,6 +271,12 @@ namespace Valraria.Data
 						{
 							sKeywords += c;
 						}
+					}
+
+					sKeywords = sKeywords.TrimEnd("|".ToCharArray());
+					if (0 < sKeywords.Length)
+					{
+						maAccessObj.SetLikeValue(ArticleAccess.ms_arsaFieldNames[30], "*" + sKeywords + "*");
 					}
 	
 					maAccessObj.SubFilterEnd();
