@@ -126,14 +126,13 @@ namespace Valraria.Data
 				}
 				else if (!bInQuotes)	// outside of the quotes, increment the page var.
 				{
-					// Only a "src" at this exact spot, outside quotes, counts; IndexOf starting at
-					// i returns i only when the match begins there.
-					if (tmpStr[i] == ' ' && i == tmpStr.IndexOf("src", i, StringComparison.InvariantCultureIgnoreCase))
+					// Only a "src" just after this blank, outside quotes, counts; IndexOf starting at
+					// i + 1 returns i + 1 only when the match begins there.
+					if (tmpStr[i] == ' ' && i + 6 <= tmpStr.Length && i + 1 == tmpStr.IndexOf("src", i + 1, StringComparison.InvariantCultureIgnoreCase))
 					{
 						// The value starts 6 characters past i, skipping the text before it, and
-						// ends at the next ">". Every ">" was already replaced above, so this
-						// search finds nothing and src stays "".
-						iSrcEnd = tmpStr.IndexOf(">", i + 6);
+						// ends at the next closing quote.
+						iSrcEnd = tmpStr.IndexOf("\"", i + 6);
 						if (-1 < iSrcEnd)
 						{
 							src = tmpStr.Substring((i + 6), iSrcEnd - i - 6);
