@@ -1751,8 +1751,8 @@ namespace Valraria.Data
                     int id = Convert.ToInt32(s[0]);
                     int mandatory = Convert.ToInt32(s[1]);
 
-                    // Entries with id 327707 set type 60028 and then also reach the type 60025
-                    // check below. Entries with id 327687 reach only that check.
+                    // Entries with id 327707 apply only to type 60028. Entries with id 327687
+                    // reach only the type 60025 check below.
                     if (id != 327687)
                     {
                         if (id != 327707)
@@ -1768,6 +1768,7 @@ namespace Valraria.Data
                                 udfField.m_bMandatory = false;
                             }
                         }
+                        continue;
                     }
                     if (60025 == udfField.m_iTypeId)
                     {
@@ -2008,7 +2009,7 @@ namespace Valraria.Data
             bool bUserDateFormat = pOwner.Calendar.UseShortDateFormat.Value;
             string sDateSeparator = StringRes.GetString("FIELD_VALUE_DATE_SEPARATOR");
 
-            if (GetMacroValue(templateArgument, pUsers, StringRes.GetString("CS_MACRO_CASE_ID"), pCSCase.ArticleNumber.m_sValue, MergeTransformTypeNone, ref returnStr, cultureInfo)) return returnStr;
+            if (GetMacroValue(templateArgument, pUsers, StringRes.GetString("CS_MACRO_CASE_ID"), pCSCase.CaseId.m_sValue, MergeTransformTypeNone, ref returnStr, cultureInfo)) return returnStr;
             if (GetMacroValue(templateArgument, pUsers, StringRes.GetString("CS_MACRO_ASSIGNEDTO"), pCSCase.FieldViewValue(StringRes.GetString("FIELD_NAME_ASSIGNED_TO"), cultureInfo).ToString(), MergeTransformTypeFriendlyUserName, ref returnStr, cultureInfo)) return returnStr;
             if (GetMacroValue(templateArgument, pUsers, StringRes.GetString("CS_MACRO_BILLABLETIME"), pCSCase.FieldViewValue(StringRes.GetString("FIELD_NAME_BILLABLE_TIME"), cultureInfo).ToString(), MergeTransformTypeNone, ref returnStr, cultureInfo)) return returnStr;
             if (GetMacroValue(templateArgument, pUsers, StringRes.GetString("CS_MACRO_BILLINGRATE"), pCSCase.FieldViewValue(StringRes.GetString("FIELD_NAME_BILLING_RATE"), cultureInfo).ToString(), MergeTransformTypeNone, ref returnStr, cultureInfo)) return returnStr;
