@@ -133,12 +133,12 @@ namespace Valraria.Data
             if (null == Status)
             {
                 // Status uses the literal label "STATUS" rather than the default label; values run
-                // 0 to 10, yet status codes handled by StatusCodeToString go up to 199.
+                // 0 to 199, matching the status codes handled by StatusCodeToString.
                 pInt = new MxInteger(
                                   "STATUS"
                                 , populateFieldLabels ? "STATUS" : ""
                                 , 0
-                                , 10
+                                , 199
                                 , false
                                 );
                 Status = pInt;
