@@ -527,7 +527,7 @@ namespace Valraria.Data
             else
             {
                 this.maAccessObj.SubFilterStart(true, bNeg);
-                this.maAccessObj.SetFilterLike(sField, sSearch, bNeg, false);
+                this.maAccessObj.SetFilterLike(sField, sSearch, false, false);
                 this.maAccessObj.Opp_Type = 30;
                 this.maAccessObj.SubFilterEnd();
             }
