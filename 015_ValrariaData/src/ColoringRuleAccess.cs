@@ -256,7 +256,7 @@ namespace Valraria.Data {
 				//
 				// Can the user modify other people's private entries?
 				//
-				if(false == user.Rights.AllowModifyOtherUsersPrivateEntries.Value && 0 != sAction.CompareTo(ar.coe(7292)) && -1 == sSearchString.ToUpper().IndexOf(ar.coe(80688)))
+				if(false == user.Rights.AllowModifyOtherUsersPrivateEntries.Value && 0 != sAction.CompareTo(ar.coe(7292)) && (null == sSearchString || -1 == sSearchString.ToUpper().IndexOf(ar.coe(80688))))
 				{
 					//
 					// Is the user logged in an entry owned by him or his groups?
@@ -292,7 +292,7 @@ namespace Valraria.Data {
 				//
 				// Is the user trying to modify the records?
 				//
-				else if(0 == sAction.CompareTo(ar.coe(7292)) || -1 >= sSearchString.ToUpper().IndexOf(ar.coe(80576)))
+				else if(0 == sAction.CompareTo(ar.coe(7292)) || null == sSearchString || -1 >= sSearchString.ToUpper().IndexOf(ar.coe(80576)))
 				{
 					//
 					// Is the user logged in an entry owned by him or his groups?
