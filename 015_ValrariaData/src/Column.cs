@@ -322,6 +322,10 @@ namespace Valraria.Data
                             }
                         }
                     }
+                    else
+                    {
+                        bHaveNextRecord = pMadColumnData.GetNext();
+                    }
                 }
                 if (!bHaveNextRecord || nColumn_Id != pMadColumnData.Column_Id)
                 {
@@ -343,7 +347,7 @@ namespace Valraria.Data
             }
             if (this.Text.m_sValue.IndexOf("\u0006") != -1)
             {
-                this.Text.m_sValue = "";
+                this.SortText.m_sValue = this.SortText.m_sValue.Replace("\u0006", "");
             }
             if (this.Text.m_sValue.IndexOf("\u0006") != -1)
             {
