@@ -168,12 +168,12 @@ namespace Valraria.Data
 					{
 						string EndSingleQuote = "'";
 						string BegSingleQuote = "`";
-						// Each backtick becomes a quote before the IndexOf search, so iSlash is
-						// always 0 afterwards and fields are never added.
+						// Each backtick becomes a quote in CurrentField, so the separator is
+						// searched for in the original text, which has the same length.
 						string CurrentField = en.Current.ToString().Replace(BegSingleQuote, EndSingleQuote).Replace(BegSingleQuote, EndSingleQuote);
 						if (0 != CurrentField.Length)
 						{
-							int iSlash = CurrentField.IndexOf('`') + 1;
+							int iSlash = en.Current.ToString().IndexOf('`') + 1;
 							if (0 != iSlash)
 							{
 								string FieldIdTmp =
