@@ -508,12 +508,13 @@ namespace Valraria.Data{
 						}
 					}
 					whereClause.Append(")");
-					abEntries = abEntryAccess.ReadListFull(whereClause.ToString(), fieldList, true, 0);
-					foreach(AbEntry abEntry in abEntries){
+					var batchEntries = abEntryAccess.ReadListFull(whereClause.ToString(), fieldList, true, 0);
+					foreach(AbEntry abEntry in batchEntries){
 						int contactNo = abEntry.ContactNumber.m_iValue;
 						string clientId = abEntry.m_key.ToString();
 						// Hashtable.Add throws if the same key is added twice.
 						entryHash.Add(clientId, abEntry);
+						abEntries.Add(abEntry);
 					}
 					index = index + 1000;
 				}
