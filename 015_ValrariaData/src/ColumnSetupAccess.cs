@@ -518,10 +518,9 @@ namespace Valraria.Data
 
 			foreach (string value in list)
 			{
-				// The check is against the builder length, not the item count: after "(" plus the
-				// first value, a separator is only added once more than five characters are
-				// present. A first value shorter than five characters gets no comma after it.
-				if (stringBuilder.Length > 5)
+				// The check is against the builder length, not the item count: once anything
+				// follows the opening "(", a separator is added before each further value.
+				if (stringBuilder.Length > 1)
 				{
 					stringBuilder.Append(", ");
 				}
