@@ -475,6 +475,7 @@ namespace Valraria.Data
 				// Runs after the base constructor, whose Reset set the key while the type was
 				// still the default; Reset below puts the folder key in place.
 				m_DataType = LibraryDataType.Folder;  
+				Reset();
 
 				bThrowException = true; 	
 			}
