@@ -426,14 +426,14 @@ namespace Valraria.Data
 					string strSubKey = oConfigSetting.SubKeyCode.m_sValue;
 					if (0 == strSubKey.CompareTo("FORCE ANNOUNCEMENTS"))
 					{
-						// In this branch an integer value of 0 reads as true and any other value
-						// as false.
-						bool bF = 0 == oConfigSetting.IntegerValue.m_iValue ? true : false;
+						// In this branch any non-zero integer value reads as true and 0 as
+						// false.
+						bool bF = 0 != oConfigSetting.IntegerValue.m_iValue ? true : false;
 						m_bMyWorkDayStartupAnnouncements = bF;
 					}
 					else if (0 == strSubKey.CompareTo("STARTUP OPTION"))
 					{
-						bool bF = 0 == oConfigSetting.IntegerValue.m_iValue ? true : false;
+						bool bF = 0 != oConfigSetting.IntegerValue.m_iValue ? true : false;
 						m_bMyWorkDayStartupToDoList = bF;
 					}
 				}
