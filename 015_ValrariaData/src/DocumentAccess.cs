@@ -67,7 +67,15 @@ namespace Valraria.Data
 			}
 		}
 
-		private void AddToDocList(ref OptionList pOutList, string sRow) => AddToTaskList(ref pOutList, sRow, true);
+		private void AddToDocList(ref OptionList pOutList, string sRow)
+		{
+			IEnumerator enumD = ReadDocumentOrFolderList(sRow, false).GetEnumerator();
+			while(enumD.MoveNext())
+				pOutList.Add(enumD.Current as Option);
+			IEnumerator enumF = GetSubFolderList(sRow).GetEnumerator();
+			while(enumF.MoveNext())
+				AddToDocList(ref pOutList, (enumF.Current as Option).m_key.ToString());
+		}
 
 		//
 		// Summary:
@@ -867,8 +875,10 @@ namespace Valraria.Data
 						}
 						else
 						{
-							// This early return skips EndSelect and the COM release for the
-							// top-level folder.
+							// The top-level folder ends the walk, so the select is ended and the
+							// COM object released before returning.
+							mailAccess.EndSelect();
+							MxAccess.ReleaseComObject(mailAccess);
 							return(pList);
 						}
 					}
@@ -3378,9 +3388,8 @@ namespace Valraria.Data
 						{
 							WriteCompressedStream(sFilename, pData, tableId);
 						}
-						// A new file alone does not force an Update; the write happens only
-						// together with a property change.
-						if((bDoUpdate) && (!m_ILetters.Update()))
+						// Either a new file or a property change forces an Update.
+						if((bDoUpdate || bIsTemplateFile) && (!m_ILetters.Update()))
 							throw new MxMaAccessUpdateException(m_ILetters.GetLastEventDesc());
 						objWork = new object();
 						string sOrgTemplateDesc = "";
