@@ -357,7 +357,7 @@ namespace Valraria.Data
 
 			if (addressOnly)
 			{
-				string sPattern = @"(^[-a-zA-Z0-9_.]+@([-a-z0-9]+\.)+[a-z]{2,5}$)";
+				string sPattern = @"(^[-a-zA-Z0-9_.]+@([-a-zA-Z0-9]+\.)+[a-zA-Z]{2,5}$)";
 				return System.Text.RegularExpressions.Regex.IsMatch(sEmailAddress, sPattern);
 			}
 
