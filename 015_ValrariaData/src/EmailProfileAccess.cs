@@ -300,8 +300,9 @@ namespace Valraria.Data
             if (Key.IsForObject(Resources.GetString(7456)) && Key.Value1 == Resources.GetString(37799))
             {
                 int iEmailType = System.Convert.ToInt32(Key.Value2);
-                // The table is not cleared first, so anything left from an earlier call on this
-                // object also filters the selection.
+                // The table is cleared first so filters left from an earlier call on this
+                // object do not narrow the selection.
+                m_pMaEmailProfile.Clear();
                 m_pMaEmailProfile.Email_Type = iEmailType;
 
                 if (m_pMaEmailProfile.Select(0))
@@ -407,6 +408,10 @@ namespace Valraria.Data
                     {
                         // Matching lowercases both sides, but duplicates are checked on the
                         // original text, so entries that differ only in case can both be returned.
+                        if (orig == null)
+                        {
+                            continue;
+                        }
                         string trimorig = orig.ToLowerInvariant();
                         if (hseRetEmailAddresses.Contains(trimorig) && (false == retdupes.Contains(orig)))
                         {
