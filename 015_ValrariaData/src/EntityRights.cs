@@ -304,10 +304,9 @@ namespace Valraria.Data
             else
             {
                 // Add MemberKey to the Read Rights List if 'Everyone' isn't already the read access list member
-                if (!this.m_ReadAccessList.Contains(My.g("E")))
+                if (!this.m_ReadAccessList.Contains(My.g("E")) && !this.m_ReadAccessList.Contains(memKeyToAdd))
                 {
-                    // Duplicate keys are not checked here, so the same read key can be added
-                    // twice.
+                    // A key already in the read list is not added again.
                     this.m_ReadAccessList.Add(memKeyToAdd);
                 }
             }
