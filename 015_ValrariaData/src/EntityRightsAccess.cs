@@ -168,9 +168,9 @@ namespace Valraria.Data
 			}
 			NameValueCollection nameValueCollection2 = new NameValueCollection();
 			NameValueCollection nameValueCollection3 = new NameValueCollection();
-			// The loop runs only when a list holds two or more entries, so a list with a single
-			// entry leaves the stored rows unchanged.
-			if (fullAccessList.Count > 1)
+			// The loop runs only when a list holds at least one entry, so an empty list
+			// adds no owners.
+			if (fullAccessList.Count > 0)
 			{
 				foreach (string current in fullAccessList)
 				{
@@ -188,7 +188,7 @@ namespace Valraria.Data
 					nameValueCollection.Remove(current);
 				}
 			}
-			if (readAccessList.Count > 1)
+			if (readAccessList.Count > 0)
 			{
 				foreach (string current2 in readAccessList)
 				{
