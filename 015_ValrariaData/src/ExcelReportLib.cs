@@ -482,7 +482,7 @@ namespace Valraria.Data
 		{
 			//Make a key object; validate type.
 			MxKey key = new MxKey(sKey);
-			if (!key.IsForObject("TemplateDocument"))
+			if (!key.IsForObject("ExcelReportLib"))
 				throw new MxKeyTypeException(sKey);
 			//Update yourself
 			int myKey = Convert.ToInt32(key.a());
