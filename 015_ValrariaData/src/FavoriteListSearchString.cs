@@ -139,7 +139,7 @@ namespace Valraria.Data
 						// If the related record could not be resolved, nothing can be found.
 						if (-1 == o || 0 == t || 0 == d)
 						{
-							maAccessObj.Related_To = 8249;
+							maAccessObj.Related_To = 8239;
 							break;
 						}
 						IFavoritesData ia = maHost.CreateObject("MxFavData", loginString) as IFavoritesData;
