@@ -527,9 +527,8 @@ namespace Valraria.Data
 		internal void InitKey()
 		{
 			m_key.ObjectName = "LEAD";
-			// Instance keys always carry number 0, whatever LeadNumber holds, so they match
-			// BuildLeadKey(id, 0) only.
-			m_key.Value = LeadId.ToString() + "\x00" + "0";
+			// Instance keys carry the current LeadNumber, so they match BuildLeadKey(id, number).
+			m_key.Value = LeadId.ToString() + "\x00" + System.Convert.ToString(LeadNumber.m_iValue);
 		}
 
 		//Save To Record
