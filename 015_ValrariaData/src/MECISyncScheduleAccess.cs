@@ -477,6 +477,7 @@ namespace Valraria.Data {
 
             }
             catch (Exception e) {
+                throw;
             }
         }
 
@@ -720,7 +721,7 @@ namespace Valraria.Data {
             // carry into this insert.
             tbl.Clear();
             IMECISyncScheduleTbl tbl2 = this.m_mECISyncScheduleTbl;
-            tbl2.Personal = 1;
+            tbl2.Personal = 0;
             this.m_mECISyncScheduleTbl.Enabled = iEnabled;
             this.m_mECISyncScheduleTbl.RecurType = 4;
             this.m_mECISyncScheduleTbl.RecurDataInt = 1;
@@ -934,7 +935,7 @@ namespace Valraria.Data {
                 MxKey pMxKey = new MxKey(sSyncKeyParam);
 
                 // int.Parse throws a FormatException when the key value is not an integer; in
-                // SaveMobileSyncSetting that ends the whole save through the outer catch, and rows
+                // SaveMobileSyncSetting that ends the whole save and reaches its caller, and rows
                 // not written yet stay unchanged.
                 int iSyncKey = int.Parse(pMxKey.Value);
 
