@@ -661,7 +661,9 @@ namespace Valraria.Data
 					// marker is absent the flag is false, which overrides the true set by Init.
 					IgnoreDocSize.ValueNoCheck = !pMECISyncSchedule.SyncCriteria.m_sValue.Contains(ar.coe(115984)) ? false : true;
 					DocType.m_sValue = ExtractSetting(ar.coe(116003), pMECISyncSchedule.SyncCriteria.m_sValue);
-					DocSizeBytes.m_dValue = System.Convert.ToDouble(ExtractSetting(ar.coe(116014), pMECISyncSchedule.SyncCriteria.m_sValue));
+					string sDocSize = ExtractSetting(ar.coe(116014), pMECISyncSchedule.SyncCriteria.m_sValue);
+					if (!string.IsNullOrEmpty(sDocSize))
+						DocSizeBytes.m_dValue = System.Convert.ToDouble(sDocSize);
 					GetTime(DocAgeMinutes, ar.coe(116024), pMECISyncSchedule.SyncCriteria.m_sValue);
 
 
