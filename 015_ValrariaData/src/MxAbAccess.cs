@@ -83,9 +83,9 @@ namespace Valraria.Data
       this.alternateFieldNamesResource = rm;
     }
     /// <summary>
-    /// Strips leading characters that cannot start a number; '-', '.', ',' and digits count as
-    /// numeric. For example, "$12.50" becomes "12.50". Throws on null, and an empty string is
-    /// returned unchanged.
+    /// Strips leading characters that cannot start a number and trailing ones that cannot end it;
+    /// '-', '.', ',' and digits count as numeric. For example, "$12.50" and "12.50 kg" become
+    /// "12.50". Throws on null, and an empty string is returned unchanged.
     /// </summary>
     internal String TrimNonNumeric(String csvvalue)
     {
@@ -115,8 +115,8 @@ namespace Valraria.Data
         }
       }
       // calculate the number of characters to strip at the end
-      int lastgood = ((csvvalue.Length - 1 == 0) ? 0 : 1);
-      for (int i = lastgood; i > emptyIndex && i < csvvalue.Length; i--) {
+      int lastgood = csvvalue.Length - 1;
+      for (int i = lastgood; i > emptyIndex && i < csvvalue.Length && endIndex == lastgood - i; i--) {
         sbyte ch = (sbyte) csvvalue[i];
         switch (ch) {
           case 45: /* - */
