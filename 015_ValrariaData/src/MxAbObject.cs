@@ -136,13 +136,13 @@ namespace Valraria.Data
         internal void SetFieldLabels(BridaTix.IMaHost ma, string conId, ResourceManager theFieldNamesResource)
         {
             object sessionUserIdObj = null;
-            // The session user id is read through the out value. The returned flag is not checked,
-            // so a null user object makes the next line throw.
+            // The session user id is read through the out value. When the lookup fails or yields
+            // no user object, an empty user id is used.
             bool bRet = ma.GetConnectionUserId(conId, out sessionUserIdObj);
 
             // The user id is upper-cased because dictionary keys are case-sensitive, and this
             // keeps ids that differ only in case mapping to the same customization entry.
-            string sessionUserId = sessionUserIdObj.ToString().ToUpper();
+            string sessionUserId = (bRet && sessionUserIdObj != null) ? sessionUserIdObj.ToString().ToUpper() : string.Empty;
             string sessionAddrBook = GetAddressBookKeyFromConnectionId(ma, conId);
             SetFieldLabels(sessionAddrBook, sessionUserId, theFieldNamesResource, null);
         }
