@@ -86,9 +86,10 @@ namespace Valraria.Data
 			// Check to see if there is an item at the passed index.
 			if(iIndex <= Count - 1 && iIndex >= 0)
 			{ 
-				string sField = this[iIndex].m_sFieldName;
+				MxField pField = this[iIndex];
+				string sField = ( pField.m_iOptionListId != 0 && pField.m_iOptionListId <= 82000 ) ? pField.m_iOptionListId.ToString() : pField.m_sFieldName;
 				// If there is then remove the key from hash table first.
-				if(hash.ContainsKey(sField))
+				if(hash.ContainsKey(sField) && object.ReferenceEquals(hash[sField], pField))
 				{
 					hash.Remove(sField);
 				}
