@@ -270,9 +270,9 @@ namespace Valraria.Data
             }
             catch (Exception)
             {
-                // Unlike the exact-match path, a key that fails to parse or dispose here adds no
-                // filter at all and raises no error.
-                return;
+                // As in the exact-match path, a key that fails to parse or dispose here ends in
+                // MxKeyTypeException.
+                throw new MxKeyTypeException(sSearch);
             }
             if (0 >= text.Length)
             {
