@@ -158,6 +158,7 @@ namespace Valraria.Data
             while (activityEnumerator.MoveNext())
             {
                 OpportunityActivity opportunityActivity = activityEnumerator.Current as OpportunityActivity;
+                DateTime now = DateTime.Now;
                 DateTime dueDate;
                 try
                 {
@@ -167,11 +168,11 @@ namespace Valraria.Data
                 {
                     // A due date that cannot be parsed counts as now. The overdue test then sees a
                     // zero tick difference and does not fire for that activity.
-                    dueDate = DateTime.Now;
+                    dueDate = now;
                 }
                 // An open activity whose due date has passed ends the rating at once with 3339,
                 // before any counting. The later checks never run in that case.
-                if (0L < DateTime.Now.Ticks - dueDate.Ticks && 0 == opportunityActivity.ActivityTask.Completed.m_iValue)
+                if (0L < now.Ticks - dueDate.Ticks && 0 == opportunityActivity.ActivityTask.Completed.m_iValue)
                 {
                     return 3339;
                 }
