@@ -660,8 +660,8 @@ namespace Valraria.Data
 			SortedList htLookup = new SortedList();
 
             // Users who may modify others' private entries skip the membership filter and see
-            // every sales team. So does the current-user-only mode.
-            if (!bGetTeamOfCurrentUserOnly && !l_user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
+            // every sales team, unless the current-user-only mode is asked for.
+            if (bGetTeamOfCurrentUserOnly || !l_user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
 			{
                pTeamMember.Clear();
 					pTeamMember.Team_Type = 0;  // Sales Team
@@ -686,7 +686,7 @@ namespace Valraria.Data
 				pTeam.Dynamic_Team = 0;  // Regular Sales Team
          // Restricts the team query to the collected IDs. With no memberships, team ID -5 is used
          // so that no team can match.
-         if (!bGetTeamOfCurrentUserOnly && !l_user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
+         if (bGetTeamOfCurrentUserOnly || !l_user.Rights.AllowModifyOtherUsersPrivateEntries.Value)
          {
             if (0 < htLookup.Values.Count)
                pTeam.SetEnumValue(Team.m_sPOpp_TeamId_Field, JoinValues(htLookup));
