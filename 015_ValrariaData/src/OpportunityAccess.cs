@@ -862,6 +862,7 @@ namespace Valraria.Data
 						// Descriptions are keyed by the contact key string. Hashtable.Add throws
 						// if the same contact is linked twice to one role.
 						descriptions.Add(contactKey.ToString(), m_oppLink.Description); } while (m_oppLink.GetNext());
+					m_oppLink.EndSelect();
 					// Only leading separator characters are trimmed from the joined keys. Each key
 					// is wrapped in its own delimiters before being placed into the search string.
 					string sKeys = keysBuilder.ToString().TrimStart(ar.coe(23065).ToCharArray());
