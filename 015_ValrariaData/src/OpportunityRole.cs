@@ -345,7 +345,7 @@ namespace Valraria.Data
 					int iSumOfWeights = 0;
 					/* Scale every role other than the supplied one towards a total of 100.
 					 */
-					double fRatio = (double)(100 - iWeight) / (double)(iTotal - iWeight);
+					double fRatio = (iTotal != iWeight) ? (double)(100 - iWeight) / (double)(iTotal - iWeight) : 0.0;
 					foreach(OpportunityRole oRole in pList)
 					{
 						// A role is held fixed only when both its name and its weight match pRole;
