@@ -1280,8 +1280,8 @@ namespace Valraria.Data
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_StageAge)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				// A stage-age range filters the cost column.
-				maAccessObj.SetRange(MxOpportunityData.COST, sMin, sMax);
+				// A stage-age range filters the current stage age column.
+				maAccessObj.SetRange(MxUdfData.CURRENT_STAGE_AGE, sMin, sMax);
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_Figure)) ||
