@@ -99,6 +99,8 @@ namespace Valraria.Data
             // The record's Interval carries DurationSeconds; WriteTo writes it back to the same
             // column.
             DurationSeconds.m_iValue = pObject.Interval;
+            EffortSeconds.m_iValue = pObject.Duration;
+            Cost.m_dValue = pObject.Cost;
 
             SetKey();
 
