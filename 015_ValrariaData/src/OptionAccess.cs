@@ -13,6 +13,7 @@ namespace Valraria.Data
       private bool m_bUniverseChecked;                               // Indicates if the user universe is checked
       private bool m_bHasSelectedUser;                               // Indicates if there is a user selected by an administrator
       private System.Collections.ArrayList m_aUniverseKeyList;       // Cached user and group universe keys
+      private string m_sUniverseKeyUserId;                           // Id of the user whose universe is cached
       private UserList m_pUserListCache;                             // Cache the user list
       private System.Collections.ArrayList m_aSortedUserList;        // Cache the list of users
       private System.Collections.Generic.Dictionary<int, OptionList> m_pUdfOptionCache; // Temporary cache for UDF 
@@ -1177,11 +1178,11 @@ namespace Valraria.Data
       /// </summary>
       public ArrayList ReadUserAndGroupUniverseKeyList(User user)
       {
-         // The universe is computed once per instance and cached in m_aUniverseKeyList. Later
-         // calls return that cached list whatever user they pass.
-         // SetUserAndGroupUniverseRestricted does not reset it, so only a new OptionAccess builds
-         // it again.
-         if (m_aUniverseKeyList == null)
+         // The universe is computed once per user and cached in m_aUniverseKeyList. Later
+         // calls for the same user return that cached list.
+         // SetUserAndGroupUniverseRestricted does not reset it, so only a new OptionAccess or a
+         // different user builds it again.
+         if (m_aUniverseKeyList == null || m_sUniverseKeyUserId != user.UserId.ToString())
          {
             BridaTix.IGroupMembers pGroupMembers = null;
             ArrayList aRestrictedUserKeyList = new ArrayList();
@@ -1303,6 +1304,7 @@ namespace Valraria.Data
 
             MxAccess.ReleaseComObject(pGroupMembers);
             m_aUniverseKeyList = aUnknowUserIdList;
+            m_sUniverseKeyUserId = user.UserId.ToString();
          }
          return m_aUniverseKeyList;
       }
