@@ -40,7 +40,7 @@ namespace Valraria.Data
                 { }
             }
             m_qms.SubFilterEnd();
-            m_qms.SetSortOrder("Quota_Data_Machine_Id,Quota_Sequence_Number,Milestone");
+            m_qms.SetSortOrder("Quota_Data_Machine_Id,Quota_Sequence_Number,MonthNumber");
             if (m_qms.Select(0))
             {
                do
@@ -74,7 +74,7 @@ namespace Valraria.Data
                 { }
             }
             m_qms.SubFilterEnd();
-            m_qms.SetSortOrder("Quota_Data_Machine_Id,Quota_Sequence_Number,Milestone");
+            m_qms.SetSortOrder("Quota_Data_Machine_Id,Quota_Sequence_Number,MonthNumber");
             if (m_qms.Select(0))
             {
                do
