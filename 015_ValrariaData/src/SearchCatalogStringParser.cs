@@ -371,7 +371,9 @@ namespace Valraria.Data
             }
             else if (iElementId == 6843)
             {
-                searchCatalogNativeRecord.CodeId = Convert.ToInt32(sMinValue);
+                int parsedCodeId;
+                if (int.TryParse(sMinValue, out parsedCodeId))
+                    searchCatalogNativeRecord.CodeId = parsedCodeId;
                 searchCatalogNativeRecord.EndValue = string.Empty;
                 searchCatalogNativeRecord.StartValue = string.Empty;
             }
