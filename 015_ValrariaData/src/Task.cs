@@ -2226,7 +2226,7 @@ namespace Valraria.Data
                     else if (!string.IsNullOrEmpty(OpportunityId.ToString()))
                     {
                         MxKey oppKey = new MxKey();
-                        oppKey.ObjectName = CONTACT_R;
+                        oppKey.ObjectName = OPPORTUNITY;
                         oppKey.Value = OpportunityId.ToString() + KEY_SEPARATOR + OpportunityNumber.ToString();
                         ParentKey.m_sValue = oppKey.ToString();
                         ParentContactKey.m_sValue = "";
@@ -2623,8 +2623,8 @@ namespace Valraria.Data
         {
             MxKey key = new MxKey(sKey);
 
-            // Task and action-plan keys both set the record id from the whole key value and then
-            // rebuild m_key.
+            // A task key sets the record id from the key value, an action-plan key sets the plan
+            // id and number, and both then rebuild m_key.
             if (key.IsForObject(TASK_TYPE))
             {
                 RecordId.m_iValue = Convert.ToInt32(key.Value);
@@ -2632,7 +2632,8 @@ namespace Valraria.Data
             }
             else if (key.IsForObject(ACTION_PLAN_OBJECT))
             {
-                RecordId.m_iValue = Convert.ToInt32(key.Value);
+                PlanId.m_sValue = key.Value1;
+                PlanNumber.m_iValue = Convert.ToInt32(key.Value2);
                 Task_NotificationFieldsReset();
             }
             else
