@@ -409,6 +409,7 @@ namespace Valraria.Data
 			}
 			catch( MxException )
 			{
+				throw;
 			}
             return tasks;
         }//ReadTaskList()
@@ -540,6 +541,7 @@ namespace Valraria.Data
 			}
 			catch( MxException )
 			{
+				throw;
 			}
             return retKeys;
 	    }
@@ -727,6 +729,7 @@ namespace Valraria.Data
                     // Tasks with RelatedTo 3 are never logged as scheduled.
                     if( pTask.RelatedTo.m_iValue != 3 )
                     {
+                        m_storedOwnerId = null;
                         LogTaskToNote(pTask, 0);
                     }
                 }
@@ -977,6 +980,7 @@ namespace Valraria.Data
 				TaskList tasks = ReadList(searchKey, 0);
 				if(tasks.Count > 0)
 				{
+					m_storedOwnerId = null;
 					LogTaskToNote(tasks[0], 5);
 				}
 			}
@@ -1094,8 +1098,8 @@ namespace Valraria.Data
 
 			string assignedTo = null;
 			string emailKey = null;
-			// m_storedOwnerId is set only by Update and Reassign. On other paths it may hold a
-			// previous call's owner or be null.
+			// m_storedOwnerId is set by Update and Reassign, and cleared before logging an insert
+			// or a delete.
 			string fromWho = m_storedOwnerId;
 			if(fromWho!=null)
 			{
@@ -1703,6 +1707,7 @@ namespace Valraria.Data
             }
             catch( MxException )
             {
+                throw;
             }
             return table;
         }
