@@ -372,11 +372,26 @@ namespace Valraria.Data
                 // The input is upper-cased with the invariant culture before comparing, so
                 // matching ignores case.
                 if (0 == sSearch.ToUpperInvariant().CompareTo(ar.coe(72077)))
-                    mTaskMaAccess.TaskFlags = 1;
+                {
+                    if (mTaskMaAccess != null)
+                        mTaskMaAccess.TaskFlags = 1;
+                    else
+                        mTaskTblAccess.TaskFlags = 1;
+                }
                 else if (0 == sSearch.ToUpperInvariant().CompareTo(ar.coe(72082)))
-                    mTaskMaAccess.TaskFlags = 1;
+                {
+                    if (mTaskMaAccess != null)
+                        mTaskMaAccess.TaskFlags = 1;
+                    else
+                        mTaskTblAccess.TaskFlags = 1;
+                }
                 else
-                    mTaskMaAccess.TaskFlags = 3333;
+                {
+                    if (mTaskMaAccess != null)
+                        mTaskMaAccess.TaskFlags = 3333;
+                    else
+                        mTaskTblAccess.TaskFlags = 3333;
+                }
             }
             else
             {
@@ -612,7 +627,6 @@ namespace Valraria.Data
                     AddFilter(maAccount, ar.coe(32364), ar.coe(72009),
                           fieldValue, searchClient, searchContact);
                 }
-                maAccount.EndSelectFilter();
                 maAccount.EndSelectFilter();
             }
             // When Select returns false there are no rows, and EndSelect is not called.
