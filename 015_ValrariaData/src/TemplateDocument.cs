@@ -677,11 +677,15 @@ namespace Valraria.Data
 
         /// <summary>
         /// Decodes with UTF-8 despite the name. If the object is not a byte array, the as cast
-        /// yields null and GetString throws.
+        /// yields null and the text is treated as empty.
         /// </summary>
         internal String GetUTF16EncodedBytesAsString(Object bytesObject)
         {
             Byte[] bytesArray = bytesObject as Byte[];
+            if( null == bytesArray)
+            {
+                return String.Empty;
+            }
             System.Text.UTF8Encoding u8 = new System.Text.UTF8Encoding();
             return u8.GetString(bytesArray);
         }
