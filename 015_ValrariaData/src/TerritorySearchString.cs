@@ -127,8 +127,8 @@ namespace Valraria.Data
                                 try
                                 {
                                     // The manager id in sSearch must parse as an integer; if it
-                                    // does not, Convert.ToInt32 throws, the catch swallows it and
-                                    // no filter is added.
+                                    // does not, Convert.ToInt32 throws and the exception is
+                                    // passed on to the caller.
                                     pManagerObj = maHost.CreateObject(BridaTix.MaObjectType.maObjTridentEntityManager, loginString) as BridaTix.ITerritoryManager;
                                     pManagerObj.Clear();
                                     pManagerObj.Manager_Id = Convert.ToInt32(sSearch).ToString();
@@ -160,8 +160,9 @@ namespace Valraria.Data
                                 catch
                                 {
                                     // The COM object is released on failure as well, and the
-                                    // exception is not thrown again.
+                                    // exception is thrown again.
                                     MxSearchString.ReleaseComObject(pManagerObj);
+                                    throw;
                                 }
                             }
                             break;
