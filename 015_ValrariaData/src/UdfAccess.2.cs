@@ -48,9 +48,14 @@ namespace Valraria.Data
 					pfav.Delete();
 					pfav.EndSelect();
 				}
+				else
+				{
+					MxAccess.ReleaseComObject(favDataCrit);
+					MxAccess.ReleaseComObject(pfav);
+					break;
+				}
 
-				// With no assignment row found, iProcessId stays 0, so the following pass selects
-				// on process id 0.
+				// With no assignment row found, nothing further is deleted.
 				pfav.Clear();
 
 				// Data Type = 1 - Key
@@ -811,6 +816,7 @@ namespace Valraria.Data
 			// A new setting stores the user name in upper case, while the search criteria use it
 			// as read.
 			pSetting.TaskCode.Value = sUser.ToUpper();
+			pSetting.IntegerValue.Value = bVal ? 1 : 0;
 			settingAccess.Insert(pSetting);
 		}
 
