@@ -79,10 +79,10 @@ namespace Valraria.Model
 
     public string GetDisplayValue(IGeoLocation o)
     {
-      // The text is latitude first, then longitude, with no space, such as "51.5,-0.12", so
-      // TryParse can read it back.
+      // The text is latitude first, then longitude, with no space, such as "51.5,-0.12", in the
+      // invariant culture, so TryParse can read it back.
       if (ModelHelpers.HasValue(o))
-        return string.Format("{0},{1}", ((IMultiValue)o).Property<INumeric>(FN_LATITUDE).Value, ((IMultiValue)o).Property<INumeric>(FN_LONGITUDE).Value);
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", ((IMultiValue)o).Property<INumeric>(FN_LATITUDE).Value, ((IMultiValue)o).Property<INumeric>(FN_LONGITUDE).Value);
       return "";
     }
 
