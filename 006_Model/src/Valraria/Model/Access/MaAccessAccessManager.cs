@@ -98,17 +98,24 @@ namespace Valraria.Model.Access
             get
             {
                 // The activation context must be active while the host is created and initialized,
-                // and is popped on every call, even when the host already exists.
+                // and is popped on every call, even when the host already exists or creating it
+                // throws.
                 var cookie = RegFreeCOM.PushActivationContext();
-                if (maHost == null)
+                try
                 {
-                    maHost = new BridaTix.MaHostClass();
-                    // convertTimeZone is never set in this class, so it is false unless a subclass
-                    // sets it before the first call.
-                    maHost.Init("Valraria.Net", abKey, 4, "", "");
-                    maHost.EnableTimeZoneConversion(convertTimeZone);
+                    if (maHost == null)
+                    {
+                        maHost = new BridaTix.MaHostClass();
+                        // convertTimeZone is never set in this class, so it is false unless a subclass
+                        // sets it before the first call.
+                        maHost.Init("Valraria.Net", abKey, 4, "", "");
+                        maHost.EnableTimeZoneConversion(convertTimeZone);
+                    }
                 }
-                RegFreeCOM.PopActivationContext(cookie);
+                finally
+                {
+                    RegFreeCOM.PopActivationContext(cookie);
+                }
 
                 return maHost;
             }                       
