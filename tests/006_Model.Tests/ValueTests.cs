@@ -34,5 +34,24 @@ namespace Valraria.Model.Tests
             Assert.False(location.TryParse("10,-180.5"));
             Assert.Equal("51.5,-0.25", location.DisplayValue);
         }
+
+        [Fact]
+        public void AddressGeoLocation_CommaDecimalCultureReadsItsOwnTextBack()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var location = new GeoLocationSchema(Context, new FieldCode("GL")).CreateObject<GeoLocation>();
+
+                Assert.True(location.TryParse("51.5,-0.25"));
+                Assert.True(location.TryParse(location.DisplayValue));
+                Assert.Equal("51.5,-0.25", location.DisplayValue);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
