@@ -53,5 +53,17 @@ namespace Valraria.Model.Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void EmailAddress_NameComesBeforeTheAddressAndParsesBack()
+        {
+            var email = new EmailAddressSchema(Context, new FieldCode("Email")).CreateObject<EmailAddressField>();
+            email.Address = "ann@example.com";
+            email.DisplayName = "Ann Lee";
+
+            Assert.Equal("Ann Lee <ann@example.com>", email.GetValue());
+            Assert.True(email.ParseValue(email.GetValue()));
+            Assert.Equal(new[] { "ann@example.com", "Ann Lee" }, new[] { email.Address, email.DisplayName });
+        }
     }
 }
