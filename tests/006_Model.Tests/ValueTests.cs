@@ -65,5 +65,14 @@ namespace Valraria.Model.Tests
             Assert.True(email.ParseValue(email.GetValue()));
             Assert.Equal(new[] { "ann@example.com", "Ann Lee" }, new[] { email.Address, email.DisplayName });
         }
+
+        [Fact]
+        public void Folder_DisplayValueIsItsName()
+        {
+            var folder = new FolderSchema(Context, new FieldCode("Folder")).CreateObject<IFolderObject>();
+            folder.Property<IStringValue>(FolderSchema.NameProperty).Value = "Key accounts";
+
+            Assert.Equal("Key accounts", folder.DisplayValue);
+        }
     }
 }
