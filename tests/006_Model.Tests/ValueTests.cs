@@ -74,5 +74,11 @@ namespace Valraria.Model.Tests
 
             Assert.Equal("Key accounts", folder.DisplayValue);
         }
+
+        [Fact]
+        public void ClientType_SalesOrderNameMapsBackToOrder()
+        {
+            Assert.Equal(ClientType.Order, Misc.Entity2ClientType(Misc.ClientType2Entity(ClientType.Order).Single()));
+        }
     }
 }
