@@ -80,5 +80,11 @@ namespace Valraria.Model.Tests
         {
             Assert.Equal(ClientType.Order, Misc.Entity2ClientType(Misc.ClientType2Entity(ClientType.Order).Single()));
         }
+
+        [Fact]
+        public void FieldCode_AbsoluteCodeWithTwoAncestorsGivesItsSubProperty()
+        {
+            Assert.Equal("Sub", new FieldCode("/A/B/C").ParseSubProperty("/A/B/C/Sub"));
+        }
     }
 }
