@@ -86,5 +86,13 @@ namespace Valraria.Model.Tests
         {
             Assert.Equal("Sub", new FieldCode("/A/B/C").ParseSubProperty("/A/B/C/Sub"));
         }
+
+        [Fact]
+        public void Boolean_TwoFalseNamedItemsMakeItemZeroTrue()
+        {
+            var items = new System.Collections.Generic.List<Access.UdfDefinitionRecord> { new Access.UdfDefinitionRecord { Name = "False A" }, new Access.UdfDefinitionRecord { Name = "False B" } };
+
+            Assert.Equal(0, new BooleanSchema(Context, new FieldCode("Flag")).ResolveTrueIndex(items));
+        }
     }
 }
