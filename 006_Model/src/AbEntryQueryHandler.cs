@@ -221,9 +221,9 @@ class AbEntryQueryHandler : ValrariaDataQueryHandler<IAbEntryObject>
 
     if (o.Schema.Code.ID == StringTableLoader.GetString(16533))
     {
-      if (o.Items.Exists(key => key.Id.StartsWith(StringTableLoader.GetString(30486))))
+      if (o.Items.Exists(key => key.HasId && key.Id.StartsWith(StringTableLoader.GetString(30486))))
       {
-        defaultEntryUserKeys.AddRange(o.Items.FindAll(key => key.Id.StartsWith(StringTableLoader.GetString(30486))).ConvertAll<string>(key => new UidKey(key.Id.Substring(1), false).Value));
+        defaultEntryUserKeys.AddRange(o.Items.FindAll(key => key.HasId && key.Id.StartsWith(StringTableLoader.GetString(30486))).ConvertAll<string>(key => new UidKey(key.Id.Substring(1), false).Value));
       }
       else if (o.OrRelated)
       {

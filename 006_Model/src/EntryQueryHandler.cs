@@ -176,10 +176,10 @@ internal class EntryQueryHandler : ValrariaDataQueryHandler<IOpportunityObject>
                     defaultEntryUserKeys.Add(new UidKey(o.LowerItem.Id.Substring(1, o.LowerItem.Id.Length - 5), false).Value);
                 }
             }
-            else if (o.Items.Exists(c => c.Id.StartsWith(StringTableLoader.GetString(30486))))
+            else if (o.Items.Exists(c => c.HasId && c.Id.StartsWith(StringTableLoader.GetString(30486))))
             {
                 // Only matching Ids are collected, and repeated clauses can add duplicate keys.
-                defaultEntryUserKeys.AddRange(o.Items.FindAll(c => c.Id.StartsWith(StringTableLoader.GetString(30486))).ConvertAll(c => new UidKey(c.Id.Substring(1, c.Id.Length - 5), false).Value));
+                defaultEntryUserKeys.AddRange(o.Items.FindAll(c => c.HasId && c.Id.StartsWith(StringTableLoader.GetString(30486))).ConvertAll(c => new UidKey(c.Id.Substring(1, c.Id.Length - 5), false).Value));
             }
         }
         return base.Build(o);
