@@ -175,6 +175,18 @@ namespace Campaigns.Tests
         }
 
         [Fact]
+        public void APreferenceSaveThatFailsIsReportedNotConfirmed()
+        {
+            Page page = new Page("Request=managepreference&AB=DemoAB&CliId=NOBODY&ContNum=0");
+
+            page.Types.Items[0].Selected = true;
+            page.Submit();
+
+            Assert.Null(page.RedirectedTo);
+            Assert.Equal("Unable to save email preferences.|", page.Text);
+        }
+
+        [Fact]
         public void TheConfirmationNeedsNoSignIn()
         {
             Page page = new Page("Request=preferenceUpdate", signedIn: false);
