@@ -143,9 +143,11 @@ class WidgetConfigAccess : WidgetConfigAccessBase, IWidgetConfigAccess
                 // get the WidgetConfig
                 if (reader.HasRows && reader.Read())
                 {
-                    // Assigns to the local parameter only; the caller's object is not filled by
-                    // this read, only the return value reports that a row was found.
-                    o = MapRecord(reader, 0);
+                    // Each binding reads its columns from the record into the caller's object.
+                    foreach (var atom in FieldMappings)
+                    {
+                        atom.ReadInto(@int => reader[@int], o[atom.ID]);
+                    }
                     return true;
                 }
             }
