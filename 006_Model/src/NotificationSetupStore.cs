@@ -140,9 +140,9 @@ internal class NotificationSetupStore : NotificationSetupLoader, INotificationSe
 			{
 				if (reader.HasRows && reader.Read())
 				{
-					// Reassigning the parameter does not reach the caller, who sees only the true
-					// result and not the loaded record.
-					o = LoadRecord(reader, 0);
+					// Each field reads its columns from the record into the caller's object.
+					foreach (var field in FieldList)
+						field.ReadInto(i => reader[i], ((IMultiValue)o).Property<IValue>(field.ID));
 					return true;
 				}
 			}
