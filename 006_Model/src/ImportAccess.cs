@@ -25,8 +25,7 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
     }
 
     /// <summary>
-    /// Returns true when a row matches the key. The object built from the row goes only to the
-    /// local parameter, so the caller's instance is not filled by this method.
+    /// Returns true when a row matches the key, and fills the caller's object from that row.
     /// </summary>
     public bool Read(IImportObject o, IScope scope, ImportKey key)
     {
@@ -50,7 +49,8 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
                 // Only the first matching row is used. Any further rows are ignored.
                 if (reader.HasRows && reader.Read())
                 {
-                    o = this.CreateObjectFromRecord(reader);
+                    foreach (var field in this.Columns)
+                        field.ReadInto(i => reader[i], o.Property<IValue>(field.ID));
                     return true;
                 }
             }

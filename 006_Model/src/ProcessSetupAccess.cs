@@ -47,7 +47,8 @@ class ProcessSetupAccess : ProcessSetupBase,
                 // Only the first row is used; no row gives false.
                 if (reader.HasRows && reader.Read())
                 {
-                    o = ReadObject(reader, 0);
+                    foreach (var fieldBinder in processSetupFields)
+                        fieldBinder.ReadInto(ordinal => reader[ordinal], o.Property<IValue>(fieldBinder.ID));
                     return true;
                 }
             }

@@ -45,9 +45,8 @@ internal class ProcessStageAccess : ProcessStageAccess2, IProcessStageAccess, IA
             {
                 if (r.HasRows && r.Read())
                 {
-                    // Assigning the parameter does not reach the caller's object, so the caller
-                    // only sees the return value unless ReadObject fills o in place.
-                    o = ReadObject(r, 0);
+                    foreach (SecureRecordBase.ColumnBinding p in Fields)
+                        p.ReadInto(ordinal => r[ordinal], o.Property<IValue>(p.ID));
                     return true;
                 }
             }

@@ -38,7 +38,8 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
             {
                 if (sqlDataReader.HasRows && sqlDataReader.Read())
                 {
-                    o = ReadObject(sqlDataReader);
+                    foreach (SecureRecordBase.ColumnBinding item in mappedFields)
+                        item.ReadInto(i => sqlDataReader[i], o.Property<IValue>(item.ID));
                     return true;
                 }
             }
