@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Valraria.Model;
+using Valraria.Model.Query;
+using Xunit;
+
+namespace Valraria.Model.Tests
+{
+    /// <summary>Texts the model reads back: templates, keys, stored conditions and recurring dates.</summary>
+    public class ParsingTests : OnContext
+    {
+        [Fact]
+        public void Template_AnUnclosedFieldOpenerStaysAsWritten()
+        {
+            var parser = new Parser(null);
+            parser.Parse("Save {% today");
+
+            Assert.Equal("Save {% today", parser.Sequences.Single().Value);
+        }
+    }
+}
