@@ -20,5 +20,11 @@ namespace Valraria.Model.Tests
 
             Assert.Equal("Save {% today", parser.Sequences.Single().Value);
         }
+
+        [Fact]
+        public void TaskKey_ANonNumericIdIsRefused()
+        {
+            Assert.False(new TaskKey().TryParse(Convert.ToBase64String(Encoding.UTF8.GetBytes("Task\tabc"))));
+        }
     }
 }
