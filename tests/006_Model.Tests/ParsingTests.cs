@@ -26,5 +26,27 @@ namespace Valraria.Model.Tests
         {
             Assert.False(new TaskKey().TryParse(Convert.ToBase64String(Encoding.UTF8.GetBytes("Task\tabc"))));
         }
+
+        [Fact]
+        public void NumericCondition_KeepsItsFractionThroughXmlUnderACommaCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var schema = new NumericSchema(Context, new FieldCode("N"));
+                var value = schema.CreateObject<Numeric>();
+                value.Value = 1.5;
+                var clause = new NumericClause("=", schema, value);
+
+                clause.ParseXml(clause.ToXml());
+
+                Assert.Equal(1.5, clause.Value);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
