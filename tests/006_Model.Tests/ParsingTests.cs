@@ -48,5 +48,14 @@ namespace Valraria.Model.Tests
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void WeeklyPattern_GivesNoDateAfterTheEnd()
+        {
+            // Monday 2 to Monday 9 March 2026, every Friday.
+            var dates = new RecurringPatternSchema.WeeklyGenerator(new DateTime(2026, 3, 2), new DateTime(2026, 3, 9), 1, DayOfWeek.Friday);
+
+            Assert.Equal(new[] { new DateTime(2026, 3, 6) }, dates);
+        }
     }
 }
