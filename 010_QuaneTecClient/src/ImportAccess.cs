@@ -74,7 +74,7 @@ namespace QuaneTec.Client
             var x = new ImportReadOperation(this.Transformer, this.Schema, scope, new MxEntityKeyClause("Key", "$EQ", key));
             if (fn != null) { fn(x); }
             QuaneTecClient.Result res = this.client.Execute(this.client.Read, x);
-            if (res.Code != 0) { ReturnWith1<Import>(null, res.Msg); }
+            if (res.Code != 0) { return ReturnWith1<Import>(null, res.Msg); }
             return ReturnWith1(x.GetData(), res.Msg);
         }
 
