@@ -729,7 +729,7 @@ namespace BrileDor
             IndicatorOrder = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorOrder", 0);
             // The trailing CRLF that Write(XmlElement) appends to the title is removed here,
             // so it does not stay at the end of the loaded title.
-            IndicatorTitle = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorTitle").TrimEnd('\r', '\n').Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]"); ;
+            IndicatorTitle = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorTitle").TrimEnd('\r', '\n').Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]").Replace(szEqual, "=").Replace(szNewLine, "\r\n"); ;
             IndicatorWidth = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorWidth", 150);
             IndicatorHeight = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorHeight", 100);
             IndicatorShowCurrency = DashboardProperties.ReadPropertyElement(xmlDbElem, "IndicatorShowCurrency", false);
