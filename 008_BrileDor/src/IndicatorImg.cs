@@ -667,7 +667,7 @@ namespace BrileDor
 
 									// Titles carry '=', newlines and square brackets as tokens so
 									// they survive the line-based INI format.
-									m_sTitle = szMetricValue.Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]");
+									m_sTitle = szMetricValue.Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]").Replace(szEqual, "=").Replace(szNewLine, "\r\n");
 
 									break;
 								}
