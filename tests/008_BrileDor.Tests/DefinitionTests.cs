@@ -72,6 +72,32 @@ public class DefinitionTests
     }
 
     [Fact]
+    public void IndicatorSettings_SurviveXmlAndIniRoundTrips()
+    {
+        DashboardProperties dashboard = new DashboardProperties();
+        dashboard.Read(Definition);
+        KeyIndicatorProperties chart = dashboard.GetKeyIndicatorByID("C1");
+        chart.IndicatorTitle = "Sales = 2025\r\nby region";
+        chart.IndicatorTicDelta = 5;
+        chart.CompoundIndicatorBarHorizontal = chart.IndicatorDisplayBorder = chart.IndicatorTextRowFontBold = true;
+        chart.CompoundIndicatorDisplayLegend = false;
+        XmlElement xml = new XmlDocument().CreateElement("KeyIndicator");
+        chart.Write(xml);
+        KeyIndicatorProperties again = new KeyIndicatorProperties();
+        again.Read(xml);
+        Assert.Equal(chart.IndicatorTitle, again.IndicatorTitle);
+        Assert.Equal(5, again.IndicatorTicDelta);
+        Assert.True(again.CompoundIndicatorBarHorizontal && again.IndicatorDisplayBorder && again.IndicatorTextRowFontBold);
+        Assert.False(again.CompoundIndicatorDisplayLegend);
+
+        string ini = "";
+        dashboard.Write(ref ini);
+        DashboardProperties fromIni = new DashboardProperties();
+        fromIni.Read(ini);
+        Assert.Equal(chart.IndicatorTitle, fromIni.GetKeyIndicatorByID("C1").IndicatorTitle);
+    }
+
+    [Fact]
     public void MetricDefinition_IsWrittenAndReadBack()
     {
         MetricProperties metric = new MetricProperties();
