@@ -98,6 +98,23 @@ public class DefinitionTests
     }
 
     [Fact]
+    public void MetricTitle_SurvivesRepeatedXmlRoundTrips()
+    {
+        MetricProperties metric = new MetricProperties();
+        metric.IndicatorTitle = "Won = [closed]";
+        metric.TeamTerritoryLeaderID = "T1";
+        for (int i = 0; i < 2; i++)
+        {
+            XmlElement xml = new XmlDocument().CreateElement("Metric");
+            metric.Write(xml);
+            metric = new MetricProperties();
+            metric.Read(xml);
+        }
+        Assert.Equal("Won = [closed]", metric.IndicatorTitle);
+        Assert.Equal("T1", metric.TeamTerritoryLeaderID);
+    }
+
+    [Fact]
     public void MetricDefinition_IsWrittenAndReadBack()
     {
         MetricProperties metric = new MetricProperties();
