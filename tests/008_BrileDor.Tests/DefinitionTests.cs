@@ -172,4 +172,14 @@ public class DefinitionTests
         Assert.NotNull(dashboard.GetKeyIndicatorByID("M_S"));
         Assert.Equal(new[] { "M_S", "M_X" }, new List<string>(metrics.Stored.Keys).ToArray());
     }
+
+    [Fact]
+    public void DeletingAllIndicators_SkipsMembersAlreadyDeletedWithTheirCompound()
+    {
+        DashboardProperties dashboard = new DashboardProperties();
+        dashboard.Read("[SETTINGS]\r\nDashboard_ID=DB1\r\n[C1]\r\nIndicatorDisplayType=7\r\nCompoundIndicators=M_N;\r\n" +
+            "[M_N]\r\nIndicatorDisplayType=1\r\nIndicatorVisible=0\r\n");
+        dashboard.DeleteAllKeyIndicators(new MaxDashboards(new Metrics()), "DEMO", "U1", "login", 0);
+        Assert.Equal(0, dashboard.GetNumberOfKeyIndicators());
+    }
 }
