@@ -175,5 +175,24 @@ namespace QuaneTec.Client.Tests
             Assert.False(new NoteKey().TryParse("not a key!"));
             Assert.False(new NoteKey().Assign(0));
         }
+    
+
+        [Fact]
+        public void DocumentAccess_UploadsFromAStreamThatIsNotAMemoryStream()
+        {
+            using (var s = new StandIn())
+            {
+                var sch = s.Schema((e, c) => new DocumentSchema(e, c), "Document");
+                var docs = new DocumentAccess(s.Client, sch, new DocumentTransformer(sch));
+                var doc = new Document(sch);
+                doc.Property<MxString>("Name").Value = "a.txt";
+                Assert.Equal(0, docs.Create(doc));
+                var content = new byte[] { 7, 8, 9 };
+                Assert.True(docs.SaveData(doc, new BufferedStream(new MemoryStream(content)), "a.txt"));
+                var got = new MemoryStream();
+                Assert.True(docs.ReadData(docs.Read(new Scope("Key", "Name", "downloadUrl"), doc.Key), got));
+                Assert.Equal(content, got.ToArray());
+            }
+        }
     }
 }
