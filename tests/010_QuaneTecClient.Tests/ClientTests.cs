@@ -194,5 +194,16 @@ namespace QuaneTec.Client.Tests
                 Assert.Equal(content, got.ToArray());
             }
         }
+
+        [Fact]
+        public void Keys_ParseTheValuesTheyPack()
+        {
+            var setting = new ConfigurationSettingKey(5);
+            Assert.True(new ConfigurationSettingKey().TryParse(setting.Value));
+            var product = new ProductKey("P1", 2, 9);
+            var parsed = new ProductKey();
+            Assert.True(parsed.TryParse(product.Value));
+            Assert.Equal(9, parsed.RecordId);
+        }
     }
 }
