@@ -14,6 +14,7 @@ namespace BrivoRia
         private ArrayList iEmails = null;
         private ArrayList iNames = null;
         private bool hasAttachment = false;
+        private bool ownerHidden = false;
         public bool includAttach = false;
         public string EmailSubject = "";
         public string Description = "";
@@ -497,11 +498,14 @@ namespace BrivoRia
 
         private void hideOwnerCatgory()
         {
+            // InitData and the Load handler can each call this; the layout shrinks only once.
+            if (ownerHidden)
+                return;
+            ownerHidden = true;
             this.gboxDocProperties.Visible = false;
             this.chkIncAttach.Visible = false;
-            // The form shrinks by fixed amounts on every call: the group box by 90, the buttons up
-            // by 80, the form by 70. InitData and the Load handler can each call this, and each
-            // call shrinks the layout again.
+            // The form shrinks by fixed amounts: the group box by 90, the buttons up by 80, the
+            // form by 70.
             this.groupBox1.Height = this.groupBox1.Height - 90;
             Point btnOkLocation = btnOk.Location;
             Point btnCancelLocation = btnCancel.Location;
