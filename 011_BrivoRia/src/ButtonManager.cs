@@ -307,6 +307,8 @@ namespace BrivoRia
             else
             {
                 Outlook.Inspector inspector = m_Host.Application.ActiveInspector();
+                // The send was cancelled: a later save-and-send press must send again.
+                StaticCondition.Conditions.SetSaveAndSend(false);
 
                 if (inspector != null && !replay)
                 {
@@ -322,7 +324,6 @@ namespace BrivoRia
                 else
                 {
                     //save item when send message and cancel send
-                    StaticCondition.Conditions.SetSaveAndSend(false);
                     Outlook._MailItem replayMailItem = m_Explorer.GetType().InvokeMember("ActiveInlineResponse", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetProperty, null, m_Explorer, null) as Outlook._MailItem;
                     replayMailItem.Save();
                     StaticCondition.Conditions.SetEmailSaved(true);
