@@ -942,7 +942,7 @@ RESULT:
 						bServerOk = false;
 						continue;
 					}
-					else if ((WebExceptionStatus.ProtocolError == x.Status) && (x.Message.Contains("(407)")))
+					else if ((WebExceptionStatus.ProtocolError == x.Status) && (x.Message.Contains("(407)")) && (proxyToUse != null))
 					{
 						Logger.Log("HTTP error 407 was received");
 						nProxyFailCount++;
