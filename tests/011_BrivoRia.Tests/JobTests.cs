@@ -111,6 +111,22 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void CreateTask_WhenTwoUsersShareADisplayName()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                foreach (string id in new[] { "ANN1", "ANN2" })
+                    addIn.Crm.Users.Add(new ValrariaWebServer.User { AddressBook = "Demo", UserId = id, Password = "x", Key = addIn.Crm.NewKey("US"), Name = "Ann" });
+                addIn.Outlook.ActiveExplorer().Select(addIn.ReceivedMail("Ann Smith", "ann.smith@example.com", "Call back"));
+                addIn.Start();
+
+                addIn.Click("CreateTask");
+
+                Assert.Contains(addIn.Crm.Tasks, t => t.Activities == "Call back");
+            }
+        }
+
+        [Fact]
         public void CreateCase_ForTheRelatedEntry()
         {
             using (AddIn addIn = new AddIn())
