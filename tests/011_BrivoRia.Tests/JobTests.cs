@@ -127,6 +127,21 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void OutlookVersion_IsReadFromTheFullVersionNumber_AndTheTemporaryMailIsDeleted()
+        {
+            using (AddIn addIn = new AddIn())
+            {
+                addIn.Start();
+                double version = 0;
+
+                addIn.Run(() => version = UtilitiesGetOutlookVersion.GetOutlookVersion(addIn.Outlook));
+
+                Assert.Equal(16.0, version);
+                Assert.Equal(0, addIn.Outlook.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderDrafts).Items.Count);
+            }
+        }
+
+        [Fact]
         public void CreateCase_ForTheRelatedEntry()
         {
             using (AddIn addIn = new AddIn())
