@@ -142,6 +142,22 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void Sync_AContactDeletedInTheCrm_LosesOnlyTheSyncCategory()
+        {
+            Outlook.Application outlook = new Outlook.Application();
+            Outlook.ContactItem contact = (Outlook.ContactItem)outlook.CreateItem(Outlook.OlItemType.olContactItem);
+            contact.LastName = "Berg";
+            contact.Categories = "Valraria, Family";
+            contact.Save();
+            System.Xml.XmlDocument reply = new System.Xml.XmlDocument();
+            reply.LoadXml("<OutlookSyncResponse><Contacts><Row Id=\"" + contact.EntryID + "\" Deleted=\"True\"/></Contacts></OutlookSyncResponse>");
+
+            new MaxSyncContacts(outlook).ApplyServerXml(reply, "Valraria", false);
+
+            Assert.Equal("Family", contact.Categories);
+        }
+
+        [Fact]
         public void CreateCase_ForTheRelatedEntry()
         {
             using (AddIn addIn = new AddIn())
