@@ -14,5 +14,28 @@ namespace Valraria.Data.Tests
             Email.AddToEmailAddressString(ref to, "Ann Smith", "ann@Example.COM");
             Assert.Equal("/Ann Smith/ <ann@Example.COM>", to);
         }
+
+        [Fact]
+        public void Appointment_YearlyOnSaturdayMovesToMonday()
+        {
+            Appointment app = new Appointment();
+            app.RecurringFrequency.Value = 4;
+            app.RecurringMoveToWeekday.Value = 1;
+            DateTime next = new DateTime(2025, 5, 2);   // a year on: Saturday 2 May 2026
+            app.Diskrepancy(ref next, new DateTime(2030, 1, 1));
+            Assert.Equal(new DateTime(2026, 5, 4), next);
+        }
+
+        [Fact]
+        public void Appointment_MonthlyWeekdayIndexAboveTheMonthsWeekdaysEnds()
+        {
+            Appointment app = new Appointment();
+            app.RecurringFrequency.Value = 2;
+            app.RecurringDayOfWeek.Value = 1;
+            app.RecurringOccurrences.Value = 25;
+            var step = System.Threading.Tasks.Task.Run(() => { DateTime next = new DateTime(2026, 1, 5); app.Diskrepancy(ref next, new DateTime(2030, 1, 1)); return next; });
+            Assert.True(step.Wait(5000), "the step did not end");
+            Assert.Equal(new DateTime(2026, 1, 30), step.Result);   // the month's last weekday
+        }
     }
 }
