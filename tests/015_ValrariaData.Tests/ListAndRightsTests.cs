@@ -20,5 +20,13 @@ namespace Valraria.Data.Tests
             Assert.Equal(new[] { "ANN=2", "JDOE=1" }, stored);
         }
 
+        [Fact]
+        public void KeyFieldList_DeletingAListWithNoAssignmentRowLeavesOtherListsAlone()
+        {
+            Table("Favorites").Add(new { Type_Id = 4102, Data_Type = 1, Related_To = 1, Process_Id = 0 });
+            Master.CreateUdfAccess(Login).DeleteKeyFieldList(new MxKey { ObjectName = "KeyFieldList", Value = "4103" }.ToString());
+
+            Assert.Single(Table("Favorites").Rows.Where(r => Equals(r["Type_Id"], 4102)));
+        }
     }
 }
