@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Valraria.Data.Tests
 {
-    /// <summary>Rights and key field lists written with one entry or with none.</summary>
+    /// <summary>Rights, key field lists and lead keys, with one entry, none, or a nonzero number.</summary>
     public class ListAndRightsTests : OnServer
     {
         [Fact]
@@ -27,6 +27,15 @@ namespace Valraria.Data.Tests
             Master.CreateUdfAccess(Login).DeleteKeyFieldList(new MxKey { ObjectName = "KeyFieldList", Value = "4103" }.ToString());
 
             Assert.Single(Table("Favorites").Rows.Where(r => Equals(r["Type_Id"], 4102)));
+        }
+
+        [Fact]
+        public void Lead_ReadBackIsFoundByItsIdAndNumber()
+        {
+            Table("Lead").Add(new { Lead_Id = "LD4104", Lead_Number = 3, Last_Name = "Moss" });
+            LeadList leads = Master.CreateLeadAccess(Login).ReadList();
+
+            Assert.Equal("LD4104", leads.GetItem(Lead.ToLeadKey("LD4104", 3)).LeadId.Value);
         }
     }
 }
