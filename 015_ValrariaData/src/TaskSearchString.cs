@@ -494,7 +494,7 @@ namespace Valraria.Data
             {
                 string tmpFilterSubscripts = "";
 
-                // A key that fails to parse makes this method return without adding any filter.
+                // A key that fails to parse throws MxKeyTypeException, as a key of another type does.
                 try
                 {
                     using (MxKey regarding = new
@@ -515,7 +515,7 @@ namespace Valraria.Data
                 }
                 catch (Exception)
                 {
-                    return;
+                    throw new MxKeyTypeException(sSearch);
                 }
                 // The same id is matched against both the client id and the opportunity id, joined
                 // by OR.
