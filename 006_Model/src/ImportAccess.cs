@@ -49,8 +49,7 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
                 // Only the first matching row is used. Any further rows are ignored.
                 if (reader.HasRows && reader.Read())
                 {
-                    foreach (var field in this.Columns)
-                        field.ReadInto(i => reader[i], o.Property<IValue>(field.ID));
+                    this.FillObject(i => reader[i], scope, (ImportObject)o);
                     return true;
                 }
             }

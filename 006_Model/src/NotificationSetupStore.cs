@@ -140,9 +140,7 @@ internal class NotificationSetupStore : NotificationSetupLoader, INotificationSe
 			{
 				if (reader.HasRows && reader.Read())
 				{
-					// Each field reads its columns from the record into the caller's object.
-					foreach (var field in FieldList)
-						field.ReadInto(i => reader[i], ((IMultiValue)o).Property<IValue>(field.ID));
+					FillObject(i => reader[i], scope, (NotificationSetupObject)o);
 					return true;
 				}
 			}

@@ -25,7 +25,7 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
             SqlFieldMapping fieldMapping = new SqlFieldMapping(Context, command, StringTableLoader.GetString(60801));
             fieldMapping.OnBeforeBuild(true);
 
-            // ReadObject reads mappedFields, so it is set before the reader is opened.
+            // WriteFields reads mappedFields, so it is set before the reader is opened.
             mappedFields = fieldMapping.BuildMultiValueProperties(o.Schema, scope);
             string where = fieldMapping.ToSql(new MxInt32KeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
             fieldMapping.AppendSelect(stringBuilder);
@@ -38,8 +38,7 @@ internal class SqlFieldMappingAccess : FieldMappingAccessBase, IFieldMappingAcce
             {
                 if (sqlDataReader.HasRows && sqlDataReader.Read())
                 {
-                    foreach (SecureRecordBase.ColumnBinding item in mappedFields)
-                        item.ReadInto(i => sqlDataReader[i], o.Property<IValue>(item.ID));
+                    WriteFields(i => sqlDataReader[i], scope, (FieldMappingObject)o);
                     return true;
                 }
             }

@@ -54,9 +54,7 @@ using Valraria.Model.Security;
 					// Only the first matching row is used. An empty result makes the method return
 					// false.
 					if (r.HasRows && r.Read ()) {
-						foreach (SecureRecordBase.ColumnBinding t in columns) {
-							t.ReadInto (p => r[p], o.Property<IValue> (t.ID));
-						}
+						PopulateObject (p => r[p], scope, (ProductSetupObject) o);
 						return true;
 					}
 				}
