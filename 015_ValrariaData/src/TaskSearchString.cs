@@ -371,27 +371,17 @@ namespace Valraria.Data
             {
                 // The input is upper-cased with the invariant culture before comparing, so
                 // matching ignores case.
+                int taskFlags;
                 if (0 == sSearch.ToUpperInvariant().CompareTo(ar.coe(72077)))
-                {
-                    if (mTaskMaAccess != null)
-                        mTaskMaAccess.TaskFlags = 1;
-                    else
-                        mTaskTblAccess.TaskFlags = 1;
-                }
+                    taskFlags = 1;
                 else if (0 == sSearch.ToUpperInvariant().CompareTo(ar.coe(72082)))
-                {
-                    if (mTaskMaAccess != null)
-                        mTaskMaAccess.TaskFlags = 1;
-                    else
-                        mTaskTblAccess.TaskFlags = 1;
-                }
+                    taskFlags = 1;
                 else
-                {
-                    if (mTaskMaAccess != null)
-                        mTaskMaAccess.TaskFlags = 3333;
-                    else
-                        mTaskTblAccess.TaskFlags = 3333;
-                }
+                    taskFlags = 3333;
+                if (mTaskMaAccess != null)
+                    mTaskMaAccess.TaskFlags = taskFlags;
+                else
+                    mTaskTblAccess.TaskFlags = taskFlags;
             }
             else
             {
