@@ -911,6 +911,7 @@ namespace Valraria.Data
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
