@@ -202,8 +202,10 @@ namespace Valraria.Data
 		public const string MXD_DURATION_MODIFIED_YEAR = "MXD_DURATION_MODIFIED_YEAR";
 		public const string MXD_DURATION_MODIFIED_ZONE = "MXD_DURATION_MODIFIED_ZONE";
 		public const string MXD_UDF_CREATION_ZONE = "MXD_UDF_CREATION_ZONE";
+		public const string MXD_UDF_LCHANGE_DAY = "MXD_UDF_LCHANGE_DAY";
 		public const string MXD_UDF_LCHANGE_MONTH = "MXD_UDF_LCHANGE_MONTH";
 		public const string MXD_UDF_LCHANGE_YEAR = "MXD_UDF_LCHANGE_YEAR";
+		public const string MXD_UDF_LCHANGE_ZONE = "MXD_UDF_LCHANGE_ZONE";
 		public const string MXD_UDF_SETUP_NAME = "MXD_UDF_SETUP_NAME";
 		public const string MXD_UDF_TRANSIT_DAY = "MXD_UDF_TRANSIT_DAY";
 		public const string MXD_UDF_TRANSIT_MONTH = "MXD_UDF_TRANSIT_MONTH";

@@ -953,11 +953,11 @@ namespace Valraria.Data
 										}
 										else if(entry == Constants.MXD_DURATION_MODIFIED_DAY)
 										{
-											field = contact2.FieldList[Constants.MXD_UDF_TRANSIT_YEAR];
+											field = contact2.FieldList[Constants.MXD_UDF_LCHANGE_DAY];
 										}
 										else if(entry == Constants.MXD_DURATION_MODIFIED_ZONE)
 										{
-											field = contact2.FieldList[Constants.MXD_UDF_TRANSIT_MONTH];
+											field = contact2.FieldList[Constants.MXD_UDF_LCHANGE_ZONE];
 										}
 									}
 								}
