@@ -618,11 +618,11 @@ namespace Valraria.Data
 							sUDFItemNew.NewEmptyField(true);
 
 						// Only the first default option is added, and the definition is then
-						// counted as found. This cast assumes NewEmptyField created an MxTable,
-						// which does not happen when the client type check fails.
+						// counted as found. This cast assumes NewEmptyField created an MxTable;
+						// when the client type check fails, no default option is added.
 						foreach ( Option o in sUDFItemNew.m_pItems )
 						{
-							if (true == o.m_isDefault)
+							if ((true == o.m_isDefault) && (sUDFItemNew.m_Field != null))
 							{
 								OptionList ol = ((MxTable)sUDFItemNew.m_Field).m_pItems;
 
