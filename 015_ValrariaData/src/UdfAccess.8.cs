@@ -411,7 +411,7 @@ namespace Valraria.Data
 		/// <summary>
 		/// Compiled once and shared across all instances, since the field is static.
 		/// </summary>
-		static System.Text.RegularExpressions.Regex m_ssUdfCleanupRegex = new System.Text.RegularExpressions.Regex( @"(|[\w&_=]+)*;?_U40_", System.Text.RegularExpressions.RegexOptions.Compiled);
+		static System.Text.RegularExpressions.Regex m_ssUdfCleanupRegex = new System.Text.RegularExpressions.Regex( @"([\w&_=]*);?_U40_", System.Text.RegularExpressions.RegexOptions.Compiled);
 
 		#endregion <members>
 
