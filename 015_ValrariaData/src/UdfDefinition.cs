@@ -916,9 +916,9 @@ namespace Valraria.Data
             m_iTypeId = pRs.Type_Id;
             m_iStyleId = pRs.Style_Id;
             m_iClientType = pRs.Client_Type;
-            // Here the modifiable flag is true when bit 14 is set. NewEmptyField derives the
-            // created field's flag from the same bit but with the opposite sense.
-            m_bModifiable = ((m_iStyleId >> 14) & 0x01) != 0;
+            // Here the modifiable flag is true when bit 14 is clear. NewEmptyField derives the
+            // created field's flag from the same bit in the same way.
+            m_bModifiable = ((m_iStyleId >> 14) & 0x01) == 0;
             m_iCodeId = pRs.Code_Id;
             m_sOwner = pRs.Owner_Id;
             // When Priv is 0, both access lists stay empty. ReadPriv is only checked when Priv is
