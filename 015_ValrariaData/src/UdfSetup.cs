@@ -505,8 +505,7 @@ namespace Valraria.Data
     }
 
     /// <summary>
-    /// Maps a setup kind to the client type a new definition would get; CompanyLibrary and any
-    /// unlisted kind give 0.
+    /// Maps a setup kind to the client type a new definition would get; any unlisted kind gives 0.
     /// </summary>
     protected int GetClientTypeForSetup(UdfSetupFor udfSetupFor)
     {
@@ -545,6 +544,7 @@ namespace Valraria.Data
         }
         case UdfSetupFor.CompanyLibrary:
         {
+          num = 768;
           break;
         }
         case UdfSetupFor.Custom:
