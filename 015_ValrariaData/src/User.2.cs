@@ -19,6 +19,7 @@ namespace Valraria.Data
         {
             // UserId must be set before UpdateKey runs at the end of this method.
             UserId.m_sValue				= maUsers.User_Id;
+            Details.Load(maUsers);
             Rights.Load(maUsers);
             Logging.Load(maUsers);
             Calendar.Load(maUsers);
