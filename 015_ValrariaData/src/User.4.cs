@@ -1863,6 +1863,7 @@ namespace Valraria.Data
                 // 1 gives product-catalog read only. Insert, modify and delete stay clear.
                 this.RightsProductCatalog.m_iValue = 1;
                 this.RightsLead.m_iValue = 15;
+                this.Disabled.m_iValue = 224;
                 // These two go through the checkbox Value rather than a raw mask. They come after
                 // Disabled is set, so they act on the value already in place.
                 this.AllowWirelessLogin.Value = false;
