@@ -613,10 +613,9 @@ namespace Valraria.Data
             // The flag starts false and every MxSet call below can only turn it on. After the call
             // it is true if any value was changed to fit its field.
             bFieldLengthsModified = false;
-            // The name is written in mandatory-only mode, or when the target object already has a
-            // contact number of 60000 or more. It is tested on the target object, not on this
-            // record.
-            if (bOnlySetMandatoryFields || pObject.Contact_Number >= 60000)
+            // The name is written in mandatory-only mode, or when this record has a contact
+            // number of 60000 or more. It is tested on this record, not on the target object.
+            if (bOnlySetMandatoryFields || ContactNumber.m_iValue >= 60000)
             {
                 if (FieldPublicEqual(pObject.Name, Description.m_sValue, ref bFieldLengthsModified))
                 {
