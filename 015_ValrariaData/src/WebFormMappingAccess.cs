@@ -154,6 +154,7 @@ namespace Valraria.Data
 				{
 					oMapping=new WebFormMapping();
 					oMapping.ReadFromMisc(m_maaMisc);
+					m_maaMisc.EndSelect();
 				}
 				else
 					oMapping=null;
