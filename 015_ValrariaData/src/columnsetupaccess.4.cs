@@ -662,7 +662,7 @@ namespace Valraria.Data
 				CSCase occase = null;
 				Opportunity references = null;
 
-				if (!String.IsNullOrEmpty(parentContactKey))
+				if (!String.IsNullOrEmpty(parentKey))
 				{
 					MxKey fetchKey = new MxKey(parentKey);
 					try
@@ -796,7 +796,7 @@ namespace Valraria.Data
 						referencedParentAb.Add(StringTable.GetString(81419));
 					}
 				}
-				//Parent contact key is empty, check lead key
+				//Parent key is empty, check lead key
 				else if (!String.IsNullOrEmpty(leadKey))
 				{
 					if (leadHash.Contains(leadKey))
