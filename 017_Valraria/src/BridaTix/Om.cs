@@ -9,6 +9,7 @@ namespace BridaTix
     /// </summary>
     [ComImportAttribute()]
     [GuidAttribute("500CDB61-EA2B-11D3-905C-0080C8E65DBE")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IOpportunity
     {
         /// <summary>
