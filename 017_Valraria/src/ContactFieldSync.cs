@@ -1076,7 +1076,7 @@ internal class ContactFieldSync
 								// address row is seen. When the client id changes, that client's
 								// rows are complete, so the waiting contacts are moved into the
 								// batch.
-								bool flag16 = f2 != null && f2.ClientId != clients.Client_Id;
+								bool flag16 = (f2 != null && f2.ClientId != clients.Client_Id) || (list.Count > 0 && list[0].ClientId != clients.Client_Id);
 								if (flag16)
 								{
 									foreach (ContactFieldSync.ContactTarget current in list)
