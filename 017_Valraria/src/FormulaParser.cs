@@ -156,7 +156,7 @@ internal class FormulaParser
         retVal2 = ErrorConstant.NO_ERROR;
 
         // find the first "("
-        if (end - index <= 0 || tokenList[index + 1].Type != TokenType.SEP_LPAREN)
+        if (end - index <= 1 || tokenList[index + 1].Type != TokenType.SEP_LPAREN)
         {
             retVal = ErrorConstant.ERROR_LPAREN_EXPECTED;
             return;
@@ -283,7 +283,7 @@ internal class FormulaParser
 
         int iLengthOfExpression = end - index;
 
-        if (iLengthOfExpression <= 0 || tokenList[index + 1].Type != TokenType.SEP_LPAREN)
+        if (iLengthOfExpression <= 1 || tokenList[index + 1].Type != TokenType.SEP_LPAREN)
         {
             retVal = ErrorConstant.ERROR_LPAREN_EXPECTED;
             return;
@@ -324,7 +324,7 @@ internal class FormulaParser
         // and the caller then uses the one- or three-argument form.
         int iLengthOfExpression = end - index;
 
-        if (iLengthOfExpression <= 0)
+        if (iLengthOfExpression <= 1)
             return false;
 
         // find the first "("
