@@ -46,12 +46,9 @@ internal partial class FormulaProgram
 				// The length counts characters, not bytes, and at most 65535 can be stored.
 				ushort length = reader.ReadUInt16();
 				StringBuilder builder = new StringBuilder(length);
-				for (uint i = 0; i < length; i++)
-				{
-					// Each character is read with the reader's UTF-8 encoding, matching how it was
-					// written.
-					builder.Append(reader.ReadChar());
-				}
+				// The characters are read with the reader's UTF-8 encoding, matching how they were
+				// written.
+				builder.Append(reader.ReadChars(length));
 				this.TextValue = builder.ToString();
 			}
 		}
@@ -76,7 +73,15 @@ internal partial class FormulaProgram
 				writer.Write((ushort)length);
 				for (int i = 0; i < length; i++)
 				{
-					writer.Write(this.TextValue[i]);
+					if (char.IsHighSurrogate(this.TextValue[i]) && i + 1 < length && char.IsLowSurrogate(this.TextValue[i + 1]))
+					{
+						writer.Write(this.TextValue.ToCharArray(i, 2));
+						i++;
+					}
+					else
+					{
+						writer.Write(this.TextValue[i]);
+					}
 				}
 			}
 		}
