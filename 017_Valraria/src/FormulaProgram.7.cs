@@ -651,8 +651,15 @@ internal partial class FormulaProgram
 							string newText = (string)stack.Pop();
 							string oldText = (string)stack.Pop();
 							string text = (string)stack.Pop();
-							// An empty search text makes Replace throw, which is not caught here.
-							stack.Push(text.Replace(oldText, newText));
+							// An empty search text makes Replace throw; that ends evaluation with null.
+							try
+							{
+								stack.Push(text.Replace(oldText, newText));
+							}
+							catch
+							{
+								return null;
+							}
 							break;
 						}
 						case Opcode.TextLength:
