@@ -476,13 +476,13 @@ internal static class LookupCache
             TableID tableId = TableID.AB_TABLE;
             // Client_Type 256, 32 and 32768 map to campaign, case and opportunity; any other value
             // falls back to the contact table.
-            if (detailDefs.Client_Type == 256)
+            if (ContactFieldSync.StripFlag4096(detailDefs.Client_Type) == 256)
                 tableId = TableID.CAMPAIGN_TABLE;
 
-            else if (detailDefs.Client_Type == 32)
+            else if (ContactFieldSync.StripFlag4096(detailDefs.Client_Type) == 32)
                 tableId = TableID.CS_TABLE;
 
-            else if (detailDefs.Client_Type == 32768)
+            else if (ContactFieldSync.StripFlag4096(detailDefs.Client_Type) == 32768)
                 tableId = TableID.OPP_TABLE;
             result = new MetadataToken(tableId, detailDefs.Description);
             result.Index = ContactFieldSync.StripFlag4096(detailDefs.Client_Type);
