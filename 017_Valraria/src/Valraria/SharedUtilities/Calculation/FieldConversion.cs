@@ -1613,7 +1613,7 @@ namespace Valraria.SharedUtilities.Calculation
                         client.basicFieldValues.Add(null);                        
                         break;
                     case ((int)FIELD_ID.OPP_OPPORTUNITY_LEADER):
-                        client.basicFieldValues.Add(maOppTbl.Owner_Id);
+                        client.basicFieldValues.Add(FieldConversion.GetUserNameFromID(maOppTbl.Owner_Id, uniqueDatabaseId));
                         break;
                     case ((int)FIELD_ID.OPP_PROBABILITY_CLOSING):
                         client.basicFieldValues.Add((double)maOppTbl.Probability_Closing);
