@@ -184,7 +184,6 @@ namespace Valraria.SharedUtilities.Calculation
                 List<PostfixFormula.FieldItem> chosenUdfFields;
                 List<PostfixFormula.FieldItem> fieldItems;
                 formulaList[chosenIndex].GetIndexedFields(out chosenUdfFields, out fieldItems);
-                bool basicTableHandled = false;
                 TableID recordType = formulaList[chosenIndex].m_recordType;
                 // The record-type entry is created even when the formula is later left out, so it
                 // may map to an empty inner dictionary.
@@ -216,19 +215,18 @@ namespace Valraria.SharedUtilities.Calculation
                         }
                         dependencyMap[recordType][basicKey].Add(chosenIndex);
 
-                        // One BASICKEY entry per formula and table: basicTableHandled lets only
-                        // the first UDF field of a formula add its index, so a formula reading
+                        // One BASICKEY entry per formula and table: only the first UDF field of
+                        // each table adds the formula's index, so a formula reading
                         // three UDFs of one table is listed once under that key.
                         String basicTableKey = BASICKEY + "|" + fieldItem.dataMachineOrTableId.ToString();
                         if (!dependencyMap[recordType].ContainsKey(basicTableKey))
                         {
                             dependencyMap[recordType].Add(basicTableKey, new List<int>());
                         }
-                        if (!basicTableHandled)
+                        if (!dependencyMap[recordType][basicTableKey].Contains(chosenIndex))
                         {
                             dependencyMap[recordType][basicTableKey].Add(chosenIndex);
                         }
-                        basicTableHandled = true;
                     }
                     foreach (PostfixFormula.FieldItem fieldItem in fieldItems)
                     {
