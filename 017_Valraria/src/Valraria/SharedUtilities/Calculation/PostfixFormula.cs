@@ -72,10 +72,7 @@ namespace Valraria.SharedUtilities.Calculation
                     // truncates at 65535 chars.
                     ushort length = b.ReadUInt16();
                     StringBuilder builder = new StringBuilder(length);
-                    for (uint i = 0; i < length; i++)
-                    {
-                        builder.Append(b.ReadChar());
-                    }
+                    builder.Append(b.ReadChars(length));
                     strValue = builder.ToString();
                 }
             }
@@ -98,12 +95,9 @@ namespace Valraria.SharedUtilities.Calculation
                         length = 65535;
                     }
                     b.Write((ushort)length);
-                    for (int i = 0; i < length; i++)
-                    {
-                        // Each char goes through the writer's encoding, so the length counts
-                        // chars, not bytes. Reading must use ReadChar the same number of times.
-                        b.Write(strValue[i]);
-                    }
+                    // The chars go through the writer's encoding together, so the length counts
+                    // chars, not bytes. Reading must use ReadChars with the same count.
+                    b.Write(strValue.ToCharArray(0, length));
                 }
             }
         }
@@ -926,7 +920,7 @@ namespace Valraria.SharedUtilities.Calculation
                                 {
                                     d1 = (double)s.Pop();
                                     d2 = (double)s.Pop();
-                                    // The precision is clamped to 0..20, the range Math.Round
+                                    // The precision is clamped to 0..15, the range Math.Round
                                     // accepts. Math.Round defaults to banker's rounding, so 2.5
                                     // gives 2.
                                     precision = (int)d1;
@@ -934,9 +928,9 @@ namespace Valraria.SharedUtilities.Calculation
                                     {
                                         precision = 0;
                                     }
-                                    if (precision > 20)
+                                    if (precision > 15)
                                     {
-                                        precision = 20;
+                                        precision = 15;
                                     }
                                     s.Push(Math.Round(d2, precision));
                                 }
