@@ -153,7 +153,7 @@ namespace Valraria.SharedUtilities.Calculation
           error3 = UdfCalculation.ErrorConstant.NO_ERROR;
 
           // Expects a '(' right next to the function name
-          if (lastIndex - index > 0 && tokens[index+1].m_tokenType == TokenType.SEP_LPAREN)
+          if (lastIndex - index > 1 && tokens[index+1].m_tokenType == TokenType.SEP_LPAREN)
           {
               index = index + 1;
               int rightIndex = nextIndexOf(tokens, index+1, lastIndex, TokenType.SEP_RPAREN);
@@ -211,7 +211,7 @@ namespace Valraria.SharedUtilities.Calculation
           error2 = UdfCalculation.ErrorConstant.NO_ERROR;
 
           // Expects '(' right next to the function name
-          if (lastIndex - index > 0 && tokens[index + 1].m_tokenType == TokenType.SEP_LPAREN)
+          if (lastIndex - index > 1 && tokens[index + 1].m_tokenType == TokenType.SEP_LPAREN)
           {
               // Increment index
               index = index + 1;
@@ -254,7 +254,7 @@ namespace Valraria.SharedUtilities.Calculation
         {
           error1 = UdfCalculation.ErrorConstant.NO_ERROR;
           // Expects '(' right next to the function name
-          if (lastIndex - index > 0 && tokens[index + 1].m_tokenType == TokenType.SEP_LPAREN)
+          if (lastIndex - index > 1 && tokens[index + 1].m_tokenType == TokenType.SEP_LPAREN)
           {
               // Increment index
               index = index + 1;
@@ -282,7 +282,7 @@ namespace Valraria.SharedUtilities.Calculation
         //Checks if there are exactly 2 params
         public bool checkFunction2(List<Token> tokens, int index, int lastIndex)
         {
-            if (lastIndex - index > 0 && tokens[index + 1].m_tokenType == TokenType.SEP_LPAREN)
+            if (lastIndex - index > 1 && tokens[index + 1].m_tokenType == TokenType.SEP_LPAREN)
             {
                 index = index + 1;
                 int rightIndex = nextIndexOf(tokens, index + 1, lastIndex, TokenType.SEP_RPAREN);
@@ -915,6 +915,11 @@ namespace Valraria.SharedUtilities.Calculation
                     // expression, so it binds tighter than every binary operator. Example: "NOT a
                     // AND b" parses as (NOT a) AND b.
                     index = index + 1;
+                    if (index == lastindex)
+                    {
+                        error = UdfCalculation.ErrorConstant.ERROR_FUNCTION_OR_VALUE_OR_UNARY_OPERATOR_EXPECTED;
+                        return null;
+                    }
 
 
 
@@ -943,6 +948,11 @@ namespace Valraria.SharedUtilities.Calculation
                     // m_right, which separates it from binary subtraction that uses the same
                     // operator type.
                     index = index + 1;
+                    if (index == lastindex)
+                    {
+                        error = UdfCalculation.ErrorConstant.ERROR_FUNCTION_OR_VALUE_OR_UNARY_OPERATOR_EXPECTED;
+                        return null;
+                    }
 
 
 
