@@ -1124,7 +1124,7 @@ namespace Valraria.SharedUtilities.Calculation
 				foreach (FormulaProgram.ColumnInstruction ele in formula_ele)
 				{
 					MetadataToken fieldFormula = LookupCache.FindFieldByName(ele.GetKeyText(), lockKey);
-					fieldsRequired.Append(fieldFormula.Ordinal.ToString());
+					fieldsRequired.Append(null != fieldFormula ? fieldFormula.Ordinal.ToString() : "");
 					fieldsRequired.Append(",");
 				}
 			}
@@ -1172,11 +1172,14 @@ namespace Valraria.SharedUtilities.Calculation
 			foreach (FormulaProgram pair in pairs)
 			{
 
+				int startInd = tmpInd;
+				int fieldCount = 0;
 				try
 				{
 					List<FormulaProgram.ColumnInstruction> neededFieldsList;
 					List<FormulaProgram.ColumnInstruction> addedFieldsList;
 					pair.SplitReferences(out neededFieldsList, out addedFieldsList);
+					fieldCount = neededFieldsList.Count + addedFieldsList.Count;
 
 					ContactFieldSync.ContactTarget previousChange = new ContactFieldSync.ContactTarget("", 0);
 					previousChange.Values = new List<object>();
@@ -1257,6 +1260,9 @@ namespace Valraria.SharedUtilities.Calculation
 						}
 					}
 
+					MetadataToken changedFormula = LookupCache.FindFieldByName(pair.PrimaryKey+"*"+pair.SecondaryKey, lockKey);
+					string changedOrdinal = changedFormula.Ordinal.ToString();
+
 					if (!firstOne)
 					{
 						AffectedValues += ",";
@@ -1272,16 +1278,17 @@ namespace Valraria.SharedUtilities.Calculation
 						AffectedValues += affectedStringValue;
 					}
 
-					MetadataToken changedFormula = LookupCache.FindFieldByName(pair.PrimaryKey+"*"+pair.SecondaryKey, lockKey);
-
 					if (!firstOne)
 					{
 						AffectedFields += ",";
 					}
-					AffectedFields += changedFormula.Ordinal.ToString();
+					AffectedFields += changedOrdinal;
 					firstOne = false;
 				}
-				catch {}
+				catch
+				{
+					tmpInd = startInd + fieldCount;
+				}
 			}
 			// Returns true whenever at least one formula was selected, even if every one of them
 			// failed inside the loop.
