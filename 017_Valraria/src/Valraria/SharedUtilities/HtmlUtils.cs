@@ -102,7 +102,7 @@ namespace Valraria.SharedUtilities
 
             foreach (Match m in mc)
             {
-                if (ranges.ContainsIndex(m.Index))
+                if (ranges.ContainsIndex(m.Index + returnVal.Length - currentPos))
                     continue;
 
 
@@ -114,13 +114,23 @@ namespace Valraria.SharedUtilities
                         val2 = "";
 
                 returnVal += source.Substring(currentPos, m.Index - currentPos);
+                int wrapStart = returnVal.Length;
                 returnVal = returnVal + "****Place Holder**** " + val2 + val1 + "*** End Place Holder ***" + val1 + "*END*";
+                int growth = returnVal.Length - wrapStart - m.Length;
 
                 currentPos = m.Index + m.Length;
 
-                // Ranges are in positions of the text passed in, not of the returned text, which
-                // grows with each wrap.
-                ranges.Add(new TextRange(m.Index, m.Index + m.Length));
+                // Ranges are in positions of the returned text, so those after this wrap move by
+                // its growth.
+                foreach (TextRange range in ranges)
+                {
+                    if (range.start > wrapStart)
+                    {
+                        range.start += growth;
+                        range.end += growth;
+                    }
+                }
+                ranges.Add(new TextRange(wrapStart, returnVal.Length));
             }
             returnVal += source.Substring(currentPos);
 
@@ -197,7 +207,7 @@ namespace Valraria.SharedUtilities
             // Two spaces become "&nbsp; " so HTML keeps the run; "    " gives "&nbsp; &nbsp; ".
             r = Regex.Replace(r, "  ", "&nbsp; ");
 
-            string urlChars = @"[\w\-\./:?=&%#~+;,]*";
+            string urlChars = @"(?:[\w\-\./:?=%#~+;,]|&(?!(?:quot|nbsp|gt|lt);))*";
             string emailChars = @"[\w\-\.]+";
             TextRangeList ranges = new TextRangeList();
 
