@@ -68,7 +68,7 @@ namespace Valraria.SharedUtilities.Tests
                 des.Mode = CipherMode.ECB;
                 des.Key = key;
                 string config = Encoding.UTF8.GetString(des.CreateDecryptor().TransformFinalBlock(data, 0, data.Length));
-                Assert.Equal("<MaxMobileConfig user_id='JOE' max_pwd='pw' workspace='WS1' sync_url='http://sync.example.test/mm' db_id='WS1'  />", config);
+                Assert.Equal("<MaxMobileConfig user_id='JOE' max_pwd='pw' workspace='WS1' sync_url='http://sync.example.test/mm' db_id='7'  />", config);
             }
         }
 

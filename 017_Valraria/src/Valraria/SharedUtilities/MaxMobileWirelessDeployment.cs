@@ -433,7 +433,7 @@ namespace Valraria.SharedUtilities
 			int dataMachineId = m_MaSystem.Data_Machine_Id;  
 			dataMachineId.ToString();
 
-			xml = String.Format(CONFIG_XML_TEMPLATE, targetUserId, targetUserPwd, m_WorkspaceName, m_BaseUrl, m_WorkspaceName, AddWAPParameters());
+			xml = String.Format(CONFIG_XML_TEMPLATE, targetUserId, targetUserPwd, m_WorkspaceName, m_BaseUrl, dataMachineId.ToString(), AddWAPParameters());
 			return xml;
 		}
 
