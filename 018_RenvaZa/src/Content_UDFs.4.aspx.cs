@@ -429,6 +429,11 @@ public partial class Content_UDFs : MaxAdminContentPage
             }
 
 
+            if (pathSplitted.Length < 2)
+            {
+                return;
+            }
+
             if (type.CompareTo("FO") == 0)
             {
                 DeleteUdfConfirmLabel.Text = string.Format(m_StrResMgr.GetString(-1, "MSG_UDF_DEL_ALL_CONFIRMATION"), udfClassName);
@@ -615,7 +620,7 @@ public partial class Content_UDFs : MaxAdminContentPage
             string[] pathSplitted = path.Split(new char[] { '@' });
             string type = pathSplitted[0];
             string key = pathSplitted[1];
-            bool canDelete = true;
+            bool canDelete = CurrentUser.Rights.UdfDelete.Value;
             if (type.CompareTo("FO") != 0)
             {
                 UdfSetup udfSetup = ReadUdfSetup(key);
