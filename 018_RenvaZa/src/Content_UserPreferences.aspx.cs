@@ -296,7 +296,7 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
             //
             User user = null;
             UserAccess access = CreateUserAccess();
-            // An unknown key clears hdfUserKey. Save and cancel then use an empty key.
+            // A missing or unknown key sends the browser back to the user list.
             if ((Request.QueryString["KEY"] != null))
             {
                 hdfUserKey.Value = Request.QueryString["KEY"];
@@ -305,6 +305,11 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
                 {
                     hdfUserKey.Value = "";
                 }
+            }
+            if (user == null)
+            {
+                Response.Redirect(RenvaZa.Redirection.ApplicationPath(Request) + "/Content/Users.aspx?CID=user");
+                return;
             }
             //
             // Initialize tab contents
@@ -1182,7 +1187,7 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
     /// <summary>
     /// Loads only the rule kinds the user has read rights to. When the user has no opportunity
     /// rights, the "opp" entry at index 0 is removed; without CS rights, or in Team edition, the
-    /// entry at index 1 is removed.
+    /// "cs" entry, the last one, is removed.
     /// </summary>
     private void InitTab_Notification(User currentUser, UserAccess uAccess)
     {
@@ -1212,7 +1217,7 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
         }
         else
         {
-            ddlNotiRulesFor.Items.RemoveAt(1);
+            ddlNotiRulesFor.Items.RemoveAt(ddlNotiRulesFor.Items.Count - 1);
         }
         // Whichever entry is left first becomes the shown rule view.
         ddlNotiRulesFor.SelectedIndex = 0;
