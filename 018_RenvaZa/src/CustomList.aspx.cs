@@ -148,9 +148,10 @@ public partial class Content_TeamDetails : MaxAdminContentPage
             ucGroupTeamList.Groups = groupAccess.GetSystemGroupList();
             #endregion
 
-            // The member table lives in Session so that postbacks can edit it (line 153 reads it
-            // back). It is the only store of pending membership changes until Save.
-            Session["Content_TeamDetails_TeamMemberTbl"] = m_MemberTbl;
+            // The member table lives in Session, under the team's key, so that postbacks can edit
+            // it (line 153 reads it back). It is the only store of pending membership changes
+            // until Save.
+            Session["Content_TeamDetails_TeamMemberTbl" + m_TeamKey] = m_MemberTbl;
 
             SetSectionSubTitle();
         }
@@ -159,7 +160,7 @@ public partial class Content_TeamDetails : MaxAdminContentPage
             m_State = (PageState)this.ViewState["PageState"];
             // Postbacks read the table from Session and never rebuild it from the database, so
             // unsaved add/remove/role edits survive between requests.
-            this.m_MemberTbl = (System.Data.DataTable)Session["Content_TeamDetails_TeamMemberTbl"];
+            this.m_MemberTbl = (System.Data.DataTable)Session["Content_TeamDetails_TeamMemberTbl" + Request.QueryString["Key"]];
         }
 
         // Save reads the team key from this hidden field, not the query string. It is filled only
