@@ -62,7 +62,7 @@ public class JSStringBuilder
                 if (temp.Length > 0)
                 {
                     strBuiler.AppendFormat("var {0} = \"{1}\";\r\n", m_StrVarKeyList[i, 0],
-                                           temp.Replace("\r\n", @"\r\n"));
+                                           temp.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", @"\r\n"));
                 }
             }
 
