@@ -193,9 +193,9 @@ public partial class Content_Preferences: MaxAdminContentPage
             
         
         }
-        else if (resultObject.GetType().Name == "CampaignReason")
+        else if (resultNode != null && resultNode.MemberList.GetType().Name == "CampaignReasonList")
         {
-            CampCategoryValue.MaxLength = ((CampaignReason)resultObject).Name.MaximumCharacters;
+            CampCategoryValue.MaxLength = new CampaignReason().Name.MaximumCharacters;
             CampCategoryFormLabel.Text = CreateFormHeaderText(nodeKey, m_StrResMgr.GetString("GEN_PREF_COMP_REASON"));
             this.CampCategoryValueLabel.Text = m_StrResMgr.GetString("GEN_TXT_REASON") + ": ";
             this.CampCategoryRequired.ErrorMessage = String.Format(m_StrResMgr.GetString("MSG_PREF_NAME_REQUIRED"), m_StrResMgr.GetString("GEN_TXT_REASON"));
