@@ -69,8 +69,8 @@ public partial class Content_Preferences : MaxAdminContentPage
         // storage. The unit code is taken from the drop-down value (W, D, H or I).
         access.SetCSCaseDefaultResponseTime(timeValue, CaseResponseTimeDropDownList.SelectedValue);
 
-        access.SetCSCaseStatusModifiable(CaseActionsOptionsList.Items[0].Selected);
-        access.SetCSCaseAssignedModifiable(CaseActionsOptionsList.Items[1].Selected);
+        access.SetCSCaseStatusModifiable(!CaseActionsOptionsList.Items[0].Selected);
+        access.SetCSCaseAssignedModifiable(!CaseActionsOptionsList.Items[1].Selected);
         access.SetCSCaseDefaultStatus(Int32.Parse(CaseStatusDropDownList.SelectedValue));
         
         EnableCSOptionsFormElements(false);
@@ -201,7 +201,7 @@ public partial class Content_Preferences : MaxAdminContentPage
                     // Unit members are added as top-level nodes, ahead of the directory groups.
                     TreeNode userNode = ((UserUnit)group.Users[unitNode.Value]).Node;
                     // Node text is HTML-encoded because the tree renders Text as markup.
-                    userNode.Text = Server.HtmlEncode(userNode.Text);
+                    userNode.Text = Server.HtmlEncode(Server.HtmlDecode(userNode.Text));
                     MonitoringTreeView.Nodes.Add(userNode);
                 }
             }
@@ -216,9 +216,9 @@ public partial class Content_Preferences : MaxAdminContentPage
                 MonitoringTreeView.Nodes.Add(group.Node);
                 // Only the group node just added (the last one) and its direct children are
                 // encoded.
-                MonitoringTreeView.Nodes[MonitoringTreeView.Nodes.Count - 1].Text = Server.HtmlEncode(MonitoringTreeView.Nodes[MonitoringTreeView.Nodes.Count - 1].Text);
+                MonitoringTreeView.Nodes[MonitoringTreeView.Nodes.Count - 1].Text = Server.HtmlEncode(Server.HtmlDecode(MonitoringTreeView.Nodes[MonitoringTreeView.Nodes.Count - 1].Text));
                 foreach (TreeNode childNode in MonitoringTreeView.Nodes[MonitoringTreeView.Nodes.Count - 1].ChildNodes)
-                    childNode.Text = Server.HtmlEncode(childNode.Text);
+                    childNode.Text = Server.HtmlEncode(Server.HtmlDecode(childNode.Text));
             }
         }
     }
@@ -663,14 +663,14 @@ public partial class Content_Preferences : MaxAdminContentPage
 
     protected void imbCsNotiListSave_Click(object sender, EventArgs e)
     {
-        lblCsNotiHeaderText.Text = m_StrResMgr.GetString("FLD_PREF_CS_NOTI_VIEW_TITLE");
-        spaCsNotiActView.Visible = true;
-        spaCsNotiActEdit.Visible = false;
-        spaCsNotiActAddTemp.Visible = false;
-
         // The control reloads and returns to view mode only when the save succeeds.
         if (ucCsNotification.SaveSettings())
         {
+            lblCsNotiHeaderText.Text = m_StrResMgr.GetString("FLD_PREF_CS_NOTI_VIEW_TITLE");
+            spaCsNotiActView.Visible = true;
+            spaCsNotiActEdit.Visible = false;
+            spaCsNotiActAddTemp.Visible = false;
+
             ucCsNotification.LoadSettings();
             ucCsNotification.ViewMode = true;
         }
