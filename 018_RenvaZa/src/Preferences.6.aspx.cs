@@ -32,6 +32,8 @@ public partial class Content_Preferences : MaxAdminContentPage
 
     #region Email Server
 
+    private bool m_EmailServerSaved = false;
+
     private void PopulateEmailServers(bool IsModifyMode)
     {
         string smtpServer;
@@ -500,8 +502,8 @@ public partial class Content_Preferences : MaxAdminContentPage
     }
 
     /// <summary>
-    /// The drop-down values 0 to 4 stand for minute, hour, day, week and month. Setting
-    /// SelectedValue to a stored unit outside this range makes the list throw when it renders.
+    /// The drop-down values 0 to 4 stand for minute, hour, day, week and month. A stored unit
+    /// outside this range is not selected, so the list keeps its default selection.
     /// </summary>
     private void CycleTimeControlBind(GlobalAccess ga, DropDownList ddl, TextBox txbox)
     {
@@ -516,7 +518,8 @@ public partial class Content_Preferences : MaxAdminContentPage
         ddl.Items.Add(new ListItem(m_StrResMgr.GetString(-1, "GEN_PREF_EMAIL_AUSERV_WEEK", true), "3"));
         ddl.Items.Add(new ListItem(m_StrResMgr.GetString(-1, "GEN_PREF_EMAIL_AUSERV_MONTH", true), "4"));
 
-        ddl.SelectedValue = timeUnit;
+        if (ddl.Items.FindByValue(timeUnit) != null)
+            ddl.SelectedValue = timeUnit;
 
         txbox.Text = cycleTime;
     }
@@ -667,8 +670,9 @@ public partial class Content_Preferences : MaxAdminContentPage
         SaveEmailServerSettings(ga);
         ValrariaSession.PopActivationContext(context);
 
-        // The display view is selected even when the save stopped on a validation error.
-        EmailServerView.SetActiveView(DisplayEmailServerView);
+        // The display view is selected only when the save completed.
+        if (m_EmailServerSaved)
+            EmailServerView.SetActiveView(DisplayEmailServerView);
     }
 
     protected void SaveEmailServerSettings(GlobalAccess ga)
@@ -751,10 +755,10 @@ public partial class Content_Preferences : MaxAdminContentPage
                 AuservServer2Err.Attributes.Add("style", "display:none;");
                 SaveConfigSettingStringAllApps("AUTO_EMAIL_SMTP_SERVER", AuServServer2.Text);
             }
-            // Convert.ToInt32 throws a FormatException on a non-numeric port and an
-            // OverflowException on a number outside the int range. No check above guards this
-            // field.
-            SaveConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", Convert.ToInt32(AuServServerPort2.Text));
+            // A port that is not a valid number is not saved, and the stored port is kept.
+            int newPort;
+            if (int.TryParse(AuServServerPort2.Text, out newPort))
+                SaveConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", newPort);
             SaveConfigSettingIntegerAllApps("AUTO_EMAIL_REQUIRES_AUTH", AuServRequiresAuthentication2.Checked ? 1 : 0);
             SaveConfigSettingStringAllApps("AUTO_EMAIL_USERNAME", AuServAccountName2.Text);
             //Only set password if not unspecified
@@ -814,9 +818,11 @@ public partial class Content_Preferences : MaxAdminContentPage
             AuservServer2Err.InnerText = "";
             AuservServer2Err.Attributes.Add("style", "display:none;");
 
-            // This also throws if the stored port is empty or not numeric, for example when it was
-            // never saved.
-            SaveConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", Convert.ToInt32(oldPort));
+            // The port is saved again only if the stored value is numeric, for example not when it
+            // was never saved.
+            int storedPort;
+            if (int.TryParse(oldPort, out storedPort))
+                SaveConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", storedPort);
             // Only the exact text "1" counts as on. Any other stored value, including an empty
             // one, saves 0.
             SaveConfigSettingIntegerAllApps("AUTO_EMAIL_REQUIRES_AUTH", oldAuth.CompareTo("1") == 0 ? 1 : 0);
@@ -831,6 +837,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         saveSysBCCEmail();
 
         HiddenHosteSmtp.Value = "false";
+        m_EmailServerSaved = true;
         // Re-populating in display mode re-reads every setting just saved, so the page reflects
         // what is stored rather than what was typed.
         PopulateEmailServers(false);
@@ -853,7 +860,9 @@ public partial class Content_Preferences : MaxAdminContentPage
             // Saves back the service name already stored, so this path never changes it.
             SaveConfigSettingStringAllApps("AUTO_EMAIL_SERVICE", service);
             SaveConfigSettingStringAllApps("AUTO_EMAIL_SMTP_SERVER", AuServServer2.Text);
-            SaveConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", Convert.ToInt32(AuServServerPort2.Text));
+            int newPort;
+            if (int.TryParse(AuServServerPort2.Text, out newPort))
+                SaveConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", newPort);
             SaveConfigSettingIntegerAllApps("AUTO_EMAIL_REQUIRES_AUTH", AuServRequiresAuthentication2.Checked ? 1 : 0);
             SaveConfigSettingStringAllApps("AUTO_EMAIL_USERNAME", AuServAccountName2.Text);
             //Only set password if not unspecified
