@@ -109,8 +109,8 @@ namespace RenvaZa.Content.Controls
                 // Turns '/', '\\' and '=' in the key into 'A' to make the element id, so two keys
                 // that differ only in those characters get the same row id.
                 string id = key.Replace('/', 'A').Replace('\\', 'A').Replace('=', 'A');
-                e.Row.Attributes["onclick"] = string.Format("gridrow_click('{0}', '{1}', '{2}', '{3}', '{4}', '{5}');", hdfCurrentTempKey.ClientID, key, hdfCurrentTempName.ClientID,
-                       ((Label)e.Row.FindControl("hdfTempName")).Text, hdfCurrentTempId.ClientID, id);
+                e.Row.Attributes["onclick"] = string.Format("gridrow_click('{0}', '{1}', '{2}', '{3}', '{4}', '{5}');", hdfCurrentTempKey.ClientID, HttpUtility.JavaScriptStringEncode(key), hdfCurrentTempName.ClientID,
+                       HttpUtility.JavaScriptStringEncode(((Label)e.Row.FindControl("hdfTempName")).Text), hdfCurrentTempId.ClientID, id);
                 e.Row.Attributes["id"] = id;
                 e.Row.Style["cursor"] = "pointer";
             }
