@@ -198,10 +198,10 @@ namespace RenvaZa.Content.Controls
 
                     // Customer templates are built with false and user templates with true; the
                     // flag has to match the column the key and name came from.
-                    CSCase.NotificationEmailTemplate customerTemp = new CSCase.NotificationEmailTemplate(((HiddenField)r.FindControl("hdfCustomerTemplateKey")).Value, ((Label)r.FindControl("lblCustomerTemplateName")).Text, false);
+                    CSCase.NotificationEmailTemplate customerTemp = new CSCase.NotificationEmailTemplate(((HiddenField)r.FindControl("hdfCustomerTemplateKey")).Value, Server.HtmlDecode(((Label)r.FindControl("lblCustomerTemplateName")).Text), false);
                     csAccess.SetCustomerEmailTemplate(actType, customerTemp);
 
-                    CSCase.NotificationEmailTemplate userTemp = new CSCase.NotificationEmailTemplate(((HiddenField)r.FindControl("hdfUserTemplateKey")).Value, ((Label)r.FindControl("lblUserTemplateName")).Text, true);
+                    CSCase.NotificationEmailTemplate userTemp = new CSCase.NotificationEmailTemplate(((HiddenField)r.FindControl("hdfUserTemplateKey")).Value, Server.HtmlDecode(((Label)r.FindControl("lblUserTemplateName")).Text), true);
                     csAccess.SetUserEmailTemplate(actType, userTemp);
                 }
             }
