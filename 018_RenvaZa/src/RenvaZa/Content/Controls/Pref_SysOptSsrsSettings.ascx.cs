@@ -189,7 +189,7 @@ namespace RenvaZa.Content.Controls
         /// </summary>
         public bool SaveSettings(ref string message)
         {
-            // On the early return below the matching Pop is never reached.
+            // The early return below pops the context before leaving.
             nint retVal = Valraria.Web.ValrariaSession.PushActivationContext();
 
             SSRS.ReportingServiceProxy maxRs = null;
@@ -210,6 +210,7 @@ namespace RenvaZa.Content.Controls
                     // reports failure.
                     cmvError.IsValid = false;
                     cmvError.ErrorMessage = e.Message;
+                    Valraria.Web.ValrariaSession.PopActivationContext(retVal);
                     return false;
                 }
             }
@@ -222,7 +223,15 @@ namespace RenvaZa.Content.Controls
             {
                 // Existing reports are kept (overwrite false); only missing folders, rules, the
                 // data source and new reports are added.
-                this.InitializeAddressBook(maxRs, false);
+                try
+                {
+                    this.InitializeAddressBook(maxRs, false);
+                }
+                catch
+                {
+                    Valraria.Web.ValrariaSession.PopActivationContext(retVal);
+                    throw;
+                }
             }
             Valraria.Web.ValrariaSession.PopActivationContext(retVal);
 
