@@ -113,7 +113,7 @@ namespace RenvaZa
             //If the name has duplicated with an old one, we shouldn't execute this statement, otherwise it reset the result the previous computation.
             if (lbl.Visible && lbl.Text.IndexOf("\"" + name + "\"") > 0)
             {
-                return false;
+                return true;
             }
             else if (isItem)
             {
@@ -560,12 +560,11 @@ namespace RenvaZa
                 if (fields == null)
                     return "";
 
-                // Standard fields are matched only by field code, so a user field whose code
-                // equals a standard field ID in this module would resolve to the standard field
-                // first.
+                // Standard fields are matched only for standard references of this module, by
+                // field code.
                 foreach (MaxField field in fields)
                 {
-                    if (GetFormulaFieldId(fieldModule, field.Key) == fieldcode)
+                    if (!isUDF && (uint)fieldModule == module && GetFormulaFieldId(fieldModule, field.Key) == fieldcode)
                     {
                         return ("[" + field.Label + "]");
                     }
