@@ -268,8 +268,9 @@ namespace RenvaZa
             CheckSession();
             UdfAccess accessor = CreateUdfAccess();
             String chosenItems = "";
-            foreach (TreeNode node in UdfItemTreeView.CheckedNodes)
+            for (int i = UdfItemTreeView.CheckedNodes.Count - 1; i >= 0; i--)
             {
+                TreeNode node = UdfItemTreeView.CheckedNodes[i];
                 String nodeValue = node.Value.Split('@')[1];
                 accessor.UdfSetupTableItemMoveDown(nodeValue);
                 chosenItems += nodeValue + ",";
