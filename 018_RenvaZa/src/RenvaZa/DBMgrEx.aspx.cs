@@ -231,7 +231,7 @@ namespace RenvaZa
 
         private void CreateAddressBook()
         {
-            string dbmAdmin = "MASTER", dbmAdminPwd = "CONTROL";
+            string dbmAdmin = Session["DBAdminUser"].ToString(), dbmAdminPwd = Session["DBAdminPwd"].ToString();
             string dbCollation;
             bool dbAuth = (Session["DBAdminAuth"].ToString() == true.ToString());
             string dbServer = null; // if this is passed, the server name is appended to database name
