@@ -753,11 +753,11 @@ namespace RenvaZa.Dialogs
                     label = RenameMergeField(label);
                 }
 
-                TreeNode basicFolder = new TreeNode(label, FieldScriptKey, imageUrl);
+                TreeNode basicFolder = new TreeNode(Server.HtmlEncode(label), FieldScriptKey, imageUrl);
                 basicFolder.SelectAction = TreeNodeSelectAction.Select;
-                // The label is placed inside a double-quoted JavaScript string without encoding
-                // here.
-                basicFolder.NavigateUrl = String.Format("javascript:displayField(\"{0}\",\"{1}\");", FieldScriptKey, label);
+                // The label is JavaScript-encoded before it is placed inside a double-quoted
+                // JavaScript string here.
+                basicFolder.NavigateUrl = String.Format("javascript:displayField(\"{0}\",\"{1}\");", FieldScriptKey, HttpUtility.JavaScriptStringEncode(label));
 
                 //to sort basicFolder for serial of abEntryKey(those fieldlabels are only applying to personalized email)
                 if (!String.IsNullOrEmpty(abEntryKey))
@@ -974,11 +974,11 @@ namespace RenvaZa.Dialogs
                     label = RenameMergeField(label);
                 }
 
-                TreeNode basicFolder = new TreeNode(label, FieldScriptKey, imageUrl);
+                TreeNode basicFolder = new TreeNode(Server.HtmlEncode(label), FieldScriptKey, imageUrl);
                 basicFolder.SelectAction = TreeNodeSelectAction.Select;
-                // The label is placed inside a double-quoted JavaScript string without encoding
-                // here.
-                basicFolder.NavigateUrl = String.Format("javascript:displayField(\"{0}\",\"{1}\");", FieldScriptKey, label);
+                // The label is JavaScript-encoded before it is placed inside a double-quoted
+                // JavaScript string here.
+                basicFolder.NavigateUrl = String.Format("javascript:displayField(\"{0}\",\"{1}\");", FieldScriptKey, HttpUtility.JavaScriptStringEncode(label));
 
                 //to sort basicFolder for serial of abEntryKey(those fieldlabels are only applying to personalized email)
                 if (!String.IsNullOrEmpty(abEntryKey))
