@@ -33,6 +33,10 @@ namespace RenvaZa.Dialogs
 		private void SetInterfaceStrings()
 		{
 			m_StrResMgr = ( StrResourceMgr )Session[ "StringResourceManager" ];
+			if ( m_StrResMgr == null )
+			{
+				return;
+			}
 
 			interfaceStringDialogTitle = m_StrResMgr.GetString( -1, "GEN_SEL_MERGE_FLD_DIALOG_TITLE", true );
 
@@ -250,9 +254,9 @@ namespace RenvaZa.Dialogs
 
 		protected override void OnInit( EventArgs e )
 		{
-			// The interface strings are set before InitializeComponent and base.OnInit, so this
-			// needs the "StringResourceManager" session entry to exist already at init, before
-			// Page_Load checks the session.
+			// The interface strings are set before InitializeComponent and base.OnInit, so they
+			// are set only when the "StringResourceManager" session entry exists already at init,
+			// before Page_Load checks the session.
 			SetInterfaceStrings();
 			InitializeComponent();
 			base.OnInit( e );
