@@ -96,9 +96,7 @@ namespace RenvaZa
 						string gotoModule = "";
 						if(Request.QueryString["goto"] != null) gotoModule = Request.QueryString["goto"];
 
-						// Set before Login, which overwrites it on failure; password-policy
-						// failures inside Login do not rethrow, so that message is what gets
-						// shown.
+						// Set before Login, which overwrites it on failure.
 						ErrorMessage = Resources.RenvaZa.MSG_LOGIN_SUCCESS;
 						Login(abName, abKey, WindowsAuthentication, loginId, password, gotoModule);
 						// True whenever a target module was asked for, for example goto=kf.
@@ -259,17 +257,18 @@ namespace RenvaZa
             catch (MxDbServerRunningException ex)
             {
                 ErrorMessage = Resources.RenvaZa.MSG_LOGIN_DB_UNAVAILABLE;
-                // Rethrown so that Page_Load shows the message and skips the redirect; the
-                // password cases above do not rethrow.
+                // Rethrown so that Page_Load shows the message and skips the redirect.
                 throw ex;
             }
-            catch (MxDbPasswordPolicyException)
+            catch (MxDbPasswordPolicyException ex)
             {
                 ErrorMessage = "The SQL password has expired.";
+                throw new Exception(ErrorMessage, ex);
             }
-            catch (MxDbPasswordCaseSensitivityException)
+            catch (MxDbPasswordCaseSensitivityException ex)
             {
                 ErrorMessage = "The password must be changed.";
+                throw new Exception(ErrorMessage, ex);
             }
             catch (MxCompatibleDbVersionException ex)
             {
