@@ -294,7 +294,7 @@ namespace RenvaZa
             dtAbb.Columns.Add("DisplayName");
             String presetAb = null;
             String cmbDefaultValue = null;
-            addressbooklist = new Dictionary<string, string>();
+            Dictionary<string, string> abNames = new Dictionary<string, string>();
             foreach (Valraria.Data.AddressBook A in addrBookList)
             {
                 DataRow dr = dtAbb.NewRow();
@@ -314,9 +314,10 @@ namespace RenvaZa
                         presetAb = A.DisplayName;
                     }
                 }
-                addressbooklist.Add(A.Key, A.Name.Value);
+                abNames.Add(A.Key, A.Name.Value);
                 dtAbb.Rows.Add(dr);
             };
+            addressbooklist = abNames;
 
             /* If the value "EnableDBMgrInLogin" is set to 0 in the web.config then
              * the ability to create Address Books is disabled. This option will 
@@ -969,7 +970,7 @@ namespace RenvaZa
                         }
 
                         string parameters = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(qs));
-                        newSamlUrl = staticfolder + "?id=" + GetDatabaseName() + "&ReturnPath=" + context + "&parameters=" + Server.UrlEncode(parameters);
+                        newSamlUrl = staticfolder + "?id=" + Server.UrlEncode(GetDatabaseName()) + "&ReturnPath=" + context + "&parameters=" + Server.UrlEncode(parameters);
                         Session["LoginWithSAML"] = true;
                         Response.Redirect(newSamlUrl, false);
                         return;
@@ -1010,7 +1011,10 @@ namespace RenvaZa
             jsonArray arr = new jsonArray();
             String Name = "";
             Key = Key.Substring(1); //Remove one char in front.
-            foreach (KeyValuePair<string, string> pair in addressbooklist)
+            Dictionary<string, string> abNames = addressbooklist;
+            if (abNames == null)
+                return arr.ToString();
+            foreach (KeyValuePair<string, string> pair in abNames)
             {
                 if (pair.Key == Key)
                 {
