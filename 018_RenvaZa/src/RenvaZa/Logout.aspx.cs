@@ -70,6 +70,8 @@ namespace RenvaZa
                     {
                         webServiceApp = webServiceApp + "?InResponseTo=" + System.Web.HttpUtility.UrlEncode(InResponseTo);
                     }
+                    Response.Redirect(webServiceApp);
+                    return;
                 }
             }
             Response.Redirect("./Default.aspx");
