@@ -41,12 +41,20 @@ namespace RenvaZa.Preferences.KeyFields
 		private Hashtable UdfListHash;
 
 		/// <summary>
-		/// Static and shared by every session; each constructor resets it to null and ReadList
-		/// fills it again, so the last reader wins.
+		/// Static and shared by every session; ReadList replaces it whole, so the last reader wins.
+		/// Lookups made during a request use the table that request built.
 		/// </summary>
 		public static Hashtable BasicFieldsHash;
 
 		private const string AssignedFieldsSessionID = "_AssignedKFFields";
+
+		private const string BasicFieldsItemKey = "_BasicKFFields";
+
+		private static void SetRequestBasicFieldsHash(Hashtable hash)
+		{
+			if (HttpContext.Current != null)
+				HttpContext.Current.Items[BasicFieldsItemKey] = hash;
+		}
 
 		private System.Web.SessionState.HttpSessionState Session;
 
@@ -59,7 +67,7 @@ namespace RenvaZa.Preferences.KeyFields
 			SessionID = UniqueSessionId;
 			this.UdfList = null;
 			UdfListHash = null;
-			BasicFieldsHash = null;
+			SetRequestBasicFieldsHash(null);
 			Session = SessionObject;
 		}
 
@@ -69,7 +77,7 @@ namespace RenvaZa.Preferences.KeyFields
 			SessionID = Descriptor.SessionID;
 			this.UdfList = null;
 			UdfListHash = null;
-			BasicFieldsHash = null;
+			SetRequestBasicFieldsHash(null);
 			Session = SessionObject;
 		}
 
@@ -146,13 +154,13 @@ namespace RenvaZa.Preferences.KeyFields
 				maxFields.Add(maxField); // Combine field lists before assigning to UdfList. 
 			}
 
-			BasicFieldsHash = new Hashtable();
+			Hashtable basicFields = new Hashtable();
 			foreach (MaxField maxField in maxFields)
 			{
 				// Keys are upper-cased, and only the first field for each key is kept.
-				if (!BasicFieldsHash.ContainsKey(maxField.Key.ToUpperInvariant()))
+				if (!basicFields.ContainsKey(maxField.Key.ToUpperInvariant()))
 				{
-					BasicFieldsHash.Add(maxField.Key.ToUpperInvariant(), maxField);
+					basicFields.Add(maxField.Key.ToUpperInvariant(), maxField);
 				}
 
 				if (maxField.Definition != null)
@@ -162,6 +170,8 @@ namespace RenvaZa.Preferences.KeyFields
 				}
 			}
 
+			BasicFieldsHash = basicFields;
+			SetRequestBasicFieldsHash(basicFields);
 			udfList.Sort(new Comparers.UDFComparer());
 			this.UdfList = new UdfDefinitionList();
 			UdfListHash  = new Hashtable();
@@ -238,10 +248,12 @@ namespace RenvaZa.Preferences.KeyFields
 				return sFieldName;
 			}
 
-			// Throws if ReadList has not run since the last construction, because BasicFieldsHash
-			// is then null.
-			if (BasicFieldsHash.ContainsKey(sFieldKey) && BasicFieldsHash[sFieldKey].GetType() == typeof(MaxField))
-				sFieldName = ((MaxField)BasicFieldsHash[sFieldKey]).Label;
+			// Throws if ReadList has not run since a list was constructed in this request, because
+			// the request's table is then null.
+			Hashtable basicFields = (HttpContext.Current != null && HttpContext.Current.Items.Contains(BasicFieldsItemKey))
+				? (Hashtable)HttpContext.Current.Items[BasicFieldsItemKey] : BasicFieldsHash;
+			if (basicFields.ContainsKey(sFieldKey) && basicFields[sFieldKey].GetType() == typeof(MaxField))
+				sFieldName = ((MaxField)basicFields[sFieldKey]).Label;
 
 			return sFieldName;
 		}
