@@ -33,7 +33,7 @@ namespace RenvaZa
 
                     url = ga.GetMaConfigString("", "Global Settings", "WEBAPI_URL");
 
-                    if (!url.ToLowerInvariant().StartsWith("http://") && !url.ToLowerInvariant().StartsWith("https://"))
+                    if (url != null && !url.ToLowerInvariant().StartsWith("http://") && !url.ToLowerInvariant().StartsWith("https://"))
                     {
                         string appPath = HttpContext.Current.Request.Url.AbsoluteUri;
                         if (appPath.Contains(HttpContext.Current.Request.Url.LocalPath))
