@@ -345,7 +345,11 @@ namespace RenvaZa
 		public const string SingleModule = "__SingleModule__";
 		public const string LogoutStatusString = "__LogoutStatusString__";
 
-		private static System.Collections.ArrayList CurrentKeyList;
+		private static System.Collections.ArrayList CurrentKeyList
+		{
+			get { return System.Web.HttpContext.Current.Session[CurrentKeyListObject] as System.Collections.ArrayList; }
+			set { System.Web.HttpContext.Current.Session[CurrentKeyListObject] = value; }
+		}
 		
 
 
