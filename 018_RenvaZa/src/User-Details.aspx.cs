@@ -2019,12 +2019,12 @@ public partial class Content_UserDetails : MaxAdminContentPage
                 if (allowPublicOnOff)
                 {
                     allowPublic_OnOff = m_StrResMgr.GetString(-1, "MSG_SG_ALLOWPUBLIC_OFF", true);
-                    UpdatePrivilegeList(m_CurrentUser.Key, Valraria.Data.RightValues.Allow, Valraria.Data.RightValues.Disallow);
+                    UpdatePrivilegeList(hdfUserKey.Value, Valraria.Data.RightValues.Allow, Valraria.Data.RightValues.Disallow);
                 }
                 else if (allowPrivateOnOff)
                 {
                     allowPublic_OnOff = m_StrResMgr.GetString(-1, "MSG_SG_ALLOWPRIVATE_OFF", true);
-                    UpdatePrivilegeList(m_CurrentUser.Key, Valraria.Data.RightValues.Disallow, Valraria.Data.RightValues.Allow);
+                    UpdatePrivilegeList(hdfUserKey.Value, Valraria.Data.RightValues.Disallow, Valraria.Data.RightValues.Allow);
                 }
             }
             catch (Exception exc)
@@ -2085,7 +2085,10 @@ public partial class Content_UserDetails : MaxAdminContentPage
                 priv.Access = privateVal;
             }
         }
-        ua.UpdateUserRights(userKey, rlist);
+        if (m_State != PageState.AddNew)
+        {
+            ua.UpdateUserRights(userKey, rlist);
+        }
     }
 
     protected void btnUserGroupCancel_Click(object sender, System.EventArgs e)
