@@ -856,7 +856,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         SubmitCSFieldButton.CausesValidation = false;
         CancelCSFieldButton.Text = m_StrResMgr.GetString(-1, "GEN_BTN_NO", true);
         CancelCSFieldButton.ImageUrl = "~/images/buttons/btnNo.gif";
-        CSFieldFormPanel.DefaultButton = "OppCategoryCancelButton";
+        CSFieldFormPanel.DefaultButton = "CancelCSFieldButton";
         ScrManager.SetFocus(CSFieldValue);
     }
 
