@@ -126,17 +126,17 @@ namespace Valraria.Wireless
 				lst.Add(grp.Key);
 			}
 
-			SearchCatalogList searchCatalogs = null;
+			SearchCatalogList searchCatalogs = new SearchCatalogList();
 
-			if (SessionManagement.GetSessionItem(this, "__flag_favorite_master__").ToString() == "AB")
+			if (Convert.ToString(SessionManagement.GetSessionItem(this, "__flag_favorite_master__")) == "AB")
 			{
 				searchCatalogs = oCatalogListAccess.ReadList(Search.KEY(new AbEntry().Key));
 			}
-			else if (SessionManagement.GetSessionItem(this, "__flag_favorite_master__").ToString() == "OPP")
+			else if (Convert.ToString(SessionManagement.GetSessionItem(this, "__flag_favorite_master__")) == "OPP")
 			{
 				searchCatalogs = oCatalogListAccess.ReadList(Search.KEY(new Opportunity().Key));
 			}
-			else if (SessionManagement.GetSessionItem(this, "__flag_favorite_master__").ToString() == "CS")
+			else if (Convert.ToString(SessionManagement.GetSessionItem(this, "__flag_favorite_master__")) == "CS")
 			{
 				searchCatalogs = oCatalogListAccess.ReadList(Search.KEY(new CSCase().Key));
 			}
