@@ -352,6 +352,17 @@ namespace Valraria.Wireless.Content.ABook
             caseAccess = abMaster.CreateCSCaseAccess(LoginString);
             oppAccess = abMaster.CreateOpportunityAccess(LoginString);
 
+            // The mode is read back from the posted form, so the modify right is checked again here.
+            if (this.hidMode.Value == CSCaseMode && !SessionManagement.CurrentUser(this).Rights.CustomerServiceModify.Value == true)
+            {
+                throw new NoRightsException(m_StrMgr.GetString(-1, "MSG_CSCASES_MODIFY", true));   //"You require the right to modify CS Cases.");
+            }
+            if ((this.hidMode.Value == OppMode || this.hidMode.Value == CompetitorMode || this.hidMode.Value == PartnerMode)
+                && !SessionManagement.CurrentUser(this).Rights.OpportunityModify.Value == true)
+            {
+                throw new NoRightsException(m_StrMgr.GetString(-1, "MSG_OPP_MODIFY", true));	    //"You require the right to modify Opportunities."
+            }
+
             // Case and opportunity modes need the "key" query value. CurrentKey is dereferenced
             // here without a null check.
             if(this.hidMode.Value == CSCaseMode)
