@@ -911,7 +911,7 @@ namespace Valraria.Wireless.Content.ABook
 								filename = m_StrMgr.GetString(-1, "GEN_EMAIL_ONE_DOC", true);
 							}
 						}
-						errorMsg = string.Format(m_StrMgr.GetString(-1, "MSG_EXP_EMAIL_DOC_NOT_SUPPORT", true), filename);
+						errorMsg = string.Format(m_StrMgr.GetString(-1, "MSG_EXP_EMAIL_DOC_NOT_SUPPORT", true), HttpUtility.HtmlEncode(filename));
 						erMsg.Text = "<span style='color:red'><b> *" + errorMsg + "</b><span>";
 						erMsg.Visible = true;
 						// On the first failing document the loop stops, so later documents are not
@@ -1747,7 +1747,7 @@ namespace Valraria.Wireless.Content.ABook
 			// List Attachment from Appointment Details page where List is Appointment
 			if (isFromApptDetails && isFromCalendar)
 			{
-				Redirection.MobileRedirect(this, UrlManagement.CLibraryPickRecipientUrl(ApptKey, "email", "to"));
+				Redirection.MobileRedirect(this, UrlManagement.CLibraryPickRecipientUrl(ApptKey, "email", "cc"));
 			}
 			else if (CurrentKey != null)
 			{
@@ -1808,7 +1808,7 @@ namespace Valraria.Wireless.Content.ABook
 			// List Attachment from Appointment Details page where List is Appointment
 			if (isFromApptDetails && isFromCalendar)
 			{
-				Redirection.MobileRedirect(this, UrlManagement.CLibraryPickRecipientUrl(ApptKey, "email", "to"));
+				Redirection.MobileRedirect(this, UrlManagement.CLibraryPickRecipientUrl(ApptKey, "email", "bcc"));
 			}
 			else if (CurrentKey != null)
 			{
