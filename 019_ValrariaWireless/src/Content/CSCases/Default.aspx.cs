@@ -630,8 +630,8 @@ namespace Valraria.Wireless.Content.CSCases
         [WebMethod]
         public static Dictionary<string, string> GetSearchForItems(string searchBy)
         {
-            // Maps display text to field value. Add throws if two options share the same display
-            // text.
+            // Maps display text to field value. Only the first option for each display text is
+            // kept.
             Dictionary<string, string> searchForByList = new Dictionary<string, string>();
 
             HttpSessionState Session = HttpContext.Current.Session;
@@ -672,7 +672,7 @@ namespace Valraria.Wireless.Content.CSCases
                 {
                     // Options without a value or display text are skipped, as in the assignee
                     // drop-down.
-                    if ((opt.FieldValue != string.Empty) && (opt.DisplayValue != string.Empty))
+                    if ((opt.FieldValue != string.Empty) && (opt.DisplayValue != string.Empty) && !searchForByList.ContainsKey(opt.DisplayValue))
                     {
                         searchForByList.Add(opt.DisplayValue, opt.FieldValue);
                     }
