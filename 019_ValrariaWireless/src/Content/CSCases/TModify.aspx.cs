@@ -376,7 +376,7 @@ namespace Valraria.Wireless.Content.CSCases
 								&& !String.IsNullOrEmpty(df.Field.ToString())
 								)
 							{
-								udfAccess.Insert(df.Field, CurrentEntry.Key);
+								dfAccess.Insert(df.Field, CurrentEntry.Key);
 							}
 						}
 					}
