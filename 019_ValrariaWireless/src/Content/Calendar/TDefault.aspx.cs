@@ -616,7 +616,7 @@ namespace Valraria.Wireless.Content.Calendar
 
             #endregion
 
-            this.interfaceStrCalendarTitle += "<br>" + ((CurrentCalendarUser.DisplayName != null && CurrentCalendarUser.DisplayName.Trim().Length > 0) ? this.CurrentCalendarUser.DisplayName : this.CurrentCalendarUser.Id);
+            this.interfaceStrCalendarTitle += "<br>" + ((CurrentCalendarUser.DisplayName != null && CurrentCalendarUser.DisplayName.Trim().Length > 0) ? HttpUtility.HtmlEncode(this.CurrentCalendarUser.DisplayName) : this.CurrentCalendarUser.Id);
         }
 
         private Int64 getEpochMillSeconds(Int64 ts)
@@ -997,7 +997,16 @@ namespace Valraria.Wireless.Content.Calendar
                         nextDate = nextDate.AddDays(-1);
 
                         if (refOrigianlDate.Ticks >= nextDate.Ticks)
+                        {
+                            if (i == actList.Count - 1 && actTaskList.Count > 0)
+                            {
+                                if (displayTaskList.ContainsKey(dateValue))
+                                    displayTaskList[dateValue].AddRange(actTaskList);
+                                else
+                                    displayTaskList.Add(dateValue, actTaskList);
+                            }
                             continue;
+                        }
                     }
                     String dateTime = "";
                     if (!aTask.Timeless.Value)
