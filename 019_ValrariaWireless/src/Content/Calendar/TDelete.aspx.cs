@@ -146,23 +146,25 @@ namespace Valraria.Wireless.Content.Calendar
 
                     // Only the date part is kept, so the calendar day view can be reopened on this
                     // day after the delete.
-                    CurrentActivityDateTime = MaxData.ParseMxDateToDateOnly(thisTask.DateTime);
+                    if (thisTask != null)
+                        CurrentActivityDateTime = MaxData.ParseMxDateToDateOnly(thisTask.DateTime);
                 }
                 else
                 {
                     Valraria.Data.Appointment thisAppt = GetCurrentAppt(CurrentKey.Value, appAccess);
 
                     // Select current activity date from calendar
-                    CurrentActivityDateTime = MaxData.ParseMxDateToDateOnly(thisAppt.DateTime);
+                    if (thisAppt != null)
+                        CurrentActivityDateTime = MaxData.ParseMxDateToDateOnly(thisAppt.DateTime);
 
                     // The group warning appears only when a group appointment has more than one
                     // user.
-                    if (thisAppt.IsGroup.Value == 1 && thisAppt.Users.Count > 1)
+                    if (thisAppt != null && thisAppt.IsGroup.Value == 1 && thisAppt.Users.Count > 1)
                     {
                         groupWarning = m_StrMgr.GetString(-1, "MSG_APPT_DELETECONFIRMATION_GROUPWARNING", true);
                     }
 
-                    if (thisAppt.IsRecurring.Value == 1)
+                    if (thisAppt != null && thisAppt.IsRecurring.Value == 1)
                     {
                         strDeleteMsg = m_StrMgr.GetString(-1, "MSG_APPT_DELETECONFIRMATION_RECUR", true);
                     }
@@ -211,7 +213,7 @@ namespace Valraria.Wireless.Content.Calendar
                 {
                     Valraria.Data.Task thisTask = GetCurrentTask(CurrentKey.Value, taskAccess);
 
-                    if (thisTask.Owner.Value == CurrentUser.Key)
+                    if (thisTask != null && thisTask.Owner.Value == CurrentUser.Key)
                     {
                         checkboxEmailNotification.Visible = false;
                         labelcheckboxEmailNotification.Visible = false;
@@ -232,7 +234,7 @@ namespace Valraria.Wireless.Content.Calendar
                 appAccess.TranslateKeyForUser(entryKey, SessionManagement.CurrentUser(this).UserId.Value),
                 "", "", "", "", false, 0);
 
-            // Returns null when nothing matches. Callers use the result directly.
+            // Returns null when nothing matches.
             if (thisAppts.Count > 0)
                 return thisAppts[0];
 
