@@ -502,7 +502,7 @@ namespace Valraria.Wireless.Content.Calendar
                             attendeeString.Value = attendeeName != null ? attendeeName : "[Access denied]";
                             if (arrList == null || arrList[0].ToString().CompareTo(attendeeString.Value) != 0)
                             {
-                                subitem.Add(attendeeString.Value);
+                                subitem.Add(Server.HtmlEncode(attendeeString.Value));
                                 if (null != attendeeName)
                                 {
                                     Redirection.MobileApplicationPath(HttpContext.Current.Request);
