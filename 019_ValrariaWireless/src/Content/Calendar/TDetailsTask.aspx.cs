@@ -5,6 +5,7 @@ using Valraria.Data;
 using Valraria.Web;
 using System.Web;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Web.SessionState;
 using System.Web.Security;
 using System.Web.UI;
@@ -208,7 +209,7 @@ namespace Valraria.Wireless.Content.Calendar
 				
 			}
 
-			if ( !IsPostBack )
+			if ( !IsPostBack && CurrentTask != null )
 			{
 				//check if user has administrator rights
 				Valraria.Data.User thisUser = Session["__cCalu"] as Valraria.Data.User;
@@ -257,7 +258,7 @@ namespace Valraria.Wireless.Content.Calendar
 		private string getActionUrl(string CurrentAction)
 		{
 			// Variables
-			string parent =        CurrentTask.ParentKey.Value;
+			string parent =        (CurrentTask != null) ? CurrentTask.ParentKey.Value : "";
 			string strActionUrl =  "";
 			
 			switch (CurrentAction)
@@ -308,6 +309,9 @@ namespace Valraria.Wireless.Content.Calendar
 			if (Request.QueryString["complete"] != null && Request.QueryString["complete"].ToLower() == "true")
 			{
 				performComplete();
+				string plainUrl = Regex.Replace(Request.RawUrl, "&complete=true", "", RegexOptions.IgnoreCase);
+				if (plainUrl != Request.RawUrl)
+					Response.Redirect(plainUrl, true);
 			}
 
 			this.strTitle = m_StrMgr.GetString(-1, "GEN_TXT_VIEW_TASK", true);
@@ -425,8 +429,12 @@ namespace Valraria.Wireless.Content.Calendar
 						
 						if (aParent == null)
 							strParent = m_StrMgr.GetString(-1, "GEN_HOTLIST_PRIVATE_ENTRY", true);
-
-						return GetParentName(aParent.Key);
+						else
+						{
+							strParent = Server.HtmlEncode(MaxData.getEntryNameWithFirstNameFirst(aParent, true));
+							strTaskWithUrl = appPath + UrlManagement.AbDetailsPageUrl(Server.UrlEncode(aParent.Key)) + "&fromLink=" + Server.UrlEncode( this.CurrentKey.Value );
+						}
+						break;
 
 
 					
