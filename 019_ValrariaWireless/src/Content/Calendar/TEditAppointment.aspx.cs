@@ -2712,9 +2712,9 @@ namespace Valraria.Wireless.Content.Calendar
                     // Users working day
                     bool ifPast = false;
                     String ifSchedulingException = "";
-                    if (strSelectedUserKeys.Length > 0)
+                    if (tempUserKeys.Length > 0)
                     {
-                        string[] userKeysASARRAY = strSelectedUserKeys.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] userKeysASARRAY = tempUserKeys.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
 
                         string workUsers = "";
 
