@@ -253,7 +253,7 @@ namespace Valraria.Wireless.Content.Calendar
             DisplayForm();
             try
             {
-                if (Session[strTaskEditSessionId] != null)
+                if (IsPostBack && Session[strTaskEditSessionId] != null)
                 {
                     pcs = (PanelControls.Task.PanelControls)Session[strTaskEditSessionId];
                     retrieveFromTempSave();
@@ -357,7 +357,7 @@ namespace Valraria.Wireless.Content.Calendar
             PrefillForm();
 
             // display activity list
-            strCurrentActivity = CurrentTask.Text.Value.Replace("\r\n", "\\r\\n").Replace("'", "\\'");
+            strCurrentActivity = CurrentTask.Text.Value.Replace("\\", "\\\\").Replace("\r\n", "\\r\\n").Replace("\n", "\\n").Replace("\r", "\\r").Replace("'", "\\'").Replace("\"", "\\\"").Replace("<", "\\x3C");
             OptionList activityOptionList = optAccess.ReadList(CurrentTask.Text);
             if (activityOptionList.Count > 0 && activityOptionList[0].DisplayValue.Length == 0)
             {
