@@ -516,7 +516,7 @@ namespace Valraria.Wireless.Content.Documents
             }
             if (owner.Length > 0)
             {
-                this.strDisplayText = this.strDisplayText + "<br>" + owner + "<br>";
+                this.strDisplayText = this.strDisplayText + "<br>" + Server.HtmlEncode(owner) + "<br>";
             }
             else
             {
@@ -553,7 +553,7 @@ namespace Valraria.Wireless.Content.Documents
             }
             if (readAccess.Length > 0)
             {
-                this.strDisplayText = this.strDisplayText + "<br>" + readAccess + "<br>";
+                this.strDisplayText = this.strDisplayText + "<br>" + Server.HtmlEncode(readAccess) + "<br>";
             }
             else
             {
@@ -680,7 +680,7 @@ namespace Valraria.Wireless.Content.Documents
             }
             if (owner.Length > 0)
             {
-                this.strDisplayText = this.strDisplayText + "<br>" + owner + "<br>";
+                this.strDisplayText = this.strDisplayText + "<br>" + Server.HtmlEncode(owner) + "<br>";
             }
             else
             {
@@ -717,7 +717,7 @@ namespace Valraria.Wireless.Content.Documents
             }
             if (readAccess.Length > 0)
             {
-                this.strDisplayText = this.strDisplayText + "<br>" + readAccess + "<br>";
+                this.strDisplayText = this.strDisplayText + "<br>" + Server.HtmlEncode(readAccess) + "<br>";
             }
             else
             {
