@@ -360,8 +360,8 @@ namespace Valraria.Wireless.Content.Documents
             }
 
             CurrentEntry.LongDescription.Value = tDesc.Value;
-            // The returned key must be passed to OperationEnd. The success path and the catch
-            // block both do this.
+            // The returned key must be passed to OperationEnd. The success path, the size-limit
+            // return and the catch block all do this.
             string key = Valraria.Web.ValrariaSession.AbMaster.OperationStart(Valraria.Web.ValrariaSession.LoginString);
             try
             {
@@ -378,6 +378,7 @@ namespace Valraria.Wireless.Content.Documents
                 {
                     String docImportTooLarge = "*" + m_StrMgr.GetString(-1, "MSG_ABOOK_ATTACH_TOO_LARGE", true) + MaxData.GetDocumentSizeLimit() + "KB.";
                     erMsg.Text = "<b style='color:red'>" + docImportTooLarge + "</b>";
+                    Valraria.Web.ValrariaSession.AbMaster.OperationEnd(Valraria.Web.ValrariaSession.LoginString, key);
                     erMsg.Visible = true;
                     return;
                 }
