@@ -637,7 +637,7 @@ namespace Valraria.Wireless.Content.Opportinities
                 strContactUrl = "";
             }
 
-            strObjective = curEntry.Objective.Value;
+            strObjective = Server.HtmlEncode(curEntry.Objective.Value);
 
             //Show the Product (s)
             strProduct = dfAccess.GetFieldValue(60028, curEntry.Key, ", ");
@@ -663,7 +663,7 @@ namespace Valraria.Wireless.Content.Opportinities
                 strCompetitors += GetEntryDisplayValue(compatitor) + ", ";
             }
 
-            char[] charsToTrim = { ',', '<', 'b', 'r', '>', ' ' };
+            char[] charsToTrim = { ',', ' ' };
             if (competitorList.Count > 0)
             {
                 strCompetitors = strCompetitors.TrimEnd(charsToTrim);
@@ -760,6 +760,7 @@ namespace Valraria.Wireless.Content.Opportinities
                 strComment = curEntry.CompletionComment.Value;
             }
 
+            strComment = Server.HtmlEncode(strComment);
             if (Session["__max_opp_keyfield_show_blank"] != null)
             {
                 showblank = (String)Session["__max_opp_keyfield_show_blank"];

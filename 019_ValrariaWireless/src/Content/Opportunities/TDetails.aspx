@@ -3,7 +3,7 @@
 <html>
 <head>
   <meta name="viewport" content="width=device-width, initial-scale=1" />
-  <title><%= strTitle %></title>
+  <title><%= HttpUtility.HtmlEncode(strTitle) %></title>
 </head>
 <body>
   <form id="MainForm" runat="server">
@@ -17,7 +17,7 @@
       <a href="<%= strNavCalendarUrl %>"><%= strInterfaceNavCAL %></a>
     </div>
     <uc:Overlay id="idOverlay" runat="server" />
-    <h1><%= strTitle %></h1>
+    <h1><%= HttpUtility.HtmlEncode(strTitle) %></h1>
     <div class="warning"><%= strWarnMsg %></div>
     <div><%= interfaceStringCompanyIndiv %> <a href="<%= strCompanyIndivUrl %>"><%= strCompanyIndiv %></a></div>
     <div><%= interfaceStringContact %> <a href="<%= strContactUrl %>"><%= strContact %></a></div>
