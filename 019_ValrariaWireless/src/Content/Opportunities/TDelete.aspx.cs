@@ -81,9 +81,10 @@ namespace Valraria.Wireless.Content.Opportunities
                     throw new NoRightsException(m_StrMgr.GetString(-1, "MSG_OPP_DELETE", true));
                 }
 
-                // This assumes the key matches a record. An empty result makes pcList[0] throw.
+                // If the key matches no record, the name stays "Undefined".
                 OpportunityList pcList = pAccess.ReadList(Search.KEY(CurrentKey.Value), 0);
-                strName = pcList[0].ParentName.Value;
+                if (pcList != null && pcList.Count > 0)
+                    strName = pcList[0].ParentName.Value;
                 // The confirmation text ends with the opportunity's parent name and a question
                 // mark.
                 strDeleteMsg = strDeleteMsg + strName + "?";
