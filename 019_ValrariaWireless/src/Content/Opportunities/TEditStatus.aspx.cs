@@ -463,8 +463,9 @@ namespace Valraria.Wireless.Content.Opportunities
                     Redirection.MobileRedirect(this, UrlManagement.OppDetailsUrl(CurrentKey));                                        
                 }
 
-                CurrentOpp.Status.Value = Int32.Parse(status);
-                oppAccess.Update(CurrentOpp);
+                Valraria.Data.Opportunity storedOpp = MaxData.getEntryByKey(oppAccess, CurrentKey.Value);
+                storedOpp.Status.Value = Int32.Parse(status);
+                oppAccess.Update(storedOpp);
                 Redirection.MobileRedirect(this, UrlManagement.OppDetailsUrl(CurrentKey));
 
                 return;
