@@ -1919,7 +1919,7 @@ namespace Valraria.Wireless
 
             string selectedABKey = abList[int.Parse(abindex)].Key;
 
-            AddressBookList abList2 = (AddressBookList)Session["MaxAbList"];
+            AddressBookList abList2 = abList;
             foreach (AddressBook ab in abList2)
             {
                 if (ab.Key == selectedABKey)
