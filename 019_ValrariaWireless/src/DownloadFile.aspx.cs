@@ -315,6 +315,7 @@ namespace Valraria.Wireless
 								}
 								catch (Exception)
 								{
+									throw;
 								}
 							}
 							else
@@ -351,6 +352,7 @@ namespace Valraria.Wireless
 								}
 								catch 
 								{
+									throw;
 								}
 							}
 						}
