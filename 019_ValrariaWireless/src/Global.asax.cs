@@ -144,7 +144,8 @@ namespace Valraria.Wireless
 				&& (((HttpException)error).ErrorCode != -2147467259))
 				this.Response.Redirect(path + "/RequestTimeout.aspx");
 
-			this.Session.Add("LAST_ERROR", error);
+			if (this.Context.Session != null)
+				this.Context.Session.Add("LAST_ERROR", error);
 
 			// Log the error
 			string logName = "ValrariaWireless";
@@ -176,7 +177,7 @@ namespace Valraria.Wireless
 			try
 			{
 				// Clean up temporary folder contents.
-				string sPath = Request.PhysicalApplicationPath;
+				string sPath = HttpRuntime.AppDomainAppPath;
 				string sSessionPath = "Temp\\" + this.Session.SessionID;
 				sApplicationPath = sPath;
 				if (sPath != "" && sSessionPath != "")
