@@ -187,7 +187,7 @@ namespace Valraria.Wireless
                     Valraria.Wireless.ValrariaDataAccess mda = new Valraria.Wireless.ValrariaDataAccess();
                     string startString = ss.Substring(ss.IndexOf("_max_dashboard_clickthrough_Catalog_"));
                     string catalogId = startString;
-                    if (startString != ss)
+                    if (startString.IndexOf(",") != -1)
                     {
                         catalogId = startString.Substring(0, startString.IndexOf(","));
                         startString = catalogId.Replace("_max_dashboard_clickthrough_Catalog_", "");
@@ -267,7 +267,7 @@ namespace Valraria.Wireless
 						this.Session["__ab_srchshph"] = false;
 						this.Session["__ab_srchstr"] = ss;
 						this.Session.Remove("__ab_contactsearch");
-                        string sDeviceType = this.Session["__Max_Mobile_Device_Type__"].ToString();
+                        string sDeviceType = Convert.ToString(this.Session["__Max_Mobile_Device_Type__"]);
                         if (sDeviceType != null && sDeviceType.Length > 0)
                         {
                             if (sDeviceType.ToLower() == "ipad3" || sDeviceType.ToLower() == "tablet")
@@ -290,7 +290,7 @@ namespace Valraria.Wireless
 					if (ss.Length != 0)
 					{
 						this.Session["__opp_srchstr"] = ss;
-                        string sDeviceType = this.Session["__Max_Mobile_Device_Type__"].ToString();
+                        string sDeviceType = Convert.ToString(this.Session["__Max_Mobile_Device_Type__"]);
                         if (sDeviceType != null && sDeviceType.Length > 0)
                         {
                             if (sDeviceType.ToLower() == "ipad3" || sDeviceType.ToLower() == "tablet")
@@ -313,7 +313,7 @@ namespace Valraria.Wireless
 					if (ss.Length != 0)
 					{
 						this.Session["__cscase_srchstr"] = ss;
-                        string sDeviceType = this.Session["__Max_Mobile_Device_Type__"].ToString();
+                        string sDeviceType = Convert.ToString(this.Session["__Max_Mobile_Device_Type__"]);
                         if (sDeviceType != null && sDeviceType.Length > 0)
                         {
                             if (sDeviceType.ToLower() == "ipad3" || sDeviceType.ToLower() == "tablet")
@@ -338,7 +338,10 @@ namespace Valraria.Wireless
 			}
 			catch (Exception eee)
 			{
-				this.ErrorMessage = eee.ToString();
+				if (String.IsNullOrEmpty(this.ErrorMessage) || this.ErrorMessage == global::Resources.Wireless.MSG_LOGIN_SUCCESS)
+				{
+					this.ErrorMessage = eee.Message;
+				}
 
 			}//end try-catch
 
