@@ -81,6 +81,8 @@ namespace Valraria.Wireless
                         root = root + "?InResponseTo=" + HttpUtility.UrlEncode(inResponseTo);
                     }
                     this.Session.Abandon();
+                    this.Response.Redirect(root);
+                    return;
                 }
             }
 
