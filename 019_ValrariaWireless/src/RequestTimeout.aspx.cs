@@ -42,6 +42,7 @@ public class RequestTimeout : MobilePage
         m_MainCSCasesLink.ImageUrl = m_MainCSCasesLink.ImageUrl.Replace("../", "Content/");
         m_MainCLibraryLink.ImageUrl = m_MainCLibraryLink.ImageUrl.Replace("../", "Content/");
         m_MainCalendarLink.ImageUrl = m_MainCalendarLink.ImageUrl.Replace("../", "Content/");
+        m_MainDashboardsLink.ImageUrl = m_MainDashboardsLink.ImageUrl.Replace("../", "Content/");
 
         this.DataBind();
     }
