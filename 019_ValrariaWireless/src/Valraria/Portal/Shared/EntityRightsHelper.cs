@@ -18,12 +18,13 @@ namespace Valraria.Portal.Shared
 
         /// <summary>
         /// True when the list holds the public key or the user's key, or holds a group (id starting
-        /// with ".") that includes the user. Contains is a substring test on the raw "|" separated
-        /// string.
+        /// with ".") that includes the user. Keys are matched whole against the "|" separated
+        /// entries.
         /// </summary>
         public static bool IsUserBelongsTo(String userKey, String memberKeyListStr, GroupAccess ga)
         {
-            if (memberKeyListStr.Contains(User.GetUserKeyFromId("*")) || memberKeyListStr.Contains(userKey))
+            String[] listedKeys = memberKeyListStr.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            if (listedKeys.Contains(User.GetUserKeyFromId("*")) || listedKeys.Contains(userKey))
                 return true;
             else
             {
