@@ -161,14 +161,17 @@ namespace Valraria.Wireless.mvc.Classes.SearchField
                     double valueFrom = 0;
                     double valueTo = 0;
 
-                    // Unparsable text leaves both values at 0, or only the second at 0, so the
-                    // range check may not fire for it.
+                    // Unparsable text is reported as an invalid numeric range.
                     try
                     {
                         valueFrom = Double.Parse(PromptValueFrom);
                         valueTo = Double.Parse(PromptValueTo);
                     }
-                    catch (Exception) { }
+                    catch (Exception)
+                    {
+                        ValidationError(strResMgr.GetString(ErrWinCodeValue.code32800, "GEN_SEARCH_PROMPT_INVALID_NUMERIC_RANGE", true));
+                        return;
+                    }
 
                     if (valueFrom > valueTo)
                     {
