@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Valraria.Data.Tests
 {
-    /// <summary>A formula field as the admin site adds one: verified, stored with its setup, read back.</summary>
+    /// <summary>UDF fields as the admin site adds them: stored with their setup and read back; a formula is verified first.</summary>
     public class UdfFormulaTests : OnServer
     {
         [Fact]
@@ -27,6 +27,29 @@ namespace Valraria.Data.Tests
 
             UdfSetupNumericFormula read = access.ReadAbEntryUdfSetupList("", false).OfType<UdfSetupNumericFormula>().Single(s => s.Name.Value == "Desks needed");
             Assert.Equal("[Staff] * 2", read.Formula.Value);
+        }
+
+        [Fact]
+        public void Udf_AnOrdinaryFieldReadsBackModifiable()
+        {
+            UdfAccess access = Master.CreateUdfAccess(Login);
+            UdfSetupNumeric staff = new UdfSetupNumeric(UdfSetupFor.AbEntry);
+            staff.Name.Value = "Floors";
+            staff.Company.Value = true;
+            access.UdfSetupInsert(staff);
+
+            UdfDefinition read = access.ReadUdfDefinition(new MxKey { ObjectName = MxClass.sxMxcDetDef, Value = staff.TypeId.Value + "@0" }.ToString());
+            Assert.True(read.Modifiable);
+        }
+
+        [Fact]
+        public void Udf_ACompanyLibraryFieldIsStoredForTheCompanyLibrary()
+        {
+            UdfSetupNumeric pages = new UdfSetupNumeric(UdfSetupFor.CompanyLibrary);
+            pages.Name.Value = "Pages";
+            Master.CreateUdfAccess(Login).UdfSetupInsert(pages);
+
+            Assert.Contains(Table("DetailDefs").Rows, r => r.TryGetValue("Description", out object name) && Equals(name, "Pages") && Equals(r["Client_Type"], 768));
         }
     }
 }
