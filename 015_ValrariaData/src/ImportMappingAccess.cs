@@ -160,6 +160,7 @@ namespace Valraria.Data
 				{
 					mapping=new ImportMapping();
 					mapping.GetDataFrom(m_maaMisc);
+					m_maaMisc.EndSelect();
 				}
 				else
 					mapping=null;
