@@ -154,20 +154,17 @@ namespace Valraria.Wireless
 			foreach (Group lgroup in lGroupList)
 				lAllUserKeys.Add(lgroup.Key);
 
-			// fvList stays null unless the session flag is AB, OPP or CS, and the sort below then
-			// receives null.
-			System.Collections.CollectionBase fvList = null;
-			// Reads the session flag without a null check; a missing flag throws here, before the
-			// null check done later in Page_Load.
-			if (SessionManagement.GetSessionItem(this,"__flag_favorite_master__").ToString() == "AB")
+			// fvList stays empty unless the session flag is AB, OPP or CS.
+			System.Collections.CollectionBase fvList = new FavoriteListList();
+			if (Convert.ToString(SessionManagement.GetSessionItem(this,"__flag_favorite_master__")) == "AB")
 			{
 				fvList = (FavoriteListList)this.oFavoriteListAccess.ReadList(Search.KEY(new AbEntry().Key));
 			}
-			else if (SessionManagement.GetSessionItem(this,"__flag_favorite_master__").ToString() == "OPP")
+			else if (Convert.ToString(SessionManagement.GetSessionItem(this,"__flag_favorite_master__")) == "OPP")
 			{
 				fvList = (FavoriteListList)this.oFavoriteListAccess.ReadList(Search.KEY(new Opportunity().Key));
 			}
-			else if (SessionManagement.GetSessionItem(this,"__flag_favorite_master__").ToString() == "CS")
+			else if (Convert.ToString(SessionManagement.GetSessionItem(this,"__flag_favorite_master__")) == "CS")
 			{
 				fvList = (FavoriteListList)this.oFavoriteListAccess.ReadList(Search.KEY(new CSCase().Key));
 			}
