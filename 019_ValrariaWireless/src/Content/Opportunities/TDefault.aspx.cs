@@ -950,9 +950,10 @@ namespace Valraria.Wireless.Content.Opportunities
                 MaxData.RemoveSystemUsersWhenRequired(ref lUser, oSession);
                 foreach (User u in lUser)
                 {
-                    // Dictionary.Add throws if two users share a display name, because the display
-                    // name is the key.
-                    oSearchForList.Add(u.DisplayName, u.Key);
+                    // The display name is the key, so only the first user of each display name is
+                    // kept.
+                    if (!oSearchForList.ContainsKey(u.DisplayName))
+                        oSearchForList.Add(u.DisplayName, u.Key);
                 }
             }
 
@@ -963,9 +964,10 @@ namespace Valraria.Wireless.Content.Opportunities
                 oSearchForList.Clear();
                 foreach (Option item in optionlist)
                 {
-                    // Display values become the keys here as well, so a repeated display value
-                    // throws.
-                    oSearchForList.Add(item.DisplayValue, item.FieldValue);
+                    // Display values become the keys here as well, so only the first option of
+                    // each display value is kept.
+                    if (!oSearchForList.ContainsKey(item.DisplayValue))
+                        oSearchForList.Add(item.DisplayValue, item.FieldValue);
                 }
             }
 
