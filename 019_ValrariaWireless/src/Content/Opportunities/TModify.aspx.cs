@@ -396,7 +396,7 @@ namespace Valraria.Wireless.Content.Opportunities
 						foreach(UdfDefinition d in ddList)
 						{
                             if (d.Field != null && !(d.Field is MxDuration) && !d.FormulaStyle && !string.IsNullOrEmpty(d.Field.ToString()))
-                                udfAccess.Insert(d.Field, CurrentEntry.Key);                            
+                                dfAccess.Insert(d.Field, CurrentEntry.Key);                            
 						}
 
 						//link competitors and partners from address book and default options
