@@ -938,14 +938,14 @@ namespace Valraria.Wireless.Content.ABook
 								filename = m_StrMgr.GetString(-1, "GEN_EMAIL_ONE_DOC", true);
 							}
 						}
-						errorMsg = string.Format(m_StrMgr.GetString(-1, "MSG_EXP_LINKED_EMAIL_DOC_NOT_SUPPORT", true), filename);
+						errorMsg = string.Format(m_StrMgr.GetString(-1, "MSG_EXP_LINKED_EMAIL_DOC_NOT_SUPPORT", true), HttpUtility.HtmlEncode(filename));
 						erMsg.Text = "<span style='color:red'><b> *" + errorMsg + "</b><span>";
 						erMsg.Visible = true;
 						break;
 					}
 					catch (Exception exp)
 					{
-						errorMsg = string.Format(m_StrMgr.GetString(-1, "MSG_EXP_EMAIL_CANNOT_ATTACH", true), filename, exp.Message);
+						errorMsg = string.Format(m_StrMgr.GetString(-1, "MSG_EXP_EMAIL_CANNOT_ATTACH", true), HttpUtility.HtmlEncode(filename), exp.Message);
 						erMsg.Text = "<span style='color:red'><b> *" + errorMsg + "</b><span>";
 						erMsg.Visible = true;
 						break;
