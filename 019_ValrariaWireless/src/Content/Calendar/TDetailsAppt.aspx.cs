@@ -500,7 +500,7 @@ namespace Valraria.Wireless.Content.Calendar
                             var attendeeName = GetParentName(parentKeys[i].ToString(), ref parentAvailable);
                             var attendeeString = new MxString("", "", 0, 100, true);
                             attendeeString.Value = attendeeName != null ? attendeeName : "[Access denied]";
-                            if (arrList == null || arrList[0].ToString().CompareTo(attendeeString.Value) != 0)
+                            if (arrList == null || arrList[0].ToString().CompareTo(Server.HtmlEncode(attendeeString.Value)) != 0)
                             {
                                 subitem.Add(Server.HtmlEncode(attendeeString.Value));
                                 if (null != attendeeName)
@@ -639,7 +639,7 @@ namespace Valraria.Wireless.Content.Calendar
                         var abEntry = MaxData.getEntryByKey(abEntryAccess, parentKey);
                         if (abEntry != null)
                         {
-                            return GetParentName(abEntry.Key, ref parentAvailable);
+                            parName = MaxData.getEntryNameWithFirstNameFirst(abEntry, true);
                         }
                     }
                     catch (Exception ex)
@@ -882,7 +882,7 @@ namespace Valraria.Wireless.Content.Calendar
                                 if (cscaseContactId.Length > 0)
                                 {
                                     ArrayList attendeeString = new ArrayList();
-                                    attendeeString.Add(cscaseName);
+                                    attendeeString.Add(Server.HtmlEncode(cscaseName));
                                     Redirection.MobileApplicationPath(HttpContext.Current.Request);
                                     var cscaseEntry = MaxData.getEntryByKey(abEntryAccess, cscaseContactId);
                                     attendeeString.Add(Server.UrlEncode(cscaseEntry.Key));
@@ -941,7 +941,7 @@ namespace Valraria.Wireless.Content.Calendar
                                 if ((oppContactId.Length > 0))
                                 {
                                     ArrayList attendeeString = new ArrayList();
-                                    attendeeString.Add(oppName);
+                                    attendeeString.Add(Server.HtmlEncode(oppName));
                                     Redirection.MobileApplicationPath(HttpContext.Current.Request);
                                     var oppEntry = MaxData.getEntryByKey(abEntryAccess, oppContactId);
                                     attendeeString.Add(Server.UrlEncode(oppEntry.Key));
