@@ -1072,12 +1072,12 @@ namespace Valraria.Wireless.Content.Calendar
 			tActivity.Value = pcs.strActivity;
 			textSelectedActivity.Value = pcs.strSelectedActivity.Replace("'", "\\'");
 
-            strCurrentActivity = textSelectedActivity.Value.Trim();
+            strCurrentActivity = pcs.strSelectedActivity.Trim();
             if (tActivity.Value.Trim().Length > 0)
             {
-                strCurrentActivity = tActivity.Value.Trim().Replace("'", "\\'");
+                strCurrentActivity = tActivity.Value.Trim();
             }
-            strCurrentActivity = strCurrentActivity.Replace("\r\n", "\\r\\n");
+            strCurrentActivity = strCurrentActivity.Replace("\\", "\\\\").Replace("\r\n", "\\r\\n").Replace("\n", "\\n").Replace("\r", "\\r").Replace("'", "\\'").Replace("\"", "\\\"").Replace("<", "\\x3C");
 
 			strSelectDate = pcs.strSelectDate;
             strSelectTime = pcs.strSelectTime;
