@@ -39,6 +39,18 @@ namespace Valraria.Wireless.Tests
         }
 
         [Fact]
+        public void TheAssigneeListsOfTheCaseAndOpportunitySearchesKeepTwoUsersOfOneName()
+        {
+            SiteTests.Context("Content/CSCases/TDefault.aspx", signedIn: true);
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "LEE1", User_DisplayName = "Sam Lee", Max_UD_Rights = new short[] { 0 } });
+            MaHostClass.Server.Table("Users").Add(new { User_Id = "LEE2", User_DisplayName = "Sam Lee", Max_UD_Rights = new short[] { 0 } });
+
+            // each search page fills its search-for list by display name
+            Assert.Contains("Sam Lee", Valraria.Wireless.Content.CSCases.TDefault.GetSearchForItems("Assign").Keys);
+            Assert.Equal(User.GetUserKeyFromId("LEE1"), Valraria.Wireless.Content.Opportunities.TDefault.GetSearchForItems("TeamLeader")["Sam Lee"]);
+        }
+
+        [Fact]
         public void ATaskMarkedCompleteOnTheCalendarIsCompleteAndCanBeReopened()
         {
             SiteTests.Context("Content/Calendar/TDefault.aspx", signedIn: true);
