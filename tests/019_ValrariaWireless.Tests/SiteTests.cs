@@ -242,6 +242,18 @@ namespace Valraria.Wireless.Tests
             Assert.Equal("ZIP", Assert.IsType<SearchNumericField>(model.Fields[1]).Id);
         }
 
+        [Fact]
+        public void TheSearchPromptReportsTextThatIsNoNumberInANumericField()
+        {
+            HttpContext context = Context("mvc/Dialogs/SearchCatalogPromptForValues", signedIn: true);
+            var field = new SearchNumericField("ZIP_0", "Zip") { PromptEnabled = true, PromptValueFrom = "ten", PromptValueTo = "20" };
+
+            // the prompt's validation error, "ErrorFor" + the field + "|" + the text
+            Exception error = Assert.ThrowsAny<Exception>(() =>
+                field.SetValues(new ValueSet(), (RenvaZa.StrResourceMgr)context.Session["StringResourceManager"]));
+            Assert.StartsWith("ErrorFor", error.Message);
+        }
+
         private class FormContext : HttpContextBase
         {
             private readonly FormRequest request;
