@@ -254,6 +254,13 @@ namespace Valraria.Wireless.Tests
             Assert.StartsWith("ErrorFor", error.Message);
         }
 
+        [Fact]
+        public void AUserWhoseKeyIsPartOfAListedKeyIsNoMember()
+        {
+            // "User@ABCD" fills whole Base64 groups, so its key is the start of the key of ABCDEF
+            Assert.False(Valraria.Portal.Shared.EntityRightsHelper.IsUserBelongsTo(User.GetUserKeyFromId("ABCD"), User.GetUserKeyFromId("ABCDEF"), null));
+        }
+
         private class FormContext : HttpContextBase
         {
             private readonly FormRequest request;
