@@ -484,6 +484,25 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void CaseOptionsSavedWithBothBoxesClearLeaveStatusAndOwnerModifiable()
+        {
+            HttpContext context = Context("Content/Preferences.aspx", session: true, signedIn: true);
+            Content_Preferences page = SignedInPage<Content_Preferences>(context);
+            Field<TextBox>(page, "CaseResponseTimeText").Text = "2";
+            Field<DropDownList>(page, "CaseResponseTimeDropDownList").Items.Add(new ListItem("Days", "D") { Selected = true });
+            Field<DropDownList>(page, "CaseStatusDropDownList").Items.Add(new ListItem("Open", "1") { Selected = true });
+            // the boxes say "may not be changed"; both left clear
+            Field<CheckBoxList>(page, "CaseActionsOptionsList").Items.Add("status");
+            Field<CheckBoxList>(page, "CaseActionsOptionsList").Items.Add("owner");
+
+            Call(page, "SubmitCSOptionsButton_Click", page, EventArgs.Empty);
+
+            CSCaseAccess cases = ValrariaSession.AbMaster.CreateCSCaseAccess(Login);
+            Assert.True(cases.GetCSCaseStatusModifiable());
+            Assert.True(cases.GetCSCaseAssignedToModifiable());
+        }
+
+        [Fact]
         public void NewUserWithAMalformedEmailAddressIsRefused()
         {
             HttpContext context = Context("Content/UserDetails.aspx", session: true, signedIn: true);
