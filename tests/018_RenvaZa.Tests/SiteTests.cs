@@ -287,6 +287,34 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void CaseTemplateNameShownEncodedIsSavedAsNamed()
+        {
+            Context("Content/Preferences.aspx", session: true, signedIn: true);
+            var control = new RenvaZa.Content.Controls.Pref_CsNotification();
+            Controls(control, control.GetType());
+            control.Page = new Page();
+            GridView grid = Field<GridView>(control, "gdvActionTemplates");
+            grid.AutoGenerateColumns = false;
+            // a row as LoadSettings binds it: the name shown HTML-encoded
+            grid.Columns.Add(new TemplateField { ItemTemplate = new CompiledTemplateBuilder(c =>
+            {
+                c.Controls.Add(new HiddenField { ID = "hdfActId", Value = ((int)CSCase.NotificationActionType.Create).ToString() });
+                c.Controls.Add(new HiddenField { ID = "hdfCustomerTemplateKey", Value = new CSCase.NotificationEmailTemplate(false).Key });
+                c.Controls.Add(new Label { ID = "lblCustomerTemplateName", Text = HttpUtility.HtmlEncode("R&D notice") });
+                c.Controls.Add(new HiddenField { ID = "hdfUserTemplateKey", Value = new CSCase.NotificationEmailTemplate(true).Key });
+                c.Controls.Add(new Label { ID = "lblUserTemplateName" });
+            }) });
+            grid.DataSource = new[] { 1 };
+            grid.DataBind();
+            foreach (string box in new[] { "ckNotifyAb", "ckCopyPartner" })
+                Controls(Field<Control>(control, box), typeof(RenvaZa.Controls.CheckBoxEx));
+
+            control.SaveSettings();
+
+            Assert.Equal("R&D notice", ValrariaSession.AbMaster.CreateCSCaseAccess(Login).GetCustomerEmailTemplate(CSCase.NotificationActionType.Create).Name);
+        }
+
+        [Fact]
         public void GroupListShowsTheAddressBooksSecurityGroupsAndDeletesTheCheckedOne()
         {
             HttpContext context = Context("Content/Groups.aspx", session: true, signedIn: true);
