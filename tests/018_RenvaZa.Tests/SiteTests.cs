@@ -440,6 +440,19 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void DeleteWithTheRootSelectedLeavesTheTreeAsItIs()
+        {
+            HttpContext context = Context("Content/UDFs.aspx", session: true, signedIn: true);
+            context.Session["UdfClient"] = "AB";
+            Content_UDFs page = SignedInPage<Content_UDFs>(context);
+            Field<System.Web.UI.HtmlControls.HtmlInputHidden>(page, "CurrentSelectedTreeNodeValuePath").Value = "ROOT";
+
+            Call(page, "DeleteUdfButton_OnClick", page, EventArgs.Empty);
+
+            Assert.True(Field<TreeView>(page, "UdfTreeView").Enabled);
+        }
+
+        [Fact]
         public void UserPreferencesRefuseAnAlarmLeadOutOfRange()
         {
             HttpContext context = Context("Content/UserPreferences.aspx", session: true, signedIn: true);
