@@ -464,10 +464,12 @@ namespace Valraria.Wireless
             catch (Data.MxDbPasswordPolicyException)
             {
 				this.ErrorMessage = "The SQL password has expired.";
+				throw;
             }
             catch (Data.MxDbPasswordCaseSensitivityException)
             {
 				this.ErrorMessage = "The password must be changed.";
+				throw;
             }
             catch (Data.MxCompatibleDbVersionException e)
             {
