@@ -1843,7 +1843,7 @@ namespace Valraria.Wireless
 							joinPath = joinPath + "/" + SAML2Provider;
 						}
 
-						joinPath = joinPath + "?id=" + GetDatabaseName() + "&ReturnPath=" + returnPath + "&parameters=" + Server.UrlEncode(parameters);
+						joinPath = joinPath + "?id=" + Server.UrlEncode(GetDatabaseName()) + "&ReturnPath=" + returnPath + "&parameters=" + Server.UrlEncode(parameters);
 
 						Session.Add("__SAMLLogin", "true");
 			            Response.Redirect(joinPath, false);
