@@ -173,6 +173,15 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void SingleSignOnProvidersAskedBeforeTheSignInPageListsTheAddressBooksAreNone()
+        {
+            // as the site starts: no sign-in page has listed the address books yet
+            typeof(LoginPage).GetField("addressbooklist", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+
+            Assert.Equal("[]", LoginPage.ReadDatabaseName("xDemoAB"));
+        }
+
+        [Fact]
         public void SignOutEndsTheSessionAndReturnsToTheSignIn()
         {
             HttpContext context = Context("Logout.aspx", session: true, signedIn: true);
