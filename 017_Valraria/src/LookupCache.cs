@@ -2085,7 +2085,7 @@ internal static class LookupCache
 
                 case 8:
 
-                    target.ValueList.Add(opportunity.Owner_Id);
+                    target.ValueList.Add(ResolveLabel(opportunity.Owner_Id, sConnString));
                     break;
 
 
