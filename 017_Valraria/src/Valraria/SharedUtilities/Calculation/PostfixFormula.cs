@@ -590,8 +590,8 @@ namespace Valraria.SharedUtilities.Calculation
         /// <summary>
         /// Runs the postfix list on one record's values. Numbers are doubles, text is strings,
         /// dates are DateTime, and truth values are ints 1 or 0. It returns null for an empty
-        /// formula, a missing standard field, an invalid date, a date overflow or a division giving
-        /// infinity.
+        /// formula, a missing standard field, an invalid date, a date overflow, a division giving
+        /// infinity or an empty search text.
         /// </summary>
         public object Evaluate(Evaluator.Client c)
         {
@@ -1132,8 +1132,16 @@ namespace Valraria.SharedUtilities.Calculation
                                 st1 = (string)s.Pop();
                                 // Replaces every occurrence, and the match is case-sensitive. The
                                 // arguments are popped in reverse: replacement, search text, then
-                                // source.
-                                s.Push(st1.Replace(st2, st3));
+                                // source. An empty search text makes Replace throw; that ends
+                                // evaluation with null.
+                                try
+                                {
+                                    s.Push(st1.Replace(st2, st3));
+                                }
+                                catch
+                                {
+                                    return null;
+                                }
                                 break;
                             case OperationType.OP_STR_LEN:
                                 st1 = (string)s.Pop();
