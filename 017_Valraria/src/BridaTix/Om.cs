@@ -348,6 +348,7 @@ namespace BridaTix
     /// </summary>
     [ComImport]
     [GuidAttribute("664D470D-9057-4FBC-AAED-E793F6CF9370")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IResources
     {
         [DispId(1)]
@@ -399,6 +400,7 @@ namespace BridaTix
 
     [ComImport]
     [Guid("500CDB57-EA2B-11D3-905C-0080C8E65DBE")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IStrategy
     {
         [DispId(3)]
@@ -462,6 +464,7 @@ namespace BridaTix
     /// </summary>
     [ComImportAttribute()]
     [GuidAttribute("5FE54D4B-C94F-4A84-B8CD-1BB42DDCC7F3")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ISystem
     {
         [DispId(3)]
@@ -489,6 +492,7 @@ namespace BridaTix
 
     [ComImport]
     [Guid("500CDB55-EA2B-11D3-905C-0080C8E65DBE")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ITeam
     {
         [DispId(3)]
@@ -558,6 +562,7 @@ namespace BridaTix
     /// </summary>
     [ComImport]
     [GuidAttribute("F4963D86-2E49-402A-ACE9-4DC0A196F004")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface ITerritory
     {
         [DispId(1)]
@@ -617,6 +622,7 @@ namespace BridaTix
     /// </summary>
     [ComImport]
     [GuidAttribute("500CDB58-EA2B-11D3-905C-0080C8E65DBE")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IUsers
     {
         [DispId(3)]
