@@ -94,5 +94,20 @@ namespace Valraria.SharedUtilities.Tests
             Assert.False(udf.LoadFormula(ref text, 1, 2, login, host));
             Assert.Equal("", text);
         }
+
+        [Fact]
+        public void AFunctionNameWithoutArgumentsIsAParseError()
+        {
+            string login;
+            MaHost host = Host("FormulaTrailing", out login);
+            FormulaParser parser = new FormulaParser(login, host);
+            // One function of each argument form, as the formula's last token.
+            foreach (TokenType function in new[] { TokenType.FUNCT_IF, TokenType.FUNCT_LEN, TokenType.FUNCT_ROUND })
+            {
+                ErrorConstant error = ErrorConstant.NO_ERROR;
+                Assert.Null(parser.BuildExpressionTree(new List<Token> { new Token(function) }, 0, 1, ref error));
+                Assert.Equal(ErrorConstant.ERROR_LPAREN_EXPECTED, error);
+            }
+        }
     }
 }
