@@ -109,5 +109,18 @@ namespace Valraria.SharedUtilities.Tests
                 Assert.Equal(ErrorConstant.ERROR_LPAREN_EXPECTED, error);
             }
         }
+
+        [Fact]
+        public void TextConstantsKeepCharactersOutsideTheBasicPlane()
+        {
+            string login;
+            MaHost host = Host("FormulaEmoji", out login);
+            Assert.Equal((uint)ErrorConstant.NO_ERROR, new UdfCalculation().UpdateFormula("\"a\U0001F600\"", 1, 3, login, host, User));
+            FormulaProgram program = new FormulaProgram((string)host.Table("FormulaTbl").Rows.Single()["Formula_Postfix"], 1, 3, TableID.AB_TABLE);
+            ContactFieldSync.ContactTarget record = new ContactFieldSync.ContactTarget("C1", 0);
+            record.ValueList = new List<object>();
+            record.Values = new List<object>();
+            Assert.Equal("a\U0001F600", program.Evaluate(record));
+        }
     }
 }
