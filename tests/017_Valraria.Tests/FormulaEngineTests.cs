@@ -122,5 +122,23 @@ namespace Valraria.SharedUtilities.Tests
             record.Values = new List<object>();
             Assert.Equal("a\U0001F600", program.Evaluate(record));
         }
+
+        [Fact]
+        public void SubstitutingAnEmptySearchTextGivesNoValue()
+        {
+            string login;
+            MaHost host = Host("FormulaSubstitute", out login);
+            FormulaParser parser = new FormulaParser(login, host);
+            // SUBSTITUTE("abc", "", "x")
+            List<Token> tokens = new List<Token> { new Token(TokenType.FUNCT_SUBSTITUTE), new Token(TokenType.SEP_LPAREN), new Token(TokenType.CONST_STR, "abc"),
+                new Token(TokenType.SEP_COMMA), new Token(TokenType.CONST_STR, ""), new Token(TokenType.SEP_COMMA), new Token(TokenType.CONST_STR, "x"), new Token(TokenType.SEP_RPAREN) };
+            ErrorConstant error = ErrorConstant.NO_ERROR;
+            FormulaProgram program = new FormulaProgram(parser.BuildExpressionTree(tokens, 0, tokens.Count, ref error), TableID.AB_TABLE);
+            Assert.Equal(ErrorConstant.NO_ERROR, error);
+            ContactFieldSync.ContactTarget record = new ContactFieldSync.ContactTarget("C1", 0);
+            record.ValueList = new List<object>();
+            record.Values = new List<object>();
+            Assert.Null(program.Evaluate(record));
+        }
     }
 }
