@@ -38,5 +38,12 @@ namespace Valraria.SharedUtilities.Tests
             Assert.Equal("<Span>a &lt; b</Span><BR><Span>&nbsp;</Span><BR><Span>&quot;q&quot;</Span><BR></P>", back);
             Assert.Equal("a < b\n \n\"q\"", utils.Html2PlainText(back));
         }
+
+        [Fact]
+        public void LinksAreWrappedOnceWithoutTheEscapedQuote()
+        {
+            Assert.Equal("<Span>&quot;****Place Holder**** http://www.x.com*** End Place Holder ***http://www.x.com*END*&quot;</Span><BR></P>",
+                new HtmlUtils().PlainText2Html("\"http://www.x.com\""));
+        }
     }
 }
