@@ -357,7 +357,7 @@ namespace Valraria.Wireless.Content.Calendar
             PrefillForm();
 
             // display activity list
-            strCurrentActivity = CurrentTask.Text.Value.Replace("\\", "\\\\").Replace("\r\n", "\\r\\n").Replace("\n", "\\n").Replace("\r", "\\r").Replace("'", "\\'").Replace("\"", "\\\"").Replace("<", "\\x3C");
+            strCurrentActivity = HttpUtility.JavaScriptStringEncode(CurrentTask.Text.Value);
             OptionList activityOptionList = optAccess.ReadList(CurrentTask.Text);
             if (activityOptionList.Count > 0 && activityOptionList[0].DisplayValue.Length == 0)
             {
@@ -1077,7 +1077,7 @@ namespace Valraria.Wireless.Content.Calendar
             {
                 strCurrentActivity = tActivity.Value.Trim();
             }
-            strCurrentActivity = strCurrentActivity.Replace("\\", "\\\\").Replace("\r\n", "\\r\\n").Replace("\n", "\\n").Replace("\r", "\\r").Replace("'", "\\'").Replace("\"", "\\\"").Replace("<", "\\x3C");
+            strCurrentActivity = HttpUtility.JavaScriptStringEncode(strCurrentActivity);
 
 			strSelectDate = pcs.strSelectDate;
             strSelectTime = pcs.strSelectTime;
