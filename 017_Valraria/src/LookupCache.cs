@@ -474,18 +474,19 @@ internal static class LookupCache
         if (detailDefs.Select(1))
         {
             TableID tableId = TableID.AB_TABLE;
-            // Client_Type 256, 32 and 32768 map to campaign, case and opportunity; any other value
-            // falls back to the contact table.
-            if (ContactFieldSync.StripFlag4096(detailDefs.Client_Type) == 256)
+            // Client_Type 256, 32 and 32768, without the 4096 flag, map to campaign, case and
+            // opportunity; any other value falls back to the contact table.
+            int clientType = ContactFieldSync.StripFlag4096(detailDefs.Client_Type);
+            if (clientType == 256)
                 tableId = TableID.CAMPAIGN_TABLE;
 
-            else if (ContactFieldSync.StripFlag4096(detailDefs.Client_Type) == 32)
+            else if (clientType == 32)
                 tableId = TableID.CS_TABLE;
 
-            else if (ContactFieldSync.StripFlag4096(detailDefs.Client_Type) == 32768)
+            else if (clientType == 32768)
                 tableId = TableID.OPP_TABLE;
             result = new MetadataToken(tableId, detailDefs.Description);
-            result.Index = ContactFieldSync.StripFlag4096(detailDefs.Client_Type);
+            result.Index = clientType;
             result.Major = iDataMachineID;
             result.Minor = iSeqNum;
             result.TokenKind = GetTokenType(detailDefs.Style_Id);
