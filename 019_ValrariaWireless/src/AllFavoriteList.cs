@@ -147,10 +147,10 @@ namespace Valraria.Wireless
 			// Holds the user's own key plus every group key, so owner and read-access values can
 			// be matched against any of them.
 			ArrayList lAllUserKeys = new ArrayList();
-			lAllUserKeys.Add(((Valraria.Data.MxObject)CurrentUser).Key);
+			lAllUserKeys.Add(CurrentUser.Key);
 
 			//Groups
-			GroupList lGroupList = (GroupList)pUserAccess.ReadGroupList(CurrentUser);
+			GroupList lGroupList = pUserAccess.ReadGroupList(CurrentUser);
 			foreach (Group lgroup in lGroupList)
 				lAllUserKeys.Add(lgroup.Key);
 
@@ -158,15 +158,15 @@ namespace Valraria.Wireless
 			System.Collections.CollectionBase fvList = new FavoriteListList();
 			if (Convert.ToString(SessionManagement.GetSessionItem(this,"__flag_favorite_master__")) == "AB")
 			{
-				fvList = (FavoriteListList)this.oFavoriteListAccess.ReadList(Search.KEY(new AbEntry().Key));
+				fvList = this.oFavoriteListAccess.ReadList(Search.KEY(new AbEntry().Key));
 			}
 			else if (Convert.ToString(SessionManagement.GetSessionItem(this,"__flag_favorite_master__")) == "OPP")
 			{
-				fvList = (FavoriteListList)this.oFavoriteListAccess.ReadList(Search.KEY(new Opportunity().Key));
+				fvList = this.oFavoriteListAccess.ReadList(Search.KEY(new Opportunity().Key));
 			}
 			else if (Convert.ToString(SessionManagement.GetSessionItem(this,"__flag_favorite_master__")) == "CS")
 			{
-				fvList = (FavoriteListList)this.oFavoriteListAccess.ReadList(Search.KEY(new CSCase().Key));
+				fvList = this.oFavoriteListAccess.ReadList(Search.KEY(new CSCase().Key));
 			}
 			#region Sorting List
 			// Sorting happens before filtering, so the shown entries keep the comparer's order.
