@@ -1328,7 +1328,7 @@ namespace Valraria.Wireless.Content.ABook
                                 // Formula and bit fields never get an edit link. A user with only
                                 // the insert right gets a link just when the shown value (item 1)
                                 // is blank after trimming.
-                                bool isEditAllowed = !udf.FormulaStyle && udf.DataType != (int)DataType.BitField;
+                                bool isEditAllowed = !udf.FormulaStyle && udf.DataType != DataType.BitField;
                                 if (isEditAllowed && isModifiable && (CurrentUser.Rights.UdfModify.Value || (CurrentUser.Rights.UdfInsert.Value && ((string)displayField[1]).Trim().Length == 0)))
                                 {
                                     MyUdf uudfTypeId = UdfManager.GetMyUdfByID(udfDefList, def.TypeId);
@@ -1505,7 +1505,7 @@ namespace Valraria.Wireless.Content.ABook
                                         // key-field edit page. That page receives the field type
                                         // id and the selected key-field set, so it can come back
                                         // to the same view.
-                                        string titleUrl = appName + UrlManagement.keyFieldEditUrl(HttpContext.Current.Server.UrlEncode(curentEntry.Key), ((int)i_TypeId).ToString(), selkeyValue);
+                                        string titleUrl = appName + UrlManagement.keyFieldEditUrl(HttpContext.Current.Server.UrlEncode(curentEntry.Key), i_TypeId.ToString(), selkeyValue);
                                         lsDisplay.Add(titleUrl);
                                     }
                                     else
@@ -1664,7 +1664,7 @@ namespace Valraria.Wireless.Content.ABook
 
                                     if (isModifiable)
                                     {
-                                        string titleUrl = appName + UrlManagement.keyFieldEditUrl(HttpContext.Current.Server.UrlEncode(curentEntry.Key), ((int)i_TypeId).ToString(), selkeyValue);
+                                        string titleUrl = appName + UrlManagement.keyFieldEditUrl(HttpContext.Current.Server.UrlEncode(curentEntry.Key), i_TypeId.ToString(), selkeyValue);
                                         leadStatusValue.Add(titleUrl);
                                     }
                                     else
