@@ -287,10 +287,10 @@ namespace Valraria.Wireless.Content.CSCases
 
             //BINDING DROP DOWNS
             statusList = new ArrayList();
-            BindList(statusList, (MxField)EmptyCase.Status);
+            BindList(statusList, EmptyCase.Status);
 
             assignToList = new ArrayList();
-            OptionList gOptionList = optAccess.ReadSearchList((MxField)EmptyCase.AssignedTo);
+            OptionList gOptionList = optAccess.ReadSearchList(EmptyCase.AssignedTo);
             gOptionList = MaxData.SortOptionList(gOptionList);
 
             // Only options with both a value and display text are listed, each as "value display";
@@ -444,7 +444,7 @@ namespace Valraria.Wireless.Content.CSCases
                         // position: id, name, prompt flag, redirect flag.
                         if (MaxData.DoesSearchCatalogNeedPromptForValues(cList))
                         {
-                            ar.Add(((MxObject)cList).Key);
+                            ar.Add(cList.Key);
                             ar.Add(cList.DisplayName);
                             ar.Add(true.ToString());
                         }
