@@ -1338,7 +1338,7 @@ namespace Valraria.Wireless.Content.Calendar
 
                 foreach (long aTicks in keysList)
                 {
-                    ArrayList curList = (ArrayList)bdyList[aTicks];
+                    ArrayList curList = bdyList[aTicks];
                     curList.Sort(new ActivityReverseComparer());
 
                     retList.AddRange(curList);
