@@ -395,7 +395,7 @@ namespace Valraria.Wireless.Content.Calendar
                 CurrentAppt.Email.Value ==
                 (int)Appointment.EmailSetting.EmailToOrganizerAndAttendees)
             {
-                var lemValue = (int)CurrentAppt.LeadEmailMinutes.Value;
+                var lemValue = CurrentAppt.LeadEmailMinutes.Value;
                 var lemStr = "";
                 if (lemValue == 0)
                 {
