@@ -437,7 +437,7 @@ namespace Valraria.Wireless.Content.Opportinities
                 {
                     abEntryList = abEntryAccess.ReadList(Valraria.Data.MxSearchString.MakeKEY(CurrentEntry.ContactKey.Value), 1);
                 }
-                Valraria.Data.AbEntry associateEntry = (Valraria.Data.AbEntry)abEntryList[0];
+                Valraria.Data.AbEntry associateEntry = abEntryList[0];
 
                 addressInfo = string.Format("{0}|{1}|{2}|{3}",
                     associateEntry.CurrentAddress.AddressLine1.Value,
