@@ -419,7 +419,7 @@ namespace Valraria.Wireless.Content.Opportunities
 
                 returnList          = new ArrayList();
 
-                OptionList rList    = oppAccess.GetReasonListForStatus((short)Int16.Parse(status));
+                OptionList rList    = oppAccess.GetReasonListForStatus(Int16.Parse(status));
                 foreach (Option opt in rList)
                 {
                     ArrayList li    = new ArrayList();
