@@ -235,7 +235,7 @@ namespace Valraria.Wireless.Content.Opportunities
                 {
                     // Page_Load has already run DisplayForm for this request, but the entry is
                     // read again here so the save starts from current stored data.
-                    CurrentEntry = MaxData.getEntryByKey(eAccess, CurrentKey.Value) as Opportunity;
+                    CurrentEntry = MaxData.getEntryByKey(eAccess, CurrentKey.Value);
                 }
                 else 
 				{
@@ -266,7 +266,7 @@ namespace Valraria.Wireless.Content.Opportunities
 					CurrentEntry.ContactKey.Value = ContactKey.Value;
 				}
 
-				((MxAbObject)CurrentEntry).SetFieldLabels(Session["CurrentAddressBookKey"].ToString(), SessionManagement.CurrentUser(this).UserId.Value);
+				CurrentEntry.SetFieldLabels(Session["CurrentAddressBookKey"].ToString(), SessionManagement.CurrentUser(this).UserId.Value);
 
 				
 				CurrentEntry.Objective.Value = tObjective.Value;
@@ -591,7 +591,7 @@ namespace Valraria.Wireless.Content.Opportunities
 
 			if (!bIsInsert && CurrentKey != null) 
 			{
-				CurrentEntry = (Opportunity)MaxData.getEntryByKey(eAccess, CurrentKey.Value);
+				CurrentEntry = MaxData.getEntryByKey(eAccess, CurrentKey.Value);
 				udfList = dfAccess.ReadUdfDefinitionAndUdfList(CurrentEntry.Key, true);
 			}
 			else
@@ -645,7 +645,7 @@ namespace Valraria.Wireless.Content.Opportunities
 			SalesProcessList salesProcessList = salesProcessAccess.ReadSalesProcessDefinitions();
 			for (int i = 0; i < salesProcessList.Count; i++)
 			{
-				SalesProcess salesProcess = (SalesProcess)salesProcessList[i];
+				SalesProcess salesProcess = salesProcessList[i];
 				if (_salesProcess != null)
 				{
 					// When the entry uses a copy of a definition, the copy replaces the original
