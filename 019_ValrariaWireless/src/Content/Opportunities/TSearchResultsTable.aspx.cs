@@ -98,7 +98,7 @@ namespace Valraria.Wireless.Content.Opportunities
 			//search string and return the opportunity list.
 			if (Request.QueryString["oppKey"] != null)
 			{
-				oppKeyToAdd = (string) Request.QueryString["oppKey"];
+				oppKeyToAdd = Request.QueryString["oppKey"];
 			}
 
 
