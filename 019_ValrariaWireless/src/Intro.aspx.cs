@@ -255,7 +255,7 @@ namespace Valraria.Wireless
 							Data.MxSearchString.MakeEQ("ClientId", cid), Data.MxSearchString.MakeEQ("ContactNumber", cont)));
 						if (0 < abEList.Count)
 						{
-							string abEntryUrl = "/Content/ABook/TDetails.aspx?key=" + this.Server.UrlEncode(((Data.AbEntry)abEList[0]).Key);
+							string abEntryUrl = "/Content/ABook/TDetails.aspx?key=" + this.Server.UrlEncode(abEList[0].Key);
 							Redirection.MobileRedirect(this, abEntryUrl);
 						}
 					}
