@@ -140,22 +140,22 @@ namespace Valraria.Wireless
             //------- broker token ------
 
 
-            interfaceBrowserTitle = (String)ValrariaSession.AbMaster.GetCurrentAddressBookName();
-            interfaceStringBack = (String)StrResMgr.GetString(-1, "GEN_TXT_BACK", true);
+            interfaceBrowserTitle = ValrariaSession.AbMaster.GetCurrentAddressBookName();
+            interfaceStringBack = StrResMgr.GetString(-1, "GEN_TXT_BACK", true);
             this.interfaceStringClose = this.StrResMgr.GetString(-1, "GEN_UDF_CLOSE", true);
-            ad = (String)StrResMgr.GetString(-1, "MNU_TXT_MENU", true);
-            strTabDetails = (String)StrResMgr.GetString(-1, "MNU_TAB_DETAILS", true);
-			strTabUDF = (String)StrResMgr.GetString(-1, "MNU_TAB_UDF", true);
-			strTabActivity = (String)StrResMgr.GetString(-1, "MNU_TAB_ACTIVITIES", true);
-            strTabNote = (String)StrResMgr.GetString(-1, "MNU_TAB_NOTES", true);
-            strTabDoc = (String)StrResMgr.GetString(-1, "MNU_TAB_DOC", true);
-            strTabGoTo = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_GOTO", true);
-            strInterfaceNavAB = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_AB", true);
-            strInterfaceNavOPP = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_OPP", true);
-            strInterfaceNavCS = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_CSCASE", true);
-            strInterfaceNavCAL = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_CALENDAR", true);
-            strInterfaceNavCL = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_COMPANY_LIB", true);
-            strInterfaceNavDASH = (String)StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_DASHBOARD", true);
+            ad = StrResMgr.GetString(-1, "MNU_TXT_MENU", true);
+            strTabDetails = StrResMgr.GetString(-1, "MNU_TAB_DETAILS", true);
+			strTabUDF = StrResMgr.GetString(-1, "MNU_TAB_UDF", true);
+			strTabActivity = StrResMgr.GetString(-1, "MNU_TAB_ACTIVITIES", true);
+            strTabNote = StrResMgr.GetString(-1, "MNU_TAB_NOTES", true);
+            strTabDoc = StrResMgr.GetString(-1, "MNU_TAB_DOC", true);
+            strTabGoTo = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_GOTO", true);
+            strInterfaceNavAB = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_AB", true);
+            strInterfaceNavOPP = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_OPP", true);
+            strInterfaceNavCS = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_CSCASE", true);
+            strInterfaceNavCAL = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_CALENDAR", true);
+            strInterfaceNavCL = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_COMPANY_LIB", true);
+            strInterfaceNavDASH = StrResMgr.GetString(-1, "GEN_NAV_BAR_LABEL_DASHBOARD", true);
             
             //Store the Mobile Access entery in the Servicemanager log
 			try {
