@@ -42,7 +42,7 @@ namespace Valraria.Wireless
 
 
             // Get address book master from session
-            AbMaster = (Valraria.Data.AddressBookMaster)ValrariaSession.AbMaster;
+            AbMaster = ValrariaSession.AbMaster;
             // Get StrMgr for localization 
             m_StrMgr = (RenvaZa.StrResourceMgr)Session["StringResourceManager"];
 
