@@ -49,7 +49,7 @@ namespace Valraria.Wireless
             SessionManagement.LoginString(this);
 
 			// Get address book master from session
-            AbMaster = (Valraria.Data.AddressBookMaster)ValrariaSession.AbMaster;
+            AbMaster = ValrariaSession.AbMaster;
 
             // Get StrMgr for localization 
             m_StrMgr = (RenvaZa.StrResourceMgr)Session["StringResourceManager"];
