@@ -20,12 +20,12 @@ public class RequestTimeout : MobilePage
         // Every control is cast without a null check, so the footer must hold all of these images.
         Image mainLink = (Image)Form1.Footer.FindControl("mainLink");
         Image backLink = (Image)Form1.Footer.FindControl("backLink");
-        Image m_MainABLink = (Image)Form1.Footer.FindControl("mainABLink") as Image;
-        Image m_MainOppLink = (Image)Form1.Footer.FindControl("mainOppLink") as Image;
-        Image m_MainCSCasesLink = (Image)Form1.Footer.FindControl("mainCSCasesLink") as Image;
-        Image m_MainCLibraryLink = (Image)Form1.Footer.FindControl("mainCLibraryLink") as Image;
-        Image m_MainCalendarLink = (Image)Form1.Footer.FindControl("mainCalendarLink") as Image;
-        Image m_MainDashboardsLink = (Image)Form1.Footer.FindControl("mainDashboardsLink") as Image;
+        Image m_MainABLink = (Image)Form1.Footer.FindControl("mainABLink");
+        Image m_MainOppLink = (Image)Form1.Footer.FindControl("mainOppLink");
+        Image m_MainCSCasesLink = (Image)Form1.Footer.FindControl("mainCSCasesLink");
+        Image m_MainCLibraryLink = (Image)Form1.Footer.FindControl("mainCLibraryLink");
+        Image m_MainCalendarLink = (Image)Form1.Footer.FindControl("mainCalendarLink");
+        Image m_MainDashboardsLink = (Image)Form1.Footer.FindControl("mainDashboardsLink");
 
         m_StrMgr = (StrResourceMgr)this.Session["StringResourceManager"];
         interfaceStringRequestTimeout = m_StrMgr.GetString(-1, "MSG_SEARCH_RESULT_REQUEST_TIMEOUT", true);
