@@ -135,7 +135,7 @@ namespace Wireless.Content.CSCases
             caseAccess = abMaster.CreateCSCaseAccess(loginString);
             // The case is reloaded on every request, postbacks included, because the click
             // handlers read CurrentCase and CurrentKey.
-            CurrentCase = (CSCase)MaxData.getEntryByKey(caseAccess, CurrentKey.Value);
+            CurrentCase = MaxData.getEntryByKey(caseAccess, CurrentKey.Value);
 
             optAccess = abMaster.CreateOptionAccess(loginString);
             userAccess = abMaster.CreateUserAccess(loginString);
