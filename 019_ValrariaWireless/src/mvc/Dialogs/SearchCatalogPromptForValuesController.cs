@@ -881,9 +881,9 @@ namespace Valraria.Wireless.mvc.Dialogs
             {
                 // Or set means match any, stored as 1; otherwise match all, stored as 0. The
                 // status flags are passed in the order the storage expects.
-                bAddToMatch = !(bool)sc.PropertyOpportunityOr.Value;
+                bAddToMatch = !sc.PropertyOpportunityOr.Value;
                 lsc.SaveSearchSettings(
-                    !((bool)sc.PropertyOpportunityOr.Value) ? 0 : 1,
+                    !sc.PropertyOpportunityOr.Value ? 0 : 1,
                     new Object[] {sc.PropertyOpportunityNew.Value,
                             sc.PropertyOpportunityInProgress.Value,
                             sc.PropertyOpportunityWon.Value,
@@ -895,9 +895,9 @@ namespace Valraria.Wireless.mvc.Dialogs
             }
             else if (OwnerType == "CAMPAIGN")
             {
-                bAddToMatch = !(bool)sc.PropertyCampaignOr.Value;
+                bAddToMatch = !sc.PropertyCampaignOr.Value;
                 lsc.SaveSearchSettings(
-                    !((bool)sc.PropertyCampaignOr.Value) ? 0 : 1,
+                    !sc.PropertyCampaignOr.Value ? 0 : 1,
                     new Object[] {sc.PropertyCampaignNew.Value,
                             sc.PropertyCampaignInProgress.Value,
                             sc.PropertyCampaignCompleted.Value,
@@ -908,9 +908,9 @@ namespace Valraria.Wireless.mvc.Dialogs
             }
             else if (OwnerType == "ABENTRY")
             {
-                bAddToMatch = !(bool)sc.PropertyAbEntryOr.Value;
+                bAddToMatch = !sc.PropertyAbEntryOr.Value;
                 lsc.SaveSearchSettings(
-                    !((bool)sc.PropertyAbEntryOr.Value) ? 0 : 1,
+                    !sc.PropertyAbEntryOr.Value ? 0 : 1,
                     new Object[] {sc.PropertyAbEntryCompany.Value,
                             sc.PropertyAbEntryIndividual.Value,
                             sc.PropertyAbEntryContact.Value},
@@ -919,9 +919,9 @@ namespace Valraria.Wireless.mvc.Dialogs
             }
             else if (OwnerType == "CSCASE")
             {
-                bAddToMatch = !(bool)sc.PropertyCSCaseOr.Value;
+                bAddToMatch = !sc.PropertyCSCaseOr.Value;
                 lsc.SaveSearchSettings(
-                    !((bool)sc.PropertyCSCaseOr.Value) ? 0 : 1,
+                    !sc.PropertyCSCaseOr.Value ? 0 : 1,
                     new Object[0],
                     sc.ModifyCurrentListOption.Value,
                     ExtractLeadCondition(sc));
