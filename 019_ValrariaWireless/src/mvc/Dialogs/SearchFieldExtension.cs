@@ -15,7 +15,7 @@ namespace Valraria.Wireless.mvc.Dialogs
 		/// </summary>
 		public static void RenderPartialView(this Valraria.Wireless.mvc.Classes.SearchField.SearchField field, HtmlHelper htmlHelper, int index)
 		{
-			htmlHelper.RenderPartial(field.ViewName, (object)field, new ViewDataDictionary() { TemplateInfo = new TemplateInfo() { HtmlFieldPrefix = "Fields[" + index + "]" } });
+			htmlHelper.RenderPartial(field.ViewName, field, new ViewDataDictionary() { TemplateInfo = new TemplateInfo() { HtmlFieldPrefix = "Fields[" + index + "]" } });
 		}
 	}
 }
