@@ -2064,7 +2064,7 @@ namespace Valraria.Wireless.Content.Opportinities
                     {
                         //Append the URL
                         //2009-11-18 for change url to Fragile #36549
-                        bool udfModifiable = definition.FormulaStyle || definition.DataType == 6 ? false : true;//method is only for Udf file fields
+                        bool udfModifiable = definition.FormulaStyle || definition.DataType == Valraria.Data.MxFieldType.MX_FIELD_TYPE_DURATION ? false : true;//method is only for Udf file fields
                         if (udfModifiable)
                         {
                             if (canModifyOpp)
