@@ -2055,7 +2055,6 @@ namespace Valraria.Wireless.Content.Opportinities
                 }
                 else
                 {
-                    // Fix for #37588
                     Valraria.Data.UdfDefinition definition = MaxData.getUDFById(prodUdfDefList, sysUdfDefList, kfDef);
                     ArrayList udfItem =
                         MaxData.getDisplayField(
@@ -2063,13 +2062,11 @@ namespace Valraria.Wireless.Content.Opportinities
                     if (udfItem.Count > 2)
                     {
                         //Append the URL
-                        //2009-11-18 for change url to Fragile #36549
                         bool udfModifiable = definition.FormulaStyle || definition.DataType == Valraria.Data.MxFieldType.MX_FIELD_TYPE_DURATION ? false : true;//method is only for Udf file fields
                         if (udfModifiable)
                         {
                             if (canModifyOpp)
                             {
-                                // Fix for #37588
                                 if (userST.Rights.UdfModify.Value || ((userST.Rights.UdfInsert.Value) && ((string)udfItem[1]).Trim().Length == 0))
                                 {
                                     //Edit udf field
