@@ -25,7 +25,7 @@ namespace Valraria.Wireless
         protected string interfaceBrowserTitle;
         protected string interfaceStringBack;
         protected string interfaceStringClose = "";
-        protected string ad = "";
+        protected string interfaceStringMenu = "";
         protected string stringBackUrl = "";
         protected string strAppPath = "";
         protected string strNavHomeUrl = "";
@@ -143,7 +143,7 @@ namespace Valraria.Wireless
             interfaceBrowserTitle = ValrariaSession.AbMaster.GetCurrentAddressBookName();
             interfaceStringBack = StrResMgr.GetString(-1, "GEN_TXT_BACK", true);
             this.interfaceStringClose = this.StrResMgr.GetString(-1, "GEN_UDF_CLOSE", true);
-            ad = StrResMgr.GetString(-1, "MNU_TXT_MENU", true);
+            interfaceStringMenu = StrResMgr.GetString(-1, "MNU_TXT_MENU", true);
             strTabDetails = StrResMgr.GetString(-1, "MNU_TAB_DETAILS", true);
 			strTabUDF = StrResMgr.GetString(-1, "MNU_TAB_UDF", true);
 			strTabActivity = StrResMgr.GetString(-1, "MNU_TAB_ACTIVITIES", true);
