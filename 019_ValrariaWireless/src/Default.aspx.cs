@@ -30,21 +30,21 @@ namespace Valraria.Wireless
 
         private string CustomLoginString(string ID)
         {
-            string str1 = m_StrResMgr.GetString(-1, ID, true);
-            string str2 = null;
+            string resourceString = m_StrResMgr.GetString(-1, ID, true);
+            string customString = null;
 
             if (CustomStrings.ContainsKey(ID))
             {
-                str2 = CustomStrings[ID];
+                customString = CustomStrings[ID];
             }
 
-            if (!String.IsNullOrEmpty(str2))
+            if (!String.IsNullOrEmpty(customString))
             {
-                return str2;
+                return customString;
             }
             else
             {
-                return str1;
+                return resourceString;
             }
         }
 
@@ -1960,21 +1960,21 @@ namespace Valraria.Wireless
 
             public string CustomLoginString(string ID)
             {
-                string str1 = m_StrResMgr.GetString(-1, ID, true);
-                string str2 = null;
+                string resourceString = m_StrResMgr.GetString(-1, ID, true);
+                string customString = null;
 
                 if (CustomStrings.ContainsKey(ID))
                 {
-                    str2 = CustomStrings[ID];
+                    customString = CustomStrings[ID];
                 }
 
-                if (!String.IsNullOrEmpty(str2))
+                if (!String.IsNullOrEmpty(customString))
                 {
-                    return str2;
+                    return customString;
                 }
                 else
                 {
-                    return str1;
+                    return resourceString;
                 }
             }
         }
