@@ -1919,8 +1919,7 @@ namespace Valraria.Wireless
 
             string selectedABKey = abList[int.Parse(abindex)].Key;
 
-            AddressBookList abList2 = abList;
-            foreach (AddressBook ab in abList2)
+            foreach (AddressBook ab in abList)
             {
                 if (ab.Key == selectedABKey)
                 {
