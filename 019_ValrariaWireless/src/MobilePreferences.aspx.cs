@@ -99,10 +99,10 @@ namespace Valraria.Wireless
             string strLoginString = SessionManagement.LoginString(this);
             // The saved option is read by the user id from the session user, which must be present
             // or this throws.
-            Valraria.Data.User user1 = Session["__cu"] as Valraria.Data.User;
+            Valraria.Data.User sessionUser = Session["__cu"] as Valraria.Data.User;
 
             Valraria.Data.ConfigSettingAccess cst = AbMaster.CreateConfigSettingAccess(strLoginString);
-            var configItem = cst.GetConfigSetting("", user1.UserId.Value, 
+            var configItem = cst.GetConfigSetting("", sessionUser.UserId.Value, 
                 "Mobile StartUp Option", "Option");
 
             // The stored value is the id as text, such as "3", and is compared against option ids
