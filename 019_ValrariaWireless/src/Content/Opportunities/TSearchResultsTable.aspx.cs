@@ -260,7 +260,7 @@ namespace Valraria.Wireless.Content.Opportunities
 			Valraria.Data.ColumnSetupAccess csAccess = abMaster.CreateColumnSetupAccess(SessionManagement.LoginString(this));
 			oppColumnSetupKey = SessionManagement.GetOpportunityColumnSetupKey(this);
 			ColumnList csList = new ColumnList();
-			DataTable dtErrorsIssues = new DataTable();
+			DataTable dtOpportunities = new DataTable();
 
 			try
 			{
@@ -432,7 +432,7 @@ namespace Valraria.Wireless.Content.Opportunities
 
 				// Reads max + 5 rows so the count check below can still notice results beyond the
 				// cap.
-				dtErrorsIssues = csAccess.ReadOpportunityView(oppColumnSetupKey, SearchString, max + 5,MaxData.GetPortalCultureString(),MaxData.GetUsersAndGroupsHashForGrids(this, csAccess));
+				dtOpportunities = csAccess.ReadOpportunityView(oppColumnSetupKey, SearchString, max + 5,MaxData.GetPortalCultureString(),MaxData.GetUsersAndGroupsHashForGrids(this, csAccess));
                 Trace.Write("Entries read.");
 			}
 			catch
@@ -440,7 +440,7 @@ namespace Valraria.Wireless.Content.Opportunities
 			}
 			// logging debug stuff
 
-			debug += string.Format(m_StrMgr.GetString(-1, "MSG_SEARCH_NUM_OF_RECORD", true), dtErrorsIssues.Rows.Count);
+			debug += string.Format(m_StrMgr.GetString(-1, "MSG_SEARCH_NUM_OF_RECORD", true), dtOpportunities.Rows.Count);
 
 			// Debug text is written to the Windows event log only when DoDebug is set; the source
 			// is created on first use.
@@ -456,22 +456,22 @@ namespace Valraria.Wireless.Content.Opportunities
 			}
 
 			string strFoundAndLimited = "";
-			if (dtErrorsIssues.Rows.Count == 0)
+			if (dtOpportunities.Rows.Count == 0)
 			{
 				strFoundAndLimited = m_StrMgr.GetString(-1, "MSG_STR_OPP_FOUND_NOTHING", true);
 			}
-			else if (1 == dtErrorsIssues.Rows.Count)
+			else if (1 == dtOpportunities.Rows.Count)
 			{
 				strFoundAndLimited = m_StrMgr.GetString(-1, "MSG_STR_OPP_FOUND_ONE", true);
 			}
 			else
 			{
-				strFoundAndLimited = string.Format(m_StrMgr.GetString(-1, "MSG_STR_OPP_FOUND_RECS", true), dtErrorsIssues.Rows.Count);
+				strFoundAndLimited = string.Format(m_StrMgr.GetString(-1, "MSG_STR_OPP_FOUND_RECS", true), dtOpportunities.Rows.Count);
 			}
 
 			// Rows above the cap are not displayed; redirectToSearch = 1 sends the user back to
 			// refine the search.
-			if (dtErrorsIssues.Rows.Count > max)
+			if (dtOpportunities.Rows.Count > max)
 			{
 				errorMsg = strFoundAndLimited + string.Format(m_StrMgr.GetString(-1, "MSG_STR_OPP_CANT_DISPLAY", true) +
 					m_StrMgr.GetString(-1, "MSG_STR_OPP_CANT_DISPLAY_HINT", true), max);
@@ -480,13 +480,13 @@ namespace Valraria.Wireless.Content.Opportunities
 			else
 			{
 				strTitle = m_StrMgr.GetString(-1, "GEN_PORTAL_OPPS", true) + " (0)";
-				if (dtErrorsIssues.Rows.Count > 0)
+				if (dtOpportunities.Rows.Count > 0)
 				{
 					// With the SkipOneRecordList setting on, a single match opens its details page
 					// directly using the key in the first column.
-					if (dtErrorsIssues.Rows.Count == 1 && skipOneRecordList)
+					if (dtOpportunities.Rows.Count == 1 && skipOneRecordList)
 					{
-						string url = "Details.aspx?key=" + Server.UrlEncode(dtErrorsIssues.Rows[0][0].ToString());
+						string url = "Details.aspx?key=" + Server.UrlEncode(dtOpportunities.Rows[0][0].ToString());
 						Redirection.MobileRedirect(this, url);
 					}
 					Valraria.Data.ConfigSettingAccess confAccess = abMaster.CreateConfigSettingAccess(this.LoginString);
@@ -499,20 +499,20 @@ namespace Valraria.Wireless.Content.Opportunities
 					// The view table holds two leading columns (key, status) and then a pair per
 					// configured column, so column index n sorts on table column n * 2 + 2; with
 					// index 1 that is column 4. An index past the end leaves the default order.
-					if (SortColumnIndex * 2 + 2 < dtErrorsIssues.Columns.Count)
+					if (SortColumnIndex * 2 + 2 < dtOpportunities.Columns.Count)
 					{
-						string sortExpression = dtErrorsIssues.Columns[SortColumnIndex * 2 + 2].ColumnName;
+						string sortExpression = dtOpportunities.Columns[SortColumnIndex * 2 + 2].ColumnName;
 						sortExpression += " " + (!SortDirection ? "DESC" : "ASC");
-						dtErrorsIssues.DefaultView.Sort = sortExpression;
+						dtOpportunities.DefaultView.Sort = sortExpression;
 					}
-					strTitle = m_StrMgr.GetString(-1, "GEN_PORTAL_OPPS", true) + " (" + dtErrorsIssues.Rows.Count + ")";
-					foreach (DataRowView drv in dtErrorsIssues.DefaultView)
+					strTitle = m_StrMgr.GetString(-1, "GEN_PORTAL_OPPS", true) + " (" + dtOpportunities.Rows.Count + ")";
+					foreach (DataRowView drv in dtOpportunities.DefaultView)
 					{
 						ArrayList NewErrorsTable = new ArrayList();
 
 						// Rows from a table with three or fewer columns get no cells and are added
 						// as empty entries.
-						if (dtErrorsIssues.Columns.Count > 3)
+						if (dtOpportunities.Columns.Count > 3)
 						{
 							string strFirstColumn = drv[0].ToString();
 							string strSecondColumn = drv[1].ToString();
