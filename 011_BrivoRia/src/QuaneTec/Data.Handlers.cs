@@ -150,7 +150,8 @@ namespace BrivoRia.QuaneTec {
     public delegate void ValidateCompletedEventHandler(object sender, AsyncCompletedEventArgs e);
 
     public partial class Data {
-        // Backing fields of the events declared with explicit accessors in Data.2, Data.5 and Data.6.
+        // Backing fields of the events declared with explicit accessors in Data.AuditLogSchemaUserEvents.cs,
+        // Data.AbEntryNoteDocumentEvents.cs and Data.OpportunityCaseActivityEvents.cs.
         private AuditLogUpdateCompletedEventHandler aj;
         private AuditLogDeleteCompletedEventHandler ak;
         private AuditLogGetFieldInfoCompletedEventHandler al;
