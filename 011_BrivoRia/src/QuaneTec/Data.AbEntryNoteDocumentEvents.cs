@@ -10,14 +10,14 @@ namespace BrivoRia.QuaneTec {
                 // Combining delegates appends to the invocation list. Adding the same handler
                 // twice makes it run twice per completion, and handlers run in the order they were
                 // added. A null value leaves the list unchanged.
-                this.dv += value;
+                this.fieldOptionsCreateCompleted += value;
             }
             remove {
                 // Removal takes out the last matching occurrence only, so a handler added twice
                 // needs two removals. Removing a handler that was never added, or a null value,
                 // leaves the list unchanged. Removing the last handler sets the field to null, so
                 // code raising the event has to check for null first.
-                this.dv -= value;
+                this.fieldOptionsCreateCompleted -= value;
             }
         }
         
@@ -27,30 +27,30 @@ namespace BrivoRia.QuaneTec {
             // event, or the handler, and whatever object it captures, stays reachable for as long
             // as this client lives.
             add {
-                this.dw += value;
+                this.fieldOptionsReadCompleted += value;
             }
             remove {
-                this.dw -= value;
+                this.fieldOptionsReadCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event FieldOptionsUpdateCompletedEventHandler FieldOptionsUpdateCompleted {
             add {
-                this.dx += value;
+                this.fieldOptionsUpdateCompleted += value;
             }
             remove {
-                this.dx -= value;
+                this.fieldOptionsUpdateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event FieldOptionsDeleteCompletedEventHandler FieldOptionsDeleteCompleted {
             add {
-                this.dy += value;
+                this.fieldOptionsDeleteCompleted += value;
             }
             remove {
-                this.dy -= value;
+                this.fieldOptionsDeleteCompleted -= value;
             }
         }
         
@@ -60,120 +60,120 @@ namespace BrivoRia.QuaneTec {
             // GetFieldInfo and GetFieldOptions completions. Each accessor has to name its own
             // distinct field, like the others.
             add {
-                this.dz += value;
+                this.abEntryCreateCompleted += value;
             }
             remove {
-                this.dz -= value;
+                this.abEntryCreateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AbEntryReadCompletedEventHandler AbEntryReadCompleted {
             add {
-                this.ea += value;
+                this.abEntryReadCompleted += value;
             }
             remove {
-                this.ea -= value;
+                this.abEntryReadCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AbEntryUpdateCompletedEventHandler AbEntryUpdateCompleted {
             add {
-                this.eb += value;
+                this.abEntryUpdateCompleted += value;
             }
             remove {
-                this.eb -= value;
+                this.abEntryUpdateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AbEntryDeleteCompletedEventHandler AbEntryDeleteCompleted {
             add {
-                this.ec += value;
+                this.abEntryDeleteCompleted += value;
             }
             remove {
-                this.ec -= value;
+                this.abEntryDeleteCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AbEntryGetFieldInfoCompletedEventHandler AbEntryGetFieldInfoCompleted {
             add {
-                this.ed += value;
+                this.abEntryGetFieldInfoCompleted += value;
             }
             remove {
-                this.ed -= value;
+                this.abEntryGetFieldInfoCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AbEntryGetFieldOptionsCompletedEventHandler AbEntryGetFieldOptionsCompleted {
             add {
-                this.ee += value;
+                this.abEntryGetFieldOptionsCompleted += value;
             }
             remove {
-                this.ee -= value;
+                this.abEntryGetFieldOptionsCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AddressCreateCompletedEventHandler AddressCreateCompleted {
             add {
-                this.ef += value;
+                this.addressCreateCompleted += value;
             }
             remove {
-                this.ef -= value;
+                this.addressCreateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AddressReadCompletedEventHandler AddressReadCompleted {
             add {
-                this.eg += value;
+                this.addressReadCompleted += value;
             }
             remove {
-                this.eg -= value;
+                this.addressReadCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AddressUpdateCompletedEventHandler AddressUpdateCompleted {
             add {
-                this.eh += value;
+                this.addressUpdateCompleted += value;
             }
             remove {
-                this.eh -= value;
+                this.addressUpdateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AddressDeleteCompletedEventHandler AddressDeleteCompleted {
             add {
-                this.ei += value;
+                this.addressDeleteCompleted += value;
             }
             remove {
-                this.ei -= value;
+                this.addressDeleteCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AddressGetFieldInfoCompletedEventHandler AddressGetFieldInfoCompleted {
             add {
-                this.ej += value;
+                this.addressGetFieldInfoCompleted += value;
             }
             remove {
-                this.ej -= value;
+                this.addressGetFieldInfoCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event AddressGetFieldOptionsCompletedEventHandler AddressGetFieldOptionsCompleted {
             add {
-                this.ek += value;
+                this.addressGetFieldOptionsCompleted += value;
             }
             remove {
-                this.ek -= value;
+                this.addressGetFieldOptionsCompleted -= value;
             }
         }
         
@@ -183,70 +183,70 @@ namespace BrivoRia.QuaneTec {
             // type, like every other one here, is specific to its operation and cannot be
             // subscribed to a different event.
             add {
-                this.em += value;
+                this.noteCreateCompleted += value;
             }
             remove {
-                this.em -= value;
+                this.noteCreateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event NoteReadCompletedEventHandler NoteReadCompleted {
             add {
-                this.en += value;
+                this.noteReadCompleted += value;
             }
             remove {
-                this.en -= value;
+                this.noteReadCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event NoteUpdateCompletedEventHandler NoteUpdateCompleted {
             add {
-                this.eo += value;
+                this.noteUpdateCompleted += value;
             }
             remove {
-                this.eo -= value;
+                this.noteUpdateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event NoteDeleteCompletedEventHandler NoteDeleteCompleted {
             add {
-                this.ep += value;
+                this.noteDeleteCompleted += value;
             }
             remove {
-                this.ep -= value;
+                this.noteDeleteCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event NoteGetFieldInfoCompletedEventHandler NoteGetFieldInfoCompleted {
             add {
-                this.eq += value;
+                this.noteGetFieldInfoCompleted += value;
             }
             remove {
-                this.eq -= value;
+                this.noteGetFieldInfoCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event NoteGetFieldOptionsCompletedEventHandler NoteGetFieldOptionsCompleted {
             add {
-                this.er += value;
+                this.noteGetFieldOptionsCompleted += value;
             }
             remove {
-                this.er -= value;
+                this.noteGetFieldOptionsCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event NoteCopyCompletedEventHandler NoteCopyCompleted {
             add {
-                this.es += value;
+                this.noteCopyCompleted += value;
             }
             remove {
-                this.es -= value;
+                this.noteCopyCompleted -= value;
             }
         }
         
@@ -256,50 +256,50 @@ namespace BrivoRia.QuaneTec {
             // update and delete. A subscriber to DocumentReadCompleted is not notified when a
             // download completes.
             add {
-                this.et += value;
+                this.documentCreateCompleted += value;
             }
             remove {
-                this.et -= value;
+                this.documentCreateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event DocumentReadCompletedEventHandler DocumentReadCompleted {
             add {
-                this.eu += value;
+                this.documentReadCompleted += value;
             }
             remove {
-                this.eu -= value;
+                this.documentReadCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event DocumentDownloadCompletedEventHandler DocumentDownloadCompleted {
             add {
-                this.ev += value;
+                this.documentDownloadCompleted += value;
             }
             remove {
-                this.ev -= value;
+                this.documentDownloadCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event DocumentUpdateCompletedEventHandler DocumentUpdateCompleted {
             add {
-                this.ew += value;
+                this.documentUpdateCompleted += value;
             }
             remove {
-                this.ew -= value;
+                this.documentUpdateCompleted -= value;
             }
         }
         
         /// <remarks/>
         public event DocumentDeleteCompletedEventHandler DocumentDeleteCompleted {
             add {
-                this.ex += value;
+                this.documentDeleteCompleted += value;
             }
             remove {
-                this.ex -= value;
+                this.documentDeleteCompleted -= value;
             }
         }
     }
