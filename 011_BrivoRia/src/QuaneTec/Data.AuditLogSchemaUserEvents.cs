@@ -18,43 +18,43 @@ namespace BrivoRia.QuaneTec {
                 // The field is read once, before the loop. After that, each retry takes its
                 // snapshot from the CompareExchange result, so no second plain read of the field
                 // is needed.
-                AuditLogUpdateCompletedEventHandler auditLogUpdateCompletedEventHandler1 = this.auditLogUpdateCompleted;
-                AuditLogUpdateCompletedEventHandler auditLogUpdateCompletedEventHandler2;
+                AuditLogUpdateCompletedEventHandler observed = this.auditLogUpdateCompleted;
+                AuditLogUpdateCompletedEventHandler snapshot;
                 do {
-                    auditLogUpdateCompletedEventHandler2 = auditLogUpdateCompletedEventHandler1;
+                    snapshot = observed;
                     // Delegate.Combine builds a new invocation list and leaves the snapshot
                     // unchanged, so a lost race wastes only this object. Combining with a null
                     // snapshot yields the value itself. A null value leaves the snapshot as it
                     // was, and the exchange then stores the same reference. Adding the same
                     // handler twice puts it in the list twice, so it runs twice.
-                    AuditLogUpdateCompletedEventHandler auditLogUpdateCompletedEventHandler3 = ((AuditLogUpdateCompletedEventHandler)(System.Delegate.Combine(auditLogUpdateCompletedEventHandler2, value)));
+                    AuditLogUpdateCompletedEventHandler combined = ((AuditLogUpdateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
                     // CompareExchange stores the new delegate only if the field still equals the
                     // snapshot, and it always returns what the field held before the call. If
                     // another thread changed the field in between, the return value differs from
                     // the snapshot, nothing is written, and the loop retries with that returned
                     // value as the new snapshot.
-                    auditLogUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogUpdateCompleted, auditLogUpdateCompletedEventHandler3, auditLogUpdateCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogUpdateCompleted, combined, snapshot);
                 }
-                while ((auditLogUpdateCompletedEventHandler1 != auditLogUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             // This mirrors the add accessor, with Delegate.Remove in place of Combine. It follows
             // the same retry rule, so a removal racing with an add on another thread still lands.
             remove {
-                AuditLogUpdateCompletedEventHandler auditLogUpdateCompletedEventHandler1 = this.auditLogUpdateCompleted;
-                AuditLogUpdateCompletedEventHandler auditLogUpdateCompletedEventHandler2;
+                AuditLogUpdateCompletedEventHandler observed = this.auditLogUpdateCompleted;
+                AuditLogUpdateCompletedEventHandler snapshot;
                 do {
-                    auditLogUpdateCompletedEventHandler2 = auditLogUpdateCompletedEventHandler1;
+                    snapshot = observed;
                     // Delegate.Remove drops only the last occurrence of the value. A handler added
                     // twice needs two removals. Removing a handler that is not in the list, or
                     // removing from an empty list, returns the snapshot unchanged, so the exchange
                     // succeeds and nothing happens. Removing the only handler yields null, which
                     // clears the field.
-                    AuditLogUpdateCompletedEventHandler auditLogUpdateCompletedEventHandler3 = ((AuditLogUpdateCompletedEventHandler)(System.Delegate.Remove(auditLogUpdateCompletedEventHandler2, value)));
+                    AuditLogUpdateCompletedEventHandler remaining = ((AuditLogUpdateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
                     // This succeeds only if no other thread changed the field since the snapshot
                     // was taken. Otherwise the removal is redone against the newer list.
-                    auditLogUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogUpdateCompleted, auditLogUpdateCompletedEventHandler3, auditLogUpdateCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogUpdateCompleted, remaining, snapshot);
                 }
-                while ((auditLogUpdateCompletedEventHandler1 != auditLogUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -64,27 +64,27 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event AuditLogDeleteCompletedEventHandler AuditLogDeleteCompleted {
             add {
-                AuditLogDeleteCompletedEventHandler auditLogDeleteCompletedEventHandler1 = this.auditLogDeleteCompleted;
-                AuditLogDeleteCompletedEventHandler auditLogDeleteCompletedEventHandler2;
+                AuditLogDeleteCompletedEventHandler observed = this.auditLogDeleteCompleted;
+                AuditLogDeleteCompletedEventHandler snapshot;
                 do {
-                    auditLogDeleteCompletedEventHandler2 = auditLogDeleteCompletedEventHandler1;
-                    AuditLogDeleteCompletedEventHandler auditLogDeleteCompletedEventHandler3 = ((AuditLogDeleteCompletedEventHandler)(System.Delegate.Combine(auditLogDeleteCompletedEventHandler2, value)));
+                    snapshot = observed;
+                    AuditLogDeleteCompletedEventHandler combined = ((AuditLogDeleteCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
                     // The handler is stored only if the field is unchanged since the snapshot;
                     // otherwise the loop retries.
-                    auditLogDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogDeleteCompleted, auditLogDeleteCompletedEventHandler3, auditLogDeleteCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogDeleteCompleted, combined, snapshot);
                 }
-                while ((auditLogDeleteCompletedEventHandler1 != auditLogDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                AuditLogDeleteCompletedEventHandler auditLogDeleteCompletedEventHandler1 = this.auditLogDeleteCompleted;
-                AuditLogDeleteCompletedEventHandler auditLogDeleteCompletedEventHandler2;
+                AuditLogDeleteCompletedEventHandler observed = this.auditLogDeleteCompleted;
+                AuditLogDeleteCompletedEventHandler snapshot;
                 do {
-                    auditLogDeleteCompletedEventHandler2 = auditLogDeleteCompletedEventHandler1;
-                    AuditLogDeleteCompletedEventHandler auditLogDeleteCompletedEventHandler3 = ((AuditLogDeleteCompletedEventHandler)(System.Delegate.Remove(auditLogDeleteCompletedEventHandler2, value)));
+                    snapshot = observed;
+                    AuditLogDeleteCompletedEventHandler remaining = ((AuditLogDeleteCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
                     // If the exchange loses a race, the removal is retried against the newer list.
-                    auditLogDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogDeleteCompleted, auditLogDeleteCompletedEventHandler3, auditLogDeleteCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogDeleteCompleted, remaining, snapshot);
                 }
-                while ((auditLogDeleteCompletedEventHandler1 != auditLogDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -93,25 +93,25 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event AuditLogGetFieldInfoCompletedEventHandler AuditLogGetFieldInfoCompleted {
             add {
-                AuditLogGetFieldInfoCompletedEventHandler auditLogGetFieldInfoCompletedEventHandler1 = this.auditLogGetFieldInfoCompleted;
-                AuditLogGetFieldInfoCompletedEventHandler auditLogGetFieldInfoCompletedEventHandler2;
+                AuditLogGetFieldInfoCompletedEventHandler observed = this.auditLogGetFieldInfoCompleted;
+                AuditLogGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    auditLogGetFieldInfoCompletedEventHandler2 = auditLogGetFieldInfoCompletedEventHandler1;
-                    AuditLogGetFieldInfoCompletedEventHandler auditLogGetFieldInfoCompletedEventHandler3 = ((AuditLogGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(auditLogGetFieldInfoCompletedEventHandler2, value)));
+                    snapshot = observed;
+                    AuditLogGetFieldInfoCompletedEventHandler combined = ((AuditLogGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
                     // A lost race is retried with the returned value as the new snapshot.
-                    auditLogGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldInfoCompleted, auditLogGetFieldInfoCompletedEventHandler3, auditLogGetFieldInfoCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldInfoCompleted, combined, snapshot);
                 }
-                while ((auditLogGetFieldInfoCompletedEventHandler1 != auditLogGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                AuditLogGetFieldInfoCompletedEventHandler auditLogGetFieldInfoCompletedEventHandler1 = this.auditLogGetFieldInfoCompleted;
-                AuditLogGetFieldInfoCompletedEventHandler auditLogGetFieldInfoCompletedEventHandler2;
+                AuditLogGetFieldInfoCompletedEventHandler observed = this.auditLogGetFieldInfoCompleted;
+                AuditLogGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    auditLogGetFieldInfoCompletedEventHandler2 = auditLogGetFieldInfoCompletedEventHandler1;
-                    AuditLogGetFieldInfoCompletedEventHandler auditLogGetFieldInfoCompletedEventHandler3 = ((AuditLogGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(auditLogGetFieldInfoCompletedEventHandler2, value)));
-                    auditLogGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldInfoCompleted, auditLogGetFieldInfoCompletedEventHandler3, auditLogGetFieldInfoCompletedEventHandler2);
+                    snapshot = observed;
+                    AuditLogGetFieldInfoCompletedEventHandler remaining = ((AuditLogGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldInfoCompleted, remaining, snapshot);
                 }
-                while ((auditLogGetFieldInfoCompletedEventHandler1 != auditLogGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -121,24 +121,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event AuditLogGetFieldOptionsCompletedEventHandler AuditLogGetFieldOptionsCompleted {
             add {
-                AuditLogGetFieldOptionsCompletedEventHandler auditLogGetFieldOptionsCompletedEventHandler1 = this.auditLogGetFieldOptionsCompleted;
-                AuditLogGetFieldOptionsCompletedEventHandler auditLogGetFieldOptionsCompletedEventHandler2;
+                AuditLogGetFieldOptionsCompletedEventHandler observed = this.auditLogGetFieldOptionsCompleted;
+                AuditLogGetFieldOptionsCompletedEventHandler snapshot;
                 do {
-                    auditLogGetFieldOptionsCompletedEventHandler2 = auditLogGetFieldOptionsCompletedEventHandler1;
-                    AuditLogGetFieldOptionsCompletedEventHandler auditLogGetFieldOptionsCompletedEventHandler3 = ((AuditLogGetFieldOptionsCompletedEventHandler)(System.Delegate.Combine(auditLogGetFieldOptionsCompletedEventHandler2, value)));
-                    auditLogGetFieldOptionsCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldOptionsCompleted, auditLogGetFieldOptionsCompletedEventHandler3, auditLogGetFieldOptionsCompletedEventHandler2);
+                    snapshot = observed;
+                    AuditLogGetFieldOptionsCompletedEventHandler combined = ((AuditLogGetFieldOptionsCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldOptionsCompleted, combined, snapshot);
                 }
-                while ((auditLogGetFieldOptionsCompletedEventHandler1 != auditLogGetFieldOptionsCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                AuditLogGetFieldOptionsCompletedEventHandler auditLogGetFieldOptionsCompletedEventHandler1 = this.auditLogGetFieldOptionsCompleted;
-                AuditLogGetFieldOptionsCompletedEventHandler auditLogGetFieldOptionsCompletedEventHandler2;
+                AuditLogGetFieldOptionsCompletedEventHandler observed = this.auditLogGetFieldOptionsCompleted;
+                AuditLogGetFieldOptionsCompletedEventHandler snapshot;
                 do {
-                    auditLogGetFieldOptionsCompletedEventHandler2 = auditLogGetFieldOptionsCompletedEventHandler1;
-                    AuditLogGetFieldOptionsCompletedEventHandler auditLogGetFieldOptionsCompletedEventHandler3 = ((AuditLogGetFieldOptionsCompletedEventHandler)(System.Delegate.Remove(auditLogGetFieldOptionsCompletedEventHandler2, value)));
-                    auditLogGetFieldOptionsCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldOptionsCompleted, auditLogGetFieldOptionsCompletedEventHandler3, auditLogGetFieldOptionsCompletedEventHandler2);
+                    snapshot = observed;
+                    AuditLogGetFieldOptionsCompletedEventHandler remaining = ((AuditLogGetFieldOptionsCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.auditLogGetFieldOptionsCompleted, remaining, snapshot);
                 }
-                while ((auditLogGetFieldOptionsCompletedEventHandler1 != auditLogGetFieldOptionsCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -149,28 +149,28 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaCreateCompletedEventHandler SchemaCreateCompleted {
             add {
-                SchemaCreateCompletedEventHandler schemaCreateCompletedEventHandler1 = this.schemaCreateCompleted;
-                SchemaCreateCompletedEventHandler schemaCreateCompletedEventHandler2;
+                SchemaCreateCompletedEventHandler observed = this.schemaCreateCompleted;
+                SchemaCreateCompletedEventHandler snapshot;
                 do {
-                    schemaCreateCompletedEventHandler2 = schemaCreateCompletedEventHandler1;
-                    SchemaCreateCompletedEventHandler schemaCreateCompletedEventHandler3 = ((SchemaCreateCompletedEventHandler)(System.Delegate.Combine(schemaCreateCompletedEventHandler2, value)));
+                    snapshot = observed;
+                    SchemaCreateCompletedEventHandler combined = ((SchemaCreateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
                     // Only a successful swap ends the loop. Concurrent subscribers to this one
                     // event may cause retries, but no handler is dropped.
-                    schemaCreateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateCompleted, schemaCreateCompletedEventHandler3, schemaCreateCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateCompleted, combined, snapshot);
                 }
-                while ((schemaCreateCompletedEventHandler1 != schemaCreateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaCreateCompletedEventHandler schemaCreateCompletedEventHandler1 = this.schemaCreateCompleted;
-                SchemaCreateCompletedEventHandler schemaCreateCompletedEventHandler2;
+                SchemaCreateCompletedEventHandler observed = this.schemaCreateCompleted;
+                SchemaCreateCompletedEventHandler snapshot;
                 do {
-                    schemaCreateCompletedEventHandler2 = schemaCreateCompletedEventHandler1;
-                    SchemaCreateCompletedEventHandler schemaCreateCompletedEventHandler3 = ((SchemaCreateCompletedEventHandler)(System.Delegate.Remove(schemaCreateCompletedEventHandler2, value)));
+                    snapshot = observed;
+                    SchemaCreateCompletedEventHandler remaining = ((SchemaCreateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
                     // Removing a handler that was never added leaves the list unchanged, and the
                     // loop then ends after one pass.
-                    schemaCreateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateCompleted, schemaCreateCompletedEventHandler3, schemaCreateCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateCompleted, remaining, snapshot);
                 }
-                while ((schemaCreateCompletedEventHandler1 != schemaCreateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -179,24 +179,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaReadCompletedEventHandler SchemaReadCompleted {
             add {
-                SchemaReadCompletedEventHandler schemaReadCompletedEventHandler1 = this.schemaReadCompleted;
-                SchemaReadCompletedEventHandler schemaReadCompletedEventHandler2;
+                SchemaReadCompletedEventHandler observed = this.schemaReadCompleted;
+                SchemaReadCompletedEventHandler snapshot;
                 do {
-                    schemaReadCompletedEventHandler2 = schemaReadCompletedEventHandler1;
-                    SchemaReadCompletedEventHandler schemaReadCompletedEventHandler3 = ((SchemaReadCompletedEventHandler)(System.Delegate.Combine(schemaReadCompletedEventHandler2, value)));
-                    schemaReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaReadCompleted, schemaReadCompletedEventHandler3, schemaReadCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaReadCompletedEventHandler combined = ((SchemaReadCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaReadCompleted, combined, snapshot);
                 }
-                while ((schemaReadCompletedEventHandler1 != schemaReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaReadCompletedEventHandler schemaReadCompletedEventHandler1 = this.schemaReadCompleted;
-                SchemaReadCompletedEventHandler schemaReadCompletedEventHandler2;
+                SchemaReadCompletedEventHandler observed = this.schemaReadCompleted;
+                SchemaReadCompletedEventHandler snapshot;
                 do {
-                    schemaReadCompletedEventHandler2 = schemaReadCompletedEventHandler1;
-                    SchemaReadCompletedEventHandler schemaReadCompletedEventHandler3 = ((SchemaReadCompletedEventHandler)(System.Delegate.Remove(schemaReadCompletedEventHandler2, value)));
-                    schemaReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaReadCompleted, schemaReadCompletedEventHandler3, schemaReadCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaReadCompletedEventHandler remaining = ((SchemaReadCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaReadCompleted, remaining, snapshot);
                 }
-                while ((schemaReadCompletedEventHandler1 != schemaReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -205,24 +205,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaUpdateCompletedEventHandler SchemaUpdateCompleted {
             add {
-                SchemaUpdateCompletedEventHandler schemaUpdateCompletedEventHandler1 = this.schemaUpdateCompleted;
-                SchemaUpdateCompletedEventHandler schemaUpdateCompletedEventHandler2;
+                SchemaUpdateCompletedEventHandler observed = this.schemaUpdateCompleted;
+                SchemaUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaUpdateCompletedEventHandler2 = schemaUpdateCompletedEventHandler1;
-                    SchemaUpdateCompletedEventHandler schemaUpdateCompletedEventHandler3 = ((SchemaUpdateCompletedEventHandler)(System.Delegate.Combine(schemaUpdateCompletedEventHandler2, value)));
-                    schemaUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaUpdateCompleted, schemaUpdateCompletedEventHandler3, schemaUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaUpdateCompletedEventHandler combined = ((SchemaUpdateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaUpdateCompleted, combined, snapshot);
                 }
-                while ((schemaUpdateCompletedEventHandler1 != schemaUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaUpdateCompletedEventHandler schemaUpdateCompletedEventHandler1 = this.schemaUpdateCompleted;
-                SchemaUpdateCompletedEventHandler schemaUpdateCompletedEventHandler2;
+                SchemaUpdateCompletedEventHandler observed = this.schemaUpdateCompleted;
+                SchemaUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaUpdateCompletedEventHandler2 = schemaUpdateCompletedEventHandler1;
-                    SchemaUpdateCompletedEventHandler schemaUpdateCompletedEventHandler3 = ((SchemaUpdateCompletedEventHandler)(System.Delegate.Remove(schemaUpdateCompletedEventHandler2, value)));
-                    schemaUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaUpdateCompleted, schemaUpdateCompletedEventHandler3, schemaUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaUpdateCompletedEventHandler remaining = ((SchemaUpdateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaUpdateCompleted, remaining, snapshot);
                 }
-                while ((schemaUpdateCompletedEventHandler1 != schemaUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -231,24 +231,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaDeleteCompletedEventHandler SchemaDeleteCompleted {
             add {
-                SchemaDeleteCompletedEventHandler schemaDeleteCompletedEventHandler1 = this.schemaDeleteCompleted;
-                SchemaDeleteCompletedEventHandler schemaDeleteCompletedEventHandler2;
+                SchemaDeleteCompletedEventHandler observed = this.schemaDeleteCompleted;
+                SchemaDeleteCompletedEventHandler snapshot;
                 do {
-                    schemaDeleteCompletedEventHandler2 = schemaDeleteCompletedEventHandler1;
-                    SchemaDeleteCompletedEventHandler schemaDeleteCompletedEventHandler3 = ((SchemaDeleteCompletedEventHandler)(System.Delegate.Combine(schemaDeleteCompletedEventHandler2, value)));
-                    schemaDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaDeleteCompleted, schemaDeleteCompletedEventHandler3, schemaDeleteCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaDeleteCompletedEventHandler combined = ((SchemaDeleteCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaDeleteCompleted, combined, snapshot);
                 }
-                while ((schemaDeleteCompletedEventHandler1 != schemaDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaDeleteCompletedEventHandler schemaDeleteCompletedEventHandler1 = this.schemaDeleteCompleted;
-                SchemaDeleteCompletedEventHandler schemaDeleteCompletedEventHandler2;
+                SchemaDeleteCompletedEventHandler observed = this.schemaDeleteCompleted;
+                SchemaDeleteCompletedEventHandler snapshot;
                 do {
-                    schemaDeleteCompletedEventHandler2 = schemaDeleteCompletedEventHandler1;
-                    SchemaDeleteCompletedEventHandler schemaDeleteCompletedEventHandler3 = ((SchemaDeleteCompletedEventHandler)(System.Delegate.Remove(schemaDeleteCompletedEventHandler2, value)));
-                    schemaDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaDeleteCompleted, schemaDeleteCompletedEventHandler3, schemaDeleteCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaDeleteCompletedEventHandler remaining = ((SchemaDeleteCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaDeleteCompleted, remaining, snapshot);
                 }
-                while ((schemaDeleteCompletedEventHandler1 != schemaDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -257,24 +257,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaGetFieldInfoCompletedEventHandler SchemaGetFieldInfoCompleted {
             add {
-                SchemaGetFieldInfoCompletedEventHandler schemaGetFieldInfoCompletedEventHandler1 = this.schemaGetFieldInfoCompleted;
-                SchemaGetFieldInfoCompletedEventHandler schemaGetFieldInfoCompletedEventHandler2;
+                SchemaGetFieldInfoCompletedEventHandler observed = this.schemaGetFieldInfoCompleted;
+                SchemaGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    schemaGetFieldInfoCompletedEventHandler2 = schemaGetFieldInfoCompletedEventHandler1;
-                    SchemaGetFieldInfoCompletedEventHandler schemaGetFieldInfoCompletedEventHandler3 = ((SchemaGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(schemaGetFieldInfoCompletedEventHandler2, value)));
-                    schemaGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldInfoCompleted, schemaGetFieldInfoCompletedEventHandler3, schemaGetFieldInfoCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaGetFieldInfoCompletedEventHandler combined = ((SchemaGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldInfoCompleted, combined, snapshot);
                 }
-                while ((schemaGetFieldInfoCompletedEventHandler1 != schemaGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaGetFieldInfoCompletedEventHandler schemaGetFieldInfoCompletedEventHandler1 = this.schemaGetFieldInfoCompleted;
-                SchemaGetFieldInfoCompletedEventHandler schemaGetFieldInfoCompletedEventHandler2;
+                SchemaGetFieldInfoCompletedEventHandler observed = this.schemaGetFieldInfoCompleted;
+                SchemaGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    schemaGetFieldInfoCompletedEventHandler2 = schemaGetFieldInfoCompletedEventHandler1;
-                    SchemaGetFieldInfoCompletedEventHandler schemaGetFieldInfoCompletedEventHandler3 = ((SchemaGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(schemaGetFieldInfoCompletedEventHandler2, value)));
-                    schemaGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldInfoCompleted, schemaGetFieldInfoCompletedEventHandler3, schemaGetFieldInfoCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaGetFieldInfoCompletedEventHandler remaining = ((SchemaGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldInfoCompleted, remaining, snapshot);
                 }
-                while ((schemaGetFieldInfoCompletedEventHandler1 != schemaGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -283,24 +283,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaGetFieldOptionsCompletedEventHandler SchemaGetFieldOptionsCompleted {
             add {
-                SchemaGetFieldOptionsCompletedEventHandler schemaGetFieldOptionsCompletedEventHandler1 = this.schemaGetFieldOptionsCompleted;
-                SchemaGetFieldOptionsCompletedEventHandler schemaGetFieldOptionsCompletedEventHandler2;
+                SchemaGetFieldOptionsCompletedEventHandler observed = this.schemaGetFieldOptionsCompleted;
+                SchemaGetFieldOptionsCompletedEventHandler snapshot;
                 do {
-                    schemaGetFieldOptionsCompletedEventHandler2 = schemaGetFieldOptionsCompletedEventHandler1;
-                    SchemaGetFieldOptionsCompletedEventHandler schemaGetFieldOptionsCompletedEventHandler3 = ((SchemaGetFieldOptionsCompletedEventHandler)(System.Delegate.Combine(schemaGetFieldOptionsCompletedEventHandler2, value)));
-                    schemaGetFieldOptionsCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldOptionsCompleted, schemaGetFieldOptionsCompletedEventHandler3, schemaGetFieldOptionsCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaGetFieldOptionsCompletedEventHandler combined = ((SchemaGetFieldOptionsCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldOptionsCompleted, combined, snapshot);
                 }
-                while ((schemaGetFieldOptionsCompletedEventHandler1 != schemaGetFieldOptionsCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaGetFieldOptionsCompletedEventHandler schemaGetFieldOptionsCompletedEventHandler1 = this.schemaGetFieldOptionsCompleted;
-                SchemaGetFieldOptionsCompletedEventHandler schemaGetFieldOptionsCompletedEventHandler2;
+                SchemaGetFieldOptionsCompletedEventHandler observed = this.schemaGetFieldOptionsCompleted;
+                SchemaGetFieldOptionsCompletedEventHandler snapshot;
                 do {
-                    schemaGetFieldOptionsCompletedEventHandler2 = schemaGetFieldOptionsCompletedEventHandler1;
-                    SchemaGetFieldOptionsCompletedEventHandler schemaGetFieldOptionsCompletedEventHandler3 = ((SchemaGetFieldOptionsCompletedEventHandler)(System.Delegate.Remove(schemaGetFieldOptionsCompletedEventHandler2, value)));
-                    schemaGetFieldOptionsCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldOptionsCompleted, schemaGetFieldOptionsCompletedEventHandler3, schemaGetFieldOptionsCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaGetFieldOptionsCompletedEventHandler remaining = ((SchemaGetFieldOptionsCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaGetFieldOptionsCompleted, remaining, snapshot);
                 }
-                while ((schemaGetFieldOptionsCompletedEventHandler1 != schemaGetFieldOptionsCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -309,24 +309,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaCreateOrUpdateCompletedEventHandler SchemaCreateOrUpdateCompleted {
             add {
-                SchemaCreateOrUpdateCompletedEventHandler schemaCreateOrUpdateCompletedEventHandler1 = this.schemaCreateOrUpdateCompleted;
-                SchemaCreateOrUpdateCompletedEventHandler schemaCreateOrUpdateCompletedEventHandler2;
+                SchemaCreateOrUpdateCompletedEventHandler observed = this.schemaCreateOrUpdateCompleted;
+                SchemaCreateOrUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaCreateOrUpdateCompletedEventHandler2 = schemaCreateOrUpdateCompletedEventHandler1;
-                    SchemaCreateOrUpdateCompletedEventHandler schemaCreateOrUpdateCompletedEventHandler3 = ((SchemaCreateOrUpdateCompletedEventHandler)(System.Delegate.Combine(schemaCreateOrUpdateCompletedEventHandler2, value)));
-                    schemaCreateOrUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateOrUpdateCompleted, schemaCreateOrUpdateCompletedEventHandler3, schemaCreateOrUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaCreateOrUpdateCompletedEventHandler combined = ((SchemaCreateOrUpdateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateOrUpdateCompleted, combined, snapshot);
                 }
-                while ((schemaCreateOrUpdateCompletedEventHandler1 != schemaCreateOrUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaCreateOrUpdateCompletedEventHandler schemaCreateOrUpdateCompletedEventHandler1 = this.schemaCreateOrUpdateCompleted;
-                SchemaCreateOrUpdateCompletedEventHandler schemaCreateOrUpdateCompletedEventHandler2;
+                SchemaCreateOrUpdateCompletedEventHandler observed = this.schemaCreateOrUpdateCompleted;
+                SchemaCreateOrUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaCreateOrUpdateCompletedEventHandler2 = schemaCreateOrUpdateCompletedEventHandler1;
-                    SchemaCreateOrUpdateCompletedEventHandler schemaCreateOrUpdateCompletedEventHandler3 = ((SchemaCreateOrUpdateCompletedEventHandler)(System.Delegate.Remove(schemaCreateOrUpdateCompletedEventHandler2, value)));
-                    schemaCreateOrUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateOrUpdateCompleted, schemaCreateOrUpdateCompletedEventHandler3, schemaCreateOrUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaCreateOrUpdateCompletedEventHandler remaining = ((SchemaCreateOrUpdateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaCreateOrUpdateCompleted, remaining, snapshot);
                 }
-                while ((schemaCreateOrUpdateCompletedEventHandler1 != schemaCreateOrUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -336,24 +336,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderCreateCompletedEventHandler SchemaFolderCreateCompleted {
             add {
-                SchemaFolderCreateCompletedEventHandler schemaFolderCreateCompletedEventHandler1 = this.schemaFolderCreateCompleted;
-                SchemaFolderCreateCompletedEventHandler schemaFolderCreateCompletedEventHandler2;
+                SchemaFolderCreateCompletedEventHandler observed = this.schemaFolderCreateCompleted;
+                SchemaFolderCreateCompletedEventHandler snapshot;
                 do {
-                    schemaFolderCreateCompletedEventHandler2 = schemaFolderCreateCompletedEventHandler1;
-                    SchemaFolderCreateCompletedEventHandler schemaFolderCreateCompletedEventHandler3 = ((SchemaFolderCreateCompletedEventHandler)(System.Delegate.Combine(schemaFolderCreateCompletedEventHandler2, value)));
-                    schemaFolderCreateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateCompleted, schemaFolderCreateCompletedEventHandler3, schemaFolderCreateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderCreateCompletedEventHandler combined = ((SchemaFolderCreateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateCompleted, combined, snapshot);
                 }
-                while ((schemaFolderCreateCompletedEventHandler1 != schemaFolderCreateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderCreateCompletedEventHandler schemaFolderCreateCompletedEventHandler1 = this.schemaFolderCreateCompleted;
-                SchemaFolderCreateCompletedEventHandler schemaFolderCreateCompletedEventHandler2;
+                SchemaFolderCreateCompletedEventHandler observed = this.schemaFolderCreateCompleted;
+                SchemaFolderCreateCompletedEventHandler snapshot;
                 do {
-                    schemaFolderCreateCompletedEventHandler2 = schemaFolderCreateCompletedEventHandler1;
-                    SchemaFolderCreateCompletedEventHandler schemaFolderCreateCompletedEventHandler3 = ((SchemaFolderCreateCompletedEventHandler)(System.Delegate.Remove(schemaFolderCreateCompletedEventHandler2, value)));
-                    schemaFolderCreateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateCompleted, schemaFolderCreateCompletedEventHandler3, schemaFolderCreateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderCreateCompletedEventHandler remaining = ((SchemaFolderCreateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderCreateCompletedEventHandler1 != schemaFolderCreateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -362,24 +362,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderReadCompletedEventHandler SchemaFolderReadCompleted {
             add {
-                SchemaFolderReadCompletedEventHandler schemaFolderReadCompletedEventHandler1 = this.schemaFolderReadCompleted;
-                SchemaFolderReadCompletedEventHandler schemaFolderReadCompletedEventHandler2;
+                SchemaFolderReadCompletedEventHandler observed = this.schemaFolderReadCompleted;
+                SchemaFolderReadCompletedEventHandler snapshot;
                 do {
-                    schemaFolderReadCompletedEventHandler2 = schemaFolderReadCompletedEventHandler1;
-                    SchemaFolderReadCompletedEventHandler schemaFolderReadCompletedEventHandler3 = ((SchemaFolderReadCompletedEventHandler)(System.Delegate.Combine(schemaFolderReadCompletedEventHandler2, value)));
-                    schemaFolderReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderReadCompleted, schemaFolderReadCompletedEventHandler3, schemaFolderReadCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderReadCompletedEventHandler combined = ((SchemaFolderReadCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderReadCompleted, combined, snapshot);
                 }
-                while ((schemaFolderReadCompletedEventHandler1 != schemaFolderReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderReadCompletedEventHandler schemaFolderReadCompletedEventHandler1 = this.schemaFolderReadCompleted;
-                SchemaFolderReadCompletedEventHandler schemaFolderReadCompletedEventHandler2;
+                SchemaFolderReadCompletedEventHandler observed = this.schemaFolderReadCompleted;
+                SchemaFolderReadCompletedEventHandler snapshot;
                 do {
-                    schemaFolderReadCompletedEventHandler2 = schemaFolderReadCompletedEventHandler1;
-                    SchemaFolderReadCompletedEventHandler schemaFolderReadCompletedEventHandler3 = ((SchemaFolderReadCompletedEventHandler)(System.Delegate.Remove(schemaFolderReadCompletedEventHandler2, value)));
-                    schemaFolderReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderReadCompleted, schemaFolderReadCompletedEventHandler3, schemaFolderReadCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderReadCompletedEventHandler remaining = ((SchemaFolderReadCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderReadCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderReadCompletedEventHandler1 != schemaFolderReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -388,24 +388,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderUpdateCompletedEventHandler SchemaFolderUpdateCompleted {
             add {
-                SchemaFolderUpdateCompletedEventHandler schemaFolderUpdateCompletedEventHandler1 = this.schemaFolderUpdateCompleted;
-                SchemaFolderUpdateCompletedEventHandler schemaFolderUpdateCompletedEventHandler2;
+                SchemaFolderUpdateCompletedEventHandler observed = this.schemaFolderUpdateCompleted;
+                SchemaFolderUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaFolderUpdateCompletedEventHandler2 = schemaFolderUpdateCompletedEventHandler1;
-                    SchemaFolderUpdateCompletedEventHandler schemaFolderUpdateCompletedEventHandler3 = ((SchemaFolderUpdateCompletedEventHandler)(System.Delegate.Combine(schemaFolderUpdateCompletedEventHandler2, value)));
-                    schemaFolderUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderUpdateCompleted, schemaFolderUpdateCompletedEventHandler3, schemaFolderUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderUpdateCompletedEventHandler combined = ((SchemaFolderUpdateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderUpdateCompleted, combined, snapshot);
                 }
-                while ((schemaFolderUpdateCompletedEventHandler1 != schemaFolderUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderUpdateCompletedEventHandler schemaFolderUpdateCompletedEventHandler1 = this.schemaFolderUpdateCompleted;
-                SchemaFolderUpdateCompletedEventHandler schemaFolderUpdateCompletedEventHandler2;
+                SchemaFolderUpdateCompletedEventHandler observed = this.schemaFolderUpdateCompleted;
+                SchemaFolderUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaFolderUpdateCompletedEventHandler2 = schemaFolderUpdateCompletedEventHandler1;
-                    SchemaFolderUpdateCompletedEventHandler schemaFolderUpdateCompletedEventHandler3 = ((SchemaFolderUpdateCompletedEventHandler)(System.Delegate.Remove(schemaFolderUpdateCompletedEventHandler2, value)));
-                    schemaFolderUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderUpdateCompleted, schemaFolderUpdateCompletedEventHandler3, schemaFolderUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderUpdateCompletedEventHandler remaining = ((SchemaFolderUpdateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderUpdateCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderUpdateCompletedEventHandler1 != schemaFolderUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -414,24 +414,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderDeleteCompletedEventHandler SchemaFolderDeleteCompleted {
             add {
-                SchemaFolderDeleteCompletedEventHandler schemaFolderDeleteCompletedEventHandler1 = this.schemaFolderDeleteCompleted;
-                SchemaFolderDeleteCompletedEventHandler schemaFolderDeleteCompletedEventHandler2;
+                SchemaFolderDeleteCompletedEventHandler observed = this.schemaFolderDeleteCompleted;
+                SchemaFolderDeleteCompletedEventHandler snapshot;
                 do {
-                    schemaFolderDeleteCompletedEventHandler2 = schemaFolderDeleteCompletedEventHandler1;
-                    SchemaFolderDeleteCompletedEventHandler schemaFolderDeleteCompletedEventHandler3 = ((SchemaFolderDeleteCompletedEventHandler)(System.Delegate.Combine(schemaFolderDeleteCompletedEventHandler2, value)));
-                    schemaFolderDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderDeleteCompleted, schemaFolderDeleteCompletedEventHandler3, schemaFolderDeleteCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderDeleteCompletedEventHandler combined = ((SchemaFolderDeleteCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderDeleteCompleted, combined, snapshot);
                 }
-                while ((schemaFolderDeleteCompletedEventHandler1 != schemaFolderDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderDeleteCompletedEventHandler schemaFolderDeleteCompletedEventHandler1 = this.schemaFolderDeleteCompleted;
-                SchemaFolderDeleteCompletedEventHandler schemaFolderDeleteCompletedEventHandler2;
+                SchemaFolderDeleteCompletedEventHandler observed = this.schemaFolderDeleteCompleted;
+                SchemaFolderDeleteCompletedEventHandler snapshot;
                 do {
-                    schemaFolderDeleteCompletedEventHandler2 = schemaFolderDeleteCompletedEventHandler1;
-                    SchemaFolderDeleteCompletedEventHandler schemaFolderDeleteCompletedEventHandler3 = ((SchemaFolderDeleteCompletedEventHandler)(System.Delegate.Remove(schemaFolderDeleteCompletedEventHandler2, value)));
-                    schemaFolderDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderDeleteCompleted, schemaFolderDeleteCompletedEventHandler3, schemaFolderDeleteCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderDeleteCompletedEventHandler remaining = ((SchemaFolderDeleteCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderDeleteCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderDeleteCompletedEventHandler1 != schemaFolderDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -440,24 +440,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderGetFieldInfoCompletedEventHandler SchemaFolderGetFieldInfoCompleted {
             add {
-                SchemaFolderGetFieldInfoCompletedEventHandler schemaFolderGetFieldInfoCompletedEventHandler1 = this.schemaFolderGetFieldInfoCompleted;
-                SchemaFolderGetFieldInfoCompletedEventHandler schemaFolderGetFieldInfoCompletedEventHandler2;
+                SchemaFolderGetFieldInfoCompletedEventHandler observed = this.schemaFolderGetFieldInfoCompleted;
+                SchemaFolderGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    schemaFolderGetFieldInfoCompletedEventHandler2 = schemaFolderGetFieldInfoCompletedEventHandler1;
-                    SchemaFolderGetFieldInfoCompletedEventHandler schemaFolderGetFieldInfoCompletedEventHandler3 = ((SchemaFolderGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(schemaFolderGetFieldInfoCompletedEventHandler2, value)));
-                    schemaFolderGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldInfoCompleted, schemaFolderGetFieldInfoCompletedEventHandler3, schemaFolderGetFieldInfoCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderGetFieldInfoCompletedEventHandler combined = ((SchemaFolderGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldInfoCompleted, combined, snapshot);
                 }
-                while ((schemaFolderGetFieldInfoCompletedEventHandler1 != schemaFolderGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderGetFieldInfoCompletedEventHandler schemaFolderGetFieldInfoCompletedEventHandler1 = this.schemaFolderGetFieldInfoCompleted;
-                SchemaFolderGetFieldInfoCompletedEventHandler schemaFolderGetFieldInfoCompletedEventHandler2;
+                SchemaFolderGetFieldInfoCompletedEventHandler observed = this.schemaFolderGetFieldInfoCompleted;
+                SchemaFolderGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    schemaFolderGetFieldInfoCompletedEventHandler2 = schemaFolderGetFieldInfoCompletedEventHandler1;
-                    SchemaFolderGetFieldInfoCompletedEventHandler schemaFolderGetFieldInfoCompletedEventHandler3 = ((SchemaFolderGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(schemaFolderGetFieldInfoCompletedEventHandler2, value)));
-                    schemaFolderGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldInfoCompleted, schemaFolderGetFieldInfoCompletedEventHandler3, schemaFolderGetFieldInfoCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderGetFieldInfoCompletedEventHandler remaining = ((SchemaFolderGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldInfoCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderGetFieldInfoCompletedEventHandler1 != schemaFolderGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -466,24 +466,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderGetFieldOptionsCompletedEventHandler SchemaFolderGetFieldOptionsCompleted {
             add {
-                SchemaFolderGetFieldOptionsCompletedEventHandler schemaFolderGetFieldOptionsCompletedEventHandler1 = this.schemaFolderGetFieldOptionsCompleted;
-                SchemaFolderGetFieldOptionsCompletedEventHandler schemaFolderGetFieldOptionsCompletedEventHandler2;
+                SchemaFolderGetFieldOptionsCompletedEventHandler observed = this.schemaFolderGetFieldOptionsCompleted;
+                SchemaFolderGetFieldOptionsCompletedEventHandler snapshot;
                 do {
-                    schemaFolderGetFieldOptionsCompletedEventHandler2 = schemaFolderGetFieldOptionsCompletedEventHandler1;
-                    SchemaFolderGetFieldOptionsCompletedEventHandler schemaFolderGetFieldOptionsCompletedEventHandler3 = ((SchemaFolderGetFieldOptionsCompletedEventHandler)(System.Delegate.Combine(schemaFolderGetFieldOptionsCompletedEventHandler2, value)));
-                    schemaFolderGetFieldOptionsCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldOptionsCompleted, schemaFolderGetFieldOptionsCompletedEventHandler3, schemaFolderGetFieldOptionsCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderGetFieldOptionsCompletedEventHandler combined = ((SchemaFolderGetFieldOptionsCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldOptionsCompleted, combined, snapshot);
                 }
-                while ((schemaFolderGetFieldOptionsCompletedEventHandler1 != schemaFolderGetFieldOptionsCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderGetFieldOptionsCompletedEventHandler schemaFolderGetFieldOptionsCompletedEventHandler1 = this.schemaFolderGetFieldOptionsCompleted;
-                SchemaFolderGetFieldOptionsCompletedEventHandler schemaFolderGetFieldOptionsCompletedEventHandler2;
+                SchemaFolderGetFieldOptionsCompletedEventHandler observed = this.schemaFolderGetFieldOptionsCompleted;
+                SchemaFolderGetFieldOptionsCompletedEventHandler snapshot;
                 do {
-                    schemaFolderGetFieldOptionsCompletedEventHandler2 = schemaFolderGetFieldOptionsCompletedEventHandler1;
-                    SchemaFolderGetFieldOptionsCompletedEventHandler schemaFolderGetFieldOptionsCompletedEventHandler3 = ((SchemaFolderGetFieldOptionsCompletedEventHandler)(System.Delegate.Remove(schemaFolderGetFieldOptionsCompletedEventHandler2, value)));
-                    schemaFolderGetFieldOptionsCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldOptionsCompleted, schemaFolderGetFieldOptionsCompletedEventHandler3, schemaFolderGetFieldOptionsCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderGetFieldOptionsCompletedEventHandler remaining = ((SchemaFolderGetFieldOptionsCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderGetFieldOptionsCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderGetFieldOptionsCompletedEventHandler1 != schemaFolderGetFieldOptionsCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -492,24 +492,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event SchemaFolderCreateOrUpdateCompletedEventHandler SchemaFolderCreateOrUpdateCompleted {
             add {
-                SchemaFolderCreateOrUpdateCompletedEventHandler schemaFolderCreateOrUpdateCompletedEventHandler1 = this.schemaFolderCreateOrUpdateCompleted;
-                SchemaFolderCreateOrUpdateCompletedEventHandler schemaFolderCreateOrUpdateCompletedEventHandler2;
+                SchemaFolderCreateOrUpdateCompletedEventHandler observed = this.schemaFolderCreateOrUpdateCompleted;
+                SchemaFolderCreateOrUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaFolderCreateOrUpdateCompletedEventHandler2 = schemaFolderCreateOrUpdateCompletedEventHandler1;
-                    SchemaFolderCreateOrUpdateCompletedEventHandler schemaFolderCreateOrUpdateCompletedEventHandler3 = ((SchemaFolderCreateOrUpdateCompletedEventHandler)(System.Delegate.Combine(schemaFolderCreateOrUpdateCompletedEventHandler2, value)));
-                    schemaFolderCreateOrUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateOrUpdateCompleted, schemaFolderCreateOrUpdateCompletedEventHandler3, schemaFolderCreateOrUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderCreateOrUpdateCompletedEventHandler combined = ((SchemaFolderCreateOrUpdateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateOrUpdateCompleted, combined, snapshot);
                 }
-                while ((schemaFolderCreateOrUpdateCompletedEventHandler1 != schemaFolderCreateOrUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                SchemaFolderCreateOrUpdateCompletedEventHandler schemaFolderCreateOrUpdateCompletedEventHandler1 = this.schemaFolderCreateOrUpdateCompleted;
-                SchemaFolderCreateOrUpdateCompletedEventHandler schemaFolderCreateOrUpdateCompletedEventHandler2;
+                SchemaFolderCreateOrUpdateCompletedEventHandler observed = this.schemaFolderCreateOrUpdateCompleted;
+                SchemaFolderCreateOrUpdateCompletedEventHandler snapshot;
                 do {
-                    schemaFolderCreateOrUpdateCompletedEventHandler2 = schemaFolderCreateOrUpdateCompletedEventHandler1;
-                    SchemaFolderCreateOrUpdateCompletedEventHandler schemaFolderCreateOrUpdateCompletedEventHandler3 = ((SchemaFolderCreateOrUpdateCompletedEventHandler)(System.Delegate.Remove(schemaFolderCreateOrUpdateCompletedEventHandler2, value)));
-                    schemaFolderCreateOrUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateOrUpdateCompleted, schemaFolderCreateOrUpdateCompletedEventHandler3, schemaFolderCreateOrUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    SchemaFolderCreateOrUpdateCompletedEventHandler remaining = ((SchemaFolderCreateOrUpdateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.schemaFolderCreateOrUpdateCompleted, remaining, snapshot);
                 }
-                while ((schemaFolderCreateOrUpdateCompletedEventHandler1 != schemaFolderCreateOrUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -519,24 +519,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event ConfigurationReadCompletedEventHandler ConfigurationReadCompleted {
             add {
-                ConfigurationReadCompletedEventHandler configurationReadCompletedEventHandler1 = this.configurationReadCompleted;
-                ConfigurationReadCompletedEventHandler configurationReadCompletedEventHandler2;
+                ConfigurationReadCompletedEventHandler observed = this.configurationReadCompleted;
+                ConfigurationReadCompletedEventHandler snapshot;
                 do {
-                    configurationReadCompletedEventHandler2 = configurationReadCompletedEventHandler1;
-                    ConfigurationReadCompletedEventHandler configurationReadCompletedEventHandler3 = ((ConfigurationReadCompletedEventHandler)(System.Delegate.Combine(configurationReadCompletedEventHandler2, value)));
-                    configurationReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationReadCompleted, configurationReadCompletedEventHandler3, configurationReadCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationReadCompletedEventHandler combined = ((ConfigurationReadCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationReadCompleted, combined, snapshot);
                 }
-                while ((configurationReadCompletedEventHandler1 != configurationReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                ConfigurationReadCompletedEventHandler configurationReadCompletedEventHandler1 = this.configurationReadCompleted;
-                ConfigurationReadCompletedEventHandler configurationReadCompletedEventHandler2;
+                ConfigurationReadCompletedEventHandler observed = this.configurationReadCompleted;
+                ConfigurationReadCompletedEventHandler snapshot;
                 do {
-                    configurationReadCompletedEventHandler2 = configurationReadCompletedEventHandler1;
-                    ConfigurationReadCompletedEventHandler configurationReadCompletedEventHandler3 = ((ConfigurationReadCompletedEventHandler)(System.Delegate.Remove(configurationReadCompletedEventHandler2, value)));
-                    configurationReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationReadCompleted, configurationReadCompletedEventHandler3, configurationReadCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationReadCompletedEventHandler remaining = ((ConfigurationReadCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationReadCompleted, remaining, snapshot);
                 }
-                while ((configurationReadCompletedEventHandler1 != configurationReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -545,24 +545,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event ConfigurationSaveCompletedEventHandler ConfigurationSaveCompleted {
             add {
-                ConfigurationSaveCompletedEventHandler configurationSaveCompletedEventHandler1 = this.configurationSaveCompleted;
-                ConfigurationSaveCompletedEventHandler configurationSaveCompletedEventHandler2;
+                ConfigurationSaveCompletedEventHandler observed = this.configurationSaveCompleted;
+                ConfigurationSaveCompletedEventHandler snapshot;
                 do {
-                    configurationSaveCompletedEventHandler2 = configurationSaveCompletedEventHandler1;
-                    ConfigurationSaveCompletedEventHandler configurationSaveCompletedEventHandler3 = ((ConfigurationSaveCompletedEventHandler)(System.Delegate.Combine(configurationSaveCompletedEventHandler2, value)));
-                    configurationSaveCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationSaveCompleted, configurationSaveCompletedEventHandler3, configurationSaveCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationSaveCompletedEventHandler combined = ((ConfigurationSaveCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationSaveCompleted, combined, snapshot);
                 }
-                while ((configurationSaveCompletedEventHandler1 != configurationSaveCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                ConfigurationSaveCompletedEventHandler configurationSaveCompletedEventHandler1 = this.configurationSaveCompleted;
-                ConfigurationSaveCompletedEventHandler configurationSaveCompletedEventHandler2;
+                ConfigurationSaveCompletedEventHandler observed = this.configurationSaveCompleted;
+                ConfigurationSaveCompletedEventHandler snapshot;
                 do {
-                    configurationSaveCompletedEventHandler2 = configurationSaveCompletedEventHandler1;
-                    ConfigurationSaveCompletedEventHandler configurationSaveCompletedEventHandler3 = ((ConfigurationSaveCompletedEventHandler)(System.Delegate.Remove(configurationSaveCompletedEventHandler2, value)));
-                    configurationSaveCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationSaveCompleted, configurationSaveCompletedEventHandler3, configurationSaveCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationSaveCompletedEventHandler remaining = ((ConfigurationSaveCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationSaveCompleted, remaining, snapshot);
                 }
-                while ((configurationSaveCompletedEventHandler1 != configurationSaveCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -571,24 +571,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event ConfigurationSettingGetCompletedEventHandler ConfigurationSettingGetCompleted {
             add {
-                ConfigurationSettingGetCompletedEventHandler configurationSettingGetCompletedEventHandler1 = this.configurationSettingGetCompleted;
-                ConfigurationSettingGetCompletedEventHandler configurationSettingGetCompletedEventHandler2;
+                ConfigurationSettingGetCompletedEventHandler observed = this.configurationSettingGetCompleted;
+                ConfigurationSettingGetCompletedEventHandler snapshot;
                 do {
-                    configurationSettingGetCompletedEventHandler2 = configurationSettingGetCompletedEventHandler1;
-                    ConfigurationSettingGetCompletedEventHandler configurationSettingGetCompletedEventHandler3 = ((ConfigurationSettingGetCompletedEventHandler)(System.Delegate.Combine(configurationSettingGetCompletedEventHandler2, value)));
-                    configurationSettingGetCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingGetCompleted, configurationSettingGetCompletedEventHandler3, configurationSettingGetCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationSettingGetCompletedEventHandler combined = ((ConfigurationSettingGetCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingGetCompleted, combined, snapshot);
                 }
-                while ((configurationSettingGetCompletedEventHandler1 != configurationSettingGetCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                ConfigurationSettingGetCompletedEventHandler configurationSettingGetCompletedEventHandler1 = this.configurationSettingGetCompleted;
-                ConfigurationSettingGetCompletedEventHandler configurationSettingGetCompletedEventHandler2;
+                ConfigurationSettingGetCompletedEventHandler observed = this.configurationSettingGetCompleted;
+                ConfigurationSettingGetCompletedEventHandler snapshot;
                 do {
-                    configurationSettingGetCompletedEventHandler2 = configurationSettingGetCompletedEventHandler1;
-                    ConfigurationSettingGetCompletedEventHandler configurationSettingGetCompletedEventHandler3 = ((ConfigurationSettingGetCompletedEventHandler)(System.Delegate.Remove(configurationSettingGetCompletedEventHandler2, value)));
-                    configurationSettingGetCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingGetCompleted, configurationSettingGetCompletedEventHandler3, configurationSettingGetCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationSettingGetCompletedEventHandler remaining = ((ConfigurationSettingGetCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingGetCompleted, remaining, snapshot);
                 }
-                while ((configurationSettingGetCompletedEventHandler1 != configurationSettingGetCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -597,24 +597,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event ConfigurationSettingSetCompletedEventHandler ConfigurationSettingSetCompleted {
             add {
-                ConfigurationSettingSetCompletedEventHandler configurationSettingSetCompletedEventHandler1 = this.configurationSettingSetCompleted;
-                ConfigurationSettingSetCompletedEventHandler configurationSettingSetCompletedEventHandler2;
+                ConfigurationSettingSetCompletedEventHandler observed = this.configurationSettingSetCompleted;
+                ConfigurationSettingSetCompletedEventHandler snapshot;
                 do {
-                    configurationSettingSetCompletedEventHandler2 = configurationSettingSetCompletedEventHandler1;
-                    ConfigurationSettingSetCompletedEventHandler configurationSettingSetCompletedEventHandler3 = ((ConfigurationSettingSetCompletedEventHandler)(System.Delegate.Combine(configurationSettingSetCompletedEventHandler2, value)));
-                    configurationSettingSetCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingSetCompleted, configurationSettingSetCompletedEventHandler3, configurationSettingSetCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationSettingSetCompletedEventHandler combined = ((ConfigurationSettingSetCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingSetCompleted, combined, snapshot);
                 }
-                while ((configurationSettingSetCompletedEventHandler1 != configurationSettingSetCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                ConfigurationSettingSetCompletedEventHandler configurationSettingSetCompletedEventHandler1 = this.configurationSettingSetCompleted;
-                ConfigurationSettingSetCompletedEventHandler configurationSettingSetCompletedEventHandler2;
+                ConfigurationSettingSetCompletedEventHandler observed = this.configurationSettingSetCompleted;
+                ConfigurationSettingSetCompletedEventHandler snapshot;
                 do {
-                    configurationSettingSetCompletedEventHandler2 = configurationSettingSetCompletedEventHandler1;
-                    ConfigurationSettingSetCompletedEventHandler configurationSettingSetCompletedEventHandler3 = ((ConfigurationSettingSetCompletedEventHandler)(System.Delegate.Remove(configurationSettingSetCompletedEventHandler2, value)));
-                    configurationSettingSetCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingSetCompleted, configurationSettingSetCompletedEventHandler3, configurationSettingSetCompletedEventHandler2);
+                    snapshot = observed;
+                    ConfigurationSettingSetCompletedEventHandler remaining = ((ConfigurationSettingSetCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.configurationSettingSetCompleted, remaining, snapshot);
                 }
-                while ((configurationSettingSetCompletedEventHandler1 != configurationSettingSetCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -623,24 +623,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event UserCreateCompletedEventHandler UserCreateCompleted {
             add {
-                UserCreateCompletedEventHandler userCreateCompletedEventHandler1 = this.userCreateCompleted;
-                UserCreateCompletedEventHandler userCreateCompletedEventHandler2;
+                UserCreateCompletedEventHandler observed = this.userCreateCompleted;
+                UserCreateCompletedEventHandler snapshot;
                 do {
-                    userCreateCompletedEventHandler2 = userCreateCompletedEventHandler1;
-                    UserCreateCompletedEventHandler userCreateCompletedEventHandler3 = ((UserCreateCompletedEventHandler)(System.Delegate.Combine(userCreateCompletedEventHandler2, value)));
-                    userCreateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userCreateCompleted, userCreateCompletedEventHandler3, userCreateCompletedEventHandler2);
+                    snapshot = observed;
+                    UserCreateCompletedEventHandler combined = ((UserCreateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userCreateCompleted, combined, snapshot);
                 }
-                while ((userCreateCompletedEventHandler1 != userCreateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                UserCreateCompletedEventHandler userCreateCompletedEventHandler1 = this.userCreateCompleted;
-                UserCreateCompletedEventHandler userCreateCompletedEventHandler2;
+                UserCreateCompletedEventHandler observed = this.userCreateCompleted;
+                UserCreateCompletedEventHandler snapshot;
                 do {
-                    userCreateCompletedEventHandler2 = userCreateCompletedEventHandler1;
-                    UserCreateCompletedEventHandler userCreateCompletedEventHandler3 = ((UserCreateCompletedEventHandler)(System.Delegate.Remove(userCreateCompletedEventHandler2, value)));
-                    userCreateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userCreateCompleted, userCreateCompletedEventHandler3, userCreateCompletedEventHandler2);
+                    snapshot = observed;
+                    UserCreateCompletedEventHandler remaining = ((UserCreateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userCreateCompleted, remaining, snapshot);
                 }
-                while ((userCreateCompletedEventHandler1 != userCreateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -649,24 +649,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event UserReadCompletedEventHandler UserReadCompleted {
             add {
-                UserReadCompletedEventHandler userReadCompletedEventHandler1 = this.userReadCompleted;
-                UserReadCompletedEventHandler userReadCompletedEventHandler2;
+                UserReadCompletedEventHandler observed = this.userReadCompleted;
+                UserReadCompletedEventHandler snapshot;
                 do {
-                    userReadCompletedEventHandler2 = userReadCompletedEventHandler1;
-                    UserReadCompletedEventHandler userReadCompletedEventHandler3 = ((UserReadCompletedEventHandler)(System.Delegate.Combine(userReadCompletedEventHandler2, value)));
-                    userReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userReadCompleted, userReadCompletedEventHandler3, userReadCompletedEventHandler2);
+                    snapshot = observed;
+                    UserReadCompletedEventHandler combined = ((UserReadCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userReadCompleted, combined, snapshot);
                 }
-                while ((userReadCompletedEventHandler1 != userReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                UserReadCompletedEventHandler userReadCompletedEventHandler1 = this.userReadCompleted;
-                UserReadCompletedEventHandler userReadCompletedEventHandler2;
+                UserReadCompletedEventHandler observed = this.userReadCompleted;
+                UserReadCompletedEventHandler snapshot;
                 do {
-                    userReadCompletedEventHandler2 = userReadCompletedEventHandler1;
-                    UserReadCompletedEventHandler userReadCompletedEventHandler3 = ((UserReadCompletedEventHandler)(System.Delegate.Remove(userReadCompletedEventHandler2, value)));
-                    userReadCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userReadCompleted, userReadCompletedEventHandler3, userReadCompletedEventHandler2);
+                    snapshot = observed;
+                    UserReadCompletedEventHandler remaining = ((UserReadCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userReadCompleted, remaining, snapshot);
                 }
-                while ((userReadCompletedEventHandler1 != userReadCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -675,24 +675,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event UserUpdateCompletedEventHandler UserUpdateCompleted {
             add {
-                UserUpdateCompletedEventHandler userUpdateCompletedEventHandler1 = this.userUpdateCompleted;
-                UserUpdateCompletedEventHandler userUpdateCompletedEventHandler2;
+                UserUpdateCompletedEventHandler observed = this.userUpdateCompleted;
+                UserUpdateCompletedEventHandler snapshot;
                 do {
-                    userUpdateCompletedEventHandler2 = userUpdateCompletedEventHandler1;
-                    UserUpdateCompletedEventHandler userUpdateCompletedEventHandler3 = ((UserUpdateCompletedEventHandler)(System.Delegate.Combine(userUpdateCompletedEventHandler2, value)));
-                    userUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userUpdateCompleted, userUpdateCompletedEventHandler3, userUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    UserUpdateCompletedEventHandler combined = ((UserUpdateCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userUpdateCompleted, combined, snapshot);
                 }
-                while ((userUpdateCompletedEventHandler1 != userUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                UserUpdateCompletedEventHandler userUpdateCompletedEventHandler1 = this.userUpdateCompleted;
-                UserUpdateCompletedEventHandler userUpdateCompletedEventHandler2;
+                UserUpdateCompletedEventHandler observed = this.userUpdateCompleted;
+                UserUpdateCompletedEventHandler snapshot;
                 do {
-                    userUpdateCompletedEventHandler2 = userUpdateCompletedEventHandler1;
-                    UserUpdateCompletedEventHandler userUpdateCompletedEventHandler3 = ((UserUpdateCompletedEventHandler)(System.Delegate.Remove(userUpdateCompletedEventHandler2, value)));
-                    userUpdateCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userUpdateCompleted, userUpdateCompletedEventHandler3, userUpdateCompletedEventHandler2);
+                    snapshot = observed;
+                    UserUpdateCompletedEventHandler remaining = ((UserUpdateCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userUpdateCompleted, remaining, snapshot);
                 }
-                while ((userUpdateCompletedEventHandler1 != userUpdateCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -701,24 +701,24 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event UserDeleteCompletedEventHandler UserDeleteCompleted {
             add {
-                UserDeleteCompletedEventHandler userDeleteCompletedEventHandler1 = this.userDeleteCompleted;
-                UserDeleteCompletedEventHandler userDeleteCompletedEventHandler2;
+                UserDeleteCompletedEventHandler observed = this.userDeleteCompleted;
+                UserDeleteCompletedEventHandler snapshot;
                 do {
-                    userDeleteCompletedEventHandler2 = userDeleteCompletedEventHandler1;
-                    UserDeleteCompletedEventHandler userDeleteCompletedEventHandler3 = ((UserDeleteCompletedEventHandler)(System.Delegate.Combine(userDeleteCompletedEventHandler2, value)));
-                    userDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userDeleteCompleted, userDeleteCompletedEventHandler3, userDeleteCompletedEventHandler2);
+                    snapshot = observed;
+                    UserDeleteCompletedEventHandler combined = ((UserDeleteCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userDeleteCompleted, combined, snapshot);
                 }
-                while ((userDeleteCompletedEventHandler1 != userDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                UserDeleteCompletedEventHandler userDeleteCompletedEventHandler1 = this.userDeleteCompleted;
-                UserDeleteCompletedEventHandler userDeleteCompletedEventHandler2;
+                UserDeleteCompletedEventHandler observed = this.userDeleteCompleted;
+                UserDeleteCompletedEventHandler snapshot;
                 do {
-                    userDeleteCompletedEventHandler2 = userDeleteCompletedEventHandler1;
-                    UserDeleteCompletedEventHandler userDeleteCompletedEventHandler3 = ((UserDeleteCompletedEventHandler)(System.Delegate.Remove(userDeleteCompletedEventHandler2, value)));
-                    userDeleteCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userDeleteCompleted, userDeleteCompletedEventHandler3, userDeleteCompletedEventHandler2);
+                    snapshot = observed;
+                    UserDeleteCompletedEventHandler remaining = ((UserDeleteCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userDeleteCompleted, remaining, snapshot);
                 }
-                while ((userDeleteCompletedEventHandler1 != userDeleteCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
         
@@ -727,26 +727,26 @@ namespace BrivoRia.QuaneTec {
         /// </summary>
         public event UserGetFieldInfoCompletedEventHandler UserGetFieldInfoCompleted {
             add {
-                UserGetFieldInfoCompletedEventHandler userGetFieldInfoCompletedEventHandler1 = this.userGetFieldInfoCompleted;
-                UserGetFieldInfoCompletedEventHandler userGetFieldInfoCompletedEventHandler2;
+                UserGetFieldInfoCompletedEventHandler observed = this.userGetFieldInfoCompleted;
+                UserGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    userGetFieldInfoCompletedEventHandler2 = userGetFieldInfoCompletedEventHandler1;
-                    UserGetFieldInfoCompletedEventHandler userGetFieldInfoCompletedEventHandler3 = ((UserGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(userGetFieldInfoCompletedEventHandler2, value)));
-                    userGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userGetFieldInfoCompleted, userGetFieldInfoCompletedEventHandler3, userGetFieldInfoCompletedEventHandler2);
+                    snapshot = observed;
+                    UserGetFieldInfoCompletedEventHandler combined = ((UserGetFieldInfoCompletedEventHandler)(System.Delegate.Combine(snapshot, value)));
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userGetFieldInfoCompleted, combined, snapshot);
                 }
-                while ((userGetFieldInfoCompletedEventHandler1 != userGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
             remove {
-                UserGetFieldInfoCompletedEventHandler userGetFieldInfoCompletedEventHandler1 = this.userGetFieldInfoCompleted;
-                UserGetFieldInfoCompletedEventHandler userGetFieldInfoCompletedEventHandler2;
+                UserGetFieldInfoCompletedEventHandler observed = this.userGetFieldInfoCompleted;
+                UserGetFieldInfoCompletedEventHandler snapshot;
                 do {
-                    userGetFieldInfoCompletedEventHandler2 = userGetFieldInfoCompletedEventHandler1;
-                    UserGetFieldInfoCompletedEventHandler userGetFieldInfoCompletedEventHandler3 = ((UserGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(userGetFieldInfoCompletedEventHandler2, value)));
+                    snapshot = observed;
+                    UserGetFieldInfoCompletedEventHandler remaining = ((UserGetFieldInfoCompletedEventHandler)(System.Delegate.Remove(snapshot, value)));
                     // The loop ends only when the swap succeeds. A removal that finds nothing to
                     // remove still ends after one pass.
-                    userGetFieldInfoCompletedEventHandler1 = System.Threading.Interlocked.CompareExchange(ref this.userGetFieldInfoCompleted, userGetFieldInfoCompletedEventHandler3, userGetFieldInfoCompletedEventHandler2);
+                    observed = System.Threading.Interlocked.CompareExchange(ref this.userGetFieldInfoCompleted, remaining, snapshot);
                 }
-                while ((userGetFieldInfoCompletedEventHandler1 != userGetFieldInfoCompletedEventHandler2));
+                while ((observed != snapshot));
             }
         }
     }
