@@ -2086,7 +2086,6 @@ namespace CyteDor.Data
 			Aspose.Words.Document cloneDoc;
 			foreach (String RecId in selectedRecIds)
 			{
-				//BUG#7446, 7913, 7937  
 				//Preivew mode.
 				if (this.PreviewMode() == true || this.MergeMode() == true)
 				{
@@ -2122,7 +2121,7 @@ namespace CyteDor.Data
 							// The merged document name is the chosen document name followed by a
 							// temp file's name part, in the temp folder.
 							String fullToFilePath = pathToSave + toFileName + "_" + fileName;
-							//BUP#9137...output merged document name as Save settings
+							//output merged document name as Save settings
 							Microsoft.Office.Interop.Word.Document currentDocument = Connect.m_Application.ActiveDocument;
 
 							object fullToFilePathComObject = fullToFilePath;
@@ -2404,7 +2403,6 @@ namespace CyteDor.Data
 								sNameCode = AddressNameCodes[sField];
 							}
 							catch (Exception) { }
-							// BUG #7454
 							if (sNameCode != null && sNameCode.Length > 0 && m_AddressMergeFields[sNameCode] != null)
 							{
 								strFieldValue = dicValues[sField].Replace(",", " ").Replace("\"", "\"\"");
@@ -2444,7 +2442,6 @@ namespace CyteDor.Data
 
 						}
 
-						// BUG #5139  
 						if (bAllCapitals)
 						{
 							sLineInfo += MakeAllCapitals(strFieldValue);
@@ -3474,7 +3471,7 @@ namespace CyteDor.Data
 			return tempDocName;
 		}
 
-		//BUG7413-save Template, when blank doc selected, Maxiizer is asking the doc is not empty for a blank doc (temporary solution)
+		//save Template, when blank doc selected, Maxiizer is asking the doc is not empty for a blank doc (temporary solution)
 		private bool IsDocumentEmpty()
 		{
 			string generatedTempFilePath;
