@@ -58,7 +58,6 @@ namespace BrivoRia
         public string SelectedCategory = "";
         public string SelectedReadAccess = "";
 
-        //fixing bug#118680
         public string NameString = "";
         private CheckBox chkIncAttach;
         #region "Sorting"
@@ -99,7 +98,6 @@ namespace BrivoRia
 
             InitData(emails);
 
-            //Fixing bug#117369
             if (HasMultipleSelects)
             {
                 // With several emails selected, one name and description cannot describe them all,
@@ -113,7 +111,6 @@ namespace BrivoRia
                 richTextBoxDescription.Enabled = true;
             }
 
-            //Fixing bug#118680
             if (!string.IsNullOrEmpty(strName))
             {
                 // The name is only shown in the Load handler, and only when the name box is
@@ -331,7 +328,6 @@ namespace BrivoRia
             // email-matched entries.
             WebBrowserControl.DocumentText = RenderOppListToHtml();
             EnableControls();
-            //Bug#118680
             //Set the default value for the subject field
             if (this.textBoxName.Enabled == true && this.gboxDocProperties.Visible == true && string.IsNullOrEmpty(NameString) == false)
             {
@@ -568,7 +564,6 @@ namespace BrivoRia
             // An empty owner value switches read access off below.
             this.SelectedOwner = ((ComboboxItem)comboBoxOwner.SelectedItem).Value;
 
-            //Bug Fixing:#118677 
 
 
             if (this.SelectedOwner.Length > 0)
