@@ -2983,7 +2983,7 @@ namespace BrivoRia
         #region "Misc"
 
         /// <summary>
-        /// if the email type is set (Bug11647), xml of the email is web-return.
+        /// if the email type is set, xml of the email is web-return.
         ///  this method will convert xml to plain string for to, cc and bcc.
         /// </summary>
         /// <param name="emailXML"></param>
