@@ -657,8 +657,7 @@ namespace CyteDor.Data
 			if (m_TalkToBrowser.MovePreviousNext(previous, m_client))
 			{
 				string BaseURL, Table;
-				string RecId = GetCurrentRecordId(out BaseURL, out Table);
-				return RecId;
+				return GetCurrentRecordId(out BaseURL, out Table);
 			}
 			return "";
 		}
@@ -938,8 +937,7 @@ namespace CyteDor.Data
 			}
 			// ComputeHash returns 20 bytes; BitConverter writes them as "AB-CD-..." and removing
 			// the dashes leaves 40 uppercase hex characters.
-			string retval = BitConverter.ToString(cryptoTransformSHA1.ComputeHash(bytes)).Replace("-", "");
-			return retval;
+			return BitConverter.ToString(cryptoTransformSHA1.ComputeHash(bytes)).Replace("-", "");
 		}
 		
 		/// <summary>
