@@ -529,8 +529,7 @@ namespace BrivoRia
 
 			System.IO.Stream stream = a.GetManifestResourceStream(ResourceName);
 			string[] names = a.GetManifestResourceNames();
-			stdole.IPictureDisp ip = BaseButton.ImageConverter.Convert(System.Drawing.Image.FromStream(stream));
-			return ip;
+			return BaseButton.ImageConverter.Convert(System.Drawing.Image.FromStream(stream));
 		}
 
 		private void RememberButton(Microsoft.Office.Interop.Outlook.Inspector Inspector, Microsoft.Office.Core.CommandBarButton Button)
