@@ -777,8 +777,7 @@ namespace BrivoRia
         public string GetAutoLoginURL(string AddressBookSearchString)
         {
             LoadBaseURL();
-            string sURL = m_sBaseURL + "?ab=" + m_sAddressBook + "&ss=" + AddressBookSearchString + "&altoken=" + Token();
-            return sURL;
+            return m_sBaseURL + "?ab=" + m_sAddressBook + "&ss=" + AddressBookSearchString + "&altoken=" + Token();
         }
 
         public string GetSyncAuthentication(string sAddressBook, string sUserId, string sPassword)
@@ -793,14 +792,12 @@ namespace BrivoRia
 
         private string MakeLoginString(string AddressBook, string UID, string PWD)
         {
-            String sLoginString = GetServerToken(AddressBook, UID, PWD);
-            return sLoginString;
+            return GetServerToken(AddressBook, UID, PWD);
         }
 
         private string MakeOAuthLoginString(string clientID, string code, string codeVerifier, ref string accessToken, ref string refreshToken)
         {
-            String sLoginString = GetOAuthServerToken(clientID, code, codeVerifier, ref accessToken, ref refreshToken);
-            return sLoginString;
+            return GetOAuthServerToken(clientID, code, codeVerifier, ref accessToken, ref refreshToken);
         }
 
         private string Token(string sAddressBook = null, string sUserId = null, string sPassword = null)
