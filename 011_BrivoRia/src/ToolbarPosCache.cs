@@ -157,8 +157,7 @@ namespace BrivoRia
                 return "";
             }
             // A value that is missing or not a string gives null here, not an empty string.
-            string value = sk1.GetValue(key) as string;
-            return value;
+            return sk1.GetValue(key) as string;
         }
         #endregion  
 
