@@ -127,12 +127,12 @@ namespace BrivoRia
                                 // message box per email.
                                 if (nCount == owningExplorer.Selection.Count - 1)
                                 {
-                                    ProcessSaveEmail2Opp(Application, cItem, false, selectOppKeys, true, (int)0, "", attach,
+                                    ProcessSaveEmail2Opp(Application, cItem, false, selectOppKeys, true, 0, "", attach,
                                         selectedOwner, selectedCategory, selectedReadaccess);
                                 }
                                 else
                                 {
-                                    ProcessSaveEmail2Opp(Application, cItem, false, selectOppKeys, false, (int)0, "", attach,
+                                    ProcessSaveEmail2Opp(Application, cItem, false, selectOppKeys, false, 0, "", attach,
                                         selectedOwner, selectedCategory, selectedReadaccess);
                                 }
                             }
@@ -148,7 +148,7 @@ namespace BrivoRia
                     foreach (object selectedObject in Application.ActiveExplorer().Selection)
                     {
                         _MailItem cItem = selectedObject as _MailItem;
-                        ProcessSaveEmail2Opp(Application, cItem, false, selectOppKeys, true, (int)0, "", attach, selectedOwner, selectedCategory, selectedReadaccess);
+                        ProcessSaveEmail2Opp(Application, cItem, false, selectOppKeys, true, 0, "", attach, selectedOwner, selectedCategory, selectedReadaccess);
                     }
                 }
             }
