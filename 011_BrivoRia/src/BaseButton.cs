@@ -577,7 +577,7 @@ namespace BrivoRia
 					// have to see if this message was not sent and if we had saved it and as a draft
 					//   if so, ask if they want to keep it
 
-					mapi = (Interop.MaOutlAddinMAPIHelperLib.MAPIHelper)UtilitiesGetMAPIHelper.GetMAPIHelper();
+					mapi = UtilitiesGetMAPIHelper.GetMAPIHelper();
 					// if was saved and then closed
 					//   OR    was saved the sent
 					if(
