@@ -161,8 +161,8 @@ namespace BrivoRia
 					// The address goes into BccList and the display name into CCList;
 					// ConfirmSaveEmailDlg takes these two lists as parallel address and name
 					// inputs, not as real Bcc and CC recipients.
-					BccList.Add( (object)sAddressSender );
-					CCList.Add( (object)sDisplayNameSender );
+					BccList.Add( sAddressSender );
+					CCList.Add( sDisplayNameSender );
 
 				}
 				else // message in sent items 
