@@ -225,7 +225,7 @@ namespace BrivoRia
                         attachment.DisplayName = fileName;
                         attachment.Data = new byte[fs.Length];
                         attachment.DataSize = (Int32)fs.Length;
-                        fs.Read(attachment.Data, (Int32)0, (Int32)fs.Length);
+                        fs.Read(attachment.Data, 0, (Int32)fs.Length);
                     }
                     attachmentList.Add(attachment);
                 }
@@ -265,7 +265,7 @@ namespace BrivoRia
                             attachment.DisplayName = fileName;
                             attachment.Data = new byte[fs.Length];
                             attachment.DataSize = (Int32)fs.Length;
-                            fs.Read(attachment.Data, (Int32)0, (Int32)fs.Length);
+                            fs.Read(attachment.Data, 0, (Int32)fs.Length);
                         }
                         attachmentList.Add(attachment);
                     }
