@@ -141,7 +141,7 @@ namespace BrivoRia
             bool bSuccess = false, bSyncSettingsExist,bOAuthError;
             string sLastError;
             enSyncFlags syncFlags;
-            m_SyncService.Authenticate((int)SYNC_CLIENT_VERSION, true, System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt, AuthenticationToken(talker), out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);              
+            m_SyncService.Authenticate(SYNC_CLIENT_VERSION, true, System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt, AuthenticationToken(talker), out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);              
             m_SyncService.UpdateSettings(System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile+m_sCurrentProfileExt, m_SyncCriteria.GetCriteriaXml(), false,true, out bSuccess, out bSyncSettingsExist,out sLastError);
             if (!bSuccess)
             {
@@ -169,7 +169,7 @@ namespace BrivoRia
             bool bSuccess=false, bSyncSettingsExist,bOAuthError;
             string sLastError;
             enSyncFlags syncFlags;
-            m_SyncService.Authenticate((int)SYNC_CLIENT_VERSION, true, System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt, AuthenticationToken(talker), out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);
+            m_SyncService.Authenticate(SYNC_CLIENT_VERSION, true, System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt, AuthenticationToken(talker), out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);
 
             bool bForce = false;
             if (!Options.m_bEnableSyncButton)
@@ -317,7 +317,7 @@ namespace BrivoRia
                         talker.DiagnoseFailedCall();
                         return false;
                     } else {
-                        m_SyncService.Authenticate((int)SYNC_CLIENT_VERSION, true, System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt, authToken, out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);
+                        m_SyncService.Authenticate(SYNC_CLIENT_VERSION, true, System.Environment.MachineName, System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt, authToken, out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);
                     }
                 }
                 catch (System.Net.WebException webEx)
@@ -371,7 +371,7 @@ namespace BrivoRia
                     return false;
                 }
 
-                m_SyncService.Authenticate((int)SYNC_CLIENT_VERSION, true, System.Environment.MachineName,
+                m_SyncService.Authenticate(SYNC_CLIENT_VERSION, true, System.Environment.MachineName,
                                            System.Environment.UserName, m_sCurrentProfile + m_sCurrentProfileExt,
                                            authToken, out bSuccess, out bSyncSettingsExist, out sLastError, out syncFlags, out bOAuthError);
 
