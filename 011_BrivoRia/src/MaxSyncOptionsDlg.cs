@@ -178,13 +178,13 @@ namespace BrivoRia
 
                 // NumericUpDown accepts only 1 to 99 here, as set in the designer. A server value
                 // outside that range throws and fails the whole load through the catch below.
-                SyncAppointmentsFrom.Value = (decimal)m_MaxSync.SyncCriteria.AppointmentCriteria.StartOffset.Value;
+                SyncAppointmentsFrom.Value = m_MaxSync.SyncCriteria.AppointmentCriteria.StartOffset.Value;
                 // The interval enum is cast to an index into Days, Weeks, Months, the order added
                 // by InitDropDownDateUnits. For example, StartOffset 5 with interval 0 shows "5
                 // Days before today".
                 cbSyncAppFromUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.AppointmentCriteria.StartOffset.Interval;
 
-                SyncAppointmentsTo.Value = (decimal)m_MaxSync.SyncCriteria.AppointmentCriteria.EndOffset.Value;
+                SyncAppointmentsTo.Value = m_MaxSync.SyncCriteria.AppointmentCriteria.EndOffset.Value;
                 cbSyncAppToUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.AppointmentCriteria.EndOffset.Interval;
 
                 chbIncludePrivate.Checked = m_MaxSync.SyncCriteria.AppointmentCriteria.IncludePrivate;
@@ -203,10 +203,10 @@ namespace BrivoRia
                     chbSyncTasks.Enabled = false;
                 }
 
-                SyncTasksFrom.Value = (decimal)m_MaxSync.SyncCriteria.TaskCriteria.StartOffset.Value;
+                SyncTasksFrom.Value = m_MaxSync.SyncCriteria.TaskCriteria.StartOffset.Value;
                 cbSyncTasksFromUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.TaskCriteria.StartOffset.Interval;
 
-                SyncTasksTo.Value = (decimal)m_MaxSync.SyncCriteria.TaskCriteria.EndOffset.Value;
+                SyncTasksTo.Value = m_MaxSync.SyncCriteria.TaskCriteria.EndOffset.Value;
                 cbSyncTasksToUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.TaskCriteria.EndOffset.Interval;
 
                 chbIncludePrivateTasks.Checked = m_MaxSync.SyncCriteria.TaskCriteria.IncludePrivate;
