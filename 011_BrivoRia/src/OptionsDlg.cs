@@ -392,7 +392,7 @@ namespace BrivoRia
 				m_bShowOnStartup = checkBoxShowAgain.Checked;
 				// This needs an item in the contact type list to be selected. SetupControls
 				// selects one only when m_nDefaultContactType equals one of the three values.
-				m_nDefaultContactType = (int)((ComboItem)this.comboBoxContactType.SelectedItem).intValue;
+				m_nDefaultContactType = ((ComboItem)this.comboBoxContactType.SelectedItem).intValue;
 
 				this.DialogResult = DialogResult.OK;
 				this.Close();
