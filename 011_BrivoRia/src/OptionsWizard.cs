@@ -233,11 +233,11 @@ namespace BrivoRia
             // Items are added in a fixed order. The SelectedIndexChanged handler treats index 1,
             // the plain Contact entry, specially, so the order matters.
             comboBoxDefaultContactType.Items.Add(new ComboItem(UtilitiesResString.ResString("Option_CompCont"),
-                (int)Options.ContactType2Int( Options.TContactType.CompanyContact ) ) );
+                Options.ContactType2Int( Options.TContactType.CompanyContact ) ) );
             comboBoxDefaultContactType.Items.Add( new ComboItem( UtilitiesResString.ResString( "Option_Contact" ),
-                ( int )Options.ContactType2Int( Options.TContactType.Contact ) ) );
+                Options.ContactType2Int( Options.TContactType.Contact ) ) );
             comboBoxDefaultContactType.Items.Add( new ComboItem( UtilitiesResString.ResString( "Option_Individual" ),
-                ( int )Options.ContactType2Int( Options.TContactType.Individual ) ) );
+                Options.ContactType2Int( Options.TContactType.Individual ) ) );
 
             // Matches on the stored int value rather than on position. If nothing matches, no item
             // is selected.
@@ -975,10 +975,10 @@ namespace BrivoRia
                 chbSyncAppointments.Checked = m_MaxSync.SyncCriteria.AppointmentCriteria.Enabled;
                 // The stored value goes straight into a spin box limited to 1 to 99. A value
                 // outside that range throws, which is caught below and returns false.
-                SyncAppointmentsFrom.Value = (decimal)m_MaxSync.SyncCriteria.AppointmentCriteria.StartOffset.Value;
+                SyncAppointmentsFrom.Value = m_MaxSync.SyncCriteria.AppointmentCriteria.StartOffset.Value;
                 // Interval enum values double as combo indexes in Days, Weeks, Months order.
                 cbSyncAppFromUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.AppointmentCriteria.StartOffset.Interval;
-                SyncAppointmentsTo.Value = (decimal)m_MaxSync.SyncCriteria.AppointmentCriteria.EndOffset.Value;
+                SyncAppointmentsTo.Value = m_MaxSync.SyncCriteria.AppointmentCriteria.EndOffset.Value;
                 cbSyncAppToUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.AppointmentCriteria.EndOffset.Interval;
                 chbIncludePrivate.Checked = m_MaxSync.SyncCriteria.AppointmentCriteria.IncludePrivate;
                 rbMaxWins.Checked = m_MaxSync.SyncCriteria.AppointmentCriteria.MaxWins;
@@ -986,9 +986,9 @@ namespace BrivoRia
                 
                 //tasks
                 chbSyncTasks.Checked = m_MaxSync.SyncCriteria.TaskCriteria.Enabled;
-                SyncTasksFrom.Value = (decimal) m_MaxSync.SyncCriteria.TaskCriteria.StartOffset.Value;
+                SyncTasksFrom.Value = m_MaxSync.SyncCriteria.TaskCriteria.StartOffset.Value;
                 cbSyncTasksFromUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.TaskCriteria.StartOffset.Interval;
-                SyncTasksTo.Value = (decimal) m_MaxSync.SyncCriteria.TaskCriteria.EndOffset.Value;
+                SyncTasksTo.Value = m_MaxSync.SyncCriteria.TaskCriteria.EndOffset.Value;
                 cbSyncTasksToUnits.SelectedIndex = (int)m_MaxSync.SyncCriteria.TaskCriteria.EndOffset.Interval;
                 chbIncludePrivateTasks.Checked = m_MaxSync.SyncCriteria.TaskCriteria.IncludePrivate;
                 chbCarryForward.Checked = m_MaxSync.SyncCriteria.TaskCriteria.CarryForward;
