@@ -461,7 +461,7 @@ namespace BrivoRia
                 // so any exception from the save is swallowed here rather than shown.
                 ProcessSaveEmail2Case(
                     Application,
-                    item as _MailItem,
+                    item,
                     true,
                     new ArrayList(),
                     true,
@@ -507,7 +507,7 @@ namespace BrivoRia
                     eMailItem = Application.ActiveInspector().CurrentItem as Microsoft.Office.Interop.Outlook.MailItem;
                 }
                 
-                ProcessSaveEmail2Case(Application, eMailItem as _MailItem, true, new ArrayList(), true, emailType, emailTypeName, Options.m_bIncludeAttachment, "", "", "");
+                ProcessSaveEmail2Case(Application, eMailItem, true, new ArrayList(), true, emailType, emailTypeName, Options.m_bIncludeAttachment, "", "", "");
             }
             catch (Exception e)
             {
@@ -522,7 +522,7 @@ namespace BrivoRia
                 // ActiveInlineResponse is read by late binding, so it works on Outlook builds
                 // whose interop lacks the property; if the lookup throws, the first selected mail
                 // is used instead.
-                MailItem selectedMailItem = Explorer.GetType().InvokeMember("ActiveInlineResponse", (System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetProperty | System.Reflection.BindingFlags.Public), null, (object)Explorer, null) as MailItem;
+                MailItem selectedMailItem = Explorer.GetType().InvokeMember("ActiveInlineResponse", (System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetProperty | System.Reflection.BindingFlags.Public), null, Explorer, null) as MailItem;
 
                 if (selectedMailItem != null)
                 {
