@@ -92,7 +92,7 @@ namespace BrivoRia
                     {
                         if (selectedObject is _MailItem)
                         {
-                            _MailItem cItem = (_MailItem)selectedObject as _MailItem;
+                            _MailItem cItem = (_MailItem)selectedObject;
 
                             // True only for an item flagged as sent that is not in Sent Items.
                             bool draftOrSent = !helper.MessageIsInSentItems(cItem.EntryID) && cItem.Sent;
