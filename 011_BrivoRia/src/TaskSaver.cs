@@ -450,7 +450,7 @@ namespace BrivoRia
                 DateTime aDate = DateTime.Now;
                 // An empty time entry means an all-day task at midnight. Otherwise only the time
                 // of day from the parsed item is combined with the chosen date.
-                if (((string)frm.taskTime.SelectedItem.ToString()).Length > 0)
+                if (frm.taskTime.SelectedItem.ToString().Length > 0)
                 {
                     aDate = DateTime.Parse((((ComboItem)frm.taskTime.SelectedItem).Value));
                 }
