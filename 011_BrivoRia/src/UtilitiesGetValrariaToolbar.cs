@@ -48,7 +48,7 @@ namespace BrivoRia
             if (maxcb == null)
             {
                 // create the Valraria toolbar
-                maxcb = ((Microsoft.Office.Core._CommandBars)cbs).Add(Utilities.BarName_Valraria, MsoBarPosition.msoBarTop, false, true);
+                maxcb = cbs.Add(Utilities.BarName_Valraria, MsoBarPosition.msoBarTop, false, true);
             }
 
             maxcb.Visible = true;
