@@ -242,8 +242,8 @@ namespace CyteDor
             // generic branch.
             if (e.GetType() == typeof(InterfaceVersionException))
             {
-                sCaption = (e as Exception).Message;
-                MSWordVersionDownloadDlg dlg = new MSWordVersionDownloadDlg((e as Exception).Message, (e as InterfaceVersionException).URL_MSWord_Install);
+                sCaption = e.Message;
+                MSWordVersionDownloadDlg dlg = new MSWordVersionDownloadDlg(e.Message, (e as InterfaceVersionException).URL_MSWord_Install);
                 DialogResult msgresult = dlg.ShowDialog();
                 if (msgresult == DialogResult.OK)
                 {
