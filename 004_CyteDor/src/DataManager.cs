@@ -617,8 +617,8 @@ namespace CyteDor.Data
 						Microsoft.Office.Interop.Word.Documents documents = Connect.m_Application.Documents;
 						object objectMergeFile = mergeFile;
 						object missing = System.Type.Missing;
-						object objectFalse = (object)false;
-						object objectTrue = (object)true;
+						object objectFalse = false;
+						object objectTrue = true;
 						// The third Open argument (read-only) is false and the last (visible) is
 						// true.
 						documents.Open(
@@ -632,7 +632,7 @@ namespace CyteDor.Data
 					Aspose.Words.Document anotherDoc = this.UpdateAllFields(RecId, ref cloneDoc);
 					if (anotherDoc != null)
 					{
-						Microsoft.Office.Interop.Word.Document currentDoc = Connect.m_Application.ActiveDocument as Microsoft.Office.Interop.Word.Document;
+						Microsoft.Office.Interop.Word.Document currentDoc = Connect.m_Application.ActiveDocument;
 						string previewEmptyFile = currentDoc.FullName;
 						object missing = System.Type.Missing;
 						//first close it, then save, the reopen it.
@@ -1067,8 +1067,8 @@ namespace CyteDor.Data
 					Microsoft.Office.Interop.Word.Documents documents = Connect.m_Application.Documents;
 
 					object objectMergeFile = mergeFile;
-					object objectFalse = (object)false;
-					object objectTrue = (object)true;
+					object objectFalse = false;
+					object objectTrue = true;
 					
 					documents.Open(
 						ref objectMergeFile,
@@ -1363,7 +1363,7 @@ namespace CyteDor.Data
 			if (this.PreviewMode())
 			{
 				//using the file name as Key to get the Aspose.Words.Document
-				Microsoft.Office.Interop.Word.Document currentDD = Connect.m_Application.ActiveDocument as Microsoft.Office.Interop.Word.Document;
+				Microsoft.Office.Interop.Word.Document currentDD = Connect.m_Application.ActiveDocument;
 				Aspose.Words.Document currentAsposeDoc = this.GetAsposeWordDocumentFromMapping(currentDD.FullName);
 				if (currentAsposeDoc == null)
 				{
@@ -3267,7 +3267,7 @@ namespace CyteDor.Data
 					string sTemplateTempFile = System.IO.Path.GetTempFileName();
 					sTemplateTempFile = sTemplateTempFile + DataManager.MAX_TEMPDOCX_EXT;
 					object object2Filename = sTemplateTempFile;
-					object missing = (object)System.Reflection.Missing.Value;
+					object missing = System.Reflection.Missing.Value;
 					Connect.m_Application.ActiveDocument.SaveAs(ref object2Filename, missing, missing, missing, missing, missing,
 						missing, missing, missing, missing, missing, missing,
 						missing, missing, missing, missing);
@@ -3358,7 +3358,7 @@ namespace CyteDor.Data
 		{
 			string tempDocName;
 
-			Microsoft.Office.Interop.Word.Document currentDD = Connect.m_Application.ActiveDocument as Microsoft.Office.Interop.Word.Document;
+			Microsoft.Office.Interop.Word.Document currentDD = Connect.m_Application.ActiveDocument;
 
 			tempDocName = currentDD.FullName;
 			//"_Valraria_Preview" is also added when the file is created, so need to be removed. Otherwise, the file name  of the preview file would become larger and larger.
@@ -3427,7 +3427,7 @@ namespace CyteDor.Data
 		{
 			string tempDocName;
 
-			Microsoft.Office.Interop.Word.Document currentDD = Connect.m_Application.ActiveDocument as Microsoft.Office.Interop.Word.Document;
+			Microsoft.Office.Interop.Word.Document currentDD = Connect.m_Application.ActiveDocument;
 
 			tempDocName = currentDD.FullName;
 			//"_tmp" is also added when the file is created, so need to be removed. Otherwise, the file name  of the tmp file would become larger and larger.
