@@ -77,7 +77,7 @@ namespace CyteDor
             CommandBars bars = null;
             CommandBar bar = null;
 
-            bars = Connect.m_Application.CommandBars as CommandBars;
+            bars = Connect.m_Application.CommandBars;
             if (bars == null)
                 return;
             foreach (Object o in bars)
@@ -88,9 +88,9 @@ namespace CyteDor
 
                     ToolbarPosition pos = new ToolbarPosition();
                     pos.Position = (int)bar.Position;
-                    pos.RowIndex = (int)bar.RowIndex;
-                    pos.Top = (int)bar.Top;
-                    pos.Left = (int)bar.Left;
+                    pos.RowIndex = bar.RowIndex;
+                    pos.Top = bar.Top;
+                    pos.Left = bar.Left;
                     pos.Height = bar.Height;
                     pos.Width = bar.Width;
                     pos.Name = ToolbarPosName;
@@ -115,7 +115,7 @@ namespace CyteDor
 
             try
             {
-                bars = Connect.m_Application.CommandBars as CommandBars;
+                bars = Connect.m_Application.CommandBars;
                 if (bars == null)
                     return null;
 
