@@ -55,8 +55,7 @@ internal class ContactFieldSync
 		detailDefs.Data_Machine_Id = (int)program.PrimaryKey;
 		detailDefs.Sequence_Number = (int)program.SecondaryKey;
 		this.clientType = 0;
-		bool flag = detailDefs.Select(1);
-		if (flag)
+		if (detailDefs.Select(1))
 		{
 			this.clientType = ContactFieldSync.StripFlag4096(detailDefs.Client_Type);
 			this.typeId = detailDefs.Type_Id;
@@ -64,22 +63,19 @@ internal class ContactFieldSync
 			this.returnType = ReturnType.TYPE_UNKNOWN;
 			// Test 768 before 256 and 512, because 768 contains both of those bits. A style with
 			// both bits set is a string, not a date.
-			bool flag2 = (style & 768) == 768;
-			if (flag2)
+			if ((style & 768) == 768)
 			{
 				this.returnType = ReturnType.TYPE_STRING;
 			}
 			else
 			{
-				bool flag3 = (style & 256) == 256;
-				if (flag3)
+				if ((style & 256) == 256)
 				{
 					this.returnType = ReturnType.TYPE_DATE;
 				}
 				else
 				{
-					bool flag4 = (style & 512) == 512;
-					if (flag4)
+					if ((style & 512) == 512)
 					{
 						this.returnType = ReturnType.TYPE_NUMERIC;
 					}
@@ -102,22 +98,19 @@ internal class ContactFieldSync
 		this.typeId = token.Ordinal;
 		this.styleId = (int)token.Flags;
 		this.returnType = ReturnType.TYPE_UNKNOWN;
-		bool flag = token.TokenKind == TokenType.FIELD_DATE;
-		if (flag)
+		if (token.TokenKind == TokenType.FIELD_DATE)
 		{
 			this.returnType = ReturnType.TYPE_DATE;
 		}
 		else
 		{
-			bool flag2 = token.TokenKind == TokenType.FIELD_NUM;
-			if (flag2)
+			if (token.TokenKind == TokenType.FIELD_NUM)
 			{
 				this.returnType = ReturnType.TYPE_NUMERIC;
 			}
 			else
 			{
-				bool flag3 = token.TokenKind == TokenType.FIELD_STR;
-				if (flag3)
+				if (token.TokenKind == TokenType.FIELD_STR)
 				{
 					this.returnType = ReturnType.TYPE_STRING;
 				}
@@ -127,14 +120,11 @@ internal class ContactFieldSync
 
 	private void NormalizeValue(ref object value)
 	{
-		bool flag = this.returnType == ReturnType.TYPE_DATE;
-		if (!flag)
+		if (this.returnType != ReturnType.TYPE_DATE)
 		{
-			bool flag2 = this.returnType == ReturnType.TYPE_NUMERIC;
-			if (flag2)
+			if (this.returnType == ReturnType.TYPE_NUMERIC)
 			{
-				bool flag3 = value == null;
-				if (!flag3)
+				if (value != null)
 				{
 					// The low byte of the style gives the number of decimals. For example, style
 					// 514 is numeric and rounds to 2 places. Math.Round accepts only 0 to 15
@@ -145,18 +135,15 @@ internal class ContactFieldSync
 			}
 			else
 			{
-				bool flag5 = this.returnType == ReturnType.TYPE_STRING;
-				if (flag5)
+				if (this.returnType == ReturnType.TYPE_STRING)
 				{
-					bool flag6 = value == null;
-					if (flag6)
+					if (value == null)
 					{
 						return;
 					}
 					// An empty string becomes null, so the stored value is deleted rather than
 					// saved empty.
-					bool flag7 = ((string)value).Length == 0;
-					if (flag7)
+					if (((string)value).Length == 0)
 					{
 						value = null;
 					}
@@ -180,8 +167,7 @@ internal class ContactFieldSync
 		object value = null;
 		// Fewer gathered values than detail columns means the inputs are incomplete, so any stored
 		// value is removed.
-		bool flag = target.Values.Count < this.detailColumns.Count;
-		if (flag)
+		if (target.Values.Count < this.detailColumns.Count)
 		{
 			remove = true;
 		}
@@ -189,14 +175,12 @@ internal class ContactFieldSync
 		{
 			value = this.program.Evaluate(target);
 			this.NormalizeValue(ref value);
-			bool flag2 = value == null;
-			if (flag2)
+			if (value == null)
 			{
 				remove = true;
 			}
 		}
-		bool flag3 = access.Details.Select(1);
-		if (flag3)
+		if (access.Details.Select(1))
 		{
 			if (remove)
 			{
@@ -206,8 +190,7 @@ internal class ContactFieldSync
 			else
 			{
 				object existing = ContactFieldSync.ReadDetailValue(access.Details);
-				bool flag4 = !existing.Equals(value);
-				if (flag4)
+				if (!existing.Equals(value))
 				{
 					this.WriteDetailValue(access.Details, value);
 					access.Details.Update();
@@ -219,8 +202,7 @@ internal class ContactFieldSync
 		else
 		{
 			// With nothing stored and nothing to store, no row is written.
-			bool flag5 = !remove;
-			if (flag5)
+			if (!remove)
 			{
 				// Clear discarded the key fields set for the select, so they are set again before
 				// the insert.
@@ -261,8 +243,7 @@ internal class ContactFieldSync
 		{
 			// Each linked contact adds its own client and contact-number pair as an alternative in
 			// the filter.
-			bool flag4 = f.LinkedContactNumber > 0;
-			if (flag4)
+			if (f.LinkedContactNumber > 0)
 			{
 				flag = true;
 				flag2 = true;
@@ -273,12 +254,10 @@ internal class ContactFieldSync
 			}
 		}
 		clients.SubFilterEnd();
-		bool flag5 = flag2;
-		if (flag5)
+		if (flag2)
 		{
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			bool flag6 = clients.Select(0);
-			if (flag6)
+			if (clients.Select(0))
 			{
 				do
 				{
@@ -287,26 +266,21 @@ internal class ContactFieldSync
 					string text2 = clients.First_Name;
 					// A one-character first name or initial gets a suffix before it is joined into
 					// the display name.
-					bool flag7 = text2.Length == 1;
-					if (flag7)
+					if (text2.Length == 1)
 					{
 						text2 += ResourceStringDecoder.LookupString(26334);
 					}
 					string text3 = clients.Initial;
-					bool flag8 = text3.Length == 1;
-					if (flag8)
+					if (text3.Length == 1)
 					{
 						text3 += ResourceStringDecoder.LookupString(26334);
 					}
-					bool flag9 = text2.Length > 0 || text3.Length > 0;
-					if (flag9)
+					if (text2.Length > 0 || text3.Length > 0)
 					{
 						text = text + ResourceStringDecoder.LookupString(26332) + text2;
-						bool flag10 = text3.Length > 0;
-						if (flag10)
+						if (text3.Length > 0)
 						{
-							bool flag11 = text2.Length == 0;
-							if (flag11)
+							if (text2.Length == 0)
 							{
 								text += text3;
 							}
@@ -324,12 +298,10 @@ internal class ContactFieldSync
 			clients.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
 			{
-				bool flag12 = f2.LinkedContactNumber > 0;
-				if (flag12)
+				if (f2.LinkedContactNumber > 0)
 				{
 					string key2 = f2.ClientId + ResourceStringDecoder.LookupString(26328) + f2.LinkedContactNumber.ToString();
-					bool flag13 = dictionary.ContainsKey(key2);
-					if (flag13)
+					if (dictionary.ContainsKey(key2))
 					{
 						f2.ContactName = dictionary[key2];
 					}
@@ -342,8 +314,7 @@ internal class ContactFieldSync
 		territory.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget value in targets.Values)
 		{
-			bool flag14 = value.TerritoryId > 0;
-			if (flag14)
+			if (value.TerritoryId > 0)
 			{
 				flag = true;
 				flag2 = true;
@@ -351,12 +322,10 @@ internal class ContactFieldSync
 			}
 		}
 		territory.SubFilterEnd();
-		bool flag15 = flag2;
-		if (flag15)
+		if (flag2)
 		{
 			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
-			bool flag16 = territory.Select(0);
-			if (flag16)
+			if (territory.Select(0))
 			{
 				do
 				{
@@ -369,11 +338,9 @@ internal class ContactFieldSync
 			territory.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
 			{
-				bool flag17 = f3.TerritoryId > 0;
-				if (flag17)
+				if (f3.TerritoryId > 0)
 				{
-					bool flag18 = dictionary2.ContainsKey(f3.TerritoryId);
-					if (flag18)
+					if (dictionary2.ContainsKey(f3.TerritoryId))
 					{
 						f3.TerritoryName = dictionary2[f3.TerritoryId];
 					}
@@ -417,8 +384,7 @@ internal class ContactFieldSync
 		iomsobject.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget f in targets.Values)
 		{
-			bool flag7 = f.StepId > 0;
-			if (flag7)
+			if (f.StepId > 0)
 			{
 				flag = true;
 				flag2 = true;
@@ -427,12 +393,10 @@ internal class ContactFieldSync
 		}
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterEnd();
-		bool flag8 = flag2;
-		if (flag8)
+		if (flag2)
 		{
 			Dictionary<int, string> dictionary = new Dictionary<int, string>();
-			bool flag9 = iomsobject.Select(0);
-			if (flag9)
+			if (iomsobject.Select(0))
 			{
 				do
 				{
@@ -445,11 +409,9 @@ internal class ContactFieldSync
 			iomsobject.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
 			{
-				bool flag10 = f2.StepId > 0;
-				if (flag10)
+				if (f2.StepId > 0)
 				{
-					bool flag11 = dictionary.ContainsKey(f2.StepId);
-					if (flag11)
+					if (dictionary.ContainsKey(f2.StepId))
 					{
 						f2.StepName = dictionary[f2.StepId];
 					}
@@ -464,14 +426,12 @@ internal class ContactFieldSync
 		team.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
 		{
-			bool flag12 = f3.TeamId > 0;
-			if (flag12)
+			if (f3.TeamId > 0)
 			{
 				flag = true;
 				// Team id 65535 counts toward the result but is never looked up, so its TeamName
 				// stays empty.
-				bool flag13 = f3.TeamId != 65535;
-				if (flag13)
+				if (f3.TeamId != 65535)
 				{
 					flag2 = true;
 					team.Team_Id = f3.TeamId;
@@ -479,12 +439,10 @@ internal class ContactFieldSync
 			}
 		}
 		team.SubFilterEnd();
-		bool flag14 = flag2;
-		if (flag14)
+		if (flag2)
 		{
 			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
-			bool flag15 = team.Select(0);
-			if (flag15)
+			if (team.Select(0))
 			{
 				do
 				{
@@ -497,11 +455,9 @@ internal class ContactFieldSync
 			team.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f4 in targets.Values)
 			{
-				bool flag16 = f4.TeamId > 0 && f4.TeamId != 65535;
-				if (flag16)
+				if (f4.TeamId > 0 && f4.TeamId != 65535)
 				{
-					bool flag17 = dictionary2.ContainsKey(f4.TeamId);
-					if (flag17)
+					if (dictionary2.ContainsKey(f4.TeamId))
 					{
 						f4.TeamName = dictionary2[f4.TeamId];
 					}
@@ -514,8 +470,7 @@ internal class ContactFieldSync
 		strategy.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget f5 in targets.Values)
 		{
-			bool flag18 = f5.StrategyId > 0;
-			if (flag18)
+			if (f5.StrategyId > 0)
 			{
 				flag = true;
 				flag2 = true;
@@ -523,12 +478,10 @@ internal class ContactFieldSync
 			}
 		}
 		strategy.SubFilterEnd();
-		bool flag19 = flag2;
-		if (flag19)
+		if (flag2)
 		{
 			Dictionary<int, string> dictionary3 = new Dictionary<int, string>();
-			bool flag20 = strategy.Select(0);
-			if (flag20)
+			if (strategy.Select(0))
 			{
 				do
 				{
@@ -541,11 +494,9 @@ internal class ContactFieldSync
 			strategy.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f6 in targets.Values)
 			{
-				bool flag21 = f6.StrategyId > 0;
-				if (flag21)
+				if (f6.StrategyId > 0)
 				{
-					bool flag22 = dictionary3.ContainsKey(f6.StrategyId);
-					if (flag22)
+					if (dictionary3.ContainsKey(f6.StrategyId))
 					{
 						f6.StrategyName = dictionary3[f6.StrategyId];
 					}
@@ -558,8 +509,7 @@ internal class ContactFieldSync
 		clients.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget f7 in targets.Values)
 		{
-			bool flag23 = f7.LinkClientId.Length > 0;
-			if (flag23)
+			if (f7.LinkClientId.Length > 0)
 			{
 				flag = true;
 				flag2 = true;
@@ -570,19 +520,16 @@ internal class ContactFieldSync
 			}
 		}
 		clients.SubFilterEnd();
-		bool flag24 = flag2;
-		if (flag24)
+		if (flag2)
 		{
 			Dictionary<string, string> dictionary4 = new Dictionary<string, string>();
-			bool flag25 = clients.Select(0);
-			if (flag25)
+			if (clients.Select(0))
 			{
 				do
 				{
 					string key = clients.Client_Id + ResourceStringDecoder.LookupString(26328) + clients.Contact_Number.ToString();
 					string text5 = clients.Name;
-					bool flag26 = clients.First_Name.Length > 0;
-					if (flag26)
+					if (clients.First_Name.Length > 0)
 					{
 						text5 = clients.First_Name + ResourceStringDecoder.LookupString(25424) + text5;
 					}
@@ -593,12 +540,10 @@ internal class ContactFieldSync
 			clients.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f8 in targets.Values)
 			{
-				bool flag27 = f8.LinkClientId.Length > 0;
-				if (flag27)
+				if (f8.LinkClientId.Length > 0)
 				{
 					string key2 = f8.LinkClientId + ResourceStringDecoder.LookupString(26328) + f8.LinkContactNumber.ToString();
-					bool flag28 = dictionary4.ContainsKey(key2);
-					if (flag28)
+					if (dictionary4.ContainsKey(key2))
 					{
 						f8.LinkName = dictionary4[key2];
 					}
@@ -616,25 +561,21 @@ internal class ContactFieldSync
 		{
 			// Targets with no currency or a zero amount take no part in conversion, and their
 			// Amount stays as it is.
-			bool flag31 = f9.CurrencyId.Length > 0 && f9.Amount != 0.0;
-			if (flag31)
+			if (f9.CurrencyId.Length > 0 && f9.Amount != 0.0)
 			{
 				flag = true;
 				flag2 = true;
-				bool flag32 = f9.RateDate.Length > 0;
-				if (flag32)
+				if (f9.RateDate.Length > 0)
 				{
 					flag29 = true;
 				}
-				bool flag33 = currency_Id == null;
-				if (flag33)
+				if (currency_Id == null)
 				{
 					currency_Id = f9.CurrencyId;
 				}
 				else
 				{
-					bool flag34 = !flag30 && currency_Id != f9.CurrencyId;
-					if (flag34)
+					if (!flag30 && currency_Id != f9.CurrencyId)
 					{
 						flag30 = true;
 					}
@@ -643,21 +584,18 @@ internal class ContactFieldSync
 			}
 		}
 		currencyRate.SubFilterEnd();
-		bool flag35 = flag2;
-		if (flag35)
+		if (flag2)
 		{
 			int num = 0;
 			// With one currency and no rate dates, only the newest rate is needed. A sort order is
 			// set and Select(1) fetches a single row.
-			bool flag36 = !flag29 && !flag30;
-			if (flag36)
+			if (!flag29 && !flag30)
 			{
 				currencyRate.SetSortOrder(ResourceStringDecoder.LookupString(26129));
 				num = 1;
 			}
 			Dictionary<string, SortedList<string, double>> dictionary5 = new Dictionary<string, SortedList<string, double>>();
-			bool flag37 = currencyRate.Select(num);
-			if (flag37)
+			if (currencyRate.Select(num))
 			{
 				do
 				{
@@ -669,8 +607,7 @@ internal class ContactFieldSync
 					// each key only once, since SortedList.Add throws on a duplicate.
 					effective_Date = effective_Date.Substring(0, 10);
 					SortedList<string, double> sortedList = null;
-					bool flag38 = dictionary5.ContainsKey(currency_Id2);
-					if (flag38)
+					if (dictionary5.ContainsKey(currency_Id2))
 					{
 						sortedList = dictionary5[currency_Id2];
 					}
@@ -686,16 +623,14 @@ internal class ContactFieldSync
 			currencyRate.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f10 in targets.Values)
 			{
-				bool flag39 = f10.CurrencyId.Length > 0 && f10.Amount != 0.0 && dictionary5.ContainsKey(f10.CurrencyId);
-				if (flag39)
+				if (f10.CurrencyId.Length > 0 && f10.Amount != 0.0 && dictionary5.ContainsKey(f10.CurrencyId))
 				{
 					SortedList<string, double> sortedList2 = dictionary5[f10.CurrencyId];
 					int num2 = 0;
 					int num3 = sortedList2.Keys.Count - 1;
 					int num4 = num3;
 					double num5 = 1.0;
-					bool flag40 = f10.RateDate.Length > 0;
-					if (flag40)
+					if (f10.RateDate.Length > 0)
 					{
 						// Binary search over the sorted rate keys. hi ends on the last key that is
 						// not later than RateDate, or on index 0 if RateDate comes before every
@@ -705,12 +640,10 @@ internal class ContactFieldSync
 						{
 							// With only two candidates left, the midpoint would equal lo and the
 							// loop would not end. The upper key is tested directly instead.
-							bool flag41 = num2 == num3 - 1;
-							if (flag41)
+							if (num2 == num3 - 1)
 							{
 								string text6 = sortedList2.Keys[num3];
-								bool flag42 = f10.RateDate.CompareTo(text6) < 0;
-								if (flag42)
+								if (f10.RateDate.CompareTo(text6) < 0)
 								{
 									num3 = num2;
 								}
@@ -723,8 +656,7 @@ internal class ContactFieldSync
 							{
 								num4 = (num2 + num3) / 2;
 								string text7 = sortedList2.Keys[num4];
-								bool flag43 = f10.RateDate.CompareTo(text7) < 0;
-								if (flag43)
+								if (f10.RateDate.CompareTo(text7) < 0)
 								{
 									num3 = num4;
 								}
@@ -742,28 +674,23 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		bool flag44 = iomsobject != null;
-		if (flag44)
+		if (iomsobject != null)
 		{
 			ComObjects.Release(iomsobject);
 		}
-		bool flag45 = team != null;
-		if (flag45)
+		if (team != null)
 		{
 			ComObjects.Release(team);
 		}
-		bool flag46 = strategy != null;
-		if (flag46)
+		if (strategy != null)
 		{
 			ComObjects.Release(strategy);
 		}
-		bool flag47 = clients != null;
-		if (flag47)
+		if (clients != null)
 		{
 			ComObjects.Release(clients);
 		}
-		bool flag48 = currencyRate != null;
-		if (flag48)
+		if (currencyRate != null)
 		{
 			ComObjects.Release(currencyRate);
 		}
@@ -800,8 +727,7 @@ internal class ContactFieldSync
 		iomsobject.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget f in targets.Values)
 		{
-			bool flag4 = f.StepId > 0;
-			if (flag4)
+			if (f.StepId > 0)
 			{
 				flag = true;
 				flag2 = true;
@@ -810,12 +736,10 @@ internal class ContactFieldSync
 		}
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterEnd();
-		bool flag5 = flag2;
-		if (flag5)
+		if (flag2)
 		{
 			Dictionary<int, string> dictionary = new Dictionary<int, string>();
-			bool flag6 = iomsobject.Select(0);
-			if (flag6)
+			if (iomsobject.Select(0))
 			{
 				do
 				{
@@ -828,11 +752,9 @@ internal class ContactFieldSync
 			iomsobject.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
 			{
-				bool flag7 = f2.StepId > 0;
-				if (flag7)
+				if (f2.StepId > 0)
 				{
-					bool flag8 = dictionary.ContainsKey(f2.StepId);
-					if (flag8)
+					if (dictionary.ContainsKey(f2.StepId))
 					{
 						f2.StepName = dictionary[f2.StepId];
 					}
@@ -847,12 +769,10 @@ internal class ContactFieldSync
 		team.SubFilterStart(false, false);
 		foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
 		{
-			bool flag9 = f3.TeamId > 0;
-			if (flag9)
+			if (f3.TeamId > 0)
 			{
 				flag = true;
-				bool flag10 = f3.TeamId != 65535;
-				if (flag10)
+				if (f3.TeamId != 65535)
 				{
 					flag2 = true;
 					team.Team_Id = f3.TeamId;
@@ -860,12 +780,10 @@ internal class ContactFieldSync
 			}
 		}
 		team.SubFilterEnd();
-		bool flag11 = flag2;
-		if (flag11)
+		if (flag2)
 		{
 			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
-			bool flag12 = team.Select(0);
-			if (flag12)
+			if (team.Select(0))
 			{
 				do
 				{
@@ -878,11 +796,9 @@ internal class ContactFieldSync
 			team.EndSelect();
 			foreach (ContactFieldSync.ContactTarget f4 in targets.Values)
 			{
-				bool flag13 = f4.TeamId > 0 && f4.TeamId != 65535;
-				if (flag13)
+				if (f4.TeamId > 0 && f4.TeamId != 65535)
 				{
-					bool flag14 = dictionary2.ContainsKey(f4.TeamId);
-					if (flag14)
+					if (dictionary2.ContainsKey(f4.TeamId))
 					{
 						f4.TeamName = dictionary2[f4.TeamId];
 					}
@@ -911,16 +827,14 @@ internal class ContactFieldSync
 		while (i < target.Values.Count)
 		{
 			object obj = target.Values[i];
-			bool flag = obj != null && target.Values[i].GetType().Equals(listType);
-			if (flag)
+			if (obj != null && target.Values[i].GetType().Equals(listType))
 			{
 				List<string> list = (List<string>)target.Values[i];
 				StringBuilder stringBuilder = new StringBuilder();
 				list.Sort();
 				foreach (string text in list)
 				{
-					bool flag4 = stringBuilder.Length > 0;
-					if (flag4)
+					if (stringBuilder.Length > 0)
 					{
 						stringBuilder.Append(ResourceStringDecoder.LookupString(26332));
 					}
@@ -930,19 +844,16 @@ internal class ContactFieldSync
 			}
 			else
 			{
-				bool flag5 = target.Values[i] == null;
-				if (flag5)
+				if (target.Values[i] == null)
 				{
-					bool flag6 = this.detailColumns[i].ColumnKind == FormulaProgram.ColumnKind.Text;
-					if (flag6)
+					if (this.detailColumns[i].ColumnKind == FormulaProgram.ColumnKind.Text)
 					{
 						target.Values[i] = "";
 						target.FilledCount++;
 					}
 					else
 					{
-						bool flag7 = this.detailColumns[i].ColumnKind == FormulaProgram.ColumnKind.Numeric;
-						if (flag7)
+						if (this.detailColumns[i].ColumnKind == FormulaProgram.ColumnKind.Numeric)
 						{
 							target.Values[i] = 0.0;
 							target.FilledCount++;
@@ -972,29 +883,25 @@ internal class ContactFieldSync
 			ICampaignData campaignData = null;
 			IDetail detail = null;
 			Dictionary<string, ContactFieldSync.ContactTarget> dictionary = new Dictionary<string, ContactFieldSync.ContactTarget>();
-			bool flag = this.clientType <= 7;
-			if (flag)
+			if (this.clientType <= 7)
 			{
 				clients = (IClients)host.CreateObject(ResourceStringDecoder.LookupString(26242), database);
 			}
 			else
 			{
-				bool flag2 = this.clientType == 32768;
-				if (flag2)
+				if (this.clientType == 32768)
 				{
 					opportunity = (IOpportunity)host.CreateObject(ResourceStringDecoder.LookupString(26250), database);
 				}
 				else
 				{
-					bool flag3 = this.clientType == 32;
-					if (flag3)
+					if (this.clientType == 32)
 					{
 						iCSCase = (ICSCase)host.CreateObject(ResourceStringDecoder.LookupString(26294), database);
 					}
 					else
 					{
-						bool flag4 = this.clientType != 256;
-						if (flag4)
+						if (this.clientType != 256)
 						{
 							return;
 						}
@@ -1022,24 +929,20 @@ internal class ContactFieldSync
 				uint num3 = 0U;
 				uint num4 = 0U;
 				uint num5 = batchSize;
-				bool flag8 = this.clientType <= 7;
-				if (flag8)
+				if (this.clientType <= 7)
 				{
 					clients.Clear();
 					clients.SubFilterStart(false, false);
-					bool flag9 = (this.clientType & 4) == 4;
-					if (flag9)
+					if ((this.clientType & 4) == 4)
 					{
 						clients.Record_Type = ResourceStringDecoder.LookupString(26117);
 						clients.Record_Type = ResourceStringDecoder.LookupString(26120);
 					}
-					bool flag10 = (this.clientType & 1) == 1;
-					if (flag10)
+					if ((this.clientType & 1) == 1)
 					{
 						clients.Record_Type = ResourceStringDecoder.LookupString(26127);
 					}
-					bool flag11 = (this.clientType & 2) == 2;
-					if (flag11)
+					if ((this.clientType & 2) == 2)
 					{
 						clients.Record_Type = ResourceStringDecoder.LookupString(26125);
 					}
@@ -1048,8 +951,7 @@ internal class ContactFieldSync
 					clients.SetSortOrder(ResourceStringDecoder.LookupString(26166));
 					clients.SetSortOrder(ResourceStringDecoder.LookupString(26172));
 					clients.SetMinValue(ResourceStringDecoder.LookupString(26166), text2, true);
-					bool flag13 = clients.Select((int)batchSize);
-					if (flag13)
+					if (clients.Select((int)batchSize))
 					{
 						flag5 = true;
 						do
@@ -1057,15 +959,13 @@ internal class ContactFieldSync
 							// Paging resumes at the last batch's client id, so rows up to the last
 							// contact already handled come back again. These rows are skipped and
 							// counted in num3, not num4.
-							bool flag14 = clients.Client_Id.Equals(text2) && clients.Contact_Number <= (int)num;
-							if (flag14)
+							if (clients.Client_Id.Equals(text2) && clients.Contact_Number <= (int)num)
 							{
 								num3 += 1U;
 								// When half the batch are repeats, one client has more contacts
 								// than the batch can move past. The batch size grows tenfold, e.g.
 								// 100 becomes 1000, so later selects get beyond that client.
-								bool flag15 = num3 == batchSize / 2U;
-								if (flag15)
+								if (num3 == batchSize / 2U)
 								{
 									batchSize *= 10U;
 								}
@@ -1076,8 +976,7 @@ internal class ContactFieldSync
 								// address row is seen. When the client id changes, that client's
 								// rows are complete, so the waiting contacts are moved into the
 								// batch.
-								bool flag16 = (f2 != null && f2.ClientId != clients.Client_Id) || (list.Count > 0 && list[0].ClientId != clients.Client_Id);
-								if (flag16)
+								if ((f2 != null && f2.ClientId != clients.Client_Id) || (list.Count > 0 && list[0].ClientId != clients.Client_Id))
 								{
 									foreach (ContactFieldSync.ContactTarget current in list)
 									{
@@ -1086,11 +985,9 @@ internal class ContactFieldSync
 									list.Clear();
 								}
 								ContactFieldSync.ContactTarget f3 = new ContactFieldSync.ContactTarget(clients.Client_Id, (uint)clients.Contact_Number);
-								bool flag17 = clients.Record_Type == ResourceStringDecoder.LookupString(26163);
-								if (flag17)
+								if (clients.Record_Type == ResourceStringDecoder.LookupString(26163))
 								{
-									bool flag18 = this.fieldColumns.Count > 0;
-									if (flag18)
+									if (this.fieldColumns.Count > 0)
 									{
 										LookupCache.FillContactColumns(f3, clients, this.fieldColumns, text);
 									}
@@ -1099,12 +996,10 @@ internal class ContactFieldSync
 									// address columns into it.
 									foreach (ContactFieldSync.ContactTarget current2 in list)
 									{
-										bool flag19 = current2.AddressId == clients.Contact_Number;
-										if (flag19)
+										if (current2.AddressId == clients.Contact_Number)
 										{
 											current2.Parent = f3;
-											bool flag20 = this.fieldColumns.Count > 0;
-											if (flag20)
+											if (this.fieldColumns.Count > 0)
 											{
 												LookupCache.CopyAddressColumns(current2, this.fieldColumns);
 											}
@@ -1115,18 +1010,15 @@ internal class ContactFieldSync
 								{
 									// A contact with no address of its own falls back to the
 									// client's contact 0 record, kept in f, as its parent.
-									bool flag21 = clients.Contact_Number > 0 && clients.Address_Id == 0;
-									if (flag21)
+									if (clients.Contact_Number > 0 && clients.Address_Id == 0)
 									{
 										f3.Parent = f;
 									}
-									bool flag22 = this.fieldColumns.Count > 0;
-									if (flag22)
+									if (this.fieldColumns.Count > 0)
 									{
 										LookupCache.FillContactColumns(f3, clients, this.fieldColumns, text);
 									}
-									bool flag23 = clients.Address_Id > 0;
-									if (flag23)
+									if (clients.Address_Id > 0)
 									{
 										f3.AddressId = clients.Address_Id;
 										list.Add(f3);
@@ -1135,8 +1027,7 @@ internal class ContactFieldSync
 									{
 										dictionary.Add(f3.ClientId + ResourceStringDecoder.LookupString(26328) + f3.ContactNumber.ToString(), f3);
 									}
-									bool flag24 = f3.ContactNumber == 0U;
-									if (flag24)
+									if (f3.ContactNumber == 0U)
 									{
 										f = f3;
 									}
@@ -1148,23 +1039,20 @@ internal class ContactFieldSync
 						while (clients.GetNext());
 						// num5 keeps the batch size from before any growth. A batch with fewer
 						// distinct plus repeated rows than that is taken as the last one.
-						bool flag25 = num4 + num3 < num5;
-						if (flag25)
+						if (num4 + num3 < num5)
 						{
 							flag5 = false;
 						}
 					}
 					clients.EndSelect();
-					bool flag26 = f2 != null;
-					if (flag26)
+					if (f2 != null)
 					{
 						text3 = f2.ClientId;
 						num = f2.ContactNumber;
 					}
 					// On the last batch no later row will flush the waiting contacts, so they are
 					// added here. Otherwise they carry over to the next batch through list.
-					bool flag27 = !flag5;
-					if (flag27)
+					if (!flag5)
 					{
 						foreach (ContactFieldSync.ContactTarget current3 in list)
 						{
@@ -1174,8 +1062,7 @@ internal class ContactFieldSync
 					}
 					// Name lookups run only for the current batch. Report flags are filled only
 					// when at least one lookup key was present.
-					bool flag28 = ContactFieldSync.LoadClientDetails(dictionary, database, host, clients);
-					if (flag28)
+					if (ContactFieldSync.LoadClientDetails(dictionary, database, host, clients))
 					{
 						foreach (ContactFieldSync.ContactTarget current4 in dictionary.Values)
 						{
@@ -1183,21 +1070,18 @@ internal class ContactFieldSync
 						}
 					}
 				}
-				bool flag29 = this.clientType == 32;
-				if (flag29)
+				if (this.clientType == 32)
 				{
 					iCSCase.Clear();
 					iCSCase.SetMinValue(ResourceStringDecoder.LookupString(26158), text2, false);
 					iCSCase.SetSortOrder(ResourceStringDecoder.LookupString(26158));
-					bool flag30 = iCSCase.Select((int)batchSize);
-					if (flag30)
+					if (iCSCase.Select((int)batchSize))
 					{
 						flag5 = true;
 						do
 						{
 							ContactFieldSync.ContactTarget caseTarget = new ContactFieldSync.ContactTarget(iCSCase.Case_Id, 0U);
-							bool flag31 = this.fieldColumns.Count > 0;
-							if (flag31)
+							if (this.fieldColumns.Count > 0)
 							{
 								LookupCache.FillCaseColumns(caseTarget, iCSCase, this.fieldColumns, text);
 							}
@@ -1206,34 +1090,29 @@ internal class ContactFieldSync
 							num3 += 1U;
 						}
 						while (iCSCase.GetNext());
-						bool flag32 = num3 < batchSize;
-						if (flag32)
+						if (num3 < batchSize)
 						{
 							flag5 = false;
 						}
 					}
 					iCSCase.EndSelect();
-					bool flag33 = dictionary.Count > 0;
-					if (flag33)
+					if (dictionary.Count > 0)
 					{
 						text3 = f2.ClientId;
 					}
 				}
-				bool flag34 = this.clientType == 32768;
-				if (flag34)
+				if (this.clientType == 32768)
 				{
 					opportunity.Clear();
 					opportunity.SetMinValue(ResourceStringDecoder.LookupString(26198), text2, false);
 					opportunity.SetSortOrder(ResourceStringDecoder.LookupString(26198));
-					bool flag35 = opportunity.Select((int)batchSize);
-					if (flag35)
+					if (opportunity.Select((int)batchSize))
 					{
 						flag5 = true;
 						do
 						{
 							ContactFieldSync.ContactTarget opportunityTarget = new ContactFieldSync.ContactTarget(opportunity.Opp_Id, 0U);
-							bool flag36 = this.fieldColumns.Count > 0;
-							if (flag36)
+							if (this.fieldColumns.Count > 0)
 							{
 								LookupCache.FillOpportunityColumns(opportunityTarget, opportunity, this.fieldColumns, text);
 							}
@@ -1242,20 +1121,17 @@ internal class ContactFieldSync
 							num3 += 1U;
 						}
 						while (opportunity.GetNext());
-						bool flag37 = num3 < batchSize;
-						if (flag37)
+						if (num3 < batchSize)
 						{
 							flag5 = false;
 						}
 					}
 					opportunity.EndSelect();
-					bool flag38 = dictionary.Count > 0;
-					if (flag38)
+					if (dictionary.Count > 0)
 					{
 						text3 = f2.ClientId;
 					}
-					bool flag39 = ContactFieldSync.LoadOpportunityDetails(dictionary, database, host, opportunity);
-					if (flag39)
+					if (ContactFieldSync.LoadOpportunityDetails(dictionary, database, host, opportunity))
 					{
 						foreach (ContactFieldSync.ContactTarget current5 in dictionary.Values)
 						{
@@ -1263,21 +1139,18 @@ internal class ContactFieldSync
 						}
 					}
 				}
-				bool flag40 = this.clientType == 256;
-				if (flag40)
+				if (this.clientType == 256)
 				{
 					campaignData.Clear();
 					campaignData.SetMinValue(ResourceStringDecoder.LookupString(26201), text2, false);
 					campaignData.SetSortOrder(ResourceStringDecoder.LookupString(26201));
-					bool flag41 = campaignData.Select((int)batchSize);
-					if (flag41)
+					if (campaignData.Select((int)batchSize))
 					{
 						flag5 = true;
 						do
 						{
 							ContactFieldSync.ContactTarget campaignTarget = new ContactFieldSync.ContactTarget(campaignData.CampID, 0U);
-							bool flag42 = this.fieldColumns.Count > 0;
-							if (flag42)
+							if (this.fieldColumns.Count > 0)
 							{
 								LookupCache.FillCampaignColumns(campaignTarget, campaignData, this.fieldColumns, text);
 							}
@@ -1286,20 +1159,17 @@ internal class ContactFieldSync
 							num3 += 1U;
 						}
 						while (campaignData.GetNext());
-						bool flag43 = num3 < batchSize;
-						if (flag43)
+						if (num3 < batchSize)
 						{
 							flag5 = false;
 						}
 					}
 					campaignData.EndSelect();
-					bool flag44 = dictionary.Count > 0;
-					if (flag44)
+					if (dictionary.Count > 0)
 					{
 						text3 = f2.ClientId;
 					}
-					bool flag45 = ContactFieldSync.LoadCampaignDetails(dictionary, database, host, campaignData);
-					if (flag45)
+					if (ContactFieldSync.LoadCampaignDetails(dictionary, database, host, campaignData))
 					{
 						foreach (ContactFieldSync.ContactTarget current6 in dictionary.Values)
 						{
@@ -1309,8 +1179,7 @@ internal class ContactFieldSync
 				}
 				// Reads the stored detail values that the formula uses, for every record in the
 				// batch. The range runs from the previous batch's last id to this batch's last id.
-				bool flag46 = this.detailColumns.Count > 0;
-				if (flag46)
+				if (this.detailColumns.Count > 0)
 				{
 					detail.Clear();
 					detail.SubFilterStart(false, false);
@@ -1328,27 +1197,23 @@ internal class ContactFieldSync
 					detail.SetRange(ResourceStringDecoder.LookupString(26166), text2, text3);
 					detail.SetSortOrder(ResourceStringDecoder.LookupString(26166));
 					detail.SetSortOrder(ResourceStringDecoder.LookupString(26176));
-					bool flag47 = this.clientType <= 7L;
-					if (flag47)
+					if (this.clientType <= 7L)
 					{
 						// Contact type 4 reads all contact numbers from 0 upward. Types below 4
 						// read only contact 0, the client-level record.
-						bool flag48 = this.clientType == 4L;
-						if (flag48)
+						if (this.clientType == 4L)
 						{
 							detail.SetMinValue(ResourceStringDecoder.LookupString(26176), 0, false);
 						}
 						else
 						{
-							bool flag49 = this.clientType < 4L;
-							if (flag49)
+							if (this.clientType < 4L)
 							{
 								detail.Contact_Number = 0;
 							}
 						}
 					}
-					bool flag50 = detail.Select(0);
-					if (flag50)
+					if (detail.Select(0))
 					{
 						ContactFieldSync.ContactTarget f4 = null;
 						do
@@ -1356,17 +1221,14 @@ internal class ContactFieldSync
 							// Detail rows come sorted by client and contact. A change in either
 							// means the previous target is complete, so its lists are joined
 							// before moving on.
-							bool flag51 = f4 == null || !f4.ClientId.Equals(detail.Client_Id) || unchecked((long)f4.ContactNumber) != (long)detail.Contact_Number;
-							if (flag51)
+							if (f4 == null || !f4.ClientId.Equals(detail.Client_Id) || unchecked((long)f4.ContactNumber) != (long)detail.Contact_Number)
 							{
-								bool flag52 = f4 != null;
-								if (flag52)
+								if (f4 != null)
 								{
 									this.JoinListValues(f4, type);
 								}
 								string key = detail.Client_Id + ResourceStringDecoder.LookupString(26328) + detail.Contact_Number.ToString();
-								bool flag53 = dictionary.ContainsKey(key);
-								if (flag53)
+								if (dictionary.ContainsKey(key))
 								{
 									f4 = dictionary[key];
 									// Values is rebuilt with one null slot per detail column. A
@@ -1384,12 +1246,10 @@ internal class ContactFieldSync
 							}
 							// Type_Id is reduced to its low 16 bits before the lookup. For
 							// example, 0x10005 is looked up as 5.
-							bool flag54 = f4 != null && dictionary2.ContainsKey((int)((ushort)detail.Type_Id));
-							if (flag54)
+							if (f4 != null && dictionary2.ContainsKey((int)((ushort)detail.Type_Id)))
 							{
 								object obj = ContactFieldSync.ReadDetailValue(detail);
-								bool flag55 = obj != null;
-								if (flag55)
+								if (obj != null)
 								{
 									// An index or cast failure on one detail row is ignored, so
 									// the row is skipped and the rest of the batch continues.
@@ -1400,11 +1260,9 @@ internal class ContactFieldSync
 										// a List<string>. That list is later sorted and joined. A
 										// repeated string does not raise FilledCount again, so
 										// each column counts once.
-										bool flag56 = f4.Values[num7] != null && obj is string;
-										if (flag56)
+										if (f4.Values[num7] != null && obj is string)
 										{
-											bool flag57 = f4.Values[num7].GetType().Equals(type);
-											if (flag57)
+											if (f4.Values[num7].GetType().Equals(type))
 											{
 												List<string> list2 = (List<string>)f4.Values[num7];
 												list2.Add((string)obj);
@@ -1430,8 +1288,7 @@ internal class ContactFieldSync
 							}
 						}
 						while (detail.GetNext());
-						bool flag58 = f4 != null;
-						if (flag58)
+						if (f4 != null)
 						{
 							this.JoinListValues(f4, type);
 						}
@@ -1443,8 +1300,7 @@ internal class ContactFieldSync
 					int num8 = this.detailColumns.Count;
 					// Targets without detail rows still get a full set of null slots. The defaults
 					// from JoinListValues then decide whether they count as filled.
-					bool flag59 = current8.Values == null;
-					if (flag59)
+					if (current8.Values == null)
 					{
 						current8.Values = new List<object>(num8);
 						for (int num9 = 0; num9 < num8; num9++)
@@ -1461,8 +1317,7 @@ internal class ContactFieldSync
 					object obj2 = null;
 					// If any column is still unfilled, the stored value is removed rather than
 					// calculated.
-					bool flag61 = current8.FilledCount < num8;
-					if (flag61)
+					if (current8.FilledCount < num8)
 					{
 						flag60 = true;
 					}
@@ -1470,17 +1325,14 @@ internal class ContactFieldSync
 					{
 						obj2 = this.program.Evaluate(current8);
 						this.NormalizeValue(ref obj2);
-						bool flag62 = obj2 == null;
-						if (flag62)
+						if (obj2 == null)
 						{
 							flag60 = true;
 						}
 					}
-					bool flag63 = detail.Select(1);
-					if (flag63)
+					if (detail.Select(1))
 					{
-						bool flag64 = flag60;
-						if (flag64)
+						if (flag60)
 						{
 							detail.Delete();
 						}
@@ -1489,8 +1341,7 @@ internal class ContactFieldSync
 							object obj3 = ContactFieldSync.ReadDetailValue(detail);
 							// The stored value is written only when it differs from the new one.
 							// Unchanged records are left alone.
-							bool flag65 = !obj3.Equals(obj2);
-							if (flag65)
+							if (!obj3.Equals(obj2))
 							{
 								this.WriteDetailValue(detail, obj2);
 								detail.Update();
@@ -1500,8 +1351,7 @@ internal class ContactFieldSync
 					}
 					else
 					{
-						bool flag66 = !flag60;
-						if (flag66)
+						if (!flag60)
 						{
 							detail.Clear();
 							detail.Client_Id = current8.ClientId;
@@ -1515,42 +1365,35 @@ internal class ContactFieldSync
 				}
 				// The pause happens only while more batches remain, to slow the load on the
 				// database.
-				bool flag67 = flag5;
-				if (flag67)
+				if (flag5)
 				{
 					Thread.Sleep((int)delay);
 				}
 				// A zero pointer means no callback. Otherwise the callback gets the running total
 				// of records handled so far, not the count for this batch.
-				bool flag68 = progressCallback.ToInt64() != 0L;
-				if (flag68)
+				if (progressCallback.ToInt64() != 0L)
 				{
 					UdfCalculation.ProgressCallback callback = (UdfCalculation.ProgressCallback)Marshal.GetDelegateForFunctionPointer(progressCallback, typeof(UdfCalculation.ProgressCallback));
 					callback(num2);
 				}
 			}
-			bool flag69 = clients != null;
-			if (flag69)
+			if (clients != null)
 			{
 				ComObjects.Release(clients);
 			}
-			bool flag70 = opportunity != null;
-			if (flag70)
+			if (opportunity != null)
 			{
 				ComObjects.Release(opportunity);
 			}
-			bool flag71 = iCSCase != null;
-			if (flag71)
+			if (iCSCase != null)
 			{
 				ComObjects.Release(iCSCase);
 			}
-			bool flag72 = campaignData != null;
-			if (flag72)
+			if (campaignData != null)
 			{
 				ComObjects.Release(campaignData);
 			}
-			bool flag73 = detail != null;
-			if (flag73)
+			if (detail != null)
 			{
 				ComObjects.Release(detail);
 			}
@@ -1572,22 +1415,19 @@ internal class ContactFieldSync
 		}
 		else
 		{
-			bool flag2 = (style_Id & 256) == 256;
-			if (flag2)
+			if ((style_Id & 256) == 256)
 			{
 				result = LookupCache.ParseDateOrDefault(detail.DateCol);
 			}
 			else
 			{
-				bool flag3 = (style_Id & 512) == 512;
-				if (flag3)
+				if ((style_Id & 512) == 512)
 				{
 					result = (double)detail.NumericCol;
 				}
 				else
 				{
-					bool flag4 = style_Id >= 256;
-					if (flag4)
+					if (style_Id >= 256)
 					{
 						result = null;
 					}
@@ -1607,23 +1447,20 @@ internal class ContactFieldSync
 	/// </summary>
 	private void WriteDetailValue(IDetail detail, object value)
 	{
-		bool flag = this.returnType == ReturnType.TYPE_STRING;
-		if (flag)
+		if (this.returnType == ReturnType.TYPE_STRING)
 		{
 			detail.AlphaNumericCol = (string)value;
 		}
 		else
 		{
-			bool flag2 = this.returnType == ReturnType.TYPE_DATE;
-			if (flag2)
+			if (this.returnType == ReturnType.TYPE_DATE)
 			{
 				DateTime dateTime = (DateTime)value;
 				detail.DateCol = dateTime.Year.ToString() + ResourceStringDecoder.LookupString(26227) + dateTime.Month.ToString() + ResourceStringDecoder.LookupString(26227) + dateTime.Day.ToString();
 			}
 			else
 			{
-				bool flag3 = this.returnType == ReturnType.TYPE_NUMERIC;
-				if (flag3)
+				if (this.returnType == ReturnType.TYPE_NUMERIC)
 				{
 					detail.NumericCol = (double)value;
 				}
