@@ -235,18 +235,18 @@ internal class ContactFieldSync
 	/// </summary>
 	public static bool LoadClientDetails(Dictionary<string, ContactFieldSync.ContactTarget> targets, string database, IMaHost host, IClients clients)
 	{
-		bool flag = false;
+		bool anyLookup = false;
 		clients.Clear();
 		clients.SubFilterStart(false, false);
-		bool flag2 = false;
+		bool lookupNeeded = false;
 		foreach (ContactFieldSync.ContactTarget f in targets.Values)
 		{
 			// Each linked contact adds its own client and contact-number pair as an alternative in
 			// the filter.
 			if (f.LinkedContactNumber > 0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				clients.SubFilterStart(true, false);
 				clients.Client_Id = f.ClientId;
 				clients.Contact_Number = f.LinkedContactNumber;
@@ -254,7 +254,7 @@ internal class ContactFieldSync
 			}
 		}
 		clients.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			if (clients.Select(0))
@@ -308,7 +308,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		flag2 = false;
+		lookupNeeded = false;
 		ITerritory territory = (ITerritory)host.CreateObject(ResourceStringDecoder.LookupString(26307), database);
 		territory.Clear();
 		territory.SubFilterStart(false, false);
@@ -316,13 +316,13 @@ internal class ContactFieldSync
 		{
 			if (value.TerritoryId > 0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				territory.Territory_Id = value.TerritoryId;
 			}
 		}
 		territory.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
 			if (territory.Select(0))
@@ -348,7 +348,7 @@ internal class ContactFieldSync
 			}
 		}
 		ComObjects.Release(territory);
-		return flag;
+		return anyLookup;
 	}
 
 	/// <summary>
@@ -369,8 +369,8 @@ internal class ContactFieldSync
 	/// </summary>
 	public static bool LoadOpportunityDetails(Dictionary<string, ContactFieldSync.ContactTarget> targets, string database, IMaHost host, IOpportunity opportunity)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool anyLookup = false;
+		bool lookupNeeded = false;
 		IOMSObject iomsobject = (IOMSObject)host.CreateObject(ResourceStringDecoder.LookupString(26316), database);
 		iomsobject.Clear();
 		// The outer group combines the type alternatives with the step ids listed under it.
@@ -386,14 +386,14 @@ internal class ContactFieldSync
 		{
 			if (f.StepId > 0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				iomsobject.Step_Id = f.StepId;
 			}
 		}
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<int, string> dictionary = new Dictionary<int, string>();
 			if (iomsobject.Select(0))
@@ -418,7 +418,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		flag2 = false;
+		lookupNeeded = false;
 		ITeam team = (ITeam)host.CreateObject(ResourceStringDecoder.LookupString(26362), database);
 		team.Clear();
 		team.Team_Type = 0;
@@ -428,18 +428,18 @@ internal class ContactFieldSync
 		{
 			if (f3.TeamId > 0)
 			{
-				flag = true;
+				anyLookup = true;
 				// Team id 65535 counts toward the result but is never looked up, so its TeamName
 				// stays empty.
 				if (f3.TeamId != 65535)
 				{
-					flag2 = true;
+					lookupNeeded = true;
 					team.Team_Id = f3.TeamId;
 				}
 			}
 		}
 		team.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
 			if (team.Select(0))
@@ -464,7 +464,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		flag2 = false;
+		lookupNeeded = false;
 		IStrategy strategy = (IStrategy)host.CreateObject(ResourceStringDecoder.LookupString(26367), database);
 		strategy.Clear();
 		strategy.SubFilterStart(false, false);
@@ -472,13 +472,13 @@ internal class ContactFieldSync
 		{
 			if (f5.StrategyId > 0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				strategy.Strategy_Id = f5.StrategyId;
 			}
 		}
 		strategy.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<int, string> dictionary3 = new Dictionary<int, string>();
 			if (strategy.Select(0))
@@ -503,7 +503,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		flag2 = false;
+		lookupNeeded = false;
 		IClients clients = (IClients)host.CreateObject(ResourceStringDecoder.LookupString(26242), database);
 		clients.Clear();
 		clients.SubFilterStart(false, false);
@@ -511,8 +511,8 @@ internal class ContactFieldSync
 		{
 			if (f7.LinkClientId.Length > 0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				clients.SubFilterStart(true, false);
 				clients.Client_Id = f7.LinkClientId;
 				clients.Contact_Number = f7.LinkContactNumber;
@@ -520,7 +520,7 @@ internal class ContactFieldSync
 			}
 		}
 		clients.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<string, string> dictionary4 = new Dictionary<string, string>();
 			if (clients.Select(0))
@@ -550,9 +550,9 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		flag2 = false;
-		bool flag29 = false;
-		bool flag30 = false;
+		lookupNeeded = false;
+		bool anyRateDate = false;
+		bool mixedCurrencies = false;
 		string currency_Id = null;
 		ICurrencyRate currencyRate = (ICurrencyRate)host.CreateObject(ResourceStringDecoder.LookupString(26340), database);
 		currencyRate.Clear();
@@ -563,11 +563,11 @@ internal class ContactFieldSync
 			// Amount stays as it is.
 			if (f9.CurrencyId.Length > 0 && f9.Amount != 0.0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				if (f9.RateDate.Length > 0)
 				{
-					flag29 = true;
+					anyRateDate = true;
 				}
 				if (currency_Id == null)
 				{
@@ -575,21 +575,21 @@ internal class ContactFieldSync
 				}
 				else
 				{
-					if (!flag30 && currency_Id != f9.CurrencyId)
+					if (!mixedCurrencies && currency_Id != f9.CurrencyId)
 					{
-						flag30 = true;
+						mixedCurrencies = true;
 					}
 				}
 				currencyRate.Currency_Id = f9.CurrencyId;
 			}
 		}
 		currencyRate.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			int num = 0;
 			// With one currency and no rate dates, only the newest rate is needed. A sort order is
 			// set and Select(1) fetches a single row.
-			if (!flag29 && !flag30)
+			if (!anyRateDate && !mixedCurrencies)
 			{
 				currencyRate.SetSortOrder(ResourceStringDecoder.LookupString(26129));
 				num = 1;
@@ -694,7 +694,7 @@ internal class ContactFieldSync
 		{
 			ComObjects.Release(currencyRate);
 		}
-		return flag;
+		return anyLookup;
 	}
 
 	/// <summary>
@@ -714,8 +714,8 @@ internal class ContactFieldSync
 	/// </summary>
 	public static bool LoadCampaignDetails(Dictionary<string, ContactFieldSync.ContactTarget> targets, string database, IMaHost host, ICampaignData campaignData)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool anyLookup = false;
+		bool lookupNeeded = false;
 		IOMSObject iomsobject = (IOMSObject)host.CreateObject(ResourceStringDecoder.LookupString(26316), database);
 		iomsobject.Clear();
 		iomsobject.SubFilterStart(true, false);
@@ -729,14 +729,14 @@ internal class ContactFieldSync
 		{
 			if (f.StepId > 0)
 			{
-				flag = true;
-				flag2 = true;
+				anyLookup = true;
+				lookupNeeded = true;
 				iomsobject.Step_Id = f.StepId;
 			}
 		}
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<int, string> dictionary = new Dictionary<int, string>();
 			if (iomsobject.Select(0))
@@ -761,7 +761,7 @@ internal class ContactFieldSync
 				}
 			}
 		}
-		flag2 = false;
+		lookupNeeded = false;
 		ITeam team = (ITeam)host.CreateObject(ResourceStringDecoder.LookupString(26362), database);
 		team.Clear();
 		team.Team_Type = 1;
@@ -771,16 +771,16 @@ internal class ContactFieldSync
 		{
 			if (f3.TeamId > 0)
 			{
-				flag = true;
+				anyLookup = true;
 				if (f3.TeamId != 65535)
 				{
-					flag2 = true;
+					lookupNeeded = true;
 					team.Team_Id = f3.TeamId;
 				}
 			}
 		}
 		team.SubFilterEnd();
-		if (flag2)
+		if (lookupNeeded)
 		{
 			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
 			if (team.Select(0))
@@ -813,7 +813,7 @@ internal class ContactFieldSync
 		{
 			ComObjects.Release(team);
 		}
-		return flag;
+		return anyLookup;
 	}
 
 	/// <summary>
