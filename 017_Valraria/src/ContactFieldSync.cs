@@ -919,13 +919,13 @@ internal class ContactFieldSync
 			ContactFieldSync.ContactTarget f = null;
 			List<ContactFieldSync.ContactTarget> list = new List<ContactFieldSync.ContactTarget>();
 			int num2 = 0;
-			bool flag5 = true;
-			while (flag5)
+			bool moreBatches = true;
+			while (moreBatches)
 			{
 				dictionary.Clear();
 				ContactFieldSync.ContactTarget f2 = null;
 				text2 = text3;
-				flag5 = false;
+				moreBatches = false;
 				uint num3 = 0U;
 				uint num4 = 0U;
 				uint num5 = batchSize;
@@ -953,7 +953,7 @@ internal class ContactFieldSync
 					clients.SetMinValue(ResourceStringDecoder.LookupString(26166), text2, true);
 					if (clients.Select((int)batchSize))
 					{
-						flag5 = true;
+						moreBatches = true;
 						do
 						{
 							// Paging resumes at the last batch's client id, so rows up to the last
@@ -1041,7 +1041,7 @@ internal class ContactFieldSync
 						// distinct plus repeated rows than that is taken as the last one.
 						if (num4 + num3 < num5)
 						{
-							flag5 = false;
+							moreBatches = false;
 						}
 					}
 					clients.EndSelect();
@@ -1052,7 +1052,7 @@ internal class ContactFieldSync
 					}
 					// On the last batch no later row will flush the waiting contacts, so they are
 					// added here. Otherwise they carry over to the next batch through list.
-					if (!flag5)
+					if (!moreBatches)
 					{
 						foreach (ContactFieldSync.ContactTarget current3 in list)
 						{
@@ -1077,7 +1077,7 @@ internal class ContactFieldSync
 					iCSCase.SetSortOrder(ResourceStringDecoder.LookupString(26158));
 					if (iCSCase.Select((int)batchSize))
 					{
-						flag5 = true;
+						moreBatches = true;
 						do
 						{
 							ContactFieldSync.ContactTarget caseTarget = new ContactFieldSync.ContactTarget(iCSCase.Case_Id, 0U);
@@ -1092,7 +1092,7 @@ internal class ContactFieldSync
 						while (iCSCase.GetNext());
 						if (num3 < batchSize)
 						{
-							flag5 = false;
+							moreBatches = false;
 						}
 					}
 					iCSCase.EndSelect();
@@ -1108,7 +1108,7 @@ internal class ContactFieldSync
 					opportunity.SetSortOrder(ResourceStringDecoder.LookupString(26198));
 					if (opportunity.Select((int)batchSize))
 					{
-						flag5 = true;
+						moreBatches = true;
 						do
 						{
 							ContactFieldSync.ContactTarget opportunityTarget = new ContactFieldSync.ContactTarget(opportunity.Opp_Id, 0U);
@@ -1123,7 +1123,7 @@ internal class ContactFieldSync
 						while (opportunity.GetNext());
 						if (num3 < batchSize)
 						{
-							flag5 = false;
+							moreBatches = false;
 						}
 					}
 					opportunity.EndSelect();
@@ -1146,7 +1146,7 @@ internal class ContactFieldSync
 					campaignData.SetSortOrder(ResourceStringDecoder.LookupString(26201));
 					if (campaignData.Select((int)batchSize))
 					{
-						flag5 = true;
+						moreBatches = true;
 						do
 						{
 							ContactFieldSync.ContactTarget campaignTarget = new ContactFieldSync.ContactTarget(campaignData.CampID, 0U);
@@ -1161,7 +1161,7 @@ internal class ContactFieldSync
 						while (campaignData.GetNext());
 						if (num3 < batchSize)
 						{
-							flag5 = false;
+							moreBatches = false;
 						}
 					}
 					campaignData.EndSelect();
@@ -1313,37 +1313,37 @@ internal class ContactFieldSync
 					detail.Client_Id = current8.ClientId;
 					detail.Contact_Number = unchecked((int)current8.ContactNumber);
 					detail.Type_Id = this.typeId;
-					bool flag60 = false;
-					object obj2 = null;
+					bool remove = false;
+					object value = null;
 					// If any column is still unfilled, the stored value is removed rather than
 					// calculated.
 					if (current8.FilledCount < num8)
 					{
-						flag60 = true;
+						remove = true;
 					}
 					else
 					{
-						obj2 = this.program.Evaluate(current8);
-						this.NormalizeValue(ref obj2);
-						if (obj2 == null)
+						value = this.program.Evaluate(current8);
+						this.NormalizeValue(ref value);
+						if (value == null)
 						{
-							flag60 = true;
+							remove = true;
 						}
 					}
 					if (detail.Select(1))
 					{
-						if (flag60)
+						if (remove)
 						{
 							detail.Delete();
 						}
 						else
 						{
-							object obj3 = ContactFieldSync.ReadDetailValue(detail);
+							object existing = ContactFieldSync.ReadDetailValue(detail);
 							// The stored value is written only when it differs from the new one.
 							// Unchanged records are left alone.
-							if (!obj3.Equals(obj2))
+							if (!existing.Equals(value))
 							{
-								this.WriteDetailValue(detail, obj2);
+								this.WriteDetailValue(detail, value);
 								detail.Update();
 							}
 						}
@@ -1351,13 +1351,13 @@ internal class ContactFieldSync
 					}
 					else
 					{
-						if (!flag60)
+						if (!remove)
 						{
 							detail.Clear();
 							detail.Client_Id = current8.ClientId;
 							detail.Contact_Number = unchecked((int)current8.ContactNumber);
 							detail.Type_Id = this.typeId;
-							this.WriteDetailValue(detail, obj2);
+							this.WriteDetailValue(detail, value);
 							detail.Insert();
 						}
 					}
@@ -1365,7 +1365,7 @@ internal class ContactFieldSync
 				}
 				// The pause happens only while more batches remain, to slow the load on the
 				// database.
-				if (flag5)
+				if (moreBatches)
 				{
 					Thread.Sleep((int)delay);
 				}
