@@ -183,223 +183,223 @@ internal class Tokenizer
     /// Launches the tokenizing process
     /// </summary>
     /// <param name="s">The string that contains the expression to be tokenized</param>
-    /// <param name="as">A reference variable where UdfCalculationEngine will find the type of any possible error.</param>
+    /// <param name="error">A reference variable where UdfCalculationEngine will find the type of any possible error.</param>
     /// <returns>A list that contains all the tokens needed to build an expression tree</returns>
-    public List<Token> Tokenize(string s, ref Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant @as)
+    public List<Token> Tokenize(string s, ref Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant error)
     {
-        List<Token> by = new List<Token>();
+        List<Token> tokens = new List<Token>();
         // An empty input skips the loop and returns an empty list, leaving the error reference
         // untouched.
-        int tq = s.Length;
-        int tr = 0;
-        char @in;
-        char @is = '\0';
-        while (tr < tq)
+        int length = s.Length;
+        int position = 0;
+        char current;
+        char next = '\0';
+        while (position < length)
         {
             // The index is advanced before the character is handled, so branches that re-read the
             // current character must step back or use the index minus one.
-            @in = s[tr++];
+            current = s[position++];
             // A one-character lookahead, with '\0' past the end, lets two-character operators and
             // a leading '.' be recognised without reading beyond the string.
-            @is = tr < tq ? s[tr] : '\0';
-            if (!this.IsWhiteSpace(@in))
+            next = position < length ? s[position] : '\0';
+            if (!this.IsWhiteSpace(current))
             {
-                if (@in == '"')
+                if (current == '"')
                 {
-                    bool ts = false;
-                    int tt = tr;
+                    bool closed = false;
+                    int start = position;
                     // There is no escape sequence, so the first following double quote always
                     // closes the text, and a quote can never appear inside a string constant.
-                    while (tr < tq && !ts)
-                        ts = s[tr++] == '"';
-                    if (!ts)
+                    while (position < length && !closed)
+                        closed = s[position++] == '"';
+                    if (!closed)
                     {
-                        @as = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_UNMATCHED_DOUBLE_QUOTES;
+                        error = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_UNMATCHED_DOUBLE_QUOTES;
                         // On error the tokens collected so far are returned, so callers must check
                         // the error reference rather than the list.
-                        return by;
+                        return tokens;
                     }
                     // The index now sits one past the closing quote, so the length drops that
-                    // quote: for "ab" starting at index 0, tt is 1, tr is 4 and the text is "ab".
-                    Token eng = new Token(TokenType.CONST_STR, s.Substring(tt, tr - tt - 1));
-                    by.Add(eng);
+                    // quote: for "ab" starting at index 0, start is 1, position is 4 and the text is "ab".
+                    Token textToken = new Token(TokenType.CONST_STR, s.Substring(start, position - start - 1));
+                    tokens.Add(textToken);
                 }
-                else if (@in == '[')
+                else if (current == '[')
                 {
-                    bool tv = false;
-                    int tw = tr;
+                    bool closed = false;
+                    int start = position;
                     // Brackets do not nest, so the field name runs to the first ']' and may hold
                     // spaces or any other character.
-                    while (tr < tq && !tv)
-                        tv = s[tr++] == ']';
-                    if (!tv)
+                    while (position < length && !closed)
+                        closed = s[position++] == ']';
+                    if (!closed)
                     {
-                        @as = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_UNMATCHED_FIELDBRACE;
-                        return by;
+                        error = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_UNMATCHED_FIELDBRACE;
+                        return tokens;
                     }
                     // An empty reference "[]" yields a field token with empty text; it is not
                     // reported as an error.
-                    Token enh = new Token(TokenType.FIELD_UNKNOWN, s.Substring(tw, tr - tw - 1));
-                    by.Add(enh);
+                    Token fieldToken = new Token(TokenType.FIELD_UNKNOWN, s.Substring(start, position - start - 1));
+                    tokens.Add(fieldToken);
                 }
-                else if (this.IsDigit(@in) || @in == '.' && this.IsDigit(@is))
+                else if (this.IsDigit(current) || current == '.' && this.IsDigit(next))
                 {
-                    double tx = 0.0;
-                    double num = 0.1;
-                    bool tz = false;
+                    double value = 0.0;
+                    double scale = 0.1;
+                    bool pointSeen = false;
                     // The loop below must read the first character again, since the main loop
                     // already moved past it.
-                    --tr;
-                    char num1;
+                    --position;
+                    char character;
                     // Only the first '.' is taken, so "1.2.3" gives 1.2 and then a second number
                     // token for ".3". There is no exponent or sign, so a minus is always a
                     // separate operator token.
-                    while (tr < tq && ((!tz && s[tr] == '.') || this.IsDigit(s[tr])))
+                    while (position < length && ((!pointSeen && s[position] == '.') || this.IsDigit(s[position])))
                     {
-                        num1 = s[tr++];
-                        if (num1 == '.')
+                        character = s[position++];
+                        if (character == '.')
                         {
-                            tz = true;
+                            pointSeen = true;
                         }
-                        else if (tz)
+                        else if (pointSeen)
                         {
                             // Each fractional digit is scaled by a falling power of ten: "2.45"
                             // gives 2 + 4*0.1 + 5*0.01. Because of binary rounding the result can
                             // differ slightly from a direct parse.
-                            tx += (num1 - 48) * num;
-                            num *= 0.1;
+                            value += (character - 48) * scale;
+                            scale *= 0.1;
                         }
                         else
-                            tx = (num1 - 48) + tx * 10.0;
+                            value = (character - 48) + value * 10.0;
                     }
-                    Token eni = new Token(TokenType.CONST_NUM, tx);
-                    by.Add(eni);
+                    Token numberToken = new Token(TokenType.CONST_NUM, value);
+                    tokens.Add(numberToken);
                 }
-                else if (this.IsLetter(@in))
+                else if (this.IsLetter(current))
                 {
                     bool flag = true;
                     // The word starts at the letter already consumed. Later characters may be
                     // letters or '_', but never digits.
-                    int index = tr - 1;
+                    int index = position - 1;
                     // While there are still char's and flag = true
-                    while (tr < tq && flag)
+                    while (position < length && flag)
                     {
                         // flag is made false when IsLetter is outside the bounds of the Token.
-                        flag = this.IsLetter(s[tr]) || s[tr] == '_';
+                        flag = this.IsLetter(s[position]) || s[position] == '_';
                         if (flag)
-                            ++tr;
+                            ++position;
                     }
                     // The word is upper-cased with the invariant culture, so keyword matching
                     // ignores case and the current locale.
-                    string token = s.Substring(index, tr - index).ToUpperInvariant();
-                    Token eun;
+                    string token = s.Substring(index, position - index).ToUpperInvariant();
+                    Token keywordToken;
 
                     // Check the token against the known keywords.
                     // An unknown keyword is reported as an error.
                     if (token.Equals(ResourceStringDecoder.LookupString(18806)))
-                        eun = new Token(TokenType.FUNCT_IF);
+                        keywordToken = new Token(TokenType.FUNCT_IF);
                     else if (token.Equals(ResourceStringDecoder.LookupString(18805)))
-                        eun = new Token(TokenType.OP_AND);
+                        keywordToken = new Token(TokenType.OP_AND);
                     else if (token.Equals(ResourceStringDecoder.LookupString(18809)))
-                        eun = new Token(TokenType.OP_OR);
+                        keywordToken = new Token(TokenType.OP_OR);
                     else if (token.Equals(ResourceStringDecoder.LookupString(18812)))
-                        eun = new Token(TokenType.OP_NOT);
+                        keywordToken = new Token(TokenType.OP_NOT);
                     else if (token.Equals(ResourceStringDecoder.LookupString(18784)))
-                        eun = new Token(TokenType.FUNCT_ROUND);
+                        keywordToken = new Token(TokenType.FUNCT_ROUND);
                     else if (token.Equals(ResourceStringDecoder.LookupString(18794)))
-                        eun = new Token(TokenType.FUNCT_CEILING);
+                        keywordToken = new Token(TokenType.FUNCT_CEILING);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20114)))
-                        eun = new Token(TokenType.FUNCT_FLOOR);
+                        keywordToken = new Token(TokenType.FUNCT_FLOOR);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20116)))
-                        eun = new Token(TokenType.FUNCT_MID);
+                        keywordToken = new Token(TokenType.FUNCT_MID);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20120)))
-                        eun = new Token(TokenType.FUNCT_SUBSTITUTE);
+                        keywordToken = new Token(TokenType.FUNCT_SUBSTITUTE);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20103)))
-                        eun = new Token(TokenType.FUNCT_LEN);
+                        keywordToken = new Token(TokenType.FUNCT_LEN);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20107)))
-                        eun = new Token(TokenType.FUNCT_SEARCH);
+                        keywordToken = new Token(TokenType.FUNCT_SEARCH);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20146)))
-                        eun = new Token(TokenType.FUNCT_TEXT);
+                        keywordToken = new Token(TokenType.FUNCT_TEXT);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20151)))
-                        eun = new Token(TokenType.FUNCT_VALUE);
+                        keywordToken = new Token(TokenType.FUNCT_VALUE);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20153)))
-                        eun = new Token(TokenType.FUNCT_DATE);
+                        keywordToken = new Token(TokenType.FUNCT_DATE);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20130)))
-                        eun = new Token(TokenType.FUNCT_DAY);
+                        keywordToken = new Token(TokenType.FUNCT_DAY);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20134)))
-                        eun = new Token(TokenType.FUNCT_MONTH);
+                        keywordToken = new Token(TokenType.FUNCT_MONTH);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20136)))
-                        eun = new Token(TokenType.FUNCT_YEAR);
+                        keywordToken = new Token(TokenType.FUNCT_YEAR);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20141)))
-                        eun = new Token(TokenType.FUNCT_DAYOFWEEK);
+                        keywordToken = new Token(TokenType.FUNCT_DAYOFWEEK);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20187)))
-                        eun = new Token(TokenType.FUNCT_UPPERCASE);
+                        keywordToken = new Token(TokenType.FUNCT_UPPERCASE);
                     else if (token.Equals(ResourceStringDecoder.LookupString(20161)))
-                        eun = new Token(TokenType.FUNCT_LOWERCASE);
+                        keywordToken = new Token(TokenType.FUNCT_LOWERCASE);
                     else
                     {
                         // Any bare word that is not a keyword is an error, so field names must be
                         // written in brackets.
-                        @as = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_KEYWORD_NOT_RECOGNIZED;
-                        return by;
+                        error = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_KEYWORD_NOT_RECOGNIZED;
+                        return tokens;
                     }
-                    by.Add(eun);
+                    tokens.Add(keywordToken);
                 }
-                else if (@in == '+')
-                    by.Add(new Token(TokenType.OP_ADD));
-                else if (@in == '-')
-                    by.Add(new Token(TokenType.OP_SUBTRACT));
-                else if (@in == '*')
-                    by.Add(new Token(TokenType.OP_MULTIPLY));
-                else if (@in == '/')
-                    by.Add(new Token(TokenType.OP_DIVIDE));
-                else if (@in == ',')
-                    by.Add(new Token(TokenType.SEP_COMMA));
-                else if (@in == '(')
-                    by.Add(new Token(TokenType.SEP_LPAREN));
-                else if (@in == ')')
-                    by.Add(new Token(TokenType.SEP_RPAREN));
-                else if (@in == '<')
+                else if (current == '+')
+                    tokens.Add(new Token(TokenType.OP_ADD));
+                else if (current == '-')
+                    tokens.Add(new Token(TokenType.OP_SUBTRACT));
+                else if (current == '*')
+                    tokens.Add(new Token(TokenType.OP_MULTIPLY));
+                else if (current == '/')
+                    tokens.Add(new Token(TokenType.OP_DIVIDE));
+                else if (current == ',')
+                    tokens.Add(new Token(TokenType.SEP_COMMA));
+                else if (current == '(')
+                    tokens.Add(new Token(TokenType.SEP_LPAREN));
+                else if (current == ')')
+                    tokens.Add(new Token(TokenType.SEP_RPAREN));
+                else if (current == '<')
                 {
                     // A following '=' is consumed as part of one token, so "<=" never gives "<"
                     // followed by a separate '='.
-                    if (@is == '=')
+                    if (next == '=')
                     {
-                        by.Add(new Token(TokenType.OP_LESSEQUAL));
-                        ++tr;
+                        tokens.Add(new Token(TokenType.OP_LESSEQUAL));
+                        ++position;
                     }
                     else
-                        by.Add(new Token(TokenType.OP_LESSTHAN));
+                        tokens.Add(new Token(TokenType.OP_LESSTHAN));
                 }
-                else if (@in == '>')
+                else if (current == '>')
                 {
-                    if (@is == '=')
+                    if (next == '=')
                     {
-                        by.Add(new Token(TokenType.OP_GREATEREQUAL));
-                        ++tr;
+                        tokens.Add(new Token(TokenType.OP_GREATEREQUAL));
+                        ++position;
                     }
                     else
-                        by.Add(new Token(TokenType.OP_GREATERTHAN));
+                        tokens.Add(new Token(TokenType.OP_GREATERTHAN));
                 }
-                else if (@in == '=' && @is == '=')
+                else if (current == '=' && next == '=')
                 {
-                    by.Add(new Token(TokenType.OP_EQUAL));
-                    ++tr;
+                    tokens.Add(new Token(TokenType.OP_EQUAL));
+                    ++position;
                 }
-                else if (@in == '!' && @is == '=')
+                else if (current == '!' && next == '=')
                 {
-                    by.Add(new Token(TokenType.OP_NOTEQUAL));
-                    ++tr;
+                    tokens.Add(new Token(TokenType.OP_NOTEQUAL));
+                    ++position;
                 }
                 else
                 {
                     // Else an unrecognizable character was encountered.
-                    @as = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_SYMBOL_NOT_RECOGNIZED;
-                    return by;
+                    error = Valraria.SharedUtilities.Calculation.UdfCalculation.ErrorConstant.ERROR_SYMBOL_NOT_RECOGNIZED;
+                    return tokens;
                 }
             }
         }
         // Reached only when the whole string was consumed without an error.
-        return by;
+        return tokens;
     }
 }
