@@ -239,71 +239,71 @@ internal class ContactFieldSync
 		clients.Clear();
 		clients.SubFilterStart(false, false);
 		bool lookupNeeded = false;
-		foreach (ContactFieldSync.ContactTarget f in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
 			// Each linked contact adds its own client and contact-number pair as an alternative in
 			// the filter.
-			if (f.LinkedContactNumber > 0)
+			if (target.LinkedContactNumber > 0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
 				clients.SubFilterStart(true, false);
-				clients.Client_Id = f.ClientId;
-				clients.Contact_Number = f.LinkedContactNumber;
+				clients.Client_Id = target.ClientId;
+				clients.Contact_Number = target.LinkedContactNumber;
 				clients.SubFilterEnd();
 			}
 		}
 		clients.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> contactNames = new Dictionary<string, string>();
 			if (clients.Select(0))
 			{
 				do
 				{
 					string key = clients.Client_Id + ResourceStringDecoder.LookupString(26328) + clients.Contact_Number.ToString();
-					string text = clients.Name;
-					string text2 = clients.First_Name;
+					string name = clients.Name;
+					string firstName = clients.First_Name;
 					// A one-character first name or initial gets a suffix before it is joined into
 					// the display name.
-					if (text2.Length == 1)
+					if (firstName.Length == 1)
 					{
-						text2 += ResourceStringDecoder.LookupString(26334);
+						firstName += ResourceStringDecoder.LookupString(26334);
 					}
-					string text3 = clients.Initial;
-					if (text3.Length == 1)
+					string initial = clients.Initial;
+					if (initial.Length == 1)
 					{
-						text3 += ResourceStringDecoder.LookupString(26334);
+						initial += ResourceStringDecoder.LookupString(26334);
 					}
-					if (text2.Length > 0 || text3.Length > 0)
+					if (firstName.Length > 0 || initial.Length > 0)
 					{
-						text = text + ResourceStringDecoder.LookupString(26332) + text2;
-						if (text3.Length > 0)
+						name = name + ResourceStringDecoder.LookupString(26332) + firstName;
+						if (initial.Length > 0)
 						{
-							if (text2.Length == 0)
+							if (firstName.Length == 0)
 							{
-								text += text3;
+								name += initial;
 							}
 							else
 							{
-								text = text + ResourceStringDecoder.LookupString(25424) + text3;
+								name = name + ResourceStringDecoder.LookupString(25424) + initial;
 							}
 						}
 					}
 					// Add throws if two rows share a client and contact pair.
-					dictionary.Add(key, text);
+					contactNames.Add(key, name);
 				}
 				while (clients.GetNext());
 			}
 			clients.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f2.LinkedContactNumber > 0)
+				if (target.LinkedContactNumber > 0)
 				{
-					string key2 = f2.ClientId + ResourceStringDecoder.LookupString(26328) + f2.LinkedContactNumber.ToString();
-					if (dictionary.ContainsKey(key2))
+					string key = target.ClientId + ResourceStringDecoder.LookupString(26328) + target.LinkedContactNumber.ToString();
+					if (contactNames.ContainsKey(key))
 					{
-						f2.ContactName = dictionary[key2];
+						target.ContactName = contactNames[key];
 					}
 				}
 			}
@@ -312,37 +312,37 @@ internal class ContactFieldSync
 		ITerritory territory = (ITerritory)host.CreateObject(ResourceStringDecoder.LookupString(26307), database);
 		territory.Clear();
 		territory.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget value in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (value.TerritoryId > 0)
+			if (target.TerritoryId > 0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
-				territory.Territory_Id = value.TerritoryId;
+				territory.Territory_Id = target.TerritoryId;
 			}
 		}
 		territory.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
+			Dictionary<int, string> territoryNames = new Dictionary<int, string>();
 			if (territory.Select(0))
 			{
 				do
 				{
 					int territory_Id = territory.Territory_Id;
-					string text4 = territory.Name;
-					dictionary2.Add(territory_Id, text4);
+					string territoryName = territory.Name;
+					territoryNames.Add(territory_Id, territoryName);
 				}
 				while (territory.GetNext());
 			}
 			territory.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f3.TerritoryId > 0)
+				if (target.TerritoryId > 0)
 				{
-					if (dictionary2.ContainsKey(f3.TerritoryId))
+					if (territoryNames.ContainsKey(target.TerritoryId))
 					{
-						f3.TerritoryName = dictionary2[f3.TerritoryId];
+						target.TerritoryName = territoryNames[target.TerritoryId];
 					}
 				}
 			}
