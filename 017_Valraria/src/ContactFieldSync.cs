@@ -382,38 +382,38 @@ internal class ContactFieldSync
 		iomsobject.Type = 16;
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (f.StepId > 0)
+			if (target.StepId > 0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
-				iomsobject.Step_Id = f.StepId;
+				iomsobject.Step_Id = target.StepId;
 			}
 		}
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<int, string> dictionary = new Dictionary<int, string>();
+			Dictionary<int, string> stepNames = new Dictionary<int, string>();
 			if (iomsobject.Select(0))
 			{
 				do
 				{
 					int step_Id = iomsobject.Step_Id;
-					string text2 = iomsobject.Name;
-					dictionary.Add(step_Id, text2);
+					string name = iomsobject.Name;
+					stepNames.Add(step_Id, name);
 				}
 				while (iomsobject.GetNext());
 			}
 			iomsobject.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f2.StepId > 0)
+				if (target.StepId > 0)
 				{
-					if (dictionary.ContainsKey(f2.StepId))
+					if (stepNames.ContainsKey(target.StepId))
 					{
-						f2.StepName = dictionary[f2.StepId];
+						target.StepName = stepNames[target.StepId];
 					}
 				}
 			}
@@ -424,42 +424,42 @@ internal class ContactFieldSync
 		team.Team_Type = 0;
 		team.Rec_Id = 1;
 		team.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (f3.TeamId > 0)
+			if (target.TeamId > 0)
 			{
 				anyLookup = true;
 				// Team id 65535 counts toward the result but is never looked up, so its TeamName
 				// stays empty.
-				if (f3.TeamId != 65535)
+				if (target.TeamId != 65535)
 				{
 					lookupNeeded = true;
-					team.Team_Id = f3.TeamId;
+					team.Team_Id = target.TeamId;
 				}
 			}
 		}
 		team.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
+			Dictionary<int, string> teamNames = new Dictionary<int, string>();
 			if (team.Select(0))
 			{
 				do
 				{
 					int team_Id = team.Team_Id;
-					string text3 = team.Name;
-					dictionary2.Add(team_Id, text3);
+					string name = team.Name;
+					teamNames.Add(team_Id, name);
 				}
 				while (team.GetNext());
 			}
 			team.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f4 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f4.TeamId > 0 && f4.TeamId != 65535)
+				if (target.TeamId > 0 && target.TeamId != 65535)
 				{
-					if (dictionary2.ContainsKey(f4.TeamId))
+					if (teamNames.ContainsKey(target.TeamId))
 					{
-						f4.TeamName = dictionary2[f4.TeamId];
+						target.TeamName = teamNames[target.TeamId];
 					}
 				}
 			}
@@ -468,37 +468,37 @@ internal class ContactFieldSync
 		IStrategy strategy = (IStrategy)host.CreateObject(ResourceStringDecoder.LookupString(26367), database);
 		strategy.Clear();
 		strategy.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f5 in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (f5.StrategyId > 0)
+			if (target.StrategyId > 0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
-				strategy.Strategy_Id = f5.StrategyId;
+				strategy.Strategy_Id = target.StrategyId;
 			}
 		}
 		strategy.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<int, string> dictionary3 = new Dictionary<int, string>();
+			Dictionary<int, string> strategyNames = new Dictionary<int, string>();
 			if (strategy.Select(0))
 			{
 				do
 				{
 					int strategy_Id = strategy.Strategy_Id;
-					string text4 = strategy.Name;
-					dictionary3.Add(strategy_Id, text4);
+					string name = strategy.Name;
+					strategyNames.Add(strategy_Id, name);
 				}
 				while (strategy.GetNext());
 			}
 			strategy.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f6 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f6.StrategyId > 0)
+				if (target.StrategyId > 0)
 				{
-					if (dictionary3.ContainsKey(f6.StrategyId))
+					if (strategyNames.ContainsKey(target.StrategyId))
 					{
-						f6.StrategyName = dictionary3[f6.StrategyId];
+						target.StrategyName = strategyNames[target.StrategyId];
 					}
 				}
 			}
@@ -507,45 +507,45 @@ internal class ContactFieldSync
 		IClients clients = (IClients)host.CreateObject(ResourceStringDecoder.LookupString(26242), database);
 		clients.Clear();
 		clients.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f7 in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (f7.LinkClientId.Length > 0)
+			if (target.LinkClientId.Length > 0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
 				clients.SubFilterStart(true, false);
-				clients.Client_Id = f7.LinkClientId;
-				clients.Contact_Number = f7.LinkContactNumber;
+				clients.Client_Id = target.LinkClientId;
+				clients.Contact_Number = target.LinkContactNumber;
 				clients.SubFilterEnd();
 			}
 		}
 		clients.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<string, string> dictionary4 = new Dictionary<string, string>();
+			Dictionary<string, string> linkNames = new Dictionary<string, string>();
 			if (clients.Select(0))
 			{
 				do
 				{
 					string key = clients.Client_Id + ResourceStringDecoder.LookupString(26328) + clients.Contact_Number.ToString();
-					string text5 = clients.Name;
+					string name = clients.Name;
 					if (clients.First_Name.Length > 0)
 					{
-						text5 = clients.First_Name + ResourceStringDecoder.LookupString(25424) + text5;
+						name = clients.First_Name + ResourceStringDecoder.LookupString(25424) + name;
 					}
-					dictionary4.Add(key, text5);
+					linkNames.Add(key, name);
 				}
 				while (clients.GetNext());
 			}
 			clients.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f8 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f8.LinkClientId.Length > 0)
+				if (target.LinkClientId.Length > 0)
 				{
-					string key2 = f8.LinkClientId + ResourceStringDecoder.LookupString(26328) + f8.LinkContactNumber.ToString();
-					if (dictionary4.ContainsKey(key2))
+					string key = target.LinkClientId + ResourceStringDecoder.LookupString(26328) + target.LinkContactNumber.ToString();
+					if (linkNames.ContainsKey(key))
 					{
-						f8.LinkName = dictionary4[key2];
+						target.LinkName = linkNames[key];
 					}
 				}
 			}
@@ -557,120 +557,120 @@ internal class ContactFieldSync
 		ICurrencyRate currencyRate = (ICurrencyRate)host.CreateObject(ResourceStringDecoder.LookupString(26340), database);
 		currencyRate.Clear();
 		currencyRate.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f9 in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
 			// Targets with no currency or a zero amount take no part in conversion, and their
 			// Amount stays as it is.
-			if (f9.CurrencyId.Length > 0 && f9.Amount != 0.0)
+			if (target.CurrencyId.Length > 0 && target.Amount != 0.0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
-				if (f9.RateDate.Length > 0)
+				if (target.RateDate.Length > 0)
 				{
 					anyRateDate = true;
 				}
 				if (currency_Id == null)
 				{
-					currency_Id = f9.CurrencyId;
+					currency_Id = target.CurrencyId;
 				}
 				else
 				{
-					if (!mixedCurrencies && currency_Id != f9.CurrencyId)
+					if (!mixedCurrencies && currency_Id != target.CurrencyId)
 					{
 						mixedCurrencies = true;
 					}
 				}
-				currencyRate.Currency_Id = f9.CurrencyId;
+				currencyRate.Currency_Id = target.CurrencyId;
 			}
 		}
 		currencyRate.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			int num = 0;
+			int rowLimit = 0;
 			// With one currency and no rate dates, only the newest rate is needed. A sort order is
 			// set and Select(1) fetches a single row.
 			if (!anyRateDate && !mixedCurrencies)
 			{
 				currencyRate.SetSortOrder(ResourceStringDecoder.LookupString(26129));
-				num = 1;
+				rowLimit = 1;
 			}
-			Dictionary<string, SortedList<string, double>> dictionary5 = new Dictionary<string, SortedList<string, double>>();
-			if (currencyRate.Select(num))
+			Dictionary<string, SortedList<string, double>> ratesByCurrency = new Dictionary<string, SortedList<string, double>>();
+			if (currencyRate.Select(rowLimit))
 			{
 				do
 				{
-					string currency_Id2 = currencyRate.Currency_Id;
+					string rateCurrencyId = currencyRate.Currency_Id;
 					double rate = currencyRate.Rate;
 					string effective_Date = currencyRate.Effective_Date;
 					// Keys are the first 10 characters of the effective date, so they sort as
 					// text. Each effective date must be at least that long. A currency may hold
 					// each key only once, since SortedList.Add throws on a duplicate.
 					effective_Date = effective_Date.Substring(0, 10);
-					SortedList<string, double> sortedList = null;
-					if (dictionary5.ContainsKey(currency_Id2))
+					SortedList<string, double> rates = null;
+					if (ratesByCurrency.ContainsKey(rateCurrencyId))
 					{
-						sortedList = dictionary5[currency_Id2];
+						rates = ratesByCurrency[rateCurrencyId];
 					}
 					else
 					{
-						sortedList = new SortedList<string, double>();
-						dictionary5.Add(currency_Id2, sortedList);
+						rates = new SortedList<string, double>();
+						ratesByCurrency.Add(rateCurrencyId, rates);
 					}
-					sortedList.Add(effective_Date, rate);
+					rates.Add(effective_Date, rate);
 				}
 				while (currencyRate.GetNext());
 			}
 			currencyRate.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f10 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f10.CurrencyId.Length > 0 && f10.Amount != 0.0 && dictionary5.ContainsKey(f10.CurrencyId))
+				if (target.CurrencyId.Length > 0 && target.Amount != 0.0 && ratesByCurrency.ContainsKey(target.CurrencyId))
 				{
-					SortedList<string, double> sortedList2 = dictionary5[f10.CurrencyId];
-					int num2 = 0;
-					int num3 = sortedList2.Keys.Count - 1;
-					int num4 = num3;
-					double num5 = 1.0;
-					if (f10.RateDate.Length > 0)
+					SortedList<string, double> rates = ratesByCurrency[target.CurrencyId];
+					int lo = 0;
+					int hi = rates.Keys.Count - 1;
+					int mid = hi;
+					double rate = 1.0;
+					if (target.RateDate.Length > 0)
 					{
 						// Binary search over the sorted rate keys. hi ends on the last key that is
 						// not later than RateDate, or on index 0 if RateDate comes before every
 						// key. Without a RateDate, hi stays on the newest key. For keys A<B<C and
 						// a RateDate between B and C, the result is B.
-						while (num2 < num3)
+						while (lo < hi)
 						{
 							// With only two candidates left, the midpoint would equal lo and the
 							// loop would not end. The upper key is tested directly instead.
-							if (num2 == num3 - 1)
+							if (lo == hi - 1)
 							{
-								string text6 = sortedList2.Keys[num3];
-								if (f10.RateDate.CompareTo(text6) < 0)
+								string upperKey = rates.Keys[hi];
+								if (target.RateDate.CompareTo(upperKey) < 0)
 								{
-									num3 = num2;
+									hi = lo;
 								}
 								else
 								{
-									num2 = num3;
+									lo = hi;
 								}
 							}
 							else
 							{
-								num4 = (num2 + num3) / 2;
-								string text7 = sortedList2.Keys[num4];
-								if (f10.RateDate.CompareTo(text7) < 0)
+								mid = (lo + hi) / 2;
+								string midKey = rates.Keys[mid];
+								if (target.RateDate.CompareTo(midKey) < 0)
 								{
-									num3 = num4;
+									hi = mid;
 								}
 								else
 								{
-									num2 = num4;
+									lo = mid;
 								}
 							}
 						}
 					}
-					num5 = sortedList2[sortedList2.Keys[num3]];
+					rate = rates[rates.Keys[hi]];
 					// The amount is divided by the chosen rate. For example, 100 at a rate of 1.25
 					// gives 80.
-					f10.Amount = f10.Amount / num5;
+					target.Amount = target.Amount / rate;
 				}
 			}
 		}
