@@ -725,38 +725,38 @@ internal class ContactFieldSync
 		iomsobject.Type = 19;
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (f.StepId > 0)
+			if (target.StepId > 0)
 			{
 				anyLookup = true;
 				lookupNeeded = true;
-				iomsobject.Step_Id = f.StepId;
+				iomsobject.Step_Id = target.StepId;
 			}
 		}
 		iomsobject.SubFilterEnd();
 		iomsobject.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<int, string> dictionary = new Dictionary<int, string>();
+			Dictionary<int, string> stepNames = new Dictionary<int, string>();
 			if (iomsobject.Select(0))
 			{
 				do
 				{
 					int step_Id = iomsobject.Step_Id;
-					string text = iomsobject.Name;
-					dictionary.Add(step_Id, text);
+					string name = iomsobject.Name;
+					stepNames.Add(step_Id, name);
 				}
 				while (iomsobject.GetNext());
 			}
 			iomsobject.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f2 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f2.StepId > 0)
+				if (target.StepId > 0)
 				{
-					if (dictionary.ContainsKey(f2.StepId))
+					if (stepNames.ContainsKey(target.StepId))
 					{
-						f2.StepName = dictionary[f2.StepId];
+						target.StepName = stepNames[target.StepId];
 					}
 				}
 			}
@@ -767,40 +767,40 @@ internal class ContactFieldSync
 		team.Team_Type = 1;
 		team.Rec_Id = 1;
 		team.SubFilterStart(false, false);
-		foreach (ContactFieldSync.ContactTarget f3 in targets.Values)
+		foreach (ContactFieldSync.ContactTarget target in targets.Values)
 		{
-			if (f3.TeamId > 0)
+			if (target.TeamId > 0)
 			{
 				anyLookup = true;
-				if (f3.TeamId != 65535)
+				if (target.TeamId != 65535)
 				{
 					lookupNeeded = true;
-					team.Team_Id = f3.TeamId;
+					team.Team_Id = target.TeamId;
 				}
 			}
 		}
 		team.SubFilterEnd();
 		if (lookupNeeded)
 		{
-			Dictionary<int, string> dictionary2 = new Dictionary<int, string>();
+			Dictionary<int, string> teamNames = new Dictionary<int, string>();
 			if (team.Select(0))
 			{
 				do
 				{
 					int team_Id = team.Team_Id;
-					string text2 = team.Name;
-					dictionary2.Add(team_Id, text2);
+					string name = team.Name;
+					teamNames.Add(team_Id, name);
 				}
 				while (team.GetNext());
 			}
 			team.EndSelect();
-			foreach (ContactFieldSync.ContactTarget f4 in targets.Values)
+			foreach (ContactFieldSync.ContactTarget target in targets.Values)
 			{
-				if (f4.TeamId > 0 && f4.TeamId != 65535)
+				if (target.TeamId > 0 && target.TeamId != 65535)
 				{
-					if (dictionary2.ContainsKey(f4.TeamId))
+					if (teamNames.ContainsKey(target.TeamId))
 					{
-						f4.TeamName = dictionary2[f4.TeamId];
+						target.TeamName = teamNames[target.TeamId];
 					}
 				}
 			}
