@@ -882,7 +882,7 @@ internal class ContactFieldSync
 			IOpportunity opportunity = null;
 			ICampaignData campaignData = null;
 			IDetail detail = null;
-			Dictionary<string, ContactFieldSync.ContactTarget> dictionary = new Dictionary<string, ContactFieldSync.ContactTarget>();
+			Dictionary<string, ContactFieldSync.ContactTarget> batch = new Dictionary<string, ContactFieldSync.ContactTarget>();
 			if (this.clientType <= 7)
 			{
 				clients = (IClients)host.CreateObject(ResourceStringDecoder.LookupString(26242), database);
@@ -910,25 +910,25 @@ internal class ContactFieldSync
 				}
 			}
 			detail = (IDetail)host.CreateObject(ResourceStringDecoder.LookupString(26282), database);
-			string text = LookupCache.GetConnectionKey(database, host);
-			Type type = new List<string>().GetType();
-			Dictionary<int, int> dictionary2 = this.program.MapRangeIndexes(text);
-			string text2 = "";
-			string text3 = "";
-			uint num = 0U;
-			ContactFieldSync.ContactTarget f = null;
-			List<ContactFieldSync.ContactTarget> list = new List<ContactFieldSync.ContactTarget>();
-			int num2 = 0;
+			string connectionKey = LookupCache.GetConnectionKey(database, host);
+			Type listType = new List<string>().GetType();
+			Dictionary<int, int> rangeIndexes = this.program.MapRangeIndexes(connectionKey);
+			string startId = "";
+			string lastId = "";
+			uint lastContactNumber = 0U;
+			ContactFieldSync.ContactTarget clientTarget = null;
+			List<ContactFieldSync.ContactTarget> waitingContacts = new List<ContactFieldSync.ContactTarget>();
+			int recordsDone = 0;
 			bool moreBatches = true;
 			while (moreBatches)
 			{
-				dictionary.Clear();
-				ContactFieldSync.ContactTarget f2 = null;
-				text2 = text3;
+				batch.Clear();
+				ContactFieldSync.ContactTarget lastTarget = null;
+				startId = lastId;
 				moreBatches = false;
 				uint num3 = 0U;
-				uint num4 = 0U;
-				uint num5 = batchSize;
+				uint newRows = 0U;
+				uint initialBatchSize = batchSize;
 				if (this.clientType <= 7)
 				{
 					clients.Clear();
@@ -950,7 +950,7 @@ internal class ContactFieldSync
 					clients.SubFilterEnd();
 					clients.SetSortOrder(ResourceStringDecoder.LookupString(26166));
 					clients.SetSortOrder(ResourceStringDecoder.LookupString(26172));
-					clients.SetMinValue(ResourceStringDecoder.LookupString(26166), text2, true);
+					clients.SetMinValue(ResourceStringDecoder.LookupString(26166), startId, true);
 					if (clients.Select((int)batchSize))
 					{
 						moreBatches = true;
@@ -958,8 +958,8 @@ internal class ContactFieldSync
 						{
 							// Paging resumes at the last batch's client id, so rows up to the last
 							// contact already handled come back again. These rows are skipped and
-							// counted in num3, not num4.
-							if (clients.Client_Id.Equals(text2) && clients.Contact_Number <= (int)num)
+							// counted in num3, not newRows.
+							if (clients.Client_Id.Equals(startId) && clients.Contact_Number <= (int)lastContactNumber)
 							{
 								num3 += 1U;
 								// When half the batch are repeats, one client has more contacts
@@ -972,36 +972,36 @@ internal class ContactFieldSync
 							}
 							else
 							{
-								// Contacts that carry an address id wait in list until their
+								// Contacts that carry an address id wait in waitingContacts until their
 								// address row is seen. When the client id changes, that client's
 								// rows are complete, so the waiting contacts are moved into the
 								// batch.
-								if ((f2 != null && f2.ClientId != clients.Client_Id) || (list.Count > 0 && list[0].ClientId != clients.Client_Id))
+								if ((lastTarget != null && lastTarget.ClientId != clients.Client_Id) || (waitingContacts.Count > 0 && waitingContacts[0].ClientId != clients.Client_Id))
 								{
-									foreach (ContactFieldSync.ContactTarget current in list)
+									foreach (ContactFieldSync.ContactTarget target in waitingContacts)
 									{
-										dictionary.Add(current.ClientId + ResourceStringDecoder.LookupString(26328) + current.ContactNumber.ToString(), current);
+										batch.Add(target.ClientId + ResourceStringDecoder.LookupString(26328) + target.ContactNumber.ToString(), target);
 									}
-									list.Clear();
+									waitingContacts.Clear();
 								}
-								ContactFieldSync.ContactTarget f3 = new ContactFieldSync.ContactTarget(clients.Client_Id, (uint)clients.Contact_Number);
+								ContactFieldSync.ContactTarget contactTarget = new ContactFieldSync.ContactTarget(clients.Client_Id, (uint)clients.Contact_Number);
 								if (clients.Record_Type == ResourceStringDecoder.LookupString(26163))
 								{
 									if (this.fieldColumns.Count > 0)
 									{
-										LookupCache.FillContactColumns(f3, clients, this.fieldColumns, text);
+										LookupCache.FillContactColumns(contactTarget, clients, this.fieldColumns, connectionKey);
 									}
-									// Links each waiting contact to the address record whose
+									// Links each waitingContacts contact to the address record whose
 									// contact number matches its AddressId, then copies the
 									// address columns into it.
-									foreach (ContactFieldSync.ContactTarget current2 in list)
+									foreach (ContactFieldSync.ContactTarget target in waitingContacts)
 									{
-										if (current2.AddressId == clients.Contact_Number)
+										if (target.AddressId == clients.Contact_Number)
 										{
-											current2.Parent = f3;
+											target.Parent = contactTarget;
 											if (this.fieldColumns.Count > 0)
 											{
-												LookupCache.CopyAddressColumns(current2, this.fieldColumns);
+												LookupCache.CopyAddressColumns(target, this.fieldColumns);
 											}
 										}
 									}
@@ -1009,71 +1009,71 @@ internal class ContactFieldSync
 								else
 								{
 									// A contact with no address of its own falls back to the
-									// client's contact 0 record, kept in f, as its parent.
+									// client's contact 0 record, kept in clientTarget, as its parent.
 									if (clients.Contact_Number > 0 && clients.Address_Id == 0)
 									{
-										f3.Parent = f;
+										contactTarget.Parent = clientTarget;
 									}
 									if (this.fieldColumns.Count > 0)
 									{
-										LookupCache.FillContactColumns(f3, clients, this.fieldColumns, text);
+										LookupCache.FillContactColumns(contactTarget, clients, this.fieldColumns, connectionKey);
 									}
 									if (clients.Address_Id > 0)
 									{
-										f3.AddressId = clients.Address_Id;
-										list.Add(f3);
+										contactTarget.AddressId = clients.Address_Id;
+										waitingContacts.Add(contactTarget);
 									}
 									else
 									{
-										dictionary.Add(f3.ClientId + ResourceStringDecoder.LookupString(26328) + f3.ContactNumber.ToString(), f3);
+										batch.Add(contactTarget.ClientId + ResourceStringDecoder.LookupString(26328) + contactTarget.ContactNumber.ToString(), contactTarget);
 									}
-									if (f3.ContactNumber == 0U)
+									if (contactTarget.ContactNumber == 0U)
 									{
-										f = f3;
+										clientTarget = contactTarget;
 									}
 								}
-								num4 += 1U;
-								f2 = f3;
+								newRows += 1U;
+								lastTarget = contactTarget;
 							}
 						}
 						while (clients.GetNext());
-						// num5 keeps the batch size from before any growth. A batch with fewer
+						// initialBatchSize keeps the batch size from before any growth. A batch with fewer
 						// distinct plus repeated rows than that is taken as the last one.
-						if (num4 + num3 < num5)
+						if (newRows + num3 < initialBatchSize)
 						{
 							moreBatches = false;
 						}
 					}
 					clients.EndSelect();
-					if (f2 != null)
+					if (lastTarget != null)
 					{
-						text3 = f2.ClientId;
-						num = f2.ContactNumber;
+						lastId = lastTarget.ClientId;
+						lastContactNumber = lastTarget.ContactNumber;
 					}
 					// On the last batch no later row will flush the waiting contacts, so they are
-					// added here. Otherwise they carry over to the next batch through list.
+					// added here. Otherwise they carry over to the next batch through waitingContacts.
 					if (!moreBatches)
 					{
-						foreach (ContactFieldSync.ContactTarget current3 in list)
+						foreach (ContactFieldSync.ContactTarget target in waitingContacts)
 						{
-							dictionary.Add(current3.ClientId + ResourceStringDecoder.LookupString(26328) + current3.ContactNumber.ToString(), current3);
+							batch.Add(target.ClientId + ResourceStringDecoder.LookupString(26328) + target.ContactNumber.ToString(), target);
 						}
-						list.Clear();
+						waitingContacts.Clear();
 					}
 					// Name lookups run only for the current batch. Report flags are filled only
 					// when at least one lookup key was present.
-					if (ContactFieldSync.LoadClientDetails(dictionary, database, host, clients))
+					if (ContactFieldSync.LoadClientDetails(batch, database, host, clients))
 					{
-						foreach (ContactFieldSync.ContactTarget current4 in dictionary.Values)
+						foreach (ContactFieldSync.ContactTarget target in batch.Values)
 						{
-							LookupCache.FillReportFlags(current4, this.fieldColumns);
+							LookupCache.FillReportFlags(target, this.fieldColumns);
 						}
 					}
 				}
 				if (this.clientType == 32)
 				{
 					iCSCase.Clear();
-					iCSCase.SetMinValue(ResourceStringDecoder.LookupString(26158), text2, false);
+					iCSCase.SetMinValue(ResourceStringDecoder.LookupString(26158), startId, false);
 					iCSCase.SetSortOrder(ResourceStringDecoder.LookupString(26158));
 					if (iCSCase.Select((int)batchSize))
 					{
@@ -1083,10 +1083,10 @@ internal class ContactFieldSync
 							ContactFieldSync.ContactTarget caseTarget = new ContactFieldSync.ContactTarget(iCSCase.Case_Id, 0U);
 							if (this.fieldColumns.Count > 0)
 							{
-								LookupCache.FillCaseColumns(caseTarget, iCSCase, this.fieldColumns, text);
+								LookupCache.FillCaseColumns(caseTarget, iCSCase, this.fieldColumns, connectionKey);
 							}
-							dictionary.Add(caseTarget.ClientId + ResourceStringDecoder.LookupString(26313), caseTarget);
-							f2 = caseTarget;
+							batch.Add(caseTarget.ClientId + ResourceStringDecoder.LookupString(26313), caseTarget);
+							lastTarget = caseTarget;
 							num3 += 1U;
 						}
 						while (iCSCase.GetNext());
@@ -1096,15 +1096,15 @@ internal class ContactFieldSync
 						}
 					}
 					iCSCase.EndSelect();
-					if (dictionary.Count > 0)
+					if (batch.Count > 0)
 					{
-						text3 = f2.ClientId;
+						lastId = lastTarget.ClientId;
 					}
 				}
 				if (this.clientType == 32768)
 				{
 					opportunity.Clear();
-					opportunity.SetMinValue(ResourceStringDecoder.LookupString(26198), text2, false);
+					opportunity.SetMinValue(ResourceStringDecoder.LookupString(26198), startId, false);
 					opportunity.SetSortOrder(ResourceStringDecoder.LookupString(26198));
 					if (opportunity.Select((int)batchSize))
 					{
@@ -1114,10 +1114,10 @@ internal class ContactFieldSync
 							ContactFieldSync.ContactTarget opportunityTarget = new ContactFieldSync.ContactTarget(opportunity.Opp_Id, 0U);
 							if (this.fieldColumns.Count > 0)
 							{
-								LookupCache.FillOpportunityColumns(opportunityTarget, opportunity, this.fieldColumns, text);
+								LookupCache.FillOpportunityColumns(opportunityTarget, opportunity, this.fieldColumns, connectionKey);
 							}
-							dictionary.Add(opportunityTarget.ClientId + ResourceStringDecoder.LookupString(26313), opportunityTarget);
-							f2 = opportunityTarget;
+							batch.Add(opportunityTarget.ClientId + ResourceStringDecoder.LookupString(26313), opportunityTarget);
+							lastTarget = opportunityTarget;
 							num3 += 1U;
 						}
 						while (opportunity.GetNext());
@@ -1127,22 +1127,22 @@ internal class ContactFieldSync
 						}
 					}
 					opportunity.EndSelect();
-					if (dictionary.Count > 0)
+					if (batch.Count > 0)
 					{
-						text3 = f2.ClientId;
+						lastId = lastTarget.ClientId;
 					}
-					if (ContactFieldSync.LoadOpportunityDetails(dictionary, database, host, opportunity))
+					if (ContactFieldSync.LoadOpportunityDetails(batch, database, host, opportunity))
 					{
-						foreach (ContactFieldSync.ContactTarget current5 in dictionary.Values)
+						foreach (ContactFieldSync.ContactTarget target in batch.Values)
 						{
-							LookupCache.FillNumericColumns(current5, this.fieldColumns);
+							LookupCache.FillNumericColumns(target, this.fieldColumns);
 						}
 					}
 				}
 				if (this.clientType == 256)
 				{
 					campaignData.Clear();
-					campaignData.SetMinValue(ResourceStringDecoder.LookupString(26201), text2, false);
+					campaignData.SetMinValue(ResourceStringDecoder.LookupString(26201), startId, false);
 					campaignData.SetSortOrder(ResourceStringDecoder.LookupString(26201));
 					if (campaignData.Select((int)batchSize))
 					{
@@ -1152,10 +1152,10 @@ internal class ContactFieldSync
 							ContactFieldSync.ContactTarget campaignTarget = new ContactFieldSync.ContactTarget(campaignData.CampID, 0U);
 							if (this.fieldColumns.Count > 0)
 							{
-								LookupCache.FillCampaignColumns(campaignTarget, campaignData, this.fieldColumns, text);
+								LookupCache.FillCampaignColumns(campaignTarget, campaignData, this.fieldColumns, connectionKey);
 							}
-							dictionary.Add(campaignTarget.ClientId + ResourceStringDecoder.LookupString(26313), campaignTarget);
-							f2 = campaignTarget;
+							batch.Add(campaignTarget.ClientId + ResourceStringDecoder.LookupString(26313), campaignTarget);
+							lastTarget = campaignTarget;
 							num3 += 1U;
 						}
 						while (campaignData.GetNext());
@@ -1165,15 +1165,15 @@ internal class ContactFieldSync
 						}
 					}
 					campaignData.EndSelect();
-					if (dictionary.Count > 0)
+					if (batch.Count > 0)
 					{
-						text3 = f2.ClientId;
+						lastId = lastTarget.ClientId;
 					}
-					if (ContactFieldSync.LoadCampaignDetails(dictionary, database, host, campaignData))
+					if (ContactFieldSync.LoadCampaignDetails(batch, database, host, campaignData))
 					{
-						foreach (ContactFieldSync.ContactTarget current6 in dictionary.Values)
+						foreach (ContactFieldSync.ContactTarget target in batch.Values)
 						{
-							LookupCache.FillNameColumns(current6, this.fieldColumns);
+							LookupCache.FillNameColumns(target, this.fieldColumns);
 						}
 					}
 				}
@@ -1183,18 +1183,18 @@ internal class ContactFieldSync
 				{
 					detail.Clear();
 					detail.SubFilterStart(false, false);
-					foreach (FormulaProgram.ColumnInstruction current7 in this.detailColumns)
+					foreach (FormulaProgram.ColumnInstruction column in this.detailColumns)
 					{
 						detail.SubFilterStart(true, false);
-						string text4 = current7.FirstOffset.ToString() + ResourceStringDecoder.LookupString(25424) + current7.SecondOffset.ToString();
+						string offsetKey = column.FirstOffset.ToString() + ResourceStringDecoder.LookupString(25424) + column.SecondOffset.ToString();
 						// The lookup key is the two column offsets joined by a separator. The
 						// matching field's ordinal becomes one Type_Id alternative in the filter.
-						MetadataToken token = LookupCache.FindFieldByName(text4, text);
+						MetadataToken token = LookupCache.FindFieldByName(offsetKey, connectionKey);
 						detail.Type_Id = token.Ordinal;
 						detail.SubFilterEnd();
 					}
 					detail.SubFilterEnd();
-					detail.SetRange(ResourceStringDecoder.LookupString(26166), text2, text3);
+					detail.SetRange(ResourceStringDecoder.LookupString(26166), startId, lastId);
 					detail.SetSortOrder(ResourceStringDecoder.LookupString(26166));
 					detail.SetSortOrder(ResourceStringDecoder.LookupString(26176));
 					if (this.clientType <= 7L)
@@ -1215,70 +1215,70 @@ internal class ContactFieldSync
 					}
 					if (detail.Select(0))
 					{
-						ContactFieldSync.ContactTarget f4 = null;
+						ContactFieldSync.ContactTarget detailTarget = null;
 						do
 						{
 							// Detail rows come sorted by client and contact. A change in either
 							// means the previous target is complete, so its lists are joined
 							// before moving on.
-							if (f4 == null || !f4.ClientId.Equals(detail.Client_Id) || unchecked((long)f4.ContactNumber) != (long)detail.Contact_Number)
+							if (detailTarget == null || !detailTarget.ClientId.Equals(detail.Client_Id) || unchecked((long)detailTarget.ContactNumber) != (long)detail.Contact_Number)
 							{
-								if (f4 != null)
+								if (detailTarget != null)
 								{
-									this.JoinListValues(f4, type);
+									this.JoinListValues(detailTarget, listType);
 								}
 								string key = detail.Client_Id + ResourceStringDecoder.LookupString(26328) + detail.Contact_Number.ToString();
-								if (dictionary.ContainsKey(key))
+								if (batch.ContainsKey(key))
 								{
-									f4 = dictionary[key];
+									detailTarget = batch[key];
 									// Values is rebuilt with one null slot per detail column. A
-									// slot index is the column position taken from dictionary2.
-									f4.Values = new List<object>(this.detailColumns.Count);
-									for (int num6 = 0; num6 < this.detailColumns.Count; num6++)
+									// slot index is the column position taken from rangeIndexes.
+									detailTarget.Values = new List<object>(this.detailColumns.Count);
+									for (int i = 0; i < this.detailColumns.Count; i++)
 									{
-										f4.Values.Add(null);
+										detailTarget.Values.Add(null);
 									}
 								}
 								else
 								{
-									f4 = null;
+									detailTarget = null;
 								}
 							}
 							// Type_Id is reduced to its low 16 bits before the lookup. For
 							// example, 0x10005 is looked up as 5.
-							if (f4 != null && dictionary2.ContainsKey((int)((ushort)detail.Type_Id)))
+							if (detailTarget != null && rangeIndexes.ContainsKey((int)((ushort)detail.Type_Id)))
 							{
-								object obj = ContactFieldSync.ReadDetailValue(detail);
-								if (obj != null)
+								object detailValue = ContactFieldSync.ReadDetailValue(detail);
+								if (detailValue != null)
 								{
 									// An index or cast failure on one detail row is ignored, so
 									// the row is skipped and the rest of the batch continues.
 									try
 									{
-										int num7 = dictionary2[(int)((ushort)detail.Type_Id)];
+										int slot = rangeIndexes[(int)((ushort)detail.Type_Id)];
 										// A second string for the same column turns the slot into
 										// a List<string>. That list is later sorted and joined. A
 										// repeated string does not raise FilledCount again, so
 										// each column counts once.
-										if (f4.Values[num7] != null && obj is string)
+										if (detailTarget.Values[slot] != null && detailValue is string)
 										{
-											if (f4.Values[num7].GetType().Equals(type))
+											if (detailTarget.Values[slot].GetType().Equals(listType))
 											{
-												List<string> list2 = (List<string>)f4.Values[num7];
-												list2.Add((string)obj);
+												List<string> strings = (List<string>)detailTarget.Values[slot];
+												strings.Add((string)detailValue);
 											}
 											else
 											{
-												List<string> list3 = new List<string>();
-												list3.Add((string)f4.Values[num7]);
-												list3.Add((string)obj);
-												f4.Values[num7] = list3;
+												List<string> strings = new List<string>();
+												strings.Add((string)detailTarget.Values[slot]);
+												strings.Add((string)detailValue);
+												detailTarget.Values[slot] = strings;
 											}
 										}
 										else
 										{
-											f4.Values[num7] = obj;
-											f4.FilledCount++;
+											detailTarget.Values[slot] = detailValue;
+											detailTarget.FilledCount++;
 										}
 									}
 									catch
@@ -1288,42 +1288,42 @@ internal class ContactFieldSync
 							}
 						}
 						while (detail.GetNext());
-						if (f4 != null)
+						if (detailTarget != null)
 						{
-							this.JoinListValues(f4, type);
+							this.JoinListValues(detailTarget, listType);
 						}
 					}
 					detail.EndSelect();
 				}
-				foreach (ContactFieldSync.ContactTarget current8 in dictionary.Values)
+				foreach (ContactFieldSync.ContactTarget target in batch.Values)
 				{
-					int num8 = this.detailColumns.Count;
+					int columnCount = this.detailColumns.Count;
 					// Targets without detail rows still get a full set of null slots. The defaults
 					// from JoinListValues then decide whether they count as filled.
-					if (current8.Values == null)
+					if (target.Values == null)
 					{
-						current8.Values = new List<object>(num8);
-						for (int num9 = 0; num9 < num8; num9++)
+						target.Values = new List<object>(columnCount);
+						for (int i = 0; i < columnCount; i++)
 						{
-							current8.Values.Add(null);
+							target.Values.Add(null);
 						}
-						this.JoinListValues(current8, type);
+						this.JoinListValues(target, listType);
 					}
 					detail.Clear();
-					detail.Client_Id = current8.ClientId;
-					detail.Contact_Number = unchecked((int)current8.ContactNumber);
+					detail.Client_Id = target.ClientId;
+					detail.Contact_Number = unchecked((int)target.ContactNumber);
 					detail.Type_Id = this.typeId;
 					bool remove = false;
 					object value = null;
 					// If any column is still unfilled, the stored value is removed rather than
 					// calculated.
-					if (current8.FilledCount < num8)
+					if (target.FilledCount < columnCount)
 					{
 						remove = true;
 					}
 					else
 					{
-						value = this.program.Evaluate(current8);
+						value = this.program.Evaluate(target);
 						this.NormalizeValue(ref value);
 						if (value == null)
 						{
@@ -1354,14 +1354,14 @@ internal class ContactFieldSync
 						if (!remove)
 						{
 							detail.Clear();
-							detail.Client_Id = current8.ClientId;
-							detail.Contact_Number = unchecked((int)current8.ContactNumber);
+							detail.Client_Id = target.ClientId;
+							detail.Contact_Number = unchecked((int)target.ContactNumber);
 							detail.Type_Id = this.typeId;
 							this.WriteDetailValue(detail, value);
 							detail.Insert();
 						}
 					}
-					num2 += 1;
+					recordsDone += 1;
 				}
 				// The pause happens only while more batches remain, to slow the load on the
 				// database.
@@ -1374,7 +1374,7 @@ internal class ContactFieldSync
 				if (progressCallback.ToInt64() != 0L)
 				{
 					UdfCalculation.ProgressCallback callback = (UdfCalculation.ProgressCallback)Marshal.GetDelegateForFunctionPointer(progressCallback, typeof(UdfCalculation.ProgressCallback));
-					callback(num2);
+					callback(recordsDone);
 				}
 			}
 			if (clients != null)
