@@ -991,7 +991,7 @@ internal class ContactFieldSync
 									{
 										LookupCache.FillContactColumns(contactTarget, clients, this.fieldColumns, connectionKey);
 									}
-									// Links each waitingContacts contact to the address record whose
+									// Links each waiting contact to the address record whose
 									// contact number matches its AddressId, then copies the
 									// address columns into it.
 									foreach (ContactFieldSync.ContactTarget target in waitingContacts)
