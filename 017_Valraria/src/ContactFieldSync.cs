@@ -29,9 +29,8 @@ internal class ContactFieldSync
 	/// </summary>
 	public static int StripFlag4096(int s)
 	{
-		bool flag = (s & 4096) == 4096;
 		int result;
-		if (flag)
+		if ((s & 4096) == 4096)
 		{
 			result = s - 4096;
 		}
@@ -1407,9 +1406,8 @@ internal class ContactFieldSync
 	public static object ReadDetailValue(IDetail detail)
 	{
 		int style_Id = detail.Style_Id;
-		bool flag = (style_Id & 768) == 768;
 		object result;
-		if (flag)
+		if ((style_Id & 768) == 768)
 		{
 			result = detail.AlphaNumericCol;
 		}
