@@ -1421,7 +1421,7 @@ internal class ContactFieldSync
 			{
 				if ((style_Id & 512) == 512)
 				{
-					result = (double)detail.NumericCol;
+					result = detail.NumericCol;
 				}
 				else
 				{
