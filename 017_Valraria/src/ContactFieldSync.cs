@@ -1245,7 +1245,7 @@ internal class ContactFieldSync
 							}
 							// Type_Id is reduced to its low 16 bits before the lookup. For
 							// example, 0x10005 is looked up as 5.
-							if (detailTarget != null && rangeIndexes.ContainsKey((int)((ushort)detail.Type_Id)))
+							if (detailTarget != null && rangeIndexes.ContainsKey((ushort)detail.Type_Id))
 							{
 								object detailValue = ContactFieldSync.ReadDetailValue(detail);
 								if (detailValue != null)
@@ -1254,7 +1254,7 @@ internal class ContactFieldSync
 									// the row is skipped and the rest of the batch continues.
 									try
 									{
-										int slot = rangeIndexes[(int)((ushort)detail.Type_Id)];
+										int slot = rangeIndexes[(ushort)detail.Type_Id];
 										// A second string for the same column turns the slot into
 										// a List<string>. That list is later sorted and joined. A
 										// repeated string does not raise FilledCount again, so
