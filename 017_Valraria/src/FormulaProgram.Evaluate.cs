@@ -21,7 +21,7 @@ internal partial class FormulaProgram
 				string key = reference.FirstOffset.ToString() + ResourceStringDecoder.LookupString(25424) + reference.SecondOffset.ToString();
 				MetadataToken field = LookupCache.FindFieldByName(key, template);
 				// A second range resolving to the same ordinal would throw on Add.
-				this.rangeIndexMap.Add((int)field.Ordinal, reference.SlotIndex);
+				this.rangeIndexMap.Add(field.Ordinal, reference.SlotIndex);
 			}
 		}
 		return this.rangeIndexMap;
