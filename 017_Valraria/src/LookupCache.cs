@@ -1306,7 +1306,7 @@ internal static class LookupCache
                 case 29:
                     // Amount was set by the opportunity fill for column 29; this re-stores it as a
                     // double.
-                    target.ValueList[index] = (double)target.Amount;
+                    target.ValueList[index] = target.Amount;
                     break;
             }
 
@@ -1905,7 +1905,7 @@ internal static class LookupCache
 
                 case 18:
 
-                    target.ValueList.Add((double)csCase.Fee);
+                    target.ValueList.Add(csCase.Fee);
                     break;
 
 
@@ -1978,13 +1978,13 @@ internal static class LookupCache
 
                 case 28:
 
-                    target.ValueList.Add((double)csCase.BillRate);
+                    target.ValueList.Add(csCase.BillRate);
                     break;
 
 
                 case 29:
 
-                    target.ValueList.Add((double)csCase.BillableTime);
+                    target.ValueList.Add(csCase.BillableTime);
                     break;
 
 
@@ -2035,12 +2035,12 @@ internal static class LookupCache
                     if ((3 == opportunity.Status))
                     {
 
-                        target.ValueList.Add((double)opportunity.Actual_Revenue);
+                        target.ValueList.Add(opportunity.Actual_Revenue);
                     }
 
                     else
 
-                        target.ValueList.Add((double)opportunity.Forecast_Revenue);
+                        target.ValueList.Add(opportunity.Forecast_Revenue);
 
                     break;
 
@@ -2098,7 +2098,7 @@ internal static class LookupCache
 
                 case 10:
 
-                    target.ValueList.Add((double)opportunity.Cost);
+                    target.ValueList.Add(opportunity.Cost);
                     break;
                 case 11:
                     string startDate = opportunity.Start_Date;
@@ -2292,7 +2292,7 @@ internal static class LookupCache
 
                 case 5:
 
-                    target.ValueList.Add((double)campaign.Actual_Revenue);
+                    target.ValueList.Add(campaign.Actual_Revenue);
                     break;
                 case 6:
                     if (campaign.FinishTime.Length != 0)
@@ -2336,7 +2336,7 @@ internal static class LookupCache
 
                 case 10:
 
-                    target.ValueList.Add((double)campaign.Budget);
+                    target.ValueList.Add(campaign.Budget);
                     break;
                 case 11:
                     string startDate = campaign.Start_Date;
@@ -2437,13 +2437,13 @@ internal static class LookupCache
 
                 case 29:
 
-                    target.ValueList.Add((double)campaign.Calculated_Won_Revenue);
+                    target.ValueList.Add(campaign.Calculated_Won_Revenue);
                     break;
 
 
                 case 30:
 
-                    target.ValueList.Add((double)campaign.Calculated_InProgress_Revenue);
+                    target.ValueList.Add(campaign.Calculated_InProgress_Revenue);
                     break;
 
 
