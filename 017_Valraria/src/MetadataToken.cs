@@ -45,7 +45,7 @@ internal class MetadataToken
     this.TokenKind = TokenType.FIELD_UNKNOWN;
     this.Major = 0U;
     this.Minor = 0U;
-    this.Ordinal = (ushort) 0;
+    this.Ordinal = 0;
     this.Flags = 0U;
     this.Rid = 0U;
     this.Prefix = "";
@@ -62,7 +62,7 @@ internal class MetadataToken
     this.Prefix = prefix;
     this.Major = 0U;
     this.Minor = 0U;
-    this.Ordinal = (ushort) 0;
+    this.Ordinal = 0;
     this.Flags = 0U;
     this.Principal = "";
   }
@@ -109,7 +109,7 @@ internal class MetadataToken
       groupMembers.EndSelect();
       // Each COM object is released before returning so the host object is not held until
       // finalization.
-      ComObjects.Release((object) groupMembers);
+      ComObjects.Release(groupMembers);
       return result;
     }
     IUsers users = (IUsers) host.CreateObject(ResourceStringDecoder.LookupString(26503), database);
@@ -120,7 +120,7 @@ internal class MetadataToken
     if (users.Select(1) && (users.Rights_Client & 512) == 512)
       result = true;
     users.EndSelect();
-    ComObjects.Release((object) users);
+    ComObjects.Release(users);
     return result;
   }
 }
