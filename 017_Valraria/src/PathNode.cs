@@ -12,7 +12,7 @@ internal class PathNode
     this.Serial = serial;
     this.Rank = rank;
     this.Label = label;
-    this.Parent = (PathNode) null;
+    this.Parent = null;
   }
 
   /// <summary>
