@@ -362,9 +362,9 @@ namespace Valraria.SharedUtilities.Calculation
 						maRecordCache.Details.SubFilterEnd();
 						
 						//	keep only the first list position of each type
-						if (!typeIdToListPos.ContainsKey((int)formulaObject.Ordinal))
+						if (!typeIdToListPos.ContainsKey(formulaObject.Ordinal))
 						{
-							typeIdToListPos.Add((int)formulaObject.Ordinal,i);
+							typeIdToListPos.Add(formulaObject.Ordinal,i);
 						}
 					}
 				}
@@ -377,11 +377,11 @@ namespace Valraria.SharedUtilities.Calculation
 					{
 						object convertedValue = ContactFieldSync.ReadDetailValue(maRecordCache.Details);
 						//	some multi-select udfs cause null values to come in - skip these.
-						if (null != convertedValue && typeIdToListPos.ContainsKey((int)maRecordCache.Details.Type_Id))
+						if (null != convertedValue && typeIdToListPos.ContainsKey(maRecordCache.Details.Type_Id))
 						{
 							try
 							{
-								int fieldListId = typeIdToListPos[(int)maRecordCache.Details.Type_Id];
+								int fieldListId = typeIdToListPos[maRecordCache.Details.Type_Id];
 
 								// A second string row for the same type id turns the slot into a
 								// List<string>. Non-string values simply overwrite the slot.
@@ -685,7 +685,7 @@ namespace Valraria.SharedUtilities.Calculation
 				}
 				else if (FormulaType.MANDATORY_CONDITION == recordType)
 				{
-					if ((ReturnType)ReturnType.TYPE_BOOLEAN != parsedFormulaComponent.ResultType)
+					if (ReturnType.TYPE_BOOLEAN != parsedFormulaComponent.ResultType)
 					{
 						return (uint)UdfCalculation.ErrorConstant.ERROR_EXPRESSION_NOT_CONDITION_TYPE;
 					}
