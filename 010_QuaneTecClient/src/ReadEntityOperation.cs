@@ -48,7 +48,7 @@ namespace QuaneTec.Client
             // Calls this only after a successful reply; jdata is null otherwise and enumeration
             // throws.
             foreach (var t in jdata.AsJEnumerable()) {
-                var o = (MxObject)schema.CreateObject();
+                var o = schema.CreateObject();
                 transformer.Deserialize(null, t, ref o);
                 // An object that is not a T is yielded as null rather than skipped.
                 var v = o as T;
