@@ -106,7 +106,7 @@ namespace QuaneTec.Client.Object
 		/// </summary>
 		public static bool IsPublic(string v, bool mxKey = false)
 		{
-			if (mxKey) return v == (string)MxUidKey.Public.Value;
+			if (mxKey) return v == MxUidKey.Public.Value;
 			return (v == "" || v == MxUidKey.Public.Uid);
 		}
 
