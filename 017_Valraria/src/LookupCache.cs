@@ -217,10 +217,10 @@ internal static class LookupCache
     public static bool TryGetField(string Value, TableID TableId, string sConnectionString, ref string LookupValue)
     {
 
-        MetadataToken l1 = FindCachedField(Value, TableId, sConnectionString);
-        if (l1 == null)
+        MetadataToken field = FindCachedField(Value, TableId, sConnectionString);
+        if (field == null)
             return false;
-        LookupValue = l1.Describe();
+        LookupValue = field.Describe();
 
         return true;
     }
@@ -459,13 +459,13 @@ internal static class LookupCache
     /// </summary>
     /// <param name="iDataMachineID">The Data machine id</param>
     /// <param name="iSeqNum">The Sequence_Num</param>
-    /// <param name="host1">The ma_host object</param>
+    /// <param name="host">The ma_host object</param>
     /// <param name="sConnectionString">An ODBC connection</param>
     /// <returns></returns>
-    public static MetadataToken LoadDetailDefinition(UInt32 iDataMachineID, UInt32 iSeqNum, BridaTix.IMaHost host1, string sConnectionString)
+    public static MetadataToken LoadDetailDefinition(UInt32 iDataMachineID, UInt32 iSeqNum, BridaTix.IMaHost host, string sConnectionString)
     {
         MetadataToken result = null;
-        BridaTix.IDetailDefs detailDefs = (BridaTix.IDetailDefs)host1.CreateObject("ma.DetailDefs", sConnectionString);
+        BridaTix.IDetailDefs detailDefs = (BridaTix.IDetailDefs)host.CreateObject("ma.DetailDefs", sConnectionString);
         detailDefs.Clear();
         detailDefs.Data_Machine_Id = (int)iDataMachineID;
         detailDefs.Sequence_Number = (int)iSeqNum;
@@ -558,7 +558,7 @@ internal static class LookupCache
         // Get standard lookups
 
         List<MetadataToken> standardFields = GetStandardFields();
-        Dictionary<string, string> dict2 = new Dictionary<string, string>();
+        Dictionary<string, string> localizedStrings = new Dictionary<string, string>();
         BridaTix.ICustomizationString customStrings = (BridaTix.ICustomizationString)host.CreateObject("ma.CustomizationString", sConnString);
 
         customStrings.Clear();
@@ -577,9 +577,9 @@ internal static class LookupCache
 
             do
             {
-                if ((dict2.ContainsKey(customStrings.Resource_Id) == false))
+                if ((localizedStrings.ContainsKey(customStrings.Resource_Id) == false))
                 {
-                    dict2.Add(customStrings.Resource_Id, customStrings.Value);
+                    localizedStrings.Add(customStrings.Resource_Id, customStrings.Value);
                 }
             }
 
@@ -592,9 +592,9 @@ internal static class LookupCache
             string prefix = standardField.Prefix;
             // A standard field is renamed only when a non-empty localized string exists for its
             // prefix, so the lookup key below uses the localized name.
-            if (dict2.ContainsKey(prefix))
+            if (localizedStrings.ContainsKey(prefix))
             {
-                string localized = dict2[prefix];
+                string localized = localizedStrings[prefix];
                 if (localized.Length > 0)
                 {
                     standardField.Name = localized;
@@ -613,7 +613,7 @@ internal static class LookupCache
         }
 
         BridaTix.IDetailDefs detailDefs = (BridaTix.IDetailDefs)host.CreateObject("ma.DetailDefs", sConnString);
-        Dictionary<uint, PathNode> dict3 = new Dictionary<uint, PathNode>();
+        Dictionary<uint, PathNode> folderNodes = new Dictionary<uint, PathNode>();
         detailDefs.Clear();
         // Style 1024 rows are folder nodes used to build name paths, kept by type id with the
         // first occurrence winning.
@@ -626,71 +626,71 @@ internal static class LookupCache
             do
             {
 
-                if (dict3.ContainsKey((uint)detailDefs.Type_Id) == false)
+                if (folderNodes.ContainsKey((uint)detailDefs.Type_Id) == false)
                 {
 
-                    dict3.Add((uint)detailDefs.Type_Id, new PathNode((uint)detailDefs.Type_Id, (uint)detailDefs.Code_Id, (uint)ContactFieldSync.StripFlag4096(detailDefs.Client_Type), detailDefs.Description));
+                    folderNodes.Add((uint)detailDefs.Type_Id, new PathNode((uint)detailDefs.Type_Id, (uint)detailDefs.Code_Id, (uint)ContactFieldSync.StripFlag4096(detailDefs.Client_Type), detailDefs.Description));
                 }
 
             }
 
             while (detailDefs.GetNext() == true);
         detailDefs.EndSelect();
-        foreach (PathNode node in dict3.Values)
+        foreach (PathNode node in folderNodes.Values)
         {
             // Parents are linked only after all nodes are read, so order of rows does not matter;
             // a serial of 0 or an unknown serial leaves the node at the top.
-            if (((node.Serial != 0) && dict3.ContainsKey(node.Serial)))
+            if (((node.Serial != 0) && folderNodes.ContainsKey(node.Serial)))
             {
-                node.Parent = dict3[node.Serial];
+                node.Parent = folderNodes[node.Serial];
             }
 
         }
 
         Dictionary<int, string> priorities = new Dictionary<int, string>();
         // Each label uses the localized string when present and the English text otherwise.
-        priorities.Add(57900, GetResourceString(dict2, "SYS24900", "High"));
-        priorities.Add(57901, GetResourceString(dict2, "SYS24901", "Medium"));
-        priorities.Add(57902, GetResourceString(dict2, "SYS24902", "Low"));
+        priorities.Add(57900, GetResourceString(localizedStrings, "SYS24900", "High"));
+        priorities.Add(57901, GetResourceString(localizedStrings, "SYS24901", "Medium"));
+        priorities.Add(57902, GetResourceString(localizedStrings, "SYS24902", "Low"));
         labels.Add(SYSITEM.CS_PRIORITY, priorities);
 
         // Severity shares the same dictionary instance as priority, so changing one changes both.
         labels.Add(SYSITEM.CS_SEVERITY, priorities);
         Dictionary<int, string> territoryStatus = new Dictionary<int, string>();
-        territoryStatus.Add(0, GetResourceString(dict2, "SYS24922", "No Change"));
-        territoryStatus.Add(1, GetResourceString(dict2, "SYS24763", "Assigned"));
-        territoryStatus.Add(101, GetResourceString(dict2, "SYS24772", "User Updated"));
-        territoryStatus.Add(102, GetResourceString(dict2, "SYS24768", "User Assigned"));
-        territoryStatus.Add(201, GetResourceString(dict2, "SYS24894", "Closed"));
+        territoryStatus.Add(0, GetResourceString(localizedStrings, "SYS24922", "No Change"));
+        territoryStatus.Add(1, GetResourceString(localizedStrings, "SYS24763", "Assigned"));
+        territoryStatus.Add(101, GetResourceString(localizedStrings, "SYS24772", "User Updated"));
+        territoryStatus.Add(102, GetResourceString(localizedStrings, "SYS24768", "User Assigned"));
+        territoryStatus.Add(201, GetResourceString(localizedStrings, "SYS24894", "Closed"));
         labels.Add(SYSITEM.AB_TERRITORY_STATUS, territoryStatus);
 
         Dictionary<int, string> oppStatus = new Dictionary<int, string>();
-        oppStatus.Add(0, GetResourceString(dict2, "SYS24897", "Not Started"));
-        oppStatus.Add(1, GetResourceString(dict2, "SYS24889", "In Progress"));
-        oppStatus.Add(2, GetResourceString(dict2, "SYS24771", "Complete"));
-        oppStatus.Add(3, GetResourceString(dict2, "SYS24767", "Unsuccessful"));
-        oppStatus.Add(4, GetResourceString(dict2, "SYS24780", "Hold"));
-        oppStatus.Add(5, GetResourceString(dict2, "SYS24914", "Closed"));
-        oppStatus.Add(6, GetResourceString(dict2, "SYS24740", "Won"));
+        oppStatus.Add(0, GetResourceString(localizedStrings, "SYS24897", "Not Started"));
+        oppStatus.Add(1, GetResourceString(localizedStrings, "SYS24889", "In Progress"));
+        oppStatus.Add(2, GetResourceString(localizedStrings, "SYS24771", "Complete"));
+        oppStatus.Add(3, GetResourceString(localizedStrings, "SYS24767", "Unsuccessful"));
+        oppStatus.Add(4, GetResourceString(localizedStrings, "SYS24780", "Hold"));
+        oppStatus.Add(5, GetResourceString(localizedStrings, "SYS24914", "Closed"));
+        oppStatus.Add(6, GetResourceString(localizedStrings, "SYS24740", "Won"));
         labels.Add(SYSITEM.OP_STATUS, oppStatus);
 
         Dictionary<int, string> campaignStatus = new Dictionary<int, string>();
 
-        campaignStatus.Add(0, GetResourceString(dict2, "SYS24935", "Not Started"));
-        campaignStatus.Add(1, GetResourceString(dict2, "SYS24799", "In Progress"));
-        campaignStatus.Add(2, GetResourceString(dict2, "SYS24783", "Complete"));
-        campaignStatus.Add(3, GetResourceString(dict2, "SYSSYS335", "Scheduled"));
-        campaignStatus.Add(4, GetResourceString(dict2, "SYSSYS336", "Running"));
-        campaignStatus.Add(5, GetResourceString(dict2, "SYS24914", "Closed"));
-        campaignStatus.Add(6, GetResourceString(dict2, "SYS24740", "Won"));
-        campaignStatus.Add(99, GetResourceString(dict2, "SYSSYS384", "Lead"));
+        campaignStatus.Add(0, GetResourceString(localizedStrings, "SYS24935", "Not Started"));
+        campaignStatus.Add(1, GetResourceString(localizedStrings, "SYS24799", "In Progress"));
+        campaignStatus.Add(2, GetResourceString(localizedStrings, "SYS24783", "Complete"));
+        campaignStatus.Add(3, GetResourceString(localizedStrings, "SYSSYS335", "Scheduled"));
+        campaignStatus.Add(4, GetResourceString(localizedStrings, "SYSSYS336", "Running"));
+        campaignStatus.Add(5, GetResourceString(localizedStrings, "SYS24914", "Closed"));
+        campaignStatus.Add(6, GetResourceString(localizedStrings, "SYS24740", "Won"));
+        campaignStatus.Add(99, GetResourceString(localizedStrings, "SYSSYS384", "Lead"));
         labels.Add(SYSITEM.CA_STATUS, campaignStatus);
 
         Dictionary<int, string> campaignTypes = new Dictionary<int, string>();
-        campaignTypes.Add(10, GetResourceString(dict2, "SYS24901", "Email"));
-        campaignTypes.Add(15, GetResourceString(dict2, "SYSSYS343", "SMS/Text"));
-        campaignTypes.Add(20, GetResourceString(dict2, "SYS24913", "Web"));
-        campaignTypes.Add(30, GetResourceString(dict2, "SYSSYS363", "Regular Mail"));
+        campaignTypes.Add(10, GetResourceString(localizedStrings, "SYS24901", "Email"));
+        campaignTypes.Add(15, GetResourceString(localizedStrings, "SYSSYS343", "SMS/Text"));
+        campaignTypes.Add(20, GetResourceString(localizedStrings, "SYS24913", "Web"));
+        campaignTypes.Add(30, GetResourceString(localizedStrings, "SYSSYS363", "Regular Mail"));
         labels.Add(SYSITEM.CA_TYPE, campaignTypes);
 
         detailDefs.Clear();
@@ -739,25 +739,25 @@ internal static class LookupCache
                     string description = detailDefs.Description;
                     if ((detailDefs.Type_Id == 58850))
                     {
-                        description = GetResourceString(dict2, "SYS24783", "Title");
+                        description = GetResourceString(localizedStrings, "SYS24783", "Title");
                     }
 
                     if ((detailDefs.Type_Id == 58852))
                     {
-                        description = GetResourceString(dict2, "SYS24787", "Firm");
+                        description = GetResourceString(localizedStrings, "SYS24787", "Firm");
                     }
 
                     if ((detailDefs.Type_Id == 58853))
                     {
-                        description = GetResourceString(dict2, "SYS24778", "Department");
+                        description = GetResourceString(localizedStrings, "SYS24778", "Department");
                     }
 
                     uint codeId = ((uint)detailDefs.Code_Id);
                     if (((codeId > 0)
-                                && dict3.ContainsKey(codeId)))
+                                && folderNodes.ContainsKey(codeId)))
                     {
                         // Prefixes the folder path of the definition's code id to its description.
-                        description = (dict3[codeId].GetPath() + description);
+                        description = (folderNodes[codeId].GetPath() + description);
                     }
 
                     MetadataToken field = new MetadataToken(tableId, description);
@@ -861,12 +861,12 @@ internal static class LookupCache
     /// detail records.
     /// </summary>
     /// <param name="sConnString">The ODBC connection</param>
-    /// <param name="host1">The Valraria Host</param>
-    public static void ForceReload(string sConnString, BridaTix.IMaHost host1)
+    /// <param name="host">The Valraria Host</param>
+    public static void ForceReload(string sConnString, BridaTix.IMaHost host)
     {
 
 
-        LoadCache(sConnString, host1, true);
+        LoadCache(sConnString, host, true);
 
 
     }
@@ -876,10 +876,10 @@ internal static class LookupCache
     /// detail lookup objects.
     /// </summary>
     /// <param name="sConnString"></param>
-    /// <param name="host1"></param>
-    public static void EnsureCacheLoaded(string sConnString, BridaTix.IMaHost host1)
+    /// <param name="host"></param>
+    public static void EnsureCacheLoaded(string sConnString, BridaTix.IMaHost host)
     {
-        LoadCache(sConnString, host1, false);
+        LoadCache(sConnString, host, false);
     }
 
     /// <summary>
