@@ -75,7 +75,7 @@ namespace BridaTix
         string Salutation { get; set; }
         bool Select(int lMaxRowCount = 0);
         bool SelectByPartner(object p0, object p1);
-        bool SelectFromFavoriteList(int bmf);
+        bool SelectFromFavoriteList(int iFavoriteList);
         bool SelectWithList(byte[] cliIdList);
         int Sequence_Number { get; set; }
         void SetDetailIn(int iTopicListId, int udfDataType, string sTopicListIds, bool bNeg);
@@ -88,8 +88,8 @@ namespace BridaTix
         void SetEmailProfileFilter(string sSearch, string p1, bool bNeg, bool p3);
         void SetExactDetailIn(int udfTypeId, string sSearch, bool bNeg);
         void SetFilterEQ(object p0, string sSearch, bool bNeg, bool p3);
-        void SetFilterLike(string field, string search1, bool bNeg, bool p3);
-        void SetFilterRange(string sField, int territoryId, int territoryId2, bool bNeg, bool p4);
+        void SetFilterLike(string field, string sSearch, bool bNeg, bool p3);
+        void SetFilterRange(string sField, int iMin, int iMax, bool bNeg, bool p4);
         void SetMaxValue(string fieldName, string p1, bool p2);
         bool SetMinValue(string FieldName, object MinValue, bool bInclusive);
         void SetNoteFilter4(string sStartDate, string endDate, string sTypes, string p3, string sqlCreator, string sqlOwner, int searchType, string category, bool p8, bool boolWithAttachment, bool bNeg);
@@ -1119,7 +1119,7 @@ namespace BridaTix
         int Sequence_Number { get; set; }
         void SetDescription(string sDocName);
         void SetDocFilter(int parentType, string sParentValue, int iCratedDate, string sSubject, string sCreatedDate, string sToCreatedDate, string sDesc, string sRecipient, int iRawMinSize, string sSenderFolder, string sSenderKey, int iSender, bool p12, bool p13);
-        void SetEnumValue(object p0, string text4);
+        void SetEnumValue(object p0, string sEnumKeyList);
         void SetHeader(string sHeader);
         bool SetLikeValue(string FieldName, string LikeValue);
         bool SetRange(string FieldName, object MinValue, object MaxValue);
@@ -1226,7 +1226,7 @@ namespace BridaTix
         string RichText { get; set; }
         bool Select(int lMaxRowCount = 0);
         int Sequence_Number { get; set; }
-        void SetEnumValue(string p0, string text2);
+        void SetEnumValue(string p0, string sEnumKeyList);
         bool SetLikeValue(string FieldName, string LikeValue);
         void SetNoteFilter(int num6, string str16, int num2, string str, string str7, string str9, string p6, string str11, string itemStr, int itemInt, string str4, bool flag2, bool p12);
         bool SetRange(string FieldName, object MinValue, object MaxValue);
