@@ -62,7 +62,7 @@ internal partial class UdfFieldWriter : FieldMapper
                 }
                 // Returns null when the field cannot be created for this code, which is reported
                 // as a create denial as well.
-                field = this.__nffdd50dda2e596e1a951fe52<MxString>(code);
+                field = NewEmptyField<MxString>(code);
                 if (field == null)
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), code);
@@ -146,7 +146,7 @@ internal partial class UdfFieldWriter : FieldMapper
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
                 }
-                target = this.__nffdd50dda2e596e1a951fe52<MxTable>((UdfFieldCode)source.Schema.Code);
+                target = NewEmptyField<MxTable>((UdfFieldCode)source.Schema.Code);
                 if (target == null)
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
@@ -244,7 +244,7 @@ internal partial class UdfFieldWriter : FieldMapper
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
                 }
-                target = this.__nffdd50dda2e596e1a951fe52<MxDateTime>((UdfFieldCode)source.Schema.Code);
+                target = NewEmptyField<MxDateTime>((UdfFieldCode)source.Schema.Code);
                 if (target == null)
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
@@ -342,7 +342,7 @@ internal partial class UdfFieldWriter : FieldMapper
                 }
                 // The value is kept in an option table field, so later casts to MxTable depend on
                 // the target passed in being of that type.
-                target = this.__nffdd50dda2e596e1a951fe52<MxTable>((UdfFieldCode)source.Schema.Code);
+                target = NewEmptyField<MxTable>((UdfFieldCode)source.Schema.Code);
                 if (target == null)
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
@@ -424,7 +424,7 @@ internal partial class UdfFieldWriter : FieldMapper
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
                 }
-                target = this.__nffdd50dda2e596e1a951fe52<MxDouble>((UdfFieldCode)source.Schema.Code);
+                target = NewEmptyField<MxDouble>((UdfFieldCode)source.Schema.Code);
                 if (target == null)
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
@@ -507,7 +507,7 @@ internal partial class UdfFieldWriter : FieldMapper
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
                 }
-                target = this.__nffdd50dda2e596e1a951fe52<MxDouble>((UdfFieldCode)source.Schema.Code);
+                target = NewEmptyField<MxDouble>((UdfFieldCode)source.Schema.Code);
                 if (target == null)
                 {
                     throw new MxAccessDeniedException(ErrorCode.CreateAccessDenied, StringTableLoader.GetString(48462), (UdfFieldCode)source.Schema.Code);
@@ -836,9 +836,9 @@ internal partial class UdfFieldWriter : FieldMapper
     /// <summary>
     /// A new empty field of the code's definition, read from the UDF or, for a system field, the
     /// detail-field definitions of the code's key; null when no definition holds the code's type
-    /// or its field is not a T. (The name is the one the callers use.)
+    /// or its field is not a T.
     /// </summary>
-    protected T __nffdd50dda2e596e1a951fe52<T>(UdfFieldCode code) where T : MxField
+    protected T NewEmptyField<T>(UdfFieldCode code) where T : MxField
     {
         UdfDefinitionList list = code.isSystemUdf ? ASysUdf.ReadUdfDefinitionList(code.Key) : UdfHelper.ReadUdfDefinitionList(code.Key);
         UdfDefinition definition = null;
