@@ -41,7 +41,7 @@ class SecAccessList : Enum2List<SecAccessSchema, UidKey>, ISecAccess
 				foreach (var o in data)
 				{
 					if (sb.Length > 0)
-						sb.Append(X.comma);
+						sb.Append(SecScopeText.comma);
 					sb.Append(Schema != null ? Schema.GetDisplayValue(o) : o.Uid);
 				}
 

@@ -20,13 +20,13 @@ namespace Valraria.Model
 				
 				switch(s)
 				{
-				case X.read:
+				case SecScopeText.read:
 					CanRead = sh.CanRead(sd);
 					break;
-				case X.update:
+				case SecScopeText.update:
 					CanUpdate = sh.CanUpdate(sd);
 					break;
-				case X.delete:
+				case SecScopeText.delete:
 					CanDelete = sh.CanDelete(sd);
 					break;
 				}

@@ -16,7 +16,7 @@ namespace Valraria.Model
 	}
 
 	/// <summary>Separator and lower-case right names that the security fields match scope codes with.</summary>
-	internal static class X
+	internal static class SecScopeText
 	{
 		public const string comma = ",";
 		public const string read = "read";
