@@ -5,7 +5,7 @@ using Valraria.Model;
 using Valraria.Model.Access;
 
 /// <summary>
-/// The state and the start of the two hand-written iterators of FieldOptionAccess.6.cs, and the
+/// The state and the start of the two hand-written iterators of FieldOptionAccess.Iterators.cs, and the
 /// sales-stage handler that hands the first one out.
 /// </summary>
 internal partial class FieldOptionAccess

@@ -12,7 +12,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
         /// <exclude/>
         public IEnumerable<IProcessSetupObject> ReadProcess(ProcessSetupSchema schema, IScope scope, Clause q, FieldOption options)
         {
-            // Lazy: nothing is read until enumeration starts (the fuller reader in FieldOptionAccess.7.cs).
+            // Lazy: nothing is read until enumeration starts (the fuller reader in FieldOptionAccess.LazyReaders.cs).
             return ReadProcessSetups(schema, scope, q, options);
         }
 
@@ -51,7 +51,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IAcce
         /// <exclude/>
         public IEnumerable<IProcessStageSetupObject> ReadProcessStage(ProcessSetupKey key, ProcessStageSetupSchema schema, IScope scope, Clause q, FieldOption options)
         {
-            // Lazy like ReadProcess: only the stages of the given process (FieldOptionAccess.7.cs).
+            // Lazy like ReadProcess: only the stages of the given process (FieldOptionAccess.LazyReaders.cs).
             return ReadProcessStageSetups(schema, scope, key, q, options);
         }
 
