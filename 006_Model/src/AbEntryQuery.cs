@@ -61,60 +61,60 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     /// Tests run in order and the first match wins. Prefix (Any) tests must stay after the exact
     /// (Equals) tests they would otherwise capture.
     /// </summary>
-    internal override SecureRecordBase.ColumnBinding ResolveFieldType( MxFieldSchema msp, IScope oq ) {
-        if ( msp.Code.Equals( StringTableLoader.GetString( 16879 ) ) )
-            return CreateAbEntryKeyBinding( (KeySchema)msp );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 52191 ) ) )
-            return CreateAbEntryLinkBinding( (KeySchema)msp );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 52193 ) ) )
-            return CreateParentEntity( msp as AbEntrySchema, oq );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 29200 ) ) )
+    internal override SecureRecordBase.ColumnBinding ResolveFieldType( MxFieldSchema schema, IScope scope ) {
+        if ( schema.Code.Equals( StringTableLoader.GetString( 16879 ) ) )
+            return CreateAbEntryKeyBinding( (KeySchema)schema );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 52191 ) ) )
+            return CreateAbEntryLinkBinding( (KeySchema)schema );
+        else if ( schema.Code.Any( StringTableLoader.GetString( 52193 ) ) )
+            return CreateParentEntity( schema as AbEntrySchema, scope );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 29200 ) ) )
             return CreateRecordTypeBinding();
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54569 ) ) )
-            return CreateStringField( (StringSchema)msp );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54330 ) ) )
-            return CreateStringFieldWithDefault( (StringSchema)msp );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 16875 ) ) )
-            return CreateDisplayNameWithCompanyBinding( (StringSchema)msp );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54338 ) ) )
-            return CreateDisplayNameBinding( (StringSchema)msp );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 77319 ) ) )
-            return CreateRelatedEntity( msp.Code.ID, null, null );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 52200 ) ) )
-            return CreateRelatedEntity( msp.Code.ID, msp as AbEntrySchema, oq );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 54675 ) ) )
-            return CreateTerritoryBinding( msp as TerritorySchema, oq );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 53895 ) ) )
-            return CreateInt32KeyAccessorDefault<TerritoryKey>( (MxInt32KeySchema)msp );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 11848 ) ) )
-            return CreateUidKeyEnumBinding( msp as UidKeyEnumSchema );
-        else if ( msp.Match( StringTableLoader.GetString( 29978 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54569 ) ) )
+            return CreateStringField( (StringSchema)schema );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54330 ) ) )
+            return CreateStringFieldWithDefault( (StringSchema)schema );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 16875 ) ) )
+            return CreateDisplayNameWithCompanyBinding( (StringSchema)schema );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54338 ) ) )
+            return CreateDisplayNameBinding( (StringSchema)schema );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 77319 ) ) )
+            return CreateRelatedEntity( schema.Code.ID, null, null );
+        else if ( schema.Code.Any( StringTableLoader.GetString( 52200 ) ) )
+            return CreateRelatedEntity( schema.Code.ID, schema as AbEntrySchema, scope );
+        else if ( schema.Code.Any( StringTableLoader.GetString( 54675 ) ) )
+            return CreateTerritoryBinding( schema as TerritorySchema, scope );
+        else if ( schema.Code.Any( StringTableLoader.GetString( 53895 ) ) )
+            return CreateInt32KeyAccessorDefault<TerritoryKey>( (MxInt32KeySchema)schema );
+        else if ( schema.Code.Any( StringTableLoader.GetString( 11848 ) ) )
+            return CreateUidKeyEnumBinding( schema as UidKeyEnumSchema );
+        else if ( schema.Match( StringTableLoader.GetString( 29978 ) ) )
             return CreateAccessColumnSet( StringTableLoader.GetString( 29978 ) );
-        else if ( msp.Match( StringTableLoader.GetString( 32052 ) ) )
-            return CreateAccessDescriptor( StringTableLoader.GetString( 32052 ), oq );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 77322 ) ) )
-            return CreateIndexedKeyBinding( (KeySchema)msp );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 77343 ) ) )
-            return CreateIndexedEntity( msp as AbEntrySchema, oq );
-        else if ( msp is PhoneSchema )
-            return BuildPhoneFilter( (PhoneSchema)msp, oq );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54495 ) ) )
-            return CreatePhoneEnumBinding( (PhoneEnumSchema)msp, SqlClauseBuilder.EnsureScope( oq, StringTableLoader.GetString( 61127 ) ) );
-        else if ( msp is EmailSchema )
-            return BuildEmailFilter( (EmailSchema)msp, oq );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54562 ) ) )
-            return CreateEmailEnumBinding( (EmailEnumSchema)msp, SqlClauseBuilder.EnsureScope( oq, StringTableLoader.GetString( 61127 ) ) );
-        else if ( msp is AddressSchema )
-            return CreateAddressBinding( (AddressSchema)msp, oq );
+        else if ( schema.Match( StringTableLoader.GetString( 32052 ) ) )
+            return CreateAccessDescriptor( StringTableLoader.GetString( 32052 ), scope );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 77322 ) ) )
+            return CreateIndexedKeyBinding( (KeySchema)schema );
+        else if ( schema.Code.Any( StringTableLoader.GetString( 77343 ) ) )
+            return CreateIndexedEntity( schema as AbEntrySchema, scope );
+        else if ( schema is PhoneSchema )
+            return BuildPhoneFilter( (PhoneSchema)schema, scope );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54495 ) ) )
+            return CreatePhoneEnumBinding( (PhoneEnumSchema)schema, SqlClauseBuilder.EnsureScope( scope, StringTableLoader.GetString( 61127 ) ) );
+        else if ( schema is EmailSchema )
+            return BuildEmailFilter( (EmailSchema)schema, scope );
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54562 ) ) )
+            return CreateEmailEnumBinding( (EmailEnumSchema)schema, SqlClauseBuilder.EnsureScope( scope, StringTableLoader.GetString( 61127 ) ) );
+        else if ( schema is AddressSchema )
+            return CreateAddressBinding( (AddressSchema)schema, scope );
         else
-            return base.ResolveFieldType( msp, oq );
+            return base.ResolveFieldType( schema, scope );
     }
 
-    internal SecureRecordBase.ColumnBinding CreateAbEntryKeyBinding( KeySchema msp ) {
-        if ( msp.Code.DescentFrom( StringTableLoader.GetString( 77345 ), StringTableLoader.GetString( 16533 ) ) )
-            return new SqlClauseBuilder.EntityKeyBinding<AbEntryDefaultKey>( msp, GetOrAddField( StringTableLoader.GetString( 46210 ), true ) );
+    internal SecureRecordBase.ColumnBinding CreateAbEntryKeyBinding( KeySchema schema ) {
+        if ( schema.Code.DescentFrom( StringTableLoader.GetString( 77345 ), StringTableLoader.GetString( 16533 ) ) )
+            return new SqlClauseBuilder.EntityKeyBinding<AbEntryDefaultKey>( schema, GetOrAddField( StringTableLoader.GetString( 46210 ), true ) );
         else
-            return new AbEntryRefColumn( msp, GetOrAddField( StringTableLoader.GetString( 46210 ), true ), GetOrAddField( StringTableLoader.GetString( 46228 ), true ), GetOrAddField( StringTableLoader.GetString( 46084 ), true ) );
+            return new AbEntryRefColumn( schema, GetOrAddField( StringTableLoader.GetString( 46210 ), true ), GetOrAddField( StringTableLoader.GetString( 46228 ), true ), GetOrAddField( StringTableLoader.GetString( 46084 ), true ) );
     }
 
     internal RecordTypeBinding CreateRecordTypeBinding() {
@@ -122,17 +122,17 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return new RecordTypeBinding( StringTableLoader.GetString( 16571 ) ) { typeColumn = xr };
     }
 
-    internal SqlClauseBuilder.EntityKeyBinding<AbEntryKey> CreateAbEntryLinkBinding( KeySchema msp ) {
-        return new AbEntryLinkColumn( msp.Code.ID, GetOrAddField( StringTableLoader.GetString( 46210 ), true ), GetOrAddField( StringTableLoader.GetString( 46228 ), true ), GetOrAddField( StringTableLoader.GetString( 46084 ), true ) );
+    internal SqlClauseBuilder.EntityKeyBinding<AbEntryKey> CreateAbEntryLinkBinding( KeySchema schema ) {
+        return new AbEntryLinkColumn( schema.Code.ID, GetOrAddField( StringTableLoader.GetString( 46210 ), true ), GetOrAddField( StringTableLoader.GetString( 46228 ), true ), GetOrAddField( StringTableLoader.GetString( 46084 ), true ) );
     }
 
-    internal AbEntryEntity CreateParentEntity( AbEntrySchema ps, IScope oq ) {
+    internal AbEntryEntity CreateParentEntity( AbEntrySchema ps, IScope scope ) {
         // Joined entities exist only in SearchMode; outside it the property gets no binding and
         // BuildMultiValueProperties drops the null.
         if ( !SearchMode )
             return null;
         return new AbEntryQuery( Context, null, StringTableLoader.GetString( 17144 ) ) { SearchMode = true }.
-            CreateEntity( this, ps, oq, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 85598 ), string.Format( StringTableLoader.GetString( 77360 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 85598 ) ), !Context.ImGod, StringTableLoader.GetString( 91753 ), StringTableLoader.GetString( 46228 ),
+            CreateEntity( this, ps, scope, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 85598 ), string.Format( StringTableLoader.GetString( 77360 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 85598 ) ), !Context.ImGod, StringTableLoader.GetString( 91753 ), StringTableLoader.GetString( 46228 ),
                          ( id, ct ) => ct != 0
                         );
     }
@@ -164,27 +164,27 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return new DisplayNameWithCompanyBinding( ss, GetOrAddField( StringTableLoader.GetString( 65712 ), true ), GetOrAddField( StringTableLoader.GetString( 77197 ), true ), GetOrAddField( StringTableLoader.GetString( 77202 ), true ), GetOrAddField( StringTableLoader.GetString( 77221 ), true ), GetOrAddField( StringTableLoader.GetString( 77229 ), true ) );
     }
 
-    public SecureRecordBase.ColumnBinding CreateAddressBinding( AddressSchema ads, IScope oq ) {
+    public SecureRecordBase.ColumnBinding CreateAddressBinding( AddressSchema ads, IScope scope ) {
         // Address bindings need a join and so are only built in SearchMode.
         if ( !SearchMode )
             return null;
         SecureRecordBase.TypedAliasedName alias = GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), AddressJoinAlias );
-        return new AddressSqlBuilder( Context, null, StringTableLoader.GetString( 17144 ) ) { SearchMode = true }.BuildAddressObject( this, ads, oq, alias );
+        return new AddressSqlBuilder( Context, null, StringTableLoader.GetString( 17144 ) ) { SearchMode = true }.BuildAddressObject( this, ads, scope, alias );
     }
 
-    internal SqlClauseBuilder.GeoLocationMapping CreateGeoLocationBinding( GeoLocationSchema gs, IScope oq ) {
+    internal SqlClauseBuilder.GeoLocationMapping CreateGeoLocationBinding( GeoLocationSchema gs, IScope scope ) {
         return new SqlClauseBuilder.GeoLocationMapping( gs, GetOrAddField( StringTableLoader.GetString( 30947 ), true ), GetOrAddField( StringTableLoader.GetString( 30937 ), true ) );
     }
 
-    protected SecureRecordBase.ColumnBinding CreateTerritoryBinding( TerritorySchema ts, IScope oq ) {
+    protected SecureRecordBase.ColumnBinding CreateTerritoryBinding( TerritorySchema ts, IScope scope ) {
         // Territory bindings need a join and so are only built in SearchMode.
         if ( !SearchMode )
             return null;
         return new TerritoryQueryBuilder( Context, null, StringTableLoader.GetString( 77235 ) ) { SearchMode = true }.
-            CreateTerritoryFilter( this, ts, oq, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 77246 ), string.Format( StringTableLoader.GetString( 77133 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 77246 ) ), false, StringTableLoader.GetString( 34031 ) );
+            CreateTerritoryFilter( this, ts, scope, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 77246 ), string.Format( StringTableLoader.GetString( 77133 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 77246 ) ), false, StringTableLoader.GetString( 34031 ) );
     }
 
-    internal AbEntryEntity CreateRelatedEntity( string s, AbEntrySchema ps, IScope oq ) {
+    internal AbEntryEntity CreateRelatedEntity( string s, AbEntrySchema ps, IScope scope ) {
         // Only SearchMode can nest the subquery this builds.
         if ( !SearchMode )
             return null;
@@ -209,8 +209,8 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         sub.AddFieldFromFactory( StringTableLoader.GetString( 33451 ), ( name, ordinal ) => new SecureRecordBase.DataColumn( keyAlias, name, StringTableLoader.GetString( 115389 ), ordinal, SqlDbType.VarChar, false, 24 ) );
         sub.AddFieldFromFactory( StringTableLoader.GetString( 33440 ), ( name, ordinal ) => new SecureRecordBase.DataColumn( keyAlias, name, StringTableLoader.GetString( 115271 ), ordinal, SqlDbType.Int, false, -1 ) );
 
-        if ( ps != null && oq != null ) {
-            iy = sub.BuildMultiValueProperties( ps, oq );
+        if ( ps != null && scope != null ) {
+            iy = sub.BuildMultiValueProperties( ps, scope );
             // The entry key is added when the requested properties do not already include it, so
             // every row can still be identified.
             if ( !iy.Exists( b => ModelHelpers.CaselessSysEqual( b.ID, StringTableLoader.GetString( 16879 ) ) ) )
@@ -241,12 +241,12 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return pw;
     }
 
-    internal PhoneEnumBinding CreatePhoneEnumBinding( PhoneEnumSchema ps, IScope oq ) {
+    internal PhoneEnumBinding CreatePhoneEnumBinding( PhoneEnumSchema ps, IScope scope ) {
         PhoneEnumBinding vi = new PhoneEnumBinding( ps );
 
         // The four slots are numbered 1 to 4, and PhoneEnumBinding.ReadInto relies on this order.
         for ( int index = 1; index <= 4; index++ )
-            vi.Items.Add( (SecureRecordBase.ColumnBinding)BuildPhoneItems( index, ps.Item, oq ) );
+            vi.Items.Add( (SecureRecordBase.ColumnBinding)BuildPhoneItems( index, ps.Item, scope ) );
 
         return vi;
     }
@@ -266,15 +266,15 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return new SqlClauseBuilder.UidKeyEnumBinding( uks, GetOrAddFieldBySchema( uks, true ) );
     }
 
-    internal IndexedKeyBinding CreateIndexedKeyBinding( KeySchema msp ) {
-        return new IndexedKeyBinding( msp, GetOrAddField( StringTableLoader.GetString( 36249 ), true ), GetOrAddField( StringTableLoader.GetString( 34094 ), true ) );
+    internal IndexedKeyBinding CreateIndexedKeyBinding( KeySchema schema ) {
+        return new IndexedKeyBinding( schema, GetOrAddField( StringTableLoader.GetString( 36249 ), true ), GetOrAddField( StringTableLoader.GetString( 34094 ), true ) );
     }
 
-    internal AbEntryEntity CreateIndexedEntity( AbEntrySchema ps, IScope oq ) {
+    internal AbEntryEntity CreateIndexedEntity( AbEntrySchema ps, IScope scope ) {
         if ( !SearchMode )
             return null;
         return new AbEntryQuery( Context, null, StringTableLoader.GetString( 17144 ) ) { SearchMode = true }.
-            CreateEntity( this, ps, oq, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 76883 ), string.Format( StringTableLoader.GetString( 76895 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 76883 ) ), false, StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 34094 ),
+            CreateEntity( this, ps, scope, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 76883 ), string.Format( StringTableLoader.GetString( 76895 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 76883 ) ), false, StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 34094 ),
                          ( id, ct ) => ct != 0
                         );
     }
@@ -284,19 +284,19 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     private SecureRecordBase.ColumnBinding CreateAccessColumnSet( string s ) {
         return new SecureRecordBase.AccessColumnSet( s, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
     }
-    private SecureRecordBase.ColumnBinding CreateAccessDescriptor( string s, IScope oq ) {
-        return new SecureRecordBase.AccessDescriptor( (Valraria.Model.Security.ISecHandler2LvlEx)Context.Security.AbEntryHandler, s, oq, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
+    private SecureRecordBase.ColumnBinding CreateAccessDescriptor( string s, IScope scope ) {
+        return new SecureRecordBase.AccessDescriptor( (Valraria.Model.Security.ISecHandler2LvlEx)Context.Security.AbEntryHandler, s, scope, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
     }
-    internal AbEntryEntity CreateEntity( SqlClauseBuilder c, AbEntrySchema ps, IScope oq, string gr, string o, string p, bool ge = false, string q = "client_id", string r = "contact_number", Func<string,int,bool> jm = null ) {
-        return CreateEntityById( c, ps.Code.ID, ps, oq, gr, o, p, ge, q, r, jm );
+    internal AbEntryEntity CreateEntity( SqlClauseBuilder c, AbEntrySchema ps, IScope scope, string gr, string o, string p, bool ge = false, string q = "client_id", string r = "contact_number", Func<string,int,bool> jm = null ) {
+        return CreateEntityById( c, ps.Code.ID, ps, scope, gr, o, p, ge, q, r, jm );
     }
-    internal AbEntryEntity CreateEntityById( SqlClauseBuilder c, string s, AbEntrySchema ps, IScope oq, string gr, string o, string p, bool ge = false, string q = "client_id", string r = "contact_number", Func<string,int,bool> jm = null ) {
+    internal AbEntryEntity CreateEntityById( SqlClauseBuilder c, string s, AbEntrySchema ps, IScope scope, string gr, string o, string p, bool ge = false, string q = "client_id", string r = "contact_number", Func<string,int,bool> jm = null ) {
         AbEntryEntity pw = new AbEntryEntity( s, jm );
 
         // Key columns are added before the select is written, so the statement text includes them.
         SecureRecordBase.DataColumn hn = GetOrAddField( StringTableLoader.GetString( 46210 ), true ), io = GetOrAddField( StringTableLoader.GetString( 46228 ), true );
-        if ( ps != null && oq != null )
-            pw.Items.AddRange( BuildMultiValueProperties( ps, oq ) );
+        if ( ps != null && scope != null )
+            pw.Items.AddRange( BuildMultiValueProperties( ps, scope ) );
 
         // ge adds access-related columns to the select so the joined rows can be checked against
         // the user's rights.
@@ -348,11 +348,11 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         foreach ( string vb in openedScope.GetScope() ) {
             string vc = vb;
             string vd = FieldCode.ParseScode( mvs.Code, ref vc );
-            MxFieldSchema msp = mvs.CreateProperty( vd );
-            if ( msp == null || ( msp.Code.Any( StringTableLoader.GetString( 54704 ) ) && openedScope.Contains( StringTableLoader.GetString( 54715 ) ) ) )
+            MxFieldSchema schema = mvs.CreateProperty( vd );
+            if ( schema == null || ( schema.Code.Any( StringTableLoader.GetString( 54704 ) ) && openedScope.Contains( StringTableLoader.GetString( 54715 ) ) ) )
                 continue;
 
-            SecureRecordBase.ColumnBinding ad = ResolveFieldType( msp, openedScope.GetPropertyScope( vd ) );
+            SecureRecordBase.ColumnBinding ad = ResolveFieldType( schema, openedScope.GetPropertyScope( vd ) );
             // A resolver may return null, for example outside SearchMode; such properties are
             // silently dropped.
             if ( ad != null )
@@ -528,68 +528,68 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return null;
     }
 
-    protected override string FormatValue( MxFieldSchema msp ) {
-        if ( msp.Code.Equals( StringTableLoader.GetString( 29200 ) ) )
+    protected override string FormatValue( MxFieldSchema schema ) {
+        if ( schema.Code.Equals( StringTableLoader.GetString( 29200 ) ) )
             return StringTableLoader.GetString( 33808 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54569 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54569 ) ) )
             return StringTableLoader.GetString( 48057 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54317 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54317 ) ) )
             return StringTableLoader.GetString( 34293 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54327 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54327 ) ) )
             return StringTableLoader.GetString( 34296 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54330 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54330 ) ) )
             return StringTableLoader.GetString( 74014 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 52163 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 52163 ) ) )
             return StringTableLoader.GetString( 34287 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 73927 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 73927 ) ) )
             return StringTableLoader.GetString( 74016 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 46257 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 46257 ) ) )
             return StringTableLoader.GetString( 34225 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 46165 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 46165 ) ) )
             return StringTableLoader.GetString( 34112 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 46383 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 46383 ) ) )
             return StringTableLoader.GetString( 17789 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 46170 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 46170 ) ) )
             return StringTableLoader.GetString( 34135 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 46184 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 46184 ) ) )
             return StringTableLoader.GetString( 34150 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 46284 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 46284 ) ) )
             return StringTableLoader.GetString( 17786 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54522 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54522 ) ) )
             return StringTableLoader.GetString( 33485 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54517 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54517 ) ) )
             return StringTableLoader.GetString( 33707 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54402 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54402 ) ) )
             return StringTableLoader.GetString( 33505 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54502 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54502 ) ) )
             return StringTableLoader.GetString( 33634 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 54433 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 54433 ) ) )
             return StringTableLoader.GetString( 34074 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 73942 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 73942 ) ) )
             return StringTableLoader.GetString( 34031 );
-        else if ( msp.Code.Equals( StringTableLoader.GetString( 73947 ) ) )
+        else if ( schema.Code.Equals( StringTableLoader.GetString( 73947 ) ) )
             return StringTableLoader.GetString( 34014 );
-        else if ( msp.Code.Is( StringTableLoader.GetString( 36798 ) ) )
+        else if ( schema.Code.Is( StringTableLoader.GetString( 36798 ) ) )
             return StringTableLoader.GetString( 34159 );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 11533 ) ) || msp.Code.Is( StringTableLoader.GetString( 36703 ), StringTableLoader.GetString( 73963 ) ) )
+        else if ( schema.Code.Any( StringTableLoader.GetString( 11533 ) ) || schema.Code.Is( StringTableLoader.GetString( 36703 ), StringTableLoader.GetString( 73963 ) ) )
             return StringTableLoader.GetString( 47988 );
-        else if ( msp.Code.Is( StringTableLoader.GetString( 11811 ) ) )
+        else if ( schema.Code.Is( StringTableLoader.GetString( 11811 ) ) )
             return StringTableLoader.GetString( 34159 );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 11531 ) ) || msp.Code.Is( StringTableLoader.GetString( 36680 ), StringTableLoader.GetString( 73862 ) ) )
+        else if ( schema.Code.Any( StringTableLoader.GetString( 11531 ) ) || schema.Code.Is( StringTableLoader.GetString( 36680 ), StringTableLoader.GetString( 73862 ) ) )
             return StringTableLoader.GetString( 47988 );
-        else if ( msp.Code.Is( StringTableLoader.GetString( 11838 ) ) )
+        else if ( schema.Code.Is( StringTableLoader.GetString( 11838 ) ) )
             return StringTableLoader.GetString( 34172 );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 11538 ) ) || msp.Code.Is( StringTableLoader.GetString( 36717 ), StringTableLoader.GetString( 73874 ) ) )
+        else if ( schema.Code.Any( StringTableLoader.GetString( 11538 ) ) || schema.Code.Is( StringTableLoader.GetString( 36717 ), StringTableLoader.GetString( 73874 ) ) )
             return StringTableLoader.GetString( 47996 );
-        else if ( msp.Code.Is( StringTableLoader.GetString( 11721 ) ) )
+        else if ( schema.Code.Is( StringTableLoader.GetString( 11721 ) ) )
             return StringTableLoader.GetString( 34049 );
-        else if ( msp.Code.Any( StringTableLoader.GetString( 11545 ) ) || msp.Code.Is( StringTableLoader.GetString( 36732 ), StringTableLoader.GetString( 73902 ) ) )
+        else if ( schema.Code.Any( StringTableLoader.GetString( 11545 ) ) || schema.Code.Is( StringTableLoader.GetString( 36732 ), StringTableLoader.GetString( 73902 ) ) )
             return StringTableLoader.GetString( 47876 );
 
-        return base.FormatValue( msp );
+        return base.FormatValue( schema );
     }
 
-    protected override string QualifyName( MxFieldSchema msp, ref string mg ) {
+    protected override string QualifyName( MxFieldSchema schema, ref string mg ) {
         string n = mg;
         // These names are computed expressions or already carry their own alias, so they are
         // returned unqualified.
@@ -609,7 +609,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
 
         if ( n == StringTableLoader.GetString( 33634 ) ) {
             // The date column is taken from the date join only for matching schemas in SearchMode.
-            if ( msp != null && msp.Match( StringTableLoader.GetString( 73914 ) ) && SearchMode )
+            if ( schema != null && schema.Match( StringTableLoader.GetString( 73914 ) ) && SearchMode )
                 return String.Format( StringTableLoader.GetString( 59062 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), QualifiedDateAlias ).AliasOrName, mg );
             return String.Format( StringTableLoader.GetString( 59062 ), ClauseContext.AliasOrName, mg );
         }
@@ -621,7 +621,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         if ( n == StringTableLoader.GetString( 43850 ) )
             return StringTableLoader.GetString( 43783 );
 
-        return base.QualifyName( msp, ref mg );
+        return base.QualifyName( schema, ref mg );
     }
 
     public override List<SecureRecordBase.DataColumn> BuildColumnSpecs( MxFieldSchema f ) {
@@ -728,140 +728,140 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     /// Types and lengths here must match the table columns. An unknown name throws instead of
     /// guessing a type.
     /// </summary>
-    protected override SecureRecordBase.DataColumn CreateField( string zq, int jm ) {
-        if ( zq == StringTableLoader.GetString( 33748 ) || zq == StringTableLoader.GetString( 34031 ) || zq == StringTableLoader.GetString( 33732 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.Decimal, true, -1 );
+    protected override SecureRecordBase.DataColumn CreateField( string name, int ordinal ) {
+        if ( name == StringTableLoader.GetString( 33748 ) || name == StringTableLoader.GetString( 34031 ) || name == StringTableLoader.GetString( 33732 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.Decimal, true, -1 );
 
-        if ( zq == StringTableLoader.GetString( 33808 ) ) {
+        if ( name == StringTableLoader.GetString( 33808 ) ) {
             // Grouped queries read this value through an expression instead of the bare column.
             if ( GroupByMode )
-                return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 73819 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, 2 );
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 2 );
+                return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 73819 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, 2 );
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 2 );
         }
 
-        if ( zq == StringTableLoader.GetString( 33828 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 2 );
+        if ( name == StringTableLoader.GetString( 33828 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 2 );
 
-        if ( zq == StringTableLoader.GetString( 36174 ) || zq == StringTableLoader.GetString( 34398 ) || zq == StringTableLoader.GetString( 33485 )
-            || zq == StringTableLoader.GetString( 33505 ) || zq == StringTableLoader.GetString( 34070 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 12 ) { PropertyName = StringTableLoader.GetString( 43816 ) };
+        if ( name == StringTableLoader.GetString( 36174 ) || name == StringTableLoader.GetString( 34398 ) || name == StringTableLoader.GetString( 33485 )
+            || name == StringTableLoader.GetString( 33505 ) || name == StringTableLoader.GetString( 34070 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 12 ) { PropertyName = StringTableLoader.GetString( 43816 ) };
 
-        if ( zq == StringTableLoader.GetString( 43806 ) || zq == StringTableLoader.GetString( 36259 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.Int, true, -1 ) { PropertyName = StringTableLoader.GetString( 28560 ) };
+        if ( name == StringTableLoader.GetString( 43806 ) || name == StringTableLoader.GetString( 36259 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.Int, true, -1 ) { PropertyName = StringTableLoader.GetString( 28560 ) };
 
-        if ( zq == StringTableLoader.GetString( 48069 ) || zq == StringTableLoader.GetString( 34094 ) || zq == StringTableLoader.GetString( 43934 )
-            || zq == StringTableLoader.GetString( 34189 ) || zq == StringTableLoader.GetString( 33838 ) || zq == StringTableLoader.GetString( 34192 )
-            || zq == StringTableLoader.GetString( 34209 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.Int, true, -1 );
+        if ( name == StringTableLoader.GetString( 48069 ) || name == StringTableLoader.GetString( 34094 ) || name == StringTableLoader.GetString( 43934 )
+            || name == StringTableLoader.GetString( 34189 ) || name == StringTableLoader.GetString( 33838 ) || name == StringTableLoader.GetString( 34192 )
+            || name == StringTableLoader.GetString( 34209 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.Int, true, -1 );
 
-        if ( zq == StringTableLoader.GetString( 43809 ) || zq == StringTableLoader.GetString( 36249 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 24 ) { PropertyName = StringTableLoader.GetString( 30314 ) };
+        if ( name == StringTableLoader.GetString( 43809 ) || name == StringTableLoader.GetString( 36249 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 24 ) { PropertyName = StringTableLoader.GetString( 30314 ) };
 
-        if ( zq == StringTableLoader.GetString( 48080 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 24 );
+        if ( name == StringTableLoader.GetString( 48080 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 24 );
 
-        if ( zq == StringTableLoader.GetString( 34293 ) || zq == StringTableLoader.GetString( 34287 ) || zq == StringTableLoader.GetString( 34176 )
-            || zq == StringTableLoader.GetString( 34296 ) || zq == StringTableLoader.GetString( 46846 ) || zq == StringTableLoader.GetString( 12166 )
-            || zq == StringTableLoader.GetString( 12202 ) || zq == StringTableLoader.GetString( 12097 ) || zq == StringTableLoader.GetString( 12116 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 80 );
+        if ( name == StringTableLoader.GetString( 34293 ) || name == StringTableLoader.GetString( 34287 ) || name == StringTableLoader.GetString( 34176 )
+            || name == StringTableLoader.GetString( 34296 ) || name == StringTableLoader.GetString( 46846 ) || name == StringTableLoader.GetString( 12166 )
+            || name == StringTableLoader.GetString( 12202 ) || name == StringTableLoader.GetString( 12097 ) || name == StringTableLoader.GetString( 12116 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 80 );
 
-        if ( zq == StringTableLoader.GetString( 17786 ) || zq == StringTableLoader.GetString( 34150 ) || zq == StringTableLoader.GetString( 34225 )
-            || zq == StringTableLoader.GetString( 34112 ) || zq == StringTableLoader.GetString( 17789 ) || zq == StringTableLoader.GetString( 34135 ) ) {
+        if ( name == StringTableLoader.GetString( 17786 ) || name == StringTableLoader.GetString( 34150 ) || name == StringTableLoader.GetString( 34225 )
+            || name == StringTableLoader.GetString( 34112 ) || name == StringTableLoader.GetString( 17789 ) || name == StringTableLoader.GetString( 34135 ) ) {
             // In SearchMode address columns read from the shared address join, and the alias is
             // created on first use.
             SecureRecordBase.NamedSource src = SearchMode ? (SecureRecordBase.NamedSource)GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), AddressFieldAlias ) : ClauseContext;
-            return new SecureRecordBase.DataColumn( src, zq, jm, SqlDbType.VarChar, true, 80 );
+            return new SecureRecordBase.DataColumn( src, name, ordinal, SqlDbType.VarChar, true, 80 );
         }
 
-        if ( zq == StringTableLoader.GetString( 30947 ) || zq == StringTableLoader.GetString( 30937 ) ) {
+        if ( name == StringTableLoader.GetString( 30947 ) || name == StringTableLoader.GetString( 30937 ) ) {
             SecureRecordBase.AliasedName s = ClauseContext;
             if ( SearchMode )
                 s = GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), GeoFieldAlias );
-            return new SecureRecordBase.DataColumn( s, zq, jm, SqlDbType.Decimal, true, -1 );
+            return new SecureRecordBase.DataColumn( s, name, ordinal, SqlDbType.Decimal, true, -1 );
         }
 
-        if ( zq == StringTableLoader.GetString( 48043 ) || zq == StringTableLoader.GetString( 33634 ) || zq == StringTableLoader.GetString( 33707 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.DateTime, true, -1 );
+        if ( name == StringTableLoader.GetString( 48043 ) || name == StringTableLoader.GetString( 33634 ) || name == StringTableLoader.GetString( 33707 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.DateTime, true, -1 );
 
-        if ( zq == StringTableLoader.GetString( 33897 ) || zq == StringTableLoader.GetString( 33858 ) || zq == StringTableLoader.GetString( 33887 )
-            || zq == StringTableLoader.GetString( 33947 ) || zq == StringTableLoader.GetString( 33921 ) || zq == StringTableLoader.GetString( 33960 )
-            || zq == StringTableLoader.GetString( 33879 ) || zq == StringTableLoader.GetString( 33918 ) || zq == StringTableLoader.GetString( 48007 )
-            || zq == StringTableLoader.GetString( 48119 ) || zq == StringTableLoader.GetString( 48103 ) || zq == StringTableLoader.GetString( 48023 )
-            || zq == StringTableLoader.GetString( 33968 ) || zq == StringTableLoader.GetString( 34044 ) || zq == StringTableLoader.GetString( 33798 )
-            || zq == StringTableLoader.GetString( 33929 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 22 );
+        if ( name == StringTableLoader.GetString( 33897 ) || name == StringTableLoader.GetString( 33858 ) || name == StringTableLoader.GetString( 33887 )
+            || name == StringTableLoader.GetString( 33947 ) || name == StringTableLoader.GetString( 33921 ) || name == StringTableLoader.GetString( 33960 )
+            || name == StringTableLoader.GetString( 33879 ) || name == StringTableLoader.GetString( 33918 ) || name == StringTableLoader.GetString( 48007 )
+            || name == StringTableLoader.GetString( 48119 ) || name == StringTableLoader.GetString( 48103 ) || name == StringTableLoader.GetString( 48023 )
+            || name == StringTableLoader.GetString( 33968 ) || name == StringTableLoader.GetString( 34044 ) || name == StringTableLoader.GetString( 33798 )
+            || name == StringTableLoader.GetString( 33929 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 22 );
 
-        if ( zq == StringTableLoader.GetString( 33363 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.Int, false, -1 );
+        if ( name == StringTableLoader.GetString( 33363 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.Int, false, -1 );
 
-        if ( zq == StringTableLoader.GetString( 33984 ) || zq == StringTableLoader.GetString( 34014 ) || zq == StringTableLoader.GetString( 34389 )
-            || zq == StringTableLoader.GetString( 34074 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.SmallInt, true, -1 );
+        if ( name == StringTableLoader.GetString( 33984 ) || name == StringTableLoader.GetString( 34014 ) || name == StringTableLoader.GetString( 34389 )
+            || name == StringTableLoader.GetString( 34074 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.SmallInt, true, -1 );
 
-        if ( zq == StringTableLoader.GetString( 34159 ) || zq == StringTableLoader.GetString( 34172 ) || zq == StringTableLoader.GetString( 34049 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarChar, true, 16 );
+        if ( name == StringTableLoader.GetString( 34159 ) || name == StringTableLoader.GetString( 34172 ) || name == StringTableLoader.GetString( 34049 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarChar, true, 16 );
 
-        if ( zq == StringTableLoader.GetString( 48039 ) )
-            return new SecureRecordBase.DataColumn( ClauseContext, zq, jm, SqlDbType.VarBinary, true, -1 );
+        if ( name == StringTableLoader.GetString( 48039 ) )
+            return new SecureRecordBase.DataColumn( ClauseContext, name, ordinal, SqlDbType.VarBinary, true, -1 );
 
-        if ( zq == StringTableLoader.GetString( 48057 ) )
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 73781 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 16751 ), MainTableAlias ).AliasOrName ), zq, jm, SqlDbType.VarChar, true, 80 );
+        if ( name == StringTableLoader.GetString( 48057 ) )
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 73781 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 16751 ), MainTableAlias ).AliasOrName ), name, ordinal, SqlDbType.VarChar, true, 80 );
 
-        if ( zq == StringTableLoader.GetString( 74014 ) )
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 75672 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, 80 );
+        if ( name == StringTableLoader.GetString( 74014 ) )
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 75672 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, 80 );
 
-        if ( zq == StringTableLoader.GetString( 47988 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75611 ), FirstUdfAlias ), StringTableLoader.GetString( 46778 ), zq, jm, SqlDbType.VarChar, true, 254 );
-        if ( zq == StringTableLoader.GetString( 47996 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75618 ), SecondUdfAlias ), StringTableLoader.GetString( 46778 ), zq, jm, SqlDbType.VarChar, true, 254 );
-        if ( zq == StringTableLoader.GetString( 47876 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75625 ), ThirdUdfAlias ), StringTableLoader.GetString( 46778 ), zq, jm, SqlDbType.VarChar, true, 254 );
+        if ( name == StringTableLoader.GetString( 47988 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75611 ), FirstUdfAlias ), StringTableLoader.GetString( 46778 ), name, ordinal, SqlDbType.VarChar, true, 254 );
+        if ( name == StringTableLoader.GetString( 47996 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75618 ), SecondUdfAlias ), StringTableLoader.GetString( 46778 ), name, ordinal, SqlDbType.VarChar, true, 254 );
+        if ( name == StringTableLoader.GetString( 47876 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75625 ), ThirdUdfAlias ), StringTableLoader.GetString( 46778 ), name, ordinal, SqlDbType.VarChar, true, 254 );
 
-        if ( zq == StringTableLoader.GetString( 43936 ) )
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 43828 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, -1 );
-        if ( zq == StringTableLoader.GetString( 43956 ) )
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 43480 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, -1 );
+        if ( name == StringTableLoader.GetString( 43936 ) )
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 43828 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, -1 );
+        if ( name == StringTableLoader.GetString( 43956 ) )
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 43480 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, -1 );
 
-        if ( zq == StringTableLoader.GetString( 74016 ) ) {
+        if ( name == StringTableLoader.GetString( 74016 ) ) {
             // The mode decides which expression is used: GroupByMode first, then DefaultMode, then
             // the plain form.
             if ( GroupByMode )
-                return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 75632 ), ClauseContext.AliasOrName, GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75480 ), SecondaryTableAlias ).AliasOrName ), zq, jm, SqlDbType.VarChar, false, 12 );
+                return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 75632 ), ClauseContext.AliasOrName, GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 75480 ), SecondaryTableAlias ).AliasOrName ), name, ordinal, SqlDbType.VarChar, false, 12 );
             if ( DefaultMode )
-                return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 75492 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, -1 );
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 74857 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, -1 );
+                return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 75492 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, -1 );
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 74857 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, -1 );
         }
 
-        if ( zq == StringTableLoader.GetString( 46718 ) )
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 121339 ), ClauseContext.AliasOrName, GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), JoinedAddressAlias ).AliasOrName ), zq, jm, SqlDbType.VarChar, true, 80 );
+        if ( name == StringTableLoader.GetString( 46718 ) )
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 121339 ), ClauseContext.AliasOrName, GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), JoinedAddressAlias ).AliasOrName ), name, ordinal, SqlDbType.VarChar, true, 80 );
 
-        if ( zq == StringTableLoader.GetString( 74032 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77235 ), TerritoryFieldAlias ), StringTableLoader.GetString( 46846 ), jm, SqlDbType.VarChar, true, 80 );
-        if ( zq == StringTableLoader.GetString( 43960 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 43150 ), FirstLookupAlias ), StringTableLoader.GetString( 43152 ), jm, SqlDbType.VarChar, false, 80 );
-        if ( zq == StringTableLoader.GetString( 43850 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 43162 ), SecondLookupAlias ), StringTableLoader.GetString( 43152 ), jm, SqlDbType.VarChar, false, 80 );
+        if ( name == StringTableLoader.GetString( 74032 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77235 ), TerritoryFieldAlias ), StringTableLoader.GetString( 46846 ), ordinal, SqlDbType.VarChar, true, 80 );
+        if ( name == StringTableLoader.GetString( 43960 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 43150 ), FirstLookupAlias ), StringTableLoader.GetString( 43152 ), ordinal, SqlDbType.VarChar, false, 80 );
+        if ( name == StringTableLoader.GetString( 43850 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 43162 ), SecondLookupAlias ), StringTableLoader.GetString( 43152 ), ordinal, SqlDbType.VarChar, false, 80 );
 
-        if ( zq == StringTableLoader.GetString( 82587 ) )
-            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 121275 ), ClauseContext.AliasOrName ), zq, jm, SqlDbType.VarChar, true, 24 );
+        if ( name == StringTableLoader.GetString( 82587 ) )
+            return new SecureRecordBase.TablelessDataColumn( string.Format( StringTableLoader.GetString( 121275 ), ClauseContext.AliasOrName ), name, ordinal, SqlDbType.VarChar, true, 24 );
 
-        if ( zq == StringTableLoader.GetString( 43879 ) )
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), StructuredFieldAlias ), zq, jm, SqlDbType.Structured, true, -1 );
+        if ( name == StringTableLoader.GetString( 43879 ) )
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), StructuredFieldAlias ), name, ordinal, SqlDbType.Structured, true, -1 );
 
-        throw new NotImplementedException( String.Format( StringTableLoader.GetString( 43183 ), zq ) );
+        throw new NotImplementedException( String.Format( StringTableLoader.GetString( 43183 ), name ) );
     }
 
-    protected override SecureRecordBase.DataColumn CreateField( MxFieldSchema msp, string zq, int jm ) {
+    protected override SecureRecordBase.DataColumn CreateField( MxFieldSchema schema, string zq, int jm ) {
         // Matching schemas read from joined aliases rather than the main table; all others use the
         // base lookup.
-        if ( msp.Match( StringTableLoader.GetString( 73914 ) ) ) {
+        if ( schema.Match( StringTableLoader.GetString( 73914 ) ) ) {
             return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), DateMatchAlias ), zq, jm, SqlDbType.DateTime, true, -1 );
         }
-        else if ( msp.Match( StringTableLoader.GetString( 121044 ) ) ) {
+        else if ( schema.Match( StringTableLoader.GetString( 121044 ) ) ) {
             return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), CodeMatchAlias ), zq, jm, SqlDbType.VarChar, true, 12 ) { PropertyName = StringTableLoader.GetString( 43816 ) };
         }
         else {
-            return base.CreateField( msp, zq, jm );
+            return base.CreateField( schema, zq, jm );
         }
     }
 
@@ -1484,7 +1484,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
 
     internal class AbEntryRefColumn : SqlClauseBuilder.EntityKeyBinding<AbEntryKey> {
         public SecureRecordBase.DataColumn typeColumn;
-        public AbEntryRefColumn( KeySchema zt, SecureRecordBase.DataColumn vq, SecureRecordBase.DataColumn od, SecureRecordBase.DataColumn typeColumn_ ) : base( zt.Code.ID, vq, od ) {
+        public AbEntryRefColumn( KeySchema schema, SecureRecordBase.DataColumn column, SecureRecordBase.DataColumn recordIdColumn, SecureRecordBase.DataColumn typeColumn_ ) : base( schema.Code.ID, column, recordIdColumn ) {
             typeColumn = typeColumn_;
         }
 
@@ -1492,35 +1492,35 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         /// The row index decides the key kind first. Any non-zero index takes the typed assignment
         /// before the type column is looked at.
         /// </summary>
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( byq( primaryColumn.Ordinal ), null );
-            if ( string.IsNullOrEmpty( vb ) ) {
-                qlu.Clear();
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            string id = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( primaryColumn.Ordinal ), null );
+            if ( string.IsNullOrEmpty( id ) ) {
+                value.Clear();
                 return;
             }
 
-            AbEntryKey bk = qlu as AbEntryKey;
-            int index = SecureRecordBase.DataColumn.ToInt32Value( byq( secondaryColumn.Ordinal ), null );
+            AbEntryKey key = value as AbEntryKey;
+            int index = SecureRecordBase.DataColumn.ToInt32Value( getValue( secondaryColumn.Ordinal ), null );
             if ( index != 0 ) {
-                bk.AssignTyped( StringTableLoader.GetString( 16762 ), vb, index );
+                key.AssignTyped( StringTableLoader.GetString( 16762 ), id, index );
                 return;
             }
 
             // With no type column bound, a fixed fallback type string is compared instead of a row
             // value.
-            string und = typeColumn != null ? SecureRecordBase.DataColumn.ToStringOrDefault( byq( typeColumn.Ordinal ), null ) : StringTableLoader.GetString( 17150 );
-            if ( ModelHelpers.CaselessSysEqual( und, StringTableLoader.GetString( 23439 ) ) )
-                bk.AssignTyped( StringTableLoader.GetString( 16751 ), vb, index );
-            else if ( ModelHelpers.CaselessSysEqual( und, StringTableLoader.GetString( 36342 ) ) )
-                bk.AssignTyped( StringTableLoader.GetString( 16759 ), vb, index );
+            string type = typeColumn != null ? SecureRecordBase.DataColumn.ToStringOrDefault( getValue( typeColumn.Ordinal ), null ) : StringTableLoader.GetString( 17150 );
+            if ( ModelHelpers.CaselessSysEqual( type, StringTableLoader.GetString( 23439 ) ) )
+                key.AssignTyped( StringTableLoader.GetString( 16751 ), id, index );
+            else if ( ModelHelpers.CaselessSysEqual( type, StringTableLoader.GetString( 36342 ) ) )
+                key.AssignTyped( StringTableLoader.GetString( 16759 ), id, index );
             else
-                bk.Assign( vb, index );
+                key.Assign( id, index );
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource bjp, Func<string, string> sw = null ) {
-            base.Remap( c, bjp, sw );
+        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            base.Remap( c, source, rename );
 
-            typeColumn = c.ResolveFieldReference( bjp, typeColumn, sw );
+            typeColumn = c.ResolveFieldReference( source, typeColumn, rename );
         }
     }
 
@@ -1530,60 +1530,60 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         public RecordTypeBinding( string v = "Type" ) : base( v ) {
         }
 
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            IStringValue cc = qlu as IStringValue;
-            string ex = SecureRecordBase.DataColumn.ToStringValue( byq( typeColumn.Ordinal ), "" );
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            IStringValue text = value as IStringValue;
+            string type = SecureRecordBase.DataColumn.ToStringValue( getValue( typeColumn.Ordinal ), "" );
 
-            if ( ex == StringTableLoader.GetString( 46832 ) )
-                cc.Value = StringTableLoader.GetString( 16751 );
-            else if ( ex == StringTableLoader.GetString( 46834 ) )
-                cc.Value = StringTableLoader.GetString( 16759 );
-            else if ( ex.StartsWith( StringTableLoader.GetString( 46844 ) ) )
-                cc.Value = StringTableLoader.GetString( 16762 );
+            if ( type == StringTableLoader.GetString( 46832 ) )
+                text.Value = StringTableLoader.GetString( 16751 );
+            else if ( type == StringTableLoader.GetString( 46834 ) )
+                text.Value = StringTableLoader.GetString( 16759 );
+            else if ( type.StartsWith( StringTableLoader.GetString( 46844 ) ) )
+                text.Value = StringTableLoader.GetString( 16762 );
             else
-                cc.Clear();
+                text.Clear();
         }
 
-        public override void WriteFrom( Action<int, object> bqu, IValue vf ) {
+        public override void WriteFrom( Action<int, object> setValue, IValue value ) {
             throw new NotImplementedException();
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource bjp, Func<string, string> sw = null ) {
-            typeColumn = c.ResolveFieldReference( bjp, typeColumn, sw );
+        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            typeColumn = c.ResolveFieldReference( source, typeColumn, rename );
         }
     }
 
     internal class AbEntryLinkColumn : SqlClauseBuilder.EntityKeyBinding<AbEntryKey> {
         public SecureRecordBase.DataColumn typeColumn;
-        public AbEntryLinkColumn( string zt, SecureRecordBase.DataColumn vq, SecureRecordBase.DataColumn od, SecureRecordBase.DataColumn typeColumn_ ) : base( zt, vq, od ) {
+        public AbEntryLinkColumn( string schemaName, SecureRecordBase.DataColumn column, SecureRecordBase.DataColumn recordIdColumn, SecureRecordBase.DataColumn typeColumn_ ) : base( schemaName, column, recordIdColumn ) {
             typeColumn = typeColumn_;
         }
 
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            string ycs = SecureRecordBase.DataColumn.ToStringOrDefault( byq( primaryColumn.Ordinal ), null );
-            if ( string.IsNullOrEmpty( ycs ) ) {
-                qlu.Clear();
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            string id = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( primaryColumn.Ordinal ), null );
+            if ( string.IsNullOrEmpty( id ) ) {
+                value.Clear();
                 return;
             }
             // A zero index means the link does not exist, so the key is cleared even when an id is
             // present.
-            if ( SecureRecordBase.DataColumn.ToInt32Value( byq( secondaryColumn.Ordinal ), 0 ) == 0 ) {
-                qlu.Clear();
+            if ( SecureRecordBase.DataColumn.ToInt32Value( getValue( secondaryColumn.Ordinal ), 0 ) == 0 ) {
+                value.Clear();
                 return;
             }
-            AbEntryKey bk = qlu as AbEntryKey;
+            AbEntryKey key = value as AbEntryKey;
             // Any type value other than the first match is treated as the second kind. The index
             // passed is always 0 here.
-            if ( ModelHelpers.CaselessSysEqual( SecureRecordBase.DataColumn.ToStringOrDefault( byq( typeColumn.Ordinal ), null ), StringTableLoader.GetString( 23439 ) ) )
-                bk.AssignTyped( StringTableLoader.GetString( 16751 ), ycs, 0 );
+            if ( ModelHelpers.CaselessSysEqual( SecureRecordBase.DataColumn.ToStringOrDefault( getValue( typeColumn.Ordinal ), null ), StringTableLoader.GetString( 23439 ) ) )
+                key.AssignTyped( StringTableLoader.GetString( 16751 ), id, 0 );
             else
-                bk.AssignTyped( StringTableLoader.GetString( 16759 ), ycs, 0 );
+                key.AssignTyped( StringTableLoader.GetString( 16759 ), id, 0 );
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource bjp, Func<string, string> sw = null ) {
-            base.Remap( c, bjp, sw );
+        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            base.Remap( c, source, rename );
 
-            typeColumn = c.ResolveFieldReference( bjp, typeColumn, sw );
+            typeColumn = c.ResolveFieldReference( source, typeColumn, rename );
         }
     }
 
@@ -1591,18 +1591,18 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         public DefaultStringAccessor( StringSchema c, SecureRecordBase.DataColumn col ) : base( c, col ) {
         }
 
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            IStringValue cc = qlu as IStringValue;
-            object raw = byq( Column.Ordinal );
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            IStringValue text = value as IStringValue;
+            object raw = getValue( Column.Ordinal );
             // A database null yields DefaultValue when one is set, which
             // CreateDefaultStringAccessor does only outside DefaultMode. Otherwise the value is
             // cleared.
             if ( SecureRecordBase.IsNullValue( raw ) ) {
                 if ( DefaultValue != null ) {
-                    cc.Value = DefaultValue;
+                    text.Value = DefaultValue;
                     return;
                 }
-                qlu.Clear();
+                value.Clear();
                 return;
             }
 
@@ -1610,9 +1610,9 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             // One stored marker string is read back as the empty string rather than passed
             // through.
             if ( ModelHelpers.SysString.Equal( s, StringTableLoader.GetString( 32908 ) ) )
-                cc.Value = "";
+                text.Value = "";
             else
-                cc.Value = s;
+                text.Value = s;
         }
     }
 
@@ -1631,22 +1631,22 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             colLName = ln;
         }
 
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            IStringValue cc = qlu as IStringValue;
-            string rtype = SecureRecordBase.DataColumn.ToStringValue( byq( colRType.Ordinal ), "" );
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            IStringValue text = value as IStringValue;
+            string rtype = SecureRecordBase.DataColumn.ToStringValue( getValue( colRType.Ordinal ), "" );
             if ( rtype == StringTableLoader.GetString( 46832 ) )
-                cc.Value = FormatName( "", "", "", SecureRecordBase.DataColumn.ToStringValue( byq( colCName.Ordinal ), "" ) );
+                text.Value = FormatName( "", "", "", SecureRecordBase.DataColumn.ToStringValue( getValue( colCName.Ordinal ), "" ) );
             else if ( rtype == StringTableLoader.GetString( 46834 ) )
-                cc.Value = FormatName(
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colLName.Ordinal ), "" ),
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colFName.Ordinal ), "" ),
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colMName.Ordinal ), "" ),
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colCName.Ordinal ), "" )
+                text.Value = FormatName(
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colLName.Ordinal ), "" ),
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colFName.Ordinal ), "" ),
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colMName.Ordinal ), "" ),
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colCName.Ordinal ), "" )
                 );
             else if ( rtype.StartsWith( StringTableLoader.GetString( 46844 ) ) )
-                cc.Value = FormatName( SecureRecordBase.DataColumn.ToStringValue( byq( colLName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( byq( colFName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( byq( colMName.Ordinal ), "" ), "" );
+                text.Value = FormatName( SecureRecordBase.DataColumn.ToStringValue( getValue( colLName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( getValue( colFName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( getValue( colMName.Ordinal ), "" ), "" );
             else
-                cc.Clear();
+                text.Clear();
         }
 
         /// <summary>
@@ -1654,75 +1654,75 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         /// one-letter part gets a suffix added after it. Example: ("Smith", "J", "", "Acme") gives
         /// Smith, a separator, J with its suffix, then the company separator and Acme.
         /// </summary>
-        public static String FormatName( string fo, string nf, string mn, string pw ) {//lastName, firstName, middleName, companyName
-            string mp = "";
-            if ( fo.Length > 0 ) {
-                mp += fo;
-                if ( fo.Length == 1 )
-                    mp += StringTableLoader.GetString( 29405 );
-                if ( nf.Length != 0 || mn.Length != 0 )
-                    mp += StringTableLoader.GetString( 30457 );
+        public static String FormatName( string lastName, string firstName, string middleName, string companyName ) {
+            string name = "";
+            if ( lastName.Length > 0 ) {
+                name += lastName;
+                if ( lastName.Length == 1 )
+                    name += StringTableLoader.GetString( 29405 );
+                if ( firstName.Length != 0 || middleName.Length != 0 )
+                    name += StringTableLoader.GetString( 30457 );
             }
-            if ( nf.Length > 0 ) {
-                mp += nf;
-                if ( nf.Length == 1 )
-                    mp += StringTableLoader.GetString( 29405 );
+            if ( firstName.Length > 0 ) {
+                name += firstName;
+                if ( firstName.Length == 1 )
+                    name += StringTableLoader.GetString( 29405 );
             }
-            if ( mn.Length > 0 ) {
+            if ( middleName.Length > 0 ) {
                 // The second test is always true, so with no first name the middle name is
                 // appended with no separator. For example ("Smith", "", "Lee", "") puts the list
                 // separator after Smith and then Lee directly.
-                if ( nf.Length == 0 && fo.Length >= 0 )
-                    mp += mn;
+                if ( firstName.Length == 0 && lastName.Length >= 0 )
+                    name += middleName;
                 else
-                    mp = mp + StringTableLoader.GetString( 29854 ) + mn;
+                    name = name + StringTableLoader.GetString( 29854 ) + middleName;
 
-                if ( mn.Length == 1 )
-                    mp += StringTableLoader.GetString( 29405 );
+                if ( middleName.Length == 1 )
+                    name += StringTableLoader.GetString( 29405 );
             }
 
             // The company separator is added only when some personal name came before it, so a
             // company-only entry never starts with a separator.
-            if ( pw.Length > 0 ) {
-                if ( mp.Length > 0 )
-                    mp += StringTableLoader.GetString( 116956 );
-                mp += pw;
+            if ( companyName.Length > 0 ) {
+                if ( name.Length > 0 )
+                    name += StringTableLoader.GetString( 116956 );
+                name += companyName;
             }
 
-            return mp;
+            return name;
         }
 
-        public override void WriteFrom( Action<int, object> byq, IValue qlu ) {
+        public override void WriteFrom( Action<int, object> setValue, IValue value ) {
             throw new NotImplementedException();
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource bjp, Func<string, string> sw = null ) {
-            colRType = c.ResolveFieldReference( bjp, colRType, sw );
-            colCName = c.ResolveFieldReference( bjp, colCName, sw );
-            colFName = c.ResolveFieldReference( bjp, colFName, sw );
-            colMName = c.ResolveFieldReference( bjp, colMName, sw );
-            colLName = c.ResolveFieldReference( bjp, colLName, sw );
+        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            colRType = c.ResolveFieldReference( source, colRType, rename );
+            colCName = c.ResolveFieldReference( source, colCName, rename );
+            colFName = c.ResolveFieldReference( source, colFName, rename );
+            colMName = c.ResolveFieldReference( source, colMName, rename );
+            colLName = c.ResolveFieldReference( source, colLName, rename );
         }
 
     }
     internal class DisplayNameWithCompanyBinding : DisplayNameBinding {
         public DisplayNameWithCompanyBinding( StringSchema c, SecureRecordBase.DataColumn rt, SecureRecordBase.DataColumn cn, SecureRecordBase.DataColumn fn, SecureRecordBase.DataColumn mn, SecureRecordBase.DataColumn ln ) : base( c, rt, cn, fn, mn, ln ) { }
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            IStringValue cc = qlu as IStringValue;
-            string rtype = SecureRecordBase.DataColumn.ToStringValue( byq( colRType.Ordinal ), "" );
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            IStringValue text = value as IStringValue;
+            string rtype = SecureRecordBase.DataColumn.ToStringValue( getValue( colRType.Ordinal ), "" );
             if ( rtype == StringTableLoader.GetString( 46832 ) )
-                cc.Value = FormatName( "", "", "", SecureRecordBase.DataColumn.ToStringValue( byq( colCName.Ordinal ), "" ) );
+                text.Value = FormatName( "", "", "", SecureRecordBase.DataColumn.ToStringValue( getValue( colCName.Ordinal ), "" ) );
             else if ( rtype == StringTableLoader.GetString( 46834 ) )
-                cc.Value = FormatName(
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colLName.Ordinal ), "" ),
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colFName.Ordinal ), "" ),
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colMName.Ordinal ), "" ),
-                        SecureRecordBase.DataColumn.ToStringValue( byq( colCName.Ordinal ), "" )
+                text.Value = FormatName(
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colLName.Ordinal ), "" ),
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colFName.Ordinal ), "" ),
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colMName.Ordinal ), "" ),
+                        SecureRecordBase.DataColumn.ToStringValue( getValue( colCName.Ordinal ), "" )
                 );
             else if ( rtype.StartsWith( StringTableLoader.GetString( 46844 ) ) )
-                cc.Value = FormatName( SecureRecordBase.DataColumn.ToStringValue( byq( colLName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( byq( colFName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( byq( colMName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( byq( colCName.Ordinal ), "" ) );
+                text.Value = FormatName( SecureRecordBase.DataColumn.ToStringValue( getValue( colLName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( getValue( colFName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( getValue( colMName.Ordinal ), "" ), SecureRecordBase.DataColumn.ToStringValue( getValue( colCName.Ordinal ), "" ) );
             else
-                cc.Clear();
+                text.Clear();
         }
 
     }
@@ -1731,23 +1731,23 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         public PhoneEnumBinding( PhoneEnumSchema c ) : base( c.Code.ID ) {
         }
 
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            PhoneEnumArray phones = qlu as PhoneEnumArray;
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            PhoneEnumArray phones = value as PhoneEnumArray;
             int index = 0;
             // Items and the phone array are matched by position. Items holds exactly the four
             // bindings from CreatePhoneEnumBinding, so the target array must have at least four
             // slots.
             foreach ( SecureRecordBase.ColumnBinding item in Items )
-                item.ReadInto( byq, phones[index++] );
+                item.ReadInto( getValue, phones[index++] );
         }
     }
 
     internal class IndexedKeyBinding : SqlClauseBuilder.EntityKeyBinding<AbEntryKey> {
         public IndexedKeyBinding( KeySchema zt, SecureRecordBase.DataColumn vq, SecureRecordBase.DataColumn od ) : base( zt.Code.ID, vq, od ) { }
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            AbEntryKey bk = qlu as AbEntryKey;
-            string id = SecureRecordBase.DataColumn.ToStringOrDefault( byq( primaryColumn.Ordinal ), null );
-            int index = SecureRecordBase.DataColumn.ToInt32Value( byq( secondaryColumn.Ordinal ), 0 );
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            AbEntryKey bk = value as AbEntryKey;
+            string id = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( primaryColumn.Ordinal ), null );
+            int index = SecureRecordBase.DataColumn.ToInt32Value( getValue( secondaryColumn.Ordinal ), 0 );
             // The id is taken only together with a non-zero index; a zero index clears the key
             // even if an id was read.
             if ( index != 0 )
@@ -1769,26 +1769,26 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             filter = jm;
         }
 
-        public override void ReadInto( Func<int, object> byq, IValue qlu ) {
-            if ( qlu is IAbEntryObject )
-                ReadEntity( byq, qlu as IAbEntryObject );
+        public override void ReadInto( Func<int, object> getValue, IValue value ) {
+            if ( value is IAbEntryObject )
+                ReadEntity( getValue, value as IAbEntryObject );
             else
-                if ( qlu is AbEntryKey )
-                    ReadKey( byq, qlu as AbEntryKey );
+                if ( value is AbEntryKey )
+                    ReadKey( getValue, value as AbEntryKey );
         }
 
         public override void WriteFrom( Action<int, object> bqu, IValue vf ) {
 
         }
 
-        protected void ReadEntity( Func<int, object> byq, IAbEntryObject ap ) {
-            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( byq( idColumn.Ordinal ), null );
-            int ga = SecureRecordBase.DataColumn.ToInt32Value( byq( indexColumn.Ordinal ), 0 );
+        protected void ReadEntity( Func<int, object> getValue, IAbEntryObject ap ) {
+            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( idColumn.Ordinal ), null );
+            int ga = SecureRecordBase.DataColumn.ToInt32Value( getValue( indexColumn.Ordinal ), 0 );
             string entryId;
             if ( entryIdColumn != null ) {
-                entryId = SecureRecordBase.DataColumn.ToStringOrDefault( byq( entryIdColumn.Ordinal ), null );
+                entryId = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( entryIdColumn.Ordinal ), null );
                 // Only the entry id decides access below; this index value is read and discarded.
-                SecureRecordBase.DataColumn.ToInt32Value( byq( entryIndexColumn.Ordinal ), 0 );
+                SecureRecordBase.DataColumn.ToInt32Value( getValue( entryIndexColumn.Ordinal ), 0 );
             }
             else
                 entryId = null;
@@ -1804,7 +1804,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
                     // returned for this user. The properties are then left unread and the entity
                     // is marked denied.
                     if ( string.IsNullOrEmpty( entryId ) == false )
-                        base.ReadInto( byq, (IValue)ap );
+                        base.ReadInto( getValue, (IValue)ap );
                     else
                         ap.MarkAccessDenied( StringTableLoader.GetString( 116952 ) );
                 }
@@ -1815,9 +1815,9 @@ internal class AbEntryQuery : UdfFieldQueryBase {
                 ap.Clear();
         }
 
-        protected void ReadKey( Func<int, object> byq, AbEntryKey ap ) {
-            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( byq( idColumn.Ordinal ), null );
-            int ga = SecureRecordBase.DataColumn.ToInt32Value( byq( indexColumn.Ordinal ), 0 );
+        protected void ReadKey( Func<int, object> getValue, AbEntryKey ap ) {
+            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( idColumn.Ordinal ), null );
+            int ga = SecureRecordBase.DataColumn.ToInt32Value( getValue( indexColumn.Ordinal ), 0 );
             if ( filter( vb, ga ) )
                 ap.Assign( vb, ga );
             else
@@ -1848,39 +1848,39 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             FirmColumnName = string.Format( StringTableLoader.GetString( 59062 ), hu.AliasOrName, c.ResolveColumnName( StringTableLoader.GetString( 74197 ) ) );
         }
 
-        protected override string BuildComparison( string jlt, string jpp, StringClause xk ) {
-            if ( jlt == StringTableLoader.GetString( 18245 ) )
-                return string.Format( StringTableLoader.GetString( 116894 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 18241 ) )
-                return string.Format( StringTableLoader.GetString( 116816 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 17649 ) )
-                return string.Format( StringTableLoader.GetString( 116756 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 11552 ) )
-                return string.Format( StringTableLoader.GetString( 118740 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 31438 ) )
-                return string.Format( StringTableLoader.GetString( 118684 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 31434 ) )
-                return string.Format( StringTableLoader.GetString( 118614 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 31430 ) )
-                return string.Format( StringTableLoader.GetString( 118538 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 31426 ) )
-                return string.Format( StringTableLoader.GetString( 118476 ), jpp, ColumnName, CompanyColumnName, FirmColumnName );
+        protected override string BuildComparison( string op, string operand, StringClause c ) {
+            if ( op == StringTableLoader.GetString( 18245 ) )
+                return string.Format( StringTableLoader.GetString( 116894 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 18241 ) )
+                return string.Format( StringTableLoader.GetString( 116816 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 17649 ) )
+                return string.Format( StringTableLoader.GetString( 116756 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 11552 ) )
+                return string.Format( StringTableLoader.GetString( 118740 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 31438 ) )
+                return string.Format( StringTableLoader.GetString( 118684 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 31434 ) )
+                return string.Format( StringTableLoader.GetString( 118614 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 31430 ) )
+                return string.Format( StringTableLoader.GetString( 118538 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 31426 ) )
+                return string.Format( StringTableLoader.GetString( 118476 ), operand, ColumnName, CompanyColumnName, FirmColumnName );
 
             LastErrorCode = ErrorCode.QueryInvalidSyntax;
             return null;
         }
-        protected override string BuildBetween( string jlt, string jpp, string kg, StringClause sw ) {
-            if ( jlt == StringTableLoader.GetString( 31543 ) )
-                return string.Format( StringTableLoader.GetString( 118400 ), jpp, kg, ColumnName, CompanyColumnName, FirmColumnName );
-            if ( jlt == StringTableLoader.GetString( 31550 ) )
-                return string.Format( StringTableLoader.GetString( 118366 ), jpp, kg, ColumnName, CompanyColumnName, FirmColumnName );
+        protected override string BuildBetween( string op, string lower, string upper, StringClause c ) {
+            if ( op == StringTableLoader.GetString( 31543 ) )
+                return string.Format( StringTableLoader.GetString( 118400 ), lower, upper, ColumnName, CompanyColumnName, FirmColumnName );
+            if ( op == StringTableLoader.GetString( 31550 ) )
+                return string.Format( StringTableLoader.GetString( 118366 ), lower, upper, ColumnName, CompanyColumnName, FirmColumnName );
             return null;
         }
 
-        protected override string GetEmptyClause( string jlt, StringClause xk ) {
-            if ( jlt == StringTableLoader.GetString( 18245 ) || jlt == StringTableLoader.GetString( 18253 ) )
+        protected override string GetEmptyClause( string op, StringClause c ) {
+            if ( op == StringTableLoader.GetString( 18245 ) || op == StringTableLoader.GetString( 18253 ) )
                 return string.Format( StringTableLoader.GetString( 118332 ), ColumnName, FirmColumnName, CompanyColumnName );
-            if ( jlt == StringTableLoader.GetString( 18241 ) || jlt == StringTableLoader.GetString( 18249 ) )
+            if ( op == StringTableLoader.GetString( 18241 ) || op == StringTableLoader.GetString( 18249 ) )
                 return string.Format( StringTableLoader.GetString( 118166 ), ColumnName, FirmColumnName, CompanyColumnName );
 
             LastErrorCode = ErrorCode.QueryInvalidSyntax;
@@ -1892,45 +1892,45 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         /// and one with the company column. Each value is added as a parameter once and used in
         /// both lists.
         /// </summary>
-        protected override string BuildInList( string jlt, IEnumerable<IStringValue> jku, StringClause xk ) {
-            bool nkp = true;
-            StringBuilder yfq = new StringBuilder( 512 );
-            StringBuilder zzm = new StringBuilder( 512 );
-            foreach ( IStringValue cuu in jku ) {
-                if ( nkp ) {
+        protected override string BuildInList( string op, IEnumerable<IStringValue> values, StringClause c ) {
+            bool isFirst = true;
+            StringBuilder firmList = new StringBuilder( 512 );
+            StringBuilder companyList = new StringBuilder( 512 );
+            foreach ( IStringValue item in values ) {
+                if ( isFirst ) {
                     // Only the two list operators are accepted; any other operator fails on the
                     // first value with a syntax error.
-                    if ( jlt == StringTableLoader.GetString( 18253 ) ) {
-                        yfq.AppendFormat( StringTableLoader.GetString( 118140 ), ColumnName, FirmColumnName );
-                        zzm.AppendFormat( StringTableLoader.GetString( 118036 ), ColumnName, CompanyColumnName );
+                    if ( op == StringTableLoader.GetString( 18253 ) ) {
+                        firmList.AppendFormat( StringTableLoader.GetString( 118140 ), ColumnName, FirmColumnName );
+                        companyList.AppendFormat( StringTableLoader.GetString( 118036 ), ColumnName, CompanyColumnName );
                     }
-                    else if ( jlt == StringTableLoader.GetString( 18249 ) ) {
-                        yfq.AppendFormat( StringTableLoader.GetString( 118060 ), ColumnName, FirmColumnName );
-                        zzm.AppendFormat( StringTableLoader.GetString( 117952 ), ColumnName, CompanyColumnName );
+                    else if ( op == StringTableLoader.GetString( 18249 ) ) {
+                        firmList.AppendFormat( StringTableLoader.GetString( 118060 ), ColumnName, FirmColumnName );
+                        companyList.AppendFormat( StringTableLoader.GetString( 117952 ), ColumnName, CompanyColumnName );
                     }
                     else {
                         LastErrorCode = ErrorCode.QueryInvalidSyntax;
                         return null;
                     }
-                    nkp = false;
+                    isFirst = false;
                 } else {
-                    yfq.Append( StringTableLoader.GetString( 30457 ) );
-                    zzm.Append( StringTableLoader.GetString( 30457 ) );
+                    firmList.Append( StringTableLoader.GetString( 30457 ) );
+                    companyList.Append( StringTableLoader.GetString( 30457 ) );
                 }
 
-                string cie = SqlValueFormatter.AddTypedParameter( ColumnDbType, GetKeyValue( cuu ), TableAlias );
-                yfq.Append( cie );
-                zzm.Append( cie );
+                string parameter = SqlValueFormatter.AddTypedParameter( ColumnDbType, GetKeyValue( item ), TableAlias );
+                firmList.Append( parameter );
+                companyList.Append( parameter );
             }
             // An empty value list is a syntax error rather than an always-false condition.
-            if ( nkp ) {
+            if ( isFirst ) {
                 LastErrorCode = ErrorCode.QueryInvalidSyntax;
                 return null;
             }
-            yfq.Append( StringTableLoader.GetString( 117988 ) );
-            zzm.Append( StringTableLoader.GetString( 117988 ) );
+            firmList.Append( StringTableLoader.GetString( 117988 ) );
+            companyList.Append( StringTableLoader.GetString( 117988 ) );
 
-            return String.Format( StringTableLoader.GetString( 117984 ), yfq, zzm );
+            return String.Format( StringTableLoader.GetString( 117984 ), firmList, companyList );
         }
     }
     internal class TypeClauseBuilder : SqlClauseBuilder.StringClauseBuilder {
@@ -1945,72 +1945,72 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             ColumnRType = c.FindOrAddField( StringTableLoader.GetString( 65712 ) ).Name;
         }
 
-        protected override string BuildComparison( string jlt, string jpp, StringClause xk ) {
-            if ( jlt == StringTableLoader.GetString( 18245 ) || jlt == StringTableLoader.GetString( 18253 ) )
-                return string.Format( StringTableLoader.GetString( 118005 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 18241 ) || jlt == StringTableLoader.GetString( 18249 ) )
-                return string.Format( StringTableLoader.GetString( 117911 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 17649 ) )
-                return string.Format( StringTableLoader.GetString( 117938 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 11552 ) )
-                return string.Format( StringTableLoader.GetString( 117855 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 31430 ) )
-                return string.Format( StringTableLoader.GetString( 117760 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 31426 ) )
-                return string.Format( StringTableLoader.GetString( 117794 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 31438 ) )
-                return string.Format( StringTableLoader.GetString( 115661 ), ColumnRType, ColumnName, jpp );
-            if ( jlt == StringTableLoader.GetString( 31434 ) )
-                return string.Format( StringTableLoader.GetString( 115695 ), ColumnRType, ColumnName, jpp );
+        protected override string BuildComparison( string op, string operand, StringClause c ) {
+            if ( op == StringTableLoader.GetString( 18245 ) || op == StringTableLoader.GetString( 18253 ) )
+                return string.Format( StringTableLoader.GetString( 118005 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 18241 ) || op == StringTableLoader.GetString( 18249 ) )
+                return string.Format( StringTableLoader.GetString( 117911 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 17649 ) )
+                return string.Format( StringTableLoader.GetString( 117938 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 11552 ) )
+                return string.Format( StringTableLoader.GetString( 117855 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 31430 ) )
+                return string.Format( StringTableLoader.GetString( 117760 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 31426 ) )
+                return string.Format( StringTableLoader.GetString( 117794 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 31438 ) )
+                return string.Format( StringTableLoader.GetString( 115661 ), ColumnRType, ColumnName, operand );
+            if ( op == StringTableLoader.GetString( 31434 ) )
+                return string.Format( StringTableLoader.GetString( 115695 ), ColumnRType, ColumnName, operand );
 
             LastErrorCode = ErrorCode.QueryInvalidSyntax;
             return null;
         }
-        protected override string BuildBetween( string jlt, string jpp, string kg, StringClause sw ) {
-            if ( jlt == StringTableLoader.GetString( 31543 ) )
-                return string.Format( StringTableLoader.GetString( 115594 ), jpp, kg, ColumnName, ColumnRType );
-            if ( jlt == StringTableLoader.GetString( 31550 ) )
-                return string.Format( StringTableLoader.GetString( 115642 ), jpp, kg, ColumnName, ColumnRType );
+        protected override string BuildBetween( string op, string lower, string upper, StringClause c ) {
+            if ( op == StringTableLoader.GetString( 31543 ) )
+                return string.Format( StringTableLoader.GetString( 115594 ), lower, upper, ColumnName, ColumnRType );
+            if ( op == StringTableLoader.GetString( 31550 ) )
+                return string.Format( StringTableLoader.GetString( 115642 ), lower, upper, ColumnName, ColumnRType );
             return null;
         }
 
-        protected override string GetEmptyClause( string jlt, StringClause xk ) {
-            if ( jlt == StringTableLoader.GetString( 18245 ) || jlt == StringTableLoader.GetString( 18253 ) )
+        protected override string GetEmptyClause( string op, StringClause c ) {
+            if ( op == StringTableLoader.GetString( 18245 ) || op == StringTableLoader.GetString( 18253 ) )
                 return string.Format( StringTableLoader.GetString( 115568 ), ColumnRType, ColumnName );
-            if ( jlt == StringTableLoader.GetString( 18241 ) || jlt == StringTableLoader.GetString( 18249 ) )
+            if ( op == StringTableLoader.GetString( 18241 ) || op == StringTableLoader.GetString( 18249 ) )
                 return string.Format( StringTableLoader.GetString( 115490 ), ColumnRType, ColumnName );
 
             LastErrorCode = ErrorCode.QueryInvalidSyntax;
             return null;
         }
 
-        protected override string BuildInList( string jlt, IEnumerable<IStringValue> jku, StringClause xk ) {
-            bool nkp = true;
-            StringBuilder yfq = new StringBuilder( 512 );
-            foreach ( IStringValue cuu in jku ) {
-                if ( nkp ) {
-                    if ( jlt == StringTableLoader.GetString( 18253 ) )
-                        yfq.AppendFormat( StringTableLoader.GetString( 115418 ), ColumnRType, ColumnName );
-                    else if ( jlt == StringTableLoader.GetString( 18249 ) )
-                        yfq.AppendFormat( StringTableLoader.GetString( 115449 ), ColumnRType, ColumnName );
+        protected override string BuildInList( string op, IEnumerable<IStringValue> values, StringClause c ) {
+            bool isFirst = true;
+            StringBuilder list = new StringBuilder( 512 );
+            foreach ( IStringValue item in values ) {
+                if ( isFirst ) {
+                    if ( op == StringTableLoader.GetString( 18253 ) )
+                        list.AppendFormat( StringTableLoader.GetString( 115418 ), ColumnRType, ColumnName );
+                    else if ( op == StringTableLoader.GetString( 18249 ) )
+                        list.AppendFormat( StringTableLoader.GetString( 115449 ), ColumnRType, ColumnName );
                     else {
                         LastErrorCode = ErrorCode.QueryInvalidSyntax;
                         return null;
                     }
-                    nkp = false;
+                    isFirst = false;
                 } else {
-                    yfq.Append( StringTableLoader.GetString( 30457 ) );
+                    list.Append( StringTableLoader.GetString( 30457 ) );
                 }
 
-                yfq.Append( SqlValueFormatter.AddTypedParameter( ColumnDbType, GetKeyValue( cuu ), TableAlias ) );
+                list.Append( SqlValueFormatter.AddTypedParameter( ColumnDbType, GetKeyValue( item ), TableAlias ) );
             }
             // As in the name builder, an empty value list is a syntax error.
-            if ( nkp ) {
+            if ( isFirst ) {
                 LastErrorCode = ErrorCode.QueryInvalidSyntax;
                 return null;
             }
-            yfq.Append( StringTableLoader.GetString( 117988 ) );
-            return yfq.ToString();
+            list.Append( StringTableLoader.GetString( 117988 ) );
+            return list.ToString();
         }
     }
 
