@@ -37,24 +37,24 @@ class CurrencyExchangeSchema2 : SqlClauseBuilder
     /// Each known column gets a fixed SQL type, nullability and size, where -1 means no explicit
     /// size; an unknown name throws instead of guessing a type.
     /// </summary>
-    protected override SecureRecordBase.DataColumn CreateField(string swv, int sza)
+    protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
     {
-        if (swv == StringTableLoader.GetString(33363))
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.Int, false, -1);
-        if (swv == StringTableLoader.GetString(33748) || swv == StringTableLoader.GetString(33732))
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.Decimal, true, -1);
-        if (swv == StringTableLoader.GetString(87391))
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.VarChar, true, 128);
-        if (swv == StringTableLoader.GetString(87474))
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.VarChar, true, 24);
-        if (swv == StringTableLoader.GetString(33485))
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.VarChar, true, 12) { PropertyName = "Key" };
-        if (swv == StringTableLoader.GetString(33707))
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.DateTime, true, -1);
+        if (name == StringTableLoader.GetString(33363))
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Int, false, -1);
+        if (name == StringTableLoader.GetString(33748) || name == StringTableLoader.GetString(33732))
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Decimal, true, -1);
+        if (name == StringTableLoader.GetString(87391))
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 128);
+        if (name == StringTableLoader.GetString(87474))
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 24);
+        if (name == StringTableLoader.GetString(33485))
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 12) { PropertyName = "Key" };
+        if (name == StringTableLoader.GetString(33707))
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.DateTime, true, -1);
         // Rate is typed Float here, while the two other numeric columns above are Decimal.
-        if (swv == "Rate")
-            return new SecureRecordBase.DataColumn(ClauseContext, swv, sza, SqlDbType.Float, true, -1);
-        throw new NotImplementedException(string.Format("Unexpected Code{0}", swv));
+        if (name == "Rate")
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Float, true, -1);
+        throw new NotImplementedException(string.Format("Unexpected Code{0}", name));
     }
 
     protected override SecureRecordBase.DataColumn CreateField(MxFieldSchema v, string c, int sz)

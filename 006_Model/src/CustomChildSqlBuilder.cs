@@ -335,77 +335,77 @@ internal class CustomChildSqlBuilder : UdfFieldQueryBase
 	/// The column names passed in must match the spellings ResolveColumnName returns, including the
 	/// lowercase "parentrecid". Any other name throws.
 	/// </summary>
-	protected override SecureRecordBase.DataColumn CreateField(string c, int d)
+	protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
 	{
-		if (c == "CustomChildID")
+		if (name == "CustomChildID")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.Int), false, -1);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.Int), false, -1);
 		}
-		if (c == "PRIAI_DXTable" || c == "Record_Serial")
+		if (name == "PRIAI_DXTable" || name == "Record_Serial")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.Decimal), true, -1);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.Decimal), true, -1);
 		}
-		if (c == "CustomLast" || c == "parentrecid")
+		if (name == "CustomLast" || name == "parentrecid")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.Int), true, -1)
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.Int), true, -1)
 			{
 				PropertyName = "CustomFirstId"
 			};
 		}
-		if (c == "CustomParent")
+		if (name == "CustomParent")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.SmallInt), true, -1)
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.SmallInt), true, -1)
 			{
 				PropertyName = "CustomLastId"
 			};
 		}
-		if (c == "AccessWith" || c == "RecWith")
+		if (name == "AccessWith" || name == "RecWith")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.SmallInt), true, -1);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.SmallInt), true, -1);
 		}
-		if (c == "UserCreated" || c == "CreatedWith" || c == "CreatedBy" || c == "UpdatedBy")
+		if (name == "UserCreated" || name == "CreatedWith" || name == "CreatedBy" || name == "UpdatedBy")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.VarChar), true, 12)
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.VarChar), true, 12)
 			{
 				PropertyName = "Parent"
 			};
 		}
-		if (c == "CreatedCH")
+		if (name == "CreatedCH")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.VarChar), true, 24);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.VarChar), true, 24);
 		}
-		if (c == "ParentTable" || c == "CustomFirst")
+		if (name == "ParentTable" || name == "CustomFirst")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.VarChar), true, 24)
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.VarChar), true, 24)
 			{
 				PropertyName = "QuestionSetString"
 			};
 		}
-		if (c == "Account2")
+		if (name == "Account2")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.VarChar), true, 80);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.VarChar), true, 80);
 		}
-		if (c == "UserDefinedText01" || c == "UserDefinedText02" || c == "UserDefinedText03" || c == "UserDefinedText04")
+		if (name == "UserDefinedText01" || name == "UserDefinedText02" || name == "UserDefinedText03" || name == "UserDefinedText04")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.VarChar), true, 255);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.VarChar), true, 255);
 		}
-		if (c == "Notes")
+		if (name == "Notes")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.VarChar), true, 1024);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.VarChar), true, 1024);
 		}
-		if (c == "UserDefinedNumber01" || c == "UserDefinedNumber02" || c == "UserDefinedNumber03" || c == "UserDefinedNumber04" || c == "UserDefinedNumber05" || c == "UserDefinedNumber06" || c == "UserDefinedNumber07" || c == "UserDefinedNumber08")
+		if (name == "UserDefinedNumber01" || name == "UserDefinedNumber02" || name == "UserDefinedNumber03" || name == "UserDefinedNumber04" || name == "UserDefinedNumber05" || name == "UserDefinedNumber06" || name == "UserDefinedNumber07" || name == "UserDefinedNumber08")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.Int), true, -1);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.Int), true, -1);
 		}
-		if (c == "UserDefinedDate01" || c == "UserDefinedDate02" || c == "UserDefinedDate03" || c == "UserDefinedDate04" || c == "CreatedDate" || c == "UpdatedDate")
+		if (name == "UserDefinedDate01" || name == "UserDefinedDate02" || name == "UserDefinedDate03" || name == "UserDefinedDate04" || name == "CreatedDate" || name == "UpdatedDate")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.DateTime), true, -1);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.DateTime), true, -1);
 		}
-		if (c == "UserDefinedTime01" || c == "UserDefinedTime02" || c == "UserDefinedTime03" || c == "UserDefinedTime04")
+		if (name == "UserDefinedTime01" || name == "UserDefinedTime02" || name == "UserDefinedTime03" || name == "UserDefinedTime04")
 		{
-			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, c, d, new SqlDbType?(SqlDbType.Float), true, -1);
+			return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, new SqlDbType?(SqlDbType.Float), true, -1);
 		}
-		throw new NotImplementedException(string.Format("No column mapped name available for '{0}'", c));
+		throw new NotImplementedException(string.Format("No column mapped name available for '{0}'", name));
 	}
 
 	/// <summary>

@@ -62,77 +62,77 @@ internal class FavoriteListTable : SqlClauseBuilder
     /// null otherwise. Any name not listed throws NotImplementedException, so every name
     /// ResolveColumnName returns needs a case here.
     /// </summary>
-    protected override SecureRecordBase.DataColumn CreateField(string c, int d)
+    protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
     {
         SecureRecordBase.DataColumn r;
-        switch (c)
+        switch (name)
         {
             case "AId":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.Int, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Int, false, -1);
                 break;
             case "ParentId":
                 if (SearchMode)
-                    r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.SmallInt, false, -1);
+                    r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.SmallInt, false, -1);
                 else
                     r = null;
                 break;
             case "EntityType":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.SmallInt, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.SmallInt, false, -1);
                 break;
             case "Organizer":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.SmallInt, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.SmallInt, false, -1);
                 break;
             case "Private":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, false, 12);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 12);
                 break;
             case "Inclusive":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.SmallInt, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.SmallInt, false, -1);
                 break;
             case "Owner":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, false, 12);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 12);
                 break;
             case "PrimaryFrom":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, true, 12);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 12);
                 break;
 
             case "Creation":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.DateTime, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.DateTime, false, -1);
                 break;
             case "Creator":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, false, 12);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 12);
                 break;
             case "Modified":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.DateTime, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.DateTime, false, -1);
                 break;
             case "Modifier":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, false, 12);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 12);
                 break;
             case "MyOrder":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.SmallInt, false, -1);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.SmallInt, false, -1);
                 break;
 
             case "EntityKeys":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, true, 255);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 255);
                 break;
             case "CategoryPath":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, true, 255);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 255);
                 break;
             case "Category":
-                r = new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, true, 255);
+                r = new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 255);
                 break;
 
             case "FLId":
-                r = new SecureRecordBase.TablelessDataColumn(string.Format("{0}.AId", ClauseContext.AliasOrName), c, d, SqlDbType.Int, true, -1);
+                r = new SecureRecordBase.TablelessDataColumn(string.Format("{0}.AId", ClauseContext.AliasOrName), name, ordinal, SqlDbType.Int, true, -1);
                 break;
 
             case "SecAccess2Lvl":
                 // The access column is built on the assignee reference, keyed by @userId, not on a
                 // table column.
-                r = new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>("@userId", CreateAssigneeReference), "SecAccess", d, SqlDbType.VarChar, false, 80);
+                r = new SecureRecordBase.DataColumn(GetOrCreateField<SecureRecordBase.TypedAliasedName>("@userId", CreateAssigneeReference), "SecAccess", ordinal, SqlDbType.VarChar, false, 80);
                 break;
 
             default:
-                throw new NotImplementedException($"{c}");
+                throw new NotImplementedException($"{name}");
         }
         return r;
     }

@@ -190,40 +190,40 @@ internal class ProcessStageSetupSqlBuilder : SqlClauseBuilder
     /// Column types and sizes used for parameters and reads; a name with no entry here throws, so
     /// each column returned by ResolveColumnName needs a matching branch.
     /// </summary>
-    protected override SecureRecordBase.DataColumn CreateField(string b, int ordinal)
+    protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
     {
-        if (b == StringTableLoader.GetString(82741))
+        if (name == StringTableLoader.GetString(82741))
         {
-            return new SecureRecordBase.DataColumn(ClauseContext, b, ordinal, SqlDbType.VarChar, false, 24);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 24);
         }
 
-        if (b == StringTableLoader.GetString(135090) || b == StringTableLoader.GetString(82633) || b == StringTableLoader.GetString(135059))
+        if (name == StringTableLoader.GetString(135090) || name == StringTableLoader.GetString(82633) || name == StringTableLoader.GetString(135059))
         {
-            return new SecureRecordBase.DataColumn(ClauseContext, b, ordinal, SqlDbType.Int, false, -1);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Int, false, -1);
         }
 
-        if (b == StringTableLoader.GetString(46846))
+        if (name == StringTableLoader.GetString(46846))
         {
-            return new SecureRecordBase.DataColumn(ClauseContext, b, ordinal, SqlDbType.VarChar, false, 255);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 255);
         }
 
-        if (b == StringTableLoader.GetString(33707) || b == StringTableLoader.GetString(33634))
+        if (name == StringTableLoader.GetString(33707) || name == StringTableLoader.GetString(33634))
         {
-            return new SecureRecordBase.DataColumn(ClauseContext, b, ordinal, SqlDbType.DateTime, false, -1);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.DateTime, false, -1);
         }
 
-        if (b == StringTableLoader.GetString(33485) || b == StringTableLoader.GetString(70255))
+        if (name == StringTableLoader.GetString(33485) || name == StringTableLoader.GetString(70255))
         {
-            return new SecureRecordBase.DataColumn(ClauseContext, b, ordinal, SqlDbType.VarChar, false, 12);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 12);
         }
 
-        if (b == StringTableLoader.GetString(26307))
+        if (name == StringTableLoader.GetString(26307))
         {
             // This is the only nullable column.
-            return new SecureRecordBase.DataColumn(ClauseContext, b, ordinal, SqlDbType.VarChar, true, 255);
+            return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, true, 255);
         }
 
-        throw new System.NotImplementedException(string.Format("Unknown table/column: {0}", b));
+        throw new System.NotImplementedException(string.Format("Unknown table/column: {0}", name));
     }
 
     protected override SecureRecordBase.DataColumn CreateField(MxFieldSchema c, string b, int ordinal)

@@ -103,51 +103,51 @@ internal abstract class QueryBuilderBase : SqlClauseBuilder
     }
 
     // ------------------------------------------------------------
-    protected override SecureRecordBase.DataColumn CreateField(string n, int o)
+    protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
     {
         // Every physical column returned by ResolveColumnName needs a branch here, with its SQL
         // type, nullability and size; a column added there but not here reaches the
         // NotImplementedException at the end.
-        if (n == StringTableLoader.GetString(134620) || n == StringTableLoader.GetString(33748)
-            || n == StringTableLoader.GetString(134636) || n == StringTableLoader.GetString(33732))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.Decimal, true, -1);
+        if (name == StringTableLoader.GetString(134620) || name == StringTableLoader.GetString(33748)
+            || name == StringTableLoader.GetString(134636) || name == StringTableLoader.GetString(33732))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.Decimal, true, -1);
 
         // These integer columns are created with the flag set to false, unlike the other integer
         // group below; keep each column in the group that matches its definition.
-        if (n == StringTableLoader.GetString(107507) || n == StringTableLoader.GetString(33363)
-            || n == StringTableLoader.GetString(107397) || n == StringTableLoader.GetString(154341)
-            || n == StringTableLoader.GetString(107436))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.Int, false, -1);
+        if (name == StringTableLoader.GetString(107507) || name == StringTableLoader.GetString(33363)
+            || name == StringTableLoader.GetString(107397) || name == StringTableLoader.GetString(154341)
+            || name == StringTableLoader.GetString(107436))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.Int, false, -1);
 
-        if (n == StringTableLoader.GetString(43934) || n == StringTableLoader.GetString(82741)
-            || n == StringTableLoader.GetString(107423))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.Int, true, -1);
+        if (name == StringTableLoader.GetString(43934) || name == StringTableLoader.GetString(82741)
+            || name == StringTableLoader.GetString(107423))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.Int, true, -1);
 
-        if (n == StringTableLoader.GetString(34389))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.SmallInt, true, -1);
+        if (name == StringTableLoader.GetString(34389))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.SmallInt, true, -1);
 
-        if (n == StringTableLoader.GetString(34478))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.DateTime, true, -1);
+        if (name == StringTableLoader.GetString(34478))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.DateTime, true, -1);
 
         // Size is the maximum length in characters for VarChar; -1 is passed for types whose size
         // comes from the type itself.
-        if (n == StringTableLoader.GetString(34398) || n == StringTableLoader.GetString(36174)
-            || n == StringTableLoader.GetString(33485) || n == StringTableLoader.GetString(107402))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.VarChar, true, 12);
+        if (name == StringTableLoader.GetString(34398) || name == StringTableLoader.GetString(36174)
+            || name == StringTableLoader.GetString(33485) || name == StringTableLoader.GetString(107402))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.VarChar, true, 12);
 
-        if (n == StringTableLoader.GetString(87391))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.VarChar, true, 40);
+        if (name == StringTableLoader.GetString(87391))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.VarChar, true, 40);
 
-        if (n == StringTableLoader.GetString(26307))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.VarChar, true, 255);
+        if (name == StringTableLoader.GetString(26307))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.VarChar, true, 255);
 
         // Image is the legacy large binary type; values of any length are passed with size -1.
-        if (n == StringTableLoader.GetString(134652))
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, n, o, SqlDbType.Image, true, -1);
+        if (name == StringTableLoader.GetString(134652))
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)this.ClauseContext, name, ordinal, SqlDbType.Image, true, -1);
 
         // Reaching this point means a column was resolved but has no type here, which is treated
         // as a programming error and not as bad input.
-        throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), n));
+        throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), name));
     }
 
     // ==================================================

@@ -114,41 +114,41 @@ internal class FieldBinder : SqlClauseBuilder
     RequireField("Updated");
   }
 
-  protected override SecureRecordBase.DataColumn CreateField(string c, int d)
+  protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
   {
     // Null or empty names are rejected here, before the switch lookup.
-    if (string.IsNullOrEmpty(c)){
-      throw new NotImplementedException(string.Format("The field name {0} need to be start with @", c));
+    if (string.IsNullOrEmpty(name)){
+      throw new NotImplementedException(string.Format("The field name {0} need to be start with @", name));
     }
     
-    switch (c)
+    switch (name)
     {
-        case ModelHelpers.calendar_parent_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.Int, false, -1);
+        case ModelHelpers.calendar_parent_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Int, false, -1);
         case ModelHelpers.calendar_gmtstarttime_FIELD:
-        case ModelHelpers.calendar_gmtendtime_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.Decimal, true, -1);
+        case ModelHelpers.calendar_gmtendtime_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Decimal, true, -1);
         case "Status":
         // Aliases are stored under the physical column name, so an alias and its column resolve to
         // one column.
-        case ModelHelpers.calendar_synckey_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_synckey_FIELD, d, SqlDbType.VarChar, false, 32);
+        case ModelHelpers.calendar_synckey_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_synckey_FIELD, ordinal, SqlDbType.VarChar, false, 32);
         case "Activity":
-        case ModelHelpers.calendar_combinedid_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_combinedid_FIELD, d, SqlDbType.VarChar, false, 32);
+        case ModelHelpers.calendar_combinedid_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_combinedid_FIELD, ordinal, SqlDbType.VarChar, false, 32);
         case "Color":
-        case ModelHelpers.calendar_gid_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_gid_FIELD, d, SqlDbType.VarChar, false, 32);
+        case ModelHelpers.calendar_gid_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_gid_FIELD, ordinal, SqlDbType.VarChar, false, 32);
         case "Recurrent":
-        case ModelHelpers.calendar_wfinstance_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_wfinstance_FIELD, d, SqlDbType.VarChar, false, 32);
-        case ModelHelpers.calendar_priority_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_priority_FIELD, d, SqlDbType.Int, true, -1);
+        case ModelHelpers.calendar_wfinstance_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_wfinstance_FIELD, ordinal, SqlDbType.VarChar, false, 32);
+        case ModelHelpers.calendar_priority_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_priority_FIELD, ordinal, SqlDbType.Int, true, -1);
         case "Repeats":
         // "Repeats" and "@legend" share one 2048-character column, and the user and location
         // legend bindings both write into it.
-        case "@legend": return new SecureRecordBase.DataColumn(ClauseContext, "@legend", d, SqlDbType.VarChar, true, 2048);
-        case ModelHelpers.calendar_owner_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.Int, true, -1);
-        case ModelHelpers.calendar_activityuid_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, false, 64);
-        case ModelHelpers.calendar_location_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, c, d, SqlDbType.VarChar, false, 250);
+        case "@legend": return new SecureRecordBase.DataColumn(ClauseContext, "@legend", ordinal, SqlDbType.VarChar, true, 2048);
+        case ModelHelpers.calendar_owner_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.Int, true, -1);
+        case ModelHelpers.calendar_activityuid_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 64);
+        case ModelHelpers.calendar_location_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, name, ordinal, SqlDbType.VarChar, false, 250);
         case "Updated":
-        case ModelHelpers.calendar_tsupdated_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_tsupdated_FIELD, d, SqlDbType.DateTime, false, -1);
+        case ModelHelpers.calendar_tsupdated_FIELD: return new SecureRecordBase.DataColumn(ClauseContext, ModelHelpers.calendar_tsupdated_FIELD, ordinal, SqlDbType.DateTime, false, -1);
         // Any name not listed throws, so every column added to ResolveColumnName needs a matching
         // case here.
-        default: throw new NotImplementedException(string.Format("The field name {0} not implemented.", c));
+        default: throw new NotImplementedException(string.Format("The field name {0} not implemented.", name));
 
     }
   }

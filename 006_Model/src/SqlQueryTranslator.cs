@@ -497,36 +497,36 @@ internal class SqlQueryTranslator : SqlClauseBuilder
 	}
 
 	/// <inheritdoc />
-	protected override SecureRecordBase.DataColumn CreateField(string c, int d)
+	protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
 	{
 		// Only VarChar columns get a length (12, 24, 4 or 255); the others pass -1. An unknown
 		// name throws, so every column name produced by the maps or required above must have a
 		// case here.
-		if (IsAnyOf(c, 33748, 132812, 33732, 132804))
-			return NewColumn(c, d, SqlDbType.Decimal, true, -1);
-		if (IsAnyOf(c, 36174, 33485))
-			return NewColumn(c, d, SqlDbType.VarChar, true, 12);
-		if (IsAnyOf(c, 165194, 36240, 70534, 165188, 70652, 33707))
-			return NewColumn(c, d, SqlDbType.DateTime, true, -1);
-		if (IsAnyOf(c, 36249, 70468, 36274, 33451))
-			return NewColumn(c, d, SqlDbType.VarChar, true, 24);
-		if (IsAnyOf(c, 36259, 70476, 36282, 115327, 47860, 165208, 33440, 107436))
-			return NewColumn(c, d, SqlDbType.Int, true, -1);
-		if (IsAnyOf(c, 31943))
-			return NewColumn(c, d, SqlDbType.VarChar, true, 4);
-		if (IsAnyOf(c, 32651, 8472, 70609))
-			return NewColumn(c, d, SqlDbType.SmallInt, true, -1);
+		if (IsAnyOf(name, 33748, 132812, 33732, 132804))
+			return NewColumn(name, ordinal, SqlDbType.Decimal, true, -1);
+		if (IsAnyOf(name, 36174, 33485))
+			return NewColumn(name, ordinal, SqlDbType.VarChar, true, 12);
+		if (IsAnyOf(name, 165194, 36240, 70534, 165188, 70652, 33707))
+			return NewColumn(name, ordinal, SqlDbType.DateTime, true, -1);
+		if (IsAnyOf(name, 36249, 70468, 36274, 33451))
+			return NewColumn(name, ordinal, SqlDbType.VarChar, true, 24);
+		if (IsAnyOf(name, 36259, 70476, 36282, 115327, 47860, 165208, 33440, 107436))
+			return NewColumn(name, ordinal, SqlDbType.Int, true, -1);
+		if (IsAnyOf(name, 31943))
+			return NewColumn(name, ordinal, SqlDbType.VarChar, true, 4);
+		if (IsAnyOf(name, 32651, 8472, 70609))
+			return NewColumn(name, ordinal, SqlDbType.SmallInt, true, -1);
 		// Column 33363 is the only Int column created non-nullable. It is the target of two
 		// entries in ColumnNameIds.
-		if (IsAnyOf(c, 33363))
-			return NewColumn(c, d, SqlDbType.Int, false, -1);
-		if (IsAnyOf(c, 36231))
-			return NewColumn(c, d, SqlDbType.VarChar, true, 255);
-		if (IsAnyOf(c, 165429))
-			return NewColumn(c, d, SqlDbType.SmallInt, false, -1);
+		if (IsAnyOf(name, 33363))
+			return NewColumn(name, ordinal, SqlDbType.Int, false, -1);
+		if (IsAnyOf(name, 36231))
+			return NewColumn(name, ordinal, SqlDbType.VarChar, true, 255);
+		if (IsAnyOf(name, 165429))
+			return NewColumn(name, ordinal, SqlDbType.SmallInt, false, -1);
 
 		throw new NotImplementedException(
-			string.Format(StringTableLoader.GetString(43183), c));
+			string.Format(StringTableLoader.GetString(43183), name));
 	}
 
 	SecureRecordBase.DataColumn NewColumn(string name, int ordinal, SqlDbType type, bool nullable, int size)

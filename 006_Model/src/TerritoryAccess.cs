@@ -58,17 +58,17 @@ internal class TerritoryColumnBuilder : SqlClauseBuilder
     /// Only the two mapped columns can be built. Any other name throws, so a new side-table column
     /// needs a branch here as well as in ResolveColumnName.
     /// </summary>
-    protected override SecureRecordBase.DataColumn CreateField(string c, int d)
+    protected override SecureRecordBase.DataColumn CreateField(string name, int ordinal)
     {
-        if (c == StringTableLoader.GetString(185993))
+        if (name == StringTableLoader.GetString(185993))
         {
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)ClauseContext, c, d, SqlDbType.VarChar, true, 12);
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)ClauseContext, name, ordinal, SqlDbType.VarChar, true, 12);
         }
-        if (c == StringTableLoader.GetString(34031))
+        if (name == StringTableLoader.GetString(34031))
         {
-            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)ClauseContext, c, d, SqlDbType.Int, false, -1);
+            return new SecureRecordBase.DataColumn((SecureRecordBase.NamedSource)ClauseContext, name, ordinal, SqlDbType.Int, false, -1);
         }
-        throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), c));
+        throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), name));
     }
 }
 
