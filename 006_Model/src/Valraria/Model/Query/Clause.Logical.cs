@@ -143,43 +143,43 @@ namespace Valraria.Model.Query
         /// </summary>
         public static Clause Simplify(Clause q)
         {   
-            if (q is LogicalClause csq)
+            if (q is LogicalClause logical)
             {
                 // remove any level of logical conjunctions
                 // that have only one level
-                int i = csq.Clauses.Count;
+                int i = logical.Clauses.Count;
                 int g = 1;
                 // This loop runs at most once, since every path inside returns; it only guards the
                 // case of two or more children.
                 while (i > g)
                 {
-                    var lq = new LogicalClause(csq.OP);
-                    foreach (Clause c in csq.Clauses)
+                    var simplified = new LogicalClause(logical.OP);
+                    foreach (Clause c in logical.Clauses)
                     {
                         if (c != null)
                         {
                             var s = Simplify(c);
-                            if (s != null) lq.Clauses.Add(s);
+                            if (s != null) simplified.Clauses.Add(s);
                         }
                     }
-                    if (lq.Clauses.Count == csq.Clauses.Count)
+                    if (simplified.Clauses.Count == logical.Clauses.Count)
                     {
-                        return lq;
+                        return simplified;
                     }
-                    if (lq.Clauses.Count > 1)
+                    if (simplified.Clauses.Count > 1)
                     {
-                        return lq;
+                        return simplified;
                     }
-                    if (lq.Clauses.Count == 1)
+                    if (simplified.Clauses.Count == 1)
                     {
-                        return lq.Clauses[0];
+                        return simplified.Clauses[0];
                     }
                     return null;
                 }
                 // for single item conj return statement
-                if (csq.Clauses.Count == 1)
+                if (logical.Clauses.Count == 1)
                 {
-                    return Simplify(csq.Clauses[0]);
+                    return Simplify(logical.Clauses[0]);
                 }
                 return null;
             }        
@@ -197,23 +197,23 @@ namespace Valraria.Model.Query
             where C : ValueClause<T>
             where T : IValue
         {
-            if (q is LogicalClause csq)
+            if (q is LogicalClause logical)
             {
                 var keyed = new Dictionary<string, C>(32);
 
                 // remove any level of logical conjunctions
                 // that have only one level
-                int i = csq.Clauses.Count;
+                int i = logical.Clauses.Count;
                 int g = 1;
                 while (i > g)
                 {
-                    var lq = new LogicalClause(csq.OP);
-                    foreach (var c in csq.Clauses)
+                    var simplified = new LogicalClause(logical.OP);
+                    foreach (var c in logical.Clauses)
                     {
                         if (c != null)
                         {
-                            if (((csq.OP == Conjunction.And && c.OP == Operator.EqualTo)
-                                || (csq.OP == Conjunction.Or && c.OP == Operator.NotEqualTo))
+                            if (((logical.OP == Conjunction.And && c.OP == Operator.EqualTo)
+                                || (logical.OP == Conjunction.Or && c.OP == Operator.NotEqualTo))
                                 && c is C dsq)
                             {
                                 C t;
@@ -230,7 +230,7 @@ namespace Valraria.Model.Query
                             else
                             {
                                 var s = Simplify<C, T>(c);
-                                if (s != null) lq.Clauses.Add(s);
+                                if (s != null) simplified.Clauses.Add(s);
                             }
                         }
                     }
@@ -239,29 +239,29 @@ namespace Valraria.Model.Query
                     // preserved.
                     foreach (var kvp in keyed)
                     {
-                        lq.Clauses.Add(kvp.Value);
+                        simplified.Clauses.Add(kvp.Value);
                     }
 
                     // An unchanged count does not mean nothing merged, since null children were
                     // removed as well.
-                    if (lq.Clauses.Count == csq.Clauses.Count)
+                    if (simplified.Clauses.Count == logical.Clauses.Count)
                     {
-                        return lq;
+                        return simplified;
                     }
-                    if (lq.Clauses.Count > 1)
+                    if (simplified.Clauses.Count > 1)
                     {
-                        return lq;
+                        return simplified;
                     }
-                    if (lq.Clauses.Count == 1)
+                    if (simplified.Clauses.Count == 1)
                     {
-                        return lq.Clauses[0];
+                        return simplified.Clauses[0];
                     }
                     return null;
                 }
                 // for single item conj return statement
-                if (csq.Clauses.Count == 1)
+                if (logical.Clauses.Count == 1)
                 {
-                    return Simplify<C, T>(csq.Clauses[0]);
+                    return Simplify<C, T>(logical.Clauses[0]);
                 }
                 return null;
             }
