@@ -53,7 +53,7 @@ namespace Valraria.Model.Query {
       StringBuilder sb = new StringBuilder(phrase.Length);
       // Set when a quote appears anywhere in the current word, so the word is stored as quoted
       // even if only part of it was inside quotes.
-      bool tq = false;
+      bool wasQuoted = false;
 
       for (int i = 0; i < phrase.Length; i++) {
         char c = phrase[i];
@@ -82,7 +82,7 @@ namespace Valraria.Model.Query {
 
           case '"':
             q = !q;
-            tq = true;
+            wasQuoted = true;
             break;
 
           case ':':
@@ -91,17 +91,17 @@ namespace Valraria.Model.Query {
             } else {
               hint = sb.ToString();
               sb.Clear();
-              tq = false;
+              wasQuoted = false;
             }
             break;
 
           default:
             if (char.IsWhiteSpace(c) && !q) {
-              StoreTerm(ref terms, not, hint, sb.ToString(), tq);
+              StoreTerm(ref terms, not, hint, sb.ToString(), wasQuoted);
               not = false;
               hint = null;
               sb.Clear();
-              tq = false;
+              wasQuoted = false;
               break;
             }
             sb.Append(c);
@@ -109,7 +109,7 @@ namespace Valraria.Model.Query {
         }
       }
       // Stores the last word; quotes left open at the end are not counted here, unlike in Parse.
-      StoreTerm(ref terms, not, hint, sb.ToString(), tq);
+      StoreTerm(ref terms, not, hint, sb.ToString(), wasQuoted);
 
       return terms;
     }
@@ -126,7 +126,7 @@ namespace Valraria.Model.Query {
       bool not = false;  // not operator?
       string hint = null;  // hint word
       StringBuilder sb = new StringBuilder(phrase.Length);
-      bool tq = false;  // term will be quoted
+      bool wasQuoted = false;  // term will be quoted
       Term cterm = null;
 
       for (int i = 0; i < phrase.Length; i++) {
@@ -158,7 +158,7 @@ namespace Valraria.Model.Query {
 
           case '"':
             q = !q;
-            tq = true;
+            wasQuoted = true;
             break;
 
           case ':':
@@ -176,7 +176,7 @@ namespace Valraria.Model.Query {
               if (IsValidHint(hintpart)) {  // have a valid hint
                 hint = hintpart;
                 sb.Clear();
-                tq = false;
+                wasQuoted = false;
               } else {  // isn't a hint, store as term
                 sb.Append(c);
               }
@@ -189,19 +189,19 @@ namespace Valraria.Model.Query {
             if (char.IsWhiteSpace(c) && !q) {
               // cterm carries a hinted term forward so that later unhinted words are added to it
               // instead of starting new terms.
-              cterm = StoreTerm(ref terms, cterm, not, hint, sb.ToString(), tq);
+              cterm = StoreTerm(ref terms, cterm, not, hint, sb.ToString(), wasQuoted);
               not = false;
               hint = null;
               sb.Clear();
-              tq = false;
+              wasQuoted = false;
               break;
             }
             sb.Append(c);
             break;
         }
       }
-      // "tq || q" marks the last word as quoted even when its closing quote is missing.
-      cterm = StoreTerm(ref terms, cterm, not, hint, sb.ToString(), tq || q);
+      // "wasQuoted || q" marks the last word as quoted even when its closing quote is missing.
+      cterm = StoreTerm(ref terms, cterm, not, hint, sb.ToString(), wasQuoted || q);
 
       return terms;
     }
@@ -450,10 +450,10 @@ namespace Valraria.Model.Query {
       public Term ConvertHint() {
         Term term = new Term();
         int x = 0;
-        bool tq = Hint.Any(c => char.IsWhiteSpace(c));
+        bool hintHasSpace = Hint.Any(c => char.IsWhiteSpace(c));
         foreach (Word w in Words) {
           if (x == 0) {
-            term.AddWord(w.Not, Hint + ':' + w.Value, w.Quoted || tq);
+            term.AddWord(w.Not, Hint + ':' + w.Value, w.Quoted || hintHasSpace);
           } else {
             term.Words.Add(w);
           }
@@ -461,7 +461,7 @@ namespace Valraria.Model.Query {
         }
         // A hint with no words still yields one word, "hint:".
         if (x == 0) {
-          term.AddWord(false, Hint + ':', tq);
+          term.AddWord(false, Hint + ':', hintHasSpace);
         }
         return term;
       }
