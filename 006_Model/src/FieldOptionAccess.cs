@@ -458,7 +458,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
         // The Id falls back to the status's own ToId() when null is passed, so built-in entries
         // (Unqualified, Converted, Archived) get a derived id while database rows keep the id they
         // read.
-        Action<LeadStatusSchema.Status,string, int, string> odf = (s,i, j, k) => val.Add(new LeadStatus(fsch, scope) { Status = s, Id = (i == null) ? s.ToId() : i, Step = j, Description = k });
+        Action<LeadStatusSchema.Status,string, int, string> addStatus = (s,i, j, k) => val.Add(new LeadStatus(fsch, scope) { Status = s, Id = (i == null) ? s.ToId() : i, Step = j, Description = k });
         LeadStatus obs = null;
         // Unqualified is offered when there is no object, or when the object's status property
         // holds the value 0. A lead whose status value is not 0 gets no Unqualified entry.
@@ -468,13 +468,13 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
             if (obs.HasPropertyValue<IntegerField>(StringTableLoader.GetString(31529),
                 (f) => ModelHelpers.SysNumeric.Equal(f.Value, 0)))
             {
-                odf(LeadStatusSchema.Status.Unqualified, null, 0,
+                addStatus(LeadStatusSchema.Status.Unqualified, null, 0,
                     fsch.Status2DisplayValue(LeadStatusSchema.Status.Unqualified));
             }
         }
         else
         {
-            odf(LeadStatusSchema.Status.Unqualified, null, 0, fsch.Status2DisplayValue(LeadStatusSchema.Status.Unqualified));
+            addStatus(LeadStatusSchema.Status.Unqualified, null, 0, fsch.Status2DisplayValue(LeadStatusSchema.Status.Unqualified));
         }
 
         using (SqlCommand ct = Connection.CreateCommand())
@@ -494,7 +494,7 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
                         // Columns 0 and 2 must be non-null strings and column 1 a non-null
                         // integer, since the typed getters are used directly. Each row becomes an
                         // Active entry.
-                        odf(LeadStatusSchema.Status.Active, opp.GetString(0), opp.GetInt32(1),
+                        addStatus(LeadStatusSchema.Status.Active, opp.GetString(0), opp.GetInt32(1),
                             opp.GetString(2));
 
                     }
@@ -506,8 +506,8 @@ internal partial class FieldOptionAccess : AccessBase, IFieldOptionAccess, IFiel
         // for editing a record.
         if (options.Search)
         {
-            odf(LeadStatusSchema.Status.Converted, null, 0, fsch.Status2DisplayValue(LeadStatusSchema.Status.Converted));
-            odf(LeadStatusSchema.Status.Archived, null, 0, fsch.Status2DisplayValue(LeadStatusSchema.Status.Archived));
+            addStatus(LeadStatusSchema.Status.Converted, null, 0, fsch.Status2DisplayValue(LeadStatusSchema.Status.Converted));
+            addStatus(LeadStatusSchema.Status.Archived, null, 0, fsch.Status2DisplayValue(LeadStatusSchema.Status.Archived));
         }
         return val;
     }

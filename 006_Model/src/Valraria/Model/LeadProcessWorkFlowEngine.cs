@@ -395,7 +395,7 @@ namespace Valraria.Model
         public IEnumerable<IProcessStageObject> LoadProcess(SqlTransaction t, MxEntityKey parentKey)
         {
             var l = new List<IProcessStageObject>();
-            var pub = new Action<string, int, string, int, DateTime?>((c, d, e, f, Date) =>
+            var addStage = new Action<string, int, string, int, DateTime?>((c, d, e, f, Date) =>
                 {
                     var p = ModelHelpers.GetSchema<ProcessStageSchema>(Context).CreateObject<ProcessStageObject>();
                     if (p.Property<ProcessStageKey>(StringTable.GetString(16879)).Assign(c, d) &&
@@ -416,7 +416,7 @@ namespace Valraria.Model
                 string sql = string.Format(StringTable.GetString(61506), keyC1.Name, parentKey.Id, keyC2.Name, parentKey.Number);
                 foreach (var a in ProcessStageCrud.ReadProcesses(sql, null))
                 {
-                    pub(SecureRecordBase.DataColumn.ToStringValue(a.ProcessId, null), SecureRecordBase.DataColumn.ToInt32Value(a.ProcessNumber, 0), SecureRecordBase.DataColumn.ToStringValue(a.ProcessDefId, null), SecureRecordBase.DataColumn.ToInt32Value(a.ProcessDefNumber, 0), SecureRecordBase.DataColumn.ToNullableDateTime(a.EndDate, null));
+                    addStage(SecureRecordBase.DataColumn.ToStringValue(a.ProcessId, null), SecureRecordBase.DataColumn.ToInt32Value(a.ProcessNumber, 0), SecureRecordBase.DataColumn.ToStringValue(a.ProcessDefId, null), SecureRecordBase.DataColumn.ToInt32Value(a.ProcessDefNumber, 0), SecureRecordBase.DataColumn.ToNullableDateTime(a.EndDate, null));
                 }
                 return l;
             }
