@@ -38,26 +38,26 @@ class CampaignSubscriberAccess : CampaignSubscriberBase, ICampaignSubscriberAcce
         // run one at a time.
         using (new AccessBase.ProcessLock(Connection, GetType().FullName))
         using (var t = Connection.BeginTransaction())
-        using (var crad = new CampaignSubscriberRecord(Context, k.Schema) { Creator = () => new SearchForm(Context, false) })
+        using (var record = new CampaignSubscriberRecord(Context, k.Schema) { Creator = () => new SearchForm(Context, false) })
         {
-            crad.LoadFields(k);
-            crad.Key.Assign(k.Key);
-            crad.ParentKey.Assign(k.ParentKey);
+            record.LoadFields(k);
+            record.Key.Assign(k.Key);
+            record.ParentKey.Assign(k.ParentKey);
 
             // Called before field values are applied; its body is empty here, so the order only
             // matters if it gains work.
-            crad.OnPrepareSave(t);
+            record.OnPrepareSave(t);
 
-            crad.ApplyFieldValues(k);
+            record.ApplyFieldValues(k);
             // A null backlink selects the insert path of Save rather than the changed-columns
             // update.
-            crad.Save(t, null);
+            record.Save(t, null);
 
             // Keys are copied back only after commit; an exception before this leaves the caller's
             // keys unchanged and the transaction rolls back on dispose.
             t.Commit();
-            k.Key.Assign(crad.Key);
-            k.ParentKey.Assign(crad.ParentKey);
+            k.Key.Assign(record.Key);
+            k.ParentKey.Assign(record.ParentKey);
         }
 
         // Read-back is skipped when no options are given, when ReadAfterSave is off, or when the
@@ -87,22 +87,22 @@ class CampaignSubscriberAccess : CampaignSubscriberBase, ICampaignSubscriberAcce
 
         using (new AccessBase.ProcessLock(Connection, GetType().FullName))
         using (var t = Connection.BeginTransaction())
-        using (var crad = new CampaignSubscriberRecord(Context, k.Schema) { Creator = () => new SearchForm(Context, false) })
+        using (var record = new CampaignSubscriberRecord(Context, k.Schema) { Creator = () => new SearchForm(Context, false) })
         {
-            crad.LoadFields(k);
+            record.LoadFields(k);
 
             // If no row matches, nothing is written and the transaction is disposed without
             // commit, so a missing row is silently ignored here, unlike in Delete.
-            if (crad.TryLoad(t.Connection, t, k.Key, k.ParentKey, new ReadOption(1)))
+            if (record.TryLoad(t.Connection, t, k.Key, k.ParentKey, new ReadOption(1)))
             {
                 // The loaded values are cloned into a separate record so Save can compare old
                 // against new after the model's values overwrite Data.
                 var w = new CampaignSubscriberRecord(Context, k.Schema);
 
-                crad.MergeInto(w);
+                record.MergeInto(w);
 
-                crad.ApplyFieldValues(k);
-                crad.Save(t, w);
+                record.ApplyFieldValues(k);
+                record.Save(t, w);
 
                 t.Commit();
             }
@@ -132,13 +132,13 @@ class CampaignSubscriberAccess : CampaignSubscriberBase, ICampaignSubscriberAcce
         using (new AccessBase.ProcessLock(Connection, GetType().FullName))
         using (var t = Connection.BeginTransaction())
         {
-            using (var crad = new CampaignSubscriberRecord(Context, o.Schema) { Creator = CreateCrud })
+            using (var record = new CampaignSubscriberRecord(Context, o.Schema) { Creator = CreateCrud })
             {
                 // TryLoad only queries when Data exists; without EnsureData it would return true
                 // without checking the row.
-                crad.EnsureData();
+                record.EnsureData();
 
-                if (!crad.TryLoad(t.Connection, t, o.Key, o.ParentKey, new ReadOption(1)))
+                if (!record.TryLoad(t.Connection, t, o.Key, o.ParentKey, new ReadOption(1)))
                     throw new ObjectNotFoundException(o.Schema);
             }
 

@@ -108,18 +108,18 @@ internal class SamlConfigSearcher : SamlConfigMapper, ISAML2ConfigSearcher, ISea
             // Use a builder to concatenate strings
             StringBuilder builder = new StringBuilder(1024);
 
-            FieldSchemaMapper aftq = new FieldSchemaMapper(Context, command, StringTableLoader.GetString(65757));
+            FieldSchemaMapper mapper = new FieldSchemaMapper(Context, command, StringTableLoader.GetString(65757));
 
-            aftq.ApplyReadOption(options, scope);
+            mapper.ApplyReadOption(options, scope);
 
             // Generate the list of columns, based on scope to derive the mapped columns from schema
-            bindings = aftq.BuildMultiValueProperties(schema, scope);
+            bindings = mapper.BuildMultiValueProperties(schema, scope);
 
-            string sqlConditionExpression = aftq.ToSqlWithOption(q, options);
+            string sqlConditionExpression = mapper.ToSqlWithOption(q, options);
 
-            string sqlGroupBy = aftq.BuildGroupByList(schema, options);
+            string sqlGroupBy = mapper.BuildGroupByList(schema, options);
 
-            string sqlOrderBy = aftq.BuildOrderByClause(schema, options);
+            string sqlOrderBy = mapper.BuildOrderByClause(schema, options);
 
             if (options.HasPaging)
             {
@@ -135,18 +135,18 @@ internal class SamlConfigSearcher : SamlConfigMapper, ISAML2ConfigSearcher, ISea
             }
 
             // 1. Specify the SELECT clause, optionally applying SET options (such as ROWCOUNT)
-            aftq.AppendSelectWithOptions(builder, options);
+            mapper.AppendSelectWithOptions(builder, options);
 
             // 2. Specify the FROM clause
-            aftq.AppendTableHeader(builder);
+            mapper.AppendTableHeader(builder);
 
             // 3. Specify the WHERE clause
-            aftq.AppendBlock2(builder, sqlConditionExpression);
+            mapper.AppendBlock2(builder, sqlConditionExpression);
 
-            aftq.AppendClause(builder, sqlGroupBy);
+            mapper.AppendClause(builder, sqlGroupBy);
 
             // 4. Specify paging if the caller wants to
-            aftq.AppendIndentedLine(builder, sqlOrderBy, options.PageSize, nNextPageKey);
+            mapper.AppendIndentedLine(builder, sqlOrderBy, options.PageSize, nNextPageKey);
 
             command.CommandText = builder.ToString();
 
