@@ -274,7 +274,7 @@ internal class SchemaSearcher : MxDisposable, ISchemaSearcher
         return read;
     }
 
-    protected IEnumerable<ISchemaObject> GetMultiValueObjects(MxMultiValueSchema schema, IEnumerable<string> appliesTo, Func<MxFieldSchema, bool> exf = null)
+    protected IEnumerable<ISchemaObject> GetMultiValueObjects(MxMultiValueSchema schema, IEnumerable<string> appliesTo, Func<MxFieldSchema, bool> exclude = null)
     {
         var schemaInLable = Scope.Contains(StringTableLoader.GetString(17855));
         var schemaInQueryable = Scope.Contains(StringTableLoader.GetString(9205));
@@ -292,7 +292,7 @@ internal class SchemaSearcher : MxDisposable, ISchemaSearcher
         {
             // The exclusion filter lets callers drop named sub-fields, as the address loaders do
             // for four of its parts.
-            if (field.Internal || exf != null && exf(field))
+            if (field.Internal || exclude != null && exclude(field))
                 continue;
 
             var read = new SchemaObject(Schema, field);
