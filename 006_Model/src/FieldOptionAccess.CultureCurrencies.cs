@@ -11,7 +11,7 @@ internal partial class FieldOptionAccess :
     /// Builds one CurrencyISOCode per distinct currency symbol found among the specific cultures,
     /// ordered by symbol; option and defaultMode are not read here.
     /// </summary>
-    private IEnumerable<CurrencyISOCode> Iterator(CurrencyISOCodeSchema schema, FieldOption option, bool defaultMode) {
+    private IEnumerable<CurrencyISOCode> ReadCultureCurrencyISOCodes(CurrencyISOCodeSchema schema, FieldOption option, bool defaultMode) {
         // Several regions share a currency, so grouping by ISOCurrencySymbol and taking the first
         // region keeps each code once; the English name comes from that first region.
         var regbins =
