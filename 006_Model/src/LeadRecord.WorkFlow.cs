@@ -18,7 +18,7 @@ internal partial class LeadRecord
     /// Gives the engine the stored stage and status, then asks it to move to the chosen stage for
     /// the new status. A new lead (childData null) starts as Unqualified.
     /// </summary>
-    public bool ProcessWorkFlow(System.Data.SqlClient.SqlTransaction x, LeadList.LeadRecord childData)
+    public bool ProcessWorkFlow(System.Data.SqlClient.SqlTransaction transaction, LeadList.LeadRecord childData)
     {
         var isDifferent = false;
         Valraria.Model.LeadStatusSchema.Status curStatus;
@@ -37,7 +37,7 @@ internal partial class LeadRecord
     
         // Only when the engine moves the stage are the stage columns rewritten and a change
         // reported.
-        if (WfEngine.Process(x, null, stageSetupKey, newStatus))
+        if (WfEngine.Process(transaction, null, stageSetupKey, newStatus))
         {
             SecureRecordBase.DataColumn.SetStringColumn(WfEngine.CurrentStageKey.Id, Crud.FindOrAddField(StringTableLoader.GetString(159993)), SetValueAt);
             SecureRecordBase.DataColumn.SetIntColumn(WfEngine.CurrentStageKey.Number, Crud.FindOrAddField(StringTableLoader.GetString(159880)), SetValueAt);
