@@ -54,8 +54,8 @@ namespace Valraria.Notification.EventWorker
 
             // The environment and the compatibility level are set separately, before the client is
             // built from them.
-            env = new MxEnvironment((QuaneTec.Client.Compatibility)217);
-            env.CompatibilityLevel = (QuaneTec.Client.Compatibility)208;
+            env = new MxEnvironment(Compatibility.L2P17);
+            env.CompatibilityLevel = Compatibility.L2P8;
             client = new QuaneTecClient(env, (Binding)binding, endPointAddress);
             if (isIntegratedSecurity)
             {
