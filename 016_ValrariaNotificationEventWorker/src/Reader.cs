@@ -56,7 +56,7 @@ namespace Valraria.Notification.EventWorker
             // built from them.
             env = new MxEnvironment(Compatibility.L2P17);
             env.CompatibilityLevel = Compatibility.L2P8;
-            client = new QuaneTecClient(env, (Binding)binding, endPointAddress);
+            client = new QuaneTecClient(env, binding, endPointAddress);
             if (isIntegratedSecurity)
             {
 
