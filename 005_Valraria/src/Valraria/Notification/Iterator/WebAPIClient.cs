@@ -21,9 +21,7 @@ namespace Valraria.Notification.Iterator
 
             DataContractJsonSerializer serializerRequest = new DataContractJsonSerializer(typeof(AuthenticateRequest));
             Stream ms = new MemoryStream();
-            DataContractJsonSerializer serializer = serializerRequest;
-            Stream request = ms;
-            serializer.WriteObject(request, new AuthenticateRequest
+            serializerRequest.WriteObject(ms, new AuthenticateRequest
             {
                 Database = database,
                 UID = UserId,
