@@ -17,13 +17,13 @@ namespace Valraria.Notification.Iterator
                 // ignored and an empty input returns an empty string.
                 for (a = 1; a <= DataIn.Length / 2; a++)
                 {
-                    int foo = hexStringValue(DataIn.Substring((2 * a) - 2, 2));
-                    int bar;
+                    int dataByte = hexStringValue(DataIn.Substring((2 * a) - 2, 2));
+                    int keyChar;
                     // The key index starts at a % length, so the first character uses the key
                     // character at index 1, not index 0, and the key wraps around for long inputs.
                     int b = a % CodeKey.Length;
-                    bar = CodeKey.Substring(b, 1).ToCharArray()[0];
-                    dataOut = dataOut + (Char)(foo ^ bar);
+                    keyChar = CodeKey.Substring(b, 1).ToCharArray()[0];
+                    dataOut = dataOut + (Char)(dataByte ^ keyChar);
                 }
 
                 return dataOut;
