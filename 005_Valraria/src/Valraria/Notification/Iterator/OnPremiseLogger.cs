@@ -27,7 +27,7 @@ namespace Valraria.Notification.Iterator
         /// Starts above PURGE_CYCLE so the first logger created in the process purges, and after
         /// that only every 101st logger created does.
         /// </summary>
-        private static int m_purge_count = 100; // purge on start up
+        private static int m_purge_count = PURGE_CYCLE; // purge on start up
         private const int PURGE_CYCLE = 100;
 
         // member variables
