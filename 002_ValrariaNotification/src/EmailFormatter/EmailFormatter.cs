@@ -100,17 +100,16 @@ namespace Valraria.Notification.EmailFormatter
         // Must be escaped properly so the go part works.
         private static string GetSearchStringParameter(int EntityType, String keyId, int keyNumber)
         {
-            // The codes match the ADDRESS_BOOK, OPPORTUNITY and CS constants declared above. Only
-            // the address book query uses keyNumber, unquoted as a number.
+            // Only the address book query uses keyNumber, unquoted as a number.
             switch (EntityType)
             {
-                case 1: // address book entity type
+                case ADDRESS_BOOK_ENTITY_TYPE:
                     // EscapeDataString percent-encodes the quotes, commas and parentheses so the
                     // whole query survives as one URL parameter value.
                     return "ss=" + Uri.EscapeDataString("AND(EQ(\"ClientId\", \"" + keyId + "\"),EQ(\"ContactNumber\", " + keyNumber+ "))");
-                case 2: // oppportunity entity type
+                case OPPORTUNITY_ENTITY_TYPE:
                     return "ssopp=" + Uri.EscapeDataString("EQ(\"OpportunityId\", \"" + keyId + "\")");
-                case 5: // case entity type
+                case CS_ENTITY_TYPE:
                     return "sscscase=" + Uri.EscapeDataString("EQ(\"CaseId\", \"" + keyId + "\")");
                 default:
                     throw new InvalidOperationException();
