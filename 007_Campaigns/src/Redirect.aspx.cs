@@ -222,12 +222,12 @@ namespace Campaigns
 				return;
 			}
 
-			if (0 == nPrmRequest)
+			if (REQUEST_TYPE_EMAIL_OPENED == nPrmRequest)
 			{
 				//For open tracking, just return a blank gif 
 				Response.Redirect("spacer.gif");
 			}
-			else if (1 == nPrmRequest)
+			else if (REQUEST_TYPE_LINK_CLICKED == nPrmRequest)
 			{
 			
 				//For click tracking, redirect to the web link 
@@ -244,7 +244,7 @@ namespace Campaigns
 					MessageText.Text = "Landing page is not specified.";
 				}
 			}
-			else if (2 == nPrmRequest)
+			else if (REQUEST_TYPE_UNSUBSCRIBE == nPrmRequest)
 			{
 				if (strRequest.ToLower() == REQUEST_NAME_UNSUBSCRIBEAll)
 				{
