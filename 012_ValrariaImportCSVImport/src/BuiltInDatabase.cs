@@ -39,7 +39,7 @@ namespace Valraria.Import.CSVImport
 				// is left for the service to assign.
 				abEntryCreateOp.CreateWithKey = abEntry.Key.HasValue;
 				QuaneTecClient.Result r = m_client.Execute(m_client.AbEntryCreate, abEntryCreateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -88,7 +88,7 @@ namespace Valraria.Import.CSVImport
 			{
 				AbEntrySaveOperation abEntryUpdateOp = new AbEntrySaveOperation(new AbEntryTransformer(abschema), abEntry);
 				QuaneTecClient.Result r = m_client.Execute(m_client.AbEntryUpdate, abEntryUpdateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -113,7 +113,7 @@ namespace Valraria.Import.CSVImport
 
 			AddressSaveOperation addressSaveOp = new AddressSaveOperation(new AddressTransformer(schema), entry);
 			r = m_client.Execute(m_client.AddressCreate, addressSaveOp);
-			bool bRet = (r.Code == 0);
+			bool bRet = (r.Code == StatusCode.SC_OK);
 			// No exception handling here, so a thrown service error reaches the caller. If the
 			// result has no messages, apiMessage keeps whatever value the caller passed in.
 			if (!bRet && r.Msg.Count > 0)
@@ -144,7 +144,7 @@ namespace Valraria.Import.CSVImport
 			Clause criteria = new MxEntityKeyClause("Key", "$EQ", abEntryKey);
 			AbEntryReadOperation abEntryReadOp = new AbEntryReadOperation(new AbEntryTransformer(schema), schema, cols, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.AbEntryRead, abEntryReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				abEntries = abEntryReadOp.GetData();
 				if (abEntries.Count() > 0)
@@ -167,7 +167,7 @@ namespace Valraria.Import.CSVImport
 			Clause criteria = new MxEntityKeyClause("Key", "$EQ", leadKey);
 			LeadReadOperation leadReadOp = new LeadReadOperation(new LeadTransformer(schema), schema, cols, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.LeadRead, leadReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				leads = leadReadOp.GetData();
 				if (leads.Count() > 0)
@@ -199,7 +199,7 @@ namespace Valraria.Import.CSVImport
 				AbEntrySaveOperation abEntryUpdateOp = new AbEntrySaveOperation(new AbEntryTransformer(abschema), abEntry);
 
 				QuaneTecClient.Result r = m_client.Execute(m_client.AbEntryUpdate, abEntryUpdateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -231,7 +231,7 @@ namespace Valraria.Import.CSVImport
 				LeadSaveOperation leadUpdateOp = new LeadSaveOperation(new LeadTransformer(leadschema), lead);
 
 				QuaneTecClient.Result r = m_client.Execute(m_client.LeadUpdate, leadUpdateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -255,7 +255,7 @@ namespace Valraria.Import.CSVImport
 				// As with AbEntry, an imported key is kept on create when present.
 				opportunityCreateOp.CreateWithKey = entry.Key.HasValue;
 				QuaneTecClient.Result r = m_client.Execute(m_client.OpportunityCreate, opportunityCreateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -281,7 +281,7 @@ namespace Valraria.Import.CSVImport
 			{
 				OpportunitySaveOperation OpportunityUpdateOp = new OpportunitySaveOperation(new OpportunityTransformer(schema), entry);
 				QuaneTecClient.Result r = m_client.Execute(m_client.OpportunityUpdate, OpportunityUpdateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -305,7 +305,7 @@ namespace Valraria.Import.CSVImport
 				// As with AbEntry, an imported key is kept on create when present.
 				caseCreateOp.CreateWithKey = entry.Key.HasValue;
 				QuaneTecClient.Result r = m_client.Execute(m_client.CaseCreate, caseCreateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -331,7 +331,7 @@ namespace Valraria.Import.CSVImport
 			{
 				CaseSaveOperation CaseUpdateOp = new CaseSaveOperation(new CaseTransformer(schema), entry);
 				QuaneTecClient.Result r = m_client.Execute(m_client.CaseUpdate, CaseUpdateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -355,7 +355,7 @@ namespace Valraria.Import.CSVImport
 			bool bRet = false;
 			NoteSaveOperation NoteCreateOp = new NoteSaveOperation(new NoteTransformer(schema), entry);
 			QuaneTecClient.Result r = m_client.Execute(m_client.NoteCreate, NoteCreateOp);
-			bRet = (r.Code == 0);
+			bRet = (r.Code == StatusCode.SC_OK);
 			if (!bRet && r.Msg.Count > 0)
 			{
 				apiMessage = r.Msg[0].Message;
@@ -376,7 +376,7 @@ namespace Valraria.Import.CSVImport
 
 			AbEntryReadOperation abEntryReadOp = new AbEntryReadOperation(new AbEntryTransformer(schema), schema, scope, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.AbEntryRead, abEntryReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				entries = abEntryReadOp.GetData();
 			}
@@ -398,7 +398,7 @@ namespace Valraria.Import.CSVImport
 
 			OpportunityReadOperation opportunityReadOp = new OpportunityReadOperation(new OpportunityTransformer(schema), schema, scope, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.OpportunityRead, opportunityReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				entries = opportunityReadOp.GetData();
 			}
@@ -420,7 +420,7 @@ namespace Valraria.Import.CSVImport
 
 			CaseReadOperation caseReadOp = new CaseReadOperation(new CaseTransformer(schema), schema, scope, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.CaseRead, caseReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				entries = caseReadOp.GetData();
 			}
@@ -442,7 +442,7 @@ namespace Valraria.Import.CSVImport
 
 			AddressReadOperation addressReadOp = new AddressReadOperation(new AddressTransformer(schema), schema, scope, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.AddressRead, addressReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				entries = addressReadOp.GetData();
 			}
@@ -464,7 +464,7 @@ namespace Valraria.Import.CSVImport
 				// As with AbEntry, an imported key is kept on create when present.
 				leadCreateOp.CreateWithKey = lead.Key.HasValue;
 				QuaneTecClient.Result r = m_client.Execute(m_client.LeadCreate, leadCreateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -491,7 +491,7 @@ namespace Valraria.Import.CSVImport
 				LeadSaveOperation leadUpdateOp = new LeadSaveOperation(new LeadTransformer(leadschema), lead);
 
 				QuaneTecClient.Result r = m_client.Execute(m_client.LeadUpdate, leadUpdateOp);
-				bRet = (r.Code == 0);
+				bRet = (r.Code == StatusCode.SC_OK);
 				if (!bRet)
 				{
 					apiMessage = GetAPIMessage(r);
@@ -515,7 +515,7 @@ namespace Valraria.Import.CSVImport
 
 			LeadReadOperation leadReadOp = new LeadReadOperation(new LeadTransformer(schema), schema, scope, criteria);
 			QuaneTecClient.Result r = m_client.Execute(m_client.LeadRead, leadReadOp);
-			if (r.Code == 0)
+			if (r.Code == StatusCode.SC_OK)
 			{
 				entries = leadReadOp.GetData();
 			}

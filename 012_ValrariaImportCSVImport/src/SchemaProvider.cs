@@ -332,7 +332,7 @@ namespace Valraria.Import.CSVImport
                 itemCache = m_ItemListsLead;
             }
 
-            if (r != null && r.Code == 0)
+            if (r != null && r.Code == StatusCode.SC_OK)
             {
                 FillItems(schema, tableFields, itemCache, op);
             }

@@ -75,7 +75,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
             var result = m_client.Execute(m_client.NotificationSetupRead, new Operation[] { read });
 
 
-            if (result.Code == 0)
+            if (result.Code == StatusCode.SC_OK)
             {
                 var found = read.GetData().FirstOrDefault();
                 if (found == null)
