@@ -2531,10 +2531,10 @@ namespace BrileDor
                 {
                     switch (tempArray2[0].ToLower())
                     {
-                        case "workspace": string workspace = (string)tempArray2[1]; break;
-                        case "userid": string userID = (string)tempArray2[1]; break;
-                        case "enc_password": string encPassword = (string)tempArray2[1]; break;
-                        case "dashboardid": dashboardID = (string)tempArray2[1]; break;
+                        case "workspace": string workspace = tempArray2[1]; break;
+                        case "userid": string userID = tempArray2[1]; break;
+                        case "enc_password": string encPassword = tempArray2[1]; break;
+                        case "dashboardid": dashboardID = tempArray2[1]; break;
                         default: break;
                     }
                 }
