@@ -1669,7 +1669,7 @@ namespace BrileDor
                     {
                         long lDisplayOrder = indicator.GetDisplayOrder();
                         int iType = (int)indicator.GetIndicatorType();
-                        string sIndicatorId = (string)indicator.GetIndicatorID();
+                        string sIndicatorId = indicator.GetIndicatorID();
 
                         listDisplayOrder.Add(new KeyValuePair<string, long>(sIndicatorId, lDisplayOrder));
                         listIndicatorTypes[sIndicatorId] = iType;
