@@ -60,8 +60,8 @@ namespace BrileDor
 
         private static int hexStringValue(string hexString)
         {
-            return hexValue((char)hexString.ToCharArray()[0]) * 16 +
-                hexValue((char)hexString.ToCharArray()[1]);
+            return hexValue(hexString.ToCharArray()[0]) * 16 +
+                hexValue(hexString.ToCharArray()[1]);
         }
 
         private static int hexValue(char p)
