@@ -447,10 +447,10 @@ namespace BrileDor
 		public void DeleteKeyIndicator(MaxDashboards DsbG, string sDB, string sUID, string loginString, int dashboardPageType, string indicatorID)
         {
 			KeyIndicatorProperties property = GetKeyIndicatorByID(indicatorID);
-			// Display types 7 and 8 are the compound indicators whose CompoundIndicators field
+			// Bar and pie charts are the compound indicators whose CompoundIndicators field
 			// lists member IDs separated by ';'. GetKeyIndicatorByID returns null for an unknown
 			// ID, and this dereference then throws.
-			if (property.IndicatorDisplayType == 7 || property.IndicatorDisplayType == 8)
+			if (property.IndicatorDisplayType == (int)KeyIndicatorProperties.IndicatorType.BarChart || property.IndicatorDisplayType == (int)KeyIndicatorProperties.IndicatorType.PieChart)
 			{
 				string [] keyIDs = property.CompoundIndicators.Split(';');
 				ArrayList childMetricArray = new ArrayList();
@@ -494,7 +494,7 @@ namespace BrileDor
 				bool found = true;
 				foreach(KeyIndicatorProperties key in keyIndicatorPropertiesArray)
 				{
-					if (key.IndicatorDisplayType == 7 || key.IndicatorDisplayType == 8)
+					if (key.IndicatorDisplayType == (int)KeyIndicatorProperties.IndicatorType.BarChart || key.IndicatorDisplayType == (int)KeyIndicatorProperties.IndicatorType.PieChart)
 					{
 						string [] keyIDs = key.CompoundIndicators.Split(';');
 						for (int i = 0; i < keyIDs.Length; i++)
