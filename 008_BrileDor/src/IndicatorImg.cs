@@ -2697,8 +2697,8 @@ namespace BrileDor
 			float legendPosY;
 			switch(m_nLegendPosition)
 			{
-				case 2: // top
-				case 3: // bottom
+				case (int)DashboardLegendPositions.DSPLegendPositions_Top: // top
+				case (int)DashboardLegendPositions.DSPLegendPositions_Bottom: // bottom
 					legendPosX = m_nWidth;
 					break;
 				default: // left and right 
@@ -2708,8 +2708,8 @@ namespace BrileDor
 
 			switch(m_nLegendPosition)
 			{
-				case 2: // top
-				case 3: // bottom
+				case (int)DashboardLegendPositions.DSPLegendPositions_Top: // top
+				case (int)DashboardLegendPositions.DSPLegendPositions_Bottom: // bottom
 					legendPosY = m_nHeight - sizeTitle.Height - spacer * 2 - legendHeight;
 					break;
 				default: // left and right
@@ -2804,7 +2804,7 @@ namespace BrileDor
 				}
 				switch(m_nLegendPosition)
 				{
-					case 2: // top
+					case (int)DashboardLegendPositions.DSPLegendPositions_Top: // top
 						legendCalulaatedY += spacer * 2 + sizeTitle.Height;
 						legendCalulaatedX = (m_nWidth - legendWidth) / 2;
 
@@ -2823,7 +2823,7 @@ namespace BrileDor
 						recTopLeftX = 0;
 						recTopLeftY = legendCalulaatedY + legendHeight + spacer;
 						break;
-					case 3: // buttom
+					case (int)DashboardLegendPositions.DSPLegendPositions_Bottom: // buttom
 						legendCalulaatedX = (m_nWidth - legendWidth) / 2;
 						legendCalulaatedY = spacer + sizeTitle.Height + spacer + legendPosY + spacer;
 						if (legendCalulaatedX + legendWidth > m_nWidth)
@@ -2837,7 +2837,7 @@ namespace BrileDor
 						recTopLeftX = 0;
 						recTopLeftY = spacer + sizeTitle.Height + spacer;
 						break;
-					case 1: // right
+					case (int)DashboardLegendPositions.DSPLegendPositions_Right: // right
 						legendCalulaatedX = legendPosX + spacer;
 						legendCalulaatedY = 2 * spacer + sizeTitle.Height;
 						if (legendCalulaatedX + legendWidth > m_nWidth)
@@ -2851,7 +2851,7 @@ namespace BrileDor
 						recTopLeftX = 0;
 						recTopLeftY = spacer + sizeTitle.Height + spacer;
 						break;
-					case 0: // left
+					case (int)DashboardLegendPositions.DSPLegendPositions_Left: // left
 					default:
 						legendCalulaatedX = spacer;
 						legendCalulaatedY = 2 * spacer + sizeTitle.Height;
