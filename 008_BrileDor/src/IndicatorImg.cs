@@ -1577,7 +1577,7 @@ namespace BrileDor
             m_fMaxValue = m_fActualValue;
             SetStartEndAndGridIntervalValues(ref m_fMaxValue, ref m_fTicDelta, ref m_fTicDeltaMinor);
 
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Font fontDark = new Font("Microsoft Sans Serif", 8);
 			Brush brushDark = new SolidBrush(Color.Gray);
 			Brush brushNeedle = new SolidBrush(m_colorNeedle);
@@ -1822,7 +1822,7 @@ namespace BrileDor
 		{
 			m_fMaxValue = m_fActualValue;
 			SetStartEndAndGridIntervalValues(ref m_fMaxValue, ref m_fTicDelta, ref m_fTicDeltaMinor);
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Brush brushNeedle = new SolidBrush(m_colorNeedle);
 			Brush brushBand = new SolidBrush(m_colorAlarmBand);
 			Brush brushAL = new SolidBrush(m_colorText);
@@ -2013,7 +2013,7 @@ namespace BrileDor
 
 		private unsafe void RenderNumLCDGauage(bool bLCD)
 		{
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Brush brushNeedle = new SolidBrush(m_colorNeedle);
 			Brush brushBand = new SolidBrush(m_colorAlarmBand);
 			Brush brushAL = new SolidBrush(m_colorText);
@@ -2202,7 +2202,7 @@ namespace BrileDor
 		{
 			m_fMaxValue = m_fActualValue;
 			SetStartEndAndGridIntervalValues(ref m_fMaxValue, ref m_fTicDelta, ref m_fTicDeltaMinor);
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 
 			int iMajorTickCount = (int)((m_fMaxValue - m_fMinValue) / m_fTicDelta);
 			double fmaxValue = m_fMaxValue;
@@ -2253,7 +2253,7 @@ namespace BrileDor
 			int iTitleHeight = 14;
 			Brush brushText = new SolidBrush(m_colorText);
 
-			Font fontText = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontText = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 
 			if (!m_sTitle.Contains("\r\n(x") && m_fScalingUnit != 1 && m_fScalingUnit != 0) m_sTitle = m_sTitle + "\r\n(x" + m_fScalingUnit + ")";
 
@@ -2424,7 +2424,7 @@ namespace BrileDor
 		{
 			m_fMaxValue = m_fActualValue;
 			SetStartEndAndGridIntervalValues(ref m_fMaxValue, ref m_fTicDelta, ref m_fTicDeltaMinor);
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 
 
 			int iMajorTickCount = (int)((m_fMaxValue - m_fMinValue) / m_fTicDelta);
@@ -2473,7 +2473,7 @@ namespace BrileDor
 			int iGraphBottomMargin = 15;
 			int iTitleHeight = 14;
 			Brush brushText = new SolidBrush(m_colorText);
-			Font fontText = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontText = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 
 			if (!m_sTitle.Contains("\r\n(x") && m_fScalingUnit != 1 && m_fScalingUnit != 0) m_sTitle = m_sTitle + "\r\n(x" + m_fScalingUnit + ")";
 
@@ -2658,7 +2658,7 @@ namespace BrileDor
 		private void RenderBarChart()
 		{
 			float spacer = 5;
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Brush brushTitle = new SolidBrush(m_colorTitleText);
 			Image canvas = new Bitmap(m_nWidth, m_nHeight);
 			Graphics graphics = Graphics.FromImage(canvas);
@@ -2668,7 +2668,7 @@ namespace BrileDor
 			LinearGradientBrush linGrBrush = new LinearGradientBrush(new Rectangle(0, 0, m_nWidth, m_nHeight), gradientColorLight, m_colorBackground, LinearGradientMode.Vertical);
 			graphics.FillRectangle(linGrBrush, 0, 0, m_nWidth, m_nHeight);
 			SizeF sizeTitle = graphics.MeasureString(m_sTitle, fontTitle);
-			Font fontlegend = new Font("Microsoft Sans Serif", (float)((float)m_nLegendFontSize * 0.8));
+			Font fontlegend = new Font("Microsoft Sans Serif", (float)(m_nLegendFontSize * 0.8));
 			Brush brushText = new SolidBrush(m_colorText);
 			float barWidth = 20;
 			float barHeight = fontlegend.GetHeight();
@@ -3494,7 +3494,7 @@ namespace BrileDor
 				}
 			}
 
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Brush brushTitle = new SolidBrush(m_colorTitleText);
 			DrawFramedImage(canvas, m_sTitle, fontTitle, brushTitle);
 
@@ -3822,7 +3822,7 @@ namespace BrileDor
 				}
 			}
 
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Brush brushTitle = new SolidBrush(m_colorTitleText);
 			DrawFramedImage(canvas, m_sTitle, fontTitle, brushTitle);
 
@@ -3839,7 +3839,7 @@ namespace BrileDor
 		private void RenderPieChart()
 		{
 			float spacer = 5;
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 			Brush brushTitle = new SolidBrush(m_colorTitleText);
 			Image canvas = new Bitmap(m_nWidth, m_nHeight);
 			Graphics graphics = Graphics.FromImage(canvas);
@@ -3887,7 +3887,7 @@ namespace BrileDor
 
 			// Draw Color Bars and Legends 
 			SizeF sizeTitle = graphics.MeasureString(m_sTitle, fontTitle);
-			Font fontlegend = new Font("Microsoft Sans Serif", (float)((float)m_nLegendFontSize * 0.8));
+			Font fontlegend = new Font("Microsoft Sans Serif", (float)(m_nLegendFontSize * 0.8));
 			Brush brushText = new SolidBrush(m_colorText);
 			float barWidth = 20;
 			float barHeight = fontlegend.GetHeight();
@@ -4449,7 +4449,7 @@ namespace BrileDor
 			int colRightMargin = 10;
 			int rowTopBottomMargin = 20;
 			System.Drawing.Brush brushTitle = new SolidBrush(m_colorTitleText);
-			Font fontTitle = new Font("Microsoft Sans Serif", (float)((float)m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
+			Font fontTitle = new Font("Microsoft Sans Serif", (float)(m_nTitleFontSize * 0.8), (m_nTitleFontBold == 0) ? FontStyle.Regular : FontStyle.Bold);
 
 			if (m_bPrivateIndicator)
 			{
