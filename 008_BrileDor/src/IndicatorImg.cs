@@ -1628,7 +1628,7 @@ namespace BrileDor
 
 			int imageSpacerX = iCanvasWidth;
 			int imageSpacerY = iCanvasHeight - iTitleSpacer;
-			System.Drawing.Image image = new Bitmap((System.Drawing.Image)(Bitmap)obj, imageSpacerX, imageSpacerY);
+			System.Drawing.Image image = new Bitmap((Bitmap)obj, imageSpacerX, imageSpacerY);
 			Graphics imageGraphics = Graphics.FromImage(image);
 			imageGraphics.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
 
@@ -1709,10 +1709,10 @@ namespace BrileDor
 
 			//Needle
 			System.Object objNeedle = Resource1.ResourceManager.GetObject("needle", Resource1.Culture);
-			Bitmap needle = new Bitmap((System.Drawing.Image)(Bitmap)objNeedle);
+			Bitmap needle = new Bitmap((Bitmap)objNeedle);
 			int iNewNeedleHeight = (int)(fMinTickY * 0.2);
 			int iNewNeedleWidth = needle.Width * iNewNeedleHeight / needle.Height;
-			Bitmap sNeedle = new Bitmap((System.Drawing.Image)(Bitmap)objNeedle, iNewNeedleWidth, iNewNeedleHeight);
+			Bitmap sNeedle = new Bitmap((Bitmap)objNeedle, iNewNeedleWidth, iNewNeedleHeight);
 			float iHotCenterX = (float)(sNeedle.Width * 0.5);
 			float iHotCenterY = sNeedle.Height * 12 / 24;
 
@@ -1861,7 +1861,7 @@ namespace BrileDor
 
 			int imageSpacerX = iCanvasWidth;
 			int imageSpacerY = iCanvasHeight - iTitleSpacer;
-			System.Drawing.Image image = new Bitmap((System.Drawing.Image)(Bitmap)obj, imageSpacerX, imageSpacerY);
+			System.Drawing.Image image = new Bitmap((Bitmap)obj, imageSpacerX, imageSpacerY);
 			Graphics imageGraphics = Graphics.FromImage(image);
 			imageGraphics.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
 
@@ -1872,7 +1872,7 @@ namespace BrileDor
 			float height = (float)(graphHeight * 0.2);
 			float posX = (image.Width - width) / 2;
 			float posY = (image.Height - height) / 2;
-			System.Drawing.Image bitmapBandBG = new Bitmap((System.Drawing.Image)Resource1.linearBandBg, Resource1.linearBandBg.Width, (int)height);
+			System.Drawing.Image bitmapBandBG = new Bitmap(Resource1.linearBandBg, Resource1.linearBandBg.Width, (int)height);
 			
 			//Draw scale backgrounds
 			for(int i = (int)posX ; i <= (int)(posX + width) ; i++)
@@ -2056,7 +2056,7 @@ namespace BrileDor
 
 			int imageSpacerX = iCanvasWidth;
 			int imageSpacerY = iCanvasHeight - iTitleSpacer;
-			System.Drawing.Image image = new Bitmap((System.Drawing.Image)(Bitmap)obj, imageSpacerX, imageSpacerY);
+			System.Drawing.Image image = new Bitmap((Bitmap)obj, imageSpacerX, imageSpacerY);
 			Graphics imageGraphics = Graphics.FromImage(image);
 			imageGraphics.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
 
@@ -2479,7 +2479,7 @@ namespace BrileDor
 
 			int iBgWidth = (int)(iCanvasWidth * 0.25);
 			int iBgHeight = iCanvasHeight - iGraphTopMargin - iTitleHeight - iGraphBottomMargin;
-			System.Drawing.Image image = new Bitmap((System.Drawing.Image)(Bitmap)obj, iBgWidth, iBgHeight);
+			System.Drawing.Image image = new Bitmap((Bitmap)obj, iBgWidth, iBgHeight);
 			obj = null;
 			Brush brushThermo = new SolidBrush(m_colorNeedle);
 			float iBgWidthCalc = image.Width;
