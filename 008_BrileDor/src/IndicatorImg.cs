@@ -2073,7 +2073,7 @@ namespace BrileDor
 			// The LCD digit font is loaded from resource bytes. The array is pinned while GDI+
 			// copies it.
 			unsafe {
-				fixed(byte* pFontData = (byte[])Resource1.DS_DIGIB)
+				fixed(byte* pFontData = Resource1.DS_DIGIB)
 				{
 					fonts.AddMemoryFont((IntPtr)pFontData, Resource1.DS_DIGIB.Length);
 				}
@@ -2264,7 +2264,7 @@ namespace BrileDor
 
 			Brush brushScale = new SolidBrush(m_colorText);
 			Font fontScale = new Font("Microsoft Sans Serif", 8);
-			float height = (float)(bgTop.Height + iGraphTopMargin + iGraphBottomMargin);
+			float height = bgTop.Height + iGraphTopMargin + iGraphBottomMargin;
 			float bgTopX = 0;
 
 			Bitmap temMesureBitmap = new Bitmap(200, 200);
@@ -2282,7 +2282,7 @@ namespace BrileDor
 			float fYScaleEasySpacer = bgTop.Height / iMajorTickCount;
 			float fScaleXOffset = -10;
 
-			Bitmap bmpFull = new Bitmap((int)bgTopX + (int)fScaleXOffset + (int)bgTop.Width, (int)height);
+			Bitmap bmpFull = new Bitmap((int)bgTopX + (int)fScaleXOffset + bgTop.Width, (int)height);
 			Graphics bmpGrp = Graphics.FromImage(bmpFull);
 			bmpGrp.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
 
@@ -2298,7 +2298,7 @@ namespace BrileDor
 			// Converts the value to a pixel row measured from the bottom of the scale. The full
 			// tube image above that row is clipped away, so only the filled part shows.
 			double fValueRange = fYStartPos - (factualValue - fminValue) * (fYScaleEasySpacer / ftickInterval);
-			Rectangle rec = new Rectangle((int)fBgBtmX, (int)0, (int)bgTop.Width, (int)fValueRange);
+			Rectangle rec = new Rectangle((int)fBgBtmX, 0, bgTop.Width, (int)fValueRange);
 			bmpGrp.SetClip(rec);
 			bmpGrp.DrawImage(bgTop, (int)fBgBtmX, (int)(fBgBtmY + 5), bgTop.Width, bgTop.Height);
 			bmpGrp.ResetClip();
@@ -2342,7 +2342,7 @@ namespace BrileDor
 			float strActualHeight = graphics.MeasureString(szActualValue, actualValueFont).Height;
 			RectangleF recString;
 			recString = new RectangleF();
-			recString.X = (float)iCanvasWidth - strCanvasWidth;
+			recString.X = iCanvasWidth - strCanvasWidth;
 			recString.Y = 20;
 			recString.Width = iCanvasWidth - recString.X;
 			recString.Height = iGraphTopMargin - recString.Y;
@@ -2382,7 +2382,7 @@ namespace BrileDor
 			}
 			else
 			{
-				graphics.DrawImage(bmpFull, (int)fScaleOffsetX, 0, bmpFull.Width, bmpFull.Height);
+				graphics.DrawImage(bmpFull, fScaleOffsetX, 0, bmpFull.Width, bmpFull.Height);
 			}
 			Brush brushTitle = new SolidBrush(m_colorTitleText);
 			DrawFramedImage(tempCanvas, m_sTitle, fontTitle, brushTitle);
@@ -2532,7 +2532,7 @@ namespace BrileDor
 			// The fill rectangle runs from the value row down to the scale base. The bar image is
 			// clipped to it and drawn starting at the value row.
 			double fValueRange = fYStartPos - (factualValue - fminValue) * (fYScaleEasySpacer / ftickInterval);
-			Rectangle rec = new Rectangle((int)(fBgBtmX + fScaleXOffset), (int)fValueRange, (int)iBgWidth, (int)(fYStartPos - fValueRange));
+			Rectangle rec = new Rectangle((int)(fBgBtmX + fScaleXOffset), (int)fValueRange, iBgWidth, (int)(fYStartPos - fValueRange));
 			bmpGrp.SetClip(rec);
 			bmpGrp.DrawImage(image, (int)(fBgBtmX + fScaleXOffset), (int)fValueRange, iBgWidth, iBgHeight);
 			bmpGrp.ResetClip();
