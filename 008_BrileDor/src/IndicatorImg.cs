@@ -3374,10 +3374,10 @@ namespace BrileDor
 								// Chart map coordinates are percentages of the chart size. They
 								// are scaled to pixels and shifted by the frame's top-left corner
 								// and the header strip, so they line up on the framed PNG.
-								float menuXPrintStart = pnts1[0] / (float)100 * m_nWidth + StartPointX;
-								float menuYPrintStart = pnts1[1] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
-								float menuXPrintEnd = pnts1[2] / (float)100 * m_nWidth + StartPointX;
-								float menuYPrintEnd = pnts1[3] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+								float menuXPrintStart = pnts1[0] / 100 * m_nWidth + StartPointX;
+								float menuYPrintStart = pnts1[1] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+								float menuXPrintEnd = pnts1[2] / 100 * m_nWidth + StartPointX;
+								float menuYPrintEnd = pnts1[3] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
 								if (!string.IsNullOrEmpty(szClickThru))
 								{
 									mapAreas += string.Format("\r\n<area shape=\"rect\" coords=\"{0},{1},{2},{3}\" href=\"{4}\" alt=\"{5}\" title=\"{6}\" oncontextmenu=\"{7}\"/>", 
@@ -3403,8 +3403,8 @@ namespace BrileDor
 
 								for (int iter = 0 ; iter < pnts1.Length ; iter += 2)
 								{
-									float menuXPrintStartPos = pnts1[iter] / (float)100 * m_nWidth + StartPointX;
-									float menuYPrintStartPos = pnts1[iter + 1] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+									float menuXPrintStartPos = pnts1[iter] / 100 * m_nWidth + StartPointX;
+									float menuYPrintStartPos = pnts1[iter + 1] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
 									pntsTmpStr1 += string.Format("{0},{1},", menuXPrintStartPos.ToString(CultureInfo.InvariantCulture), menuYPrintStartPos.ToString(CultureInfo.InvariantCulture));
 								}
 								pntsTmpStr1 = pntsTmpStr1.TrimEnd(",".ToCharArray());
@@ -3413,8 +3413,8 @@ namespace BrileDor
 								{
 									for (int iter = 0 ; iter < pnts2.Length ; iter += 2)
 									{
-										float menuXPrintStartPos = pnts2[iter] / (float)100 * m_nWidth + StartPointX;
-										float menuYPrintStartPos = pnts2[iter + 1] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+										float menuXPrintStartPos = pnts2[iter] / 100 * m_nWidth + StartPointX;
+										float menuYPrintStartPos = pnts2[iter + 1] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
 										pntsTmpStr2 += string.Format("{0},{1},", menuXPrintStartPos.ToString(CultureInfo.InvariantCulture), menuYPrintStartPos.ToString(CultureInfo.InvariantCulture));
 									}
 									pntsTmpStr2 = pntsTmpStr2.TrimEnd(",".ToCharArray());
@@ -3424,8 +3424,8 @@ namespace BrileDor
 								{
 									for (int iter = 0 ; iter < pnts3.Length ; iter += 2)
 									{
-										float menuXPrintStartPos = pnts3[iter] / (float)100 * m_nWidth + StartPointX;
-										float menuYPrintStartPos = pnts3[iter + 1] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+										float menuXPrintStartPos = pnts3[iter] / 100 * m_nWidth + StartPointX;
+										float menuYPrintStartPos = pnts3[iter + 1] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
 										pntsTmpStr3 += string.Format("{0},{1},", menuXPrintStartPos.ToString(CultureInfo.InvariantCulture), menuYPrintStartPos.ToString(CultureInfo.InvariantCulture));
 									}
 									pntsTmpStr3 = pntsTmpStr3.TrimEnd(",".ToCharArray());
@@ -3755,8 +3755,8 @@ namespace BrileDor
 
 							for (int iter = 0 ; iter < pnts1.Length ; iter += 2)
 							{
-								float menuXPrintStartPos = pnts1[iter] / (float)100 * m_nWidth + StartPointX;
-								float menuYPrintStartPos = pnts1[iter + 1] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+								float menuXPrintStartPos = pnts1[iter] / 100 * m_nWidth + StartPointX;
+								float menuYPrintStartPos = pnts1[iter + 1] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
 								pntsTmpStr1 += string.Format("{0},{1},", menuXPrintStartPos.ToString(CultureInfo.InvariantCulture), menuYPrintStartPos.ToString(CultureInfo.InvariantCulture));
 							}
 							pntsTmpStr1 = pntsTmpStr1.TrimEnd(",".ToCharArray());
@@ -3765,8 +3765,8 @@ namespace BrileDor
 							{
 								for (int iter = 0 ; iter < pnts2.Length ; iter += 2)
 								{
-									float menuXPrintStartPos = pnts2[iter] / (float)100 * m_nWidth + StartPointX;
-									float menuYPrintStartPos = pnts2[iter + 1] / (float)100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
+									float menuXPrintStartPos = pnts2[iter] / 100 * m_nWidth + StartPointX;
+									float menuYPrintStartPos = pnts2[iter + 1] / 100 * m_nHeight + StartPointY + m_bitmapFrameHeader.Height;
 									pntsTmpStr2 += string.Format("{0},{1},", menuXPrintStartPos.ToString(CultureInfo.InvariantCulture), menuYPrintStartPos.ToString(CultureInfo.InvariantCulture));
 								}
 								pntsTmpStr2 = pntsTmpStr2.TrimEnd(",".ToCharArray());
