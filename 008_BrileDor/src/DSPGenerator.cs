@@ -325,7 +325,7 @@ namespace BrileDor
             {
                 BridaTix.GroupMembers groupMember;
 
-                m_currentUser[sUID] = ((MxAccess)ValrariaSession.AbMaster.CreateUserAccess((string)sLoginString)).GetLoggedInUser((string)sLoginString);
+                m_currentUser[sUID] = ValrariaSession.AbMaster.CreateUserAccess((string)sLoginString).GetLoggedInUser((string)sLoginString);
 
                 groupMember = (BridaTix.GroupMembers)mahost.CreateObject("GroupMembers", (string)sLoginString);
                 m_listGroupsBelongs[sUID] = new SortedList<string, string>();
