@@ -149,9 +149,8 @@ namespace Valraria.Import.CSVImport
 				abEntries = abEntryReadOp.GetData();
 				if (abEntries.Count() > 0)
 				{
-					// The cast assumes the property holds a string. A null value gives null rather
-					// than "".
-					addressKey = (string)(abEntries.First()).Property<AddressKey>("Address/Key").Value;
+					// A null key value gives null rather than "".
+					addressKey = abEntries.First().Property<AddressKey>("Address/Key").Value;
 				}
 			}
 
@@ -172,7 +171,7 @@ namespace Valraria.Import.CSVImport
 				leads = leadReadOp.GetData();
 				if (leads.Count() > 0)
 				{
-					addressKey = (string)(leads.First()).Property<AddressKey>("Address/Key").Value;
+					addressKey = leads.First().Property<AddressKey>("Address/Key").Value;
 				}
 			}
 
