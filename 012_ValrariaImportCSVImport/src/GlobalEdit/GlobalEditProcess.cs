@@ -264,16 +264,16 @@ namespace Valraria.Import.CSVImport.GlobalEdit
         private bool AbEntryDefaultUpdate(GlobalEditPackage package, MxEntrySchema schema, Scope scope, string key, User user, ISchemaProvider schemaProvider, ref string apiMessage)
         {
             var keyUpdated = false;
-            var abEntry = QueryDatabaseByKey(key, (AbEntrySchema)(AbEntryDefaultSchema)schema, scope, ref apiMessage, package.IsDefault);
+            var abEntry = QueryDatabaseByKey(key, (AbEntryDefaultSchema)schema, scope, ref apiMessage, package.IsDefault);
             if (abEntry != null)
             {
                 bool modified = false;
-                GlobalEditMerge.PreprocessSecurity((AbEntrySchema)(AbEntryDefaultSchema)schema, abEntry);
+                GlobalEditMerge.PreprocessSecurity((AbEntryDefaultSchema)schema, abEntry);
                 foreach (GlobalEditField item in package.Fields)
                 {
                     GlobalEditMerge.MergeABChanges(item, (AbEntryDefaultSchema)schema, abEntry, user, schemaProvider, ref modified);
                 }
-                GlobalEditMerge.PreprocessSecurity((AbEntrySchema)(AbEntryDefaultSchema)schema, abEntry);
+                GlobalEditMerge.PreprocessSecurity((AbEntryDefaultSchema)schema, abEntry);
                 if (modified)
                 {
                     Update(abEntry, (AbEntryDefaultSchema)schema, scope, ref apiMessage);
@@ -310,7 +310,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
         private bool OppDefaultUpdate(GlobalEditPackage package, MxEntrySchema schema, Scope scope, string key, User user, ISchemaProvider schemaProvider, ref string apiMessage)
         {
             var keyUpdated = false;
-            var oppEntry = QueryDatabaseByKey(key, (OpportunitySchema)(OpportunityDefaultSchema)schema, scope, ref apiMessage, package.IsDefault);
+            var oppEntry = QueryDatabaseByKey(key, (OpportunityDefaultSchema)schema, scope, ref apiMessage, package.IsDefault);
             if (oppEntry != null)
             {
                 bool modified = false;
@@ -356,7 +356,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
         private bool CaseDefaultUpdate(GlobalEditPackage package, MxEntrySchema schema, Scope scope, string key, User user, ISchemaProvider schemaProvider, ref string apiMessage)
         {
             var keyUpdated = false;
-            var csEntry = QueryDatabaseByKey(key, (CaseSchema)(CaseDefaultSchema)schema, scope, ref apiMessage, package.IsDefault);
+            var csEntry = QueryDatabaseByKey(key, (CaseDefaultSchema)schema, scope, ref apiMessage, package.IsDefault);
             if (csEntry != null)
             {
                 bool modified = false;
@@ -691,7 +691,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
         {
             bool status = false;
 
-            AbEntrySaveOperation operation = new AbEntrySaveOperation(new AbEntryTransformer((AbEntrySchema)abschema), abEntry);
+            AbEntrySaveOperation operation = new AbEntrySaveOperation(new AbEntryTransformer(abschema), abEntry);
             // The default AbEntry save replaces the whole driver map with the single access
             // driver. Because this happens after the read, the searcher driver registered during
             // the read is gone when the save runs.
@@ -738,7 +738,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
         {
             bool status = false;
 
-            OpportunitySaveOperation operation = new OpportunitySaveOperation(new OpportunityTransformer((OpportunitySchema)oppschema), oppEntry);
+            OpportunitySaveOperation operation = new OpportunitySaveOperation(new OpportunityTransformer(oppschema), oppEntry);
 
             QuaneTecClient.Result result
                 = m_client.Execute(m_client.OpportunityUpdate, new Operation[] { operation });
@@ -779,7 +779,7 @@ namespace Valraria.Import.CSVImport.GlobalEdit
         {
             bool status = false;
 
-            CaseSaveOperation operation = new CaseSaveOperation(new CaseTransformer((CaseSchema)csschema), csEntry);
+            CaseSaveOperation operation = new CaseSaveOperation(new CaseTransformer(csschema), csEntry);
 
             QuaneTecClient.Result result
                 = m_client.Execute(m_client.CaseUpdate, new Operation[] { operation });
