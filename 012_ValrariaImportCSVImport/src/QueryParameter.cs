@@ -83,7 +83,7 @@ namespace Valraria.Import.CSVImport
             }
             else if (prop is MxNumeric)
             {
-                result = (Double)((MxNumeric)prop).Value;
+                result = ((MxNumeric)prop).Value;
             }
             else if (prop is MxString)
             {
