@@ -35,8 +35,7 @@ namespace Valraria.ServiceBus.Controller
                 if(t.FullName==ClassName && t.IsClass && filter.IsAssignableFrom(t))
                 {
                     // The class needs a public parameterless constructor.
-                    IMicroservice v = (IMicroservice)Activator.CreateInstance(t);
-                    return v;
+                    return (IMicroservice)Activator.CreateInstance(t);
 
                 }
             }
