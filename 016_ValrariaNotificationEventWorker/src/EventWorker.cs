@@ -207,8 +207,7 @@ namespace Valraria.Notification.EventWorker
                 new MxDateTimeClause("Created", "$RANGE", searchRangeStart, searchRangeEnd)
             });
 
-            List<AuditLog> l = reader.ReadAuditLogList(auditLogEntrySchema,auditLogClause, EntityName, relevantFields);
-            return l;
+            return reader.ReadAuditLogList(auditLogEntrySchema,auditLogClause, EntityName, relevantFields);
         }
 
         /// <summary>
