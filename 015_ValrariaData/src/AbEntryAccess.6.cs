@@ -188,11 +188,11 @@ namespace Valraria.Data
 						{
 							this.CopyCustomChildren(text2, targetKey, false);
 						}
-						this.bjx(text2, targetKey, false);
-						this.bjy(text2, targetKey, false);
+						this.CopyRelatedEntries(text2, targetKey, false);
+						this.CopyFavoriteListEntries(text2, targetKey, false);
 						// deleteSourceEntry reaches only this call; every other step passes false,
 						// so the source stays until this point.
-						this.bjz(text2, targetKey, deleteSourceEntry);
+						this.CopyCampaignMembers(text2, targetKey, deleteSourceEntry);
 						this.CopySavedQuotes(text2, targetKey);
 					}
 				}
@@ -805,7 +805,7 @@ namespace Valraria.Data
 		/// Moves the relationships (links of type 14, on either side) of the entry sourceKey to the
 		/// entry targetKey. An empty targetKey copies nothing; deleteSource removes the source's links.
 		/// </summary>
-		internal void bjx(string sourceKey, string targetKey, bool deleteSource)
+		internal void CopyRelatedEntries(string sourceKey, string targetKey, bool deleteSource)
 		{
 			MxKey source = new MxKey(sourceKey);
 			BridaTix.IOppLink oppLink = this.m_pMaHost.CreateObject(ar.coe(82891), this.m_sLoginString) as BridaTix.IOppLink;
@@ -837,7 +837,7 @@ namespace Valraria.Data
 		/// Puts the entry targetKey into every favourite list that holds the entry sourceKey (an
 		/// empty targetKey adds nothing); deleteSource takes sourceKey out of those lists.
 		/// </summary>
-		internal void bjy(string sourceKey, string targetKey, bool deleteSource)
+		internal void CopyFavoriteListEntries(string sourceKey, string targetKey, bool deleteSource)
 		{
 			int iSourceMachine = 0, iSourceSequence = 0, iTargetMachine = 0, iTargetSequence = 0;
 			if (!this.ReadRecordIds(sourceKey, ref iSourceMachine, ref iSourceSequence))
@@ -880,7 +880,7 @@ namespace Valraria.Data
 		/// Makes the entry targetKey a member of every campaign the entry sourceKey belongs to (an
 		/// empty targetKey adds nothing); deleteSource takes sourceKey out of those campaigns.
 		/// </summary>
-		internal void bjz(string sourceKey, string targetKey, bool deleteSource)
+		internal void CopyCampaignMembers(string sourceKey, string targetKey, bool deleteSource)
 		{
 			MxKey source = new MxKey(sourceKey);
 			BridaTix.ICampaignAccounts members = this.m_pMaHost.CreateObject(MxCampaignAccount.CAMPAIGNACCOUNT_INTERFACE_NAME, this.m_sLoginString) as BridaTix.ICampaignAccounts;

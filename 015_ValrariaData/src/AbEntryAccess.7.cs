@@ -616,17 +616,17 @@ namespace Valraria.Data
             this.CopyContactOppLinkAddress(sourceKey, "", true);
           }
           if (updateRelatedEntries)
-            this.bjx(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyRelatedEntries(sourceKey, contact1.m_key.ToString(), true);
           else
-            this.bjx(sourceKey, "", true);
+            this.CopyRelatedEntries(sourceKey, "", true);
           if (updateFavoriteLists)
-            this.bjy(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyFavoriteListEntries(sourceKey, contact1.m_key.ToString(), true);
           else
-            this.bjy(sourceKey, "", true);
+            this.CopyFavoriteListEntries(sourceKey, "", true);
           if (updateCampaigns)
-            this.bjz(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyCampaignMembers(sourceKey, contact1.m_key.ToString(), true);
           else
-            this.bjz(sourceKey, "", true);
+            this.CopyCampaignMembers(sourceKey, "", true);
           // The source is deleted last, after everything else has been copied or moved off it.
           if (deleteSourceEntry)
             this.Delete(sourceKey);
