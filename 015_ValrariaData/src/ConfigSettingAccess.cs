@@ -2151,7 +2151,7 @@ namespace Valraria.Data
 		/// it is HTML (its integer value 1). With no template stored the text is empty.
 		/// bResolveStringValue reads the stored text resolved, as ReadList does.
 		/// </summary>
-		internal void akq(int templateId, out string template, out bool isHtml, bool bResolveStringValue)
+		internal void ReadOppNotifyTemplate(int templateId, out string template, out bool isHtml, bool bResolveStringValue)
 		{
 			bool bSaved = ResolveStringValue;
 			ResolveStringValue = bResolveStringValue;
@@ -2162,7 +2162,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>Which users besides the team get the opportunity notifications (integer value 1: on).</summary>
-		internal void aks(out bool teamLeaderEnabled, out bool accountManagerEnabled, out bool assignedUserEnabled)
+		internal void ReadOppNotifyRecipients(out bool teamLeaderEnabled, out bool accountManagerEnabled, out bool assignedUserEnabled)
 		{
 			teamLeaderEnabled = 1 == ReadIntegerSetting(KEY_OPP_NOTIFY_RECIPIENTS, SUBKEY_TEAM_LEADER, 0);
 			accountManagerEnabled = 1 == ReadIntegerSetting(KEY_OPP_NOTIFY_RECIPIENTS, SUBKEY_ACCOUNT_MANAGER, 0);

@@ -478,7 +478,7 @@ namespace Valraria.Data
             bool secondaryHtml = false;
             bool assignedUserEnabled = false;
             ConfigSettingAccess configSettingAccess = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
-            configSettingAccess.aks(out teamLeaderEnabled, out accountManagerEnabled, out assignedUserEnabled);
+            configSettingAccess.ReadOppNotifyRecipients(out teamLeaderEnabled, out accountManagerEnabled, out assignedUserEnabled);
             // Templates override the plain text only when configured with non-empty text. Their
             // HTML flag sets the mail type.
             if (0 < primaryTemplateId || 0 < secondaryTemplateId)
@@ -509,7 +509,7 @@ namespace Valraria.Data
                 if (0 < primaryTemplateId)
                 {
                     string template = string.Empty;
-                    configSettingAccess.akq(primaryTemplateId, out template, out primaryHtml, false);
+                    configSettingAccess.ReadOppNotifyTemplate(primaryTemplateId, out template, out primaryHtml, false);
                     if (0 < template.Length)
                     {
                         body = Opportunity.MergeTemplate(template, opportunity, loggedInUser, company, individual, contact, userList, productName, categoryName, udfText, culture);
@@ -519,7 +519,7 @@ namespace Valraria.Data
                 if (0 < secondaryTemplateId)
                 {
                     string template = string.Empty;
-                    configSettingAccess.akq(secondaryTemplateId, out template, out secondaryHtml, false);
+                    configSettingAccess.ReadOppNotifyTemplate(secondaryTemplateId, out template, out secondaryHtml, false);
                     if (0 < template.Length)
                     {
                         secondaryBody = Opportunity.MergeTemplate(template, opportunity, loggedInUser, company, individual, contact, userList, productName, categoryName, udfText, culture);
