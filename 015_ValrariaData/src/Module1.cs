@@ -16,20 +16,20 @@ internal partial class Module1
 	internal static bool ValidateDateString(User user, string dateText)
 	{
 		// DateTime.Parse follows the current culture and throws FormatException on text it cannot
-		// read, so a bad string never reaches df.
+		// read, so a bad string never reaches IsUserWorkDay.
 		DateTime date = DateTime.Parse(dateText);
-		return Module1.df(user, date);
+		return Module1.IsUserWorkDay(user, date);
 	}
 
 	internal static string FormatValue(User user, ValueType value, ref int code)
 	{
-		// Always passes 1.0 as the last argument of dh; callers cannot choose another value
+		// Always passes 1.0 as the last argument of FormatScaledValue; callers cannot choose another value
 		// through this wrapper.
-		return Module1.dh(user, value, ref code, 1.0);
+		return Module1.FormatScaledValue(user, value, ref code, 1.0);
 	}
 
 	// Whether the day of the date is one of the user's working days.
-	internal static bool df(User user, DateTime date)
+	internal static bool IsUserWorkDay(User user, DateTime date)
 	{
 		return MaxFossilKeys.bDayInUserWorkWeek(user, date);
 	}
@@ -39,7 +39,7 @@ internal partial class Module1
 	/// number multiplied by factor. code is 0, or -1 (and the text empty) for a value that is
 	/// neither.
 	/// </summary>
-	internal static string dh(User user, ValueType value, ref int code, double factor)
+	internal static string FormatScaledValue(User user, ValueType value, ref int code, double factor)
 	{
 		code = 0;
 		if (value is DateTime)
