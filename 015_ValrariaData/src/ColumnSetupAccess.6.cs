@@ -105,8 +105,8 @@ namespace Valraria.Data
 			// read once in a single OR search.
 			foreach (Appointment appointment in appointments)
 			{
-				Module1.dm(appointment, abEntryKeys);
-				Module1.dn(appointment, abEntryKeys, caseKeys, opportunityKeys, campaignKeys, leadKeys);
+				Module1.AddAbEntryKey(appointment, abEntryKeys);
+				Module1.SortAppointmentKeys(appointment, abEntryKeys, caseKeys, opportunityKeys, campaignKeys, leadKeys);
 				// remember plan.
 				if (includePlans && appointment.PlanId.m_sValue.Length != 0)
 				{

@@ -55,12 +55,7 @@ internal partial class Module1
 		}
 	}
 
-	// These forward to the appointment key and column scans below.
-	internal static void dm(Appointment appointment, ArrayList abEntryKeys) { AddAbEntryKey(appointment, abEntryKeys); }
-	internal static void dn(Appointment appointment, ArrayList contactKeys, ArrayList caseKeys, ArrayList organizationKeys, ArrayList propertyKeys, ArrayList leadKeys)
-	{
-		SortAppointmentKeys(appointment, contactKeys, caseKeys, organizationKeys, propertyKeys, leadKeys);
-	}
+	// This forwards to the column scan below.
 	internal static void DetermineJoinedTables(ColumnList columns, ref bool actPlanViewTable, ref bool oppViewTable, ref bool caseViewTable, ref bool chkBoxMappedToTaskTable, ref bool accountManagerViewTable)
 	{
 		ScanColumnWildcards(columns, ref actPlanViewTable, ref oppViewTable, ref caseViewTable, ref chkBoxMappedToTaskTable, ref accountManagerViewTable);
