@@ -46,7 +46,7 @@ namespace Valraria.Data
 			User.GetUserKeyFromId(userId);
 
 			string[] parts = keyString.Split(new char[] { '|' });
-			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.iu(m_pMaHost, m_sLoginString), userId);
+			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), userId);
 			appointmentAccess.SetSortedUserList(bud);
 
 			if (parts.Length == 3)

@@ -1383,7 +1383,6 @@ namespace Valraria.Data
         // Each answers the address book key of a connection.
         internal static string GetSessionLanguageID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetAbDateFormatForCompany(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
-        internal static string iu(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string MakeDbKey(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetDatabaseName(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetLoggedInUserUserID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
@@ -1417,7 +1416,6 @@ namespace Valraria.Data
         internal static int GetEntityTypeFromMxKey(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
         internal static int RelationTypeFromKey(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
         internal static int WidgetKeyToForeignAccessTypeForAddressBook(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
-        internal static int jr(string sKey, bool bDefaultToAddressBook) { return GetEntityTypeFromKey(sKey, bDefaultToAddressBook); }
 
         internal const string AddressBookKeyObjectName = "AddressBook";
 

@@ -166,7 +166,7 @@ namespace Valraria.Data
                     journalNote.ContactNumber.m_iValue = 0;
                     journalNote.Type.m_iValue = 9;
                     journalNote.Text.m_sValue = text;
-                    int userNumber = MxAbObject.jr(current.Key, false);
+                    int userNumber = MxAbObject.GetEntityTypeFromKey(current.Key, false);
                     journalNote.EntityType.m_iValue = userNumber;
                     journalAccess.Insert(journalNote);
                     // The client journal entry reuses journalNote without a reset. Its date and
