@@ -492,8 +492,6 @@ namespace Valraria.Data
 		/// Returns the favorite list id held in a key.
 		/// </summary>
 		/// <param name="sKey"></param>
-        // Forwards to convertKeyToCode.
-        internal static int bmt(string sKey) { return convertKeyToCode(sKey); }
 
         internal static int convertKeyToCode(string sKey)
 		{

@@ -99,7 +99,7 @@ namespace Valraria.Data
 		
 		static public int FavoriteListTypeId(string favoriteListKey)
 		{
-			return FavoriteList.bmt(favoriteListKey);
+			return FavoriteList.convertKeyToCode(favoriteListKey);
 		}
 		static public string FavoriteListKey(int favoriteListTypeId)
 		{
