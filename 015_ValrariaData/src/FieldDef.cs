@@ -167,12 +167,10 @@ namespace Valraria.Data
         // The opportunity fields (ids 66xx, the ids the opportunity monitoring rules pick): the
         // company field list, under each name its callers use.
         internal static System.Collections.Generic.List<MxFieldDef> GetOpportunityMonitoringFields(String sAddrBookKey, String sUserId) { return ComposeCompanyFieldList(sAddrBookKey, sUserId); }
-        internal static System.Collections.Generic.List<MxFieldDef> alj(String sAddrBookKey, String sUserId) { return ComposeCompanyFieldList(sAddrBookKey, sUserId); }
         internal static System.Collections.Generic.List<MxFieldDef> GetMxFields(String sAddrBookKey, String sUserId) { return ComposeCompanyFieldList(sAddrBookKey, sUserId); }
         // The case fields (ids 67xx, the ids the case monitoring rules pick): the contact field
         // list, under each name its callers use.
         internal static System.Collections.Generic.List<MxFieldDef> GetCaseMonitoringFields(String sAddrBookKey, String sUserId) { return ComposeContactFieldList(sAddrBookKey, sUserId); }
-        internal static System.Collections.Generic.List<MxFieldDef> ali(String sAddrBookKey, String sUserId) { return ComposeContactFieldList(sAddrBookKey, sUserId); }
         internal static System.Collections.Generic.List<MxFieldDef> ReadFieldDefinitions(String sAddrBookKey, String sUserId) { return ComposeContactFieldList(sAddrBookKey, sUserId); }
 
         internal static System.Collections.Generic.List<MxFieldDef> ComposeContactFieldList(String sAddrBookKey, String sUserId)

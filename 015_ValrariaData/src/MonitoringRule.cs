@@ -207,7 +207,7 @@ namespace Valraria.Data
             switch (type)
             {
                 case MonitoringRuleType.Opportunity:
-                    foreach (MxFieldDef current in MxFieldDef.alj(addrBookKey, userId))
+                    foreach (MxFieldDef current in MxFieldDef.ComposeCompanyFieldList(addrBookKey, userId))
                     {
                         if (current.FieldId == 6666 || current.FieldId == 6665 || current.FieldId == 6661)
                         {
@@ -216,7 +216,7 @@ namespace Valraria.Data
                     }
                     break;
                 case MonitoringRuleType.CSCase:
-                    foreach (MxFieldDef current2 in MxFieldDef.ali(addrBookKey, userId))
+                    foreach (MxFieldDef current2 in MxFieldDef.ComposeContactFieldList(addrBookKey, userId))
                     {
                         if (current2.FieldId == 6745 || current2.FieldId == 6761 || current2.FieldId == 6746)
                         {
@@ -241,7 +241,7 @@ namespace Valraria.Data
             switch (type)
             {
                 case MonitoringRuleType.Opportunity:
-                    foreach (MxFieldDef current in MxFieldDef.alj(addrBookKey, userId))
+                    foreach (MxFieldDef current in MxFieldDef.ComposeCompanyFieldList(addrBookKey, userId))
                     {
                         if (current.FieldId == 6661 || current.FieldId == 6666 || current.FieldId == 6673 || current.FieldId == 6683 || current.FieldId == 60045 || current.FieldId == 6685 || current.FieldId == 6670 || current.FieldId == 6686 || current.FieldId == 6663 || current.FieldId == 6664 || current.FieldId == 6668 || current.FieldId == 6669 || current.FieldId == 60028 || current.FieldId == 60025 || current.FieldId == 6665 || current.FieldId == 6671 || current.FieldId == 6672 || current.FieldId == 6667 || current.FieldId == 6694 || current.FieldId == 6690)
                         {
@@ -250,7 +250,7 @@ namespace Valraria.Data
                     }
                     break;
                 case MonitoringRuleType.CSCase:
-                    foreach (MxFieldDef current2 in MxFieldDef.ali(addrBookKey, userId))
+                    foreach (MxFieldDef current2 in MxFieldDef.ComposeContactFieldList(addrBookKey, userId))
                     {
                         if (current2.FieldId == 6762 || current2.FieldId == 6744 || current2.FieldId == 6769 || current2.FieldId == 6768 || current2.FieldId == 6759 || current2.FieldId == 6758 || current2.FieldId == 6753 || current2.FieldId == 6767 || current2.FieldId == 6752 || current2.FieldId == 6760 || current2.FieldId == 60025 || current2.FieldId == 6743 || current2.FieldId == 6756 || current2.FieldId == 6745 || current2.FieldId == 6747 || current2.FieldId == 60028 || current2.FieldId == 6761 || current2.FieldId == 6765 || current2.FieldId == 6766 || current2.FieldId == 6748 || current2.FieldId == 6746 || current2.FieldId == 6755)
                         {
