@@ -323,7 +323,7 @@ namespace Valraria.Data
                     // matched to rows by their machine id and sequence number key.
                     if (readFullReadAccessValues)
                     {
-                        dictionary2 = this.m_entityRightsAccess.btp(this.m_MaAcctObject);
+                        dictionary2 = this.m_entityRightsAccess.ReadAllEntityRightsRecords(this.m_MaAcctObject);
                     }
                     int num = 0;
                     string localDataPath = this.m_sOwnerAddressBook ?? MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
@@ -418,7 +418,7 @@ namespace Valraria.Data
                             string key = string.Concat((object)this.m_MaAcctObject.Data_Machine_Id, (object)Resources.FirstLevelDelim, (object)Convert.ToString(this.m_MaAcctObject.Sequence_Number));
                             if (dictionary2.ContainsKey(key))
                                 rightsRecordsList = dictionary2[key];
-                            abEntry.m_FullReadAccessRights = this.m_entityRightsAccess.btq(rightsRecordsList, 1, this.m_MaAcctObject.Data_Machine_Id, this.m_MaAcctObject.Sequence_Number, this.m_MaAcctObject.ReadPriv, this.m_MaAcctObject.ReadOnly_Id, this.m_MaAcctObject.Private, this.m_MaAcctObject.Owner_Id);
+                            abEntry.m_FullReadAccessRights = this.m_entityRightsAccess.ReadEntityRightsRecords(rightsRecordsList, 1, this.m_MaAcctObject.Data_Machine_Id, this.m_MaAcctObject.Sequence_Number, this.m_MaAcctObject.ReadPriv, this.m_MaAcctObject.ReadOnly_Id, this.m_MaAcctObject.Private, this.m_MaAcctObject.Owner_Id);
                         }
                     }
                     while (this.m_MaAcctObject.GetNext());

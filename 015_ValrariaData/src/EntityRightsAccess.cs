@@ -140,11 +140,6 @@ namespace Valraria.Data
 		{
 			UpdateEntityRightsRecords(rowLevelRights, (EntityTypes)entityType, entityMachineId, entitySequenceNumber, fullAccessList, readAccessList);
 		}
-		internal Dictionary<string, List<EntityRightsRecord>> btp(IAccount objAccount) { return ReadAllEntityRightsRecords(objAccount); }
-		internal EntityRights btq(List<EntityRightsRecord> entityRightsRecords, int entityType, int entityId, int entitySeq, int ownerOnlyPrivate, string entityOwner, int usePrivateRights, string ownerId)
-		{
-			return ReadEntityRightsRecords(entityRightsRecords, entityType, entityId, entitySeq, ownerOnlyPrivate, entityOwner, usePrivateRights, ownerId);
-		}
 		internal EntityRights HasFullReadAccess_Specified(int entityType, int entityId, int entitySeq, int ownerOnlyPrivate, string entityOwner, int usePrivateRights, string ownerId)
 		{
 			return ReadEntityRightsRecords(entityType, entityId, entitySeq, ownerOnlyPrivate, entityOwner, usePrivateRights, ownerId);
