@@ -44,7 +44,7 @@ namespace Valraria.Data
         optList = new OptionList();
         // Loads the options of the topic list given by iTopicListId; only options whose display
         // value appears in the news item's keywords contribute their field values.
-        opAccess.boj(optList, Convert.ToInt32(OptionListID.OPTIONLIST_NEWS_TOPIC), iTopicListId, true, false);
+        opAccess.AddDetailDefOptionList(optList, Convert.ToInt32(OptionListID.OPTIONLIST_NEWS_TOPIC), iTopicListId, true, false);
         System.Collections.IEnumerator iter = optList.GetEnumerator();
         if (iter.MoveNext())
         {
@@ -71,7 +71,7 @@ namespace Valraria.Data
         optList = new OptionList();
         // The entry type options always come from list 60030, the same id used for the entry type
         // detail filter further down.
-        opAccess.boj(optList, Convert.ToInt32(OptionListID.OPTIONLIST_AB_ENTRYTYPE), 60030, true, false);
+        opAccess.AddDetailDefOptionList(optList, Convert.ToInt32(OptionListID.OPTIONLIST_AB_ENTRYTYPE), 60030, true, false);
         System.Collections.IEnumerator iter = optList.GetEnumerator();
         if (iter.MoveNext())
         {

@@ -3993,8 +3993,6 @@ namespace Valraria.Data
          get { return m_CurrentUser; }
          set { m_CurrentUser = value; }
       }
-      internal static void boh(OptionList a, int ID, string sDisplayVal, string sFieldVal) { AddOptionValue(a, ID, sDisplayVal, sFieldVal); }
-      internal void boj(OptionList aOptionList, int optionListId, int aUdfGroups, bool bReference, bool bIgnoreDefaultInUse) { AddDetailDefOptionList(aOptionList, optionListId, aUdfGroups, bReference, bIgnoreDefaultInUse); }
       internal void ReadOptionList(OptionList aOptionList, int optionListId, int iOptionFilterType) { AddStrategyOptions(aOptionList, optionListId, iOptionFilterType); }
       internal OptionList ReadOptionsForList(int iOptionListId) { return ReadList(iOptionListId); }
       internal void getLookupOptionsHelper(OptionList aOptionList, int iOptionListId, bool bUseKeys, bool bIncludeGroups, bool bIncludeSpecialUsers, bool bIncludeSelectedUser)

@@ -717,18 +717,18 @@ namespace Valraria.Data
             // The status list always offers draft and approved; in approval and obsolete are added
             // only for an approver, as recorded by the last Load.
             _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
-            OptionAccess.boh(list, 0, Article.GetStatusName(0, _names), ar.coe(17500));
+            OptionAccess.AddOptionValue(list, 0, Article.GetStatusName(0, _names), ar.coe(17500));
             if (m_bIsApprover)
             {
                 _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
-                OptionAccess.boh(list, 0, Article.GetStatusName(1, _names), ar.coe(17502));
+                OptionAccess.AddOptionValue(list, 0, Article.GetStatusName(1, _names), ar.coe(17502));
             }
             _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
-            OptionAccess.boh(list, 0, Article.GetStatusName(2, _names), ar.coe(17504));
+            OptionAccess.AddOptionValue(list, 0, Article.GetStatusName(2, _names), ar.coe(17504));
             if (m_bIsApprover)
             {
                 _names = MxAbObject.GetCustomizedSharedStrings(m_AddrBookKey, m_CustomizationUserId);
-                OptionAccess.boh(list, 0, Article.GetStatusName(3, _names), ar.coe(38055));
+                OptionAccess.AddOptionValue(list, 0, Article.GetStatusName(3, _names), ar.coe(38055));
             }
             return list;
         }
