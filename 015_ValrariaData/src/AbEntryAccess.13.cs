@@ -812,7 +812,7 @@ namespace Valraria.Data
       {
         // The step id is computed before the lookup, but it is used only for inserted links that
         // are not of type 23; type 23 always uses step 0.
-        int opportunityStepId = MxObject.ij();
+        int opportunityStepId = MxObject.GetRandom();
 
         opplink.Clear();
         opplink.Opp_Id = opportunityID;

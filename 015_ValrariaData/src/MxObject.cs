@@ -162,7 +162,6 @@ namespace Valraria.Data
 		internal static int GetRandomNumber (int min, int max) { return GetRandom (min, max); }
 		internal static int RandomInt (int min, int max) { return GetRandom (min, max); }
 		internal static int MaTimeStamp () { return GetRandom (); }
-		internal static int ij () { return GetRandom (); }
 		internal static int ZeroLimit () { return GetRandom (); }
 
 		// The value of a string column that is left as it is stored.
