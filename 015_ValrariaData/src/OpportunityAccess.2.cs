@@ -9,7 +9,7 @@ namespace Valraria.Data
         /// <summary>
         /// Loads the tasks of one opportunity. Any failure yields an empty list, never null.
         /// </summary>
-        private TaskList bev(string opportunityId)
+        private TaskList ReadOpportunityTasks(string opportunityId)
         {
             TaskList result = new TaskList();
 
@@ -35,7 +35,7 @@ namespace Valraria.Data
         /// Links each step activity to its task and gathers the step's follow-up tasks. Tasks are
         /// matched on both step id and activity id.
         /// </summary>
-        private void bew(ref OpportunityStepList steps, TaskList tasks)
+        private void LinkStepTasks(ref OpportunityStepList steps, TaskList tasks)
         {
             IEnumerator stepEnumerator = steps.GetEnumerator();
             while (stepEnumerator.MoveNext())
@@ -77,7 +77,7 @@ namespace Valraria.Data
         /// Attaches roles to step activities from the stored links of type 1 for this opportunity.
         /// A link with a role id of 0 or below is skipped.
         /// </summary>
-        private void bex(ref OpportunityStrategy strategy, string opportunityId)
+        private void AttachStepActivityRoles(ref OpportunityStrategy strategy, string opportunityId)
         {
             m_oppLink.Clear();
             m_oppLink.Opp_Id = opportunityId;
@@ -127,7 +127,7 @@ namespace Valraria.Data
         /// example, a start of 03/01/2024 and a duration of 172800 seconds give 03/03/2024. Any
         /// parse failure returns the stored start date unchanged.
         /// </summary>
-        private string bey(ref OpportunityStep step)
+        private string GetStepEndDate(ref OpportunityStep step)
         {
             string result = step.StartDate.DateValue;
             try
@@ -147,7 +147,7 @@ namespace Valraria.Data
         /// something is overdue, 3340 from the start-date check below, and 3342 when every activity
         /// and follow-up task is complete.
         /// </summary>
-        private int bez(ref OpportunityStep step)
+        private int RateStepProgress(ref OpportunityStep step)
         {
             int result = 3338;
             int activityCount = step.Activities.Count;
@@ -190,10 +190,10 @@ namespace Valraria.Data
                     completedFollowUps++;
                 }
             }
-            // Unlike bey, these parses are not guarded. A start date that cannot be parsed throws
+            // Unlike GetStepEndDate, these parses are not guarded. A start date that cannot be parsed throws
             // out of the rating.
             DateTime startDate = DateTime.Parse(step.StartDate.DateValue);
-            DateTime endDate = DateTime.Parse(this.bey(ref step));
+            DateTime endDate = DateTime.Parse(this.GetStepEndDate(ref step));
             // Completion is judged on the combined total. For example, 2 of 3 activities plus 1 of
             // 1 follow-ups gives 3 of 4, so the step is not complete. A step with no activities
             // and no follow-ups gives 0 == 0 and is rated 3342.
@@ -229,7 +229,7 @@ namespace Valraria.Data
         /// always runs for a non-empty id, but the deletions that follow run only for a positive
         /// strategy id of a dynamic strategy.
         /// </summary>
-        private void bfa(string opportunityId, int strategyId)
+        private void DeleteReplacedStrategyData(string opportunityId, int strategyId)
         {
             if (0 < opportunityId.Length)
             {
@@ -459,7 +459,7 @@ namespace Valraria.Data
                     pOpportunity.Strategy.m_sValue = mxKey.ToString();
                     pOpportunity.EstimatedNextAction.m_sValue = "[NONE]";
                     this.Update(pOpportunity);
-                    this.bfa(pOpportunity.OpportunityId.m_sValue, previousStrategyId);
+                    this.DeleteReplacedStrategyData(pOpportunity.OpportunityId.m_sValue, previousStrategyId);
                 }
                 else
                 {
@@ -467,21 +467,21 @@ namespace Valraria.Data
                     // id keeps its rows.
                     if (0 < previousStrategyId && previousStrategyId != pOpportunityStrategy.OpportunityStrategyId.m_iValue)
                     {
-                        this.bfa(pOpportunity.OpportunityId.m_sValue, previousStrategyId);
+                        this.DeleteReplacedStrategyData(pOpportunity.OpportunityId.m_sValue, previousStrategyId);
                     }
                     // Weights are recalculated before any save, so the saved values reflect the
                     // new weighting.
                     pOpportunityStrategy.ReweightAndRecalculate();
-                    // bfb must run first. It returns a non-zero id only when the strategy was a
+                    // SaveStrategyHeader must run first. It returns a non-zero id only when the strategy was a
                     // template that has just been copied, and every later save step uses that id
                     // to treat all items as new.
-                    int templateStrategyId = this.bfb(pOpportunityStrategy);
-                    this.bfc(pOpportunityStrategy, templateStrategyId);
-                    this.bfd(pOpportunityStrategy, templateStrategyId);
+                    int templateStrategyId = this.SaveStrategyHeader(pOpportunityStrategy);
+                    this.SaveStrategyRoles(pOpportunityStrategy, templateStrategyId);
+                    this.SaveStrategySuccessFactors(pOpportunityStrategy, templateStrategyId);
                     // The standings run between the success factors and the steps. The order of these calls
                     // is kept as shown.
                     this.UpdateStrategyStandings(pOpportunityStrategy, templateStrategyId);
-                    this.bfe(pOpportunityStrategy, templateStrategyId);
+                    this.SaveStrategySteps(pOpportunityStrategy, templateStrategyId);
                     this.UpdateStrategyActivities(pOpportunityStrategy, templateStrategyId);
                     this.UpdateDBStrategy(pOpportunity.OpportunityId.m_sValue, pOpportunityStrategy);
                     this.UpdateStrategyLinks(pOpportunityStrategy, templateStrategyId);
@@ -502,7 +502,7 @@ namespace Valraria.Data
         /// records its template in Orig_Strat_Id, and the template id is returned. An existing
         /// dynamic strategy is updated in place, only when something changed, and 0 is returned.
         /// </summary>
-        private int bfb(OpportunityStrategy opportunityStrategy)
+        private int SaveStrategyHeader(OpportunityStrategy opportunityStrategy)
         {
             int result = 0;
             try
@@ -576,7 +576,7 @@ namespace Valraria.Data
         /// Saves roles. For a copied template every role counts as added. Otherwise the stored
         /// roles are compared with the current ones to get the added, removed and changed ids.
         /// </summary>
-        private void bfc(OpportunityStrategy strategy, int templateStrategyId)
+        private void SaveStrategyRoles(OpportunityStrategy strategy, int templateStrategyId)
         {
             try
             {
@@ -689,7 +689,7 @@ namespace Valraria.Data
         /// <summary>
         /// Saves success factors with the same added, removed and changed split as the roles.
         /// </summary>
-        private void bfd(OpportunityStrategy strategy, int templateStrategyId)
+        private void SaveStrategySuccessFactors(OpportunityStrategy strategy, int templateStrategyId)
         {
             try
             {
@@ -805,7 +805,7 @@ namespace Valraria.Data
         /// Saves steps with the same added, removed and changed split. Step blobs are matched on
         /// Type 2.
         /// </summary>
-        private void bfe(OpportunityStrategy strategy, int templateStrategyId)
+        private void SaveStrategySteps(OpportunityStrategy strategy, int templateStrategyId)
         {
             try
             {
@@ -895,7 +895,7 @@ namespace Valraria.Data
         /// Updates a stored standing blob only when its properties changed. A null standing does
         /// nothing, and a standing with no stored row throws.
         /// </summary>
-        private void bff(ref OpportunityStanding standing, BridaTix.IOMSObject blob)
+        private void UpdateStanding(ref OpportunityStanding standing, BridaTix.IOMSObject blob)
         {
             if (standing != null)
             {

@@ -149,7 +149,7 @@ namespace Valraria.Data
 					int both_id = int.Parse(id.ToString());
 					OpportunityStanding standing = strategy.GetStandingById(both_id);
 
-					bff(ref standing, oms);
+					UpdateStanding(ref standing, oms);
 				}
 				oms.Clear();
 				MxAccess.ReleaseComObject(oms);
@@ -383,8 +383,8 @@ namespace Valraria.Data
 			foreach (OpportunityStep s in strategy.Steps)
 			{
 				step = s;
-				int weight = bez(ref step);
-				string stepType = bey(ref step);
+				int weight = RateStepProgress(ref step);
+				string stepType = GetStepEndDate(ref step);
 
 				double dStepCost = step.Cost.m_dValue;
 				int iDuration = step.DurationSeconds.m_iValue;

@@ -383,11 +383,11 @@ namespace Valraria.Data
 
                 // Tasks are read after the steps are built, because AssignOpportunityTasks
                 // attaches the tasks to those steps by reference.
-                TaskList ctlSteps = bev( sOpportunityKey );
-                bew( ref pOppStrategy.Steps, ctlSteps );
+                TaskList ctlSteps = ReadOpportunityTasks( sOpportunityKey );
+                LinkStepTasks( ref pOppStrategy.Steps, ctlSteps );
 
                 // Close dates are worked out only after the tasks are assigned to the steps.
-                this.bex(ref pOppStrategy, opportKey.Value1);
+                this.AttachStepActivityRoles(ref pOppStrategy, opportKey.Value1);
             }
             else
             {
