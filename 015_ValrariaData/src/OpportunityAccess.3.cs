@@ -383,8 +383,8 @@ namespace Valraria.Data
 			foreach (OpportunityStep s in strategy.Steps)
 			{
 				step = s;
-				int weight = RateStepProgress(ref step);
-				string stepType = GetStepEndDate(ref step);
+				int status = RateStepProgress(ref step);
+				string endDate = GetStepEndDate(ref step);
 
 				double dStepCost = step.Cost.m_dValue;
 				int iDuration = step.DurationSeconds.m_iValue;
@@ -393,11 +393,11 @@ namespace Valraria.Data
 
 				UpdateMilestone(oppId,
 					iStepId,
-					weight,
+					status,
 					iDuration,
 					dStepCost,
 					step.StartDate.DateValue,
-					stepType);
+					endDate);
 
 				foreach (OpportunityActivity act in step.Activities)
 				{
