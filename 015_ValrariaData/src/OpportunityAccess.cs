@@ -934,7 +934,7 @@ namespace Valraria.Data
 		/// security filter, opportunities owned by other users are left out unless the user may
 		/// change other users' private entries.
 		/// </summary>
-		internal OptionList bgy(bool bSecurityFilter)
+		internal OptionList ReadOpportunityOptionList(bool bSecurityFilter)
 		{
 			OptionList result = new OptionList();
 			User user = GetLoggedInUser(m_sLoginString);

@@ -3979,7 +3979,7 @@ namespace Valraria.Data
          AddOptionValue(pList, iType, StringLookup.coe(76594), pMxKey.ToString()); // at top of dropdown
 
          // The returned options are copied and retagged with iType.
-         OptionList aResult = pOpportunityAccess.bgy(bSecurityFilter);
+         OptionList aResult = pOpportunityAccess.ReadOpportunityOptionList(bSecurityFilter);
          foreach (Option pOption in aResult)
          {
             AddOptionValue(pList, iType, pOption.m_sDisplayVal, pOption.m_sFieldVal);
