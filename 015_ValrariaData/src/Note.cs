@@ -189,7 +189,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>The label of a note field, as the customized strings or the resources give it.</summary>
-		internal string wl(NoteField field)
+		internal string GetFieldLabel(NoteField field)
 		{
 			return FindLabelString(CustomizedSharedStrings, fieldNamesResource, alternateFieldStringsResourceManager, field.ToString());
 		}

@@ -3272,27 +3272,27 @@ namespace Valraria.Data
          pNote.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
          pNote.OwnerAddressBookUserId = GetLoggedInUserId();
 
-         AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.TrackingMessageReceivers), StringLookup.coe(17500));
-         AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.TrackingMessageCC), StringLookup.coe(17502));
+         AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.TrackingMessageReceivers), StringLookup.coe(17500));
+         AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.TrackingMessageCC), StringLookup.coe(17502));
          // Example entry counts: filter type 0 or 1 gives 13 entries, 2 or 3 gives 9, and any
          // other value gives the 6 common ones.
          if (iOptionFilterType == 0 || iOptionFilterType == 1 || iOptionFilterType == 2 || iOptionFilterType == 3)
          {
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.Author), StringLookup.coe(17504));
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.ApprovedByResource), StringLookup.coe(70847));
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.ModifiedByResource), StringLookup.coe(38055));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.Author), StringLookup.coe(17504));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.ApprovedByResource), StringLookup.coe(70847));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.ModifiedByResource), StringLookup.coe(38055));
          }
          if (iOptionFilterType == 0 || iOptionFilterType == 1)
          {
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.CreationDateResource), StringLookup.coe(38057));
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.ModificationDateResource), StringLookup.coe(70722));
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.AdminReviewDateResource), StringLookup.coe(70724));
-            AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.SupportReviewDateResource), StringLookup.coe(70727));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.CreationDateResource), StringLookup.coe(38057));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.ModificationDateResource), StringLookup.coe(70722));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.AdminReviewDateResource), StringLookup.coe(70724));
+            AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.SupportReviewDateResource), StringLookup.coe(70727));
          }
-         AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.Subject), StringLookup.coe(30823));
-         AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.Priority), StringLookup.coe(92139));
-         AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.AccountResource), StringLookup.coe(70730));
-         AddOptionValue(aOptionList, optionListId, pNote.wl(Note.NoteField.Assigned), StringLookup.coe(52522));
+         AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.Subject), StringLookup.coe(30823));
+         AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.Priority), StringLookup.coe(92139));
+         AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.AccountResource), StringLookup.coe(70730));
+         AddOptionValue(aOptionList, optionListId, pNote.GetFieldLabel(Note.NoteField.Assigned), StringLookup.coe(52522));
       }
 
       internal void AddAdditionalDetailOptions(OptionList aOptionList, int optionListId)
