@@ -201,7 +201,7 @@ namespace Valraria.Data
 		/// The key filter of a document search: a document key selects that row, an entry key all
 		/// documents of the entry.
 		/// </summary>
-		internal static void aat(ref ILetters letters, string sKey)
+		internal static void SetKeyFilter(ref ILetters letters, string sKey)
 		{
 			MxKey key = new MxKey(sKey);
 			if (key.IsForObject(DocumentObjectName))

@@ -173,7 +173,7 @@ namespace Valraria.Data
 
         protected override void DoKeyFilter(string sKeyValue)
         {
-            Document.aat(ref this.maAccessObj, sKeyValue);
+            Document.SetKeyFilter(ref this.maAccessObj, sKeyValue);
         }
 
         protected override void DoLikeFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
