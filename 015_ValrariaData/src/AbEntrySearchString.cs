@@ -1152,9 +1152,9 @@ namespace Valraria.Data
 						List<string> udffieldsArray = calc.GetDurationFields((TableID)7, loginString, maHost, cList);
 						if ((udffieldsArray.Count > 0) && (udffieldsArray[0].Length > 0))
 						{
-							// pl converts sMin and sMax into udfMin and udfMax using the length
+							// DurationRangeToDateRange converts sMin and sMax into udfMin and udfMax using the length
 							// byte.
-							pl(udfLength, sMin, sMax, ref udfMin, ref udfMax);
+							DurationRangeToDateRange(udfLength, sMin, sMax, ref udfMin, ref udfMax);
 							//Evaluate UDFs other than the specified one
 							List<int> terminators = FindExtraTermintors(udfTypeId);
 							// When terminators exist, the range is ANDed with a NOR over those
@@ -1252,9 +1252,9 @@ namespace Valraria.Data
 					{
 						udfMin = "";
 						udfMax = "";
-						// pk turns the age search and date bounds into udfMin and udfMax, which
+						// AgeSearchToDateRange turns the age search and date bounds into udfMin and udfMax, which
 						// start out empty.
-						pk(udfLength, sSearch, sDateMin, sDateMax, ref udfMin, ref udfMax);
+						AgeSearchToDateRange(udfLength, sSearch, sDateMin, sDateMax, ref udfMin, ref udfMax);
 						//Evaluate UDFs other than the specified one
 						List<int> terminators = FindExtraTermintors(udfTypeId);
 						if (terminators.Count > 0)
@@ -1657,7 +1657,7 @@ namespace Valraria.Data
 		/// the earlier bound. A bound that is not a number stays open. The length byte is kept for
 		/// the date flags of DoRangeFilterUDF; durations count whole days.
 		/// </summary>
-		private void pl(int udfLength, string sMin, string sMax, ref string udfMin, ref string udfMax)
+		private void DurationRangeToDateRange(int udfLength, string sMin, string sMax, ref string udfMin, ref string udfMax)
 		{
 			DateTime today = DateTime.Today;
 			double days;
@@ -1669,9 +1669,9 @@ namespace Valraria.Data
 
 		/// <summary>
 		/// The date range of an age search: the given date bounds when there are any, else the
-		/// dates of an age of sSearch days (see pl).
+		/// dates of an age of sSearch days (see DurationRangeToDateRange).
 		/// </summary>
-		private void pk(int udfLength, string sSearch, string sDateMin, string sDateMax, ref string udfMin, ref string udfMax)
+		private void AgeSearchToDateRange(int udfLength, string sSearch, string sDateMin, string sDateMax, ref string udfMin, ref string udfMax)
 		{
 			if (!string.IsNullOrEmpty(sDateMin) || !string.IsNullOrEmpty(sDateMax))
 			{
@@ -1679,7 +1679,7 @@ namespace Valraria.Data
 				udfMax = sDateMax ?? "";
 				return;
 			}
-			pl(udfLength, sSearch, sSearch, ref udfMin, ref udfMax);
+			DurationRangeToDateRange(udfLength, sSearch, sSearch, ref udfMin, ref udfMax);
 		}
 	}
 }
