@@ -1379,7 +1379,7 @@ namespace Valraria.Data {
                 if (this.DurationMinutes.m_iValue <= 0)
                 {
                     this.DurationMinutes.m_iValue = 60;
-                    this.EndDateTime.ValueNoCheck = MxDateTime.hx(this.DateTime.Value, 60);
+                    this.EndDateTime.ValueNoCheck = MxDateTime.AddMinutes(this.DateTime.Value, 60);
                 }
                 this.LeadDateTime.ValueNoCheck = pATable.Lead_Date;
                 this.LeadMinutes.m_iValue = MxDateTime.MinutesDifference(pATable.Lead_Date, this.DateTime.Value);
@@ -1511,13 +1511,13 @@ namespace Valraria.Data {
             // Alarm and email times are stored as absolute offsets from the scheduled start.
             // Example: with a start of T09:00 and 30 lead minutes, the alarm time is 30 minutes
             // earlier.
-            if (FieldPublicEqual(pATable.Alarm_Time, MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Alarm_Time, MxDateTime.AddMinutes(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue), ref bDiff))
             {
-                pATable.Alarm_Time = MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue);
+                pATable.Alarm_Time = MxDateTime.AddMinutes(this.ScheduledStartTime.m_sValue, -this.LeadMinutes.m_iValue);
             }
-            if (FieldPublicEqual(pATable.Email_Time, MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Email_Time, MxDateTime.AddMinutes(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue), ref bDiff))
             {
-                pATable.Email_Time = MxDateTime.hx(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue);
+                pATable.Email_Time = MxDateTime.AddMinutes(this.ScheduledStartTime.m_sValue, -this.LeadEmailMinutes.m_iValue);
             }
             if (FieldPublicEqual(pATable.Activity, this.Text.m_sValue, ref bDiff))
             {
@@ -1714,17 +1714,17 @@ namespace Valraria.Data {
             }
             // End, alert and email dates are always derived from the start plus DurationMinutes or
             // minus the lead minutes, rather than taken from the stored date fields.
-            if (FieldPublicEqual(pATable.End_Date, MxDateTime.hx(this.DateTime.Value, this.DurationMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.End_Date, MxDateTime.AddMinutes(this.DateTime.Value, this.DurationMinutes.m_iValue), ref bDiff))
             {
-                pATable.End_Date = MxDateTime.hx(this.DateTime.Value, this.DurationMinutes.m_iValue);
+                pATable.End_Date = MxDateTime.AddMinutes(this.DateTime.Value, this.DurationMinutes.m_iValue);
             }
-            if (FieldPublicEqual(pATable.Lead_Date, MxDateTime.hx(this.DateTime.Value, -this.LeadMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Lead_Date, MxDateTime.AddMinutes(this.DateTime.Value, -this.LeadMinutes.m_iValue), ref bDiff))
             {
-                pATable.Lead_Date = MxDateTime.hx(this.DateTime.Value, -this.LeadMinutes.m_iValue);
+                pATable.Lead_Date = MxDateTime.AddMinutes(this.DateTime.Value, -this.LeadMinutes.m_iValue);
             }
-            if (FieldPublicEqual(pATable.Email_Date, MxDateTime.hx(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue), ref bDiff))
+            if (FieldPublicEqual(pATable.Email_Date, MxDateTime.AddMinutes(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue), ref bDiff))
             {
-                pATable.Email_Date = MxDateTime.hx(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue);
+                pATable.Email_Date = MxDateTime.AddMinutes(this.DateTime.Value, -this.LeadEmailMinutes.m_iValue);
             }
             if (FieldPublicEqual(pATable.Priority, this.Priority.m_sValue, ref bDiff))
             {
@@ -2577,7 +2577,7 @@ namespace Valraria.Data {
                     }
                     // The email date follows the start date only when the start actually moved
                     // compared with pNativeRecord.
-                    string emailDate = MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue);
+                    string emailDate = MxDateTime.AddMinutes(appDate, -this.LeadEmailMinutes.m_iValue);
                     if (FieldPublicEqual(pATable.Email_Date, emailDate, ref bDiff))
                     {
                         pATable.Email_Date = emailDate;
@@ -2595,7 +2595,7 @@ namespace Valraria.Data {
                 }
                 if ((pNativeRecord.Email_Flag != this.Email.m_iValue) && (2 != this.Rsvp.m_iValue))
                 {
-                    string emailDate = MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue);
+                    string emailDate = MxDateTime.AddMinutes(appDate, -this.LeadEmailMinutes.m_iValue);
                     if (FieldPublicEqual(pATable.Email_Date, emailDate, ref bDiff))
                     {
                         pATable.Email_Date = emailDate;
@@ -2650,9 +2650,9 @@ namespace Valraria.Data {
                 {
                     pATable.Private = this.Private.m_iValue;
                 }
-                if (FieldPublicEqual(pATable.Email_Date, MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue), ref bDiff))
+                if (FieldPublicEqual(pATable.Email_Date, MxDateTime.AddMinutes(appDate, -this.LeadEmailMinutes.m_iValue), ref bDiff))
                 {
-                    pATable.Email_Date = MxDateTime.hx(appDate, -this.LeadEmailMinutes.m_iValue);
+                    pATable.Email_Date = MxDateTime.AddMinutes(appDate, -this.LeadEmailMinutes.m_iValue);
                 }
                 if (2 != pATable.Rsvp)
                 {
@@ -2694,12 +2694,12 @@ namespace Valraria.Data {
                 }
             }
             // End and lead dates are recomputed for every row from the shared start date.
-            string endDate = MxDateTime.hx(appDate, this.DurationMinutes.m_iValue);
+            string endDate = MxDateTime.AddMinutes(appDate, this.DurationMinutes.m_iValue);
             if (FieldPublicEqual(pATable.End_Date, endDate, ref bDiff))
             {
                 pATable.End_Date = endDate;
             }
-            string leadDate = MxDateTime.hx(appDate, -this.LeadMinutes.m_iValue);
+            string leadDate = MxDateTime.AddMinutes(appDate, -this.LeadMinutes.m_iValue);
             if (FieldPublicEqual(pATable.Lead_Date, leadDate, ref bDiff))
             {
                 pATable.Lead_Date = leadDate;

@@ -531,7 +531,7 @@ namespace Valraria.Data
 
 		// A date value moved by a number of minutes, in the "date time" form Value gives and
 		// SetValue reads back; an empty value stays empty.
-		internal static string hx (string DateValue, int Minutes)
+		internal static string AddMinutes (string DateValue, int Minutes)
 		{
 			if (null == DateValue || 0 == DateValue.Length)
 				return "";

@@ -1410,12 +1410,12 @@ namespace Valraria.Data
                     int Int3 = LeadMinutes.m_iValue;
                     string String3 = ScheduledTime.m_sValue;
                     if (FieldPublicEqual(template.Alarm_Time,
-                        MxDateTime.hx(String3, 0 - Int3),
+                        MxDateTime.AddMinutes(String3, 0 - Int3),
                         ref isModified))
                     {
                         int Int4 = LeadMinutes.m_iValue;
                         string String4 = ScheduledTime.m_sValue;
-                        template.Alarm_Time = MxDateTime.hx(
+                        template.Alarm_Time = MxDateTime.AddMinutes(
                             String4, 0 - Int4);
                     }
                 }
@@ -1813,11 +1813,11 @@ namespace Valraria.Data
                     // rewritten whenever it differs or the timeless flag changed.
                     int Int3 = LeadMinutes.m_iValue;
                     if (FieldPublicEqual(task.Lead_Date, 
-                        MxDateTime.hx(sSchedDate, 0 - Int3), 
+                        MxDateTime.AddMinutes(sSchedDate, 0 - Int3), 
                         ref isModified) || timelessChanged)
                     {
                         int Int4 = LeadMinutes.m_iValue;
-                        task.Lead_Date = MxDateTime.hx(sSchedDate, 0 - Int4);
+                        task.Lead_Date = MxDateTime.AddMinutes(sSchedDate, 0 - Int4);
                     }
                 }
                 {

@@ -58,7 +58,7 @@ namespace Valraria.Data.Tests
             Assert.Throws<MxDateTimeIsValidException>(() => date.Value = "2026-12-14 123:00");
 
             // A date moved by minutes (lead and end times) reads back as a date.
-            date.ValueNoCheck = MxDateTime.hx("2026-12-14 09:00", -15);
+            date.ValueNoCheck = MxDateTime.AddMinutes("2026-12-14 09:00", -15);
             Assert.Equal("2026-12-14 08:45:00", date.Value);
             // Notes are dated in the mail-merge pattern.
             date.Value = new DateTime(2026, 12, 14, 10, 5, 0).ToString(MxDateTime.MxDateTimePattern);
