@@ -915,7 +915,7 @@ namespace Valraria.Data
 			string endDate = sEndDate;
 			if (0 < sEndDate.Length)
 			{
-				endDate = MxDateTime.ib(sEndDate);
+				endDate = MxDateTime.ToSearchString(sEndDate);
 			}
 
 			bool boolWithAttachment = false;
@@ -979,7 +979,7 @@ namespace Valraria.Data
 			endDate = sEndDate;
 			if (0 < sEndDate.Length)
 			{
-				endDate = MxDateTime.ib(sEndDate);
+				endDate = MxDateTime.ToSearchString(sEndDate);
 			}
 
 			docName = sDocName;
@@ -1101,13 +1101,13 @@ namespace Valraria.Data
 					if (true == isInclusiveRight || (sMin.IndexOf(ar.coe(23365)) == 0 && sMax.IndexOf(ar.coe(23365)) == 0))
 					{
 						udfDataType = 4;
-						udfMin = MxDateTime.ib(sMin);
-						udfMax = MxDateTime.ib(sMax);
+						udfMin = MxDateTime.ToSearchString(sMin);
+						udfMax = MxDateTime.ToSearchString(sMax);
 						udfMin = udfMin.Substring(5, 2) + udfMin.Substring(8, 2);
 						udfMax = udfMax.Substring(5, 2) + udfMax.Substring(8, 2);
 					}
 					else
-						udfMax = MxDateTime.ib(sMax);
+						udfMax = MxDateTime.ToSearchString(sMax);
 				}
 				else if (2 == udfDataType)
 				{
@@ -1193,7 +1193,7 @@ namespace Valraria.Data
 								if (colname != null)
 								{
 									maAccessObj.SubFilterStart(false, bNeg);
-									maAccessObj.SetRange(colname, udfMin, MxDateTime.ib(udfMax));
+									maAccessObj.SetRange(colname, udfMin, MxDateTime.ToSearchString(udfMax));
 									maAccessObj.SubFilterEnd();
 								}
 							}
@@ -1287,7 +1287,7 @@ namespace Valraria.Data
 							if (colname != null)
 							{
 								maAccessObj.SubFilterStart(false, bNeg);
-								maAccessObj.SetRange(colname, udfMin, MxDateTime.ib(udfMax));
+								maAccessObj.SetRange(colname, udfMin, MxDateTime.ToSearchString(udfMax));
 								maAccessObj.SubFilterEnd();
 							}
 						}
@@ -1311,11 +1311,11 @@ namespace Valraria.Data
 
 		protected override void DoRangeFilter(string sFriendlyField, string sField, string sMin, string sMax, bool bNeg)
 		{
-			// For dates, the upper bound goes through MxDateTime.ib before the range is set.
+			// For dates, the upper bound goes through MxDateTime.ToSearchString before the range is set.
 			if (0 == sFriendlyField.CompareTo(ar.coe(51237)) || 0 == sFriendlyField.CompareTo(ar.coe(82968)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(sField, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(sField, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(ar.coe(82564)) || 0 == sFriendlyField.CompareTo(ar.coe(72882)) ||

@@ -226,19 +226,19 @@ namespace Valraria.Data {
           // lower bound of 09:00:01.
           DateTime invariantCulture = dateTime.AddSeconds(1.0);
           this.m_pAppointments.SubFilterStart(false, false);
-          this.m_pAppointments.SetRange("occurs", (object)sStartDateTime, (object)MxDateTime.ib(sEndDateTime));
+          this.m_pAppointments.SetRange("occurs", (object)sStartDateTime, (object)MxDateTime.ToSearchString(sEndDateTime));
           if (this.m_bIncludeOverdue)
           {
             // The overdue branch is nested inside the date group, and it is closed before the
             // end_time range is added.
             this.m_pAppointments.SubFilterStart(true, false);
-            this.m_pAppointments.SetMaxValue("occurs", (object)MxDateTime.ib(sStartDateTime), true);
+            this.m_pAppointments.SetMaxValue("occurs", (object)MxDateTime.ToSearchString(sStartDateTime), true);
             this.m_pAppointments.Completed = 0;
             this.m_pAppointments.SubFilterEnd();
           }
           // The end_time bound is formatted as "yyyy-MM-dd HH:mm:ss" no matter how sStartDateTime
           // was written.
-          this.m_pAppointments.SetRange("end_time", (object)invariantCulture.ToString("yyyy-MM-dd HH:mm:ss"), (object)MxDateTime.ib(sEndDateTime));
+          this.m_pAppointments.SetRange("end_time", (object)invariantCulture.ToString("yyyy-MM-dd HH:mm:ss"), (object)MxDateTime.ToSearchString(sEndDateTime));
           this.m_pAppointments.SubFilterEnd();
         }
         if (0 < sOwnerKey.Length)
@@ -723,8 +723,8 @@ namespace Valraria.Data {
 				if (0 < sStartDateTime.Length && 0 < sEndDateTime.Length) {
 					DateTime invariantCulture = DateTime.Parse(sStartDateTime, System.Globalization.CultureInfo.InvariantCulture).AddSeconds(1.0);
 					this.m_pAppointments.SubFilterStart(false, false);
-					this.m_pAppointments.SetRange("occurs", sStartDateTime, MxDateTime.ib(sEndDateTime));
-					this.m_pAppointments.SetRange("end_time",  invariantCulture.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ib(sEndDateTime));
+					this.m_pAppointments.SetRange("occurs", sStartDateTime, MxDateTime.ToSearchString(sEndDateTime));
+					this.m_pAppointments.SetRange("end_time",  invariantCulture.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ToSearchString(sEndDateTime));
 					this.m_pAppointments.SubFilterEnd();
 
 					// Inside this group, not-completed appointments must occur at the end bound
@@ -734,8 +734,8 @@ namespace Valraria.Data {
 						this.m_pAppointments.Completed = 0;
 
 						DateTime endCulture = DateTime.Parse(sEndDateTime, System.Globalization.CultureInfo.InvariantCulture).AddSeconds(1.0);
-						this.m_pAppointments.SetRange("occurs", sEndDateTime, MxDateTime.ib(sEndDateTime));
-						this.m_pAppointments.SetRange("end_time",  endCulture.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ib(sEndDateTime));
+						this.m_pAppointments.SetRange("occurs", sEndDateTime, MxDateTime.ToSearchString(sEndDateTime));
+						this.m_pAppointments.SetRange("end_time",  endCulture.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ToSearchString(sEndDateTime));
 
 						this.m_pAppointments.SubFilterEnd();
 					}

@@ -408,7 +408,7 @@ namespace Valraria.Data
 			if (0 == sFriendlyField.CompareTo(ArticleAccess.ms_miFieldDateAndTimeName))
 			{
 				maAccessObj.SubFilterStart(false,bNeg);
-				maAccessObj.SetRange(sField, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(sField, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else

@@ -923,7 +923,7 @@ namespace Valraria.Data
 			string sDsp = sEndDate;
 			if (0 < sEndDate.Length)
 			{
-				sDsp = MxDateTime.ib(sEndDate);
+				sDsp = MxDateTime.ToSearchString(sEndDate);
 			}
 
 			bool bPhrase = false;
@@ -1012,7 +1012,7 @@ namespace Valraria.Data
 			sDsp = sEndDate;
 			if (0 < sEndDate.Length)
 			{
-				sDsp = MxDateTime.ib(sEndDate);
+				sDsp = MxDateTime.ToSearchString(sEndDate);
 			}
 
 			//
@@ -1065,7 +1065,7 @@ namespace Valraria.Data
 				0 == sFriendlyField.CompareTo(ar.coe(94589)))
 			{
 				this.maAccessObj.SubFilterStart(false, bNeg);
-				sMax = MxDateTime.ib(sMax);
+				sMax = MxDateTime.ToSearchString(sMax);
 				this.maAccessObj.SetRange(sField, sMin, sMax);
 				this.maAccessObj.SubFilterEnd();
 			}
@@ -1248,7 +1248,7 @@ namespace Valraria.Data
 							if (sqlField != null)
 							{
 								this.maAccessObj.SubFilterStart(false, bNeg);
-								this.maAccessObj.SetRange(sqlField, sMin2, MxDateTime.ib(sMax2));
+								this.maAccessObj.SetRange(sqlField, sMin2, MxDateTime.ToSearchString(sMax2));
 								this.maAccessObj.SubFilterEnd();
 							}
 						}
@@ -1377,15 +1377,15 @@ namespace Valraria.Data
 					// each formatted date. For text shaped like 2021-03-15 that gives "0315", so
 					// years are ignored.
 					iDataType = 4;
-					sMax2 = MxDateTime.ib(sMax);
-					sMin2 = MxDateTime.ib(sMin);
+					sMax2 = MxDateTime.ToSearchString(sMax);
+					sMin2 = MxDateTime.ToSearchString(sMin);
 					// Substring throws if the formatted date is shorter than 10 characters.
 					sMin2 = sMin2.Substring(5, 2) + sMin2.Substring(8, 2);
 					sMax2 = sMax2.Substring(5, 2) + sMax2.Substring(8, 2);
 				}
 				else if (1 == iDataType)
 				{
-					sMax2 = MxDateTime.ib(sMax);
+					sMax2 = MxDateTime.ToSearchString(sMax);
 					sMin2 = sMin;
 				}
 				else if (2 == iDataType) // Currency
@@ -1469,7 +1469,7 @@ namespace Valraria.Data
 								if (sqlField != null)
 								{
 									this.maAccessObj.SubFilterStart(false, bNeg);
-									this.maAccessObj.SetRange(sqlField, sMin2_, MxDateTime.ib(sMax2_));
+									this.maAccessObj.SetRange(sqlField, sMin2_, MxDateTime.ToSearchString(sMax2_));
 									this.maAccessObj.SubFilterEnd();
 								}
 							}
@@ -1584,7 +1584,7 @@ namespace Valraria.Data
 							if (sqlField != null)
 							{
 								this.maAccessObj.SubFilterStart(false, bNeg);
-								this.maAccessObj.SetRange(sqlField, sMinDate, MxDateTime.ib(sMaxDate));
+								this.maAccessObj.SetRange(sqlField, sMinDate, MxDateTime.ToSearchString(sMaxDate));
 								this.maAccessObj.SubFilterEnd();
 							}
 						}

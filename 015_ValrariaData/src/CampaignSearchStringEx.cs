@@ -542,14 +542,14 @@ namespace Valraria.Data
             if (IsAnyField(sFriendlyField, 2730, 25930, 54519, 49085, 60311))
             {
                 this.maAccessObj.SubFilterStart(false, bNeg);
-                this.maAccessObj.SetRange(sField, sMin, MxDateTime.ib(sMax));
+                this.maAccessObj.SetRange(sField, sMin, MxDateTime.ToSearchString(sMax));
                 this.maAccessObj.SubFilterEnd();
                 return;
             }
             if (IsAnyField(sFriendlyField, 52906))
             {
                 this.maAccessObj.SubFilterStart(true, bNeg);
-                this.maAccessObj.SetRange(StringResources.Get(55236), sMin, MxDateTime.ib(sMax));
+                this.maAccessObj.SetRange(StringResources.Get(55236), sMin, MxDateTime.ToSearchString(sMax));
                 this.maAccessObj.Opp_Type = 30;
                 this.maAccessObj.SubFilterEnd();
                 return;
@@ -557,7 +557,7 @@ namespace Valraria.Data
             if (IsAnyField(sFriendlyField, 12645))
             {
                 this.maAccessObj.SubFilterStart(true, bNeg);
-                this.maAccessObj.SetRange(StringResources.Get(96894), sMin, MxDateTime.ib(sMax));
+                this.maAccessObj.SetRange(StringResources.Get(96894), sMin, MxDateTime.ToSearchString(sMax));
                 this.maAccessObj.Opp_Type = 30;
                 this.maAccessObj.SubFilterEnd();
                 return;
@@ -658,7 +658,7 @@ namespace Valraria.Data
             string endDate = sEndDate;
             if (0 < sEndDate.Length)
             {
-                endDate = MxDateTime.ib(sEndDate);
+                endDate = MxDateTime.ToSearchString(sEndDate);
             }
             // Text matching is switched on only when the mode contains the marker and the note
             // text is not blank after trimming.
@@ -766,8 +766,8 @@ namespace Valraria.Data
                     if (isMonthDay || (sMin.IndexOf(StringResources.Get(23365)) == 0 && sMax.IndexOf(StringResources.Get(23365)) == 0))
                     {
                         dataType = 4;
-                        minValue = MxDateTime.ib(sMin);
-                        maxValue = MxDateTime.ib(sMax);
+                        minValue = MxDateTime.ToSearchString(sMin);
+                        maxValue = MxDateTime.ToSearchString(sMax);
                         // Keeps the characters at positions 5-6 and 8-9 of each search date. For a
                         // date laid out as 2021-03-15 this gives 0315, so the month-day comparison
                         // ignores the year.
@@ -776,7 +776,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        maxValue = MxDateTime.ib(sMax);
+                        maxValue = MxDateTime.ToSearchString(sMax);
                     }
                 }
                 else

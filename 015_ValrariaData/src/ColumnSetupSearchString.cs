@@ -132,7 +132,7 @@ namespace Valraria.Data
 			// The range is wrapped in its own sub-filter so bNeg can negate it as one unit.
 			maAccessObj.SubFilterStart(false, bNeg);
 
-			maAccessObj.SetRange(ar.coe(55236), sMin, MxDateTime.ib(sMax));
+			maAccessObj.SetRange(ar.coe(55236), sMin, MxDateTime.ToSearchString(sMax));
 
 			maAccessObj.SubFilterEnd();
 		}

@@ -130,7 +130,7 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// Both accepted fields are date ranges; the upper bound goes through MxDateTime.ib while
+        /// Both accepted fields are date ranges; the upper bound goes through MxDateTime.ToSearchString while
         /// the lower bound is passed as given.
         /// </summary>
         protected override void DoRangeFilter(string sFriendlyField, string sField, string sMin, string sMax, bool bNeg)
@@ -142,12 +142,12 @@ namespace Valraria.Data
             }
             if (0 == sFriendlyField.ToUpper().CompareTo(ar.coe(51237)))
             {
-                this.maAccessObj.SetRange(ar.coe(52869), sMin, MxDateTime.ib(sMax));
+                this.maAccessObj.SetRange(ar.coe(52869), sMin, MxDateTime.ToSearchString(sMax));
                 return;
             }
             if (0 == sFriendlyField.ToUpper().CompareTo(ar.coe(82968)))
             {
-                this.maAccessObj.SetRange(ar.coe(55253), sMin, MxDateTime.ib(sMax));
+                this.maAccessObj.SetRange(ar.coe(55253), sMin, MxDateTime.ToSearchString(sMax));
                 return;
             }
             throw new MxVerifyFieldSearchStringException(ar.coe(52477) + sField);

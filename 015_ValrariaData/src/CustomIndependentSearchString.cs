@@ -638,14 +638,14 @@ namespace Valraria.Data
 				0 == sFriendlyField.CompareTo( fieldNames[0x00E3] ) 
 				)
 			{
-				// Dates pass only the upper bound through MxDateTime.ib, as in the UDF range path.
-				this.maAccessObj.SetRange( sField, sMin, MxDateTime.ib( sMax ) );
+				// Dates pass only the upper bound through MxDateTime.ToSearchString, as in the UDF range path.
+				this.maAccessObj.SetRange( sField, sMin, MxDateTime.ToSearchString( sMax ) );
 			}
 			else if(0 == sFriendlyField.CompareTo( fieldNames[0x0119] ) ||
 				0 == sFriendlyField.CompareTo( fieldNames[0x0131] ) 
 				)
 			{
-				this.maAccessObj.SetRange( sField, sMin, MxDateTime.ib( sMax ) );
+				this.maAccessObj.SetRange( sField, sMin, MxDateTime.ToSearchString( sMax ) );
 			}
 			else
 				throw new MxVerifyFieldSearchStringException( this.VALID_RANGE_FIELDS_ARE + sFriendlyField );
@@ -764,10 +764,10 @@ namespace Valraria.Data
 							// say so or when both bounds start with "0000". Either case switches
 							// the type to 4 before the range is set.
 							iType = 4;				// the udf date is ,in fact, storing a week, not a date.
-							sSearchMin = MxDateTime.ib( sMin );
-							sSearchMax = MxDateTime.ib( sMax );
+							sSearchMin = MxDateTime.ToSearchString( sMin );
+							sSearchMax = MxDateTime.ToSearchString( sMax );
 							// Week search keeps only the two characters at offsets 5 and 8 of the
-							// formatted value, so MxDateTime.ib must return at least 10
+							// formatted value, so MxDateTime.ToSearchString must return at least 10
 							// characters. A result shaped like "yyyy-MM-dd", such as "2024-03-15",
 							// gives "0315". A shorter result throws here.
 							sSearchMin = sSearchMin.Substring( 5,2 ) + sSearchMin.Substring( 8,2 );
@@ -775,9 +775,9 @@ namespace Valraria.Data
 						}
 						else
 						{
-							// Only the upper bound goes through MxDateTime.ib, so the lower bound
+							// Only the upper bound goes through MxDateTime.ToSearchString, so the lower bound
 							// must already be in the form SetDetailRange expects.
-							sSearchMax = MxDateTime.ib( sMax );
+							sSearchMax = MxDateTime.ToSearchString( sMax );
 						}
 					}
 					else if( 2 == iType )		// number

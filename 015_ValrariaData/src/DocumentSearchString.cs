@@ -264,7 +264,7 @@ namespace Valraria.Data
             // The sub-filter carries the negation, so a negated range selects documents outside
             // it.
             this.maAccessObj.SubFilterStart(false, bNeg);
-            this.maAccessObj.SetRange(ar.coe(7262), sMin, MxDateTime.ib(sMax));
+            this.maAccessObj.SetRange(ar.coe(7262), sMin, MxDateTime.ToSearchString(sMax));
             this.maAccessObj.SubFilterEnd();
         }
 

@@ -539,12 +539,9 @@ namespace Valraria.Data
 			return date.AddMinutes (Minutes).ToString (MxDatePattern + " " + MxTimePattern, CultureInfo.InvariantCulture);
 		}
 
-		// Forwards to ib.
-		internal static string ToSearchString (string DateValue) { return ib (DateValue); }
-
 		// A date value as the database compares it in searches, in MxDatePattern; an empty value
 		// stays empty.
-		internal static string ib (string DateValue)
+		internal static string ToSearchString (string DateValue)
 		{
 			if (null == DateValue || 0 == DateValue.Length)
 				return "";

@@ -237,8 +237,8 @@ namespace Valraria.Data
       }
 
       maAccessObj.SubFilterStart(false, bNeg);
-      // Only sMax goes through MxDateTime.ib; sMin is passed to SetRange as given.
-      maAccessObj.SetRange(ar.coe(78952), sMin, MxDateTime.ib(sMax));
+      // Only sMax goes through MxDateTime.ToSearchString; sMin is passed to SetRange as given.
+      maAccessObj.SetRange(ar.coe(78952), sMin, MxDateTime.ToSearchString(sMax));
 
       maAccessObj.SubFilterEnd();
 

@@ -1246,35 +1246,35 @@ namespace Valraria.Data
 			if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.SearchField_DueDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(DateFieldNames.DUEDATE, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(DateFieldNames.DUEDATE, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.SearchField_ModifyDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(MxOpportunityData.LAST_MODIFY_DATE, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(MxOpportunityData.LAST_MODIFY_DATE, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_CloseDate)))
 			{
-				maAccessObj.SetFilterRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ib(sMax), bNeg, true);
+				maAccessObj.SetFilterRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ToSearchString(sMax), bNeg, true);
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_CloseByDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(SystemFieldNames.CLOSEDATE, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.SearchField_CreateDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(MxOpportunityData.CREATE_DATE, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(MxOpportunityData.CREATE_DATE, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_StartDate)))
 			{
 				maAccessObj.SubFilterStart(false, bNeg);
-				maAccessObj.SetRange(MxOpportunityData.START_DATE, sMin, MxDateTime.ib(sMax));
+				maAccessObj.SetRange(MxOpportunityData.START_DATE, sMin, MxDateTime.ToSearchString(sMax));
 				maAccessObj.SubFilterEnd();
 			}
 			else if (0 == sFriendlyField.CompareTo(MaxDataLocal.GetString(ResourceNameConstants.USearchField_StageAge)))
@@ -1341,7 +1341,7 @@ namespace Valraria.Data
 
 				maAccessObj.SubFilterStart(true);
 				maAccessObj.SetRange(SystemFieldNames.STATUS, SharedUtil.NoValueAssignedCode, MxOpportunityData.STATUS_IN_PROGRESS);
-				maAccessObj.SetRange(MxOpportunityData.START_DATE, strDateTo, MxDateTime.ib(strDateFrom));	// because start date cannot > today (local)
+				maAccessObj.SetRange(MxOpportunityData.START_DATE, strDateTo, MxDateTime.ToSearchString(strDateFrom));	// because start date cannot > today (local)
 				maAccessObj.SubFilterEnd();
 
 				maAccessObj.SubFilterEnd();
@@ -1433,7 +1433,7 @@ namespace Valraria.Data
 			{
 				// The end date goes through ToSearchDate so notes from the whole end day are
 				// included.
-				strTemp3 = MxDateTime.ib(sEndDate);
+				strTemp3 = MxDateTime.ToSearchString(sEndDate);
 			}
 
 			bool bIsAll = false;
@@ -1482,7 +1482,7 @@ namespace Valraria.Data
 
 			string strEndDateTime = sEndDate;
 			if (0 < sEndDate.Length)
-				strEndDateTime = MxDateTime.ib(sEndDate);
+				strEndDateTime = MxDateTime.ToSearchString(sEndDate);
 
 			string strTemp = sDocName;
 			if (0 < sDocName.Length)
@@ -1649,8 +1649,8 @@ namespace Valraria.Data
 							// search date shaped yyyy-MM-dd, characters 5-6 and 8-9 give MMDD, so
 							// the year is ignored.
 							iDetailDataTypeID = 4;
-							strMin = MxDateTime.ib(sMin);
-							strMax = MxDateTime.ib(sMax);
+							strMin = MxDateTime.ToSearchString(sMin);
+							strMax = MxDateTime.ToSearchString(sMax);
 							// Substring throws if ToSearchDate returns fewer than 10 characters.
 							// Nothing here catches that.
 							string strMonth = strMin.Substring(5, 2);
@@ -1662,7 +1662,7 @@ namespace Valraria.Data
 							strMax = strMonth1 + strDay1;
 						}
 						else
-							strMax = MxDateTime.ib(sMax);
+							strMax = MxDateTime.ToSearchString(sMax);
 						break;
 					case 2:
 						double dMinI, dMaxI;
@@ -1726,12 +1726,12 @@ namespace Valraria.Data
 										// OR group.
 										if (strBasicDurationField == SystemFieldNames.CLOSEDATE)
 										{
-											maAccessObj.SetFilterRange(strBasicDurationField, strMin, MxDateTime.ib(strMax), bNeg, true);
+											maAccessObj.SetFilterRange(strBasicDurationField, strMin, MxDateTime.ToSearchString(strMax), bNeg, true);
 										}
 										else
 										{
 											maAccessObj.SubFilterStart(false, bNeg);
-											maAccessObj.SetRange(strBasicDurationField, strMin, MxDateTime.ib(strMax));
+											maAccessObj.SetRange(strBasicDurationField, strMin, MxDateTime.ToSearchString(strMax));
 											maAccessObj.SubFilterEnd();
 										}
 									}
@@ -1829,12 +1829,12 @@ namespace Valraria.Data
 							{
 								if (strBasicDurationField == SystemFieldNames.CLOSEDATE)
 								{
-									maAccessObj.SetFilterRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ib(strDateMaxAgeRange), bNeg, true);
+									maAccessObj.SetFilterRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ToSearchString(strDateMaxAgeRange), bNeg, true);
 								}
 								else
 								{
 									maAccessObj.SubFilterStart(false, bNeg);
-									maAccessObj.SetRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ib(strDateMaxAgeRange));
+									maAccessObj.SetRange(strBasicDurationField, strDateMinAgeRange, MxDateTime.ToSearchString(strDateMaxAgeRange));
 									maAccessObj.SubFilterEnd();
 								}
 							}
