@@ -1022,7 +1022,7 @@ namespace Valraria.Data
         /// (granted masks in slots 0-24, denied masks in 25-49, four little-endian bytes each), using
         /// the same slot and bit of each right. Rights the buffer has no slot for are left out.
         /// </summary>
-        private object afb(RightList rightList)
+        private object PackEffectiveRights(RightList rightList)
         {
             int[] rights = new int[50];
             foreach (Right right in rightList)
@@ -1550,7 +1550,7 @@ namespace Valraria.Data
 
                 object preferences = null;
 
-                preferences = afb(userRightList);
+                preferences = PackEffectiveRights(userRightList);
 
                 // The estimate is computed from the user's unsaved right list plus the group ids,
                 // not from stored effective rights, so callers can preview changes before saving.
