@@ -478,7 +478,7 @@ namespace Valraria.Data
         }
 
         /// <summary>A stored column layout of the given grid kind, as the grid reads it.</summary>
-        internal static string ku(string storedLayout, int gridKind)
+        internal static string ToGridLayout(string storedLayout, int gridKind)
         {
             return storedLayout ?? "";
         }

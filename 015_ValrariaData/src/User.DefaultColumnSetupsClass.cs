@@ -149,8 +149,8 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// Loads the layouts from the user store through ku. It requires lv to have run first;
-            /// otherwise these fields are null and the assignments throw. The second argument to ku
+            /// Loads the layouts from the user store through ToGridLayout. It requires lv to have run first;
+            /// otherwise these fields are null and the assignments throw. The second argument to ToGridLayout
             /// is passed per grid, and grids that belong together pass the same value. The
             /// opportunity pair passes 1, the customer-service pair passes 2, and the campaign grid
             /// passes 3. ContactGrid and TaskGrid are not assigned here, so they keep the empty
@@ -158,17 +158,17 @@ namespace Valraria.Data
             /// </summary>
             internal void Load (BridaTix.IUsers users)
             {
-                AddressBookGrid.m_sValue = Valraria.Data.User.ku (users.Client_Col_Code, 0);
-                OpportunityGrid.m_sValue = Valraria.Data.User.ku (users.OMS_Column_Code, 1);
-                OpportunityFollowingGrid.m_sValue = Valraria.Data.User.ku (users.Opp_Following_Column_Code, 1);
-                CustomerServiceGrid.m_sValue = Valraria.Data.User.ku (users.CS_Column_Code, 2);
-                CustomerServiceFollowingGrid.m_sValue = Valraria.Data.User.ku (users.CS_Following_Column_Code, 2);
-                CampaignGrid.m_sValue = Valraria.Data.User.ku (users.Campaign_Clients_Code, 3);
-                CampaignRolesGrid.m_sValue = Valraria.Data.User.ku (users.Campaign_Roles_Code, 0);
-                RelatedEntriesGrid.m_sValue = Valraria.Data.User.ku (users.Related_Entries_Code, 0);
+                AddressBookGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Client_Col_Code, 0);
+                OpportunityGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.OMS_Column_Code, 1);
+                OpportunityFollowingGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Opp_Following_Column_Code, 1);
+                CustomerServiceGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.CS_Column_Code, 2);
+                CustomerServiceFollowingGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.CS_Following_Column_Code, 2);
+                CampaignGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Campaign_Clients_Code, 3);
+                CampaignRolesGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Campaign_Roles_Code, 0);
+                RelatedEntriesGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Related_Entries_Code, 0);
                 // ContactFollowingGrid is read from Contact_Col_Code. Any code that saves this
                 // layout must write back to that same column for a load and save to round-trip.
-                ContactFollowingGrid.m_sValue = Valraria.Data.User.ku (users.Contact_Col_Code, 0);
+                ContactFollowingGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Contact_Col_Code, 0);
             }
         }
     }
