@@ -70,9 +70,9 @@ namespace Valraria.Data
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if ((true == A_0)) {
+			if ((true == disposing)) {
 				try {
 
 				}

@@ -687,11 +687,11 @@ namespace Valraria.Data
         /// Releases the resources consumed by an instance of the AutoCampaignSubscribedActivityStatus class.
 		/// </summary>
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// On the disposing path, base.Dispose(true) still runs even if ReleaseResources
 			// throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

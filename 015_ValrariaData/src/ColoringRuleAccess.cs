@@ -856,9 +856,9 @@ namespace Valraria.Data {
 		/// disposed even if the release throws.
 		/// </summary>
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool A_0) 
+		protected override void Dispose(bool disposing) 
 		{
-			if (A_0) 
+			if (disposing) 
 			{
 				try
 				{

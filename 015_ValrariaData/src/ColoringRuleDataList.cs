@@ -73,9 +73,9 @@ namespace Valraria.Data
 			set => List [index] = value;
 		}
 
-		protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose ([MarshalAs (UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				Dispose_Members ();
 			}

@@ -104,9 +104,9 @@ namespace Valraria.Data
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool A_0) 
+		protected override void Dispose(bool disposing) 
 		{
-			if (A_0) 
+			if (disposing) 
 			{
 				try
 				{

@@ -594,11 +594,11 @@ namespace Valraria.Data
 		}
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Both the local clean-up and the base dispose run on explicit disposal; the finally
 			// keeps the base call even if ClearColumnsCBO throws.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

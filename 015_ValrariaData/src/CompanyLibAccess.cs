@@ -1234,9 +1234,9 @@ namespace Valraria.Data
 
 		#region Dispose Methods
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				// Call Dispose explicitly
 

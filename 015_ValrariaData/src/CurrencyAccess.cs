@@ -44,9 +44,9 @@ namespace Valraria.Data
 		}
 		#region Dispose
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.I1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.I1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -816,14 +816,14 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// With A_0 true, the empty try returns at once and the finally still runs
+        /// With disposing true, the empty try returns at once and the finally still runs
         /// base.Dispose(true). With false, only base.Dispose(false) runs. Either way the base class
         /// is disposed exactly once per call.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -117,9 +117,9 @@ namespace Valraria.Data
 			}
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			switch (A_0)
+			switch (disposing)
 			{
 				case true:
 					// Reset does nothing, so disposing the list leaves its items as they are and

@@ -110,9 +110,9 @@ namespace Valraria.Data
 			}
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			switch (A_0)
+			switch (disposing)
 			{
 				case true:
 					// Reset does nothing, so the strings in the list are not disposed.

@@ -794,12 +794,12 @@ namespace Valraria.Data
 			}
 		}
 
-		/// <param name="A_0"></param>
-		protected virtual void Dispose (bool A_0)
+		/// <param name="disposing"></param>
+		protected virtual void Dispose (bool disposing)
 		{
 			// Only explicit disposal calls FinalDestructor. There is no finalizer here, so
 			// SuppressFinalize only stops one a subclass might add.
-			if (A_0) 
+			if (disposing) 
 			{
 				FinalDestructor();
 			}

@@ -545,11 +545,11 @@ namespace Valraria.Data
 
         //! MxAbObject override.
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Dispose(true) runs local cleanup first, and the finally block makes sure base
             // disposal still happens if that cleanup throws.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

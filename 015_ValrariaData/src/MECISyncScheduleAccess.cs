@@ -984,8 +984,8 @@ namespace Valraria.Data {
         /// object is being released, so base.Dispose still runs in the finally.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(bool A_0) {
-            if (A_0) {
+        protected override void Dispose(bool disposing) {
+            if (disposing) {
                 try {
                     this.Clear();
                 } finally {

@@ -219,11 +219,11 @@ namespace Valraria.Data
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
 			// On a finalizer call (false), only the base cleanup runs. The finally block ensures
 			// base.Dispose(true) still runs if releasing resources throws.
-			if (!A_0)
+			if (!disposing)
 				base.Dispose(false);
 			else
 				try
@@ -441,10 +441,10 @@ namespace Valraria.Data
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
 			// The finally block guarantees the base disposal even if releasing resources throws.
-			if (!A_0)
+			if (!disposing)
 				base.Dispose(false);
 			else
 				try
@@ -760,9 +760,9 @@ namespace Valraria.Data
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose(bool A_0)
+		protected override void Dispose(bool disposing)
 		{
-			if (!A_0)
+			if (!disposing)
 				base.Dispose(false);
 			else
 				try

@@ -832,11 +832,11 @@ namespace Valraria.Data
 
 		//Destructors////////////////////////////////////////
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// On explicit disposal the local cleanup runs first and the base is disposed even if
 			// that cleanup throws. On finalization only the base is told.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

@@ -487,11 +487,11 @@ namespace Valraria.Data
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // ReleaseResources does nothing yet, but the finally block still guarantees the base
             // disposal runs.
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

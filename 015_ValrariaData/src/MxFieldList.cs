@@ -85,9 +85,9 @@ namespace Valraria.Data
         }
 
 		//! IDisposable implementation.
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing)
         {
-			if (A_0)
+			if (disposing)
 				Destruct();
 		}
 

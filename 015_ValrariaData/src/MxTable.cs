@@ -123,8 +123,8 @@ namespace Valraria.Data {
 
         //! MxField override.
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0) {
-            if (A_0) {
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing) {
+            if (disposing) {
                 try {
                     Dispose();
                 }

@@ -1999,11 +1999,11 @@ namespace Valraria.Data
 
 		#region IDisposable Members
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Disposing and finalizing both reach the base Dispose; this class releases nothing of
 			// its own.
-			if (A_0)
+			if (disposing)
 			{
 				try
 				{

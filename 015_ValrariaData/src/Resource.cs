@@ -150,11 +150,11 @@ namespace Valraria.Data
 		#endregion
 
 		[HandleProcessCorruptedStateExceptions]
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			try
 			{
-				if (A_0)
+				if (disposing)
 					DisposeManaged();
 				else
 					base.Dispose(false);
@@ -162,7 +162,7 @@ namespace Valraria.Data
 			finally
 			{
 				// Runs in finally so the base is disposed even if DisposeManaged throws.
-				if (A_0)
+				if (disposing)
 					base.Dispose(true);
 			}
 		}
@@ -240,9 +240,9 @@ namespace Valraria.Data
 			set	{ List[index] = value; }
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (A_0)
+			if (disposing)
 			{
 				this.DisposeManaged();
 			}

@@ -2681,11 +2681,11 @@ namespace Valraria.Data
     #region Dispose members
 
 	[HandleProcessCorruptedStateExceptions]
-	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+	protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
 		// Finalizer path: the base is disposed only. Task_Dispose runs only on an explicit
 		// dispose.
-		if (!A_0)
+		if (!disposing)
 		{
 			base.Dispose(false);
 			return;

@@ -200,9 +200,9 @@ namespace Valraria.Data
       }
 
       [HandleProcessCorruptedStateExceptions]
-      protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+      protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
       {
-         if (A_0)
+         if (disposing)
          {
             // base.Dispose(true) still runs if ReleaseResources throws.
             try

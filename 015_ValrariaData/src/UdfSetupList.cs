@@ -102,9 +102,9 @@ namespace Valraria.Data
 			set { List[index] = value; }
 		}
 
-		protected virtual void Dispose(bool A_0)
+		protected virtual void Dispose(bool disposing)
 		{ 
-			if (A_0)
+			if (disposing)
 				ReleaseResources();
 		}
 		

@@ -69,8 +69,8 @@ namespace Valraria.Data {
             /// this method.
             /// </summary>
             [HandleProcessCorruptedStateExceptions]
-            protected override void Dispose(bool A_0) {
-                if (A_0) {
+            protected override void Dispose(bool disposing) {
+                if (disposing) {
                     // The try block is empty. Its only role is that base.Dispose(true) sits in a
                     // finally, so it still runs if code added to the try later throws.
                     try {
