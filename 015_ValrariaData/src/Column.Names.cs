@@ -1,6 +1,6 @@
 namespace Valraria.Data
 {
-	// Names the Column.4 piece uses bare. Set(customizeS, ...) is called with a column setup object type
+	// Names Column.Set.cs uses bare. Set(customizeS, ...) is called with a column setup object type
 	// (ColumnSetupAccess.UpdateColumnList) and with a GetMergeFieldType value (GetNativeMergeFieldList), so
 	// the address book set is the address book merge type; the other sets are distinct numbers of their own.
 	// Each column name is the internal name a column text refers to (the MAX... key and merge field) or

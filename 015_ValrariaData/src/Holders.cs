@@ -396,8 +396,8 @@ namespace Valraria.Data
 	}
 	public static class EntityRightsDataType
 	{
-		// The rights rows of address book entries are kept under master table 1 (AbEntryAccess.12,
-		// and the entity type AbEntryAccess.9 reads them with).
+		// The rights rows of address book entries are kept under master table 1 (AbEntryAccess.CopyOfSpecialRecord.cs,
+		// and the entity type AbEntryAccess.FieldValues.cs reads them with).
 		public const int AbEntry = 1;
 	}
 	public static class EntryGroup

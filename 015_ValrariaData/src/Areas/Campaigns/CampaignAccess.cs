@@ -33,7 +33,7 @@ namespace Valraria.Data
             }
         }
 
-        /// <summary>The name ColumnSetupAccess.6.cs gives bHandlingUnknownField.</summary>
+        /// <summary>The name ColumnSetupAccess.Appointments.cs gives bHandlingUnknownField.</summary>
         internal bool nu
         {
             get { return bHandlingUnknownField; }

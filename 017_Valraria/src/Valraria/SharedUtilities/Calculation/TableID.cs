@@ -17,7 +17,7 @@ namespace Valraria.SharedUtilities.Calculation
         Campaign = CAMPAIGN_TABLE, TABLE_CAMPAIGN = CAMPAIGN_TABLE,
         Opportunity = OPP_TABLE, TABLE_OPPORTUNITY = OPP_TABLE, MX_ENT_TYPE_OPPORTUNITY = OPP_TABLE,
 
-        // The names 015's UdfAccess.3 uses: account (ORG) and contact (CON) parents are
+        // The names 015's UdfAccess.UdfSetup.cs uses: account (ORG) and contact (CON) parents are
         // address book entries, opportunity and referral parents (REF) opportunities. Tasks and
         // "no table" (ERROR) get distinct values.
         ORG = AB_TABLE, CON = AB_TABLE, REF = OPP_TABLE, TASK = 0x10000, ERROR = 0
