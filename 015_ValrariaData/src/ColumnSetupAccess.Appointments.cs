@@ -189,7 +189,7 @@ namespace Valraria.Data
 			{
 				try
 				{
-					campaignAccess.nu = false;
+					campaignAccess.bHandlingUnknownField = false;
 					campaigns = campaignAccess.ReadListFull(MxSearchString.MakeOR(campaignSearch), fields, 0);
 				}
 				catch (Exception)

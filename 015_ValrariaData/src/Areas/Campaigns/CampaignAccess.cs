@@ -33,13 +33,6 @@ namespace Valraria.Data
             }
         }
 
-        /// <summary>The name ColumnSetupAccess.Appointments.cs gives bHandlingUnknownField.</summary>
-        internal bool nu
-        {
-            get { return bHandlingUnknownField; }
-            set { bHandlingUnknownField = value; }
-        }
-
         public CampaignList ReadList(string sSearchString)
         {
             return ReadList(sSearchString, 0);
