@@ -1361,7 +1361,7 @@ namespace Valraria.Data
 	{
 		public static class MX_UDF_TYPE
 		{
-			// The same style bits 8 to 12 as MxFieldType (iv.d.cs decodes them likewise).
+			// The same style bits 8 to 12 as MxFieldType (UdfAccess.InsertUpdate.cs decodes them likewise).
 			public const int MxUdf_TYPE_ALPHANUMERIC = 3;
 			public const int MxUdf_TYPE_DATETIME = 1;
 			public const int MxUdf_TYPE_NUMERIC = 2;
