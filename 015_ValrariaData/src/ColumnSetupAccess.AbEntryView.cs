@@ -37,7 +37,7 @@ namespace Valraria.Data
     {
       m_oObjectCulture = MxField.GetCultureInfoFromCode(sCultureString);
       MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(m_pMaHost, m_sLoginString), GetLoggedInUserId());
-      bue.Clear();
+      m_pRunningTotals.Clear();
       _bReadViewCancelled = false;
       ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
       // A column setup with no columns yields an empty table with no schema rather than an error.
@@ -184,7 +184,7 @@ namespace Valraria.Data
       dataTable.CaseSensitive = true;
       // The parent key set by ReadAbEntryRelatedView applies to a single read and is cleared once
       // the table is built.
-      bug = null;
+      m_sRelatedParentKey = null;
       return dataTable;
     }
 
@@ -219,7 +219,7 @@ namespace Valraria.Data
     {
       // The parent key is stored on the instance before the shared read, which uses it and clears
       // it afterwards.
-      this.bug = ParentKey;
+      this.m_sRelatedParentKey = ParentKey;
       return this.ReadAbEntryView(sColumnSetupKey, sSearchString, null, iMaxRecords, sCultureString, null, onReadViewDelegate, null);
     }
 

@@ -47,7 +47,7 @@ namespace Valraria.Data
 
 			string[] parts = keyString.Split(new char[] { '|' });
 			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), userId);
-			appointmentAccess.SetSortedUserList(bud);
+			appointmentAccess.SetSortedUserList(m_pSortedUserList);
 
 			if (parts.Length == 3)
 			{

@@ -438,13 +438,13 @@ namespace Valraria.Data
                 OptionAccess optionObj = new OptionAccess(this.m_pMaHost, this.m_sLoginString);
 
                 // A user list set earlier through SetSortedUserList is handed to the option
-                // object. The option object's sorted list is then kept in bud for later calls.
-                ArrayList list = bud;
+                // object. The option object's sorted list is then kept in m_pSortedUserList for later calls.
+                ArrayList list = m_pSortedUserList;
                 if ( list != null )
                 {
                     optionObj.SetSortedUserList( list );
                 }
-                bud = optionObj.GetSortedUserList();
+                m_pSortedUserList = optionObj.GetSortedUserList();
                 OptionList groupOptionList = new OptionList();
 
                 optionObj.populateFieldLabels = false;
@@ -471,7 +471,7 @@ namespace Valraria.Data
 
         public ArrayList GetSortedUserList()
         {
-            return bud;
+            return m_pSortedUserList;
         }
 
         /// <summary>
@@ -581,10 +581,10 @@ namespace Valraria.Data
 		    try
 		    {
                 InitAbFields(ref pMaHost, sLoginString);
-                bud = null;
+                m_pSortedUserList = null;
                 m_pColumns = pMaHost.CreateObject("MaConfig.Columns", sLoginString) as IColumns;					
-                bue = new Hashtable();
-                bug = null;
+                m_pRunningTotals = new Hashtable();
+                m_sRelatedParentKey = null;
                 skipSetFieldLabels = false;
                 doEmptySortValues = true;
                 atClean = true;
@@ -853,7 +853,7 @@ namespace Valraria.Data
         /// </summary>
         public void SetSortedUserList(object pSortedUserList)
         {
-            bud = pSortedUserList as System.Collections.ArrayList;
+            m_pSortedUserList = pSortedUserList as System.Collections.ArrayList;
         }
 
         /// <summary>

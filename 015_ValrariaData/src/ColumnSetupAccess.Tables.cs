@@ -172,9 +172,9 @@ namespace Valraria.Data
 
 		public Hashtable GetAbEntryRunningTotals( string colSetupKey, ArrayList Keys, string sCultureString  )
 		{
-			// bue is shared state that ReadAbEntryView fills. Its contents are cleared first and
+			// m_pRunningTotals is shared state that ReadAbEntryView fills. Its contents are cleared first and
 			// then returned, so a later call overwrites what an earlier caller received.
-			bue.Clear();
+			m_pRunningTotals.Clear();
 
 			// With no keys, no view read runs and an empty table comes back.
 			if( Keys.Count > 0 )
@@ -188,13 +188,13 @@ namespace Valraria.Data
 
 			}
 
-			return bue;
+			return m_pRunningTotals;
 
 		}	
 		
 		public Hashtable GetCSCaseRunningTotals( string colSetupKey, ArrayList Keys, string sCultureString  )
 		{
-			bue.Clear();
+			m_pRunningTotals.Clear();
 
 			if( Keys.Count > 0 )
 			{
@@ -207,13 +207,13 @@ namespace Valraria.Data
 
 			}
 
-			return bue;
+			return m_pRunningTotals;
 
 		}	
 		
 		public Hashtable GetOpportunityRunningTotals( string colSetupKey, ArrayList Keys, string sCultureString  )
 		{
-			bue.Clear();
+			m_pRunningTotals.Clear();
 
 			if( Keys.Count > 0 )
 			{
@@ -225,13 +225,13 @@ namespace Valraria.Data
 
 			}
 
-			return bue;
+			return m_pRunningTotals;
 
 		}	
 		
 		public Hashtable GetCampaignRunningTotals( string colSetupKey, ArrayList Keys, string sCultureString  )
 		{
-			bue.Clear();
+			m_pRunningTotals.Clear();
 
 			if( Keys.Count > 0 )
 			{
@@ -243,13 +243,13 @@ namespace Valraria.Data
 					sCultureString, null, 	null );
 			}
 
-			return bue;
+			return m_pRunningTotals;
 
 		}	
 		
 		public Hashtable GetTaskRunningTotals( string colSetupKey, ArrayList Keys, string sCultureString  )
 		{
-			bue.Clear();
+			m_pRunningTotals.Clear();
 
 			if( Keys.Count > 0 )
 			{
@@ -262,7 +262,7 @@ namespace Valraria.Data
 
 			}
 
-			return bue;
+			return m_pRunningTotals;
 
 		}
 

@@ -90,7 +90,7 @@ namespace Valraria.Data
 #endif
 
 			//Create a fresh hashtable
-			bue = new Hashtable();
+			m_pRunningTotals = new Hashtable();
 
 			//Convert the lcidString into a CultureInfo object; use it 
 			//to set the access objects' CultureInfo objects

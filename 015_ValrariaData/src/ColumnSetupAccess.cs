@@ -29,9 +29,9 @@ namespace Valraria.Data
 
       private string m_sColumnType = null;
       // The sorted user list cache, the running totals the view reads fill, and the parent key of a related view.
-      private ArrayList bud;
-      private Hashtable bue;
-      private string bug;
+      private ArrayList m_pSortedUserList;
+      private Hashtable m_pRunningTotals;
+      private string m_sRelatedParentKey;
 
       public delegate void ColumnSetup_FieldMergingHandler(Column column, MxAbObject entry, ref string sViewFieldValue, ref string sSortFieldValue);
 
