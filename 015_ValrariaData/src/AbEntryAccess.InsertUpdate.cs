@@ -969,7 +969,7 @@ namespace Valraria.Data
 			ArrayList entries = new ArrayList();
 			foreach (ConfigSetting oSetting in m_cfgSettingAccess.ReadList(sSearch, 0))
 			{
-				foreach (string sEntry in oSetting.StringValue.ToString().Split(FavoriteList.bna.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
+				foreach (string sEntry in oSetting.StringValue.ToString().Split(FavoriteList.LIST_ID_SEPARATOR.ToCharArray(), StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (entries.Count < iSelectSize)
 						entries.Add(sEntry.Trim());

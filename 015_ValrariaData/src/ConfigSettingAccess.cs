@@ -744,7 +744,7 @@ namespace Valraria.Data
 
 		/// <summary>
 		/// The recently used favourite lists of a task code: one "LAST_USED_ENTRY_LIST" row whose
-		/// string value joins the list ids with FavoriteList.bna, newest first.
+		/// string value joins the list ids with FavoriteList.LIST_ID_SEPARATOR, newest first.
 		/// </summary>
 		internal void SaveRecentEntryList(string sTaskCode, ArrayList alItems)
 		{
@@ -754,7 +754,7 @@ namespace Valraria.Data
 			foreach (Object oItem in alItems)
 			{
 				if (0 < ssItems.Length)
-					ssItems.Append(FavoriteList.bna);
+					ssItems.Append(FavoriteList.LIST_ID_SEPARATOR);
 				ssItems.Append(oItem.ToString());
 			}
 

@@ -651,7 +651,7 @@ namespace Valraria.Data
 		internal string m_AssocColumnSetupName;
 
 		// Separates the list ids kept in one config value ("5,7,3").
-		internal const string bna = ",";
+		internal const string LIST_ID_SEPARATOR = ",";
 		// The search field of a list's type description (it holds its own name).
 		internal const string TYPE_DESC = "TYPE_DESC";
 	};

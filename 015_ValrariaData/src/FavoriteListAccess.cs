@@ -75,7 +75,7 @@ namespace Valraria.Data
 
                         if (pConfig.Select(1))
                         {
-                            string[] values = pConfig.CharValue.Split(FavoriteList.bna.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                            string[] values = pConfig.CharValue.Split(FavoriteList.LIST_ID_SEPARATOR.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
                             for (int i = 0; i < values.Length; ++i)
                             {
@@ -94,7 +94,7 @@ namespace Valraria.Data
 	                        for (int i = 0; i < newFavoriteListIdls.Count; ++i)
 	                        {
 		                        if (actualValueStr.Length > 0)
-			                        actualValueStr.Append(FavoriteList.bna);
+			                        actualValueStr.Append(FavoriteList.LIST_ID_SEPARATOR);
 
 		                        actualValueStr.Append(Convert.ToString(newFavoriteListIdls[i]));
 
@@ -999,7 +999,7 @@ namespace Valraria.Data
                         string[] lastUsedFavoriteLists = null;
                         if (pConfig.Select(1))
                         {
-                            lastUsedFavoriteLists = pConfig.CharValue.Split(FavoriteList.bna.ToCharArray());
+                            lastUsedFavoriteLists = pConfig.CharValue.Split(FavoriteList.LIST_ID_SEPARATOR.ToCharArray());
                             for (int i = 0; i < lastUsedFavoriteLists.Length; ++i)
                             {
                                 string sFavoriteList = lastUsedFavoriteLists[i];
@@ -1084,7 +1084,7 @@ namespace Valraria.Data
                 ConfigSetting oConfigSetting;
                 oConfigSetting = oAbList.Current as ConfigSetting;
 
-                string[] SearchStrings = oConfigSetting.StringValue.m_sValue.Split(FavoriteList.bna.ToCharArray());
+                string[] SearchStrings = oConfigSetting.StringValue.m_sValue.Split(FavoriteList.LIST_ID_SEPARATOR.ToCharArray());
 
                 try
                 {
@@ -1097,7 +1097,7 @@ namespace Valraria.Data
                         // A length of more than 3 means at least one group is already present, so
                         // a separator is needed before the next one.
                         if (3 < regularExpressionBuilder.Length)
-                            regularExpressionBuilder.Append(FavoriteList.bna);
+                            regularExpressionBuilder.Append(FavoriteList.LIST_ID_SEPARATOR);
 
                         regularExpressionBuilder.Append("(");
                         regularExpressionBuilder.Append(Convert.ToString(SearchStrings[iCounter]));
