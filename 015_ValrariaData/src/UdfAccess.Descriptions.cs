@@ -780,15 +780,15 @@ namespace Valraria.Data
 
         public void EnableLogToNoteForAbEntry([MarshalAs(UnmanagedType.U1)] bool bEnable)
         {
-            aux = bEnable;
+            m_bLogToNote = bEnable;
         }
         public string GetLogNoteForAbEntry()
         {
-            return auy;
+            return m_sLogNote;
         }
         public SortedList GetChangeLogList()
         {
-            return ava;
+            return m_pChangeLogList;
         }
 
         #region special UDFs

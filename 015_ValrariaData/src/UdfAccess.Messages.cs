@@ -329,7 +329,7 @@ namespace Valraria.Data
 		{
 			// Switching to the book that is already open does nothing. A different book reuses the
 			// single cached access object and only changes its owner book.
-			if( avb != null && avb == sOwnerAddressBook)
+			if( m_sOwnerAddressBook != null && m_sOwnerAddressBook == sOwnerAddressBook)
 			{
 				return;
 			}
@@ -341,7 +341,7 @@ namespace Valraria.Data
 
 			m_pAbEntryAccess.SetOwnerAddressBook( sOwnerAddressBook);
 
-			avb = sOwnerAddressBook;
+			m_sOwnerAddressBook = sOwnerAddressBook;
 		}
 
 		/// <summary>

@@ -1236,8 +1236,8 @@ namespace Valraria.Data
 		/// </param>
 		private void InitModule(string sModule)
 		{
-			auz = sModule;
-			ava.Clear();
+			m_sModule = sModule;
+			m_pChangeLogList.Clear();
 		}
 
 		/// <summary>
@@ -1264,9 +1264,9 @@ namespace Valraria.Data
 					returnValue = true;
 				else
 				{
-					// Any other key counts as reserved only when aux is set. An unparsable name
+					// Any other key counts as reserved only when m_bLogToNote is set. An unparsable name
 					// counts as not reserved.
-					if (aux)
+					if (m_bLogToNote)
 						returnValue = true;
 				}
 			}

@@ -418,7 +418,7 @@ namespace Valraria.Data
                                     }
 
                                     string sOptionTitle = pDetailDefs.Description;
-                                    sSortOption += avd.Replace(sOptionTitle, "");
+                                    sSortOption += sortDelimiterRegex.Replace(sOptionTitle, "");
 
                                     bool bInactive = (pDetailDefs.Inactive == 1);
                                     var pOption = new Option(iTypeId, sOptionTitle, Convert.ToString(pDetailDefs.Code_Id), sSortOption, bInactive);
@@ -1139,14 +1139,14 @@ namespace Valraria.Data
 
         // Logging of udf changes to a note: on or off, the text logged last, the changes logged
         // since InitModule, the module InitModule was given.
-        private bool aux;
-        private string auy = "";
-        private SortedList ava = new SortedList();
-        private string auz;
+        private bool m_bLogToNote;
+        private string m_sLogNote = "";
+        private SortedList m_pChangeLogList = new SortedList();
+        private string m_sModule;
         // The owner address book OpenEntryAccess set on m_pAbEntryAccess last.
-        private string avb;
+        private string m_sOwnerAddressBook;
         // Takes the sort delimiter out of option titles, as it is taken out of field names.
-        private static readonly Regex avd = new Regex(Regex.Escape(IT_SORT_DELIMITER));
+        private static readonly Regex sortDelimiterRegex = new Regex(Regex.Escape(IT_SORT_DELIMITER));
 
         // The system user ("MASTER") sees and changes every definition, private ones included.
         private bool IsSystemUser()
@@ -1246,20 +1246,20 @@ namespace Valraria.Data
         // Keeps a changed udf value for the note, when logging is on.
         private void LogNote(string sParentKey, string sFieldName, string sOldValue, string sNewValue, int iTypeId, int iStyleId)
         {
-            if (!aux)
+            if (!m_bLogToNote)
                 return;
 
             string sLine = sFieldName + ": " + sOldValue + " -> " + sNewValue;
-            ava[ava.Count] = sLine;
-            auy = (auy.Length == 0) ? sLine : auy + Environment.NewLine + sLine;
+            m_pChangeLogList[m_pChangeLogList.Count] = sLine;
+            m_sLogNote = (m_sLogNote.Length == 0) ? sLine : m_sLogNote + Environment.NewLine + sLine;
         }
 
         // The note text of the changes logged; the log starts again afterwards.
         private string LogUDFNote(int iNoteType, bool bUnifiedNoteLogging)
         {
-            string sNote = auy;
+            string sNote = m_sLogNote;
             if (!bUnifiedNoteLogging)
-                auy = "";
+                m_sLogNote = "";
             return sNote;
         }
         // The formula table of a parent record: opportunities, cases and campaigns have their
@@ -1329,7 +1329,7 @@ namespace Valraria.Data
             string sSortOption = "DDDDDDDDDDDD";
             if (0 != iCustomSort)
                 sSortOption = Math.Abs(iCustomSort).ToString().PadLeft(12, '0');
-            return sSortOption + avd.Replace(sTitle ?? "", "");
+            return sSortOption + sortDelimiterRegex.Replace(sTitle ?? "", "");
         }
         /// <summary>
         /// Deletes every value of a udf from a record (bDelAllValues is not used) and logs the
