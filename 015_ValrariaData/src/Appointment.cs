@@ -1465,7 +1465,7 @@ namespace Valraria.Data {
         /// <summary>
         /// Writes this template activity into a plan-template row. bDiff is reset and then set by
         /// the comparison helpers, so it reports whether any column changed. Empty Date or Subject
-        /// values are passed to hj before anything is written.
+        /// values are passed to checkMandatory before anything is written.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         internal virtual bool UpdateActionTemplateRecord(IActionTemplateTbl pATable, ref bool bDiff)

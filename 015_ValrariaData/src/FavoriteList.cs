@@ -331,7 +331,7 @@ namespace Valraria.Data
 		/// <returns></returns>
 		internal virtual bool setFavoriteListProperties(BridaTix.IFavorites pFavoriteList, bool bUpdateIfNecessary, ref bool pReturnSomethingChanged)
 		{
-			// An empty name goes through hj before any record property is compared or written.
+			// An empty name goes through checkMandatory before any record property is compared or written.
 			if (Name.m_sValue.Length == 0)
 			{
 				Name.checkMandatory();

@@ -75,7 +75,7 @@ namespace Valraria.Data
         /// </summary>
         internal bool m_bNegativeFlag;
         /// <summary>
-        /// Writes the bit without the call to hi() that the public setter makes first.
+        /// Writes the bit without the call to checkModifiable() that the public setter makes first.
         /// </summary>
         internal bool ValueNoCheck
         {

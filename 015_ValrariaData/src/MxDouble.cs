@@ -15,7 +15,7 @@ namespace Valraria.Data
         internal int m_iDecimalPlaces;
         internal bool m_displayCurrency;
         /// <summary>
-        /// Sets the value with no rounding, no range check and no hi().
+        /// Sets the value with no rounding, no range check and no checkModifiable().
         /// </summary>
         internal double ValueNoCheck
         {

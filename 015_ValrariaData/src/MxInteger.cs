@@ -170,7 +170,7 @@ namespace Valraria.Data
         internal int m_iMinimumValue;
         internal int m_iMaximumValue;
         /// <summary>
-        /// Sets the value without range checking and without hi(), so it can hold a value outside
+        /// Sets the value without range checking and without checkModifiable(), so it can hold a value outside
         /// the bounds.
         /// </summary>
         internal int ValueNoCheck

@@ -146,7 +146,7 @@ namespace Valraria.Data
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
         internal virtual bool WriteTo( BridaTix.IOMSObject pObject, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bNew, ref bool bChanged )
         {
-            // An empty name is passed to Name.hj before anything is written.
+            // An empty name is passed to Name.checkMandatory before anything is written.
             if ( Name.m_sValue.Length == 0 )
                 Name.checkMandatory();
 

@@ -275,7 +275,7 @@ namespace Valraria.Data
 			int iValue;
 			string sValue;
 
-			// An empty name is handed to hj() before anything is written; Name is mandatory.
+			// An empty name is handed to checkMandatory() before anything is written; Name is mandatory.
 			if (this.Name.m_sValue.Length == 0)
 			{
 				this.Name.checkMandatory();

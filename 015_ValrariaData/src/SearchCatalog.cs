@@ -810,7 +810,7 @@ namespace Valraria.Data
         /// </summary>
         internal virtual bool SaveToRecord(BridaTix.ISearchCatalog record, bool isNew, ref bool changed)
         {
-            // An empty Name is handed to hj before anything is written, because Name is mandatory.
+            // An empty Name is handed to checkMandatory before anything is written, because Name is mandatory.
             if (0 == this.Name.m_sValue.Length)
             {
                 this.Name.checkMandatory();

@@ -141,7 +141,7 @@ namespace Valraria.Data
     [return: MarshalAs(UnmanagedType.U1)]
     protected bool SaveBase(BridaTix.IUDFDefsTbl recordset, [MarshalAs(UnmanagedType.U1)] bool newRecord, ref bool dirty)
     {
-      // An empty name is passed to hj on the field before anything is written.
+      // An empty name is passed to checkMandatory on the field before anything is written.
       if (0 == this.Name.m_sValue.Length)
       {
         this.Name.checkMandatory();
