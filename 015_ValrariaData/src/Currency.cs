@@ -260,8 +260,8 @@ namespace Valraria.Data
             ShortName.m_sValue = pCurrency.Currency_Id;
             CreationDate.ValueNoCheck = pCurrency.Create_Date;
             LastModifyDate.ValueNoCheck = pCurrency.Last_Modify_Date;
-            // Creator, modifier and requestor pass through User.ks on read. SaveToRecord converts
-            // only the requestor back, with User.kt.
+            // Creator, modifier and requestor pass through User.GetUserKeyFromId on read. SaveToRecord converts
+            // only the requestor back, with User.GetUserIdFromKey.
             Creator.m_sValue = User.GetUserKeyFromId(pCurrency.Creator_Id);
             ModifiedBy.m_sValue = User.GetUserKeyFromId(pCurrency.Modified_By_Id);
             Name.m_sValue = pCurrency.Name;

@@ -501,7 +501,7 @@ namespace Valraria.Data
 		{
 			// Copies every stored column into the fields by writing their value members directly,
 			// apart from the dates, which go through ValueNoCheck. Creator, ModifiedBy, Owner and
-			// ReadAccess ids pass through User.ks before being stored. The method always returns
+			// ReadAccess ids pass through User.GetUserKeyFromId before being stored. The method always returns
 			// true.
 			string sValue;
 			int iValue;
@@ -739,7 +739,7 @@ namespace Valraria.Data
 			{
 				pAccessObject.Last_Modify_Date = LastModifyDate.Value;
 			}
-			// A non-empty Owner sets Private to 1 and writes the id converted by User.kt.
+			// A non-empty Owner sets Private to 1 and writes the id converted by User.GetUserIdFromKey.
 			// ReadAccess is considered only in that case. An empty Owner sets both Private and
 			// ReadPriv to 0, and Owner_Id and ReadOnly_Id are left as they were.
 			sValue = Owner.m_sValue;

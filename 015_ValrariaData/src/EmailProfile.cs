@@ -158,7 +158,7 @@ namespace Valraria.Data
 
 		/// <summary>
 		/// Copies one table row into the fields; creator and modifier ids are turned into names
-		/// through User.ks. It always returns true, so callers that test the result never skip a
+		/// through User.GetUserKeyFromId. It always returns true, so callers that test the result never skip a
 		/// row.
 		/// </summary>
 		internal bool Read( BridaTix.IEmailProfileTbl pMaEmailProfileTbl )

@@ -47,7 +47,7 @@ namespace Valraria.Data
 			if (fieldName == ar.coe(25896))
 			{
 				// Uses an explicit null test, so the stored id is passed on as is. Either id is
-				// then resolved through User.ks before it is shown.
+				// then resolved through User.GetUserKeyFromId before it is shown.
 				string creatorId = fieldValue == null ? m_oppSearcher.Creator_Id : Convert.ToString(fieldValue);
 				opportunity.Creator.m_sValue = User.GetUserKeyFromId(creatorId);
 				return GetFieldDisplayValue(opportunity.Creator);

@@ -2630,7 +2630,7 @@ namespace Valraria.Data
          try
          {
             // A value that is neither a user nor a group key, including one the MxKey constructor
-            // rejects, is passed through User.ks first.
+            // rejects, is passed through User.GetUserKeyFromId first.
             pMxKeyTryUseThis = new MxKey(sCurrentUserId);
             if (!(pMxKeyTryUseThis.IsForObject(StringLookup.coe(23504)) || pMxKeyTryUseThis.IsForObject(StringLookup.coe(23509))))
             {
@@ -3039,7 +3039,7 @@ namespace Valraria.Data
       internal void AddHotlistAccessibleUserList(UserList aOptionList, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bHotlistOnlyIfBusyTime)
       {
          string sLoggedInUser = GetLoggedInUserId();
-         // This variant compares grants with the key built by User.ks and group grants with each
+         // This variant compares grants with the key built by User.GetUserKeyFromId and group grants with each
          // group's m_key. The cached-list variants use the raw id and InternalGroupId instead.
          string sLoggedInUserKey = User.GetUserKeyFromId(sLoggedInUser);
 

@@ -426,7 +426,7 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// Loads the record into the fields. User ids are turned into keys through User.ks. Owner
+        /// Loads the record into the fields. User ids are turned into keys through User.GetUserKeyFromId. Owner
         /// and ReadAccess are blanked unless the record's Private and ReadPriv flags are set. It
         /// always returns true.
         /// </summary>
@@ -596,7 +596,7 @@ namespace Valraria.Data
                 lmpTargetExternalObject.TextCol = encoding.GetBytes( newText);
             }
 
-            // A non-empty owner makes the record private and stores the owner id through User.kt.
+            // A non-empty owner makes the record private and stores the owner id through User.GetUserIdFromKey.
             // Read access is then set or cleared on its own. An empty owner clears both Private
             // and ReadPriv and leaves the stored ids as they were.
             String owner = this.Owner.m_sValue;

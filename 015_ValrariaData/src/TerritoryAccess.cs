@@ -1035,8 +1035,8 @@ namespace Valraria.Data
 						{
 							do
 							{
-								// Manager ids are stored through User.ks here. Writes convert them
-								// back with User.kt.
+								// Manager ids are stored through User.GetUserKeyFromId here. Writes convert them
+								// back with User.GetUserIdFromKey.
 								a.m_ManagerList.Add(User.GetUserKeyFromId(m_ITerritoryManagerObj.Manager_Id));
 							} while (true == m_ITerritoryManagerObj.GetNext());
 

@@ -377,8 +377,8 @@ namespace Valraria.Data
 
             DocumentId.Value = pArticles.Document_Id;
             DocumentNumber.Value = pArticles.Document_Number;
-            // Creator is stored in the record as an id and converted here by User.ks; Save
-            // converts Owner back with User.kt.
+            // Creator is stored in the record as an id and converted here by User.GetUserKeyFromId; Save
+            // converts Owner back with User.GetUserIdFromKey.
             Creator.Value = User.GetUserKeyFromId(pArticles.Creator_Id);
             CreationDate.ValueNoCheck = pArticles.Create_Date;
             LastModifyDate.ValueNoCheck = pArticles.Last_Modify_Date;
@@ -512,7 +512,7 @@ namespace Valraria.Data
             // public and leaves the stored owner id untouched.
             if (0 != s.Length)
             {
-                // The owner is written back as a user key, the reverse of the User.ks conversion
+                // The owner is written back as a user key, the reverse of the User.GetUserKeyFromId conversion
                 // done on load.
                 string sKey = User.GetUserIdFromKey(Owner.Value);
                 if (FieldPublicEqual(pDocuments.Private, 1, ref IsModified))
