@@ -224,7 +224,7 @@ namespace Valraria.Data
                   oppLink.Type = type;
                   oppLink.Description = description;
                   // A failed insert throws out of the loop. The empty catch then ends the copy
-                  // silently, skipping the remaining links and the nv call.
+                  // silently, skipping the remaining links and the ReleaseComObject call.
                   if (!oppLink.Insert())
                     throw new MxMaAccessInsertException(oppLink.GetLastEventDesc());
                 }

@@ -2041,7 +2041,7 @@ namespace Valraria.Data
     }
 
     /// <summary>
-    /// The view and table are cleared before their references are released with MxAccess.nv.
+    /// The view and table are cleared before their references are released with MxAccess.ReleaseComObject.
     /// </summary>
     private void DisposeObjectMembers()
     {

@@ -82,7 +82,7 @@ namespace Valraria.Data {
 		/// Clears the filters and releases the COM objects used by this class.
 		/// </summary>
 		private void ReleaseComObjects() {
-			// Each filter object is cleared before it is handed to MxAccess.nv, so no filter state
+			// Each filter object is cleared before it is handed to MxAccess.ReleaseComObject, so no filter state
 			// stays on it.
 			IAppointments pAppointments = m_pAppointments;
 			pAppointments.Clear();

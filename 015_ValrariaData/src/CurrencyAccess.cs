@@ -67,7 +67,7 @@ namespace Valraria.Data
 
 		void DisposeImpl()
 		{
-			// Each interface is cleared before MxAccess.nv releases it, the rate interface first
+			// Each interface is cleared before MxAccess.ReleaseComObject releases it, the rate interface first
 			// and then the currency interface.
 			m_pCurrencyRateInterface.Clear();
 			m_pCurrencyInterface.Clear();

@@ -94,7 +94,7 @@ namespace Valraria.Data
       // As with the topics, the trailing separator is trimmed so the id list ends with an id.
       sEntryTypeIds = sEntryTypeIds.Trim(ar.coe(23515).ToCharArray());
 
-      // The account object is created per call and released by MxAccess.nv at the end, independent
+      // The account object is created per call and released by MxAccess.ReleaseComObject at the end, independent
       // of the news item object held by the class.
       BridaTix.IAccount maccess = m_pMaHost.CreateObject(ar.coe(52448), m_sLoginString) as BridaTix.IAccount;
       maccess.Clear();

@@ -195,7 +195,7 @@ namespace Valraria.Data
 				stageTable.Stage_Id = stageId;
 				stageTable.Stage_Number = stageNumber;
 				// The description is taken only when a matching stage row is selected. The table
-				// is released through MxAccess.nv whether or not a row was found.
+				// is released through MxAccess.ReleaseComObject whether or not a row was found.
 				if (stageTable.Select(1))
 				{
 					result = stageTable.Description;

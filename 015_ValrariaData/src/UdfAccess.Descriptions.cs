@@ -220,7 +220,7 @@ namespace Valraria.Data
                 }
                 catch(Exception e)
                 {
-                    // Rethrowing with "throw e" resets the stack trace. In that case nv is not
+                    // Rethrowing with "throw e" resets the stack trace. In that case ReleaseComObject is not
                     // reached.
                     throw e;
                 }
