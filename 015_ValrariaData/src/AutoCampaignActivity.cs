@@ -999,7 +999,7 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 	}
 
 	/// <summary>
-	/// Writes only the values that jq or jp report for, passing rbUpdatedBefore by reference on
+	/// Writes only the values that FieldPublicEqual reports for, passing rbUpdatedBefore by reference on
 	/// every call.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1092,7 +1092,7 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 
 	/// <summary>
 	/// Writes the step's ids, status, type, name, schedule, URLs and counters to the template
-	/// record. Each assignment is guarded by jq or jp with rbUpdatedBefore, as in the mail
+	/// record. Each assignment is guarded by FieldPublicEqual with rbUpdatedBefore, as in the mail
 	/// overload.
 	/// </summary>
 	[return: MarshalAs(UnmanagedType.U1)]

@@ -257,7 +257,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Copies fields to the stored rule, writing each value only when jq or jp reports a
+		/// Copies fields to the stored rule, writing each value only when FieldPublicEqual reports a
 		/// difference and sets changed.
 		/// </summary>
 		internal virtual bool WriteTo(IColoringRules rule, [MarshalAs(UnmanagedType.U1)] bool isNew, ref bool changed)

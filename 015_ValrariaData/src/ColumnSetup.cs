@@ -196,7 +196,7 @@ namespace Valraria.Data {
 
     
     /// <summary>
-    /// Each database property is written only when jq/jp report a difference, which also sets
+    /// Each database property is written only when FieldPublicEqual reports a difference, which also sets
     /// bChangeMade, so an unchanged record stays unmodified.
     /// </summary>
     internal virtual bool SaveToMxAccess(BridaTix.IColumns pdbSetup, bool bOverrideUserRights, ref bool bChangeMade) {

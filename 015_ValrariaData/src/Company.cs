@@ -422,7 +422,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Writes back to the account. Each value is assigned only when jp or jq reports a
+		/// Writes back to the account. Each value is assigned only when FieldPublicEqual reports a
 		/// difference, which also updates the changed flag d.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]

@@ -278,7 +278,7 @@ namespace Valraria.Data
         }
 
         /// <summary>
-        /// Writes fields to the Access record, each one only when jp or jq returns true. Update
+        /// Writes fields to the Access record, each one only when FieldPublicEqual returns true. Update
         /// calls the record's Update only when bDoneEvenOne comes back true, so it must start
         /// false. Creator, creation date, current rate and its date are never written here.
         /// </summary>

@@ -188,7 +188,7 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Pushes changed values into the table row; jp and jq decide per field whether to write
+		/// Pushes changed values into the table row; FieldPublicEqual decides per field whether to write
 		/// and set bSaved. Address and type are written only on insert, because on update they form
 		/// the lookup key already linked to the row.
 		/// </summary>

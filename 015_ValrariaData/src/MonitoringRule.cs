@@ -303,7 +303,7 @@ namespace Valraria.Data
             {
                 return false;
             }
-            // Each jq/jp call below receives rehash by ref. A field is assigned only when that
+            // Each FieldPublicEqual call below receives rehash by ref. A field is assigned only when that
             // call returns true, so unchanged catalog values are not rewritten.
             rehash = false;
             // The duplicate-check path writes Type but never Catalog_Id. The update path writes
@@ -320,7 +320,7 @@ namespace Valraria.Data
                 iSearchCatalog.Catalog_Id = Convert.ToInt32(m_key.Value);
             }
             // The description is always overwritten with the text chosen by type and is not passed
-            // through jq. The user's Description field is therefore not what gets stored.
+            // through FieldPublicEqual. The user's Description field is therefore not what gets stored.
             iSearchCatalog.Description = GetCatalogDescription();
             int rowLimit = MaximumNumberOfRecords.m_iValue;
             if (FieldPublicEqual(iSearchCatalog.RowLimit, rowLimit, ref rehash))

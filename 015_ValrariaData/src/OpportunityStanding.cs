@@ -311,7 +311,7 @@ namespace Valraria.Data
 			}
 
 			sValue = this.Name.m_sValue;
-			// Each jp/jq call compares the stored value with the new one and sets bRecordModified,
+			// Each FieldPublicEqual call compares the stored value with the new one and sets bRecordModified,
 			// so a field is assigned only when it changed.
 			if (FieldPublicEqual(pObj.Name, sValue, ref bRecordModified)) 
 			{

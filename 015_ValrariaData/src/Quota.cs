@@ -881,7 +881,7 @@ namespace Valraria.Data
                     return false;
                 }
                 string value = m_xQuotaId.m_sValue;
-                // Each jp/jq/jn call compares the query's current value with this object's value
+                // Each FieldPublicEqual call compares the query's current value with this object's value
                 // and may set bUser. A field is assigned only when the call returns true, so
                 // unchanged columns are left untouched.
                 if (FieldPublicEqual(Quota.Quota_Id, value, ref bUser))

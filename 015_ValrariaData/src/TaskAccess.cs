@@ -847,7 +847,7 @@ namespace Valraria.Data
                 if( m_hotList.Select( 1 ) )
                 {
                     bool bReassigned = false;
-                    // The update and log happen only when jp reports success. Otherwise the call
+                    // The update and log happen only when FieldPublicEqual reports success. Otherwise the call
                     // returns silently.
                     if ( pTask.FieldPublicEqual(m_hotList.Owner_Id, userKeyReassignTo.Value, ref bReassigned ) )
                     {

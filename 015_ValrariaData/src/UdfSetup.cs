@@ -146,7 +146,7 @@ namespace Valraria.Data
       {
         this.Name.checkMandatory();
       }
-      // dirty starts false and is set by each jp or jq comparison passed by ref, so after the save
+      // dirty starts false and is set by each FieldPublicEqual comparison passed by ref, so after the save
       // it tells whether any column was changed.
       dirty = false;
       if (newRecord)

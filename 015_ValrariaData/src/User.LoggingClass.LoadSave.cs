@@ -470,7 +470,7 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// Writes the settings back to the user store. Each column is assigned only when jq
+            /// Writes the settings back to the user store. Each column is assigned only when FieldPublicEqual
             /// reports a difference, so unchanged columns are not touched. The changed flag is
             /// passed through every comparison, so it ends up reflecting whether any column
             /// differed. The caller must initialise changed before the call. The column mapping

@@ -35,7 +35,7 @@ namespace Valraria.Data
 				ContactMergeRights.m_iValue = r.Contact_Merge_Rights;
 				AltAddrMergeRights.m_iValue = r.Alt_Addr_Merge_Rights;
 				// The widening below runs after this copy, so the object can hold 15 while the
-				// record still holds 1. On the next write-back, that difference is passed to jq
+				// record still holds 1. On the next write-back, that difference is passed to FieldPublicEqual
 				// like any other field.
 				RightsTransferExport.m_iValue = r.Rights_Transfer_Export;
 
@@ -91,7 +91,7 @@ namespace Valraria.Data
 			}
 			/// <summary>
 			/// Writes each right back to the record, one field at a time. A field is assigned only
-			/// when jq returns true for that pair of values. The same f is passed by reference to
+			/// when FieldPublicEqual returns true for that pair of values. The same f is passed by reference to
 			/// every call, so it carries across all fields of the record. The order of these blocks
 			/// matters only where a field depends on another's result, as Disabled does with the
 			/// line above.

@@ -462,7 +462,7 @@ namespace Valraria.Data
             //fields that can't be modified
             if (FieldPublicEqual(pDocuments.Create_Date, CreationDate.Value, ref IsModified))
             {
-                // Each jp/jq call compares the record's value with this object's and sets
+                // Each FieldPublicEqual call compares the record's value with this object's and sets
                 // IsModified when they differ; a field is written only when its test returns true.
                 pDocuments.Create_Date = CreationDate.Value;
             }
@@ -563,7 +563,7 @@ namespace Valraria.Data
                 {
                     byte[] utf8bytes = Encoding.Default.GetBytes(Data.Value);
                     pDocuments.Data = utf8bytes;
-                    // Set directly because the data comparison does not go through jp/jq.
+                    // Set directly because the data comparison does not go through FieldPublicEqual.
                     IsModified = true;
                 }
             }
