@@ -6,7 +6,7 @@ namespace Valraria.Data
 	public partial class OpportunityAccess : MxAbAccessFiscal
 	{
 		/// <summary>
-		/// Maps one field name to display text. A null fieldValue means the stored record (bdl)
+		/// Maps one field name to display text. A null fieldValue means the stored record (m_oppSearcher)
 		/// supplies the value, and an unknown field name returns an empty string.
 		/// </summary>
 		public string GetOpportunityFieldValue(Opportunity opportunity, string fieldName, object fieldValue)
@@ -283,7 +283,7 @@ namespace Valraria.Data
 			m_partnerSearcher.Clear();
 			MxKey key = new MxKey(entryKey);
 			// The key must name the expected object type. Otherwise an exception is thrown before
-			// bdo is filled.
+			// m_partnerSearcher is filled.
 			if (!key.IsForObject(ar.coe(19326)))
 			{
 				throw new MxKeyTypeException(entryKey);
@@ -334,7 +334,7 @@ namespace Valraria.Data
 		{
 			if (disposing)
 			{
-				// The finally block runs base.Dispose(true) even if bha throws.
+				// The finally block runs base.Dispose(true) even if DisposeMaAccessResources throws.
 				try
 				{
 					DisposeMaAccessResources();

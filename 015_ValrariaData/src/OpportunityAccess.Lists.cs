@@ -423,7 +423,7 @@ namespace Valraria.Data
 		}  // public OpportunityAccess function
 
         /// <summary>
-        /// bdj and bdl are cleared before release. The other objects are released as they are.
+        /// m_opportunity and m_oppSearcher are cleared before release. The other objects are released as they are.
         /// </summary>
         private void DisposeMaAccessResources()
         {
@@ -872,7 +872,7 @@ namespace Valraria.Data
 
 					// Now init the pointers in the target record to set its new stage:
 					m_opportunity.Process_Id = ts;
-					// Only the bdj buffer is changed here. targetRecord receives just the change
+					// Only the m_opportunity buffer is changed here. targetRecord receives just the change
 					// stamps below.
 					m_opportunity.Process_Number = tn;
 					m_opportunity.Current_Stage_Id = pTargetStageID;

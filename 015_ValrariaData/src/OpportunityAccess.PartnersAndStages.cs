@@ -111,7 +111,7 @@ namespace Valraria.Data
             // opportunity.
             try
             {
-                // The shared bdm object keeps filters from earlier calls, so it is cleared both
+                // The shared m_oppLink object keeps filters from earlier calls, so it is cleared both
                 // before the search is set up and after it ends.
                 m_oppLink.Clear();
 
@@ -346,7 +346,7 @@ namespace Valraria.Data
             if (!opportKey.IsForObject("opp"))
                 throw new MxKeyTypeException(sOpportunityKey);
 
-            // The shared bdl object is cleared before and after the search, so leftover filters
+            // The shared m_oppSearcher object is cleared before and after the search, so leftover filters
             // neither affect this search nor carry into later calls.
             this.m_oppSearcher.Clear();
 
@@ -722,7 +722,7 @@ namespace Valraria.Data
             // The reason key must be a decimal integer, or Int32.Parse throws.
             int iReasonId = Int32.Parse(reasonKey.Value);
 
-            // The shared bdj object is cleared before and after the search, so filters do not leak
+            // The shared m_opportunity object is cleared before and after the search, so filters do not leak
             // between calls.
             m_opportunity.Clear();
 

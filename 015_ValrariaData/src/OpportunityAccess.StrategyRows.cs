@@ -827,7 +827,7 @@ namespace Valraria.Data
             try
             {
                 m_opportunity.Clear();
-                // The opportunity's key fields are copied into bdj so that Select(1) can find its
+                // The opportunity's key fields are copied into m_opportunity so that Select(1) can find its
                 // stored record.
                 opportunity.ReconstructMainKey(ref m_opportunity);
 

@@ -457,7 +457,7 @@ namespace Valraria.Data
 					do {
 						OpportunitySuccessFactor successFactor = new OpportunitySuccessFactor();
 						successFactor.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
-						// Only records that bde accepts are added, so the list can be shorter than
+						// Only records that PopulateFromMaxObject accepts are added, so the list can be shorter than
 						// the linked ids.
 						if (successFactor.PopulateFromMaxObject(successFactorObject))
 						{
