@@ -222,7 +222,7 @@ namespace Valraria.Data
 		/// </summary>
 		internal void MergeEmptyFields(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doUpdate)
 		{
-			// For a Company the source title comes from FieldViewValue using this.nq; for
+			// For a Company the source title comes from FieldViewValue using this.m_oObjectCulture; for
 			// Individual and Contact the raw CompanyName is copied. GetEntryFieldText returns ""
 			// for a Contact title, so a contact's CompanyName is always overwritten.
 			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Title")))

@@ -784,7 +784,7 @@ namespace Valraria.Data
 								EntityRightsAccess.StoreFullaReadLevelSecurityForTaskRecord(rlr, EntityRightsDataType.AbEntry, m_MaAcctObject.Data_Machine_Id, m_MaAcctObject.Sequence_Number, arFullAccess, arReadAccess);
 								MxAccess.ReleaseComObject(rlr);
 							}
-							// Rights use biw's machine id and sequence number, so they are stored
+							// Rights use m_MaAcctObject's machine id and sequence number, so they are stored
 							// before EndSelect.
 							m_MaAcctObject.EndSelect();
 
@@ -938,7 +938,7 @@ namespace Valraria.Data
 				}
 				else
 					throw new MxKeyTypeException(sUserKey);
-				// Rights use whichever row biw last selected or inserted; with null rights the COM
+				// Rights use whichever row m_MaAcctObject last selected or inserted; with null rights the COM
 				// object is still created and released.
 				IRowLevelRights rlr = (IRowLevelRights)m_pMaHost.CreateObject(Enums.g_sAccServerRLS, m_sLoginString);
 				if (fullReadRights != null)

@@ -22,8 +22,8 @@ namespace Valraria.Data
     {
       if ( disposing )
       {
-        // bkd-style cleanup in biy runs first; the finally makes sure the base class is disposed
-        // even if biy throws.
+        // ClearMaAccessObjects runs first; the finally makes sure the base class is disposed
+        // even if it throws.
         try
         {
           this.ClearMaAccessObjects();
@@ -35,7 +35,7 @@ namespace Valraria.Data
       }
       else
       {
-        // On the finalizer path only the base class is disposed; biy is not called there.
+        // On the finalizer path only the base class is disposed; ClearMaAccessObjects is not called there.
         base.Dispose( false );
       }
     }
@@ -128,7 +128,7 @@ namespace Valraria.Data
         syncSessionList += ( ar.coe( 23065 ) + session.ToString() );
       }
       syncSessionList = syncSessionList.Trim( ar.coe( 23065 ).ToCharArray() );
-      // With no sessions the lookup is skipped and the key list stays empty; bkd still receives
+      // With no sessions the lookup is skipped and the key list stays empty; BuildSearchFilter still receives
       // the sync table and that empty list.
       if ( syncSessionList.Length <= 0 )
       {
@@ -186,7 +186,7 @@ namespace Valraria.Data
           do
           {
             maxRecId = syncRec.MaxRecId.ToString();
-            // Empty record ids and repeats are skipped, so each key is passed to bkd at most once.
+            // Empty record ids and repeats are skipped, so each key is passed to BuildSearchFilter at most once.
             if ( ( 0 < maxRecId.Length ) && ( !recKeys.Contains( maxRecId ) ) )
             {
               recKeys.Add( maxRecId );

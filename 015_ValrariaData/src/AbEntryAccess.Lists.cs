@@ -355,7 +355,7 @@ namespace Valraria.Data
 				count = 0;
 			}
 
-			// biw is shared by every method in this class, so its filter state is reset before
+			// m_MaAcctObject is shared by every method in this class, so its filter state is reset before
 			// returning.
 			m_MaAcctObject.Clear();
 			return count;

@@ -412,7 +412,7 @@ namespace Valraria.Data
             else
               this.m_MaAcctObject.Contact_Number = newNumber;
             // The old machine and sequence ids are saved before these are zeroed, and the new ones
-            // are read after Insert. bky receives both pairs.
+            // are read after Insert. CopyOfSpecialRecordRankStatus receives both pairs.
             this.m_MaAcctObject.Data_Machine_Id = 0;
             this.m_MaAcctObject.Sequence_Number = 0;
             if (this.m_MaAcctObject.Insert())
@@ -575,7 +575,7 @@ namespace Valraria.Data
           {
             string str1 = addressList[0].m_key.ToString();
             // contact2 is the source contact, so this is its current address. When that address is
-            // not first in the source list, its index is looked up and passed to bjp, replacing
+            // not first in the source list, its index is looked up and passed to CopyAddress, replacing
             // any key set by the useMainAddress step.
             string str2 = contact2.CurrentAddress.m_key.ToString();
             if (str1 != str2)
