@@ -415,7 +415,7 @@ namespace Valraria.Data
 		}
 		/// <summary>
 		/// Returns true when the owner is the current user or one of the users whose calendars the
-		/// current user may modify; that list is loaded once and cached in tk.
+		/// current user may modify; that list is loaded once and cached in m_pKeySet.
 		/// </summary>
 		private bool IsThereIsAmbiguousOwnerIdentity(string _sOwnerId)
 		{

@@ -540,8 +540,8 @@ namespace Valraria.Data
 
         /// <summary>
         /// Reads every matching row into memory first, ends the select, and only then inserts
-        /// through the same sy object. The order matters because UpdateAppointment clears and
-        /// reuses sy.
+        /// through the same m_pAppointments object. The order matters because UpdateAppointment clears and
+        /// reuses m_pAppointments.
         /// </summary>
         private void RemoveAppointments(string sKey, ArrayList resources, bool bIsMasterRec, bool bSeries)
 		{

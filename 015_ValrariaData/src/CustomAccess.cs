@@ -435,7 +435,7 @@ namespace Valraria.Data
             // failed or because the key had no prefix.
             if (0 < sAbPrefix.Length) // make sure it is a legit VK parent
             { 
-                // A short-lived AbEntryAccess is created on the same nr and pn, and the using
+                // A short-lived AbEntryAccess is created on the same m_pMaHost and m_sLoginString, and the using
                 // block disposes it once the parent entry's modify date is refreshed.
                 using (var pEntry = new AbEntryAccess(m_pMaHost, m_sLoginString))
                 {

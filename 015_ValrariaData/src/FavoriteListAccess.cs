@@ -283,7 +283,7 @@ namespace Valraria.Data
 					do
 					{
 						FavoriteList fillFavoriteList = new FavoriteList();
-                        // Rows that bmr cannot fill are skipped rather than added half-filled.
+                        // Rows that getFavoriteListProperties cannot fill are skipped rather than added half-filled.
                         if (fillFavoriteList.getFavoriteListProperties(rFavorites))
                         {
                             string sColumnSetupKey;

@@ -631,7 +631,7 @@ namespace Valraria.Data
       this.m_sLoginString = sLoginString;
       this.m_pMaHost = pMaHost;
       // This is the shared setup for derived constructors. It must run before any call that uses
-      // nr or m_sLoginString.
+      // m_pMaHost or m_sLoginString.
       this.m_bPopulateFieldLabels = true;
     }
     // Log in user is the one authenticated by Valraria. 

@@ -115,7 +115,7 @@ namespace Valraria.Data
 			if (fieldName == ar.coe(12808))
 			{
 				opportunity.ProbabilityClosing.m_iValue = Convert.ToInt32(fieldValue ?? m_oppSearcher.Probability_Closing);
-				// This result comes from Convert.ToString on the field object, not from qe.
+				// This result comes from Convert.ToString on the field object, not from GetFieldDisplayValue.
 				return Convert.ToString((object)opportunity.ProbabilityClosing);
 			}
 			if (fieldName == ar.coe(12645))

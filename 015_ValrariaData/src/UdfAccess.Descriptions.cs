@@ -92,7 +92,7 @@ namespace Valraria.Data
             }
             if (dataValue.Length != 0)
             {
-                // The host object is passed as IMaHost, so m_00 must implement that interface or
+                // The host object is passed as IMaHost, so m_pMaHost must implement that interface or
                 // the cast throws InvalidCastException.
                 new UdfCalculation().CalculateForUDFModification(typeIdChanged, tableId, dataValue, objectTypeID, m_sLoginString, (IMaHost)m_pMaHost);
             }

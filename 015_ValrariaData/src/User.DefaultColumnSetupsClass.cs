@@ -149,7 +149,7 @@ namespace Valraria.Data
             }
 
             /// <summary>
-            /// Loads the layouts from the user store through ToGridLayout. It requires lv to have run first;
+            /// Loads the layouts from the user store through ToGridLayout. It requires Reset to have run first;
             /// otherwise these fields are null and the assignments throw. The second argument to ToGridLayout
             /// is passed per grid, and grids that belong together pass the same value. The
             /// opportunity pair passes 1, the customer-service pair passes 2, and the campaign grid

@@ -443,7 +443,7 @@ namespace Valraria.Data
 
             /// <summary>
             /// Copies the stored user settings into the masters, one integer per activity kind. It
-            /// requires lr to have run first; otherwise the masters are null and the first
+            /// requires Reset to have run first; otherwise the masters are null and the first
             /// assignment throws. The raw integers are taken as they are, so flags reflect whatever
             /// bits the store holds.
             /// </summary>
