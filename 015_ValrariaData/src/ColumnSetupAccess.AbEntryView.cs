@@ -36,7 +36,7 @@ namespace Valraria.Data
     public DataTable ReadAbEntryView(string sColumnSetupKey, string sSearchString, string sExtraCondition, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, ColumnSetupAccess.OnReadViewDelegate onReadViewDelegate, ArrayList PhoneNumbers)
     {
       m_oObjectCulture = MxField.GetCultureInfoFromCode(sCultureString);
-      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAbDateFormatForCompany(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+      MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
       m_pRunningTotals.Clear();
       _bReadViewCancelled = false;
       ColumnList columnList = ReadColumnList(sColumnSetupKey, false);

@@ -105,7 +105,7 @@ namespace Valraria.Data
 			//columns to be read!
 			if(cols.Count == 0) return (new DataTable());
 
-			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.MakeDbKey(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+			MxDurationNames durationNames = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 
 #if DEBUG
 			//Show elapsed time spent

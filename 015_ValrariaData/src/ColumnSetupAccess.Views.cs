@@ -20,7 +20,7 @@ namespace Valraria.Data{
 			m_oObjectCulture = MxField.createCulture(sCultureString);
 			bool bIsMaxRecordsExceeded;
 			int counter = 0;
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			// With no columns there is nothing to select or display, so no records are read.
@@ -437,7 +437,7 @@ namespace Valraria.Data{
 		}
 		public DataTable ReadCSCaseView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash, OnReadViewDelegate onReadViewDelegate){
 			m_oObjectCulture = MxField.createCulture(sCultureString);
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 			bHandlingUnknownField = false;
 			ColumnList columnList = ReadColumnList(sColumnSetupKey, false);
 			if(columnList.Count == 0){
@@ -610,7 +610,7 @@ namespace Valraria.Data{
 			if(columnList.Count == 0){
 				return new DataTable();
 			}
-			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetSessionLanguageID(m_pMaHost, m_sLoginString), GetLoggedInUserId());
+			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 			ArrayList fieldList = GetSortedColumns(columnList);
 			FilterDetailFieldColumns(ref columnList, fieldList);
 			DataTable campaignView2 = CreateDataTable(columnList);

@@ -1381,9 +1381,6 @@ namespace Valraria.Data
         }
 
         // Each answers the address book key of a connection.
-        internal static string GetSessionLanguageID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
-        internal static string GetAbDateFormatForCompany(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
-        internal static string MakeDbKey(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetDatabaseName(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
         internal static string GetLoggedInUserUserID(BridaTix.IMaHost ma, string conId) { return GetAddressBookKeyFromConnectionId(ma, conId); }
 
