@@ -78,16 +78,16 @@ public class Content_Navigation : MaxAdminContentPage
             String ImageURL = node["image"].InnerText;                                       //Image
             String WalkURL = General.FormCIDUrl(node, ID);                                     //Walkthrough
 
-            String StrC02600;
+            String NavDescription;
             // Team edition swaps in its own preferences description; all other ids and editions
             // use the key built from the id.
             if ((Editions.IsTeamEdtion() && ID == "pref"))
             {
-                StrC02600 = m_StrResMgr.GetString(-1, "MSG_SECTION_DESCRIP_PREF_TEAM", true);
+                NavDescription = m_StrResMgr.GetString(-1, "MSG_SECTION_DESCRIP_PREF_TEAM", true);
             }
             else
             {
-                StrC02600 = m_StrResMgr.GetString(-1, "MSG_SECTION_DESCRIP_" + ((String)node.Attributes["id"].Value).ToUpperInvariant(), true);
+                NavDescription = m_StrResMgr.GetString(-1, "MSG_SECTION_DESCRIP_" + ((String)node.Attributes["id"].Value).ToUpperInvariant(), true);
             }
             Table tbMain = new Table();
             TableRow RowSec = new TableRow();
@@ -120,7 +120,7 @@ public class Content_Navigation : MaxAdminContentPage
 
             // The description goes out as a literal, so any markup in the resource string is
             // written to the page unencoded.
-            LiteralControl DescLabel = new LiteralControl(StrC02600);
+            LiteralControl DescLabel = new LiteralControl(NavDescription);
             TableCell DescCell = new TableCell();
             DescCell.Controls.Add(DescLabel);
 
