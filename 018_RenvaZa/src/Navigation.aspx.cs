@@ -49,7 +49,7 @@ public class Content_Navigation : MaxAdminContentPage
         xmlds.DataFile = "~/Config/sections.xml";
         foreach (System.Xml.XmlNode node in xmlds.GetXmlDocument().GetElementsByTagName("section"))
         {
-            String ID = (String)node.Attributes["id"].Value;
+            String ID = node.Attributes["id"].Value;
             // Both "team" and "secgrp" hang on the user group read right, so denying it hides both
             // sections. "dbm" needs an administrator and the setting not to disable it.
             if ((ID.Equals("udf") && SessionVars.IsUdfReadAccessDenied(Session)) ||
@@ -74,7 +74,7 @@ public class Content_Navigation : MaxAdminContentPage
             // The resource key is built from the upper-cased id, e.g. "secgrp" gives
             // "GEN_SECTION_TITLE_SECGRP", so every id in sections.xml needs matching title and
             // description strings.
-            String NavTitle = m_StrResMgr.GetString(-1, "GEN_SECTION_TITLE_" + ((String)node.Attributes["id"].Value).ToUpperInvariant(), true);
+            String NavTitle = m_StrResMgr.GetString(-1, "GEN_SECTION_TITLE_" + node.Attributes["id"].Value.ToUpperInvariant(), true);
             String ImageURL = node["image"].InnerText;                                       //Image
             String WalkURL = General.FormCIDUrl(node, ID);                                     //Walkthrough
 
@@ -87,7 +87,7 @@ public class Content_Navigation : MaxAdminContentPage
             }
             else
             {
-                NavDescription = m_StrResMgr.GetString(-1, "MSG_SECTION_DESCRIP_" + ((String)node.Attributes["id"].Value).ToUpperInvariant(), true);
+                NavDescription = m_StrResMgr.GetString(-1, "MSG_SECTION_DESCRIP_" + node.Attributes["id"].Value.ToUpperInvariant(), true);
             }
             Table tbMain = new Table();
             TableRow RowSec = new TableRow();
