@@ -237,11 +237,10 @@ public partial class Content_Preferences : MaxAdminContentPage
             UserList monitoredUsers = GetMonitoringSelectedUsers();
             foreach (User itUser in availUsers)
             {
-                // Each right is cast straight to bool, so every one must hold a boxed bool value.
-                bool bIsAuthorised = (bool)itUser.Rights.AllowValrariaLogin.Value ||
-                                     (bool)itUser.Rights.AllowPortalLogin.Value ||
-                                     (bool)itUser.Rights.AllowWirelessLogin.Value ||
-                                     (bool)itUser.Rights.AllowWirelessLoginLite.Value;
+                bool bIsAuthorised = itUser.Rights.AllowValrariaLogin.Value ||
+                                     itUser.Rights.AllowPortalLogin.Value ||
+                                     itUser.Rights.AllowWirelessLogin.Value ||
+                                     itUser.Rights.AllowWirelessLoginLite.Value;
 
                 if (bIsAuthorised == false)
                 {
