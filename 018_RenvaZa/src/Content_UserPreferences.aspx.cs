@@ -829,7 +829,7 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
 
         user.Calendar.DefaultAlarmLeadUnits.Value = ddlCHAleamLeadUnit.SelectedIndex;
         // Must be a whole number within short range, or the save fails with an exception.
-        user.Calendar.IntervalMinutes.Value = (int)System.Convert.ToInt16(ddlCHDefInterval.Text);
+        user.Calendar.IntervalMinutes.Value = System.Convert.ToInt16(ddlCHDefInterval.Text);
 
         user.Calendar.DefaultAlarmOn.Value = (chkCHSetAlarm.Checked == true) ? 1 : 0;
         user.Calendar.DefaultCalendarView.Value = ddlCHDefView.SelectedIndex;
