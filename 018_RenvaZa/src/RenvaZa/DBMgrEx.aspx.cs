@@ -235,7 +235,7 @@ namespace RenvaZa
             string dbCollation;
             bool dbAuth = (Session["DBAdminAuth"].ToString() == true.ToString());
             string dbServer = null; // if this is passed, the server name is appended to database name
-            dbCollation = (string)ddlDBMNewDbCollations.SelectedItem.Text;
+            dbCollation = ddlDBMNewDbCollations.SelectedItem.Text;
             bool load = false;
             string dataSourceKey = "";
             try
