@@ -596,8 +596,7 @@ public partial class Content_Preferences : MaxAdminContentPage
 
     private string StageTableHeader( string text )
     {
-        string hdr = String.Format( "<span style='font-weight:bold;text-decoration:none !important;text-align:center !important;padding-left:18px;'>{0}</span>", text );
-        return hdr;
+        return String.Format( "<span style='font-weight:bold;text-decoration:none !important;text-align:center !important;padding-left:18px;'>{0}</span>", text );
     }
     #endregion
 
