@@ -281,8 +281,7 @@ if(clickable)
     {
         // requestedBy is inserted without encoding here. Callers must pass text that is already
         // HTML-encoded, as PopulateUdfTreeBranch does.
-        string requestedByHtml = "<td style='width:200px;overflow:hidden;cursor:pointer;'><span style='text-decoration:underline;white-space:nowrap;'" + clickAttribute + ">" + requestedBy + "</span></td>";
-        return requestedByHtml;
+        return "<td style='width:200px;overflow:hidden;cursor:pointer;'><span style='text-decoration:underline;white-space:nowrap;'" + clickAttribute + ">" + requestedBy + "</span></td>";
     }
 
     private static string GetTypeCell(UdfSetup setup, string clickAttribute, StrResourceMgr StrResMgr)
