@@ -458,9 +458,9 @@ public partial class Content_Preferences : MaxAdminContentPage
             {
                 // The last argument is the checkbox index, which must match
                 // StatusAvailabilityCodeIndex order: 0 assign, 1 escalate, 2 resolve.
-                DisplayStatusAvailability(oResultTableItem, oCaseAccess.ReadStatusOptionListForAssign(),0);
-                DisplayStatusAvailability(oResultTableItem, oCaseAccess.ReadStatusOptionListForEscalate(),1);
-                DisplayStatusAvailability(oResultTableItem, oCaseAccess.ReadStatusOptionListForResolve(),2);
+                DisplayStatusAvailability(oResultTableItem, oCaseAccess.ReadStatusOptionListForAssign(), (int)StatusAvailabilityCodeIndex.Assign);
+                DisplayStatusAvailability(oResultTableItem, oCaseAccess.ReadStatusOptionListForEscalate(), (int)StatusAvailabilityCodeIndex.Escalate);
+                DisplayStatusAvailability(oResultTableItem, oCaseAccess.ReadStatusOptionListForResolve(), (int)StatusAvailabilityCodeIndex.Resolve);
             }
         }
         
