@@ -342,10 +342,10 @@ public partial class Content_Preferences : MaxAdminContentPage
                     kfd.RightColumn.ToString ( ).ToUpperInvariant( )
                 );
             }
-            else if (kfd.IsUdfField || (typeID != 5 && typeID != 4) || (Valraria.Portal.Shared.Editions.isTerritoryManagementAvailable(Session)))
+            else if (kfd.IsUdfField || (typeID != (int)Valraria.Common.SystemFields.Industry && typeID != (int)Valraria.Common.SystemFields.Status) || (Valraria.Portal.Shared.Editions.isTerritoryManagementAvailable(Session)))
             {
                 // These built-in types are dropped entirely from the team edition output.
-                if ((!kfd.IsUdfField && (typeID == 9 || typeID == 10)) || typeID == 57998 || typeID == 59900 
+                if ((!kfd.IsUdfField && (typeID == (int)Valraria.Common.SystemFields.PersonalWebsite || typeID == (int)Valraria.Common.SystemFields.PersonalAddress)) || typeID == 57998 || typeID == 59900 
                     || typeID == 57997 || typeID == 60031)
                 {
                     if (Valraria.Portal.Shared.Editions.IsTeamEdtion())

@@ -12,7 +12,7 @@ namespace Valraria.Common
 
     /// <summary>
     /// Type ids of the address book's basic (non user-defined) fields that some editions leave out of the
-    /// key-field lists (the same ids Content_Preferences tests as numbers: 4 and 5, 9 and 10).
+    /// key-field lists.
     /// </summary>
     public enum SystemFields
     {
