@@ -146,7 +146,7 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
                 // Stores the row position of the default list, not its key. Delete checks and row
                 // binding compare grid row indexes against it, so it is only valid while the grid
                 // keeps this order.
-                Session["__defaultkeyfieldslistidx"] = (int)kflSelectedIndex;
+                Session["__defaultkeyfieldslistidx"] = kflSelectedIndex;
             }
 
             dr["Requested By"] = Server.HtmlEncode(UserAccess.GetUsersFriendlyNameByKey(kflist.RequestedBy.Value));
