@@ -791,14 +791,14 @@ public partial class Content_Preferences : MaxAdminContentPage
         // The setup for this code is read again and the branch rebuilt, so the tree and the
         // session mirror show the saved state.
         UdfSetupList FeeTypeUdfSetup = CreateUdfAccess().ReadCSCaseUdfSetupList(@"KEY(""" + CurrentCode + @""")", true);
-        if (((CollectionBase)FeeTypeUdfSetup).Count > 0)
+        if (FeeTypeUdfSetup.Count > 0)
         {
             UdfSetupTable setupTable = (UdfSetupTable)FeeTypeUdfSetup[0];            
             foreach (TreeNode tn in this.CSFieldsTreeView.Nodes)
             {
                 if (tn.Value == oResultNode.Node.Value)
                 {
-                    RootNode rn = new RootNode(oResultNode.Node.Text, oResultNode.Node.Value, (UdfSetupTableItemList)setupTable.Items, oResultNode.ItemName);
+                    RootNode rn = new RootNode(oResultNode.Node.Text, oResultNode.Node.Value, setupTable.Items, oResultNode.ItemName);
                     oResultNode.MemberList = setupTable.Items;
                     PopulateCSFieldsTreeBranch(rn);
                     rn.Node.Expand();
