@@ -435,7 +435,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         Valraria.Data.UserList privileges = ABMaster.CreateUserAccess(LoginString).ReadList(string.Format("EQ(UserId, {0})", userID));
         if (privileges.Count > 0)
         {
-            return ((Valraria.Data.AppMember)privileges[0]).DisplayName;
+            return privileges[0].DisplayName;
         }
 
         return "";
