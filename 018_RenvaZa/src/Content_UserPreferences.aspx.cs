@@ -628,10 +628,10 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
         optAccess = ABMaster.CreateOptionAccess(LoginString);
         // The option lists are read in the context of the edited user, not of the administrator.
         optAccess.SetSelectedUserInAdmin(user);
-        options = (OptionList)optAccess.ReadList(user.Calendar.UserModify, true);
-        readList = (OptionList)optAccess.ReadList(user.Calendar.UserBusy, true);
-        optForHotlist = (OptionList)optAccess.ReadList(user.Calendar.HotlistUserModify, true);
-        optHotlistForbusy = (OptionList)optAccess.ReadList(user.Calendar.HotlistUserBusy, true);
+        options = optAccess.ReadList(user.Calendar.UserModify, true);
+        readList = optAccess.ReadList(user.Calendar.UserBusy, true);
+        optForHotlist = optAccess.ReadList(user.Calendar.HotlistUserModify, true);
+        optHotlistForbusy = optAccess.ReadList(user.Calendar.HotlistUserBusy, true);
 
         csAccess = ABMaster.CreateConfigSettingAccess(LoginString);
         csAccess.SetCurrentUser(user);
@@ -1472,7 +1472,7 @@ public partial class Content_UserPreferences : RenvaZa.MaxAdminContentPage
         System.Web.UI.WebControls.TreeNode parentNode, List<int> monFieldIdList)
     {
         // RevenueCurrencyKey is shown only when a corporate currency key exists.
-        bool fCorpCurrencyKeyExists = 0 < ((MxAbAccessFiscal)ValrariaSession.AbMaster.CreateQuotaAccess(LoginString)).ReadCorporateCurrencyKey().Length;
+        bool fCorpCurrencyKeyExists = 0 < ValrariaSession.AbMaster.CreateQuotaAccess(LoginString).ReadCorporateCurrencyKey().Length;
 
         foreach (MxFieldDef fldDef in fldList)
         {
