@@ -356,7 +356,7 @@ public class Content_DBManagement : MaxAdminContentPage
             // Same prefix scheme as PopulateDropDownList, but the key is stored instead of the
             // name, because the open handler passes what follows the prefix to the
             // AddressBookMaster constructor.
-            ddlCtrl.Items.Add(new ListItem(addrBook.DisplayName, authPrepend + ((MxObject)addrBook).Key));
+            ddlCtrl.Items.Add(new ListItem(addrBook.DisplayName, authPrepend + addrBook.Key));
         }
     }
 
@@ -824,7 +824,7 @@ public class Content_DBManagement : MaxAdminContentPage
             Session.Add("CurrentAddressBookKey", selectedDbName);
             // The user is read with the new login string, so Page_Load's administrator check on
             // the next request runs against this address book.
-            Valraria.Data.User user = ((Valraria.Data.MxAccess)abm.CreateUserAccess(loginString)).GetLoggedInUser(loginString);
+            Valraria.Data.User user = abm.CreateUserAccess(loginString).GetLoggedInUser(loginString);
             Session.Add("loggedInUser", user);
             // No need to Maintain a global ValrariaSession.Access(with out address book context).  
             //Will have a local instance-All the functions are stateless.
@@ -838,7 +838,7 @@ public class Content_DBManagement : MaxAdminContentPage
             Session.Add("StringResourceManager", strResMgr);
 
             // Audit login
-            abm.LogUserSignIn(((Valraria.Data.MxObject)user).Key, "MA_EMPADMIN", Valraria.Web.Utilities.BrowserName(Request), Session.SessionID, Session.Timeout, loginString);
+            abm.LogUserSignIn(user.Key, "MA_EMPADMIN", Valraria.Web.Utilities.BrowserName(Request), Session.SessionID, Session.Timeout, loginString);
 
             // login successfully and then redirect the page to navigation page            
             Response.Redirect(Redirection.ApplicationPath(Request) + "/Content/Navigation.aspx");
@@ -861,7 +861,7 @@ public class Content_DBManagement : MaxAdminContentPage
         catch (MxCompatibleDbVersionException mcdbex)
         {
             vcmDBMOpenExtra.IsValid = false;
-            switch (((MxException)mcdbex).ErrorDetail)
+            switch (mcdbex.ErrorDetail)
             {
                 case IncompatibleNew:
                     vcmDBMOpenExtra.ErrorMessage = m_StrResMgr.GetString(-1, "MSG_DBM_AB_UPGRADED");
