@@ -67,7 +67,7 @@ public partial class Content_Groups : RenvaZa.MaxAdminContentPage
     private void BindGrid()
     {
 
-        GroupList groupList = (GroupList)this.CreateGroupAccess().GetSystemGroupList();
+        GroupList groupList = this.CreateGroupAccess().GetSystemGroupList();
         ArrayList source = new ArrayList();
 
         foreach (Group g in groupList)
