@@ -85,7 +85,7 @@ public partial class Content_Preferences: MaxAdminContentPage
 
     private RootNode[] PopulateCampaignCompletionReasonsTreeBranch(RootNode node)
     {
-        CollectionBase optList = (CollectionBase)(OptionList)node.MemberList;
+        CollectionBase optList = (OptionList)node.MemberList;
         RootNode[] resultNodes = new RootNode[optList.Count];
         int index = 0;
         foreach (Option opt in optList)
@@ -686,7 +686,7 @@ public partial class Content_Preferences: MaxAdminContentPage
                 
         OptionList optionlist;
 
-        optionlist = optionAccess.ReadList(new Opportunity().ProbabilityClosing as MxField);
+        optionlist = optionAccess.ReadList(new Opportunity().ProbabilityClosing);
               
         foreach (UdfDefinition ud in ReadSystemFields(new int[] { 60045 }))
         {
@@ -705,7 +705,7 @@ public partial class Content_Preferences: MaxAdminContentPage
         }
 
         RootNode[] rootNodes = {
-                                   new RootNode(m_StrResMgr.GetString("GEN_PREF_PROCESSES_AND_STAGES"), "Processes", (CollectionBase)CreateSalesProcessAccess().ReadSalesProcessDefinitions()),
+                                   new RootNode(m_StrResMgr.GetString("GEN_PREF_PROCESSES_AND_STAGES"), "Processes", CreateSalesProcessAccess().ReadSalesProcessDefinitions()),
                                    new RootNode((UdfSetupTable)this.CreateUdfAccess().ReadOpportunityConfidenceRatingUdfSetup()),
                                    new RootNode(m_StrResMgr.GetString("GEN_PREF_COMPLETE_REASON"), "Reasons", lsStatuses)
 
