@@ -338,7 +338,7 @@ namespace RenvaZa.Content.Controls
               // above.
               ckShowOnlyMemOf.Checked = optionAccess.IsUserAndGroupUniverseRestricted();
 
-              MxAbAccessFiscal access = (MxAbAccessFiscal)AbMaster.CreateQuotaAccess(LoginString);
+              MxAbAccessFiscal access = AbMaster.CreateQuotaAccess(LoginString);
 
               FiscalYearStartMonth fiscalYearStartMonth = access.ReadFiscalYearStartMonth();
               // This overrides the value set from abSetting above; the quota access value wins.
@@ -348,7 +348,7 @@ namespace RenvaZa.Content.Controls
             }
 
             // Multi-Currency & Corporate Currency setting
-            MxAbAccessFiscal currencyAccess = (MxAbAccessFiscal)AbMaster.CreateCurrencyAccess(LoginString);
+            MxAbAccessFiscal currencyAccess = AbMaster.CreateCurrencyAccess(LoginString);
             string strCorpCurrency = currencyAccess.ReadCorporateCurrencyKey();
             // Stored as "True"/"False" so Convert.ToBoolean can parse it on later postbacks. An
             // empty corporate currency key means multi-currency was never enabled.
@@ -887,7 +887,7 @@ namespace RenvaZa.Content.Controls
                 lblEnableMultiCurrencyText.Attributes["for"] = ckEnableMultiCurrency.ClientID;
                 lblCorpCurrency.Text = StrResMgr.GetFieldLabel(-1, "FLD_PREF_SYSOP_COPR_CURRENCY");
 
-                MxAbAccessFiscal quotaAccess = (MxAbAccessFiscal)AbMaster.CreateQuotaAccess(LoginString);
+                MxAbAccessFiscal quotaAccess = AbMaster.CreateQuotaAccess(LoginString);
 
                 // Fill the month names into the combo box (Fiscal Year start month)
                 if (!Editions.IsGroupEdition() && !Editions.IsTeamEdtion())
