@@ -166,8 +166,8 @@ namespace RenvaZa
                 ManipulateUdfConfirmLabel.Text = String.Format(m_StrResMgr.GetString(-1, "GEN_UDF_MOVE_NO_FIELD_SELECTED", true));
                 ManipulateUdfConfirmLabel2.Text = ManipulateUdfConfirmLabel.Text;
 
-                ((LinkButton) ManipulateUdfCancelButton).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
-                ((LinkButton) ManipulateUdfCancelButton2).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton2.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
 
                 UdfButtonsMultiView.SetActiveView(ManipulateUdfConfirmView);
                 UdfButtonsMultiView2.SetActiveView(ManipulateUdfConfirmView2);
@@ -198,8 +198,8 @@ namespace RenvaZa
                 ManipulateUdfConfirmLabel.Text = String.Format(m_StrResMgr.GetString(-1, "GEN_UDF_MOVE_NO_FIELD_SELECTED", true));
                 ManipulateUdfConfirmLabel2.Text = ManipulateUdfConfirmLabel.Text;
 
-                ((LinkButton) ManipulateUdfCancelButton).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
-                ((LinkButton) ManipulateUdfCancelButton2).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton2.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
 
                 UdfButtonsMultiView.SetActiveView(ManipulateUdfConfirmView);
                 UdfButtonsMultiView2.SetActiveView(ManipulateUdfConfirmView2);
@@ -230,8 +230,8 @@ namespace RenvaZa
                 ManipulateUdfConfirmLabel.Text = String.Format(m_StrResMgr.GetString(-1, "GEN_UDF_MOVE_NO_FIELD_SELECTED", true));
                 ManipulateUdfConfirmLabel2.Text = ManipulateUdfConfirmLabel.Text;
 
-                ((LinkButton) ManipulateUdfCancelButton).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
-                ((LinkButton) ManipulateUdfCancelButton2).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton2.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
 
                 UdfButtonsMultiView.SetActiveView(ManipulateUdfConfirmView);
                 UdfButtonsMultiView2.SetActiveView(ManipulateUdfConfirmView2);
@@ -362,8 +362,8 @@ namespace RenvaZa
                 ManipulateUdfConfirmLabel.Text = String.Format(m_StrResMgr.GetString(-1, "GEN_UDF_ITEM_NO_FIELD_SELECTED", true));
                 ManipulateUdfConfirmLabel2.Text = ManipulateUdfConfirmLabel.Text;
 
-                ((LinkButton) ManipulateUdfCancelButton).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
-                ((LinkButton) ManipulateUdfCancelButton2).Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
+                ManipulateUdfCancelButton2.Text = m_StrResMgr.GetString(-1, "GEN_BTN_CANCEL", true);
 
                 UdfButtonsMultiView.SetActiveView(ManipulateUdfConfirmView);
                 UdfButtonsMultiView2.SetActiveView(ManipulateUdfConfirmView2);
