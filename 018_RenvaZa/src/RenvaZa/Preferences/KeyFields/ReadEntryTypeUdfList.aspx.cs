@@ -288,27 +288,27 @@ namespace RenvaZa.Preferences.KeyFields
 				case EntryTypeEnum.CompanyLead:
 				case EntryTypeEnum.Company:
 					if (!isDefaultList)
-						return ((Company)new Company()).Key;
+						return (new Company()).Key;
 					else
 						return (new AbEntry()).Key;
 				case EntryTypeEnum.IndividualLead:
 				case EntryTypeEnum.Individual:
 					if (!isDefaultList)
-						return ((Individual)new Individual()).Key;
+						return (new Individual()).Key;
 					else
 						return (new AbEntry()).Key;
 				case EntryTypeEnum.ContactLead:
 				case EntryTypeEnum.Contact:
 					if (!isDefaultList)
-						return ((Contact)new Contact()).Key;
+						return (new Contact()).Key;
 					else
 						return (new AbEntry()).Key;
 				case EntryTypeEnum.Opportunity:
-					return ((Opportunity)new Opportunity()).Key;
+					return (new Opportunity()).Key;
 				case EntryTypeEnum.Campaign:
-					return ((AutomatedCampaign)new AutomatedCampaign()).Key;
+					return (new AutomatedCampaign()).Key;
                 case EntryTypeEnum.CSCase:
-					return ((CSCase)new CSCase()).Key;
+					return (new CSCase()).Key;
 
 				default:
 					throw (new InvalidEntryTypeException());
