@@ -2350,27 +2350,27 @@ public partial class Content_UserDetails : MaxAdminContentPage
             }
             foreach (UdfDefinition ud in udfl)
             {
-                if (ud.TypeId == (int)USER_EMAIL_ADDRESS1)
+                if (ud.TypeId == USER_EMAIL_ADDRESS1)
                 {
                     udfAdress1 = ud;
                 }
-                else if (ud.TypeId == (int)USER_EMAIL_ADDRESS2)
+                else if (ud.TypeId == USER_EMAIL_ADDRESS2)
                 {
                     udfAdress2 = ud;
                 }
-                else if (ud.TypeId == (int)USER_EMAIL_ADDRESS3)
+                else if (ud.TypeId == USER_EMAIL_ADDRESS3)
                 {
                     udfAdress3 = ud;
                 }
-                else if (ud.TypeId == (int)USER_EMAIL_DISPLAY_NAME1)
+                else if (ud.TypeId == USER_EMAIL_DISPLAY_NAME1)
                 {
                     udfDisplayName1 = ud;
                 }
-                else if (ud.TypeId == (int)USER_EMAIL_DISPLAY_NAME2)
+                else if (ud.TypeId == USER_EMAIL_DISPLAY_NAME2)
                 {
                     udfDisplayName2 = ud;
                 }
-                else if (ud.TypeId == (int)USER_EMAIL_DISPLAY_NAME3)
+                else if (ud.TypeId == USER_EMAIL_DISPLAY_NAME3)
                 {
                     udfDisplayName3 = ud;
                 }
@@ -2787,27 +2787,27 @@ public partial class Content_UserDetails : MaxAdminContentPage
         }
         foreach (UdfDefinition ud in udfl)
         {
-            if (ud.TypeId == (int)USER_EMAIL_ADDRESS1)
+            if (ud.TypeId == USER_EMAIL_ADDRESS1)
             {
                 udfAdress1 = ud;
             }
-            else if (ud.TypeId == (int)USER_EMAIL_ADDRESS2)
+            else if (ud.TypeId == USER_EMAIL_ADDRESS2)
             {
                 udfAdress2 = ud;
             }
-            else if (ud.TypeId == (int)USER_EMAIL_ADDRESS3)
+            else if (ud.TypeId == USER_EMAIL_ADDRESS3)
             {
                 udfAdress3 = ud;
             }
-            else if (ud.TypeId == (int)USER_EMAIL_DISPLAY_NAME1)
+            else if (ud.TypeId == USER_EMAIL_DISPLAY_NAME1)
             {
                 udfDisplayName1 = ud;
             }
-            else if (ud.TypeId == (int)USER_EMAIL_DISPLAY_NAME2)
+            else if (ud.TypeId == USER_EMAIL_DISPLAY_NAME2)
             {
                 udfDisplayName2 = ud;
             }
-            else if (ud.TypeId == (int)USER_EMAIL_DISPLAY_NAME3)
+            else if (ud.TypeId == USER_EMAIL_DISPLAY_NAME3)
             {
                 udfDisplayName3 = ud;
             }
