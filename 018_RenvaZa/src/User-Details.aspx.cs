@@ -2847,7 +2847,7 @@ public partial class Content_UserDetails : MaxAdminContentPage
         }
         else
         {
-            field = ((MxField)d.Field);
+            field = d.Field;
             udfValuesToUpdate.Add(field);
         }
 
