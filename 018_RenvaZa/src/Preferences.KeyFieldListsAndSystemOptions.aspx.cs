@@ -177,14 +177,14 @@ public partial class Content_Preferences : MaxAdminContentPage
     /// <summary>
     /// Get KeyFieldList by EntryType
     /// </summary>
-    private OptionList GetKeyFieldListByEntryType(int p)
+    private OptionList GetKeyFieldListByEntryType(int entryType)
     {
         // The starred and regular variants of a record type differ only in LeadStatus: 1 reads the
         // starred key field lists and 0 reads the regular ones.
         Company mComp = new Company();
         Individual mInd = new Individual();
         Contact mCont = new Contact();
-        switch (p)
+        switch (entryType)
         {
             case 0:
                 mComp.LeadStatus.Value = 1;
@@ -212,7 +212,7 @@ public partial class Content_Preferences : MaxAdminContentPage
                 return CreateCSCaseAccess().ReadKeyFieldListList(new CSCase(), CreateOptionAccess());
             default:
                 // Only entry type values 0 to 8 are handled. Any other value fails the page.
-                throw new Exception("GetKeyFieldListByEntryType: Unknown entry type " + p);
+                throw new Exception("GetKeyFieldListByEntryType: Unknown entry type " + entryType);
         }
     }
 
