@@ -884,11 +884,11 @@ public partial class Content_Preferences : MaxAdminContentPage
         ScrManager.SetFocus(SubmitCSFieldButton);
     }
 
-    private string PrepareCSDupeWarningMessage(string p)
+    private string PrepareCSDupeWarningMessage(string name)
     {
         // The resource text holds an encoded line break that is turned back into markup; the
         // user's value is HTML-encoded before it is inserted.
-        return string.Format(m_StrResMgr.GetString(-1, "MSG_PREF_NAME_CREATE_DUPLICATE", true).Replace("&lt;br/&gt;", "<br />"), Server.HtmlEncode(p));
+        return string.Format(m_StrResMgr.GetString(-1, "MSG_PREF_NAME_CREATE_DUPLICATE", true).Replace("&lt;br/&gt;", "<br />"), Server.HtmlEncode(name));
     }
 }
 }

@@ -288,14 +288,14 @@ public partial class Content_Preferences : MaxAdminContentPage
         ScrManager.SetFocus( OppCategoryValue );
     }
 
-    private string PrepareOppDupeErrorMessage( string p )
+    private string PrepareOppDupeErrorMessage( string name )
     {
-        return String.Format( m_StrResMgr.GetString( -1, "MSG_PREF_NAME_EXISTS", true ), Server.HtmlEncode( p ) );
+        return String.Format( m_StrResMgr.GetString( -1, "MSG_PREF_NAME_EXISTS", true ), Server.HtmlEncode( name ) );
     }
 
-    private string PrepareDupeWarningMessage ( string p )
+    private string PrepareDupeWarningMessage ( string name )
     {
-        return String.Format( m_StrResMgr.GetString( -1, "MSG_PREF_NAME_EXISTS", true ), Server.HtmlEncode( p ) );
+        return String.Format( m_StrResMgr.GetString( -1, "MSG_PREF_NAME_EXISTS", true ), Server.HtmlEncode( name ) );
     }
 
 
@@ -303,7 +303,7 @@ public partial class Content_Preferences : MaxAdminContentPage
     /// This overload honours both the parent scope (nodecode, stages only) and an excluded key. An
     /// empty key excludes nothing, as long as no item key is empty.
     /// </summary>
-    private bool CheckOppDuplicate( string nodecode, string p, OpportuntyPreferenceKind opk, string key )
+    private bool CheckOppDuplicate( string nodecode, string name, OpportuntyPreferenceKind opk, string key )
     {
         ArrayList rootNodeList = (ArrayList)Session[OppPreferencesSessionVarID];
         foreach (RootNodeMirror node in rootNodeList)
@@ -315,7 +315,7 @@ public partial class Content_Preferences : MaxAdminContentPage
                     // Only the input is trimmed. A stored description with surrounding spaces
                     // never matches. Comparison is case-insensitive through invariant
                     // upper-casing.
-                    if (i.Key != key && i.Description.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (i.Key != key && i.Description.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                         return true;
                 }
             }
@@ -324,7 +324,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             {
                 foreach (SalesProcessStage i in (SalesProcessStageList)node.MemberList)
                 {
-                    if (i.Key != key && i.Description.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (i.Key != key && i.Description.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                         return true;
                 }
             }
@@ -336,7 +336,7 @@ public partial class Content_Preferences : MaxAdminContentPage
     /// This overload has no scope and no excluded key. For stages it compares against every
     /// process's stages.
     /// </summary>
-    private bool CheckOppDuplicate( string p, OpportuntyPreferenceKind opk )
+    private bool CheckOppDuplicate( string name, OpportuntyPreferenceKind opk )
     {
         ArrayList rootNodeList = (ArrayList)Session[OppPreferencesSessionVarID];
         foreach (RootNodeMirror node in rootNodeList)
@@ -345,7 +345,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             {
                 foreach (SalesProcessStage i in (SalesProcessStageList)node.MemberList)
                 {
-                    if (i.Description.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (i.Description.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                         return true;
                 }
             }
@@ -353,7 +353,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             {
                 foreach (SalesProcess i in (SalesProcessList)node.MemberList)
                 {
-                    if (i.Description.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (i.Description.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                         return true;
                 }
             }
@@ -361,7 +361,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             {
                 foreach (UdfSetupTableItem i in (UdfSetupTableItemList)node.MemberList)
                 {
-                    if (i.Name.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (i.Name.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                         return true;
                 }
             }
@@ -369,7 +369,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             {
                 foreach (OpportunityCompletionReason i in (OpportunityCompletionReasonList)node.MemberList)
                 {
-                    if (i.Name.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (i.Name.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                         return true;
                 }
             }

@@ -579,17 +579,17 @@ public partial class Content_Preferences: MaxAdminContentPage
         ScrManager.SetFocus(CampCategoryValue);
     }
 
-    private string PrepareCampDupeErrorMessage(string p)
+    private string PrepareCampDupeErrorMessage(string name)
     {
-        return String.Format(this.m_StrResMgr.GetString("MSG_PREF_NAME_EXISTS"), Server.HtmlEncode(p));
+        return String.Format(this.m_StrResMgr.GetString("MSG_PREF_NAME_EXISTS"), Server.HtmlEncode(name));
     }
 
-    private string PrepareCampDupeWarningMessage(string p)
+    private string PrepareCampDupeWarningMessage(string name)
     {
-        return String.Format(this.m_StrResMgr.GetString("MSG_PREF_NAME_EXISTS"), Server.HtmlEncode(p));
+        return String.Format(this.m_StrResMgr.GetString("MSG_PREF_NAME_EXISTS"), Server.HtmlEncode(name));
     }
 
-    private bool CheckCampDuplicate(string p, CampaignPreferenceKind opk)
+    private bool CheckCampDuplicate(string name, CampaignPreferenceKind opk)
     {
         ArrayList prefSess = ((ArrayList)Session[CampPreferencesSessionVarID]);
 
@@ -602,7 +602,7 @@ public partial class Content_Preferences: MaxAdminContentPage
                     // The comparison ignores case, and only the candidate is trimmed. It scans
                     // reasons of every status, so a name used under another status also counts as
                     // a duplicate.
-                    if (pn.Name.Value.ToUpperInvariant() == p.ToUpperInvariant().Trim())
+                    if (pn.Name.Value.ToUpperInvariant() == name.ToUpperInvariant().Trim())
                     {
                         return true;
                     }
