@@ -61,7 +61,7 @@ public partial class Content_Preferences : MaxAdminContentPage
 
         run = GetConfigSettingIntegerAllApps("AUTO_EMAIL_RUN", 1);
         service = GetConfigSettingStringAllApps("AUTO_EMAIL_SERVICE", "");
-        smtpServer = GetConfigSettingStringAllApps("AUTO_EMAIL_SMTP_SERVER", ""); //3.7 MSR1.31 - Page enhancement - Editable SMTP server name.
+        smtpServer = GetConfigSettingStringAllApps("AUTO_EMAIL_SMTP_SERVER", ""); // Editable SMTP server name.
 
         smtpPort = GetConfigSettingIntegerAllApps("AUTO_EMAIL_SMTP_PORT", 25);
         requiresTLS = GetConfigSettingIntegerAllApps("AUTO_EMAIL_REQUIRES_TLS", 0);
@@ -112,7 +112,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         AuServRequiresAuthentication2.Checked = (requiresAuthentication == 1 ? true : false);
         AuServAccountName2.Text = account;
 
-        //MSR1.34.1 - additional UI for automated email - Table 1 -START
+        //additional UI for automated email - Table 1 -START
         if (IsModifyMode == false)
         {
             AutomatedServicesTableForALL.Visible = true;
@@ -179,7 +179,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         }
 
 
-        //MSR1.34.1 - additional UI for automated email - Table 1 -END
+        //additional UI for automated email - Table 1 -END
 
         if (requiresAuthentication == 1)
         {
@@ -273,7 +273,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             TestWarningMessage.Style["display"] = "none";
         }
 
-        //MSR1.34 - sys_bcc_email changes
+        //sys_bcc_email
         string bccEmailList = GetSysBCCEmail();
 
         SysCopyBCCTo2.Visible = true;
@@ -381,7 +381,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         AuServFrom2.Text = emailFrom;
         AuServFooter2.Text = emailFooter;
 
-        //3.7 MSR1.31 - Page enhancement - Editable SMTP server name.
+        // Editable SMTP server name.
         TestEmailFromText.Text = GetUserEmail();
         TestEmailToText.Text = "";
 
@@ -465,7 +465,7 @@ public partial class Content_Preferences : MaxAdminContentPage
             TestWarningMessage.Style["display"] = "none";
         }
 
-        //MSR1.34 - sys_bcc_email changes
+        //sys_bcc_email
         string bccEmailList = GetSysBCCEmail();
 
         SysCopyBCCTo2.Visible = true;
@@ -610,7 +610,7 @@ public partial class Content_Preferences : MaxAdminContentPage
         PopulateEmailServers(true);
     }
 
-    //MSR1.34.1.12 - IMAP- For IMAP we will check the app.config
+    //IMAP- For IMAP we will check the app.config
     private bool IsImapEmailEnabled()
     {
         bool blImap = false;
