@@ -927,10 +927,10 @@ namespace RenvaZa.Dialogs
                     continue;
 
                 if (bSearchingForDates && ((field.Key.ToUpperInvariant().CompareTo("[O.CLOSEDATE]") == 0) || (field.Key.ToUpperInvariant().CompareTo("[O.ESTIMATEDCLOSEDATE]") == 0) || (field.Key.ToUpperInvariant().CompareTo("[S.DEADLINETIME]") == 0)))
-                    continue; // Dirty fix for bug #51501: The formula equations used to calculate estimated close dates are not available in valraria 11. Ideally tis test should look to see if the field is actually a formula, but that info does not exist.
+                    continue; // The formula equations used to calculate estimated close dates are not available in valraria 11. Ideally tis test should look to see if the field is actually a formula, but that info does not exist.
 
                 if (bSearchingForSUDFS && ((field.Key.ToUpperInvariant().CompareTo("[O.CURRENTSTAGEAGE]") == 0) || (field.Key.ToUpperInvariant().CompareTo("[O.CURRENTSTAGEAGEGAP]") == 0) || (field.Key.ToUpperInvariant().CompareTo("[O.CURRENTSTAGETARGETAGE]") == 0)))
-                    continue; // Dirty fix for bug #51501: The formula equations used to calculate estimated close dates are not available in valraria 11. Ideally tis test should look to see if the field is actually a formula, but that info does not exist.
+                    continue; // The formula equations used to calculate estimated close dates are not available in valraria 11. Ideally tis test should look to see if the field is actually a formula, but that info does not exist.
 
                 // This changes the label on the shared MaxField in FieldsBasic itself, not on a
                 // copy made for this node.
@@ -943,7 +943,7 @@ namespace RenvaZa.Dialogs
                 if (bSearchingForSUDFS && field.Key.ToUpperInvariant().CompareTo("[S.QUEUENAME]") == 0)
                     field.Label = "Queue";
 
-                // Bug #97409, remove these fields from personalized email
+                // remove these fields from personalized email
                 if (!String.IsNullOrEmpty(abEntryKey) &&
                     (field.Key.ToUpperInvariant().CompareTo("[U.60040]") == 0 || // Timezone
                     field.Key.ToUpperInvariant().CompareTo("[C.CLIENTNAME]") == 0 || // Client Name
@@ -1074,7 +1074,7 @@ namespace RenvaZa.Dialogs
             bool bFound;
             System.Collections.Hashtable subFolderTable = new System.Collections.Hashtable();
             UdfDefinitionList udfDefinitionList = null;
-            // Bug #97409, build UDFs list from CampaignAttachmentsSetup for Campaign send email, see CSS campaigns_email.js
+            // build UDFs list from CampaignAttachmentsSetup for Campaign send email, see CSS campaigns_email.js
             if (OwnerType == OwnerTypeDef.ABENTRY && abEntryKey != "" && abEntryKey != "SendEmail")
                 udfDefinitionList = CreateUdfAccess().ReadUdfDefinitionAndUdfList(abEntryKey, true);
 
@@ -1119,7 +1119,7 @@ namespace RenvaZa.Dialogs
                     && udfObj.TypeId != 58852 && udfObj.TypeId != 58853 && udfObj.TypeId != 58854 && udfObj.TypeId != 59900)
                 {
                     string FieldScriptKey = "_" + udfObj.TypeId.ToString();
-                    //bug#00093570:There will be an asterisk in the UDF lists of the Merge field box, if UDF is mandatory.
+                    //There will be an asterisk in the UDF lists of the Merge field box, if UDF is mandatory.
                     string label = udfObj.FieldName;
 
                     //Note the difference between NavigateURL and FieldScriptKey, NavigateUrl is used to disinguish those UDFs that
@@ -1193,7 +1193,7 @@ namespace RenvaZa.Dialogs
                             }
                             else
                             {
-                                //bug#00093570:Owner is the option to be hidden in campaign; and please do not encoding the string without any notice!
+                                //Owner is the option to be hidden in campaign; and please do not encoding the string without any notice!
                                 TreeNode udfFolder = new TreeNode(Server.HtmlEncode(folderName));
                                 //NOTE: Adjust the value of Expanded to add folder child nodes.
                                 udfFolder.Expanded = false;
