@@ -458,8 +458,8 @@ public partial class Content_SecurityGroupDetails : MaxAdminContentPage
         foreach (DataRow row in usersTbl.Rows) {
             DataRow newRow = grpMemberTbl.NewRow();
             newRow["UserKey"] = row["Key"];
-            newRow["DisplayName"] = Server.HtmlEncode(row["DATA0002"].ToString()); //#11807 HtmlEncode the text
-            newRow["Department"] = Server.HtmlEncode(row["DATA0005"].ToString()); //#11807 HtmlEncode the text
+            newRow["DisplayName"] = Server.HtmlEncode(row["DATA0002"].ToString()); //HtmlEncode the text
+            newRow["Department"] = Server.HtmlEncode(row["DATA0005"].ToString()); //HtmlEncode the text
             newRow["IsMember"] = false;
             grpMemberTbl.Rows.Add(newRow);
         }
