@@ -467,7 +467,6 @@ public partial class Content_UDFs : MaxAdminContentPage
                         // Expanding the parent node ensures for a folder Node that
                         // when the confirmation message occurs that the sub-Udf's will be seen 
                         // and therefore requested in source code(when the Delete Udf folder occurs)
-                        // See defect 4112
                         selectedNode.Parent.Expand();
                     }
                     // Determine if the current user has rights to modify this record
