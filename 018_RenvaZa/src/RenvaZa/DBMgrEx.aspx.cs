@@ -153,7 +153,6 @@ namespace RenvaZa
 
             rdDBMNewCreateEmploy_CheckedChanged(rdDBMNewCreate, EventArgs.Empty);
 
-            //MP105
             if (Valraria.Portal.Shared.Editions.getEdition(Session) == Valraria.Portal.Shared.Editions.eEditions.EdStandardServer)
             {
                 rdDBMNewEmploy.Visible = false;
