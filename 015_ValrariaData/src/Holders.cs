@@ -70,7 +70,7 @@ namespace Valraria.Data
 	}
 	public static class ActionPlanSys
 	{
-		// The entity a plan hangs off, as actionplan.cs packs it into Entity_Type.
+		// The entity a plan hangs off, as ActionPlan.cs packs it into Entity_Type.
 		public enum eType { typeAbClientUnlinked = 0, typeAbClientLinked = 1, typeClient = 2, typeOpp = 3, typeCampaign = 5 }
 	}
 	public static class AddressRights
