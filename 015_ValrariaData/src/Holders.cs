@@ -721,7 +721,7 @@ namespace Valraria.Data
 	}
 	public static class MaRecord
 	{
-		public const string PROP_RECORD_ID = "PROP_RECORD_ID"; // a DataTable column name (mxEmailDocHash)
+		public const string PROP_RECORD_ID = "PROP_RECORD_ID"; // a DataTable column name (EmailDocumentHash)
 	}
 	public static class MaTableConstants
 	{
