@@ -17,14 +17,14 @@ namespace Valraria.Data
 			Company company = new global::Valraria.Data.Company();
 			global::Valraria.Data.Individual individual = new global::Valraria.Data.Individual();
 			Contact contact = new global::Valraria.Data.Contact();
-			Company company2 = new global::Valraria.Data.Company();
-			global::Valraria.Data.Individual individual2 = new global::Valraria.Data.Individual();
-			Contact contact2 = new global::Valraria.Data.Contact();
+			Company sourceCompany = new global::Valraria.Data.Company();
+			global::Valraria.Data.Individual sourceIndividual = new global::Valraria.Data.Individual();
+			Contact sourceContact = new global::Valraria.Data.Contact();
 			AbEntry abEntry = new global::Valraria.Data.AbEntry();
-			bool flag = true;
-			bool flag2 = true;
-			bool flag4 = true;
-			bool flag5 = true;
+			bool isCopySales = true;
+			bool isCopyHelpDesk = true;
+			bool isCopyAddressSection = true;
+			bool isCopyContactProfile = true;
 			bool isCopySub = true;
 			bool isCreateSub = true;
 			// With isDuplicate and a non-null options list, every section starts off and only the
@@ -33,31 +33,31 @@ namespace Valraria.Data
 			// never cleared, so that step always runs.
 			if (isDuplicate && options != null)
 			{
-				flag = false;
-				flag2 = false;
-				flag4 = false;
-				flag5 = false;
+				isCopySales = false;
+				isCopyHelpDesk = false;
+				isCopyAddressSection = false;
+				isCopyContactProfile = false;
 				isCopySub = false;
-				foreach (object obj in options)
+				foreach (object option in options)
 				{
-					string text = (string)obj;
-					if (text.ToUpper() == "SALES")
+					string optionName = (string)option;
+					if (optionName.ToUpper() == "SALES")
 					{
-						flag = true;
+						isCopySales = true;
 					}
-					else if (text.ToUpper() == "CUSTOMER SERVICE/HELP DESK")
+					else if (optionName.ToUpper() == "CUSTOMER SERVICE/HELP DESK")
 					{
-						flag2 = true;
+						isCopyHelpDesk = true;
 					}
-					else if (text.ToUpper() == "ADDRESS")
+					else if (optionName.ToUpper() == "ADDRESS")
 					{
-						flag4 = true;
+						isCopyAddressSection = true;
 					}
-					else if (text.ToUpper() == "CONTACT PROFILE")
+					else if (optionName.ToUpper() == "CONTACT PROFILE")
 					{
-						flag5 = true;
+						isCopyContactProfile = true;
 					}
-					else if (text.ToUpper() == "ACCESS RIGHT")
+					else if (optionName.ToUpper() == "ACCESS RIGHT")
 					{
 						isCopySub = true;
 					}
@@ -79,38 +79,38 @@ namespace Valraria.Data
 				{
 					contact = (abEntryList[0] as Contact);
 				}
-				foreach (object obj2 in sourceKeys)
+				foreach (object sourceKeyObject in sourceKeys)
 				{
-					string text2 = (string)obj2;
-					global::Valraria.Data.AbEntryList abEntryList2 = this.ReadList(MxSearchString.MakeKEY(text2), 0);
+					string sourceKey = (string)sourceKeyObject;
+					global::Valraria.Data.AbEntryList sourceEntries = this.ReadList(MxSearchString.MakeKEY(sourceKey), 0);
 					// A source key that reads no rows is skipped silently; nothing moves for it
 					// and it is not deleted.
-					if (abEntryList2.Count > 0 && abEntryList.Count > 0)
+					if (sourceEntries.Count > 0 && abEntryList.Count > 0)
 					{
-						if (!abEntryList2[0].GetType().Equals(abEntryList[0].GetType()))
+						if (!sourceEntries[0].GetType().Equals(abEntryList[0].GetType()))
 						{
 							throw new Exception("Entry type mismatch. One entry is contact; the other entry isn't contact.");
 						}
 						if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
 						{
-							company2 = (abEntryList2[0] as global::Valraria.Data.Company);
-							this.MergeEmptyFields(company, company2, false);
+							sourceCompany = (sourceEntries[0] as global::Valraria.Data.Company);
+							this.MergeEmptyFields(company, sourceCompany, false);
 							if (copyAddress)
 							{
-								this.MergeAddresses(company, company2, false, isDuplicate);
+								this.MergeAddresses(company, sourceCompany, false, isDuplicate);
 							}
-							this.MergeEmailUdfs(company, company2, false);
+							this.MergeEmailUdfs(company, sourceCompany, false);
 							abEntry = company;
 						}
 						else if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
 						{
-							individual2 = (abEntryList2[0] as global::Valraria.Data.Individual);
-							this.MergeEmptyFields(individual, individual2, false);
+							sourceIndividual = (sourceEntries[0] as global::Valraria.Data.Individual);
+							this.MergeEmptyFields(individual, sourceIndividual, false);
 							if (copyAddress)
 							{
-								this.MergeAddresses(individual, individual2, false, isDuplicate);
+								this.MergeAddresses(individual, sourceIndividual, false, isDuplicate);
 							}
-							this.MergeEmailUdfs(individual, individual2, false);
+							this.MergeEmailUdfs(individual, sourceIndividual, false);
 							abEntry = individual;
 						}
 						else if (abEntryList[0].GetType().Equals(typeof(Contact)))
@@ -118,17 +118,17 @@ namespace Valraria.Data
 							// Merging contacts forces the contact branch for cases and
 							// opportunities below, whatever the caller passed.
 							isContactOfCompInd = true;
-							contact2 = (abEntryList2[0] as Contact);
-							this.MergeEmptyFields(contact, contact2, false);
+							sourceContact = (sourceEntries[0] as Contact);
+							this.MergeEmptyFields(contact, sourceContact, false);
 							if (copyAddress)
 							{
-								this.MergeAddresses(contact, contact2, false, isDuplicate);
+								this.MergeAddresses(contact, sourceContact, false, isDuplicate);
 							}
-							this.MergeEmailUdfs(contact, contact2, false);
+							this.MergeEmailUdfs(contact, sourceContact, false);
 							abEntry = contact;
 						}
-						this.CopyUdfFields(text2, targetKey, "from", false, false);
-						this.CopyUdfFields(text2, targetKey, "to", false, false);
+						this.CopyUdfFields(sourceKey, targetKey, "from", false, false);
+						this.CopyUdfFields(sourceKey, targetKey, "to", false, false);
 						// The merged field values are saved before the related records move, so
 						// those steps see the filled-in target.
 						this.Update(abEntry);
@@ -136,64 +136,58 @@ namespace Valraria.Data
 						{
 							// ClientId and ContactNumber are read again before each call so each
 							// one gets the target's current values.
-							string key = abEntry.ClientId.m_sValue;
-							int value = abEntry.ContactNumber.m_iValue;
-							this.CopyAppointments(text2, targetKey, key, value, false, false);
-							string key2 = abEntry.ClientId.m_sValue;
-							int value2 = abEntry.ContactNumber.m_iValue;
-							this.CopyTasks(text2, targetKey, key2, value2, false, false);
-							string key3 = abEntry.ClientId.m_sValue;
-							int value3 = abEntry.ContactNumber.m_iValue;
-							this.CopyActionPlanAppointments(text2, targetKey, key3, value3, false, false);
+							this.CopyAppointments(sourceKey, targetKey, abEntry.ClientId.m_sValue, abEntry.ContactNumber.m_iValue, false, false);
+							this.CopyTasks(sourceKey, targetKey, abEntry.ClientId.m_sValue, abEntry.ContactNumber.m_iValue, false, false);
+							this.CopyActionPlanAppointments(sourceKey, targetKey, abEntry.ClientId.m_sValue, abEntry.ContactNumber.m_iValue, false, false);
 						}
-						if (flag5)
+						if (isCopyContactProfile)
 						{
-							this.CopyActivity(text2, targetKey, false);
+							this.CopyActivity(sourceKey, targetKey, false);
 						}
 						// This step runs only when merging duplicates, separate from the option
 						// flags.
 						if (isDuplicate)
 						{
-							this.CopyOpportunity(text2, targetKey, false);
+							this.CopyOpportunity(sourceKey, targetKey, false);
 						}
-						if (flag4)
+						if (isCopyAddressSection)
 						{
-							this.CopyNote(text2, targetKey, "", false);
+							this.CopyNote(sourceKey, targetKey, "", false);
 						}
 						if (!isContactOfCompInd)
 						{
-							if (flag2)
+							if (isCopyHelpDesk)
 							{
-								this.CopyCSCases(text2, targetKey, false, options, true, isDuplicate);
+								this.CopyCSCases(sourceKey, targetKey, false, options, true, isDuplicate);
 							}
-							if (flag)
+							if (isCopySales)
 							{
-								this.CopyOpportunities(text2, targetKey, false, options, false, isDuplicate);
-								this.CopyContactOppLink(text2, targetKey);
+								this.CopyOpportunities(sourceKey, targetKey, false, options, false, isDuplicate);
+								this.CopyContactOppLink(sourceKey, targetKey);
 							}
 						}
 						else
 						{
-							if (flag2)
+							if (isCopyHelpDesk)
 							{
-								this.CopyContactLinks(text2, targetKey);
+								this.CopyContactLinks(sourceKey, targetKey);
 							}
-							if (flag)
+							if (isCopySales)
 							{
-								this.CopyContactOpportunity(text2, targetKey);
-								this.CopyContactOppLink(text2, targetKey);
+								this.CopyContactOpportunity(sourceKey, targetKey);
+								this.CopyContactOppLink(sourceKey, targetKey);
 							}
 						}
 						if (isCreateSub)
 						{
-							this.CopyCustomChildren(text2, targetKey, false);
+							this.CopyCustomChildren(sourceKey, targetKey, false);
 						}
-						this.CopyRelatedEntries(text2, targetKey, false);
-						this.CopyFavoriteListEntries(text2, targetKey, false);
+						this.CopyRelatedEntries(sourceKey, targetKey, false);
+						this.CopyFavoriteListEntries(sourceKey, targetKey, false);
 						// deleteSourceEntry reaches only this call; every other step passes false,
 						// so the source stays until this point.
-						this.CopyCampaignMembers(text2, targetKey, deleteSourceEntry);
-						this.CopySavedQuotes(text2, targetKey);
+						this.CopyCampaignMembers(sourceKey, targetKey, deleteSourceEntry);
+						this.CopySavedQuotes(sourceKey, targetKey);
 					}
 				}
 				// Returns the target's key in its own type's format, or an empty string when
@@ -215,200 +209,200 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Copies each field from abEntry2 into abEntry1 only when abEntry1's value is empty, so
+		/// Copies each field from sourceEntry into targetEntry only when targetEntry's value is empty, so
 		/// the target's existing data always wins. Fields the type lacks are skipped. Changes stay
 		/// in memory except the account manager list, which is written at once. doUpdate is not
 		/// read here.
 		/// </summary>
-		internal void MergeEmptyFields(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doUpdate)
+		internal void MergeEmptyFields(AbEntry targetEntry, AbEntry sourceEntry, [MarshalAs(UnmanagedType.U1)] bool doUpdate)
 		{
 			// For a Company the source title comes from FieldViewValue using this.m_oObjectCulture; for
 			// Individual and Contact the raw CompanyName is copied. GetEntryFieldText returns ""
 			// for a Contact title, so a contact's CompanyName is always overwritten.
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Title")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Title")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Company)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					(abEntry1 as global::Valraria.Data.Company).CompanyName.m_sValue = (abEntry2 as global::Valraria.Data.Company).FieldViewValue("Title", this.m_oObjectCulture).ToString();
+					(targetEntry as global::Valraria.Data.Company).CompanyName.m_sValue = (sourceEntry as global::Valraria.Data.Company).FieldViewValue("Title", this.m_oObjectCulture).ToString();
 				}
-				else if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				else if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).CompanyName.m_sValue = (abEntry2 as global::Valraria.Data.Individual).CompanyName.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).CompanyName.m_sValue = (sourceEntry as global::Valraria.Data.Individual).CompanyName.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).CompanyName.m_sValue = (abEntry2 as Contact).CompanyName.m_sValue;
+					(targetEntry as Contact).CompanyName.m_sValue = (sourceEntry as Contact).CompanyName.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "FirstName")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "FirstName")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).FirstName.m_sValue = (abEntry2 as global::Valraria.Data.Individual).FirstName.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).FirstName.m_sValue = (sourceEntry as global::Valraria.Data.Individual).FirstName.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).FirstName.m_sValue = (abEntry2 as Contact).FirstName.m_sValue;
+					(targetEntry as Contact).FirstName.m_sValue = (sourceEntry as Contact).FirstName.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "LastName")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "LastName")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).LastName.m_sValue = (abEntry2 as global::Valraria.Data.Individual).LastName.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).LastName.m_sValue = (sourceEntry as global::Valraria.Data.Individual).LastName.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).LastName.m_sValue = (abEntry2 as Contact).LastName.m_sValue;
+					(targetEntry as Contact).LastName.m_sValue = (sourceEntry as Contact).LastName.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "MiddleName")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "MiddleName")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).MiddleName.m_sValue = (abEntry2 as global::Valraria.Data.Individual).MiddleName.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).MiddleName.m_sValue = (sourceEntry as global::Valraria.Data.Individual).MiddleName.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).MiddleName.m_sValue = (abEntry2 as Contact).MiddleName.m_sValue;
+					(targetEntry as Contact).MiddleName.m_sValue = (sourceEntry as Contact).MiddleName.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "MrMs")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "MrMs")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).MrMs.m_sValue = (abEntry2 as global::Valraria.Data.Individual).MrMs.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).MrMs.m_sValue = (sourceEntry as global::Valraria.Data.Individual).MrMs.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).MrMs.m_sValue = (abEntry2 as Contact).MrMs.m_sValue;
+					(targetEntry as Contact).MrMs.m_sValue = (sourceEntry as Contact).MrMs.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Position")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Position")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).Position.m_sValue = (abEntry2 as global::Valraria.Data.Individual).Position.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).Position.m_sValue = (sourceEntry as global::Valraria.Data.Individual).Position.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).Position.m_sValue = (abEntry2 as Contact).Position.m_sValue;
+					(targetEntry as Contact).Position.m_sValue = (sourceEntry as Contact).Position.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "ReportsTo")) && abEntry1.GetType().Equals(typeof(Contact)))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "ReportsTo")) && targetEntry.GetType().Equals(typeof(Contact)))
 			{
-				(abEntry1 as Contact).ReportsTo.m_sValue = (abEntry2 as Contact).ReportsTo.m_sValue;
+				(targetEntry as Contact).ReportsTo.m_sValue = (sourceEntry as Contact).ReportsTo.m_sValue;
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Salutation")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Salutation")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).Salutation.m_sValue = (abEntry2 as global::Valraria.Data.Individual).Salutation.m_sValue;
+					(targetEntry as global::Valraria.Data.Individual).Salutation.m_sValue = (sourceEntry as global::Valraria.Data.Individual).Salutation.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(Contact)))
+				else if (targetEntry.GetType().Equals(typeof(Contact)))
 				{
-					(abEntry1 as Contact).Salutation.m_sValue = (abEntry2 as Contact).Salutation.m_sValue;
-				}
-			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Territory")))
-			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Company)))
-				{
-					(abEntry1 as global::Valraria.Data.Company).Territory.m_sValue = (abEntry2 as global::Valraria.Data.Company).Territory.m_sValue;
-				}
-				else if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
-				{
-					(abEntry1 as global::Valraria.Data.Individual).Territory.m_sValue = (abEntry2 as global::Valraria.Data.Individual).Territory.m_sValue;
+					(targetEntry as Contact).Salutation.m_sValue = (sourceEntry as Contact).Salutation.m_sValue;
 				}
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "TerritoryStatus")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Territory")))
 			{
-				if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Company)))
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					(abEntry1 as global::Valraria.Data.Company).TerritoryStatus.m_iValue = (abEntry2 as global::Valraria.Data.Company).TerritoryStatus.m_iValue;
+					(targetEntry as global::Valraria.Data.Company).Territory.m_sValue = (sourceEntry as global::Valraria.Data.Company).Territory.m_sValue;
 				}
-				else if (abEntry1.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				else if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					(abEntry1 as global::Valraria.Data.Individual).TerritoryStatus.m_iValue = (abEntry2 as global::Valraria.Data.Individual).TerritoryStatus.m_iValue;
+					(targetEntry as global::Valraria.Data.Individual).Territory.m_sValue = (sourceEntry as global::Valraria.Data.Individual).Territory.m_sValue;
+				}
+			}
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "TerritoryStatus")))
+			{
+				if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
+				{
+					(targetEntry as global::Valraria.Data.Company).TerritoryStatus.m_iValue = (sourceEntry as global::Valraria.Data.Company).TerritoryStatus.m_iValue;
+				}
+				else if (targetEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				{
+					(targetEntry as global::Valraria.Data.Individual).TerritoryStatus.m_iValue = (sourceEntry as global::Valraria.Data.Individual).TerritoryStatus.m_iValue;
 				}
 			}
 			// Number, description and extension move together, keyed on the number alone, so a
 			// target with an empty number loses its own description and extension.
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Phone1")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Phone1")))
 			{
-				abEntry1.Phone1.m_sValue = abEntry2.Phone1.m_sValue;
-				abEntry1.Phone1Description.m_sValue = abEntry2.Phone1Description.m_sValue;
-				abEntry1.Phone1Extension.m_sValue = abEntry2.Phone1Extension.m_sValue;
+				targetEntry.Phone1.m_sValue = sourceEntry.Phone1.m_sValue;
+				targetEntry.Phone1Description.m_sValue = sourceEntry.Phone1Description.m_sValue;
+				targetEntry.Phone1Extension.m_sValue = sourceEntry.Phone1Extension.m_sValue;
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Phone2")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Phone2")))
 			{
-				abEntry1.Phone2.m_sValue = abEntry2.Phone2.m_sValue;
-				abEntry1.Phone2Description.m_sValue = abEntry2.Phone2Description.m_sValue;
-				abEntry1.Phone2Extension.m_sValue = abEntry2.Phone2Extension.m_sValue;
+				targetEntry.Phone2.m_sValue = sourceEntry.Phone2.m_sValue;
+				targetEntry.Phone2Description.m_sValue = sourceEntry.Phone2Description.m_sValue;
+				targetEntry.Phone2Extension.m_sValue = sourceEntry.Phone2Extension.m_sValue;
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Phone3")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Phone3")))
 			{
-				abEntry1.Phone3.m_sValue = abEntry2.Phone3.m_sValue;
-				abEntry1.Phone3Description.m_sValue = abEntry2.Phone3Description.m_sValue;
-				abEntry1.Phone3Extension.m_sValue = abEntry2.Phone3Extension.m_sValue;
+				targetEntry.Phone3.m_sValue = sourceEntry.Phone3.m_sValue;
+				targetEntry.Phone3Description.m_sValue = sourceEntry.Phone3Description.m_sValue;
+				targetEntry.Phone3Extension.m_sValue = sourceEntry.Phone3Extension.m_sValue;
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Phone4")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Phone4")))
 			{
-				abEntry1.Phone4.m_sValue = abEntry2.Phone4.m_sValue;
-				abEntry1.Phone4Description.m_sValue = abEntry2.Phone4Description.m_sValue;
-				abEntry1.Phone4Extension.m_sValue = abEntry2.Phone4Extension.m_sValue;
+				targetEntry.Phone4.m_sValue = sourceEntry.Phone4.m_sValue;
+				targetEntry.Phone4Description.m_sValue = sourceEntry.Phone4Description.m_sValue;
+				targetEntry.Phone4Extension.m_sValue = sourceEntry.Phone4Extension.m_sValue;
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Department")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Department")))
 			{
-				abEntry1.Department.m_sValue = abEntry2.Department.m_sValue;
+				targetEntry.Department.m_sValue = sourceEntry.Department.m_sValue;
 			}
-			if (string.IsNullOrEmpty(this.GetEntryFieldText(abEntry1, "Division")))
+			if (string.IsNullOrEmpty(this.GetEntryFieldText(targetEntry, "Division")))
 			{
-				abEntry1.Division.m_sValue = abEntry2.Division.m_sValue;
+				targetEntry.Division.m_sValue = sourceEntry.Division.m_sValue;
 			}
 			// Lead status is tested through its lookup value, not the raw integer.
-			if (string.IsNullOrEmpty(this.GetAbEntryFieldValue(abEntry1, "LeadStatusLookup", null)))
+			if (string.IsNullOrEmpty(this.GetAbEntryFieldValue(targetEntry, "LeadStatusLookup", null)))
 			{
-				abEntry1.LeadStatus.m_iValue = abEntry2.LeadStatus.m_iValue;
+				targetEntry.LeadStatus.m_iValue = sourceEntry.LeadStatus.m_iValue;
 			}
-			string text = this.GetEntryFieldText(abEntry1, "Owner");
+			string owner = this.GetEntryFieldText(targetEntry, "Owner");
 			// "sysUnassigned" counts as empty, so an unassigned target takes the source's owner.
-			if (string.IsNullOrEmpty(text) || text == "sysUnassigned")
+			if (string.IsNullOrEmpty(owner) || owner == "sysUnassigned")
 			{
-				abEntry1.Owner.m_sValue = abEntry2.Owner.m_sValue;
+				targetEntry.Owner.m_sValue = sourceEntry.Owner.m_sValue;
 			}
-			string text2 = this.GetEntryFieldText(abEntry1, "ReadAccess");
-			if (string.IsNullOrEmpty(text2) || text2 == "sysUnassigned")
+			string readAccess = this.GetEntryFieldText(targetEntry, "ReadAccess");
+			if (string.IsNullOrEmpty(readAccess) || readAccess == "sysUnassigned")
 			{
-				abEntry1.ReadAccess.m_sValue = abEntry2.ReadAccess.m_sValue;
+				targetEntry.ReadAccess.m_sValue = sourceEntry.ReadAccess.m_sValue;
 			}
 			// The account managers are combined: the target's come first, then each source manager
 			// not already present, in source order. For example, [A,B] and [B,C] give [A,B,C].
-			List<string> list = this.ReadAccountManagers(abEntry1);
-			foreach (object obj in this.ReadAccountManagers(abEntry2))
+			List<string> accountManagers = this.ReadAccountManagers(targetEntry);
+			foreach (object managerEntry in this.ReadAccountManagers(sourceEntry))
 			{
-				string item = (string)obj;
-				if (!list.Contains(item))
+				string manager = (string)managerEntry;
+				if (!accountManagers.Contains(manager))
 				{
-					list.Add(item);
+					accountManagers.Add(manager);
 				}
 			}
-			string accountManagerValue = global::Valraria.Data.AbEntry.GetAccountManagerValue(list);
-			abEntry1.AccountManager.m_sValue = accountManagerValue;
-			this.UpdateAccountManagers(abEntry1.m_key.ToString(), list);
+			string accountManagerValue = global::Valraria.Data.AbEntry.GetAccountManagerValue(accountManagers);
+			targetEntry.AccountManager.m_sValue = accountManagerValue;
+			this.UpdateAccountManagers(targetEntry.m_key.ToString(), accountManagers);
 		}
 
 		/// <summary>
-		/// Moves every address of abEntry2 onto abEntry1 by rewriting its owner keys, and skips one
+		/// Moves every address of sourceEntry onto targetEntry by rewriting its owner keys, and skips one
 		/// that matches a target address on all six lines. Any exception stops the rest of the loop
 		/// and is passed on to the caller.
 		/// </summary>
-		internal void MergeAddresses(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doCopy, [MarshalAs(UnmanagedType.U1)] bool isDuplicate)
+		internal void MergeAddresses(AbEntry targetEntry, AbEntry sourceEntry, [MarshalAs(UnmanagedType.U1)] bool doCopy, [MarshalAs(UnmanagedType.U1)] bool isDuplicate)
 		{
 			AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
 			addressAccess.m_oObjectCulture = this.m_oObjectCulture;
-			AddressList sourceAddresses = addressAccess.ReadList(MxSearchString.MakeKEY(abEntry2.m_key.ToString()), 0);
-			AddressList targetAddresses = addressAccess.ReadList(MxSearchString.MakeKEY(abEntry1.m_key.ToString()), 0);
+			AddressList sourceAddresses = addressAccess.ReadList(MxSearchString.MakeKEY(sourceEntry.m_key.ToString()), 0);
+			AddressList targetAddresses = addressAccess.ReadList(MxSearchString.MakeKEY(targetEntry.m_key.ToString()), 0);
 			if (sourceAddresses.Count > 0)
 			{
 				try
@@ -418,35 +412,35 @@ namespace Valraria.Data
 					{
 						Address address = sourceAddresses[i];
 						string sourceAddressKey = address.Key;
-						MxKey targetEntryKey = new MxKey(abEntry1.Key);
+						MxKey targetEntryKey = new MxKey(targetEntry.Key);
 						address.ClientId.m_sValue = targetEntryKey.Value1;
-						if (abEntry2.GetType().Equals(typeof(Contact)))
+						if (sourceEntry.GetType().Equals(typeof(Contact)))
 						{
 							// Only contacts have a contact number, so it is set from the second
 							// part of the target key when the source is a contact, or when an
 							// individual merges into a contact.
 							address.ContactNumber.m_iValue = Convert.ToInt32(targetEntryKey.Value2);
 						}
-						else if (abEntry2.GetType().Equals(typeof(global::Valraria.Data.Individual)) && abEntry1.GetType().Equals(typeof(Contact)))
+						else if (sourceEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)) && targetEntry.GetType().Equals(typeof(Contact)))
 						{
-							address.ContactNumber.m_iValue = Convert.ToInt32(new MxKey(abEntry1.Key).Value2);
+							address.ContactNumber.m_iValue = Convert.ToInt32(new MxKey(targetEntry.Key).Value2);
 						}
 						// On a normal merge the first address gets a description built from the
 						// source's name, so it can be told apart on the target.
 						if (i == 0 && !isDuplicate)
 						{
 							string name = "";
-							if (abEntry2.GetType().Equals(typeof(Contact)))
+							if (sourceEntry.GetType().Equals(typeof(Contact)))
 							{
-								name = (abEntry2 as Contact).FirstName.m_sValue + ar.coe(23521) + (abEntry2 as Contact).LastName.m_sValue;
+								name = (sourceEntry as Contact).FirstName.m_sValue + ar.coe(23521) + (sourceEntry as Contact).LastName.m_sValue;
 							}
-							else if (abEntry2.GetType().Equals(typeof(global::Valraria.Data.Company)))
+							else if (sourceEntry.GetType().Equals(typeof(global::Valraria.Data.Company)))
 							{
-								name = (abEntry2 as global::Valraria.Data.Company).CompanyName.m_sValue;
+								name = (sourceEntry as global::Valraria.Data.Company).CompanyName.m_sValue;
 							}
-							else if (abEntry2.GetType().Equals(typeof(global::Valraria.Data.Individual)))
+							else if (sourceEntry.GetType().Equals(typeof(global::Valraria.Data.Individual)))
 							{
-								name = (abEntry2 as global::Valraria.Data.Individual).FirstName.m_sValue + ar.coe(23521) + (abEntry2 as global::Valraria.Data.Individual).LastName.m_sValue;
+								name = (sourceEntry as global::Valraria.Data.Individual).FirstName.m_sValue + ar.coe(23521) + (sourceEntry as global::Valraria.Data.Individual).LastName.m_sValue;
 							}
 							if (name.Length > 0)
 							{
@@ -488,10 +482,10 @@ namespace Valraria.Data
 						}
 						// For a contact target, the last matched or inserted address becomes its
 						// current address, and the entry is saved each time.
-						if (currentAddress != null && abEntry1.GetType().Equals(typeof(Contact)))
+						if (currentAddress != null && targetEntry.GetType().Equals(typeof(Contact)))
 						{
-							abEntry1.CurrentAddress = currentAddress;
-							this.Update(abEntry1, currentAddress.Key);
+							targetEntry.CurrentAddress = currentAddress;
+							this.Update(targetEntry, currentAddress.Key);
 						}
 						// A failed delete is ignored so the rest of the addresses still merge.
 						try
@@ -514,32 +508,29 @@ namespace Valraria.Data
 		}
 
 		/// <summary>
-		/// Copies e-mail user fields from abEntry2 to abEntry1 and fills the matching descriptions.
+		/// Copies e-mail user fields from sourceEntry to targetEntry and fills the matching descriptions.
 		/// A failure on one field skips only that field.
 		/// </summary>
-		internal void MergeEmailUdfs(AbEntry abEntry1, AbEntry abEntry2, [MarshalAs(UnmanagedType.U1)] bool doCopy)
+		internal void MergeEmailUdfs(AbEntry targetEntry, AbEntry sourceEntry, [MarshalAs(UnmanagedType.U1)] bool doCopy)
 		{
 			UdfAccess udfAccess = new UdfAccess(this.m_pMaHost, this.m_sLoginString);
-			CultureInfo nq = this.m_oObjectCulture;
-			udfAccess.m_oObjectCulture = nq;
+			udfAccess.m_oObjectCulture = this.m_oObjectCulture;
 			global::Valraria.Data.UdfDefinition udfDefinition = new global::Valraria.Data.UdfDefinition();
 			global::Valraria.Data.UdfDefinition udfDefinition2 = new global::Valraria.Data.UdfDefinition();
-			string text2 = abEntry2.m_key.ToString();
-			global::Valraria.Data.UdfDefinitionList udfDefinitionList = udfAccess.ReadUdfDefinitionAndUdfList(text2, true);
-			string text3 = abEntry1.m_key.ToString();
-			global::Valraria.Data.UdfDefinitionList udfDefinitionList2 = udfAccess.ReadUdfDefinitionAndUdfList(text3, true);
-			IEnumerator enumerator = udfDefinitionList.GetEnumerator();
+			global::Valraria.Data.UdfDefinitionList sourceDefinitions = udfAccess.ReadUdfDefinitionAndUdfList(sourceEntry.m_key.ToString(), true);
+			global::Valraria.Data.UdfDefinitionList targetDefinitions = udfAccess.ReadUdfDefinitionAndUdfList(targetEntry.m_key.ToString(), true);
+			IEnumerator enumerator = sourceDefinitions.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
-				object obj = enumerator.Current;
+				object current = enumerator.Current;
 				try
 				{
-					global::Valraria.Data.UdfDefinition udfDefinition3 = obj as global::Valraria.Data.UdfDefinition;
-					global::Valraria.Data.MxField field = udfDefinition3.m_Field;
-					global::Valraria.Data.MxField mxField = udfAccess.FindUdfDefinition(udfDefinitionList2, field).m_Field;
-					int num = udfDefinition3.m_iTypeId;
+					global::Valraria.Data.UdfDefinition sourceDefinition = current as global::Valraria.Data.UdfDefinition;
+					global::Valraria.Data.MxField field = sourceDefinition.m_Field;
+					global::Valraria.Data.MxField mxField = udfAccess.FindUdfDefinition(targetDefinitions, field).m_Field;
+					int typeId = sourceDefinition.m_iTypeId;
 					// Only the listed type ids are merged; every other user field is left alone.
-					if (num != 58850 && num != 58851 && num != 58852 && num != 58853 && num != 60030 && num != 60031 && num != 57798 && num != 59900)
+					if (typeId != 58850 && typeId != 58851 && typeId != 58852 && typeId != 58853 && typeId != 60030 && typeId != 60031 && typeId != 57798 && typeId != 59900)
 					{
 						continue;
 					}
@@ -549,24 +540,21 @@ namespace Valraria.Data
 					{
 						if (field != null)
 						{
-							string key = abEntry1.Key;
-							string empty = string.Empty;
-							udfAccess.Insert(field, key, true, ref empty, false);
-							num = udfDefinition3.m_iTypeId;
+							string noteLogged = string.Empty;
+							udfAccess.Insert(field, targetEntry.Key, true, ref noteLogged, false);
+							typeId = sourceDefinition.m_iTypeId;
 							// Type 58852 brings description 2 and 58853 brings description 3.
 							// Other e-mail types carry no description here.
-							if (num != 58852)
+							if (typeId != 58852)
 							{
-								if (num == 58853)
+								if (typeId == 58853)
 								{
-									string sValue = abEntry2.EmailAddress3Description.m_sValue;
-									abEntry1.EmailAddress3Description.m_sValue = sValue;
+									targetEntry.EmailAddress3Description.m_sValue = sourceEntry.EmailAddress3Description.m_sValue;
 								}
 							}
 							else
 							{
-								string sValue2 = abEntry2.EmailAddress2Description.m_sValue;
-								abEntry1.EmailAddress2Description.m_sValue = sValue2;
+								targetEntry.EmailAddress2Description.m_sValue = sourceEntry.EmailAddress2Description.m_sValue;
 							}
 						}
 					}
@@ -577,40 +565,34 @@ namespace Valraria.Data
 						// overwritten and saved.
 						if (mxString.m_sValue == null || mxString.m_sValue == "")
 						{
-							string sValue3 = (field as MxString).m_sValue;
-							mxString.m_sValue = sValue3;
-							udfAccess.Update(mxField, abEntry1.Key);
-							num = udfDefinition3.m_iTypeId;
-							if (num != 58852)
+							mxString.m_sValue = (field as MxString).m_sValue;
+							udfAccess.Update(mxField, targetEntry.Key);
+							typeId = sourceDefinition.m_iTypeId;
+							if (typeId != 58852)
 							{
-								if (num == 58853)
+								if (typeId == 58853)
 								{
-									string sValue4 = abEntry2.EmailAddress3Description.m_sValue;
-									abEntry1.EmailAddress3Description.m_sValue = sValue4;
+									targetEntry.EmailAddress3Description.m_sValue = sourceEntry.EmailAddress3Description.m_sValue;
 								}
 							}
 							else
 							{
-								string sValue5 = abEntry2.EmailAddress2Description.m_sValue;
-								abEntry1.EmailAddress2Description.m_sValue = sValue5;
+								targetEntry.EmailAddress2Description.m_sValue = sourceEntry.EmailAddress2Description.m_sValue;
 							}
 						}
 					}
 					// Type 58850 also fills the entry's primary e-mail and its description when
 					// that field is empty.
-					if (udfDefinition3.m_iTypeId == 58850 && string.IsNullOrEmpty(this.GetAbEntryFieldValue(abEntry1, "EmailAddress1", null)))
+					if (sourceDefinition.m_iTypeId == 58850 && string.IsNullOrEmpty(this.GetAbEntryFieldValue(targetEntry, "EmailAddress1", null)))
 					{
-						string sValue6 = (field as MxString).m_sValue;
-						abEntry1.EmailAddress1.m_sValue = sValue6;
-						string sValue7 = abEntry2.EmailAddress1Description.m_sValue;
-						abEntry1.EmailAddress1Description.m_sValue = sValue7;
+						targetEntry.EmailAddress1.m_sValue = (field as MxString).m_sValue;
+						targetEntry.EmailAddress1Description.m_sValue = sourceEntry.EmailAddress1Description.m_sValue;
 					}
 					// With doCopy the source's field is deleted after it has been copied.
 					if (doCopy)
 					{
-						string key2 = abEntry2.Key;
-						string empty2 = string.Empty;
-						udfAccess.Delete(field, key2, true, ref empty2, false);
+						string noteLogged = string.Empty;
+						udfAccess.Delete(field, sourceEntry.Key, true, ref noteLogged, false);
 					}
 				}
 				catch (Exception)
