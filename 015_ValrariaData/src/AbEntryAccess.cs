@@ -24,20 +24,20 @@ namespace Valraria.Data
         /// </summary>
         public AbEntryAccess(BridaTix.IMaHost pMaHost, string sLoginString)
         {
-            bool flag = false;
+            bool isConstructed = false;
             try
             {
                 InitAbFields(ref pMaHost, sLoginString);
                 this.m_MaAcctObject = pMaHost.CreateObject(Resources.AccountOfAddressBook, sLoginString) as BridaTix.IAccount;
                 this.m_MaRowLevelRightsObject = m_pMaHost.CreateObject(Resources.RowLevelRights, this.m_sLoginString) as BridaTix.IRowLevelRights;
-                m_cfgSettingAccess = (ConfigSettingAccess)null;
-                m_entityRightsAccess = (EntityRightsAccess)null;
-                this.m_csAccess = (ColumnSetupAccess)null;
-                flag = true;
+                m_cfgSettingAccess = null;
+                m_entityRightsAccess = null;
+                this.m_csAccess = null;
+                isConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!isConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -99,12 +99,12 @@ namespace Valraria.Data
                     isFavoriteOnly = true;
                 }
 
-                bool flag1 = false;
+                bool isSelected = false;
                 if (isFavoriteOnly)
                 {
                     AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     asc.SetFilters(ref this.m_MaAcctObject);
-                    flag1 = this.m_MaAcctObject.SelectFromFavoriteList(asc.m_incListLength);
+                    isSelected = this.m_MaAcctObject.SelectFromFavoriteList(asc.m_incListLength);
                     if (asc != null)
                         asc.Dispose();
                 }
@@ -112,7 +112,7 @@ namespace Valraria.Data
                 {
                     AbEntrySearchString asc = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
                     asc.SetFilters(ref this.m_MaAcctObject);
-                    flag1 = this.m_MaAcctObject.SelectWithList(asc.m_incList);
+                    isSelected = this.m_MaAcctObject.SelectWithList(asc.m_incList);
                     if (asc != null)
                         asc.Dispose();
                 }
@@ -147,18 +147,18 @@ namespace Valraria.Data
                     // partner and the record limit is not passed on.
                     if (string.IsNullOrEmpty(asc.PartnerClientID))
                     {
-                        flag1 = this.m_MaAcctObject.Select(iMaxRecords);
+                        isSelected = this.m_MaAcctObject.Select(iMaxRecords);
                     }
                     else
                     {
-                        flag1 = this.m_MaAcctObject.SelectByPartner(asc.PartnerClientID, asc.PartnerContactNumber);
+                        isSelected = this.m_MaAcctObject.SelectByPartner(asc.PartnerClientID, asc.PartnerContactNumber);
                     }
                 }
 
                 // A failed select with event code 2007 is treated as an empty result and returns
                 // an empty list; any other failure code is raised with the layer's own
                 // description.
-                if (flag1)
+                if (isSelected)
                 {
                     MxKey mxKey = new MxKey();
                     // The same key object is reused for every row; only its string form is stored,
@@ -183,7 +183,7 @@ namespace Valraria.Data
                             mxKey.ObjectName = Resources.EntityName_Contact;
                             mxKey.Value = this.m_MaAcctObject.Client_Id.ToString() + Resources.FirstLevelDelim + Convert.ToString(this.m_MaAcctObject.Contact_Number);
                         }
-                        arrayList.Add((object)mxKey.ToString());
+                        arrayList.Add(mxKey.ToString());
                     }
                     while (this.m_MaAcctObject.GetNext());
                     this.m_MaAcctObject.EndSelect();
@@ -207,7 +207,7 @@ namespace Valraria.Data
         /// </summary>
         public AbEntryList ReadListFull(string sSearchString, string sExtraCondition, ArrayList pUdfTypeIdList, bool readFullReadAccessValues, string sSortField, int iMaxRecords)
         {
-            bool flag2 = true;
+            bool isUncapped = true;
             AbEntryList abEntryList = new AbEntryList();
             User loggedInUserLight = this.GetLoggedInUserLight(this.m_sLoginString);
             // The rights helper is created on first use and kept for later calls on this instance.
@@ -231,26 +231,26 @@ namespace Valraria.Data
                     isFavoriteOnly = true;
                 }
 
-                bool flag = false;
+                bool isSelected = false;
                 if (isFavoriteOnly)
                 {
                     // Only favourite-list reads are capped here, since that select takes no record
                     // limit. A limit of -1 or less means no cap, and every other branch leaves the
                     // flag true and relies on the select's own limit.
-                    flag2 = iMaxRecords <= -1;
-                    AbEntrySearchString absEntrySearchString3 = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
-                    absEntrySearchString3.SetFilters(ref this.m_MaAcctObject);
-                    flag = this.m_MaAcctObject.SelectFromFavoriteList(absEntrySearchString3.m_incListLength);
-                    if (absEntrySearchString3 != null)
-                        absEntrySearchString3.Dispose();
+                    isUncapped = iMaxRecords <= -1;
+                    AbEntrySearchString absEntrySearchString = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
+                    absEntrySearchString.SetFilters(ref this.m_MaAcctObject);
+                    isSelected = this.m_MaAcctObject.SelectFromFavoriteList(absEntrySearchString.m_incListLength);
+                    if (absEntrySearchString != null)
+                        absEntrySearchString.Dispose();
                 }
                 else if (isAllRecords)
                 {
-                    AbEntrySearchString absEntrySearchString5 = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
-                    absEntrySearchString5.SetFilters(ref this.m_MaAcctObject);
-                    flag = this.m_MaAcctObject.SelectWithList(absEntrySearchString5.m_incList);
-                    if (absEntrySearchString5 != null)
-                        absEntrySearchString5.Dispose();
+                    AbEntrySearchString absEntrySearchString = new AbEntrySearchString(this.m_pMaHost, this.m_sLoginString, sSearchString);
+                    absEntrySearchString.SetFilters(ref this.m_MaAcctObject);
+                    isSelected = this.m_MaAcctObject.SelectWithList(absEntrySearchString.m_incList);
+                    if (absEntrySearchString != null)
+                        absEntrySearchString.Dispose();
                 }
                 else
                 {
@@ -287,20 +287,20 @@ namespace Valraria.Data
 
                     if (string.IsNullOrEmpty(absEntrySearchString.PartnerClientID))
                     {
-                        flag = this.m_MaAcctObject.Select(iMaxRecords);
+                        isSelected = this.m_MaAcctObject.Select(iMaxRecords);
                     }
                     else
                     {
-                        flag = this.m_MaAcctObject.SelectByPartner(absEntrySearchString.PartnerClientID, absEntrySearchString.PartnerContactNumber);
+                        isSelected = this.m_MaAcctObject.SelectByPartner(absEntrySearchString.PartnerClientID, absEntrySearchString.PartnerContactNumber);
                     }
                 }
 
-                if (flag)
+                if (isSelected)
                 {
-                    Dictionary<string, MxFieldList> dictionary = (Dictionary<string, MxFieldList>)null;
-                    Dictionary<string, List<EntityRightsRecord>> dictionary2 = (Dictionary<string, List<EntityRightsRecord>>)null;
-                    Dictionary<int, string> dictionary3 = new Dictionary<int, string>();
-                    Dictionary<int, UdfDefinition> dictionary4 = new Dictionary<int, UdfDefinition>();
+                    Dictionary<string, MxFieldList> udfValuesByKey = null;
+                    Dictionary<string, List<EntityRightsRecord>> rightsRecordsByKey = null;
+                    Dictionary<int, string> durationFields = new Dictionary<int, string>();
+                    Dictionary<int, UdfDefinition> udfDefinitionsById = new Dictionary<int, UdfDefinition>();
                     // The current time is cut down to midnight, so date-based custom field values
                     // are worked out against the whole day: 14:35 on a given day becomes 00:00 of
                     // that day.
@@ -316,16 +316,16 @@ namespace Valraria.Data
                         udfAccess.SetAlternateFieldNamesResource(this.alternateFieldNamesResource);
                         udfAccess.m_oObjectCulture = this.m_oObjectCulture;
                         udfAccess.m_bPopulateFieldLabels = false;
-                        this.ExpandDurationUdfs(udfAccess, new AbEntry().Key, TableID.AbEntry, pUdfTypeIdList, iFieldMasks, dictionary4, dictionary3);
-                        dictionary = udfAccess.GetUdfFromAccountCondition(this.m_MaAcctObject, iFieldMasks);
+                        this.ExpandDurationUdfs(udfAccess, new AbEntry().Key, TableID.AbEntry, pUdfTypeIdList, iFieldMasks, udfDefinitionsById, durationFields);
+                        udfValuesByKey = udfAccess.GetUdfFromAccountCondition(this.m_MaAcctObject, iFieldMasks);
                     }
                     // Rights records for the whole result are fetched in one batch and then
                     // matched to rows by their machine id and sequence number key.
                     if (readFullReadAccessValues)
                     {
-                        dictionary2 = this.m_entityRightsAccess.ReadAllEntityRightsRecords(this.m_MaAcctObject);
+                        rightsRecordsByKey = this.m_entityRightsAccess.ReadAllEntityRightsRecords(this.m_MaAcctObject);
                     }
-                    int num = 0;
+                    int rowCount = 0;
                     string localDataPath = this.m_sOwnerAddressBook ?? MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
                     do
                     {
@@ -334,77 +334,77 @@ namespace Valraria.Data
                         // With a cap, the counter is checked before the row is read, so at most
                         // iMaxRecords rows are built. A cap of 0 still stops at the first row
                         // because the check comes first.
-                        if (!flag2)
+                        if (!isUncapped)
                         {
-                            if (num >= iMaxRecords)
+                            if (rowCount >= iMaxRecords)
                                 break;
                             else
-                                ++num;
+                                ++rowCount;
                         }
-                        AbEntry abEntry = (AbEntry)null;
+                        AbEntry abEntry = null;
                         if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Company))
                         {
-                            Company company2 = new Company(this.m_bPopulateFieldLabels);
-                            company2.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
-                            if (company2.ReadFromAccount(this.m_MaAcctObject, true))
+                            Company company = new Company(this.m_bPopulateFieldLabels);
+                            company.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
+                            if (company.ReadFromAccount(this.m_MaAcctObject, true))
                             {
-                                this.CopyAddressFields((AbEntry)company2, false);
-                                this.AssignUdfStrings((AbEntry)company2, dictionary, dictionary3, dictionary4, now);
-                                bool flag4 = this.CanUserAccessEntry(loggedInUserLight, (AbEntry)company2);
+                                this.CopyAddressFields(company, false);
+                                this.AssignUdfStrings(company, udfValuesByKey, durationFields, udfDefinitionsById, now);
+                                bool canAccessEntry = this.CanUserAccessEntry(loggedInUserLight, company);
                                 // The account manager stays editable when the user passes the
                                 // check above or when no manager is set yet; otherwise a user who
                                 // fails it cannot change an existing manager.
-                                int num2;
-                                if (!flag4 && !string.IsNullOrEmpty(company2.AccountManager.m_sValue))
-                                    num2 = 0;
+                                int managerModifiable;
+                                if (!canAccessEntry && !string.IsNullOrEmpty(company.AccountManager.m_sValue))
+                                    managerModifiable = 0;
                                 else
-                                    num2 = 1;
-                                company2.AccountManager.m_bModifiable = num2 != 0;
+                                    managerModifiable = 1;
+                                company.AccountManager.m_bModifiable = managerModifiable != 0;
                                 // The territory can be changed only by a user who passes the same
                                 // check.
-                                company2.Territory.m_bModifiable = flag4;
-                                abEntryList.Add(company2);
-                                abEntry = company2;
+                                company.Territory.m_bModifiable = canAccessEntry;
+                                abEntryList.Add(company);
+                                abEntry = company;
                             }
                         }
                         else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Individual))
                         {
-                            Individual individual3 = new Individual(this.m_bPopulateFieldLabels);
-                            individual3.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
-                            if (individual3.ReadFromAccount(this.m_MaAcctObject, true))
+                            Individual individual = new Individual(this.m_bPopulateFieldLabels);
+                            individual.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
+                            if (individual.ReadFromAccount(this.m_MaAcctObject, true))
                             {
-                                this.CopyAddressFields((AbEntry)individual3, false);
-                                this.AssignUdfStrings((AbEntry)individual3, dictionary, dictionary3, dictionary4, now);
-                                bool flag4 = this.CanUserAccessEntry(loggedInUserLight, (AbEntry)individual3);
-                                int num2;
-                                if (!flag4 && !string.IsNullOrEmpty(individual3.AccountManager.m_sValue))
-                                    num2 = 0;
+                                this.CopyAddressFields(individual, false);
+                                this.AssignUdfStrings(individual, udfValuesByKey, durationFields, udfDefinitionsById, now);
+                                bool canAccessEntry = this.CanUserAccessEntry(loggedInUserLight, individual);
+                                int managerModifiable;
+                                if (!canAccessEntry && !string.IsNullOrEmpty(individual.AccountManager.m_sValue))
+                                    managerModifiable = 0;
                                 else
-                                    num2 = 1;
-                                individual3.AccountManager.m_bModifiable = num2 != 0;
-                                individual3.Territory.m_bModifiable = flag4;
-                                abEntryList.Add(individual3);
-                                abEntry = individual3;
+                                    managerModifiable = 1;
+                                individual.AccountManager.m_bModifiable = managerModifiable != 0;
+                                individual.Territory.m_bModifiable = canAccessEntry;
+                                abEntryList.Add(individual);
+                                abEntry = individual;
                             }
                         }
                         else if (0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Contact) || 0 == this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Inactive_Contact))
                         {
-                            Contact contact2 = new Contact(this.m_bPopulateFieldLabels);
-                            contact2.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
-                            if (contact2.ReadFromAccount(this.m_MaAcctObject, true))
+                            Contact contact = new Contact(this.m_bPopulateFieldLabels);
+                            contact.SetFieldLabels(localDataPath, loggedInUserLight.UserId.ToString(), this.fieldNamesResource, null);
+                            if (contact.ReadFromAccount(this.m_MaAcctObject, true))
                             {
-                                this.CopyAddressFields((AbEntry)contact2, false);
-                                this.AssignUdfStrings((AbEntry)contact2, dictionary, dictionary3, dictionary4, now);
-                                int num2;
+                                this.CopyAddressFields(contact, false);
+                                this.AssignUdfStrings(contact, udfValuesByKey, durationFields, udfDefinitionsById, now);
+                                int managerModifiable;
                                 // Contacts use the user's sales-manager right rather than the
                                 // per-entry check, and their territory flag is left unchanged.
-                                if (!loggedInUserLight.Rights.SalesManager.Value && !string.IsNullOrEmpty(contact2.AccountManager.m_sValue))
-                                    num2 = 0;
+                                if (!loggedInUserLight.Rights.SalesManager.Value && !string.IsNullOrEmpty(contact.AccountManager.m_sValue))
+                                    managerModifiable = 0;
                                 else
-                                    num2 = 1;
-                                contact2.AccountManager.m_bModifiable = num2 != 0;
-                                abEntryList.Add(contact2);
-                                abEntry = contact2;
+                                    managerModifiable = 1;
+                                contact.AccountManager.m_bModifiable = managerModifiable != 0;
+                                abEntryList.Add(contact);
+                                abEntry = contact;
                             }
                         }
                         // Rights are only attached to entries that were built, so rows that fail
@@ -412,12 +412,12 @@ namespace Valraria.Data
                         // list.
                         if (readFullReadAccessValues && abEntry != null)
                         {
-                            List<EntityRightsRecord> rightsRecordsList = (List<EntityRightsRecord>)null;
+                            List<EntityRightsRecord> rightsRecordsList = null;
                             // The rights key uses the data machine id and sequence number, which
                             // differ from the client id and contact number used in entry keys.
                             string key = string.Concat((object)this.m_MaAcctObject.Data_Machine_Id, (object)Resources.FirstLevelDelim, (object)Convert.ToString(this.m_MaAcctObject.Sequence_Number));
-                            if (dictionary2.ContainsKey(key))
-                                rightsRecordsList = dictionary2[key];
+                            if (rightsRecordsByKey.ContainsKey(key))
+                                rightsRecordsList = rightsRecordsByKey[key];
                             abEntry.m_FullReadAccessRights = this.m_entityRightsAccess.ReadEntityRightsRecords(rightsRecordsList, 1, this.m_MaAcctObject.Data_Machine_Id, this.m_MaAcctObject.Sequence_Number, this.m_MaAcctObject.ReadPriv, this.m_MaAcctObject.ReadOnly_Id, this.m_MaAcctObject.Private, this.m_MaAcctObject.Owner_Id);
                         }
                     }
@@ -488,8 +488,7 @@ namespace Valraria.Data
             noteAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
             // The child reader is given a key-based search string with no record limit, so every
             // linked item is returned.
-            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
-            NoteList noteList = noteAccess.ReadList(str1, 0);
+            NoteList noteList = noteAccess.ReadList(MxSearchString.MakeKEY(sAbEntryKey), 0);
             noteAccess.Dispose();
             mxKey.Dispose();
             return noteList;
@@ -509,8 +508,7 @@ namespace Valraria.Data
 
             AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
             addressAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
-            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
-            AddressList addressList = addressAccess.ReadList(str1, 0);
+            AddressList addressList = addressAccess.ReadList(MxSearchString.MakeKEY(sAbEntryKey), 0);
             addressAccess.Dispose();
             mxKey.Dispose();
             return addressList;
@@ -530,8 +528,7 @@ namespace Valraria.Data
 
             OpportunityAccess opportunityAccess = new OpportunityAccess(this.m_pMaHost, this.m_sLoginString);
             opportunityAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
-            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
-            OpportunityList opportunityList = opportunityAccess.ReadList(str1, 0);
+            OpportunityList opportunityList = opportunityAccess.ReadList(MxSearchString.MakeKEY(sAbEntryKey), 0);
             opportunityAccess.Dispose();
             mxKey.Dispose();
             return opportunityList;
@@ -551,8 +548,7 @@ namespace Valraria.Data
 
             TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
             taskAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
-            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
-            TaskList taskList = taskAccess.ReadList(str1, 0);
+            TaskList taskList = taskAccess.ReadList(MxSearchString.MakeKEY(sAbEntryKey), 0);
             taskAccess.Dispose();
             mxKey.Dispose();
             return taskList;
@@ -572,8 +568,7 @@ namespace Valraria.Data
 
             DocumentAccess documentAccess = new DocumentAccess(this.m_pMaHost, this.m_sLoginString);
             documentAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
-            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
-            DocumentList documentList = documentAccess.ReadList(str1, 0);
+            DocumentList documentList = documentAccess.ReadList(MxSearchString.MakeKEY(sAbEntryKey), 0);
             documentAccess.Dispose();
             mxKey.Dispose();
             return documentList;
@@ -593,8 +588,7 @@ namespace Valraria.Data
 
             CSCaseAccess csCaseAccess = new CSCaseAccess(this.m_pMaHost, this.m_sLoginString);
             csCaseAccess.m_bPopulateFieldLabels = this.m_bPopulateFieldLabels;
-            string str1 = MxSearchString.MakeKEY(sAbEntryKey);
-            CSCaseList csCaseList = csCaseAccess.ReadList(str1, 0);
+            CSCaseList csCaseList = csCaseAccess.ReadList(MxSearchString.MakeKEY(sAbEntryKey), 0);
             csCaseAccess.Dispose();
             mxKey.Dispose();
             return csCaseList;
