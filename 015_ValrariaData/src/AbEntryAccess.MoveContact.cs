@@ -25,76 +25,76 @@ namespace Valraria.Data
           {
             try
             {
-              MxField mxField1 = udfDefinition.m_Field;
-              MxField mxField2 = udfAccess.ReadUdf(udfDefinition, targetKey);
-              if (mxField1 != null)
+              MxField sourceField = udfDefinition.m_Field;
+              MxField targetField = udfAccess.ReadUdf(udfDefinition, targetKey);
+              if (sourceField != null)
               {
-                if (mxField2 == null)
+                if (targetField == null)
                 {
                   string sRetDesc = "";
-                  udfAccess.Insert(mxField1, targetKey, true, ref sRetDesc, false);
+                  udfAccess.Insert(sourceField, targetKey, true, ref sRetDesc, false);
                 }
                 else
                 {
-                  string name = mxField1.GetType().ToString();
-                  bool flag = false;
+                  string name = sourceField.GetType().ToString();
+                  bool isChanged = false;
                   if (name == StringLookup.coe(90450))
                   {
-                    MxTable targetTable = mxField2 as MxTable;
-                    MxTable sourceTable = mxField1 as MxTable;
-                    OptionList mpItems1 = targetTable.m_pItems;
-                    OptionList mpItems2 = sourceTable.m_pItems;
+                    MxTable targetTable = targetField as MxTable;
+                    MxTable sourceTable = sourceField as MxTable;
+                    OptionList targetItems = targetTable.m_pItems;
+                    OptionList sourceItems = sourceTable.m_pItems;
                     // Target options come first, then source options whose non-empty value is not
                     // already in the target. For example, target [A, B] and source [B, C, ""] give
                     // [A, B, C]. The list is replaced only if at least one option was added.
                     OptionList optionList = new OptionList();
-                    for (int index = 0; index < mpItems1.Count; ++index)
-                      optionList.Add(mpItems1[index]);
-                    for (int index1 = 0; index1 < mpItems2.Count; ++index1)
+                    for (int index = 0; index < targetItems.Count; ++index)
+                      optionList.Add(targetItems[index]);
+                    for (int sourceIndex = 0; sourceIndex < sourceItems.Count; ++sourceIndex)
                     {
-                      Option option = mpItems2[index1];
+                      Option option = sourceItems[sourceIndex];
                       if (option.m_sFieldVal != null && option.m_sFieldVal.Length > 0)
                       {
-                        bool flag1 = false;
-                        for (int index2 = 0; index2 < mpItems1.Count; ++index2)
+                        bool isInTarget = false;
+                        for (int targetIndex = 0; targetIndex < targetItems.Count; ++targetIndex)
                         {
-                          Option mOption3 = mpItems1[index2];
-                          if (mOption3.m_sFieldVal != null && mOption3.m_sFieldVal.Length > 0 && mOption3.m_sFieldVal == option.m_sFieldVal)
+                          Option targetOption = targetItems[targetIndex];
+                          if (targetOption.m_sFieldVal != null && targetOption.m_sFieldVal.Length > 0 && targetOption.m_sFieldVal == option.m_sFieldVal)
                           {
-                            flag1 = true;
+                            isInTarget = true;
                             break;
                           }
                         }
-                        if (!flag1)
+                        if (!isInTarget)
                         {
                           optionList.Add(option);
-                          flag = true;
+                          isChanged = true;
                         }
                       }
                     }
-                    if (flag)
+                    if (isChanged)
                       targetTable.m_pItems = optionList;
                   }
                   else if (name == StringLookup.coe(90371))
                   {
-                    double dValue = (mxField2 as MxDouble).m_dValue;
+                    double dValue = (targetField as MxDouble).m_dValue;
                     if (dValue == MxDouble.MinValue || dValue == MxDouble.MaxValue)
-                      flag = true;
+                      isChanged = true;
                   }
                   else if (name == StringLookup.coe(90473))
                   {
-                    MxDateTime dateField = mxField2 as MxDateTime;
+                    MxDateTime dateField = targetField as MxDateTime;
                     if (dateField.Value == null || dateField.Value == "")
-                      flag = true;
+                      isChanged = true;
                   }
                   else if (name == StringLookup.coe(90395))
                   {
-                    MxString stringField = mxField2 as MxString;
+                    MxString stringField = targetField as MxString;
                     if (stringField.m_sValue == null || stringField.m_sValue == "")
-                      flag = true;
+                      isChanged = true;
                   }
-                  if (flag)
-                    udfAccess.Update(mxField2, targetKey);
+                  if (isChanged)
+                    udfAccess.Update(targetField, targetKey);
                 }
                 // Source deletion is reached only when the write above did not throw. A field
                 // whose copy failed is left on the source.
@@ -103,12 +103,12 @@ namespace Valraria.Data
                   if (fieldType.ToUpper() == StringLookup.coe(30054))
                   {
                     string sRetDesc = "";
-                    udfAccess.Delete(mxField1, sourceKey, true, ref sRetDesc, false);
+                    udfAccess.Delete(sourceField, sourceKey, true, ref sRetDesc, false);
                   }
                   else
                   {
                     string sRetDesc = "";
-                    detailFieldAccess.Delete(mxField1, sourceKey, true, ref sRetDesc, false);
+                    detailFieldAccess.Delete(sourceField, sourceKey, true, ref sRetDesc, false);
                   }
                 }
               }
@@ -124,28 +124,28 @@ namespace Valraria.Data
         {
           AppointmentAccess appointmentAccess = new AppointmentAccess(this.m_pMaHost, this.m_sLoginString);
           appointmentAccess.m_oObjectCulture = this.m_oObjectCulture;
-          string str = "";
-          AppointmentList appointmentList1 = appointmentAccess.ReadListSpecial(str, str, sourceKey, str, str, false, 0);
+          string empty = "";
+          AppointmentList sourceAppointments = appointmentAccess.ReadListSpecial(empty, empty, sourceKey, empty, empty, false, 0);
           new Appointment();
-          IEnumerator enumerator = appointmentList1.GetEnumerator();
+          IEnumerator enumerator = sourceAppointments.GetEnumerator();
           while (enumerator.MoveNext())
           {
             try
             {
               Appointment current = enumerator.Current as Appointment;
-              str = "";
+              empty = "";
               // The first list is filtered by entry key. Each appointment is re-read by its own
               // key and only the first result is used.
-              AppointmentList appointmentList2 = appointmentAccess.ReadListSpecial(current.Key, str, str, str, str, false, 0);
-              if (appointmentList2.Count > 0)
+              AppointmentList rereadAppointments = appointmentAccess.ReadListSpecial(current.Key, empty, empty, empty, empty, false, 0);
+              if (rereadAppointments.Count > 0)
               {
-                Appointment current1 = appointmentList2[0];
-                if (current1.m_pAbEntryKeys.Contains(sourceKey) || copyAll)
+                Appointment original = rereadAppointments[0];
+                if (original.m_pAbEntryKeys.Contains(sourceKey) || copyAll)
                 {
                   // Scheduled action-plan appointments are left to CopyActionPlanAppointments.
-                  if (!current1.IsScheduledActionPlanAppointment)
+                  if (!original.IsScheduledActionPlanAppointment)
                   {
-                    Appointment appointment = new Appointment(targetKey, clientId, contactNumber, current1);
+                    Appointment appointment = new Appointment(targetKey, clientId, contactNumber, original);
                     if (copyAll || appointment.EntityType.m_iValue == 0)
                     {
                       appointment.ParentKey.m_sValue = targetKey;
@@ -153,10 +153,10 @@ namespace Valraria.Data
                       appointment.ContactNumber.m_iValue = contactNumber;
                       // The source key is captured before Insert so the original can be deleted
                       // afterwards.
-                      string key = current1.Key;
+                      string key = original.Key;
                       appointmentAccess.Insert(appointment);
-                      this.CopyUdfValues(current1.Key, appointment.Key, StringLookup.coe(73411), false, false);
-                      string description = appointmentAccess.GetDescription(current1.Key);
+                      this.CopyUdfValues(original.Key, appointment.Key, StringLookup.coe(73411), false, false);
+                      string description = appointmentAccess.GetDescription(original.Key);
                       appointmentAccess.SetDescription(appointment.Key, description, false);
                       if (deleteSource)
                       {
@@ -185,11 +185,11 @@ namespace Valraria.Data
         internal void CopyOppLinks(string sourceKey, string targetKey, int linkType)
         {
           maca.IOppLink oppLink = this.m_pMaHost.CreateObject(StringLookup.coe(82891), this.m_sLoginString) as maca.IOppLink;
-          MxKey mxKey1 = new MxKey(sourceKey);
-          string opp_id = mxKey1.Value1;
+          MxKey sourceOppKey = new MxKey(sourceKey);
+          string opp_id = sourceOppKey.Value1;
           // Value2 must be numeric. This conversion sits outside the try, so a bad source key
           // throws to the caller, while the same failure for targetKey is swallowed below.
-          int opp_number = Convert.ToInt32(mxKey1.Value2);
+          int opp_number = Convert.ToInt32(sourceOppKey.Value2);
           try
           {
             oppLink.Clear();
@@ -212,12 +212,12 @@ namespace Valraria.Data
                 // inserted.
                 if (!string.IsNullOrEmpty(targetKey))
                 {
-                  MxKey mxKey2 = new MxKey(targetKey);
-                  string opp_id1 = mxKey2.Value1;
-                  int opp_number1 = Convert.ToInt32(mxKey2.Value2);
+                  MxKey targetOppKey = new MxKey(targetKey);
+                  string target_opp_id = targetOppKey.Value1;
+                  int target_opp_number = Convert.ToInt32(targetOppKey.Value2);
                   oppLink.Clear();
-                  oppLink.Opp_Id = opp_id1;
-                  oppLink.Opp_Number = opp_number1;
+                  oppLink.Opp_Id = target_opp_id;
+                  oppLink.Opp_Number = target_opp_number;
                   oppLink.Client_Id = client_id;
                   oppLink.Contact_Number = contact_number;
                   oppLink.Step_Id = step_id;
@@ -243,8 +243,7 @@ namespace Valraria.Data
         {
           TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
           taskAccess.m_oObjectCulture = this.m_oObjectCulture;
-          string mkey = MxSearchString.MakeKEY(sourceKey);
-          TaskList taskList = taskAccess.ReadList(mkey, 0);
+          TaskList taskList = taskAccess.ReadList(MxSearchString.MakeKEY(sourceKey), 0);
           new Task();
           IEnumerator enumerator = taskList.GetEnumerator();
           while (enumerator.MoveNext())
@@ -258,14 +257,14 @@ namespace Valraria.Data
                 // RelatedTo must also be 1.
                 if (current.StepId.m_iValue == 0 && current.ActivityId.m_iValue == 0)
                 {
-                  Task t2 = new Task(targetKey, current);
-                  t2.ParentKey.m_sValue = targetKey;
+                  Task copy = new Task(targetKey, current);
+                  copy.ParentKey.m_sValue = targetKey;
                   // Both parent keys point at the target.
-                  t2.ParentContactKey.m_sValue = targetKey;
-                  t2.ClientId.m_sValue = clientId;
-                  t2.ContactNumber.m_iValue = contactNumber;
+                  copy.ParentContactKey.m_sValue = targetKey;
+                  copy.ClientId.m_sValue = clientId;
+                  copy.ContactNumber.m_iValue = contactNumber;
                   string key = current.Key;
-                  taskAccess.Insert(t2);
+                  taskAccess.Insert(copy);
                   if (deleteSource)
                   {
                     try
@@ -294,21 +293,21 @@ namespace Valraria.Data
           actionPlanAccess.m_oObjectCulture = this.m_oObjectCulture;
           ActionPlanList actionPlanList = actionPlanAccess.ReadList(sourceKey);
           TaskList taskList = new TaskList();
-          ArrayList arrayList1 = new ArrayList();
+          ArrayList planKeys = new ArrayList();
           foreach (ActionPlan actionPlan in actionPlanList)
           {
-            // Without copyAll, only plans with EntityType 1 are copied. arrayList1 is cleared each
+            // Without copyAll, only plans with EntityType 1 are copied. planKeys is cleared each
             // time so the read is limited to this one plan.
             if (copyAll || actionPlan.EntityType.m_iValue == 1)
             {
-              arrayList1.Clear();
-              arrayList1.Add(actionPlan.Key);
-              string str = "";
-              AppointmentList appointmentList1 = appointmentAccess.ReadListSpecial(str, str, sourceKey, arrayList1, str, str, false, 0);
+              planKeys.Clear();
+              planKeys.Add(actionPlan.Key);
+              string empty = "";
+              AppointmentList planAppointments = appointmentAccess.ReadListSpecial(empty, empty, sourceKey, planKeys, empty, empty, false, 0);
               new Appointment();
-              IEnumerator enumerator = appointmentList1.GetEnumerator();
-              AppointmentList appointmentList2 = new AppointmentList();
-              ArrayList arrayList2 = new ArrayList();
+              IEnumerator enumerator = planAppointments.GetEnumerator();
+              AppointmentList copies = new AppointmentList();
+              ArrayList sourceAppointmentKeys = new ArrayList();
               while (enumerator.MoveNext())
               {
                 try
@@ -316,36 +315,36 @@ namespace Valraria.Data
                   Appointment current = enumerator.Current as Appointment;
                   if (current.IsScheduledActionPlanAppointment)
                   {
-                    Appointment appointment2 = new Appointment(targetKey, clientId, contactNumber, current);
+                    Appointment copy = new Appointment(targetKey, clientId, contactNumber, current);
                     // The schedule times are rebuilt from the copy's own start and end time values
                     // with a fixed prefix.
-                    appointment2.ScheduledStartTime.m_sValue = StringLookup.coe(1102) + appointment2.DateTime.TimeValue.ToString();
-                    appointment2.ScheduledEndTime.m_sValue = StringLookup.coe(1102) + appointment2.EndDateTime.TimeValue.ToString();
+                    copy.ScheduledStartTime.m_sValue = StringLookup.coe(1102) + copy.DateTime.TimeValue.ToString();
+                    copy.ScheduledEndTime.m_sValue = StringLookup.coe(1102) + copy.EndDateTime.TimeValue.ToString();
                     if (!copyAll)
                     {
                       // Without copyAll, EntityType 0 falls through to take the target's parent,
                       // client and contact. EntityType 1 is queued with only what the constructor
                       // set. Any other value is skipped.
-                      switch (appointment2.EntityType.m_iValue)
+                      switch (copy.EntityType.m_iValue)
                       {
                         case 0:
                           break;
                         case 1:
-                          appointmentList2.Add(appointment2);
-                          arrayList2.Add(current.Key);
+                          copies.Add(copy);
+                          sourceAppointmentKeys.Add(current.Key);
                           // Entry keys are cleared on every queued copy before scheduling.
-                          appointment2.m_pAbEntryKeys.Clear();
+                          copy.m_pAbEntryKeys.Clear();
                           continue;
                         default:
                           continue;
                       }
                     }
-                    appointment2.ParentKey.m_sValue = targetKey;
-                    appointment2.ClientId.m_sValue = clientId;
-                    appointment2.ContactNumber.m_iValue = contactNumber;
-                    appointmentList2.Add(appointment2);
-                    arrayList2.Add(current.Key);
-                    appointment2.m_pAbEntryKeys.Clear();
+                    copy.ParentKey.m_sValue = targetKey;
+                    copy.ClientId.m_sValue = clientId;
+                    copy.ContactNumber.m_iValue = contactNumber;
+                    copies.Add(copy);
+                    sourceAppointmentKeys.Add(current.Key);
+                    copy.m_pAbEntryKeys.Clear();
                   }
                 }
                 catch (Exception)
@@ -357,22 +356,22 @@ namespace Valraria.Data
               actionPlan.ParentKey.m_sValue = targetKey;
               actionPlan.ClientKey.m_sValue = targetKey;
               string sCreator = User.GetUserKeyFromId(this.GetLoggedInUserId());
-              // Schedule creates the copies. appointment2.Key is read only after this point, and
+              // Schedule creates the copies. copy.Key is read only after this point, and
               // the UDF and description copy below depends on it. An exception here or in the
               // reads above is not caught and stops the remaining plans.
-              actionPlanAccess.Schedule(actionPlan, appointmentList2, taskList, sCreator);
-              for (int index = 0; index < appointmentList2.Count; ++index)
+              actionPlanAccess.Schedule(actionPlan, copies, taskList, sCreator);
+              for (int index = 0; index < copies.Count; ++index)
               {
-                Appointment appointment2 = appointmentList2[index];
-                // arrayList2 and appointmentList2 are always appended together, so index i pairs
+                Appointment copy = copies[index];
+                // sourceAppointmentKeys and copies are always appended together, so index i pairs
                 // each scheduled copy with the source appointment it came from. Adding to one list
                 // without the other would attach UDFs and descriptions to the wrong appointment.
-                string sAppointmentKey = arrayList2[index] as string;
+                string sAppointmentKey = sourceAppointmentKeys[index] as string;
                 try
                 {
-                  this.CopyUdfValues(sAppointmentKey, appointment2.Key, StringLookup.coe(73411), false, false);
+                  this.CopyUdfValues(sAppointmentKey, copy.Key, StringLookup.coe(73411), false, false);
                   string description = appointmentAccess.GetDescription(sAppointmentKey);
-                  appointmentAccess.SetDescription(appointment2.Key, description, false);
+                  appointmentAccess.SetDescription(copy.Key, description, false);
                   if (deleteSource)
                   {
                     try
@@ -418,8 +417,8 @@ namespace Valraria.Data
             if (this.m_MaAcctObject.Insert())
             {
               targetContactNumber = this.m_MaAcctObject.Contact_Number;
-              int num1 = this.m_MaAcctObject.Data_Machine_Id;
-              int num2 = this.m_MaAcctObject.Sequence_Number;
+              int newDataMachineId = this.m_MaAcctObject.Data_Machine_Id;
+              int newSequenceNumber = this.m_MaAcctObject.Sequence_Number;
               // The order of these calls is kept as written. The new contact's number is only
               // known after the insert above.
               this.CopyOfSpecialRecordHppData(58850, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
@@ -432,7 +431,7 @@ namespace Valraria.Data
               this.CopyOfSpecialRecordHppData(59900, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
               this.CopyOfSpecialRecordHppData(58854, sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
               this.CopyOfSpecialRecordHpkData(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, detail, isMove);
-              this.CopyOfSpecialRecordRankStatus(dataMachineId, sequenceNumber, num1, num2, rowLevelRights, false);
+              this.CopyOfSpecialRecordRankStatus(dataMachineId, sequenceNumber, newDataMachineId, newSequenceNumber, rowLevelRights, false);
               this.CopyOfSpecialRecordCaseOppLink(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, oppLink, isMove);
               this.CopyOfSpecialRecordOpportunityOppLink(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, oppLink, isMove);
               this.CopyOfSpecialRecordNotes(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, notes, isMove);
@@ -474,56 +473,50 @@ namespace Valraria.Data
           bool updateCampaigns,
           bool deleteSourceEntry)
         {
-          Contact contact1 = new Contact();
-          Contact contact2 = new Contact();
+          Contact newContact = new Contact();
+          Contact sourceContact = new Contact();
           new Company();
           new Individual();
-          string mkey1 = MxSearchString.MakeKEY(sourceKey);
-          AbEntryList abEntryList1 = this.ReadList(mkey1, 0);
-          string mkey2 = MxSearchString.MakeKEY(targetKey);
-          AbEntryList abEntryList2 = this.ReadList(mkey2, 0);
+          AbEntryList sourceEntries = this.ReadList(MxSearchString.MakeKEY(sourceKey), 0);
+          AbEntryList targetEntries = this.ReadList(MxSearchString.MakeKEY(targetKey), 0);
           // The source must be a Contact, otherwise this throws. If no source is found, no check
           // is made.
-          if (abEntryList1.Count > 0)
+          if (sourceEntries.Count > 0)
           {
-            if (abEntryList1[0].GetType().Equals(typeof (Contact)))
-              contact2 = abEntryList1[0] as Contact;
+            if (sourceEntries[0].GetType().Equals(typeof (Contact)))
+              sourceContact = sourceEntries[0] as Contact;
             else
               throw new Exception(StringLookup.coe(73430));
           }
-          if (abEntryList2.Count > 0)
+          if (targetEntries.Count > 0)
           {
-            if (abEntryList2[0].GetType().Equals(typeof (Company)))
+            if (targetEntries[0].GetType().Equals(typeof (Company)))
             {
-              Company company = abEntryList2[0] as Company;
-              // From here contact1 and contact2 are the same object, so every change made through
-              // contact2 below also changes the contact that gets inserted. If the target list is
-              // empty, contact1 stays a fresh Contact while contact2 holds the source.
-              contact1 = contact2;
+              Company company = targetEntries[0] as Company;
+              // From here newContact and sourceContact are the same object, so every change made through
+              // sourceContact below also changes the contact that gets inserted. If the target list is
+              // empty, newContact stays a fresh Contact while sourceContact holds the source.
+              newContact = sourceContact;
               // The new contact takes the company's first key part as client id, contact number 0,
               // the company as parent, and the company's owner and read access.
-              string str1 = new MxKey(company.m_key.ToString()).Value1;
-              contact2.ClientId.m_sValue = str1;
-              contact2.ContactNumber.m_iValue = 0;
-              string str2 = company.m_key.ToString();
-              contact2.ParentKey.m_sValue = str2;
-              contact2.Owner.m_sValue = company.Owner.m_sValue;
-              contact2.ReadAccess.m_sValue = company.ReadAccess.m_sValue;
+              sourceContact.ClientId.m_sValue = new MxKey(company.m_key.ToString()).Value1;
+              sourceContact.ContactNumber.m_iValue = 0;
+              sourceContact.ParentKey.m_sValue = company.m_key.ToString();
+              sourceContact.Owner.m_sValue = company.Owner.m_sValue;
+              sourceContact.ReadAccess.m_sValue = company.ReadAccess.m_sValue;
             }
             else
             {
               // Any target other than a Company or Individual throws.
-              if (!abEntryList2[0].GetType().Equals(typeof (Individual)))
+              if (!targetEntries[0].GetType().Equals(typeof (Individual)))
                 throw new Exception(StringLookup.coe(73466));
-              Individual individual = abEntryList2[0] as Individual;
-              contact1 = contact2;
-              string str1 = new MxKey(individual.m_key.ToString()).Value1;
-              contact2.ClientId.m_sValue = str1;
-              contact2.ContactNumber.m_iValue = 0;
-              string str2 = individual.m_key.ToString();
-              contact2.ParentKey.m_sValue = str2;
-              contact2.Owner.m_sValue = individual.Owner.m_sValue;
-              contact2.ReadAccess.m_sValue = individual.ReadAccess.m_sValue;
+              Individual individual = targetEntries[0] as Individual;
+              newContact = sourceContact;
+              sourceContact.ClientId.m_sValue = new MxKey(individual.m_key.ToString()).Value1;
+              sourceContact.ContactNumber.m_iValue = 0;
+              sourceContact.ParentKey.m_sValue = individual.m_key.ToString();
+              sourceContact.Owner.m_sValue = individual.Owner.m_sValue;
+              sourceContact.ReadAccess.m_sValue = individual.ReadAccess.m_sValue;
             }
           }
           User loggedInUser = this.GetLoggedInUser(this.m_sLoginString);
@@ -531,60 +524,55 @@ namespace Valraria.Data
           // overriding the values inherited from the target.
           if (!loggedInUser.Rights.AllowPublicEntries.Value)
           {
-            string str1 = loggedInUser.m_key.ToString();
-            contact1.ReadAccess.Value = str1;
-            string str2 = loggedInUser.m_key.ToString();
-            contact1.Owner.Value = str2;
+            newContact.ReadAccess.Value = loggedInUser.m_key.ToString();
+            newContact.Owner.Value = loggedInUser.m_key.ToString();
           }
           // Only when ReadAccess or Owner equals this value are the target's entity rights passed
           // to Insert.
-          if (contact1.ReadAccess.m_sValue != StringLookup.coe(73388) && contact1.Owner.m_sValue != StringLookup.coe(73388))
+          if (newContact.ReadAccess.m_sValue != StringLookup.coe(73388) && newContact.Owner.m_sValue != StringLookup.coe(73388))
           {
-            this.Insert((AbEntry) contact1, StringLookup.coe(73405));
+            this.Insert(newContact, StringLookup.coe(73405));
           }
           else
           {
             if (this.m_entityRightsAccess == null)
               this.m_entityRightsAccess = new EntityRightsAccess(this.m_pMaHost, this.m_sLoginString);
-            this.Insert((AbEntry) contact1, StringLookup.coe(73405), this.m_entityRightsAccess.Read(targetKey));
+            this.Insert(newContact, StringLookup.coe(73405), this.m_entityRightsAccess.Read(targetKey));
           }
-          string sNewClientId = contact1.m_key.ToString();
           // UDFs are copied twice, once for each field type.
-          this.CopyUdfValues(sourceKey, sNewClientId, StringLookup.coe(30054), false, false);
-          string sNewClientId1 = contact1.m_key.ToString();
-          this.CopyUdfValues(sourceKey, sNewClientId1, StringLookup.coe(73411), false, false);
-          this.ReplaceAppointmentEntryKey(sourceKey, contact1.m_key.ToString());
-          int contactNumber = contact1.ContactNumber.m_iValue;
-          string clientId = contact1.ClientId.m_sValue;
-          this.UpdateTaskParentKeys(sourceKey, contact1.m_key.ToString(), clientId, contactNumber);
-          this.CopyActivity(sourceKey, contact1.m_key.ToString(), false);
-          this.CopyProjects(sourceKey, contact1.m_key.ToString());
-          this.CopyOpportunity(sourceKey, contact1.m_key.ToString(), false);
-          this.CopySavedQuotes(sourceKey, contact1.m_key.ToString());
+          this.CopyUdfValues(sourceKey, newContact.m_key.ToString(), StringLookup.coe(30054), false, false);
+          this.CopyUdfValues(sourceKey, newContact.m_key.ToString(), StringLookup.coe(73411), false, false);
+          this.ReplaceAppointmentEntryKey(sourceKey, newContact.m_key.ToString());
+          int contactNumber = newContact.ContactNumber.m_iValue;
+          string clientId = newContact.ClientId.m_sValue;
+          this.UpdateTaskParentKeys(sourceKey, newContact.m_key.ToString(), clientId, contactNumber);
+          this.CopyActivity(sourceKey, newContact.m_key.ToString(), false);
+          this.CopyProjects(sourceKey, newContact.m_key.ToString());
+          this.CopyOpportunity(sourceKey, newContact.m_key.ToString(), false);
+          this.CopySavedQuotes(sourceKey, newContact.m_key.ToString());
           string strAdrKey = "";
           if (useMainAddress)
           {
-            string sNewParentKey = contact1.m_key.ToString();
+            string sNewParentKey = newContact.m_key.ToString();
             strAdrKey = this.CopyAddress(sourceKey, sNewParentKey, 0, false);
           }
           AddressAccess addressAccess = new AddressAccess(this.m_pMaHost, this.m_sLoginString);
           addressAccess.m_oObjectCulture = this.m_oObjectCulture;
-          string mkey3 = MxSearchString.MakeKEY(sourceKey);
-          AddressList addressList = addressAccess.ReadList(mkey3, 0);
+          AddressList addressList = addressAccess.ReadList(MxSearchString.MakeKEY(sourceKey), 0);
           if (addressList.Count > 0)
           {
-            string str1 = addressList[0].m_key.ToString();
-            // contact2 is the source contact, so this is its current address. When that address is
+            string firstAddressKey = addressList[0].m_key.ToString();
+            // sourceContact is the source contact, so this is its current address. When that address is
             // not first in the source list, its index is looked up and passed to CopyAddress, replacing
             // any key set by the useMainAddress step.
-            string str2 = contact2.CurrentAddress.m_key.ToString();
-            if (str1 != str2)
+            string currentAddressKey = sourceContact.CurrentAddress.m_key.ToString();
+            if (firstAddressKey != currentAddressKey)
             {
               for (int index = 0; index < addressList.Count; ++index)
               {
-                if (addressList[index].m_key.ToString() == str2)
+                if (addressList[index].m_key.ToString() == currentAddressKey)
                 {
-                  string sNewParentKey = contact1.m_key.ToString();
+                  string sNewParentKey = newContact.m_key.ToString();
                   strAdrKey = this.CopyAddress(sourceKey, sNewParentKey, index, false);
                   break;
                 }
@@ -593,18 +581,18 @@ namespace Valraria.Data
           }
           // Runs after the address copy so that strAdrKey is applied. It stays empty when neither
           // address step produced a key.
-          this.Update((AbEntry) contact1, strAdrKey);
+          this.Update(newContact, strAdrKey);
           if (prefixNotes)
-            this.CopyNote(sourceKey, contact1.m_key.ToString(), prefixText, false);
+            this.CopyNote(sourceKey, newContact.m_key.ToString(), prefixText, false);
           else
-            this.CopyNote(sourceKey, contact1.m_key.ToString(), "", false);
-          this.CopyCustomChildren(sourceKey, contact1.m_key.ToString(), false);
+            this.CopyNote(sourceKey, newContact.m_key.ToString(), "", false);
+          this.CopyCustomChildren(sourceKey, newContact.m_key.ToString(), false);
           if (maintainAssociation)
           {
-            this.CopyContactLinks(sourceKey, contact1.m_key.ToString());
-            this.CopyContactOpportunity(sourceKey, contact1.m_key.ToString());
-            this.CopyContactOppLink(sourceKey, contact1.m_key.ToString());
-            this.CopyContactOppLinkAddress(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyContactLinks(sourceKey, newContact.m_key.ToString());
+            this.CopyContactOpportunity(sourceKey, newContact.m_key.ToString());
+            this.CopyContactOppLink(sourceKey, newContact.m_key.ToString());
+            this.CopyContactOppLinkAddress(sourceKey, newContact.m_key.ToString(), true);
           }
           else
           {
@@ -616,21 +604,21 @@ namespace Valraria.Data
             this.CopyContactOppLinkAddress(sourceKey, "", true);
           }
           if (updateRelatedEntries)
-            this.CopyRelatedEntries(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyRelatedEntries(sourceKey, newContact.m_key.ToString(), true);
           else
             this.CopyRelatedEntries(sourceKey, "", true);
           if (updateFavoriteLists)
-            this.CopyFavoriteListEntries(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyFavoriteListEntries(sourceKey, newContact.m_key.ToString(), true);
           else
             this.CopyFavoriteListEntries(sourceKey, "", true);
           if (updateCampaigns)
-            this.CopyCampaignMembers(sourceKey, contact1.m_key.ToString(), true);
+            this.CopyCampaignMembers(sourceKey, newContact.m_key.ToString(), true);
           else
             this.CopyCampaignMembers(sourceKey, "", true);
           // The source is deleted last, after everything else has been copied or moved off it.
           if (deleteSourceEntry)
             this.Delete(sourceKey);
-          return contact1.m_key.ToString();
+          return newContact.m_key.ToString();
         }
 
         /// <summary>
@@ -687,20 +675,20 @@ namespace Valraria.Data
         {
           AppointmentAccess appointmentAccess = new AppointmentAccess(this.m_pMaHost, this.m_sLoginString);
           appointmentAccess.m_oObjectCulture = this.m_oObjectCulture;
-          string str1 = "";
-          AppointmentList appointmentList1 = appointmentAccess.ReadListSpecial(str1, str1, oldKey, str1, str1, false, 0);
+          string empty = "";
+          AppointmentList entryAppointments = appointmentAccess.ReadListSpecial(empty, empty, oldKey, empty, empty, false, 0);
           new Appointment();
-          IEnumerator enumerator = appointmentList1.GetEnumerator();
+          IEnumerator enumerator = entryAppointments.GetEnumerator();
           while (enumerator.MoveNext())
           {
             try
             {
               Appointment current = enumerator.Current as Appointment;
-              string str2 = "";
-              AppointmentList appointmentList2 = appointmentAccess.ReadListSpecial(current.Key, str2, str2, str2, str2, false, 0);
-              if (appointmentList2.Count > 0)
+              string emptyFilter = "";
+              AppointmentList rereadAppointments = appointmentAccess.ReadListSpecial(current.Key, emptyFilter, emptyFilter, emptyFilter, emptyFilter, false, 0);
+              if (rereadAppointments.Count > 0)
               {
-                Appointment appointment = appointmentList2[0];
+                Appointment appointment = rereadAppointments[0];
                 if (appointment.m_pAbEntryKeys.Contains(oldKey))
                 {
                   int index = appointment.m_pAbEntryKeys.IndexOf(oldKey);
@@ -723,8 +711,7 @@ namespace Valraria.Data
         {
           TaskAccess taskAccess = new TaskAccess(this.m_pMaHost, this.m_sLoginString);
           taskAccess.m_oObjectCulture = this.m_oObjectCulture;
-          string mkey = MxSearchString.MakeKEY(sourceKey);
-          TaskList taskList = taskAccess.ReadList(mkey, 0);
+          TaskList taskList = taskAccess.ReadList(MxSearchString.MakeKEY(sourceKey), 0);
           new Task();
           IEnumerator enumerator = taskList.GetEnumerator();
           while (enumerator.MoveNext())
