@@ -105,10 +105,10 @@ namespace Valraria.Data
         abEntryAccess.Dispose();
 
       ValueDataSet valueDataSet = new ValueDataSet();
-      bool bSetValue = false;
-      bool bSetValue2 = false;
-      bool bSetValue3 = false;
-      bool bSetValue4 = false;
+      bool hasPartnerColumn = false;
+      bool hasManagerColumn = false;
+      bool hasClientColumn = false;
+      bool hasParentColumn = false;
       int index = 0;
 
       // Only the related-name data that some column actually shows is loaded, so a setup without
@@ -123,13 +123,13 @@ namespace Valraria.Data
           column.FindMergePatterns();
           string sAbType = column.Text.m_sValue;
           if (sAbType.IndexOf("PartnerOf", StringComparison.Ordinal) > -1)
-            bSetValue = true;
+            hasPartnerColumn = true;
           if (sAbType.IndexOf("EntryAll.ManagerKey", StringComparison.Ordinal) > -1)
-            bSetValue2 = true;
+            hasManagerColumn = true;
           if (sAbType.IndexOf("EntryAll.ClientKey", StringComparison.Ordinal) > -1)
-            bSetValue3 = true;
+            hasClientColumn = true;
           if (sAbType.IndexOf("EntryAll.ParentKey", StringComparison.Ordinal) > -1)
-            bSetValue4 = true;
+            hasParentColumn = true;
           index++;
           if (index >= columnList.Count)
           {
@@ -138,41 +138,41 @@ namespace Valraria.Data
         }
         // The partner lookup replaces valueDataSet, so it must run before the other dictionaries
         // are added; otherwise they would be lost.
-        if (bSetValue)
+        if (hasPartnerColumn)
           valueDataSet = GetAbEntryPartnerDataSet(abEntryList);
-        if (bSetValue2)
+        if (hasManagerColumn)
           valueDataSet.AddSingleRowDictionary("AccountManagerName", GetAbEntryAccountManagerTable(abEntryList));
-        if (bSetValue3)
+        if (hasClientColumn)
           valueDataSet.AddSingleValueDictionary("ClientName", GetAbEntryCientNameTable(abEntryList, columnNameList));
-        if (bSetValue4)
+        if (hasParentColumn)
           valueDataSet.AddSingleValueDictionary("ParentCompanyName", GetAbEntryReportsToTable(abEntryList));
       }
 
       if (bIncludeEmailType)
         valueDataSet.AddSingleValueDictionary("EmailTypeContent", GetAbEntryEmailTypeTable(abEntryList));
       IEnumerator enumerator = abEntryList.GetEnumerator();
-      int num = 0;
+      int rowNumber = 0;
 
       while (enumerator.MoveNext())
       {
         AbEntry abEntry = enumerator.Current as AbEntry;
         // The row type is the class name without its namespace, with "|Lead" appended for leads,
         // e.g. "Contact|Lead".
-        string text = abEntry.GetType().ToString().Replace("Valraria.Data.", "");
+        string rowType = abEntry.GetType().ToString().Replace("Valraria.Data.", "");
 
         if (1 == abEntry.LeadStatus.m_iValue)
-          text += "|Lead";
+          rowType += "|Lead";
 
         string pRecordKey = abEntry.m_key.ToString();
 
-        FillDataTable(dataTable, abEntry, null, userAndGroupHash, currencyHash, territoryHash, columnList, durationNames, pRecordKey, text, m_oObjectCulture, valueDataSet, false);
+        FillDataTable(dataTable, abEntry, null, userAndGroupHash, currencyHash, territoryHash, columnList, durationNames, pRecordKey, rowType, m_oObjectCulture, valueDataSet, false);
 
         // The row counter only advances when a callback is set; it is the 1-based number of rows
         // added so far, passed with the more-rows flag.
         if (onReadViewDelegate != null)
         {
-          num++;
-          onReadViewDelegate(num, dataTable, bMoreRows);
+          rowNumber++;
+          onReadViewDelegate(rowNumber, dataTable, bMoreRows);
         }
 
         // Phone numbers are gathered in the same order as the rows, one per entry.
@@ -292,15 +292,15 @@ namespace Valraria.Data
         {
           do
           {
-            string text = null;
+            string displayName = null;
             DataRow dataRow = dataTable.NewRow();
             dataRow["UserId"] = User.CreateRecordKey(iUsers.User_Id);
             dataRow["DataTable"] = "o_user";
             dataRow["User_Id"] = iUsers.User_Id;
             dataRow["RecordKey"] = iUsers.User_Id;
-            text = resourceAccess.GetUserDisplayName(dataRow["UserId"].ToString());
-            dataRow["User_Name"] = text;
-            dataRow["User_Name_Sort"] = text;
+            displayName = resourceAccess.GetUserDisplayName(dataRow["UserId"].ToString());
+            dataRow["User_Name"] = displayName;
+            dataRow["User_Name_Sort"] = displayName;
             dataRow["User_FirstName"] = iUsers.User_FirstName;
             dataRow["User_FirstName_Sort"] = iUsers.User_FirstName;
             dataRow["User_LastName"] = iUsers.User_Name;
@@ -313,48 +313,48 @@ namespace Valraria.Data
             dataRow["Extension_Sort"] = iUsers.User_Phone_1_Extension;
             dataRow["User_Email_Address"] = iUsers.User_Email_Address;
             dataRow["User_Email_Address_Sort"] = iUsers.User_Email_Address;
-            string text2;
+            string authenticationDisabled;
             // Bit 1 of Disabled drives the first authentication column, bit 2 the second; each bit
             // is read on its own.
             if ((iUsers.Disabled & 1) != 0)
             {
-              text2 = "Yes";
+              authenticationDisabled = "Yes";
             }
             else
             {
-              text2 = "No";
+              authenticationDisabled = "No";
             }
-            dataRow["Valraria75DisableAuthentication"] = text2;
-            string text3;
+            dataRow["Valraria75DisableAuthentication"] = authenticationDisabled;
+            string authenticationDisabledSort;
             if ((iUsers.Disabled & 1) != 0)
             {
-              text3 = "Yes";
+              authenticationDisabledSort = "Yes";
             }
             else
             {
-              text3 = "No";
+              authenticationDisabledSort = "No";
             }
-            dataRow["Valraria75DisableAuthentication_Sort"] = text3;
-            string text4;
+            dataRow["Valraria75DisableAuthentication_Sort"] = authenticationDisabledSort;
+            string mySiteAuthenticationDisabled;
             if ((iUsers.Disabled & 2) != 0)
             {
-              text4 = "Yes";
+              mySiteAuthenticationDisabled = "Yes";
             }
             else
             {
-              text4 = "No";
+              mySiteAuthenticationDisabled = "No";
             }
-            dataRow["Valraria75AuthenticationDisabledMySite"] = text4;
-            string text5;
+            dataRow["Valraria75AuthenticationDisabledMySite"] = mySiteAuthenticationDisabled;
+            string mySiteAuthenticationDisabledSort;
             if ((iUsers.Disabled & 2) != 0)
             {
-              text5 = "Yes";
+              mySiteAuthenticationDisabledSort = "Yes";
             }
             else
             {
-              text5 = "No";
+              mySiteAuthenticationDisabledSort = "No";
             }
-            dataRow["Valraria75AuthenticationDisabledMySite_Sort"] = text5;
+            dataRow["Valraria75AuthenticationDisabledMySite_Sort"] = mySiteAuthenticationDisabledSort;
             dataTable.Rows.Add(dataRow);
           }
           while (iUsers.GetNext());
@@ -385,9 +385,9 @@ namespace Valraria.Data
       try
       {
         m_pColumns.Clear();
-        bool bSetValue = false;
+        bool isChanged = false;
         // The third argument reports whether any property changed; Insert does not use it.
-        if (!pColumnSetup.SaveToMxAccess(m_pColumns, true, ref bSetValue))
+        if (!pColumnSetup.SaveToMxAccess(m_pColumns, true, ref isChanged))
         {
           throw new MxSaveObjectPropsException();
         }
@@ -408,22 +408,20 @@ namespace Valraria.Data
       try
       {
         m_pColumns.Clear();
-        string text = pColumnSetup.m_key.ToString();
         // The filter on the setup key combined with Select(1) fetches at most one record.
-        ColumnSetup.PopulateMxAccessObjectWithKeyEx(ref m_pColumns, text);
-        bool flag = m_pColumns.Select(1);
-        if (!flag)
+        ColumnSetup.PopulateMxAccessObjectWithKeyEx(ref m_pColumns, pColumnSetup.m_key.ToString());
+        if (!m_pColumns.Select(1))
         {
           throw new MxFindObjectException();
         }
-        bool bSetPassword = false;
+        bool isChanged = false;
         // Update writes only when SaveToMxAccess reports a change, so an unchanged setup is
         // neither written nor refreshed.
-        if (!pColumnSetup.SaveToMxAccess(m_pColumns, false, ref bSetPassword))
+        if (!pColumnSetup.SaveToMxAccess(m_pColumns, false, ref isChanged))
         {
           throw new MxSaveObjectPropsException();
         }
-        if (bSetPassword)
+        if (isChanged)
         {
           if (!m_pColumns.Update())
           {
@@ -446,10 +444,10 @@ namespace Valraria.Data
         MxKey mxKey = new MxKey(key);
         // The key type is checked before touching the store, so a key for another object type
         // throws before anything is deleted.
-        bool flag = mxKey.IsForObject("maColumns");
+        bool isColumnSetupKey = mxKey.IsForObject("maColumns");
         if (mxKey != null)
           mxKey.Dispose();
-        if (!flag)
+        if (!isColumnSetupKey)
         {
           throw new MxKeyTypeException(key);
         }
