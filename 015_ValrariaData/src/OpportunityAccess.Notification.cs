@@ -32,7 +32,7 @@ namespace Valraria.Data
                 string userId = current.UserId.m_sValue;
                 opportunity.OwnerAddressBookUserId = userId;
                 int length = opportunity.Strategy.m_sValue.Length;
-                string text = null;
+                string noteText = null;
                 // Both prefixes start empty. The revenue prefix is only looked up when a corporate
                 // currency key exists.
                 string corporatePrefix = string.Empty;
@@ -64,13 +64,13 @@ namespace Valraria.Data
                             // Argument 5 is always an empty string, so the format's fifth
                             // placeholder prints nothing. The argument order must match the
                             // resource format: revenue is argument 2 and cost is argument 7.
-                            object[] objArray = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture, revenuePrefix), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture, corporatePrefix) };
-                            text = string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), objArray);
+                            object[] prefixedArgs = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture, revenuePrefix), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture, corporatePrefix) };
+                            noteText = string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), prefixedArgs);
                             break;
                         }
 
                         object[] args = new object[] { opportunity.ParentName.m_sValue, opportunity.Objective.m_sValue, MxDouble.ToCurrencyString(opportunity.ForecastRevenue.m_dValue, m_oObjectCulture), opportunity.TeamName.m_sValue, User.GetUserIdFromKey(opportunity.TeamLeader.m_sValue), String.Empty, opportunity.OpportunityId.m_sValue, MxDouble.ToCurrencyString(opportunity.Cost.m_dValue, m_oObjectCulture) };
-                        text = string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), args);
+                        noteText = string.Format(opportunity.GetStringValue(resourceManager, ar.coe(66280)).Replace(ar.coe(8474), ar.coe(31526)), args);
                         break;
 
                     case 1:
@@ -79,19 +79,19 @@ namespace Valraria.Data
                         // check.
                         if (opportunity.m_sChangedFieldsNote.Length > 0)
                         {
-                            text = opportunity.m_sChangedFieldsNote;
+                            noteText = opportunity.m_sChangedFieldsNote;
                         }
 
                         break;
 
                     default:
-                        text = String.Empty;
+                        noteText = String.Empty;
                         break;
                 }
 
                 // An empty text ends the method here, so neither notes nor journal entries are
                 // written.
-                if (string.IsNullOrEmpty(text))
+                if (string.IsNullOrEmpty(noteText))
                 {
                     return;
                 }
@@ -100,7 +100,7 @@ namespace Valraria.Data
                 // is inserted here. The journal entry below is still written.
                 if (opportunity.UnifiedNoteLogging)
                 {
-                    opportunity.m_NoteTextLogInsert.Append(text);
+                    opportunity.m_NoteTextLogInsert.Append(noteText);
                     opportunity.m_NoteTextLogInsert.Append(ar.coe(31526));
                 }
                 else
@@ -120,7 +120,7 @@ namespace Valraria.Data
                         string creatorKey = GetLoggedInUserKey();
                         note.Creator.m_sValue = creatorKey;
                         note.DateTime.ValueNoCheck = noteDateTime;
-                        note.Text.m_sValue = text;
+                        note.Text.m_sValue = noteText;
                         note.EntityType.m_iValue = 2;
                         noteAccess.Insert(note);
                         // A creation (logType 0) is also recorded on the client's record as a type
@@ -137,7 +137,7 @@ namespace Valraria.Data
                             string clientCreatorKey = GetLoggedInUserKey();
                             note.Creator.m_sValue = clientCreatorKey;
                             note.DateTime.ValueNoCheck = noteDateTime;
-                            note.Text.m_sValue = text;
+                            note.Text.m_sValue = noteText;
                             note.EntityType.m_iValue = 1;
                             noteAccess.Insert(note);
                         }
@@ -165,7 +165,7 @@ namespace Valraria.Data
                     journalNote.ClientId.m_sValue = journalUserId;
                     journalNote.ContactNumber.m_iValue = 0;
                     journalNote.Type.m_iValue = 9;
-                    journalNote.Text.m_sValue = text;
+                    journalNote.Text.m_sValue = noteText;
                     int userNumber = MxAbObject.GetEntityTypeFromKey(current.Key, false);
                     journalNote.EntityType.m_iValue = userNumber;
                     journalAccess.Insert(journalNote);
@@ -410,8 +410,7 @@ namespace Valraria.Data
                     {
                         primaryTemplateId = 10;
                         secondaryTemplateId = 15;
-                        string objectiveName2 = opportunity.Objective.m_sValue;
-                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(65929))), ar.coe(23521)), objectiveName2);
+                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(65929))), ar.coe(23521)), opportunity.Objective.m_sValue);
                         body = string.Concat(details, ar.coe(31526), comment);
                         break;
                     }
@@ -447,8 +446,7 @@ namespace Valraria.Data
                     }
                     else
                     {
-                        string objectiveName3 = opportunity.Objective.m_sValue;
-                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(65987))), ar.coe(5832)), objectiveName3);
+                        subject = string.Concat(string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(52544)), ar.coe(23521)), opportunityId, string.Concat(string.Concat(ar.coe(23521), opportunity.GetStringValue(resourceManager, ar.coe(65987))), ar.coe(5832)), opportunity.Objective.m_sValue);
                         body = string.Concat(details, comment, ar.coe(95147));
                         body = string.Concat(body, string.Concat(opportunity.GetStringValue(resourceManager, ar.coe(66023)), ar.coe(31526)));
                         if (opportunity.m_NoteTextLogInsert.Length > 0)
@@ -548,14 +546,14 @@ namespace Valraria.Data
             }
 
             UdfAccess udfAccess = new UdfAccess(m_pMaHost, m_sLoginString);
-            Hashtable hashtable = new Hashtable();
+            Hashtable partnerDescriptions = new Hashtable();
             AbEntryList partnerList = null;
             // A null partnerKeys means the partners are read from the stored opportunity. An empty
             // list means no partner mail.
             if (partnerKeys == null)
             {
                 string opportunityKey = opportunity.m_key.ToString();
-                partnerList = this.ReadPartnerList(opportunityKey, ref hashtable);
+                partnerList = this.ReadPartnerList(opportunityKey, ref partnerDescriptions);
             }
             else if (partnerKeys.Count > 0)
             {
@@ -657,29 +655,29 @@ namespace Valraria.Data
             // filled from one.
             if (0 < secondaryBody.Length && 0 < partnerTo.Length && sendEmail)
             {
-                Email email2 = new Email();
-                if (email2.To.m_iMaximumLength > partnerTo.Length)
+                Email partnerEmail = new Email();
+                if (partnerEmail.To.m_iMaximumLength > partnerTo.Length)
                 {
                     try
                     {
-                        EmailAccess emailAccess2 = new EmailAccess(m_pMaHost, m_sLoginString);
-                        email2.From.Value = this.m_sNotifyFromAddress;
-                        email2.To.Value = partnerTo;
-                        email2.Cc.Value = accountManagerCc;
-                        email2.Subject.Value = subject;
-                        email2.Body.Value = secondaryBody;
-                        int emailType2;
+                        EmailAccess partnerEmailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
+                        partnerEmail.From.Value = this.m_sNotifyFromAddress;
+                        partnerEmail.To.Value = partnerTo;
+                        partnerEmail.Cc.Value = accountManagerCc;
+                        partnerEmail.Subject.Value = subject;
+                        partnerEmail.Body.Value = secondaryBody;
+                        int partnerEmailType;
                         if (!secondaryHtml)
                         {
-                            emailType2 = 0;
+                            partnerEmailType = 0;
                         }
                         else
                         {
-                            emailType2 = 1;
+                            partnerEmailType = 1;
                         }
 
-                        email2.Type.Value = emailType2;
-                        emailAccess2.Insert(email2);
+                        partnerEmail.Type.Value = partnerEmailType;
+                        partnerEmailAccess.Insert(partnerEmail);
                     }
                     catch (Exception)
                     {
@@ -767,22 +765,22 @@ namespace Valraria.Data
             while (enumerator.MoveNext())
             {
                 OpportunityStanding opportunityStanding = enumerator.Current as OpportunityStanding;
-                bool flag = false;
-                IEnumerator enumerator2 = secondList.GetEnumerator();
-                while (enumerator2.MoveNext())
+                bool isInSecond = false;
+                IEnumerator matchEnumerator = secondList.GetEnumerator();
+                while (matchEnumerator.MoveNext())
                 {
-                    OpportunityStanding current = enumerator2.Current as OpportunityStanding;
+                    OpportunityStanding current = matchEnumerator.Current as OpportunityStanding;
                     if (opportunityStanding.OpportunityStandingId.m_iValue != current.OpportunityStandingId.m_iValue)
                     {
                         continue;
                     }
 
                     inBoth.Add(opportunityStanding.OpportunityStandingId.ToString());
-                    flag = true;
+                    isInSecond = true;
                     break;
                 }
 
-                if (!flag)
+                if (!isInSecond)
                 {
                     onlyInFirst.Add(opportunityStanding.OpportunityStandingId.ToString());
                 }
@@ -790,10 +788,10 @@ namespace Valraria.Data
 
             // An id in the second list is added to onlyInSecond only if the first pass did not
             // record it.
-            IEnumerator enumerator3 = secondList.GetEnumerator();
-            while (enumerator3.MoveNext())
+            IEnumerator secondEnumerator = secondList.GetEnumerator();
+            while (secondEnumerator.MoveNext())
             {
-                OpportunityStanding current = enumerator3.Current as OpportunityStanding;
+                OpportunityStanding current = secondEnumerator.Current as OpportunityStanding;
                 if (inBoth.Contains(current.OpportunityStandingId.ToString()) || onlyInFirst.Contains(current.OpportunityStandingId.ToString()))
                 {
                     continue;
@@ -812,31 +810,31 @@ namespace Valraria.Data
             while (enumerator.MoveNext())
             {
                 OpportunityActivity opportunityActivity = enumerator.Current as OpportunityActivity;
-                bool flag = false;
-                IEnumerator enumerator2 = secondList.GetEnumerator();
-                while (enumerator2.MoveNext())
+                bool isInSecond = false;
+                IEnumerator matchEnumerator = secondList.GetEnumerator();
+                while (matchEnumerator.MoveNext())
                 {
-                    OpportunityActivity current = enumerator2.Current as OpportunityActivity;
+                    OpportunityActivity current = matchEnumerator.Current as OpportunityActivity;
                     if (opportunityActivity.OpportunityActivityId.m_iValue != current.OpportunityActivityId.m_iValue)
                     {
                         continue;
                     }
 
                     inBoth.Add(opportunityActivity.OpportunityActivityId.ToString());
-                    flag = true;
+                    isInSecond = true;
                     break;
                 }
 
-                if (!flag)
+                if (!isInSecond)
                 {
                     onlyInFirst.Add(opportunityActivity.OpportunityActivityId.ToString());
                 }
             }
 
-            IEnumerator enumerator3 = secondList.GetEnumerator();
-            while (enumerator3.MoveNext())
+            IEnumerator secondEnumerator = secondList.GetEnumerator();
+            while (secondEnumerator.MoveNext())
             {
-                OpportunityActivity current = enumerator3.Current as OpportunityActivity;
+                OpportunityActivity current = secondEnumerator.Current as OpportunityActivity;
                 if (inBoth.Contains(current.OpportunityActivityId.ToString()) || onlyInFirst.Contains(current.OpportunityActivityId.ToString()))
                 {
                     continue;
