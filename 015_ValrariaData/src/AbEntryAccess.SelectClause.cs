@@ -79,9 +79,9 @@ namespace Valraria.Data
 						// The client-type bit mask picks the entry kinds a definition applies to:
 						// 1 for companies, 2 for individuals and 4 for contacts; the type test is
 						// exact, so subclasses do not match.
-						if ((isCompanyEntryType && (udfDef.m_iClientType & 1) != 0) ||
-							(isContactEntryType && (udfDef.m_iClientType & 4) != 0) ||
-							(isIndividualEntryType && (udfDef.m_iClientType & 2) != 0))
+						if ((isCompanyEntryType && (udfDef.m_iClientType & UDF_CLIENT_TYPE_COMPANY) != 0) ||
+							(isContactEntryType && (udfDef.m_iClientType & UDF_CLIENT_TYPE_CONTACT) != 0) ||
+							(isIndividualEntryType && (udfDef.m_iClientType & UDF_CLIENT_TYPE_INDIVIDUAL) != 0))
 						{
 							var newDurationField = udfDef.NewEmptyField(false) as MxDuration;
 							newDurationField.m_Today = xDateDiffer;
@@ -860,16 +860,16 @@ namespace Valraria.Data
 				string sEntryPhone1 = xEntry.Phone1.ToString();
 				if (0 < sEntryPhone1.Length)
 				{
-					int num;
+					int phoneCount;
 					if (-1 >= sEntryPhone1.IndexOfAny(phoneWildCard.ToCharArray()))
 					{
-						num = arrLength2;
+						phoneCount = arrLength2;
 					}
 					else
 					{
-						num = 1;
+						phoneCount = 1;
 					}
-					arrLength2 = num;
+					arrLength2 = phoneCount;
 				}
 				string sEntryPhone2 = xEntry.Phone2.ToString();
 				if (0 < sEntryPhone2.Length && -1 < sEntryPhone2.IndexOfAny(phoneWildCard.ToCharArray()))
