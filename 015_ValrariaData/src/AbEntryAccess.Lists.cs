@@ -110,16 +110,14 @@ namespace Valraria.Data
 			queryString.Append(MxSearchString.RP);
 			// IgnoreDeletes is cleared before ReadList; the flag is consumed by the base access class.
 			IgnoreDeletes = false;
-			string queryString1 = queryString.ToString();
-			return ReadList(queryString1, 0);
+			return ReadList(queryString.ToString(), 0);
 		}
 
 		public AbEntryList ReadContactList(String sParentKey)
 		{
 			string queryString = ComposeSearchStringForContactList(sParentKey);
-			string queryString1 = queryString;
 			IgnoreDeletes = false;
-			return ReadList(queryString1, 0);
+			return ReadList(queryString, 0);
 		}
 
 		public AbEntryList ReadContactList(AbEntry pAbEntry)
