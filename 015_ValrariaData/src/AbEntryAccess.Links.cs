@@ -249,7 +249,7 @@ namespace Valraria.Data
 
       client.Clear();
       client.Client_Id = accountId;
-      client.Contact_Number = (int)accountNumber;
+      client.Contact_Number = accountNumber;
       // The entity kinds are tried in this order: account, opportunity, case, document. The first
       // record found is the only one updated, so an id that exists in more than one table touches
       // only the earliest.
@@ -286,7 +286,7 @@ namespace Valraria.Data
 
       opp.Clear();
       opp.Opp_Id = accountId;
-      opp.Opp_Number = (int)accountNumber;
+      opp.Opp_Number = accountNumber;
       if ( opp.Select( 1 ) )
       {
         lookupSucceeded = true;
@@ -349,7 +349,7 @@ namespace Valraria.Data
                                              as IDocuments;
       doc.Clear();
       doc.Document_Id = accountId;
-      doc.Document_Number = (int)accountNumber;
+      doc.Document_Number = accountNumber;
       // The document is the last lookup, so if no entity matches, nothing is updated and no error
       // is raised.
       if ( doc.Select( 1 ) )
@@ -402,7 +402,7 @@ namespace Valraria.Data
             // to the keyed record. Mode 5 selects the case first, like the lookup chain.
             client.Clear();
             client.Client_Id = accountId;
-            client.Contact_Number = (int)accountNumber;
+            client.Contact_Number = accountNumber;
             client.Last_Modify_Date = dtnow;
             string userId = this.GetLoggedInUserId();
             client.Updated_By_Id = userId;
@@ -421,7 +421,7 @@ namespace Valraria.Data
                                         as IOpportunity;
             opp.Clear();
             opp.Opp_Id = accountId;
-            opp.Opp_Number = (int)accountNumber;
+            opp.Opp_Number = accountNumber;
             opp.Last_Update_Date = dtnow;
             string userId = this.GetLoggedInUserId();
             opp.Updated_By_Id = userId;
@@ -559,7 +559,7 @@ namespace Valraria.Data
                                              as IDocuments;
       doc.Clear();
       doc.Document_Id = accountId;
-      doc.Document_Number = (int)accountNum;
+      doc.Document_Number = accountNum;
       if ( doc.Select( 1 ) )
       {
         returnType = ar.coe( 23069 );
