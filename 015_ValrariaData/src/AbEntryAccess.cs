@@ -415,7 +415,7 @@ namespace Valraria.Data
                             List<EntityRightsRecord> rightsRecordsList = null;
                             // The rights key uses the data machine id and sequence number, which
                             // differ from the client id and contact number used in entry keys.
-                            string key = string.Concat((object)this.m_MaAcctObject.Data_Machine_Id, (object)Resources.FirstLevelDelim, (object)Convert.ToString(this.m_MaAcctObject.Sequence_Number));
+                            string key = string.Concat(this.m_MaAcctObject.Data_Machine_Id, Resources.FirstLevelDelim, Convert.ToString(this.m_MaAcctObject.Sequence_Number));
                             if (rightsRecordsByKey.ContainsKey(key))
                                 rightsRecordsList = rightsRecordsByKey[key];
                             abEntry.m_FullReadAccessRights = this.m_entityRightsAccess.ReadEntityRightsRecords(rightsRecordsList, 1, this.m_MaAcctObject.Data_Machine_Id, this.m_MaAcctObject.Sequence_Number, this.m_MaAcctObject.ReadPriv, this.m_MaAcctObject.ReadOnly_Id, this.m_MaAcctObject.Private, this.m_MaAcctObject.Owner_Id);
@@ -441,7 +441,7 @@ namespace Valraria.Data
 
         public AbEntryList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, bool readFullReadAccessValues, int iMaxRecords)
         {
-            return this.ReadListFull(sSearchString, (string)null, pUdfTypeIdList, readFullReadAccessValues, iMaxRecords);
+            return this.ReadListFull(sSearchString, null, pUdfTypeIdList, readFullReadAccessValues, iMaxRecords);
         }
 
         public AbEntryList ReadListFull(string sSearchString, ArrayList pUdfTypeIdList, int iMaxRecords)
