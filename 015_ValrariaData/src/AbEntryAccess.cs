@@ -454,7 +454,7 @@ namespace Valraria.Data
             CompanyList companyList = new CompanyList();
             // The entity name is folded into the search string, so the typed cast only expects
             // entries of that type; any other entry would be added as null by the "as" cast.
-            foreach (object entry in (IEnumerable)this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Company), iMaxRecords))
+            foreach (object entry in this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Company), iMaxRecords))
                 companyList.Add(entry as Company);
             return companyList;
         }
@@ -462,7 +462,7 @@ namespace Valraria.Data
         public IndividualList ReadIndividualOnlyList(string sSearchString, int iMaxRecords)
         {
             IndividualList individualList = new IndividualList();
-            foreach (object entry in (IEnumerable)this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Individual), iMaxRecords))
+            foreach (object entry in this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Individual), iMaxRecords))
                 individualList.Add(entry as Individual);
             return individualList;
         }
@@ -470,7 +470,7 @@ namespace Valraria.Data
         public ContactList ReadContactOnlyList(string sSearchString, int iMaxRecords)
         {
             ContactList contactList = new ContactList();
-            foreach (object entry in (IEnumerable)this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Contact), iMaxRecords))
+            foreach (object entry in this.ReadList(this.BuildSearchCriteria(sSearchString, Resources.EntityName_Contact), iMaxRecords))
                 contactList.Add(entry as Contact);
             return contactList;
         }
