@@ -13,7 +13,7 @@ namespace Valraria.Data
 		{
 			// Only the first row of the target lookup is used. If it comes back empty while
 			// sourceKeys is non-empty, the indexing below throws.
-			AbEntryList abEntryList = this.ReadList(MxSearchString.MakeKEY(targetKey), 0);
+			AbEntryList targetEntries = this.ReadList(MxSearchString.MakeKEY(targetKey), 0);
 			Company company = new global::Valraria.Data.Company();
 			global::Valraria.Data.Individual individual = new global::Valraria.Data.Individual();
 			Contact contact = new global::Valraria.Data.Contact();
@@ -67,17 +67,17 @@ namespace Valraria.Data
 			{
 				// The target entry's concrete type picks which merge branch runs; sources must
 				// share it exactly or the loop throws before anything is written for that source.
-				if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
+				if (targetEntries[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					company = (abEntryList[0] as global::Valraria.Data.Company);
+					company = (targetEntries[0] as global::Valraria.Data.Company);
 				}
-				else if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				else if (targetEntries[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					individual = (abEntryList[0] as global::Valraria.Data.Individual);
+					individual = (targetEntries[0] as global::Valraria.Data.Individual);
 				}
-				else if (abEntryList[0].GetType().Equals(typeof(Contact)))
+				else if (targetEntries[0].GetType().Equals(typeof(Contact)))
 				{
-					contact = (abEntryList[0] as Contact);
+					contact = (targetEntries[0] as Contact);
 				}
 				foreach (object sourceKeyObject in sourceKeys)
 				{
@@ -85,13 +85,13 @@ namespace Valraria.Data
 					global::Valraria.Data.AbEntryList sourceEntries = this.ReadList(MxSearchString.MakeKEY(sourceKey), 0);
 					// A source key that reads no rows is skipped silently; nothing moves for it
 					// and it is not deleted.
-					if (sourceEntries.Count > 0 && abEntryList.Count > 0)
+					if (sourceEntries.Count > 0 && targetEntries.Count > 0)
 					{
-						if (!sourceEntries[0].GetType().Equals(abEntryList[0].GetType()))
+						if (!sourceEntries[0].GetType().Equals(targetEntries[0].GetType()))
 						{
 							throw new Exception("Entry type mismatch. One entry is contact; the other entry isn't contact.");
 						}
-						if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
+						if (targetEntries[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
 						{
 							sourceCompany = (sourceEntries[0] as global::Valraria.Data.Company);
 							this.MergeEmptyFields(company, sourceCompany, false);
@@ -102,7 +102,7 @@ namespace Valraria.Data
 							this.MergeEmailUdfs(company, sourceCompany, false);
 							abEntry = company;
 						}
-						else if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
+						else if (targetEntries[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
 						{
 							sourceIndividual = (sourceEntries[0] as global::Valraria.Data.Individual);
 							this.MergeEmptyFields(individual, sourceIndividual, false);
@@ -113,7 +113,7 @@ namespace Valraria.Data
 							this.MergeEmailUdfs(individual, sourceIndividual, false);
 							abEntry = individual;
 						}
-						else if (abEntryList[0].GetType().Equals(typeof(Contact)))
+						else if (targetEntries[0].GetType().Equals(typeof(Contact)))
 						{
 							// Merging contacts forces the contact branch for cases and
 							// opportunities below, whatever the caller passed.
@@ -192,17 +192,17 @@ namespace Valraria.Data
 				}
 				// Returns the target's key in its own type's format, or an empty string when
 				// sourceKeys is empty or the target type is none of the three.
-				if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
+				if (targetEntries[0].GetType().Equals(typeof(global::Valraria.Data.Company)))
 				{
-					return (abEntryList[0] as global::Valraria.Data.Company).m_key.ToString();
+					return (targetEntries[0] as global::Valraria.Data.Company).m_key.ToString();
 				}
-				if (abEntryList[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
+				if (targetEntries[0].GetType().Equals(typeof(global::Valraria.Data.Individual)))
 				{
-					return (abEntryList[0] as global::Valraria.Data.Individual).m_key.ToString();
+					return (targetEntries[0] as global::Valraria.Data.Individual).m_key.ToString();
 				}
-				if (abEntryList[0].GetType().Equals(typeof(Contact)))
+				if (targetEntries[0].GetType().Equals(typeof(Contact)))
 				{
-					return (abEntryList[0] as Contact).m_key.ToString();
+					return (targetEntries[0] as Contact).m_key.ToString();
 				}
 			}
 			return "";
@@ -456,9 +456,9 @@ namespace Valraria.Data
 						}
 						else
 						{
-							foreach (object obj in targetAddresses)
+							foreach (object targetAddress in targetAddresses)
 							{
-								Address existing = (Address)obj;
+								Address existing = (Address)targetAddress;
 								if (existing.AddressLine1.m_sValue == address.AddressLine1.m_sValue && existing.AddressLine2.m_sValue == address.AddressLine2.m_sValue && existing.City.m_sValue == address.City.m_sValue && existing.StateProvince.m_sValue == address.StateProvince.m_sValue && existing.ZipCode.m_sValue == address.ZipCode.m_sValue && existing.Country.m_sValue == address.Country.m_sValue)
 								{
 									found = true;
