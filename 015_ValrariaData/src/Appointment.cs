@@ -282,12 +282,12 @@ namespace Valraria.Data {
             }
             if (this.AppointmentNumber == null)
             {
-                string str2 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str2 = "Plan Number";
+                    sDisplayName = "Plan Number";
                 }
-                this.AppointmentNumber = new MxInteger("kAppointmentNumber", str2, 0, 0xea5f, false);
+                this.AppointmentNumber = new MxInteger("kAppointmentNumber", sDisplayName, 0, 0xea5f, false);
                 this.AppointmentNumber.m_PhysicalName = "Appointment_Number";
                 FieldList.Add(this.AppointmentNumber);
             }
@@ -297,12 +297,12 @@ namespace Valraria.Data {
             }
             if (this.OwnerId == null)
             {
-                string str3 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str3 = "Owner ID";
+                    sDisplayName = "Owner ID";
                 }
-                this.OwnerId = new MxString("kOwnerId", str3, 0, 500, false);
+                this.OwnerId = new MxString("kOwnerId", sDisplayName, 0, 500, false);
                 this.OwnerId.m_PhysicalName = "Owner_Id";
                 FieldList.Add(this.OwnerId);
             }
@@ -312,12 +312,12 @@ namespace Valraria.Data {
             }
             if (this.RecordId == null)
             {
-                string str4 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str4 = "Record ID";
+                    sDisplayName = "Record ID";
                 }
-                this.RecordId = new MxInteger("RecordId", str4, 0, 0x3b9aca00, false);
+                this.RecordId = new MxInteger("RecordId", sDisplayName, 0, 0x3b9aca00, false);
                 FieldList.Add(this.RecordId);
             }
             else
@@ -326,12 +326,12 @@ namespace Valraria.Data {
             }
             if (this.ClientId == null)
             {
-                string str5 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str5 = "Client ID";
+                    sDisplayName = "Client ID";
                 }
-                this.ClientId = new MxString("ClientId", str5, 0, 60, false);
+                this.ClientId = new MxString("ClientId", sDisplayName, 0, 60, false);
                 this.ClientId.m_PhysicalName = "Client_Id";
                 FieldList.Add(this.ClientId);
             }
@@ -341,12 +341,12 @@ namespace Valraria.Data {
             }
             if (this.ContactNumber == null)
             {
-                string str6 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str6 = "Contact ID";
+                    sDisplayName = "Contact ID";
                 }
-                this.ContactNumber = new MxInteger("ContactNumber", str6, 0, 0xea5f, false);
+                this.ContactNumber = new MxInteger("ContactNumber", sDisplayName, 0, 0xea5f, false);
                 this.ContactNumber.m_PhysicalName = "Contact_Number";
                 FieldList.Add(this.ContactNumber);
             }
@@ -356,12 +356,12 @@ namespace Valraria.Data {
             }
             if (this.MasterId == null)
             {
-                string str7 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str7 = "Company ID";
+                    sDisplayName = "Company ID";
                 }
-                this.MasterId = new MxString("MasterId", str7, 0, 60, false);
+                this.MasterId = new MxString("MasterId", sDisplayName, 0, 60, false);
                 // MasterId and MasterNumber share the physical names Client_Id and Contact_Number
                 // with ClientId and ContactNumber.
                 this.MasterId.m_PhysicalName = "Client_Id";
@@ -373,12 +373,12 @@ namespace Valraria.Data {
             }
             if (this.MasterNumber == null)
             {
-                string str8 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str8 = "Company Number";
+                    sDisplayName = "Company Number";
                 }
-                this.MasterNumber = new MxInteger("MasterNumber", str8, 0, 0xea5f, false);
+                this.MasterNumber = new MxInteger("MasterNumber", sDisplayName, 0, 0xea5f, false);
                 this.MasterNumber.m_PhysicalName = "Contact_Number";
                 FieldList.Add(this.MasterNumber);
             }
@@ -388,12 +388,12 @@ namespace Valraria.Data {
             }
             if (this.DateTime == null)
             {
-                string str9 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str9 = "Date";
+                    sDisplayName = "Date";
                 }
-                this.DateTime = new MxDateTime("DateTime", str9, false, true);
+                this.DateTime = new MxDateTime("DateTime", sDisplayName, false, true);
                 this.DateTime.m_PhysicalName = "Start_Time";
                 FieldList.Add(this.DateTime);
             }
@@ -403,12 +403,12 @@ namespace Valraria.Data {
             }
             if (this.EndDateTime == null)
             {
-                string str10 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str10 = "Appt End Date";
+                    sDisplayName = "Appt End Date";
                 }
-                this.EndDateTime = new MxDateTime("EndDateTime", str10, false, false);
+                this.EndDateTime = new MxDateTime("EndDateTime", sDisplayName, false, false);
                 this.EndDateTime.m_PhysicalName = "End_Time";
                 FieldList.Add(this.EndDateTime);
             }
@@ -418,12 +418,12 @@ namespace Valraria.Data {
             }
             if (this.SnoozeEndDateTime == null)
             {
-                string str11 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str11 = "Snooze Date";
+                    sDisplayName = "Snooze Date";
                 }
-                this.SnoozeEndDateTime = new MxDateTime("SnoozeEndDate", str11, true, true);
+                this.SnoozeEndDateTime = new MxDateTime("SnoozeEndDate", sDisplayName, true, true);
                 this.SnoozeEndDateTime.m_PhysicalName = "Snooze_End_Date";
                 FieldList.Add(this.SnoozeEndDateTime);
             }
@@ -433,12 +433,12 @@ namespace Valraria.Data {
             }
             if (this.DurationMinutes == null)
             {
-                string str12 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str12 = "Duration (Minutes)";
+                    sDisplayName = "Duration (Minutes)";
                 }
-                this.DurationMinutes = new MxInteger("DurationMinutes", str12, 0, 0x3b9aca00, true);
+                this.DurationMinutes = new MxInteger("DurationMinutes", sDisplayName, 0, 0x3b9aca00, true);
                 FieldList.Add(this.DurationMinutes);
             }
             else
@@ -447,12 +447,12 @@ namespace Valraria.Data {
             }
             if (this.LeadDateTime == null)
             {
-                string str13 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str13 = "Alert Date";
+                    sDisplayName = "Alert Date";
                 }
-                this.LeadDateTime = new MxDateTime("LeadDateTime", str13, false, false);
+                this.LeadDateTime = new MxDateTime("LeadDateTime", sDisplayName, false, false);
                 this.LeadDateTime.m_PhysicalName = "Alarm_Time";
                 FieldList.Add(this.LeadDateTime);
             }
@@ -462,12 +462,12 @@ namespace Valraria.Data {
             }
             if (this.LeadMinutes == null)
             {
-                string str14 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str14 = "Alert (Minutes)";
+                    sDisplayName = "Alert (Minutes)";
                 }
-                this.LeadMinutes = new MxInteger("LeadMinutes", str14, 0, 0x3b9aca00, true);
+                this.LeadMinutes = new MxInteger("LeadMinutes", sDisplayName, 0, 0x3b9aca00, true);
                 FieldList.Add(this.LeadMinutes);
             }
             else
@@ -476,12 +476,12 @@ namespace Valraria.Data {
             }
             if (this.LeadEmailDateTime == null)
             {
-                string str15 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str15 = "Email Date";
+                    sDisplayName = "Email Date";
                 }
-                this.LeadEmailDateTime = new MxDateTime("LeadEmailDateTime", str15, false, false);
+                this.LeadEmailDateTime = new MxDateTime("LeadEmailDateTime", sDisplayName, false, false);
                 this.LeadEmailDateTime.m_PhysicalName = "Email_Time";
                 FieldList.Add(this.LeadEmailDateTime);
             }
@@ -491,12 +491,12 @@ namespace Valraria.Data {
             }
             if (this.LeadEmailMinutes == null)
             {
-                string str16 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str16 = "Email (Minutes)";
+                    sDisplayName = "Email (Minutes)";
                 }
-                this.LeadEmailMinutes = new MxInteger("LeadEmailMinutes", str16, 0, 0x3b9aca00, true);
+                this.LeadEmailMinutes = new MxInteger("LeadEmailMinutes", sDisplayName, 0, 0x3b9aca00, true);
                 FieldList.Add(this.LeadEmailMinutes);
             }
             else
@@ -505,12 +505,12 @@ namespace Valraria.Data {
             }
             if (this.Priority == null)
             {
-                string str17 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str17 = "Priority";
+                    sDisplayName = "Priority";
                 }
-                this.Priority = new MxString("Priority", str17, 0, 3, true);
+                this.Priority = new MxString("Priority", sDisplayName, 0, 3, true);
                 this.Priority.m_PhysicalName = "Priority";
                 FieldList.Add(this.Priority);
             }
@@ -520,12 +520,12 @@ namespace Valraria.Data {
             }
             if (this.Completed == null)
             {
-                string str18 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str18 = "Completed (0 or 1)";
+                    sDisplayName = "Completed (0 or 1)";
                 }
-                this.Completed = new MxInteger("Completed", str18, 0, 1, true);
+                this.Completed = new MxInteger("Completed", sDisplayName, 0, 1, true);
                 this.Completed.m_PhysicalName = "Completed";
                 FieldList.Add(this.Completed);
             }
@@ -535,12 +535,12 @@ namespace Valraria.Data {
             }
             if (this.Alarm == null)
             {
-                string str19 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str19 = "Alert Flag (0 or 1)";
+                    sDisplayName = "Alert Flag (0 or 1)";
                 }
-                this.Alarm = new MxInteger("Alarm", str19, 0, 1, true);
+                this.Alarm = new MxInteger("Alarm", sDisplayName, 0, 1, true);
                 this.Alarm.m_PhysicalName = "Alert_Flag";
                 FieldList.Add(this.Alarm);
             }
@@ -550,12 +550,12 @@ namespace Valraria.Data {
             }
             if (this.Email == null)
             {
-                string str20 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str20 = "Email Flag (0, 1 or 2)";
+                    sDisplayName = "Email Flag (0, 1 or 2)";
                 }
-                this.Email = new MxInteger("Email", str20, 0, 2, true);
+                this.Email = new MxInteger("Email", sDisplayName, 0, 2, true);
                 this.Email.m_PhysicalName = "Email_Flag";
                 FieldList.Add(this.Email);
             }
@@ -565,12 +565,12 @@ namespace Valraria.Data {
             }
             if (this.IconType == null)
             {
-                string str21 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str21 = "Icon ID (0 - 9)";
+                    sDisplayName = "Icon ID (0 - 9)";
                 }
-                this.IconType = new MxInteger("IconType", str21, 0, 9, true);
+                this.IconType = new MxInteger("IconType", sDisplayName, 0, 9, true);
                 this.IconType.m_PhysicalName = "Icon_Type";
                 FieldList.Add(this.IconType);
             }
@@ -580,12 +580,12 @@ namespace Valraria.Data {
             }
             if (this.Text == null)
             {
-                string str22 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str22 = "Subject";
+                    sDisplayName = "Subject";
                 }
-                this.Text = new MxString("Text", str22, 1, 0x3ff, true);
+                this.Text = new MxString("Text", sDisplayName, 1, 0x3ff, true);
                 this.Text.m_PhysicalName = "Activity";
                 FieldList.Add(this.Text);
             }
@@ -595,12 +595,12 @@ namespace Valraria.Data {
             }
             if (this.Rsvp == null)
             {
-                string str23 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str23 = "RSVP";
+                    sDisplayName = "RSVP";
                 }
-                this.Rsvp = new MxInteger("Rsvp", str23, 0, 3, true);
+                this.Rsvp = new MxInteger("Rsvp", sDisplayName, 0, 3, true);
                 this.Rsvp.m_PhysicalName = "RSVP";
                 FieldList.Add(this.Rsvp);
             }
@@ -610,12 +610,12 @@ namespace Valraria.Data {
             }
             if (this.PegboardState == null)
             {
-                string str24 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str24 = "Repositioned (0 or 1)";
+                    sDisplayName = "Repositioned (0 or 1)";
                 }
-                this.PegboardState = new MxInteger("PegboardState", str24, 0, 1, true);
+                this.PegboardState = new MxInteger("PegboardState", sDisplayName, 0, 1, true);
                 FieldList.Add(this.PegboardState);
             }
             else
@@ -624,12 +624,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringFrequency == null)
             {
-                string str25 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str25 = "Recurring Frequency";
+                    sDisplayName = "Recurring Frequency";
                 }
-                this.RecurringFrequency = new MxInteger("RecurringFrequency", str25, 0, 4, true);
+                this.RecurringFrequency = new MxInteger("RecurringFrequency", sDisplayName, 0, 4, true);
                 this.RecurringFrequency.m_PhysicalName = "Appt_Rec_Freq";
                 FieldList.Add(this.RecurringFrequency);
             }
@@ -639,12 +639,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringOccurrences == null)
             {
-                string str26 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str26 = "Recurring Occurrences";
+                    sDisplayName = "Recurring Occurrences";
                 }
-                this.RecurringOccurrences = new MxInteger("RecurringOccurrences", str26, 0, 0x20, true);
+                this.RecurringOccurrences = new MxInteger("RecurringOccurrences", sDisplayName, 0, 0x20, true);
                 this.RecurringOccurrences.m_PhysicalName = "Appt_Num_Occur";
                 FieldList.Add(this.RecurringOccurrences);
             }
@@ -654,12 +654,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringDayOfWeek == null)
             {
-                string str27 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str27 = "Recurring Day of Week";
+                    sDisplayName = "Recurring Day of Week";
                 }
-                this.RecurringDayOfWeek = new MxInteger("RecurringDayOfWeek", str27, 0, 6, true);
+                this.RecurringDayOfWeek = new MxInteger("RecurringDayOfWeek", sDisplayName, 0, 6, true);
                 this.RecurringDayOfWeek.m_PhysicalName = "Appt_Day_Of_Week";
                 FieldList.Add(this.RecurringDayOfWeek);
             }
@@ -669,12 +669,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringSkipWeekend == null)
             {
-                string str28 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str28 = "Recurring Skip Weekend";
+                    sDisplayName = "Recurring Skip Weekend";
                 }
-                this.RecurringSkipWeekend = new MxInteger("RecurringSkipWeekend", str28, 0, 1, true);
+                this.RecurringSkipWeekend = new MxInteger("RecurringSkipWeekend", sDisplayName, 0, 1, true);
                 this.RecurringSkipWeekend.m_PhysicalName = "Skip_Weekend";
                 FieldList.Add(this.RecurringSkipWeekend);
             }
@@ -684,12 +684,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringMoveToWeekday == null)
             {
-                string str29 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str29 = "Recurring Move To Weekday";
+                    sDisplayName = "Recurring Move To Weekday";
                 }
-                this.RecurringMoveToWeekday = new MxInteger("RecurringMoveToWeekday", str29, 0, 1, true);
+                this.RecurringMoveToWeekday = new MxInteger("RecurringMoveToWeekday", sDisplayName, 0, 1, true);
                 this.RecurringMoveToWeekday.m_PhysicalName = "Move_To_Weekday";
                 FieldList.Add(this.RecurringMoveToWeekday);
             }
@@ -699,12 +699,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringStartDate == null)
             {
-                string str30 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str30 = "Recurring Start Date";
+                    sDisplayName = "Recurring Start Date";
                 }
-                this.RecurringStartDate = new MxDateTime("RecurringStartDate", str30, true, true);
+                this.RecurringStartDate = new MxDateTime("RecurringStartDate", sDisplayName, true, true);
                 this.RecurringStartDate.m_PhysicalName = "Rec_Start_Date";
                 FieldList.Add(this.RecurringStartDate);
             }
@@ -714,12 +714,12 @@ namespace Valraria.Data {
             }
             if (this.RecurringEndDate == null)
             {
-                string str31 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str31 = "Recurring End Date";
+                    sDisplayName = "Recurring End Date";
                 }
-                this.RecurringEndDate = new MxDateTime("RecurringEndDate", str31, true, true);
+                this.RecurringEndDate = new MxDateTime("RecurringEndDate", sDisplayName, true, true);
                 this.RecurringEndDate.m_PhysicalName = "Rec_End_Date";
                 FieldList.Add(this.RecurringEndDate);
             }
@@ -729,12 +729,12 @@ namespace Valraria.Data {
             }
             if (this.CreationDate == null)
             {
-                string str32 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str32 = "Date Created";
+                    sDisplayName = "Date Created";
                 }
-                this.CreationDate = new MxDateTime("CreationDate", str32, false, false);
+                this.CreationDate = new MxDateTime("CreationDate", sDisplayName, false, false);
                 this.CreationDate.m_PhysicalName = "Create_Date";
                 FieldList.Add(this.CreationDate);
             }
@@ -744,12 +744,12 @@ namespace Valraria.Data {
             }
             if (this.Creator == null)
             {
-                string str33 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str33 = "Creator";
+                    sDisplayName = "Creator";
                 }
-                this.Creator = new MxString("Creator", str33, 0, 500, false);
+                this.Creator = new MxString("Creator", sDisplayName, 0, 500, false);
                 this.Creator.m_PhysicalName = "Creator_Id";
                 FieldList.Add(this.Creator);
             }
@@ -759,12 +759,12 @@ namespace Valraria.Data {
             }
             if (this.Organizer == null)
             {
-                string str34 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str34 = "Organizer";
+                    sDisplayName = "Organizer";
                 }
-                this.Organizer = new MxString("Organizer", str34, 0, 500, true);
+                this.Organizer = new MxString("Organizer", sDisplayName, 0, 500, true);
                 this.Organizer.m_PhysicalName = "Organizer_Id";
                 FieldList.Add(this.Organizer);
             }
@@ -774,12 +774,12 @@ namespace Valraria.Data {
             }
             if (this.Type == null)
             {
-                string str35 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str35 = "Type";
+                    sDisplayName = "Type";
                 }
-                this.Type = new MxInteger("Type", str35, 0, 0x3b9aca00, false);
+                this.Type = new MxInteger("Type", sDisplayName, 0, 0x3b9aca00, false);
                 this.Type.m_PhysicalName = "Type";
                 FieldList.Add(this.Type);
             }
@@ -789,13 +789,13 @@ namespace Valraria.Data {
             }
             if (this.RecurringId == null)
             {
-                string str36 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str36 = "Recurring Id";
+                    sDisplayName = "Recurring Id";
                 }
                 // RecurringId is the only field whose range allows -1.
-                this.RecurringId = new MxInteger("RecurringId", str36, -1, 0x3b9aca00, false);
+                this.RecurringId = new MxInteger("RecurringId", sDisplayName, -1, 0x3b9aca00, false);
                 this.RecurringId.m_PhysicalName = "Recurring_Id";
                 FieldList.Add(this.RecurringId);
             }
@@ -805,12 +805,12 @@ namespace Valraria.Data {
             }
             if (this.IsRecurring == null)
             {
-                string str37 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str37 = "IsRecurring";
+                    sDisplayName = "IsRecurring";
                 }
-                this.IsRecurring = new MxInteger("IsRecurring", str37, 0, 1, false);
+                this.IsRecurring = new MxInteger("IsRecurring", sDisplayName, 0, 1, false);
                 FieldList.Add(this.IsRecurring);
             }
             else
@@ -819,12 +819,12 @@ namespace Valraria.Data {
             }
             if (this.IsAllDay == null)
             {
-                string str38 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str38 = "IsAllDay";
+                    sDisplayName = "IsAllDay";
                 }
-                this.IsAllDay = new MxInteger("IsAllDay", str38, 0, 1, true);
+                this.IsAllDay = new MxInteger("IsAllDay", sDisplayName, 0, 1, true);
                 FieldList.Add(this.IsAllDay);
             }
             else
@@ -833,12 +833,12 @@ namespace Valraria.Data {
             }
             if (this.IsGroup == null)
             {
-                string str39 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str39 = "IsGroup";
+                    sDisplayName = "IsGroup";
                 }
-                this.IsGroup = new MxInteger("IsGroup", str39, 0, 1, false);
+                this.IsGroup = new MxInteger("IsGroup", sDisplayName, 0, 1, false);
                 // IsGroup shares the physical name Type with the Type field, and the loader
                 // derives it from the Type column.
                 this.IsGroup.m_PhysicalName = "Type";
@@ -850,12 +850,12 @@ namespace Valraria.Data {
             }
             if (this.Private == null)
             {
-                string str40 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str40 = "Private";
+                    sDisplayName = "Private";
                 }
-                this.Private = new MxInteger("Private", str40, 0, 1, true);
+                this.Private = new MxInteger("Private", sDisplayName, 0, 1, true);
                 this.Private.m_PhysicalName = "Private";
                 FieldList.Add(this.Private);
             }
@@ -865,12 +865,12 @@ namespace Valraria.Data {
             }
             if (this.EntityType == null)
             {
-                string str41 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str41 = "Entity Type";
+                    sDisplayName = "Entity Type";
                 }
-                this.EntityType = new MxInteger("EntityType", str41, 0, 0x63, false);
+                this.EntityType = new MxInteger("EntityType", sDisplayName, 0, 0x63, false);
                 this.EntityType.m_PhysicalName = "Entity_Type";
                 FieldList.Add(this.EntityType);
             }
@@ -880,12 +880,12 @@ namespace Valraria.Data {
             }
             if (this.ParentKey == null)
             {
-                string str42 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str42 = "Parent Key";
+                    sDisplayName = "Parent Key";
                 }
-                this.ParentKey = new MxString("ParentKey", str42, 0, 500, true);
+                this.ParentKey = new MxString("ParentKey", sDisplayName, 0, 500, true);
                 FieldList.Add(this.ParentKey);
             }
             else
@@ -894,12 +894,12 @@ namespace Valraria.Data {
             }
             if (this.PlanId == null)
             {
-                string str43 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str43 = "Plan Id";
+                    sDisplayName = "Plan Id";
                 }
-                this.PlanId = new MxString("PlanId", str43, 0, 60, false);
+                this.PlanId = new MxString("PlanId", sDisplayName, 0, 60, false);
                 this.PlanId.m_PhysicalName = "Plan_Id";
                 FieldList.Add(this.PlanId);
             }
@@ -909,12 +909,12 @@ namespace Valraria.Data {
             }
             if (this.PlanNumber == null)
             {
-                string str44 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str44 = "Plan Number";
+                    sDisplayName = "Plan Number";
                 }
-                this.PlanNumber = new MxInteger("PlanNumber", str44, 0, 0xea5f, false);
+                this.PlanNumber = new MxInteger("PlanNumber", sDisplayName, 0, 0xea5f, false);
                 this.PlanNumber.m_PhysicalName = "Plan_Number";
                 FieldList.Add(this.PlanNumber);
             }
@@ -924,12 +924,12 @@ namespace Valraria.Data {
             }
             if (this.ScheduledStartTime == null)
             {
-                string str45 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str45 = "Date";
+                    sDisplayName = "Date";
                 }
-                this.ScheduledStartTime = new MxString("ScheduledStartTime", str45, 0, 20, true);
+                this.ScheduledStartTime = new MxString("ScheduledStartTime", sDisplayName, 0, 20, true);
                 FieldList.Add(this.ScheduledStartTime);
             }
             else
@@ -938,12 +938,12 @@ namespace Valraria.Data {
             }
             if (this.ScheduledEndTime == null)
             {
-                string str46 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str46 = "Date";
+                    sDisplayName = "Date";
                 }
-                this.ScheduledEndTime = new MxString("ScheduledEndTime", str46, 0, 20, true);
+                this.ScheduledEndTime = new MxString("ScheduledEndTime", sDisplayName, 0, 20, true);
                 FieldList.Add(this.ScheduledEndTime);
             }
             else
@@ -952,12 +952,12 @@ namespace Valraria.Data {
             }
             if (this.DateOffset == null)
             {
-                string str47 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str47 = "Date Offset";
+                    sDisplayName = "Date Offset";
                 }
-                this.DateOffset = new MxInteger("DateOffset", str47, -999, 0x3e7, true);
+                this.DateOffset = new MxInteger("DateOffset", sDisplayName, -999, 0x3e7, true);
                 FieldList.Add(this.DateOffset);
             }
             else
@@ -966,12 +966,12 @@ namespace Valraria.Data {
             }
             if (this.DateOffsetUnit == null)
             {
-                string str48 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str48 = "Date Offset Unit";
+                    sDisplayName = "Date Offset Unit";
                 }
-                this.DateOffsetUnit = new MxInteger("DateOffsetUnit", str48, 0, 0x63, true);
+                this.DateOffsetUnit = new MxInteger("DateOffsetUnit", sDisplayName, 0, 0x63, true);
                 FieldList.Add(this.DateOffsetUnit);
             }
             else
@@ -980,12 +980,12 @@ namespace Valraria.Data {
             }
             if (this.PersonalActivity == null)
             {
-                string str49 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str49 = "Personal Activity";
+                    sDisplayName = "Personal Activity";
                 }
-                this.PersonalActivity = new MxInteger("PersonalActivity", str49, 0, 1, true);
+                this.PersonalActivity = new MxInteger("PersonalActivity", sDisplayName, 0, 1, true);
                 FieldList.Add(this.PersonalActivity);
             }
             else
@@ -994,12 +994,12 @@ namespace Valraria.Data {
             }
             if (this.LeadKey == null)
             {
-                string str50 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str50 = "LeadKey";
+                    sDisplayName = "LeadKey";
                 }
-                this.LeadKey = new MxString("LeadKey", str50, 0, 500, true);
+                this.LeadKey = new MxString("LeadKey", sDisplayName, 0, 500, true);
                 FieldList.Add(this.LeadKey);
             }
             else
@@ -1008,12 +1008,12 @@ namespace Valraria.Data {
             }
             if (this.LeadId == null)
             {
-                string str51 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str51 = "Lead Id";
+                    sDisplayName = "Lead Id";
                 }
-                this.LeadId = new MxString("LeadId", str51, 0, 60, false);
+                this.LeadId = new MxString("LeadId", sDisplayName, 0, 60, false);
                 this.LeadId.m_PhysicalName = "Lead_Id";
                 FieldList.Add(this.LeadId);
             }
@@ -1023,12 +1023,12 @@ namespace Valraria.Data {
             }
             if (this.LeadNumber == null)
             {
-                string str52 = "";
+                string sDisplayName = "";
                 if (base.populateFieldLabels)
                 {
-                    str52 = "Lead Number";
+                    sDisplayName = "Lead Number";
                 }
-                this.LeadNumber = new MxInteger("LeadNumber", str52, 0, 0xea5f, false);
+                this.LeadNumber = new MxInteger("LeadNumber", sDisplayName, 0, 0xea5f, false);
                 this.LeadNumber.m_PhysicalName = "Lead_Number";
                 FieldList.Add(this.LeadNumber);
             }
