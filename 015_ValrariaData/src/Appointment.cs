@@ -1040,17 +1040,17 @@ namespace Valraria.Data {
             // option lists, while RSVP and frequency are restricted to their lists.
             this.DateTime.m_bMandatory = true;
             this.Text.m_bMandatory = true;
-            int num = Convert.ToInt32(OptionListID.OPTIONLIST_ACTIVITY_SUBJECT);
-            this.Text.m_iOptionListId = num;
+            int optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_ACTIVITY_SUBJECT);
+            this.Text.m_iOptionListId = optionListId;
             this.Text.m_bOptionListExclusive = false;
-            num = Convert.ToInt32(OptionListID.OPTIONLIST_APP_PRIORITY);
-            this.Priority.m_iOptionListId = num;
+            optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_APP_PRIORITY);
+            this.Priority.m_iOptionListId = optionListId;
             this.Priority.m_bOptionListExclusive = false;
-            num = Convert.ToInt32(OptionListID.OPTIONLIST_APP_RSVP);
-            this.Rsvp.m_iOptionListId = num;
+            optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_APP_RSVP);
+            this.Rsvp.m_iOptionListId = optionListId;
             this.Rsvp.m_bOptionListExclusive = true;
-            num = Convert.ToInt32(OptionListID.OPTIONLIST_APP_REQ_FREQ);
-            this.RecurringFrequency.m_iOptionListId = num;
+            optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_APP_REQ_FREQ);
+            this.RecurringFrequency.m_iOptionListId = optionListId;
             this.RecurringFrequency.m_bOptionListExclusive = true;
             // Defaults are an email lead of 360 minutes (six hours) and an alert lead of 30
             // minutes. EntityType -1 means no parent has been applied yet.
