@@ -1154,21 +1154,16 @@ namespace Valraria.Data {
             else if (key.IsForObject(ar.coe(19326)) || key.IsForObject(ar.coe(19219)) || key.IsForObject(ar.coe(19210)))
             {
                 this.ParentKey.m_sValue = sParentKey;
-                string str8 = key.Value1;
-                this.MasterId.m_sValue = str8;
+                this.MasterId.m_sValue = key.Value1;
                 // Convert.ToInt32 throws if the key's second part is not numeric.
-                int num3 = Convert.ToInt32(key.Value2);
-                this.MasterNumber.m_iValue = num3;
-                int data = MxAbObject.GetEntityTypeFromKey(sParentKey, false);
-                this.EntityType.m_iValue = data;
+                this.MasterNumber.m_iValue = Convert.ToInt32(key.Value2);
+                this.EntityType.m_iValue = MxAbObject.GetEntityTypeFromKey(sParentKey, false);
             }
             else if (key.IsForObject("LeadBook"))
             {
                 this.LeadKey.m_sValue = sParentKey;
-                string str10 = key.Value1;
-                this.LeadId.m_sValue = str10;
-                int num7 = Convert.ToInt32(key.Value2);
-                this.LeadNumber.m_iValue = num7;
+                this.LeadId.m_sValue = key.Value1;
+                this.LeadNumber.m_iValue = Convert.ToInt32(key.Value2);
                 this.ParentKey.m_sValue = "";
                 this.MasterId.m_sValue = "";
                 this.MasterNumber.m_iValue = 0;
@@ -1176,12 +1171,10 @@ namespace Valraria.Data {
             }
             else if (key.IsForObject("ActivityKey"))
             {
-                string str9 = key.Value1;
-                this.PlanId.m_sValue = str9;
+                this.PlanId.m_sValue = key.Value1;
                 // A new template activity takes its PlanNumber from ActionPlanAccess and rebuilds
                 // its key, which then has the ACTIVITYKEY form.
-                int num5 = ActionPlanAccess.GetUniqueIntegerNumber();
-                this.PlanNumber.m_iValue = num5;
+                this.PlanNumber.m_iValue = ActionPlanAccess.GetUniqueIntegerNumber();
                 this.IsActionPlanTemplateActivity = true;
                 this.IsTemplated = true;
                 this.ComposeKeyString();
