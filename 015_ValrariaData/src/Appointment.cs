@@ -1099,7 +1099,6 @@ namespace Valraria.Data {
         /// </summary>
         public string GetRSVPName(int idx)
         {
-            string str = "";
             switch (idx)
             {
                 case 0:
@@ -1130,7 +1129,7 @@ namespace Valraria.Data {
                     }
                     return "New Time Suggested";
             }
-            return str;
+            return "";
         }
 
         /// <summary>
