@@ -1248,15 +1248,15 @@ namespace Valraria.Data {
                 while (index < a.m_pUsers.Count);
             }
             this.m_pResources = new AppMemberList();
-            int num2 = 0;
-            if (num2 < a.m_pResources.Count)
+            int resourceIndex = 0;
+            if (resourceIndex < a.m_pResources.Count)
             {
                 do
                 {
-                    this.m_pResources.Add(a.m_pResources[num2]);
-                    num2++;
+                    this.m_pResources.Add(a.m_pResources[resourceIndex]);
+                    resourceIndex++;
                 }
-                while (num2 < a.m_pResources.Count);
+                while (resourceIndex < a.m_pResources.Count);
             }
             this.m_pLocations = a.m_pLocations;
         }
