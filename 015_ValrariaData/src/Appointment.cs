@@ -1525,34 +1525,34 @@ namespace Valraria.Data {
             }
             // Builds Flags with the same bit layout the template loader reads. Only a field value
             // of exactly 1 sets its bit.
-            int num5 = 0;
+            int templateFlags = 0;
             if (1 == this.Alarm.m_iValue)
             {
-                num5 = 1;
+                templateFlags = 1;
             }
             if (1 == this.Email.m_iValue)
             {
-                num5 |= 2;
+                templateFlags |= 2;
             }
             if (1 == this.Completed.m_iValue)
             {
-                num5 |= 4;
+                templateFlags |= 4;
             }
             if (1 == this.Private.m_iValue)
             {
-                num5 |= 8;
+                templateFlags |= 8;
             }
             if (1 == this.PersonalActivity.m_iValue)
             {
-                num5 |= 16;
+                templateFlags |= 16;
             }
             if (1 == this.PegboardState.m_iValue)
             {
-                num5 |= 0x40;
+                templateFlags |= 0x40;
             }
-            if (FieldPublicEqual(pATable.Flags, num5, ref bDiff))
+            if (FieldPublicEqual(pATable.Flags, templateFlags, ref bDiff))
             {
-                pATable.Flags = num5;
+                pATable.Flags = templateFlags;
             }
             return true;
         }
