@@ -1651,12 +1651,12 @@ namespace Valraria.Data {
             this.UpdateMasterFromParentKey();
             if (0 < this.LeadKey.m_sValue.Length)
             {
-                MxKey key2 = new MxKey(this.LeadKey.m_sValue);
-                if (key2.IsForObject("LeadBook"))
+                MxKey leadKey = new MxKey(this.LeadKey.m_sValue);
+                if (leadKey.IsForObject("LeadBook"))
                 {
-                    this.LeadId.m_sValue = key2.Value1;
+                    this.LeadId.m_sValue = leadKey.Value1;
                     // int.Parse throws if the lead key's second part is not numeric.
-                    this.LeadNumber.m_iValue = int.Parse(key2.Value2);
+                    this.LeadNumber.m_iValue = int.Parse(leadKey.Value2);
                 }
                 else
                 {
@@ -1748,12 +1748,12 @@ namespace Valraria.Data {
             }
             // The old Completed value is kept so that the alert is cleared only on a transition to
             // completed, not every time an already completed row is saved.
-            int num17 = pATable.Completed;
+            int storedCompleted = pATable.Completed;
             if (FieldPublicEqual(pATable.Completed, this.Completed.m_iValue, ref bDiff))
             {
                 pATable.Completed = this.Completed.m_iValue;
             }
-            if ((1 == this.Completed.m_iValue) && (num17 != 1) && FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
+            if ((1 == this.Completed.m_iValue) && (storedCompleted != 1) && FieldPublicEqual(pATable.Alert_Flag, 0, ref bDiff))
             {
                 pATable.Alert_Flag = 0;
             }
