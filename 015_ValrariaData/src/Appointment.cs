@@ -2071,7 +2071,7 @@ namespace Valraria.Data {
         internal bool Organize(IActionTemplateTbl pATable, AppointmentAccess Accessor)
         {
             AppMember member = new AppMember();
-            AppMember member2 = null;
+            AppMember knownMember = null;
             switch (pATable.Owner_Type)
             {
                 case 0:
@@ -2081,8 +2081,8 @@ namespace Valraria.Data {
                     Hashtable users = Accessor.GetColorTable();
                     if (users.ContainsKey(localName))
                     {
-                        member2 = users[localName] as AppMember;
-                        localName = member2.DisplayName;
+                        knownMember = users[localName] as AppMember;
+                        localName = knownMember.DisplayName;
                     }
                     // A user whose display name is "INVALID" is shown with the localized
                     // "UNASSIGNED" label.
@@ -2093,14 +2093,14 @@ namespace Valraria.Data {
                     }
                     member.ComposeKey("USER", pATable.Owner_Id);
                     member.InternalDisplayName = localName;
-                    string data = pATable.Owner_Id;
-                    member.Id = data;
-                    if (member2 != null)
+                    string ownerId = pATable.Owner_Id;
+                    member.Id = ownerId;
+                    if (knownMember != null)
                     {
-                        member.ColorRef = member2.ColorRef;
-                        member.LegendCheck = member2.LegendCheck;
+                        member.ColorRef = knownMember.ColorRef;
+                        member.LegendCheck = knownMember.LegendCheck;
                     }
-                    if (0 < data.Length)
+                    if (0 < ownerId.Length)
                     {
                         IEnumerator enumerator = this.m_pUsers.GetEnumerator();
                         while (enumerator.MoveNext())
@@ -2121,28 +2121,28 @@ namespace Valraria.Data {
                 case 1:
                 {
                     member.Id = pATable.Owner_Id;
-                    string str2 = "";
+                    string locationName = "";
                     AppMemberList allLocations = Accessor.GetAllLocations();
                     for (int index = 0; index < allLocations.Count; index++)
                     {
                         if (0 == string.Compare(member.Id, allLocations[index].m_key.Value))
                         {
-                            member2 = allLocations[index];
-                            str2 = allLocations[index].DisplayName;
+                            knownMember = allLocations[index];
+                            locationName = allLocations[index].DisplayName;
                             break;
                         }
                     }
                     member.ComposeKey("LOC", pATable.Owner_Id);
-                    member.InternalDisplayName = str2;
+                    member.InternalDisplayName = locationName;
                     member.Id = pATable.Owner_Id;
-                    if (member2 != null)
+                    if (knownMember != null)
                     {
-                        member.ColorRef = member2.ColorRef;
-                        member.LegendCheck = member2.LegendCheck;
+                        member.ColorRef = knownMember.ColorRef;
+                        member.LegendCheck = knownMember.LegendCheck;
                     }
                     // Only the first location is kept. A location that cannot be found (empty
                     // name) is never added.
-                    if ((str2.Length > 0) && (0 == this.m_pLocations.Count))
+                    if ((locationName.Length > 0) && (0 == this.m_pLocations.Count))
                     {
                         this.m_pLocations.Add(member);
                     }
@@ -2151,32 +2151,32 @@ namespace Valraria.Data {
                 case 2:
                 {
                     member.Id = pATable.Owner_Id;
-                    string str5 = "";
-                    AppMemberList list3 = Accessor.GetAllResources();
-                    for (int num2 = 0; num2 < list3.Count; num2++)
+                    string resourceName = "";
+                    AppMemberList allResources = Accessor.GetAllResources();
+                    for (int index = 0; index < allResources.Count; index++)
                     {
-                        if (0 == string.Compare(member.Id, list3[num2].m_key.Value))
+                        if (0 == string.Compare(member.Id, allResources[index].m_key.Value))
                         {
-                            member2 = list3[num2];
-                            str5 = list3[num2].DisplayName;
+                            knownMember = allResources[index];
+                            resourceName = allResources[index].DisplayName;
                             break;
                         }
                     }
                     member.ComposeKey("RES", pATable.Owner_Id);
-                    member.InternalDisplayName = str5;
+                    member.InternalDisplayName = resourceName;
                     member.Id = pATable.Owner_Id;
-                    if (member2 != null)
+                    if (knownMember != null)
                     {
-                        member.ColorRef = member2.ColorRef;
-                        member.LegendCheck = member2.LegendCheck;
+                        member.ColorRef = knownMember.ColorRef;
+                        member.LegendCheck = knownMember.LegendCheck;
                     }
-                    if (str5.Length > 0)
+                    if (resourceName.Length > 0)
                     {
-                        IEnumerator enumerator2 = this.m_pResources.GetEnumerator();
-                        while (enumerator2.MoveNext())
+                        IEnumerator enumerator = this.m_pResources.GetEnumerator();
+                        while (enumerator.MoveNext())
                         {
-                            AppMember member3 = enumerator2.Current as AppMember;
-                            if (0 == member3.Id.CompareTo(member.Id))
+                            AppMember current = enumerator.Current as AppMember;
+                            if (0 == current.Id.CompareTo(member.Id))
                             {
                                 return true;
                             }
@@ -2204,32 +2204,32 @@ namespace Valraria.Data {
         internal bool Organize(IAppointments pATable, AppointmentAccess Accessor)
         {
             AppMember member = new AppMember();
-            AppMember member2 = null;
+            AppMember knownMember = null;
             switch (pATable.Owner_Type)
             {
                 case 0:
                 {
-                    string data = pATable.Owner_Id;
-                    string localName = data;
-                    member.Id = data;
+                    string ownerId = pATable.Owner_Id;
+                    string localName = ownerId;
+                    member.Id = ownerId;
                     Hashtable users = Accessor.GetColorTable();
-                    if (users.ContainsKey(data))
+                    if (users.ContainsKey(ownerId))
                     {
-                        member2 = users[data] as AppMember;
-                        localName = member2.DisplayName;
+                        knownMember = users[ownerId] as AppMember;
+                        localName = knownMember.DisplayName;
                     }
-                    member.ComposeKey("USER", data);
+                    member.ComposeKey("USER", ownerId);
                     member.InternalDisplayName = localName;
                     // The user's RSVP comes from the row, so each attendee row carries that user's
                     // own response.
                     member.InternalValueRsvp = pATable.Rsvp;
-                    member.Id = data;
-                    if (member2 != null)
+                    member.Id = ownerId;
+                    if (knownMember != null)
                     {
-                        member.ColorRef = member2.ColorRef;
-                        member.LegendCheck = member2.LegendCheck;
+                        member.ColorRef = knownMember.ColorRef;
+                        member.LegendCheck = knownMember.LegendCheck;
                     }
-                    if (0 < data.Length)
+                    if (0 < ownerId.Length)
                     {
                         IEnumerator enumerator = this.m_pUsers.GetEnumerator();
                         while (enumerator.MoveNext())
@@ -2249,26 +2249,26 @@ namespace Valraria.Data {
                     // Location and resource ids from appointment rows are upper-cased before
                     // matching against the known lists. Template rows are matched as stored.
                     member.Id = pATable.Owner_Id.ToUpper();
-                    string str2 = "";
+                    string locationName = "";
                     AppMemberList allLocations = Accessor.GetAllLocations();
                     for (int index = 0; index < allLocations.Count; index++)
                     {
                         if (0 == string.Compare(member.Id, allLocations[index].m_key.Value))
                         {
-                            member2 = allLocations[index];
-                            str2 = allLocations[index].DisplayName;
+                            knownMember = allLocations[index];
+                            locationName = allLocations[index].DisplayName;
                             break;
                         }
                     }
                     member.ComposeKey("LOC", pATable.Owner_Id);
-                    member.InternalDisplayName = str2;
+                    member.InternalDisplayName = locationName;
                     member.Id = pATable.Owner_Id.ToUpper();
-                    if (member2 != null)
+                    if (knownMember != null)
                     {
-                        member.ColorRef = member2.ColorRef;
-                        member.LegendCheck = member2.LegendCheck;
+                        member.ColorRef = knownMember.ColorRef;
+                        member.LegendCheck = knownMember.LegendCheck;
                     }
-                    if ((str2.Length > 0) && (0 == this.m_pLocations.Count))
+                    if ((locationName.Length > 0) && (0 == this.m_pLocations.Count))
                     {
                         this.m_pLocations.Add(member);
                     }
@@ -2277,32 +2277,32 @@ namespace Valraria.Data {
                 case 2:
                 {
                     member.Id = pATable.Owner_Id.ToUpper();
-                    string str5 = "";
-                    AppMemberList list3 = Accessor.GetAllResources();
-                    for (int num2 = 0; num2 < list3.Count; num2++)
+                    string resourceName = "";
+                    AppMemberList allResources = Accessor.GetAllResources();
+                    for (int index = 0; index < allResources.Count; index++)
                     {
-                        if (0 == string.Compare(member.Id, list3[num2].m_key.Value))
+                        if (0 == string.Compare(member.Id, allResources[index].m_key.Value))
                         {
-                            member2 = list3[num2];
-                            str5 = list3[num2].DisplayName;
+                            knownMember = allResources[index];
+                            resourceName = allResources[index].DisplayName;
                             break;
                         }
                     }
                     member.ComposeKey("RES", pATable.Owner_Id);
-                    member.InternalDisplayName = str5;
+                    member.InternalDisplayName = resourceName;
                     member.Id = pATable.Owner_Id.ToUpper();
-                    if (member2 != null)
+                    if (knownMember != null)
                     {
-                        member.ColorRef = member2.ColorRef;
-                        member.LegendCheck = member2.LegendCheck;
+                        member.ColorRef = knownMember.ColorRef;
+                        member.LegendCheck = knownMember.LegendCheck;
                     }
-                    if (str5.Length > 0)
+                    if (resourceName.Length > 0)
                     {
-                        IEnumerator enumerator2 = this.m_pResources.GetEnumerator();
-                        while (enumerator2.MoveNext())
+                        IEnumerator enumerator = this.m_pResources.GetEnumerator();
+                        while (enumerator.MoveNext())
                         {
-                            AppMember member3 = enumerator2.Current as AppMember;
-                            if (0 == member3.Id.CompareTo(member.Id))
+                            AppMember current = enumerator.Current as AppMember;
+                            if (0 == current.Id.CompareTo(member.Id))
                             {
                                 return true;
                             }
