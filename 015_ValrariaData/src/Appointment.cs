@@ -2734,12 +2734,12 @@ namespace Valraria.Data {
             // First step: move at least one period forward so the search never returns the
             // occurrence passed in. Weekly (1) moves 7 days, yearly (4) moves one year, and every
             // other frequency moves one day before the per-frequency adjustment below.
-            int num = this.RecurringFrequency.m_iValue;
-            if (num == 1)
+            int frequency = this.RecurringFrequency.m_iValue;
+            if (frequency == 1)
             {
                 AppTime = AppTime.AddDays(7.0);
             }
-            else if (num != 4)
+            else if (frequency != 4)
             {
                 AppTime = AppTime.AddDays(1.0);
             }
