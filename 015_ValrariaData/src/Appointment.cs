@@ -2915,14 +2915,14 @@ namespace Valraria.Data {
         private void MoveToMonthlyWeekday(ref System.DateTime AppTime)
         {
             int day = AppTime.Day;
-            int num4 = System.DateTime.DaysInMonth(AppTime.Year, AppTime.Month);
-            int num5 = 0;
+            int daysInMonth = System.DateTime.DaysInMonth(AppTime.Year, AppTime.Month);
+            int count = 0;
             // Last-weekday branch: walk back from the month end to the target weekday. If that
             // date is before the start day, advance to the next month, reset the start day to 1
             // and recompute that month's length.
             while (this.RecurringOccurrences.m_iValue == 4)
             {
-                AppTime = AppTime.AddDays((double) (num4 - AppTime.Day));
+                AppTime = AppTime.AddDays((double) (daysInMonth - AppTime.Day));
                 while ((int) AppTime.DayOfWeek != this.RecurringDayOfWeek.m_iValue)
                 {
                     AppTime = AppTime.AddDays(-1.0);
@@ -2931,9 +2931,9 @@ namespace Valraria.Data {
                 {
                     return;
                 }
-                AppTime = AppTime.AddDays((double) ((num4 - AppTime.Day) + 1));
+                AppTime = AppTime.AddDays((double) ((daysInMonth - AppTime.Day) + 1));
                 day = AppTime.Day;
-                num4 = System.DateTime.DaysInMonth(AppTime.Year, AppTime.Month);
+                daysInMonth = System.DateTime.DaysInMonth(AppTime.Year, AppTime.Month);
             }
             int month = AppTime.Month;
             // Nth-weekday branch: rewind to the 1st and count matching weekdays. The first match
@@ -2943,17 +2943,17 @@ namespace Valraria.Data {
             {
                 if ((int) AppTime.DayOfWeek == this.RecurringDayOfWeek.m_iValue)
                 {
-                    num5++;
+                    count++;
                 }
-                if (num5 == (this.RecurringOccurrences.m_iValue + 1))
+                if (count == (this.RecurringOccurrences.m_iValue + 1))
                 {
                     // A match before the start day moves the search into the next month, with the
-                    // lower bound reset to 1. num4 keeps the starting month's length here.
+                    // lower bound reset to 1. daysInMonth keeps the starting month's length here.
                     if (AppTime.Day >= day)
                     {
                         return;
                     }
-                    AppTime = AppTime.AddDays((double) (num4 - AppTime.Day));
+                    AppTime = AppTime.AddDays((double) (daysInMonth - AppTime.Day));
                     day = 1;
                 }
                 AppTime = AppTime.AddDays(1.0);
@@ -2961,7 +2961,7 @@ namespace Valraria.Data {
                 // own 1st.
                 if (AppTime.Month != month)
                 {
-                    num5 = 0;
+                    count = 0;
                     month = AppTime.Month;
                 }
             }
