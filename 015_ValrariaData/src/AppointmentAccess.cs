@@ -224,7 +224,7 @@ namespace Valraria.Data {
           // end_time must be at least one second after the start, so an appointment that ends
           // exactly at the start is left out. For example, a start of 09:00:00 gives an end_time
           // lower bound of 09:00:01.
-          DateTime invariantCulture = dateTime.AddSeconds(1.0);
+          DateTime minimumEndTime = dateTime.AddSeconds(1.0);
           this.m_pAppointments.SubFilterStart(false, false);
           this.m_pAppointments.SetRange("occurs", (object)sStartDateTime, (object)MxDateTime.ToSearchString(sEndDateTime));
           if (this.m_bIncludeOverdue)
@@ -238,7 +238,7 @@ namespace Valraria.Data {
           }
           // The end_time bound is formatted as "yyyy-MM-dd HH:mm:ss" no matter how sStartDateTime
           // was written.
-          this.m_pAppointments.SetRange("end_time", (object)invariantCulture.ToString("yyyy-MM-dd HH:mm:ss"), (object)MxDateTime.ToSearchString(sEndDateTime));
+          this.m_pAppointments.SetRange("end_time", (object)minimumEndTime.ToString("yyyy-MM-dd HH:mm:ss"), (object)MxDateTime.ToSearchString(sEndDateTime));
           this.m_pAppointments.SubFilterEnd();
         }
         if (0 < sOwnerKey.Length)
@@ -275,47 +275,47 @@ namespace Valraria.Data {
         }
         // Set when both a parent and plans are given. It wraps the parent and plan filters in one
         // outer group, which is closed after the plan block.
-        bool flag2 = false;
+        bool parentAndPlanGroup = false;
         if (0 < sParentKey.Length)
         {
           if (0 < PlanKeys.Count)
           {
             this.m_pAppointments.SubFilterStart(false, false);
-            flag2 = true;
+            parentAndPlanGroup = true;
           }
-          MxKey mxKey1 = new MxKey(sParentKey);
-          if (mxKey1.IsForObject("AbEntry") || mxKey1.IsForObject("AbMemb") || mxKey1.IsForObject("AbCInfo") || mxKey1.IsForObject("AbClient"))
+          MxKey parentKey = new MxKey(sParentKey);
+          if (parentKey.IsForObject("AbEntry") || parentKey.IsForObject("AbMemb") || parentKey.IsForObject("AbCInfo") || parentKey.IsForObject("AbClient"))
           {
-            string str4 = mxKey1.Value1;
-            int int32_1 = int.Parse(mxKey1.Value2);
+            string clientId = parentKey.Value1;
+            int contactNumber = int.Parse(parentKey.Value2);
             this.m_pAppointments.SubFilterStart(true, false);
-            this.m_pAppointments.Client_Id = str4;
+            this.m_pAppointments.Client_Id = clientId;
             // For AbClient keys, or when contact appointments are not wanted, the filter narrows
             // to the single contact number. Otherwise every contact of the client matches.
-            if (!IncludeContactAppointments || mxKey1.IsForObject("AbClient"))
+            if (!IncludeContactAppointments || parentKey.IsForObject("AbClient"))
             {
-              this.m_pAppointments.Contact_Number = int32_1;
+              this.m_pAppointments.Contact_Number = contactNumber;
             }
             this.m_pAppointments.SubFilterEnd();
           }
-          else if (mxKey1.IsForObject("CustomEntry") || mxKey1.IsForObject("AbLInfo") || mxKey1.IsForObject("AbLMemb"))
+          else if (parentKey.IsForObject("CustomEntry") || parentKey.IsForObject("AbLInfo") || parentKey.IsForObject("AbLMemb"))
           {
-            string str4 = mxKey1.Value1;
-            int int32 = int.Parse(mxKey1.Value2);
+            string masterId = parentKey.Value1;
+            int masterNumber = int.Parse(parentKey.Value2);
             this.m_pAppointments.SubFilterStart(true, false);
-            this.m_pAppointments.Master_Id = str4;
-            this.m_pAppointments.Master_Number = int32;
+            this.m_pAppointments.Master_Id = masterId;
+            this.m_pAppointments.Master_Number = masterNumber;
             this.m_pAppointments.SubFilterEnd();
           }
           else
           {
-            if (!mxKey1.IsForObject("AbLead"))
+            if (!parentKey.IsForObject("AbLead"))
               throw new MxKeyTypeException(sParentKey);
-            string str4 = mxKey1.Value1;
-            int int32 = int.Parse(mxKey1.Value2);
+            string leadId = parentKey.Value1;
+            int leadNumber = int.Parse(parentKey.Value2);
             this.m_pAppointments.SubFilterStart(true, false);
-            this.m_pAppointments.Lead_Id = str4;
-            this.m_pAppointments.Lead_Number = int32;
+            this.m_pAppointments.Lead_Id = leadId;
+            this.m_pAppointments.Lead_Number = leadNumber;
             this.m_pAppointments.SubFilterEnd();
           }
         }
@@ -325,12 +325,12 @@ namespace Valraria.Data {
         {
           if (0 < sParentKey.Length)
           {
-            MxKey mxKey1 = new MxKey(sParentKey);
-            string str4 = mxKey1.Value1;
-            int int32 = int.Parse(mxKey1.Value2);
+            MxKey parentKey = new MxKey(sParentKey);
+            string masterId = parentKey.Value1;
+            int masterNumber = int.Parse(parentKey.Value2);
             this.m_pAppointments.SubFilterStart(true, false);
-            this.m_pAppointments.Master_Id = str4;
-            this.m_pAppointments.Master_Number = int32;
+            this.m_pAppointments.Master_Id = masterId;
+            this.m_pAppointments.Master_Number = masterNumber;
             this.m_pAppointments.SubFilterEnd();
           }
           else
@@ -339,24 +339,24 @@ namespace Valraria.Data {
         else if (0 < PlanKeys.Count)
         {
           this.m_pAppointments.SubFilterStart(false, false);
-          foreach (string str1 in PlanKeys)
+          foreach (string planKey in PlanKeys)
           {
             // Every plan key must be a non-empty Plan key, or the whole read fails.
-            if (0 >= str1.Length)
+            if (0 >= planKey.Length)
               throw new MxKeyTypeException("Plan.ReadListSpecial() - Invalid Plan properties in the Plan array.  Should not be zero in length.");
-            MxKey mxKey = new MxKey(str1);
+            MxKey mxKey = new MxKey(planKey);
             if (!mxKey.IsForObject("Plan"))
-              throw new MxKeyTypeException(str1);
-            string str2 = mxKey.Value1;
-            int int32 = int.Parse(mxKey.Value2);
+              throw new MxKeyTypeException(planKey);
+            string planId = mxKey.Value1;
+            int planNumber = int.Parse(mxKey.Value2);
             this.m_pAppointments.SubFilterStart(true, false);
-            this.m_pAppointments.Plan_Id = str2;
-            this.m_pAppointments.Plan_Number = int32;
+            this.m_pAppointments.Plan_Id = planId;
+            this.m_pAppointments.Plan_Number = planNumber;
             this.m_pAppointments.SubFilterEnd();
           }
           this.m_pAppointments.SubFilterEnd();
         }
-        if (flag2)
+        if (parentAndPlanGroup)
           this.m_pAppointments.SubFilterEnd();
         // The three sort orders keep rows of the same owner together in time order. The merge test
         // below depends on this order.
@@ -429,16 +429,16 @@ namespace Valraria.Data {
               // The key value is Client_Id^Contact_Number; for example, client "X" with contact 2
               // gives "X^2".
               entryKey.Value = string.Concat(this.m_pAppointments.Client_Id, "^", Convert.ToString(this.m_pAppointments.Contact_Number));
-              string str2 = entryKey.ToString();
+              string entryKeyText = entryKey.ToString();
               // The name is added only together with a new key, so m_pAbEntryKeys and
               // m_pAbEntryNames stay index-aligned.
-              if (!appointment.m_pAbEntryKeys.Contains((object)str2))
+              if (!appointment.m_pAbEntryKeys.Contains(entryKeyText))
               {
-                appointment.m_pAbEntryKeys.Add((object)str2);
-                string str4 = this.m_pAppointments.Name;
+                appointment.m_pAbEntryKeys.Add(entryKeyText);
+                string entryName = this.m_pAppointments.Name;
                 if (0 < this.m_pAppointments.First_Name.Length)
-                  str4 = str4 + "," + this.m_pAppointments.First_Name;
-                appointment.m_pAbEntryNames.Add((object)str4);
+                  entryName = entryName + "," + this.m_pAppointments.First_Name;
+                appointment.m_pAbEntryNames.Add(entryName);
               }
               ((IDisposable)entryKey).Dispose();
             }
@@ -447,9 +447,9 @@ namespace Valraria.Data {
               MxKey mxKey = new MxKey();
               mxKey.ObjectName = "AbLead";
               mxKey.Value = string.Concat(this.m_pAppointments.Lead_Id, "^", Convert.ToString(this.m_pAppointments.Lead_Number));
-              string str2 = mxKey.ToString();
-              if (!appointment.m_pLeadKeys.Contains((object)str2))
-                appointment.m_pLeadKeys.Add((object)str2);
+              string leadKeyText = mxKey.ToString();
+              if (!appointment.m_pLeadKeys.Contains(leadKeyText))
+                appointment.m_pLeadKeys.Add(leadKeyText);
               ((IDisposable)mxKey).Dispose();
             }
             // A non-private appointment is editable if its owner is a visible user. A private one
