@@ -131,21 +131,20 @@ namespace Valraria.Data {
     /// <returns>The list of Appointment objects.</returns>
     public AppointmentList ReadListRefresh(ArrayList appointmentKeys, string sStartDate, string sEndDate)
     {
-      AppointmentList l = new AppointmentList();
+      AppointmentList appointmentList = new AppointmentList();
       foreach (object key in appointmentKeys)
       {
         // Each key is read on its own with empty owner and parent keys, and the results are
         // appended in key order. A key that matches nothing adds nothing.
-        string s = key.ToString();
-        string s2 = "";
+        string appointmentKey = key.ToString();
         // The seven-argument overload passes an empty plan list and turns off the contact
         // appointments option.
-        foreach (Appointment ii in this.ReadListSpecial(s, s2, s2, sStartDate, sEndDate, false, 0))
+        foreach (Appointment appointment in this.ReadListSpecial(appointmentKey, "", "", sStartDate, sEndDate, false, 0))
         {
-          l.Add(ii);
+          appointmentList.Add(appointment);
         }
       }
-      return l;
+      return appointmentList;
     }
 
     /// <summary>
@@ -156,9 +155,8 @@ namespace Valraria.Data {
     /// <returns>The list of Appointment objects.</returns>
     public AppointmentList ReadListRefresh(ArrayList appointmentKeys)
     {
-      string s = "";
       // Empty start and end dates skip the date filter entirely.
-      return this.ReadListRefresh(appointmentKeys, s, s);
+      return this.ReadListRefresh(appointmentKeys, "", "");
     }
 
     /// <summary>
