@@ -719,10 +719,10 @@ namespace Valraria.Data {
 				// This date filter has the same shape as in ReadListSpecial, with the same
 				// one-second end_time offset.
 				if (0 < sStartDateTime.Length && 0 < sEndDateTime.Length) {
-					DateTime invariantCulture = DateTime.Parse(sStartDateTime, System.Globalization.CultureInfo.InvariantCulture).AddSeconds(1.0);
+					DateTime minimumEndTime = DateTime.Parse(sStartDateTime, System.Globalization.CultureInfo.InvariantCulture).AddSeconds(1.0);
 					this.m_pAppointments.SubFilterStart(false, false);
 					this.m_pAppointments.SetRange("occurs", sStartDateTime, MxDateTime.ToSearchString(sEndDateTime));
-					this.m_pAppointments.SetRange("end_time",  invariantCulture.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ToSearchString(sEndDateTime));
+					this.m_pAppointments.SetRange("end_time",  minimumEndTime.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ToSearchString(sEndDateTime));
 					this.m_pAppointments.SubFilterEnd();
 
 					// Inside this group, not-completed appointments must occur at the end bound
@@ -731,9 +731,9 @@ namespace Valraria.Data {
 						this.m_pAppointments.SubFilterStart(false, false);
 						this.m_pAppointments.Completed = 0;
 
-						DateTime endCulture = DateTime.Parse(sEndDateTime, System.Globalization.CultureInfo.InvariantCulture).AddSeconds(1.0);
+						DateTime endBoundMinimumEndTime = DateTime.Parse(sEndDateTime, System.Globalization.CultureInfo.InvariantCulture).AddSeconds(1.0);
 						this.m_pAppointments.SetRange("occurs", sEndDateTime, MxDateTime.ToSearchString(sEndDateTime));
-						this.m_pAppointments.SetRange("end_time",  endCulture.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ToSearchString(sEndDateTime));
+						this.m_pAppointments.SetRange("end_time",  endBoundMinimumEndTime.ToString("yyyy-MM-dd HH:mm:ss"), MxDateTime.ToSearchString(sEndDateTime));
 
 						this.m_pAppointments.SubFilterEnd();
 					}
@@ -748,16 +748,16 @@ namespace Valraria.Data {
 					throw new MxKeyTypeException(sOwnerKey);
 				}
 				else {
-					MxKey omxkey = new MxKey(sOwnerKey);
+					MxKey ownerKey = new MxKey(sOwnerKey);
 
-					if (omxkey.IsForObject("User")) {
-            ownerId = omxkey.Value;
+					if (ownerKey.IsForObject("User")) {
+            ownerId = ownerKey.Value;
 					}
-          else if (omxkey.IsForObject(MxKey.GROUP_TAG)) {
-            ownerId = omxkey.Value;
+          else if (ownerKey.IsForObject(MxKey.GROUP_TAG)) {
+            ownerId = ownerKey.Value;
           }
-          else if (omxkey.IsForObject("UserTeam")) {
-            ownerId = omxkey.Value;
+          else if (ownerKey.IsForObject("UserTeam")) {
+            ownerId = ownerKey.Value;
 					}
 				}
         this.m_pAppointments.Owner_Id = ownerId;
@@ -767,16 +767,16 @@ namespace Valraria.Data {
 				//
 				this.m_pAppointments.SetSortOrder("owner");
 				this.m_pAppointments.SetSortOrder("occurs");
-				ArrayList arrayList = new ArrayList();
+				ArrayList seenAppointmentKeys = new ArrayList();
 				if (this.m_pAppointments.Select(0)) {
 					Appointment appointmentFound = (Appointment)null;
 					do {
 						// Rows are de-duplicated by Id^Number. A repeat row only adds its company
 						// and lead keys to the appointment already built.
 						string appKey = string.Concat(this.m_pAppointments.Appointment_Id, "^", this.m_pAppointments.Appointment_Number);
-						if(!arrayList.Contains((object)appKey))
+						if(!seenAppointmentKeys.Contains(appKey))
             {
-							arrayList.Add((object)appKey);
+							seenAppointmentKeys.Add(appKey);
 							appointmentFound = new Appointment();
 							appointmentFound.FindIAppointmentsRecord(this.m_pAppointments, this, true, true);
 							// Errors while building the company and lead keys are swallowed, so
