@@ -20,8 +20,8 @@ namespace Valraria.Data
 		{
 			_rsScheduleName = "";
 			_rsScheduleAssistant = "";
-			MxKey sm_Key = new MxKey(_sScheduleKey);
-			if(!sm_Key.IsForObject(ar.coe(23077)))
+			MxKey scheduleKey = new MxKey(_sScheduleKey);
+			if(!scheduleKey.IsForObject(ar.coe(23077)))
 			{
 				throw new MxKeyTypeException(_sScheduleKey);
 			}
@@ -29,8 +29,8 @@ namespace Valraria.Data
 			while(enumerator.MoveNext())
 			{
 				UdfDefinition udfDefinition = enumerator.Current as UdfDefinition;
-				int num = udfDefinition.m_iTypeId;
-				if(num == 60028)
+				int udfTypeId = udfDefinition.m_iTypeId;
+				if(udfTypeId == 60028)
 				{
 					MxField field = udfDefinition.m_Field;
 					if(field != null)
@@ -38,12 +38,12 @@ namespace Valraria.Data
 						_rsScheduleName = field.ToFriendlyString(m_oObjectCulture);
 					}
 				}
-				else if(num == 60025)
+				else if(udfTypeId == 60025)
 				{
-					MxField field2 = udfDefinition.m_Field;
-					if(field2 != null)
+					MxField field = udfDefinition.m_Field;
+					if(field != null)
 					{
-						_rsScheduleAssistant = field2.ToFriendlyString(m_oObjectCulture);
+						_rsScheduleAssistant = field.ToFriendlyString(m_oObjectCulture);
 					}
 				}
 			}
