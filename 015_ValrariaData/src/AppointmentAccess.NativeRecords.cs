@@ -49,7 +49,7 @@ namespace Valraria.Data
 			}
 		}
 		/// <summary>
-		/// Builds two texts: stringBuilder3 becomes the note body, stringBuilder4 the message
+		/// Builds two texts: noteText becomes the note body, messageText the message
 		/// stored in m_sContextKey, prefixed by the comma-trimmed address list. Any exception is swallowed, so
 		/// a failure leaves m_sContextKey partly built and notes possibly half inserted.
 		/// </summary>
@@ -66,8 +66,8 @@ namespace Valraria.Data
 			{
 				bLogEntries = false;
 			}
-			StringBuilder stringBuilder3 = new StringBuilder();
-			StringBuilder stringBuilder4 = new StringBuilder();
+			StringBuilder noteText = new StringBuilder();
+			StringBuilder messageText = new StringBuilder();
 			bool flag = false;
 			bool flag2 = false;
 			bool flag3 = false;
@@ -90,30 +90,29 @@ namespace Valraria.Data
 			switch(_iOpCode)
 			{
 				case 0:
-					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5889)));
+					noteText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5889)));
 					flag = true;
 					break;
 				case 1:
-					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5906)));
+					noteText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5906)));
 					flag2 = true;
 					break;
 				case 2:
-					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5924)));
+					noteText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5924)));
 					flag3 = true;
 					break;
 				case 3:
-					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5941)));
+					noteText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5941)));
 					flag4 = true;
 					break;
 			}
-			stringBuilder3.Append(ar.coe(5832));
-			stringBuilder4.Append(stringBuilder3.ToString());
+			noteText.Append(ar.coe(5832));
+			messageText.Append(noteText.ToString());
 			try
 			{
-				string text = "";
-				string message = text;
-				string prStrEmail = text;
-				ArrayList list = new ArrayList();
+				string inviteeAddresses = "";
+				string contactAddresses = "";
+				ArrayList usersWithNoEmail = new ArrayList();
 				Note note = new Note();
 				note.DateTime.Value = GetUserLocalTime().ToString(MxDateTime.MxDateTimePattern);
 				NoteAccess noteAccess = new NoteAccess(m_pMaHost, m_sLoginString);
@@ -122,82 +121,81 @@ namespace Valraria.Data
 				userAccess.m_oObjectCulture = m_oObjectCulture;
 				User loggedInUser = GetLoggedInUser(m_sLoginString);
 				TimeZoneInfo timeZone = null;
-				bool flag5 = false;
-				userAccess.GetUserTimeZoneInfo(loggedInUser.Key, ref timeZone, ref flag5);
-				string value = "";
+				bool autoAdjustDaylightSaving = false;
+				userAccess.GetUserTimeZoneInfo(loggedInUser.Key, ref timeZone, ref autoAdjustDaylightSaving);
+				string timeZoneLabel = "";
 				// A preset time zone label in m_sContextText wins; otherwise the label uses the user's
 				// daylight name only when the appointment falls in daylight time and the user's
 				// flag allows it.
 				if(m_sContextText != null)
 				{
-					value = m_sContextText;
+					timeZoneLabel = m_sContextText;
 				}
 				else if(timeZone != null)
 				{
 					DateTime time = DateTime.Parse(_pAppointment.DateTime.ToString());
-					if(timeZone.IsDaylightSavingTime(time) && flag5)
+					if(timeZone.IsDaylightSavingTime(time) && autoAdjustDaylightSaving)
 					{
-						value = ar.coe(5835) + timeZone.DaylightName + ar.coe(29781);
+						timeZoneLabel = ar.coe(5835) + timeZone.DaylightName + ar.coe(29781);
 					}
 					else
 					{
-						value = ar.coe(5835) + timeZone.StandardName + ar.coe(29781);
+						timeZoneLabel = ar.coe(5835) + timeZone.StandardName + ar.coe(29781);
 					}
 				}
-				stringBuilder3.Append(_pAppointment.Text);
-				AppendNewLineString(ref stringBuilder3);
+				noteText.Append(_pAppointment.Text);
+				AppendNewLineString(ref noteText);
 				if(!string.IsNullOrEmpty(_strPort))
 				{
-					stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5838)) + ar.coe(31526));
-					stringBuilder3.Append(_strPort);
-					AppendNewLineString(ref stringBuilder3);
+					noteText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5838)) + ar.coe(31526));
+					noteText.Append(_strPort);
+					AppendNewLineString(ref noteText);
 				}
-				stringBuilder3.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
-				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(VerifyDateTimesRecurring(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
-				stringBuilder3.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
-				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(FormatOwnerDesc(resourceManager, _pAppointment));
-				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(FormatParentDesc(resourceManager, _pAppointment));
-				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(GetContacts(resourceManager, _pAppointment, ref prStrEmail, false, ref list));
-				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(VerifyNewUsersEx(resourceManager, _pAppointment, _pOldAppt, ref message, false, ref list, _isSuntimeTimeZone, true));
-				stringBuilder3.Append(ar.coe(31526));
-				stringBuilder3.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
+				noteText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
+				noteText.Append(ar.coe(31526));
+				noteText.Append(VerifyDateTimesRecurring(resourceManager, _pAppointment, _pOldAppt, timeZoneLabel, _sendUpdates));
+				noteText.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
+				noteText.Append(ar.coe(31526));
+				noteText.Append(FormatOwnerDesc(resourceManager, _pAppointment));
+				noteText.Append(ar.coe(31526));
+				noteText.Append(FormatParentDesc(resourceManager, _pAppointment));
+				noteText.Append(ar.coe(31526));
+				noteText.Append(GetContacts(resourceManager, _pAppointment, ref contactAddresses, false, ref usersWithNoEmail));
+				noteText.Append(ar.coe(31526));
+				noteText.Append(VerifyNewUsersEx(resourceManager, _pAppointment, _pOldAppt, ref inviteeAddresses, false, ref usersWithNoEmail, _isSuntimeTimeZone, true));
+				noteText.Append(ar.coe(31526));
+				noteText.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
 				// The address accumulators are reset so the second text collects addresses afresh,
 				// with the email flag set to true.
-				string text2 = "";
-				prStrEmail = text2;
-				message = text2;
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(ar.coe(5869));
-				stringBuilder4.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
-				stringBuilder4.Append(ar.coe(31526));
-				stringBuilder4.Append(VerifyDateTimesRecurring(resourceManager, _pAppointment, _pOldAppt, value, _sendUpdates));
-				stringBuilder4.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(FormatOwnerDesc(resourceManager, _pAppointment));
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(FormatParentDesc(resourceManager, _pAppointment));
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(FormatTaskId(resourceManager, _pAppointment, true));
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(GetContacts(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
-				stringBuilder4.Append(GetLeads(resourceManager, _pAppointment, ref prStrEmail, true, ref list));
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(VerifyNewUsersEx(resourceManager, _pAppointment, _pOldAppt, ref message, true, ref list, _isSuntimeTimeZone, false));
-				AppendNewLineString(ref stringBuilder4);
-				stringBuilder4.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
-				AppendHtmlLineBreak(ref stringBuilder4);
-				stringBuilder4.Append(FormatDetails(resourceManager, _pAppointment, list));
+				contactAddresses = "";
+				inviteeAddresses = "";
+				AppendNewLineString(ref messageText);
+				messageText.Append(ar.coe(5869));
+				messageText.Append(_pAppointment.GetStringValue(resourceManager, ar.coe(5852)));
+				messageText.Append(ar.coe(31526));
+				messageText.Append(VerifyDateTimesRecurring(resourceManager, _pAppointment, _pOldAppt, timeZoneLabel, _sendUpdates));
+				messageText.Append(FormatEndTimeDesc(resourceManager, _pAppointment));
+				AppendNewLineString(ref messageText);
+				messageText.Append(FormatOwnerDesc(resourceManager, _pAppointment));
+				AppendNewLineString(ref messageText);
+				messageText.Append(FormatParentDesc(resourceManager, _pAppointment));
+				AppendNewLineString(ref messageText);
+				messageText.Append(FormatTaskId(resourceManager, _pAppointment, true));
+				AppendNewLineString(ref messageText);
+				messageText.Append(GetContacts(resourceManager, _pAppointment, ref contactAddresses, true, ref usersWithNoEmail));
+				messageText.Append(GetLeads(resourceManager, _pAppointment, ref contactAddresses, true, ref usersWithNoEmail));
+				AppendNewLineString(ref messageText);
+				messageText.Append(VerifyNewUsersEx(resourceManager, _pAppointment, _pOldAppt, ref inviteeAddresses, true, ref usersWithNoEmail, _isSuntimeTimeZone, false));
+				AppendNewLineString(ref messageText);
+				messageText.Append(FormatPlanDesc(resourceManager, _pAppointment, _strUsername, _strPassword));
+				AppendHtmlLineBreak(ref messageText);
+				messageText.Append(FormatDetails(resourceManager, _pAppointment, usersWithNoEmail));
 				// Joins both address lists with the separator and trims separator characters from
 				// the ends, so an empty part leaves no dangling separator.
-				string text3 = (prStrEmail + ar.coe(5768) + message).Trim(ar.coe(5768).ToCharArray());
-				m_sContextKey = text3 + ar.coe(5771) + stringBuilder4.ToString();
+				string addressList = (contactAddresses + ar.coe(5768) + inviteeAddresses).Trim(ar.coe(5768).ToCharArray());
+				m_sContextKey = addressList + ar.coe(5771) + messageText.ToString();
 				note.Type.m_iValue = 5;
-				note.Text.m_sValue = stringBuilder3.ToString();
+				note.Text.m_sValue = noteText.ToString();
 				if(bLogEntries)
 				{
 					// Each op code is logged only when its own setting is on: schedule for 0,
