@@ -260,8 +260,7 @@ namespace Valraria.Data
 		}
 		private void _GetPersonalMessage(int _iOpCode, Appointment _pAppointment)
 		{
-			string str = "";
-			getPersonalMessage(_iOpCode, _pAppointment, str, str, str, true, null, false);
+			getPersonalMessage(_iOpCode, _pAppointment, "", "", "", true, null, false);
 		}
 		/// <summary>
 		/// Adds a lead-entity relation for each linked address-book entry; keys whose first value
