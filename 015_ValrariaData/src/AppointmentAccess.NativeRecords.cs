@@ -268,8 +268,8 @@ namespace Valraria.Data
 		/// </summary>
 		private void MaybeAddLeadandorEntityRelations(Appointment _pAppointment)
 		{
-			ArrayList m_pAbEntryKeys = _pAppointment.m_pAbEntryKeys;
-			if(m_pAbEntryKeys.Count <= 0)
+			ArrayList abEntryKeys = _pAppointment.m_pAbEntryKeys;
+			if(abEntryKeys.Count <= 0)
 			{
 				return;
 			}
@@ -278,11 +278,11 @@ namespace Valraria.Data
 			while(enumerator.MoveNext())
 			{
 				MxKey key = new MxKey(enumerator.Current.ToString());
-				string message = key.Value1;
-				int value = int.Parse(key.Value2);
-				if(0 < message.Length)
+				string clientId = key.Value1;
+				int contactNumber = int.Parse(key.Value2);
+				if(0 < clientId.Length)
 				{
-					abEntryAccess.AddLeadEntityRelation(message, value);
+					abEntryAccess.AddLeadEntityRelation(clientId, contactNumber);
 				}
 			}
 			((IDisposable)abEntryAccess).Dispose();
@@ -292,17 +292,17 @@ namespace Valraria.Data
 		/// </summary>
 		private ArrayList GetUserArray(AppMemberList _pAppMemberList)
 		{
-			ArrayList arrayList = new ArrayList();
+			ArrayList userIds = new ArrayList();
 			IEnumerator enumerator = _pAppMemberList.GetEnumerator();
 			while(enumerator.MoveNext())
 			{
-				string prStrEmail = (enumerator.Current as AppMember).m_key.Value;
-				if(!arrayList.Contains(prStrEmail) && 0 < prStrEmail.Length)
+				string userId = (enumerator.Current as AppMember).m_key.Value;
+				if(!userIds.Contains(userId) && 0 < userId.Length)
 				{
-					arrayList.Add(prStrEmail);
+					userIds.Add(userId);
 				}
 			}
-			return arrayList;
+			return userIds;
 		}
 		/// <summary>
 		/// Plain string entries are added as they are (duplicates allowed) and set the text flag;
@@ -312,29 +312,29 @@ namespace Valraria.Data
 		private ArrayList GetLocationList(LocationList _gLocationList, ref bool _gbTextObtained)
 		{
 			_gbTextObtained = false;
-			ArrayList arrayList = new ArrayList();
+			ArrayList locations = new ArrayList();
 			IEnumerator enumerator = _gLocationList.GetEnumerator();
 			while(enumerator.MoveNext())
 			{
 				if(enumerator.Current.GetType().Equals(typeof(string)))
 				{
-					arrayList.Add(enumerator.Current.ToString());
+					locations.Add(enumerator.Current.ToString());
 					_gbTextObtained = true;
 					continue;
 				}
 				try
 				{
-					string prStrEmail = (enumerator.Current as AppMember).m_key.Value;
-					if(!arrayList.Contains(prStrEmail) && 0 < prStrEmail.Length)
+					string locationId = (enumerator.Current as AppMember).m_key.Value;
+					if(!locations.Contains(locationId) && 0 < locationId.Length)
 					{
-						arrayList.Add(prStrEmail);
+						locations.Add(locationId);
 					}
 				}
 				catch(Exception)
 				{
 				}
 			}
-			return arrayList;
+			return locations;
 		}
 		private void UpdateDataEntityTable(string _sAppointmentKey, string _sOldMasterId, int _iOldMasterNumber, string _sMasterId, int _iMasterNumber, int _iEntityType, bool _bAvoidNonFollowerModification)
 		{
