@@ -382,16 +382,16 @@ namespace Valraria.Data
 					{
 						continue;
 					}
-					bool flag = false;
+					bool masterChanged = false;
 					if(0 != m_pAppointments.Master_Id.CompareTo(_sMasterId))
 					{
 						m_pAppointments.Master_Id = _sMasterId;
-						flag = true;
+						masterChanged = true;
 					}
 					if(m_pAppointments.Master_Number != _iMasterNumber)
 					{
 						m_pAppointments.Master_Number = _iMasterNumber;
-						flag = true;
+						masterChanged = true;
 					}
 					// An entity type change alone is enough to write the row; otherwise the row is
 					// skipped unless the master id or number changed.
@@ -399,7 +399,7 @@ namespace Valraria.Data
 					{
 						m_pAppointments.Entity_Type = _iEntityType;
 					}
-					else if(!flag)
+					else if(!masterChanged)
 					{
 						continue;
 					}
