@@ -416,8 +416,8 @@ namespace Valraria.Data
 		/// </summary>
 		private bool IsThereIsAmbiguousOwnerIdentity(string _sOwnerId)
 		{
-			string valueN = GetLoggedInUserId();
-			if(User.ParseUserId(valueN) == _sOwnerId)
+			string loggedInUserId = GetLoggedInUserId();
+			if(User.ParseUserId(loggedInUserId) == _sOwnerId)
 			{
 				return true;
 			}
@@ -425,15 +425,15 @@ namespace Valraria.Data
 			{
 				m_pKeySet = new HashSet<string>();
 				m_pUsers.Clear();
-				m_pUsers.User_Id = valueN;
+				m_pUsers.User_Id = loggedInUserId;
 				if(m_pUsers.SelectCalendarUserModifyList())
 				{
 					do
 					{
-						string message = User.ParseUserId(m_pUsers.User_Id);
-						if(!m_pKeySet.Contains(message))
+						string userId = User.ParseUserId(m_pUsers.User_Id);
+						if(!m_pKeySet.Contains(userId))
 						{
-							m_pKeySet.Add(message);
+							m_pKeySet.Add(userId);
 						}
 					}
 					while(m_pUsers.GetNext());
