@@ -443,15 +443,15 @@ namespace Valraria.Data
 			return m_pKeySet.Contains(_sOwnerId);
 		}
 		/// <summary>
-		/// Case-insensitive count of rows owned by key; true as soon as a second match is seen.
+		/// Case-insensitive count of rows owned by ownerId; true as soon as a second match is seen.
 		/// </summary>
-		private bool HasDuplicateOwnerKeys(AppointmentNativeRecordList sum, string key)
+		private bool HasDuplicateOwnerKeys(AppointmentNativeRecordList records, string ownerId)
 		{
 			int matches = 0;
-			for(int i = 0; i < sum.Count; i++)
+			for(int i = 0; i < records.Count; i++)
 			{
-				AppointmentNativeRecord appointmentNativeRecord = sum[i] as AppointmentNativeRecord;
-				if(key.ToUpper() == appointmentNativeRecord.Owner_Id.ToUpper())
+				AppointmentNativeRecord appointmentNativeRecord = records[i] as AppointmentNativeRecord;
+				if(ownerId.ToUpper() == appointmentNativeRecord.Owner_Id.ToUpper())
 				{
 					matches++;
 					if(matches > 1)
