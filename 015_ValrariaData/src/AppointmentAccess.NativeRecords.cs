@@ -480,17 +480,17 @@ namespace Valraria.Data
 			{
 				do
 				{
-					AppointmentNativeRecord appointmentNativeRecord2 = AddAppToNativeRecord(m_pAppointments);
-					if(pAppt.IsOwnedBy(appointmentNativeRecord2))
+					AppointmentNativeRecord record = AddAppToNativeRecord(m_pAppointments);
+					if(pAppt.IsOwnedBy(record))
 					{
 						// An owner-type row (Owner_Type 0) is kept as the owner record if none was
 						// found yet, or replaces an earlier one when its owner id matches the
 						// appointment owner ignoring case.
-						if(appointmentNativeRecord2.Owner_Type == 0 && (ownerRecord == null || pAppt.OwnerId.m_sValue.ToUpper() == appointmentNativeRecord2.Owner_Id.ToUpper()))
+						if(record.Owner_Type == 0 && (ownerRecord == null || pAppt.OwnerId.m_sValue.ToUpper() == record.Owner_Id.ToUpper()))
 						{
-							ownerRecord = appointmentNativeRecord2;
+							ownerRecord = record;
 						}
-						records.Add(appointmentNativeRecord2);
+						records.Add(record);
 					}
 					else
 					{
@@ -498,10 +498,9 @@ namespace Valraria.Data
 						// the deleted row was the one the appointment points at, the record id is
 						// cleared so a surviving row can be chosen below.
 						m_pAppointments.Delete();
-						MxInteger recordId2 = pAppt.RecordId;
-						if(appointmentNativeRecord2.Record_Id == recordId2.m_iValue)
+						if(record.Record_Id == pAppt.RecordId.m_iValue)
 						{
-							recordId2.m_iValue = 0;
+							pAppt.RecordId.m_iValue = 0;
 						}
 					}
 				}
@@ -513,8 +512,8 @@ namespace Valraria.Data
 			{
 				recordId.m_iValue = ownerRecord.Record_Id;
 			}
-			AppointmentNativeRecord message = null;
-			int num = 0;
+			AppointmentNativeRecord fallbackRecord = null;
+			int index = 0;
 			if(0 < records.Count)
 			{
 				// The index is decremented after RemoveAt so the next pass looks at the element
@@ -522,44 +521,44 @@ namespace Valraria.Data
 				// the last element ends the loop.
 				do
 				{
-					AppointmentNativeRecord prStrEmail = records[num] as AppointmentNativeRecord;
-					if(!pAppt.ContainsAbEntry(prStrEmail.Client_Id, prStrEmail.Contact_Number))
+					AppointmentNativeRecord record = records[index] as AppointmentNativeRecord;
+					if(!pAppt.ContainsAbEntry(record.Client_Id, record.Contact_Number))
 					{
 						m_pAppointments.Clear();
-						m_pAppointments.Record_Id = prStrEmail.Record_Id;
+						m_pAppointments.Record_Id = record.Record_Id;
 						if(m_pAppointments.Select(1))
 						{
 							// An owner row is only deleted when another row in the list shares its
 							// owner id; otherwise the single remaining row is kept and just
 							// detached from its contact.
-							if(prStrEmail.Owner_Type == 0 && HasDuplicateOwnerKeys(records, prStrEmail.Owner_Id))
+							if(record.Owner_Type == 0 && HasDuplicateOwnerKeys(records, record.Owner_Id))
 							{
 								m_pAppointments.Delete();
-								int record_Id = prStrEmail.Record_Id;
+								int record_Id = record.Record_Id;
 								if(record_Id == pAppt.RecordId.m_iValue)
 								{
 									// When the deleted row was the owner record, the previous row
-									// in the list becomes the fallback; num > 0 keeps records[num
+									// in the list becomes the fallback; index > 0 keeps records[index
 									// - 1] in range.
-									if(message == null && ownerRecord != null && ownerRecord.Record_Id == record_Id && prStrEmail.Owner_Type == 0 && num > 0)
+									if(fallbackRecord == null && ownerRecord != null && ownerRecord.Record_Id == record_Id && record.Owner_Type == 0 && index > 0)
 									{
-										message = records[num - 1] as AppointmentNativeRecord;
+										fallbackRecord = records[index - 1] as AppointmentNativeRecord;
 									}
 									pAppt.RecordId.m_iValue = 0;
 								}
-								records.RemoveAt(num);
-								num--;
+								records.RemoveAt(index);
+								index--;
 							}
 							else
 							{
-								prStrEmail.Client_Id = "";
-								prStrEmail.Contact_Number = 0;
+								record.Client_Id = "";
+								record.Contact_Number = 0;
 								m_pAppointments.Client_Id = "";
 								m_pAppointments.Contact_Number = 0;
 								m_pAppointments.Update();
-								if(prStrEmail.Owner_Type == 0 && (message == null || pAppt.OwnerId.m_sValue.ToUpper() == prStrEmail.Owner_Id.ToUpper()))
+								if(record.Owner_Type == 0 && (fallbackRecord == null || pAppt.OwnerId.m_sValue.ToUpper() == record.Owner_Id.ToUpper()))
 								{
-									message = prStrEmail;
+									fallbackRecord = record;
 								}
 							}
 							m_pAppointments.EndSelect();
@@ -568,26 +567,25 @@ namespace Valraria.Data
 						{
 							// The row disappeared between the two selects; drop it from the list
 							// and clear the record id if the appointment pointed at it.
-							MxInteger recordId3 = pAppt.RecordId;
-							if(prStrEmail.Record_Id == recordId3.m_iValue)
+							if(record.Record_Id == pAppt.RecordId.m_iValue)
 							{
-								recordId3.m_iValue = 0;
+								pAppt.RecordId.m_iValue = 0;
 							}
-							records.RemoveAt(num);
-							num--;
+							records.RemoveAt(index);
+							index--;
 						}
 					}
-					num++;
+					index++;
 				}
-				while(num < records.Count);
+				while(index < records.Count);
 			}
 			// Only when every earlier candidate was removed does the fallback row become both the
 			// returned owner record and the appointment's record id.
 			recordId = pAppt.RecordId;
-			if(recordId.m_iValue == 0 && message != null)
+			if(recordId.m_iValue == 0 && fallbackRecord != null)
 			{
-				ownerRecord = message;
-				recordId.m_iValue = message.Record_Id;
+				ownerRecord = fallbackRecord;
+				recordId.m_iValue = fallbackRecord.Record_Id;
 			}
 			return ownerRecord;
 		}
