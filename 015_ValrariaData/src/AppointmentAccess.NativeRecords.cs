@@ -596,31 +596,31 @@ namespace Valraria.Data
 		/// </summary>
 		private void SetOwnerAsMember(Appointment _pAppt)
 		{
-			AppMemberList pAppMemberList = _pAppt.m_pUsers;
-			LocationList pLocationList = _pAppt.m_pLocations;
-			AppMemberList pDataInputMasterList = _pAppt.m_pResources;
-			int num14 = pLocationList.Count + pDataInputMasterList.Count;
-			int num15 = pAppMemberList.Count + num14;
-			if(num15 == 1)
+			AppMemberList users = _pAppt.m_pUsers;
+			LocationList locations = _pAppt.m_pLocations;
+			AppMemberList resources = _pAppt.m_pResources;
+			int locationAndResourceCount = locations.Count + resources.Count;
+			int participantCount = users.Count + locationAndResourceCount;
+			if(participantCount == 1)
 			{
 				if(_pAppt.m_pAbEntryKeys.Count > 1)
 				{
-					num15 = 2;
+					participantCount = 2;
 				}
 				else if(_pAppt.m_pLeadKeys.Count > 1)
 				{
-					num15 = 2;
+					participantCount = 2;
 				}
 			}
 			MxInteger type = _pAppt.Type;
-			int nTypeOfGrid = type.m_iValue;
+			int groupType = type.m_iValue;
 			// A shared appointment with Type 0 gets a random non-zero group value; a
 			// single-participant appointment with a non-zero value is reset to 0.
-			if(nTypeOfGrid == 0 && num15 > 1)
+			if(groupType == 0 && participantCount > 1)
 			{
 				_pAppt.Type.m_iValue = MxObject.GetRandomNumber(1, int.MaxValue);
 			}
-			else if(nTypeOfGrid != 0 && num15 == 1)
+			else if(groupType != 0 && participantCount == 1)
 			{
 				type.m_iValue = 0;
 			}
