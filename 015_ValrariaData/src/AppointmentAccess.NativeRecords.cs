@@ -640,23 +640,23 @@ namespace Valraria.Data
 			m_pAppointments.Record_Id = appt.RecordId.m_iValue;
 			if(m_pAppointments.SelectAllRelated(false))
 			{
-				string m_sValue = "";
+				string clientId = "";
 				int contactNumber = 0;
 				IEnumerator enumerator = appt.m_pAbEntryKeys.GetEnumerator();
 				if(enumerator.MoveNext())
 				{
-					MxKey m_Key = new MxKey(enumerator.Current.ToString());
-					m_sValue = m_Key.Value1;
-					contactNumber = int.Parse(m_Key.Value2);
+					MxKey abEntryKey = new MxKey(enumerator.Current.ToString());
+					clientId = abEntryKey.Value1;
+					contactNumber = int.Parse(abEntryKey.Value2);
 				}
 				string _sLeadKeyUUID = "";
 				int _iLeadKeyNumber = 0;
-				IEnumerator enumerator2 = appt.m_pLeadKeys.GetEnumerator();
-				if(enumerator2.MoveNext())
+				IEnumerator leadKeyEnumerator = appt.m_pLeadKeys.GetEnumerator();
+				if(leadKeyEnumerator.MoveNext())
 				{
-					MxKey m_Key2 = new MxKey(enumerator2.Current.ToString());
-					_sLeadKeyUUID = m_Key2.Value1;
-					_iLeadKeyNumber = int.Parse(m_Key2.Value2);
+					MxKey leadKey = new MxKey(leadKeyEnumerator.Current.ToString());
+					_sLeadKeyUUID = leadKey.Value1;
+					_iLeadKeyNumber = int.Parse(leadKey.Value2);
 				}
 				do
 				{
@@ -676,13 +676,12 @@ namespace Valraria.Data
 					}
 					if(appt.Type.m_iValue != m_pAppointments.Type)
 					{
-						int type = appt.Type.m_iValue;
-						m_pAppointments.Type = type;
+						m_pAppointments.Type = appt.Type.m_iValue;
 						status = true;
 					}
-					if(m_pAppointments.Client_Id == "" && m_sValue != "")
+					if(m_pAppointments.Client_Id == "" && clientId != "")
 					{
-						m_pAppointments.Client_Id = m_sValue;
+						m_pAppointments.Client_Id = clientId;
 						m_pAppointments.Contact_Number = contactNumber;
 						status = true;
 					}
@@ -696,8 +695,7 @@ namespace Valraria.Data
 					// cleared and Alert_Flag set to 2.
 					if(avoidReparenting && appt.OwnerId.m_sValue.ToUpper() != m_pAppointments.Owner_Id.ToUpper())
 					{
-						int appointmentNumber2 = appt.AppointmentNumber.m_iValue;
-						if(appointmentNumber == appointmentNumber2)
+						if(appointmentNumber == appt.AppointmentNumber.m_iValue)
 						{
 							m_pAppointments.Rsvp = 0;
 							m_pAppointments.Alert_Flag = 2;
