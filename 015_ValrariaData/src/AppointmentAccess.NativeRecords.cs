@@ -730,41 +730,41 @@ namespace Valraria.Data
 		/// alone, other non-zero types on owner and type, and type 0 additionally needs the same
 		/// client and lead links.
 		/// </summary>
-		private void AddAppointmentOwner(Appointment _pAppt, AppointmentNativeRecordList sum, string _sOwnerId, int _iType, string _sClientKey, int _iContactNumber, string _sLeadKeyUUID, int _iLeadKeyNumber, bool _bSendUpdates)
+		private void AddAppointmentOwner(Appointment _pAppt, AppointmentNativeRecordList records, string _sOwnerId, int _iType, string _sClientKey, int _iContactNumber, string _sLeadKeyUUID, int _iLeadKeyNumber, bool _bSendUpdates)
 		{
-			bool flag = false;
-			for(int num2 = 0; num2 < sum.Count; num2++)
+			bool ownerPresent = false;
+			for(int index = 0; index < records.Count; index++)
 			{
-				AppointmentNativeRecord engage2 = sum[num2] as AppointmentNativeRecord;
-				if(engage2.Owner_Type == _iType && _iType == 101 || engage2.Owner_Id.ToUpper() == _sOwnerId.ToUpper() && engage2.Owner_Type == _iType && _iType != 0 || engage2.Owner_Id.ToUpper() == _sOwnerId.ToUpper() && engage2.Owner_Type == _iType && _iType == 0 && engage2.Client_Id.ToUpper() == _sClientKey.ToUpper() && engage2.Contact_Number == _iContactNumber && engage2.Lead_Id.ToUpper() == _sLeadKeyUUID.ToUpper() && engage2.Lead_Number == _iLeadKeyNumber)
+				AppointmentNativeRecord existing = records[index] as AppointmentNativeRecord;
+				if(existing.Owner_Type == _iType && _iType == 101 || existing.Owner_Id.ToUpper() == _sOwnerId.ToUpper() && existing.Owner_Type == _iType && _iType != 0 || existing.Owner_Id.ToUpper() == _sOwnerId.ToUpper() && existing.Owner_Type == _iType && _iType == 0 && existing.Client_Id.ToUpper() == _sClientKey.ToUpper() && existing.Contact_Number == _iContactNumber && existing.Lead_Id.ToUpper() == _sLeadKeyUUID.ToUpper() && existing.Lead_Number == _iLeadKeyNumber)
 				{
 					return;
 				}
-				if(engage2.Owner_Id.ToUpper() == _sOwnerId.ToUpper())
+				if(existing.Owner_Id.ToUpper() == _sOwnerId.ToUpper())
 				{
-					flag = true;
+					ownerPresent = true;
 				}
 			}
 			// An owner already present with different links gets a copy of their existing row with
 			// new links; zeroing the machine id and sequence number lets Insert create a new row.
-			if(flag && _iType == 0)
+			if(ownerPresent && _iType == 0)
 			{
-				AppointmentNativeRecord engage = null;
-				for(int num = 0; num < sum.Count; num++)
+				AppointmentNativeRecord ownerRow = null;
+				for(int index = 0; index < records.Count; index++)
 				{
-					AppointmentNativeRecord candidate = sum[num] as AppointmentNativeRecord;
+					AppointmentNativeRecord candidate = records[index] as AppointmentNativeRecord;
 					if(candidate.Owner_Id.ToUpper() == _sOwnerId.ToUpper())
 					{
-						engage = candidate;
+						ownerRow = candidate;
 						break;
 					}
 				}
-				if(engage == null)
+				if(ownerRow == null)
 				{
 					return;
 				}
 				m_pAppointments.Clear();
-				m_pAppointments.Record_Id = engage.Record_Id;
+				m_pAppointments.Record_Id = ownerRow.Record_Id;
 				if(!m_pAppointments.Select(1))
 				{
 					return;
@@ -793,13 +793,11 @@ namespace Valraria.Data
 			else
 			{
 				m_pAppointments.Owner_Id = _sOwnerId;
-				string value = _pAppt.OwnerId.m_sValue;
 				// The appointment owner's row carries the appointment's RSVP; other participants
 				// get Alert_Flag 2 only when updates are sent.
-				if(0 == value.CompareTo(_sOwnerId))
+				if(0 == _pAppt.OwnerId.m_sValue.CompareTo(_sOwnerId))
 				{
-					int rsvp = _pAppt.Rsvp.m_iValue;
-					m_pAppointments.Rsvp = rsvp;
+					m_pAppointments.Rsvp = _pAppt.Rsvp.m_iValue;
 				}
 				else if(_bSendUpdates)
 				{
@@ -811,10 +809,8 @@ namespace Valraria.Data
 			m_pAppointments.Contact_Number = _iContactNumber;
 			m_pAppointments.Lead_Id = _sLeadKeyUUID;
 			m_pAppointments.Lead_Number = _iLeadKeyNumber;
-			int type = _pAppt.Type.m_iValue;
-			m_pAppointments.Type = type;
-			int recurringId = _pAppt.RecurringId.m_iValue;
-			m_pAppointments.Recurring_Id = recurringId;
+			m_pAppointments.Type = _pAppt.Type.m_iValue;
+			m_pAppointments.Recurring_Id = _pAppt.RecurringId.m_iValue;
 			if(!m_pAppointments.Insert())
 			{
 				throw new MxMaAccessInsertException(m_pAppointments.GetLastEventDesc());
