@@ -127,18 +127,18 @@ namespace Valraria.Data
             if (activitySubscriberStatus == null)
             {
                 MxInteger tempActivitySubscriberStatus;
-                string str0;
+                string displayName;
                 // Display labels are looked up only when populateFieldLabels is set; otherwise the
                 // field gets an empty label.
                 if (populateFieldLabels)
-                    str0 =
+                    displayName =
                        ar.GetString(87245);	// ActStatus
 				else
-                    str0 = "";
+                    displayName = "";
                 // The subscriber status value is bounded to 0..9999.
                 activitySubscriberStatus = tempActivitySubscriberStatus = new MxInteger(
                    ar.GetString(87357),		//IActivity
-                   str0,
+                   displayName,
                     0, 9999, true);
                 FieldList.Add(tempActivitySubscriberStatus);
             }
@@ -148,15 +148,15 @@ namespace Valraria.Data
             if (activityType == null)
             {
                 MxInteger tempMarketingPlanActivityType;
-                string str1;
+                string displayName;
                 if (populateFieldLabels)
-                    str1 = ar.GetString(87257);	// ActType
+                    displayName = ar.GetString(87257);	// ActType
 				else
-                    str1 = "";
+                    displayName = "";
                 // Unlike the other fields, the activity type is not narrowed: any int is in range.
                 activityType = tempMarketingPlanActivityType = new MxInteger(
                     ar.GetString(87271),		// ActType
-                    str1,
+                    displayName,
 					int.MinValue, int.MaxValue, true);
                 FieldList.Add(tempMarketingPlanActivityType);
             }
@@ -165,15 +165,15 @@ namespace Valraria.Data
             if (noteMachineId == null)
             {
                 MxInteger tempNoteMachineID;
-                string str3;
+                string displayName;
                 if (populateFieldLabels)
-                    str3 = ar.GetString(87281);	// NoteMachineID
+                    displayName = ar.GetString(87281);	// NoteMachineID
 				else
-                    str3 = "";
+                    displayName = "";
                 // The note machine ID is bounded to 0..999999999.
                 noteMachineId = tempNoteMachineID = new MxInteger(
                     ar.GetString(87289),		// NoteMachineID
-                    str3,
+                    displayName,
                     0, 999999999, true);
                 FieldList.Add(tempNoteMachineID);
             }
@@ -183,15 +183,15 @@ namespace Valraria.Data
             if (noteSeqNum == null)
             {
                 MxInteger tempSeqNum;
-                string str2;
+                string displayName;
                 if (populateFieldLabels)
-                    str2 = ar.GetString(87177);	// NoteSeqNum
+                    displayName = ar.GetString(87177);	// NoteSeqNum
 				else
-                    str2 = "";
+                    displayName = "";
                 // The note sequence number has the same 0..999999999 bound as the machine ID.
                 noteSeqNum = tempSeqNum = new MxInteger(
                     ar.GetString(87185),		// NoteSeqNum
-                    str2,
+                    displayName,
                     0, 999999999, true);
                 FieldList.Add(tempSeqNum);
 
@@ -202,15 +202,15 @@ namespace Valraria.Data
             if (NumberOfOpenedEmail == null)
             {
                 MxInteger tempOpenedEmail;
-                string str4;
+                string displayName;
                 if (populateFieldLabels)
-                    str4 = ar.GetString(87201);	// OpenedEmail
+                    displayName = ar.GetString(87201);	// OpenedEmail
 				else
-                    str4 = "";
+                    displayName = "";
                 // Every counter field is bounded to 0..32767, the largest 16-bit signed value.
                 NumberOfOpenedEmail = tempOpenedEmail = new MxInteger(
                     ar.GetString(87214),		// OpenedEmail
-                    str4,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempOpenedEmail);
             }
@@ -220,14 +220,14 @@ namespace Valraria.Data
             if (NumberOfClickedLink == null)
             {
                 MxInteger tempClickedLink;
-                string str5;
+                string displayName;
                 if (populateFieldLabels)
-                    str5 = ar.GetString(87106);	// ClickedLink
+                    displayName = ar.GetString(87106);	// ClickedLink
 				else
-                    str5 = "";
+                    displayName = "";
                 NumberOfClickedLink = tempClickedLink = new MxInteger(
                     ar.GetString(87119),		// ClickedLink
-                    str5,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempClickedLink);
             }
@@ -237,14 +237,14 @@ namespace Valraria.Data
             if (NumberOfClickedLink1 == null)
             {
                 MxInteger tempClickedLink1;
-                string str6;
+                string displayName;
                 if (populateFieldLabels)
-                    str6 = ar.GetString(87139);	// ClickedLink1
+                    displayName = ar.GetString(87139);	// ClickedLink1
 				else
-                    str6 = "";
+                    displayName = "";
                 NumberOfClickedLink1 = tempClickedLink1 = new MxInteger(
                     ar.GetString(87154),		// ClickedLink1
-                    str6,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempClickedLink1);
             }
@@ -254,14 +254,14 @@ namespace Valraria.Data
             if (NumberOfClickedLink2 == null)
             {
                 MxInteger tempClickedLink2;
-                string str7;
+                string displayName;
                 if (populateFieldLabels)
-                    str7 = ar.GetString(87047);	// ClickedLink2
+                    displayName = ar.GetString(87047);	// ClickedLink2
 				else
-                    str7 = "";
+                    displayName = "";
                 NumberOfClickedLink2 = tempClickedLink2 = new MxInteger(
                     ar.GetString(87062),		// ClickedLink2
-                    str7,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempClickedLink2);
             }
@@ -271,14 +271,14 @@ namespace Valraria.Data
             if (NumberOfClickedLink3 == null)
             {
                 MxInteger tempClickedLink3;
-                string str8;
+                string displayName;
                 if (populateFieldLabels)
-                    str8 = ar.GetString(87083);	// ClickedLink3
+                    displayName = ar.GetString(87083);	// ClickedLink3
 				else
-                    str8 = "";
+                    displayName = "";
                 NumberOfClickedLink3 = tempClickedLink3 = new MxInteger(
                     ar.GetString(87098),		// ClickedLink3
-                    str8,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempClickedLink3);
             }
@@ -288,14 +288,14 @@ namespace Valraria.Data
             if (NumberOfClickedLink4 == null)
             {
                 MxInteger tempClickedLink4;
-                string str9;
+                string displayName;
                 if (populateFieldLabels)
-                    str9 = ar.GetString(93135);	// ClickedLink4
+                    displayName = ar.GetString(93135);	// ClickedLink4
 				else
-                    str9 = "";
+                    displayName = "";
                 NumberOfClickedLink4 = tempClickedLink4 = new MxInteger(
                     ar.GetString(93150),		// ClickedLink4
-                    str9,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempClickedLink4);
             }
@@ -305,14 +305,14 @@ namespace Valraria.Data
             if (NumberOfUnsubscribedClicked == null)
             {
                 MxInteger tempUnscribeClicked;
-                string str10;
+                string displayName;
                 if (populateFieldLabels)
-                    str10 = ar.GetString(86498);	// UnsubsribeClicked
+                    displayName = ar.GetString(86498);	// UnsubsribeClicked
 				else
-                    str10 = "";
+                    displayName = "";
                 NumberOfUnsubscribedClicked = tempUnscribeClicked = new MxInteger(
                     ar.GetString(86511),		// UnsubsribeClicked
-                    str10,
+                    displayName,
                     0, 32767, true);
                 FieldList.Add(tempUnscribeClicked);
             }
@@ -322,15 +322,15 @@ namespace Valraria.Data
             if (ReplyStatus == null)
             {
                 MxInteger tempReplyStatus;
-                string str11;
+                string displayName;
                 if (populateFieldLabels)
-                    str11 = ar.GetString(93171);	// ReplyStatus
+                    displayName = ar.GetString(93171);	// ReplyStatus
 				else
-                    str11 = "";
+                    displayName = "";
                 // The reply status is limited to three values, 0 through 2.
                 ReplyStatus = tempReplyStatus = new MxInteger(
                     ar.GetString(93056),		// ReplyStatus
-                    str11,
+                    displayName,
                     0, 2, true);
                 FieldList.Add(tempReplyStatus);
             }
