@@ -116,8 +116,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string text2 = "";
-					companyNameLabel = text2;
+					companyNameLabel = "";
 				}
 				companyName = new MxString(ar.coe(31529), companyNameLabel, 0, 79, true);
 				CompanyName = companyName;
@@ -126,8 +125,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string text3 = "";
-				companyName.m_sValue = text3;
+				companyName.m_sValue = "";
 			}
 			MxString fullName = FullName;
 			if (fullName == null)
@@ -139,8 +137,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string text4 = "";
-					fullNameLabel = text4;
+					fullNameLabel = "";
 				}
 				fullName = new MxString(ar.coe(31611), fullNameLabel, 0, 60, false);
 				FullName = fullName;
@@ -149,8 +146,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string text5 = "";
-				fullName.m_sValue = text5;
+				fullName.m_sValue = "";
 			}
 			MxString territory = Territory;
 			if (territory == null)
@@ -162,8 +158,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string text6 = "";
-					territoryLabel = text6;
+					territoryLabel = "";
 				}
 				MxString mxString = new MxString(ar.coe(30946), territoryLabel, 0, 500, true);
 				Territory = mxString;
@@ -172,8 +167,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string text7 = "";
-				territory.m_sValue = text7;
+				territory.m_sValue = "";
 			}
 			MxInteger territoryStatus = TerritoryStatus;
 			if (territoryStatus == null)
@@ -185,8 +179,7 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string text8 = "";
-					territoryStatusLabel = text8;
+					territoryStatusLabel = "";
 				}
 				MxInteger mxInteger = new MxInteger(ar.coe(30888), territoryStatusLabel, 0, 201, true);
 				TerritoryStatus = mxInteger;
@@ -227,16 +220,14 @@ namespace Valraria.Data
 				}
 				else
 				{
-					string text2 = "";
-					mandatoryFieldsMask = text2;
+					mandatoryFieldsMask = "";
 				}
 				Monitor.Exit(m_MandatoryFieldsMaskDict);
 			}
 			else
 			{
-				string text3 = "";
 				// This case reuses the empty-mask path, so the loop runs but marks nothing.
-				mandatoryFieldsMask = text3;
+				mandatoryFieldsMask = "";
 			}
 			IEnumerator enumerator = mandatoryFieldsMask.Split(array).GetEnumerator();
 			if (!enumerator.MoveNext())
@@ -408,8 +399,7 @@ namespace Valraria.Data
 			string text = a.Name;
 			if (text == null)
 			{
-				string text2 = "";
-				text = text2;
+				text = "";
 			}
 			MxString companyName = CompanyName;
 			FullName.m_sValue = (companyName.m_sValue = text);
@@ -436,8 +426,7 @@ namespace Valraria.Data
 			}
 			else
 			{
-				string text3 = "";
-				text = text3;
+				text = "";
 			}
 			CompanyName.m_sValue = text;
 			if (text.Length == 0)
