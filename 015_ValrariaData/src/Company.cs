@@ -160,9 +160,9 @@ namespace Valraria.Data
 				{
 					territoryLabel = "";
 				}
-				MxString mxString = new MxString(ar.coe(30946), territoryLabel, 0, 500, true);
-				Territory = mxString;
-				mxString.m_PhysicalName = ar.coe(30956);
+				MxString territoryField = new MxString(ar.coe(30946), territoryLabel, 0, 500, true);
+				Territory = territoryField;
+				territoryField.m_PhysicalName = ar.coe(30956);
 				FieldList.Add(Territory);
 			}
 			else
@@ -181,9 +181,9 @@ namespace Valraria.Data
 				{
 					territoryStatusLabel = "";
 				}
-				MxInteger mxInteger = new MxInteger(ar.coe(30888), territoryStatusLabel, 0, 201, true);
-				TerritoryStatus = mxInteger;
-				mxInteger.m_PhysicalName = ar.coe(30904);
+				MxInteger territoryStatusField = new MxInteger(ar.coe(30888), territoryStatusLabel, 0, 201, true);
+				TerritoryStatus = territoryStatusField;
+				territoryStatusField.m_PhysicalName = ar.coe(30904);
 				FieldList.Add(TerritoryStatus);
 			}
 			else
