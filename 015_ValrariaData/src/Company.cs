@@ -205,7 +205,7 @@ namespace Valraria.Data
 
 		public override void CheckMandatoryFields()
 		{
-			char[] array = new char[2] { ',', ':' };
+			char[] separators = new char[2] { ',', ':' };
 			string mandatoryFieldsMask;
 			// With no address book key, or no cached mask for that key, the mask is empty, Split
 			// yields one empty token, and no field is marked mandatory.
@@ -229,14 +229,14 @@ namespace Valraria.Data
 				// This case reuses the empty-mask path, so the loop runs but marks nothing.
 				mandatoryFieldsMask = "";
 			}
-			IEnumerator enumerator = mandatoryFieldsMask.Split(array).GetEnumerator();
+			IEnumerator enumerator = mandatoryFieldsMask.Split(separators).GetEnumerator();
 			if (!enumerator.MoveNext())
 			{
 				return;
 			}
 			while (true)
 			{
-				string text = enumerator.Current.ToString();
+				string fieldNumberText = enumerator.Current.ToString();
 				// A trailing field number with no flag after it ends the scan without being
 				// applied.
 				if (!enumerator.MoveNext())
@@ -250,12 +250,12 @@ namespace Valraria.Data
 				{
 					// A non-numeric field token makes Convert.ToInt32 throw FormatException;
 					// numbers outside 7 to 43, and 38 and 42, change nothing.
-					int num = Convert.ToInt32(text);
+					int fieldNumber = Convert.ToInt32(fieldNumberText);
 					// The mask is read as pairs of "field:flag" entries separated by ',' or ':'; a
 					// field is made mandatory only when its flag starts with '1' or '2'. Field
 					// numbers start at 7, so entry "9:1" gives case 2 and marks CompanyName
 					// mandatory.
-					switch (num - 7)
+					switch (fieldNumber - 7)
 					{
 					case 0:
 						Department.m_bMandatory = true;
