@@ -396,13 +396,13 @@ namespace Valraria.Data
 		internal override bool ReadFromAccount(IAccount a, [MarshalAs(UnmanagedType.U1)] bool b)
 		{
 			bool result = base.ReadFromAccount(a, b);
-			string text = a.Name;
-			if (text == null)
+			string name = a.Name;
+			if (name == null)
 			{
-				text = "";
+				name = "";
 			}
 			MxString companyName = CompanyName;
-			FullName.m_sValue = (companyName.m_sValue = text);
+			FullName.m_sValue = (companyName.m_sValue = name);
 			Territory.m_sValue = Valraria.Data.Territory.ConvertToTerritoryKey(a.Territory_Id);
 			TerritoryStatus.m_iValue = a.Territory_Status;
 			// The key is rebuilt after loading because the base load can change ClientId and
