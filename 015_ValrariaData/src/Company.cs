@@ -418,18 +418,18 @@ namespace Valraria.Data
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal override bool WriteToAccount(IAccount a, [MarshalAs(UnmanagedType.U1)] bool b, ref bool d, ref int i)
 		{
-			string text;
+			string trimmedName;
 			if (CompanyName.m_sValue != null)
 			{
 				// The name is trimmed before it is compared, so whitespace alone counts as empty.
-				text = CompanyName.m_sValue.Trim();
+				trimmedName = CompanyName.m_sValue.Trim();
 			}
 			else
 			{
-				text = "";
+				trimmedName = "";
 			}
-			CompanyName.m_sValue = text;
-			if (text.Length == 0)
+			CompanyName.m_sValue = trimmedName;
+			if (trimmedName.Length == 0)
 			{
 				// Called only for an empty name, before the base write runs.
 				CompanyName.checkMandatory();
@@ -443,19 +443,15 @@ namespace Valraria.Data
 			{
 				a.Name_Type = ar.coe(23525);
 			}
-			string sString = CompanyName.m_sValue;
-			if (FieldPublicEqual(a.Name, sString, ref d))
+			if (FieldPublicEqual(a.Name, CompanyName.m_sValue, ref d))
 			{
 				a.Name = CompanyName.m_sValue;
 			}
-			string sString2 = Territory.m_sValue;
-			if (FieldPublicEqual(a.Territory_Id, Valraria.Data.Territory.ConvertToTerritoryId(sString2), ref d))
+			if (FieldPublicEqual(a.Territory_Id, Valraria.Data.Territory.ConvertToTerritoryId(Territory.m_sValue), ref d))
 			{
-				string territory = Territory.m_sValue;
-				a.Territory_Id = Valraria.Data.Territory.ConvertToTerritoryId(territory);
+				a.Territory_Id = Valraria.Data.Territory.ConvertToTerritoryId(Territory.m_sValue);
 			}
-			int iValue = TerritoryStatus.m_iValue;
-			if (FieldPublicEqual(a.Territory_Status, iValue, ref d))
+			if (FieldPublicEqual(a.Territory_Status, TerritoryStatus.m_iValue, ref d))
 			{
 				a.Territory_Status = TerritoryStatus.m_iValue;
 			}
