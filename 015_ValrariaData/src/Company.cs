@@ -570,18 +570,18 @@ namespace Valraria.Data
 		/// </summary>
 		public Company GetItem(string sKey)
 		{
-			int num = 0;
+			int index = 0;
 			Company company;
 			while (true)
 			{
-				if (num < List.Count)
+				if (index < List.Count)
 				{
-					company = List[num] as Company;
+					company = List[index] as Company;
 					if (0 == company.m_key.ToString().CompareTo(sKey))
 					{
 						break;
 					}
-					num++;
+					index++;
 					continue;
 				}
 				throw new MxFindObjectException(sKey);
@@ -596,18 +596,18 @@ namespace Valraria.Data
 		{
 			get
 			{
-				int num = 0;
+				int index = 0;
 				Company company;
 				while (true)
 				{
-					if (num < List.Count)
+					if (index < List.Count)
 					{
-						company = List[num] as Company;
+						company = List[index] as Company;
 						if (0 == company.m_key.ToString().CompareTo(sKey))
 						{
 							break;
 						}
-						num++;
+						index++;
 						continue;
 					}
 					throw new MxFindObjectException(sKey);
