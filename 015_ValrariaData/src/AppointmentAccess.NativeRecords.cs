@@ -228,12 +228,12 @@ namespace Valraria.Data
 						}
 						else
 						{
-							IEnumerator enumerator2 = _pAppointment.m_pAbEntryKeys.GetEnumerator();
-							while(enumerator2.MoveNext())
+							IEnumerator enumerator = _pAppointment.m_pAbEntryKeys.GetEnumerator();
+							while(enumerator.MoveNext())
 							{
-								MxKey key2 = new MxKey(enumerator2.Current.ToString());
-								note.ClientId.m_sValue = key2.Value1;
-								note.ContactNumber.m_iValue = int.Parse(key2.Value2);
+								MxKey key = new MxKey(enumerator.Current.ToString());
+								note.ClientId.m_sValue = key.Value1;
+								note.ContactNumber.m_iValue = int.Parse(key.Value2);
 								note.EntityType.m_iValue = 1;
 								noteAccess.Insert(note);
 							}
