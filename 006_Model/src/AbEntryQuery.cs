@@ -12,46 +12,46 @@ internal class AbEntryQuery : UdfFieldQueryBase {
 
     internal const string MainAddress = "*Main Address";
 
-    internal override string BuildSortExpression( MxFieldSchema f, ReadOption.FieldSortOrder r ) {
+    internal override string BuildSortExpression( MxFieldSchema property, ReadOption.FieldSortOrder option ) {
         // The first code that matches wins, so the order of these tests sets which sort applies
         // when codes overlap.
-        if ( f.Code.Any( StringTableLoader.GetString( 96887 ) ) )
-            return FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46210 ) ), r.Direction );
+        if ( property.Code.Any( StringTableLoader.GetString( 96887 ) ) )
+            return FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46210 ) ), option.Direction );
         else
-        if ( f.Code.Any( StringTableLoader.GetString( 16879 ) ) )
-            return FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46210 ) ), r.Direction )
+        if ( property.Code.Any( StringTableLoader.GetString( 16879 ) ) )
+            return FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46210 ) ), option.Direction )
                 + StringTableLoader.GetString( 30457 )
-                + FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46228 ) ), r.Direction );
+                + FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46228 ) ), option.Direction );
         else
-        if ( f.Code.Any( StringTableLoader.GetString( 29200 ) ) )
-            return FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46210 ) ), r.Direction )
+        if ( property.Code.Any( StringTableLoader.GetString( 29200 ) ) )
+            return FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46210 ) ), option.Direction )
                 + StringTableLoader.GetString( 30457 )
-                + FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46084 ) ), r.Direction );
+                + FormatOrderTerm( FindOrAddField( StringTableLoader.GetString( 46084 ) ), option.Direction );
         else
-            return base.BuildSortExpression( f, r );
+            return base.BuildSortExpression( property, option );
     }
 
-    public override void AppendPhraseClause( StringBuilder o, PhraseClause pc ) {
-        o.Append( SqlPhraseClause( pc ) );
+    public override void AppendPhraseClause( StringBuilder buffer, PhraseClause clause ) {
+        buffer.Append( SqlPhraseClause( clause ) );
     }
 
-    public string SqlPhraseClause( PhraseClause pc ) {
-        PhraseSearchRunner pq = new PhraseSearchRunner( this );
+    public string SqlPhraseClause( PhraseClause clause ) {
+        PhraseSearchRunner runner = new PhraseSearchRunner( this );
 
-        pq.ProcessClause( pc );
+        runner.ProcessClause( clause );
         // The handler key is read before the error check; a failed clause throws even if a key was
         // produced.
-        string pr = pq.GetHandlerKey();
+        string handlerKey = runner.GetHandlerKey();
 
-        if ( pq.LastErrorCode != ErrorCode.Ok )
-            throw new QueryPhraseException( pq.LastErrorCode, pc, StringTableLoader.GetString( 345 ) );
+        if ( runner.LastErrorCode != ErrorCode.Ok )
+            throw new QueryPhraseException( runner.LastErrorCode, clause, StringTableLoader.GetString( 345 ) );
 
         // An empty handler key means no term produced SQL, so a fixed clause is returned instead
         // of the formatted search.
-        if ( string.IsNullOrEmpty( pr ) )
+        if ( string.IsNullOrEmpty( handlerKey ) )
             return StringTableLoader.GetString( 85931 );
 
-        return string.Format( StringTableLoader.GetString( 77678 ), pr
+        return string.Format( StringTableLoader.GetString( 77678 ), handlerKey
                 , FindOrAddField( StringTableLoader.GetString( 46884 ) ).Name
                 , FindOrAddField( StringTableLoader.GetString( 46883 ) ).Name
                 );
@@ -118,8 +118,8 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     }
 
     internal RecordTypeBinding CreateRecordTypeBinding() {
-        SecureRecordBase.DataColumn xr = GetOrAddField( StringTableLoader.GetString( 65712 ), true );
-        return new RecordTypeBinding( StringTableLoader.GetString( 16571 ) ) { typeColumn = xr };
+        SecureRecordBase.DataColumn column = GetOrAddField( StringTableLoader.GetString( 65712 ), true );
+        return new RecordTypeBinding( StringTableLoader.GetString( 16571 ) ) { typeColumn = column };
     }
 
     internal SqlClauseBuilder.EntityKeyBinding<AbEntryKey> CreateAbEntryLinkBinding( KeySchema schema ) {
@@ -133,7 +133,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             return null;
         return new AbEntryQuery( Context, null, StringTableLoader.GetString( 17144 ) ) { SearchMode = true }.
             CreateEntity( this, ps, scope, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 85598 ), string.Format( StringTableLoader.GetString( 77360 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 85598 ) ), !Context.ImGod, StringTableLoader.GetString( 91753 ), StringTableLoader.GetString( 46228 ),
-                         ( id, ct ) => ct != 0
+                         ( id, index ) => index != 0
                         );
     }
 
@@ -149,11 +149,11 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return CreateStringAccessor( ss );
     }
 
-    public DefaultStringAccessor CreateDefaultStringAccessor( StringSchema ss, SecureRecordBase.DataColumn col ) {
+    public DefaultStringAccessor CreateDefaultStringAccessor( StringSchema ss, SecureRecordBase.DataColumn column ) {
         // In DefaultMode the default is null, so a database null clears the value. Otherwise a
         // null reads back as the empty string.
-        string dv = DefaultMode ? null : "";
-        return new DefaultStringAccessor( ss, col ) { DefaultValue = dv };
+        string defaultValue = DefaultMode ? null : "";
+        return new DefaultStringAccessor( ss, column ) { DefaultValue = defaultValue };
     }
 
     internal DisplayNameBinding CreateDisplayNameBinding( StringSchema ss ) {
@@ -184,16 +184,16 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             CreateTerritoryFilter( this, ts, scope, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 77246 ), string.Format( StringTableLoader.GetString( 77133 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 77246 ) ), false, StringTableLoader.GetString( 34031 ) );
     }
 
-    internal AbEntryEntity CreateRelatedEntity( string s, AbEntrySchema ps, IScope scope ) {
+    internal AbEntryEntity CreateRelatedEntity( string id, AbEntrySchema ps, IScope scope ) {
         // Only SearchMode can nest the subquery this builds.
         if ( !SearchMode )
             return null;
 
-        AbEntryEntity pw = new AbEntryEntity( s, null ) {
+        AbEntryEntity entity = new AbEntryEntity( id, null ) {
             entryIdColumn = GetOrAddField( StringTableLoader.GetString( 46210 ), true ),
             entryIndexColumn = GetOrAddField( StringTableLoader.GetString( 46228 ), true )
         };
-        List<SecureRecordBase.ColumnBinding> iy = new List<SecureRecordBase.ColumnBinding>();
+        List<SecureRecordBase.ColumnBinding> bindings = new List<SecureRecordBase.ColumnBinding>();
 
         // The subquery has its own field set. ClientType.Unknown keeps ToSqlWithOption from adding
         // a type filter inside it.
@@ -210,14 +210,14 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         sub.AddFieldFromFactory( StringTableLoader.GetString( 33440 ), ( name, ordinal ) => new SecureRecordBase.DataColumn( keyAlias, name, StringTableLoader.GetString( 115271 ), ordinal, SqlDbType.Int, false, -1 ) );
 
         if ( ps != null && scope != null ) {
-            iy = sub.BuildMultiValueProperties( ps, scope );
+            bindings = sub.BuildMultiValueProperties( ps, scope );
             // The entry key is added when the requested properties do not already include it, so
             // every row can still be identified.
-            if ( !iy.Exists( b => ModelHelpers.CaselessSysEqual( b.ID, StringTableLoader.GetString( 16879 ) ) ) )
-                iy.Add( (SecureRecordBase.ColumnBinding)sub.BuildNamedEntityKeyRange<AbEntryKey>( StringTableLoader.GetString( 16533 ), StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 36259 ) ) );
+            if ( !bindings.Exists( b => ModelHelpers.CaselessSysEqual( b.ID, StringTableLoader.GetString( 16879 ) ) ) )
+                bindings.Add( (SecureRecordBase.ColumnBinding)sub.BuildNamedEntityKeyRange<AbEntryKey>( StringTableLoader.GetString( 16533 ), StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 36259 ) ) );
         }
         else
-            iy.Add( (SecureRecordBase.ColumnBinding)sub.BuildNamedEntityKeyRange<AbEntryKey>( StringTableLoader.GetString( 16533 ), StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 36259 ) ) );
+            bindings.Add( (SecureRecordBase.ColumnBinding)sub.BuildNamedEntityKeyRange<AbEntryKey>( StringTableLoader.GetString( 16533 ), StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 36259 ) ) );
 
         // The subquery text is fully assembled before it is wrapped as a source; later field
         // additions to sub are not reflected in it.
@@ -232,34 +232,34 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         AddField( source );
         // Bindings were built against the subquery's columns and are remapped onto the wrapping
         // source in this builder.
-        iy.ForEach( b => b.Remap( this, source, null ) );
+        bindings.ForEach( b => b.Remap( this, source, null ) );
 
-        pw.Items.AddRange( iy );
+        entity.Items.AddRange( bindings );
         // These are resolved on the outer builder, not the subquery.
-        pw.idColumn = FindFieldByName( StringTableLoader.GetString( 76970 ) );
-        pw.indexColumn = FindFieldByName( StringTableLoader.GetString( 76868 ) );
-        return pw;
+        entity.idColumn = FindFieldByName( StringTableLoader.GetString( 76970 ) );
+        entity.indexColumn = FindFieldByName( StringTableLoader.GetString( 76868 ) );
+        return entity;
     }
 
     internal PhoneEnumBinding CreatePhoneEnumBinding( PhoneEnumSchema ps, IScope scope ) {
-        PhoneEnumBinding vi = new PhoneEnumBinding( ps );
+        PhoneEnumBinding binding = new PhoneEnumBinding( ps );
 
         // The four slots are numbered 1 to 4, and PhoneEnumBinding.ReadInto relies on this order.
         for ( int index = 1; index <= 4; index++ )
-            vi.Items.Add( (SecureRecordBase.ColumnBinding)BuildPhoneItems( index, ps.Item, scope ) );
+            binding.Items.Add( (SecureRecordBase.ColumnBinding)BuildPhoneItems( index, ps.Item, scope ) );
 
-        return vi;
+        return binding;
     }
 
     internal SecureRecordBase.BindingCollection CreateEmailEnumBinding( EmailEnumSchema ps, IScope openScope ) {
-        SecureRecordBase.BindingCollection vi = new SecureRecordBase.BindingCollection( ps.Code.ID );
+        SecureRecordBase.BindingCollection bindings = new SecureRecordBase.BindingCollection( ps.Code.ID );
 
         // Email slots are numbered 1 to 3; the order of Items is the order of the values read
         // back.
         for ( int index = 1; index <= 3; index++ )
-            vi.Items.Add( (SecureRecordBase.ColumnBinding)BuildEmailItems( index, ps.Item, openScope ) );
+            bindings.Items.Add( (SecureRecordBase.ColumnBinding)BuildEmailItems( index, ps.Item, openScope ) );
 
-        return vi;
+        return bindings;
     }
 
     public SqlClauseBuilder.UidKeyEnumBinding CreateUidKeyEnumBinding( UidKeyEnumSchema uks ) {
@@ -275,32 +275,32 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             return null;
         return new AbEntryQuery( Context, null, StringTableLoader.GetString( 17144 ) ) { SearchMode = true }.
             CreateEntity( this, ps, scope, StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 76883 ), string.Format( StringTableLoader.GetString( 76895 ), ClauseContext.AliasOrName, StringTableLoader.GetString( 76883 ) ), false, StringTableLoader.GetString( 36249 ), StringTableLoader.GetString( 34094 ),
-                         ( id, ct ) => ct != 0
+                         ( id, index ) => index != 0
                         );
     }
 
     #region Hint/Conditon
 
-    private SecureRecordBase.ColumnBinding CreateAccessColumnSet( string s ) {
-        return new SecureRecordBase.AccessColumnSet( s, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
+    private SecureRecordBase.ColumnBinding CreateAccessColumnSet( string id ) {
+        return new SecureRecordBase.AccessColumnSet( id, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
     }
-    private SecureRecordBase.ColumnBinding CreateAccessDescriptor( string s, IScope scope ) {
-        return new SecureRecordBase.AccessDescriptor( (Valraria.Model.Security.ISecHandler2LvlEx)Context.Security.AbEntryHandler, s, scope, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
+    private SecureRecordBase.ColumnBinding CreateAccessDescriptor( string id, IScope scope ) {
+        return new SecureRecordBase.AccessDescriptor( (Valraria.Model.Security.ISecHandler2LvlEx)Context.Security.AbEntryHandler, id, scope, GetOrAddField( StringTableLoader.GetString( 49812 ), true ), GetOrAddField( StringTableLoader.GetString( 46292 ), true ), GetOrAddField( StringTableLoader.GetString( 46301 ), true ), GetOrAddField( StringTableLoader.GetString( 46305 ), true ), GetOrAddField( StringTableLoader.GetString( 46314 ), true ), GetOrAddField( StringTableLoader.GetString( 46334 ), true ) );
     }
-    internal AbEntryEntity CreateEntity( SqlClauseBuilder c, AbEntrySchema ps, IScope scope, string gr, string o, string p, bool ge = false, string q = "client_id", string r = "contact_number", Func<string,int,bool> jm = null ) {
-        return CreateEntityById( c, ps.Code.ID, ps, scope, gr, o, p, ge, q, r, jm );
+    internal AbEntryEntity CreateEntity( SqlClauseBuilder outer, AbEntrySchema ps, IScope scope, string sourceType, string sourceAlias, string sourceCondition, bool withAccessColumns = false, string idColumnName = "client_id", string indexColumnName = "contact_number", Func<string,int,bool> filter = null ) {
+        return CreateEntityById( outer, ps.Code.ID, ps, scope, sourceType, sourceAlias, sourceCondition, withAccessColumns, idColumnName, indexColumnName, filter );
     }
-    internal AbEntryEntity CreateEntityById( SqlClauseBuilder c, string s, AbEntrySchema ps, IScope scope, string gr, string o, string p, bool ge = false, string q = "client_id", string r = "contact_number", Func<string,int,bool> jm = null ) {
-        AbEntryEntity pw = new AbEntryEntity( s, jm );
+    internal AbEntryEntity CreateEntityById( SqlClauseBuilder outer, string id, AbEntrySchema ps, IScope scope, string sourceType, string sourceAlias, string sourceCondition, bool withAccessColumns = false, string idColumnName = "client_id", string indexColumnName = "contact_number", Func<string,int,bool> filter = null ) {
+        AbEntryEntity entity = new AbEntryEntity( id, filter );
 
         // Key columns are added before the select is written, so the statement text includes them.
-        SecureRecordBase.DataColumn hn = GetOrAddField( StringTableLoader.GetString( 46210 ), true ), io = GetOrAddField( StringTableLoader.GetString( 46228 ), true );
+        SecureRecordBase.DataColumn idColumn = GetOrAddField( StringTableLoader.GetString( 46210 ), true ), indexColumn = GetOrAddField( StringTableLoader.GetString( 46228 ), true );
         if ( ps != null && scope != null )
-            pw.Items.AddRange( BuildMultiValueProperties( ps, scope ) );
+            entity.Items.AddRange( BuildMultiValueProperties( ps, scope ) );
 
-        // ge adds access-related columns to the select so the joined rows can be checked against
+        // withAccessColumns adds access-related columns to the select so the joined rows can be checked against
         // the user's rights.
-        if ( ge ) {
+        if ( withAccessColumns ) {
             RequireField( StringTableLoader.GetString( 41054 ) );
             RequireField( StringTableLoader.GetString( 46814 ) );
             RequireField( StringTableLoader.GetString( 49812 ) );
@@ -316,214 +316,214 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         AppendSelect( sb );
         AppendTableHeader( sb );
         sb.Append( StringTableLoader.GetString( 17879 ) );
-        SecureRecordBase.StatementSource source = new SecureRecordBase.StatementSource( gr, sb.ToString(), o, p );
-        c.AddField( source );
+        SecureRecordBase.StatementSource source = new SecureRecordBase.StatementSource( sourceType, sb.ToString(), sourceAlias, sourceCondition );
+        outer.AddField( source );
         // Bindings built on this inner builder are remapped to point at the statement source
-        // inside the outer builder c.
-        pw.Items.ForEach( b => b.Remap( c, source, null ) );
+        // inside the outer builder.
+        entity.Items.ForEach( b => b.Remap( outer, source, null ) );
 
         // The entry id and index are resolved through the source so ReadEntity can read them from
         // the outer row.
-        pw.entryIdColumn = c.ResolveFieldReference( source, hn, null );
-        pw.entryIndexColumn = c.ResolveFieldReference( source, io, null );
+        entity.entryIdColumn = outer.ResolveFieldReference( source, idColumn, null );
+        entity.entryIndexColumn = outer.ResolveFieldReference( source, indexColumn, null );
 
-        // The link columns q and r belong to the outer builder and are added there if missing.
-        pw.idColumn = c.GetOrAddField( q, true );
-        pw.indexColumn = c.GetOrAddField( r, true );
-        return pw;
+        // The link columns idColumnName and indexColumnName belong to the outer builder and are added there if missing.
+        entity.idColumn = outer.GetOrAddField( idColumnName, true );
+        entity.indexColumn = outer.GetOrAddField( indexColumnName, true );
+        return entity;
     }
     #endregion
 
-    public AbEntryQuery( IAccessContext a, SqlCommand sc, string zs = "C" ) : base( a, sc, StringTableLoader.GetString( 34677 ), zs ) {
+    public AbEntryQuery( IAccessContext dataContext, SqlCommand command, string alias = "C" ) : base( dataContext, command, StringTableLoader.GetString( 34677 ), alias ) {
         ClientType = ClientType.AbEntry;
 
         ExpandScope = true;
     }
 
     public override List<SecureRecordBase.ColumnBinding> BuildMultiValueProperties( MxMultiValueSchema mvs, IScope openedScope ) {
-        List<SecureRecordBase.ColumnBinding> iy = new List<SecureRecordBase.ColumnBinding>();
+        List<SecureRecordBase.ColumnBinding> results = new List<SecureRecordBase.ColumnBinding>();
 
         // Each scope entry becomes one property. Nulls from unknown codes are skipped, as is one
         // code when its scope is already open, which avoids nesting the same join twice.
-        foreach ( string vb in openedScope.GetScope() ) {
-            string vc = vb;
-            string vd = FieldCode.ParseScode( mvs.Code, ref vc );
-            MxFieldSchema schema = mvs.CreateProperty( vd );
+        foreach ( string subscope in openedScope.GetScope() ) {
+            string code = subscope;
+            string subField = FieldCode.ParseScode( mvs.Code, ref code );
+            MxFieldSchema schema = mvs.CreateProperty( subField );
             if ( schema == null || ( schema.Code.Any( StringTableLoader.GetString( 54704 ) ) && openedScope.Contains( StringTableLoader.GetString( 54715 ) ) ) )
                 continue;
 
-            SecureRecordBase.ColumnBinding ad = ResolveFieldType( schema, openedScope.GetPropertyScope( vd ) );
+            SecureRecordBase.ColumnBinding column = ResolveFieldType( schema, openedScope.GetPropertyScope( subField ) );
             // A resolver may return null, for example outside SearchMode; such properties are
             // silently dropped.
-            if ( ad != null )
-                iy.Add( ad );
+            if ( column != null )
+                results.Add( column );
         }
-        return iy;
+        return results;
     }
 
     /// <summary>
     /// The input is lower-cased before matching, so matching is case-insensitive; unknown names
     /// return null.
     /// </summary>
-    protected override string ResolveColumnName( string ve ) {
-        string d = ModelHelpers.ToSysLower( ve );
-        if ( d == StringTableLoader.GetString( 46884 ) || d == StringTableLoader.GetString( 46210 ) )
+    protected override string ResolveColumnName( string value ) {
+        string lowerName = ModelHelpers.ToSysLower( value );
+        if ( lowerName == StringTableLoader.GetString( 46884 ) || lowerName == StringTableLoader.GetString( 46210 ) )
             return StringTableLoader.GetString( 36249 );
-        if ( d == StringTableLoader.GetString( 46883 ) || d == StringTableLoader.GetString( 46228 ) )
+        if ( lowerName == StringTableLoader.GetString( 46883 ) || lowerName == StringTableLoader.GetString( 46228 ) )
             return StringTableLoader.GetString( 36259 );
-        if ( d == StringTableLoader.GetString( 65712 ) )
+        if ( lowerName == StringTableLoader.GetString( 65712 ) )
             return StringTableLoader.GetString( 33808 );
-        if ( d == StringTableLoader.GetString( 77202 ) )
+        if ( lowerName == StringTableLoader.GetString( 77202 ) )
             return StringTableLoader.GetString( 34293 );
-        if ( d == StringTableLoader.GetString( 77221 ) )
+        if ( lowerName == StringTableLoader.GetString( 77221 ) )
             return StringTableLoader.GetString( 34296 );
-        if ( d == StringTableLoader.GetString( 17855 ) || d == StringTableLoader.GetString( 46235 ) )
+        if ( lowerName == StringTableLoader.GetString( 17855 ) || lowerName == StringTableLoader.GetString( 46235 ) )
             return StringTableLoader.GetString( 46846 );
-        if ( d == StringTableLoader.GetString( 74727 ) || d == StringTableLoader.GetString( 74740 ) )
+        if ( lowerName == StringTableLoader.GetString( 74727 ) || lowerName == StringTableLoader.GetString( 74740 ) )
             return StringTableLoader.GetString( 34044 );
-        if ( d == StringTableLoader.GetString( 74624 ) )
+        if ( lowerName == StringTableLoader.GetString( 74624 ) )
             return StringTableLoader.GetString( 33921 );
-        if ( d == StringTableLoader.GetString( 74632 ) )
+        if ( lowerName == StringTableLoader.GetString( 74632 ) )
             return StringTableLoader.GetString( 33929 );
-        if ( d == StringTableLoader.GetString( 74650 ) || d == StringTableLoader.GetString( 74671 ) )
+        if ( lowerName == StringTableLoader.GetString( 74650 ) || lowerName == StringTableLoader.GetString( 74671 ) )
             return StringTableLoader.GetString( 33947 );
-        if ( d == StringTableLoader.GetString( 74683 ) )
+        if ( lowerName == StringTableLoader.GetString( 74683 ) )
             return StringTableLoader.GetString( 33960 );
-        if ( d == StringTableLoader.GetString( 74563 ) )
+        if ( lowerName == StringTableLoader.GetString( 74563 ) )
             return StringTableLoader.GetString( 33968 );
-        if ( d == StringTableLoader.GetString( 74589 ) || d == StringTableLoader.GetString( 74594 ) )
+        if ( lowerName == StringTableLoader.GetString( 74589 ) || lowerName == StringTableLoader.GetString( 74594 ) )
             return StringTableLoader.GetString( 33858 );
-        if ( d == StringTableLoader.GetString( 74622 ) )
+        if ( lowerName == StringTableLoader.GetString( 74622 ) )
             return StringTableLoader.GetString( 33879 );
-        if ( d == StringTableLoader.GetString( 74502 ) )
+        if ( lowerName == StringTableLoader.GetString( 74502 ) )
             return StringTableLoader.GetString( 33887 );
-        if ( d == StringTableLoader.GetString( 74512 ) || d == StringTableLoader.GetString( 74533 ) )
+        if ( lowerName == StringTableLoader.GetString( 74512 ) || lowerName == StringTableLoader.GetString( 74533 ) )
             return StringTableLoader.GetString( 33897 );
-        if ( d == StringTableLoader.GetString( 74545 ) )
+        if ( lowerName == StringTableLoader.GetString( 74545 ) )
             return StringTableLoader.GetString( 33918 );
-        if ( d == StringTableLoader.GetString( 74553 ) )
+        if ( lowerName == StringTableLoader.GetString( 74553 ) )
             return StringTableLoader.GetString( 33798 );
-        if ( d == StringTableLoader.GetString( 74443 ) || d == StringTableLoader.GetString( 74456 ) )
+        if ( lowerName == StringTableLoader.GetString( 74443 ) || lowerName == StringTableLoader.GetString( 74456 ) )
             return StringTableLoader.GetString( 34159 );
-        if ( d == StringTableLoader.GetString( 74484 ) || d == StringTableLoader.GetString( 74489 ) )
+        if ( lowerName == StringTableLoader.GetString( 74484 ) || lowerName == StringTableLoader.GetString( 74489 ) )
             return StringTableLoader.GetString( 34172 );
-        if ( d == StringTableLoader.GetString( 74389 ) || d == StringTableLoader.GetString( 74394 ) )
+        if ( lowerName == StringTableLoader.GetString( 74389 ) || lowerName == StringTableLoader.GetString( 74394 ) )
             return StringTableLoader.GetString( 34049 );
-        if ( d == StringTableLoader.GetString( 46242 ) || d == StringTableLoader.GetString( 46257 ) )
+        if ( lowerName == StringTableLoader.GetString( 46242 ) || lowerName == StringTableLoader.GetString( 46257 ) )
             return StringTableLoader.GetString( 34225 );
-        if ( d == StringTableLoader.GetString( 46150 ) || d == StringTableLoader.GetString( 46165 ) )
+        if ( lowerName == StringTableLoader.GetString( 46150 ) || lowerName == StringTableLoader.GetString( 46165 ) )
             return StringTableLoader.GetString( 34112 );
-        if ( d == StringTableLoader.GetString( 74422 ) )
+        if ( lowerName == StringTableLoader.GetString( 74422 ) )
             return StringTableLoader.GetString( 46718 );
-        if ( d == StringTableLoader.GetString( 46383 ) )
+        if ( lowerName == StringTableLoader.GetString( 46383 ) )
             return StringTableLoader.GetString( 17789 );
-        if ( d == StringTableLoader.GetString( 46388 ) || d == StringTableLoader.GetString( 46170 ) )
+        if ( lowerName == StringTableLoader.GetString( 46388 ) || lowerName == StringTableLoader.GetString( 46170 ) )
             return StringTableLoader.GetString( 34135 );
-        if ( d == StringTableLoader.GetString( 46395 ) || d == StringTableLoader.GetString( 46184 ) )
+        if ( lowerName == StringTableLoader.GetString( 46395 ) || lowerName == StringTableLoader.GetString( 46184 ) )
             return StringTableLoader.GetString( 34150 );
-        if ( d == StringTableLoader.GetString( 46284 ) )
+        if ( lowerName == StringTableLoader.GetString( 46284 ) )
             return StringTableLoader.GetString( 17786 );
-        if ( d == StringTableLoader.GetString( 46192 ) )
+        if ( lowerName == StringTableLoader.GetString( 46192 ) )
             return StringTableLoader.GetString( 33707 );
-        if ( d == StringTableLoader.GetString( 74306 ) || d == StringTableLoader.GetString( 41054 ) )
+        if ( lowerName == StringTableLoader.GetString( 74306 ) || lowerName == StringTableLoader.GetString( 41054 ) )
             return StringTableLoader.GetString( 33732 );
-        if ( d == StringTableLoader.GetString( 74334 ) || d == StringTableLoader.GetString( 46814 ) )
+        if ( lowerName == StringTableLoader.GetString( 74334 ) || lowerName == StringTableLoader.GetString( 46814 ) )
             return StringTableLoader.GetString( 33748 );
-        if ( d == StringTableLoader.GetString( 74346 ) )
+        if ( lowerName == StringTableLoader.GetString( 74346 ) )
             return StringTableLoader.GetString( 34031 );
-        if ( d == StringTableLoader.GetString( 46084 ) )
+        if ( lowerName == StringTableLoader.GetString( 46084 ) )
             return StringTableLoader.GetString( 33828 );
-        if ( d == StringTableLoader.GetString( 46756 ) )
+        if ( lowerName == StringTableLoader.GetString( 46756 ) )
             return StringTableLoader.GetString( 36174 );
-        if ( d == StringTableLoader.GetString( 46094 ) )
+        if ( lowerName == StringTableLoader.GetString( 46094 ) )
             return StringTableLoader.GetString( 33485 );
-        if ( d == StringTableLoader.GetString( 46742 ) )
+        if ( lowerName == StringTableLoader.GetString( 46742 ) )
             return StringTableLoader.GetString( 33505 );
-        if ( d == StringTableLoader.GetString( 74367 ) )
+        if ( lowerName == StringTableLoader.GetString( 74367 ) )
             return StringTableLoader.GetString( 34070 );
-        if ( d == StringTableLoader.GetString( 46314 ) )
+        if ( lowerName == StringTableLoader.GetString( 46314 ) )
             return StringTableLoader.GetString( 34398 );
-        if ( d == StringTableLoader.GetString( 49812 ) || d == StringTableLoader.GetString( 46097 ) )
+        if ( lowerName == StringTableLoader.GetString( 49812 ) || lowerName == StringTableLoader.GetString( 46097 ) )
             return StringTableLoader.GetString( 43934 );
-        if ( d == StringTableLoader.GetString( 46107 ) )
+        if ( lowerName == StringTableLoader.GetString( 46107 ) )
             return StringTableLoader.GetString( 34189 );
-        if ( d == StringTableLoader.GetString( 46126 ) )
+        if ( lowerName == StringTableLoader.GetString( 46126 ) )
             return StringTableLoader.GetString( 33838 );
-        if ( d == StringTableLoader.GetString( 43973 ) )
+        if ( lowerName == StringTableLoader.GetString( 43973 ) )
             return StringTableLoader.GetString( 48069 );
-        if ( d == StringTableLoader.GetString( 74243 ) )
+        if ( lowerName == StringTableLoader.GetString( 74243 ) )
             return StringTableLoader.GetString( 34192 );
-        if ( d == StringTableLoader.GetString( 74268 ) )
+        if ( lowerName == StringTableLoader.GetString( 74268 ) )
             return StringTableLoader.GetString( 34209 );
-        if ( d == StringTableLoader.GetString( 74284 ) )
+        if ( lowerName == StringTableLoader.GetString( 74284 ) )
             return StringTableLoader.GetString( 34094 );
-        if ( d == StringTableLoader.GetString( 74182 ) )
+        if ( lowerName == StringTableLoader.GetString( 74182 ) )
             return StringTableLoader.GetString( 48080 );
-        if ( d == StringTableLoader.GetString( 54304 ) )
+        if ( lowerName == StringTableLoader.GetString( 54304 ) )
             return StringTableLoader.GetString( 12166 );
-        if ( d == StringTableLoader.GetString( 87433 ) )
+        if ( lowerName == StringTableLoader.GetString( 87433 ) )
             return StringTableLoader.GetString( 34287 );
-        if ( d == StringTableLoader.GetString( 52180 ) )
+        if ( lowerName == StringTableLoader.GetString( 52180 ) )
             return StringTableLoader.GetString( 12202 );
-        if ( d == StringTableLoader.GetString( 54454 ) )
+        if ( lowerName == StringTableLoader.GetString( 54454 ) )
             return StringTableLoader.GetString( 12097 );
-        if ( d == StringTableLoader.GetString( 74197 ) )
+        if ( lowerName == StringTableLoader.GetString( 74197 ) )
             return StringTableLoader.GetString( 34176 );
-        if ( d == StringTableLoader.GetString( 54457 ) )
+        if ( lowerName == StringTableLoader.GetString( 54457 ) )
             return StringTableLoader.GetString( 12116 );
-        if ( d == StringTableLoader.GetString( 46725 ) )
+        if ( lowerName == StringTableLoader.GetString( 46725 ) )
             return StringTableLoader.GetString( 33634 );
-        if ( d == StringTableLoader.GetString( 74194 ) )
+        if ( lowerName == StringTableLoader.GetString( 74194 ) )
             return StringTableLoader.GetString( 48043 );
-        if ( d == StringTableLoader.GetString( 74208 ) )
+        if ( lowerName == StringTableLoader.GetString( 74208 ) )
             return StringTableLoader.GetString( 48103 );
-        if ( d == StringTableLoader.GetString( 74224 ) )
+        if ( lowerName == StringTableLoader.GetString( 74224 ) )
             return StringTableLoader.GetString( 48119 );
-        if ( d == StringTableLoader.GetString( 74112 ) )
+        if ( lowerName == StringTableLoader.GetString( 74112 ) )
             return StringTableLoader.GetString( 48007 );
-        if ( d == StringTableLoader.GetString( 74128 ) )
+        if ( lowerName == StringTableLoader.GetString( 74128 ) )
             return StringTableLoader.GetString( 48023 );
-        if ( d == StringTableLoader.GetString( 46830 ) )
+        if ( lowerName == StringTableLoader.GetString( 46830 ) )
             return StringTableLoader.GetString( 33363 );
-        if ( d == StringTableLoader.GetString( 46305 ) )
+        if ( lowerName == StringTableLoader.GetString( 46305 ) )
             return StringTableLoader.GetString( 34389 );
-        if ( d == StringTableLoader.GetString( 74144 ) )
+        if ( lowerName == StringTableLoader.GetString( 74144 ) )
             return StringTableLoader.GetString( 34074 );
-        if ( d == StringTableLoader.GetString( 74164 ) )
+        if ( lowerName == StringTableLoader.GetString( 74164 ) )
             return StringTableLoader.GetString( 33984 );
-        if ( d == StringTableLoader.GetString( 74050 ) )
+        if ( lowerName == StringTableLoader.GetString( 74050 ) )
             return StringTableLoader.GetString( 34014 );
-        if ( d == StringTableLoader.GetString( 74067 ) )
+        if ( lowerName == StringTableLoader.GetString( 74067 ) )
             return StringTableLoader.GetString( 48039 );
-        if ( d == StringTableLoader.GetString( 43984 ) )
+        if ( lowerName == StringTableLoader.GetString( 43984 ) )
             return StringTableLoader.GetString( 30947 );
-        if ( d == StringTableLoader.GetString( 43993 ) )
+        if ( lowerName == StringTableLoader.GetString( 43993 ) )
             return StringTableLoader.GetString( 30937 );
-        if ( d == StringTableLoader.GetString( 77229 ) )
+        if ( lowerName == StringTableLoader.GetString( 77229 ) )
             return StringTableLoader.GetString( 74014 );
-        if ( d == StringTableLoader.GetString( 77197 ) )
+        if ( lowerName == StringTableLoader.GetString( 77197 ) )
             return StringTableLoader.GetString( 48057 );
-        if ( d == StringTableLoader.GetString( 74087 ) )
+        if ( lowerName == StringTableLoader.GetString( 74087 ) )
             return StringTableLoader.GetString( 47988 );
-        if ( d == StringTableLoader.GetString( 74095 ) )
+        if ( lowerName == StringTableLoader.GetString( 74095 ) )
             return StringTableLoader.GetString( 47996 );
-        if ( d == StringTableLoader.GetString( 74103 ) )
+        if ( lowerName == StringTableLoader.GetString( 74103 ) )
             return StringTableLoader.GetString( 47876 );
-        if ( d == StringTableLoader.GetString( 46301 ) )
+        if ( lowerName == StringTableLoader.GetString( 46301 ) )
             return StringTableLoader.GetString( 43936 );
-        if ( d == StringTableLoader.GetString( 46334 ) )
+        if ( lowerName == StringTableLoader.GetString( 46334 ) )
             return StringTableLoader.GetString( 43956 );
-        if ( d == StringTableLoader.GetString( 74111 ) )
+        if ( lowerName == StringTableLoader.GetString( 74111 ) )
             return StringTableLoader.GetString( 74016 );
-        if ( d == StringTableLoader.GetString( 73999 ) )
+        if ( lowerName == StringTableLoader.GetString( 73999 ) )
             return StringTableLoader.GetString( 74032 );
-        if ( d == StringTableLoader.GetString( 44003 ) )
+        if ( lowerName == StringTableLoader.GetString( 44003 ) )
             return StringTableLoader.GetString( 43960 );
-        if ( d == StringTableLoader.GetString( 44029 ) )
+        if ( lowerName == StringTableLoader.GetString( 44029 ) )
             return StringTableLoader.GetString( 43850 );
-        if ( d == StringTableLoader.GetString( 96613 ) )
+        if ( lowerName == StringTableLoader.GetString( 96613 ) )
             return StringTableLoader.GetString( 82587 );
-        if ( d == StringTableLoader.GetString( 43914 ) )
+        if ( lowerName == StringTableLoader.GetString( 43914 ) )
             return StringTableLoader.GetString( 43879 );
         return null;
     }
@@ -589,63 +589,63 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         return base.FormatValue( schema );
     }
 
-    protected override string QualifyName( MxFieldSchema schema, ref string mg ) {
-        string n = mg;
+    protected override string QualifyName( MxFieldSchema schema, ref string name ) {
+        string columnName = name;
         // These names are computed expressions or already carry their own alias, so they are
         // returned unqualified.
-        if ( n == StringTableLoader.GetString( 74016 ) || n == StringTableLoader.GetString( 48057 ) || n == StringTableLoader.GetString( 47988 )
-            || n == StringTableLoader.GetString( 43936 ) || n == StringTableLoader.GetString( 43879 ) || n == StringTableLoader.GetString( 74014 )
-            || n == StringTableLoader.GetString( 47996 ) || n == StringTableLoader.GetString( 47876 ) || n == StringTableLoader.GetString( 43956 ) )
-            return mg;
+        if ( columnName == StringTableLoader.GetString( 74016 ) || columnName == StringTableLoader.GetString( 48057 ) || columnName == StringTableLoader.GetString( 47988 )
+            || columnName == StringTableLoader.GetString( 43936 ) || columnName == StringTableLoader.GetString( 43879 ) || columnName == StringTableLoader.GetString( 74014 )
+            || columnName == StringTableLoader.GetString( 47996 ) || columnName == StringTableLoader.GetString( 47876 ) || columnName == StringTableLoader.GetString( 43956 ) )
+            return name;
 
-        if ( n == StringTableLoader.GetString( 34150 ) || n == StringTableLoader.GetString( 17786 ) || n == StringTableLoader.GetString( 34225 )
-            || n == StringTableLoader.GetString( 34112 ) || n == StringTableLoader.GetString( 17789 ) || n == StringTableLoader.GetString( 34135 ) ) {
+        if ( columnName == StringTableLoader.GetString( 34150 ) || columnName == StringTableLoader.GetString( 17786 ) || columnName == StringTableLoader.GetString( 34225 )
+            || columnName == StringTableLoader.GetString( 34112 ) || columnName == StringTableLoader.GetString( 17789 ) || columnName == StringTableLoader.GetString( 34135 ) ) {
             // In SearchMode address columns come from the joined address alias instead of the main
             // table.
             if ( SearchMode )
-                return String.Format( StringTableLoader.GetString( 59062 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), QualifiedAddressAlias ).AliasOrName, mg );
-            return String.Format( StringTableLoader.GetString( 59062 ), ClauseContext.AliasOrName, mg );
+                return String.Format( StringTableLoader.GetString( 59062 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), QualifiedAddressAlias ).AliasOrName, name );
+            return String.Format( StringTableLoader.GetString( 59062 ), ClauseContext.AliasOrName, name );
         }
 
-        if ( n == StringTableLoader.GetString( 33634 ) ) {
+        if ( columnName == StringTableLoader.GetString( 33634 ) ) {
             // The date column is taken from the date join only for matching schemas in SearchMode.
             if ( schema != null && schema.Match( StringTableLoader.GetString( 73914 ) ) && SearchMode )
-                return String.Format( StringTableLoader.GetString( 59062 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), QualifiedDateAlias ).AliasOrName, mg );
-            return String.Format( StringTableLoader.GetString( 59062 ), ClauseContext.AliasOrName, mg );
+                return String.Format( StringTableLoader.GetString( 59062 ), GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), QualifiedDateAlias ).AliasOrName, name );
+            return String.Format( StringTableLoader.GetString( 59062 ), ClauseContext.AliasOrName, name );
         }
 
-        if ( n == StringTableLoader.GetString( 74032 ) )
+        if ( columnName == StringTableLoader.GetString( 74032 ) )
             return StringTableLoader.GetString( 73809 );
-        if ( n == StringTableLoader.GetString( 43960 ) )
+        if ( columnName == StringTableLoader.GetString( 43960 ) )
             return StringTableLoader.GetString( 43883 );
-        if ( n == StringTableLoader.GetString( 43850 ) )
+        if ( columnName == StringTableLoader.GetString( 43850 ) )
             return StringTableLoader.GetString( 43783 );
 
-        return base.QualifyName( schema, ref mg );
+        return base.QualifyName( schema, ref name );
     }
 
-    public override List<SecureRecordBase.DataColumn> BuildColumnSpecs( MxFieldSchema f ) {
-        if ( f.Code.Any( StringTableLoader.GetString( 29313 ) ) )
+    public override List<SecureRecordBase.DataColumn> BuildColumnSpecs( MxFieldSchema field ) {
+        if ( field.Code.Any( StringTableLoader.GetString( 29313 ) ) )
             return new List<SecureRecordBase.DataColumn>( 2 ) { FindOrAddField( StringTableLoader.GetString( 82587 ) ),
                 new SecureRecordBase.TablelessDataColumn( EntityType.User.ToString( StringTableLoader.GetString( 24716 ) ),
                     StringTableLoader.GetString( 34304 ), -1, SqlDbType.SmallInt, false, -1 ) };
         else
-        if ( f.Code.Any( StringTableLoader.GetString( 16879 ) ) )
+        if ( field.Code.Any( StringTableLoader.GetString( 16879 ) ) )
             return new List<SecureRecordBase.DataColumn>( 3 ) { FindOrAddField( StringTableLoader.GetString( 36249 ) ), FindOrAddField( StringTableLoader.GetString( 36259 ) ),
                 new SecureRecordBase.TablelessDataColumn( EntityType.AddressBook.ToString( StringTableLoader.GetString( 24716 ) ),
                     StringTableLoader.GetString( 34304 ), -1, SqlDbType.SmallInt, false, -1 ) };
         else
-        if ( f.Code.Any( StringTableLoader.GetString( 46708 ) ) )
+        if ( field.Code.Any( StringTableLoader.GetString( 46708 ) ) )
             return new List<SecureRecordBase.DataColumn>( 3 ) { FindOrAddField( StringTableLoader.GetString( 36249 ) ),
                 new SecureRecordBase.TablelessDataColumn( StringTableLoader.GetString( 30055 ),
                     StringTableLoader.GetString( 36259 ), -1, SqlDbType.Int, true, -1 ),
                 new SecureRecordBase.TablelessDataColumn( EntityType.AddressBook.ToString( StringTableLoader.GetString( 24716 ) ),
                     StringTableLoader.GetString( 34304 ), -1, SqlDbType.SmallInt, false, -1 ) };
 
-        else if ( f.Code.Equals( StringTableLoader.GetString( 49854 ) ) )
+        else if ( field.Code.Equals( StringTableLoader.GetString( 49854 ) ) )
             return new List<SecureRecordBase.DataColumn>( 1 ) { FindOrAddField( StringTableLoader.GetString( 43879 ) ) };
 
-        return base.BuildColumnSpecs( f );
+        return base.BuildColumnSpecs( field );
     }
 
     //Create Default Select Columns
@@ -851,39 +851,39 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         throw new NotImplementedException( String.Format( StringTableLoader.GetString( 43183 ), name ) );
     }
 
-    protected override SecureRecordBase.DataColumn CreateField( MxFieldSchema schema, string zq, int jm ) {
+    protected override SecureRecordBase.DataColumn CreateField( MxFieldSchema schema, string name, int ordinal ) {
         // Matching schemas read from joined aliases rather than the main table; all others use the
         // base lookup.
         if ( schema.Match( StringTableLoader.GetString( 73914 ) ) ) {
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), DateMatchAlias ), zq, jm, SqlDbType.DateTime, true, -1 );
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), DateMatchAlias ), name, ordinal, SqlDbType.DateTime, true, -1 );
         }
         else if ( schema.Match( StringTableLoader.GetString( 121044 ) ) ) {
-            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), CodeMatchAlias ), zq, jm, SqlDbType.VarChar, true, 12 ) { PropertyName = StringTableLoader.GetString( 43816 ) };
+            return new SecureRecordBase.DataColumn( GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 77239 ), CodeMatchAlias ), name, ordinal, SqlDbType.VarChar, true, 12 ) { PropertyName = StringTableLoader.GetString( 43816 ) };
         }
         else {
-            return base.CreateField( schema, zq, jm );
+            return base.CreateField( schema, name, ordinal );
         }
     }
 
-    protected SecureRecordBase.TypedAliasedName CreateMainAlias( string zq ) {
-        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 85585 ), StringTableLoader.GetString( 34677 ), zq, string.Format( StringTableLoader.GetString( 121063 ), ClauseContext.AliasOrName, zq ) );
+    protected SecureRecordBase.TypedAliasedName CreateMainAlias( string alias ) {
+        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 85585 ), StringTableLoader.GetString( 34677 ), alias, string.Format( StringTableLoader.GetString( 121063 ), ClauseContext.AliasOrName, alias ) );
     }
-    protected SecureRecordBase.TypedAliasedName CreateJoinAlias( string zq ) {
-        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 34677 ), zq, string.Format( StringTableLoader.GetString( 120984 ), ClauseContext.AliasOrName, zq ) );
+    protected SecureRecordBase.TypedAliasedName CreateJoinAlias( string alias ) {
+        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 34677 ), alias, string.Format( StringTableLoader.GetString( 120984 ), ClauseContext.AliasOrName, alias ) );
     }
-    protected SecureRecordBase.TypedAliasedName CreateTerritoryAlias( string zq ) {
-        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 77246 ), zq, string.Format( StringTableLoader.GetString( 77133 ), ClauseContext.AliasOrName, zq ) );
+    protected SecureRecordBase.TypedAliasedName CreateTerritoryAlias( string alias ) {
+        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 77246 ), alias, string.Format( StringTableLoader.GetString( 77133 ), ClauseContext.AliasOrName, alias ) );
     }
-    protected SecureRecordBase.TypedAliasedName CreateFavoriteAlias( string zq ) {
-        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 85585 ), StringTableLoader.GetString( 82186 ), zq, string.Format( StringTableLoader.GetString( 82214 ), ClauseContext.AliasOrName, zq ) );
-    }
-
-    protected SecureRecordBase.TypedAliasedName CreateSecondaryAlias( string zq ) {
-        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 34565 ), zq, string.Format( StringTableLoader.GetString( 120934 ), ClauseContext.AliasOrName, zq ) );
+    protected SecureRecordBase.TypedAliasedName CreateFavoriteAlias( string alias ) {
+        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 85585 ), StringTableLoader.GetString( 82186 ), alias, string.Format( StringTableLoader.GetString( 82214 ), ClauseContext.AliasOrName, alias ) );
     }
 
-    protected SecureRecordBase.TypedAliasedName CreateLookupAlias( string zq, string jm ) {
-        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 43081 ), zq, string.Format( StringTableLoader.GetString( 43103 ), ClauseContext.AliasOrName, zq, jm ) );
+    protected SecureRecordBase.TypedAliasedName CreateSecondaryAlias( string alias ) {
+        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 34565 ), alias, string.Format( StringTableLoader.GetString( 120934 ), ClauseContext.AliasOrName, alias ) );
+    }
+
+    protected SecureRecordBase.TypedAliasedName CreateLookupAlias( string alias, string joinColumn ) {
+        return new SecureRecordBase.TypedAliasedName( StringTableLoader.GetString( 43079 ), StringTableLoader.GetString( 43081 ), alias, string.Format( StringTableLoader.GetString( 43103 ), ClauseContext.AliasOrName, alias, joinColumn ) );
     }
 
 
@@ -891,57 +891,57 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         get; set;
     }
 
-    public override string ToSqlWithOption( Clause c, ReadOption o ) {
+    public override string ToSqlWithOption( Clause clause, ReadOption option ) {
 
-        List<string> iy = new List<string>();
+        List<string> conditions = new List<string>();
 
-        if ( c != null )
-            iy.Add( ToSql( c ) );
+        if ( clause != null )
+            conditions.Add( ToSql( clause ) );
 
         // DefaultMode always filters on the Default client type and ignores the ClientType
         // property.
         if ( DefaultMode )
-            iy.Add( BuildClientTypeFilter( ClientType.Default ) );
+            conditions.Add( BuildClientTypeFilter( ClientType.Default ) );
         else {
             // A type filter is added only when the AbEntry bit is set. ClientType.Unknown, set on
             // related-entity subqueries, adds none.
             if ( ( ClientType & ClientType.AbEntry ) != 0 )
-                iy.Add( BuildClientTypeFilter( ClientType ) );
+                conditions.Add( BuildClientTypeFilter( ClientType ) );
         }
 
-        if ( o != null && o.HasFavoriteList )
-            iy.Add( this.BuildFavoriteFilter( o.FavoriteListKeys ) );
+        if ( option != null && option.HasFavoriteList )
+            conditions.Add( this.BuildFavoriteFilter( option.FavoriteListKeys ) );
 
         // The user filter is always attempted and yields null for administrators (in DefaultMode)
         // or ImGod. Only non-empty parts are joined.
-        iy.Add( BuildUserFilter( Context.CurrentUserId, this.DefaultMode ) );
+        conditions.Add( BuildUserFilter( Context.CurrentUserId, this.DefaultMode ) );
 
-        return SqlClauseBuilder.JoinNonEmpty( StringTableLoader.GetString( 34658 ), iy );
+        return SqlClauseBuilder.JoinNonEmpty( StringTableLoader.GetString( 34658 ), conditions );
     }
 
-    protected override void AppendFieldClause( StringBuilder cb, FieldClause fc ) {
-        if ( fc is AbEntryClause )
-            AppendAbEntryClause( cb, (AbEntryClause)fc );
+    protected override void AppendFieldClause( StringBuilder buffer, FieldClause clause ) {
+        if ( clause is AbEntryClause )
+            AppendAbEntryClause( buffer, (AbEntryClause)clause );
         else
-        if ( FieldCode.Equals( fc.Code.FID, StringTableLoader.GetString( 122861 ) ) )
-            AppendTypeClause( cb, (StringClause)fc );
+        if ( FieldCode.Equals( clause.Code.FID, StringTableLoader.GetString( 122861 ) ) )
+            AppendTypeClause( buffer, (StringClause)clause );
         else
-        if ( fc is PhoneClause )
-            AppendPhoneClause( cb, (PhoneClause)fc );
-        else if ( fc is EmailClause )
-            AppendEmailClause( cb, (EmailClause)fc );
-        else if ( fc is AddressClause )
-            AppendAddressClause( cb, (AddressClause)fc );
-        else if ( FieldCode.Equals( fc.Code.FID, StringTableLoader.GetString( 122879 ) ) )
-            AppendUidKeyClause( cb, (UidKeyClause)fc );
-        else if ( fc.GetSchema() is SecAccessSchema )
-            BuildSecAccessClause( cb, (UidKeyClause)fc );
+        if ( clause is PhoneClause )
+            AppendPhoneClause( buffer, (PhoneClause)clause );
+        else if ( clause is EmailClause )
+            AppendEmailClause( buffer, (EmailClause)clause );
+        else if ( clause is AddressClause )
+            AppendAddressClause( buffer, (AddressClause)clause );
+        else if ( FieldCode.Equals( clause.Code.FID, StringTableLoader.GetString( 122879 ) ) )
+            AppendUidKeyClause( buffer, (UidKeyClause)clause );
+        else if ( clause.GetSchema() is SecAccessSchema )
+            BuildSecAccessClause( buffer, (UidKeyClause)clause );
         else
-            base.AppendFieldClause( cb, fc );
+            base.AppendFieldClause( buffer, clause );
     }
 
 
-    public void AppendAddressClause( StringBuilder c, AddressClause ac ) {
+    public void AppendAddressClause( StringBuilder builder, AddressClause ac ) {
         // Null values and the key sub-property cannot be queried and are rejected before any SQL
         // is built.
         if ( !ac.HasValue || !ac.LowerItem.HasValue )
@@ -949,366 +949,366 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         if ( ( (IHasPropertyValue)ac.LowerItem ).HasPropertyValue( StringTableLoader.GetString( 16533 ) ) )
             throw new ValrariaDataFieldQueryException( ErrorCode.QueryFieldNotQueryable, ac, StringTableLoader.GetString( 16533 ) );
 
-        SqlClauseBuilder.AddressClauseBuilder aue = new SqlClauseBuilder.AddressClauseBuilder( this, StringTableLoader.GetString( 34225 ), StringTableLoader.GetString( 34112 ), StringTableLoader.GetString( 17789 ), StringTableLoader.GetString( 34135 ), StringTableLoader.GetString( 17786 ), StringTableLoader.GetString( 34150 ) );
-        c.Append( aue.BuildAddressClause( ac ) );
+        SqlClauseBuilder.AddressClauseBuilder addressBuilder = new SqlClauseBuilder.AddressClauseBuilder( this, StringTableLoader.GetString( 34225 ), StringTableLoader.GetString( 34112 ), StringTableLoader.GetString( 17789 ), StringTableLoader.GetString( 34135 ), StringTableLoader.GetString( 17786 ), StringTableLoader.GetString( 34150 ) );
+        builder.Append( addressBuilder.BuildAddressClause( ac ) );
     }
 
-    public void AppendPhoneClause( StringBuilder c, PhoneClause pc ) {
+    public void AppendPhoneClause( StringBuilder builder, PhoneClause pc ) {
         if ( !pc.HasValue || !pc.LowerItem.HasValue )
             throw new ValrariaDataFieldQueryException( ErrorCode.QueryNullValue, pc );
         if ( ( (IHasPropertyValue)pc.LowerItem ).HasPropertyValue( StringTableLoader.GetString( 17697 ) ) )
             throw new ValrariaDataFieldQueryException( ErrorCode.QueryFieldNotQueryable, pc, StringTableLoader.GetString( 17697 ) );
 
-        List<string> iy = new List<string>( 3 );
+        List<string> conditions = new List<string>( 3 );
         // The all-phones code matches each of the four blocks, so a single clause can produce up
         // to four conditions.
         if ( object.Equals( pc.Code, StringTableLoader.GetString( 8978 ) ) || object.Equals( pc.Code, StringTableLoader.GetString( 8980 ) ) ) {
-            SqlClauseBuilder.PhoneClauseBuilder zu = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74727 ), StringTableLoader.GetString( 74624 ), StringTableLoader.GetString( 74632 ), StringTableLoader.GetString( 74208 ) );
-            iy.Add( zu.BuildClause( pc ) );
+            SqlClauseBuilder.PhoneClauseBuilder phoneBuilder = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74727 ), StringTableLoader.GetString( 74624 ), StringTableLoader.GetString( 74632 ), StringTableLoader.GetString( 74208 ) );
+            conditions.Add( phoneBuilder.BuildClause( pc ) );
         }
 
         if ( object.Equals( pc.Code, StringTableLoader.GetString( 8985 ) ) || object.Equals( pc.Code, StringTableLoader.GetString( 8980 ) ) ) {
-            SqlClauseBuilder.PhoneClauseBuilder zu = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74650 ), StringTableLoader.GetString( 74683 ), StringTableLoader.GetString( 74563 ), StringTableLoader.GetString( 74224 ) );
-            iy.Add( zu.BuildClause( pc ) );
+            SqlClauseBuilder.PhoneClauseBuilder phoneBuilder = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74650 ), StringTableLoader.GetString( 74683 ), StringTableLoader.GetString( 74563 ), StringTableLoader.GetString( 74224 ) );
+            conditions.Add( phoneBuilder.BuildClause( pc ) );
         }
 
         if ( object.Equals( pc.Code, StringTableLoader.GetString( 8992 ) ) || object.Equals( pc.Code, StringTableLoader.GetString( 8980 ) ) ) {
-            SqlClauseBuilder.PhoneClauseBuilder zu = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74589 ), StringTableLoader.GetString( 74622 ), StringTableLoader.GetString( 74502 ), StringTableLoader.GetString( 74112 ) );
-            iy.Add( zu.BuildClause( pc ) );
+            SqlClauseBuilder.PhoneClauseBuilder phoneBuilder = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74589 ), StringTableLoader.GetString( 74622 ), StringTableLoader.GetString( 74502 ), StringTableLoader.GetString( 74112 ) );
+            conditions.Add( phoneBuilder.BuildClause( pc ) );
         }
 
         if ( object.Equals( pc.Code, StringTableLoader.GetString( 9007 ) ) || object.Equals( pc.Code, StringTableLoader.GetString( 8980 ) ) ) {
-            SqlClauseBuilder.PhoneClauseBuilder zu = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74512 ), StringTableLoader.GetString( 74545 ), StringTableLoader.GetString( 74553 ), StringTableLoader.GetString( 74128 ) );
-            iy.Add( zu.BuildClause( pc ) );
+            SqlClauseBuilder.PhoneClauseBuilder phoneBuilder = new SqlClauseBuilder.PhoneClauseBuilder( this, StringTableLoader.GetString( 74512 ), StringTableLoader.GetString( 74545 ), StringTableLoader.GetString( 74553 ), StringTableLoader.GetString( 74128 ) );
+            conditions.Add( phoneBuilder.BuildClause( pc ) );
         }
 
         // Negated operators join the parts one way and others the opposite way, so a negation must
         // hold for every phone.
-        AppendJoinedClauses( c, pc.OP.StartsWith( StringTableLoader.GetString( 34670 ) ) ? StringTableLoader.GetString( 34658 ) : StringTableLoader.GetString( 32897 ), false, iy );
+        AppendJoinedClauses( builder, pc.OP.StartsWith( StringTableLoader.GetString( 34670 ) ) ? StringTableLoader.GetString( 34658 ) : StringTableLoader.GetString( 32897 ), false, conditions );
     }
 
-    public void AppendEmailClause( StringBuilder c, EmailClause ec ) {
+    public void AppendEmailClause( StringBuilder builder, EmailClause ec ) {
         if ( !ec.HasValue || !ec.LowerItem.HasValue )
             throw new ValrariaDataFieldQueryException( ErrorCode.QueryNullValue, ec );
         if ( ( (IHasPropertyValue)ec.LowerItem ).HasPropertyValue( StringTableLoader.GetString( 17697 ) ) )
             throw new ValrariaDataFieldQueryException( ErrorCode.QueryFieldNotQueryable, ec, StringTableLoader.GetString( 17697 ) );
 
-        List<string> iy = new List<string>( 3 );
-        SecureRecordBase.DataColumn eo = FindOrAddField( StringTableLoader.GetString( 46884 ) ), ep = FindOrAddField( StringTableLoader.GetString( 46883 ) );
+        List<string> conditions = new List<string>( 3 );
+        SecureRecordBase.DataColumn idColumn = FindOrAddField( StringTableLoader.GetString( 46884 ) ), numberColumn = FindOrAddField( StringTableLoader.GetString( 46883 ) );
         // The all-emails code matches each of the three blocks.
         if ( object.Equals( ec.Code, StringTableLoader.GetString( 11531 ) ) || object.Equals( ec.Code, StringTableLoader.GetString( 11533 ) ) ) {
-            SqlClauseBuilder.EmailClauseBuilder zv = new SqlClauseBuilder.EmailClauseBuilder( this, eo, ep, FindOrAddField( StringTableLoader.GetString( 34159 ) ), FindOrAddField( StringTableLoader.GetString( 47988 ) ) );
-            iy.Add( zv.BuildClause( ec ) );
+            SqlClauseBuilder.EmailClauseBuilder emailBuilder = new SqlClauseBuilder.EmailClauseBuilder( this, idColumn, numberColumn, FindOrAddField( StringTableLoader.GetString( 34159 ) ), FindOrAddField( StringTableLoader.GetString( 47988 ) ) );
+            conditions.Add( emailBuilder.BuildClause( ec ) );
         }
         if ( object.Equals( ec.Code, StringTableLoader.GetString( 11538 ) ) || object.Equals( ec.Code, StringTableLoader.GetString( 11533 ) ) ) {
-            SqlClauseBuilder.EmailClauseBuilder zv = new SqlClauseBuilder.EmailClauseBuilder( this, eo, ep, FindOrAddField( StringTableLoader.GetString( 34172 ) ), FindOrAddField( StringTableLoader.GetString( 47996 ) ) );
-            iy.Add( zv.BuildClause( ec ) );
+            SqlClauseBuilder.EmailClauseBuilder emailBuilder = new SqlClauseBuilder.EmailClauseBuilder( this, idColumn, numberColumn, FindOrAddField( StringTableLoader.GetString( 34172 ) ), FindOrAddField( StringTableLoader.GetString( 47996 ) ) );
+            conditions.Add( emailBuilder.BuildClause( ec ) );
         }
         if ( object.Equals( ec.Code, StringTableLoader.GetString( 11545 ) ) || object.Equals( ec.Code, StringTableLoader.GetString( 11533 ) ) ) {
-            SqlClauseBuilder.EmailClauseBuilder zv = new SqlClauseBuilder.EmailClauseBuilder( this, eo, ep, FindOrAddField( StringTableLoader.GetString( 34049 ) ), FindOrAddField( StringTableLoader.GetString( 47876 ) ) );
-            iy.Add( zv.BuildClause( ec ) );
+            SqlClauseBuilder.EmailClauseBuilder emailBuilder = new SqlClauseBuilder.EmailClauseBuilder( this, idColumn, numberColumn, FindOrAddField( StringTableLoader.GetString( 34049 ) ), FindOrAddField( StringTableLoader.GetString( 47876 ) ) );
+            conditions.Add( emailBuilder.BuildClause( ec ) );
         }
-        AppendJoinedClauses( c, ec.OP.StartsWith( StringTableLoader.GetString( 34670 ) ) ? StringTableLoader.GetString( 34658 ) : StringTableLoader.GetString( 32897 ), false, iy );
+        AppendJoinedClauses( builder, ec.OP.StartsWith( StringTableLoader.GetString( 34670 ) ) ? StringTableLoader.GetString( 34658 ) : StringTableLoader.GetString( 32897 ), false, conditions );
     }
 
-    public override void AppendEntityKeyClause( StringBuilder c, MxEntityKeyClause iad ) {
-        if ( FieldCode.Equals( iad.Code.FID, StringTableLoader.GetString( 122775 ) ) )
-            AppendEntityIdClause( c, iad );
-        else if ( FieldCode.Equals( iad.Code.FID, StringTableLoader.GetString( 122786 ) ) || FieldCode.Equals( iad.Code.FID, StringTableLoader.GetString( 122814 ) ) )
-            AppendRelatedClause( c, iad );
-        else if ( FieldCode.Equals( iad.Code.FID, StringTableLoader.GetString( 122699 ) ) )
-            AppendEntityRefClause( c, iad );
-        else if ( iad.Code.DescentFrom( StringTableLoader.GetString( 77345 ), StringTableLoader.GetString( 16533 ) ) )
-            c.Append( BuildDefaultKeyClause( iad ) );
+    public override void AppendEntityKeyClause( StringBuilder builder, MxEntityKeyClause clause ) {
+        if ( FieldCode.Equals( clause.Code.FID, StringTableLoader.GetString( 122775 ) ) )
+            AppendEntityIdClause( builder, clause );
+        else if ( FieldCode.Equals( clause.Code.FID, StringTableLoader.GetString( 122786 ) ) || FieldCode.Equals( clause.Code.FID, StringTableLoader.GetString( 122814 ) ) )
+            AppendRelatedClause( builder, clause );
+        else if ( FieldCode.Equals( clause.Code.FID, StringTableLoader.GetString( 122699 ) ) )
+            AppendEntityRefClause( builder, clause );
+        else if ( clause.Code.DescentFrom( StringTableLoader.GetString( 77345 ), StringTableLoader.GetString( 16533 ) ) )
+            builder.Append( BuildDefaultKeyClause( clause ) );
         else
-            base.AppendEntityKeyClause( c, iad );
+            base.AppendEntityKeyClause( builder, clause );
     }
 
-    public override void AppendStringCondition( StringBuilder c, StringClause sc ) {
+    public override void AppendStringCondition( StringBuilder builder, StringClause sc ) {
         if ( FieldCode.Equals( sc.Code.FID, StringTableLoader.GetString( 122721 ) ) )
-            AppendNameClause( c, sc );
+            AppendNameClause( builder, sc );
         else
         if ( sc.Code.Equals( StringTableLoader.GetString( 16571 ) ) )
-            AppendClientTypeClause( c, sc );
+            AppendClientTypeClause( builder, sc );
         else
-            base.AppendStringCondition( c, sc );
+            base.AppendStringCondition( builder, sc );
     }
 
-    public override void AppendLinkClause( StringBuilder bb, LinkClause lc ) {
-        if ( FieldCode.Equals( lc.Field.Code.FID, StringTableLoader.GetString( 122750 ) ) )
-            AppendLinkFilter( bb, lc, FindOrAddField( StringTableLoader.GetString( 46210 ) ).Name, FindOrAddField( StringTableLoader.GetString( 46228 ) ).Name );
+    public override void AppendLinkClause( StringBuilder buffer, LinkClause clause ) {
+        if ( FieldCode.Equals( clause.Field.Code.FID, StringTableLoader.GetString( 122750 ) ) )
+            AppendLinkFilter( buffer, clause, FindOrAddField( StringTableLoader.GetString( 46210 ) ).Name, FindOrAddField( StringTableLoader.GetString( 46228 ) ).Name );
         else
             throw new NotImplementedException();
     }
 
-    internal string BuildDefaultKeyClause( MxEntityKeyClause ikc ) {
-        return new SqlClauseBuilder.EntityKeyClauseWriter( this, FindOrAddField( StringTableLoader.GetString( 46884 ) ), (SecureRecordBase.DataColumn)null ) { GetId = ResolveEntityId }.BuildWhere( ikc );
+    internal string BuildDefaultKeyClause( MxEntityKeyClause clause ) {
+        return new SqlClauseBuilder.EntityKeyClauseWriter( this, FindOrAddField( StringTableLoader.GetString( 46884 ) ), (SecureRecordBase.DataColumn)null ) { GetId = ResolveEntityId }.BuildWhere( clause );
     }
 
     public void AppendEntityIdClause( StringBuilder sb, MxEntityKeyClause mekc ) {
         new EntityIdClauseWriter( this, StringTableLoader.GetString( 46210 ), StringTableLoader.GetString( 46228 ) ).AppendClause( sb, mekc );
     }
 
-    public void AppendEntityRefClause( StringBuilder c, MxEntityKeyClause mekc ) {
-        new SqlClauseBuilder.EntityKeyClauseWriter( this, StringTableLoader.GetString( 46210 ), StringTableLoader.GetString( 74284 ) ).AppendClause( c, mekc );
+    public void AppendEntityRefClause( StringBuilder builder, MxEntityKeyClause mekc ) {
+        new SqlClauseBuilder.EntityKeyClauseWriter( this, StringTableLoader.GetString( 46210 ), StringTableLoader.GetString( 74284 ) ).AppendClause( builder, mekc );
     }
 
-    public void AppendRelatedClause( StringBuilder c, MxEntityKeyClause mekc ) {
-        AppendRelatedClauseBody( c, mekc.OP.StartsWith( StringTableLoader.GetString( 34670 ) ), Valraria.Model.Extensions.AsEnumerable<int>( 23 ), mekc, FindOrAddField( StringTableLoader.GetString( 46210 ) ).Name, FindOrAddField( StringTableLoader.GetString( 46228 ) ).Name, false );
+    public void AppendRelatedClause( StringBuilder builder, MxEntityKeyClause mekc ) {
+        AppendRelatedClauseBody( builder, mekc.OP.StartsWith( StringTableLoader.GetString( 34670 ) ), Valraria.Model.Extensions.AsEnumerable<int>( 23 ), mekc, FindOrAddField( StringTableLoader.GetString( 46210 ) ).Name, FindOrAddField( StringTableLoader.GetString( 46228 ) ).Name, false );
     }
 
-    internal void AppendClientTypeClause( StringBuilder c, StringClause sw ) {
+    internal void AppendClientTypeClause( StringBuilder builder, StringClause clause ) {
 
-        ClientType ll = ClientType.Unknown;
-        if ( sw.LowerItem.HasValue )
-            foreach ( IStringValue hu in sw.Items )
-                ll |= Misc.Entity2ClientType( hu.Value );
+        ClientType clientType = ClientType.Unknown;
+        if ( clause.LowerItem.HasValue )
+            foreach ( IStringValue item in clause.Items )
+                clientType |= Misc.Entity2ClientType( item.Value );
         else
-            throw new SqlFieldQueryException( ErrorCode.QueryNullValue, sw );
+            throw new SqlFieldQueryException( ErrorCode.QueryNullValue, clause );
 
-        c.Append( BuildClientTypeFilter( ll ) );
+        builder.Append( BuildClientTypeFilter( clientType ) );
     }
-    public string BuildClientTypeFilter( ClientType jl ) {
-        string mp = "";
+    public string BuildClientTypeFilter( ClientType clientType ) {
+        string typeList = "";
 
         // Each set flag adds one fragment, with a separator before every fragment but the first.
         // Example: Default | NewCustomer gives two fragments and one separator.
-        if ( ( jl & ClientType.Default ) > 0 ) {
-            mp += ( mp.Length > 0 ? StringTableLoader.GetString( 29850 ) : "" ) + StringTableLoader.GetString( 122627 );
+        if ( ( clientType & ClientType.Default ) > 0 ) {
+            typeList += ( typeList.Length > 0 ? StringTableLoader.GetString( 29850 ) : "" ) + StringTableLoader.GetString( 122627 );
         }
-        if ( ( jl & ClientType.AbEntry ) > 0 ) {
-            mp += ( mp.Length > 0 ? StringTableLoader.GetString( 29850 ) : "" ) + StringTableLoader.GetString( 122639 );
+        if ( ( clientType & ClientType.AbEntry ) > 0 ) {
+            typeList += ( typeList.Length > 0 ? StringTableLoader.GetString( 29850 ) : "" ) + StringTableLoader.GetString( 122639 );
         }
-        if ( ( jl & ClientType.RemoteContact ) > 0 ) {
-            mp += ( mp.Length > 0 ? StringTableLoader.GetString( 29850 ) : "" ) + StringTableLoader.GetString( 122635 );
+        if ( ( clientType & ClientType.RemoteContact ) > 0 ) {
+            typeList += ( typeList.Length > 0 ? StringTableLoader.GetString( 29850 ) : "" ) + StringTableLoader.GetString( 122635 );
         }
-        if ( ( jl & ClientType.NewCustomer ) > 0 ) {
-            if ( mp.Length > 0 )
-                mp += StringTableLoader.GetString( 29850 );
-            mp += StringTableLoader.GetString( 122649 );
+        if ( ( clientType & ClientType.NewCustomer ) > 0 ) {
+            if ( typeList.Length > 0 )
+                typeList += StringTableLoader.GetString( 29850 );
+            typeList += StringTableLoader.GetString( 122649 );
         }
 
         // When no known flag is set there is nothing to filter on, so an empty string is returned
         // instead of the wrapped format.
-        if ( mp.Length == 0 )
+        if ( typeList.Length == 0 )
             return "";
 
-        return string.Format( StringTableLoader.GetString( 122661 ), ClauseContext.AliasOrName, mp );
+        return string.Format( StringTableLoader.GetString( 122661 ), ClauseContext.AliasOrName, typeList );
     }
 
-    public void AppendNameClause( StringBuilder o, StringClause sw ) {
-        o.Append( BuildNameClause( sw ) );
+    public void AppendNameClause( StringBuilder builder, StringClause clause ) {
+        builder.Append( BuildNameClause( clause ) );
     }
 
-    public string BuildNameClause( StringClause sw ) {
-        NameClauseBuilder ov = new NameClauseBuilder( this, sw.Schema );
-        return ov.GetSql( sw );
+    public string BuildNameClause( StringClause clause ) {
+        NameClauseBuilder nameBuilder = new NameClauseBuilder( this, clause.Schema );
+        return nameBuilder.GetSql( clause );
     }
 
-    public void AppendTypeClause( StringBuilder o, StringClause sw ) {
-        o.Append( BuildTypeClause( sw ) );
+    public void AppendTypeClause( StringBuilder builder, StringClause clause ) {
+        builder.Append( BuildTypeClause( clause ) );
     }
 
-    public string BuildTypeClause( StringClause sw ) {
-        TypeClauseBuilder pq = new TypeClauseBuilder( this, sw.Schema );
-        return pq.GetSql( sw );
+    public string BuildTypeClause( StringClause clause ) {
+        TypeClauseBuilder typeBuilder = new TypeClauseBuilder( this, clause.Schema );
+        return typeBuilder.GetSql( clause );
     }
 
-    public void AppendUidKeyClause( StringBuilder cb, UidKeyClause uikc ) {
-        string op = uikc.OP;
+    public void AppendUidKeyClause( StringBuilder builder, UidKeyClause clause ) {
+        string op = clause.OP;
         // Only the four equality and list operators are supported; anything else is rejected
         // before any column is looked up.
         if ( op != StringTableLoader.GetString( 18245 ) && op != StringTableLoader.GetString( 18241 )
             && op != StringTableLoader.GetString( 18253 ) && op != StringTableLoader.GetString( 18249 ) )
-            throw new SqlFieldQueryException( ErrorCode.QueryInvalidOperator, uikc );
+            throw new SqlFieldQueryException( ErrorCode.QueryInvalidOperator, clause );
 
         SecureRecordBase.DataColumn city = FindOrAddField( StringTableLoader.GetString( 74367 ) );
         if ( city == null )
-            throw new SqlFieldQueryException( ErrorCode.NotSupportedFieldQuery, uikc );
+            throw new SqlFieldQueryException( ErrorCode.NotSupportedFieldQuery, clause );
         SecureRecordBase.DataColumn uid = FindOrAddField( StringTableLoader.GetString( 46883 ) );
         if ( uid == null )
-            throw new SqlFieldQueryException( ErrorCode.NotSupportedFieldQuery, uikc );
+            throw new SqlFieldQueryException( ErrorCode.NotSupportedFieldQuery, clause );
 
-        bool u = ModelHelpers.SysString.StartWith( uikc.OP, StringTableLoader.GetString( 34670 ) );
-        bool c;
-        IEnumerable<UidKey> p;
-        if ( uikc.HasValue ) {
-            // c is true when any requested value is null, or when the clause has no value at all.
+        bool negated = ModelHelpers.SysString.StartWith( clause.OP, StringTableLoader.GetString( 34670 ) );
+        bool hasNull;
+        IEnumerable<UidKey> values;
+        if ( clause.HasValue ) {
+            // hasNull is true when any requested value is null, or when the clause has no value at all.
             // That adds a condition on the null/missing side.
-            c = uikc.Items.Any( aer => !aer.HasValue );
-            // p holds only the non-null values. It is enumerated more than once below, once for
+            hasNull = clause.Items.Any( key => !key.HasValue );
+            // values holds only the non-null values. It is enumerated more than once below, once for
             // Any and once for each list.
-            p = uikc.Items.Where( aer => aer.HasValue );
+            values = clause.Items.Where( key => key.HasValue );
         }
-        else { c = true; p = null; }
+        else { hasNull = true; values = null; }
 
-        string bs;
-        if ( c )
-            bs = string.Format( StringTableLoader.GetString( 122686 ), uid.Name, city.Name );
-        else bs = null;
+        string nullCondition;
+        if ( hasNull )
+            nullCondition = string.Format( StringTableLoader.GetString( 122686 ), uid.Name, city.Name );
+        else nullCondition = null;
 
-        string gi;
-        // With no non-null values, gi stays null and only the null condition remains.
-        if ( p != null && p.Any() ) {
-            ErrorCode ec = ErrorCode.Ok;
-            // ec collects errors from both lists but is not checked afterwards.
-            gi = string.Format( StringTableLoader.GetString( 122406 ), new object[] { uid.Name, BuildInList<UidKey>( StringTableLoader.GetString( 18253 ), city.Name, p, FormatUidKey, ref ec ),
-                                city.Name, ClauseContext.AliasOrName, BuildInList<UidKey>( StringTableLoader.GetString( 18253 ), StringTableLoader.GetString( 36174 ), p, FormatUidKeyValue, ref ec ) } );
+        string listCondition;
+        // With no non-null values, listCondition stays null and only the null condition remains.
+        if ( values != null && values.Any() ) {
+            ErrorCode errorCode = ErrorCode.Ok;
+            // errorCode collects errors from both lists but is not checked afterwards.
+            listCondition = string.Format( StringTableLoader.GetString( 122406 ), new object[] { uid.Name, BuildInList<UidKey>( StringTableLoader.GetString( 18253 ), city.Name, values, FormatUidKey, ref errorCode ),
+                                city.Name, ClauseContext.AliasOrName, BuildInList<UidKey>( StringTableLoader.GetString( 18253 ), StringTableLoader.GetString( 36174 ), values, FormatUidKeyValue, ref errorCode ) } );
         }
-        else gi = null;
+        else listCondition = null;
 
-        AppendJoinedParams( cb, StringTableLoader.GetString( 32897 ), u, new string[] { bs, gi } );
+        AppendJoinedParams( builder, StringTableLoader.GetString( 32897 ), negated, new string[] { nullCondition, listCondition } );
     }
 
 
-    public void AppendAbEntryClause( StringBuilder es, AbEntryClause abc ) {
+    public void AppendAbEntryClause( StringBuilder builder, AbEntryClause clause ) {
         // Queries on the entry clause itself are not supported and always throw.
-        throw new SqlFieldQueryException( ErrorCode.NotSupportedFieldQuery, abc );
+        throw new SqlFieldQueryException( ErrorCode.NotSupportedFieldQuery, clause );
     }
 
 
-    internal string BuildUserFilter( String fgd, bool kp ) {
+    internal string BuildUserFilter( String userId, bool defaultMode ) {
         // In DefaultMode the current user's id is turned into an entry id first, and only the
         // administrator role is exempt. Otherwise the raw user id is used and only ImGod is
         // exempt.
-        if ( kp ) {
+        if ( defaultMode ) {
             if ( Context.Security.Role.Administrator )
                 return null;
 
-            return string.Format( StringTableLoader.GetString( 119763 ), ClauseContext.AliasOrName, AbEntryDefaultKey.UserId2Id( fgd ) );
+            return string.Format( StringTableLoader.GetString( 119763 ), ClauseContext.AliasOrName, AbEntryDefaultKey.UserId2Id( userId ) );
         } else {
             if ( Context.ImGod )
                 return null;
 
-            return string.Format( StringTableLoader.GetString( 43070 ), ClauseContext.AliasOrName, fgd );
+            return string.Format( StringTableLoader.GetString( 43070 ), ClauseContext.AliasOrName, userId );
         }
     }
 
 
-    public string BuildFavoriteFilter( IEnumerable<FavoriteListKey> jm ) {
+    public string BuildFavoriteFilter( IEnumerable<FavoriteListKey> keys ) {
         // The favourite-list join alias is created once per builder and reused across calls.
-        SecureRecordBase.TypedAliasedName fm = GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 96848 ), FavoriteListAlias );
+        SecureRecordBase.TypedAliasedName alias = GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 96848 ), FavoriteListAlias );
 
-        string gi = "";
+        string list = "";
         // Each key becomes its own Int parameter, with a separator between them. An empty sequence
-        // leaves gi empty inside the format.
-        foreach ( FavoriteListKey ao in jm ) {
-            if ( string.IsNullOrEmpty( gi ) == false )
-                gi += StringTableLoader.GetString( 30457 );
-            gi += AddTypedParameter( SqlDbType.Int, ao.Id, null );
+        // leaves list empty inside the format.
+        foreach ( FavoriteListKey key in keys ) {
+            if ( string.IsNullOrEmpty( list ) == false )
+                list += StringTableLoader.GetString( 30457 );
+            list += AddTypedParameter( SqlDbType.Int, key.Id, null );
         }
 
-        return string.Format( StringTableLoader.GetString( 96863 ), fm.AliasOrName, gi );
+        return string.Format( StringTableLoader.GetString( 96863 ), alias.AliasOrName, list );
     }
 
     #region Hint/Conditon
-    private SecureRecordBase.TypedAliasedName AddressJoinAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName AddressJoinAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
 
-    private SecureRecordBase.TypedAliasedName QualifiedAddressAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName QualifiedAddressAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
     #endregion
 
     #region Hint/Select
 
-    private SecureRecordBase.TypedAliasedName QualifiedDateAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName QualifiedDateAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
     #endregion
 
     #region Hint/Insert
 
-    private SecureRecordBase.TypedAliasedName AddressFieldAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName AddressFieldAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
     #endregion
 
     #region Hint/Update
 
-    private SecureRecordBase.TypedAliasedName GeoFieldAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName GeoFieldAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
     #endregion
 
     #region Hint/Delete
 
-    private SecureRecordBase.TypedAliasedName MainTableAlias( string mp ) {
-        return CreateMainAlias( mp );
+    private SecureRecordBase.TypedAliasedName MainTableAlias( string alias ) {
+        return CreateMainAlias( alias );
     }
     #endregion
 
     #region
-    private SecureRecordBase.TypedAliasedName FirstUdfAlias( string mp ) {
-        return CreateUdfReference( mp, 58850 );
+    private SecureRecordBase.TypedAliasedName FirstUdfAlias( string alias ) {
+        return CreateUdfReference( alias, 58850 );
     }
-    private SecureRecordBase.TypedAliasedName SecondUdfAlias( string mp ) {
-        return CreateUdfReference( mp, 58852 );
+    private SecureRecordBase.TypedAliasedName SecondUdfAlias( string alias ) {
+        return CreateUdfReference( alias, 58852 );
     }
-    private SecureRecordBase.TypedAliasedName ThirdUdfAlias( string mp ) {
-        return CreateUdfReference( mp, 58853 );
+    private SecureRecordBase.TypedAliasedName ThirdUdfAlias( string alias ) {
+        return CreateUdfReference( alias, 58853 );
     }
     #endregion
 
-    private SecureRecordBase.TypedAliasedName SecondaryTableAlias( string mp ) {
-        return CreateSecondaryAlias( mp );
+    private SecureRecordBase.TypedAliasedName SecondaryTableAlias( string alias ) {
+        return CreateSecondaryAlias( alias );
     }
 
 
 
     // Hint/JOIN
-    private SecureRecordBase.TypedAliasedName JoinedAddressAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName JoinedAddressAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
-    private SecureRecordBase.TypedAliasedName TerritoryFieldAlias( string mp ) {
-        return CreateTerritoryAlias( mp );
+    private SecureRecordBase.TypedAliasedName TerritoryFieldAlias( string alias ) {
+        return CreateTerritoryAlias( alias );
     }
-    private SecureRecordBase.TypedAliasedName FirstLookupAlias( string mp ) {
-        return CreateLookupAlias( mp, StringTableLoader.GetString( 33485 ) );
+    private SecureRecordBase.TypedAliasedName FirstLookupAlias( string alias ) {
+        return CreateLookupAlias( alias, StringTableLoader.GetString( 33485 ) );
     }
-    private SecureRecordBase.TypedAliasedName SecondLookupAlias( string mp ) {
-        return CreateLookupAlias( mp, StringTableLoader.GetString( 33505 ) );
-    }
-
-    private SecureRecordBase.TypedAliasedName StructuredFieldAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName SecondLookupAlias( string alias ) {
+        return CreateLookupAlias( alias, StringTableLoader.GetString( 33505 ) );
     }
 
-    private SecureRecordBase.TypedAliasedName DateMatchAlias( string mp ) {
-        return CreateJoinAlias( mp );
+    private SecureRecordBase.TypedAliasedName StructuredFieldAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
-    private SecureRecordBase.TypedAliasedName CodeMatchAlias( string mp ) {
-        return CreateJoinAlias( mp );
+
+    private SecureRecordBase.TypedAliasedName DateMatchAlias( string alias ) {
+        return CreateJoinAlias( alias );
+    }
+    private SecureRecordBase.TypedAliasedName CodeMatchAlias( string alias ) {
+        return CreateJoinAlias( alias );
     }
 
 
     // Value/Custom
-    private object ResolveEntityId( MxEntityKey c ) {
+    private object ResolveEntityId( MxEntityKey key ) {
         // The current-user placeholder key is replaced by the current user's entry id. Every other
         // id is passed through unchanged.
-        if ( ( (object)UidKey.CurrentUser ).Equals( c.Id ) ) {
+        if ( ( (object)UidKey.CurrentUser ).Equals( key.Id ) ) {
             return AbEntryDefaultKey.UserId2Id( Context.CurrentUserId );
         }
-        return c.Id;
+        return key.Id;
     }
 
 
-    private string FormatUidKey( UidKey c ) {
-        return ResolveUidValue( c );
+    private string FormatUidKey( UidKey key ) {
+        return ResolveUidValue( key );
     }
-    private string FormatUidKeyValue( UidKey c ) {
-        return ResolveUidValue( c );
+    private string FormatUidKeyValue( UidKey key ) {
+        return ResolveUidValue( key );
     }
 
 
-    private SecureRecordBase.TypedAliasedName FavoriteListAlias( string mp ) {
-        return CreateFavoriteAlias( mp );
+    private SecureRecordBase.TypedAliasedName FavoriteListAlias( string alias ) {
+        return CreateFavoriteAlias( alias );
     }
 
     internal class PhraseSearchRunner : UdfPhraseBuilder<SqlClauseBuilder> {
 
-        public PhraseSearchRunner( SqlClauseBuilder c ) : base( c, ClientType.AbEntry ) {
+        public PhraseSearchRunner( SqlClauseBuilder builder ) : base( builder, ClientType.AbEntry ) {
             Handlers.Add( StringTableLoader.GetString( 17855 ), HandleNameTerm );
             Handlers.Add( StringTableLoader.GetString( 49495 ), HandleCodeTerm );
             Handlers.Add( StringTableLoader.GetString( 54347 ), HandleExactTerm );
@@ -1325,30 +1325,30 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         /// get a prefix condition and digit words a contains condition.
         /// </summary>
         protected override void AppendSqlWhere( PhraseClause.Term t ) {
-            Action<List<string>, string> gb = ( bq, qp ) => {
+            Action<List<string>, string> addIfPresent = ( list, condition ) => {
                 // Null conditions are dropped so that only real alternatives are joined.
-                if ( qp != null ) bq.Add( qp );
+                if ( condition != null ) list.Add( condition );
             };
 
-            foreach ( PhraseClause.Word y in t.Words ) {
-                int hyphen = PhraseClauseHandler.ClassifyHyphenation( y ), digits = PhraseClauseHandler.ClassifyDigitWord( y );
+            foreach ( PhraseClause.Word word in t.Words ) {
+                int hyphen = PhraseClauseHandler.ClassifyHyphenation( word ), digits = PhraseClauseHandler.ClassifyDigitWord( word );
 
-                List<string> iy = new List<string>( 8 );
+                List<string> conditions = new List<string>( 8 );
 
-                gb( iy, BuildWordCondition( y ) );
+                addIfPresent( conditions, BuildWordCondition( word ) );
                 if ( hyphen >= 0 )
-                    gb( iy, BuildPrefixCondition( y ) );
+                    addIfPresent( conditions, BuildPrefixCondition( word ) );
 
                 if ( digits >= 0 )
-                    gb( iy, BuildContainsCondition( y ) );
+                    addIfPresent( conditions, BuildContainsCondition( word ) );
 
                 // A word that yields no condition, such as one that formats to null, is skipped
                 // and adds no filter.
-                if ( iy.Count == 0 ) continue;
+                if ( conditions.Count == 0 ) continue;
 
                 // The alternatives for one word are joined together and negated as a group when
                 // the word is marked Not.
-                AddFilter( SqlClauseBuilder.JoinNonEmpty( StringTableLoader.GetString( 81594 ), iy ), y.Not );
+                AddFilter( SqlClauseBuilder.JoinNonEmpty( StringTableLoader.GetString( 81594 ), conditions ), word.Not );
             }
         }
 
@@ -1357,34 +1357,34 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             // phrase.
             if ( t.Words.Count != 1 )
                 return;
-            string s = "";
-            foreach ( PhraseClause.Word v in t.Words ) {
-                foreach ( PhraseClause.Term p in PhraseClause.Parse( v.Value ) ) {
-                    if ( p.HasHint )
-                        p.ConvertHint();
-                    foreach ( PhraseClause.Word q in p.Words ) {
-                        string r = PhraseClauseHandler.FormatSearchTerm( q.Value );
-                        if ( r != null ) {
-                            if ( s.Length != 0 )
-                                s += StringTableLoader.GetString( 20756 );
-                            s += r;
+            string values = "";
+            foreach ( PhraseClause.Word word in t.Words ) {
+                foreach ( PhraseClause.Term parsedTerm in PhraseClause.Parse( word.Value ) ) {
+                    if ( parsedTerm.HasHint )
+                        parsedTerm.ConvertHint();
+                    foreach ( PhraseClause.Word parsedWord in parsedTerm.Words ) {
+                        string formatted = PhraseClauseHandler.FormatSearchTerm( parsedWord.Value );
+                        if ( formatted != null ) {
+                            if ( values.Length != 0 )
+                                values += StringTableLoader.GetString( 20756 );
+                            values += formatted;
                         }
                     }
                 }
             }
             // When nothing usable was parsed, no filter is added and the term is ignored.
-            if ( string.IsNullOrEmpty( s ) )
+            if ( string.IsNullOrEmpty( values ) )
                 return;
             // All parsed values travel as one joined VarChar parameter rather than one parameter
             // each.
-            string name = Session.AddTypedParameter( SqlDbType.VarChar, s, null );
+            string name = Session.AddTypedParameter( SqlDbType.VarChar, values, null );
             string code = string.Format( StringTableLoader.GetString( 119688 ), name );
 
             AddFilter( code, false );
         }
 
-        protected string BuildWordCondition( PhraseClause.Word ba ) {
-            string term = ba.Quoted ? PhraseClauseHandler.FormatQuotedTerm( ba.Value ) : PhraseClauseHandler.FormatSearchTerm( ba.Value );
+        protected string BuildWordCondition( PhraseClause.Word word ) {
+            string term = word.Quoted ? PhraseClauseHandler.FormatQuotedTerm( word.Value ) : PhraseClauseHandler.FormatSearchTerm( word.Value );
             // A term that formats to null produces no condition.
             if ( term == null )
                 return null;
@@ -1400,22 +1400,22 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             if ( t.Words.Count != 1 )
                 return;
 
-            string s = "";
-            foreach ( PhraseClause.Term v in PhraseClause.Parse( t.Words[0].Value ) ) {
-                if ( v.HasHint )
-                    v.ConvertHint();
-                foreach ( PhraseClause.Word q in v.Words ) {
-                    string r = PhraseClauseHandler.FormatSearchTerm( q.Value );
-                    if ( r != null ) {
-                        if ( s.Length != 0 )
-                            s += StringTableLoader.GetString( 20756 );
-                        s += r;
+            string values = "";
+            foreach ( PhraseClause.Term parsedTerm in PhraseClause.Parse( t.Words[0].Value ) ) {
+                if ( parsedTerm.HasHint )
+                    parsedTerm.ConvertHint();
+                foreach ( PhraseClause.Word parsedWord in parsedTerm.Words ) {
+                    string formatted = PhraseClauseHandler.FormatSearchTerm( parsedWord.Value );
+                    if ( formatted != null ) {
+                        if ( values.Length != 0 )
+                            values += StringTableLoader.GetString( 20756 );
+                        values += formatted;
                     }
                 }
             }
-            if ( string.IsNullOrEmpty( s ) )
+            if ( string.IsNullOrEmpty( values ) )
                 return;
-            string name = Session.AddTypedParameter( SqlDbType.VarChar, s, null );
+            string name = Session.AddTypedParameter( SqlDbType.VarChar, values, null );
             string code = string.Format( StringTableLoader.GetString( 119180 ), name );
 
             AddFilter( code, false );
@@ -1428,22 +1428,22 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             // Same single-word rule and empty handling as HandleIdListTerm.
             if ( t.Words.Count != 1 )
                 return;
-            string s = "";
-            foreach ( PhraseClause.Term v in PhraseClause.Parse( t.Words[0].Value ) ) {
-                if ( v.HasHint )
-                    v.ConvertHint();
-                foreach ( PhraseClause.Word q in v.Words ) {
-                    string r = PhraseClauseHandler.FormatSearchTerm( q.Value );
-                    if ( r != null ) {
-                        if ( s.Length != 0 )
-                            s += StringTableLoader.GetString( 20756 );
-                        s += r;
+            string values = "";
+            foreach ( PhraseClause.Term parsedTerm in PhraseClause.Parse( t.Words[0].Value ) ) {
+                if ( parsedTerm.HasHint )
+                    parsedTerm.ConvertHint();
+                foreach ( PhraseClause.Word parsedWord in parsedTerm.Words ) {
+                    string formatted = PhraseClauseHandler.FormatSearchTerm( parsedWord.Value );
+                    if ( formatted != null ) {
+                        if ( values.Length != 0 )
+                            values += StringTableLoader.GetString( 20756 );
+                        values += formatted;
                     }
                 }
             }
-            if ( string.IsNullOrEmpty( s ) )
+            if ( string.IsNullOrEmpty( values ) )
                 return;
-            string name = Session.AddTypedParameter( SqlDbType.VarChar, s, null );
+            string name = Session.AddTypedParameter( SqlDbType.VarChar, values, null );
             string code = string.Format( StringTableLoader.GetString( 119047 ), name );
 
             AddFilter( code, false );
@@ -1462,21 +1462,21 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             if ( t.Words.Count > 0 )
                 AddFilter( BuildContainsCondition( new PhraseClause.Word( false, string.Join<PhraseClause.Word>( StringTableLoader.GetString( 29854 ), t.Words ), false ) ), t.Words[0].Not );
         }
-        public string BuildContainsCondition( PhraseClause.Word ba ) {
+        public string BuildContainsCondition( PhraseClause.Word word ) {
             // Two parameters are added for each call: the normalised text and its suffix pattern.
-            return string.Format( StringTableLoader.GetString( 118915 ), Session.AddTypedParameter( SqlDbType.VarChar, PhraseClauseHandler.NormalizeSearchText( ba.Value ), null ), Session.AddTypedParameter( SqlDbType.VarChar, PhraseClauseHandler.ToSuffixPattern( ba.Value ), null ) );
+            return string.Format( StringTableLoader.GetString( 118915 ), Session.AddTypedParameter( SqlDbType.VarChar, PhraseClauseHandler.NormalizeSearchText( word.Value ), null ), Session.AddTypedParameter( SqlDbType.VarChar, PhraseClauseHandler.ToSuffixPattern( word.Value ), null ) );
         }
         public void HandlePrefixTerm( PhraseClause.Term t ) {
-            foreach ( PhraseClause.Word v in t.Words )
-                AddFilter( BuildPrefixCondition( v ), v.Not );
+            foreach ( PhraseClause.Word word in t.Words )
+                AddFilter( BuildPrefixCondition( word ), word.Not );
         }
 
-        public string BuildPrefixCondition( PhraseClause.Word ba ) {
-            string t = PhraseClauseHandler.ToLikePattern( ba.Value );
+        public string BuildPrefixCondition( PhraseClause.Word word ) {
+            string pattern = PhraseClauseHandler.ToLikePattern( word.Value );
             // A word that yields no LIKE pattern produces no condition; callers handle the null.
-            if ( t == null )
+            if ( pattern == null )
                 return null;
-            return String.Format( StringTableLoader.GetString( 120690 ), Session.AddTypedParameter( SqlDbType.VarChar, t, null ) );
+            return String.Format( StringTableLoader.GetString( 120690 ), Session.AddTypedParameter( SqlDbType.VarChar, pattern, null ) );
         }
 
 
@@ -1517,10 +1517,10 @@ internal class AbEntryQuery : UdfFieldQueryBase {
                 key.Assign( id, index );
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
-            base.Remap( c, source, rename );
+        public override void Remap( SqlClauseBuilder builder, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            base.Remap( builder, source, rename );
 
-            typeColumn = c.ResolveFieldReference( source, typeColumn, rename );
+            typeColumn = builder.ResolveFieldReference( source, typeColumn, rename );
         }
     }
 
@@ -1548,8 +1548,8 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             throw new NotImplementedException();
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
-            typeColumn = c.ResolveFieldReference( source, typeColumn, rename );
+        public override void Remap( SqlClauseBuilder builder, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            typeColumn = builder.ResolveFieldReference( source, typeColumn, rename );
         }
     }
 
@@ -1580,15 +1580,15 @@ internal class AbEntryQuery : UdfFieldQueryBase {
                 key.AssignTyped( StringTableLoader.GetString( 16759 ), id, 0 );
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
-            base.Remap( c, source, rename );
+        public override void Remap( SqlClauseBuilder builder, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            base.Remap( builder, source, rename );
 
-            typeColumn = c.ResolveFieldReference( source, typeColumn, rename );
+            typeColumn = builder.ResolveFieldReference( source, typeColumn, rename );
         }
     }
 
     internal class DefaultStringAccessor : SqlClauseBuilder.StringAccessor {
-        public DefaultStringAccessor( StringSchema c, SecureRecordBase.DataColumn col ) : base( c, col ) {
+        public DefaultStringAccessor( StringSchema schema, SecureRecordBase.DataColumn column ) : base( schema, column ) {
         }
 
         public override void ReadInto( Func<int, object> getValue, IValue value ) {
@@ -1623,12 +1623,12 @@ internal class AbEntryQuery : UdfFieldQueryBase {
         public SecureRecordBase.DataColumn colMName { get; protected set; }
         public SecureRecordBase.DataColumn colLName { get; protected set; }
 
-        public DisplayNameBinding( StringSchema c, SecureRecordBase.DataColumn rt, SecureRecordBase.DataColumn cn, SecureRecordBase.DataColumn fn, SecureRecordBase.DataColumn mn, SecureRecordBase.DataColumn ln ) : base( c.Code.ID ) {
-            colRType = rt;
-            colCName = cn;
-            colFName = fn;
-            colMName = mn;
-            colLName = ln;
+        public DisplayNameBinding( StringSchema schema, SecureRecordBase.DataColumn recordTypeColumn, SecureRecordBase.DataColumn companyNameColumn, SecureRecordBase.DataColumn firstNameColumn, SecureRecordBase.DataColumn middleNameColumn, SecureRecordBase.DataColumn lastNameColumn ) : base( schema.Code.ID ) {
+            colRType = recordTypeColumn;
+            colCName = companyNameColumn;
+            colFName = firstNameColumn;
+            colMName = middleNameColumn;
+            colLName = lastNameColumn;
         }
 
         public override void ReadInto( Func<int, object> getValue, IValue value ) {
@@ -1696,17 +1696,17 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             throw new NotImplementedException();
         }
 
-        public override void Remap( SqlClauseBuilder c, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
-            colRType = c.ResolveFieldReference( source, colRType, rename );
-            colCName = c.ResolveFieldReference( source, colCName, rename );
-            colFName = c.ResolveFieldReference( source, colFName, rename );
-            colMName = c.ResolveFieldReference( source, colMName, rename );
-            colLName = c.ResolveFieldReference( source, colLName, rename );
+        public override void Remap( SqlClauseBuilder builder, SecureRecordBase.NamedSource source, Func<string, string> rename = null ) {
+            colRType = builder.ResolveFieldReference( source, colRType, rename );
+            colCName = builder.ResolveFieldReference( source, colCName, rename );
+            colFName = builder.ResolveFieldReference( source, colFName, rename );
+            colMName = builder.ResolveFieldReference( source, colMName, rename );
+            colLName = builder.ResolveFieldReference( source, colLName, rename );
         }
 
     }
     internal class DisplayNameWithCompanyBinding : DisplayNameBinding {
-        public DisplayNameWithCompanyBinding( StringSchema c, SecureRecordBase.DataColumn rt, SecureRecordBase.DataColumn cn, SecureRecordBase.DataColumn fn, SecureRecordBase.DataColumn mn, SecureRecordBase.DataColumn ln ) : base( c, rt, cn, fn, mn, ln ) { }
+        public DisplayNameWithCompanyBinding( StringSchema schema, SecureRecordBase.DataColumn recordTypeColumn, SecureRecordBase.DataColumn companyNameColumn, SecureRecordBase.DataColumn firstNameColumn, SecureRecordBase.DataColumn middleNameColumn, SecureRecordBase.DataColumn lastNameColumn ) : base( schema, recordTypeColumn, companyNameColumn, firstNameColumn, middleNameColumn, lastNameColumn ) { }
         public override void ReadInto( Func<int, object> getValue, IValue value ) {
             IStringValue text = value as IStringValue;
             string rtype = SecureRecordBase.DataColumn.ToStringValue( getValue( colRType.Ordinal ), "" );
@@ -1728,7 +1728,7 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     }
 
     internal class PhoneEnumBinding : SecureRecordBase.BindingCollection {
-        public PhoneEnumBinding( PhoneEnumSchema c ) : base( c.Code.ID ) {
+        public PhoneEnumBinding( PhoneEnumSchema schema ) : base( schema.Code.ID ) {
         }
 
         public override void ReadInto( Func<int, object> getValue, IValue value ) {
@@ -1743,30 +1743,30 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     }
 
     internal class IndexedKeyBinding : SqlClauseBuilder.EntityKeyBinding<AbEntryKey> {
-        public IndexedKeyBinding( KeySchema zt, SecureRecordBase.DataColumn vq, SecureRecordBase.DataColumn od ) : base( zt.Code.ID, vq, od ) { }
+        public IndexedKeyBinding( KeySchema schema, SecureRecordBase.DataColumn column, SecureRecordBase.DataColumn recordIdColumn ) : base( schema.Code.ID, column, recordIdColumn ) { }
         public override void ReadInto( Func<int, object> getValue, IValue value ) {
-            AbEntryKey bk = value as AbEntryKey;
+            AbEntryKey key = value as AbEntryKey;
             string id = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( primaryColumn.Ordinal ), null );
             int index = SecureRecordBase.DataColumn.ToInt32Value( getValue( secondaryColumn.Ordinal ), 0 );
             // The id is taken only together with a non-zero index; a zero index clears the key
             // even if an id was read.
             if ( index != 0 )
-                bk.Assign( id, index );
+                key.Assign( id, index );
             else
-                bk.Clear();
+                key.Clear();
         }
     }
     internal class AbEntryEntity : SecureRecordBase.BindingCollection {
         public SecureRecordBase.DataColumn idColumn, indexColumn, entryIdColumn, entryIndexColumn;
         protected Func<String, int, bool> filter;
 
-        public AbEntryEntity( string v, Func<String, int, bool> jm = null ) : base( v ) {
+        public AbEntryEntity( string bindingId, Func<String, int, bool> rowFilter = null ) : base( bindingId ) {
             // Default filter: a row holds an entity when its id is non-empty; the index is
             // ignored.
-            if ( jm == null )
-                jm = ( id, jc ) => ( !string.IsNullOrEmpty( id ) );
+            if ( rowFilter == null )
+                rowFilter = ( id, index ) => ( !string.IsNullOrEmpty( id ) );
 
-            filter = jm;
+            filter = rowFilter;
         }
 
         public override void ReadInto( Func<int, object> getValue, IValue value ) {
@@ -1777,13 +1777,13 @@ internal class AbEntryQuery : UdfFieldQueryBase {
                     ReadKey( getValue, value as AbEntryKey );
         }
 
-        public override void WriteFrom( Action<int, object> bqu, IValue vf ) {
+        public override void WriteFrom( Action<int, object> setValue, IValue value ) {
 
         }
 
-        protected void ReadEntity( Func<int, object> getValue, IAbEntryObject ap ) {
-            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( idColumn.Ordinal ), null );
-            int ga = SecureRecordBase.DataColumn.ToInt32Value( getValue( indexColumn.Ordinal ), 0 );
+        protected void ReadEntity( Func<int, object> getValue, IAbEntryObject entry ) {
+            string id = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( idColumn.Ordinal ), null );
+            int index = SecureRecordBase.DataColumn.ToInt32Value( getValue( indexColumn.Ordinal ), 0 );
             string entryId;
             if ( entryIdColumn != null ) {
                 entryId = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( entryIdColumn.Ordinal ), null );
@@ -1796,32 +1796,32 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             // The filter decides if the row carries an entity at all. The default filter needs a
             // non-empty id; the ones passed in CreateParentEntity and CreateIndexedEntity need a
             // non-zero index.
-            if ( filter( vb, ga ) ) {
+            if ( filter( id, index ) ) {
                 // A key that cannot take the id/index pair is reported as access denied rather
                 // than cleared, so callers can tell "hidden" from "absent".
-                if ( ap.Key.Assign( vb, ga ) ) {
+                if ( entry.Key.Assign( id, index ) ) {
                     // An empty entry id from the joined statement means the row's columns were not
                     // returned for this user. The properties are then left unread and the entity
                     // is marked denied.
                     if ( string.IsNullOrEmpty( entryId ) == false )
-                        base.ReadInto( getValue, (IValue)ap );
+                        base.ReadInto( getValue, (IValue)entry );
                     else
-                        ap.MarkAccessDenied( StringTableLoader.GetString( 116952 ) );
+                        entry.MarkAccessDenied( StringTableLoader.GetString( 116952 ) );
                 }
                 else
-                    ap.MarkAccessDenied( StringTableLoader.GetString( 116866 ) );
+                    entry.MarkAccessDenied( StringTableLoader.GetString( 116866 ) );
             }
             else
-                ap.Clear();
+                entry.Clear();
         }
 
-        protected void ReadKey( Func<int, object> getValue, AbEntryKey ap ) {
-            string vb = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( idColumn.Ordinal ), null );
-            int ga = SecureRecordBase.DataColumn.ToInt32Value( getValue( indexColumn.Ordinal ), 0 );
-            if ( filter( vb, ga ) )
-                ap.Assign( vb, ga );
+        protected void ReadKey( Func<int, object> getValue, AbEntryKey key ) {
+            string id = SecureRecordBase.DataColumn.ToStringOrDefault( getValue( idColumn.Ordinal ), null );
+            int index = SecureRecordBase.DataColumn.ToInt32Value( getValue( indexColumn.Ordinal ), 0 );
+            if ( filter( id, index ) )
+                key.Assign( id, index );
             else
-                ap.Clear();
+                key.Clear();
         }
     }
 
@@ -1837,15 +1837,15 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             set { firmColumnName = value; }
         }
 
-        public NameClauseBuilder( AbEntryQuery c, MxFieldSchema f ) : base( c, f ) {
-            Func<string, SecureRecordBase.TypedAliasedName> vz = zq => c.CreateMainAlias( zq );
+        public NameClauseBuilder( AbEntryQuery query, MxFieldSchema schema ) : base( query, schema ) {
+            Func<string, SecureRecordBase.TypedAliasedName> createAlias = alias => query.CreateMainAlias( alias );
 
-            SecureRecordBase.NamedSource hu = c.GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 16751 ), vz );
+            SecureRecordBase.NamedSource mainAlias = query.GetOrCreateField<SecureRecordBase.TypedAliasedName>( StringTableLoader.GetString( 16751 ), createAlias );
 
             ColumnDbType = SqlDbType.VarChar;
-            ColumnName = string.Format( StringTableLoader.GetString( 59062 ), hu.AliasOrName, c.ResolveColumnName( StringTableLoader.GetString( 33808 ) ) );
-            CompanyColumnName = string.Format( StringTableLoader.GetString( 59062 ), hu.AliasOrName, c.ResolveColumnName( StringTableLoader.GetString( 17855 ) ) );
-            FirmColumnName = string.Format( StringTableLoader.GetString( 59062 ), hu.AliasOrName, c.ResolveColumnName( StringTableLoader.GetString( 74197 ) ) );
+            ColumnName = string.Format( StringTableLoader.GetString( 59062 ), mainAlias.AliasOrName, query.ResolveColumnName( StringTableLoader.GetString( 33808 ) ) );
+            CompanyColumnName = string.Format( StringTableLoader.GetString( 59062 ), mainAlias.AliasOrName, query.ResolveColumnName( StringTableLoader.GetString( 17855 ) ) );
+            FirmColumnName = string.Format( StringTableLoader.GetString( 59062 ), mainAlias.AliasOrName, query.ResolveColumnName( StringTableLoader.GetString( 74197 ) ) );
         }
 
         protected override string BuildComparison( string op, string operand, StringClause c ) {
@@ -1939,10 +1939,10 @@ internal class AbEntryQuery : UdfFieldQueryBase {
             get { return columnRType; }
             set { columnRType = value; }
         }
-        public TypeClauseBuilder( AbEntryQuery c, MxFieldSchema f ) : base( c, f ) {
+        public TypeClauseBuilder( AbEntryQuery query, MxFieldSchema schema ) : base( query, schema ) {
             ColumnDbType = SqlDbType.VarChar;
-            ColumnName = c.FindOrAddField( StringTableLoader.GetString( 17855 ) ).Name;
-            ColumnRType = c.FindOrAddField( StringTableLoader.GetString( 65712 ) ).Name;
+            ColumnName = query.FindOrAddField( StringTableLoader.GetString( 17855 ) ).Name;
+            ColumnRType = query.FindOrAddField( StringTableLoader.GetString( 65712 ) ).Name;
         }
 
         protected override string BuildComparison( string op, string operand, StringClause c ) {
@@ -2015,14 +2015,14 @@ internal class AbEntryQuery : UdfFieldQueryBase {
     }
 
     protected class EntityIdClauseWriter : SqlClauseBuilder.EntityKeyClauseWriter {
-        public EntityIdClauseWriter( SqlClauseBuilder c, string v, String jm ) : base( c, v, jm ) { }
+        public EntityIdClauseWriter( SqlClauseBuilder instance, string idColumn, String numberColumn ) : base( instance, idColumn, numberColumn ) { }
 
-        protected override string BuildKeyCondition( MxEntityKey def, bool xa, bool sjx ) {
+        protected override string BuildKeyCondition( MxEntityKey item, bool excludeNumber, bool numberOnly ) {
             // A condition is produced only when both columns are bound and the key has an id;
             // otherwise null.
             if ( IdColumn != null ) {
-                if ( NumberColumn != null && def.HasId )
-                    return string.Format( StringTableLoader.GetString( 115364 ), IdColumn.Name, owner.AddFieldParameter( IdColumn, def.Id, null ), NumberColumn.Name );
+                if ( NumberColumn != null && item.HasId )
+                    return string.Format( StringTableLoader.GetString( 115364 ), IdColumn.Name, owner.AddFieldParameter( IdColumn, item.Id, null ), NumberColumn.Name );
             }
 
             return null;
