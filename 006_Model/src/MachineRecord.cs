@@ -31,7 +31,7 @@ class MachineRecord :AccessFilter
 
         #region // Public methods
 
-        public MachineRecord(IAccessContext c) : base(c)
+        public MachineRecord(IAccessContext context) : base(context)
         {
         }
 
@@ -44,14 +44,14 @@ class MachineRecord :AccessFilter
             // sequence number.
             if (tables != null)
             {
-                foreach (var fi in tables)
+                foreach (var entry in tables)
                 {
-                    if (fi.Value != null)
+                    if (entry.Value != null)
                     {
-                        foreach (var ci in fi.Value.Rows)
+                        foreach (var row in entry.Value.Rows)
                         {
-                            ci.RecMachineId = DataMachineId;
-                            ci.RecSeqNumber = SeqNumber;
+                            row.RecMachineId = DataMachineId;
+                            row.RecSeqNumber = SeqNumber;
                         }
                     }
                 }
@@ -60,19 +60,18 @@ class MachineRecord :AccessFilter
 
         /// <summary>
         /// Each table is replaced by cloned rows, so edits to the target do not touch this record.
-        /// The target must be a MachineRecord, or d is null.
+        /// The target must be a MachineRecord, or record is null.
         /// </summary>
-        public override void MergeInto(AccessFilter c)
+        public override void MergeInto(AccessFilter target)
         {
-            var record = c as MachineRecord;
-            var d = record;
+            var record = target as MachineRecord;
             if (HasData)
             {
-                d.tables = new Dictionary<int, RowTable>(1);
-                foreach (var fi in tables)
+                record.tables = new Dictionary<int, RowTable>(1);
+                foreach (var entry in tables)
                 {
-                    var clone = fi.Value.CloneRows();
-                    d.tables.Add(fi.Key, clone);
+                    var clone = entry.Value.CloneRows();
+                    record.tables.Add(entry.Key, clone);
                 }
             }
         }
@@ -82,9 +81,9 @@ class MachineRecord :AccessFilter
             Crud.Clear();
             if (tables != null)
             {
-                foreach (var f in tables)
+                foreach (var entry in tables)
                 {
-                    f.Value.Clear2();
+                    entry.Value.Clear2();
                 }
             }
         }
@@ -101,59 +100,59 @@ class MachineRecord :AccessFilter
                 {
                     // Rows are read even when table 1 is absent and are then dropped; a null
                     // tables throws here.
-                    if (!tables.TryGetValue(1, out var ridata)) continue;
-                    ridata.Rows.Add(row);
+                    if (!tables.TryGetValue(1, out var table)) continue;
+                    table.Rows.Add(row);
                 }
             }
             return true;
         }
 
-        public bool SaveChanges(SqlTransaction t, MachineRecord b)
+        public bool SaveChanges(SqlTransaction transaction, MachineRecord previous)
         {
             var modified = false;
-            using (var command = new SqlCommand("", t.Connection, t))
+            using (var command = new SqlCommand("", transaction.Connection, transaction))
             {
                 Crud.UseCommand(command);
-                List<RecordLinkTable.RecordLinkRow> list1 = null;
-                List<RecordLinkTable.RecordLinkRow> list2 = null;
-                List<RecordLinkTable.RecordLinkRow> list3 = null;
+                List<RecordLinkTable.RecordLinkRow> addedRows = null;
+                List<RecordLinkTable.RecordLinkRow> modifiedRows = null;
+                List<RecordLinkTable.RecordLinkRow> removedRows = null;
 
                 // Rows pair up by RecordId; a matched pair counts as changed only when Description
-                // differs. A null b gives no prior tables to compare against.
-                MergeSetsWith<int, RowTable, RecordLinkTable.RecordLinkRow>(ref list1, ref list2, ref list3, tables, b?.tables, (c, d) => c.RecordId == d.RecordId,
+                // differs. A null previous gives no prior tables to compare against.
+                MergeSetsWith<int, RowTable, RecordLinkTable.RecordLinkRow>(ref addedRows, ref modifiedRows, ref removedRows, tables, previous?.tables, (c, d) => c.RecordId == d.RecordId,
                     (c, d) => c.Description == d.Description);
 
 
                 // Deletes run first, then updates, then inserts; a null list means the merge found
                 // nothing of that kind, so a save with no changes returns false.
-                if (list3 != null)
+                if (removedRows != null)
                 {
                     modified = true;
 
                     Crud.BuildDelete();
-                    foreach (var ia in list3)
+                    foreach (var row in removedRows)
                     {
-                        Crud.Delete(ia);
+                        Crud.Delete(row);
                     }
                 }
-                if (list2 != null)
+                if (modifiedRows != null)
                 {
                     modified = true;
 
                     Crud.BuildUpdate();
-                    foreach (var ic in list2)
+                    foreach (var row in modifiedRows)
                     {
-                        Crud.Update5(ic);
+                        Crud.Update5(row);
                     }
                 }
-                if (list1 != null)
+                if (addedRows != null)
                 {
                     modified = true;
 
                     Crud.BuildInsert();
-                    foreach (var ib in list1)
+                    foreach (var row in addedRows)
                     {
-                        Crud.Insert(ib);
+                        Crud.Insert(row);
                     }
                 }
             }
@@ -164,23 +163,23 @@ class MachineRecord :AccessFilter
 
         public object GetValue(int fieldId)
         {
-            var hasRows = tables.TryGetValue(1, out var ridata);
+            var hasRows = tables.TryGetValue(1, out var table);
             // With no table 1 or no rows, callers get the database null marker rather than an
             // exception.
-            if (!hasRows || ridata.Rows.Count == 0)
+            if (!hasRows || table.Rows.Count == 0)
                 return SecureRecordBase.DbNullValue;
-            return ridata.Rows[0][fieldId];
+            return table.Rows[0][fieldId];
         }
 
         public void SetValue(int fieldId, object value)
         {
             // A row is created only when table 1 exists and is empty. If AddField was never
             // called, tables is null and this throws before reaching the indexer.
-            if (tables.TryGetValue(1, out var ridata) && ridata.Rows.Count == 0)
-                ridata.Rows.Add(RecordLinkTable.CreateRow(13, DataMachineId, SeqNumber));
+            if (tables.TryGetValue(1, out var table) && table.Rows.Count == 0)
+                table.Rows.Add(RecordLinkTable.CreateRow(13, DataMachineId, SeqNumber));
             // Only the first row of table 1 holds field values; any further rows are never read or
             // written here.
-            ridata.Rows[0][fieldId] = value;
+            table.Rows[0][fieldId] = value;
         }
 
         public bool HasData => tables != null;
@@ -193,7 +192,7 @@ class MachineRecord :AccessFilter
             tables.Add(1, CreateRowTable(fieldSchema));
         }
 
-        internal RowTable CreateRowTable(MxFieldSchema d)
+        internal RowTable CreateRowTable(MxFieldSchema fieldSchema)
         {
             return new RowTable();
         }
@@ -211,32 +210,31 @@ class MachineRecord :AccessFilter
             {
             }
 
-            public RowTable(IEnumerable<RecordLinkTable.RecordLinkRow> c) : base(c)
+            public RowTable(IEnumerable<RecordLinkTable.RecordLinkRow> rows) : base(rows)
             {
             }
 
             public RowTable CloneRows()
             {
-                return new RowTable(Rows.Select(d => d.Clone()));
+                return new RowTable(Rows.Select(row => row.Clone()));
             }
 
             /// <summary>
             /// A row matches only when Description is neither DbNull nor an empty string; flag is
-            /// always true, so flag2 just records that test.
+            /// always true, so matches just records that test.
             /// </summary>
-            public override bool Matches(RecordLinkTable.RecordLinkRow c)
+            public override bool Matches(RecordLinkTable.RecordLinkRow row)
             {
                 var flag = true;
-                var flag2 = false;
-                var flag3 = DbValueConverter.IsDbNull(c.Description);
-                if (!flag3)
+                var matches = false;
+                if (!DbValueConverter.IsDbNull(row.Description))
                 {
-                    if (!string.IsNullOrEmpty((string)c.Description))
+                    if (!string.IsNullOrEmpty((string)row.Description))
                     {
-                        flag2 |= flag;
+                        matches |= flag;
                     }
                 }
-                return flag2;
+                return matches;
             }
         }
     }
