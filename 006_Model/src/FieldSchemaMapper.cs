@@ -254,7 +254,7 @@ internal class FieldSchemaMapper : SqlClauseBuilder {
         }
         // This list must stay in step with the names handled in CreateField, because any name
         // missing from CreateField throws there.
-        string[] array = new string[]
+        string[] columnNames = new string[]
         {
             StringTableLoader.GetString(147164),
             StringTableLoader.GetString(93184),
@@ -275,9 +275,9 @@ internal class FieldSchemaMapper : SqlClauseBuilder {
             StringTableLoader.GetString(33634),
             StringTableLoader.GetString(70255),
         };
-        foreach (string n in array)
+        foreach (string name in columnNames)
         {
-            RequireField(n);
+            RequireField(name);
         }
     }
 
@@ -294,20 +294,20 @@ internal class FieldSchemaMapper : SqlClauseBuilder {
         public override void ReadInto(System.Func<int, object> read, Valraria.Model.IValue value)
         {
             Valraria.Model.IHyperlink hyperlink = value as Valraria.Model.IHyperlink;
-            object obj = read(Column.Ordinal);
-            object obj2 = read(TextColumn.Ordinal);
+            object rawUrl = read(Column.Ordinal);
+            object rawText = read(TextColumn.Ordinal);
             // Both columns must be present; a null in either clears the hyperlink rather than
             // building a partial value.
-            if (SecureRecordBase.IsNullValue(obj2) || SecureRecordBase.IsNullValue(obj))
+            if (SecureRecordBase.IsNullValue(rawText) || SecureRecordBase.IsNullValue(rawUrl))
             {
                 hyperlink.Clear();
                 return;
             }
-            string text = DbValueConverter.ToStringValue(obj);
-            string text2 = DbValueConverter.ToStringValue(obj2);
+            string url = DbValueConverter.ToStringValue(rawUrl);
+            string linkText = DbValueConverter.ToStringValue(rawText);
             // An empty string in either column also clears the hyperlink, so the substring step
             // only runs on non-empty input.
-            if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(text2))
+            if (string.IsNullOrEmpty(url) || string.IsNullOrEmpty(linkText))
             {
                 hyperlink.Clear();
                 return;
@@ -315,7 +315,7 @@ internal class FieldSchemaMapper : SqlClauseBuilder {
             // The URL column value is cut after its last '/', then a separator and the text column
             // are appended. If the URL holds no '/', LastIndexOf returns -1 and Substring throws,
             // so the URL column must contain at least one slash.
-            hyperlink.Value = text.Substring(0, text.LastIndexOf('/')) + StringTableLoader.GetString(146848) + text2;
+            hyperlink.Value = url.Substring(0, url.LastIndexOf('/')) + StringTableLoader.GetString(146848) + linkText;
         }
 
         /// <summary>
@@ -345,21 +345,21 @@ internal class FieldSchemaMapper : SqlClauseBuilder {
 
         public override void ReadInto(System.Func<int, object> read, Valraria.Model.IValue value)
         {
-            Valraria.Model.SAML2ConfigKey sAML2ConfigKey = value as Valraria.Model.SAML2ConfigKey;
+            Valraria.Model.SAML2ConfigKey key = value as Valraria.Model.SAML2ConfigKey;
             // A null key column converts using the null default that is passed here; the resulting
             // id is then assigned even when the column was empty.
             int id = SecureRecordBase.DataColumn.ToInt32Value(read(KeyColumn.Ordinal), default(int?));
-            sAML2ConfigKey.Assign(id);
+            key.Assign(id);
         }
 
         public override void WriteFrom(System.Action<int, object> write, Valraria.Model.IValue value)
         {
-            Valraria.Model.SAML2ConfigKey sAML2ConfigKey = value as Valraria.Model.SAML2ConfigKey;
+            Valraria.Model.SAML2ConfigKey key = value as Valraria.Model.SAML2ConfigKey;
             // Without a value nothing is written, so the key column keeps whatever it held or the
             // database default.
-            if (sAML2ConfigKey.HasValue)
+            if (key.HasValue)
             {
-                SecureRecordBase.DataColumn.SetIntColumn(sAML2ConfigKey.Id, KeyColumn, write);
+                SecureRecordBase.DataColumn.SetIntColumn(key.Id, KeyColumn, write);
             }
         }
 
