@@ -1125,12 +1125,12 @@ namespace Valraria.Model
 				return true;
 			}
 
-			internal static string TextExpression(string verb, int num1, int num2, string name)
+			internal static string TextExpression(string verb, int number1, int number2, string name)
 			{
 				string sql;
 				if (verb == StringTable.GetString(27325) || verb == StringTable.GetString(27323))
 				{
-					sql = string.Format(StringTable.GetString(27259), name, verb.Substring(1), num1);
+					sql = string.Format(StringTable.GetString(27259), name, verb.Substring(1), number1);
 				}
 				else if (verb == StringTable.GetString(27229))
 				{
@@ -1152,7 +1152,7 @@ namespace Valraria.Model
 				}
 				else if (verb == StringTable.GetString(27202))
 				{
-					sql = string.Format(StringTable.GetString(27189), name, verb.Substring(1), num1, num2);
+					sql = string.Format(StringTable.GetString(27189), name, verb.Substring(1), number1, number2);
 				}
 				else
 				{
