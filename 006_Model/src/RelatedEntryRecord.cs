@@ -31,8 +31,7 @@ internal class RelatedEntryRecord : AccessFilter
     }
     public override void Clear()
     {
-        ActivityQuery crud = Crud;
-        crud.Clear();
+        Crud.Clear();
         Key.Clear();
         UdfRecord.Clear();
     }
@@ -124,13 +123,11 @@ internal class RelatedEntryRecord : AccessFilter
     /// </summary>
     public bool TryLoad(SqlConnection conn, SqlTransaction trans, RelatedEntryKey key, Valraria.Model.Access.ReadOption option)
     {
-        bool flag = HasData;
-        if (flag)
+        if (HasData)
         {
             using (SqlCommand cmd = new SqlCommand("", conn, trans))
             {
-                ActivityQuery crud = Crud;
-                crud.UseCommand(cmd);
+                Crud.UseCommand(cmd);
                 SecureRecordBase.DataColumn idColumn = Crud.FindOrAddField(StringTableLoader.GetString(132765));
                 string arg = string.Format(StringTableLoader.GetString(93424), idColumn.Name, Crud.AddFieldParameter(idColumn, key.Id, null));
                 StringBuilder sql = new StringBuilder(1024);
@@ -138,7 +135,7 @@ internal class RelatedEntryRecord : AccessFilter
                 Crud.AppendTableHeader(sql);
                 Crud.AppendBlock2(sql, arg);
                 cmd.CommandText = sql.ToString();
-                bool flag2 = false;
+                bool found = false;
                 // Only the first row is read. The reader's values are copied positionally into the
                 // row array, so the select column order must match the array layout.
                 SqlDataReader reader = cmd.ExecuteReader();
@@ -147,7 +144,7 @@ internal class RelatedEntryRecord : AccessFilter
                     if (reader.HasRows && reader.Read())
                     {
                         reader.GetValues((object[])values);
-                        flag2 = true;
+                        found = true;
                     }
                 }
                 finally
@@ -157,7 +154,7 @@ internal class RelatedEntryRecord : AccessFilter
                         reader.Dispose();
                     }
                 }
-                if (!flag2)
+                if (!found)
                 {
                     return false;
                 }
@@ -184,8 +181,7 @@ internal class RelatedEntryRecord : AccessFilter
             {
                 List<SecureRecordBase.DataColumn> columns = new List<SecureRecordBase.DataColumn>();
                 StringBuilder sql = new StringBuilder(1024);
-                ActivityQuery crud = Crud;
-                crud.UseCommand(sqlCommand);
+                Crud.UseCommand(sqlCommand);
                 columns.Add(Crud.FindOrAddField(StringTableLoader.GetString(46830)));
                 Crud.AppendColumnsAndValues(sql, (object[])values, columns);
                 sqlCommand.CommandText = sql.ToString();
@@ -202,10 +198,10 @@ internal class RelatedEntryRecord : AccessFilter
         // saved either way.
         if (!values.Equals(original.values))
         {
-            using (SqlCommand sqlCommand2 = new SqlCommand("", trans.Connection, trans))
+            using (SqlCommand sqlCommand = new SqlCommand("", trans.Connection, trans))
             {
                 StringBuilder stringBuilder = new StringBuilder(1024);
-                Crud.UseCommand(sqlCommand2);
+                Crud.UseCommand(sqlCommand);
                 SecureRecordBase.DataColumn idColumn = Crud.FindOrAddField(StringTableLoader.GetString(132765));
                 string arg = string.Format(StringTableLoader.GetString(93424), idColumn.Name, Crud.AddFieldParameter(idColumn, Key.Id, null));
                 // If no column changed, nothing is executed, even though the id parameter has
@@ -214,8 +210,8 @@ internal class RelatedEntryRecord : AccessFilter
                 {
                     Crud.AppendTableHeader(stringBuilder);
                     Crud.AppendBlock2(stringBuilder, arg);
-                    sqlCommand2.CommandText = stringBuilder.ToString();
-                    sqlCommand2.ExecuteNonQuery();
+                    sqlCommand.CommandText = stringBuilder.ToString();
+                    sqlCommand.ExecuteNonQuery();
                 }
             }
         }
