@@ -48,14 +48,14 @@ internal class SearchCatalogSearcher : CatalogClauseBuilder, ISearchCatalogSearc
             // The multi-value properties must be registered on the builder before the WHERE and
             // ORDER BY text is produced, so this call has to come first.
             ScopedFields = sqlBuilder.BuildMultiValueProperties(schema, scope);
-            string text = sqlBuilder.ToSqlWithOption(q, options);
-            string text2 = sqlBuilder.BuildOrderByClause(schema, options);
+            string whereClause = sqlBuilder.ToSqlWithOption(q, options);
+            string orderByClause = sqlBuilder.BuildOrderByClause(schema, options);
             // The fragments are assembled in SQL order: select list, table, WHERE block, then
             // ORDER BY.
             sqlBuilder.AppendSelectWithOptions(stringBuilder, options);
             sqlBuilder.AppendTableHeader(stringBuilder);
-            sqlBuilder.AppendBlock2(stringBuilder, text);
-            sqlBuilder.AppendBlock(stringBuilder, text2);
+            sqlBuilder.AppendBlock2(stringBuilder, whereClause);
+            sqlBuilder.AppendBlock(stringBuilder, orderByClause);
             sqlcommand.CommandText = stringBuilder.ToString();
             using (SqlDataReader sqlDataReader = sqlcommand.ExecuteReader())
             {
