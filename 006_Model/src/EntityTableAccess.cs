@@ -284,15 +284,15 @@ class EntityTableAccess : EmailQueryBuilder
 			// compared element by element with Equals.
 			while (pr != o)
 			{
-				object obj2 = obj;
-				while (obj2 != null)
+				object other = obj;
+				while (other != null)
 				{
-					EntityRow pr2 = obj as EntityRow;
-					if (pr2 != null)
+					EntityRow otherRow = obj as EntityRow;
+					if (otherRow != null)
 					{
-						while (this.values.Length == pr2.values.Length)
+						while (this.values.Length == otherRow.values.Length)
 						{
-							return this.values.SequenceEqual(pr2.values);
+							return this.values.SequenceEqual(otherRow.values);
 						}
 						return false;
 					}
