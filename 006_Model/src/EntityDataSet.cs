@@ -114,44 +114,44 @@ class EntityDataSet : AccessFilter
         {
             Crud.UseCommand(cmd);
 
-            List<EntityTableAccess.EntityRow> list1 = null;
+            List<EntityTableAccess.EntityRow> addedRows = null;
 
-            List<EntityTableAccess.EntityRow> list2 = null;
-            List<EntityTableAccess.EntityRow> list3 = null;
+            List<EntityTableAccess.EntityRow> modifiedRows = null;
+            List<EntityTableAccess.EntityRow> removedRows = null;
 
             // Rows are matched by RecordId, and matched rows count as changed when Equals is
             // false; a null original makes every current row an insert.
-            MergeSetsWith<int, RowList, EntityTableAccess.EntityRow>(ref list1, ref list2, ref list3, rowsByField, original == null ? null : original.rowsByField, 
+            MergeSetsWith<int, RowList, EntityTableAccess.EntityRow>(ref addedRows, ref modifiedRows, ref removedRows, rowsByField, original == null ? null : original.rowsByField, 
                 (EntityTableAccess.EntityRow f1, EntityTableAccess.EntityRow f2) => { return f1.RecordId == f2.RecordId; },
                 (EntityTableAccess.EntityRow f1, EntityTableAccess.EntityRow f2) => { return f1.Equals(f2); });
 
             // 進行刪除
-            if (null != list3)
+            if (null != removedRows)
             {
                 // Deletes run before updates and inserts inside the caller's transaction; each
                 // batch builds its own query before its rows are written.
                 Crud.BuildDeleteQuery();
-                foreach (var fsr in list3)                    
+                foreach (var fsr in removedRows)                    
                     Crud.DeleteRow(fsr);
 
                 hasChange = true;
             }
             
             // 進行修改
-            if (null != list2)
+            if (null != modifiedRows)
             {
                 Crud.BuildDetailQuery();
-                foreach (var fsr in list2)                    
+                foreach (var fsr in modifiedRows)                    
                     Crud.SaveRow(fsr);
 
                 hasChange = true;
             }
 
             // 進行新增
-            if (null != list1)
+            if (null != addedRows)
             {
                 Crud.BuildSelectQuery();
-                foreach (var fsr in list1)
+                foreach (var fsr in addedRows)
                     Crud.InsertRow(fsr);
 
                 hasChange = true;
