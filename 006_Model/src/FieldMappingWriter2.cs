@@ -283,22 +283,21 @@ internal class FieldMappingWriter2 : MxDisposable
     }
 
     /// <summary>
-    /// Nothing is written when ClassifyRows leaves list null. On update, the existing rows for Key
-    /// are deleted and the whole list is inserted again rather than patched.
+    /// Nothing is written when ClassifyRows leaves addedRows null. On update, the existing rows for Key
+    /// are deleted and the whole addedRows list is inserted again rather than patched.
     /// </summary>
-    public void SaveMapEntries(SqlTransaction c)
+    public void SaveMapEntries(SqlTransaction transaction)
     {
-        using (SqlCommand sqlCommand = new SqlCommand("", c.Connection, c))
+        using (SqlCommand sqlCommand = new SqlCommand("", transaction.Connection, transaction))
         {
-            FieldMappingWriter mapWriter = MapCrud;
-            mapWriter.UseCommand(sqlCommand);
+            MapCrud.UseCommand(sqlCommand);
 
-            List<FieldMappingWriter.MappingRow> list = null;
-            List<FieldMappingWriter.MappingRow> list2 = null;
-            List<FieldMappingWriter.MappingRow> obj = null;
-            FieldMapping2.ClassifyRows(ref list, ref list2, ref obj, updatedMapEntries, mapEntries);
+            List<FieldMappingWriter.MappingRow> addedRows = null;
+            List<FieldMappingWriter.MappingRow> modifiedRows = null;
+            List<FieldMappingWriter.MappingRow> removedRows = null;
+            FieldMapping2.ClassifyRows(ref addedRows, ref modifiedRows, ref removedRows, updatedMapEntries, mapEntries);
 
-            if (list == null)
+            if (addedRows == null)
             {
                 return;
             }
@@ -310,7 +309,7 @@ internal class FieldMappingWriter2 : MxDisposable
 
             MapCrud.InsertMapping();
 
-            foreach (FieldMappingWriter.MappingRow item in list)
+            foreach (FieldMappingWriter.MappingRow item in addedRows)
             {
                 MapCrud.InsertMappingRow(Key, item);
             }
