@@ -18,7 +18,7 @@ namespace QuaneTec.Client.Object
 		/// </summary>
 		public override bool AddProperty(SchemaEntry o)
 		{
-			bool flag = true;
+			bool success = true;
 
 			string code = o.Property<MxString>("key").Value;
 			// The "type" value is read but not used.
@@ -49,9 +49,9 @@ namespace QuaneTec.Client.Object
 			}
 			else
 			{
-				flag = base.AddProperty(o);
+				success = base.AddProperty(o);
 			}
-			return flag;
+			return success;
 		}
 
 		protected override bool CreateDefaultProperty(string scode)
@@ -88,7 +88,7 @@ namespace QuaneTec.Client.Object
 		/// </summary>
 		public override bool AddProperty(SchemaEntry o)
 		{
-			bool flag = true;
+			bool success = true;
 
 			string code = o.Property<MxString>("key").Value;
 			_ = o.Property<MxString>("type").Value;
@@ -103,9 +103,9 @@ namespace QuaneTec.Client.Object
 			}
 			else
 			{
-				flag = base.AddProperty(o);
+				success = base.AddProperty(o);
 			}
-			return flag;
+			return success;
 		}
 
 		protected override bool CreateDefaultProperty(string scode)
