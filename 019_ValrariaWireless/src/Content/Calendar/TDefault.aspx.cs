@@ -125,9 +125,9 @@ namespace Valraria.Wireless.Content.Calendar
                 }
 
                 // intersect teamCalendarAppMemberList user keys and currentUserCanSeeOrModifyUserKeys
-                String[] array1 = teamCalendarAppMemberListUserKeys.Cast<String>().ToArray();
-                String[] array2 = currentUserCanSeeOrModifyUserKeys.Cast<String>().ToArray();
-                IEnumerable<string> intersectResultUserKeys = array1.Intersect(array2); 
+                String[] teamCalendarUserKeys = teamCalendarAppMemberListUserKeys.Cast<String>().ToArray();
+                String[] visibleUserKeys = currentUserCanSeeOrModifyUserKeys.Cast<String>().ToArray();
+                IEnumerable<string> intersectResultUserKeys = teamCalendarUserKeys.Intersect(visibleUserKeys); 
 
                 // pick the users that has the intersect user keys with the properties (Id, key, dispname)
                 ArrayList AppMembersList = new ArrayList();
@@ -624,8 +624,7 @@ namespace Valraria.Wireless.Content.Calendar
             DateTime beginTime = new DateTime(1970, 1, 1, 0, 0, 0, 0);
             DateTime lastDay = new DateTime(ts);
 
-            Int64 epochTicks = (lastDay - beginTime).Ticks / 10000;
-            return epochTicks;
+            return (lastDay - beginTime).Ticks / 10000;
         }
 
         /// <summary>
