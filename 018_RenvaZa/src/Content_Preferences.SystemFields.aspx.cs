@@ -574,7 +574,7 @@ public partial class Content_Preferences : MaxAdminContentPage
                 // ItemFlag1 is mapped to "1" or "0" to match the values used by
                 // BindEmailTypeDropDown.
                 string val = (oData.ItemFlag1.Value == true) ? "1" : "0";
-                bool flag = (oData.Default.Value==1)?true:false;
+                bool isDefault = oData.Default.Value == 1;
 
                 if (!SelectDropDownItem(val, this.SystemFieldCategoryBy))
                 {
@@ -585,7 +585,7 @@ public partial class Content_Preferences : MaxAdminContentPage
                 // the item loaded from the session snapshot.
                 string strDescription = oUdfHandler.GetUdfSetupTableItemDescription(NodeKey);
                 SystemFieldDescriptionText.Text = strDescription;
-                SystemFieldDefaultEmailTypeCheck.Checked = flag;
+                SystemFieldDefaultEmailTypeCheck.Checked = isDefault;
             }
 
             // When the owner is missing from the list, the raw stored value is added. It is
