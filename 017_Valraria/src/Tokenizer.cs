@@ -28,10 +28,10 @@ internal  class Token
     /// <summary>
     /// Create a new token of a specific type and value.
     /// </summary>
-    /// <param name="s"> Token type </param>
-    public Token(TokenType s)
+    /// <param name="type"> Token type </param>
+    public Token(TokenType type)
     {
-        this.Type = s;
+        this.Type = type;
         this.Number = 0.0;
         this.Text = "";
         this.Operand = null;
@@ -40,12 +40,12 @@ internal  class Token
     /// <summary>
     /// Create a new token of a specific type and value
     /// </summary>
-    /// <param name="s"> Token type </param>
-    /// <param name="as"> Numeric token value </param>
-    public Token(TokenType s, double @as)
+    /// <param name="type"> Token type </param>
+    /// <param name="number"> Numeric token value </param>
+    public Token(TokenType type, double number)
     {
-        this.Type = s;
-        this.Number = @as;
+        this.Type = type;
+        this.Number = number;
         this.Text = "";
         this.Operand = null;
     }
@@ -53,13 +53,13 @@ internal  class Token
     /// <summary>
     /// Create a new token of a specific type and value
     /// </summary>
-    /// <param name="s">Token type</param>
-    /// <param name="as">String token value</param>
-    public Token(TokenType s, string @as)
+    /// <param name="type">Token type</param>
+    /// <param name="text">String token value</param>
+    public Token(TokenType type, string text)
     {
-        this.Type = s;
+        this.Type = type;
         this.Number = 0.0;
-        this.Text = @as;
+        this.Text = text;
         this.Operand = null;
     }
 }
@@ -277,16 +277,16 @@ internal class Tokenizer
                 }
                 else if (this.IsLetter(current))
                 {
-                    bool flag = true;
+                    bool inWord = true;
                     // The word starts at the letter already consumed. Later characters may be
                     // letters or '_', but never digits.
                     int index = position - 1;
-                    // While there are still char's and flag = true
-                    while (position < length && flag)
+                    // While there are still char's and inWord = true
+                    while (position < length && inWord)
                     {
-                        // flag is made false when IsLetter is outside the bounds of the Token.
-                        flag = this.IsLetter(s[position]) || s[position] == '_';
-                        if (flag)
+                        // inWord is made false when IsLetter is outside the bounds of the Token.
+                        inWord = this.IsLetter(s[position]) || s[position] == '_';
+                        if (inWord)
                             ++position;
                     }
                     // The word is upper-cased with the invariant culture, so keyword matching
