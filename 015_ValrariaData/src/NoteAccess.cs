@@ -28,7 +28,7 @@ namespace Valraria.Data
 		/// </summary>
 		private int GetCategoryOptionListVariable(int iEntityType, string sClientId, int iContactNumber)
 		{
-			int num = 0;
+			int iOptionListVariable = 0;
 			switch (iEntityType)
 			{
 			    case 0:
@@ -38,11 +38,11 @@ namespace Valraria.Data
 			        {
 			            if (sClientId.IndexOf("AbEntry") > -1)
 			            {
-			                num = 1;
+			                iOptionListVariable = 1;
 			            }
 			            else if (sClientId.IndexOf("Case") > -1)
 			            {
-			                num = 2;
+			                iOptionListVariable = 2;
 			            }
 			        }
 			        else
@@ -55,38 +55,38 @@ namespace Valraria.Data
 			            {
 			                if (sAbEntryType.CompareTo("CSCase") != 0)
 			                {
-			                    num = 2;
+			                    iOptionListVariable = 2;
 			                }
 			            }
 			            else
 			            {
-			                num = 1;
+			                iOptionListVariable = 1;
 			            }
 			            ((IDisposable) abEntryAccess).Dispose();
 			        }
 			        break;
 
 			    case 1:
-			        num = 1;
+			        iOptionListVariable = 1;
 			        break;
 
 			    case 2:
-			        num = 3;
+			        iOptionListVariable = 3;
 			        break;
 
 			    case 3:
-			        num = 4;
+			        iOptionListVariable = 4;
 			        break;
 
 			    case 5:
-			        num = 2;
+			        iOptionListVariable = 2;
 			        break;
 
 			    default:
-			        num = 0;
+			        iOptionListVariable = 0;
 			        break;
 			}
-			return num;
+			return iOptionListVariable;
 		}
 
 		/// <summary>
@@ -96,8 +96,8 @@ namespace Valraria.Data
 		/// </summary>
 		private DefaultNote ReadDefaultNote(string sAbEntryType, string sUserKey, [MarshalAs(UnmanagedType.U1)] bool bTextOnly)
 		{
-			MxKey key1 = new MxKey(sUserKey);
-			if (!key1.IsForObject("Job"))
+			MxKey userKey = new MxKey(sUserKey);
+			if (!userKey.IsForObject("Job"))
 			{
 				throw new MxKeyTypeException(sUserKey);
 			}
@@ -109,15 +109,15 @@ namespace Valraria.Data
 			// The row id is "MAXRBCP" plus the key value plus the type suffix. For example, value
 			// "ABC" and type "Opp" give "MAXRBCPABCOpp". The same id is used both as the config
 			// section and as the note's Client_Id.
-			string str = string.Concat("MAXRBCP", key1.Value, sAbEntryType);
+			string sDefaultNoteId = string.Concat("MAXRBCP", userKey.Value, sAbEntryType);
 			ConfigSettingAccess access = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
 			// A missing setting leaves the DefaultNote's own initial font value.
-			ConfigSetting setting = access.GetConfigSetting("", str, "DEFAULT_FOR_NEW", "FONT_NAME");
+			ConfigSetting setting = access.GetConfigSetting("", sDefaultNoteId, "DEFAULT_FOR_NEW", "FONT_NAME");
 			if (setting != null)
 			{
 				ret.FontName.m_sValue = setting.StringValue.m_sValue;
 			}
-			setting = access.GetConfigSetting("", str, "DEFAULT_FOR_NEW", "FONT_SIZE");
+			setting = access.GetConfigSetting("", sDefaultNoteId, "DEFAULT_FOR_NEW", "FONT_SIZE");
 			if (setting != null)
 			{
 				ret.FontSize.m_sValue = setting.StringValue.m_sValue;
@@ -125,19 +125,19 @@ namespace Valraria.Data
 			try
 			{
 				m_pNotes.Clear();
-				m_pNotes.Client_Id = str;
+				m_pNotes.Client_Id = sDefaultNoteId;
 				// Default notes are always stored under contact number 0.
 				m_pNotes.Contact_Number = 0;
 				if (m_pNotes.Select(1))
 				{
 					// Computed before the properties are read, while the cursor still sits on the
 					// selected row.
-					int num3 = GetCategoryOptionListVariable(m_pNotes.Entity_Type, m_pNotes.Client_Id, m_pNotes.Contact_Number);
+					int iOptionListVariable = GetCategoryOptionListVariable(m_pNotes.Entity_Type, m_pNotes.Client_Id, m_pNotes.Contact_Number);
 					if (ret.ReadPropertiesFromMAAccess(m_pNotes))
 					{
-						ret.Category.m_iOptionListVariable = num3;
-						int num2 = MxAbObject.WidgetKeyToForeignAccessTypeForAddressBook("", true);
-						ret.EntityType.m_iValue = num2;
+						ret.Category.m_iOptionListVariable = iOptionListVariable;
+						int iEntityType = MxAbObject.WidgetKeyToForeignAccessTypeForAddressBook("", true);
+						ret.EntityType.m_iValue = iEntityType;
 					}
 					m_pNotes.EndSelect();
 				}
@@ -146,9 +146,9 @@ namespace Valraria.Data
 					throw new MxMaAccessReadException(m_pNotes.GetLastEventDesc());
 				}
 			}
-			catch (COMException exception3)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception3.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 			return ret;
 		}
@@ -166,42 +166,42 @@ namespace Valraria.Data
 				{
 					throw new MxKeyTypeException(sUserKey);
 				}
-				MxKey key1 = new MxKey(sUserKey);
-				if (!key1.IsForObject("Job"))
+				MxKey userKey = new MxKey(sUserKey);
+				if (!userKey.IsForObject("Job"))
 				{
 					throw new MxKeyTypeException(sUserKey);
 				}
-				if (key1.Value.Length <= 0)
+				if (userKey.Value.Length <= 0)
 				{
 					throw new MxKeyTypeException(sUserKey);
 				}
-				string str = string.Concat("MAXRBCP", key1.Value, sAbEntryType);
+				string sDefaultNoteId = string.Concat("MAXRBCP", userKey.Value, sAbEntryType);
 				ConfigSettingAccess access = new ConfigSettingAccess(m_pMaHost, m_sLoginString);
-				access.SetConfigSetting("", str, "DEFAULT_FOR_NEW", "FONT_NAME", pDefaultNote.FontName.m_sValue);
-				access.SetConfigSetting("", str, "DEFAULT_FOR_NEW", "FONT_SIZE", pDefaultNote.FontSize.m_sValue);
+				access.SetConfigSetting("", sDefaultNoteId, "DEFAULT_FOR_NEW", "FONT_NAME", pDefaultNote.FontName.m_sValue);
+				access.SetConfigSetting("", sDefaultNoteId, "DEFAULT_FOR_NEW", "FONT_SIZE", pDefaultNote.FontSize.m_sValue);
 				m_pNotes.Clear();
-				m_pNotes.Client_Id = str;
+				m_pNotes.Client_Id = sDefaultNoteId;
 				m_pNotes.Contact_Number = 0;
 				if (m_pNotes.Select(1))
 				{
-					bool flag = false;
+					bool bChanged = false;
 					// The flag comes back true only when a property actually changed. With no
 					// change, Update is skipped and the font settings alone are saved.
-					if (!pDefaultNote.FillPropertiesIntoMAAccess(m_pNotes, false, ref flag))
+					if (!pDefaultNote.FillPropertiesIntoMAAccess(m_pNotes, false, ref bChanged))
 					{
 						throw new MxSaveObjectPropsException();
 					}
-					int num2 = MxAbObject.WidgetKeyToForeignAccessTypeForAddressBook("", true);
-					pDefaultNote.EntityType.m_iValue = num2;
-					if (flag)
+					int iEntityType = MxAbObject.WidgetKeyToForeignAccessTypeForAddressBook("", true);
+					pDefaultNote.EntityType.m_iValue = iEntityType;
+					if (bChanged)
 					{
 						if (!m_pNotes.Update())
 						{
 							throw new MxMaAccessUpdateException(m_pNotes.GetLastEventDesc());
 						}
-						int num3 = GetCategoryOptionListVariable(m_pNotes.Entity_Type, m_pNotes.Client_Id, m_pNotes.Contact_Number);
+						int iOptionListVariable = GetCategoryOptionListVariable(m_pNotes.Entity_Type, m_pNotes.Client_Id, m_pNotes.Contact_Number);
 						pDefaultNote.ReadPropertiesFromMAAccess(m_pNotes);
-						pDefaultNote.Category.m_iOptionListVariable = num3;
+						pDefaultNote.Category.m_iOptionListVariable = iOptionListVariable;
 					}
 					m_pNotes.EndSelect();
 					return;
@@ -209,14 +209,14 @@ namespace Valraria.Data
 				// No row was found, so the cursor is reset before a new default row is built for
 				// insert.
 				m_pNotes.Clear();
-				bool flag2 = false;
-				if (!pDefaultNote.FillPropertiesIntoMAAccess(m_pNotes, true, ref flag2))
+				bool bInsertChanged = false;
+				if (!pDefaultNote.FillPropertiesIntoMAAccess(m_pNotes, true, ref bInsertChanged))
 				{
 					throw new MxSaveObjectPropsException();
 				}
 				// Set after FillPropertiesIntoMAAccess so the fixed id and contact number 0 win
 				// over anything the note filled in.
-				m_pNotes.Client_Id = str;
+				m_pNotes.Client_Id = sDefaultNoteId;
 				m_pNotes.Contact_Number = 0;
 				if (!m_pNotes.Insert())
 				{
@@ -224,9 +224,9 @@ namespace Valraria.Data
 				}
 				pDefaultNote.ReadPropertiesFromMAAccess(m_pNotes);
 			}
-			catch (COMException exception4)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception4.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 		}
 
@@ -237,77 +237,77 @@ namespace Valraria.Data
 		/// </summary>
 		private void SendCaseNotification(int iNotificationType, CSCase pCase, Note pNote, string sNoteHistAndLog)
 		{
-			EmailAccess access3 = null;
+			EmailAccess emailAccess = null;
 			string sSubject = "";
-			AbEntryAccess access4 = new AbEntryAccess(m_pMaHost, m_sLoginString);
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 			CSCaseAccess access = new CSCaseAccess(m_pMaHost, m_sLoginString);
-			UserAccess access2 = new UserAccess(m_pMaHost, m_sLoginString);
+			UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
 			ResourceManager manager = new ResourceManager("Valraria.Data.CSCaseNotificationPlainTxtEmail", GetType().Assembly);
 			pCase.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			pCase.OwnerAddressBookUserId = GetLoggedInUserKey();
-			MxKey key1 = new MxKey();
+			MxKey parentKey = new MxKey();
 			string sParentName = "";
 			string sContactName = "";
 			string sAssignedTo = "";
 			string sCaseOwner = "";
 			string sCaseNumber = pCase.CaseNumber.m_sValue;
-			key1.ObjectName = "AbEntry";
+			parentKey.ObjectName = "AbEntry";
 			// The parent key is rebuilt as an "AbEntry" key from the case's client id and number,
 			// joined with ";".
-			key1.Value = string.Concat(pCase.ClientId.ToString(), ";", pCase.ClientNumber.ToString());
-			AbEntryList list4 = access4.ReadList(MxSearchString.MakeKEY(key1.ToString()), 0);
+			parentKey.Value = string.Concat(pCase.ClientId.ToString(), ";", pCase.ClientNumber.ToString());
+			AbEntryList entryList = abEntryAccess.ReadList(MxSearchString.MakeKEY(parentKey.ToString()), 0);
 			// Only Individual, Contact and Company entries supply a name; for any other type the
 			// name stays empty.
-			if (list4.Count > 0)
+			if (entryList.Count > 0)
 			{
-				if (list4[0].GetType().Equals(typeof(Individual)))
+				if (entryList[0].GetType().Equals(typeof(Individual)))
 				{
-					sParentName = (list4[0] as Individual).FullName.m_sValue;
+					sParentName = (entryList[0] as Individual).FullName.m_sValue;
 				}
-				else if (list4[0].GetType().Equals(typeof(Contact)))
+				else if (entryList[0].GetType().Equals(typeof(Contact)))
 				{
-					sParentName = (list4[0] as Contact).FullName.m_sValue;
+					sParentName = (entryList[0] as Contact).FullName.m_sValue;
 				}
-				else if (list4[0].GetType().Equals(typeof(Company)))
+				else if (entryList[0].GetType().Equals(typeof(Company)))
 				{
-					sParentName = (list4[0] as Company).FullName.m_sValue;
+					sParentName = (entryList[0] as Company).FullName.m_sValue;
 				}
 			}
-			string str16 = pCase.ContactKey.m_sValue;
+			string sContactKey = pCase.ContactKey.m_sValue;
 			// A case with no contact key skips the lookup and leaves the contact name empty.
-			if (0 < str16.Length)
+			if (0 < sContactKey.Length)
 			{
-				list4 = access4.ReadList(MxSearchString.MakeKEY(pCase.ContactKey.m_sValue), 0);
-				if (list4.Count > 0)
+				entryList = abEntryAccess.ReadList(MxSearchString.MakeKEY(pCase.ContactKey.m_sValue), 0);
+				if (entryList.Count > 0)
 				{
-					if (list4[0].GetType().Equals(typeof(Individual)))
+					if (entryList[0].GetType().Equals(typeof(Individual)))
 					{
-						sContactName = (list4[0] as Individual).FullName.m_sValue;
+						sContactName = (entryList[0] as Individual).FullName.m_sValue;
 					}
-					else if (list4[0].GetType().Equals(typeof(Contact)))
+					else if (entryList[0].GetType().Equals(typeof(Contact)))
 					{
-						sContactName = (list4[0] as Contact).FullName.m_sValue;
+						sContactName = (entryList[0] as Contact).FullName.m_sValue;
 					}
-					else if (list4[0].GetType().Equals(typeof(Company)))
+					else if (entryList[0].GetType().Equals(typeof(Company)))
 					{
-						sContactName = (list4[0] as Company).FullName.m_sValue;
+						sContactName = (entryList[0] as Company).FullName.m_sValue;
 					}
 				}
 			}
 			if (!string.IsNullOrEmpty(pCase.AssignedTo.m_sValue))
 			{
-				UserList list = access2.ReadListLight(MxSearchString.MakeKEY(pCase.AssignedTo.m_sValue), 1);
-				if (list.Count > 0)
+				UserList assignedToList = userAccess.ReadListLight(MxSearchString.MakeKEY(pCase.AssignedTo.m_sValue), 1);
+				if (assignedToList.Count > 0)
 				{
-					sAssignedTo = list[0].DisplayName;
+					sAssignedTo = assignedToList[0].DisplayName;
 				}
 			}
 			if (!string.IsNullOrEmpty(pCase.CaseOwner.m_sValue))
 			{
-				UserList list2 = access2.ReadListLight(MxSearchString.MakeKEY(pCase.CaseOwner.m_sValue), 1);
-				if (list2.Count > 0)
+				UserList ownerList = userAccess.ReadListLight(MxSearchString.MakeKEY(pCase.CaseOwner.m_sValue), 1);
+				if (ownerList.Count > 0)
 				{
-					sCaseOwner = list2[0].DisplayName;
+					sCaseOwner = ownerList[0].DisplayName;
 				}
 			}
 			string sProduct = "";
@@ -315,7 +315,7 @@ namespace Valraria.Data
 			access.ReadProductAndCategory(pCase.m_key.ToString(), ref sProduct, ref sCategory);
 			string sCaseSubject = pCase.Subject.m_sValue;
 			string s = access.CreateNotificationSubject(manager, false, pCase, sCaseNumber, sCaseSubject, sParentName, sContactName, sAssignedTo, sCaseOwner, sCategory, sProduct);
-			string str7 = access.CreateNotificationDescription(manager, pCase, pCase.Description.ToString());
+			string sDescription = access.CreateNotificationDescription(manager, pCase, pCase.Description.ToString());
 			switch (iNotificationType)
 			{
 			    case 0:
@@ -329,7 +329,7 @@ namespace Valraria.Data
 			StringBuilder builder = new StringBuilder();
 			builder.Append(s);
 			builder.Append("\r\n");
-			builder.Append(str7);
+			builder.Append(sDescription);
 			builder.Append("\r\n\r\n");
 			builder.Append("-----------------------------------------------");
 			builder.Append("\r\n\r\n");
@@ -343,12 +343,12 @@ namespace Valraria.Data
 			string sMailContent = builder.ToString();
 			// The data reader has to be set up before the recipients can be read from it.
 			access.SetupDataReaderForRecipientEmailNotifications(pCase);
-			List<User> list3 = access.ReadRecipientEmailInfoFromDataReader(pCase, false);
+			List<User> recipientList = access.ReadRecipientEmailInfoFromDataReader(pCase, false);
 			string sRecipients = string.Empty;
-			foreach (User user in list3)
+			foreach (User user in recipientList)
 			{
-				string str = user.Details.EmailAddress.m_sValue;
-				Email.AddToEmailAddressString(ref sRecipients, user.DisplayName, str, "");
+				string sEmailAddress = user.Details.EmailAddress.m_sValue;
+				Email.AddToEmailAddressString(ref sRecipients, user.DisplayName, sEmailAddress, "");
 			}
 			// Nothing is sent when no recipient has been collected.
 			if (sRecipients.Length <= 0)
@@ -366,13 +366,13 @@ namespace Valraria.Data
 			// the note never fails because of the notification.
 			try
 			{
-				access3 = new EmailAccess(m_pMaHost, m_sLoginString);
+				emailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 				email.From.Value = access.m_sDefaultFromAddress;
 				email.To.Value = sRecipients;
 				email.Subject.Value = sSubject;
 				email.Body.Value = sMailContent;
 				email.Type.Value = 0;
-				access3.Insert(email);
+				emailAccess.Insert(email);
 			}
 			catch (Exception)
 			{
@@ -385,11 +385,11 @@ namespace Valraria.Data
 		/// </summary>
 		private void SendOpportunityNotification(int iNotificationType, Opportunity pOpp, Note pNote, string sNoteHistAndLog)
 		{
-			EmailAccess access4 = null;
+			EmailAccess emailAccess = null;
 			string sSubject = "";
-			AbEntryAccess access3 = new AbEntryAccess(m_pMaHost, m_sLoginString);
+			AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 			OpportunityAccess access = new OpportunityAccess(m_pMaHost, m_sLoginString);
-			UserAccess access2 = new UserAccess(m_pMaHost, m_sLoginString);
+			UserAccess userAccess = new UserAccess(m_pMaHost, m_sLoginString);
 			ResourceManager manager = new ResourceManager("Valraria.Data.CSCaseNotificationPlainTxtEmail", GetType().Assembly);
 			pOpp.OwnerAddressBook = MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString);
 			pOpp.OwnerAddressBookUserId = GetLoggedInUserKey();
@@ -398,63 +398,63 @@ namespace Valraria.Data
 			string sOppId = pOpp.OpportunityId.m_sValue;
 			string sTeamLeader = "";
 			string sTeamName = pOpp.TeamName.m_sValue;
-			AbEntryList list5 = access3.ReadList(MxSearchString.MakeKEY(pOpp.ParentKey), 0);
-			if (list5.Count > 0)
+			AbEntryList entryList = abEntryAccess.ReadList(MxSearchString.MakeKEY(pOpp.ParentKey), 0);
+			if (entryList.Count > 0)
 			{
-				if (list5[0].GetType().Equals(typeof(Individual)))
+				if (entryList[0].GetType().Equals(typeof(Individual)))
 				{
-					sParentName = (list5[0] as Individual).FullName.m_sValue;
+					sParentName = (entryList[0] as Individual).FullName.m_sValue;
 				}
-				else if (list5[0].GetType().Equals(typeof(Contact)))
+				else if (entryList[0].GetType().Equals(typeof(Contact)))
 				{
-					sParentName = (list5[0] as Contact).FullName.m_sValue;
+					sParentName = (entryList[0] as Contact).FullName.m_sValue;
 				}
-				else if (list5[0].GetType().Equals(typeof(Company)))
+				else if (entryList[0].GetType().Equals(typeof(Company)))
 				{
-					sParentName = (list5[0] as Company).FullName.m_sValue;
+					sParentName = (entryList[0] as Company).FullName.m_sValue;
 				}
 			}
-			string str17 = pOpp.ContactKey.m_sValue;
-			if (0 < str17.Length)
+			string sContactKey = pOpp.ContactKey.m_sValue;
+			if (0 < sContactKey.Length)
 			{
-				list5 = access3.ReadList(MxSearchString.MakeKEY(pOpp.ContactKey.m_sValue), 0);
-				if (list5.Count > 0)
+				entryList = abEntryAccess.ReadList(MxSearchString.MakeKEY(pOpp.ContactKey.m_sValue), 0);
+				if (entryList.Count > 0)
 				{
-					if (list5[0].GetType().Equals(typeof(Individual)))
+					if (entryList[0].GetType().Equals(typeof(Individual)))
 					{
-						sContactName = (list5[0] as Individual).FullName.m_sValue;
+						sContactName = (entryList[0] as Individual).FullName.m_sValue;
 					}
-					else if (list5[0].GetType().Equals(typeof(Contact)))
+					else if (entryList[0].GetType().Equals(typeof(Contact)))
 					{
-						sContactName = (list5[0] as Contact).FullName.m_sValue;
+						sContactName = (entryList[0] as Contact).FullName.m_sValue;
 					}
-					else if (list5[0].GetType().Equals(typeof(Company)))
+					else if (entryList[0].GetType().Equals(typeof(Company)))
 					{
-						sContactName = (list5[0] as Company).FullName.m_sValue;
+						sContactName = (entryList[0] as Company).FullName.m_sValue;
 					}
 				}
 			}
-			OptionList list = access.ReadUserList(pOpp.Team.m_sValue);
+			OptionList teamUserList = access.ReadUserList(pOpp.Team.m_sValue);
 			if (!string.IsNullOrEmpty(pOpp.TeamLeader.m_sValue))
 			{
-				bool flag = false;
-				foreach (Option option in list)
+				bool bFound = false;
+				foreach (Option option in teamUserList)
 				{
-					string str2 = pOpp.TeamLeader.m_sValue;
+					string sTeamLeaderKey = pOpp.TeamLeader.m_sValue;
 					// The team leader key is compared without regard to case.
-					if (string.Compare(option.m_sFieldVal, str2, true) == 0)
+					if (string.Compare(option.m_sFieldVal, sTeamLeaderKey, true) == 0)
 					{
-						flag = true;
+						bFound = true;
 						sTeamLeader = option.m_sDisplayVal;
 						break;
 					}
 				}
-				if (!flag)
+				if (!bFound)
 				{
 					// ReadListLight with "" and 0 reads all users, with no filter and no limit.
-					UserList list2 = access2.ReadListLight("", 0);
-					string str2 = pOpp.TeamLeader.m_sValue;
-					sTeamLeader = User.GetDisplayName(list2, null, str2);
+					UserList userList = userAccess.ReadListLight("", 0);
+					string sTeamLeaderKey = pOpp.TeamLeader.m_sValue;
+					sTeamLeader = User.GetDisplayName(userList, null, sTeamLeaderKey);
 				}
 			}
 			string sProduct = "";
@@ -463,7 +463,7 @@ namespace Valraria.Data
 			string sObjective = pOpp.Objective.m_sValue;
 			string s = access.BuildNotificationDetails(manager, pOpp, sOppId, sObjective, sParentName, sContactName, sTeamLeader, sTeamName, sCategory, sProduct);
 			string sComment = pOpp.Comment.m_sValue;
-			string str20 = access.BuildNotificationComment(manager, pOpp, sComment);
+			string sCommentText = access.BuildNotificationComment(manager, pOpp, sComment);
 			switch (iNotificationType)
 			{
 			    case 0:
@@ -477,7 +477,7 @@ namespace Valraria.Data
 			StringBuilder builder = new StringBuilder();
 			builder.Append(s);
 			builder.Append("\r\n");
-			builder.Append(str20);
+			builder.Append(sCommentText);
 			builder.Append("\r\n\r\n");
 			builder.Append("-----------------------------------------------");
 			builder.Append("\r\n\r\n");
@@ -490,12 +490,12 @@ namespace Valraria.Data
 			builder.Append(sNoteHistAndLog);
 			string sMailContent = builder.ToString();
 			access.GetNotificationEmailList(pOpp);
-			List<User> list4 = access.GetNotificationUserList(pOpp, false);
+			List<User> recipientList = access.GetNotificationUserList(pOpp, false);
 			string sRecipients = string.Empty;
-			foreach (User user in list4)
+			foreach (User user in recipientList)
 			{
-				string str6 = user.Details.EmailAddress.m_sValue;
-				Email.AddToEmailAddressString(ref sRecipients, user.DisplayName, str6, "");
+				string sEmailAddress = user.Details.EmailAddress.m_sValue;
+				Email.AddToEmailAddressString(ref sRecipients, user.DisplayName, sEmailAddress, "");
 			}
 			if (sRecipients.Length <= 0)
 			{
@@ -508,13 +508,13 @@ namespace Valraria.Data
 			}
 			try
 			{
-				access4 = new EmailAccess(m_pMaHost, m_sLoginString);
+				emailAccess = new EmailAccess(m_pMaHost, m_sLoginString);
 				email.From.Value = access.m_sNotifyFromAddress;
 				email.To.Value = sRecipients;
 				email.Subject.Value = sSubject;
 				email.Body.Value = sMailContent;
 				email.Type.Value = 0;
-				access4.Insert(email);
+				emailAccess.Insert(email);
 			}
 			catch (Exception)
 			{
@@ -529,13 +529,13 @@ namespace Valraria.Data
 		{
 			CSCase ret = new CSCase();
 			ret.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
-			bool flag = false;
+			bool bFound = false;
 			ICSCase pCase = m_pMaHost.CreateObject("CSCase", m_sLoginString) as ICSCase;
 			pCase.Clear();
 			pCase.Case_Id = pNote.ClientId.m_sValue;
 			if (pCase.Select(1))
 			{
-				flag = true;
+				bFound = true;
 				CSCaseAccess access = new CSCaseAccess(m_pMaHost, m_sLoginString);
 				ret.Reset(pCase, access.ReadStatusOptionListForResolve());
 				((IDisposable) access).Dispose();
@@ -543,7 +543,7 @@ namespace Valraria.Data
 			}
 			pCase.Clear();
 			MxAccess.ReleaseComObject(pCase);
-			if (!flag)
+			if (!bFound)
 			{
 				ret = null;
 			}
@@ -558,13 +558,13 @@ namespace Valraria.Data
 		{
 			Opportunity ret = new Opportunity();
 			ret.SetFieldLabels(m_pMaHost, m_sLoginString, fieldNamesResource);
-			bool flag = false;
+			bool bFound = false;
 			IOppSearcher pOpp = m_pMaHost.CreateObject("OppSearcher", m_sLoginString) as IOppSearcher;
 			pOpp.Clear();
 			pOpp.Opp_Id = pNote.ClientId.m_sValue;
 			if (pOpp.Select(1))
 			{
-				flag = true;
+				bFound = true;
 				OpportunityAccess access = new OpportunityAccess(m_pMaHost, m_sLoginString);
 				ret.GetOpportunity(pOpp);
 				((IDisposable) access).Dispose();
@@ -572,7 +572,7 @@ namespace Valraria.Data
 			}
 			pOpp.Clear();
 			MxAccess.ReleaseComObject(pOpp);
-			if (!flag)
+			if (!bFound)
 			{
 				ret = null;
 			}
@@ -602,15 +602,15 @@ namespace Valraria.Data
 				{
 					throw new MxFindObjectException();
 				}
-				bool flag2 = false;
+				bool bChanged = false;
 				// The text is captured before the properties are read back, and is used as the
 				// mail's note body.
-				string str = pNote.Text.m_sValue;
-				if (!pNote.FillPropertiesIntoMAAccess(m_pNotes, false, ref flag2))
+				string sNoteText = pNote.Text.m_sValue;
+				if (!pNote.FillPropertiesIntoMAAccess(m_pNotes, false, ref bChanged))
 				{
 					throw new MxSaveObjectPropsException();
 				}
-				if (!flag2)
+				if (!bChanged)
 				{
 					return;
 				}
@@ -618,9 +618,9 @@ namespace Valraria.Data
 				{
 					throw new MxMaAccessUpdateException(m_pNotes.GetLastEventDesc());
 				}
-				int num3 = GetCategoryOptionListVariable(m_pNotes.Entity_Type, m_pNotes.Client_Id, m_pNotes.Contact_Number);
+				int iOptionListVariable = GetCategoryOptionListVariable(m_pNotes.Entity_Type, m_pNotes.Client_Id, m_pNotes.Contact_Number);
 				pNote.ReadPropertiesFromMAAccess(m_pNotes);
-				pNote.Category.m_iOptionListVariable = num3;
+				pNote.Category.m_iOptionListVariable = iOptionListVariable;
 				// Created on first use and then kept for the rest of this instance's life.
 				if (m_pAbEntryAccess == null)
 				{
@@ -632,10 +632,10 @@ namespace Valraria.Data
 				m_pAbEntryAccess.UpdateParentModifyDate(sClientId, iContactNumber, iEntityType);
 				if (5 == m_pNotes.Entity_Type)
 				{
-					CSCase case2 = this.ReadCaseForNote(pNote);
-					if (case2 != null && bSendNotification)
+					CSCase csCase = this.ReadCaseForNote(pNote);
+					if (csCase != null && bSendNotification)
 					{
-						this.SendCaseNotification(1, case2, pNote, str);
+						this.SendCaseNotification(1, csCase, pNote, sNoteText);
 					}
 					// Case notes return here, so they never reach the opportunity check below.
 					return;
@@ -647,12 +647,12 @@ namespace Valraria.Data
 				Opportunity opp = this.ReadOpportunityForNote(pNote);
 				if (opp != null && bSendNotification)
 				{
-					this.SendOpportunityNotification(1, opp, pNote, str);
+					this.SendOpportunityNotification(1, opp, pNote, sNoteText);
 				}
 			}
-			catch (COMException exception5)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception5.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 		}
 
@@ -664,12 +664,12 @@ namespace Valraria.Data
 		internal Note InsertJournalNote(string sRecordingsKey, Note.JournalType udtJournalType, string sNoteHistoryText)
 		{
 			DateTime now = GetCurrentDateTime();
-			string str = now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
+			string sDateTime = now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
 			Note note = new Note(sRecordingsKey);
 			note.Type.m_iValue = (int) udtJournalType;
 			string loggedInUserKey = this.GetLoggedInUserKey();
 			note.Creator.m_sValue = loggedInUserKey;
-			note.DateTime.ValueNoCheck = str;
+			note.DateTime.ValueNoCheck = sDateTime;
 			note.Text.m_sValue = sNoteHistoryText;
 			this.Insert(note, true);
 			return note;
@@ -687,57 +687,57 @@ namespace Valraria.Data
 				return;
 			}
 			DateTime now = GetCurrentDateTime();
-			string str2 = now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
+			string sDateTime = now.ToString(MxDateTime.MxDateTimePattern, DateTimeFormatInfo.InvariantInfo);
 			Note pNote = new Note(pListParentKey[0]);
 			pNote.Type.m_iValue = (int) journalType;
-			string str = this.GetLoggedInUserKey();
-			pNote.Creator.m_sValue = str;
-			pNote.DateTime.ValueNoCheck = str2;
+			string loggedInUserKey = this.GetLoggedInUserKey();
+			pNote.Creator.m_sValue = loggedInUserKey;
+			pNote.DateTime.ValueNoCheck = sDateTime;
 			pNote.Text.m_sValue = "";
 			try
 			{
 				// Each entry has a 30-byte header followed by the entry's UTF-16 text. For
 				// example, two texts of 4 and 6 characters need 30+8 + 30+12 = 80 bytes.
-				int num4 = 30;
-				int num5 = 0;
-				foreach (string str3 in pListBuffer)
+				int headerSize = 30;
+				int bufferSize = 0;
+				foreach (string text in pListBuffer)
 				{
-					num5 = Encoding.Unicode.GetBytes(str3).Length + num4 + num5;
+					bufferSize = Encoding.Unicode.GetBytes(text).Length + headerSize + bufferSize;
 				}
-				byte[] buffer = new byte[num5];
-				int num8 = 0;
-				for (int num3 = 0; num3 < pListBuffer.Count; num3++)
+				byte[] buffer = new byte[bufferSize];
+				int offset = 0;
+				for (int entryIndex = 0; entryIndex < pListBuffer.Count; entryIndex++)
 				{
-					byte[] textBuf = Encoding.Unicode.GetBytes(pListBuffer[num3]);
-					MxKey key2 = new MxKey(pListParentKey[num3]);
-					string str5 = key2.Value1;
-					int num16 = int.Parse(key2.Value2);
+					byte[] textBuf = Encoding.Unicode.GetBytes(pListBuffer[entryIndex]);
+					MxKey parentKey = new MxKey(pListParentKey[entryIndex]);
+					string clientId = parentKey.Value1;
+					int contactNumber = int.Parse(parentKey.Value2);
 					// Header bytes 0-23 hold the first 24 characters of Value1, one byte each;
 					// shorter ids leave the rest zero.
-					for (int num10 = 0; num10 < 24 && num10 < str5.Length; num10++)
+					for (int charIndex = 0; charIndex < 24 && charIndex < clientId.Length; charIndex++)
 					{
-						buffer[num10 + num8] = (byte) str5[num10];
+						buffer[charIndex + offset] = (byte) clientId[charIndex];
 					}
 					// Bytes 24-25 hold the contact number, low byte first, so only its low 16 bits
 					// are kept.
-					buffer[num8 + 24] = (byte) num16;
-					buffer[num8 + 25] = (byte) (num16 >> 8);
-					int num11 = textBuf.Length;
+					buffer[offset + 24] = (byte) contactNumber;
+					buffer[offset + 25] = (byte) (contactNumber >> 8);
+					int textLength = textBuf.Length;
 					// Bytes 26-29 hold the text's byte length, low byte first.
-					buffer[num8 + 26] = (byte) num11;
-					buffer[num8 + 27] = (byte) (num11 >> 8);
-					buffer[num8 + 28] = (byte) (num11 >> 16);
-					buffer[num8 + 29] = (byte) ((uint) num11 >> 24);
-					num8 = num4 + num8;
-					for (int num9 = 0; num9 < textBuf.Length; num9++)
+					buffer[offset + 26] = (byte) textLength;
+					buffer[offset + 27] = (byte) (textLength >> 8);
+					buffer[offset + 28] = (byte) (textLength >> 16);
+					buffer[offset + 29] = (byte) ((uint) textLength >> 24);
+					offset = headerSize + offset;
+					for (int byteIndex = 0; byteIndex < textBuf.Length; byteIndex++)
 					{
-						buffer[num8] = textBuf[num9];
-						num8++;
+						buffer[offset] = textBuf[byteIndex];
+						offset++;
 					}
 				}
 				m_pNotes.Clear();
-				bool flag = false;
-				if (!pNote.FillPropertiesIntoMAAccess(m_pNotes, true, ref flag))
+				bool bChanged = false;
+				if (!pNote.FillPropertiesIntoMAAccess(m_pNotes, true, ref bChanged))
 				{
 					throw new MxSaveObjectPropsException();
 				}
@@ -750,18 +750,18 @@ namespace Valraria.Data
 					m_pAbEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 				}
 				// Every parent listed gets its last-modify date stamped, not just the first.
-				for (int num7 = 0; num7 < pListParentKey.Count; num7++)
+				for (int parentIndex = 0; parentIndex < pListParentKey.Count; parentIndex++)
 				{
-					MxKey key = new MxKey(pListParentKey[num7]);
+					MxKey key = new MxKey(pListParentKey[parentIndex]);
 					string value1 = key.Value1;
-					int num2 = int.Parse(key.Value2);
-					int num = pNote.EntityType.m_iValue;
-					m_pAbEntryAccess.UpdateParentModifyDate(value1, num2, num);
+					int contactNumber = int.Parse(key.Value2);
+					int entityType = pNote.EntityType.m_iValue;
+					m_pAbEntryAccess.UpdateParentModifyDate(value1, contactNumber, entityType);
 				}
 			}
-			catch (COMException exception3)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception3.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 		}
 
@@ -771,17 +771,17 @@ namespace Valraria.Data
 		/// </summary>
 		public NoteAccess(IMaHost pMaHost, string sLoginString)
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				this.InitAbFields(ref pMaHost, sLoginString);
 				this.m_pNotes = pMaHost.CreateObject("Notes", sLoginString) as INotes;
 				this.m_pAbEntryAccess = null;
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
@@ -811,19 +811,19 @@ namespace Valraria.Data
 				}
 				if (this.m_pNotes.Select(iMaxRecords))
 				{
-					int num = GetCategoryOptionListVariable(this.m_pNotes.Entity_Type, this.m_pNotes.Client_Id, this.m_pNotes.Contact_Number);
-					string str3 = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
+					int iOptionListVariable = GetCategoryOptionListVariable(this.m_pNotes.Entity_Type, this.m_pNotes.Client_Id, this.m_pNotes.Contact_Number);
+					string sAddressBookKey = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
 					string loggedInUserKey = this.GetLoggedInUserKey();
 					do
 					{
 						Note item = new Note();
 						if (this.IsFullTextSearchingSupported())
 						{
-							item.SetFieldLabels(str3, loggedInUserKey, this.fieldNamesResource, null);
+							item.SetFieldLabels(sAddressBookKey, loggedInUserKey, this.fieldNamesResource, null);
 						}
 						if (item.ReadPropertiesFromMAAccess(this.m_pNotes))
 						{
-							item.Category.m_iOptionListVariable = num;
+							item.Category.m_iOptionListVariable = iOptionListVariable;
 							int iMxJournalTypeValue = item.Type.m_iValue;
 							item.TypeName.m_sValue = item.GetJournalTypeNameStr((Note.JournalType) iMxJournalTypeValue);
 							list.Add(item);
@@ -837,9 +837,9 @@ namespace Valraria.Data
 					throw new MxMaAccessReadException(this.m_pNotes.GetLastEventDesc());
 				}
 			}
-			catch (COMException exception5)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception5.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 			return list;
 		}
@@ -865,22 +865,22 @@ namespace Valraria.Data
 		{
 			NoteList list = new NoteList();
 			MxKey key = new MxKey(ParentKey);
-			int num2 = -1;
+			int iContactNumber = -1;
 			try
 			{
 				this.m_pNotes.Clear();
-				int num6 = MxAbObject.WidgetKeyToForeignAccessTypeForAddressBook(ParentKey, false);
-				string str16 = key.Value1;
+				int iEntityType = MxAbObject.WidgetKeyToForeignAccessTypeForAddressBook(ParentKey, false);
+				string sClientId = key.Value1;
 				if (!bShowAll)
 				{
-					num2 = Convert.ToInt32(key.Value2);
+					iContactNumber = Convert.ToInt32(key.Value2);
 				}
-				string str10 = SearchDic[0].ToString();
+				string sSearchText = SearchDic[0].ToString();
 				string str = SearchDic[1].ToString();
-				string str2 = SearchDic[2].ToString();
+				string sDate = SearchDic[2].ToString();
 				string str9 = SearchDic[3].ToString();
 				string str8 = SearchDic[4].ToString();
-				string str5 = SearchDic[5].ToString();
+				string sItem = SearchDic[5].ToString();
 				string str3 = SearchDic[6].ToString();
 				string str6 = SearchDic[7].ToString();
 				string str4;
@@ -901,11 +901,11 @@ namespace Valraria.Data
 				string itemStr = "";
 				string str11 = "";
 				int itemInt = -1;
-				if (0 < str5.Length)
+				if (0 < sItem.Length)
 				{
 					// "(ANY)", matched without regard to case, clears the key and sets itemInt to
 					// 0. An item that is not a valid key falls back to a fixed placeholder value.
-					if (0 == str5.ToUpperInvariant().CompareTo("(ANY)"))
+					if (0 == sItem.ToUpperInvariant().CompareTo("(ANY)"))
 					{
 						itemInt = 0;
 						itemStr = "";
@@ -915,7 +915,7 @@ namespace Valraria.Data
 						itemInt = 1;
 						try
 						{
-							itemStr = new MxKey(str5).Value;
+							itemStr = new MxKey(sItem).Value;
 						}
 						catch (Exception)
 						{
@@ -934,38 +934,38 @@ namespace Valraria.Data
 						str11 = "ACTION<MG>";
 					}
 				}
-				string str7 = str2;
-				if (0 < str2.Length)
+				string sFilterDate = sDate;
+				if (0 < sDate.Length)
 				{
 					// The date from the search is given in the user's locale and is converted
 					// before it is used as a filter.
-					str7 = MxDateTime.ConvertFromLocaleToACTDateFormat(str2);
+					sFilterDate = MxDateTime.ConvertFromLocaleToACTDateFormat(sDate);
 				}
-				bool flag2 = false;
+				bool bAllDayEvent = false;
 				if (0 < str6.Length && -1 < str6.ToUpper().IndexOf("ALLDAYEVENT"))
 				{
 					// The flag is set only when the search text is not blank and the eighth entry
 					// mentions ALLDAYEVENT.
-					flag2 = (0 >= str10.Trim().Length) ? flag2 : true;
+					bAllDayEvent = (0 >= sSearchText.Trim().Length) ? bAllDayEvent : true;
 				}
-				string str14 = "\"";
+				string sQuote = "\"";
 				// The search text is wrapped in double quotes before it is passed to the filter.
-				this.m_pNotes.SetNoteFilter(num6, str16, num2, str, str7, str9, string.Concat(str14, str10, str14), str11, itemStr, itemInt, str4, flag2, false);
+				this.m_pNotes.SetNoteFilter(iEntityType, sClientId, iContactNumber, str, sFilterDate, str9, string.Concat(sQuote, sSearchText, sQuote), str11, itemStr, itemInt, str4, bAllDayEvent, false);
 				if (this.m_pNotes.Select(iMaxRecords))
 				{
-					int num = GetCategoryOptionListVariable(this.m_pNotes.Entity_Type, this.m_pNotes.Client_Id, this.m_pNotes.Contact_Number);
-					string str15 = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
-					string str13 = GetLoggedInUserKey();
+					int iOptionListVariable = GetCategoryOptionListVariable(this.m_pNotes.Entity_Type, this.m_pNotes.Client_Id, this.m_pNotes.Contact_Number);
+					string sAddressBookKey = MxAbObject.GetAddressBookKeyFromConnectionId(this.m_pMaHost, this.m_sLoginString);
+					string loggedInUserKey = GetLoggedInUserKey();
 					do
 					{
 						Note item = new Note();
 						if (this.IsFullTextSearchingSupported())
 						{
-							item.SetFieldLabels(str15, str13, this.fieldNamesResource, null);
+							item.SetFieldLabels(sAddressBookKey, loggedInUserKey, this.fieldNamesResource, null);
 						}
 						if (item.ReadPropertiesFromMAAccess(this.m_pNotes))
 						{
-							item.Category.m_iOptionListVariable = num;
+							item.Category.m_iOptionListVariable = iOptionListVariable;
 							int iJournalType = item.Type.m_iValue;
 							item.TypeName.m_sValue = item.GetJournalTypeNameStr((Note.JournalType) iJournalType);
 							list.Add(item);
@@ -979,9 +979,9 @@ namespace Valraria.Data
 					throw new MxMaAccessReadException(this.m_pNotes.GetLastEventDesc());
 				}
 			}
-			catch (COMException exception21)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception21.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 			return list;
 		}
@@ -1053,7 +1053,7 @@ namespace Valraria.Data
 		/// </summary>
 		public int ReadNoteCount(string parentKey)
 		{
-			int num = 0;
+			int iCount = 0;
 			try
 			{
 				if (parentKey.Length > 0)
@@ -1063,18 +1063,18 @@ namespace Valraria.Data
 					{
 						// Value2 must be an integer, or the count falls back to 0 through the
 						// catch.
-						int num2 = int.Parse(key.Value2);
-						string str = key.Value1;
-						if (str.Length > 0)
+						int iContactNumber = int.Parse(key.Value2);
+						string sClientId = key.Value1;
+						if (sClientId.Length > 0)
 						{
 							this.m_pNotes.Clear();
-							this.m_pNotes.Client_Id = str;
-							this.m_pNotes.Contact_Number = num2;
+							this.m_pNotes.Client_Id = sClientId;
+							this.m_pNotes.Contact_Number = iContactNumber;
 							if (this.m_pNotes.Select(0))
 							{
 								do
 								{
-									num++;
+									iCount++;
 								}
 								while (this.m_pNotes.GetNext());
 								this.m_pNotes.EndSelect();
@@ -1085,10 +1085,10 @@ namespace Valraria.Data
 			}
 			catch (Exception)
 			{
-				num = 0;
+				iCount = 0;
 			}
 			this.m_pNotes.Clear();
-			return num;
+			return iCount;
 		}
 
 		/// <summary>
@@ -1101,11 +1101,11 @@ namespace Valraria.Data
 			try
 			{
 				this.m_pNotes.Clear();
-				bool flag2 = false;
+				bool bChanged = false;
 				// The text is captured before the stored values are read back, and is used in the
 				// notification mail.
 				string uiNote = pNote.Text.m_sValue;
-				if (!pNote.FillPropertiesIntoMAAccess(m_pNotes, true, ref flag2))
+				if (!pNote.FillPropertiesIntoMAAccess(m_pNotes, true, ref bChanged))
 				{
 					throw new MxSaveObjectPropsException();
 				}
@@ -1127,10 +1127,10 @@ namespace Valraria.Data
 				}
 				if (5 == m_pNotes.Entity_Type && 0 == m_pNotes.Type)
 				{
-					CSCase case2 = this.ReadCaseForNote(pNote);
-					if (case2 != null)
+					CSCase csCase = this.ReadCaseForNote(pNote);
+					if (csCase != null)
 					{
-						this.SendCaseNotification(0, case2, pNote, uiNote);
+						this.SendCaseNotification(0, csCase, pNote, uiNote);
 					}
 					return;
 				}
@@ -1144,9 +1144,9 @@ namespace Valraria.Data
 					this.SendOpportunityNotification(0, opp, pNote, uiNote);
 				}
 			}
-			catch (COMException exception3)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception3.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 		}
 
@@ -1169,12 +1169,12 @@ namespace Valraria.Data
 		{
 			try
 			{
-				bool flag;
+				bool bIsNoteKey;
 				using (MxKey key = new MxKey(sKey))
 				{
-					flag = key.IsForObject("Note");
+					bIsNoteKey = key.IsForObject("Note");
 				}
-				if (!flag)
+				if (!bIsNoteKey)
 				{
 					throw new MxKeyTypeException(sKey);
 				}
@@ -1219,9 +1219,9 @@ namespace Valraria.Data
 					throw new MxMaAccessDeleteException();
 				}
 			}
-			catch (COMException exception3)
+			catch (COMException exception)
 			{
-				throw new MxMaAccessComException(exception3.ToString());
+				throw new MxMaAccessComException(exception.ToString());
 			}
 		}
 
