@@ -11,17 +11,17 @@ namespace Valraria.Data
         {
             // The flag stays false if setup throws, so the finally block disposes the half-built
             // object before the exception propagates.
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 maHost = pMaHost;
                 loginString = sLoginString;
                 InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     Dispose(true);
                 }
@@ -29,15 +29,15 @@ namespace Valraria.Data
         }
         public NoteSearchString()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     Dispose(true);
                 }
@@ -70,8 +70,7 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoStartFilter(int iType)
         {
-            bool num = iType == 1;
-            maAccessObj.SubFilterStart(num, false);
+            maAccessObj.SubFilterStart(iType == 1, false);
         }
         protected override void DoEndFilter()
         {
@@ -85,8 +84,8 @@ namespace Valraria.Data
                 {
                     throw new MxVerifyFieldSearchStringException("Invalid operator against field " + sField);
                 }
-                string text = "";
-                int num = -1;
+                string sClientId = "";
+                int iContactNumber = -1;
                 try
                 {
                     // A key counts only if it is for one of the eight listed object kinds; any
@@ -95,8 +94,8 @@ namespace Valraria.Data
                     MxKey mxKey = new MxKey(sSearch);
                     if (mxKey.IsForObject("C") || mxKey.IsForObject("G") || mxKey.IsForObject("O") || mxKey.IsForObject("E") || mxKey.IsForObject("P") || mxKey.IsForObject("CO") || mxKey.IsForObject("BC") || mxKey.IsForObject("OP"))
                     {
-                        text = mxKey.Value1;
-                        num = Convert.ToInt32(mxKey.Value2);
+                        sClientId = mxKey.Value1;
+                        iContactNumber = Convert.ToInt32(mxKey.Value2);
                     }
                     ((IDisposable)mxKey).Dispose();
                 }
@@ -106,11 +105,11 @@ namespace Valraria.Data
                 // Both parts are needed: a non-empty Value1 and a non-negative Value2. For example
                 // Value1 "ABC" with Value2 "3" filters on Client_Id "ABC" and Contact_Number 3
                 // inside one sub-filter.
-                if (0 < text.Length && num >= 0)
+                if (0 < sClientId.Length && iContactNumber >= 0)
                 {
                     maAccessObj.SubFilterStart(true, false);
-                    maAccessObj.Client_Id = text;
-                    maAccessObj.Contact_Number = num;
+                    maAccessObj.Client_Id = sClientId;
+                    maAccessObj.Contact_Number = iContactNumber;
                     maAccessObj.SubFilterEnd();
                     return;
                 }
@@ -258,13 +257,13 @@ namespace Valraria.Data
             {
                 throw new MxVerifyFieldSearchStringException("Operator Like is invalid against field " + sField);
             }
-            string text = "";
+            string sClientId = "";
             try
             {
                 MxKey mxKey = new MxKey(sSearch);
                 if (mxKey.IsForObject("C") || mxKey.IsForObject("G") || mxKey.IsForObject("O") || mxKey.IsForObject("E") || mxKey.IsForObject("P") || mxKey.IsForObject("CO") || mxKey.IsForObject("BC") || mxKey.IsForObject("OP"))
                 {
-                    text = mxKey.Value1;
+                    sClientId = mxKey.Value1;
                 }
                 ((IDisposable)mxKey).Dispose();
             }
@@ -274,7 +273,7 @@ namespace Valraria.Data
                 // MxKeyTypeException.
                 throw new MxKeyTypeException(sSearch);
             }
-            if (0 >= text.Length)
+            if (0 >= sClientId.Length)
             {
                 throw new MxKeyTypeException(sSearch);
             }
@@ -282,32 +281,32 @@ namespace Valraria.Data
             // gathered, so notes linked to any of them match.
             var account = maHost.CreateObject("Account", loginString) as BridaTix.IAccount;
             account.Clear();
-            account.Client_Id = text;
+            account.Client_Id = sClientId;
             account.BeginSelectFilter(false);
             account.SetFilterLike("Account.Client_Id", "Account.Contact_Number", false, false);
             account.SetFilterLike("Account.Client_Id", "Account.Department_Number", false, false);
             account.SetFilterLike("Account.Client_Id", "Account.Default_Contact", false, false);
             account.SetFilterLike("Account.Client_Id", "Account.CSP_Contact", false, false);
             account.EndSelectFilter();
-            string text2 = "";
+            string sContactNumbers = "";
             if (account.Select(0))
             {
                 do
                 {
                     // Each number is prefixed with ';' and the leading separator is trimmed later,
                     // so contacts 3 and 7 give "3;7".
-                    text2 = text2 + ";" + Convert.ToString(account.Contact_Number);
+                    sContactNumbers = sContactNumbers + ";" + Convert.ToString(account.Contact_Number);
                 }
                 while (account.GetNext());
                 account.EndSelect();
             }
             // The Account COM object is released whether or not the select returned rows.
             MxSearchString.ReleaseComObject(account);
-            text2 = text2.Trim(";".ToCharArray());
-            maAccessObj.Client_Id = text;
-            if (0 < text2.Length)
+            sContactNumbers = sContactNumbers.Trim(";".ToCharArray());
+            maAccessObj.Client_Id = sClientId;
+            if (0 < sContactNumbers.Length)
             {
-                maAccessObj.SetEnumValue("LastEntityKey", text2);
+                maAccessObj.SetEnumValue("LastEntityKey", sContactNumbers);
                 return;
             }
             // When no contact rows exist, this fixed contact number is used instead of an
@@ -320,13 +319,12 @@ namespace Valraria.Data
             {
                 throw new MxVerifyFieldSearchStringException("Invalid field - " + sFriendlyField);
             }
-            bool flag = false;
+            bool bInclusive = false;
             // A leading '=' on the maximum marks an inclusive upper bound. For example
             // "=2020-01-31" becomes "2020-01-31" and leaves NoteFlags unset.
-            bool flag2 = sMax.StartsWith("=");
-            if (flag2)
+            if (sMax.StartsWith("="))
             {
-                flag = true;
+                bInclusive = true;
                 sMax = sMax.Substring(1);
             }
             maAccessObj.SubFilterStart(false, false);
@@ -335,7 +333,7 @@ namespace Valraria.Data
             maAccessObj.SubFilterStart(false, bNeg);
             maAccessObj.SetRange("Date", sMin, MxDateTime.DBDateFixup(sMax));
             maAccessObj.SubFilterEnd();
-            if (!flag)
+            if (!bInclusive)
             {
                 maAccessObj.NoteFlags = 1;
             }
