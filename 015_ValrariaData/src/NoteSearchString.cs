@@ -89,7 +89,7 @@ namespace Valraria.Data
                 try
                 {
                     // A key counts only if it is for one of the eight listed object kinds; any
-                    // other kind, or a parse or conversion failure, leaves text empty and ends in
+                    // other kind, or a parse or conversion failure, leaves sClientId empty and ends in
                     // MxKeyTypeException below.
                     MxKey mxKey = new MxKey(sSearch);
                     if (mxKey.IsForObject("C") || mxKey.IsForObject("G") || mxKey.IsForObject("O") || mxKey.IsForObject("E") || mxKey.IsForObject("P") || mxKey.IsForObject("CO") || mxKey.IsForObject("BC") || mxKey.IsForObject("OP"))
