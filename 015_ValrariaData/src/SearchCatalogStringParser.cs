@@ -22,17 +22,17 @@ namespace Valraria.Data
         /// </summary>
         public SearchCatalogStringParser(IMaHost pMaHost, string sLoginString, string s)
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 maHost = pMaHost;
                 loginString = sLoginString;
                 InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                     base.Dispose(true);
             }
         }
@@ -43,15 +43,15 @@ namespace Valraria.Data
         /// </summary>
         public SearchCatalogStringParser()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                     base.Dispose(true);
             }
         }
@@ -98,9 +98,8 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoLikeFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
         {
-            int num = searchCatalogAccess.GetMaAccessInfo(sFriendlyField, objectType);
-            int i = GetWhatFromType(num);
-            bool flag = bNeg ? true : false;
+            int iMaAccessId = searchCatalogAccess.GetMaAccessInfo(sFriendlyField, objectType);
+            int iWhatType = GetWhatFromType(iMaAccessId);
             // Only one trailing "*" is stripped, then remaining "*" become "%"; for example
             // "ab*c*" becomes "ab%c".
             if (sSearch.EndsWith("*"))
@@ -109,12 +108,12 @@ namespace Valraria.Data
             if (sFriendlyField.StartsWith("$"))
             {
                 string sSearch1 = "";
-                AddToNativeRecordList(7, num, 0, flag ? 1 : 0, i, sSearch.Replace("*", "%"), sSearch1, sSearch1, sSearch1);
+                AddToNativeRecordList(7, iMaAccessId, 0, bNeg ? 1 : 0, iWhatType, sSearch.Replace("*", "%"), sSearch1, sSearch1, sSearch1);
             }
             else
             {
                 string sSearch1 = "";
-                AddToNativeRecordList(6, num, 0, flag ? 1 : 0, i, sSearch.Replace("*", "%"), sSearch1, sSearch1, sSearch1);
+                AddToNativeRecordList(6, iMaAccessId, 0, bNeg ? 1 : 0, iWhatType, sSearch.Replace("*", "%"), sSearch1, sSearch1, sSearch1);
             }
         }
 
@@ -125,18 +124,17 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoLikeFilterUDF(string sFieldKey, string sSearch, bool bNeg)
         {
-            bool flag = bNeg ? true : false;
-            string s2 = sSearch;
+            string sValue = sSearch;
             int codeId = 0;
-            int num1 = 0;
-            int num2 = 0;
-            GetMaAccessInfoFromUDF(sFieldKey, ref num1, ref num2);
-            if (3 >= num2)
+            int iMaAccessId = 0;
+            int iMaAccessWhat = 0;
+            GetMaAccessInfoFromUDF(sFieldKey, ref iMaAccessId, ref iMaAccessWhat);
+            if (3 >= iMaAccessWhat)
             {
                 try
                 {
                     codeId = int.Parse(sSearch);
-                    s2 = "";
+                    sValue = "";
                 }
                 catch (Exception)
                 {
@@ -144,8 +142,8 @@ namespace Valraria.Data
                 }
             }
 
-            if (s2.EndsWith("*"))
-                s2 = s2.Substring(0, s2.Length - 1);
+            if (sValue.EndsWith("*"))
+                sValue = sValue.Substring(0, sValue.Length - 1);
 
             // Object types 6 and 10 use record type 8 when the field is numeric; all other cases
             // use record type 1.
@@ -153,19 +151,19 @@ namespace Valraria.Data
             {
                 case 6:
                 case 10:
-                    if (IsNumericId(num1))
+                    if (IsNumericId(iMaAccessId))
                     {
                         string sSearch1 = "";
-                        AddToNativeRecordList(8, num1, codeId, flag ? 1 : 0, num2, s2.Replace("*", "%"), sSearch1, sSearch1, sSearch1);
+                        AddToNativeRecordList(8, iMaAccessId, codeId, bNeg ? 1 : 0, iMaAccessWhat, sValue.Replace("*", "%"), sSearch1, sSearch1, sSearch1);
                         break;
                     }
 
                     string sSearch2 = "";
-                    AddToNativeRecordList(1, num1, codeId, flag ? 1 : 0, num2, s2.Replace("*", "%"), sSearch2, sSearch2, sSearch2);
+                    AddToNativeRecordList(1, iMaAccessId, codeId, bNeg ? 1 : 0, iMaAccessWhat, sValue.Replace("*", "%"), sSearch2, sSearch2, sSearch2);
                     break;
                 default:
                     string sSearch3 = "";
-                    AddToNativeRecordList(1, num1, codeId, flag ? 1 : 0, num2, s2.Replace("*", "%"), sSearch3, sSearch3, sSearch3);
+                    AddToNativeRecordList(1, iMaAccessId, codeId, bNeg ? 1 : 0, iMaAccessWhat, sValue.Replace("*", "%"), sSearch3, sSearch3, sSearch3);
                     break;
             }
         }
@@ -176,18 +174,17 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoEqualFilterUDF(string sFieldKey, string sSearch, bool bNeg)
         {
-            bool flag = bNeg ? true : false;
-            string str = sSearch;
+            string sValue = sSearch;
             int codeId = 0;
-            int num1 = 0;
-            int num2 = 0;
-            GetMaAccessInfoFromUDF(sFieldKey, ref num1, ref num2);
-            if (3 >= num2)
+            int iMaAccessId = 0;
+            int iMaAccessWhat = 0;
+            GetMaAccessInfoFromUDF(sFieldKey, ref iMaAccessId, ref iMaAccessWhat);
+            if (3 >= iMaAccessWhat)
             {
                 try
                 {
                     codeId = int.Parse(sSearch);
-                    str = "";
+                    sValue = "";
                 }
                 catch (Exception)
                 {
@@ -199,19 +196,19 @@ namespace Valraria.Data
             {
                 case 6:
                 case 10:
-                    if (IsNumericId(num1))
+                    if (IsNumericId(iMaAccessId))
                     {
                         string sSearch1 = "";
-                        AddToNativeRecordList(8, num1, codeId, flag ? 1 : 0, num2, str, sSearch1, sSearch1, sSearch1);
+                        AddToNativeRecordList(8, iMaAccessId, codeId, bNeg ? 1 : 0, iMaAccessWhat, sValue, sSearch1, sSearch1, sSearch1);
                         break;
                     }
 
                     string sSearch2 = "";
-                    AddToNativeRecordList(1, num1, codeId, flag ? 1 : 0, num2, str, sSearch2, sSearch2, sSearch2);
+                    AddToNativeRecordList(1, iMaAccessId, codeId, bNeg ? 1 : 0, iMaAccessWhat, sValue, sSearch2, sSearch2, sSearch2);
                     break;
                 default:
                     string sSearch3 = "";
-                    AddToNativeRecordList(1, num1, codeId, flag ? 1 : 0, num2, str, sSearch3, sSearch3, sSearch3);
+                    AddToNativeRecordList(1, iMaAccessId, codeId, bNeg ? 1 : 0, iMaAccessWhat, sValue, sSearch3, sSearch3, sSearch3);
                     break;
             }
         }
@@ -223,45 +220,44 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoRangeFilterUDF(string sFieldKey, string sMin, string sMax, bool bNeg)
         {
-            bool flag = bNeg ? true : false;
-            string str1 = sMin;
-            string str2 = sMax;
-            int num1 = 0;
-            int num2 = 0;
-            GetMaAccessInfoFromUDF(sFieldKey, ref num1, ref num2);
-            string str3 = "";
-            string str4 = str3;
-            string str5 = str3;
-            if ((byte) (num2 >> 8 & 31) == 6)
+            string sMinBound = sMin;
+            string sMaxBound = sMax;
+            int iMaAccessId = 0;
+            int iMaAccessWhat = 0;
+            GetMaAccessInfoFromUDF(sFieldKey, ref iMaAccessId, ref iMaAccessWhat);
+            string sEmpty = "";
+            string sMinAgeBound = sEmpty;
+            string sMaxAgeBound = sEmpty;
+            if ((byte) (iMaAccessWhat >> 8 & 31) == 6)
             {
-                str4 = sMin;
-                str5 = sMax;
-                str1 = str3;
-                str2 = str3;
+                sMinAgeBound = sMin;
+                sMaxAgeBound = sMax;
+                sMinBound = sEmpty;
+                sMaxBound = sEmpty;
             }
 
             switch (objectType)
             {
                 case 6:
                 case 10:
-                    if (IsNumericId(num1))
+                    if (IsNumericId(iMaAccessId))
                     {
                         int iType = 8;
-                        int iElementId = num1;
-                        int whatId = num2;
-                        int iUnknown = flag ? 1 : 0;
-                        string sMinValue = str1;
-                        string sMaxValue = str2;
-                        string sMinAge = str4;
-                        string sMaxAge = str5;
+                        int iElementId = iMaAccessId;
+                        int whatId = iMaAccessWhat;
+                        int iUnknown = bNeg ? 1 : 0;
+                        string sMinValue = sMinBound;
+                        string sMaxValue = sMaxBound;
+                        string sMinAge = sMinAgeBound;
+                        string sMaxAge = sMaxAgeBound;
                         AddToNativeRecordList(iType, iElementId, 0, iUnknown, whatId, sMinValue, sMaxValue, sMinAge, sMaxAge);
                         break;
                     }
 
-                    AddToNativeRecordList(1, num1, 0, flag ? 1 : 0, num2, str1, str2, str4, str5);
+                    AddToNativeRecordList(1, iMaAccessId, 0, bNeg ? 1 : 0, iMaAccessWhat, sMinBound, sMaxBound, sMinAgeBound, sMaxAgeBound);
                     break;
                 default:
-                    AddToNativeRecordList(1, num1, 0, flag ? 1 : 0, num2, str1, str2, str4, str5);
+                    AddToNativeRecordList(1, iMaAccessId, 0, bNeg ? 1 : 0, iMaAccessWhat, sMinBound, sMaxBound, sMinAgeBound, sMaxAgeBound);
                     break;
             }
         }
@@ -272,42 +268,40 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoAgeRangeFilterUDF(string sFieldKey, string sSearch, string sDateMin, string sDateMax, bool bNeg)
         {
-            bool flag = bNeg ? true : false;
-            int num1 = 0;
-            int num2 = 0;
-            GetMaAccessInfoFromUDF(sFieldKey, ref num1, ref num2);
+            int iMaAccessId = 0;
+            int iMaAccessWhat = 0;
+            GetMaAccessInfoFromUDF(sFieldKey, ref iMaAccessId, ref iMaAccessWhat);
             switch (objectType)
             {
                 case 6:
                 case 10:
-                    if (IsNumericId(num1))
+                    if (IsNumericId(iMaAccessId))
                     {
-                        AddToNativeRecordList(8, num1, 0, flag ? 1 : 0, num2, sDateMin, sDateMax, sSearch, "");
+                        AddToNativeRecordList(8, iMaAccessId, 0, bNeg ? 1 : 0, iMaAccessWhat, sDateMin, sDateMax, sSearch, "");
                         break;
                     }
 
-                    AddToNativeRecordList(1, num1, 0, flag ? 1 : 0, num2, sDateMin, sDateMax, sSearch, "");
+                    AddToNativeRecordList(1, iMaAccessId, 0, bNeg ? 1 : 0, iMaAccessWhat, sDateMin, sDateMax, sSearch, "");
                     break;
                 default:
-                    AddToNativeRecordList(1, num1, 0, flag ? 1 : 0, num2, sDateMin, sDateMax, sSearch, "");
+                    AddToNativeRecordList(1, iMaAccessId, 0, bNeg ? 1 : 0, iMaAccessWhat, sDateMin, sDateMax, sSearch, "");
                     break;
             }
         }
 
         protected override void DoRangeFilter(string sFriendlyField, string sField, string sMin, string sMax, bool bNeg)
         {
-            int num = searchCatalogAccess.GetMaAccessInfo(sFriendlyField, objectType);
-            int iWhatType = GetWhatFromType(num);
-            bool flag = bNeg ? true : false;
+            int iMaAccessId = searchCatalogAccess.GetMaAccessInfo(sFriendlyField, objectType);
+            int iWhatType = GetWhatFromType(iMaAccessId);
             if (sFriendlyField.StartsWith("$"))
             {
                 string sMaxAge = "";
-                AddToNativeRecordList(7, num, 0, flag ? 1 : 0, iWhatType, sMin, sMax, sMaxAge, sMaxAge);
+                AddToNativeRecordList(7, iMaAccessId, 0, bNeg ? 1 : 0, iWhatType, sMin, sMax, sMaxAge, sMaxAge);
             }
             else
             {
                 string sMaxAge = "";
-                AddToNativeRecordList(6, num, 0, flag ? 1 : 0, iWhatType, sMin, sMax, sMaxAge, sMaxAge);
+                AddToNativeRecordList(6, iMaAccessId, 0, bNeg ? 1 : 0, iWhatType, sMin, sMax, sMaxAge, sMaxAge);
             }
         }
 
@@ -326,7 +320,7 @@ namespace Valraria.Data
         /// </summary>
         private bool IsNumericId(int iMaAccessId)
         {
-            bool flag = false;
+            bool bIsNumeric = false;
             IDetailDefs idBdetailDefs = maHost.CreateObject("BridaTix.DB_DetailDefs", loginString) as IDetailDefs;
             try
             {
@@ -336,7 +330,7 @@ namespace Valraria.Data
                 idBdetailDefs.SetEnumValue("@Details\\Element\\Enum\\Enum_Type", "Num");
                 if (idBdetailDefs.Select(0))
                 {
-                    flag = true;
+                    bIsNumeric = true;
                     // EndSelect is called only after a successful Select, which opened the
                     // selection.
                     idBdetailDefs.EndSelect();
@@ -350,7 +344,7 @@ namespace Valraria.Data
             // The COM object is released on every path, including after a swallowed exception.
             ReleaseComObject(idBdetailDefs);
 
-            return flag;
+            return bIsNumeric;
         }
 
         private void AddToNativeRecordList(int iType, int iElementId, int iCodeId, int iUnknown, int iWhatId, string sMinValue, string sMaxValue, string sMinAge, string sMaxAge)
@@ -424,7 +418,7 @@ namespace Valraria.Data
         /// </summary>
         private int GetWhatFromType(int iMaAccessType)
         {
-            int num;
+            int iWhat;
             switch (iMaAccessType)
             {
                 case 6665:
@@ -437,7 +431,7 @@ namespace Valraria.Data
                 case 6829:
                 case 6847:
                 case 6848:
-                    num = 514;
+                    iWhat = 514;
                     break;
                 case 29:
                 case 32:
@@ -460,35 +454,35 @@ namespace Valraria.Data
                 case 6827:
                 case 6838:
                 case 6841:
-                    num = 808;
+                    iWhat = 808;
                     break;
                 case 8272:
                 case 8273:
                 case 8274:
                 case 8276:
                 case 8277:
-                    num = 887;
+                    iWhat = 887;
                     break;
                 case 6696:
                 case 8278:
-                    num = 512;
+                    iWhat = 512;
                     break;
                 case 6821:
-                    num = 879;
+                    iWhat = 879;
                     break;
                 case 6822:
                 case 6831:
                 case 6832:
                 case 6836:
-                    num = 849;
+                    iWhat = 849;
                     break;
                 case 6826:
                 case 6843:
-                    num = 0;
+                    iWhat = 0;
                     break;
                 case 6835:
                 case 6842:
-                    num = 1022;
+                    iWhat = 1022;
                     break;
                 case 30:
                 case 31:
@@ -513,14 +507,14 @@ namespace Valraria.Data
                 case 6846:
                 case 8271:
                 case 8275:
-                    num = 256;
+                    iWhat = 256;
                     break;
                 default:
-                    num = 1023;
+                    iWhat = 1023;
                     break;
             }
 
-            return num;
+            return iWhat;
         }
 
         [HandleProcessCorruptedStateExceptions]
