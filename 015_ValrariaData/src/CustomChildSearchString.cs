@@ -20,23 +20,23 @@ namespace Valraria.Data
         protected ICustomChild maAccessObj;
 
         /// <summary>
-        /// If InitString throws, flag stays true and the finally block disposes the half-built
+        /// If InitString throws, bFailed stays true and the finally block disposes the half-built
         /// instance before the exception leaves the constructor.
         /// </summary>
         public CustomChildSearchString(IMaHost pMaHost, String sLoginString, String s)
         {
             // Cleared only after every step succeeds; any earlier exception leaves it true.
-            bool flag = true;
+            bool bFailed = true;
             try
             {
                 this.maHost = pMaHost;
                 this.loginString = sLoginString;
                 this.InitString(s);
-                flag = false;
+                bFailed = false;
             }
             finally
             {
-                if (flag)
+                if (bFailed)
                     this.Dispose(true);
             }
         }
@@ -47,15 +47,15 @@ namespace Valraria.Data
         /// </summary>
         public CustomChildSearchString()
         {
-            var flag = true;
+            var bFailed = true;
             try
             {
                 this.InitString("");
-                flag = false;
+                bFailed = false;
             }
             finally
             {
-                if (flag)
+                if (bFailed)
                     this.Dispose(true);
             }
         }
@@ -1128,19 +1128,19 @@ namespace Valraria.Data
             // return without a filter, and data type 3 (text).
             Int32 iTypeID = 0;
             Int32 index = 3;
-            Boolean flag = false;
+            Boolean bMonthAndDay = false;
             try
             {
                 iTypeID = Convert.ToInt32(mxKey.Value1);
                 Int32 uidDataType = Convert.ToInt32(mxKey.Value2);
                 // Same five-bit data-type field as in DoEqualFilterUDF. For Value2 = 0x0103 (259),
-                // the data type is 1 and the low byte num is 3.
+                // the data type is 1 and the low byte iLowByte is 3.
                 index = (Int32)(byte)(uidDataType >> 8) & 31;
-                var num = (Int32)(uidDataType & (int)byte.MaxValue);
-                // For a date field, the low byte having both bit 0 and bit 1 set (num & 3 == 3)
-                // sets flag. In the 0x0103 example above, num = 3 sets it.
-                if (1 == index && 0 < (num & 1) && ((num & 2) > 0))
-                    flag |= true;
+                var iLowByte = (Int32)(uidDataType & (int)byte.MaxValue);
+                // For a date field, the low byte having both bit 0 and bit 1 set (iLowByte & 3 == 3)
+                // sets bMonthAndDay. In the 0x0103 example above, iLowByte = 3 sets it.
+                if (1 == index && 0 < (iLowByte & 1) && ((iLowByte & 2) > 0))
+                    bMonthAndDay |= true;
             }
             catch (Exception ex)
             {
@@ -1148,13 +1148,13 @@ namespace Valraria.Data
             // A missing or non-positive type id silently drops the condition instead of throwing.
             if (iTypeID <= 0)
                 return;
-            String str1 = sMax;
-            String str2 = sMin;
+            String sMaxBound = sMax;
+            String sMinBound = sMin;
             if (1 == index)
             {
                 // Also taken when both bounds start with "^", even if the key flag is clear. The
                 // range is then sent as type 4 with bounds of four characters.
-                if (flag || 0 == sMin.IndexOf("^") && 0 == sMax.IndexOf("^"))
+                if (bMonthAndDay || 0 == sMin.IndexOf("^") && 0 == sMax.IndexOf("^"))
                 {
                     index = 4;
                     String ib1 = MxDateTime.ToSearchString(sMin);
@@ -1162,36 +1162,36 @@ namespace Valraria.Data
                     // Takes characters 5-6 and 8-9 of each converted date. For a search string
                     // laid out as 2021-07-04..., this gives "0704", so the range compares month
                     // and day only.
-                    str2 = ib1.Substring(5, 2) + ib1.Substring(8, 2);
-                    str1 = ib2.Substring(5, 2) + ib2.Substring(8, 2);
+                    sMinBound = ib1.Substring(5, 2) + ib1.Substring(8, 2);
+                    sMaxBound = ib2.Substring(5, 2) + ib2.Substring(8, 2);
                 }
                 else
-                    str1 = MxDateTime.ToSearchString(sMax);
+                    sMaxBound = MxDateTime.ToSearchString(sMax);
             }
             if (2 == index)
             {
                 // Bounds that fail to parse fall back to ±999,999,999, so one bad side leaves that
                 // side open while the other still applies. Parsing uses the invariant culture, so
                 // "." is always the decimal separator here.
-                var num1 = -9.99999999E+08;
-                var num2 = 9.99999999E+08;
+                var dMin = -9.99999999E+08;
+                var dMax = 9.99999999E+08;
                 try
                 {
-                    num1 = Double.Parse(sMin, System.Globalization.CultureInfo.InvariantCulture);
+                    dMin = Double.Parse(sMin, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
-                    num1 = -9.99999999E+08;
+                    dMin = -9.99999999E+08;
                 }
                 try
                 {
-                    num2 = Double.Parse(sMax, System.Globalization.CultureInfo.InvariantCulture);
+                    dMax = Double.Parse(sMax, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (Exception ex)
                 {
-                    num2 = 9.99999999E+08;
+                    dMax = 9.99999999E+08;
                 }
-                this.maAccessObj.SetDetailRange(iTypeID, index, (Object)num1, (Object)num2, bNeg);
+                this.maAccessObj.SetDetailRange(iTypeID, index, (Object)dMin, (Object)dMax, bNeg);
             }
             else if (3 == index)
             {
@@ -1202,7 +1202,7 @@ namespace Valraria.Data
                 this.maAccessObj.SetDetailRange(iTypeID, 3, sMin, nlsMax, bNeg);
             }
             else
-                this.maAccessObj.SetDetailRange(iTypeID, index, str2, str1, bNeg);
+                this.maAccessObj.SetDetailRange(iTypeID, index, sMinBound, sMaxBound, bNeg);
         }
 
         /// <summary>
@@ -1216,48 +1216,48 @@ namespace Valraria.Data
         {
             if (0 != String.Compare(searchCondition, m_NoValueAssignedCode, true))
                 return false;
-            Object obj1 = null;
-            Object obj2 = null;
+            Object oMax = null;
+            Object oMin = null;
             switch (udfDataType)
             {
                 // Integers: 0 to 2147483646, one below Int32.MaxValue.
                 case 0:
-                    obj2 = 0;
-                    obj1 = 2147483646;
+                    oMin = 0;
+                    oMax = 2147483646;
                     break;
                 case 1:
-                    obj2 = MxDateTime.MinValue;
-                    obj1 = MxDateTime.MaxValue;
+                    oMin = MxDateTime.MinValue;
+                    oMax = MxDateTime.MaxValue;
                     break;
                 case 2:
-                    obj2 = (Object)MxDouble.MinValue;
-                    obj1 = (Object)MxDouble.MaxValue;
+                    oMin = (Object)MxDouble.MinValue;
+                    oMax = (Object)MxDouble.MaxValue;
                     break;
                 // Text: from "^" up to ten 'z' characters, the same bounds used by the text range
                 // branch in DoRangeFilterUDF.
                 case 3:
-                    obj2 = "^";
-                    obj1 = new String('z', 10);
+                    oMin = "^";
+                    oMax = new String('z', 10);
                     break;
             }
             if (isNot)
             {
-                this.maAccessObj.SetDetailRange(udfTypeId, udfDataType, obj2, obj1, false);
+                this.maAccessObj.SetDetailRange(udfTypeId, udfDataType, oMin, oMax, false);
             }
             else
             {
                 // The sub-filter is closed only if SetDetailRange returned normally. If that call
                 // throws, the sub-filter is left open and the exception propagates.
                 this.maAccessObj.SubFilterStart(true, true);
-                Boolean flag = true;
+                Boolean bFailed = true;
                 try
                 {
-                    this.maAccessObj.SetDetailRange(udfTypeId, udfDataType, obj2, obj1, false);
-                    flag = false;
+                    this.maAccessObj.SetDetailRange(udfTypeId, udfDataType, oMin, oMax, false);
+                    bFailed = false;
                 }
                 finally
                 {
-                    if (!flag)
+                    if (!bFailed)
                         this.maAccessObj.SubFilterEnd();
                 }
             }
@@ -1288,10 +1288,9 @@ namespace Valraria.Data
                 // fall outside the full numeric range. A negated search matches any value inside
                 // it. The bounds are converted with ToString, so their text follows the current
                 // culture.
-                var num = !isNot ? 1 : 0;
-                Double num1 = MxDouble.MaxValue;
-                Double num2 = MxDouble.MinValue;
-                this.maAccessObj.SetFilterRange(fieldName, (Object)num2.ToString(), (Object)num1.ToString(), num != 0, false);
+                Double dMax = MxDouble.MaxValue;
+                Double dMin = MxDouble.MinValue;
+                this.maAccessObj.SetFilterRange(fieldName, (Object)dMin.ToString(), (Object)dMax.ToString(), !isNot, false);
             }
             else if (3 == fieldType)
             {
