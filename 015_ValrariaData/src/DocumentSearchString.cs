@@ -13,17 +13,17 @@ namespace Valraria.Data
 
         public DocumentSearchString(IMaHost pMaHost, string sLoginString, string s)
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.maHost = pMaHost;
                 this.loginString = sLoginString;
                 this.InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     this.Dispose(true);
                 }
@@ -32,15 +32,15 @@ namespace Valraria.Data
 
         public DocumentSearchString()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     this.Dispose(true);
                 }
@@ -72,15 +72,14 @@ namespace Valraria.Data
         {
             if (0 == sFriendlyField.CompareTo(ar.coe(29962)))
             {
-                bool flag = bNeg;
-                if (flag)
+                if (bNeg)
                 {
                     throw new MxVerifyFieldSearchStringException(ar.coe(29999) + sField);
                 }
                 // Stays empty with -1 unless the key is one of the accepted object types and
                 // parses, so a bad key falls through to MxKeyTypeException.
-                string text = "";
-                int num3 = -1;
+                string sClientId = "";
+                int iContactNumber = -1;
                 // Errors from building the key or converting Value2 are swallowed on purpose; the
                 // length and range check below decides.
                 try
@@ -88,21 +87,21 @@ namespace Valraria.Data
                     MxKey key = new MxKey(sSearch);
                     if (key.IsForObject(ar.coe(19318)) || key.IsForObject(ar.coe(17532)) || key.IsForObject(ar.coe(17420)) || key.IsForObject(ar.coe(17412)) || key.IsForObject(ar.coe(19326)) || key.IsForObject(ar.coe(19219)) || key.IsForObject(ar.coe(19210)) || key.IsForObject(ar.coe(22913)))
                     {
-                        text = key.Value1;
-                        num3 = Convert.ToInt32(key.Value2);
+                        sClientId = key.Value1;
+                        iContactNumber = Convert.ToInt32(key.Value2);
                     }
                     key.Dispose();
                 }
                 catch (Exception)
                 {
                 }
-                if ((0 < text.Length) && (num3 >= 0))
+                if ((0 < sClientId.Length) && (iContactNumber >= 0))
                 {
                     // Client id and contact number are set inside one sub-filter so both must
                     // match together.
                     this.maAccessObj.SubFilterStart(true, false);
-                    this.maAccessObj.Client_Id = text;
-                    this.maAccessObj.Contact_Number = num3;
+                    this.maAccessObj.Client_Id = sClientId;
+                    this.maAccessObj.Contact_Number = iContactNumber;
                     this.maAccessObj.SubFilterEnd();
                     return;
                 }
@@ -178,8 +177,7 @@ namespace Valraria.Data
 
         protected override void DoLikeFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
         {
-            bool flag = bNeg;
-            if (flag)
+            if (bNeg)
             {
                 throw new MxVerifyFieldSearchStringException(ar.coe(30010) + sField);
             }
@@ -187,21 +185,21 @@ namespace Valraria.Data
             // passes the account like-filters.
             if (0 == sFriendlyField.CompareTo(ar.coe(29962)))
             {
-                string text2 = "";
+                string sClientId = "";
                 try
                 {
                     MxKey key = new MxKey(sSearch);
-                    text2 = key.Value1;
+                    sClientId = key.Value1;
                     key.Dispose();
                 }
                 catch (Exception)
                 {
                 }
-                if (0 < text2.Length)
+                if (0 < sClientId.Length)
                 {
                     IAccount account = this.maHost.CreateObject(ar.coe(52448), this.loginString) as IAccount;
                     account.Clear();
-                    account.Client_Id = text2;
+                    account.Client_Id = sClientId;
                     account.BeginSelectFilter(false);
                     // All four like conditions are set on the same account field within one
                     // select-filter block.
@@ -210,14 +208,14 @@ namespace Valraria.Data
                     account.SetFilterLike(ar.coe(52456), ar.coe(32361), false, false);
                     account.SetFilterLike(ar.coe(52456), ar.coe(32364), false, false);
                     account.EndSelectFilter();
-                    string str3 = "";
+                    string sNumberList = "";
                     if (account.Select(0))
                     {
                         do
                         {
                             // Each number is prefixed with a separator, so the list starts with
                             // one; the Trim below removes it.
-                            str3 = str3 + ar.coe(23065) + Convert.ToString(account.Contact_Number);
+                            sNumberList = sNumberList + ar.coe(23065) + Convert.ToString(account.Contact_Number);
                         }
                         while (account.GetNext());
                         account.EndSelect();
@@ -225,13 +223,13 @@ namespace Valraria.Data
                     // The account COM object is released on every path that reaches this line,
                     // before the document filter is set.
                     MxSearchString.ReleaseComObject(account);
-                    string text4 = str3.Trim(ar.coe(31546).ToCharArray());
-                    this.maAccessObj.Client_Id = text2;
-                    if (0 < text4.Length)
+                    string sContactNumbers = sNumberList.Trim(ar.coe(31546).ToCharArray());
+                    this.maAccessObj.Client_Id = sClientId;
+                    if (0 < sContactNumbers.Length)
                     {
                         // The contact numbers become an enumerated match; for example, contacts 3
                         // and 7 give a two-item list.
-                        this.maAccessObj.SetEnumValue(ar.coe(15326), text4);
+                        this.maAccessObj.SetEnumValue(ar.coe(15326), sContactNumbers);
                         return;
                     }
                     // When no contact matched, a fixed contact number is set instead of leaving
@@ -272,8 +270,7 @@ namespace Valraria.Data
         {
             // Only type 1 opens the sub-filter with true; every other type opens it with false.
             // DoEndFilter closes it.
-            byte num = (byte) ((1 == iType) ? 1 : 0);
-            this.maAccessObj.SubFilterStart(num != 0, false);
+            this.maAccessObj.SubFilterStart(1 == iType, false);
         }
 
         public void SetFilters(ref ILetters pMaAccessObj)
