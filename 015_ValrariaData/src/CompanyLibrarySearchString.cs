@@ -23,17 +23,17 @@ namespace Valraria.Data
         /// </summary>
         public CompanyLibrarySearchString(IMaHost pMaHost, string sLoginString, string s)
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.maHost = pMaHost;
                 this.loginString = sLoginString;
                 this.InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     this.Dispose(true);
                 }
@@ -42,15 +42,15 @@ namespace Valraria.Data
 
         public CompanyLibrarySearchString()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     this.Dispose(true);
                 }
@@ -89,8 +89,7 @@ namespace Valraria.Data
                 this.maAccessObj.SubFilterEnd();
                 return;
             }
-            bool flag = bNeg;
-            if (flag)
+            if (bNeg)
             {
                 throw new MxVerifyFieldSearchStringException(ar.coe(29999) + sField);
             }
@@ -116,8 +115,7 @@ namespace Valraria.Data
 
         protected override void DoLikeFilter(string sFriendlyField, string sField, string sSearch, bool bNeg)
         {
-            bool flag = bNeg;
-            if (flag)
+            if (bNeg)
             {
                 throw new MxVerifyFieldSearchStringException(ar.coe(30010) + sField);
             }
@@ -135,8 +133,7 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoRangeFilter(string sFriendlyField, string sField, string sMin, string sMax, bool bNeg)
         {
-            bool flag = bNeg;
-            if (flag)
+            if (bNeg)
             {
                 throw new MxVerifyFieldSearchStringException(ar.coe(82960) + sField);
             }
