@@ -54,8 +54,8 @@ namespace Valraria.Data
             try
             {
                 m_rightsTable.Clear();
-                bool flag = false;
-                bool flag3 = false;
+                bool bRowExists = false;
+                bool bChanged = false;
 
                 right.WriteMaHeader(ref m_rightsTable, ownerKey);
 
@@ -64,11 +64,11 @@ namespace Valraria.Data
                 // a duplicate.
                 if (m_rightsTable.Select(1))
                 {
-                    flag = true;
+                    bRowExists = true;
                 }
                 else
                 {
-                    flag = false;
+                    bRowExists = false;
                     // The keys are set again after the failed Select, likely because the miss left
                     // the table's current fields unset. The reason is not visible here, so this
                     // step stays in place.
@@ -79,9 +79,9 @@ namespace Valraria.Data
 
                 // If property saving fails the exception is thrown before EndSelect, so an open
                 // selection is left behind until the next Clear.
-                if (right.UpdateSecurity(m_rightsTable, ownerKey, true, ref flag3))
+                if (right.UpdateSecurity(m_rightsTable, ownerKey, true, ref bChanged))
                 {
-                    if (flag)
+                    if (bRowExists)
                     {
                         saved = m_rightsTable.Update();
                     }
@@ -100,7 +100,7 @@ namespace Valraria.Data
                     {
                         // The exception type reports which operation failed: an update of an
                         // existing row or an insertion of a new one.
-                        if (flag) throw new MxMaAccessUpdateException(m_rightsTable.GetLastEventDesc());
+                        if (bRowExists) throw new MxMaAccessUpdateException(m_rightsTable.GetLastEventDesc());
                         throw new MxMaAccessInsertException(m_rightsTable.GetLastEventDesc());
                     }
                 }
@@ -131,15 +131,15 @@ namespace Valraria.Data
                 m_rightsTable.Clear();
                 right.WriteMaHeader(ref m_rightsTable, ownerKey);
                 bool saved = true;
-                bool flag2 = false;
+                bool bChanged = false;
 
-                // For an existing row, Update is called only when flag2 shows a property actually
+                // For an existing row, Update is called only when bChanged shows a property actually
                 // changed, so an unchanged right costs no write.
                 if (m_rightsTable.Select(1))
                 {
-                    right.UpdateSecurity(m_rightsTable, ownerKey, false, ref flag2);
+                    right.UpdateSecurity(m_rightsTable, ownerKey, false, ref bChanged);
 
-                    if (flag2)
+                    if (bChanged)
                     {
                         saved = m_rightsTable.Update();
 
@@ -152,7 +152,7 @@ namespace Valraria.Data
                     // When no row exists yet, Update falls back to inserting one, so it works for
                     // rights never saved before.
                     right.WriteMaHeader(ref m_rightsTable, ownerKey);
-                    right.UpdateSecurity(m_rightsTable, ownerKey, true, ref flag2);
+                    right.UpdateSecurity(m_rightsTable, ownerKey, true, ref bChanged);
                     saved = m_rightsTable.Insert();
                 }
 
@@ -1131,13 +1131,13 @@ namespace Valraria.Data
             // A null result yields an empty list instead of a list of all-Default entries.
             if (v != null)
             {
-                byte[] array = (byte[]) v;
+                byte[] rightBytes = (byte[]) v;
                 // The 50 values form two parallel halves. Slots 0-24 hold granted masks and slots
                 // 25-49 hold denied masks, so slot i and slot i+25 describe the same right.
                 // SetRightValue relies on the same +25 offset.
-                int[] _array = new int[50];
+                int[] rightMasks = new int[50];
 
-                if (0 < _array.Length)
+                if (0 < rightMasks.Length)
                 {
                     int index;
 
@@ -1148,11 +1148,11 @@ namespace Valraria.Data
                     // 4k..4k+3, so the 50 values need at least 200 bytes; a shorter array throws
                     // IndexOutOfRangeException. Example: bytes 01 00 00 00 give 1, bytes 00 10 00
                     // 00 give 4096.
-                    for (int index0 = 2; index < _array.Length; index0 = index0 + 4)
+                    for (int index0 = 2; index < rightMasks.Length; index0 = index0 + 4)
                     {
-                        _array[index] =
-                            ((array[index0 + 1] * 256 + array[index0]) * 256 + array[index0 - 1]) * 256 +
-                            array[index0 - 2];
+                        rightMasks[index] =
+                            ((rightBytes[index0 + 1] * 256 + rightBytes[index0]) * 256 + rightBytes[index0 - 1]) * 256 +
+                            rightBytes[index0 - 2];
                         index = index + 1;
                     }
                 }
@@ -1163,60 +1163,60 @@ namespace Valraria.Data
                 item.updateKeyFromRight();
                 // Bits 1, 2, 4 and 8 of a permission slot stand for Read, Insert, Modify and
                 // Delete in that order.
-                item.Read = GetRightValue(_array[0], _array[25], 1);
-                item.Insert = GetRightValue(_array[0], _array[25], 2);
-                item.Modify = GetRightValue(_array[0], _array[25], 4);
-                item.Delete = GetRightValue(_array[0], _array[25], 8);
+                item.Read = GetRightValue(rightMasks[0], rightMasks[25], 1);
+                item.Insert = GetRightValue(rightMasks[0], rightMasks[25], 2);
+                item.Modify = GetRightValue(rightMasks[0], rightMasks[25], 4);
+                item.Delete = GetRightValue(rightMasks[0], rightMasks[25], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemContact;
                 item.updateKeyFromRight();
                 // Slot 1 and its denied partner 26 are never read, so permissions jump from slot 0
                 // to slot 2.
-                item.Read = GetRightValue(_array[2], _array[27], 1);
-                item.Insert = GetRightValue(_array[2], _array[27], 2);
-                item.Modify = GetRightValue(_array[2], _array[27], 4);
-                item.Delete = GetRightValue(_array[2], _array[27], 8);
+                item.Read = GetRightValue(rightMasks[2], rightMasks[27], 1);
+                item.Insert = GetRightValue(rightMasks[2], rightMasks[27], 2);
+                item.Modify = GetRightValue(rightMasks[2], rightMasks[27], 4);
+                item.Delete = GetRightValue(rightMasks[2], rightMasks[27], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemCompany;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[3], _array[28], 1);
-                item.Insert = GetRightValue(_array[3], _array[28], 2);
-                item.Modify = GetRightValue(_array[3], _array[28], 4);
-                item.Delete = GetRightValue(_array[3], _array[28], 8);
+                item.Read = GetRightValue(rightMasks[3], rightMasks[28], 1);
+                item.Insert = GetRightValue(rightMasks[3], rightMasks[28], 2);
+                item.Modify = GetRightValue(rightMasks[3], rightMasks[28], 4);
+                item.Delete = GetRightValue(rightMasks[3], rightMasks[28], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemGroup;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[4], _array[29], 1);
-                item.Insert = GetRightValue(_array[4], _array[29], 2);
-                item.Modify = GetRightValue(_array[4], _array[29], 4);
-                item.Delete = GetRightValue(_array[4], _array[29], 8);
+                item.Read = GetRightValue(rightMasks[4], rightMasks[29], 1);
+                item.Insert = GetRightValue(rightMasks[4], rightMasks[29], 2);
+                item.Modify = GetRightValue(rightMasks[4], rightMasks[29], 4);
+                item.Delete = GetRightValue(rightMasks[4], rightMasks[29], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemPhoneCall;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[5], _array[30], 1);
-                item.Insert = GetRightValue(_array[5], _array[30], 2);
-                item.Modify = GetRightValue(_array[5], _array[30], 4);
-                item.Delete = GetRightValue(_array[5], _array[30], 8);
+                item.Read = GetRightValue(rightMasks[5], rightMasks[30], 1);
+                item.Insert = GetRightValue(rightMasks[5], rightMasks[30], 2);
+                item.Modify = GetRightValue(rightMasks[5], rightMasks[30], 4);
+                item.Delete = GetRightValue(rightMasks[5], rightMasks[30], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemUser;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[6], _array[31], 1);
-                item.Insert = GetRightValue(_array[6], _array[31], 2);
-                item.Modify = GetRightValue(_array[6], _array[31], 4);
-                item.Delete = GetRightValue(_array[6], _array[31], 8);
+                item.Read = GetRightValue(rightMasks[6], rightMasks[31], 1);
+                item.Insert = GetRightValue(rightMasks[6], rightMasks[31], 2);
+                item.Modify = GetRightValue(rightMasks[6], rightMasks[31], 4);
+                item.Delete = GetRightValue(rightMasks[6], rightMasks[31], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemFax;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[7], _array[32], 1);
-                item.Insert = GetRightValue(_array[7], _array[32], 2);
-                item.Modify = GetRightValue(_array[7], _array[32], 4);
-                item.Delete = GetRightValue(_array[7], _array[32], 8);
+                item.Read = GetRightValue(rightMasks[7], rightMasks[32], 1);
+                item.Insert = GetRightValue(rightMasks[7], rightMasks[32], 2);
+                item.Modify = GetRightValue(rightMasks[7], rightMasks[32], 4);
+                item.Delete = GetRightValue(rightMasks[7], rightMasks[32], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemEmail;
@@ -1224,106 +1224,106 @@ namespace Valraria.Data
                 // The email, email template, snail mailer and activity entries read slots 21-24
                 // and their denied partners 46-49, out of step with the listing order. Each
                 // pairing is fixed by the slot layout, not by where the entry sits in the list.
-                item.Read = GetRightValue(_array[21], _array[46], 1);
-                item.Insert = GetRightValue(_array[21], _array[46], 2);
-                item.Modify = GetRightValue(_array[21], _array[46], 4);
-                item.Delete = GetRightValue(_array[21], _array[46], 8);
+                item.Read = GetRightValue(rightMasks[21], rightMasks[46], 1);
+                item.Insert = GetRightValue(rightMasks[21], rightMasks[46], 2);
+                item.Modify = GetRightValue(rightMasks[21], rightMasks[46], 4);
+                item.Delete = GetRightValue(rightMasks[21], rightMasks[46], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemEmailTemplate;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[22], _array[47], 1);
-                item.Insert = GetRightValue(_array[22], _array[47], 2);
-                item.Modify = GetRightValue(_array[22], _array[47], 4);
-                item.Delete = GetRightValue(_array[22], _array[47], 8);
+                item.Read = GetRightValue(rightMasks[22], rightMasks[47], 1);
+                item.Insert = GetRightValue(rightMasks[22], rightMasks[47], 2);
+                item.Modify = GetRightValue(rightMasks[22], rightMasks[47], 4);
+                item.Delete = GetRightValue(rightMasks[22], rightMasks[47], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemProspect;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[8], _array[33], 1);
-                item.Insert = GetRightValue(_array[8], _array[33], 2);
-                item.Modify = GetRightValue(_array[8], _array[33], 4);
-                item.Delete = GetRightValue(_array[8], _array[33], 8);
+                item.Read = GetRightValue(rightMasks[8], rightMasks[33], 1);
+                item.Insert = GetRightValue(rightMasks[8], rightMasks[33], 2);
+                item.Modify = GetRightValue(rightMasks[8], rightMasks[33], 4);
+                item.Delete = GetRightValue(rightMasks[8], rightMasks[33], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemMail;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[9], _array[34], 1);
-                item.Insert = GetRightValue(_array[9], _array[34], 2);
-                item.Modify = GetRightValue(_array[9], _array[34], 4);
-                item.Delete = GetRightValue(_array[9], _array[34], 8);
+                item.Read = GetRightValue(rightMasks[9], rightMasks[34], 1);
+                item.Insert = GetRightValue(rightMasks[9], rightMasks[34], 2);
+                item.Modify = GetRightValue(rightMasks[9], rightMasks[34], 4);
+                item.Delete = GetRightValue(rightMasks[9], rightMasks[34], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemTransactionArchive;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[10], _array[35], 1);
-                item.Insert = GetRightValue(_array[10], _array[35], 2);
-                item.Modify = GetRightValue(_array[10], _array[35], 4);
-                item.Delete = GetRightValue(_array[10], _array[35], 8);
+                item.Read = GetRightValue(rightMasks[10], rightMasks[35], 1);
+                item.Insert = GetRightValue(rightMasks[10], rightMasks[35], 2);
+                item.Modify = GetRightValue(rightMasks[10], rightMasks[35], 4);
+                item.Delete = GetRightValue(rightMasks[10], rightMasks[35], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemContactArchive;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[11], _array[36], 1);
-                item.Insert = GetRightValue(_array[11], _array[36], 2);
-                item.Modify = GetRightValue(_array[11], _array[36], 4);
-                item.Delete = GetRightValue(_array[11], _array[36], 8);
+                item.Read = GetRightValue(rightMasks[11], rightMasks[36], 1);
+                item.Insert = GetRightValue(rightMasks[11], rightMasks[36], 2);
+                item.Modify = GetRightValue(rightMasks[11], rightMasks[36], 4);
+                item.Delete = GetRightValue(rightMasks[11], rightMasks[36], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemIncident;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[12], _array[37], 1);
-                item.Insert = GetRightValue(_array[12], _array[37], 2);
-                item.Modify = GetRightValue(_array[12], _array[37], 4);
-                item.Delete = GetRightValue(_array[12], _array[37], 8);
+                item.Read = GetRightValue(rightMasks[12], rightMasks[37], 1);
+                item.Insert = GetRightValue(rightMasks[12], rightMasks[37], 2);
+                item.Modify = GetRightValue(rightMasks[12], rightMasks[37], 4);
+                item.Delete = GetRightValue(rightMasks[12], rightMasks[37], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemExtendedField;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[13], _array[38], 1);
-                item.Insert = GetRightValue(_array[13], _array[38], 2);
-                item.Modify = GetRightValue(_array[13], _array[38], 4);
-                item.Delete = GetRightValue(_array[13], _array[38], 8);
+                item.Read = GetRightValue(rightMasks[13], rightMasks[38], 1);
+                item.Insert = GetRightValue(rightMasks[13], rightMasks[38], 2);
+                item.Modify = GetRightValue(rightMasks[13], rightMasks[38], 4);
+                item.Delete = GetRightValue(rightMasks[13], rightMasks[38], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemExtendedFieldOption;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[14], _array[39], 1);
-                item.Insert = GetRightValue(_array[14], _array[39], 2);
-                item.Modify = GetRightValue(_array[14], _array[39], 4);
-                item.Delete = GetRightValue(_array[14], _array[39], 8);
+                item.Read = GetRightValue(rightMasks[14], rightMasks[39], 1);
+                item.Insert = GetRightValue(rightMasks[14], rightMasks[39], 2);
+                item.Modify = GetRightValue(rightMasks[14], rightMasks[39], 4);
+                item.Delete = GetRightValue(rightMasks[14], rightMasks[39], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemMassMailer;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[15], _array[40], 1);
-                item.Insert = GetRightValue(_array[15], _array[40], 2);
-                item.Modify = GetRightValue(_array[15], _array[40], 4);
-                item.Delete = GetRightValue(_array[15], _array[40], 8);
+                item.Read = GetRightValue(rightMasks[15], rightMasks[40], 1);
+                item.Insert = GetRightValue(rightMasks[15], rightMasks[40], 2);
+                item.Modify = GetRightValue(rightMasks[15], rightMasks[40], 4);
+                item.Delete = GetRightValue(rightMasks[15], rightMasks[40], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemMailingProspect;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[16], _array[41], 1);
-                item.Insert = GetRightValue(_array[16], _array[41], 2);
-                item.Modify = GetRightValue(_array[16], _array[41], 4);
-                item.Delete = GetRightValue(_array[16], _array[41], 8);
+                item.Read = GetRightValue(rightMasks[16], rightMasks[41], 1);
+                item.Insert = GetRightValue(rightMasks[16], rightMasks[41], 2);
+                item.Modify = GetRightValue(rightMasks[16], rightMasks[41], 4);
+                item.Delete = GetRightValue(rightMasks[16], rightMasks[41], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemSnailMailer;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[23], _array[48], 1);
-                item.Insert = GetRightValue(_array[23], _array[48], 2);
-                item.Modify = GetRightValue(_array[23], _array[48], 4);
-                item.Delete = GetRightValue(_array[23], _array[48], 8);
+                item.Read = GetRightValue(rightMasks[23], rightMasks[48], 1);
+                item.Insert = GetRightValue(rightMasks[23], rightMasks[48], 2);
+                item.Modify = GetRightValue(rightMasks[23], rightMasks[48], 4);
+                item.Delete = GetRightValue(rightMasks[23], rightMasks[48], 8);
                 rightlist.Add(item);
                 item = new SecurityPermissions();
                 item.m_RightCode = (int)RightCodePermissions.aemActivity;
                 item.updateKeyFromRight();
-                item.Read = GetRightValue(_array[24], _array[49], 1);
-                item.Insert = GetRightValue(_array[24], _array[49], 2);
-                item.Modify = GetRightValue(_array[24], _array[49], 4);
-                item.Delete = GetRightValue(_array[24], _array[49], 8);
+                item.Read = GetRightValue(rightMasks[24], rightMasks[49], 1);
+                item.Insert = GetRightValue(rightMasks[24], rightMasks[49], 2);
+                item.Modify = GetRightValue(rightMasks[24], rightMasks[49], 4);
+                item.Delete = GetRightValue(rightMasks[24], rightMasks[49], 8);
                 rightlist.Add(item);
 
                 SecurityPrivilege item1 = new SecurityPrivilege();
@@ -1333,67 +1333,67 @@ namespace Valraria.Data
                 // All privileges except password policy share slot 18 (denied 43), one bit each.
                 // The bits used are 1, 2, 8, 16, 32, 64, 128, 256, 512, 1024, 2048, 4096, 8192,
                 // 16384, 32768 and 65536, so a new privilege needs a bit not already on this list.
-                item1.Access = GetRightValue(_array[18], _array[43], 1);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 1);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprRunSCP;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 4096);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 4096);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersPreferences;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 2);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 2);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprModifyGroupLeaderList;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 8192);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 8192);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprModifyCompanies;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 32);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 32);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprModifyPublicGroups;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 512);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 512);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprModifyAnotherUsersRights;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 1024);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 1024);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprViewArchive;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 2048);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 2048);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprViewAlarms;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 8);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 8);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprViewGroupCalendars;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 256);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 256);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprArchive;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 16384);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 16384);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprCreateEditGroupCalendars;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 32768);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 32768);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprChooseLanguage;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 65536);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 65536);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprPasswordPolicy;
@@ -1401,11 +1401,11 @@ namespace Valraria.Data
 
                 // Password policy is read as a whole slot rather than as one bit: any nonzero
                 // denied value (slot 42) wins over any nonzero granted value (slot 17).
-                if (_array[42] != 0)
+                if (rightMasks[42] != 0)
                 {
                     item1.Access = RightValues.Deny;
                 }
-                else if (_array[17] != 0)
+                else if (rightMasks[17] != 0)
                 {
                     item1.Access = RightValues.Grant;
                 }
@@ -1418,17 +1418,17 @@ namespace Valraria.Data
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprCreateCampaignOffer;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 16);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 16);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprMembershipAccess;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 64);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 64);
                 rightlist.Add(item1);
                 item1 = new SecurityPrivilege();
                 item1.m_RightCode = (int)RightCodePrivileges.aeprFollowDendriteProcess;
                 item1.updateKeyFromRight();
-                item1.Access = GetRightValue(_array[18], _array[43], 128);
+                item1.Access = GetRightValue(rightMasks[18], rightMasks[43], 128);
                 rightlist.Add(item1);
 
                 SecurityPrinting item2 = null;
@@ -1438,68 +1438,68 @@ namespace Valraria.Data
                 item3.updateKeyFromRight();
                 // Roles share slot 19 (denied 44). The first role uses bit 32 while the others use
                 // 1-16, so the bit order does not follow the list order.
-                item3.Access = GetRightValue(_array[19], _array[44], 32);
+                item3.Access = GetRightValue(rightMasks[19], rightMasks[44], 32);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = (int)RightCodeUserRoles.aettGroupAdministrator;
                 item3.updateKeyFromRight();
-                item3.Access = GetRightValue(_array[19], _array[44], 1);
+                item3.Access = GetRightValue(rightMasks[19], rightMasks[44], 1);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = (int)RightCodeUserRoles.aettLimitedAdministrator;
                 item3.updateKeyFromRight();
-                item3.Access = GetRightValue(_array[19], _array[44], 2);
+                item3.Access = GetRightValue(rightMasks[19], rightMasks[44], 2);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = (int)RightCodeUserRoles.aettSystemAdministrator;
                 item3.updateKeyFromRight();
-                item3.Access = GetRightValue(_array[19], _array[44], 4);
+                item3.Access = GetRightValue(rightMasks[19], rightMasks[44], 4);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = (int)RightCodeUserRoles.aettLimitedUser;
                 item3.updateKeyFromRight();
-                item3.Access = GetRightValue(_array[19], _array[44], 8);
+                item3.Access = GetRightValue(rightMasks[19], rightMasks[44], 8);
                 rightlist.Add(item3);
                 item3 = new SecurityRole();
                 item3.m_RightCode = (int)RightCodeUserRoles.aettWebUser;
                 item3.updateKeyFromRight();
-                item3.Access = GetRightValue(_array[19], _array[44], 16);
+                item3.Access = GetRightValue(rightMasks[19], rightMasks[44], 16);
                 rightlist.Add(item3);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpByLabel;
                 item2.updateKeyFromRight();
                 // Printing rights share slot 20 (denied 45) with bits 1 to 64 in list order.
-                item2.Access = GetRightValue(_array[20], _array[45], 1);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 1);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpByReport;
                 item2.updateKeyFromRight();
-                item2.Access = GetRightValue(_array[20], _array[45], 2);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 2);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpCreateModifyPrintOptions;
                 item2.updateKeyFromRight();
-                item2.Access = GetRightValue(_array[20], _array[45], 4);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 4);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpRemoveExistingPrintOptions;
                 item2.updateKeyFromRight();
-                item2.Access = GetRightValue(_array[20], _array[45], 8);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 8);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpMergeModule;
                 item2.updateKeyFromRight();
-                item2.Access = GetRightValue(_array[20], _array[45], 16);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 16);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpDesignerModule;
                 item2.updateKeyFromRight();
-                item2.Access = GetRightValue(_array[20], _array[45], 32);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 32);
                 rightlist.Add(item2);
                 item2 = new SecurityPrinting();
                 item2.m_RightCode = (int)RightCodePrintings.aetpReportsModule;
                 item2.updateKeyFromRight();
-                item2.Access = GetRightValue(_array[20], _array[45], 64);
+                item2.Access = GetRightValue(rightMasks[20], rightMasks[45], 64);
                 rightlist.Add(item2);
             }
 
