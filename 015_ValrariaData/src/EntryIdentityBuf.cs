@@ -23,8 +23,8 @@ namespace Valraria.Data
         public byte[] ToArray()
         {
             byte[] arrb = new byte[this.Buffer.Count * 26];
-            // num always points at the last byte of the current 26-byte record.
-            int num = 25;
+            // recordEnd always points at the last byte of the current 26-byte record.
+            int recordEnd = 25;
             foreach (EntryIdentity @entryIdentity in this.Buffer)
             {
                 // At most 24 characters (bytes 0-23) are written, each cast to its low byte;
@@ -32,7 +32,7 @@ namespace Valraria.Data
                 for (int i = 0; i < @entryIdentity.ID.Length; i++)
                 {
                     byte b = (byte)@entryIdentity.ID[i];
-                    arrb[i + num - 25] = b;
+                    arrb[i + recordEnd - 25] = b;
                     if (i >= 23)
                     {
                         break;
@@ -41,11 +41,11 @@ namespace Valraria.Data
                 int number = @entryIdentity.Number;
                 // Convert.ToByte throws if Number is negative or above 65535. For 300: offset 24
                 // gets 44, offset 25 gets 1.
-                byte num1 = Convert.ToByte(number / 256);
-                byte num2 = Convert.ToByte(number % 256);
-                arrb[num - 1] = num2;
-                arrb[num] = num1;
-                num += 26;
+                byte highByte = Convert.ToByte(number / 256);
+                byte lowByte = Convert.ToByte(number % 256);
+                arrb[recordEnd - 1] = lowByte;
+                arrb[recordEnd] = highByte;
+                recordEnd += 26;
             }
             return arrb;
         }
