@@ -51,7 +51,7 @@ namespace Valraria.Data
 		/// </summary>
 		public ColoringRule(string ParentKey)
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				Reset();
@@ -86,26 +86,26 @@ namespace Valraria.Data
 						throw new MxKeyTypeException();
 					}
 				}
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!bConstructed)
 					base.Dispose(true);
 			}
 		}
 
 		public ColoringRule()
 		{
-			bool i = false;
+			bool bConstructed = false;
 			try
 			{
 				Reset();
-				i = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				if (!i)
+				if (!bConstructed)
 					base.Dispose(true);
 			}
 		}
@@ -297,10 +297,10 @@ namespace Valraria.Data
 			{
 				rule.Name = Name.m_sValue;
 			}
-			string text = Owner.m_sValue;
+			string sOwner = Owner.m_sValue;
 			// A non-empty owner makes the rule private; read access is honoured only then, and an
 			// empty owner clears both flags.
-			if (0 != text.Length)
+			if (0 != sOwner.Length)
 			{
 				string sValue = User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(rule.Private, 1, ref changed))
@@ -311,8 +311,8 @@ namespace Valraria.Data
 				{
 					rule.Owner_Id = sValue;
 				}
-				string text2 = ReadAccess.m_sValue;
-				if (0 != text2.Length)
+				string sReadAccess = ReadAccess.m_sValue;
+				if (0 != sReadAccess.Length)
 				{
 					string sValue3 = User.GetUserIdFromKey(ReadAccess.m_sValue);
 					if (FieldPublicEqual(rule.ReadPriv, 1, ref changed))
@@ -442,14 +442,13 @@ namespace Valraria.Data
 		public override void ResetKey(string sKey)
 		{
 			MxKey mxKey = new MxKey(sKey);
-			bool flag = mxKey.IsForObject(ar.coe(122623));
-			if (!flag)
+			if (!mxKey.IsForObject(ar.coe(122623)))
 			{
 				throw new MxKeyTypeException(sKey);
 			}
 			// Unlike ConvertToRecordId, a non-numeric value throws here.
-			int num = Convert.ToInt32(mxKey.Value);
-			m_recordId.m_iValue = num;
+			int iRecordId = Convert.ToInt32(mxKey.Value);
+			m_recordId.m_iValue = iRecordId;
 			UpdateKey();
 		}
 
