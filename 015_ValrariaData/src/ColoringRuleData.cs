@@ -313,16 +313,16 @@ namespace Valraria.Data
 			MxKey key = new MxKey (strKey);
 			if (key.IsForObject ("ColoringRuleData"))
 			{
-				int num = Convert.ToInt32 (key.Value1);
-				int num2 = Convert.ToInt32 (key.Value2);
+				int iRecordId = Convert.ToInt32 (key.Value1);
+				int iCatalogId = Convert.ToInt32 (key.Value2);
 				// Both ids must be positive; otherwise the record is left unchanged and no error
 				// is raised.
-				if (0 < num)
+				if (0 < iRecordId)
 				{
-					if (0 < num2)
+					if (0 < iCatalogId)
 					{
-						pDataRecord.Record_Id = num;
-						pDataRecord.Catalog_Id = num2;
+						pDataRecord.Record_Id = iRecordId;
+						pDataRecord.Catalog_Id = iCatalogId;
 					}
 				}
 			}
@@ -343,8 +343,8 @@ namespace Valraria.Data
 			{
 				throw new MxKeyTypeException (sKey);
 			}
-			int num = Convert.ToInt32 (key.Value1);
-			recordId.m_iValue = num;
+			int iRecordId = Convert.ToInt32 (key.Value1);
+			recordId.m_iValue = iRecordId;
 			int iValue = Convert.ToInt32 (key.Value2);
 			catalogId.m_iValue = iValue;
 			UpdateLocalKey ();
