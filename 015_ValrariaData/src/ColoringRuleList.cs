@@ -31,9 +31,8 @@ namespace Valraria.Data
 		/// </summary>
 		public void Remove(int iIndex)
 		{
-			int num = iIndex;
-			int num2 = Count - 1;
-			if (num > num2 || iIndex < 0)
+			int iLastIndex = Count - 1;
+			if (iIndex > iLastIndex || iIndex < 0)
 			{
 				throw new OverflowException(ar.coe(22930));
 			}
@@ -59,8 +58,8 @@ namespace Valraria.Data
 			for (int i = 0; i < List.Count; i++)
 			{
 				ColoringRule rule = List[i] as ColoringRule;
-				string text = rule.m_key.ToString();
-				if (0 == text.CompareTo(sKey))
+				string sRuleKey = rule.m_key.ToString();
+				if (0 == sRuleKey.CompareTo(sKey))
 				{
 					return rule;
 				}
@@ -75,8 +74,8 @@ namespace Valraria.Data
 				for (int i = 0; i < List.Count; i++)
 				{
 					ColoringRule rule = List[i] as ColoringRule;
-					string text = rule.m_key.ToString();
-					if (0 == text.CompareTo(sKey))
+					string sRuleKey = rule.m_key.ToString();
+					if (0 == sRuleKey.CompareTo(sKey))
 					{
 						return rule;
 					}
