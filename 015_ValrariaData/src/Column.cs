@@ -44,17 +44,17 @@ namespace Valraria.Data
         {
             // If construction throws, the base object is disposed so that no half-built column
             // remains.
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.m_pUdfList = new ArrayList();
                 this.m_pBasicFieldList = new ArrayList();
                 this.Reset();
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -511,8 +511,7 @@ namespace Valraria.Data
             // gives false.
             var pseudoFields = new HashSet<int>(new int[] { 273, 276, 529, 1041, 4113, 18, 2065 });
 
-            bool flag = pseudoFields.Contains(nColumnFieldKind);
-            return flag;
+            return pseudoFields.Contains(nColumnFieldKind);
 		}
 	}
 
