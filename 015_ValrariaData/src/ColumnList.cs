@@ -221,28 +221,28 @@ namespace Valraria.Data
 			int ColumnWidth, int FieldType, string FieldId, string FieldHeader,
 			int StyleId)
 		{
-			ColumnSetupNativeRecord PmrMson = new ColumnSetupNativeRecord();
-			PmrMson.SetupId = SetupId;
-			PmrMson.TypeId = SetupType;
-			PmrMson.ColumnId = ColumnId;
-			PmrMson.RowId = RowId;
-			PmrMson.ColumnWidth = ColumnWidth;
-			PmrMson.FieldType = FieldType;
-			PmrMson.FieldId = FieldId;
+			ColumnSetupNativeRecord nativeRecord = new ColumnSetupNativeRecord();
+			nativeRecord.SetupId = SetupId;
+			nativeRecord.TypeId = SetupType;
+			nativeRecord.ColumnId = ColumnId;
+			nativeRecord.RowId = RowId;
+			nativeRecord.ColumnWidth = ColumnWidth;
+			nativeRecord.FieldType = FieldType;
+			nativeRecord.FieldId = FieldId;
 			// FieldPrefix carries the header text, not a prefix.
-			PmrMson.FieldPrefix = FieldHeader;
-			PmrMson.StyleId = StyleId;
-			List.Add(PmrMson);
+			nativeRecord.FieldPrefix = FieldHeader;
+			nativeRecord.StyleId = StyleId;
+			List.Add(nativeRecord);
 		}
 
-		private void GetColSetupFieldInfo(string str,
+		private void GetColSetupFieldInfo(string sFieldCode,
 			Hashtable FieldPrefixLookup, Hashtable FieldTypeLookup,
 			out string FieldId, out int FieldType, out int PrefixValue)
 		{
 			// "cqrs-g" is treated the same as "cqrs", and the comparison ignores case.
-			if ((0 == String.Compare(str, "cqrs", true)) ||
-				(0 == String.Compare(str, "cqrs-g", true)))
-				str = "cqrs";
+			if ((0 == String.Compare(sFieldCode, "cqrs", true)) ||
+				(0 == String.Compare(sFieldCode, "cqrs-g", true)))
+				sFieldCode = "cqrs";
 
 			FieldId = "";
 			PrefixValue = 0;
@@ -251,18 +251,18 @@ namespace Valraria.Data
 			// Custom fields are two letters followed by a number, for example "Cb12" gives
 			// PrefixValue 12. The named exceptions are excluded because they would not parse as a
 			// number.
-			if (((str.StartsWith("Ca")) | (str.StartsWith("Cb")) |
-				(str.StartsWith("Cc")) | (str.StartsWith("Cd")) |
-				(str.StartsWith("Co")) | (str.StartsWith("Ct")) |
-				(str.StartsWith("Cu"))) &&
-				((0 != str.CompareTo("Cu1")) && (0 != str.CompareTo("Co1")) &&
-					(0 != str.CompareTo("Cd1")) && (0 != str.CompareTo("CmMeFullName"))))
+			if (((sFieldCode.StartsWith("Ca")) | (sFieldCode.StartsWith("Cb")) |
+				(sFieldCode.StartsWith("Cc")) | (sFieldCode.StartsWith("Cd")) |
+				(sFieldCode.StartsWith("Co")) | (sFieldCode.StartsWith("Ct")) |
+				(sFieldCode.StartsWith("Cu"))) &&
+				((0 != sFieldCode.CompareTo("Cu1")) && (0 != sFieldCode.CompareTo("Co1")) &&
+					(0 != sFieldCode.CompareTo("Cd1")) && (0 != sFieldCode.CompareTo("CmMeFullName"))))
 			{
 				try
 				{
 					FieldId = "CustomField";
-					string str2 = str.Substring(2, str.Length - 2);
-					PrefixValue = Convert.ToInt32(str2);
+					string sNumber = sFieldCode.Substring(2, sFieldCode.Length - 2);
+					PrefixValue = Convert.ToInt32(sNumber);
 					try
 					{
 						// The type is looked up by the number as a string. A missing key or bad
@@ -281,16 +281,16 @@ namespace Valraria.Data
 					PrefixValue = -999;
 				}
 			}
-			else if (str.StartsWith("Up"))
+			else if (sFieldCode.StartsWith("Up"))
 			{
 				// For "Up", "Ua" and "Uc" codes, the field id is everything after the two-letter
 				// prefix, and the type is always 2081.
-				FieldId = str.Substring(2, str.Length - 2);
+				FieldId = sFieldCode.Substring(2, sFieldCode.Length - 2);
 				FieldType = 2081;
 			}
-			else if ((str.StartsWith("Ua")) | (str.StartsWith("Uc")))
+			else if ((sFieldCode.StartsWith("Ua")) | (sFieldCode.StartsWith("Uc")))
 			{
-				FieldId = str.Substring(2, str.Length - 2);
+				FieldId = sFieldCode.Substring(2, sFieldCode.Length - 2);
 				FieldType = 2081;
 			}
 			else
@@ -300,7 +300,7 @@ namespace Valraria.Data
 					// A code missing from the table gives null, the cast and dereference throw,
 					// and FieldType falls back to 0.
 					ColumnSetupNativeFieldInfo tmpFieldInfo =
-						(ColumnSetupNativeFieldInfo)FieldPrefixLookup[str];
+						(ColumnSetupNativeFieldInfo)FieldPrefixLookup[sFieldCode];
 					FieldId = tmpFieldInfo.FieldId;
 					FieldType = tmpFieldInfo.FieldType;
 				}
