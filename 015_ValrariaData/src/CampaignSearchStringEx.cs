@@ -22,17 +22,17 @@ namespace Valraria.Data
         /// </summary>
         public CampaignSearchStringEx(BridaTix.IMaHost pMaHost, string sLoginString, string s)
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 base.maHost = pMaHost;
                 base.loginString = sLoginString;
                 this.InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -46,15 +46,15 @@ namespace Valraria.Data
         /// </summary>
         public CampaignSearchStringEx()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -822,9 +822,9 @@ namespace Valraria.Data
                         {
                             try
                             {
-                                List<int> list = new List<int>();
-                                list.Add(udfId);
-                                List<string> durationFields = new UdfCalculation().GetDurationFields(TableID.Campaign, this.loginString, this.maHost, list);
+                                List<int> udfIdList = new List<int>();
+                                udfIdList.Add(udfId);
+                                List<string> durationFields = new UdfCalculation().GetDurationFields(TableID.Campaign, this.loginString, this.maHost, udfIdList);
                                 if (durationFields.Count > 0 && durationFields[0].Length > 0)
                                 {
                                     this.GetDurationRange(typeOptions, sMin, sMax, ref minValue, ref maxValue);
@@ -876,9 +876,9 @@ namespace Valraria.Data
             {
                 try
                 {
-                    List<int> list = new List<int>();
-                    list.Add(udfId);
-                    List<string> durationFields = new UdfCalculation().GetDurationFields(TableID.Campaign, this.loginString, this.maHost, list);
+                    List<int> udfIdList = new List<int>();
+                    udfIdList.Add(udfId);
+                    List<string> durationFields = new UdfCalculation().GetDurationFields(TableID.Campaign, this.loginString, this.maHost, udfIdList);
                     if (durationFields.Count > 0 && durationFields[0].Length > 0)
                     {
                         string minValue = "";
