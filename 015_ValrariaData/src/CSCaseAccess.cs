@@ -34,16 +34,16 @@ namespace Valraria.Data
 		/// </summary>
 		public CSCaseAccess(IMaHost pMaHost, string sLoginString)
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				this.InitAbFields(ref pMaHost, sLoginString);
 				this.m_pCase = pMaHost.CreateObject("CSCase", sLoginString) as ICSCase;
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
@@ -216,12 +216,12 @@ namespace Valraria.Data
 		{
 			try
 			{
-				bool flag;
+				bool bIsCaseKey;
 				using (MxKey key = new MxKey(sKey))
 				{
-					flag = key.IsForObject(CSCase.KeyName);
+					bIsCaseKey = key.IsForObject(CSCase.KeyName);
 				}
-				if (!flag)
+				if (!bIsCaseKey)
 				{
 					throw new MxKeyTypeException(sKey);
 				}
