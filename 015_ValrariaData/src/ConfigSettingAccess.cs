@@ -242,24 +242,24 @@ namespace Valraria.Data
 				int nF2 = oConfigSetting.StringValue.ToString().IndexOf(sDashboardView + "/");
 				if (n2 < nF2)
 				{
-					String str;
+					String sNewValue;
 					// Replace changes every occurrence of the text, not only the first.
-					str = oConfigSetting.StringValue.ToString().Replace(sDashboardView + "/", sDashboardView + ";");
-					oConfigSetting.StringValue.m_sValue = str;
+					sNewValue = oConfigSetting.StringValue.ToString().Replace(sDashboardView + "/", sDashboardView + ";");
+					oConfigSetting.StringValue.m_sValue = sNewValue;
 				}
 				else if (-1 != oConfigSetting.StringValue.ToString().IndexOf(sDashboardView))
 				{
-					String str;
-					str = oConfigSetting.StringValue.ToString().Replace(sDashboardView, sDashboardView + ";");
-					oConfigSetting.StringValue.m_sValue = str;
+					String sNewValue;
+					sNewValue = oConfigSetting.StringValue.ToString().Replace(sDashboardView, sDashboardView + ";");
+					oConfigSetting.StringValue.m_sValue = sNewValue;
 				}
 				else
 				{
-					String str;
+					String sNewValue;
 					// A missing view is added at the end with a leading separator. An empty value
 					// "" becomes ";TASKS;".
-					str = oConfigSetting.StringValue.m_sValue + ";" + sDashboardView + ";";
-					oConfigSetting.StringValue.m_sValue = str;
+					sNewValue = oConfigSetting.StringValue.m_sValue + ";" + sDashboardView + ";";
+					oConfigSetting.StringValue.m_sValue = sNewValue;
 				}
 			}
 			else
@@ -269,22 +269,22 @@ namespace Valraria.Data
 					return;
 				if (-1 < oConfigSetting.StringValue.ToString().IndexOf(sDashboardView + ";"))
 				{
-					String str;
-					str = oConfigSetting.StringValue.ToString().Replace(sDashboardView + ";", sDashboardView + "/");
-					oConfigSetting.StringValue.m_sValue = str;
+					String sNewValue;
+					sNewValue = oConfigSetting.StringValue.ToString().Replace(sDashboardView + ";", sDashboardView + "/");
+					oConfigSetting.StringValue.m_sValue = sNewValue;
 					return;
 				}
 				if (-1 < oConfigSetting.StringValue.ToString().IndexOf(sDashboardView))
 				{
-					String str;
-					str = oConfigSetting.StringValue.ToString().Replace(sDashboardView, sDashboardView + "/");
-					oConfigSetting.StringValue.m_sValue = str;
+					String sNewValue;
+					sNewValue = oConfigSetting.StringValue.ToString().Replace(sDashboardView, sDashboardView + "/");
+					oConfigSetting.StringValue.m_sValue = sNewValue;
 					return;
 				}
 				// A view that is not present is appended already marked as hidden.
-				String str2;
-				str2 = oConfigSetting.StringValue.m_sValue + ";" + sDashboardView + "/";
-				oConfigSetting.StringValue.m_sValue = str2;
+				String sAppendedValue;
+				sAppendedValue = oConfigSetting.StringValue.m_sValue + ";" + sDashboardView + "/";
+				oConfigSetting.StringValue.m_sValue = sAppendedValue;
 			}
 		}
 
