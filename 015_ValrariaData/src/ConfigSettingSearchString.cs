@@ -22,17 +22,17 @@ namespace Valraria.Data
         /// </summary>
         public ConfigSettingSearchString(BridaTix.IMaHost pMaHost, String sLoginString, String s)
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 this.maHost = pMaHost;
                 loginString = sLoginString;
                 InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     base.Dispose(true);
                 }
@@ -46,15 +46,15 @@ namespace Valraria.Data
         /// </summary>
         public ConfigSettingSearchString()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                 {
                     base.Dispose(true);
                 }
