@@ -14,32 +14,32 @@ namespace Valraria.Data
 
         public SearchCatalogSearchString(IMaHost pMaHost, string sLoginString, string s)
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 maHost = pMaHost;
                 loginString = sLoginString;
                 InitString(s);
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                     base.Dispose(true);
             }
         }
 
         public SearchCatalogSearchString()
         {
-            bool flag = false;
+            bool bConstructed = false;
             try
             {
                 InitString("");
-                flag = true;
+                bConstructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!bConstructed)
                     base.Dispose(true);
             }
         }
@@ -60,8 +60,7 @@ namespace Valraria.Data
         /// </summary>
         protected override void DoStartFilter(int iType)
         {
-            byte num = (byte) (1 == iType ? 1 : 0);
-            maAccessObj.SubFilterStart(num != 0, false);
+            maAccessObj.SubFilterStart(1 == iType, false);
         }
 
         protected override void DoEndFilter()
