@@ -194,7 +194,7 @@ namespace Valraria.Data
         string s = this.Tag.m_sValue;
         recordset.Tag = s;
       }
-      int num = 0;
+      int codeId = 0;
       string sParentFolder = this.ParentFolder.m_sValue;
       // An empty parent folder, a key for any object other than CODDEF, or a value that does not
       // parse all store Code_Id 0.
@@ -205,22 +205,22 @@ namespace Valraria.Data
         {
           try
           {
-            num = int.Parse(mxKey.Value);
+            codeId = int.Parse(mxKey.Value);
           }
           catch (Exception)
           {
-            num = 0;
+            codeId = 0;
           }
         }
       }
-      if (FieldPublicEqual(recordset.Code_Id, num, ref dirty))
+      if (FieldPublicEqual(recordset.Code_Id, codeId, ref dirty))
       {
-        recordset.Code_Id = num;
+        recordset.Code_Id = codeId;
       }
-      string s1 = this.Owner.m_sValue;
+      string sOwner = this.Owner.m_sValue;
       // An empty Owner makes the definition public, which also clears ReadPriv, so a read-access
       // user never outlives its owner.
-      if (0 == s1.Length)
+      if (0 == sOwner.Length)
       {
         if (FieldPublicEqual(recordset.Private, 0, ref dirty))
         {
@@ -242,9 +242,9 @@ namespace Valraria.Data
         {
           recordset.Owner_Id = ownerId;
         }
-        string s2 = this.ReadAccess.m_sValue;
+        string sReadAccess = this.ReadAccess.m_sValue;
         // An empty ReadAccess clears only the flag, and ReadOnly_Id keeps whatever value it had.
-        if (0 == s2.Length)
+        if (0 == sReadAccess.Length)
         {
           if (FieldPublicEqual(recordset.ReadPriv, 0, ref dirty))
           {
@@ -272,8 +272,8 @@ namespace Valraria.Data
       {
         // The flag word is written back as the whole client type, which is how setting or clearing
         // Company, Individual, Contact or Lead reaches the record.
-        int num1 = this.ClientTypeAbEntry.m_iValue;
-        if (FieldPublicEqual(recordset.Client_Type, num1, ref dirty))
+        int clientTypeFlags = this.ClientTypeAbEntry.m_iValue;
+        if (FieldPublicEqual(recordset.Client_Type, clientTypeFlags, ref dirty))
         {
           recordset.Client_Type = this.ClientTypeAbEntry.m_iValue;
         }
@@ -483,23 +483,23 @@ namespace Valraria.Data
       }
       // Init the Owner field
       this.Owner.m_bMustBeUserOrGroupKey = true;
-      int num = Convert.ToInt32(OptionListID.OPTIONLIST_OWNER);
-      this.Owner.m_iOptionListId = num;
+      int optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_OWNER);
+      this.Owner.m_iOptionListId = optionListId;
       this.Owner.m_bOptionListExclusive = true;
       // Init the ReadAccess field
       this.ReadAccess.m_bMustBeUserOrGroupKey = true;
-      num = Convert.ToInt32(OptionListID.OPTIONLIST_READACCESS);
-      this.ReadAccess.m_iOptionListId = num;
+      optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_READACCESS);
+      this.ReadAccess.m_iOptionListId = optionListId;
       this.ReadAccess.m_bOptionListExclusive = true;
       // Init the RequestedBy field
       this.RequestedBy.m_bMustBeUserOrGroupKey = true;
-      num = Convert.ToInt32(OptionListID.OPTIONLIST_CREATOR);
-      this.RequestedBy.m_iOptionListId = num;
+      optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_CREATOR);
+      this.RequestedBy.m_iOptionListId = optionListId;
       this.RequestedBy.m_bOptionListExclusive = true;
       // Init the Creator field
       this.Creator.m_bMustBeUserOrGroupKey = true;
-      num = Convert.ToInt32(OptionListID.OPTIONLIST_CREATOR);
-      this.Creator.m_iOptionListId = num;
+      optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_CREATOR);
+      this.Creator.m_iOptionListId = optionListId;
       this.Creator.m_bOptionListExclusive = true;
       this.SetKey();
     }
@@ -509,56 +509,56 @@ namespace Valraria.Data
     /// </summary>
     protected int GetClientTypeForSetup(UdfSetupFor udfSetupFor)
     {
-      int num = 0;
+      int clientType = 0;
       switch (udfSetupFor)
       {
         case UdfSetupFor.AbEntry:
         {
-          num = 7;
+          clientType = 7;
           break;
         }
         case UdfSetupFor.Lead:
         {
-          num = 4096;
+          clientType = 4096;
           break;
         }
         case UdfSetupFor.Opportunity:
         {
-          num = 32768;
+          clientType = 32768;
           break;
         }
         case UdfSetupFor.CSCase:
         {
-          num = 32;
+          clientType = 32;
           break;
         }
         case UdfSetupFor.Campaign:
         {
-          num = 256;
+          clientType = 256;
           break;
         }
         case UdfSetupFor.User:
         {
-          num = 16;
+          clientType = 16;
           break;
         }
         case UdfSetupFor.CompanyLibrary:
         {
-          num = 768;
+          clientType = 768;
           break;
         }
         case UdfSetupFor.Custom:
         {
-          num = 512;
+          clientType = 512;
           break;
         }
         case UdfSetupFor.Result:
         {
-          num = 60002;
+          clientType = 60002;
           break;
         }
       }
-      return num;
+      return clientType;
     }
 
     /// <summary>
@@ -669,8 +669,8 @@ namespace Valraria.Data
         throw new MxKeyTypeException(sKey);
       }
       // valid objectName, now test the value
-      int num = Convert.ToInt32(mxkey.Value);
-      this.TypeId.m_iValue = num;
+      int typeId = Convert.ToInt32(mxkey.Value);
+      this.TypeId.m_iValue = typeId;
       this.SetKey();
     }
 
