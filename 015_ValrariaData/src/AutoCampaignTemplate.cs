@@ -252,14 +252,14 @@ namespace Valraria.Data
                     campaignTemplate.ProgType = this.m_TemplateType;
                 }
             }
-            string text = this.Name.m_sValue;
+            string sName = this.Name.m_sValue;
 
-            if (FieldPublicEqual(campaignTemplate.ProgName, text, ref foundUpdate))
+            if (FieldPublicEqual(campaignTemplate.ProgName, sName, ref foundUpdate))
             {
                 campaignTemplate.ProgName = this.Name.m_sValue;
             }
-            string text2 = this.Description.m_sValue;
-            if (FieldPublicEqual(campaignTemplate.Description, text2, ref foundUpdate))
+            string sDescription = this.Description.m_sValue;
+            if (FieldPublicEqual(campaignTemplate.Description, sDescription, ref foundUpdate))
             {
                 campaignTemplate.Description = this.Description.m_sValue;
             }
