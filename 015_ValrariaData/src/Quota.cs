@@ -736,12 +736,12 @@ namespace Valraria.Data
             // lists, and values outside those lists are refused. These settings are reapplied on
             // every Reset.
             Owner.m_bMustBeUserOrGroupKey = true;
-            int num = Convert.ToInt32(OptionListID.OPTIONLIST_OWNER);
-            Owner.m_iOptionListId = num;
+            int optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_OWNER);
+            Owner.m_iOptionListId = optionListId;
             Owner.m_bOptionListExclusive = true;
             ReadAccess.m_bMustBeUserOrGroupKey = true;
-            num = Convert.ToInt32(OptionListID.OPTIONLIST_READACCESS);
-            ReadAccess.m_iOptionListId = num;
+            optionListId = Convert.ToInt32(OptionListID.OPTIONLIST_READACCESS);
+            ReadAccess.m_iOptionListId = optionListId;
             ReadAccess.m_bOptionListExclusive = true;
             // Default monthly weights add up to exactly 100: eight months at 8.33 and four at 8.34
             // give 66.64 + 33.36 = 100.00. Every third month takes the extra hundredth. Each
@@ -810,19 +810,19 @@ namespace Valraria.Data
             ParentKey.m_sValue = key.ToString();
             FiscalYear.m_iValue = Quota.FiscalYear;
             QuotaValue.m_dValue = Quota.Quota_Value;
-            string text = "";
+            string sCurrencyKey = "";
             if (0 < Quota.Quota_Currency_Id.Length)
             {
-                using (MxKey key2 = new MxKey())
+                using (MxKey currencyKey = new MxKey())
                 {
-                    key2.ObjectName = "Currency";
+                    currencyKey.ObjectName = "Currency";
                     // Quota_Currency_Id is wrapped as a "Currency" key only when it is non-empty.
                     // Otherwise QuotaCurrencyKey is set to an empty string.
-                    key2.Value = Quota.Quota_Currency_Id.ToString();
-                    text = key2.ToString();
+                    currencyKey.Value = Quota.Quota_Currency_Id.ToString();
+                    sCurrencyKey = currencyKey.ToString();
                 }
             }
-            QuotaCurrencyKey.m_sValue = text;
+            QuotaCurrencyKey.m_sValue = sCurrencyKey;
             // When Private is zero the record is public, so Owner and ReadAccess are both left
             // empty. SqlFetch relies on the same rule in reverse: an empty Owner writes Private =
             // 0.
@@ -889,8 +889,8 @@ namespace Valraria.Data
                     string sValue = m_xQuotaId.m_sValue;
                     Quota.Quota_Id = sValue;
                 }
-                int num = m_xQuotaNumber.m_iValue;
-                if (FieldPublicEqual(Quota.Quota_Number, num, ref bUser))
+                int quotaNumber = m_xQuotaNumber.m_iValue;
+                if (FieldPublicEqual(Quota.Quota_Number, quotaNumber, ref bUser))
                 {
                     int iValue = m_xQuotaNumber.m_iValue;
                     Quota.Quota_Number = iValue;
@@ -901,8 +901,8 @@ namespace Valraria.Data
                 // The parent link (Territory, SalesLeader or Team) is written only when
                 // bFreeRecord is true. Quota_Id and Quota_Number are written only when it is
                 // false, so the key fields and the parent are never written in the same call.
-                string sValue2 = ParentKey.m_sValue;
-                if (0 < sValue2.Length)
+                string sParentKey = ParentKey.m_sValue;
+                if (0 < sParentKey.Length)
                 {
                     // Any failure while parsing or applying the parent key is turned into
                     // MxKeyTypeException carrying the ParentKey text. That includes a malformed
@@ -942,45 +942,41 @@ namespace Valraria.Data
                     }
                 }
             }
-            string value8 = Name.m_sValue;
-            if (FieldPublicEqual(Quota.Name, value8, ref bUser))
+            string sName = Name.m_sValue;
+            if (FieldPublicEqual(Quota.Name, sName, ref bUser))
             {
-                string sValue3 = Name.m_sValue;
-                Quota.Name = sValue3;
+                Quota.Name = Name.m_sValue;
             }
-            int iValue2 = FiscalYear.m_iValue;
-            if (FieldPublicEqual(Quota.FiscalYear, iValue2, ref bUser))
+            int fiscalYear = FiscalYear.m_iValue;
+            if (FieldPublicEqual(Quota.FiscalYear, fiscalYear, ref bUser))
             {
-                int iValue3 = FiscalYear.m_iValue;
-                Quota.FiscalYear = iValue3;
+                Quota.FiscalYear = FiscalYear.m_iValue;
             }
             double dValue = QuotaValue.m_dValue;
             if (FieldPublicEqual(Quota.Quota_Value, dValue, ref bUser))
             {
-                double dValue2 = QuotaValue.m_dValue;
-                Quota.Quota_Value = dValue2;
+                Quota.Quota_Value = QuotaValue.m_dValue;
             }
-            string text = "";
+            string sCurrencyId = "";
             // A currency key that cannot be parsed is treated as no currency. An empty
             // Quota_Currency_Id is then written instead of an exception being raised.
             try
             {
-                string sValue4 = QuotaCurrencyKey.m_sValue;
-                text = new MxKey(sValue4).Value;
+                sCurrencyId = new MxKey(QuotaCurrencyKey.m_sValue).Value;
             }
             catch (Exception)
             {
-                text = "";
+                sCurrencyId = "";
             }
-            if (FieldPublicEqual(Quota.Quota_Currency_Id, text, ref bUser))
+            if (FieldPublicEqual(Quota.Quota_Currency_Id, sCurrencyId, ref bUser))
             {
-                Quota.Quota_Currency_Id = text;
+                Quota.Quota_Currency_Id = sCurrencyId;
             }
-            string sValue5 = Owner.m_sValue;
+            string sOwner = Owner.m_sValue;
             // A non-empty Owner makes the record private and stores the owner's user id. Read
             // access is then private only if ReadAccess is also non-empty; otherwise ReadPriv is
             // cleared.
-            if (0 != sValue5.Length)
+            if (0 != sOwner.Length)
             {
                 string o_sUserId = User.GetUserIdFromKey(Owner.m_sValue);
                 if (FieldPublicEqual(Quota.Private, 1, ref bUser))
@@ -991,17 +987,17 @@ namespace Valraria.Data
                 {
                     Quota.Owner_Id = o_sUserId;
                 }
-                string sValue6 = ReadAccess.m_sValue;
-                if (0 != sValue6.Length)
+                string sReadAccess = ReadAccess.m_sValue;
+                if (0 != sReadAccess.Length)
                 {
-                    string o_sUserId2 = User.GetUserIdFromKey(ReadAccess.m_sValue);
+                    string o_sReadOnlyUserId = User.GetUserIdFromKey(ReadAccess.m_sValue);
                     if (FieldPublicEqual(Quota.ReadPriv, 1, ref bUser))
                     {
                         Quota.ReadPriv = 1;
                     }
-                    if (FieldPublicEqual(Quota.ReadOnly_Id, o_sUserId2, ref bUser))
+                    if (FieldPublicEqual(Quota.ReadOnly_Id, o_sReadOnlyUserId, ref bUser))
                     {
-                        Quota.ReadOnly_Id = o_sUserId2;
+                        Quota.ReadOnly_Id = o_sReadOnlyUserId;
                     }
                 }
                 else if (FieldPublicEqual(Quota.ReadPriv, 0, ref bUser))
@@ -1087,9 +1083,9 @@ namespace Valraria.Data
             if (key.IsForObject("Quota"))
             {
                 string value = key.Value1;
-                string text = (m_xQuotaId.m_sValue = value);
-                int num = int.Parse(key.Value2);
-                int num2 = (m_xQuotaNumber.m_iValue = num);
+                m_xQuotaId.m_sValue = value;
+                int quotaNumber = int.Parse(key.Value2);
+                m_xQuotaNumber.m_iValue = quotaNumber;
             }
             else
             {
