@@ -98,18 +98,18 @@ namespace Valraria.Data
 
         public override string ToString()
         {
-            bool flag;
+            bool bValue;
             if (m_bNegativeFlag)
             {
-                flag = 0 == (master.m_iValue & m_iMask);
+                bValue = 0 == (master.m_iValue & m_iMask);
             }
             else
             {
-                flag = 0 != (master.m_iValue & m_iMask);
+                bValue = 0 != (master.m_iValue & m_iMask);
             }
 
             // Output does not depend on culture.
-            return Convert.ToString(flag);
+            return Convert.ToString(bValue);
         }
 
         public override string ToFriendlyString(CultureInfo pCulture, string sCurrencyPrefix)
