@@ -18,18 +18,18 @@ namespace Valraria.Data
 
 		public EntityRightsAccess(IMaHost maHost, string loginString)
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				InitAbFields(ref maHost, loginString);
 				m_RowLevelRights = (maHost.CreateObject(EntityRights.EntityRightsProgId, loginString) as IRowLevelRights);
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
 				// If any step above threw, the base fields are released here, because a
 				// constructor that fails never hands the object to a caller who could dispose it.
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
@@ -49,8 +49,7 @@ namespace Valraria.Data
 		internal EntityRights ReadEntityRightsRecords(int entityType, int entityId, int entitySeq, int ownerOnlyPrivate, string entityOwner, int usePrivateRights, string ownerId)
 		{
 			EntityRights result = new EntityRights((EntityTypes)entityType, entityId, entitySeq);
-			int num = usePrivateRights;
-			if (num == 0)
+			if (usePrivateRights == 0)
 			{
 				result.AddSingleFullAccessUser(EntityRights.MaxpropOwnerAccess);
 			}
@@ -151,52 +150,52 @@ namespace Valraria.Data
 			rowLevelRights.Master_Table_Id = (int)entityType;
 			rowLevelRights.Master_Data_Machine_Id = entityMachineId;
 			rowLevelRights.Master_Sequence_Number = entitySequenceNumber;
-			NameValueCollection nameValueCollection = new NameValueCollection();
+			NameValueCollection storedRights = new NameValueCollection();
 			if (rowLevelRights.Select(0))
 			{
 				do
 				{
-					nameValueCollection.Add(rowLevelRights.Owner_Id, rowLevelRights.Rights.ToString());
+					storedRights.Add(rowLevelRights.Owner_Id, rowLevelRights.Rights.ToString());
 				}
 				while (rowLevelRights.GetNext());
 				rowLevelRights.EndSelect();
 			}
-			NameValueCollection nameValueCollection2 = new NameValueCollection();
-			NameValueCollection nameValueCollection3 = new NameValueCollection();
+			NameValueCollection changedRights = new NameValueCollection();
+			NameValueCollection newRights = new NameValueCollection();
 			// The loop runs only when a list holds at least one entry, so an empty list
 			// adds no owners.
 			if (fullAccessList.Count > 0)
 			{
-				foreach (string current in fullAccessList)
+				foreach (string owner in fullAccessList)
 				{
-					if (nameValueCollection[current] == null)
+					if (storedRights[owner] == null)
 					{
-						nameValueCollection3.Add(current, "1");
+						newRights.Add(owner, "1");
 						continue;
 					}
-					if (nameValueCollection[current] != "1")
+					if (storedRights[owner] != "1")
 					{
-						nameValueCollection2.Add(current, "1");
+						changedRights.Add(owner, "1");
 					}
 					// Removing the owner from the existing set marks its row as kept. Only owners
 					// still left in the set are deleted in the second pass.
-					nameValueCollection.Remove(current);
+					storedRights.Remove(owner);
 				}
 			}
 			if (readAccessList.Count > 0)
 			{
-				foreach (string current2 in readAccessList)
+				foreach (string owner in readAccessList)
 				{
-					if (nameValueCollection[current2] == null)
+					if (storedRights[owner] == null)
 					{
-						nameValueCollection3.Add(current2, "2");
+						newRights.Add(owner, "2");
 						continue;
 					}
-					if (nameValueCollection[current2] != "2")
+					if (storedRights[owner] != "2")
 					{
-						nameValueCollection2.Add(current2, "2");
+						changedRights.Add(owner, "2");
 					}
-					nameValueCollection.Remove(current2);
+					storedRights.Remove(owner);
 				}
 			}
 			// A second select is needed because the first pass only gathers the owners and their
@@ -209,13 +208,13 @@ namespace Valraria.Data
 			{
 				do
 				{
-					if (nameValueCollection[rowLevelRights.Owner_Id] != null)
+					if (storedRights[rowLevelRights.Owner_Id] != null)
 					{
 						rowLevelRights.Delete();
 					}
-					else if (nameValueCollection2[rowLevelRights.Owner_Id] != null)
+					else if (changedRights[rowLevelRights.Owner_Id] != null)
 					{
-						rowLevelRights.Rights = Convert.ToInt32(nameValueCollection2[rowLevelRights.Owner_Id]);
+						rowLevelRights.Rights = Convert.ToInt32(changedRights[rowLevelRights.Owner_Id]);
 						rowLevelRights.Update();
 					}
 				}
@@ -224,16 +223,16 @@ namespace Valraria.Data
 			}
 			// Inserts run after the select ends. Each insert clears the buffer and fills in the
 			// full key, because Clear resets the master fields set earlier.
-			string[] allKeys = nameValueCollection3.AllKeys;
+			string[] allKeys = newRights.AllKeys;
 			for (int i = 0; i < allKeys.Length; i++)
 			{
-				string text = allKeys[i];
+				string owner = allKeys[i];
 				rowLevelRights.Clear();
 				rowLevelRights.Master_Table_Id = (int)entityType;
 				rowLevelRights.Master_Data_Machine_Id = entityMachineId;
 				rowLevelRights.Master_Sequence_Number = entitySequenceNumber;
-				rowLevelRights.Owner_Id = text;
-				rowLevelRights.Rights = Convert.ToInt32(nameValueCollection3[text]);
+				rowLevelRights.Owner_Id = owner;
+				rowLevelRights.Rights = Convert.ToInt32(newRights[owner]);
 				rowLevelRights.Insert();
 			}
 		}
@@ -284,8 +283,7 @@ namespace Valraria.Data
 		{
 			IAccount account = m_pMaHost.CreateObject("MaObjAccess.Account", m_sLoginString) as IAccount;
 			account.RetrievePrivateEntries(true);
-			IAccount account2 = account;
-			account2.Clear();
+			account.Clear();
 			account.Client_Id = entityPrefixSeqNoMachId;
 			account.Contact_Number = entityNumber;
 			EntityRights result;
@@ -313,9 +311,7 @@ namespace Valraria.Data
 			Dictionary<string, List<EntityRightsRecord>> dictionary = new Dictionary<string, List<EntityRightsRecord>>();
 			IRowLevelRights rowLevelRights = m_RowLevelRights;
 			rowLevelRights.Clear();
-			IRowLevelRights rowLevelRights2 = m_RowLevelRights;
-			int num = 1;
-		    rowLevelRights2.Master_Table_Id = num;
+		    rowLevelRights.Master_Table_Id = 1;
 		    if (m_RowLevelRights.SelectWithAccountCondition(objAccount))
 		    {
 		        do
@@ -349,8 +345,7 @@ namespace Valraria.Data
 		internal EntityRights ReadEntityRightsRecords(List<EntityRightsRecord> entityRightsRecords, int entityType, int entityId, int entitySeq, int ownerOnlyPrivate, string entityOwner, int usePrivateRights, string ownerId)
 		{
 			EntityRights result = new EntityRights((EntityTypes)entityType, entityId, entitySeq);
-			int num = usePrivateRights;
-			if (num == 0)
+			if (usePrivateRights == 0)
 			{
 				result.AddSingleFullAccessUser(EntityRights.MaxpropOwnerAccess);
 			}
