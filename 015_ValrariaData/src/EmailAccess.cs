@@ -22,16 +22,16 @@ namespace Valraria.Data
 		/// </summary>
 		public EmailAccess(IMaHost pMaHost, string sLoginString)
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				this.InitAbFields(ref pMaHost, sLoginString);
 				this.m_pEmail = pMaHost.CreateObject("Email", sLoginString) as IEmail;
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
