@@ -8,17 +8,17 @@ namespace Valraria.Data
 	{
 		public DocumentAccess(IMaHost pMaHost, string sLoginString)
 		{
-			bool flag = false;
+			bool bConstructed = false;
 			try
 			{
 				this.InitAbFields(ref pMaHost, sLoginString);
 				this.m_ILetters = pMaHost.CreateObject("Letters", sLoginString) as ILetters;
 				this.m_sMaintenanceType = "";
-				flag = true;
+				bConstructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!bConstructed)
 				{
 					base.Dispose(true);
 				}
