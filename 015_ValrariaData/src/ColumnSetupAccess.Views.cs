@@ -88,8 +88,7 @@ namespace Valraria.Data{
 						} else{
 							var name = remainingText.Substring(startIndex + 9, closeParenthesisIndex - startIndex - 9);
 							remainingText = remainingText.Substring(closeParenthesisIndex + 1);
-							bool testBool = linkedObjects.Contains(name);
-							if(!testBool)
+							if(!linkedObjects.Contains(name))
 								linkedObjects.Add(name);
 						}
 					} while(remainingText.IndexOf("@@StatusChange.") >= 0);
@@ -104,8 +103,7 @@ namespace Valraria.Data{
 						} else{
 							var name = remainingText.Substring(startIndex + 9, closeParenthesisIndex - startIndex - 9);
 							remainingText = remainingText.Substring(closeParenthesisIndex + 1);
-							bool testBool = linkedObjects.Contains(name);
-							if(!testBool)
+							if(!linkedObjects.Contains(name))
 								linkedObjects.Add(name);
 						}
 					} while(remainingText.IndexOf("@@StatusWords.") >= 0);
@@ -120,8 +118,7 @@ namespace Valraria.Data{
 						} else{
 							var name = remainingText.Substring(startIndex + 9, closeParenthesisIndex - startIndex - 9);
 							remainingText = remainingText.Substring(closeParenthesisIndex + 1);
-							bool testBool = linkedObjects.Contains(name);
-							if(!testBool)
+							if(!linkedObjects.Contains(name))
 								linkedObjects.Add(name);
 						}
 					} while(remainingText.IndexOf("@@StatusWordsTime.") >= 0);
@@ -177,8 +174,7 @@ namespace Valraria.Data{
 			return ReadOpportunityView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null, false);
 		}
 		public DataTable ReadOpportunityView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString){
-			var myres = ReadOpportunityView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null, false);
-			return myres;
+			return ReadOpportunityView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, null, null, false);
 		}
 		public DataTable ReadQuotaView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, int iRecordMode, Hashtable pUsersAndGroupsHash){
 			m_oObjectCulture = MxField.createCulture(sCultureString);
@@ -192,7 +188,7 @@ namespace Valraria.Data{
 			Hashtable quotaHash;
 			double quota;
 			double closedSales;
-			List<double> quotas2 = null;
+			List<double> quotaList = null;
 			List<double> forecastWeightedList = null;
 			List<double> forecastUnweightedList = null;
 			List<double> closedSalesList = null;
@@ -242,7 +238,7 @@ namespace Valraria.Data{
 				// This is the month number at which the fiscal year starts. It is used as the zero
 				// offset when placing months into the quarter lists.
 				quNoOfMonth = (int) fiscalYearStartMonth + 1;
-				quotas2 = new List<double>();
+				quotaList = new List<double>();
 				forecastWeightedList = new List<double>();
 				forecastUnweightedList = new List<double>();
 				closedSalesList = new List<double>();
@@ -295,13 +291,13 @@ namespace Valraria.Data{
 							// throws when the index is past Count, so rows must arrive in month
 							// order.
 							if(locationValue >= 0){
-								quotas2.Insert(locationValue, quotaObj.Quota);
+								quotaList.Insert(locationValue, quotaObj.Quota);
 								forecastWeightedList.Insert(locationValue, quotaObj.ForecastWeighted);
 								forecastUnweightedList.Insert(locationValue, quotaObj.ForecastUnweighted);
 								closedSalesList.Insert(locationValue, quotaObj.ClosedSales);
 								lostSalesList.Insert(locationValue, quotaObj.LostSales);
 							} else{
-								quotas2.Add(quotaObj.Quota);
+								quotaList.Add(quotaObj.Quota);
 								forecastWeightedList.Add(quotaObj.ForecastWeighted);
 								forecastUnweightedList.Add(quotaObj.ForecastUnweighted);
 								closedSalesList.Add(quotaObj.ClosedSales);
@@ -310,9 +306,9 @@ namespace Valraria.Data{
 							// Once twelve months are collected, four quarter rows are written at
 							// list positions 2, 5, 8 and 11. Position 2 gives quarter 1 and
 							// position 11 gives quarter 4. The totals reset after each quarter.
-							if(quotas2.Count > 11){
-								for(int i = 0; i < quotas2.Count; i++){
-									quForecastVal = quotas2[i] + quForecastVal;
+							if(quotaList.Count > 11){
+								for(int i = 0; i < quotaList.Count; i++){
+									quForecastVal = quotaList[i] + quForecastVal;
 									quForecastWtVal = forecastWeightedList[i] + quForecastWtVal;
 									quProbVal = forecastUnweightedList[i] + quProbVal;
 									quClosedVal = closedSalesList[i] + quClosedVal;
@@ -355,7 +351,7 @@ namespace Valraria.Data{
 									}
 								}
 								//Clearing out the value after the fiscal Year End.
-								quotas2.Clear();
+								quotaList.Clear();
 								forecastWeightedList.Clear();
 								forecastUnweightedList.Clear();
 								closedSalesList.Clear();
@@ -498,12 +494,12 @@ namespace Valraria.Data{
 				while(index < countof_parentKeys){
 					var whereClause = new StringBuilder();
 					whereClause.Append("@@SE_SerialKey IN (");
-					int index2 = index;
-					while(index2 < index + 1000){
-						whereClause.Append(parentKeysArr[index2]);
-						index2 = index2 + 1;
+					int keyIndex = index;
+					while(keyIndex < index + 1000){
+						whereClause.Append(parentKeysArr[keyIndex]);
+						keyIndex = keyIndex + 1;
 						whereClause.Append("|");
-						if(index2 >= countof_parentKeys){
+						if(keyIndex >= countof_parentKeys){
 							break;
 						}
 					}
@@ -535,9 +531,8 @@ namespace Valraria.Data{
 						csEntryResultSet = GetCsEntryPartnerDataSet(csEntries);
 						bEntryPartnerMatching = true;
 					}
-					bool flag = bMatching;
-					int texty = text.IndexOf("@@AccountManager", StringComparison.Ordinal);
-					bMatching = (texty > -1) || flag;
+					int accountManagerIndex = text.IndexOf("@@AccountManager", StringComparison.Ordinal);
+					bMatching = (accountManagerIndex > -1) || bMatching;
 					columnSize = columnSize + 1;
 				}
 				while(columnSize < columnList.Count);
@@ -613,7 +608,7 @@ namespace Valraria.Data{
 			MxDurationNames times = MxDuration.GetDurationNames(MxAbObject.GetAddressBookKeyFromConnectionId(m_pMaHost, m_sLoginString), GetLoggedInUserId());
 			ArrayList fieldList = GetSortedColumns(columnList);
 			FilterDetailFieldColumns(ref columnList, fieldList);
-			DataTable campaignView2 = CreateDataTable(columnList);
+			DataTable campaignView = CreateDataTable(columnList);
 			Hashtable inputUserHash = pUsersAndGroupsHash;
 			if(null == pUsersAndGroupsHash) {
 				inputUserHash = GetUsersAndGroupsHash();
@@ -650,19 +645,19 @@ namespace Valraria.Data{
 			try{
 				// Rows added before an exception stay in the returned table.
 				while(campaignEnumerator.MoveNext()){
-					var campaign2 = campaignEnumerator.Current as Campaign;
-					string rowSecurityType = campaign2.GetType().ToString().Replace("Valraria.", "") + "â" + campaign2.StatusName.m_sValue.Replace("”", "");
-					string rowKey = campaign2.Key;
-					FillDataTable(campaignView2, campaign2, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, null, false);
+					var campaign = campaignEnumerator.Current as Campaign;
+					string rowSecurityType = campaign.GetType().ToString().Replace("Valraria.", "") + "â" + campaign.StatusName.m_sValue.Replace("”", "");
+					string rowKey = campaign.Key;
+					FillDataTable(campaignView, campaign, null, inputUserHash, oCurrencyInfoHash, oTerritoryHash, columnList, times, rowKey, rowSecurityType, m_oObjectCulture, null, false);
 					if(onReadViewDelegate != null){
 						counter++;
-						onReadViewDelegate(counter, campaignView2, bIsMaxRecordsExceeded);
+						onReadViewDelegate(counter, campaignView, bIsMaxRecordsExceeded);
 					}
 				}
 			} catch(Exception){
 			}
-			campaignView2.CaseSensitive = true;
-			return campaignView2;
+			campaignView.CaseSensitive = true;
+			return campaignView;
 		}
 		public DataTable ReadCampaignView(string sColumnSetupKey, string sSearchString, int iMaxRecords, string sCultureString, Hashtable pUsersAndGroupsHash){
 			return ReadCampaignView(sColumnSetupKey, sSearchString, iMaxRecords, sCultureString, pUsersAndGroupsHash, null);
