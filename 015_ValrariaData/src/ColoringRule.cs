@@ -292,8 +292,8 @@ namespace Valraria.Data
 					rule.WindowNumber = ObjectType.m_iValue;
 				}
 			}
-			string sValue2 = Name.m_sValue;
-			if (FieldPublicEqual(rule.Name, sValue2, ref changed))
+			string sName = Name.m_sValue;
+			if (FieldPublicEqual(rule.Name, sName, ref changed))
 			{
 				rule.Name = Name.m_sValue;
 			}
@@ -302,26 +302,26 @@ namespace Valraria.Data
 			// empty owner clears both flags.
 			if (0 != sOwner.Length)
 			{
-				string sValue = User.GetUserIdFromKey(Owner.m_sValue);
+				string sOwnerId = User.GetUserIdFromKey(Owner.m_sValue);
 				if (FieldPublicEqual(rule.Private, 1, ref changed))
 				{
 					rule.Private = 1;
 				}
-				if (FieldPublicEqual(rule.Owner_Id, sValue, ref changed))
+				if (FieldPublicEqual(rule.Owner_Id, sOwnerId, ref changed))
 				{
-					rule.Owner_Id = sValue;
+					rule.Owner_Id = sOwnerId;
 				}
 				string sReadAccess = ReadAccess.m_sValue;
 				if (0 != sReadAccess.Length)
 				{
-					string sValue3 = User.GetUserIdFromKey(ReadAccess.m_sValue);
+					string sReadOnlyId = User.GetUserIdFromKey(ReadAccess.m_sValue);
 					if (FieldPublicEqual(rule.ReadPriv, 1, ref changed))
 					{
 						rule.ReadPriv = 1;
 					}
-					if (FieldPublicEqual(rule.ReadOnly_Id, sValue3, ref changed))
+					if (FieldPublicEqual(rule.ReadOnly_Id, sReadOnlyId, ref changed))
 					{
-						rule.ReadOnly_Id = sValue3;
+						rule.ReadOnly_Id = sReadOnlyId;
 					}
 				}
 				else if (FieldPublicEqual(rule.ReadPriv, 0, ref changed))
