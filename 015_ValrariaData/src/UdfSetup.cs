@@ -167,8 +167,7 @@ namespace Valraria.Data
       string sName = this.Name.m_sValue;
       if (FieldPublicEqual(recordset.Description, sName, ref dirty))
       {
-        string sName1 = this.Name.m_sValue;
-        recordset.Description = sName1;
+        recordset.Description = this.Name.m_sValue;
       }
       if (FieldPublicEqual(recordset.Create_Date, this.CreationDate.Value, ref dirty))
       {
@@ -177,8 +176,7 @@ namespace Valraria.Data
       string sRequestedBy = this.RequestedBy.m_sValue;
       if (FieldPublicEqual(recordset.Requestor_Id, User.GetUserIdFromKey(sRequestedBy), ref dirty))
       {
-        string sRequestedBy1 = this.RequestedBy.m_sValue;
-        recordset.Requestor_Id = User.GetUserIdFromKey(sRequestedBy1);
+        recordset.Requestor_Id = User.GetUserIdFromKey(this.RequestedBy.m_sValue);
       }
       if (FieldPublicEqual(recordset.Mandatory, this.MandatoryMaster.m_iValue, ref dirty))
       {
