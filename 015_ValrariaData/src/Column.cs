@@ -243,9 +243,9 @@ namespace Valraria.Data
                         pValueBuilder.Append("\u0006");
                         break;
                     }
-                    string sMadFieldId2 = pMadColumnData.Field_Id;
-                    string sField3 = this.ResolveFieldType(sMadFieldId2, pMadColumnData.Field_Type, pMadColumnData.Type_Id, nColumnFieldKind);
-                    if (0 < sField3.Length)
+                    string sNextFieldId = pMadColumnData.Field_Id;
+                    string sNextField = this.ResolveFieldType(sNextFieldId, pMadColumnData.Field_Type, pMadColumnData.Type_Id, nColumnFieldKind);
+                    if (0 < sNextField.Length)
                     {
                         if (pMadColumnData.Field_Prefix.Length == 0 || pMadColumnData.Field_Prefix.IndexOf("\u0006") == -1)
                         {
@@ -278,7 +278,7 @@ namespace Valraria.Data
                         }
                         else
                         {
-                            string sTemp2 = pMadColumnData.Field_Prefix;
+                            string sPrefix = pMadColumnData.Field_Prefix;
                             bHaveNextRecord = pMadColumnData.GetNext();
                             // The prefix becomes the header only when this is the last record of
                             // the column and no header is set yet. A single prefixed field then
@@ -287,17 +287,17 @@ namespace Valraria.Data
                             if (!bSameColumn && !bGotFixedValue)
                             {
                                 pValueBuilder.Append(sField);
-                                string sTemp3 = sTemp2.Replace("\u0006", "");
-                                this.Header.m_sValue = sTemp3;
+                                string sHeader = sPrefix.Replace("\u0006", "");
+                                this.Header.m_sValue = sHeader;
                                 bGotFixedValue = true;
                             }
                             else
                             {
-                                int nPos = sTemp2.LastIndexOf("\u0006");
-                                if (nPos.Equals(sTemp2.Length - 1))
+                                int nPos = sPrefix.LastIndexOf("\u0006");
+                                if (nPos.Equals(sPrefix.Length - 1))
                                 {
-                                    string sTemp4 = sTemp2.Substring(0, sTemp2.Length - 1) + sField;
-                                    pValueBuilder.Append(sTemp4);
+                                    string sPrefixedField = sPrefix.Substring(0, sPrefix.Length - 1) + sField;
+                                    pValueBuilder.Append(sPrefixedField);
                                 }
                                 else
                                 {
@@ -306,16 +306,16 @@ namespace Valraria.Data
                                     // once per column.
                                     if (!bGotFixedValue)
                                     {
-                                        if (sTemp2.EndsWith("\u0006"))
+                                        if (sPrefix.EndsWith("\u0006"))
                                         {
-                                            sTemp2 = sTemp2.Substring(0, sTemp2.Length - 1);
+                                            sPrefix = sPrefix.Substring(0, sPrefix.Length - 1);
                                         }
-                                        this.Header.m_sValue = sTemp2;
+                                        this.Header.m_sValue = sPrefix;
                                         bGotFixedValue = true;
                                     }
                                     else
                                     {
-                                        pValueBuilder.Append(sTemp2);
+                                        pValueBuilder.Append(sPrefix);
                                     }
                                     pValueBuilder.Append(sField);
                                 }
@@ -332,18 +332,18 @@ namespace Valraria.Data
                     break;
                 }
             }
-            string sField2 = pValueBuilder.ToString();
-            this.Text.m_sValue = sField2;
+            string sText = pValueBuilder.ToString();
+            this.Text.m_sValue = sText;
             int nFirstPipeIndex = this.Text.m_sValue.ToString().IndexOf("\u2055");
             if (nFirstPipeIndex > 0)
             {
-                string sTemp5 = this.Text.m_sValue.ToString().Substring(0, nFirstPipeIndex);
-                this.SortText.m_sValue = sTemp5;
+                string sSortText = this.Text.m_sValue.ToString().Substring(0, nFirstPipeIndex);
+                this.SortText.m_sValue = sSortText;
             }
             else
             {
-                string sTemp6 = this.Text.m_sValue.ToString();
-                this.SortText.m_sValue = sTemp6;
+                string sSortText = this.Text.m_sValue.ToString();
+                this.SortText.m_sValue = sSortText;
             }
             if (this.Text.m_sValue.IndexOf("\u0006") != -1)
             {
@@ -367,14 +367,11 @@ namespace Valraria.Data
         {
             ResourceManager pResourceManager = new ResourceManager("jcLS.Valraria.Dataset", base.GetType().Assembly);
             MxInteger columnSetupId = this.ColumnSetupId;
-            int nColumnSetupId2 = nColumnSetupId;
             MxInteger columnId = this.ColumnId;
-            int nColumnId2 = nColumnId;
             MxInteger width = this.Width;
-            int nWidth2 = nWidth;
-            columnSetupId.m_iValue = nColumnSetupId2;
-            columnId.m_iValue = nColumnId2;
-            width.m_iValue = nWidth2;
+            columnSetupId.m_iValue = nColumnSetupId;
+            columnId.m_iValue = nColumnId;
+            width.m_iValue = nWidth;
             this.Alignment = alignment;
             string sDef;
             if (MxAbObject.GetCustomizedSharedStrings(this.m_AddrBookKey, this.m_CustomizationUserId)[sCaptionKey] != null)
