@@ -1015,13 +1015,13 @@ namespace Valraria.Data
             // Reached only for OWNERSTRING and RECORDTYPESTRING. A key of the single accepted
             // object type is searched by its value. Any other key sets this fixed Client_Number
             // instead of throwing.
-            MxKey mxKey1 = new MxKey(sSearch);
-            if (!mxKey1.IsForObject("{AAF1BF09-8C7F-4538-9529-52C71416E22F}"))
+            MxKey searchKey = new MxKey(sSearch);
+            if (!searchKey.IsForObject("{AAF1BF09-8C7F-4538-9529-52C71416E22F}"))
             {
                 this.maAccessObj.Client_Number = 90909;
                 return;
             }
-            this.maAccessObj.SetLikeValue(sField, mxKey1.Value);
+            this.maAccessObj.SetLikeValue(sField, searchKey.Value);
         }
 
         /// <summary>
@@ -1157,13 +1157,13 @@ namespace Valraria.Data
                 if (bMonthAndDay || 0 == sMin.IndexOf("^") && 0 == sMax.IndexOf("^"))
                 {
                     index = 4;
-                    String ib1 = MxDateTime.ToSearchString(sMin);
-                    String ib2 = MxDateTime.ToSearchString(sMax);
+                    String sMinDate = MxDateTime.ToSearchString(sMin);
+                    String sMaxDate = MxDateTime.ToSearchString(sMax);
                     // Takes characters 5-6 and 8-9 of each converted date. For a search string
                     // laid out as 2021-07-04..., this gives "0704", so the range compares month
                     // and day only.
-                    sMinBound = ib1.Substring(5, 2) + ib1.Substring(8, 2);
-                    sMaxBound = ib2.Substring(5, 2) + ib2.Substring(8, 2);
+                    sMinBound = sMinDate.Substring(5, 2) + sMinDate.Substring(8, 2);
+                    sMaxBound = sMaxDate.Substring(5, 2) + sMaxDate.Substring(8, 2);
                 }
                 else
                     sMaxBound = MxDateTime.ToSearchString(sMax);
