@@ -158,11 +158,11 @@ namespace Valraria.Data
       {
         return false;
       }
-      int i = this.ClientType.m_iValue;
-      if (FieldPublicEqual(recordset.Client_Type, i, ref dirty))
+      int clientTypeValue = this.ClientType.m_iValue;
+      if (FieldPublicEqual(recordset.Client_Type, clientTypeValue, ref dirty))
       {
-        i = this.ClientType.m_iValue;
-        recordset.Client_Type = i;
+        clientTypeValue = this.ClientType.m_iValue;
+        recordset.Client_Type = clientTypeValue;
       }
       string sName = this.Name.m_sValue;
       if (FieldPublicEqual(recordset.Description, sName, ref dirty))
@@ -695,17 +695,17 @@ namespace Valraria.Data
       [return: MarshalAs(UnmanagedType.U1)]
       get
       {
-        bool b;
+        bool bDeletable;
         // Type ids of 55000 and above can not be deleted.
         if (55000 <= this.TypeId.m_iValue)
         {
-          b = false;
+          bDeletable = false;
         }
         else
         {
-          b = true;
+          bDeletable = true;
         }
-        return b;
+        return bDeletable;
       }
     }
 
@@ -788,10 +788,10 @@ namespace Valraria.Data
       get
       {
         bool result;
-        int i = this.ClientType.m_iValue;
+        int clientType = this.ClientType.m_iValue;
         // 768 is 256 plus 512 and means company library, so that exact value counts neither as
         // campaign nor as custom.
-        if (i != 768 && (i & 256) > 0)
+        if (clientType != 768 && (clientType & 256) > 0)
         {
           result = true;
         }
@@ -827,8 +827,8 @@ namespace Valraria.Data
       get
       {
         bool result;
-        int i = this.ClientType.m_iValue;
-        if (i != 768 && (i & 512) > 0)
+        int clientType = this.ClientType.m_iValue;
+        if (clientType != 768 && (clientType & 512) > 0)
         {
           result = true;
         }
