@@ -314,7 +314,7 @@ namespace Valraria.Data
 			string sCategory = "";
 			access.ReadProductAndCategory(pCase.m_key.ToString(), ref sProduct, ref sCategory);
 			string sCaseSubject = pCase.Subject.m_sValue;
-			string s = access.CreateNotificationSubject(manager, false, pCase, sCaseNumber, sCaseSubject, sParentName, sContactName, sAssignedTo, sCaseOwner, sCategory, sProduct);
+			string sDetails = access.CreateNotificationSubject(manager, false, pCase, sCaseNumber, sCaseSubject, sParentName, sContactName, sAssignedTo, sCaseOwner, sCategory, sProduct);
 			string sDescription = access.CreateNotificationDescription(manager, pCase, pCase.Description.ToString());
 			switch (iNotificationType)
 			{
@@ -327,7 +327,7 @@ namespace Valraria.Data
 			        break;
 			}
 			StringBuilder builder = new StringBuilder();
-			builder.Append(s);
+			builder.Append(sDetails);
 			builder.Append("\r\n");
 			builder.Append(sDescription);
 			builder.Append("\r\n\r\n");
@@ -461,7 +461,7 @@ namespace Valraria.Data
 			string sCategory = "";
 			access.ReadProductAndCategory(pOpp.m_key.ToString(), ref sProduct, ref sCategory);
 			string sObjective = pOpp.Objective.m_sValue;
-			string s = access.BuildNotificationDetails(manager, pOpp, sOppId, sObjective, sParentName, sContactName, sTeamLeader, sTeamName, sCategory, sProduct);
+			string sDetails = access.BuildNotificationDetails(manager, pOpp, sOppId, sObjective, sParentName, sContactName, sTeamLeader, sTeamName, sCategory, sProduct);
 			string sComment = pOpp.Comment.m_sValue;
 			string sCommentText = access.BuildNotificationComment(manager, pOpp, sComment);
 			switch (iNotificationType)
@@ -475,7 +475,7 @@ namespace Valraria.Data
 			        break;
 			}
 			StringBuilder builder = new StringBuilder();
-			builder.Append(s);
+			builder.Append(sDetails);
 			builder.Append("\r\n");
 			builder.Append(sCommentText);
 			builder.Append("\r\n\r\n");
