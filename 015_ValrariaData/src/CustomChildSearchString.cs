@@ -85,7 +85,7 @@ namespace Valraria.Data
         {
             // Date search constants are turned on only here and for ASSIGNTOSTRING; user search
             // constants only for OWNERSTRING, TEXTNOTESDATA and CLIENTSTRING.
-            MxFieldInfo mxFieldInfo1 = new MxFieldInfo("USR:LASTUPDATEDATE")
+            MxFieldInfo lastUpdateDateField = new MxFieldInfo("USR:LASTUPDATEDATE")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -96,8 +96,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = true,
                 SupportUserSearchConstant = false
             };
-            this.FieldMap.Add("LASTUPDATEDATE", mxFieldInfo1);
-            MxFieldInfo mxFieldInfo2 = new MxFieldInfo("USR:LASTUPDATEUSER")
+            this.FieldMap.Add("LASTUPDATEDATE", lastUpdateDateField);
+            MxFieldInfo lastUpdateUserField = new MxFieldInfo("USR:LASTUPDATEUSER")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -108,8 +108,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            this.FieldMap.Add("LASTUPDATEUSER", mxFieldInfo2);
-            MxFieldInfo mxFieldInfo3 = new MxFieldInfo("USR:LASTCONTACTTYPE")
+            this.FieldMap.Add("LASTUPDATEUSER", lastUpdateUserField);
+            MxFieldInfo lastContactTypeField = new MxFieldInfo("USR:LASTCONTACTTYPE")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -120,8 +120,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            this.FieldMap.Add("LASTCONTACTTYPE", mxFieldInfo3);
-            MxFieldInfo mxFieldInfo4 = new MxFieldInfo("USR:LASTCONTACTRESULT")
+            this.FieldMap.Add("LASTCONTACTTYPE", lastContactTypeField);
+            MxFieldInfo lastContactResultField = new MxFieldInfo("USR:LASTCONTACTRESULT")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -132,8 +132,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            this.FieldMap.Add("LASTCONTACTRESULT", mxFieldInfo4);
-            MxFieldInfo mxFieldInfo5 = new MxFieldInfo("USR:LASTCONTACTDISPOSITION")
+            this.FieldMap.Add("LASTCONTACTRESULT", lastContactResultField);
+            MxFieldInfo lastContactDispositionField = new MxFieldInfo("USR:LASTCONTACTDISPOSITION")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -144,155 +144,141 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            this.FieldMap.Add("LASTCONTACTDISPOSITION", mxFieldInfo5);
+            this.FieldMap.Add("LASTCONTACTDISPOSITION", lastContactDispositionField);
             // From here the entries are built with property assignments rather than initializers.
-            // mxTempField7 is a second reference to the same object as mxTempField6, so both names
-            // set flags on the one entry that gets added.
-            MxFieldInfo mxTempField6 = new MxFieldInfo("USR:NUMBER6");
-            mxTempField6.CanEQ = true;
-            MxFieldInfo mxTempField7 = mxTempField6;
-            mxTempField7.CanNEQ = true;
-            mxTempField7.CanLIKE = true;
-            mxTempField7.CanNLIKE = true;
-            mxTempField7.CanRANGE = true;
-            mxTempField7.CanNRANGE = true;
-            mxTempField7.SupportDateSearchConstant = false;
-            mxTempField7.SupportUserSearchConstant = false;
-            FieldMap.Add("NUMBER6", mxTempField7);
-            MxFieldInfo mxTempField8 = new MxFieldInfo("USR:NUMBER5");
-            mxTempField8.CanEQ = true;
-            mxTempField8.CanNEQ = true;
-            mxTempField8.CanLIKE = true;
-            mxTempField8.CanNLIKE = true;
-            mxTempField8.CanRANGE = true;
-            mxTempField8.CanNRANGE = true;
-            mxTempField8.SupportDateSearchConstant = false;
-            mxTempField8.SupportUserSearchConstant = false;
-            FieldMap.Add("NUMBER5", mxTempField8);
-            MxFieldInfo mxTempField9 = new MxFieldInfo("USR:RECORDTYPESTRING");
-            mxTempField9.CanEQ = true;
-            MxFieldInfo mxTempField10 = mxTempField9;
-            mxTempField10.CanNEQ = true;
-            mxTempField10.CanLIKE = true;
-            mxTempField10.CanNLIKE = true;
-            mxTempField10.CanRANGE = true;
-            mxTempField10.CanNRANGE = true;
-            mxTempField10.SupportDateSearchConstant = false;
-            mxTempField10.SupportUserSearchConstant = false;
-            FieldMap.Add("RECORDTYPESTRING", mxTempField10);
-            MxFieldInfo mxTempField11 = new MxFieldInfo("USR:OWNERSTRING");
-            mxTempField11.CanEQ = true;
-            MxFieldInfo mxTempField12 = mxTempField11;
-            mxTempField12.CanNEQ = true;
-            mxTempField12.CanLIKE = true;
-            mxTempField12.CanNLIKE = true;
-            mxTempField12.CanRANGE = true;
-            mxTempField12.CanNRANGE = true;
-            mxTempField12.SupportDateSearchConstant = false;
-            mxTempField12.SupportUserSearchConstant = true;
-            FieldMap.Add("OWNERSTRING", mxTempField12);
-            MxFieldInfo mxTempField13 = new MxFieldInfo("USR:ASSIGNTOSTRING");
-            mxTempField13.CanEQ = true;
-            MxFieldInfo mxTempField14 = mxTempField13;
-            mxTempField14.CanNEQ = true;
-            mxTempField14.CanLIKE = true;
-            mxTempField14.CanNLIKE = true;
-            mxTempField14.CanRANGE = true;
-            mxTempField14.CanNRANGE = true;
-            mxTempField14.SupportDateSearchConstant = true;
-            mxTempField14.SupportUserSearchConstant = false;
-            FieldMap.Add("ASSIGNTOSTRING", mxTempField14);
-            MxFieldInfo mxTempField15 = new MxFieldInfo("USR:USERNAME8");
-            mxTempField15.CanEQ = true;
-            MxFieldInfo mxTempField16 = mxTempField15;
-            mxTempField16.CanNEQ = true;
-            mxTempField16.CanLIKE = true;
-            mxTempField16.CanNLIKE = true;
-            mxTempField16.CanRANGE = true;
-            mxTempField16.CanNRANGE = true;
-            mxTempField16.SupportDateSearchConstant = false;
-            mxTempField16.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME8", mxTempField16);
-            MxFieldInfo mxTempField17 = new MxFieldInfo("USR:USERNAME7");
-            mxTempField17.CanEQ = true;
-            MxFieldInfo mxTempField18 = mxTempField17;
-            mxTempField18.CanNEQ = true;
-            mxTempField18.CanLIKE = true;
-            mxTempField18.CanNLIKE = true;
-            mxTempField18.CanRANGE = true;
-            mxTempField18.CanNRANGE = true;
-            mxTempField18.SupportDateSearchConstant = false;
-            mxTempField18.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME7", mxTempField18);
-            MxFieldInfo mxTempField19 = new MxFieldInfo("USR:USERNAME6");
-            mxTempField19.CanEQ = true;
-            MxFieldInfo mxTempField20 = mxTempField19;
-            mxTempField20.CanNEQ = true;
-            mxTempField20.CanLIKE = true;
-            mxTempField20.CanNLIKE = true;
-            mxTempField20.CanRANGE = true;
-            mxTempField20.CanNRANGE = true;
-            mxTempField20.SupportDateSearchConstant = false;
-            mxTempField20.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME6", mxTempField20);
-            MxFieldInfo mxTempField21 = new MxFieldInfo("USR:USERNAME5");
-            mxTempField21.CanEQ = true;
-            MxFieldInfo mxTempField22 = mxTempField21;
-            mxTempField22.CanNEQ = true;
-            mxTempField22.CanLIKE = true;
-            mxTempField22.CanNLIKE = true;
-            mxTempField22.CanRANGE = true;
-            mxTempField22.CanNRANGE = true;
-            mxTempField22.SupportDateSearchConstant = false;
-            mxTempField22.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME5", mxTempField22);
-            MxFieldInfo mxTempField23 = new MxFieldInfo("USR:USERNAME4");
-            mxTempField23.CanEQ = true;
-            MxFieldInfo mxTempField24 = mxTempField23;
-            mxTempField24.CanNEQ = true;
-            mxTempField24.CanLIKE = true;
-            mxTempField24.CanNLIKE = true;
-            mxTempField24.CanRANGE = true;
-            mxTempField24.CanNRANGE = true;
-            mxTempField24.SupportDateSearchConstant = false;
-            mxTempField24.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME4", mxTempField24);
-            MxFieldInfo mxTempField25 = new MxFieldInfo("USR:USERNAME3");
-            mxTempField25.CanEQ = true;
-            MxFieldInfo mxTempField26 = mxTempField25;
-            mxTempField26.CanNEQ = true;
-            mxTempField26.CanLIKE = true;
-            mxTempField26.CanNLIKE = true;
-            mxTempField26.CanRANGE = true;
-            mxTempField26.CanNRANGE = true;
-            mxTempField26.SupportDateSearchConstant = false;
-            mxTempField26.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME3", mxTempField26);
-            MxFieldInfo mxTempField27 = new MxFieldInfo("USR:USERNAME2");
-            mxTempField27.CanEQ = true;
-            MxFieldInfo mxTempField28 = mxTempField27;
-            mxTempField28.CanNEQ = true;
-            mxTempField28.CanLIKE = true;
-            mxTempField28.CanNLIKE = true;
-            mxTempField28.CanRANGE = true;
-            mxTempField28.CanNRANGE = true;
-            mxTempField28.SupportDateSearchConstant = false;
-            mxTempField28.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME2", mxTempField28);
-            MxFieldInfo mxTempField29 = new MxFieldInfo("USR:USERNAME1");
-            mxTempField29.CanEQ = true;
-            MxFieldInfo mxTempField30 = mxTempField29;
-            mxTempField30.CanNEQ = true;
-            mxTempField30.CanLIKE = true;
-            mxTempField30.CanNLIKE = true;
-            mxTempField30.CanRANGE = true;
-            mxTempField30.CanNRANGE = true;
-            mxTempField30.SupportDateSearchConstant = false;
-            mxTempField30.SupportUserSearchConstant = false;
-            FieldMap.Add("USERNAME1", mxTempField30);
+            MxFieldInfo number6Field = new MxFieldInfo("USR:NUMBER6");
+            number6Field.CanEQ = true;
+            number6Field.CanNEQ = true;
+            number6Field.CanLIKE = true;
+            number6Field.CanNLIKE = true;
+            number6Field.CanRANGE = true;
+            number6Field.CanNRANGE = true;
+            number6Field.SupportDateSearchConstant = false;
+            number6Field.SupportUserSearchConstant = false;
+            FieldMap.Add("NUMBER6", number6Field);
+            MxFieldInfo number5Field = new MxFieldInfo("USR:NUMBER5");
+            number5Field.CanEQ = true;
+            number5Field.CanNEQ = true;
+            number5Field.CanLIKE = true;
+            number5Field.CanNLIKE = true;
+            number5Field.CanRANGE = true;
+            number5Field.CanNRANGE = true;
+            number5Field.SupportDateSearchConstant = false;
+            number5Field.SupportUserSearchConstant = false;
+            FieldMap.Add("NUMBER5", number5Field);
+            MxFieldInfo recordTypeStringField = new MxFieldInfo("USR:RECORDTYPESTRING");
+            recordTypeStringField.CanEQ = true;
+            recordTypeStringField.CanNEQ = true;
+            recordTypeStringField.CanLIKE = true;
+            recordTypeStringField.CanNLIKE = true;
+            recordTypeStringField.CanRANGE = true;
+            recordTypeStringField.CanNRANGE = true;
+            recordTypeStringField.SupportDateSearchConstant = false;
+            recordTypeStringField.SupportUserSearchConstant = false;
+            FieldMap.Add("RECORDTYPESTRING", recordTypeStringField);
+            MxFieldInfo ownerStringField = new MxFieldInfo("USR:OWNERSTRING");
+            ownerStringField.CanEQ = true;
+            ownerStringField.CanNEQ = true;
+            ownerStringField.CanLIKE = true;
+            ownerStringField.CanNLIKE = true;
+            ownerStringField.CanRANGE = true;
+            ownerStringField.CanNRANGE = true;
+            ownerStringField.SupportDateSearchConstant = false;
+            ownerStringField.SupportUserSearchConstant = true;
+            FieldMap.Add("OWNERSTRING", ownerStringField);
+            MxFieldInfo assignToStringField = new MxFieldInfo("USR:ASSIGNTOSTRING");
+            assignToStringField.CanEQ = true;
+            assignToStringField.CanNEQ = true;
+            assignToStringField.CanLIKE = true;
+            assignToStringField.CanNLIKE = true;
+            assignToStringField.CanRANGE = true;
+            assignToStringField.CanNRANGE = true;
+            assignToStringField.SupportDateSearchConstant = true;
+            assignToStringField.SupportUserSearchConstant = false;
+            FieldMap.Add("ASSIGNTOSTRING", assignToStringField);
+            MxFieldInfo userName8Field = new MxFieldInfo("USR:USERNAME8");
+            userName8Field.CanEQ = true;
+            userName8Field.CanNEQ = true;
+            userName8Field.CanLIKE = true;
+            userName8Field.CanNLIKE = true;
+            userName8Field.CanRANGE = true;
+            userName8Field.CanNRANGE = true;
+            userName8Field.SupportDateSearchConstant = false;
+            userName8Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME8", userName8Field);
+            MxFieldInfo userName7Field = new MxFieldInfo("USR:USERNAME7");
+            userName7Field.CanEQ = true;
+            userName7Field.CanNEQ = true;
+            userName7Field.CanLIKE = true;
+            userName7Field.CanNLIKE = true;
+            userName7Field.CanRANGE = true;
+            userName7Field.CanNRANGE = true;
+            userName7Field.SupportDateSearchConstant = false;
+            userName7Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME7", userName7Field);
+            MxFieldInfo userName6Field = new MxFieldInfo("USR:USERNAME6");
+            userName6Field.CanEQ = true;
+            userName6Field.CanNEQ = true;
+            userName6Field.CanLIKE = true;
+            userName6Field.CanNLIKE = true;
+            userName6Field.CanRANGE = true;
+            userName6Field.CanNRANGE = true;
+            userName6Field.SupportDateSearchConstant = false;
+            userName6Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME6", userName6Field);
+            MxFieldInfo userName5Field = new MxFieldInfo("USR:USERNAME5");
+            userName5Field.CanEQ = true;
+            userName5Field.CanNEQ = true;
+            userName5Field.CanLIKE = true;
+            userName5Field.CanNLIKE = true;
+            userName5Field.CanRANGE = true;
+            userName5Field.CanNRANGE = true;
+            userName5Field.SupportDateSearchConstant = false;
+            userName5Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME5", userName5Field);
+            MxFieldInfo userName4Field = new MxFieldInfo("USR:USERNAME4");
+            userName4Field.CanEQ = true;
+            userName4Field.CanNEQ = true;
+            userName4Field.CanLIKE = true;
+            userName4Field.CanNLIKE = true;
+            userName4Field.CanRANGE = true;
+            userName4Field.CanNRANGE = true;
+            userName4Field.SupportDateSearchConstant = false;
+            userName4Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME4", userName4Field);
+            MxFieldInfo userName3Field = new MxFieldInfo("USR:USERNAME3");
+            userName3Field.CanEQ = true;
+            userName3Field.CanNEQ = true;
+            userName3Field.CanLIKE = true;
+            userName3Field.CanNLIKE = true;
+            userName3Field.CanRANGE = true;
+            userName3Field.CanNRANGE = true;
+            userName3Field.SupportDateSearchConstant = false;
+            userName3Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME3", userName3Field);
+            MxFieldInfo userName2Field = new MxFieldInfo("USR:USERNAME2");
+            userName2Field.CanEQ = true;
+            userName2Field.CanNEQ = true;
+            userName2Field.CanLIKE = true;
+            userName2Field.CanNLIKE = true;
+            userName2Field.CanRANGE = true;
+            userName2Field.CanNRANGE = true;
+            userName2Field.SupportDateSearchConstant = false;
+            userName2Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME2", userName2Field);
+            MxFieldInfo userName1Field = new MxFieldInfo("USR:USERNAME1");
+            userName1Field.CanEQ = true;
+            userName1Field.CanNEQ = true;
+            userName1Field.CanLIKE = true;
+            userName1Field.CanNLIKE = true;
+            userName1Field.CanRANGE = true;
+            userName1Field.CanNRANGE = true;
+            userName1Field.SupportDateSearchConstant = false;
+            userName1Field.SupportUserSearchConstant = false;
+            FieldMap.Add("USERNAME1", userName1Field);
             // CanNEQ is never set for this field, so it keeps whatever default MxFieldInfo gives
             // it, unlike the other entries.
-            MxFieldInfo mxFieldInfo31 = new MxFieldInfo("USR:TEXTNOTESDATA")
+            MxFieldInfo textNotesDataField = new MxFieldInfo("USR:TEXTNOTESDATA")
             {
                 CanEQ = true,
                 CanLIKE = true,
@@ -302,8 +288,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = true
             };
-            FieldMap.Add("TEXTNOTESDATA", mxFieldInfo31);
-            MxFieldInfo mxFieldInfo32 = new MxFieldInfo("USR:NUMBER8")
+            FieldMap.Add("TEXTNOTESDATA", textNotesDataField);
+            MxFieldInfo number8Field = new MxFieldInfo("USR:NUMBER8")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -314,8 +300,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("NUMBER8", mxFieldInfo32);
-            MxFieldInfo mxFieldInfo33 = new MxFieldInfo("USR:NUMBER7")
+            FieldMap.Add("NUMBER8", number8Field);
+            MxFieldInfo number7Field = new MxFieldInfo("USR:NUMBER7")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -326,8 +312,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("NUMBER7", mxFieldInfo33);
-            MxFieldInfo mxFieldInfo34 = new MxFieldInfo("USR:NUMBER4")
+            FieldMap.Add("NUMBER7", number7Field);
+            MxFieldInfo number4Field = new MxFieldInfo("USR:NUMBER4")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -338,8 +324,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("NUMBER4", mxFieldInfo34);
-            MxFieldInfo mxFieldInfo35 = new MxFieldInfo("USR:NUMBER3")
+            FieldMap.Add("NUMBER4", number4Field);
+            MxFieldInfo number3Field = new MxFieldInfo("USR:NUMBER3")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -350,8 +336,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("NUMBER3", mxFieldInfo35);
-            MxFieldInfo mxFieldInfo36 = new MxFieldInfo("USR:NUMBER2")
+            FieldMap.Add("NUMBER3", number3Field);
+            MxFieldInfo number2Field = new MxFieldInfo("USR:NUMBER2")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -362,8 +348,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("NUMBER2", mxFieldInfo36);
-            MxFieldInfo mxFieldInfo37 = new MxFieldInfo("USR:NUMBER1")
+            FieldMap.Add("NUMBER2", number2Field);
+            MxFieldInfo number1Field = new MxFieldInfo("USR:NUMBER1")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -374,8 +360,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("NUMBER1", mxFieldInfo37);
-            MxFieldInfo mxFieldInfo38 = new MxFieldInfo("USR:CUSTOMNUMBER")
+            FieldMap.Add("NUMBER1", number1Field);
+            MxFieldInfo customNumberField = new MxFieldInfo("USR:CUSTOMNUMBER")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -386,8 +372,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMNUMBER", mxFieldInfo38);
-            MxFieldInfo mxFieldInfo39 = new MxFieldInfo("USR:CURRENCY4")
+            FieldMap.Add("CUSTOMNUMBER", customNumberField);
+            MxFieldInfo currency4Field = new MxFieldInfo("USR:CURRENCY4")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -398,8 +384,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CURRENCY4", mxFieldInfo39);
-            MxFieldInfo mxFieldInfo40 = new MxFieldInfo("USR:CURRENCY3")
+            FieldMap.Add("CURRENCY4", currency4Field);
+            MxFieldInfo currency3Field = new MxFieldInfo("USR:CURRENCY3")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -410,8 +396,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CURRENCY3", mxFieldInfo40);
-            MxFieldInfo mxFieldInfo41 = new MxFieldInfo("USR:CURRENCY2")
+            FieldMap.Add("CURRENCY3", currency3Field);
+            MxFieldInfo currency2Field = new MxFieldInfo("USR:CURRENCY2")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -422,8 +408,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CURRENCY2", mxFieldInfo41);
-            MxFieldInfo mxFieldInfo42 = new MxFieldInfo("USR:CURRENCY1")
+            FieldMap.Add("CURRENCY2", currency2Field);
+            MxFieldInfo currency1Field = new MxFieldInfo("USR:CURRENCY1")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -434,8 +420,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CURRENCY1", mxFieldInfo42);
-            MxFieldInfo mxFieldInfo43 = new MxFieldInfo("USR:DATE6")
+            FieldMap.Add("CURRENCY1", currency1Field);
+            MxFieldInfo date6Field = new MxFieldInfo("USR:DATE6")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -446,8 +432,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("DATE6", mxFieldInfo43);
-            MxFieldInfo mxFieldInfo44 = new MxFieldInfo("USR:DATE5")
+            FieldMap.Add("DATE6", date6Field);
+            MxFieldInfo date5Field = new MxFieldInfo("USR:DATE5")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -458,8 +444,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("DATE5", mxFieldInfo44);
-            MxFieldInfo mxFieldInfo45 = new MxFieldInfo("USR:DATE4")
+            FieldMap.Add("DATE5", date5Field);
+            MxFieldInfo date4Field = new MxFieldInfo("USR:DATE4")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -470,8 +456,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("DATE4", mxFieldInfo45);
-            MxFieldInfo mxFieldInfo46 = new MxFieldInfo("USR:DATE3")
+            FieldMap.Add("DATE4", date4Field);
+            MxFieldInfo date3Field = new MxFieldInfo("USR:DATE3")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -482,8 +468,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("DATE3", mxFieldInfo46);
-            MxFieldInfo mxFieldInfo47 = new MxFieldInfo("USR:DATE2")
+            FieldMap.Add("DATE3", date3Field);
+            MxFieldInfo date2Field = new MxFieldInfo("USR:DATE2")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -494,8 +480,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("DATE2", mxFieldInfo47);
-            MxFieldInfo mxFieldInfo48 = new MxFieldInfo("USR:DATE1")
+            FieldMap.Add("DATE2", date2Field);
+            MxFieldInfo date1Field = new MxFieldInfo("USR:DATE1")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -506,8 +492,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("DATE1", mxFieldInfo48);
-            MxFieldInfo mxFieldInfo49 = new MxFieldInfo("USR:VCUSTOMTEXT6")
+            FieldMap.Add("DATE1", date1Field);
+            MxFieldInfo vCustomText6Field = new MxFieldInfo("USR:VCUSTOMTEXT6")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -518,8 +504,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("VCUSTOMTEXT6", mxFieldInfo49);
-            MxFieldInfo mxFieldInfo50 = new MxFieldInfo("USR:VCUSTOMTEXT5")
+            FieldMap.Add("VCUSTOMTEXT6", vCustomText6Field);
+            MxFieldInfo vCustomText5Field = new MxFieldInfo("USR:VCUSTOMTEXT5")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -530,8 +516,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("VCUSTOMTEXT5", mxFieldInfo50);
-            MxFieldInfo mxFieldInfo51 = new MxFieldInfo("USR:VCUSTOMTEXT4")
+            FieldMap.Add("VCUSTOMTEXT5", vCustomText5Field);
+            MxFieldInfo vCustomText4Field = new MxFieldInfo("USR:VCUSTOMTEXT4")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -542,8 +528,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("VCUSTOMTEXT4", mxFieldInfo51);
-            MxFieldInfo mxFieldInfo52 = new MxFieldInfo("USR:VCUSTOMTEXT3")
+            FieldMap.Add("VCUSTOMTEXT4", vCustomText4Field);
+            MxFieldInfo vCustomText3Field = new MxFieldInfo("USR:VCUSTOMTEXT3")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -554,8 +540,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("VCUSTOMTEXT3", mxFieldInfo52);
-            MxFieldInfo mxFieldInfo53 = new MxFieldInfo("USR:VCUSTOMTEXT2")
+            FieldMap.Add("VCUSTOMTEXT3", vCustomText3Field);
+            MxFieldInfo vCustomText2Field = new MxFieldInfo("USR:VCUSTOMTEXT2")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -566,8 +552,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("VCUSTOMTEXT2", mxFieldInfo53);
-            MxFieldInfo mxFieldInfo54 = new MxFieldInfo("USR:VCUSTOMTEXT1")
+            FieldMap.Add("VCUSTOMTEXT2", vCustomText2Field);
+            MxFieldInfo vCustomText1Field = new MxFieldInfo("USR:VCUSTOMTEXT1")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -578,8 +564,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("VCUSTOMTEXT1", mxFieldInfo54);
-            MxFieldInfo mxFieldInfo55 = new MxFieldInfo("USR:CUSTOMTEXT16")
+            FieldMap.Add("VCUSTOMTEXT1", vCustomText1Field);
+            MxFieldInfo customText16Field = new MxFieldInfo("USR:CUSTOMTEXT16")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -590,8 +576,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT16", mxFieldInfo55);
-            MxFieldInfo mxFieldInfo56 = new MxFieldInfo("USR:CUSTOMTEXT15")
+            FieldMap.Add("CUSTOMTEXT16", customText16Field);
+            MxFieldInfo customText15Field = new MxFieldInfo("USR:CUSTOMTEXT15")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -602,8 +588,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT15", mxFieldInfo56);
-            MxFieldInfo mxFieldInfo57 = new MxFieldInfo("USR:CUSTOMTEXT14")
+            FieldMap.Add("CUSTOMTEXT15", customText15Field);
+            MxFieldInfo customText14Field = new MxFieldInfo("USR:CUSTOMTEXT14")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -614,8 +600,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT14", mxFieldInfo57);
-            MxFieldInfo mxFieldInfo58 = new MxFieldInfo("USR:CUSTOMTEXT13")
+            FieldMap.Add("CUSTOMTEXT14", customText14Field);
+            MxFieldInfo customText13Field = new MxFieldInfo("USR:CUSTOMTEXT13")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -626,8 +612,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT13", mxFieldInfo58);
-            MxFieldInfo mxFieldInfo59 = new MxFieldInfo("USR:CUSTOMTEXT12")
+            FieldMap.Add("CUSTOMTEXT13", customText13Field);
+            MxFieldInfo customText12Field = new MxFieldInfo("USR:CUSTOMTEXT12")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -638,8 +624,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT12", mxFieldInfo59);
-            MxFieldInfo mxFieldInfo60 = new MxFieldInfo("USR:CUSTOMTEXT11")
+            FieldMap.Add("CUSTOMTEXT12", customText12Field);
+            MxFieldInfo customText11Field = new MxFieldInfo("USR:CUSTOMTEXT11")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -650,8 +636,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT11", mxFieldInfo60);
-            MxFieldInfo mxFieldInfo61 = new MxFieldInfo("USR:CUSTOMTEXT10")
+            FieldMap.Add("CUSTOMTEXT11", customText11Field);
+            MxFieldInfo customText10Field = new MxFieldInfo("USR:CUSTOMTEXT10")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -662,8 +648,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT10", mxFieldInfo61);
-            MxFieldInfo mxFieldInfo62 = new MxFieldInfo("USR:CUSTOMTEXT9")
+            FieldMap.Add("CUSTOMTEXT10", customText10Field);
+            MxFieldInfo customText9Field = new MxFieldInfo("USR:CUSTOMTEXT9")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -674,8 +660,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT9", mxFieldInfo62);
-            MxFieldInfo mxFieldInfo63 = new MxFieldInfo("USR:CUSTOMTEXT8")
+            FieldMap.Add("CUSTOMTEXT9", customText9Field);
+            MxFieldInfo customText8Field = new MxFieldInfo("USR:CUSTOMTEXT8")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -686,8 +672,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT8", mxFieldInfo63);
-            MxFieldInfo mxFieldInfo64 = new MxFieldInfo("USR:CUSTOMTEXT7")
+            FieldMap.Add("CUSTOMTEXT8", customText8Field);
+            MxFieldInfo customText7Field = new MxFieldInfo("USR:CUSTOMTEXT7")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -698,8 +684,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT7", mxFieldInfo64);
-            MxFieldInfo mxFieldInfo65 = new MxFieldInfo("USR:CUSTOMTEXT6")
+            FieldMap.Add("CUSTOMTEXT7", customText7Field);
+            MxFieldInfo customText6Field = new MxFieldInfo("USR:CUSTOMTEXT6")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -710,8 +696,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT6", mxFieldInfo65);
-            MxFieldInfo mxFieldInfo66 = new MxFieldInfo("USR:CUSTOMTEXT5")
+            FieldMap.Add("CUSTOMTEXT6", customText6Field);
+            MxFieldInfo customText5Field = new MxFieldInfo("USR:CUSTOMTEXT5")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -722,8 +708,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT5", mxFieldInfo66);
-            MxFieldInfo mxFieldInfo67 = new MxFieldInfo("USR:CUSTOMTEXT4")
+            FieldMap.Add("CUSTOMTEXT5", customText5Field);
+            MxFieldInfo customText4Field = new MxFieldInfo("USR:CUSTOMTEXT4")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -734,8 +720,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT4", mxFieldInfo67);
-            MxFieldInfo mxFieldInfo68 = new MxFieldInfo("USR:CUSTOMTEXT3")
+            FieldMap.Add("CUSTOMTEXT4", customText4Field);
+            MxFieldInfo customText3Field = new MxFieldInfo("USR:CUSTOMTEXT3")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -746,8 +732,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT3", mxFieldInfo68);
-            MxFieldInfo mxFieldInfo69 = new MxFieldInfo("USR:CUSTOMTEXT2")
+            FieldMap.Add("CUSTOMTEXT3", customText3Field);
+            MxFieldInfo customText2Field = new MxFieldInfo("USR:CUSTOMTEXT2")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -758,8 +744,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT2", mxFieldInfo69);
-            MxFieldInfo mxFieldInfo70 = new MxFieldInfo("USR:CUSTOMTEXT1")
+            FieldMap.Add("CUSTOMTEXT2", customText2Field);
+            MxFieldInfo customText1Field = new MxFieldInfo("USR:CUSTOMTEXT1")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -770,8 +756,8 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = false
             };
-            FieldMap.Add("CUSTOMTEXT1", mxFieldInfo70);
-            MxFieldInfo mxFieldInfo71 = new MxFieldInfo("USR:CLIENTSTRING")
+            FieldMap.Add("CUSTOMTEXT1", customText1Field);
+            MxFieldInfo clientStringField = new MxFieldInfo("USR:CLIENTSTRING")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -782,10 +768,10 @@ namespace Valraria.Data
                 SupportDateSearchConstant = false,
                 SupportUserSearchConstant = true
             };
-            FieldMap.Add("CLIENTSTRING", mxFieldInfo71);
+            FieldMap.Add("CLIENTSTRING", clientStringField);
             // The two Support*SearchConstant flags are never set here, so they keep the
             // MxFieldInfo defaults.
-            MxFieldInfo mxFieldInfo72 = new MxFieldInfo("USR:PHONE")
+            MxFieldInfo phoneField = new MxFieldInfo("USR:PHONE")
             {
                 CanEQ = true,
                 CanNEQ = true,
@@ -794,7 +780,7 @@ namespace Valraria.Data
                 CanRANGE = true,
                 CanNRANGE = true
             };
-            FieldMap.Add("PHONE", mxFieldInfo72);
+            FieldMap.Add("PHONE", phoneField);
         }
 
         /// <summary>
