@@ -17,7 +17,7 @@ namespace Valraria.Data
 
 
         /// <summary>
-        /// If InitString throws, flag stays false and the finally block disposes the base before
+        /// If InitString throws, bConstructed stays false and the finally block disposes the base before
         /// the exception leaves the constructor. A half-built instance then holds nothing open.
         /// </summary>
         public ConfigSettingSearchString(BridaTix.IMaHost pMaHost, String sLoginString, String s)
