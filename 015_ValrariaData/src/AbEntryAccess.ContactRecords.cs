@@ -86,9 +86,8 @@ namespace Valraria.Data
             }
             List<string> accountManagers = ReadAccountManagers(entry.m_key.ToString());
             // This test is reached only when the stored account manager is the key built from
-            // lookup 25254. It looks up the logged-in user for m_vUSR in the entry's own list of
-            // account managers.
-            return accountManagers.Contains(GetLoggedInUser(this.m_sLoginString).m_key.ToString());
+            // lookup 25254. It looks up the given user in the entry's own list of account managers.
+            return accountManagers.Contains(user.m_key.ToString());
         }
 
         // Reads the current user's setting values; the integer setting is passed back in nValue.

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Valraria.Data;
 using Xunit;
 
@@ -18,6 +19,28 @@ namespace Valraria.Data.Tests
             var stored = Table("RowLevelRights").Rows.Where(r => Equals(r["Master_Sequence_Number"], 4101))
                 .Select(r => r["Owner_Id"] + "=" + r["Rights"]).OrderBy(s => s);
             Assert.Equal(new[] { "ANN=2", "JDOE=1" }, stored);
+        }
+
+        [Fact]
+        public void AbEntryAccess_AnEntryOfSeveralManagersIsOpenToTheGivenUserAmongThem()
+        {
+            Table("Account").Add(new { Client_Id = "AM4105", Contact_Number = 0, Assigned_To = MxMa.USER_NAME_SYSTEM, Data_Machine_Id = 1, Sequence_Number = 4105 });
+            Table("RowLevelRights").Add(new { Master_Table_Id = 1001, Master_Data_Machine_Id = 1, Master_Sequence_Number = 4105, Owner_Id = "JDOE" });
+            Individual entry = new Individual();
+            entry.ClientId.Value = "AM4105";
+            entry.BuildKey();
+            entry.AccountManager.m_sValue = User.MakeKey(StringLookup.GetString(25254));
+            User admin = new User(), manager = new User();
+            admin.UserId.Value = "ADMIN";
+            admin.UpdateKey();
+            manager.UserId.Value = "JDOE";
+            manager.UpdateKey();
+            AbEntryAccess access = Master.CreateAbEntryAccess(Login);
+            // The session's user is ADMIN; JDOE, one of the entry's managers, is the user checked.
+            access.SetCurrentUser(admin);
+
+            MethodInfo check = typeof(AbEntryAccess).GetMethod("CanUserAccessEntry", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)check.Invoke(access, new object[] { manager, entry }));
         }
 
         [Fact]
