@@ -26,10 +26,9 @@ internal class FavoriteListFilterBuilder : QueryBuilderBase {
         if (clause != null)
             listTerms.Add(ToSql(clause));
 
-        // The current user id is passed through QualifyColumnName here, unlike FavoriteListBase,
-        // which formats it with quote doubling.
+        // The current user's filter, formatted with quote doubling as FavoriteListBase does.
         if (!this.Context.ImGod)
-            listTerms.Add(QualifyColumnName(Context.CurrentUserId));
+            listTerms.Add(FormatUserFilter(Context.CurrentUserId));
 
         if (listTerms.Count == 0)
             return "";

@@ -211,7 +211,7 @@ internal class FieldQueryBuilder : QueryBuilderBase
         // see rows they are allowed to see.
         if (!Context.ImGod)
         {
-            cs.Add(QualifyColumnName(Context.CurrentUserId));
+            cs.Add(FormatUserFilter(Context.CurrentUserId));
         }
 
         // The fixed conditions come first and the caller's clause, when present, is added after

@@ -117,7 +117,7 @@ internal class KeyFieldListQueryBuilder : QueryBuilderBase
         // Users with full rights skip the per-user filter. Everyone else sees only rows that the
         // current user id qualifies for.
         if (!Context.ImGod)  //Insert security clause unless I'm God
-            s.Add(QualifyColumnName(Context.CurrentUserId));
+            s.Add(FormatUserFilter(Context.CurrentUserId));
 
         return SqlClauseBuilder.JoinNonEmpty(" AND ", s);
     }

@@ -195,10 +195,11 @@ internal abstract class QueryBuilderBase : SqlClauseBuilder
     }
 
     // ----------------------------------------------------------------------------------------------------
-    protected string QualifyColumnName(string l)
+    protected string FormatUserFilter(string l)
     {
-        // The column name is qualified with the alias, or the table name when no alias is set (the
-        // default alias is "T"), so it stays unambiguous when other tables are joined.
-        return string.Format(StringTableLoader.GetString(108323), this.ClauseContext.AliasOrName, l);
+        // The filter that limits rows to those the user may see, on the alias or the table name
+        // when no alias is set. Single quotes in the user id are doubled, as in FavoriteListBase's
+        // filter of the same format; a null id formats as empty.
+        return string.Format(StringTableLoader.GetString(108323), this.ClauseContext.AliasOrName, l?.Replace("'", "''"));
     }
 }
