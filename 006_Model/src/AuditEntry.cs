@@ -594,13 +594,14 @@ internal abstract class AuditEntry
 
     protected void ApplyStringEnum(StringEnumField target, MxListEnumBase<string> source)
     {
-        // A missing or empty source clears the target. Otherwise items are added without clearing
-        // first, so existing items stay.
+        // A missing or empty source clears the target. Otherwise the target is cleared and takes
+        // the source's items, so no earlier item stays.
         if (source == null || !source.HasValue)
         {
             target.Clear();
             return;
         }
+        target.Clear();
         foreach (string item in source)
         {
             // A null item becomes an empty key, so it is not skipped.

@@ -1,0 +1,40 @@
+using System.Linq;
+using Valraria.Model;
+using Xunit;
+
+namespace Valraria.Model.Tests
+{
+    /// <summary>Values that an audit entry puts into an object's fields.</summary>
+    public class ModelDataFixTests : OnContext
+    {
+        [Fact]
+        public void AuditEntry_ListFieldTakesOnlyTheAuditedItems()
+        {
+            var field = new StringEnumField(new StringEnumSchema(Context, new FieldCode("Colour")));
+            field.Add(new StringItemKey("1"));
+            var audited = new MxListEnumBase<string>();
+            audited.Add("2");
+
+            new ListAuditEntry(Context).Apply(field, audited);
+
+            Assert.Equal(new[] { "2" }, field.Select(k => k.Value).ToArray());
+        }
+
+        private sealed class ListAuditEntry : AuditEntry
+        {
+            public ListAuditEntry(IAccessContext context) : base(context) { }
+
+            public void Apply(IValue target, IValue audited)
+            {
+                ApplyValueChange(target, "Colour", new ValuePair<IValue>(null, audited), true);
+            }
+
+            public override void ApplyCreated(Mutable target, IScope scope) { }
+            public override void ApplyModified(Mutable target, IScope scope) { }
+            public override void Populate(Mutable target, IScope scope) { }
+            public override void Populate(IObject target, MxObjectSchema schema, IScope scope) { }
+            public override void ReadRecord(global::AuditLogEntry record) { }
+            public override int NextIndex(ref int index) { return 0; }
+        }
+    }
+}
