@@ -77,8 +77,8 @@ internal class CalendarLegendWriter : CalendarLegendAccessBase, ICalendarLegendA
     }
 
     /// <summary>
-    /// Always returns Ok, even when no row matches the key. The loaded object is assigned only to
-    /// the local parameter, so the caller's item is left unchanged.
+    /// Loads the row with the key into the caller's item and returns Ok, or returns ObjectNotFound
+    /// when no row matches the key.
     /// </summary>
     public ErrorCode Read(ICalendarLegendObject item, IScope scope, CalendarLegendKey key)
     {
@@ -100,12 +100,13 @@ internal class CalendarLegendWriter : CalendarLegendAccessBase, ICalendarLegendA
             {
                 if (dr.HasRows && dr.Read())
                 {
-                    item = LoadFromRecord(item.Schema.CreateObject<CalendarLegendObject>(), scope, dr, 0);
+                    LoadFromRecord((CalendarLegendObject)item, scope, dr, 0);
+                    return ErrorCode.Ok;
                 }
             }
         }
 
-        return ErrorCode.Ok;
+        return ErrorCode.ObjectNotFound;
     }
 
     public Boolean ReadByClause(ICalendarLegendObject obj, IScope scope, Clause subclause)
