@@ -156,6 +156,8 @@ internal class DocumentAccessor : DocumentAccessBase, IDocumentAccess, IAccess, 
             throw new ObjectValidationException(ErrorCode.UpdateValidationFail, (MxFieldSchema)o.Schema, paramName, (MxKey)o.Key);
         if (!this.LoadReadableDocument(o.Key.Value, o))
             throw new ObjectNotFoundException((MxFieldSchema)o.Schema, (MxKey)o.Key);
+        if (!this.accessContext.Security.DocumentSecHandler.CanUpdate(this.currentDocument.GetSecDescriptor()))
+            throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, (MxFieldSchema)o.Schema, (MxKey)o.Key);
         this.CopyObjectToDocument(o, scope, this.currentDocument);
         if (!this.accessContext.Security.DocumentSecHandler.CanUpdate(this.currentDocument.GetSecDescriptor()))
             throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, (MxFieldSchema)o.Schema, (MxKey)o.Key);
