@@ -245,6 +245,9 @@ internal class EmailMessageAccess: EmailMessageAccessBase, IEmailMessageAccess
 			throw new InvalidKeyException(o.Schema, null);
 		#endregion
 		
+		EmailMessageSecHandler msh = new EmailMessageSecHandler(this.securityContext);
+		if (!msh.CanUpdate()) { throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, o.Schema); }
+		
 		// The stored row is read outside the transaction and serves both as the base of the new
 		// values and as the comparison for change detection.
 		object[] storedValues = LoadRecordValues(o.Schema, o.Key);
