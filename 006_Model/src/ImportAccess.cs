@@ -154,8 +154,7 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
     }
 
     /// <summary>
-    /// Needs a non-null object with a set key. Unlike Create and Delete, there is no permission
-    /// check here.
+    /// Needs a non-null object with a set key, and the update permission.
     /// </summary>
     public bool Update(IImportObject o, IScope scope)
     {
@@ -166,6 +165,11 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
         if (false == o.Key.HasValue)
         {
             throw new InvalidKeyException(o.Schema, null);
+        }
+        ImportSecHandler handler = new ImportSecHandler(this.SecurityContext);
+        if (false == handler.CanUpdate())
+        {
+            throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, o.Schema);
         }
         // The current row is loaded before the lock is taken. A change made by another writer
         // between this read and the update is not seen in the comparison.
@@ -290,7 +294,7 @@ internal class ImportAccess : ImportAccessBase, IImportAccess
     }
 
     /// <summary>
-    /// Must be called before Create or Delete, or their permission checks run with a null context.
+    /// Must be called before Create, Update or Delete, or their permission checks run with a null context.
     /// </summary>
     public void SetSecurity(ISecContext sctx)
     {
