@@ -164,6 +164,10 @@ internal class NotificationSetupStore : NotificationSetupLoader, INotificationSe
 		if (!o.Key.HasValue)
 			throw new InvalidKeyException(o.Schema, null);
 
+		var NotificationSetupSecHandler = new Security.NotificationSetupSecHandler(securityContext);
+		if (!NotificationSetupSecHandler.CanUpdate())
+			throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, o.Schema);
+
 		// The current row is read outside the lock and transaction, so it can be stale by the time
 		// the update runs.
 		oldVal = LoadValues(o.Schema, o.Key);
