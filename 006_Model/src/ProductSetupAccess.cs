@@ -161,6 +161,11 @@ using Valraria.Model.Security;
         throw new InvalidKeyException(o.Schema, (String) null);
       }
 
+      ProductSetupSecHandler mh = new ProductSetupSecHandler (securityContext);
+      if (!mh.CanUpdate ()) {
+        throw new MxAccessDeniedException (ErrorCode.UpdateAccessDenied, o.Schema);
+      }
+
       object[] oParms = FetchRowValues (o.Schema, o.Key);
 
       using (var wis = new AccessBase.ProcessLock (Connection, GetType ().FullName)) {
