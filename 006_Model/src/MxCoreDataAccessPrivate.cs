@@ -456,6 +456,10 @@ internal class ProductAccess : ProductAccessBase, IProductAccess
 		if (!o.Key.HasValue)
 			throw new InvalidKeyException(o.Schema, null);
 
+		ProductSecHandler sec = new ProductSecHandler(securityContext);
+		if (!sec.CanUpdate())
+			throw new MxAccessDeniedException(ErrorCode.UpdateAccessDenied, o.Schema);
+
 		// A null read means the record could not be seen, which is reported as denied update
 		// access.
 		var fields = ReadValues(o.Schema, o.Key);
