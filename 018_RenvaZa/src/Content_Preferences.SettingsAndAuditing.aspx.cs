@@ -439,8 +439,12 @@ public partial class Content_Preferences
     [WebMethod]
     public static string  btnTestSMTPConnetion(string SmtpServerName, int Port, string UserName, string Password, string UseSSL, string From, string To)
     {
-        //To get the password from Session 
-        if (Password.CompareTo("78ur76114j9") == 0)
+        if (Valraria.Web.ValrariaSession.AbMaster == null || HttpContext.Current.Session["loginString"] == null) // as the page's load step requires
+            throw new SessionExpiredException();
+
+        //To get the password from Session, only for the server it is stored for
+        if (Password.CompareTo("78ur76114j9") == 0 &&
+            String.Equals(SmtpServerName, HttpContext.Current.Session[SMTPServerPasswordHost] as string, StringComparison.OrdinalIgnoreCase))
         {
             Password = HttpContext.Current.Session[SMTPServerPassword].ToString();
         }

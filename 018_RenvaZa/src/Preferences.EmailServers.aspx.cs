@@ -198,10 +198,13 @@ public partial class Content_Preferences : MaxAdminContentPage
                 AuServConfirmPassword.Attributes.Add("value", "");
             }
 
-            // The password is put in the session only once per session. A later page load does not
-            // refresh it, even after a new password has been saved.
+            // The password, with the server it is stored for, is put in the session only once per
+            // session. A later page load does not refresh it, even after a new password has been saved.
             if (Session[SMTPServerPassword] == null)
+            {
                 Session[SMTPServerPassword] = emailPassword;
+                Session[SMTPServerPasswordHost] = smtpServer;
+            }
         }
 
         AuServTls2.Checked = requiresTLS == 1 ? true : false;
@@ -371,10 +374,13 @@ public partial class Content_Preferences : MaxAdminContentPage
                 AuServConfirmPassword.Attributes.Add("value", "");
             }
 
-            // The password is put in the session only once per session. A later page load does not
-            // refresh it, even after a new password has been saved.
+            // The password, with the server it is stored for, is put in the session only once per
+            // session. A later page load does not refresh it, even after a new password has been saved.
             if (Session[SMTPServerPassword] == null)
+            {
                 Session[SMTPServerPassword] = emailPassword;
+                Session[SMTPServerPasswordHost] = smtpServer;
+            }
         }
 
         AuServTls2.Checked = requiresTLS == 1 ? true : false;

@@ -113,6 +113,10 @@ public partial class Content_Preferences : RenvaZa.MaxAdminContentPage
     /// The value is the constant's own name, used as a lookup key; this field holds no password.
     /// </summary>
     private const string SMTPServerPassword = "SMTPServerPassword";
+    /// <summary>
+    /// The session key of the SMTP server the password kept under SMTPServerPassword is stored for.
+    /// </summary>
+    private const string SMTPServerPasswordHost = "SMTPServerPasswordHost";
 
     #endregion
 

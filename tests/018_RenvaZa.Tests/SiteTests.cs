@@ -553,6 +553,63 @@ namespace RenvaZa.Tests
         }
 
         [Fact]
+        public void TheTestMailSendsTheKeptSmtpPasswordOnlyToTheServerItIsStoredFor()
+        {
+            HttpContext context = Context("Content/Preferences.aspx", session: true, signedIn: true);
+            // as the e-mail server settings leave them: the stored password, kept for the stored server
+            context.Session["SMTPServerPassword"] = "Stored-Pass-1";
+            context.Session["SMTPServerPasswordHost"] = "mail.example.test";
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var received = new System.Text.StringBuilder();
+            var server = System.Threading.Tasks.Task.Run(() => SmtpSession(listener, received));
+
+            // the test button, with the server box changed to another server and the password box left as shown
+            string answer = Content_Preferences.btnTestSMTPConnetion("127.0.0.1", ((System.Net.IPEndPoint)listener.LocalEndpoint).Port,
+                "mailer", "78ur76114j9", "false", "admin@example.test", "ann@example.test");
+            server.Wait(10000);
+            listener.Stop();
+
+            Assert.Equal("success", answer);
+            Assert.Contains("78ur76114j9", received.ToString());
+            Assert.DoesNotContain("Stored-Pass-1", received.ToString());
+        }
+
+        /// <summary>A mail server for one connection that takes any sign-in, keeping the decoded credentials it is sent.</summary>
+        private static void SmtpSession(System.Net.Sockets.TcpListener listener, System.Text.StringBuilder received)
+        {
+            using (var client = listener.AcceptTcpClient())
+            using (var reader = new StreamReader(client.GetStream()))
+            using (var writer = new StreamWriter(client.GetStream()) { NewLine = "\r\n", AutoFlush = true })
+            {
+                Func<string, string> decode = text => System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(text));
+                writer.WriteLine("220 test");
+                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                {
+                    string command = line.ToUpperInvariant();
+                    if (command.StartsWith("EHLO")) { writer.WriteLine("250-test"); writer.WriteLine("250 AUTH PLAIN LOGIN"); }
+                    else if (command.StartsWith("AUTH PLAIN ")) { received.Append(decode(line.Substring(11))); writer.WriteLine("235 ok"); }
+                    else if (command.StartsWith("AUTH LOGIN"))
+                    {
+                        writer.WriteLine("334 VXNlcm5hbWU6");
+                        received.Append(decode(reader.ReadLine())).Append('|');
+                        writer.WriteLine("334 UGFzc3dvcmQ6");
+                        received.Append(decode(reader.ReadLine()));
+                        writer.WriteLine("235 ok");
+                    }
+                    else if (command == "DATA")
+                    {
+                        writer.WriteLine("354 go on");
+                        while (reader.ReadLine() != ".") { }
+                        writer.WriteLine("250 ok");
+                    }
+                    else if (command == "QUIT") { writer.WriteLine("221 bye"); return; }
+                    else writer.WriteLine("250 ok");
+                }
+            }
+        }
+
+        [Fact]
         public void NewUserWithAMalformedEmailAddressIsRefused()
         {
             HttpContext context = Context("Content/UserDetails.aspx", session: true, signedIn: true);
