@@ -196,6 +196,19 @@ namespace Valraria.Wireless.Tests
         }
 
         [Fact]
+        public void AnEMailsBodyIsShownWithItsMarkupButWithoutItsScripts()
+        {
+            Context("Content/Documents/TDetails.aspx", signedIn: true);
+
+            // a newsletter whose body counts its openings with a script of its sender
+            Document stored = SaveEMailWithNewEntry("AC3", "Spring offers", "<p>Our <b>spring</b> offers</p><script type=\"text/javascript\">countOpening('spring');</script>");
+            string shown = Valraria.Wireless.Content.Documents.TDetails.GetEmailContent(stored.Key);
+
+            Assert.Contains("<p>Our <b>spring</b> offers</p>", shown);
+            Assert.DoesNotContain("countOpening", shown);
+        }
+
+        [Fact]
         public void ADocumentDownloadsWithItsContent()
         {
             StringWriter output = new StringWriter();

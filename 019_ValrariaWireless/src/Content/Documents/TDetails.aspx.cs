@@ -296,6 +296,9 @@ namespace Valraria.Wireless.Content.Documents
                 //process embedded images
                 content = ImapUtility.ProcessEmbeddedImage(content, theMsg, theMessageId);
 
+                //keep only markup that runs nothing (no scripts, event handlers or script links)
+                content = new Ganss.Xss.HtmlSanitizer().Sanitize(content);
+
                 string body = "<br><b>" + HttpUtility.HtmlEncode(mgr.GetString(-1, "GEN_ABOOK_EMAIL_BODY", true)) + "</b>";
                 emailContent += body;
 
