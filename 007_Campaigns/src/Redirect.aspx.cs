@@ -354,7 +354,9 @@ namespace Campaigns
                 }
                 else
                 {
-                    sToken = Valraria.Authentication.LoginManagerSQL.Login(masterTokenMgr, ABInfo.Database, "EMAILUSER", "x", "", "", LoginManager.AppType.AppTypeCampaign);
+                    // the built-in e-mail user, with the password web.config's EmailUserPassword setting gives (by default "x")
+                    string password = System.Web.Configuration.WebConfigurationManager.AppSettings["EmailUserPassword"] ?? "x";
+                    sToken = Valraria.Authentication.LoginManagerSQL.Login(masterTokenMgr, ABInfo.Database, "EMAILUSER", password, "", "", LoginManager.AppType.AppTypeCampaign);
                 }
             }
         }
