@@ -55,6 +55,29 @@ internal class CurrencyExchangeRepository : CurrencyExchangeSchema2
             );
     }
 
+    public void BuildDeleteCommand()
+    {
+        // Column 0 is the identity column that the insert leaves out and RecordId holds.
+        var c0 = Columns2[0];
+
+        ResetCommandParameters();
+        DeclareParameter("CurrencyExchangeThreadID", c0);
+
+        Command.CommandText = string.Format(
+            @"delete from {0} where {1}=@CurrencyExchangeThreadID",
+            this.ClauseContext.Name, c0.Name
+            );
+    }
+
+    /// <summary>
+    /// The command must first have been prepared by BuildDeleteCommand.
+    /// </summary>
+    public void DeleteRecord(CurrencyExchangeRepository.Record2 cr)
+    {
+        AddRecordIdParameter(cr);
+        Command.ExecuteNonQuery();
+    }
+
     /// <summary>
     /// Ids must be allocated inside the caller's transaction before the other values are bound. The
     /// command must first have been prepared by BuildUpdateCommand.

@@ -105,8 +105,8 @@ class CurrencyExchangeSet : MxDisposable
     }
 
     /// <summary>
-    /// Builds the update command once, then sends each loaded row to InsertRecord within the same
-    /// transaction.
+    /// Builds the delete command once, then deletes each loaded row by its record id within the
+    /// same transaction.
     /// </summary>
     public void DeleteRows(SqlTransaction st)
     {
@@ -120,7 +120,7 @@ class CurrencyExchangeSet : MxDisposable
 
             do
             {
-                CurrencyExchangeCrud.BuildUpdateCommand();
+                CurrencyExchangeCrud.BuildDeleteCommand();
 
                 break;
             }
@@ -140,7 +140,7 @@ class CurrencyExchangeSet : MxDisposable
                 }
                 while (true);
 
-                CurrencyExchangeCrud.InsertRecord(n, st);
+                CurrencyExchangeCrud.DeleteRecord(n);
             }
 
         } //using
