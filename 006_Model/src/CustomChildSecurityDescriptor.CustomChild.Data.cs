@@ -302,7 +302,7 @@ internal class CustomChildSecurityDescriptor : ISecDescriptor2LvlAppl
         return true;
     }
 
-    public bool Save(SqlTransaction t, bool skipRowUpdate = true)
+    public bool Save(SqlTransaction t, bool skipRowUpdate = false)
     {
         bool commit = false;
 
@@ -338,8 +338,8 @@ internal class CustomChildSecurityDescriptor : ISecDescriptor2LvlAppl
             // Primary row is different, we need update it
             commit |= !securityData.Equals(originalSecurityData);
 
-        // With skipRowUpdate at its default of true, this returns before any UPDATE is emitted, so
-        // only the insert and UDF writes above reach the database.
+        // With skipRowUpdate true, this returns before any UPDATE is emitted, so only the insert
+        // and UDF writes above reach the database.
         if (skipRowUpdate)
             return true;
 
