@@ -1082,14 +1082,9 @@ RESULT:
 		{
 			string res = "";
 
-			byte[] key = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18 };
-			byte[] iv = { 0x08, 0x02, 0x06, 0x05, 0x04, 0x03, 0x07, 0x0C };
-			
 			try
 			{
-				TripleDES des = new TripleDES(key, iv);
-
-				res = des.Encrypt(s);
+				res = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(s), null, DataProtectionScope.CurrentUser));
 			}
 			catch (System.Exception)
 			{
@@ -1109,9 +1104,18 @@ RESULT:
 
 			try
 			{
-				TripleDES des = new TripleDES(key, iv);
+				try
+				{
+					res = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(s), null, DataProtectionScope.CurrentUser));
+				}
+				catch (CryptographicException)
+				{
+					// A value saved with the fixed key, before the user's data protection key was
+					// used, is still read.
+					TripleDES des = new TripleDES(key, iv);
 
-				res = des.Decrypt(s);
+					res = des.Decrypt(s);
+				}
 			}
 			catch (System.Exception)
 			{

@@ -79,5 +79,19 @@ namespace CyteDor.Tests
             Assert.Equal("p@ss word", TalkToServer.Dcred(saved));
             Assert.Equal("", TalkToServer.Dcred("not a saved value"));
         }
+
+        [Fact]
+        public void SavedCredentials_AreNotReadableWithTheFixedKeyAndOldValuesStillRead()
+        {
+            byte[] key = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0x0F, 0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18 };
+            byte[] iv = { 0x08, 0x02, 0x06, 0x05, 0x04, 0x03, 0x07, 0x0C };
+            string saved = TalkToServer.Ecred("p@ss word");
+            string read;
+            try { read = new TripleDES(key, iv).Decrypt(saved); }
+            catch (System.Security.Cryptography.CryptographicException) { read = null; }
+
+            Assert.NotEqual("p@ss word", read);
+            Assert.Equal("p@ss word", TalkToServer.Dcred(new TripleDES(key, iv).Encrypt("p@ss word")));
+        }
     }
 }
