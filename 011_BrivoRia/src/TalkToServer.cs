@@ -3430,18 +3430,10 @@ namespace BrivoRia
         {
             string sOut = "";
 
-            // placeholder key
-            byte[] key = {
-                0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d, 0x0e, 0x0f, 0x10,
-                0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18
-            };
-            byte[] iv = {
-                0x8, 0x2, 0x6, 0x5, 0x4, 0x3, 0x7, 0xc
-            };
             try
             {
-                TripleDES des = new TripleDES(key, iv);
-                sOut = des.Encrypt(s);
+                sOut = Convert.ToBase64String(System.Security.Cryptography.ProtectedData.Protect(Encoding.UTF8.GetBytes(s), null,
+                    System.Security.Cryptography.DataProtectionScope.CurrentUser));
             }
             catch (Exception)
             {
@@ -3465,8 +3457,18 @@ namespace BrivoRia
 
             try
             {
-                TripleDES des = new TripleDES(key, iv);
-                sOut = des.Decrypt(s);
+                try
+                {
+                    sOut = Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(s), null,
+                        System.Security.Cryptography.DataProtectionScope.CurrentUser));
+                }
+                catch (System.Security.Cryptography.CryptographicException)
+                {
+                    // A value saved with the fixed key, before the user's data protection key was
+                    // used, is still read.
+                    TripleDES des = new TripleDES(key, iv);
+                    sOut = des.Decrypt(s);
+                }
             }
             catch (Exception)
             {
