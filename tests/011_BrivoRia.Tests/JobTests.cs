@@ -399,6 +399,21 @@ namespace BrivoRia.Tests
         }
 
         [Fact]
+        public void Options_SavedPasswordIsNotReadableWithTheFixedKey_AndOldValuesStillRead()
+        {
+            byte[] key = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 24 };
+            byte[] iv = { 8, 2, 6, 5, 4, 3, 7, 12 };
+            Options.m_bOAuth = false;
+            string saved = Options.Encrypt("p@ss word");
+            string read;
+            try { read = new TripleDES(key, iv).Decrypt(saved); }
+            catch (System.Security.Cryptography.CryptographicException) { read = null; }
+
+            Assert.NotEqual("p@ss word", read);
+            Assert.Equal("p@ss word", Options.Decrypt(new TripleDES(key, iv).Encrypt("p@ss word")));
+        }
+
+        [Fact]
         public void SetupWizard_OnFirstStart_SignsInWithTheWindowsAccountAndKeepsTheSettings()
         {
             using (AddIn addIn = new AddIn(setUp: false))
