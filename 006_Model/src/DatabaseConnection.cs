@@ -55,9 +55,9 @@ internal sealed class DatabaseConnection : MxDisposable
 	{
 		System.Data.SqlClient.SqlConnectionStringBuilder builder = new System.Data.SqlClient.SqlConnectionStringBuilder();
 
-		// A login ending in "sa" gets integrated Windows security and the stored credentials are
-		// not read; the match is case-sensitive.
-		bool trusted = sqlLogin.EndsWith("sa");
+		// The login "sa" gets integrated Windows security and the stored credentials are not read;
+		// the match is case-sensitive.
+		bool trusted = sqlLogin == "sa";
 
 		string[] pair = null;
 		MxKey.TryDecodeTokens(out pair, addressBookKey);
@@ -104,7 +104,7 @@ internal sealed class DatabaseConnection : MxDisposable
 	}
 
 	/// <summary>
-	/// Uses the same "sa" suffix rule as BuildConnectionString: those logins get the second
+	/// Uses the same "sa" login rule as BuildConnectionString: that login gets the second
 	/// configured string, all others the first.
 	/// </summary>
 	public static string SelectConnectionString(IAccessContext ctx)
@@ -115,7 +115,7 @@ internal sealed class DatabaseConnection : MxDisposable
 		MxToken.GetMaConfigConnectionStrings(ref connection, ref sConn);
 		RegFreeCOM.PopActivationContext(cookie);
 
-		if (ctx.LoginString.EndsWith("sa"))
+		if (ctx.LoginString == "sa")
 		{
 			return sConn;
 		}

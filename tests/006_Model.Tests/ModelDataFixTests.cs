@@ -20,6 +20,14 @@ namespace Valraria.Model.Tests
             Assert.Equal(new[] { "2" }, field.Select(k => k.Value).ToArray());
         }
 
+        [Fact]
+        public void DatabaseConnection_LoginEndingInSaKeepsSqlAuthentication()
+        {
+            string connection = DatabaseConnection.BuildConnectionString("lisa", MxKey.JoinEncoded("CRMDB", "server=SalesDB;database=CRM"));
+
+            Assert.False(new System.Data.SqlClient.SqlConnectionStringBuilder(connection).IntegratedSecurity);
+        }
+
         private sealed class ListAuditEntry : AuditEntry
         {
             public ListAuditEntry(IAccessContext context) : base(context) { }
