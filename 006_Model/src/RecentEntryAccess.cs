@@ -47,7 +47,8 @@ internal class RecentEntryAccess : RecentEntryAccessBase, IRecentEntryAccess
 				// Only the first row is read, because the key clause matches on the record key.
 				if(r.HasRows && r.Read())
 				{
-					o = ReadObject(r);
+					foreach(var t in Columns)
+						t.ReadInto(i => r[i], o.Property<IValue>(t.ID));
 					return true;
 				}
 			}
