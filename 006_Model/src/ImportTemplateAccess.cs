@@ -45,9 +45,7 @@ internal class ImportTemplateAccess : ImportTemplateAccessBase, IImportTemplateA
 			{
 				if (reader.HasRows && reader.Read())
 				{
-					// The mapped object is assigned to the parameter only, so the caller's obj is
-					// not filled by this call.
-					obj = MapRecord(reader, 0);
+					FillObject(i => reader[i], scope, (ImportTemplateObject)obj);
 					return true;
 				}
 			}
