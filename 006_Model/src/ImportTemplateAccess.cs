@@ -29,7 +29,7 @@ internal class ImportTemplateAccess : ImportTemplateAccessBase, IImportTemplateA
 		{
 			var sqlStat = new StringBuilder(1024);
 
-			var query = new SqlImportTemplateQuery(Context, command, null);
+			var query = new SqlImportTemplateQuery(Context, command, StringTableLoader.GetString(181458));
 			query.OnBeforeBuild(true);
 			Columns = query.BuildMultiValueProperties(obj.Schema, scope);
 
