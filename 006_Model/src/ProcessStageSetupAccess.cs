@@ -42,9 +42,8 @@ cmd.CommandText=sql.ToString();
 using(SqlDataReader r = cmd.ExecuteReader())
 {
 if(r.HasRows && r.Read()) {
-// This reassigns only the local parameter; the caller's object is not filled and only the return
-// value tells it whether a row was found.
-o=this.ReadSetupObject(r);
+// The row is read into the caller's object.
+foreach(SecureRecordBase.ColumnBinding p in this.SetupFields) p.ReadInto((ordinal)=>{return r[ordinal];}, o[p.ID]);
 return true;
 }
 }
