@@ -32,9 +32,7 @@ StringBuilder sql = new StringBuilder(1024);
 ProcessStageSetupSqlBuilder a = new ProcessStageSetupSqlBuilder(this.Context, cmd, StringTableLoader.GetString(17144));
 a.OnBeforeBuild(true);
 this.SetupFields=a.BuildMultiValueProperties(o.Schema, scope);
-// The where clause is built from the object's key, so the key must be assigned before Read is
-// called.
-string w = a.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, o.Key));
+string w = a.ToSql(new MxEntityKeyClause(StringTableLoader.GetString(18245), o.Schema[StringTableLoader.GetString(16533)] as KeySchema, key));
 a.AppendSelect(sql);
 a.AppendTableHeader(sql);
 a.AppendBlock2(sql, w);
