@@ -42,7 +42,7 @@ class NotificationSetupSearcher : AccessBase, INotificationSetupSearcher
 
     protected SecureRecordBase.DataColumn subKey;
 
-    protected Dictionary<long, Clause> clauseCache;
+    protected Dictionary<long, KeyValuePair<MxObjectSchema, Clause>> clauseCache;
 
     /// <summary>
     /// Leaves the reader open for GetEnumerator. The error code stays Unknown unless the query
@@ -118,9 +118,10 @@ class NotificationSetupSearcher : AccessBase, INotificationSetupSearcher
                     }
                 }
 
-                // Holds clauses read ahead of the setup that needs them. Both readers move forward
-                // only, so a skipped clause can only be found here later.
-                clauseCache = new Dictionary<long, Clause>();
+                // Holds clauses read ahead of the setup that needs them, each with the schema it was
+                // parsed with. Both readers move forward only, so a skipped clause can only be found
+                // here later.
+                clauseCache = new Dictionary<long, KeyValuePair<MxObjectSchema, Clause>>();
             }
         }
 
@@ -221,8 +222,9 @@ class NotificationSetupSearcher : AccessBase, INotificationSetupSearcher
                         }
 
                         // Moves the clause reader forward until the key is found, caching every
-                        // clause passed on the way. If the key is already behind the reader, the
-                        // loop runs to the end and the cache lookup below supplies it.
+                        // clause passed on the way with the current schema. If the key is already
+                        // behind the reader, the loop runs to the end and the cache lookup below
+                        // supplies it.
                         foreach (KeyValuePair<long, Clause> entry in subReader)
                         {
                             if (key == entry.Key)
@@ -233,14 +235,17 @@ class NotificationSetupSearcher : AccessBase, INotificationSetupSearcher
 
                             // Add throws on a key already present. This relies on each clause key
                             // appearing only once in the clause reader's output.
-                            clauseCache.Add(entry.Key, entry.Value);
+                            clauseCache.Add(entry.Key, new KeyValuePair<MxObjectSchema, Clause>(subReader.Schema, entry.Value));
                         }
 
-                        if (cl == null && clauseCache.TryGetValue(key, out cl))
+                        KeyValuePair<MxObjectSchema, Clause> cached;
+                        if (cl == null && clauseCache.TryGetValue(key, out cached))
                         {
                             // Each cached clause is handed out once and then removed, so the cache
-                            // holds only clauses not yet used.
+                            // holds only clauses not yet used. A clause parsed with another entity
+                            // type's schema is read again with this setup's schema.
                             clauseCache.Remove(key);
+                            cl = ModelHelpers.EqualSysCaseless(cached.Key.Code.ID, subReader.Schema.Code.ID) ? cached.Value : ReadClause(subReader.Schema, currentObject);
                         }
                     }
 
@@ -264,6 +269,30 @@ class NotificationSetupSearcher : AccessBase, INotificationSetupSearcher
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
     {
         return this.GetEnumerator();
+    }
+
+    /// <summary>
+    /// Reads the stored clause of one setup on a clause reader of its own, parsed with the given
+    /// schema; null when the setup has none.
+    /// </summary>
+    protected Clause ReadClause(MxObjectSchema schema, INotificationSetupObject setup)
+    {
+        using (var clauseReader = new ClauseReader(Context) { Schema = schema })
+        using (var queryCommand = clauseReader.Connection.CreateCommand())
+        {
+            var queryText = new System.Text.StringBuilder(1024);
+            var queryBuilder = new SchemaColumnMapper(Context, queryCommand, null);
+            queryBuilder.RequireField("CLAUSE");
+            queryBuilder.AppendSelect(queryText);
+            queryBuilder.AppendTableHeader(queryText);
+            queryBuilder.AppendBlock2(queryText, queryBuilder.ToSql(new MxInt32KeyClause("NotificationSetup", notificationSchema[StringTableLoader.GetString(16879)] as KeySchema, setup.Key)));
+            clauseReader.ExecuteSearch(queryCommand, queryText.ToString());
+
+            foreach (KeyValuePair<long, Clause> entry in clauseReader)
+                return entry.Value;
+        }
+
+        return null;
     }
 
     /// <summary>
