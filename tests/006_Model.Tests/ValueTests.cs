@@ -94,5 +94,15 @@ namespace Valraria.Model.Tests
 
             Assert.Equal(0, new BooleanSchema(Context, new FieldCode("Flag")).ResolveTrueIndex(items));
         }
+
+        [Fact]
+        public void LeadStatus_DisplayValueIsTheStatusText()
+        {
+            var status = new LeadStatusSchema(Context, new FieldCode("LeadStatus")).CreateObject<LeadStatus>();
+            status.Status = LeadStatusSchema.Status.Converted;
+            status.Property<IStringValue>("RW").Value = "Converted";
+
+            Assert.Equal("Converted", status.DisplayValue);
+        }
     }
 }

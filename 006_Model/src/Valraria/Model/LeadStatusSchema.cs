@@ -197,8 +197,8 @@ namespace Valraria.Model
         }
 
         /// <summary>
-        /// Shows only the "Note" property, and an empty string when the status is null or has no
-        /// note.
+        /// Shows only the "RW" property, the status text set when the status is read, and an empty
+        /// string when the status is null or has no such text.
         /// </summary>
         public string GetDisplayValue(LeadStatus o)
         {
@@ -207,9 +207,9 @@ namespace Valraria.Model
                 return @"";
             }
 
-            if (o.HasPropertyValue(@"Note"))
+            if (o.HasPropertyValue(@"RW"))
             {
-                return o.Property<IStringValue>(@"Note").Value;
+                return o.Property<IStringValue>(@"RW").Value;
             }
 
             return @"";
