@@ -273,7 +273,7 @@ namespace Valraria.Model
                     new MxEntityKeyClause(
                         op,
                         (o as AddressObject).Schema[GlobalProperties.KEY] as KeySchema,
-                        o.Property<AbEntryKey>( GlobalProperties.KEY )
+                        o.Property<AddressKey>( GlobalProperties.KEY )
                         )
                     )
                     );
@@ -291,7 +291,7 @@ namespace Valraria.Model
                 ops.Add( this.Build(
                     new MxEntityKeyClause(
                         op, (items[0] as AddressObject).Schema[GlobalProperties.KEY] as KeySchema,
-                        items.ConvertAll( ( c ) => c.Property<AbEntryKey>( GlobalProperties.KEY ) )
+                        items.ConvertAll( ( c ) => c.Property<AddressKey>( GlobalProperties.KEY ) )
                         )
                     )
                     );
