@@ -44,13 +44,13 @@ namespace Valraria.Data {
                 this.m_MaAcctObject.Sequence_Number = (int)Convert.ToUInt32(sequenceNumber);
                 if (this.m_MaAcctObject.Select(1)) {
                     pKey = new MxKey();
-                    if (this.m_MaAcctObject.Record_Type.CompareTo(MXTAGINDIVIDUALENTRY) != 0) {
+                    if (this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Company) == 0) {
                         pKey.ObjectName = TABLECOMPANY;
                     }
-                    else if (this.m_MaAcctObject.Record_Type.CompareTo(MXTAGCONTACT) != 0) {
+                    else if (this.m_MaAcctObject.Record_Type.CompareTo(Resources.EntryType_Individual) == 0) {
                         pKey.ObjectName = TABLEINDIVIDUAL;
                     }
-                    else if ((this.m_MaAcctObject.Record_Type.CompareTo(TYPEEVENTCONTACT) == 0) &&
+                    else if ((this.m_MaAcctObject.Record_Type.CompareTo(TYPEEVENTCONTACT) == 0) ||
                              (this.m_MaAcctObject.Record_Type.CompareTo(TYPEEVENTSPONSOR) == 0)) {
                         pKey.ObjectName = TABLEEXTERNALACCTENTRY;
                     }

@@ -98,5 +98,13 @@ namespace Valraria.Data.Tests
             campaignReason.Type = (CampaignReasonType)19;
             Assert.Equal((CampaignReasonType)19, campaignReason.Type);
         }
+
+        [Fact]
+        public void AbEntry_KeyReadFromIdsIsOfTheRecordsType()
+        {
+            Table("Account").Add(new { Client_Id = "KI1", Contact_Number = 3, Data_Machine_Id = 1, Sequence_Number = 4711, Record_Type = Resources.EntryType_Contact, Name = "Ann Smith" });
+
+            Assert.True(new MxKey(Master.CreateAbEntryAccess(Login).ReadAbEntryKeyFromIds(1, 4711)).IsForObject(AbEntryAccess.TABLECONTACT));
+        }
     }
 }
