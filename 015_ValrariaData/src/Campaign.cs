@@ -708,9 +708,11 @@ namespace Valraria.Data
             {
                 pData.Forecast_Revenue = ForecastRevenue.m_dValue;
             }
-            if (FieldPublicEqual(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
+            // An empty Team is written as team id 65535, the "no team" value the read methods check for.
+            int teamId = string.IsNullOrEmpty(Team.m_sValue) ? 65535 : Convert.ToInt32(new MxKey(Team.m_sValue).Value);
+            if (FieldPublicEqual(pData.Team_Id, teamId, ref FlagUpdateRecord))
             {
-                pData.Forecast_Revenue = ForecastRevenue.m_dValue;
+                pData.Team_Id = teamId;
             }
             if (FieldPublicEqual(pData.Forecast_Revenue, ForecastRevenue.m_dValue, ref FlagUpdateRecord))
             {

@@ -106,5 +106,19 @@ namespace Valraria.Data.Tests
 
             Assert.True(new MxKey(Master.CreateAbEntryAccess(Login).ReadAbEntryKeyFromIds(1, 4711)).IsForObject(AbEntryAccess.TABLECONTACT));
         }
+
+        [Fact]
+        public void Campaign_TeamChangeIsWritten()
+        {
+            BridaTix.ICampaignData data = new BridaTix.MaHostClass().CreateObject("Valraria.CampData", Login) as BridaTix.ICampaignData;
+            data.Team_Id = 65535;
+            Campaign campaign = new Campaign();
+            campaign.Template.m_sValue = AutoCampaignTemplate.ConvertIdToKey(1);
+            campaign.Team.Value = new MxKey { ObjectName = "mili", Value = "7" }.ToString();
+
+            bool changed = false;
+            campaign.WriteViaCommand(data, true, ref changed);
+            Assert.Equal(7, data.Team_Id);
+        }
     }
 }
