@@ -119,11 +119,11 @@ public class AutoCampaignActivity : Valraria.Data.MxAbObject
 			return key.ToString();
 		}
 
-		// This setter writes m_templateId directly and does not call UpdateKey.
+		// The setter goes through AutoCampaignTemplateId, so m_key is rebuilt as well.
 		set
 		{
 			MxKey key = new MxKey((value));
-			this.m_templateId = Convert.ToInt32(key.Value);
+			this.AutoCampaignTemplateId = Convert.ToInt32(key.Value);
 		}
 	}
 
