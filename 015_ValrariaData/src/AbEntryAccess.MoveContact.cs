@@ -447,17 +447,16 @@ namespace Valraria.Data
               this.CopyOfSpecialRecordOpportunityTbl(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, opportunityTbl);
               this.CopyOfSpecialRecordCSCase(sourceClientId, sourceContactNumber, targetClientId, targetContactNumber, csCase);
               udfAccess.CalculateAffectedFormulaUDFs(mxKey.ToString(), new ArrayList());
+              // On a move the source row is deleted, only once the insert above has succeeded.
+              if (isMove)
+              {
+                this.m_MaAcctObject.Clear();
+                this.m_MaAcctObject.Client_Id = sourceClientId;
+                this.m_MaAcctObject.Contact_Number = sourceContactNumber;
+                if (this.m_MaAcctObject.Select(1))
+                  this.m_MaAcctObject.Delete();
+              }
             }
-          }
-          // This deletion depends only on isMove and a successful select of the source row. It
-          // runs whether or not the insert above succeeded.
-          if (isMove)
-          {
-            this.m_MaAcctObject.Clear();
-            this.m_MaAcctObject.Client_Id = sourceClientId;
-            this.m_MaAcctObject.Contact_Number = sourceContactNumber;
-            if (this.m_MaAcctObject.Select(1))
-              this.m_MaAcctObject.Delete();
           }
         }
 
