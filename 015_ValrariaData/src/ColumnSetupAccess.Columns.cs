@@ -10,8 +10,8 @@ namespace Valraria.Data
         /// <summary>
         /// Returns opportunity values merged with address-book values for the contacts those
         /// opportunities point to. rAlreadyCompleteSet is rebuilt on every call. It ends up keyed
-        /// by each distinct ParentKey string; a value becomes an AbEntry only where
-        /// AbEntry.CreateKey yields that same string.
+        /// by each distinct ParentKey string; a value becomes an AbEntry only where the entry's
+        /// client id and contact number give that same key.
         /// </summary>
         internal ValueDataSet GetAbEntryValues( OpportunityList rOpportunityList, ArrayList rArrayListColumnTypes, OpportunityAccess rOpportunityAccess, ref Hashtable rAlreadyCompleteSet, bool rReadForEntryIdentityList )
         {
@@ -23,17 +23,17 @@ namespace Valraria.Data
             foreach( Opportunity nextOpportunity in rOpportunityList )
             {
                 string contactString = nextOpportunity.ParentKey.ToString();
-                string aSingleContactNumber = contactString;
+                string aSingleContactNumber = nextOpportunity.ContactNumber.ToString();
                 // Each contact is added to the IN list only once. For example, three opportunities
                 // sharing one parent give a single quoted entry.
-                if ( !rAlreadyCompleteSet.Contains( aSingleContactNumber ) )
+                if ( !rAlreadyCompleteSet.Contains( contactString ) )
                 {
-                    rAlreadyCompleteSet.Add( aSingleContactNumber, null );
+                    rAlreadyCompleteSet.Add( contactString, null );
                     if ( contactNumberList.Length > 0 )
                         contactNumberList.Append( ", " );
                     contactNumberList.Append( "'" );
-                    // Doubling single quotes keeps a quote inside a key from ending the SQL string
-                    // literal, so O'Neil becomes 'O''Neil'.
+                    // Doubling single quotes keeps a quote inside the value from ending the SQL
+                    // string literal.
                     contactNumberList.Append( aSingleContactNumber.Replace( "'", "''" ) );
                     contactNumberList.Append( "'" );
                 }
@@ -46,12 +46,15 @@ namespace Valraria.Data
             if ( 0 < contactNumberList.Length )
             {
                 string   abEntrySqlClause      = "contact_number in ("+contactNumberList.ToString()+")";
-                AbEntryList abEntryWithClientIdList = new AbEntryAccess(this.m_pMaHost, this.m_sLoginString).ReadListFull( abEntrySqlClause, rArrayListColumnTypes, true, 0 );
+                AbEntryList abEntryWithClientIdList = new AbEntryAccess(this.m_pMaHost, this.m_sLoginString).ReadListFull( "", abEntrySqlClause, rArrayListColumnTypes, true, 0 );
                 foreach( AbEntry nextAbEntry in abEntryWithClientIdList )
                 {
                     int contactNumber1     = nextAbEntry.ContactNumber.m_iValue;
                     string clientId         = nextAbEntry.ClientId.ToString();
-                    string abEntryKey      = nextAbEntry.m_key.ToString();
+                    MxKey entryKey = new MxKey();
+                    entryKey.ObjectName = ar.coe( 19318 );
+                    entryKey.Value = clientId + ar.coe( 17518 ) + Convert.ToString( contactNumber1 );
+                    string abEntryKey      = entryKey.ToString();
                     // Only entries whose built key matches a ParentKey collected above are
                     // recorded. Other rows returned by the clause are ignored here, though they
                     // still go into the identity list below.
