@@ -261,7 +261,7 @@ namespace Valraria.Data
             CreationDate.ValueNoCheck = pCurrency.Create_Date;
             LastModifyDate.ValueNoCheck = pCurrency.Last_Modify_Date;
             // Creator, modifier and requestor pass through User.GetUserKeyFromId on read. SaveToRecord converts
-            // only the requestor back, with User.GetUserIdFromKey.
+            // the modifier and requestor back, with User.GetUserIdFromKey.
             Creator.m_sValue = User.GetUserKeyFromId(pCurrency.Creator_Id);
             ModifiedBy.m_sValue = User.GetUserKeyFromId(pCurrency.Modified_By_Id);
             Name.m_sValue = pCurrency.Name;
@@ -310,9 +310,9 @@ namespace Valraria.Data
                 {
                     pCurrency.Record_Id = m_TMPRecordID.m_iValue;
                 }
-                if (FieldPublicEqual(pCurrency.Modified_By_Id, ModifiedBy.m_sValue, ref bDoneEvenOne))
+                if (FieldPublicEqual(pCurrency.Modified_By_Id, User.GetUserIdFromKey(ModifiedBy.m_sValue), ref bDoneEvenOne))
                 {
-                    pCurrency.Modified_By_Id = ModifiedBy.m_sValue;
+                    pCurrency.Modified_By_Id = User.GetUserIdFromKey(ModifiedBy.m_sValue);
                 }
                 if (FieldPublicEqual(pCurrency.Last_Modify_Date, LastModifyDate.Value, ref bDoneEvenOne))
                 {

@@ -60,5 +60,17 @@ namespace Valraria.Data.Tests
 
             Assert.Equal("LD4104", leads.GetItem(Lead.ToLeadKey("LD4104", 3)).LeadId.Value);
         }
+
+        [Fact]
+        public void CurrencyAccess_AnUpdateStoresTheModifierAsAUserId()
+        {
+            Table("Currency").Add(new { Record_Id = 5101, Currency_Id = "XAU", Name = "Gold", Modified_By_Id = "ADMIN" });
+            CurrencyAccess access = Master.CreateCurrencyAccess(Login);
+            Currency gold = access.ReadList().Cast<Currency>().Single(c => c.ShortName.m_sValue == "XAU");
+            gold.Name.m_sValue = "Gold bullion";
+            access.Update(gold);
+
+            Assert.Equal("ADMIN", Table("Currency").Rows.Single(r => Equals(r["Record_Id"], 5101))["Modified_By_Id"]);
+        }
     }
 }
