@@ -270,7 +270,8 @@ namespace Valraria.Data
             IsCorporate = false;
             
             // CurrentRate is always 1 after a load, because the currency record holds no rate.
-            // Insert and Update replace it only when they write a rate row.
+            // Insert replaces it with the rate row it writes; Update puts back the rate held
+            // before its reload, or the rate of a rate row it writes.
             CurrentRate.m_dValue = 1;
             
             UpdateKey();

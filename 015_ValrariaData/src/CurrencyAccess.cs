@@ -193,15 +193,17 @@ namespace Valraria.Data
 				}
 
 				// The record's Update runs only when at least one field was flagged.
-				// LoadFromRecord then resets CurrentRate to 1, and it is set again below only if a
-				// rate row is written.
+				// LoadFromRecord resets CurrentRate to 1, so the rate held before it is put back; it
+				// is replaced below only if a rate row is written.
 				if (bDone)
 				{
 					if (false == m_pCurrencyInterface.Update())
 					{
 						throw new MxMaAccessUpdateException(m_pCurrencyInterface.GetLastEventDesc());
 					}
+					double heldRate = pCurrency.CurrentRate.m_dValue;
 					pCurrency.LoadFromRecord(m_pCurrencyInterface);
+					pCurrency.CurrentRate.m_dValue = heldRate;
 				}
 
 				m_pCurrencyInterface.EndSelect();

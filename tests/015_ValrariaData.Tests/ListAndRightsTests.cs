@@ -72,5 +72,18 @@ namespace Valraria.Data.Tests
 
             Assert.Equal("ADMIN", Table("Currency").Rows.Single(r => Equals(r["Record_Id"], 5101))["Modified_By_Id"]);
         }
+
+        [Fact]
+        public void CurrencyAccess_AnUpdateWithoutARateKeepsTheCurrentRate()
+        {
+            Table("Currency").Add(new { Record_Id = 5102, Currency_Id = "XAG", Name = "Silver", Modified_By_Id = "ADMIN" });
+            CurrencyAccess access = Master.CreateCurrencyAccess(Login);
+            Currency silver = access.ReadList().Cast<Currency>().Single(c => c.ShortName.m_sValue == "XAG");
+            access.Update(silver, 2.5);
+            silver.Name.m_sValue = "Silver bullion";
+            access.Update(silver);
+
+            Assert.Equal(2.5, silver.CurrentRate.m_dValue);
+        }
     }
 }
