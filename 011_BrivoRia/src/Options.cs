@@ -474,16 +474,8 @@ namespace BrivoRia
             }
             else
             {
-                try
-                {
-                    encrypted = Convert.ToBase64String(
-                        System.Security.Cryptography.ProtectedData.Protect(System.Text.Encoding.UTF8.GetBytes(s), null,
-                            System.Security.Cryptography.DataProtectionScope.CurrentUser));
-                }
-                catch (Exception)
-                {
-                    encrypted = "";
-                }
+                // The same protection as the saved server credentials.
+                encrypted = TalkToServer.Ecred(s);
             }
 
             return encrypted;
@@ -522,30 +514,9 @@ namespace BrivoRia
             }
             else
             {
-                byte[] Key = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c, 0x0d,
-                        0x0e, 0x0f, 0x10, 0x11, 0x12, 0x13, 0x14, 0x15, 0x16, 0x17, 0x18 };
-                byte[] IV = { 8, 2, 6, 5, 4, 3, 7, 12 };
-
-                try
-                {
-                    try
-                    {
-                        decrypted = System.Text.Encoding.UTF8.GetString(
-                            System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(s), null,
-                                System.Security.Cryptography.DataProtectionScope.CurrentUser));
-                    }
-                    catch (System.Security.Cryptography.CryptographicException)
-                    {
-                        // A password saved with the fixed key, before the user's data protection
-                        // key was used, is still read.
-                        TripleDES tripleDES = new TripleDES(Key, IV);
-                        decrypted = tripleDES.Decrypt(s);
-                    }
-                }
-                catch (Exception)
-                {
-                    decrypted = "";
-                }
+                // A password saved with the fixed key, before the user's data protection key was
+                // used, is still read.
+                decrypted = TalkToServer.Dcred(s);
             }
 
             return decrypted;
