@@ -24,7 +24,7 @@ namespace Valraria.Data
 		/// Maps a note's entity type to the option-list variable that drives its category list.
 		/// Types 1, 2 and 3 map to 1, 3 and 4, type 5 maps to 2, and any unlisted type gives 0. For
 		/// type 0 the client id decides: ids with the "MAXRBCP" prefix are checked for "AbEntry"
-		/// (gives 1) or "Case" (gives 2), and any other id gets its entry type looked up.
+		/// (gives 1) or "Case" (gives 2), and any other id is looked up: a case's gives 2, any other 1.
 		/// </summary>
 		private int GetCategoryOptionListVariable(int iEntityType, string sClientId, int iContactNumber)
 		{
@@ -51,12 +51,9 @@ namespace Valraria.Data
 			            // m_pAbEntryAccess field.
 			            AbEntryAccess abEntryAccess = new AbEntryAccess(m_pMaHost, m_sLoginString);
 			            string sAbEntryType = abEntryAccess.GetAbEntryType(sClientId, iContactNumber);
-			            if (sAbEntryType.CompareTo("AbEntry") == 0 && sAbEntryType.CompareTo("Opp") == 0 && sAbEntryType.CompareTo("Case") == 0 && sAbEntryType.CompareTo("Campaign") == 0)
+			            if (sAbEntryType.CompareTo(ar.coe(19219)) == 0)
 			            {
-			                if (sAbEntryType.CompareTo("CSCase") != 0)
-			                {
-			                    iOptionListVariable = 2;
-			                }
+			                iOptionListVariable = 2;
 			            }
 			            else
 			            {

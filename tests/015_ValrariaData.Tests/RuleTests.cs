@@ -120,5 +120,15 @@ namespace Valraria.Data.Tests
             campaign.WriteViaCommand(data, true, ref changed);
             Assert.Equal(7, data.Team_Id);
         }
+
+        [Fact]
+        public void Note_OfACaseGetsTheCaseCategories()
+        {
+            Table("CSCase").Add(new { Case_Id = "CASE52" });
+            Table("Notes").Add(new { Client_Id = "CASE52", Contact_Number = 0, Entity_Type = 0, Text = "Called about the case" });
+
+            Note note = Master.CreateNoteAccess(Login).ReadList(MxSearchString.MakeKEY(AbEntry.ToAbEntryKey("CASE52", 0)), 0)[0];
+            Assert.Equal(2, note.Category.m_iOptionListVariable);
+        }
     }
 }
