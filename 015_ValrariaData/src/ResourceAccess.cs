@@ -236,7 +236,7 @@ namespace Valraria.Data
         internal void DeleteUser(string userKey)
         {
             Resource resource = new Resource();
-            resource.m_Id = User.GetUserIdFromKey(userKey);
+            resource.m_Id = User.GetUserIdFromKey(userKey).ToUpper();
             resource.m_ResType = 1;
             Delete(resource);
 
