@@ -23,6 +23,7 @@ namespace Valraria.Data
 				team = teamKey;
 				// Converts the user key to the code stored on the row.
 				valrariaCode = Data.User.GetUserIdFromKey( userKey);
+				SetKey();
 			}
 			catch
 			{

@@ -85,5 +85,15 @@ namespace Valraria.Data.Tests
 
             Assert.Equal(2.5, silver.CurrentRate.m_dValue);
         }
+
+        [Fact]
+        public void TeamMemberList_AMemberMadeForATeamAndUserIsFoundByItsKey()
+        {
+            string team = Team.BuildKey(4106, 1);
+            TeamMemberList members = new TeamMemberList();
+            members.Add(new TeamMember(team, User.MakeKey("JDOE")));
+
+            Assert.NotNull(members.GetItem(new MxKey { ObjectName = "TeamMemberRow", Value = team + MxKey.DELIM + "JDOE" }.ToString()));
+        }
     }
 }
