@@ -155,10 +155,10 @@ namespace Valraria.Data
             else
                 sHiddenType = "0";
 
-            // Cache key joins the table id and the hidden-type flag. For example, table id 512
-            // with bIncludeItems true gives "5122", and without items gives "5120". Different
-            // parent classes that share a table id and mask also share one cache entry.
-            string cacheKey = Convert.ToString(iUdfTableId) + "" + sHiddenType;
+            // Cache key joins the table id, the mask and the hidden-type flag. For example, table
+            // id 512 with the competitor mask and bIncludeItems true gives "512" + mask + "2".
+            // Different parent classes that share a table id and mask also share one cache entry.
+            string cacheKey = Convert.ToString(iUdfTableId) + s + sHiddenType;
 
             // The cache is only used for unfiltered reads. A read restricted to particular UDF ids
             // never comes from the cache and is never stored in it.

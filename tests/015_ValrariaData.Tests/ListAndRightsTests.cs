@@ -95,5 +95,20 @@ namespace Valraria.Data.Tests
 
             Assert.NotNull(members.GetItem(new MxKey { ObjectName = "TeamMemberRow", Value = team + MxKey.DELIM + "JDOE" }.ToString()));
         }
+
+        [Fact]
+        public void UdfAccess_ServiceItemDefinitionsReadAfterTheProblemOnesAreTheirOwn()
+        {
+            foreach (int type in new[] { 4107, 4108 })
+            {
+                Table("DetailDefs").Add(new { Table_Id = 1, Type_Id = type, sxM_IF_ENUM_TYPE = type, Style_Id = 256, sxM_IF_SO_TYPE = "2", Priv = 0, ReadPriv = 0,
+                    sxM_IF_ENUM_TABLE = type == 4107 ? UdfAccess.IT_MASK_SERVICEITEM : UdfAccess.IT_MASK_PROBLEM });
+            }
+            UdfAccess access = Master.CreateUdfAccess(Login);
+            access.ReadUdfDefinitionList(new MxKey { ObjectName = MxClass.sxMxcProblem, Value = "1" }.ToString(), false);
+
+            UdfDefinitionList items = access.ReadUdfDefinitionList(new MxKey { ObjectName = MxClass.sxMxcServiceItem, Value = "1" }.ToString(), false);
+            Assert.Contains(items.Cast<UdfDefinition>(), d => d.m_iTypeId == 4107);
+        }
     }
 }
