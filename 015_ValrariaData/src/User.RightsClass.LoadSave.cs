@@ -92,17 +92,11 @@ namespace Valraria.Data
 			/// <summary>
 			/// Writes each right back to the record, one field at a time. A field is assigned only
 			/// when FieldPublicEqual returns true for that pair of values. The same f is passed by reference to
-			/// every call, so it carries across all fields of the record. The order of these blocks
-			/// matters only where a field depends on another's result, as Disabled does with the
-			/// line above.
+			/// every call, so it carries across all fields of the record. Disabled is written as it
+			/// stands, with the login bits it was loaded or set with.
 			/// </summary>
 			internal void Save(BridaTix.IUsers r, ref bool f)
 			{
-				// This runs before the Disabled comparison further down. The value compared and
-				// possibly written is therefore the result of this OR, not the value copied in by
-				// lc.
-				Disabled.m_iValue |= 236;
-
 				if(FieldPublicEqual(r.Appt_Rights, ApptRights.m_iValue, ref f))
 				{
 					r.Appt_Rights = ApptRights.m_iValue;

@@ -110,5 +110,16 @@ namespace Valraria.Data.Tests
             UdfDefinitionList items = access.ReadUdfDefinitionList(new MxKey { ObjectName = MxClass.sxMxcServiceItem, Value = "1" }.ToString(), false);
             Assert.Contains(items.Cast<UdfDefinition>(), d => d.m_iTypeId == 4107);
         }
+
+        [Fact]
+        public void UserAccess_AnUpdateKeepsTheStoredLoginBits()
+        {
+            Table("Users").Add(new { User_Id = "WANDA", Disabled = 224, Max_UD_Rights = new short[] { 0 } });
+            Table("UserDetails").Add(new { User_Id = "WANDA" });
+            UserAccess access = Master.CreateUserAccess(Login);
+            access.Update(access.GetUser(User.MakeKey("WANDA")));
+
+            Assert.Equal(224, System.Convert.ToInt32(Table("Users").Rows.Single(r => Equals(r["User_Id"], "WANDA"))["Disabled"]));
+        }
     }
 }
