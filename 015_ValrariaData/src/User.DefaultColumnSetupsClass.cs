@@ -153,7 +153,7 @@ namespace Valraria.Data
             /// otherwise these fields are null and the assignments throw. The second argument to ToGridLayout
             /// is passed per grid, and grids that belong together pass the same value. The
             /// opportunity pair passes 1, the customer-service pair passes 2, and the campaign grid
-            /// passes 3. ContactGrid and TaskGrid are not assigned here, so they keep the empty
+            /// passes 3. ContactFollowingGrid and TaskGrid are not assigned here, so they keep the empty
             /// value set by Reset.
             /// </summary>
             internal void Load (BridaTix.IUsers users)
@@ -166,9 +166,9 @@ namespace Valraria.Data
                 CampaignGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Campaign_Clients_Code, 3);
                 CampaignRolesGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Campaign_Roles_Code, 0);
                 RelatedEntriesGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Related_Entries_Code, 0);
-                // ContactFollowingGrid is read from Contact_Col_Code. Any code that saves this
+                // ContactGrid is read from Contact_Col_Code. Any code that saves this
                 // layout must write back to that same column for a load and save to round-trip.
-                ContactFollowingGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Contact_Col_Code, 0);
+                ContactGrid.m_sValue = Valraria.Data.User.ToGridLayout (users.Contact_Col_Code, 0);
             }
         }
     }

@@ -51,10 +51,9 @@ namespace Valraria.Data {
                     user.Related_Entries_Code = User.ToComString(RelatedEntriesGrid.m_sValue);
                 }
 
-                // Contact_Col_Code is filled from ContactFollowingGrid. This pairing differs from
-                // the naming of the other grids, so keep it as is when reordering or adding grids.
-                if (FieldPublicEqual(user.Contact_Col_Code, User.ToComString(ContactFollowingGrid.m_sValue), ref bFailed)) {
-                    user.Contact_Col_Code = User.ToComString(ContactFollowingGrid.m_sValue);
+                // Contact_Col_Code is filled from ContactGrid, the grid Load reads it into.
+                if (FieldPublicEqual(user.Contact_Col_Code, User.ToComString(ContactGrid.m_sValue), ref bFailed)) {
+                    user.Contact_Col_Code = User.ToComString(ContactGrid.m_sValue);
                 }
             }
 

@@ -121,5 +121,13 @@ namespace Valraria.Data.Tests
 
             Assert.Equal(224, System.Convert.ToInt32(Table("Users").Rows.Single(r => Equals(r["User_Id"], "WANDA"))["Disabled"]));
         }
+
+        [Fact]
+        public void UserAccess_TheContactGridLayoutIsReadIntoTheContactGrid()
+        {
+            Table("Users").Add(new { User_Id = "CORA", Contact_Col_Code = "12", Max_UD_Rights = new short[] { 0 } });
+
+            Assert.Equal("12", Master.CreateUserAccess(Login).GetUser(User.MakeKey("CORA")).DefaultColumnSetups.ContactGrid.Value);
+        }
     }
 }
