@@ -2205,9 +2205,9 @@ namespace Valraria.Data
 
 			// get setting
 			ConfigSetting pConfigSetting = m_pConfigSettingAccess.GetConfigSetting(MaConstants.CONFIG_APPLICATIONCODE_VALRARIA,
+				sUserId,
 				MaConstants.CONFIG_KEYCODE_DISABLED,
-				MaConstants.CONFIG_SUBKEYCODE_HIDE_DISABLED_USER,
-				sUserId);
+				MaConstants.CONFIG_SUBKEYCODE_HIDE_DISABLED_USER);
 			if ( null != pConfigSetting )
 			{
 				// The stored value is lowercased before the comparison. Only a match returns
