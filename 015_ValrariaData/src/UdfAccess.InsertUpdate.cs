@@ -439,18 +439,20 @@ namespace Valraria.Data
                     //Update time on parent
                     UpdateParentRecord(sParentKey);
 
-                    // The '$' marker is removed before parsing. DateTime.Parse uses the current
+                    // The '$' marker is removed before parsing. DateTime.TryParse uses the current
                     // thread culture, and a year-less "03/10" gets the current year.
-                    DateTime d = DateTime.Parse(sDateTemp.TrimStart('$'));
+                    DateTime d;
+                    bool bIsDate = DateTime.TryParse(sDateTemp.TrimStart('$'), out d);
 
-                    string newValue = "";
                     // Month-day values are written to the note in the culture's month-day pattern,
-                    // and full dates in its short date pattern.
-                    if (sDateTemp.StartsWith("$"))
+                    // and full dates in its short date pattern. A value that is no single date, a
+                    // month-day range such as 03/10-03/16 or an emptied date, is written as it is.
+                    string newValue = sDateTemp.TrimStart('$');
+                    if (bIsDate && sDateTemp.StartsWith("$"))
                     {
                         newValue = d.ToString(m_oObjectCulture.DateTimeFormat.MonthDayPattern);
                     }
-                    else
+                    else if (bIsDate)
                     {
                         newValue = d.ToString(m_oObjectCulture.DateTimeFormat.ShortDatePattern);
                     }

@@ -22,5 +22,23 @@ namespace Valraria.Data.Tests
             access.Delete(called.Key);
             Assert.Equal(new object[] { "Wrote back" }, Table("Notes").Rows.Where(r => Equals(r["Client_Id"], "NOTES1")).Select(r => r["Text"]));
         }
+
+        [Fact]
+        public void Udf_ADateIsClearedByAnUpdate()
+        {
+            UdfAccess access = Master.CreateUdfAccess(Login);
+            UdfSetupDate due = new UdfSetupDate(UdfSetupFor.AbEntry);
+            due.Name.Value = "Due";
+            due.Company.Value = true;
+            access.UdfSetupInsert(due);
+            MxDateTime date = (MxDateTime)access.ReadUdfDefinition(new MxKey { ObjectName = MxClass.sxMxcDetDef, Value = due.TypeId.Value + "@0" }.ToString()).NewEmptyField(true);
+            string entryKey = new MxKey { ObjectName = AbEntry.KeyName, Value = "DATES1@0" }.ToString();
+            date.DateValue = "2026-03-10";
+            access.Insert(date, entryKey);
+
+            date.DateValue = "";
+            access.Update(date, entryKey);
+            Assert.Equal(new object[] { "" }, Table("Detail").Rows.Where(r => Equals(r["Client_Id"], "DATES1")).Select(r => r["DateCol"]));
+        }
     }
 }
