@@ -236,9 +236,11 @@ namespace Valraria.Data
 				{
 					return result;
 				}
-				OpportunityAccess strategyAccess = new OpportunityAccess(m_pMaHost, m_sLoginString);
-				string opportunityKey = opportunity.m_key.ToString();
-				return strategyAccess.ReadOpportunityStrategy(opportunityKey).Name.m_sValue;
+				using (OpportunityAccess strategyAccess = new OpportunityAccess(m_pMaHost, m_sLoginString))
+				{
+					string opportunityKey = opportunity.m_key.ToString();
+					return strategyAccess.ReadOpportunityStrategy(opportunityKey).Name.m_sValue;
+				}
 			}
 			if (fieldName == ar.coe(14314))
 			{
