@@ -376,6 +376,7 @@ namespace Valraria.Data
         private void ReleaseCatalog()
         {
             MxAccess.ReleaseComObject(objMonitoringRuleCatalog);
+            MxAccess.ReleaseComObject(objMonitoringRuleCatalogItems);
         }
 
         /// <summary>
