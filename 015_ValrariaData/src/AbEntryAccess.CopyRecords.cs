@@ -30,6 +30,8 @@ namespace Valraria.Data
             if(!loggedInUser.Rights.DocumentInsert.Value)
                 return;
             BridaTix.ILetters ActivityObj = this.m_pMaHost.CreateObject("ILetters", this.m_sLoginString) as BridaTix.ILetters;
+            // A source activity is deleted through its own object, so that ActivityObj keeps its select.
+            BridaTix.ILetters SourceObj = this.m_pMaHost.CreateObject("ILetters", this.m_sLoginString) as BridaTix.ILetters;
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
             int fromContactNumber = Convert.ToInt32(fromMxKey.Value2);
@@ -47,8 +49,8 @@ namespace Valraria.Data
     				
                     do
                     {
-                        // Every field is captured before the delete. Once Delete and Clear run,
-                        // the object no longer holds the source row.
+                        // Every field is captured before the insert. Once Clear runs, the object
+                        // no longer holds the source row, which is then found by its Record_Id.
                         string Owner_Id = ActivityObj.Owner_Id, ReadOnly_Id = ActivityObj.ReadOnly_Id;
                         int Private = ActivityObj.Private, ReadPriv = ActivityObj.ReadPriv, Table_Id = ActivityObj.Table_Id;
                         string Description = ActivityObj.Description;
@@ -57,6 +59,7 @@ namespace Valraria.Data
                         string Creator_Id = ActivityObj.Creator_Id; int Entity_Type = ActivityObj.Entity_Type;
                         byte[] TextCol = ActivityObj.TextCol;
                         string Category = ActivityObj.Category;
+                        int Record_Id = ActivityObj.Record_Id;
                         
                         string strDetail = "";
                         object objTempDetail = new object();
@@ -69,11 +72,6 @@ namespace Valraria.Data
                         }
                         
                         
-                        //Delete the activity
-                        if (bDeleteSource && (!ActivityObj.Delete()))
-                        {
-                            throw new MxMaAccessDeleteException(ActivityObj.GetLastEventDesc());
-                        }
                         // An empty toKey with bDeleteSource set only deletes the activities. With
                         // bDeleteSource false, it does nothing.
                         if (!String.IsNullOrEmpty(toKey))
@@ -105,12 +103,24 @@ namespace Valraria.Data
                             }
                             ActivityObj.SetDescription(strDetail);
                         }
+                        //Delete the activity, only once its copy is inserted
+                        if (bDeleteSource)
+                        {
+                            SourceObj.Clear();
+                            SourceObj.Record_Id = Record_Id;
+                            if (!SourceObj.Select(1) || !SourceObj.Delete())
+                            {
+                                throw new MxMaAccessDeleteException(SourceObj.GetLastEventDesc());
+                            }
+                            SourceObj.EndSelect();
+                        }
                     }while(ActivityObj.GetNext());
     				
                     ActivityObj.EndSelect();
                 }
-                // The release sits inside the try, so an exception skips it.
+                // The releases sit inside the try, so an exception skips them.
                 MxAccess.ReleaseComObject(ActivityObj);
+                MxAccess.ReleaseComObject(SourceObj);
             }
             catch (Exception ex)
             {
@@ -310,6 +320,8 @@ namespace Valraria.Data
 
             BridaTix.INotes externalNotesObj = this.m_pMaHost.CreateObject("INotes", this.m_sLoginString) as BridaTix.INotes;
             BridaTix.INotes noteObj = externalNotesObj;
+            // A source note is deleted through its own object, so that noteObj keeps its select.
+            BridaTix.INotes sourceNoteObj = this.m_pMaHost.CreateObject("INotes", this.m_sLoginString) as BridaTix.INotes;
 
             MxKey fromMxKey = new MxKey(fromKey);
             string fromContactId = fromMxKey.Value1;
@@ -343,6 +355,7 @@ namespace Valraria.Data
                     int NoteFlags = noteObj.NoteFlags;
                     int EntityType = noteObj.Entity_Type;
                     string CreatorId = noteObj.Creator_Id;
+                    int SequenceNumber = noteObj.Sequence_Number;
                     bool bIsRichText = false;
                     
                     string Note = "";
@@ -358,11 +371,6 @@ namespace Valraria.Data
                         Note = noteObj.Text;
                     }
 
-                    //Delete the notes
-                    if (bDeleteSource && (!noteObj.Delete()))
-                    {
-                        throw new MxMaAccessDeleteException(noteObj.GetLastEventDesc());
-                    }
                     // The same object is reused for the insert. Clear drops the source's filter
                     // and field values, so nothing from them carries into the new row.
                     noteObj.Clear();
@@ -395,14 +403,26 @@ namespace Valraria.Data
                             noteObj.Text = notePrefix + noteObj.Text;
                         }
                     }
-                    // The result of Insert is not checked here. A failed insert is passed over,
-                    // and the loop moves on with GetNext.
-                    noteObj.Insert();
+                    // The source note is deleted only once its copy is inserted. A failed insert
+                    // is passed over, the source note kept, and the loop moves on with GetNext.
+                    if (noteObj.Insert() && bDeleteSource)
+                    {
+                        sourceNoteObj.Clear();
+                        sourceNoteObj.Client_Id = fromContactId;
+                        sourceNoteObj.Contact_Number = fromContactNumber;
+                        sourceNoteObj.Sequence_Number = SequenceNumber;
+                        if (!sourceNoteObj.Select(1) || !sourceNoteObj.Delete())
+                        {
+                            throw new MxMaAccessDeleteException(sourceNoteObj.GetLastEventDesc());
+                        }
+                        sourceNoteObj.EndSelect();
+                    }
 
                 } while(noteObj.GetNext());
                 noteObj.EndSelect();
             }
             MxAccess.ReleaseComObject(noteObj);
+            MxAccess.ReleaseComObject(sourceNoteObj);
         }
         internal void CopyOpportunity(string fromKey, string toKey, bool bDeleteSource)
         {
@@ -756,11 +776,6 @@ namespace Valraria.Data
                     // wrong group.
                     lastSourceCustomId = sourceChildObj.Custom_Id;
 
-                    if (bDeleteSource && (!sourceChildObj.Delete()))
-                    {
-                        throw new MxMaAccessDeleteException(sourceChildObj.GetLastEventDesc());
-                    }
-
                     targetChildObj.Clear();
                     if (targetCustomId != null)
                     {
@@ -797,11 +812,16 @@ namespace Valraria.Data
                     targetChildObj.Owner_Id = ownerId;
                     targetChildObj.ReadPriv = readPriv;
                     targetChildObj.ReadOnly_Id = readOnlyId;
-                    // When the insert fails, the row is skipped without throwing. Nothing is added
-                    // to either key list, so the two lists stay the same length and in step by
-                    // index.
+                    // When the insert fails, the row is skipped without throwing and its source row
+                    // is kept. Nothing is added to either key list, so the two lists stay the same
+                    // length and in step by index.
                     if (targetChildObj.Insert())
                     {
+                        if (bDeleteSource && (!sourceChildObj.Delete()))
+                        {
+                            throw new MxMaAccessDeleteException(sourceChildObj.GetLastEventDesc());
+                        }
+
                         //Read the new record back to get its custom id
                         int recordId = targetChildObj.Record_Id;
                         targetChildObj.Clear();
