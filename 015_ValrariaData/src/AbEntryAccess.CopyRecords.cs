@@ -838,14 +838,14 @@ namespace Valraria.Data
                             // step depends on this pairing.
                             MxKey sourceChildKey = new MxKey();
                             sourceChildKey.ObjectName = "ICustomChild";
-                            // The key value is the custom id and the custom number joined by a
-                            // tab, the same two-part form that MxKey.Value1 and Value2 read back.
-                            sourceChildKey.Value = sourceChildObj.Custom_Id + "\t" + Convert.ToString(sourceChildObj.Custom_Number);
+                            // The key value is the custom id and the custom number joined by
+                            // MxKey.DELIM, the two-part form that MxKey.Value1 and Value2 read back.
+                            sourceChildKey.Value = sourceChildObj.Custom_Id + MxKey.DELIM + Convert.ToString(sourceChildObj.Custom_Number);
                             sourceChildKeys.Add(sourceChildKey.ToString());
 
                             MxKey targetChildKey = new MxKey();
                             targetChildKey.ObjectName = "ICustomChild";
-                            targetChildKey.Value = targetChildObj.Custom_Id + "\t" + Convert.ToString(targetChildObj.Custom_Number);
+                            targetChildKey.Value = targetChildObj.Custom_Id + MxKey.DELIM + Convert.ToString(targetChildObj.Custom_Number);
                             targetChildKeys.Add(targetChildKey.ToString());
                         }
                         targetChildObj.EndSelect();

@@ -40,5 +40,13 @@ namespace Valraria.Data.Tests
             access.Update(date, entryKey);
             Assert.Equal(new object[] { "" }, Table("Detail").Rows.Where(r => Equals(r["Client_Id"], "DATES1")).Select(r => r["DateCol"]));
         }
+
+        [Fact]
+        public void AbEntry_CustomChildrenAreCopiedToTheTargetEntry()
+        {
+            Table("CustomChild").Add(new { Client_Id = "CHILDS1", Client_Number = 0, Custom_Id = "K1", Custom_Number = 1, Name = "Visit", Record_Id = 7 });
+            Master.CreateAbEntryAccess(Login).CopyCustomChildren(new MxKey { ObjectName = "CONTACT", Value = "CHILDS1@0" }.ToString(), new MxKey { ObjectName = "CONTACT", Value = "CHILDS2@0" }.ToString(), false);
+            Assert.Contains(Table("CustomChild").Rows, r => Equals(r["Client_Id"], "CHILDS2") && Equals(r["Name"], "Visit"));
+        }
     }
 }
