@@ -639,5 +639,18 @@ namespace RenvaZa.Tests
             string frame = ((LiteralControl)Field<PlaceHolder>(dialog, "IFramePlaceHolder").Controls[0]).Text;
             Assert.Contains("src=\"MergeFieldList.aspx?targ=date&amp;ownertype=3&amp;abentrykey=K1\"", frame);
         }
+
+        [Fact]
+        public void EachPermissionRowIsLabelledWithItsOwnRight()
+        {
+            HttpContext context = Context("Content/SecurityGroupDetails.aspx", session: true, signedIn: true);
+            Controls_AccessRightsCtrl control = SignedInPage<Controls_AccessRightsCtrl>(context);
+
+            Call(control, "SetTblRowNames");
+
+            System.Data.DataTable rows = Field<System.Data.DataTable>(control, "m_PerTbl");
+            Assert.Equal(Resources.RenvaZa.GEN_ACCESSRIGHT_CO_LIB, rows.Rows.Find(RightCodePermissions.SEC_KB_FILES)["Name"]);
+            Assert.Equal(Resources.RenvaZa.GEN_ACCESSRIGHT_LEADS, rows.Rows.Find(RightCodePermissions.SEC_LEADS)["Name"]);
+        }
     }
 }

@@ -259,11 +259,6 @@ namespace RenvaZa
         {
             DataRow dr;
 
-            dr = m_PerTbl.NewRow();
-            dr["Id"] = RightCodePermissions.SEC_KB_FILES;
-            dr["Read"] = dr["Insert"] = dr["Modify"] = dr["Delete"] = TriStateCheckBox.CheckState.False;
-            m_PerTbl.Rows.Add(dr);
-
             //1. Permission
             dr = m_PerTbl.NewRow();
             dr["Id"] = RightCodePermissions.SEC_LEADS;
@@ -297,6 +292,11 @@ namespace RenvaZa
 
             dr = m_PerTbl.NewRow();
             dr["Id"] = RightCodePermissions.SEC_MAIL_ADDR;
+            dr["Read"] = dr["Insert"] = dr["Modify"] = dr["Delete"] = TriStateCheckBox.CheckState.False;
+            m_PerTbl.Rows.Add(dr);
+
+            dr = m_PerTbl.NewRow();
+            dr["Id"] = RightCodePermissions.SEC_KB_FILES;
             dr["Read"] = dr["Insert"] = dr["Modify"] = dr["Delete"] = TriStateCheckBox.CheckState.False;
             m_PerTbl.Rows.Add(dr);
 
