@@ -116,11 +116,11 @@ namespace Valraria.Wireless.Content.Opportunities
 					BackLinkManagement.Clear(this, "blOppDetailsPage");
 					BackLinkManagement.setBackLinkUrl(this, "blOppSearchResultsPage");
 
-					// The key search is stored in the session so a later visit without parameters
-					// reruns it.
+					// The key search is stored in the session, before the results merge a newly
+					// added key into it, so a later visit without parameters reruns it.
 					string s = Search.KEY(Request.QueryString["key"].ToString());
-					DisplaySearchResults(s);
 					Session.Add("__opp_srchstr", s);
+					DisplaySearchResults(s);
 				}
 				else if (Session["__opp_srchstr"] != null)
 				{
@@ -192,8 +192,8 @@ namespace Valraria.Wireless.Content.Opportunities
 				// non-numeric id or failing lookup is swallowed and leaves the page without
 				// results.
 				fkey = FavoriteList.ConvertTypeIdToKey(Int32.Parse(fkey));
-				DisplaySearchResults("FLIST(" + fkey + ")");
 				Session.Add("__opp_srchstr", "FLIST(" + fkey + ")");
+				DisplaySearchResults("FLIST(" + fkey + ")");
 			}
 			catch (Exception)
 			{
