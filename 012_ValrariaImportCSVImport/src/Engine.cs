@@ -224,19 +224,31 @@ namespace Valraria.Import.CSVImport
         }
         private static void RunImportProcess(ImportTask importTask)
         {
-            QuaneTecClient mxclient = GetClient(importTask.APIUrl, importTask.Token, importTask.BasicAuthenticationHeader);
-            mxclient.Environment.CompatibilityLevel = (Compatibility)209;
-            ImportProcess importProcess = new ImportProcess(mxclient, importTask.history);
-            ImportPackage importPackage = JsonConvert.DeserializeObject<ImportPackage>(importTask.JSONImportPackage, new StringEnumConverter());
-            ImportRow headerRow;
-            // headerRow is null when the file has no column headers, so nothing is added to
-            // history in that case.
-            List<ImportRow> importRows = ReadSpreadsheet(importTask.spreadheetfile, importTask.fileExtension, importTask.delimiter, importTask.encodingName, importTask.columnHeaders, out headerRow);
-            if (headerRow != null)
+            try
             {
-                importTask.history.AddHeaderRowToHistory(headerRow);
+                QuaneTecClient mxclient = GetClient(importTask.APIUrl, importTask.Token, importTask.BasicAuthenticationHeader);
+                mxclient.Environment.CompatibilityLevel = (Compatibility)209;
+                ImportProcess importProcess = new ImportProcess(mxclient, importTask.history);
+                ImportPackage importPackage = JsonConvert.DeserializeObject<ImportPackage>(importTask.JSONImportPackage, new StringEnumConverter());
+                ImportRow headerRow;
+                // headerRow is null when the file has no column headers, so nothing is added to
+                // history in that case.
+                List<ImportRow> importRows = ReadSpreadsheet(importTask.spreadheetfile, importTask.fileExtension, importTask.delimiter, importTask.encodingName, importTask.columnHeaders, out headerRow);
+                if (headerRow != null)
+                {
+                    importTask.history.AddHeaderRowToHistory(headerRow);
+                }
+                importProcess.ProcessImportPackage(importPackage, importRows);
             }
-            importProcess.ProcessImportPackage(importPackage, importRows);
+            catch (Exception e)
+            {
+                // A step that throws (a bad package, an unreadable file, a failed service call) is
+                // recorded as ImportProcess records a failed row: a failed entry with the reason in
+                // the import's log, and the import finished.
+                importTask.history.AddRowToHistory(new ImportRow() { Columns = new List<object>(), bFailed = true,
+                    logMessages = new List<string>() { ImportString.FAIL_REASON_GENERAL_EXCEPTION + e.Message } });
+                importTask.history.SetFinished();
+            }
         }
         private static void RefreshToken(ImportTask importTask)
         {

@@ -99,6 +99,15 @@ namespace Valraria.Import.CSVImport.Tests
         }
 
         [Fact]
+        public void ImportHistory_RecordsAnImportWhosePackageCannotBeReadAsFailed()
+        {
+            var history = plugin.Import("History", "broken", "{\"Phases\":[", Plugin.Csv("Company", "Acme"), ".csv");
+
+            Assert.Equal(1, (int)history["Failed"]);
+            Assert.Contains(ImportString.FAIL_REASON_GENERAL_EXCEPTION, plugin.Log("History", history));
+        }
+
+        [Fact]
         public void GlobalEdit_ChangesTheRecordsAddsTheNoteAndClearsItsProgress()
         {
             var acme = plugin.Create("Edit", "AbEntry", new JObject(new JProperty("Type", "Company"), new JProperty("Company", "Acme")));
