@@ -269,7 +269,8 @@ internal class AddressSqlBuilder : SqlClauseBuilder
 		if (alias == StringTableLoader.GetString(36259) || alias == StringTableLoader.GetString(43806))
 			return new DataColumn(ClauseContext, alias, sortOrder, SqlDbType.Int, true, -1) { PropertyName = StringTableLoader.GetString(28560) };
 
-		if (alias == StringTableLoader.GetString(43934) || alias == StringTableLoader.GetString(34189))
+		if (alias == StringTableLoader.GetString(43934) || alias == StringTableLoader.GetString(34189)
+			|| alias == StringTableLoader.GetString(33838) || alias == StringTableLoader.GetString(48069))
 			return new DataColumn(ClauseContext, alias, sortOrder, SqlDbType.Int, true, -1);
 
 		if (alias == StringTableLoader.GetString(43809) || alias == StringTableLoader.GetString(36249))

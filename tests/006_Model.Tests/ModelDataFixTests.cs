@@ -28,6 +28,15 @@ namespace Valraria.Model.Tests
             Assert.False(new System.Data.SqlClient.SqlConnectionStringBuilder(connection).IntegratedSecurity);
         }
 
+        [Fact]
+        public void AddressSqlBuilder_EveryResolvedColumnHasAType()
+        {
+            var builder = new AddressSqlBuilder(Context, new System.Data.SqlClient.SqlCommand());
+
+            Assert.NotNull(builder.FindOrAddField(StringTableLoader.GetString(46126)));
+            Assert.NotNull(builder.FindOrAddField(StringTableLoader.GetString(43973)));
+        }
+
         private sealed class ListAuditEntry : AuditEntry
         {
             public ListAuditEntry(IAccessContext context) : base(context) { }
