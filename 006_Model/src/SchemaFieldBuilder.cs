@@ -296,6 +296,15 @@ internal abstract class SchemaFieldBuilder : UdfFieldQueryBase
 			return new DataColumn(GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(43162), s => CreateMessageError(s, StringTableLoader.GetString(33505))), StringTableLoader.GetString(43152), ordinal, SqlDbType.VarChar, false, 80);
 		if (IsAnyOf(name, 82587))
 			return new TablelessDataColumn(string.Format(StringTableLoader.GetString(82610), ClauseContext.AliasOrName), name, ordinal, SqlDbType.VarChar, true, 24);
+		if (IsAnyOf(name, 28594))
+			return new TablelessDataColumn(string.Format(StringTableLoader.GetString(94990), ClauseContext.AliasOrName), name, ordinal, SqlDbType.Float, true, -1);
+		// This computed column needs three user joins, each made once under its own alias.
+		if (IsAnyOf(name, 84799))
+			return new TablelessDataColumn(string.Format(StringTableLoader.GetString(94724), ClauseContext.AliasOrName,
+				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94210), s => CreateUserSource(s, 92954)).AliasOrName,
+				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94216), s => CreateUserSource(s, 92781)).AliasOrName,
+				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94225), s => CreateUserSource(s, 92555)).AliasOrName),
+				name, ordinal, SqlDbType.Float, true, -1);
 		throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), name));
 	}
 
@@ -321,6 +330,11 @@ internal abstract class SchemaFieldBuilder : UdfFieldQueryBase
 	protected TypedAliasedName CreateMessageError(string name, string column)
 	{
 		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(43081), name, string.Format(StringTableLoader.GetString(43103), ClauseContext.AliasOrName, name, column));
+	}
+
+	protected TypedAliasedName CreateUserSource(string name, int joinFormat)
+	{
+		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), name, string.Format(StringTableLoader.GetString(joinFormat), ClauseContext.AliasOrName, name));
 	}
 
 	/// <summary>

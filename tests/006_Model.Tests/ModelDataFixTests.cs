@@ -37,6 +37,15 @@ namespace Valraria.Model.Tests
             Assert.NotNull(builder.FindOrAddField(StringTableLoader.GetString(43973)));
         }
 
+        [Fact]
+        public void CampaignFieldBuilder_EveryResolvedColumnHasAType()
+        {
+            var builder = new CampaignFieldBuilder(Context, new System.Data.SqlClient.SqlCommand());
+
+            Assert.NotNull(builder.FindOrAddField(StringTableLoader.GetString(82715)));
+            Assert.NotNull(builder.FindOrAddField(StringTableLoader.GetString(82707)));
+        }
+
         private sealed class ListAuditEntry : AuditEntry
         {
             public ListAuditEntry(IAccessContext context) : base(context) { }
