@@ -34,7 +34,7 @@ internal class UserAccessor : UserFieldMapper, IUserAccess, IAccess, IDisposable
 
 	public bool CanRead(IUserObject obj, UserKey key, IScope scope)
 	{
-		bool result = false;
+		bool result = true;
 		if (!accessContext.Security.UserGroupSecHandler.CanRead())
 		{
 			throw new MxAccessDeniedException(ErrorCode.ReadAccessDenied, obj.Schema);

@@ -46,6 +46,15 @@ namespace Valraria.Model.Tests
             Assert.NotNull(builder.FindOrAddField(StringTableLoader.GetString(82707)));
         }
 
+        [Fact]
+        public void UserAccessor_CanReadWhenTheSecurityHandlerAllowsIt()
+        {
+            var reader = ContextAs("USERREADER", () => new { User_Id = "USERREADER", User_DisplayName = "User reader", Rights_Users = 1, Max_UD_Rights = new short[] { 0 } });
+
+            using (var access = new UserAccessor(reader, null))
+                Assert.True(access.CanRead(null, null, new Scope()));
+        }
+
         private sealed class ListAuditEntry : AuditEntry
         {
             public ListAuditEntry(IAccessContext context) : base(context) { }
