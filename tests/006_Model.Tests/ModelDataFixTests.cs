@@ -55,6 +55,15 @@ namespace Valraria.Model.Tests
                 Assert.True(access.CanRead(null, null, new Scope()));
         }
 
+        [Fact]
+        public void EmailProfileSearcher_ReadsAStoredProfile()
+        {
+            Table("EmailProfileTbl").Add(new { Email_Address = "stored@example.com", Email_Type = 1 });
+
+            using (var searcher = new Valraria.Model.Access.EmailProfileSearcher(Context))
+                Assert.True(searcher.Read(new EmailProfileSchema(Context, new FieldCode("EmailProfile")), new Scope(), null, 0));
+        }
+
         private sealed class ListAuditEntry : AuditEntry
         {
             public ListAuditEntry(IAccessContext context) : base(context) { }

@@ -76,7 +76,7 @@ namespace Valraria.Model.Access
 
         if(q != null)
         {
-          new EmailProfileQuery(accessContext, ((DateTimeSchema)schema["LastModifyDateTime"]).DateTimeContext, tc).Apply(q);
+          new EmailProfileQuery(accessContext, ((DateTimeSchema)schema[StringTableLoader.GetString(17609)]).DateTimeContext, tc).Apply(q);
         }
 
         // Select(0) positions on the first match and GetNext advances, so the loop body runs once
@@ -85,7 +85,7 @@ namespace Valraria.Model.Access
         {
           do
           {
-            EmailProfileKey key = schema["ID"].CreateObject<EmailProfileKey>();
+            EmailProfileKey key = schema[StringTableLoader.GetString(16533)].CreateObject<EmailProfileKey>();
 
             // The key is built from the row's address and type, the same pair that ReadById and
             // Update select on.
