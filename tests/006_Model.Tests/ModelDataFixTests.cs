@@ -64,6 +64,19 @@ namespace Valraria.Model.Tests
                 Assert.True(searcher.Read(new EmailProfileSchema(Context, new FieldCode("EmailProfile")), new Scope(), null, 0));
         }
 
+        [Fact]
+        public void EmailProfileSearcher_ReadsNoMoreThanMaxRecords()
+        {
+            for (int type = 1; type <= 3; type++)
+                Table("EmailProfileTbl").Add(new { Email_Address = "limit@example.com", Email_Type = type });
+
+            using (var searcher = new Valraria.Model.Access.EmailProfileSearcher(Context))
+            {
+                searcher.Read(new EmailProfileSchema(Context, new FieldCode("EmailProfile")), new Scope(), null, 2);
+                Assert.Equal(2, searcher.Count());
+            }
+        }
+
         private sealed class ListAuditEntry : AuditEntry
         {
             public ListAuditEntry(IAccessContext context) : base(context) { }

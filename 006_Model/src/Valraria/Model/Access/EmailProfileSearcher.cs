@@ -79,9 +79,9 @@ namespace Valraria.Model.Access
           new EmailProfileQuery(accessContext, ((DateTimeSchema)schema[StringTableLoader.GetString(17609)]).DateTimeContext, tc).Apply(q);
         }
 
-        // Select(0) positions on the first match and GetNext advances, so the loop body runs once
-        // per matching row.
-        if(tc.Select(0))
+        // Select positions on the first match and GetNext advances, so the loop body runs once
+        // per matching row, up to options.Top rows when it is positive.
+        if(tc.Select(options != null ? options.Top : 0))
         {
           do
           {
