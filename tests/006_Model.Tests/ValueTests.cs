@@ -104,5 +104,16 @@ namespace Valraria.Model.Tests
 
             Assert.Equal("Converted", status.DisplayValue);
         }
+
+        [Fact]
+        public void TextFunction_OverAFormattedNumberGivesASchema()
+        {
+            // The inner format step first, as parsing orders them.
+            var fx = new MxFunction(Context, "Length");
+            fx.Funclets.Add(new MxFunction.FormatFunclet("@FORMATN"));
+            fx.Funclets.Add(new MxFunction.TextFunclet(MxFunction.TextFunclet.SupportedVerbs[0]));
+
+            Assert.IsType<IntegerSchema>(fx.CreateSchema(Context, new FieldCode("Amount"), new NumericSchema(Context, new FieldCode("Amount"))));
+        }
     }
 }

@@ -1058,11 +1058,32 @@ namespace Valraria.Model
 				};
 			}
 
+			/// <summary>
+			/// Works on the text the inner step gives, whatever the base field's kind, as
+			/// ApplyToColumns works on the inner step's column.
+			/// </summary>
 			public override bool CreateSchema(ref MxFieldSchema schema, MxFunction func, IAccessContext ctx, FieldCode code, MxFieldSchema bsch)
 			{
 				if (schema is StringSchema)
 				{
-					schema = CreateSchema(func, ctx, code, bsch);
+					if (Verb == StringTable.GetString(27221))
+					{
+						schema = new IntegerSchema(ctx, code, func, bsch)
+						{
+							Nullable = bsch.Nullable,
+							Queryable = IntegerSchema.QueryOperators,
+							Sortable = true
+						};
+					}
+					else
+					{
+						schema = new StringSchema(ctx, code, func, bsch)
+						{
+							Nullable = true,
+							Queryable = StringSchema.QueryOperators,
+							Sortable = true
+						};
+					}
 				}
 				else
 				{
