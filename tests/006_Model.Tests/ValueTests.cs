@@ -115,5 +115,16 @@ namespace Valraria.Model.Tests
 
             Assert.IsType<IntegerSchema>(fx.CreateSchema(Context, new FieldCode("Amount"), new NumericSchema(Context, new FieldCode("Amount"))));
         }
+
+        public class Keyed { public FolderKey Key; }
+
+        [Fact]
+        public void Int32KeyClause_NotEqualLeavesOutTheGivenKey()
+        {
+            var schema = new MxInt32KeySchema(Context, new FieldCode("FolderKey"), null);
+            var predicate = new Query.ExpressionFilter<Keyed>().GetPredicate(new Query.MxInt32KeyClause("<>", schema, new FolderKey(5)));
+
+            Assert.Equal(new[] { false, true }, new[] { 5, 6 }.Select(id => predicate(new Keyed { Key = new FolderKey(id) })));
+        }
     }
 }

@@ -243,13 +243,23 @@ namespace Valraria.Model.Query
 
         /// <summary>
         /// Compares only the lower item, so any upper bound or further items on the clause are
-        /// ignored.
+        /// ignored. Only "=" and "&lt;&gt;" are handled; any other operator returns null and the
+        /// clause is skipped by its parent.
         /// </summary>
         protected virtual Expression<Func<T, bool>> CreateIdKeyExpression(MxInt32KeyClause ops)
         {
             MemberExpression prop = Expression.PropertyOrField(Expression.PropertyOrField(parameterExpression, "Key"), "Value");
 
             ConstantExpression val = Expression.Constant(ops.LowerItem.Value);
+            if (ops.OP == "<>")
+            {
+                return Expression.Lambda<Func<T, bool>>
+                    (Expression.NotEqual(prop, val), parameterExpression);
+            }
+            if (ops.OP != "=")
+            {
+                return null;
+            }
             return Expression.Lambda<Func<T, bool>>
                 (Expression.Equal(prop, val), parameterExpression);
         }
