@@ -126,5 +126,14 @@ namespace Valraria.Model.Tests
 
             Assert.Equal(new[] { false, true }, new[] { 5, 6 }.Select(id => predicate(new Keyed { Key = new FolderKey(id) })));
         }
+
+        [Fact]
+        public void SalesStage_DisplayValueIsItsNumber()
+        {
+            var stage = new SalesStageSchema(Context, new FieldCode("SalesStage")).CreateObject<ISalesStageObject>();
+            ((IMultiValue)stage).Property<INumeric>("6124").Value = 3;
+
+            Assert.Equal("3", stage.DisplayValue);
+        }
     }
 }

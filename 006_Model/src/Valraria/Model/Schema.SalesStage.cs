@@ -34,13 +34,13 @@ namespace Valraria.Model
         }
 
         /// <summary>
-        /// A null object gives null; a stage with no "6124" value gives an empty string. Here
-        /// "6124" is registered above as numeric, yet it is read as IStringValue.
+        /// A null object gives null; a stage with no "6124" value gives an empty string. "6124" is
+        /// registered above as numeric, so its value is shown as its numeric schema formats it.
         /// </summary>
         public string GetDisplayValue(ISalesStageObject o)
         {
             if (o == null) return null;
-            return ((IHasPropertyValue)o).HasPropertyValue("6124") ? ((IMultiValue)o).Property<IStringValue>("6124").Value : "";
+            return ((IHasPropertyValue)o).HasPropertyValue("6124") ? ((IMultiValue)o).Property<INumeric>("6124").DisplayValue : "";
         }
 
         public override bool Validate(IValue v, ref string msg)
