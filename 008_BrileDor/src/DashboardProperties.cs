@@ -30,6 +30,8 @@ namespace BrileDor
 		private ArrayList keyIndicatorPropertiesArray;
 		private string szEqual = "[MXEQ]";
 		private string szNewLine = "[MXNL]";
+		private string squareLeftBracket = "_Max_DB_L_S_B_";
+		private string squareRightBracket = "_Max_DB_R_S_B_";
 
 		public DashboardProperties()
 		{
@@ -131,13 +133,13 @@ namespace BrileDor
 										switch(sKey)
 										{
 											case "Dashboard_Name":
-												Dashboard_Name = sValue.Replace(szEqual, "=").Replace(szNewLine, "\r\n");
+												Dashboard_Name = sValue.Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]");
 												break;
 											case "Dashboard_ID":
 												Dashboard_ID = sValue;
 												break;
 											case "Dashboard_Description":
-												Dashboard_Description = sValue.Replace(szEqual, "=").Replace(szNewLine, "\r\n");
+												Dashboard_Description = sValue.Replace(szEqual, "=").Replace(szNewLine, "\r\n").Replace(squareLeftBracket, "[").Replace(squareRightBracket, "]");
 												break;
 											case "Dashboard_OwnerID":
 												Dashboard_OwnerID = sValue;
@@ -216,9 +218,9 @@ namespace BrileDor
 		{
 			KINFile = "";
 			KINFile += "[SETTINGS]\r\n";
-			KINFile += "Dashboard_Name=" + Dashboard_Name.Replace("=", szEqual).Replace("\r\n", szNewLine) + "\r\n";
+			KINFile += "Dashboard_Name=" + Dashboard_Name.Replace("[", squareLeftBracket).Replace("]", squareRightBracket).Replace("=", szEqual).Replace("\r\n", szNewLine) + "\r\n";
 			KINFile += "Dashboard_ID=" + Dashboard_ID + "\r\n";
-			KINFile += "Dashboard_Description=" + Dashboard_Description.Replace("=", szEqual).Replace("\r\n", szNewLine) + "\r\n";
+			KINFile += "Dashboard_Description=" + Dashboard_Description.Replace("[", squareLeftBracket).Replace("]", squareRightBracket).Replace("=", szEqual).Replace("\r\n", szNewLine) + "\r\n";
 			KINFile += "Dashboard_OwnerID=" + Dashboard_OwnerID + "\r\n";
 			KINFile += "Dashboard_OwnerFriendlyName=" + Dashboard_OwnerFriendlyName + "\r\n";
 			KINFile += "Dashboard_Private=" + Dashboard_Private + "\r\n";

@@ -38,6 +38,21 @@ public class DefinitionTests
     }
 
     [Fact]
+    public void IniDefinition_NameWithSquareBracketsIsWrittenAndReadBack()
+    {
+        DashboardProperties dashboard = new DashboardProperties();
+        dashboard.Read(Definition);
+        dashboard.Dashboard_Name = "Sales [2025]";
+        string ini = "";
+        dashboard.Write(ref ini);
+        DashboardProperties again = new DashboardProperties();
+        again.Read(ini);
+        Assert.Equal("Sales [2025]", again.Dashboard_Name);
+        Assert.Equal("U1", again.Dashboard_OwnerID);
+        Assert.Equal(2, again.GetNumberOfKeyIndicators());
+    }
+
+    [Fact]
     public void IniDefinition_SettingWithARawEqualsSignIsIgnored()
     {
         DashboardProperties dashboard = new DashboardProperties();
