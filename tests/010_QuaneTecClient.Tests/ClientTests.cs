@@ -141,6 +141,15 @@ namespace QuaneTec.Client.Tests
         }
 
         [Fact]
+        public void Builder_RefusesAFieldThatHasNoClauseType()
+        {
+            var env = new MxEnvironment();
+            var sch = new NoteSchema(env, new FieldCode("/Note"));
+            sch.AddProperty("Size", c => new MxLongSchema(env, c));
+            Assert.Throws<QueryEvaluatorFieldlessQueryException>(() => new Builder(sch).EQ("Size", 5L));
+        }
+
+        [Fact]
         public void DocumentAccess_UploadThenDownloadTheFile()
         {
             using (var s = new StandIn())

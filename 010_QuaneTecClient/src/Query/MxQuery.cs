@@ -526,9 +526,9 @@ namespace QuaneTec.Client.Query
         #region Helpers
 
         /// <summary>
-        /// Throws when the field code is not a property of the schema. Each value is added through
-        /// the clause's AddItem, so the value types it accepts depend on the clause type the
-        /// factory picks.
+        /// Throws when the field code is not a property of the schema, or when the factory has no
+        /// clause type for its schema. Each value is added through the clause's AddItem, so the
+        /// value types it accepts depend on the clause type the factory picks.
         /// </summary>
         protected static Clause Operator(MxMultiValueSchema sch, string fcode, string op, params object[] values)
         {
@@ -537,6 +537,7 @@ namespace QuaneTec.Client.Query
 
             Clause c = ClauseFactory.Create(s, fcode, op);
             MxValueClause vc = c as MxValueClause;
+            if (vc == null) { throw new QueryEvaluatorFieldlessQueryException(ErrorCode.Unknown, op); }
             foreach (object o in values)
             { vc.AddItem(o); }
 
