@@ -417,11 +417,28 @@ namespace Valraria.Import.CSVImport
             return enc;
         }
 
+        /// <summary>
+        /// A basic authentication header ("Basic " and the Base64 of user:password) becomes the
+        /// client's Basic credentials when the API URL is https; to a plain-http URL the password
+        /// is not sent.
+        /// </summary>
         internal static QuaneTecClient GetClient(string APIUrl, string Token, string BasicAuthenticationHeader)
         {
             EndpointAddress endpoint = new EndpointAddress(APIUrl);
             MxEnvironment environment = new MxEnvironment((Compatibility)217);
             QuaneTecClient quaneTecClient = new QuaneTecClient(environment, "BasicHttpBindingEndPoint", endpoint);
+            if (!String.IsNullOrEmpty(BasicAuthenticationHeader) && APIUrl.ToLowerInvariant().StartsWith("https://"))
+            {
+                BasicHttpBinding binding = (BasicHttpBinding)quaneTecClient.Endpoint.Binding;
+                binding.Security.Mode = BasicHttpSecurityMode.Transport;
+                binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+                string[] tokens = Encoding.UTF8.GetString(Convert.FromBase64String(BasicAuthenticationHeader.Substring("Basic ".Length))).Split(new char[] { ':' }, 2);
+                if (tokens.Length == 2)
+                {
+                    quaneTecClient.ClientCredentials.UserName.UserName = tokens[0];
+                    quaneTecClient.ClientCredentials.UserName.Password = tokens[1];
+                }
+            }
             quaneTecClient.Token = Token;
             return quaneTecClient;
         }

@@ -108,6 +108,16 @@ namespace Valraria.Import.CSVImport.Tests
         }
 
         [Fact]
+        public void Client_TakesTheBasicAuthenticationHeaderAsItsCredentialsOnlyForAnHttpsApi()
+        {
+            var header = "Basic " + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("ann:pa:ss"));
+            var client = Engine.GetClient("https://127.0.0.1/QuaneTec/Data.svc", "token", header);
+            Assert.Equal("ann", client.ClientCredentials.UserName.UserName);
+            Assert.Equal("pa:ss", client.ClientCredentials.UserName.Password);
+            Assert.Null(Engine.GetClient("http://127.0.0.1/QuaneTec/Data.svc", "token", header).ClientCredentials.UserName.UserName);
+        }
+
+        [Fact]
         public void GlobalEdit_ChangesTheRecordsAddsTheNoteAndClearsItsProgress()
         {
             var acme = plugin.Create("Edit", "AbEntry", new JObject(new JProperty("Type", "Company"), new JProperty("Company", "Acme")));
