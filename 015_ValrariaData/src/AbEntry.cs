@@ -725,21 +725,21 @@ namespace Valraria.Data
 			if (currentAddress == null)
 			{
 				CurrentAddress = new Address(populateFieldLabels);
+				// The address fields are added to FieldList only when the address is created; a
+				// later call resets the same fields.
+				FieldList.Add(CurrentAddress.AddressLine1);
+				FieldList.Add(CurrentAddress.AddressLine2);
+				FieldList.Add(CurrentAddress.City);
+				FieldList.Add(CurrentAddress.StateProvince);
+				FieldList.Add(CurrentAddress.ZipCode);
+				FieldList.Add(CurrentAddress.Country);
+				FieldList.Add(CurrentAddress.Latitude);
+				FieldList.Add(CurrentAddress.Longitude);
 			}
 			else
 			{
 				currentAddress.Reset();
 			}
-			// The address fields are appended to FieldList on every call, including when an
-			// existing address is reset.
-			FieldList.Add(CurrentAddress.AddressLine1);
-			FieldList.Add(CurrentAddress.AddressLine2);
-			FieldList.Add(CurrentAddress.City);
-			FieldList.Add(CurrentAddress.StateProvince);
-			FieldList.Add(CurrentAddress.ZipCode);
-			FieldList.Add(CurrentAddress.Country);
-			FieldList.Add(CurrentAddress.Latitude);
-			FieldList.Add(CurrentAddress.Longitude);
 			// Cached read rights are dropped, so they are recomputed for whatever entry is loaded
 			// next.
 			m_FullReadAccessRights = null;

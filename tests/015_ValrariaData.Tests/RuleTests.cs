@@ -122,6 +122,15 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
+        public void AbEntry_AResetEntryKeepsOneOfEachField()
+        {
+            Company company = new Company();
+            int fields = company.FieldList.Count;
+            company.Reset();
+            Assert.Equal(fields, company.FieldList.Count);
+        }
+
+        [Fact]
         public void Note_OfACaseGetsTheCaseCategories()
         {
             Table("CSCase").Add(new { Case_Id = "CASE52" });
