@@ -9,8 +9,9 @@ namespace Valraria.Data
     {
         /// <summary>
         /// Merges UDFs into the target without overwriting it. A field missing on the target is
-        /// inserted from the source. An existing field is written back only when a merge added
-        /// options or its current value is empty or MinValue/MaxValue.
+        /// inserted from the source. An existing field is written only when a merge added options,
+        /// or when its current value is empty or MinValue/MaxValue, in which case it takes the
+        /// source value.
         /// </summary>
         internal void CopyUdfFields(string sourceKey, string targetKey, string fieldType, bool includeAll, bool deleteSource)
         {
@@ -94,7 +95,7 @@ namespace Valraria.Data
                       isChanged = true;
                   }
                   if (isChanged)
-                    udfAccess.Update(targetField, targetKey);
+                    udfAccess.Update(name == StringLookup.coe(90450) ? targetField : sourceField, targetKey);
                 }
                 // Source deletion is reached only when the write above did not throw. A field
                 // whose copy failed is left on the source.
