@@ -409,6 +409,36 @@ namespace Valraria.Data
 			}
 
 			ParentKey.m_sValue = sParentKey;
+
+			// No parent entry is read, so the default entry gives the department, phones, names
+			// and e-mail descriptions, as it does for those a parent entry leaves empty.
+			Department.m_sValue = pDefaultEntry.Department.m_sValue;
+			Division.m_sValue = pDefaultEntry.Division.m_sValue;
+
+			Phone1.m_sValue = pDefaultEntry.Phone1.m_sValue;
+			Phone2.m_sValue = pDefaultEntry.Phone2.m_sValue;
+			Phone3.m_sValue = pDefaultEntry.Phone3.m_sValue;
+			Phone4.m_sValue = pDefaultEntry.Phone4.m_sValue;
+
+			Phone1Extension.m_sValue = pDefaultEntry.Phone1Extension.m_sValue;
+			Phone2Extension.m_sValue = pDefaultEntry.Phone2Extension.m_sValue;
+			Phone3Extension.m_sValue = pDefaultEntry.Phone3Extension.m_sValue;
+			Phone4Extension.m_sValue = pDefaultEntry.Phone4Extension.m_sValue;
+
+			Phone1Description.m_sValue = pDefaultEntry.Phone1Description.m_sValue;
+			Phone2Description.m_sValue = pDefaultEntry.Phone2Description.m_sValue;
+			Phone3Description.m_sValue = pDefaultEntry.Phone3Description.m_sValue;
+			Phone4Description.m_sValue = pDefaultEntry.Phone4Description.m_sValue;
+
+			MrMs.m_sValue = pDefaultEntry.MrMs.m_sValue;
+			FirstName.m_sValue = pDefaultEntry.FirstName.m_sValue;
+			MiddleName.m_sValue = pDefaultEntry.MiddleName.m_sValue;
+			Position.m_sValue = pDefaultEntry.Position.m_sValue;
+			Salutation.m_sValue = pDefaultEntry.Salutation.m_sValue;
+
+			EmailAddress1Description.m_sValue = pDefaultEntry.EmailAddress1Description.m_sValue;
+			EmailAddress2Description.m_sValue = pDefaultEntry.EmailAddress2Description.m_sValue;
+			EmailAddress3Description.m_sValue = pDefaultEntry.EmailAddress3Description.m_sValue;
 		}
 
 		/// <summary>
