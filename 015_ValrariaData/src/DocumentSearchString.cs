@@ -125,8 +125,8 @@ namespace Valraria.Data
             {
                 if (!bNeg)
                 {
-                    // An owner match also requires Private = 1, and both sit in one sub-filter.
-                    this.maAccessObj.SubFilterStart(false, false);
+                    // An owner match also requires Private = 1, and both sit in one AND sub-filter.
+                    this.maAccessObj.SubFilterStart(true, false);
                     this.maAccessObj.Owner_Id = User.GetUserIdFromKey(sSearch);
                     this.maAccessObj.Private = 1;
                     this.maAccessObj.SubFilterEnd();

@@ -42,6 +42,16 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
+        public void Document_AnOwnerSearchFindsOnlyThatOwnersPrivateDocuments()
+        {
+            Table("Letters").Add(new { Record_Id = 4301, Table_Id = 5, Owner_Id = "OWNER43", Private = 1, Description = "Own draft" });
+            Table("Letters").Add(new { Record_Id = 4302, Table_Id = 5, Owner_Id = "OTHER43", Private = 1, Description = "Another's draft" });
+
+            DocumentList found = Master.CreateDocumentAccess(Login).ReadList(MxSearchString.MakeEQ(ar.coe(52534), User.MakeKey("OWNER43")));
+            Assert.Equal(new[] { "Own draft" }, found.Cast<Document>().Select(d => d.Description.m_sValue));
+        }
+
+        [Fact]
         public void AbEntry_CustomChildrenAreCopiedToTheTargetEntry()
         {
             Table("CustomChild").Add(new { Client_Id = "CHILDS1", Client_Number = 0, Custom_Id = "K1", Custom_Number = 1, Name = "Visit", Record_Id = 7 });
