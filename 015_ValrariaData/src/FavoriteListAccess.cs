@@ -1121,7 +1121,7 @@ namespace Valraria.Data
                 // a single list is searched for directly
                 if (1 == iFounItems)
                 {
-                    sSearchString = MxSearchString.MakeEQ(FavoriteList.TYPE_DESC, (string) alPotentialMatches.GetByIndex(0));
+                    sSearchString = MxSearchString.MakeEQ(MxKeywordFields.sFavListType, (string) alPotentialMatches.GetByIndex(0));
                 }
 
                 int counter = 0;

@@ -131,6 +131,15 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
+        public void FavoriteList_TheOneRecentListStoredIsReadBack()
+        {
+            Table("Config").Add(new { TaskCode = "ADMIN", KeyCode = "LAST_USED_ENTRY_LIST", SubKeyCode = "", CharValue = "4201" });
+            Table("Favorites").Add(new { Type_Id = 4201, Data_Type = 0, Related_To = 0, Private = 0, ReadPriv = 0, Description = "Key accounts" });
+
+            Assert.Equal(4201, Master.CreateFavoriteListAccess(Login).ReadRecentEntryList().Cast<FavoriteList>().Single().m_FavLst_Id.m_iValue);
+        }
+
+        [Fact]
         public void Note_OfACaseGetsTheCaseCategories()
         {
             Table("CSCase").Add(new { Case_Id = "CASE52" });
