@@ -600,10 +600,9 @@ namespace Valraria.Data
 						//make sure that this is not the same client contact repeated
 						newRow = users.Rows.Find(keyStr);
 
-						// Rows.Find searches the primary key, which is the record id column, not
-						// the entry key column, so this test compares a contact key with record
-						// ids.
-						if (users.Rows.Find(keyStr) == null)
+						// Rows.Find searches the primary key, which is the record id column, so
+						// the contact key is looked for in the entry key column instead.
+						if (users.Select(AbEntry.PROP_ENTRY_KEY + " = '" + keyStr + "'").Length == 0)
 						{
 							newRow = users.NewRow();
 							newRow[MaRecord.PROP_RECORD_ID] = m_rEmailDocumentHash.Record_Id;

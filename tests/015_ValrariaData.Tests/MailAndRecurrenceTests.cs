@@ -37,5 +37,15 @@ namespace Valraria.Data.Tests
             Assert.True(step.Wait(5000), "the step did not end");
             Assert.Equal(new DateTime(2026, 1, 30), step.Result);   // the month's last weekday
         }
+
+        [Fact]
+        public void EmailDocumentHash_AContactTrackedByTwoHashesIsListedOnce()
+        {
+            Table("Account").Add(new { Client_Id = "TRK5201", Contact_Number = 0, Data_Machine_Id = 1, Sequence_Number = 5201 });
+            foreach (int id in new[] { 5202, 5203 })
+                Table("EmailDocumentHash").Add(new { Record_Id = id, Record_Type = 4, Creator_Id = "TRACKER", Ref_Data_Machine_Id = 1, Ref_Sequence_Number = 5201 });
+
+            Assert.Equal(1, new EmailDocumentHashAccess(new BridaTix.MaHostClass(), Login).ReadTrackerList("TRACKER").Rows.Count);
+        }
     }
 }
