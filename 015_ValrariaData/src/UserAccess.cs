@@ -763,7 +763,7 @@ namespace Valraria.Data
 						sb.Append("'" + User.GetUserIdFromKey(pUserList[0].Key) + "'");
 						for ( int i=1; i<iCount; i++ )
 						{
-							sb.Append(",");
+							sb.Append(",'");
 							sb.Append(User.GetUserIdFromKey(pUserList[i].Key));
 							sb.Append("'");
 						}
