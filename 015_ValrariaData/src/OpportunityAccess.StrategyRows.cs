@@ -383,7 +383,7 @@ namespace Valraria.Data
         {
             // Find the step in question
             m_oppLink.Clear();
-            // Type 3 marks a step standing row, keyed by step id.
+            // Type 3 marks a step standing row, keyed by the id passed as the step id (a role id).
             m_oppLink.Type = 3;
             m_oppLink.Opp_Id = sOppId;
             m_oppLink.Opp_Number = 0;
@@ -663,22 +663,22 @@ namespace Valraria.Data
 
             m_oppLink.SubFilterStart(true, false);
             m_oppLink.Type = 3;				// Step/Standing Key
-            foreach (string sFactorName in asSuccessFactors)
+            foreach (string sRoleName in asRoles)
             {
                 m_oppLink.SubFilterStart(true, true);
-                // The type 3 group is built from success factor ids, while the type 4 group below
-                // is built from role ids.
-                m_oppLink.Step_Id = int.Parse(sFactorName);
+                // The type 3 group is built from role ids and the type 4 group below from success
+                // factor ids, as UpdateLinkStepStanding and UpdateLinkFactorStanding key the rows.
+                m_oppLink.Step_Id = int.Parse(sRoleName);
                 m_oppLink.SubFilterEnd();
             }
             m_oppLink.SubFilterEnd();		// Step/Standing Key
 
             m_oppLink.SubFilterStart(true, false);
             m_oppLink.Type = 4;				// Factor/Standing Key
-            foreach (string sRoleName in asRoles)
+            foreach (string sFactorName in asSuccessFactors)
             {
                 m_oppLink.SubFilterStart(true, true);
-                m_oppLink.Step_Id = int.Parse(sRoleName);
+                m_oppLink.Step_Id = int.Parse(sFactorName);
                 m_oppLink.SubFilterEnd();
             }
             m_oppLink.SubFilterEnd();		// Factor/Standing Key

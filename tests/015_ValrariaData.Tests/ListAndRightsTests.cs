@@ -112,6 +112,21 @@ namespace Valraria.Data.Tests
         }
 
         [Fact]
+        public void OpportunityAccess_AStrategyUpdateRemovesOnlyTheStandingRowsOfDroppedRoles()
+        {
+            foreach (int id in new[] { 11, 12 })
+                Table("OppLink").Add(new { Opp_Id = "OPP5301", Opp_Type = 0, Type = 3, Step_Id = id });
+            OpportunityStrategy strategy = new OpportunityStrategy();
+            OpportunityRole role = new OpportunityRole();
+            role.OpportunityRoleId.m_iValue = 11;
+            strategy.Roles.Add(role);
+
+            typeof(OpportunityAccess).GetMethod("UpdateDBStrategy", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Master.CreateOpportunityAccess(Login), new object[] { "OPP5301", strategy });
+            Assert.Equal(new object[] { 11 }, Table("OppLink").Rows.Where(r => Equals(r["Opp_Id"], "OPP5301")).Select(r => r["Step_Id"]));
+        }
+
+        [Fact]
         public void UserAccess_AnUpdateKeepsTheStoredLoginBits()
         {
             Table("Users").Add(new { User_Id = "WANDA", Disabled = 224, Max_UD_Rights = new short[] { 0 } });
