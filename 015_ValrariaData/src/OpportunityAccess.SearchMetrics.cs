@@ -508,7 +508,9 @@ namespace Valraria.Data
 							sortBySelectDirection = MxConstants.MX_TOKEN_SORT_ORDER_DESCENDING;
 						}
 
-						DataRow[] dataRows = dtAggregationResults.Select("", syncHeading + MxConstants.MX_STRING_SPACE + sortBySelectDirection);
+						// A sort column that the aggregated table does not hold leaves the rows in
+						// their order, since sorting on a missing column would make Select throw.
+						DataRow[] dataRows = dtAggregationResults.Columns.Contains(syncHeading) ? dtAggregationResults.Select("", syncHeading + MxConstants.MX_STRING_SPACE + sortBySelectDirection) : dtAggregationResults.Select();
 
 						returnValue = GetDashboardIndicatorValue(dataRows, groupBy);
 					}
@@ -655,7 +657,9 @@ namespace Valraria.Data
 							string parentObjectName = opportunity.m_key.ToString();
 							sortByHeading = GetUDFSyncHeading(parentObjectName, sortByKey);
 						}
-						dataRows = dtAggregationResults.Select("", sortByHeading + MxConstants.MX_STRING_SPACE + sortBySelectDirection);
+						// A sort column that is not among the fields read leaves the rows in their
+						// order, since sorting on a missing column would make Select throw.
+						dataRows = dtAggregationResults.Columns.Contains(sortByHeading) ? dtAggregationResults.Select("", sortByHeading + MxConstants.MX_STRING_SPACE + sortBySelectDirection) : dtAggregationResults.Select();
 					}
 				}
 
