@@ -73,13 +73,13 @@ namespace Valraria.Data
                 OpportunitySuccessFactorId = new MxInteger(MxdCLiterals.kszObjectId, populateFieldLabels ? MxCLiterals.kszObjectIdDesc : "", 1, 1000000000, false);
                 FieldList.Add(OpportunitySuccessFactorId);
             }
-            else { OpportunitySuccessFactorId.Value = 0; }
+            else { OpportunitySuccessFactorId.m_iValue = 0; }
             if (OriginalLibraryId == null)
             {
                 OriginalLibraryId = new MxInteger(MxdCLiterals.kszOriginalLibraryId, populateFieldLabels ? MxCLiterals.kszPlatformGenerated : "", 0, 1000000000, false);
                 FieldList.Add(OriginalLibraryId);
             }
-            else { OriginalLibraryId.Value = 0; }
+            else { OriginalLibraryId.m_iValue = 0; }
             if (Name == null)
             {
                 Name = new MxString(MxdCLiterals.kszName, populateFieldLabels ? MxCLiterals.kszName + " " + MxCLiterals.kszText : "", 0, 60, true);
@@ -103,21 +103,21 @@ namespace Valraria.Data
                 DisplayScore = new MxString(MxdCLiterals.kszDisplayScore, populateFieldLabels ? MxCLiterals.kszDisplayScoreDesc : "", 0, 255, false);
                 FieldList.Add(DisplayScore);
             }
-            else { DisplayScore.Value = ""; }
+            else { DisplayScore.m_sValue = ""; }
             if (SpecialType == null)
             {
                 SpecialType = new MxInteger(MxdCLiterals.kszSuccessFactorSpecialType, populateFieldLabels ? MxCLiterals.kszSuccessFactorSpecialTypeDesc : "", 0, 2, false);
                 FieldList.Add(SpecialType);
             }
-            else { SpecialType.Value = 0; }
+            else { SpecialType.m_iValue = 0; }
 
             Standings = new OpportunityStandingList();
 
             Name.InternalMandatory = true;
-            DisplayScore.Value = MxCLiterals.kszDefaultDisplayScore;
+            DisplayScore.m_sValue = MxCLiterals.kszDefaultDisplayScore;
 
             int nObjectId = MxObject.GetNewArtificialKey();
-            OpportunitySuccessFactorId.Value = nObjectId;
+            OpportunitySuccessFactorId.m_iValue = nObjectId;
 
             SaveKey();
         }
@@ -128,14 +128,14 @@ namespace Valraria.Data
         /// <returns><para><c>true</c> if successful, <c>false</c> if not.</para></returns>
         internal bool PopulateFromMaxObject(BridaTix.ISuccessFactor sf)
         {
-            OpportunitySuccessFactorId.Value = sf.Success_Factor_Id;
+            OpportunitySuccessFactorId.m_iValue = sf.Success_Factor_Id;
             Name.Value = sf.Name;
             Description.Value = sf.Description;
-            SpecialType.Value = sf.Sub_Type;
+            SpecialType.m_iValue = sf.Sub_Type;
             if (0 == sf.Dynamic_Strat)
-                OriginalLibraryId.Value = sf.Success_Factor_Id;
+                OriginalLibraryId.m_iValue = sf.Success_Factor_Id;
             else
-                OriginalLibraryId.Value = sf.Orig_SF_Id;
+                OriginalLibraryId.m_iValue = sf.Orig_SF_Id;
 
             SaveKey();
 
@@ -374,7 +374,7 @@ namespace Valraria.Data
             if (!key.IsForObject(MxdCLiterals.kszSuccessFactor))
                 throw new MxKeyTypeException(sKey);
             int nObjectId = Convert.ToInt32(key.Value);
-            OpportunitySuccessFactorId.Value = nObjectId;
+            OpportunitySuccessFactorId.m_iValue = nObjectId;
 
             SaveKey();
         }

@@ -120,6 +120,7 @@ namespace Valraria.Data.Tests
             OpportunityRole role = new OpportunityRole();
             role.OpportunityRoleId.m_iValue = 11;
             strategy.Roles.Add(role);
+            strategy.SuccessFactors.Add(new OpportunitySuccessFactor());
 
             typeof(OpportunityAccess).GetMethod("UpdateDBStrategy", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Master.CreateOpportunityAccess(Login), new object[] { "OPP5301", strategy });
