@@ -133,10 +133,14 @@ namespace Valraria.Data.Tests
         [Fact]
         public void FavoriteList_TheOneRecentListStoredIsReadBack()
         {
-            Table("Config").Add(new { TaskCode = "ADMIN", KeyCode = "LAST_USED_ENTRY_LIST", SubKeyCode = "", CharValue = "4201" });
+            // A user of its own, so that no other test's recent lists come first.
+            string login = "CRMDB;user=FAVU;" + Guid.NewGuid().ToString("N");
+            BridaTix.MaHostClass.Server.AddLogin(login, "FAVU", "CRMDB", "localhost");
+            Table("Users").Add(new { User_Id = "FAVU", Max_UD_Rights = new short[] { 0 } });
+            Table("Config").Add(new { TaskCode = "FAVU", KeyCode = "LAST_USED_ENTRY_LIST", SubKeyCode = "", CharValue = "4201" });
             Table("Favorites").Add(new { Type_Id = 4201, Data_Type = 0, Related_To = 0, Private = 0, ReadPriv = 0, Description = "Key accounts" });
 
-            Assert.Equal(4201, Master.CreateFavoriteListAccess(Login).ReadRecentEntryList().Cast<FavoriteList>().Single().m_FavLst_Id.m_iValue);
+            Assert.Equal(4201, Master.CreateFavoriteListAccess(login).ReadRecentEntryList().Cast<FavoriteList>().Single().m_FavLst_Id.m_iValue);
         }
 
         [Fact]
