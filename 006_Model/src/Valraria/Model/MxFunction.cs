@@ -1040,6 +1040,14 @@ namespace Valraria.Model
 					return null;
 				}
 
+				return CreateTextSchema(func, ctx, code, bsch);
+			}
+
+			/// <summary>
+			/// The verb's result schema over text, with bsch as its base field.
+			/// </summary>
+			private MxFieldSchema CreateTextSchema(MxFunction func, IAccessContext ctx, FieldCode code, MxFieldSchema bsch)
+			{
 				if (Verb == StringTable.GetString(27221))
 				{
 					return new IntegerSchema(ctx, code, func, bsch)
@@ -1066,24 +1074,7 @@ namespace Valraria.Model
 			{
 				if (schema is StringSchema)
 				{
-					if (Verb == StringTable.GetString(27221))
-					{
-						schema = new IntegerSchema(ctx, code, func, bsch)
-						{
-							Nullable = bsch.Nullable,
-							Queryable = IntegerSchema.QueryOperators,
-							Sortable = true
-						};
-					}
-					else
-					{
-						schema = new StringSchema(ctx, code, func, bsch)
-						{
-							Nullable = true,
-							Queryable = StringSchema.QueryOperators,
-							Sortable = true
-						};
-					}
+					schema = CreateTextSchema(func, ctx, code, bsch);
 				}
 				else
 				{
