@@ -638,23 +638,6 @@ internal class OpportunitySqlBuilder : SchemaFieldBuilder
                     n => BuildSalesProcessSetupSource(StringTableLoader.GetString(96647))),
                 StringTableLoader.GetString(33363), name, ordinal, SqlDbType.Int, true, -1);
 
-        if (name == StringTableLoader.GetString(28594))
-            return new SecureRecordBase.TablelessDataColumn(string.Format(StringTableLoader.GetString(94990), ClauseContext.AliasOrName),
-                name, ordinal, SqlDbType.Float, true, -1);
-
-        // This computed column needs three user joins. Each is created once under its own alias
-        // and reused by later requests for any of the three.
-        if (name == StringTableLoader.GetString(84799))
-            return new SecureRecordBase.TablelessDataColumn(string.Format(StringTableLoader.GetString(94724),
-                    ClauseContext.AliasOrName,
-                    GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(94210),
-                        n => BuildUserNameSource(StringTableLoader.GetString(94210))).AliasOrName,
-                    GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(94216),
-                        n => BuildUserIdSource(StringTableLoader.GetString(94216))).AliasOrName,
-                    GetOrCreateField<SecureRecordBase.TypedAliasedName>(StringTableLoader.GetString(94225),
-                        n => BuildUserLabelSource(StringTableLoader.GetString(94225))).AliasOrName),
-                name, ordinal, SqlDbType.Float, true, -1);
-
         if (name == StringTableLoader.GetString(27964))
             return new SecureRecordBase.TablelessDataColumn(string.Format(StringTableLoader.GetString(94234), ClauseContext.AliasOrName),
                 name, ordinal, SqlDbType.Decimal, true, -1);
@@ -720,28 +703,6 @@ internal class OpportunitySqlBuilder : SchemaFieldBuilder
     {
         return new SecureRecordBase.TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(93156), alias,
             string.Format(StringTableLoader.GetString(93181), alias, ClauseContext.AliasOrName));
-    }
-
-    /// <summary>
-    /// All three user sources join the same table under different aliases, so the three joins stay
-    /// separate.
-    /// </summary>
-    internal SecureRecordBase.TypedAliasedName BuildUserNameSource(string alias)
-    {
-        return new SecureRecordBase.TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), alias,
-            string.Format(StringTableLoader.GetString(92954), ClauseContext.AliasOrName, alias));
-    }
-
-    internal SecureRecordBase.TypedAliasedName BuildUserIdSource(string alias)
-    {
-        return new SecureRecordBase.TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), alias,
-            string.Format(StringTableLoader.GetString(92781), ClauseContext.AliasOrName, alias));
-    }
-
-    internal SecureRecordBase.TypedAliasedName BuildUserLabelSource(string alias)
-    {
-        return new SecureRecordBase.TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), alias,
-            string.Format(StringTableLoader.GetString(92555), ClauseContext.AliasOrName, alias));
     }
 
     #endregion

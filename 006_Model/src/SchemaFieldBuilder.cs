@@ -298,12 +298,13 @@ internal abstract class SchemaFieldBuilder : UdfFieldQueryBase
 			return new TablelessDataColumn(string.Format(StringTableLoader.GetString(82610), ClauseContext.AliasOrName), name, ordinal, SqlDbType.VarChar, true, 24);
 		if (IsAnyOf(name, 28594))
 			return new TablelessDataColumn(string.Format(StringTableLoader.GetString(94990), ClauseContext.AliasOrName), name, ordinal, SqlDbType.Float, true, -1);
-		// This computed column needs three user joins, each made once under its own alias.
+		// This computed column needs three user joins. Each is created once under its own alias
+		// and reused by later requests for any of the three.
 		if (IsAnyOf(name, 84799))
 			return new TablelessDataColumn(string.Format(StringTableLoader.GetString(94724), ClauseContext.AliasOrName,
-				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94210), s => CreateUserSource(s, 92954)).AliasOrName,
-				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94216), s => CreateUserSource(s, 92781)).AliasOrName,
-				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94225), s => CreateUserSource(s, 92555)).AliasOrName),
+				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94210), s => BuildUserNameSource(s)).AliasOrName,
+				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94216), s => BuildUserIdSource(s)).AliasOrName,
+				GetOrCreateField<TypedAliasedName>(StringTableLoader.GetString(94225), s => BuildUserLabelSource(s)).AliasOrName),
 				name, ordinal, SqlDbType.Float, true, -1);
 		throw new NotImplementedException(string.Format(StringTableLoader.GetString(43183), name));
 	}
@@ -332,9 +333,26 @@ internal abstract class SchemaFieldBuilder : UdfFieldQueryBase
 		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(43081), name, string.Format(StringTableLoader.GetString(43103), ClauseContext.AliasOrName, name, column));
 	}
 
-	protected TypedAliasedName CreateUserSource(string name, int joinFormat)
+	/// <summary>
+	/// All three user sources join the same table under different aliases, so the three joins stay
+	/// separate.
+	/// </summary>
+	internal TypedAliasedName BuildUserNameSource(string alias)
 	{
-		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), name, string.Format(StringTableLoader.GetString(joinFormat), ClauseContext.AliasOrName, name));
+		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), alias,
+			string.Format(StringTableLoader.GetString(92954), ClauseContext.AliasOrName, alias));
+	}
+
+	internal TypedAliasedName BuildUserIdSource(string alias)
+	{
+		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), alias,
+			string.Format(StringTableLoader.GetString(92781), ClauseContext.AliasOrName, alias));
+	}
+
+	internal TypedAliasedName BuildUserLabelSource(string alias)
+	{
+		return new TypedAliasedName(StringTableLoader.GetString(43079), StringTableLoader.GetString(87363), alias,
+			string.Format(StringTableLoader.GetString(92555), ClauseContext.AliasOrName, alias));
 	}
 
 	/// <summary>
