@@ -598,8 +598,6 @@ namespace Valraria.Data
 						keyStr = AbEntry.ToAbEntryKey(client_id, contact_num);
 
 						//make sure that this is not the same client contact repeated
-						newRow = users.Rows.Find(keyStr);
-
 						// Rows.Find searches the primary key, which is the record id column, so
 						// the contact key is looked for in the entry key column instead.
 						if (users.Select(AbEntry.PROP_ENTRY_KEY + " = '" + keyStr + "'").Length == 0)
